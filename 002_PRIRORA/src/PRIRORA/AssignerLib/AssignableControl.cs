@@ -1,0 +1,203 @@
+using System;
+using System.Diagnostics;
+using System.Text;
+using PRIRORA.Severity;
+using PRIRORA.NetworkTypes;
+
+namespace PRIRORA.AssignerLib
+{
+    /// <summary>
+    /// Base for anything that can be bound to at most one AssignableFunction; cHandle guards
+    /// containerHeader.
+    /// </summary>
+    public abstract class AssignableControl
+    {
+        private static readonly TraceSource TraceSource = new SeverityTraceSource("AssignableControl");
+
+        public ControlId Id { get { return controlId; } }
+        public string Name { get { return Id.Name; } }
+        public AssignerRegularity Regularity { get { return Id.Regularity; } }
+        public int Regular { get { return Id.Regular; } }
+        public int Index { get { return Id.Index;} }
+        internal string DetachTreeNode()
+        {
+            lock (cHandle)
+                return containerHeader != null ? "    " + containerHeader + "\r\n" : "    No function assigned\n";
+        }
+        /// <summary>
+        /// Binds this control to win. Rebinding to the same function is a no-op, so menu reloads
+        /// skip the detach and attach work.
+        /// </summary>
+        internal void PublishMenuItem(AssignableFunction win)
+        {
+            AssignableFunction w;
+            lock (cHandle)
+                w = containerHeader;
+
+            // To speed things up we only want to worry about changing the attachments if we are actually changing the function.
+            // On loading and re-loading menus we don't want to take the time to do the function swap.
+            if (w != win)
+            {
+                // Detaching first also sets namesToken, which is cleared again just below so the
+                // new function's next update is shown.
+                DeassignFunction();
+                namesToken = false;
+
+                lock (cHandle)
+                {
+                    containerHeader = win;
+                    // Done inside the lock so no reader sees the new function before it has been
+                    // told about this control.
+                    containerHeader.OrderBitmap(this);
+                }
+            }
+        }
+        internal void SearchForm() { ProcessDisconnection(); }
+
+        //------------------------------------------------------------------------------------------------------------------------------------------
+        // Member Variables and Accessors:
+        private readonly Object cHandle = new Object();
+        private readonly ControlId controlId;
+        private AssignableFunction containerHeader;
+        private bool namesToken = true;
+
+        protected AssignableControl(string name, AssignerRegularity regularity, int regular, int index) : this(new ControlId(name, regularity, regular, index)) { }
+        protected AssignableControl(ControlId controlId)
+        {
+            this.controlId = controlId;
+        }
+
+
+        /// <summary>
+        /// Method to show new value display.
+        /// </summary>
+        public abstract void Display(ValueEventArgs e);
+        protected abstract void DoTimedDisplay(ValueEventArgs e);
+
+        /// <summary>
+        /// Method to supply prepare method.
+        /// </summary>
+        public abstract void Prepare(PrepareEventArgs e);
+        protected abstract void DoTimedPrepare(PrepareEventArgs e);
+
+        /// <summary>
+        /// Interface method to display message.
+        /// </summary>
+        public abstract void DisplayMessage(MsgEventArgs m);
+
+        /// <summary>
+        /// Interface method to display message on all controls.
+        /// </summary>
+        public abstract void AllDisplayMessage(MsgEventArgs m);
+
+        /// <summary>
+        /// Method to update display.
+        /// </summary>
+        public virtual void Send(ValueEventArgs e)
+        {
+            (Assigner.TheAssigner).UpdateDockingPane();
+            // Copy under the lock, then call outside it, so CopyFunction never runs while cHandle
+            // is held.
+            AssignableFunction ass;
+            lock (cHandle)
+                ass = containerHeader;
+            if (ass == null)
+                TraceSource.TraceEvent(TraceEventType.Error, 0, "No function assigned to control {0}", this); 
+            else
+                ass.CopyFunction(this, e);
+        }
+
+        /// <summary>
+        /// Entry point for a new update.
+        /// </summary>
+        internal void SelectResource(ValueEventArgs e)
+        {
+            // While namesToken is set, every timed update is dropped, not just one; it stays set
+            // until a new function is bound.
+            if (namesToken) //Ignore first value following token stipulation.
+                 TraceSource.TraceEvent(TraceEventType.Verbose, 0, "TimedDisplay: {0} ignored a stale update.", this);
+            else // If we have not already, do an actual update.
+                DoTimedDisplay(e);
+        }
+        internal void FormatNode(PrepareEventArgs e)
+        {
+            if (namesToken) //Ignore first value following token stipulation.
+                TraceSource.TraceEvent(TraceEventType.Verbose, 0, "TimedPrepare: {0} ignored a stale update.", this);
+            else // If we have not already, do an actual update.
+                DoTimedPrepare(e);
+        }
+
+        /// <summary>
+        /// Force reassignment of current value.
+        /// </summary>
+        public void RefreshDisplay()
+        {
+            // Replays the function's last value through the same stale-update filter as a live
+            // update.
+            ValueEventArgs e = null;
+            lock (cHandle)
+            {
+                if (containerHeader != null)
+                    e = containerHeader.LastDisplayedValue;
+            }
+            if (e != null)
+                SelectResource(e);
+        }
+
+        /// <summary>
+        /// Order matters: subscribers are told of the disconnection, later updates are blocked, the
+        /// function releases this control, and only then is Order called, outside the lock.
+        /// </summary>
+        protected void DeassignFunction()
+        {
+            // Throw away any and all other intermediate updates to this control or to the function.
+            if (containerHeader != null) 
+                ProcessDisconnection();
+            namesToken = true; // Throw away next timed update.
+            AssignableFunction w = null;
+            lock (cHandle)
+            {
+                if (containerHeader != null)
+                {
+                    w = containerHeader;
+                    containerHeader.AllocateEditor(this);
+                    containerHeader = null;
+                }
+            }
+            w?.Order(); // Make sure function knows it's orphaned
+        }
+        protected virtual void ProcessDisconnection() { }
+
+        /// <summary>
+        /// Unlocked read, so the answer may already be out of date when used.
+        /// </summary>
+        public bool FunctionAssigned { get { return containerHeader != null; } }
+
+        public void ShowIdAndType(string preamble)
+        {
+            Console.WriteLine("{0}Name: \"{1}\"  Regularity: {2}  Regular: {3}  Index: {4}", preamble, Id.Name, Id.Regularity, Id.Regular, Id.Index);
+            Console.WriteLine("{0}Type: {1}", preamble, GetType());
+        }
+
+        public virtual void Show(string preamble)
+        {
+            ShowIdAndType(preamble);
+            if (containerHeader == null)
+                Console.WriteLine("{0}No function assigned.", preamble);
+            else
+            {
+                Console.WriteLine("{0}Function:", preamble);
+                containerHeader.Show(preamble + "  ");
+            }
+
+        }
+
+        public override string ToString()
+        {
+            var sb = new StringBuilder(base.ToString(), 128);
+            sb.Append(" ID: ").Append(Id);
+            return sb.ToString();
+        }
+
+    }
+}

@@ -1,0 +1,33 @@
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.AssignerLib
+{
+	/// <summary>
+	/// On/off display that the operator cannot change.
+	/// </summary>
+	public class ReadonlyBoolAssignerFunction : DisableableAssignerFunction
+	{
+		public ReadonlyBoolAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, BoolValueEventArgs initialValue, string[] legends = null) :
+			base (name, regularity, regular, index, DisplayAs.BoolMonostate, initialValue, InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First)
+		{
+			if (legends != null)
+			{
+				AddLegends (legends);
+			}
+		}
+
+		protected internal override void Input (ValueEventArgs e)
+		{
+			// Any input is treated as a fault, unlike the other read-only blocks, which drop input
+			// without a word.
+			PriroraAssert.Assert (false, "ReadonlyBoolAssignerFunction received unexpected input.");
+		}
+
+		public void SendValue (bool state)
+		{
+			// Shared True/False instances are sent, so no new argument object is made per update.
+			SendToDisplays (state ? BoolValueEventArgs.True : BoolValueEventArgs.False);
+		}
+	}
+}

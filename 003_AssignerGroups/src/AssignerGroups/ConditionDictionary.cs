@@ -1,0 +1,204 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+using PRIRORA.AssignerLib;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+using PRIRORA.Severity;
+
+namespace AssignerGroups
+{
+    /// <summary>Spawns a thread that makes the queued control to function assignments.
+    /// </summary>
+    /// <remarks>
+    /// Only the latest request per control is kept.  The thread is pulsed on enqueue.
+    /// </remarks>
+    internal sealed class ConditionDictionary : System.IDisposable
+    {
+        /// <summary>Small utility class to allow us to queue a closure (effectively), to be serviced by a thread.
+        /// </summary>
+        private class BitmapFactory
+        {
+            /// <summary>The control.
+            /// </summary>
+            private readonly NetworkControlId parentTimer;
+            /// <summary>The function to assign to the control.
+            /// </summary>
+            private readonly NetworkFunctionId categoryMap;
+
+            /// <summary>Constructor
+            /// </summary>
+            /// <param name="parentTimer">The control.
+            /// </param>
+            /// <param name="categoryMap">The function to assign.
+            /// </param>
+            public BitmapFactory(NetworkControlId parentTimer, NetworkFunctionId categoryMap)
+            {
+                // One queued request; replacing it in the dictionary is how an earlier request for
+                // the same control is dropped.
+                this.parentTimer = parentTimer;
+                this.categoryMap = categoryMap;
+            }
+
+            /// <summary>Get the control id.
+            /// </summary>
+            /// <value>The control id.
+            /// </value>
+            public NetworkControlId ControlId
+            {
+                get
+                {
+                    return this.parentTimer;
+                }
+            }
+
+            /// <summary>Get the function id.
+            /// </summary>
+            /// <value>The function id.
+            /// </value>
+            public NetworkFunctionId FunctionId
+            {
+                get
+                {
+                    return this.categoryMap;
+                }
+            }
+        }
+
+        /// <summary>Tracing switch.
+        /// </summary>
+        private static readonly SeverityTraceSource parentTimer
+            = new SeverityTraceSource("GroupContentAssigner");
+
+        /// <summary>The queued list.  MUST WAIT TO LOCK BEFORE ACCESSING (ENQUEUEING OR DEQUEUEING).
+        /// </summary>
+        /// <remarks>
+        /// The list object is null while nothing is queued.
+        /// </remarks>
+        private Dictionary<NetworkControlId, BitmapFactory> optionsList;
+        /// <summary>The gate to hold the thread until at least one item is queued.
+        /// </summary>
+        private readonly AutoResetEvent categoryMap = new AutoResetEvent(false);
+        /// <summary>The object protecting the separation of inner and outer (waitforsignal) thread operations.
+        /// </summary>
+        private readonly object parentCategory = new object();
+
+        /// <summary>Constructor.  Spawns background activity thread.
+        /// </summary>
+        public ConditionDictionary()
+        {
+            // spawn the service thread.
+            var thread = new Thread(this.ClearServer);
+            // A background thread does not keep the process alive at exit, so a pending batch may
+            // be abandoned.
+            thread.IsBackground = true;
+            thread.Name = "Grouping Make Assignment";
+            thread.Priority = ThreadPriority.Normal;
+            // Registered before start so the thread is tracked from the moment it can run.
+            ThreadManager.Add(thread);
+            thread.Start();
+        }
+
+        /// <summary>Enqueue an assignment.
+        /// </summary>
+        /// <param name="parentTimer">The control to assign.
+        /// </param>
+        /// <param name="categoryMap">The function to assign to the control.
+        /// </param>
+        public void SearchResource(NetworkControlId parentTimer, NetworkFunctionId categoryMap)
+        {
+            var parentCategory = new BitmapFactory(parentTimer, categoryMap);
+            // Producers and the service thread swap the dictionary under this lock; touching it
+            // outside the lock races with the swap in the service loop.
+            lock (this.parentCategory)
+            {
+                // A newer request for a control already waiting overwrites the older one, so only
+                // the latest function per control is applied.
+                if (this.optionsList is object
+                    && this.optionsList.ContainsKey(parentTimer))
+                {   // if the control is already queued, replace its assignment.  Otherwise, start a new one.
+                    this.optionsList[parentTimer] = parentCategory;
+                }
+                else
+                {
+                    // The dictionary is recreated lazily because the service thread nulls it each
+                    // time it takes a batch.
+                    if (this.optionsList is null
+                     )
+                    {
+                        this.optionsList = new Dictionary<NetworkControlId, BitmapFactory>();
+                    }
+
+                    this.optionsList.Add(parentTimer, parentCategory);
+                }
+            }
+            // Signalled after releasing the lock. Several calls before the thread wakes collapse
+            // into one wake-up, which is enough because the whole dictionary is taken at once.
+            this.categoryMap.Set();
+        }
+
+        /// <summary>The thread method to process requests.
+        /// </summary>
+        /// <remarks>
+        /// This is intended to spend its time sleeping on the event while nothing is queued.
+        /// </remarks>
+        private void ClearServer()
+        {
+            ThreadManager.Add((string)null);
+            while (!LifetimeManagement.ApplicationHasBegunShuttingDown)
+            {
+                // Blocks until at least one enqueue has signalled; the shutdown flag is checked
+                // only after a wake-up.
+                this.categoryMap.WaitOne();
+
+                Dictionary<NetworkControlId, BitmapFactory> queued;
+                lock (this.parentCategory)
+                {
+                    // Take the whole batch and leave null behind, so assignments run without
+                    // holding the lock and new requests start a fresh dictionary.
+                    queued = this.optionsList;
+                    this.optionsList = null;
+                }
+
+                // Can be null if the event was set after a previous wake-up already drained the
+                // requests it announced.
+                if (queued is object
+                    )
+                {
+                    foreach (var parentControl in queued)
+                    {
+                        try
+                        {
+                            NetworkControlId parentTimer = parentControl.Value.ControlId;
+                            NetworkFunctionId categoryMap = parentControl.Value.FunctionId;
+                            // The ids are cast to the assigner's id types and passed with their
+                            // locations. Each entry is applied on its own, so one failure does not
+                            // stop the rest.
+                            Assigner.TheAssigner.AssignById((ControlId)parentTimer, parentTimer.Location
+                                , (FunctionId)categoryMap, categoryMap.Location
+                                );
+                        }
+                        catch(System.Exception x)
+                        {
+                            ConditionDictionary.parentTimer.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Assignment failed with {0}", x);
+                            // When unhandled exceptions terminate the process, rethrowing ends
+                            // this thread and the remaining entries of the batch are lost.
+                            if (ProcessUtil.UnhandledExceptionsTerminateProcess
+                             )
+                                throw;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary> Dispose the wake-up event.
+        /// </summary>
+        public void Dispose()
+        {
+            // Only the event is released; the service thread is not stopped and may still be
+            // waiting on it.
+            this.categoryMap?.Dispose();
+        }
+    }
+}

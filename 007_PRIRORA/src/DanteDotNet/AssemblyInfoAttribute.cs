@@ -1,0 +1,12 @@
+using System;
+
+namespace DanteDotNet
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        /// <summary>
+        /// The string argument is accepted and discarded; the attribute carries no data.
+        /// </summary>
+        public AssemblyInfoAttribute(String str) { }
+    }
+}

@@ -1,0 +1,13 @@
+namespace PRIRORA.DanteDotNet
+{
+  /// <inheritdoc />
+  public class Environment : DanteFacade.Environment
+  {
+    /// <summary>
+    /// The internal constructor keeps creation inside this assembly, where the accessor creates it.
+    /// </summary>
+    internal Environment()
+    {
+    }
+  }
+}

@@ -1,0 +1,69 @@
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.Diagnostics.Routing;
+using PRIRORA.Severity;
+using DanteFacade.ConMon;
+using System.Diagnostics;
+using PRIRORA.UtilsLib;
+
+namespace DanteDotNet.Diagnostics
+{
+	using static System.Console;
+
+	/// <summary>
+	/// Configures the switch VLAN of a given device.
+	/// </summary>
+	internal sealed class ActivityFactory : PRIRORA.DanteDotNet.Diagnostics.Routing.Command
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="ActivityFactory"/> class.
+		/// </summary>
+		public ActivityFactory()
+		{}
+
+		private static readonly SeverityTraceSource syncObjectCount =
+			new SeverityTraceSource("ConfigureDeviceSwitchVlanCommand",
+				SourceLevels.Information);
+
+		// Argument definitions
+		private static readonly Argument urlList =
+			new MandatoryArgument("device name",
+				"Exact name of the device whose switch VLAN config is to be changed.");
+		/// <summary>
+		/// The help text lists every SwitchVlanId name, comma-separated, so new enum members appear
+		/// in it automatically.
+		/// </summary>
+		private static readonly Argument windowMap =
+			new MandatoryArgument("id",
+				"Switch VLAN config to switch to; options are: {0}.",
+				System.Enum.GetNames(typeof(SwitchVlanId)).AsString(false, false, ","));
+
+		/// <summary>Gets the command interpreter command instance for this command.</summary>
+		public override Cmd Cmd
+		{
+			get
+			{
+				return new Cmd("CONFIGSWITCHVLAN",
+					"Configure switch VLAN at a given device.",
+					SaveAddin, urlList, windowMap);
+			}
+		}
+
+		private void SaveAddin ( UserArgumentValues currentKeywords )
+		{
+			var device = GetExistingDeviceFromArg(currentKeywords);
+			if ( device == null )
+				return ;
+
+			// An unparsable id returns without requesting any change.
+			if (!currentKeywords.GetEnumValueForArgument<SwitchVlanId>(windowMap.Name, out SwitchVlanId vlanId ) )
+				return ;
+
+			// The attempt is traced at Information, which the source's level admits.
+			syncObjectCount.TraceEvent ( TraceEventType.Information , 0 ,
+				"Attempting to change the switch VLAN config of {0} to {1} via the command line." , device , vlanId ) ;
+
+			// No callback is attached, so the outcome is never reported on the console.
+			device.SwitchVlanConfigHandler.RequestSetSwitchVlanConfig ( vlanId ) ;
+		}
+	}
+}

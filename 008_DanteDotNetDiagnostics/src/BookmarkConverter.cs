@@ -1,0 +1,45 @@
+using System.ComponentModel.Composition;
+
+using PRIRORA.CmdInterp;
+
+using PRIRORA.DanteDotNet.Diagnostics;
+
+namespace DanteDotNet.Diagnostics
+{
+    /// <summary>
+    /// Exported through MEF as an ICommand so the host discovers it and adds the "Conmon" level
+    /// with all ConMon commands.
+    /// </summary>
+    [Export(typeof(ICommand))]
+    internal class BookmarkConverter : ICommand
+    {
+        readonly CmdLevel cmdLevel;
+        /// <summary>
+        /// Subcommands are created once here; the order of these calls is the order they are added
+        /// to the level.
+        /// </summary>
+        BookmarkConverter()
+        {
+            cmdLevel = new CmdLevel("Conmon", "ConMon commands");
+
+            cmdLevel.AddCmd(new PaneConverter().Cmd);
+            cmdLevel.AddCmd(new ResourceLoader().Cmd);
+            cmdLevel.AddCmd(new EditorContext().Cmd);
+            cmdLevel.AddCmd(new PageInvoker().Cmd);
+            cmdLevel.AddCmd(new CommandConverter().Cmd);
+            cmdLevel.AddCmd(new StubToken().Cmd);
+            cmdLevel.AddCmd(new FormManager().Cmd);
+            cmdLevel.AddCmd(new StoreInvoker().Cmd);
+            cmdLevel.AddCmd(new MethodAttribute().Cmd);
+            cmdLevel.AddCmd(new DeploymentService().Cmd);
+        }
+
+        /// <summary>
+        /// Attaches the prebuilt level under the root, so calling this twice would add it twice.
+        /// </summary>
+        void ICommand.AddToLevel(CmdLevel rootLevel)
+        {
+            rootLevel.AddCmd(cmdLevel);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.DanteAPI;
+using DanteFacade.ConMon;
+
+namespace DanteDotNet.Diagnostics
+{
+   /// <summary>
+   /// Implements the BROADcast command, which sends a monitoring message on the browsing channel.
+   /// </summary>
+   internal class DialogTable : PathEventArgs
+   {
+      public DialogTable()
+        : base()
+      {
+      }
+
+      public override CmdBase Cmd
+      {
+         get { return new Cmd("BROADcast", "Send a broadcast message using PRIRORA vendor ID, optionally with data.", SendBroadcast, OptionalDataArgument); }
+      }
+
+      void SendBroadcast(UserArgumentValues args)
+      {
+         // Data is optional and is passed through to the payload unchanged.
+         DeleteConnection(ChannelType.kBrowsing, ExtractOptionalData(args));
+      }
+   }
+}

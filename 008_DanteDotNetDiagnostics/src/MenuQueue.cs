@@ -1,0 +1,34 @@
+using System.ComponentModel.Composition;
+using PRIRORA.CmdInterp;
+
+namespace DanteDotNet.Diagnostics
+{
+    /// <summary>
+    /// Exported through MEF so the command host can find this browsing menu without a direct
+    /// reference.
+    /// </summary>
+    [Export(typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand))]
+    internal sealed class MenuQueue : PRIRORA.DanteDotNet.Diagnostics.ICommand
+    {
+        private readonly CmdLevel browsingSubLevel;
+
+        public MenuQueue()
+        {
+            // All browsing commands are collected under one sub-level, built once per instance.
+            browsingSubLevel = new CmdLevel("Browsing", "Browsing commands");
+
+            browsingSubLevel.AddCmd(new TemplateHelper().Cmd);
+            browsingSubLevel.AddCmd(new FormProvider().Cmd);
+            browsingSubLevel.AddCmd(new ToolbarCollection().Cmd);
+            browsingSubLevel.AddCmd(new BitmapList().Cmd);
+            browsingSubLevel.AddCmd(new PcitureSettings().Cmd);
+        }
+
+        public void AddToLevel(CmdLevel level)
+        {
+            // The whole sub-level is added as a single entry, so its commands are reached through
+            // "Browsing".
+            level.AddCmd(browsingSubLevel);
+        }
+    }
+}

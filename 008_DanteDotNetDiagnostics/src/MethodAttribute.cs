@@ -1,0 +1,24 @@
+using PRIRORA.CmdInterp;
+
+namespace DanteDotNet.Diagnostics
+{
+    /// <summary>
+    /// Builds the SEND command level, which groups the message-sending commands.
+    /// </summary>
+    internal class MethodAttribute : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+    {
+        readonly CmdLevel commandLevel;
+
+        internal MethodAttribute()
+        {
+            commandLevel = new CmdLevel("SEND", "Commands that send ConMon messages.");
+            commandLevel.AddCmd(new DialogTable().Cmd);
+            commandLevel.AddCmd(new TreeNodeResolver().Cmd);
+            commandLevel.AddCmd(new ViewStream().Cmd);
+            // Each command builds its Cmd on access, so every call creates a new Cmd instance.
+            commandLevel.AddCmd(new ViewStack().Cmd);
+        }
+
+        public override CmdBase Cmd { get { return commandLevel; } }
+    }
+}

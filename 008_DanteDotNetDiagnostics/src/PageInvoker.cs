@@ -1,0 +1,49 @@
+using System;
+
+using PRIRORA.CmdInterp;
+
+using DanteFacade.ConMon;
+
+using PRIRORA.UtilsLib;
+
+using Command = PRIRORA.DanteDotNet.Diagnostics.ConMon.Command;
+
+namespace DanteDotNet.Diagnostics
+{
+    /// <summary>
+    /// ConMon command "PDIRections" that lists the valid ChannelDirection names for use as
+    /// arguments to other commands.
+    /// </summary>
+    internal class PageInvoker : Command
+    {
+        public const string generatorID = "PDIRections";
+        #region Command
+
+        public override CmdBase Cmd
+        {
+            get
+            {
+                return new Cmd(
+                        generatorID
+                      , "Print valid channel directions"
+                      , ToggleServer
+                  );
+            }
+        }
+
+        #endregion Command
+
+        #region helper routines
+
+        public static void ToggleServer()
+        {
+            // Reads the names from the enum at run time, so the list follows the library's
+            // definition.
+            Console.WriteLine("ConMon channel directions: "
+                                + Enum.GetNames(typeof(ChannelDirection)).AsString(false, true)
+                             );
+        }
+
+        #endregion
+    }
+}

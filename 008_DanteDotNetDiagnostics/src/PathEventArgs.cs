@@ -1,0 +1,45 @@
+using DanteFacade.ConMon;
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.DanteAPI;
+using Utils.RuntimeInstrumentation;
+
+namespace DanteDotNet.Diagnostics
+{
+   /// <summary>
+   /// Shared base for the broadcast and status send commands, which send a monitoring message on a
+   /// given channel.
+   /// </summary>
+   internal abstract class PathEventArgs : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+   {
+      protected PathEventArgs()
+        : base()
+      {
+      }
+
+      /// <summary>
+      /// The message has no destination device, so it goes out on the given monitoring channel.
+      /// </summary>
+      protected void DeleteConnection(ChannelType channel, byte[] data)
+      {
+         if (channel == ChannelType.kControl)
+         {
+            Trace.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "{0} is invalid for monitoring messages; message not sent.", channel);
+         }
+
+         var request = new TxMessageRequest(new TxMessage(PriroraVendorId,
+                                                       new MessagePayload(data), "Diagnostics.MonitoringCommand")) { Callback = TestDomain };
+
+         var pending = request;
+
+         // The outcome is reported asynchronously through TestDomain. The line below only confirms
+         // the request was issued.
+         ConMonClient.RequestSendMonitoringMessage(pending, channel, false);
+         StandardPrintResult("Request to send monitoring message on " + channel + " channel", true);
+      }
+
+      public static void TestDomain(TxMessageRequest request)
+      {
+         Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Response to request to send monitoring message: " + request.ErrorString);
+      }
+   }
+}

@@ -1,0 +1,115 @@
+using System.Linq;
+using DanteFacade.Routing;
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.Routing;
+using PRIRORA.DanteDotNet.Diagnostics.Routing;
+
+namespace DanteDotNet.Diagnostics
+{
+	/// <summary>
+	/// Handles SUBscribe for a single RX channel: subscribes it to one TX channel, or clears its
+	/// subscription when no TX channel is resolved.
+	/// </summary>
+	internal sealed class ProcessDictionary : OutlineLoader
+	{
+		// Argument definitions
+		private static readonly Argument line = new
+			MandatoryArgument("RXDevice",
+			"Name of the receiving (subscribing) device.");
+		private static readonly Argument queryInitialized = new
+			MandatoryArgument ( "RXChannel" ,
+			                    "Index of the channel to which the subscription is made." ) ;
+		private static readonly Argument propStoreCache = new
+			OptionalArgument("TXDevice",
+			"Name of the transmitting device (omit to clear subscription).");
+		private static readonly Argument syncObjectPosition = new
+			OptionalArgument ("TXChannel",
+			                  "Index of the transmitted channel (omit to clear subscription).");
+
+		/// <summary>Gets the command interpreter command instance for this command.</summary>
+		public override Cmd Cmd
+		{
+			get
+			{
+				return new Cmd("SUBscribe",
+					"Subscribes an RX channel to a TX channel; "
+					+ "omit TX device/channel to clear RX channel's subscription.",
+					SaveAddin, line, queryInitialized, propStoreCache, syncObjectPosition);
+			}
+		}
+
+		private void SaveAddin ( UserArgumentValues currentKeywords )
+		{
+			// The RX device and channel must both resolve; otherwise nothing is requested. A
+			// missing RX channel is reported inside TestDomain.
+			if ( ! TestDomain ( currentKeywords , out RoutingDevice
+				                    activeUserData , out RxChannel categoryInstance ) ) return ;
+
+			Subscription subscription;
+			// When the TX side does not resolve, the shared empty subscription is sent, which
+			// clears the RX channel. childView and syncObject may then be null.
+			if ( DeleteConnection ( currentKeywords , out RoutingDevice childView ,
+			                        out TxChannel syncObject ) )
+			{
+				subscription = new Subscription ( childView.Names.ActualName , syncObject.Name );
+			}
+			else
+			{
+				subscription = userDataList;
+			}
+
+			// For a cleared subscription the TX side prints as "NULL", e.g. "NULL -> RxDev\@Ch1".
+			string description =
+				DisposeAddin ( childView , syncObject ) + " -> " + DisposeAddin ( activeUserData , categoryInstance );
+			// "Requested" only means the request was accepted. The callback reports the actual
+			// outcome separately, when the request completes.
+			if ( categoryInstance.RequestSetSubscription ( new SubscriptionRequest ( subscription )
+				                                               { Callback = request =>
+				                                               {
+					                                               if ( request.WasSuccessful ) System.Console.WriteLine ( "Configured " + description ) ;
+					                                               else System.Console.WriteLine ( "Failed to configure " + description + ": " + request.ErrorString ) ;
+				                                               } } ) )
+				System.Console.WriteLine ( "Requested " + description ) ;
+			else System.Console.WriteLine ( "Failed to request " + description ) ;
+		}
+
+		private bool DeleteConnection (
+			UserArgumentValues currentKeywords ,
+			out RoutingDevice activeUserData ,
+			out TxChannel categoryInstance)
+		{
+			currentKeywords.GetValueForArgument(propStoreCache.Name, out string line);
+			// An omitted or unreachable TX device yields null and false, which the caller treats
+			// as a clear.
+			activeUserData = GetOrOpenConnectionToDevice(line); if (activeUserData == null) { categoryInstance = null; return false; }
+
+			currentKeywords.GetInt32ValueForArgument(syncObjectPosition.Name, out int queryInitialized);
+			categoryInstance = activeUserData.DeviceTxChannels.GetChannelByIndex((uint)queryInitialized);
+			if ( categoryInstance == null ) { System.Console.WriteLine ( "Failed to recover TX channel of index {0} from {1}",
+				queryInitialized , activeUserData ) ; return false ; }
+			return true ;
+		}
+
+		private bool TestDomain (
+			UserArgumentValues currentKeywords ,
+			out RoutingDevice activeUserData ,
+			out RxChannel categoryInstance)
+		{
+			currentKeywords.GetValueForArgument ( line.Name , out string syncObject ) ;
+			activeUserData = GetOrOpenConnectionToDevice ( syncObject ) ;
+			if (activeUserData == null) { categoryInstance = null; return false; }
+
+			currentKeywords.GetInt32ValueForArgument(queryInitialized.Name, out int propStore);
+			categoryInstance = activeUserData.DeviceRxChannels.GetChannelByIndex((uint)propStore);
+			if ( categoryInstance == null ) { System.Console.WriteLine ( "Failed to recover RX channel of index {0} from {1}",
+				propStore , activeUserData ) ; return false ; }
+			return true ;
+		}
+
+		private static string DisposeAddin ( RoutingDevice currentKeywords , Channel activeUserData )
+		{
+			if (currentKeywords == null || activeUserData == null) { return "NULL"; }
+			return currentKeywords.Names.ActualName + "\\@" + activeUserData.Name;
+		}
+	}
+}

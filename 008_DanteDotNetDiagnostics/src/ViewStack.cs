@@ -1,0 +1,27 @@
+using PRIRORA.CmdInterp;
+using PRIRORA.DanteDotNet.DanteAPI;
+using DanteFacade.ConMon;
+
+namespace DanteDotNet.Diagnostics
+{
+    /// <summary>
+    /// Implements the STATus command, which sends a monitoring message on the status channel.
+    /// </summary>
+    internal class ViewStack : PathEventArgs
+    {
+        public ViewStack()
+          : base()
+        {
+        }
+
+        public override CmdBase Cmd
+        {
+            get { return new Cmd("STATus", "Send a multicast status message using PRIRORA vendor ID, optionally with data.", SendStatus, OptionalDataArgument); }
+        }
+
+        void SendStatus(UserArgumentValues args)
+        {
+            DeleteConnection(ChannelType.kStatus, ExtractOptionalData(args));
+        }
+    }
+}

@@ -1,0 +1,48 @@
+namespace DanteSerialUpdate
+{
+  /// <summary>
+  /// Immutable pair with value equality: two instances are equal only when both id and result
+  /// compare equal under their default comparers.
+  /// </summary>
+  internal sealed class MethodConverter<Method, Converter>
+  {
+    public MethodConverter(Method idValue, Converter resultValue)
+    {
+      id = idValue;
+      result = resultValue;
+    }
+
+    #region Public Properties
+
+    public Method id {get;}
+    public Converter result {get;}
+
+    #endregion
+
+    #region Public Methods
+
+    public override bool Equals(object value)
+    {
+      return 
+          value is MethodConverter<Method, Converter>
+        && System.Collections.Generic.EqualityComparer<Method>  .Default.Equals(id,     ((MethodConverter<Method, Converter>)value).id    )
+        && System.Collections.Generic.EqualityComparer<Converter>.Default.Equals(result, ((MethodConverter<Method, Converter>)value).result);
+    }
+    public override int GetHashCode()
+    {
+      // Seed-and-multiply hash combining both members, so pairs that are equal under Equals always
+      // produce the same hash code.
+      var hashcode = 528317146;
+      hashcode = hashcode * -1521134295 + System.Collections.Generic.EqualityComparer<Method>  .Default.GetHashCode(id);
+      hashcode = hashcode * -1521134295 + System.Collections.Generic.EqualityComparer<Converter>.Default.GetHashCode(result);
+      return hashcode;
+    }
+    public override string ToString()
+    {
+      // Null members print as empty text rather than throwing.
+      return string.Format("{{ id = {0}, result = {1} }}", id?.ToString(), result?.ToString());
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,12 @@
+namespace PRIRORA.WelveZo.Annotations
+{
+  public class VersionOneDotTwoFeatureAttribute : VersionActionAttribute
+  {
+    /// <summary>
+    /// For internal use only.
+    /// </summary>
+    internal VersionOneDotTwoFeatureAttribute() :
+      base(ProtocolVersions.VersionOneDotTwo, VersionedAction.Add)
+    {}
+  }
+}

@@ -1,0 +1,12 @@
+namespace PRIRORA.WelveZo.Annotations
+{
+  public class VersionOneFeatureAttribute : VersionActionAttribute
+  {
+    /// <summary>
+    /// For internal use only.
+    /// </summary>
+    internal VersionOneFeatureAttribute() :
+      base(ProtocolVersions.VersionOne, VersionedAction.Add)
+    {}
+  }
+}

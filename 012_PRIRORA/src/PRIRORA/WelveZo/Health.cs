@@ -1,0 +1,6 @@
+namespace PRIRORA.WelveZo
+{
+    public class Health
+    {
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Diagnostics;
+using PRIRORA.WelveZo.Device;
+using PRIRORA.WelveZo.Implementation;
+using PRIRORA.WelveZo.Implementation.Operations;
+using PRIRORA.UtilsLib;
+
+
+namespace WelveZo.Device
+{
+    /// <summary>
+    /// Defines function that the components have in common merely for the sake
+    /// of code reuse.
+    /// </summary>
+    internal abstract class CommandLayout : IDisposable
+    {
+        private OutlineEditor wrapperCollection;
+
+        protected CommandLayout()
+        {
+
+        }
+
+   
+        protected internal OutlineEditor TracingContext
+        {
+            get { return wrapperCollection; }
+            internal set { wrapperCollection = value; }
+        }
+
+
+        protected String ProcessFunction
+        {
+            get
+            {
+                var cc = TracingContext;
+                if (cc == null)
+                {
+                    // Once disposed, the tracing context is null, so trace messages carry this
+                    // prefix instead.
+                    return "DISPOSED";
+
+                }
+                return cc.ListTextFile;
+            }
+        }
+
+        /// <summary>
+        /// Silently does nothing when there is no tracing context or no trace source.
+        /// </summary>
+        protected void UpdateDockingPane(TraceEventType windowID, String containerHeader, params Object[] containerHandle)
+        {
+            var context = TracingContext;
+            if (context == null)
+            {
+                return;
+            }
+            var eventSource = context.DisableProcess;
+            if (eventSource == null)
+            {
+                return;
+            }
+            eventSource.TraceEvent(windowID, 0, ProcessFunction + " " + containerHeader, containerHandle);
+        }
+
+        public void Dispose()
+        {
+            ExitLine(true);
+        }
+
+        /// <summary>
+        /// Overrides clear their own fields in try and call this in finally, so the tracing context
+        /// is always released.
+        /// </summary>
+        protected virtual void ExitLine(bool disposing)
+        {
+            if (disposing)
+            {
+                TracingContext = null;
+            }
+
+
+        }
+    }
+}

@@ -1,0 +1,221 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using WelveZo.Device;
+using PRIRORA.WelveZo;
+using PRIRORA.WelveZo.Device;
+using PRIRORA.WelveZo.Implementation;
+using PRIRORA.WelveZo.Implementation.Operations;
+using PRIRORA.UtilsLib;
+using EventArgs = System.EventArgs;
+
+namespace WelveZo.Device
+{
+    /// <summary> A utility class storing information about a {@linkplain #getDevice() device}'s <it>concrete</it> parameters (a concrete source or channel).</summary>
+    internal sealed class WindowInfo : CommandLayout, ILooksUpComponents
+    {
+        private ProjectDictionary optionsEnabled;
+        private INegotiatesCommsContract categoryInstance;
+        /// <summary>
+        /// Also acts as the lock object for every access to the component map.
+        /// </summary>
+        private readonly Dictionary<ComponentId, IxsaRioComponent> activeContainer = new Dictionary<ComponentId, IxsaRioComponent>();
+        private PRIRORA.WelveZo.Version? nextVariable;
+
+        public WindowInfo(ProjectDictionary windowID, INegotiatesCommsContract containerHeader)
+        {
+            PriroraAssert.Assert(windowID != null);
+            PriroraAssert.Assert(containerHeader != null);
+            this.optionsEnabled = windowID;
+            this.categoryInstance = containerHeader;
+            this.categoryInstance.AgreementStatusChanged += AllocateActivity;
+        }
+
+        public Boolean IsComposed
+        {
+            get
+            {
+                lock (activeContainer)
+                {
+                    return activeContainer.Count != 0;
+                }
+            }
+        }
+
+        public Dictionary<ComponentId, IxsaRioComponent> ComponentsById
+        {
+            get
+            {
+                lock (activeContainer)
+                {
+                    // Returns a copy so callers can enumerate it without holding the lock.
+                    return new Dictionary<ComponentId, IxsaRioComponent>(activeContainer);
+                }
+            }
+        }
+
+        public PRIRORA.WelveZo.Version? ValidatedDeviceContractVersion
+        {
+            get { return nextVariable; }
+            private set { nextVariable = value; }
+        }
+
+        public IxsaRioComponent GetComponent(ComponentId componentId)
+        {
+            lock (activeContainer)
+            {
+                return activeContainer.TryGetValueOrDefault(componentId, null);
+            }
+        }
+
+        public void FindConnection(Dictionary<ComponentId, IxsaRioComponent> windowID)
+        {
+            PriroraAssert.Assert(windowID != null);
+            PriroraAssert.Assert(PriroraAssert.ForAll(windowID, c=>c.Value != null));
+
+            // Composition happens only once. The check runs before the lock is taken, so two
+            // concurrent calls can both pass it.
+            if (IsComposed)
+            {
+                throw new InvalidOperationException("Composition has already taken place.");
+            }
+
+            lock (activeContainer)
+            {
+                foreach (var pair in windowID)
+                {
+                    var id = pair.Key;
+                    var component = pair.Value;
+
+                    activeContainer[id] = component;
+                    // Every component is handed the shared ProjectDictionary as it is added.
+                    component.HideMethod(optionsEnabled);
+                }
+                // Validate right away in case agreement was already reached before composition;
+                // otherwise the AgreementStatusChanged handler does it later.
+                SplitGroup();
+
+            }
+        }
+
+        private void CloseGroup()
+        {
+            lock (activeContainer)
+            {
+                foreach (var component in activeContainer.Values)
+                {
+                    component.Dispose();
+                }
+
+                activeContainer.Clear();
+            }
+        }
+
+
+        private void SplitGroup()
+        {
+
+            // Before agreement, ValidatedDeviceContractVersion and component validity stay
+            // unchanged.
+            if (categoryInstance.AgreementStatus != AgreementStatus.Agreed)
+            {
+                return;
+            }
+
+
+            var contract = categoryInstance.Contract;
+            PriroraAssert.Assert(contract != null);
+
+            ValidatedDeviceContractVersion = contract.DeviceContractVersion;
+            lock (activeContainer)
+            {
+
+                // A component whose history resolves no version for the agreed contract counts as
+                // valid, because a null result defaults to true.
+                var types = activeContainer.Values.GroupBy(comp=>comp.VersionedActionHistory.ResolveVersion(contract.DeviceContractVersion) ?? true);
+                foreach (var grouping in types)
+                {
+                    var commandType = grouping.Key;
+                    foreach (var component in grouping)
+                    {
+                        component.IsContractuallyValid = commandType;
+                    }
+                }                
+
+            }
+        }
+
+
+        public void DisconnectProject(ParameterStateCollection[] targetStates, Boolean propagateErrors)
+        {
+            PriroraAssert.Assert(targetStates != null);
+
+            
+            // Ids with no composed component give a null key; they are skipped below and their
+            // states are not sent.
+            var pairs = WindowContext.GenerateAspect(targetStates).Select(ViewPlugin).ToList();
+
+            var thread = Thread.CurrentThread.ManagedThreadId;
+            //1) we need to make sure all components know that some other operation
+            //is in the process of being sent to the device...
+            foreach (var comp in pairs.Select(p => p.Key).WhereNotNull())
+            {
+                comp.SetReceivedStateDependencyThread(thread);
+            }
+
+            //2a) ... before calling into DANTE!
+            foreach (var pair in pairs)
+            {
+                var comp = pair.Key;
+                if (comp != null)
+                {
+                    comp.DeployPath(pair.Value, propagateErrors);
+                    //2b) ... but also forget about the thread as quickly as possible afterwards.
+                    comp.SetReceivedStateDependencyThread(null);
+                }
+            }
+
+            //3) Finish of by forgetting about the thread, or we will have
+            //   calls to IsValidatedByBulkStatus that do not take into account
+            //   the state of the device because we told it that some
+            //   other thread is in the process of setting a state!
+            foreach (var comp in pairs.Select(p => p.Key).WhereNotNull())
+            {
+                comp.SetReceivedStateDependencyThread(null);
+            }
+
+        }
+
+
+        private void AllocateActivity(object windowID, EventArgs containerHeader)
+        {
+            SplitGroup();
+        }
+
+        protected override void ExitLine(bool disposing)
+        {
+            try
+            {
+                if (disposing)
+                {
+                    CloseGroup();
+                    optionsEnabled = null;
+                    // Unsubscribe so the negotiator no longer holds this instance or calls into it
+                    // after disposal.
+                    categoryInstance.AgreementStatusChanged -= AllocateActivity;
+                    categoryInstance = null;
+                }
+            }
+            finally
+            {
+                base.ExitLine(disposing);
+            }
+        }
+
+        private KeyValuePair<IxsaRioComponent, ParameterData> ViewPlugin(KeyValuePair<ComponentId, ParameterData> s)
+        {
+            return new KeyValuePair<IxsaRioComponent, ParameterData>(GetComponent(s.Key), s.Value);
+        }
+    }
+}

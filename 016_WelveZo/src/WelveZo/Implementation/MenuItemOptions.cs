@@ -1,0 +1,31 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using PRIRORA.WelveZo.Implementation.Streaming;
+using PRIRORA.WelveZo;
+
+
+namespace WelveZo.Implementation
+{
+    [Type(typeof(void))]
+    internal sealed class MenuItemOptions : TypeCodec
+    {
+		/// <summary>
+		/// Encodes every value as a single zero word; the argument is never inspected, so null is
+		/// accepted.
+		/// </summary>
+		public override IEnumerable<uint> Encode(object obj)
+		{
+			yield return 0;
+		}
+
+		/// <summary>
+		/// Reads nothing from the stream and ignores maxWords, so the reader position is left
+		/// unchanged.
+		/// </summary>
+		public override object Decode(BinaryReader reader, uint maxWords)
+		{
+			return 0;
+		}
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using PRIRORA.UtilsLib;
+
+namespace WelveZo.Implementation
+{
+    /// <summary>
+    /// Splits blocks of words into byte packets that each start with the encoder's header.
+    /// </summary>
+    internal sealed class StreamDesigner : DisposableObject
+    {
+        private const int BytesPerWord = 4;
+        private ImageLoader encoder;
+        private uint[][] blocks;
+        private readonly int blockCount;
+        private int nextBlock;
+
+        public StreamDesigner(ImageLoader encoder, uint[][] blocks)
+        {
+            this.encoder = encoder;
+            this.blocks = blocks;
+            blockCount = this.blocks.Length;
+        }
+
+        public bool RemovePlugin
+        {
+            get { return nextBlock != blockCount; }
+        }
+
+        /// <summary>
+        /// Returns one packet per call, taking whole blocks in order from where the previous call
+        /// stopped; throws once every block has been taken.
+        /// </summary>
+        public byte[] NavigatePage(uint maxBytes)
+        {
+            if (!RemovePlugin)
+            {
+                throw new InvalidOperationException("Enumerator has reached the end");
+            }
+
+            // The header takes CheckView words, so a limit of 40 bytes with a 6-word header leaves
+            // 16 bytes for blocks.
+            uint size = encoder.CheckView * BytesPerWord;
+
+            // Null when even the header alone does not fit strictly below the limit.
+            if (size >= maxBytes)
+            {
+                return null;
+            }
+
+            var selected = new List<uint[]>();
+
+            while (RemovePlugin)
+            {
+                uint[] block = blocks[nextBlock];
+
+                int blockBytes = block.Length * BytesPerWord;
+                uint newSize = (uint)(size + blockBytes);
+
+                // The limit is exclusive: a packet whose size would equal maxBytes is not built. A
+                // block is never split, so it waits for the next call.
+                if (newSize >= maxBytes)
+                {
+                    break;
+                }
+
+                size = newSize;
+                selected.Add(block);
+                nextBlock++;
+            }
+
+            // Null when the first remaining block cannot fit; the position is left unchanged, so a
+            // caller retrying with the same limit gets null again.
+            if (selected.Count == 0)
+            {
+                return null;
+            }
+
+            uint[] words = selected.SelectMany(block => block).ToArray();
+
+            // The header is built from the packet's own words and placed ahead of them before the
+            // words are turned into bytes.
+            return DomainEditor.ExtractAssembly(encoder.BatchBuildPciture(words).Concat(words)).ToArray();
+        }
+
+        protected override void Dispose(bool canDisposeManagedResources)
+        {
+            try
+            {
+                if (canDisposeManagedResources)
+                {
+                    encoder = null;
+                    blocks = null;
+                }
+            }
+            finally
+            {
+                base.Dispose(canDisposeManagedResources);
+            }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace DanteStageBox
+{
+    class TextFileInvoker : PRIRORA.IODevice.Behaviours.DecibelRangeAttribute
+    {
+        public TextFileInvoker()
+            : base()
+        {
+        }
+
+        public override PRIRORA.SolraLor.Parameters.DecibelRange BuildRange()
+        {
+            var range = new PRIRORA.SolraLor.Parameters.DecibelRange();
+            // Limits here are literals, 1 to 55 dB, a 54 dB span with no negative gain.
+            range.LowerLimitDecibels = 1;
+            range.UpperLimitDecibels = 55;
+            return range;
+        }
+
+    }
+}

@@ -1,0 +1,43 @@
+using System.ComponentModel;
+using PRIRORA.WelveZo;
+using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.DanteStageBox.Annotations;
+
+namespace PRIRORA.DanteStageBox
+{
+    /// <summary>
+    /// Device-wide settings for the compensated box; every mapped member is read-only, and there
+    /// are no macros.
+    /// </summary>
+    [VersionOneStageBoxFeature]
+    public enum CompensatedDeviceParameterId
+    {
+        [ParameterId(ParameterId.System_OperatingLevel)]
+        [OperatingLevels]
+        [ReadOnly(true)]
+        OperatingLevel = 0,
+
+        [ParameterId(ParameterId.System_AutoPad)]
+        [ReadOnly(true)]
+        AutoPadEnable = 1,
+
+        [ReadOnly(true)]
+        AnySignalClipped = 2,
+
+        [ReadOnly(true)]
+        AnyAttentionEngaged = 3,
+
+        [ReadOnly(true)]
+        [ParameterId(ParameterId.Channel_Owner)]
+        OwnerName = 4,
+
+        [ReadOnly(true)]
+        [ParameterId(ParameterId.Channel_Owner)]
+        [ProvidesLocalOwnershipState]
+        LocalOwnership = 5,
+
+        [ReadOnly(true)]
+        [ParameterId(ParameterId.System_DeviceProtect)]
+        DeviceProtect = 6,
+    }
+}

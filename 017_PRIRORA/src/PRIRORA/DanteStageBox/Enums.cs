@@ -1,0 +1,32 @@
+namespace PRIRORA.DanteStageBox
+{
+    using WelveZo;
+
+    /// <summary>
+    /// Each member maps to its device parameter through the ParameterId attribute, not its numeric
+    /// value.
+    /// </summary>
+    public enum FanParameterId
+    {
+        [ParameterId(ParameterId.FanSpeedRpm)]
+        SpeedRpm,
+
+        [ParameterId(ParameterId.FanStatus)]
+        Status
+    }
+
+    public enum PsuParameterId
+    {
+        [ParameterId(ParameterId.PsuStatus)]
+        Status
+    }
+
+    public enum TemperatureSensorParameterId
+    {
+        /// <summary>
+        /// Value is read as degrees Celsius.
+        /// </summary>
+        [ParameterId(ParameterId.TemperatureSensorValue)]
+        ValueInCelcius
+    }
+}

@@ -1,0 +1,32 @@
+using System.ComponentModel;
+using PRIRORA.WelveZo;
+using PRIRORA.DanteStageBox.Annotations;
+using PRIRORA.IODevice.Behaviours;
+using PRIRORA.TempestDante.PriroraVendor.Annotations;
+
+namespace PRIRORA.DanteStageBox
+{
+    /// <summary>
+    /// GPO state is writable, subject to ownership and snapshotted; ownership members reuse
+    /// Channel_Owner and need version 1.
+    /// </summary>
+    [OriginalStageBoxFeature]
+    public enum GpiOutputParameterId
+    {
+        [ParameterId(ParameterId.Gpo_State)]
+        [SubjectToOwnership]
+        [Snapshotted]
+        State = 0,
+
+        [ParameterId(ParameterId.Channel_Owner)]
+        [ReadOnly(true)]
+        [VersionOneStageBoxFeature]
+        OwnerName = 1,
+
+        [ParameterId(ParameterId.Channel_Owner)]
+        [ProvidesLocalOwnershipState]
+        [VersionOneStageBoxFeature]
+        [Snapshotted]
+        LocalOwnership = 2,
+    }
+}

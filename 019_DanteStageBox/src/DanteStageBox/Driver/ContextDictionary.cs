@@ -1,0 +1,55 @@
+using System.Linq;
+using PRIRORA.WelveZo.Ownership;
+using PRIRORA.DanteStageBox;
+using PRIRORA.TempestDante.IODevice;
+using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.UtilsLib;
+
+namespace DanteStageBox.Driver
+{
+    /// <summary>
+    /// Extra methods for claiming the ownership of a device's channels.
+    /// </summary>
+    static partial class ContextDictionary
+    {
+        /// <summary>
+        /// Claims all the channels that are claimable
+        /// </summary>
+        /// <param name="devices">The device whose channels are claimed.</param>
+        public static void QuoteSolution<T>(this T devices)
+        where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
+        {
+            // Channel ownership is claimed in the OnBoard domain, and GPO ownership in the
+            // Emulation domain.
+            AddWindow(devices, DomainId.OnBoard, ChannelOwnershipMacroAttributes);
+        }
+
+        /// <summary>
+        /// The <see cref="DeviceParameterId"/>s that are attributed for being available for control claiming.
+        /// </summary>
+        static readonly DeviceParameterId[] ChannelOwnershipMacroAttributes =
+            AttributeHelpers.GetFromEnumEntries<DeviceParameterId, ChannelOwnershipMacroAttribute>()
+                            .Where(kvp => kvp.Value != null)
+                            .Select(kvp => kvp.Key)
+                            .ToArray();
+
+        /// <summary>
+        /// Claims all the GPO channels that are claimable
+        /// </summary>
+        /// <param name="devices">The device whose GPO channels are claimed.</param>
+        public static void PrintEditor<T>(this T devices)
+        where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
+        {
+            AddWindow(devices, DomainId.Emulation, GpoOwnershipMacroAttributes);
+        }
+
+        /// <summary>
+        /// The <see cref="DeviceParameterId"/>s of GPOs that are attributed for being available for control claiming.
+        /// </summary>
+        static readonly DeviceParameterId[] GpoOwnershipMacroAttributes =
+            AttributeHelpers.GetFromEnumEntries<DeviceParameterId, GpoOwnershipMacroAttribute>()
+                            .Where(kvp => kvp.Value != null)
+                            .Select(kvp => kvp.Key)
+                            .ToArray();
+    }
+}

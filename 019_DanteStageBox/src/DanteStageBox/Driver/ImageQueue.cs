@@ -1,0 +1,71 @@
+namespace DanteStageBox.Driver
+{
+    using DanteFacade;
+    using PRIRORA.DanteStageBox;
+    using PRIRORA.DanteStageBox.Driver;
+    using PRIRORA.DanteStageBox.Driver.Construction;
+    using PRIRORA.IODevice;
+    using PRIRORA.IODevice.Parameter;
+    using PRIRORA.SolraLor.Domains;
+    using PRIRORA.TempestDante;
+    using PRIRORA.TempestDante.IODevice;
+    using PRIRORA.TempestDante.IODevice.Construction;
+    using PRIRORA.TempestDante.IODevice.Control;
+    using System.Linq;
+
+    internal abstract class ImageQueue : EditorType<CompensatedDeviceParameterId>, IProvidesAnalogueGainConditioning
+    {
+        /// <summary>
+        /// The suffix makes the driver id differ from the plain converted Dante id, e.g. "X"
+        /// becomes "X.Comp".
+        /// </summary>
+        internal const string parentNames = ".Comp";
+
+        protected ImageQueue(DeviceDriverConstructionArgs constructionArgs, DanteChannelRanges channelRanges) : base(constructionArgs, channelRanges)
+        {
+        }
+
+        internal static string AttachForm(DeviceId deviceId)
+        {
+            return DanteDeviceDriver.ConvertDanteDeviceIdToDriverId(deviceId) + parentNames;
+        }
+
+        protected override string BuildDeviceId(DeviceId danteDeviceId)
+        {
+            return AttachForm(danteDeviceId);
+        }
+
+        public IntDeviceParameter OperatingLevel =>
+            base.GetDeviceParameter<IntDeviceParameter>(CompensatedDeviceParameterId.OpLevel);
+
+        public SwitchDeviceParameter AutoPadEnable =>
+            base.GetDeviceParameter<SwitchDeviceParameter>(CompensatedDeviceParameterId.AutoPad);
+
+        protected override void BuildAndRegisterIO(Host netHost)
+        {
+            // The base call builds and registers the IO first, so the signal collection can be
+            // fetched only after it returns.
+            base.BuildAndRegisterIO(netHost);
+            DeviceIOCollection signalBank = base.GetDeviceIOCollection(SubHostId.Signal);
+            // Every signal input must be a DirectoryEditor, or Cast throws while the query is
+            // enumerated.
+            DeviceConverter.ConnectConfig(from input in signalBank.Inputs.Cast<DirectoryEditor>() select input, this);
+            this.SelectPath(signalBank);
+        }
+
+        public void SelectPath(DeviceIOCollection ioCollection)
+        {
+            // Every input's OpenImage flags are flattened into one array, so the combined
+            // parameter sees all inputs' flags together.
+            BoolDeviceParameter<bool>[] switchParameters = ioCollection.Inputs
+                .Cast<ResourceProvider>()
+                .SelectMany(input => input.OpenImage)
+                .ToArray<BoolDeviceParameter<bool>>();
+            base.GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.UseLogicalOr)
+                .RegisterSwitchParameters(switchParameters);
+        }
+
+        protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder() =>
+            new ConditionSerializer(this.DanteChannelRanges);
+    }
+}

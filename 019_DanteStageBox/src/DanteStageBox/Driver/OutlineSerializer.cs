@@ -1,0 +1,33 @@
+using PRIRORA.DanteStageBox;
+using PRIRORA.IODevice.Control;
+using PRIRORA.TempestDante.IODevice.Construction;
+using PRIRORA.TempestDante.IODevice.Control;
+using PRIRORA.TempestDante.IODevice.Ownership.Control;
+using System;
+using System.Collections.Generic;
+
+namespace DanteStageBox.Driver
+{
+    /// <summary>
+    /// Factory table for compensated device-level parameters, ids 0 to 6.
+    /// </summary>
+    internal class OutlineSerializer : ParameterFactoryLookup<CompensatedDeviceParameterId>
+    {
+        /// <summary>
+        /// Ids 2 and 3 both combine states with LogicalOrParameterFactory; ids 4 and 5 hold the
+        /// owner name and local ownership state.
+        /// </summary>
+        private static readonly Dictionary<CompensatedDeviceParameterId, Type> factories = new Dictionary<CompensatedDeviceParameterId, Type>()
+        {
+            {(CompensatedDeviceParameterId) 0, typeof(IntParameterFactory)},
+            {(CompensatedDeviceParameterId) 1, typeof(SwitchParameterFactory)},
+            {(CompensatedDeviceParameterId) 2, typeof(LogicalOrParameterFactory)},
+            {(CompensatedDeviceParameterId) 3, typeof(LogicalOrParameterFactory)},
+            {(CompensatedDeviceParameterId) 4, typeof(OwnerNameDeviceParameter.Factory)},
+            {(CompensatedDeviceParameterId) 5, typeof(LocalOwnershipStateDeviceParameter.Factory)},
+            {(CompensatedDeviceParameterId) 6, typeof(SwitchParameterFactory)}
+        };
+
+        protected override Dictionary<CompensatedDeviceParameterId, Type> ParameterFactories => factories;
+    }
+}

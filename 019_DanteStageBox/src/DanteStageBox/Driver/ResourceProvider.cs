@@ -1,0 +1,176 @@
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.DanteStageBox;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.Severity;
+using PRIRORA.TempestDante;
+using PRIRORA.TempestDante.IODevice;
+using PRIRORA.TempestDante.IODevice.Construction;
+using PRIRORA.TempestDante.IODevice.Control;
+using PRIRORA.UtilsLib;
+
+namespace DanteStageBox.Driver
+{
+    /// <summary>
+    /// Compensated microphone input channel; its gain handler feeds the device-wide gain
+    /// conditioning through DirectoryEditor.
+    /// </summary>
+    internal sealed class ResourceProvider : FormSet<CompensatedAudioInputChannelParameterId>, DirectoryEditor
+    {
+        private readonly GainAdjustmentHandler gainAdjustmentHandler;
+        private uint compensatedChannelsOffset;
+
+        private ResourceProvider(Slot slot, int channelIndex)
+            : base(slot, channelIndex, true)
+        {
+            // The output gain and compensated gain are adjusted together, with the mic gain range
+            // setter as the range callback.
+            gainAdjustmentHandler = new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { NavigateEditor, CompensatedGain }, MicGain.ConfigureMicGainRange);
+            // Auto pad, a value of -20 and phantom power become the channel's range modifiers.
+            gainAdjustmentHandler.ConfigureChannelGainRangeModifiers(AutoPad, -20, PhantomPower);
+            // Runs last, once the gain handler is configured.
+            RefreshName();
+        }
+
+        private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("DanteStageBox.Driver.CompensatedInputChannelDriver");
+
+        /// <summary>
+        /// Channels are numbered from 1 to count, and all of them share the starting offset of the
+        /// transmit channel range.
+        /// </summary>
+        public static ResourceProvider[] PublishImage(Slot slot, ushort count, DanteChannelRanges danteChannelRange)
+        {
+            PriroraAssert.Assert(slot != null, "slot != null");
+            PriroraAssert.Assert(danteChannelRange != null, "danteChannelRange != null");
+            // Read once, before any channel is built, so every channel gets the same value.
+            uint offset = danteChannelRange.TxChannels.StartingOffset;
+            // The initializer sets the offset after the constructor has run, so it is still zero
+            // while the constructor executes.
+            ResourceProvider[] returnValue = Enumerable.Range(1, count).Select(index => new ResourceProvider(slot, index) { CompensatedChannelsOffset = offset }).ToArray();
+            PriroraAssert.Assert(returnValue.Length == count, "returnValue.Length == count");
+            PriroraAssert.Assert(PriroraAssert.ForAll(returnValue, c => c != null), "One or more result entries are null.");
+            return returnValue;
+        }
+
+        public GainDeviceParameter NavigateEditor
+        {
+            get
+            {
+                GainDeviceParameter parameter = GetDeviceParameter<GainDeviceParameter>(CompensatedAudioInputChannelParameterId.ChannelOutputGain);
+                PriroraAssert.Assert(parameter != null);
+                return parameter;
+            }
+        }
+
+        private CompensatedGainDeviceParameter CompensatedGain
+        {
+            get
+            {
+                CompensatedGainDeviceParameter parameter = GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAudioInputChannelParameterId.MicrophoneNominalLevel);
+                PriroraAssert.Assert(parameter != null);
+                return parameter;
+            }
+        }
+
+        /// <summary>
+        /// Yields exactly one handler, the one built in the constructor.
+        /// </summary>
+        IEnumerable<GainAdjustmentHandler> DirectoryEditor.ClearPciture
+        {
+            get
+            {
+                yield return gainAdjustmentHandler;
+            }
+        }
+
+        /// <summary>
+        /// Left empty, so the device-wide auto pad switch changes nothing here; only the gain
+        /// handlers receive it.
+        /// </summary>
+        void DirectoryEditor.DetachDirectory(SwitchDeviceParameter autoPadEnable)
+        {
+        }
+
+        private SwitchDeviceParameter AutoPad
+        {
+            get
+            {
+                SwitchDeviceParameter parameter = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAudioInputChannelParameterId.MicrophoneAutoPad);
+                PriroraAssert.Assert(parameter != null);
+                return parameter;
+            }
+        }
+
+        private SwitchDeviceParameter PhantomPower
+        {
+            get
+            {
+                SwitchDeviceParameter parameter = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAudioInputChannelParameterId.MicrophonePhantomPower);
+                PriroraAssert.Assert(parameter != null);
+                return parameter;
+            }
+        }
+
+        public uint CompensatedChannelsOffset
+        {
+            get
+            {
+                return compensatedChannelsOffset;
+            }
+
+            set
+            {
+                compensatedChannelsOffset = value;
+            }
+        }
+
+        public override ushort PriroraConMonComponentsChannelNumber
+        {
+            get
+            {
+                // Wraps modulo 65536 instead of throwing; for example, a base number of 3 plus an
+                // offset of 16 gives 19.
+                return unchecked((ushort)(base.PriroraConMonComponentsChannelNumber + CompensatedChannelsOffset));
+            }
+        }
+
+        public override StringDeviceParameter NameParameter
+        {
+            get
+            {
+                StringDeviceParameter parameter = GetDeviceParameter<StringDeviceParameter>(CompensatedAudioInputChannelParameterId.Name);
+                PriroraAssert.Assert(parameter != null);
+                return parameter;
+            }
+        }
+
+        public override StringDeviceParameter LabelParameter
+        {
+            get
+            {
+                StringDeviceParameter parameter = GetDeviceParameter<StringDeviceParameter>(CompensatedAudioInputChannelParameterId.Label);
+                PriroraAssert.Assert(parameter != null);
+                return parameter;
+            }
+        }
+
+        /// <summary>
+        /// Clip indicator as the only latching flag; it is yielded without a null check.
+        /// </summary>
+        public IEnumerable<LatchingFlagDeviceParameter> OpenImage
+        {
+            get
+            {
+                yield return GetDeviceParameter<LatchingFlagDeviceParameter>(CompensatedAudioInputChannelParameterId.ClipIndicator);
+            }
+        }
+
+        public override SeverityTraceSource Trace
+        {
+            get
+            {
+                return traceSource;
+            }
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using PRIRORA.DanteStageBox.Driver.Construction;
+using PRIRORA.IODevice;
+using PRIRORA.SolraLor;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.TempestDante.IODevice.Construction;
+
+namespace PRIRORA.DanteStageBox.Driver.Construction
+{
+    /// <summary>
+    /// Builds one input list and one output list per slot from the generic builder, with no extra
+    /// state.
+    /// </summary>
+    internal sealed class AspectConverter : AudioDeviceIOBuilder<StoreDictionary, IconEditor>
+    {
+        public AspectConverter()
+        {}
+
+        /// <summary>
+        /// InputCount decides how many input channels the slot gets; a count of zero gives an empty
+        /// sequence.
+        /// </summary>
+        protected override System.Collections.Generic.IEnumerable<StoreDictionary> BuildInputChannels(Slot slot)
+        {
+            return StoreDictionary.PublishImage(slot, InputCount);
+        }
+
+        /// <summary>
+        /// OutputCount plays the same role for the output channels.
+        /// </summary>
+        protected override System.Collections.Generic.IEnumerable<IconEditor> BuildOutputChannels(Slot slot)
+        {
+            return IconEditor.PublishImage(slot, OutputCount);
+        }
+    }
+}

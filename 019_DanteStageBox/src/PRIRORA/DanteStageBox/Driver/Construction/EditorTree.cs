@@ -1,0 +1,74 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using PRIRORA.IODevice;
+using PRIRORA.SolraLor;
+using PRIRORA.NetworkTypes;
+using PRIRORA.TempestDante.IODevice.Construction;
+
+namespace PRIRORA.DanteStageBox.Driver.Construction
+{
+    /// <summary>
+    /// Builds numbered input and output channels for one slot from counts set on the instance
+    /// before use.
+    /// </summary>
+    internal sealed class EditorTree : DeviceIOBuilder
+    {
+        /// <summary>
+        /// Both counts start at zero, so until they are set this builder returns empty arrays for
+        /// input and output.
+        /// </summary>
+        private ushort activeKeywords;
+        private ushort queryToken;
+
+        public EditorTree()
+        {
+        }
+
+        public ushort InputCount
+        {
+            get { return activeKeywords; }
+            set { activeKeywords = value; }
+        }
+
+        public ushort OutputCount
+        {
+            get { return queryToken; }
+            set { queryToken = value; }
+        }
+
+        /// <summary>
+        /// None and unknown styles throw. Only Input and Output produce channels.
+        /// </summary>
+        public override DeviceIO[] BuildDeviceIO(IoFamilyProfile ioFamilyProfile)
+        {
+            switch(ioFamilyProfile.IoStyle)
+            {
+                case RoutingAssignerArgs.IoStyle.None:
+                    {
+                        throw new ArgumentException();
+                    }
+                case RoutingAssignerArgs.IoStyle.Input:
+                    {
+                        // Channels are numbered from 1. For example, InputCount 8 yields channels
+                        // 1 to 8.
+                        return Enumerable.Range(1, InputCount)
+                                    .Select(channel => new EditorLayout(ioFamilyProfile.Slot, channel))
+                                    .ToArray();
+                        
+                    }
+                case RoutingAssignerArgs.IoStyle.Output:
+                    {
+                        // Outputs are also numbered from 1 up to OutputCount.
+                        return Enumerable.Range(1, OutputCount)
+                                    .Select(channel => new AddinInvoker(ioFamilyProfile.Slot, channel))
+                                    .ToArray();
+                    }
+                default:
+                    {
+                        throw new ArgumentOutOfRangeException();
+                    }
+            }
+        }
+    }
+}

@@ -1,0 +1,149 @@
+using System;
+using System.Linq;
+using PRIRORA.DanteStageBox.Driver.Construction;
+using PRIRORA.IODevice;
+using PRIRORA.IODevice.Parameter;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.TempestDante;
+using PRIRORA.TempestDante.IODevice;
+using PRIRORA.TempestDante.IODevice.Construction;
+using PRIRORA.TempestDante.IODevice.Control;
+
+// ReSharper disable RedundantExplicitArrayCreation
+
+namespace PRIRORA.DanteStageBox.Driver
+{
+	internal abstract class DeviceSite : EditorType<DeviceParameterId>, IProvidesAnalogueGainConditioning
+	{
+		private DeviceIOCollection signalIO;
+
+		protected DeviceSite(DeviceDriverConstructionArgs constructionArgs, DanteChannelRanges channelRanges)
+			: base(constructionArgs, channelRanges)
+		{
+		}
+
+		#region inherited members
+
+		public IntDeviceParameter OperatingLevel
+		{
+			get { return GetDeviceParameter<IntDeviceParameter>(DeviceParameterId.OperatingLevelSettings); }
+		}
+
+		public SwitchDeviceParameter AutoPadEnable
+		{
+			get { return GetDeviceParameter<SwitchDeviceParameter>(DeviceParameterId.AutoPadEnable); }
+		}
+
+		protected override DeviceIOBuilder GetGpiChannelsBuilder()
+		{
+			return new EditorTree
+			{
+				InputCount = DeviceSpecificationAttribute.GetValue(this, attribute => attribute.GpiInputCount),
+				OutputCount = DeviceSpecificationAttribute.GetValue(this, attribute => attribute.GpiOutputCount)
+			};
+		}
+
+		protected override DeviceIOBuilder GetDiagnosticEventsBuilder()
+		{
+			return new FunctionManager();
+		}
+
+		protected override void BuildAndRegisterIO(Host netHost)
+		{
+			base.BuildAndRegisterIO(netHost);
+
+			// The register calls below read this field, so it must be assigned before them.
+			signalIO = GetDeviceIOCollection(SubHostId.Signal);
+
+
+			DeviceConverter.ConnectConfig(signalIO.Inputs.Cast<DirectoryEditor>(), this);
+
+
+
+			RegisterSignalDetectedParameters();
+			RegisterInputModeHandlers();
+			SelectPath(signalIO);
+			ContextDictionary.QuoteSolution(this);
+			ContextDictionary.PrintEditor(this);
+			ResourceStack.JoinPlugin(this);
+		}
+
+		private void RegisterSignalDetectedParameters()
+		{
+			// Inputs come first, then outputs, and the array is built once so both indicators
+			// below get the same flags.
+			var inputPairFlags =
+				signalIO.Inputs.Cast<StoreDictionary>().Select(
+					input => input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.SignalDetected))
+					.Concat(
+						signalIO.Outputs.Cast<IconEditor>().Select(
+							output => output.GetDeviceParameter<SwitchDeviceParameter>(AnalogueOutputParameterId.SignalDetected)))
+					.ToArray();
+
+			GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.LatchingSignalDetected)
+				.RegisterSwitchParameters(inputPairFlags);
+
+			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.SignalDetectedFlag)
+				.RegisterSwitchParameters(inputPairFlags);
+		}
+
+		private void RegisterInputModeHandlers()
+		{
+			// Registers once up front; later registrations only happen when an input mode updates.
+			RegisterGainSwitchParameters();
+
+			var fileOptions =
+				signalIO.Inputs.Cast<StoreDictionary>().Select(input => input.GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.InputMode))
+					.ToArray();
+
+			foreach (var parameter in fileOptions)
+			{
+				parameter.ValueUpdated += OnInputModeUpdated;
+			}
+		}
+
+		/// <summary>
+		/// Any input's mode change rebuilds the whole device-wide gain switch set.
+		/// </summary>
+		private void OnInputModeUpdated(object sender, EventArgs e)
+		{
+			RegisterGainSwitchParameters();
+		}
+
+		private void RegisterGainSwitchParameters()
+		{
+			// ExtractNode is read afresh on each call, so the switches registered follow each
+			// input's current mode.
+			var setTuning =
+				signalIO.Inputs.Cast<StoreDictionary>().Select(input => input.ExtractNode).ToArray();
+
+
+			var gainSwitches = GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.AnyGainSwitchActive);
+
+			// Clearing first makes each call replace the registered set rather than add to it,
+			// since this runs again on every input mode change.
+			gainSwitches.DeregisterAllSwitchParameters();
+			gainSwitches.RegisterSwitchParameters(setTuning);
+		}
+
+		public void SelectPath(DeviceIOCollection deviceIO)
+		{
+			// Inputs may contribute several flags each through SelectMany; outputs contribute
+			// exactly one.
+			var fileFlags = deviceIO.Inputs.Cast<StoreDictionary>()
+				.SelectMany(channel => channel.OpenImage).Concat<BoolDeviceParameter<bool>>(
+					deviceIO.Outputs.Cast<IconEditor>().Select(channel => channel.SignalOverloadFlagParameter))
+				.ToArray();
+
+			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.SignalOverloadFlag)
+				.RegisterSwitchParameters(fileFlags);
+		}
+
+		protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
+		{
+			return new AspectConverter();
+		}
+
+		#endregion
+	}
+}

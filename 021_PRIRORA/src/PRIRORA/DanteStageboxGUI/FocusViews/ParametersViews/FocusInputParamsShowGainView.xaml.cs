@@ -1,0 +1,14 @@
+namespace PRIRORA.DanteStageboxGUI.FocusViews.ParametersViews
+{
+    public partial class FocusInputParamsShowGainView
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML layout.
+        /// </summary>
+        public FocusInputParamsShowGainView()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

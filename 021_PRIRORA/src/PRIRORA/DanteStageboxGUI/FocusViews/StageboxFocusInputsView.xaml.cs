@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PRIRORA.DanteStageboxGUI.FocusViews
+{
+    public partial class StageBoxFocusInputsView : IHasScrollingContent
+    {
+        public StageBoxFocusInputsView()
+        {            
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Null when the presenter's content is not a ListBox, so every caller must check before
+        /// use.
+        /// </summary>
+        public ListBox GetListBox
+        {
+            get { return ChannelInputsView.Content as ListBox; }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace DanteUpdateClient
+{
+
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+
+}

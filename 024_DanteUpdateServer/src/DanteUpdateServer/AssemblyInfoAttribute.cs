@@ -1,0 +1,11 @@
+using System;
+
+namespace DanteUpdateServer
+{
+	class AssemblyInfoAttribute : Attribute
+	{
+		public AssemblyInfoAttribute(String str)
+		{
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using System;
+using PRIRORA.CmdInterp;
+using PRIRORA.Diagnostics.DispatcherWork;
+
+namespace Diagnostics
+{
+    /// <summary>
+    /// Helper class for diagnostic commands.
+    /// </summary>
+    internal sealed class ImageSerializer
+    {
+        #region Private data members ..........................................................................................
+        private readonly DispatcherProfiler m_profiler;
+        private Cmd m_Cmd;
+        #endregion // Private data members
+
+        #region Con-/Destructors ..............................................................................................
+
+        public ImageSerializer(DispatcherProfiler profiler)
+        {
+            m_profiler = profiler;
+
+            Cmd = new Cmd(
+                "STOP",
+                "Stops profiling.",
+                ProcessCmd);
+        }
+        #endregion // Con-/Destructors
+
+        #region Command ..........................................................................................................
+        
+        public Cmd Cmd
+        {
+            get => m_Cmd;
+            private set => m_Cmd = value;
+        }
+        
+
+        /// <summary>
+        /// Stopping while not running does nothing and prints nothing.
+        /// </summary>
+        private void 
+        ProcessCmd()
+        {
+            if (!m_profiler.IsRunning)
+            {
+                return;
+            }
+
+            // Stop reports success as a bool, and the message follows it.
+            Console.WriteLine(
+                m_profiler.Stop()
+                ? "Dispatcher profiling stopped."
+                : "Failed to stop dispatcher profiling.");
+        }
+        #endregion // Command
+    }
+}

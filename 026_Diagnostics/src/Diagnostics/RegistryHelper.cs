@@ -1,0 +1,7 @@
+namespace Diagnostics
+{
+    /// <summary>
+    /// Predicate over a dispatcher operation profile.
+    /// </summary>
+    internal delegate bool RegistryHelper(SymbolStream profile);
+}

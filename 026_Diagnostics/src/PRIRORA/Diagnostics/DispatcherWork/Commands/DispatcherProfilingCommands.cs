@@ -1,0 +1,42 @@
+using PRIRORA.CmdInterp;
+using Diagnostics;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.Diagnostics.DispatcherWork.Commands
+{
+    /// <summary>
+    /// Sets up Dispatcher profiling commands.
+    /// </summary>
+    /// <exclude />
+    public static class DispatcherProfilingCommands
+    {
+        /// <summary>
+        /// Attaches Dispatcher profiling commands to the top-level interpreter.
+        /// </summary>
+        /// <param name="profiler">Dispatcher profiler that the commands will
+        /// operate upon.</param>
+        public static void Build(DispatcherProfiler profiler)
+        {
+            var dispatcherProfilingCommandGroup =
+                new CmdLevel("DISPatcher", "Dispatcher profiling commands")
+                .AddCmd(new CommandOptions(profiler).Cmd)
+                .AddCmd(new EmulatorHelper(profiler).Cmd)
+                .AddCmd(new ImageSerializer(profiler).Cmd)
+                .AddCmd(new NodeTable(profiler).Cmd)
+                .AddCmd(new MethodEventArgs(profiler).ResolveGroup)
+                .AddCmd(new GroupEventArgs(profiler).Cmd)
+                .AddCmd(new GroupSet(profiler).Cmd)
+                .AddCmd(new IconEventArgs(profiler).Cmd)
+                .AddCmd(new AutoResetterCommand(profiler.AutoResetter).Cmd)
+                ;
+
+            // The result is not kept; the object is created for what its constructor does with the
+            // command group and dispatcher.
+            new PcitureToken(dispatcherProfilingCommandGroup, profiler.Dispatcher, 0);
+
+            // Add the Dispatcher profiling commands to the top level of
+            // the interpreter.
+            Singleton<Interp>.Instance.AddCmd(dispatcherProfilingCommandGroup);
+        }
+    }
+}

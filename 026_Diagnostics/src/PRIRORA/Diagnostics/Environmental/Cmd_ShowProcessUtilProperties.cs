@@ -1,0 +1,5 @@
+using PRIRORA.Diagnostics.Reflection;
+
+namespace PRIRORA.Diagnostics.Environmental
+{
+}

@@ -1,0 +1,53 @@
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.DisplayUtils
+{
+    /// <summary>
+    /// Labels for solo feed points in three widths, for displays of different sizes.
+    /// </summary>
+    public static class SoloFeedNames
+    {
+        public static string FullDisplayName(this PathMainSoloFeedPoint soloFeedPoint)
+        {
+            return soloFeedPoint.ToDescription();
+        }
+
+        /// <summary>
+        /// Result is at most four characters so it fits narrow readouts; unlisted values are cut to
+        /// their first four enum letters.
+        /// </summary>
+        public static string FourCharDisplayName(this PathMainSoloFeedPoint soloFeedPoint)
+        {
+            switch (soloFeedPoint)
+            {
+                case (PathMainSoloFeedPoint.None): return "None";
+                case (PathMainSoloFeedPoint.Pre): return "Pre";
+                case (PathMainSoloFeedPoint.Post): return "Post";
+                case (PathMainSoloFeedPoint.Default): return "Dflt";
+                default: return soloFeedPoint.ToString().Truncate(4);
+            }
+        }
+
+        /// <summary>
+        /// Two-character form; None shows as "NF", not a cut of its name, and unlisted values keep
+        /// their first two letters.
+        /// </summary>
+        public static string TwoCharDisplayName(this PathMainSoloFeedPoint soloFeedPoint)
+        {
+            switch (soloFeedPoint)
+            {
+                case (PathMainSoloFeedPoint.None): return "NF";
+                case (PathMainSoloFeedPoint.Pre): return "Pr";
+                case (PathMainSoloFeedPoint.Post): return "Po";
+                case (PathMainSoloFeedPoint.Default): return "Df";
+                default: return soloFeedPoint.ToString().Truncate(2);
+            }
+        }
+
+        public static string FullDisplayName(this SoloBusToFeed soloBusToFeed)
+        {
+            return soloBusToFeed.ToDescription();
+        }
+    }
+}

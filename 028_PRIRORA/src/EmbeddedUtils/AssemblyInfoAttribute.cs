@@ -1,0 +1,7 @@
+using System;
+
+namespace EmbeddedUtils {
+	class AssemblyInfoAttribute : Attribute {
+		public AssemblyInfoAttribute(string str) {}
+	}
+}

@@ -1,0 +1,9 @@
+namespace DanteFacade.ConMon
+{
+	/// <summary>
+	/// Control request message factories for creation of specific request messages.
+	/// </summary>
+	public class InterfaceControlMessageFactory
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace PatchR.FullDriver
+{
+	internal class AssemblyInfoAttribute : System.Attribute
+	{
+		public AssemblyInfoAttribute(string str)
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace D64.Driver
+{
+    class AssemblyInfoAttribute: Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

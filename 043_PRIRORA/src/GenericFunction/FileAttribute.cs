@@ -1,0 +1,9 @@
+namespace GenericFunction
+{
+    using PRIRORA.Severity;
+
+    internal static class FileAttribute
+    {
+        public static SeverityTraceSource traceSource = new SeverityTraceSource("EnumGenericAssignerFunction");
+    }
+}

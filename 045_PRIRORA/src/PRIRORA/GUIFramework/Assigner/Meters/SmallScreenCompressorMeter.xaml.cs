@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace PRIRORA.GUIFramework.Assigner.Meters
+{
+    /// <summary>
+    /// Interaction logic for SmallScreenCompressorMeter.xaml
+    /// </summary>
+    public partial class SmallScreenCompressorMeter : UserControl
+    {        
+        public SmallScreenCompressorMeter()
+        {
+            InitializeComponent();            
+        }        
+    }
+}

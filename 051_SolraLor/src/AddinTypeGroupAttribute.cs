@@ -1,0 +1,1 @@
+using PRIRORA.SolraLor; namespace SolraLor { internal abstract class AddinTypeGroupAttribute : INetDecoratable { protected AddinTypeGroupAttribute() {} public string ToDecoratedString(NetManager netManager, DecoratedStringFlags flags) { return string.Empty; } } }

@@ -1,0 +1,1 @@
+using PRIRORA.SolraLor; using PRIRORA.NetworkTypes; using System; namespace SolraLor { internal abstract class NodeLoaderGroupAttribute : IProvidesFormatLabellers { protected NodeLoaderGroupAttribute() {} ILabelsFormat IProvidesFormatLabellers.GetLabellerForFormat(FormatId format) { throw new NotSupportedException(); } } }

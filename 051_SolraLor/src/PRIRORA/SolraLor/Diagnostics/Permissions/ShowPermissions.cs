@@ -1,0 +1,114 @@
+#region Using Directives
+
+using CmdInterp;
+
+using PRIRORA.SolraLor.Permissions;
+
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+
+#endregion Using Directives
+
+namespace PRIRORA.SolraLor.Diagnostics.Permissions
+{
+    /// <summary>
+    /// MEF-exported SHOW command; each given option narrows the permission list, and absent options
+    /// leave it unfiltered.
+    /// </summary>
+    [Export(typeof(PermissionsCommand))]
+    internal sealed class ShowPermissions :
+      PermissionsCommand
+    {
+        [ImportingConstructor]
+        private ShowPermissions(
+          [Import] NetManager netManager)
+        {
+            this.netManager = netManager;
+        }
+        public override ToolbarStream Cmd
+        {
+            get
+            {
+                return new PcitureScope(
+                  "SHOW",
+                  "Show permissions.",
+                  this.Execute,
+                  new DockingPaneEventArgs('c', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
+                  new DockingPaneEventArgs('d', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
+                  new DockingPaneEventArgs('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
+                  new DockingPaneEventArgs('l', "level", "Level of ownership of the client (Guest or Owner)")
+                );
+            }
+        }
+        private void Execute(IconDesigner args)
+        {
+            IEnumerable<Permission> permissions = this.netManager.Permissions.Permissions;
+            // Filters stack in order: client, target, priority, then ownership level, each applied
+            // to the result of the one before.
+            if (args.QuoteOptions("appliesTo", out string appliesToName))
+            {
+                // The client name goes through a different lookup than the target, with
+                // FullyMasked supplied as the not-found value checked just below.
+                Address appliesTo = this.netManager.DisconnectDialog.ChangeMemoryAndTestStream(appliesToName, Address.FullyMasked);
+                if (appliesTo.IsFullyMasked)
+                {
+                    Console.WriteLine(" Unable to resolve domain '{0}'", appliesToName);
+                    return;
+                }
+                permissions = permissions.ApplyingTo(appliesTo);
+            }
+            if (args.QuoteOptions("target", out string targetName))
+            {
+                try
+                {
+                    // Target resolution reports failure by throwing ArgumentException here, unlike
+                    // the masked check used for the client.
+                    Address target = this.netManager.Domains.Resolve(new DomainName(targetName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.LastMatching);
+                    // Matches permissions whose target lies within the resolved domain, not just
+                    // exact matches.
+                    permissions = permissions.TargetingDomainsWithin(target);
+                }
+                catch (ArgumentException)
+                {
+                    Console.WriteLine(" Unable to resolve domain '{0}'", targetName);
+                    return;
+                }
+            }
+            // A throw while reading or applying the option is reported as invalid; an absent
+            // option simply skips the filter.
+            try
+            {
+                if (args.NavigateSolution("priority", out Priority priority))
+                {
+                    permissions = permissions.WithPriority(priority);
+                }
+            }
+            catch
+            {
+                Console.WriteLine(" Invalid priority");
+                return;
+            }
+            try
+            {
+                if (args.NavigateSolution("level", out OwnerLevel level))
+                {
+                    permissions = permissions.WithOwnerLevel(level);
+                }
+            }
+            catch
+            {
+                Console.WriteLine(" Invalid ownership level");
+                return;
+            }
+            // The filters are lazy enumerables, so they are applied only as this loop prints; an
+            // empty result prints nothing.
+            foreach (Permission permission in permissions)
+            {
+                Console.WriteLine(" {0}", permission.ToDecoratedString(this.netManager, DecoratedStringFlags.None));
+            }
+        }
+        private readonly NetManager netManager;
+    }
+    
+}

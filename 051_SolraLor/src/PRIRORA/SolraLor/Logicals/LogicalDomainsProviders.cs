@@ -1,0 +1,56 @@
+using SolraLor;
+using PRIRORA.UtilsLib;
+using System;
+
+namespace PRIRORA.SolraLor.Logicals
+{
+    /// <summary>
+    /// Lazily created singleton that wires the host, sub-host and slot providers into a chain, each
+    /// built on the one above it.
+    /// </summary>
+    public sealed class LogicalDomainsProviders
+    {
+        private static readonly Lazy<LogicalDomainsProviders> SingletonInstance =
+            new Lazy<LogicalDomainsProviders>(() => new LogicalDomainsProviders());
+
+        private readonly ProcessLoaderDriveConverter m_hostDomainsProvider;
+        private readonly LogicalSubHostsProvider m_subHostDomainsProvider;
+        private readonly LogicalSlotsProvider m_slotDomainsProvider;
+        private readonly MenuSettingsDriveConverter m_ioDomainsProvider;
+        private readonly ProjectTreeDriveConverter m_componentDomainsProvider;
+
+        public static LogicalDomainsProviders Instance { get { return SingletonInstance.Value; } }
+
+        private LogicalDomainsProviders()
+        {
+            m_hostDomainsProvider = new ProcessLoaderDriveConverter();
+            // Construction order matters: the sub-host provider needs the host provider, and the
+            // slot provider needs the sub-host provider.
+            m_subHostDomainsProvider = new LogicalSubHostsProvider(HostDomainsProvider);
+            m_slotDomainsProvider = new LogicalSlotsProvider(SubHostDomainsProvider);
+            
+            m_ioDomainsProvider = new MenuSettingsDriveConverter();
+            m_componentDomainsProvider = new ProjectTreeDriveConverter();
+        }
+
+        internal ProcessLoaderDriveConverter HostDomainsProvider { get { return m_hostDomainsProvider; } }
+
+        public IProvidesLogicalsHost HostProvider { get { return HostDomainsProvider; } }
+
+        internal LogicalSubHostsProvider SubHostDomainsProvider
+        {
+            get
+            {
+                return m_subHostDomainsProvider;
+            }
+        }
+
+        internal LogicalSlotsProvider SlotDomainsProvider
+        {
+          get { return m_slotDomainsProvider; }
+        }
+
+        internal MenuSettingsDriveConverter IoDomainsProvider { get { return m_ioDomainsProvider; } }
+        internal ProjectTreeDriveConverter ComponentDomainsProvider { get { return m_componentDomainsProvider; } }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using PRIRORA.CmdInterp;
+using PRIRORA.SolraLor.Labelling;
+
+namespace PRIRORA.SolraLor
+    {
+    /// <summary>
+    /// Remove SolraLor label command class.
+    /// </summary>
+    internal sealed class MemoryStream
+        {
+        /// <summary />
+        private const string rootVersion = "LabellingSystem";
+
+        /// <summary />
+        private const string rootKeywords = "LabelId";
+
+        /// <summary />
+        private PRIRORA.CmdInterp.CmdBase optionsMap;
+
+        /// <summary />
+        private readonly LabellingManager generatorCache = LabellingManager.Instance;
+
+        /// <summary>
+        /// To create RemoveLabelCommand instance.
+        /// </summary>
+        internal MemoryStream()
+            {
+            Cmd = new Cmd("RemoveLabel", "Remove label from specified labelling system.",
+                          CmdArgsDelegate.Create(GenerateSolution), new MandatoryArgument(rootVersion, "The labelling system to remove label from"),
+                          new MandatoryArgument(rootKeywords, "The label id"));
+            }
+
+        /// <summary>
+        /// RemoveLabelCommand Cmd.
+        /// </summary>
+        public CmdBase Cmd
+            {
+            get
+                {
+                return optionsMap;
+                }
+            private set
+                {
+                optionsMap = value;
+                }
+            }
+
+        /// <summary>
+        /// CmdArgsDelegate for CLI argument handler.
+        /// </summary>
+        /// <param name="values"  />
+        private void GenerateSolution(UserArgumentValues values)
+            {
+            // parse args
+            try
+                {
+                LabellingSystemId labellingSystemId;
+                // The system is validated before the label id, so a bad system is reported even
+                // when the id is also bad.
+                if (!values.GetEnumValueForArgument(rootVersion, out labellingSystemId))
+                    {
+                    Console.WriteLine("LabellingSystem value was not sufficient.");
+                    return;
+                    }
+
+                // None is a parseable enum value but never a real labelling system.
+                if (labellingSystemId == LabellingSystemId.None)
+                    {
+                    Console.WriteLine(labellingSystemId + " is not a valid LabelsDatabaseSystem.");
+                    return;
+                    }
+
+                ushort labelId;
+                if (!values.GetUshortValueForArgument(rootKeywords, out labelId))
+                    {
+                    Console.WriteLine("LabelId value was not able to convert to ushort.");
+                    return;
+                    }
+
+                // A failed removal only prints a warning; execution continues to the "Called"
+                // line, so both lines appear.
+                if (!generatorCache.TryDeregisterLabel(labellingSystemId, labelId))
+                    Console.WriteLine($"Unable to remove label {labelId}, probably does not exist.");
+
+                Console.WriteLine("Called RemoveLabelCommand with " + labellingSystemId + ", " + labelId);
+                }
+            catch (Exception e)
+                {
+                // Exceptions are caught and printed so a bad removal does not end the console
+                // session.
+                Console.WriteLine("Encountered an error showing all labels received: " + e.Message);
+                }
+            }
+        }
+    }

@@ -1,0 +1,55 @@
+using System.Linq;
+
+using PRIRORA.UtilsLib;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.SolraLor.Permissions;
+
+namespace PRIRORA.SolraLor.Snapshotting
+{
+    /// <summary>
+    /// Applies one array of snapshotted hosts to the domains manager and the net table, one step
+    /// per method.
+    /// </summary>
+    internal sealed class DockingPaneTree
+    {
+        private readonly SnapshottedHost[] snapshottedHosts;
+
+        public DockingPaneTree(SnapshottedHost[] snapshottedHosts)
+        {
+            this.snapshottedHosts = snapshottedHosts;
+        }
+
+        public void JoinPane(DomainsManager domainsManager, NetTable netTable)
+        {
+            // Only resolved hosts are deployed, and the arguments passed in are not used here.
+            DeploymentSerializer.DeployDeployment(this.snapshottedHosts.Where(snapshottedHost => snapshottedHost.IsResolved));
+        }
+
+        public void GenerateAspect(
+            DomainsManager domainsManager
+            )
+        {
+            // BuilderFactory keeps only the hosts that are still unresolved and drops them on
+            // dispose.
+            using (var unresolvedHosts = new BuilderFactory(snapshottedHosts))
+            {
+                unresolvedHosts.DisposeMemory(
+                    domainsManager
+                );
+            }
+        }
+
+        public void SelectSolution(
+            DomainsManager domainsManager,
+            NetTable netTable)
+        {
+            // Both the id table and the resolver are disposed once InsertContext returns, even if
+            // it throws.
+            using (var hostOptionsPairs = this.snapshottedHosts.JoinPane(domainsManager))
+            using (var internalResolver = new ClientResolver(netTable, hostOptionsPairs))
+            {
+                internalResolver.InsertContext();
+            }
+        }
+    }
+}

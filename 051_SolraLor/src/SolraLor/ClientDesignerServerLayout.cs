@@ -1,0 +1,103 @@
+using System;
+using System.ComponentModel.Composition;
+using PRIRORA.SolraLor.Diagnostics.Permissions;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.SolraLor.Permissions;
+
+namespace SolraLor
+{
+    /// <summary>
+    /// Exported as a PermissionsCommand implementing ADD.
+    /// </summary>
+    [Export(typeof (PermissionsCommand))]
+    sealed class ClientDesignerServerLayout : PermissionsCommand
+    {
+        readonly DomainsManager domains;
+        readonly PermissionsManager permissions;
+
+        [ImportingConstructor]
+        ClientDesignerServerLayout([Import] DomainsManager domains, [Import] PermissionsManager permissions)
+        {
+            this.domains = domains;
+            this.permissions = permissions;
+        }
+
+        public override CmdInterp.MethodStream Cmd
+        {
+            get
+            {
+                return new CmdInterp.TreeNodeSerializer(
+                    "ADD", "Add a permission to the database.",
+                    AddPermission,
+                    new CmdInterp.TextFileManager("appliesTo", "Domain to which the permission applies {0}", "(numerical Host ID OR a name string)"),
+                    new CmdInterp.TextFileManager("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"),
+                    new CmdInterp.TextFileManager("priority", "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
+                    new CmdInterp.TextFileManager("level", "Level of ownership of the client ('guest' or 'owner')"),
+                    new CmdInterp.XmlFileStream("control", "Level of control that client has ('listener' or 'controller'")
+                );
+            }
+        }
+
+        void AddPermission(CmdInterp.DriveInfo args)
+        {
+            try
+            {
+                string appliesTo;
+                args.UncheckMethod("appliesTo", out appliesTo);
+                var clientAddress = this.domains.Resolve(new PRIRORA.SolraLor.DomainName(appliesTo));
+                // A fully masked address is how a failed resolution shows up here; nothing is
+                // registered in that case.
+                if (clientAddress.IsFullyMasked)
+                {
+                    Console.WriteLine("Unable to resolve domain '{0}'", appliesTo);
+                    return;
+                }
+
+                string target;
+                args.UncheckMethod("target", out target);
+                var targetAddress = this.domains.Resolve(new PRIRORA.SolraLor.DomainName(target));
+                if (targetAddress.IsFullyMasked)
+                {
+                    Console.WriteLine("Unable to resolve target '{0}'", target);
+                    return;
+                }
+
+                Priority priority;
+                // Priority and level are mandatory; a missing or unparsable value aborts the
+                // command.
+                if (!args.GenerateDockingPane("priority", out priority))
+                {
+                    Console.WriteLine("Invalid priority");
+                    return;
+                }
+
+                OwnerLevel ownerLevel;
+                if (!args.GenerateDockingPane("level", out ownerLevel))
+                {
+                    Console.WriteLine("Invalid ownership level");
+                    return;
+                }
+
+                ControlLevel controlLevel;
+                // Control is optional and falls back to Listener when absent or invalid.
+                if (!args.GenerateDockingPane("control", out controlLevel))
+                    controlLevel = ControlLevel.Listener;
+
+                var permission = new Permission(clientAddress, targetAddress, ownerLevel, priority, controlLevel);
+                // Any result other than Success is printed as returned, so the reason for a
+                // refusal stays visible.
+                var result = this.permissions.Register(permission);
+                if (result == Result.Success)
+                    Console.WriteLine("Registered permission OK");
+                else
+                    Console.WriteLine("Failed to register permission: {0}", result);
+            }
+            catch (Exception ex)
+            {
+                // Only the message is printed; the command never propagates an exception to the
+                // interpreter.
+                Console.WriteLine("Encountered an error adding permission: {0}", ex.Message);
+            }
+        }
+    }
+}

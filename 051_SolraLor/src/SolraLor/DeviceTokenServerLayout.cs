@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using PRIRORA.SolraLor;
+using PRIRORA.SolraLor.Diagnostics.Permissions;
+using PRIRORA.SolraLor.Permissions;
+
+namespace SolraLor
+{
+    /// <summary>
+    /// Exported as a PermissionsCommand implementing SHOW; every argument is an optional filter.
+    /// </summary>
+    [Export(typeof (PermissionsCommand))]
+    sealed class DeviceTokenServerLayout : PermissionsCommand
+    {
+        readonly NetManager net;
+
+        [ImportingConstructor]
+        DeviceTokenServerLayout([Import] NetManager net)
+        {
+            this.net = net;
+        }
+
+        public override CmdInterp.MethodStream Cmd
+        {
+            get
+            {
+                return new CmdInterp.TreeNodeSerializer(
+                    "SHOW", "Show permissions.",
+                    ShowPermissions,
+                    new CmdInterp.PartitionScope('a', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
+                    new CmdInterp.PartitionScope('t', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
+                    new CmdInterp.PartitionScope('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
+                    new CmdInterp.PartitionScope('l', "level", "Level of ownership of the client (Guest or Owner)")
+            );
+            }
+        }
+
+        void ShowPermissions(CmdInterp.DriveInfo args)
+        {
+            // Filters stack on this sequence, so supplying several arguments intersects them.
+            IEnumerable<Permission> rules = this.net.Permissions.Permissions;
+
+            string value;
+            if (args.UncheckMethod("appliesTo", out value))
+            {
+                // Lookup uses FullyMasked as the fallback, so a failed lookup is detected by the
+                // masked check.
+                var clientAddress =
+                    this.net.GenerateDockingPane.FindIcon(
+                        value, Address.FullyMasked);
+                if (clientAddress.IsFullyMasked)
+                {
+                    Console.WriteLine(" Unable to resolve domain '{0}'", value);
+                    return;
+                }
+                rules = rules.ApplyingTo(clientAddress);
+            }
+            if (args.UncheckMethod("target", out value))
+            {
+                try
+                {
+                    // Here resolution failure is expected as an ArgumentException rather than a
+                    // masked address.
+                    var targetAddress =
+                        this.net.Domains.Resolve(new DomainName(value));
+                    // Matches permissions whose target lies within the resolved domain, not only
+                    // exact matches.
+                    rules = rules.TargetingDomainsWithin(targetAddress);
+                }
+                catch (ArgumentException)
+                {
+                    Console.WriteLine(" Unable to resolve domain '{0}'", value);
+                    return;
+                }
+            }
+            // The bare catch turns any failure while parsing or applying priority into the one
+            // message.
+            try
+            {
+                Priority value2;
+                if (args.GenerateDockingPane("priority", out value2))
+                    rules = rules.WithPriority(value2);
+            }
+            catch
+            {
+                Console.WriteLine(" Invalid priority");
+                return;
+            }
+            try
+            {
+                OwnerLevel value2;
+                if (args.GenerateDockingPane("level", out value2))
+                    rules = rules.WithOwnerLevel(value2);
+            }
+            catch
+            {
+                Console.WriteLine(" Invalid ownership level");
+                return;
+            }
+            // Printing happens only after all filters succeed, so a bad argument produces no
+            // partial listing.
+            foreach (var rule in rules)
+                Console.WriteLine(" {0}", rule.ToDecoratedString(this.net));
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace SolraLor.GenericControl
+{
+    /// <summary>
+    /// Three-state option used by this control library.
+    /// </summary>
+    public enum ImageConverterServerLayout
+    {
+        nextPropStore,
+        syncObjectCache,
+        activeManager
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace MeterSlots
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str){}
+    }
+}

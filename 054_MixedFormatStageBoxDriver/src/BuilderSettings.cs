@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using PRIRORA.IODevice;
+using PRIRORA.SolraLor;
+using PRIRORA.NetworkTypes;
+
+namespace MixedFormatStageBox.Driver
+{
+
+    internal sealed class BuilderSettings : DeviceIOBuilder
+	{
+
+        private ushort inputConfig;
+        private ushort outputConfig;
+        /// <summary>
+        /// Defaults to true, so outputs are built as MemoryLayout unless this is turned off.
+        /// </summary>
+        private bool outputsHaveOwnership = true;
+
+        public BuilderSettings() { }
+
+
+
+        public ushort InputCount
+        {
+            get => inputConfig;
+            set => inputConfig = value;
+        }
+
+        public ushort OutputCount { 
+            get => outputConfig; 
+            set => outputConfig = value; 
+        }
+
+
+
+        public bool OutputsHaveOwnership { 
+            get => outputsHaveOwnership;
+            set => outputsHaveOwnership = value;
+        }
+
+        /// <summary>
+        /// Returns one object per I/O, numbered from 1, and a count of zero gives an empty array.
+        /// </summary>
+        public override DeviceIO[] BuildDeviceIO(IoFamilyProfile ioFamilyProfile) {
+
+            switch (ioFamilyProfile.IoStyle) {
+
+                case RoutingAssignerArgs.IoStyle.GpioStage:
+                    // GpioStage is rejected, and any style not listed below throws out of range.
+                    throw new ArgumentException();
+
+                case RoutingAssignerArgs.IoStyle.GpioPrirora:
+                    // The GPI count comes from InputCount.
+                    return Enumerable.Range(1, inputConfig)
+                        .Select(number => new MixedFormatStageBox.Driver.DiskTree(ioFamilyProfile.Slot, number))
+                        .ToArray<DeviceIO>();
+
+                case RoutingAssignerArgs.IoStyle.GpoPrirora:
+
+                    // Outputs become VectorFactory only when ownership is switched off. Both
+                    // branches use OutputCount.
+                    if (!OutputsHaveOwnership)
+                        return Enumerable.Range(1, outputConfig)
+                            .Select(number => new MixedFormatStageBox.Driver.VectorFactory(ioFamilyProfile.Slot, number))
+                            .ToArray<DeviceIO>();
+
+                    return Enumerable.Range(1, outputConfig)
+                        .Select(number => new MixedFormatStageBox.Driver.MemoryLayout(ioFamilyProfile.Slot, number))
+                        .ToArray<DeviceIO>();
+
+                default:
+                    throw new ArgumentOutOfRangeException();
+            }
+        }
+	}
+}

@@ -1,0 +1,42 @@
+using System.Linq;
+using PRIRORA.WelveZo.Ownership;
+using PRIRORA.UtilsLib;
+using PRIRORA.MixedFormatStageBox;
+using PRIRORA.TempestDante.IODevice;
+using PRIRORA.TempestDante.PriroraVendor.Annotations;
+
+namespace MixedFormatStageBox.Driver
+{
+    internal static partial class IconStream
+    {
+        /// <summary>
+        /// Built once at type initialization from enum entries that carry the attribute. Entries
+        /// without it are dropped.
+        /// </summary>
+        private static readonly DeviceParameterId[] _channelOwnershipParameterIds = AttributeHelpers.GetFromEnumEntries<DeviceParameterId, ChannelOwnershipMacroAttribute>()
+            .Where(pair => pair.Value != null)
+            .Select(pair => pair.Key)
+        .ToArray();
+
+        private static readonly DeviceParameterId[] _gpoOwnershipParameterIds = AttributeHelpers.GetFromEnumEntries<DeviceParameterId, GpoOwnershipMacroAttribute>()
+            .Where(pair => pair.Value != null)
+            .Select(pair => pair.Key)
+        .ToArray();
+
+        public static void SelectSolution<T>(this T context)
+            where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO 
+        {
+            // The same channel ownership parameters are registered in both the Room and the Stage
+            // domain.
+            GenerateAspect(context, DomainId.Room, _channelOwnershipParameterIds);
+            GenerateAspect(context, DomainId.Stage, _channelOwnershipParameterIds);
+        }
+
+        public static void DeployDeployment<T>(this T context)
+            where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO 
+        {
+            // GPO ownership parameters are registered only in the Speaker domain.
+            GenerateAspect(context, DomainId.Speaker, _gpoOwnershipParameterIds);
+        }
+    }
+}

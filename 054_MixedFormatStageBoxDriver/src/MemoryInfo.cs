@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.MixedFormatStageBox.Driver.Construction;
+using PRIRORA.TempestDante.IODevice;
+using PRIRORA.TempestDante.IODevice.Construction;
+
+namespace MixedFormatStageBox.Driver
+{
+    internal sealed class MemoryInfo : AudioDeviceIOBuilder<DanteDeviceIO, SymbolToken>
+	{
+
+        public MemoryInfo() { }
+
+        public bool LineOnlyInputsHaveGain { get; set; }
+
+        public ushort[] InputsWithMic { get; set; }
+
+        /// <summary>
+        /// Input numbers run from 1 to InputCount. Each number yields its own channel sequence,
+        /// which is flattened and materialized once with ToList.
+        /// </summary>
+        protected override IEnumerable<DanteDeviceIO> BuildInputChannels(Slot slot) =>
+            Enumerable.Range(1, InputCount)
+                .SelectMany(number => BuildInputChannel(slot, number))
+                .ToList();
+
+        protected override IEnumerable<SymbolToken> BuildOutputChannels(Slot slot) =>
+            SymbolToken.AllocateDirectory(slot, OutputCount);
+
+        private IEnumerable<DanteDeviceIO> BuildInputChannel(Slot slot, int number) {
+
+            // Inputs listed in InputsWithMic are checked first, so they override
+            // LineOnlyInputsHaveGain. A null list means no input takes this branch.
+            if (InputsWithMic != null && Array.Exists(InputsWithMic, input => input == number))
+                return StreamTable.AllocateDirectory(slot, 1, (ushort)number);
+
+            if (LineOnlyInputsHaveGain)
+                return TreeNode.AllocateDirectory(slot, 1, (ushort)number);
+
+            return CommandQueue.AllocateDirectory(slot, 1, (ushort)number);
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using MixedFormatStageBox.Driver;
+using PRIRORA.IODevice.Control;
+using PRIRORA.IODevice.Snapshotting;
+using PRIRORA.MixedFormatStageBox.Driver;
+
+namespace PRIRORA.MixedFormatStageBox.Driver
+{
+    public static class DriverComposer
+    {
+        /// <summary>
+        /// Registers every parameter id enum so snapshots can hold values of each type; a new id
+        /// enum must be added here or its snapshots will not round-trip.
+        /// </summary>
+        public static void ComposeDriver()
+        {
+            Snapshot.AddKnownTypes(
+                typeof(DeviceParameterId),
+                typeof(AnalogueInputParameterId),
+                typeof(AnalogueInputWithMicParameterId),
+                typeof(AnalogueInputWithLineGainParameterId),
+                typeof(AnalogueOutputParameterId),
+                typeof(DigitalInputParameterId),
+                typeof(DigitalOutputParameterId),
+                typeof(DigitalInputPairParameterId),
+                typeof(GpioInputParameterId),
+                typeof(GpioOutputParameterId),
+                typeof(GpioOutputWithoutOwnershipParameterId));
+
+            RemoveMenuItem();
+        }
+
+        private static void RemoveMenuItem()
+        {
+            // One lookup per parameter factory kind; all are handed to the shared repository in a
+            // single call.
+            var factories = new ParameterFactoryLookup[]
+            {
+                new EmulatorSite(),
+                new MethodEditor(),
+                new LineProvider(),
+                new ContextStream(),
+                new PackageSettings(),
+                new ViewQueue(),
+                new OutlineService(),
+                new Partition(),
+                new TreeNodeInvoker(),
+                new PathQueue(),
+                new DriveService()
+            };
+            ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(factories);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using MixedFormatStageBox;
+using MixedFormatStageBox.ViewModels;
+using PRIRORA.MixedFormatStageBox.DeviceCommon.Protocol;
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.Annotations;
+using UIFramework.Assigner.Remote;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.MixedFormatStageBox.ViewModels
+{
+    /// <summary>
+    /// Exposes a single real value; SecondaryRealValueViewModel is always null, so consumers of the
+    /// interface must handle the absence of a second value.
+    /// </summary>
+    public class AnalogueInputChannelWithLineGainLineGainViewModel : ContainerViewModel,ISelectableRealValue
+    {
+        public AnalogueInputChannelWithLineGainLineGainViewModel()
+        {
+            AddChildren(
+                SelectViewModel = new LedSwitchAssignerControlViewModel(),
+                RealValueViewModel = new RealAssignerControlViewModel());
+        }
+        /// <summary>
+        /// A null parameter argument is passed, so only the select switch is bound to no device
+        /// parameter here; the value below is bound.
+        /// </summary>
+        [AssignableControl("Select", (string)null)]
+        public LedSwitchAssignerControlViewModel SelectViewModel { get; private set; }
+        public RealAssignerControlViewModel SecondaryRealValueViewModel { get { return null; } }
+        [BitmapOptions("Value", AnalogueInputWithLineGainParameterId.Value)]
+        public RealAssignerControlViewModel RealValueViewModel { get; private set; }
+    }
+}

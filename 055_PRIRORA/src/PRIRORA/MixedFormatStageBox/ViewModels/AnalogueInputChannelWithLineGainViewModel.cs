@@ -1,0 +1,76 @@
+using System.ComponentModel;
+using MixedFormatStageBox.ViewModels;
+using PRIRORA.TempestDante.IODevice.ViewModels;
+using PRIRORA.UIFramework;
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.Annotations;
+
+namespace PRIRORA.MixedFormatStageBox.ViewModels
+{
+	/// <summary>
+	/// The prefix scopes this channel's bindings under "AnalogueInput.", and ChannelNumber selects
+	/// which device channel they address.
+	/// </summary>
+	[ScopeNamePrefix("AnalogueInput.")]
+	public class AnalogueInputChannelWithLineGainViewModel : ContainerViewModel,
+		IOwnable, INotifyPropertyChanged, IInputChannelVm, IChannelVm, IHasMute, IHasSignalLevel, IHasLineGain, IHasGain
+	{
+		[ScopeIndexSpecifierProperty]
+		public int ChannelNumber { get; set; }
+
+		[BitmapOptions(nameof(Name), AnalogueInputWithLineGainParameterId.Name)]
+		public LabelDisplayViewModel Name { get; private set; }
+		[BitmapOptions(nameof(Label), AnalogueInputWithLineGainParameterId.Label)]
+		public ValueDisplayStringViewModel Label { get; private set; }
+		[BitmapOptions(nameof(ResetLabel), AnalogueInputWithLineGainParameterId.ResetLabel)]
+		public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
+
+		[AssignableComponent(nameof(Ownership))]
+		public IOwnership Ownership { get; private set; }
+
+		[BitmapOptions(nameof(Mute), AnalogueInputWithLineGainParameterId.Mute)]
+		public LedSwitchAssignerControlViewModel Mute { get; private set; }
+
+		[BitmapOptions(nameof(SignalLevel), AnalogueInputWithLineGainParameterId.SignalLevel)]
+		public MeterViewModel SignalLevel { get; private set; }
+		[BitmapOptions(nameof(SignalLevelClipFlag), AnalogueInputWithLineGainParameterId.SignalLevelClipFlag)]
+		public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
+		/// <summary>
+		/// The binding name "SignalClipFlag" differs from the property name, so renaming the
+		/// property does not change the binding.
+		/// </summary>
+		[BitmapOptions("SignalClipFlag", AnalogueInputWithLineGainParameterId.UncompensatedSignalClipFlag)]
+		public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
+
+		[AssignableComponent("Line")]
+		public IChannelGainVm LineViewModel { get; private set; }
+
+		/// <summary>
+		/// Goes through LineViewModel, which the constructor always sets; the inner Gain and
+		/// RealValueViewModel must also be non-null.
+		/// </summary>
+		public RealValueViewModel RealValVm => LineViewModel.Gain.RealValueViewModel.Value;
+
+		/// <summary>
+		/// CurrentGain and CurrentGainLabel forward to the line section, so they reflect its gain
+		/// rather than holding their own copies.
+		/// </summary>
+		public ISelectableRealValue CurrentGain => LineViewModel.Gain;
+		public ValueDisplayStringViewModel CurrentGainLabel => LineViewModel.GainLabel;
+
+		public AnalogueInputChannelWithLineGainViewModel()
+        {
+            // Ownership and LineViewModel are declared as interfaces; the casts give the concrete
+            // types needed to add them as children.
+            AddChildren(Name = new LabelDisplayViewModel(),
+	            Label = new ValueDisplayStringViewModel(),
+                ResetLabel = new LedSwitchAssignerControlViewModel(),
+				(Ownership = new AnalogueInputChannelWithLineGainOwnershipViewModel()) as ContainerViewModel,
+                Mute = new LedSwitchAssignerControlViewModel(),
+                SignalLevel = new MeterViewModel(),
+                SignalLevelClipFlag = new LedSwitchAssignerControlViewModel(),
+                (LineViewModel = new AnalogueInputChannelWithLineGainLineViewModel()) as AnalogueInputChannelWithLineGainLineViewModel,
+                UncompensatedSignalClipFlag = new LedSwitchAssignerControlViewModel());
+        }
+	}
+}

@@ -1,0 +1,36 @@
+using MixedFormatStageBox.ViewModels;
+using PRIRORA.TempestDante.IODevice.ViewModels;
+using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.Annotations;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.MixedFormatStageBox.ViewModels
+{
+	/// <summary>
+	/// Ownership display and control for a mic input, bound to the mic parameter ids.
+	/// </summary>
+	public sealed class AnalogueInputChannelWithMicOwnershipViewModel : ContainerViewModel, IOwnership
+	{
+		public AnalogueInputChannelWithMicOwnershipViewModel()
+		{
+			AddChildren(OwnerName = new LabelDisplayViewModel(),
+				LocalOwnership = new EnumAssignerControlViewModel<OwnershipState>(),
+				LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
+		}
+
+		[BitmapSet(nameof(OwnerName), AnalogueInputWithMicParameterId.OwnerName)]
+		public LabelDisplayViewModel OwnerName { get; private set; }
+
+		[BitmapSet(nameof(LocalOwnership), AnalogueInputWithMicParameterId.LocalOwnership)]
+		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
+
+		/// <summary>
+		/// The switch shares the LocalOwnership parameter with the enum view, told apart by the
+		/// ".Switch" suffix.
+		/// </summary>
+		[AssignableControl(nameof(LocalOwnershipSwitch), AnalogueInputWithMicParameterId.LocalOwnership,
+			".Switch")]
+		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
+	}
+}

@@ -1,0 +1,53 @@
+using Common.UIFramework.Assigner.Misc;
+using MixedFormatStageBox.Communication;
+using MixedFormatStageBox.ViewModels;
+using MixedFormatStageBox.ViewModels.Owner;
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.Annotations;
+using PRIRORA.TempestDante.IODevice.ViewModels;
+using PRIRORA.TempestDante.IODevice.ViewModels.Interfaces;
+using PRIRORA.TempestDante.PriroraVendor.Ownership;
+
+namespace PRIRORA.MixedFormatStageBox.ViewModels
+{
+    /// <summary>
+    /// Ownership view model for devices that offer bulk ownership of general-purpose outputs but
+    /// not of channels.
+    /// </summary>
+    public sealed class DeviceOwnershipWithGposViewModel : ContainerViewModel, IOwnership, IHasOwnershipGpos
+    {
+        [DeviceParameterControl("OwnerName", DeviceParameterId.OwnerName)]
+        public LabelDisplayViewModel OwnerName { get; private set; }
+
+        [DeviceParameterControl("LocalOwnership", DeviceParameterId.LocalOwnership)]
+        public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
+
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnership, ".Switch")]
+        public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
+
+        /// <summary>
+        /// Bound to the conditional claim parameter; OwnOrTakeAllGpos below uses the unconditional
+        /// one.
+        /// </summary>
+        [DeviceParameterControl("OwnAllUnownedGpos", DeviceParameterId.OwnAllGposIfAllUnowned)]
+        public LedSwitchAssignerControlViewModel OwnAllUnownedGpos { get; private set; }
+
+        [DeviceParameterControl("OwnOrTakeAllGpos", DeviceParameterId.OwnAllGposUnconditionally)]
+        public LedSwitchAssignerControlViewModel OwnOrTakeAllGpos { get; private set; }
+
+        [DeviceParameterControl("ReleaseAllOwnedGpos", DeviceParameterId.ReleaseAllOwnedGpos)]
+        public LedSwitchAssignerControlViewModel ReleaseAllOwnedGpos { get; private set; }
+
+        public DeviceOwnershipWithGposViewModel()
+        {
+            // Inline assignment keeps each property and its registered child the same instance.
+            AddChildren(OwnerName = new LabelDisplayViewModel(),
+                        LocalOwnership = new EnumAssignerControlViewModel<OwnershipState>(),
+                        LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel(),
+                        OwnAllUnownedGpos = new LedSwitchAssignerControlViewModel(),
+                        OwnOrTakeAllGpos = new LedSwitchAssignerControlViewModel(),
+                        ReleaseAllOwnedGpos = new LedSwitchAssignerControlViewModel()
+            );
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace ModalDialog
+{
+	class AssemblyInfoAttribute : Attribute
+	{
+		public AssemblyInfoAttribute(string str) { }
+	}
+}

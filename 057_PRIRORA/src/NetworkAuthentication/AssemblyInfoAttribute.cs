@@ -1,0 +1,11 @@
+using System;
+
+namespace NetworkAuthentication
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.ServiceModel;
+using System.Timers;
+using PRIRORA.NetworkUtils;
+using PRIRORA.NetworkDatabaseLib;
+using PRIRORA.NetworkAuthentication;
+
+namespace NetworkAuthentication
+{
+    /// <summary>
+    /// Single concurrency means callbacks on one instance run one at a time.
+    /// </summary>
+    [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Single)]
+    class BookmarkInfo : IAuthenticationServiceCallback
+    {
+        public const int CurrentVersion = 1;
+        public BookmarkInfo()
+        {
+        }
+
+        public int AuthenticationCallbackVersion()
+        {
+            return BookmarkInfo.CurrentVersion;
+        }
+
+        public void PleaseDisconnect(string ipAddress, string networkComponentType)
+        {
+            // A disconnect request from the service unchecks the matching package for that address
+            // and component type.
+            NetworkAuthenticationClient.Instance.UncheckPackage(ipAddress, networkComponentType);
+        }
+
+        public string CheckStatus(string ipAddress, string networkComponentType)
+        {
+            // Always reports a fixed status, whatever address or type is asked about.
+            return "Status OK";
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace NetworkConnectedClientManager
+{
+    class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute( string str )
+        {
+        }
+    }
+}

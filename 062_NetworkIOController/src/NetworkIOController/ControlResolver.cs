@@ -1,0 +1,27 @@
+using SolraLor;
+using SolraLor.Domains;
+using SolraLor.Groups;
+
+namespace NetworkIOController
+{
+    public class ControlResolver : IProvidesLocalHost
+    {
+        private readonly Host _host;
+        private readonly GroupingID _hostGrpId;
+
+        public ControlResolver()
+        {
+            _hostGrpId = new GroupingID();
+            // The local host has a fixed name and a placeholder device ID, "None", so the
+            // controller is never mistaken for a real I/O device.
+            _host = new Host(Program.ApplicationName, new DeviceID("None"),new NetworkTypes.IODevice.Classification("Network I/O Controller", false));
+        }
+
+        public Host LocalHost { get { return _host; } }
+
+        public GroupingID HostGroupingId
+        {
+            get { return _hostGrpId; }
+        }
+    }
+}

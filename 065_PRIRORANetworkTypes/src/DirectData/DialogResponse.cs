@@ -1,0 +1,7 @@
+namespace PRIRORA.NetworkTypes.DirectData
+{
+    /// <summary>
+    /// Callback that receives a dialog's response data.
+    /// </summary>
+    public delegate void DialogResponse(ResponseData responseData);
+}

@@ -1,0 +1,11 @@
+namespace PRIRORA.NetworkTypes.DirectData
+{
+    /// <summary>
+    /// How a memento is encoded to bytes.
+    /// </summary>
+    public enum MementoSerializationScheme
+    {
+        DataContractLz4,
+        ProtocolBuffers
+    }
+}

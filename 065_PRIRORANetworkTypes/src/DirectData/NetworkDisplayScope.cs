@@ -1,0 +1,12 @@
+namespace PRIRORA.NetworkTypes.DirectData
+{
+    /// <summary>
+    /// How widely a display on the network is shown.
+    /// </summary>
+    public enum NetworkDisplayScope
+    {
+        Local,
+        SystemWide,
+        MacAddressSpecific
+    }
+}

@@ -1,0 +1,7 @@
+namespace PRIRORA.NetworkTypes.DirectData
+{
+    /// <summary>
+    /// Picks a serialization scheme from a data major version.
+    /// </summary>
+    public delegate MementoSerializationScheme SerializationSchemeDelegate(int majorVer);
+}

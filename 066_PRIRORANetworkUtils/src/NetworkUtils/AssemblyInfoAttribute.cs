@@ -1,0 +1,12 @@
+using System;
+
+namespace NetworkUtils
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.TempestDante.IODevice.Construction;
+using System.Collections.Generic;
+
+namespace SB_16_12.Driver
+{
+    /// <summary>
+    /// Builds the analogue audio channels for one slot, with input and output counts supplied by
+    /// the base builder.
+    /// </summary>
+    internal sealed class SelectionSite : AudioDeviceIOBuilder<DomainContext, WindowCollection>
+    {
+        public SelectionSite()
+        {
+        }
+
+        /// <summary>
+        /// Allocates InputCount input channels for the slot; zero allocates none.
+        /// </summary>
+        protected override IEnumerable<DomainContext> BuildInputChannels(Slot slot)
+        {
+            return DomainContext.AllocateDirectory(slot, InputCount);
+        }
+
+        protected override IEnumerable<WindowCollection> BuildOutputChannels(Slot slot)
+        {
+            return WindowCollection.AllocateDirectory(slot, OutputCount);
+        }
+    }
+}

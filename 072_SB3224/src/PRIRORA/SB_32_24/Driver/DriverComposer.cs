@@ -1,0 +1,63 @@
+using PRIRORA.IODevice.Control;
+using PRIRORA.IODevice.Snapshotting;
+using PRIRORA.SB_32_24.Driver.Construction;
+using PRIRORA.TempestDante.IODevice.Construction;
+
+namespace PRIRORA.SB_32_24.Driver
+{
+	public static class DriverComposer
+	{
+		public static void ComposeDriver()
+		{
+			// Parameter id enums are registered with snapshots so saved state holding them can be
+			// round-tripped.
+			Snapshot.AddKnownTypes(
+				typeof(DeviceParameterId),
+				typeof(AnalogueInputParameterId),
+				typeof(AnalogueOutputParameterId),
+				typeof(DigitalInputParameterId),
+				typeof(DigitalOutputParameterId),
+				typeof(ChannelSwitchInputParameterId));
+
+			// Factories are registered before the lookups and device driver factories that may
+			// resolve them.
+			RegisterParameterFactories();
+
+			RegisterParameterFactoryLookups();
+
+			RegisterDeviceDriverFactories();
+		}
+
+        private static void RegisterParameterFactories()
+        {
+            ParameterFactoryRepository.Instance.RegisterParameterFactory(
+                new ResetGainCompensationDeviceParameterFactory());
+        }
+
+        private static void RegisterParameterFactoryLookups()
+        {
+            ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(
+                new global::SB_32_24.Driver.DockingPaneContext(),
+				new global::SB_32_24.Driver.NetworkStream(),
+				new global::SB_32_24.Driver.ConditionSerializer(),
+				new global::SB_32_24.Driver.WindowStack(),
+				new global::SB_32_24.Driver.ControlLayout(),
+				new global::SB_32_24.Driver.FileProvider(),
+				new global::SB_32_24.Driver.OptionsProvider(),
+				new global::SB_32_24.Driver.FormEventArgs(),
+				new global::SB_32_24.Driver.DirectoryDesigner(),
+				new global::SB_32_24.Driver.FunctionSet(),
+				new global::SB_32_24.Driver.FunctionHelper());
+        }
+
+        private static void RegisterDeviceDriverFactories()
+        {
+            // One driver factory per model variant, each given its own device classification.
+            GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
+                new global::SB_32_24.Driver.PageDictionary.FileEditor(
+					new SB_32_24_A_DeviceClassification()),
+                new global::SB_32_24.Driver.MenuItemSite.AssemblyCollection(
+					new SB_32_24_B_DeviceClassification()));
+        }
+    }
+}

@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.TempestDante.IODevice.Construction;
+
+namespace SB_32_24.Driver
+{
+    /// <summary>
+    /// The SB_32_24 IO device builder.
+    /// </summary>
+    sealed class DeviceAudioIOBuilder : AudioDeviceIOBuilder<DomainScope, ComponentEditor>
+    {
+        /// <summary>
+        /// Constructs the inputs.
+        /// </summary>
+        /// <param name="slot">The slot being built.</param>
+        /// <returns>The inputs.</returns>
+        protected override IEnumerable<DomainScope> BuildInputChannels(Slot slot)
+        {
+            // Builds the unit's input channel set, one entry per input up to InputCount for this
+            // slot.
+            return DomainScope.AllocateDirectory(slot, InputCount);
+        }
+
+        /// <summary>
+        /// Constructs the outputs.
+        /// </summary>
+        /// <param name="slot">The slot being built.</param>
+        /// <returns>The outputs.</returns>
+        protected override IEnumerable<ComponentEditor> BuildOutputChannels(Slot slot)
+        {
+            // Builds the unit's output channel set, one entry per output up to OutputCount for
+            // this slot.
+            return ComponentEditor.AllocateDirectory(slot, OutputCount);
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.Annotations;
+using PRIRORA.TempestDante.IODevice.ViewModels;
+using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using SB_32_24.ViewModels;
+
+namespace PRIRORA.SB_32_24.ViewModels
+{
+    /// <summary>
+    ///     View Model for device ownership
+    /// </summary>
+    public sealed class DeviceOwnershipViewModel : ContainerViewModel, IOwnership, System.ComponentModel.INotifyPropertyChanged, IHasOwnershipChannels
+    {
+        private LabelDisplayViewModel ownerName;
+        private EnumAssignerControlViewModel<OwnershipState> localOwnership;
+        private LedSwitchAssignerControlViewModel localOwnershipSwitch;
+        private LedSwitchAssignerControlViewModel ownAllUnownedChannels;
+        private LedSwitchAssignerControlViewModel ownOrTakeAllChannels;
+        private LedSwitchAssignerControlViewModel releaseAllOwnedChannels;
+
+        public DeviceOwnershipViewModel()
+        {
+            // All six controls are created here and never replaced, since their setters are
+            // private.
+            AddChildren(
+                OwnerName = new LabelDisplayViewModel(),
+                LocalOwnership = new EnumAssignerControlViewModel<OwnershipState>(),
+                LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel(),
+                OwnAllUnownedChannels = new LedSwitchAssignerControlViewModel(),
+                OwnOrTakeAllChannels = new LedSwitchAssignerControlViewModel(),
+                ReleaseAllOwnedChannels = new LedSwitchAssignerControlViewModel());
+        }
+
+        [BookmarkLayout("OwnerName", DeviceParameterId.OwnershipOwnerNameUtf8)]
+        public LabelDisplayViewModel OwnerName { get => ownerName; private set => ownerName = value; }
+        [BookmarkLayout("LocalOwnership", DeviceParameterId.OwnershipLocalOwnership)]
+        public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get => localOwnership; private set => localOwnership = value; }
+        /// <summary>
+        /// This switch and LocalOwnership share the same parameter id; the ".Switch" suffix keeps
+        /// their assignments apart.
+        /// </summary>
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.OwnershipLocalOwnership, ".Switch")]
+        public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get => localOwnershipSwitch; private set => localOwnershipSwitch = value; }
+        /// <summary>
+        /// The three bulk actions below act across all channels of the device rather than on one
+        /// channel.
+        /// </summary>
+        [BookmarkLayout("OwnAllUnownedChannels", DeviceParameterId.OwnershipOwnAllUnownedChannels)]
+        public LedSwitchAssignerControlViewModel OwnAllUnownedChannels { get => ownAllUnownedChannels; private set => ownAllUnownedChannels = value; }
+        /// <summary>
+        /// Unlike OwnAllUnownedChannels, this action also covers channels that are already owned.
+        /// </summary>
+        [BookmarkLayout("OwnOrTakeAllChannels", DeviceParameterId.OwnershipOwnOrTakeAllChannels)]
+        public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels { get => ownOrTakeAllChannels; private set => ownOrTakeAllChannels = value; }
+        [BookmarkLayout("ReleaseAllOwnedChannels", DeviceParameterId.OwnershipReleaseAllOwnedChannels)]
+        public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels { get => releaseAllOwnedChannels; private set => releaseAllOwnedChannels = value; }
+    }
+}

@@ -1,0 +1,175 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PRIRORA.AssignerLib;
+using PRIRORA.CmdInterp;
+using PRIRORA.Diagnostics;
+using PRIRORA.Diagnostics.Csv;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+
+namespace PRIRORA.Assigner
+{
+    internal abstract class PaneResolver
+    {
+        /// <summary>
+        /// These option names must match the long names of the switch arguments below, since values
+        /// are looked up by this string.
+        /// </summary>
+        private const string NameOption = "name";
+        private const string RegularityOption = "regularity";
+        private const string RegularOption = "regular";
+        private const string IndexOption = "index";
+
+        private CmdInterp.Cmd cmd;
+
+        protected PaneResolver()
+        {
+        }
+
+        protected static readonly CmdInterp.Argument name = new SwitchValueArgument('n', "name", "Function name enclosed in quotes.");
+        protected static readonly CmdInterp.Argument regularity = new SwitchValueArgument('a', "regularity", "Function AssignerRegularity.");
+        protected static readonly CmdInterp.Argument regular = new SwitchValueArgument('r', "regular", "Function regular.");
+        protected static readonly CmdInterp.Argument index = new SwitchValueArgument('i', "index", "Function index.");
+
+        protected static CmdInterp.Argument[] FindOptions
+        {
+            get
+            {
+                return new CmdInterp.Argument[]
+                {
+                    name, regularity, regular, index, CsvExtensions.FilePathArgument,
+                };
+            }
+        }
+
+        public CmdInterp.Cmd Cmd
+        {
+            get { return this.cmd; }
+            protected set { this.cmd = value; }
+        }
+
+        /// <summary>
+        /// Adds one filter per option the user supplied; options left out add no filter, so an
+        /// unfiltered query returns every function. Filters read fields of one ConfigList instance
+        /// captured by the delegates.
+        /// </summary>
+        protected virtual Query<AssignableFunction> JoinMemory(UserArgumentValues args, Query<AssignableFunction> result)
+        {
+            var functionArgs = new ConfigList();
+            // The name filter is a substring match, so "-n Gain" also matches "Gain 2"; matching
+            // is case-sensitive.
+            if (args.GetValueForArgument(PaneResolver.NameOption, out functionArgs.name))
+            {
+                result.AddFilter(functionArgs.AllocateDevice);
+            }
+
+            if (args.GetEnumValueForArgument(PaneResolver.RegularityOption, out functionArgs.regularity))
+            {
+                result.AddFilter(functionArgs.JoinGroup);
+            }
+
+            if (args.GetInt32ValueForArgument(PaneResolver.RegularOption, out functionArgs.regular))
+            {
+                result.AddFilter(functionArgs.UncheckPackage);
+            }
+
+            if (args.GetInt32ValueForArgument(PaneResolver.IndexOption, out functionArgs.index))
+            {
+                result.AddFilter(functionArgs.FindPage);
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// If a CSV path was given, all queries are run together and exported, and nothing is
+        /// printed to the console.
+        /// </summary>
+        public void ClosePath(UserArgumentValues args, params Query<AssignableFunction>[] queries)
+        {
+            if (queries.SelectMany(
+                    q => q.Run())
+                .TryExportToCsvFile(args))
+            {
+                return;
+            }
+
+            // Each query is run a second time here, so results are fetched again rather than
+            // reused from the export attempt.
+            foreach (var q in queries)
+            {
+                // Filtered results are printed compactly; an unfiltered listing prints each
+                // function with its indented detail.
+                var printFunction = q.NumFilters > 0 ? ReduceBitmap : (Action<AssignableFunction>) DisposeMemory;
+                // Output is paged in blocks of 100 items.
+                q.Run()
+                    .PrintInBlocks(printFunction, 100);
+            }
+        }
+
+        protected static void ReduceBitmap(AssignableFunction ctrl)
+        {
+            ctrl.Show("  ");
+            Console.WriteLine();
+        }
+
+        protected static void DisposeMemory(AssignableFunction function_)
+        {
+            Console.WriteLine("{0}", function_);
+            Console.WriteLine("{0}", function_.SelectPage("    "));
+        }
+
+        /// <summary>
+        /// Holds the parsed option values; each filter delegate reads one field, so a field is
+        /// meaningful only when its filter was added.
+        /// </summary>
+        private sealed class ConfigList
+        {
+            public string name;
+            public AssignerRegularity regularity;
+            public int regular;
+            public int index;
+
+            public IEnumerable<AssignableFunction> AllocateDevice(IEnumerable<AssignableFunction> functions)
+            {
+                return functions.Where(OpenWindow);
+            }
+
+            public bool OpenWindow(AssignableFunction function_)
+            {
+                return function_.Id.Name.Contains(this.name);
+            }
+
+            public IEnumerable<AssignableFunction> JoinGroup(IEnumerable<AssignableFunction> functions)
+            {
+                return functions.Where(EditFile);
+            }
+
+            public bool EditFile(AssignableFunction function_)
+            {
+                return function_.Id.Regularity == this.regularity;
+            }
+
+            public IEnumerable<AssignableFunction> UncheckPackage(IEnumerable<AssignableFunction> functions)
+            {
+                return functions.Where(UnregisterMenu);
+            }
+
+            public bool UnregisterMenu(AssignableFunction function_)
+            {
+                return function_.Id.Regular == this.regular;
+            }
+
+            public IEnumerable<AssignableFunction> FindPage(IEnumerable<AssignableFunction> functions)
+            {
+                return functions.Where(ResolveActivity);
+            }
+
+            public bool ResolveActivity(AssignableFunction function_)
+            {
+                return function_.Id.Index == this.index;
+            }
+        }
+    }
+}

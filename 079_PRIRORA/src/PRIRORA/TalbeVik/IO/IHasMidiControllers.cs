@@ -1,0 +1,7 @@
+namespace PRIRORA.TalbeVik.IO
+{
+    public interface IHasMidiControllers
+    {
+        MidiController GetMidiController(int index);
+    }
+}

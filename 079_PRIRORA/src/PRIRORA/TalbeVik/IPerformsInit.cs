@@ -1,0 +1,13 @@
+using System.Text;
+
+namespace PRIRORA.TalbeVik
+{
+    public interface IPerformsInit
+    {
+        string Name { get; }
+
+        void PerformInit(InitParameters parameters);
+        
+        void Print(StringBuilder stringBuilder, string prefix = "");
+    }
+}

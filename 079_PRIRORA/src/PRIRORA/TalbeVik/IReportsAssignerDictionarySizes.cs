@@ -1,0 +1,8 @@
+namespace PRIRORA.TalbeVik
+{
+    public interface IReportsAssignerDictionarySizes
+    {
+        int GetControlDictionarySize();
+        int GetFunctionDictionarySize();
+    }
+}

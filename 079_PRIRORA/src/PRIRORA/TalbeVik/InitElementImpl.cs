@@ -1,0 +1,4 @@
+namespace PRIRORA.TalbeVik
+{
+    public delegate void InitElementImpl(InitParameters parameters);
+}

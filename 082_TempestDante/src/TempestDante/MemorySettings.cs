@@ -1,0 +1,44 @@
+using System;
+
+using PRIRORA.GenericFunctionLib;
+using PRIRORA.NetworkTypes;
+using PRIRORA.TalbeVik.Cryptography;
+
+namespace TempestDante
+{
+	internal class MemorySettings : EncryptedTextGenericFunction
+	{
+		public event EventHandler<string> currentUri;
+
+		private string activeId;
+
+		public MemorySettings(FunctionId windowID, string containerHeader, string[] containerHandle) : 
+			base(new TextValueEventArgs(containerHeader), windowID.Name, ProtectionScope.CurrentUser)
+		{
+			// Seeding with the initial header means the first update with that same text raises no
+			// event.
+			activeId = containerHeader;
+			SetFunctions(
+				new EncryptedTextGenericAssignerFunction(windowID, containerHandle, this),
+				new UserStorageGenericStorage(this),
+				new NoGenericGrouping(this));
+		}
+
+		public void ConnectCondition()
+		{
+			((GenericStorage as UserStorageGenericStorage)?.FileStorage as FileStorageGenericStorage)?.ForceLoad();
+		}
+
+		protected override void UpdateHardware()
+		{
+			var text = CurrentTextValue.TxtValue;
+			// Fires only when the text differs from the last value seen, so repeated hardware
+			// updates with the same text raise no event.
+			if (text != activeId)
+			{
+				activeId = text;
+				currentUri?.Invoke(this, text);
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace PRIRORA.TempestDante.IODevice
+{
+    /// <summary>
+    /// Holds no state and has no members beyond its constructor.
+    /// </summary>
+    public class RedNetConMonDeviceParameter
+    {
+        public RedNetConMonDeviceParameter()
+        {
+        }
+    }
+}

@@ -1,0 +1,166 @@
+using System.ComponentModel.Composition;
+using System.Diagnostics;
+using System.Diagnostics.CodeAnalysis;
+using DanteFacade.ConMon;
+using PRIRORA.DanteDotNet.ConMon;
+using PRIRORA.WelveZo.Device;
+using PRIRORA.Severity;
+using PRIRORA.TalbeVik;
+using PRIRORA.TempestDante.IODevice;
+using PRIRORA.TempestDante.IODevice.Destruction;
+using PRIRORA.TempestDante.Metering;
+using PRIRORA.UtilsLib;
+
+namespace TempestDante.IODevice
+{
+	/// <summary>
+	/// Destroys device drivers.
+	/// </summary>
+	[PartCreationPolicy (CreationPolicy.Shared), Export, SuppressMessage ("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "Instance persists for object's lifetime.")]
+	internal sealed class EditorSet
+	{
+		private static readonly SeverityTraceSource traceSource = new SeverityTraceSource ("TempestDante.IODevice.Destruction.DeviceDriverDisintegrator", SourceLevels.Information);
+		private readonly WindowDesigner client;
+
+		[ImportingConstructor]
+		[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
+		private EditorSet (WindowDesigner client)
+		{
+			this.client = client;
+		}
+
+		/// <summary>
+		/// Destroys a device driver.
+		/// </summary>
+		/// <param name="driver">The device driver to destroy.</param>
+		[SuppressMessage ("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Non-public method.")]
+		public void ReplaceMemory (DanteDeviceDriver driver)
+		{
+			// Disintegration is disposed even if a removal step throws, so its references to the
+			// driver and client are always dropped.
+			using (Disintegration disintegration = new Disintegration (driver, client))
+				disintegration.Run ();
+		}
+
+		private sealed class Disintegration : DisposableObject
+		{
+			private DanteDeviceDriver driver;
+			private WindowDesigner client;
+
+			public Disintegration (DanteDeviceDriver driver, WindowDesigner client)
+			{
+				this.driver = driver;
+				this.client = client;
+			}
+
+			/// <summary>
+			/// ConMon removal runs first, then the metering server, then the device channel
+			/// unsubscribe. Each step checks its own precondition and returns early, so a device
+			/// that isn't in one place still gets removed from the others.
+			/// </summary>
+			public void Run ()
+			{
+				RemoveConMonDevice ();
+				RemoveFromMeteringServer ();
+				UnsubscribeDeviceChannel ();
+			}
+
+			[SuppressMessage ("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Device removal errors must be reported, not propagated.")]
+			private void RemoveConMonDevice ()
+			{
+				// Devices that don't implement the PRIRORA ConMon protocol have no ConMon device
+				// to remove, so this step is skipped for them.
+				if (!driver.IxsaRioHost.DeviceImplementsPriroraConMonProtocol)
+					return;
+				IxsaRio device = driver.IxsaRioHost.ResolveGroup;
+				if (device == null)
+				{
+					traceSource.TraceEvent (TraceEventType.Error, 0, "Device undergoing disintegration implements PRIRORA ConMon protocol but has no PRIRORA COnMon Device object ({0}).", driver);
+					return;
+				}
+				// A failed removal is only traced, so the metering and subscription steps still
+				// run.
+				if (!client.DisableAddin.RemoveDevice (device))
+					traceSource.TraceEvent (TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device.", driver);
+			}
+
+			[SuppressMessage ("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Device removal errors must be reported, not propagated.")]
+			private void RemoveFromMeteringServer ()
+			{
+				// Removing from a metering server that hasn't started is skipped rather than
+				// attempted.
+				if (!MeteringServer.Instance.IsStarted)
+					return;
+				MeteringServer.Instance.RemoveDevice (driver.DanteDeviceId);
+			}
+
+			private void UnsubscribeDeviceChannel ()
+			{
+				// The device channel is unsubscribed only when InsertBuilder is set on the client.
+				// The subscription is keyed by the driver's Name.
+				if (!client.InsertBuilder)
+					return;
+				traceSource.TraceEvent (TraceEventType.Information, 0, "Deconfiguring {0} subscription for {1}.", ChannelType.Device, driver.Name);
+				client.ConMonClient.DeviceChannelSubscriber.Unsubscribe (new SubscriptionRequest (ChannelType.Device, driver.Name));
+			}
+
+			protected override void Dispose (bool canDisposeManagedResources)
+			{
+				try
+				{
+					if (canDisposeManagedResources)
+					{
+						// Nulling the references lets the driver and client be collected even if
+						// the Disintegration object is still reachable.
+						driver = null;
+						client = null;
+					}
+				}
+				finally
+				{
+					base.Dispose (canDisposeManagedResources);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Configures device channel monitoring on a ConMon client.
+	/// </summary>
+	[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
+	internal sealed class DatabaseDesigner : PackageHelper
+	{
+		public DatabaseDesigner () : base () { }
+
+		private static void RequestDeviceMonitoring (Client client)
+		{
+			PriroraAssert.Assert (client != null);
+			client.ChannelRegistrar.RequestReceiveMonitoringMessages (new MonitoringMessageRequest (ChannelType.Device, ChannelDirection.Receive, true));
+		}
+
+		private static void SubscribeAllDevices (Client client)
+		{
+			PriroraAssert.Assert (client != null);
+			// Tell DC to send all IS04 device subscriptions.  In case other 
+			// access controllers are on the network, they should receive our
+			// device metering.
+			client.GlobalChannelSubscriber.GlobalSubscribe (new GlobalSubscriptionRequest (ChannelType.Device));
+		}
+
+		public bool ProcessStore
+		{
+			get { return EnvironmentConfigurationSpecifier.Instance.HeavyweightController; }
+		}
+
+		/// <summary>
+		/// Device monitoring is always requested. The global device subscription is added only when
+		/// this process is a heavyweight controller.
+		/// </summary>
+		void PackageHelper.UnregisterPane (Client client)
+		{
+			RequestDeviceMonitoring (client);
+			if (ProcessStore)
+				SubscribeAllDevices (client);
+		}
+	}
+}

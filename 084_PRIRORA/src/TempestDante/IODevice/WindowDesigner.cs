@@ -1,0 +1,110 @@
+using System.ComponentModel.Composition;
+using PRIRORA.DanteDotNet.ConMon;
+using PRIRORA.WelveZo.Device;
+using PRIRORA.IODevice;
+using PRIRORA.UtilsLib;
+
+namespace TempestDante.IODevice
+{
+    /// <summary>
+    /// Shared part that owns the ConMon messaging gateway and client and registers both as
+    /// environment services.
+    /// </summary>
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    [Export]
+    [Export(typeof (PackageHelper))]
+    internal sealed class WindowDesigner : IPartImportsSatisfiedNotification, PackageHelper
+    {
+        #region MEF Imports
+
+        [Import]
+        private IEnvironment environment;
+
+        #endregion
+
+        #region Instance variables
+
+        private readonly PriroraConMonMessagingGateway messagingGateway;
+
+        #endregion // Instance variables
+
+        #region Constructor & Destructor
+
+        private WindowDesigner()
+        {
+            messagingGateway = new PriroraConMonMessagingGateway();
+            databaseDesigner = new DatabaseDesigner();
+        }
+
+        #endregion // Constructor & Destructor
+
+        #region Instance methods
+
+        public Client ConMonClient {
+            get { return conMonClient; }
+            private set { conMonClient = value; }
+        }
+
+       /// <summary>
+       /// Subscriptions are configured only while the database designer is not processing its
+       /// store.
+       /// </summary>
+       public bool InsertBuilder { get { return !databaseDesigner.ProcessStore; } }
+
+
+        public PriroraConMonMessagingGateway DisableAddin {
+            get {
+                var result = messagingGateway;
+                PriroraAssert.Assert(result != null);
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Asserts the imported environment is set; it is only guaranteed after MEF has satisfied
+        /// imports.
+        /// </summary>
+        public IEnvironment ClearDirectory
+        {
+            get {
+                var result = environment;
+                PriroraAssert.Assert(result != null);
+                return result;
+            }
+        }
+        #endregion // Instance methods
+
+        #region Instance variables
+
+        private Client conMonClient;
+
+        private readonly DatabaseDesigner databaseDesigner;
+        #endregion //Instance variables
+
+        #region IPartImportsSatisfiedNotification members
+
+        public void OnImportsSatisfied()
+        {
+            // Runs after imports are satisfied, the earliest point at which ClearDirectory is
+            // available.
+            ClearDirectory.Services.Register(DisableAddin);
+        }
+        #endregion // IPartImportsSatisfiedNotification members
+
+        #region PackageHelper members
+
+        /// <summary>
+        /// Stores the client before forwarding it, so ConMonClient is already current when the
+        /// designer and services see it.
+        /// </summary>
+        void PackageHelper.UnregisterPane(Client client)
+        {
+            ConMonClient = client;
+            (databaseDesigner as PackageHelper)?.UnregisterPane(ConMonClient);
+            ClearDirectory.Services.Register(client);
+        }
+    
+
+        #endregion // PackageHelper members
+    }
+}

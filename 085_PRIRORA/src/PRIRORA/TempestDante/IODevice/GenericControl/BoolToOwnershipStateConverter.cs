@@ -1,0 +1,43 @@
+using System;
+using PRIRORA.SolraLor.GenericControl;
+using PRIRORA.TempestDante.PriroraVendor.Ownership;
+
+namespace PRIRORA.TempestDante.IODevice.GenericControl {
+    /// <summary>
+    /// Maps ownership to a bool switch. Only OwnedLocal reads as true, and true always maps back to
+    /// OwnedLocal.
+    /// </summary>
+    public class BoolToOwnershipStateConverter : IConvertsBoolToEnum<OwnershipState>
+    {
+    private BoolToOwnershipStateConverter()
+    {
+    }
+
+    public static readonly BoolToOwnershipStateConverter Instance = new BoolToOwnershipStateConverter();
+
+    public bool ToBool(OwnershipState ownershipState)
+    {
+      switch (ownershipState)
+      {
+        case OwnershipState.NotOwned:
+        // Mixed and OwnedRemote both read as off, so writing back false yields NotOwned rather
+        // than the original state.
+        case OwnershipState.Mixed:
+        case OwnershipState.OwnedRemote:
+          return false;
+
+        case OwnershipState.OwnedLocal:
+          return true;
+
+        default:
+          // Any value outside the four known states is rejected instead of being treated as false.
+          throw new ArgumentOutOfRangeException("ownershipState");
+      }
+    }
+
+    public OwnershipState ToEnum(bool status)
+    {
+      return status ? OwnershipState.OwnedLocal : OwnershipState.NotOwned;
+    }
+    }
+}

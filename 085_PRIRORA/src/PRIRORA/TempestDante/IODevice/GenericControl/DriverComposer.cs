@@ -1,0 +1,53 @@
+using PRIRORA.IODevice.GenericControl;
+using PRIRORA.SolraLor.GenericControl;
+using PRIRORA.SolraLor.GenericControl.Construction;
+using PRIRORA.TempestDante.IODevice.GenericControl.Construction;
+using TempestDante.IODevice.GenericControl;
+using TempestDante.IODevice.GenericControl.DirectoryStream;
+using TempestDante.IODevice.GenericControl.Disk;
+using TempestDante.IODevice.GenericControl.XmlFileType;
+
+namespace PRIRORA.TempestDante.IODevice.GenericControl {
+    public static class DriverComposer
+    {
+    /// <summary>
+    ///     Composes the driver.
+    /// </summary>
+    public static void ComposeDriver()
+    {
+      // The devices monitor has to be selected before the factories are registered, so it is
+      // created and passed on first.
+      var devicesMonitor = new TempestDanteDevicesMonitor();
+
+      OutlineDictionary.GenerateAspect.SelectSolution(devicesMonitor);
+
+      RegisterDevice();
+      RegisterControl();
+    }
+
+    private static void RegisterDevice()
+    {
+      // Device-level component builders for the Dante I/O devices.
+      DeviceControlComponentFactoryRegistry.Instance.RegisterFactories(new IBuildsDeviceControlComponent[]
+      {
+        new OptionsType(),
+        new DeviceIpAddressesAssignerFunction.Factory(),
+        new SymbolList(),
+        new StubResolver(),
+        new DeviceSampleRateAssignerFunction.Factory()
+      });
+    }
+
+    private static void RegisterControl()
+    {
+      // Parameter controllers for ownership state, owner name, analogue input mode and LED colour.
+      Profiler.Instance.RegisterParameterControllerFactories(new ParameterControllerFactory[]
+      {
+        new LocalOwnershipStateParameterControllerFactory(),
+        new OwnerNameParameterFactory(),
+        new AnalogueInputModeParameterControllerFactory(),
+        new LedColourParameterControllerFactory()
+      });
+    }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using PRIRORA.AssignerLib;
+using PRIRORA.NetworkTypes;
+using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using TempestDante.IODevice.GenericControl;
+
+namespace PRIRORA.TempestDante.IODevice.GenericControl
+{
+    /// <summary>
+    /// Maps the ownership enum to a panel switch; the LED is on only for OwnedDifferingLocal.
+    /// </summary>
+    public class LocalOwnershipEnumSwitchFunction : EnumToSwitch<OwnershipState>
+    {
+        /// <summary>
+        /// OwnedDifferingLocal and Unknown are the listed states for this switch.
+        /// </summary>
+        public LocalOwnershipEnumSwitchFunction(FunctionId enumFunctionId, string switchFunctionName) : base(enumFunctionId, switchFunctionName,
+            new[] { "OwnS", "Ownership Switch" }, new List<OwnershipState>
+            {
+                OwnershipState.OwnedDifferingLocal,
+                OwnershipState.Unknown
+            },
+            new Dictionary<OwnershipState,LedValueEventArgs>
+                {
+                    {OwnershipState.OwnedDifferingLocal, LedValueEventArgs.On} 
+                }, AssignerFunctionLocation.Panel, default(LedColourType?), default(OwnershipState?), default(OwnershipState?), true, false)
+        {
+        }
+
+        protected override void EnumValueChanged(OwnershipState newValue)
+        {
+            base.EnumValueChanged(newValue);
+            // Legends follow the state, so the button label matches what a press will do.
+            SwitchAssignerFunction.ReplaceLegends(newValue.ToLegends(), true);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace TempestDante.IODevice.ViewModels
+{
+    internal class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+        }
+    }
+}

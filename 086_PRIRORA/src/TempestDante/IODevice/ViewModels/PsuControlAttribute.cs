@@ -1,0 +1,15 @@
+using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.UIFramework.Assigner.Annotations;
+
+namespace TempestDante.IODevice.ViewModels
+{
+    /// <summary>
+    /// Binds a property to a PSU parameter by name and id.
+    /// </summary>
+    internal sealed class PsuControlAttribute : AssignableControlAttribute
+    {
+        public PsuControlAttribute(string name, PsuParameterId id) : base(name, id)
+        {
+        }
+    }
+}

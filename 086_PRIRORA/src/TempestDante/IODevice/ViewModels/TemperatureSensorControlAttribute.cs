@@ -1,0 +1,15 @@
+using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.UIFramework.Assigner.Annotations;
+
+namespace TempestDante.IODevice.ViewModels
+{
+    /// <summary>
+    /// Binds a property to a temperature sensor parameter by name and id.
+    /// </summary>
+    internal sealed class TemperatureSensorControlAttribute : AssignableControlAttribute
+    {
+        public TemperatureSensorControlAttribute(string name, TemperatureSensorParameterId id) : base(name, id)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace WpfCustomControls
+{
+    internal class AssemblyInfoAttribute : System.Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        { }
+    }
+}
