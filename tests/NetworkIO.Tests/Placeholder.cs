@@ -1,0 +1,2 @@
+using Xunit;
+public class Placeholder { [Fact] public void Runs() { Assert.True(true); } }
