@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Security.Principal;
-using Options;
+using PRIRORA.Options;
 
 namespace PRIRORA.UtilsLib
 {

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+namespace PRIRORA.Options
+{
+    /// <summary>
+    /// Product family of the running program, taken once from the name of its executable:
+    /// NetworkIOController is the Dante controller, NetworkIOUpdater the network I/O updater.
+    /// Each family uses the file structure of the same name.
+    /// </summary>
+    public static class Options
+    {
+        private enum ProductFamily
+        {
+            None,
+            Live,
+            Broadcast,
+            ControlRoomCore,
+            DanteController,
+            NetworkIoUpdater,
+            XlDeskFirmwareUpdater,
+            Exercises,
+            GroupSnoop,
+            DanteDotNetTest,
+            DanteUpdateTest,
+        }
+
+        private static readonly ProductFamily sm_Family = FamilyFromExecutable();
+
+        public static bool IsLiveFamily => sm_Family == ProductFamily.Live;
+        public static bool IsBroadcastFamily => sm_Family == ProductFamily.Broadcast;
+        public static bool IsControlRoomCoreFamily => sm_Family == ProductFamily.ControlRoomCore;
+        public static bool IsDanteControllerFamily => sm_Family == ProductFamily.DanteController;
+        public static bool IsNetworkIoUpdaterFamily => sm_Family == ProductFamily.NetworkIoUpdater;
+        public static bool IsXlDeskFirmwareUpdaterFamily => sm_Family == ProductFamily.XlDeskFirmwareUpdater;
+        public static bool IsExercisesFamily => sm_Family == ProductFamily.Exercises;
+        public static bool IsGroupSnoopFamily => sm_Family == ProductFamily.GroupSnoop;
+        public static bool IsDanteDotNetTestFamily => sm_Family == ProductFamily.DanteDotNetTest;
+        public static bool IsDanteUpdateTestFamily => sm_Family == ProductFamily.DanteUpdateTest;
+
+        public static bool HasLiveFileStructure => IsLiveFamily;
+        public static bool HasBroadcastFileStructure => IsBroadcastFamily;
+        public static bool HasDanteControllerFileStructure => IsDanteControllerFamily;
+        public static bool HasNetworkIoUpdaterFileStructure => IsNetworkIoUpdaterFamily;
+        public static bool HasXlDeskFirmwareUpdaterFileStructure => IsXlDeskFirmwareUpdaterFamily;
+        public static bool HasExercisesFileStructure => IsExercisesFamily;
+        public static bool HasGroupSnoopFileStructure => IsGroupSnoopFamily;
+        public static bool HasDanteDotNetTestFileStructure => IsDanteDotNetTestFamily;
+
+        private static ProductFamily FamilyFromExecutable()
+        {
+            string name;
+            try
+            {
+                Assembly entry = Assembly.GetEntryAssembly();
+                name = entry != null ? entry.GetName().Name : Path.GetFileNameWithoutExtension(AppDomain.CurrentDomain.FriendlyName);
+            }
+            catch (Exception)
+            {
+                return ProductFamily.None;
+            }
+
+            switch (name)
+            {
+                case "NetworkIOController": return ProductFamily.DanteController;
+                case "NetworkIOUpdater": return ProductFamily.NetworkIoUpdater;
+                default: return ProductFamily.None;
+            }
+        }
+    }
+}
