@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 namespace PRIRORA.UtilsLib
 {
@@ -8,20 +9,16 @@ namespace PRIRORA.UtilsLib
     /// </summary>
     public abstract class DisposableObject : IDisposable
     {
-        private volatile bool m_isDisposing;
+        private int m_isDisposing;
 
         /// <summary>
         /// True once Dispose has been called.
         /// </summary>
-        public bool IsDisposing => m_isDisposing;
+        public bool IsDisposing => Volatile.Read(ref m_isDisposing) != 0;
 
         public void Dispose()
         {
-            lock (this)
-            {
-                if (m_isDisposing) return;
-                m_isDisposing = true;
-            }
+            if (Interlocked.Exchange(ref m_isDisposing, 1) != 0) return;
             Dispose(true);
         }
 
