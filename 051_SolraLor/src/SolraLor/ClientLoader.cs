@@ -1,5 +1,5 @@
 using System;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Permissions;
 
@@ -13,26 +13,26 @@ namespace SolraLor
         readonly NetManager _netManager;
 
         internal ClientLoader(NetManager netManager,
-                              DatabaseSite consoleInterpreter)
+                              CmdLevel consoleInterpreter)
         {
             _netManager = netManager;
 
-            consoleInterpreter.SelectIcon(new ToolbarOptions("ADD",
+            consoleInterpreter.AddCmd(new Cmd("ADD",
                                                              "Add a permission to the database.",
                                                              AddPermission,
-                                                             new BuilderResolver[]
+                                                             new Argument[]
                                                              {
-                                                                 new StubInfo("appliesTo",
+                                                                 new MandatoryArgument("appliesTo",
                                                                               "Domain to which the permission applies {0}",
                                                                               "(numerical Host ID OR a name string)"),
-                                                                 new StubInfo("target",
+                                                                 new MandatoryArgument("target",
                                                                               "Domain targeted by the permission {0}",
                                                                               "(dot-separated, numerical address OR domain name)"),
-                                                                 new StubInfo("priority",
+                                                                 new MandatoryArgument("priority",
                                                                               "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
-                                                                 new StubInfo("level",
+                                                                 new MandatoryArgument("level",
                                                                               "Level of ownership of the client ('guest' or 'owner')"),
-                                                                 new FunctionLayout("control",
+                                                                 new OptionalArgument("control",
                                                                                     "Level of control that client has ('listener' or 'controller'")
                                                              }));
         }
@@ -41,14 +41,14 @@ namespace SolraLor
         /// Handles the ADD command. Each argument is checked in order and the first failure prints
         /// a message and returns, so nothing is registered unless every required value resolved.
         /// </summary>
-        void AddPermission(PluginTable argsDB)
+        void AddPermission(UserArgumentValues argsDB)
         {
             try
             {
                 string appliesToStr;
                 // The return value is ignored here because "appliesTo" is declared as a required
                 // argument; the interpreter is relied on to have supplied it.
-                argsDB.ExitXmlFile("appliesTo", out appliesToStr);
+                argsDB.GetValueForArgument("appliesTo", out appliesToStr);
 
                 Address appliesToAddress = _netManager.Resolve(new DomainName(appliesToStr));
 
@@ -62,7 +62,7 @@ namespace SolraLor
                 }
 
                 string targetStr;
-                argsDB.ExitXmlFile("target", out targetStr);
+                argsDB.GetValueForArgument("target", out targetStr);
 
                 Address targetAddress = _netManager.Resolve(new DomainName(targetStr));
 
@@ -77,7 +77,7 @@ namespace SolraLor
 
                 // Priority and level have no default here: a missing or unparsable value aborts
                 // the command.
-                if (! argsDB.SearchComponent("priority", out priority))
+                if (! argsDB.GetEnumValueForArgument("priority", out priority))
                 {
                     Console.WriteLine("Invalid priority");
                     return;
@@ -86,7 +86,7 @@ namespace SolraLor
 
                 OwnerLevel level;
 
-                if (! argsDB.SearchComponent("level", out level))
+                if (! argsDB.GetEnumValueForArgument("level", out level))
                 {
                     Console.WriteLine("Invalid ownership level");
                     return;
@@ -98,7 +98,7 @@ namespace SolraLor
                 // Control is the one optional argument, and it falls back to Listener when absent
                 // or unparsable, so a permission never gains controller rights unless it is asked
                 // for.
-                if (! argsDB.SearchComponent("control", out control))
+                if (! argsDB.GetEnumValueForArgument("control", out control))
                     control = ControlLevel.Listener;
 
 

@@ -1,5 +1,5 @@
 using System;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 
 namespace SolraLor
@@ -9,19 +9,19 @@ namespace SolraLor
         readonly NetManager _netManager;
 
         public DeploymentHelper(NetManager netManager,
-                           DatabaseSite consoleInterpreter)
+                           CmdLevel consoleInterpreter)
             
         {
             _netManager = netManager;
 
-            consoleInterpreter.SelectIcon(new ToolbarOptions("FILE",
+            consoleInterpreter.AddCmd(new Cmd("FILE",
                                                              "Read or write configuration from/to file.",
                                                              ConfigService,
-                                                             new BuilderResolver[]
+                                                             new Argument[]
                                                              {
-                                                                 new StubInfo("action",
+                                                                 new MandatoryArgument("action",
                                                                               "Either 'r' for read or 'w' for write"),
-                                                                 new StubInfo("filepath",
+                                                                 new MandatoryArgument("filepath",
                                                                               "Path of xml file to read from or write to.")
                                                              }));
         }
@@ -30,17 +30,17 @@ namespace SolraLor
         /// Handles the FILE command. With no filepath nothing happens at all, and no message is
         /// printed.
         /// </summary>
-        void ConfigService(PluginTable argsDB)
+        void ConfigService(UserArgumentValues argsDB)
         {
             try
             {
                 string filepath;
-                if (argsDB.ExitXmlFile("filepath", out filepath))
+                if (argsDB.GetValueForArgument("filepath", out filepath))
                 {
                     string action;
                     // Only the exact strings "r" and "w" are accepted. Any other value, including
                     // a null one, falls to the default case.
-                    argsDB.ExitXmlFile("action", out action);
+                    argsDB.GetValueForArgument("action", out action);
 
                     switch (action)
                     {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Permissions;
 
@@ -14,27 +14,27 @@ namespace SolraLor
         readonly NetManager _netManager;
 
         internal PackageManager(NetManager netManager,
-                                DatabaseSite consoleInterpreter)
+                                CmdLevel consoleInterpreter)
         {
             _netManager = netManager;
 
-            consoleInterpreter.SelectIcon(new ToolbarOptions("SHOW",
+            consoleInterpreter.AddCmd(new Cmd("SHOW",
                                                              "Show permssions.",
                                                              ShowPermissions,
-                                                             new BuilderResolver[]
+                                                             new Argument[]
                                                              {
-                                                                 new DockingPaneContext('c',
+                                                                 new SwitchValueArgument('c',
                                                                                         "appliesTo",
                                                                                         "Domain to which permissions apply {0}",
                                                                                         "(numerical Host ID OR a name string)"),
-                                                                 new DockingPaneContext('d',
+                                                                 new SwitchValueArgument('d',
                                                                                         "target",
                                                                                         "Domain targeted by the permissions {0}",
                                                                                         "(dot-separated, numerical address OR domain name)"),
-                                                                 new DockingPaneContext('p',
+                                                                 new SwitchValueArgument('p',
                                                                                         "priority",
                                                                                         "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
-                                                                 new DockingPaneContext('l',
+                                                                 new SwitchValueArgument('l',
                                                                                         "level",
                                                                                         "Level of ownership of the client (Guest or Owner)")
                                                              }));
@@ -45,13 +45,13 @@ namespace SolraLor
         /// with a message on bad input. There is no outer catch, so anything thrown outside the
         /// local try blocks leaves this method.
         /// </summary>
-        void ShowPermissions(PluginTable argsDB)
+        void ShowPermissions(UserArgumentValues argsDB)
         {
             IEnumerable<Permission> permissions = _netManager.Permissions;
 
             {
                 string appliesToStr;
-                if (argsDB.ExitXmlFile("appliesTo", out appliesToStr))
+                if (argsDB.GetValueForArgument("appliesTo", out appliesToStr))
                 {
                     // A name that fails to resolve comes back fully masked through the FullyMasked
                     // default and is checked just below.
@@ -70,7 +70,7 @@ namespace SolraLor
 
             {
                 string targetStr;
-                if (argsDB.ExitXmlFile("target", out targetStr))
+                if (argsDB.GetValueForArgument("target", out targetStr))
                 {
                     // Target resolution failures are caught only as ArgumentException, not through
                     // the masked check used for appliesTo.
@@ -97,7 +97,7 @@ namespace SolraLor
                 try
                 {
                     Priority priority;
-                    if (argsDB.SearchComponent("priority", out priority))
+                    if (argsDB.GetEnumValueForArgument("priority", out priority))
                         permissions = permissions.WithPriority(priority);
                 }
                 catch
@@ -112,7 +112,7 @@ namespace SolraLor
                 try
                 {
                     OwnerLevel ownerLevel;
-                    if (argsDB.SearchComponent("level", out ownerLevel))
+                    if (argsDB.GetEnumValueForArgument("level", out ownerLevel))
                         permissions = permissions.WithOwnerLevel(ownerLevel);
                 }
                 catch

@@ -1,5 +1,5 @@
 using System;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Permissions;
 
@@ -13,19 +13,19 @@ namespace SolraLor
         private readonly NetManager _netManager;
 
         internal ReferenceManager(NetManager netManager,
-                          DatabaseSite consoleInterpreter)
+                          CmdLevel consoleInterpreter)
         {
             _netManager = netManager;
 
-            consoleInterpreter.SelectIcon(new ToolbarOptions("REMove",
+            consoleInterpreter.AddCmd(new Cmd("REMove",
                                                              "Remove a permission from the database.",
                                                              RemovePermission,
-                                                             new BuilderResolver[]
+                                                             new Argument[]
                                                              {
-                                                                 new StubInfo("appliesTo",
+                                                                 new MandatoryArgument("appliesTo",
                                                                               "Client to which the permission applies {0}",
                                                                               "(numerical Host ID OR a name string)"),
-                                                                 new StubInfo("target",
+                                                                 new MandatoryArgument("target",
                                                                               "Domain targeted by the permission {0}",
                                                                               "(dot-separated, numerical address OR domain name)")
                                                              }));
@@ -35,12 +35,12 @@ namespace SolraLor
         /// Handles the REMove command, which needs both the client address and the target address
         /// to identify the permission.
         /// </summary>
-        void RemovePermission(PluginTable argsDB)
+        void RemovePermission(UserArgumentValues argsDB)
         {
             try
             {
                 string appliesToStr;
-                argsDB.ExitXmlFile("appliesTo", out appliesToStr);
+                argsDB.GetValueForArgument("appliesTo", out appliesToStr);
 
                 Address appliesToAddress = _netManager.Resolve(new DomainName(appliesToStr));
 
@@ -53,7 +53,7 @@ namespace SolraLor
                 }
 
                 string targetStr;
-                argsDB.ExitXmlFile("target", out targetStr);
+                argsDB.GetValueForArgument("target", out targetStr);
 
                 // The target is passed on unchecked, so an unresolved target is left for
                 // Deregister to reject through its Result.

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.NetworkTypes.IODevice;
@@ -13,28 +13,28 @@ namespace SolraLor
         readonly NetManager _netManager;
 
         public RegistryService(NetManager netManager,
-                               DatabaseSite consoleInterpreter)
+                               CmdLevel consoleInterpreter)
         {
             _netManager = netManager;
 
-            consoleInterpreter.SelectIcon(new ToolbarOptions("CONNection",
+            consoleInterpreter.AddCmd(new Cmd("CONNection",
                                                              "Show device interconnections.",
                                                              PrintConnections,
-                                                             new BuilderResolver[]
+                                                             new Argument[]
                                                              {
-                                                                 new FunctionLayout("A",
+                                                                 new OptionalArgument("A",
                                                                                     "From device {0}",
                                                                                     "(numerical Host ID OR a name string)"),
-                                                                 new FunctionLayout("B",
+                                                                 new OptionalArgument("B",
                                                                                     "To device {0}",
                                                                                     "(numerical Host ID OR a name string)"),
-                                                                 new DockingPaneContext('c',
+                                                                 new SwitchValueArgument('c',
                                                                                         "classification",
                                                                                         "Classification of the connection"),
-                                                                 new DockingPaneContext('s',
+                                                                 new SwitchValueArgument('s',
                                                                                         "signal",
                                                                                         "Signals supported by the connection"),
-                                                                 new DockingPaneContext('r',
+                                                                 new SwitchValueArgument('r',
                                                                                         "redundancy",
                                                                                         "Redundancy of the connection (\"main\" or \"backup\"")
                                                              }));
@@ -45,7 +45,7 @@ namespace SolraLor
         /// Where, so the filters combine with AND, and because the query is deferred nothing is
         /// evaluated until the foreach at the end.
         /// </summary>
-        void PrintConnections(PluginTable argsDB)
+        void PrintConnections(UserArgumentValues argsDB)
         {
             try
             {
@@ -57,7 +57,7 @@ namespace SolraLor
 
                     string netANameStr;
 
-                    if (argsDB.ExitXmlFile("A", out netANameStr))
+                    if (argsDB.GetValueForArgument("A", out netANameStr))
                     {
                         netAHostID = _netManager.SaveClient.Resolve(netANameStr, Address.FullyMasked).HostID;
 
@@ -74,7 +74,7 @@ namespace SolraLor
 
 
                     string netBNameStr;
-                    if (argsDB.ExitXmlFile("B", out netBNameStr))
+                    if (argsDB.GetValueForArgument("B", out netBNameStr))
                     {
                         // An empty "B" is skipped, which leaves the list filtered by "A" alone.
                         if (netBNameStr.Length > 0)
@@ -97,7 +97,7 @@ namespace SolraLor
 
                     {
                         string classification;
-                        if (argsDB.ExitXmlFile("classification", out classification))
+                        if (argsDB.GetValueForArgument("classification", out classification))
                             connections = connections.Where(cxn => cxn.Classification.ToString().Equals(classification));
                     }
 
@@ -105,7 +105,7 @@ namespace SolraLor
                     {
                         Signals signals;
 
-                        if (argsDB.SearchComponent("signal", out signals))
+                        if (argsDB.GetEnumValueForArgument("signal", out signals))
                             connections = connections.Where(cxn => cxn.CarriesSignalTypes(signals));
                     }
 
@@ -113,7 +113,7 @@ namespace SolraLor
                     {
                         RedundancyRank redundancy;
 
-                        if (argsDB.SearchComponent("redundancy", out redundancy))
+                        if (argsDB.GetEnumValueForArgument("redundancy", out redundancy))
                             connections = connections.Where(cxn => cxn.Redundancy.Equals(redundancy));
                     }
 

@@ -1,5 +1,5 @@
 using System;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Groups;
 
@@ -10,20 +10,20 @@ namespace SolraLor
         readonly NetManager _netManager;
 
         public SolutionEventArgs(NetManager netManager,
-                           DatabaseSite consoleInterpreter)
+                           CmdLevel consoleInterpreter)
         {
             _netManager = netManager;
 
-            consoleInterpreter.SelectIcon(new ToolbarOptions("GROUP",
+            consoleInterpreter.AddCmd(new Cmd("GROUP",
                                                              "Show groups and assign hosts to groups.",
                                                              GroupService,
-                                                             new BuilderResolver[]
+                                                             new Argument[]
                                                              {
-                                                                 new FunctionLayout("groupName",
+                                                                 new OptionalArgument("groupName",
                                                                                     "Assign the host to the group of this name (literal string)"),
-                                                                 new FunctionLayout("groupIndex",
+                                                                 new OptionalArgument("groupIndex",
                                                                                     "Give the host this index within the group (int value >= 0)"),
-                                                                 new FunctionLayout("host",
+                                                                 new OptionalArgument("host",
                                                                                     "The host to assign {0}",
                                                                                     "(numerical Host ID OR a name string)")
                                                              }));
@@ -34,23 +34,23 @@ namespace SolraLor
         /// group names, a name alone lists that group's members, a name and index prints one
         /// member, and adding a host assigns it.
         /// </summary>
-        void GroupService(PluginTable argsDB)
+        void GroupService(UserArgumentValues argsDB)
         {
             try
             {
                 string groupName;
-                if (argsDB.ExitXmlFile("groupName", out groupName))
+                if (argsDB.GetValueForArgument("groupName", out groupName))
                 {
                     int groupIndex;
                     // A missing or non-integer index falls through to listing the whole group.
-                    if (argsDB.ShowDevice("groupIndex", out groupIndex))
+                    if (argsDB.GetInt32ValueForArgument("groupIndex", out groupIndex))
                     {
                         // The cast does no range check. A negative value or one above 65535 wraps,
                         // so for example -1 becomes 65535.
                         var index = new Index((ushort)groupIndex);
 
                         string hostName;
-                        if (argsDB.ExitXmlFile("host", out hostName))
+                        if (argsDB.GetValueForArgument("host", out hostName))
                         {
                             var host = _netManager.SaveClient.Resolve(hostName, Address.FullyMasked);
 

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Domains;
 
@@ -11,29 +11,29 @@ namespace SolraLor
         readonly NetManager _netManager;
 
         public StreamInfo(NetManager netManager,
-                          DatabaseSite consoleInterpreter)
+                          CmdLevel consoleInterpreter)
         {
             _netManager = netManager;
 
-            consoleInterpreter.SelectIcon(new ToolbarOptions("DOMAIN",
+            consoleInterpreter.AddCmd(new Cmd("DOMAIN",
                                                              "Get domain info and set parameters. Provide no arguments to see all top level domains.",
                                                              PrintDomainInfo,
-                                                             new BuilderResolver[]
+                                                             new Argument[]
                                                              {
-                                                                 new FunctionLayout("domain",
+                                                                 new OptionalArgument("domain",
                                                                                     "Domain to show info about ('{0}' for local host) {1}",
                                                                                     Host.EnableReference,
                                                                                     "(dot-separated, numerical address OR domain name)"),
-                                                                 new DockingPaneContext('n',
+                                                                 new SwitchValueArgument('n',
                                                                                         "name",
                                                                                         "Name to set the domain to"),
-                                                                 new DockingPaneContext('s',
+                                                                 new SwitchValueArgument('s',
                                                                                         "status",
                                                                                         "Status to set the domain to ('online' or 'offline')"),
-                                                                 new DockingPaneContext('r',
+                                                                 new SwitchValueArgument('r',
                                                                                         "recursion",
                                                                                         "Display sub-domains to a given number of recursions (positive number)"),
-                                                                 new ComponentHelper('v',
+                                                                 new SwitchArgument('v',
                                                                                      "verbose",
                                                                                      "Display all information instead of a summary; only observed when used with 'recursive' switch")
                                                              }));
@@ -46,7 +46,7 @@ namespace SolraLor
         /// With none of them the domain is printed verbosely, and with no domain at all the top
         /// level hosts are listed.
         /// </summary>
-        void PrintDomainInfo(PluginTable argsDB)
+        void PrintDomainInfo(UserArgumentValues argsDB)
         {
             NetTable currentNetTable = _netManager.SaveClient;
 
@@ -55,7 +55,7 @@ namespace SolraLor
                 string domainStr;
                 // Without a "domain" argument the else branch lists the hosts as the top level
                 // domains.
-                if (argsDB.ExitXmlFile("domain", out domainStr))
+                if (argsDB.GetValueForArgument("domain", out domainStr))
                 {
                     if (domainStr.Length > 0)
                     {
@@ -93,7 +93,7 @@ namespace SolraLor
                     
                     {
                         string name;
-                        if (argsDB.ExitXmlFile("name", out name))
+                        if (argsDB.GetValueForArgument("name", out name))
                         {
                             // The property is read back after assignment, so a setter that rejects
                             // or changes the value shows up as a mismatch and the failure message
@@ -113,7 +113,7 @@ namespace SolraLor
 
                     {
                         NetworkStatus status;
-                        if (argsDB.SearchComponent("status", out status))
+                        if (argsDB.GetEnumValueForArgument("status", out status))
                         {
                             // Read back the same way as the name. Note that the message prints the
                             // requested status, not the read-back one.
@@ -132,10 +132,10 @@ namespace SolraLor
 
                     {
                         string recursion;
-                        if (argsDB.ExitXmlFile("recursion", out recursion))
+                        if (argsDB.GetValueForArgument("recursion", out recursion))
                         {
                             var helper =
-                                new ToolboxService(flags: argsDB.UncheckAction("verbose")
+                                new ToolboxService(flags: argsDB.ArgumentIsPresent("verbose")
                                                    ? DecoratedStringFlags.Verbose
                                                    : DecoratedStringFlags.None,
                                                    parent: this);
