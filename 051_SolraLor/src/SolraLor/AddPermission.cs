@@ -1,7 +1,7 @@
 using System;
 
 using PRIRORA.SolraLor.Permissions;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -13,28 +13,28 @@ namespace SolraLor
     {
         readonly PRIRORA.SolraLor.NetManager _netManager;
 
-        internal AddPermission(PRIRORA.SolraLor.NetManager netManager, AddinType plugin)
+        internal AddPermission(PRIRORA.SolraLor.NetManager netManager, CmdLevel plugin)
         {
             _netManager = netManager;
 
-            // The last argument is a PartitionLayout, not a MenuItemResolver, and Execute falls
+            // The last argument is an OptionalArgument, not a MandatoryArgument, and Execute falls
             // back to Listener when "control" is absent.
-            var command = new Symbol("ADD", "Add a permission to the database.", Execute,
-                                      new MenuItemResolver("appliesTo", "Domain to which the permission applies {0}", "(numerical Host ID OR a name string)"),
-                                      new MenuItemResolver("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"),
-                                      new MenuItemResolver("priority", "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
-                                      new MenuItemResolver("level", "Level of ownership of the client ('guest' or 'owner')"),
-                                      new PartitionLayout("control", "Level of control that client has ('listener' or 'controller'"));
+            var command = new Cmd("ADD", "Add a permission to the database.", Execute,
+                                      new MandatoryArgument("appliesTo", "Domain to which the permission applies {0}", "(numerical Host ID OR a name string)"),
+                                      new MandatoryArgument("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"),
+                                      new MandatoryArgument("priority", "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
+                                      new MandatoryArgument("level", "Level of ownership of the client ('guest' or 'owner')"),
+                                      new OptionalArgument("control", "Level of control that client has ('listener' or 'controller'"));
 
-            plugin.ToggleConnection(command);
+            plugin.AddCmd(command);
         }
 
-        private void Execute(StreamStream args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
                 string appliesTo;
-                args.DisconnectServer("appliesTo", out appliesTo);
+                args.GetValueForArgument("appliesTo", out appliesTo);
                 // Resolve signals failure with a fully masked address rather than by throwing, so
                 // each result is checked before use.
                 var clientAddress = _netManager.Resolve(new PRIRORA.SolraLor.DomainName(appliesTo));
@@ -46,7 +46,7 @@ namespace SolraLor
                 }
 
                 string targetString;
-                args.DisconnectServer("target", out targetString);
+                args.GetValueForArgument("target", out targetString);
                 var target = _netManager.Resolve(new PRIRORA.SolraLor.DomainName(targetString));
 
                 if (target.IsFullyMasked)
@@ -59,7 +59,7 @@ namespace SolraLor
 
                 // Priority and ownership level must parse; any failure aborts before anything is
                 // registered.
-                if (!args.AttachContext("priority", out priority))
+                if (!args.GetEnumValueForArgument("priority", out priority))
                 {
                     Console.WriteLine("Invalid priority");
                     return;
@@ -67,7 +67,7 @@ namespace SolraLor
 
                 OwnerLevel ownerLevel;
 
-                if (!args.AttachContext("level", out ownerLevel))
+                if (!args.GetEnumValueForArgument("level", out ownerLevel))
                 {
                     Console.WriteLine("Invalid ownership level");
                     return;
@@ -75,7 +75,7 @@ namespace SolraLor
 
                 ControlLevel controlLevel;
 
-                if (!args.AttachContext("control", out controlLevel))
+                if (!args.GetEnumValueForArgument("control", out controlLevel))
                     controlLevel = ControlLevel.Listener;
 
                 var permission = new Permission(clientAddress, target, ownerLevel, priority, controlLevel);

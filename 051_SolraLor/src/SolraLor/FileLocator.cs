@@ -1,7 +1,7 @@
 using System;
 
 using PRIRORA.SolraLor;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -12,28 +12,28 @@ namespace SolraLor
     {
         readonly PRIRORA.SolraLor.NetManager _netManager;
 
-        public FileLocator(PRIRORA.SolraLor.NetManager netManager, AddinType plugin)
+        public FileLocator(PRIRORA.SolraLor.NetManager netManager, CmdLevel plugin)
         {
             _netManager = netManager;
 
-            var command = new Symbol("FILE", "Read or write configuration from/to file.", Execute,
-                                       new MenuItemResolver("action", "Either 'r' for read or 'w' for write"),
-                                       new MenuItemResolver("filepath", "Path of xml file to read from or write to."));
+            var command = new Cmd("FILE", "Read or write configuration from/to file.", Execute,
+                                       new MandatoryArgument("action", "Either 'r' for read or 'w' for write"),
+                                       new MandatoryArgument("filepath", "Path of xml file to read from or write to."));
 
-            plugin.ToggleConnection(command);
+            plugin.AddCmd(command);
         }
 
-        private void Execute(StreamStream args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
                 string filepath;
 
                 // Without a filepath nothing happens and nothing is printed.
-                if (args.DisconnectServer("filepath", out filepath))
+                if (args.GetValueForArgument("filepath", out filepath))
                 {
                     string arg;
-                    args.DisconnectServer("action", out arg);
+                    args.GetValueForArgument("action", out arg);
 
                     // Only the exact lowercase "r" or "w" is accepted; anything else, including
                     // "R", falls to default.

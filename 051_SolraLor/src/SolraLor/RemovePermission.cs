@@ -1,7 +1,7 @@
 using System;
 
 using PRIRORA.SolraLor.Permissions;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -12,23 +12,23 @@ namespace SolraLor
     {
         readonly PRIRORA.SolraLor.NetManager _netManager;
 
-        internal RemovePermission(PRIRORA.SolraLor.NetManager netManager, AddinType plugin)
+        internal RemovePermission(PRIRORA.SolraLor.NetManager netManager, CmdLevel plugin)
         {
             _netManager = netManager;
 
-            var command = new Symbol("REMove", "Remove a permission from the database.", Execute,
-                                      new MenuItemResolver("appliesTo", "Client to which the permission applies {0}", "(numerical Host ID OR a name string)"),
-                                      new MenuItemResolver("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"));
+            var command = new Cmd("REMove", "Remove a permission from the database.", Execute,
+                                      new MandatoryArgument("appliesTo", "Client to which the permission applies {0}", "(numerical Host ID OR a name string)"),
+                                      new MandatoryArgument("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"));
 
-            plugin.ToggleConnection(command);
+            plugin.AddCmd(command);
         }
 
-        private void Execute(StreamStream args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
                 string appliesTo;
-                args.DisconnectServer("appliesTo", out appliesTo);
+                args.GetValueForArgument("appliesTo", out appliesTo);
                 // Only the client is checked for failure; a target that fails to resolve is still
                 // passed to Deregister.
                 var clientAddress = _netManager.Resolve(new PRIRORA.SolraLor.DomainName(appliesTo));
@@ -40,7 +40,7 @@ namespace SolraLor
                 }
 
                 string targetString;
-                args.DisconnectServer("target", out targetString);
+                args.GetValueForArgument("target", out targetString);
                 var target = _netManager.Resolve(new PRIRORA.SolraLor.DomainName(targetString));
 
                 // A failed removal is reported through the returned Result, not an exception.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.NetworkTypes;
@@ -17,21 +17,21 @@ namespace SolraLor
     {
         readonly PRIRORA.SolraLor.NetManager _netManager;
 
-        public ShowConnections(PRIRORA.SolraLor.NetManager netManager, AddinType plugin)
+        public ShowConnections(PRIRORA.SolraLor.NetManager netManager, CmdLevel plugin)
         {
             _netManager = netManager;
 
-            var command = new Symbol("CONNection", "Show device interconnections.", Execute,
-                                      new PartitionLayout("A", "From device {0}", "(numerical Host ID OR a name string)"),
-                                      new PartitionLayout("B", "To device {0}","(numerical Host ID OR a name string)"),
-                                      new StubContext('c', "classification", "Classification of the connection"),
-                                      new StubContext('s', "signal", "Signals supported by the connection"),
-                                      new StubContext('r', "redundancy", "Redundancy of the connection (\"main\" or \"backup\""));
+            var command = new Cmd("CONNection", "Show device interconnections.", Execute,
+                                      new OptionalArgument("A", "From device {0}", "(numerical Host ID OR a name string)"),
+                                      new OptionalArgument("B", "To device {0}","(numerical Host ID OR a name string)"),
+                                      new SwitchValueArgument('c', "classification", "Classification of the connection"),
+                                      new SwitchValueArgument('s', "signal", "Signals supported by the connection"),
+                                      new SwitchValueArgument('r', "redundancy", "Redundancy of the connection (\"main\" or \"backup\""));
 
-            plugin.ToggleConnection(command);
+            plugin.AddCmd(command);
         }
 
-        void Execute(StreamStream stuff)
+        void Execute(UserArgumentValues stuff)
         {
             try
             {
@@ -43,7 +43,7 @@ namespace SolraLor
                 // Prepare filters
                 string argA;
 
-                if (stuff.DisconnectServer("A", out argA))
+                if (stuff.GetValueForArgument("A", out argA))
                 {
                     // Failure is detected by comparing with HostID.Default, so a host that
                     // resolves to the default ID cannot be used as A.
@@ -64,7 +64,7 @@ namespace SolraLor
 
                 // Unlike A, an empty B is ignored, and a B that fails to resolve or equals A adds
                 // no filter and prints no error.
-                if (stuff.DisconnectServer("B", out argB) && argB.Length > 0)
+                if (stuff.GetValueForArgument("B", out argB) && argB.Length > 0)
                 {
                     var hostB = _netManager.DisconnectDisk.Resolve(argB, PRIRORA.SolraLor.Address.FullyMasked).HostID;
 
@@ -73,15 +73,15 @@ namespace SolraLor
                 }
 
                 string classification;
-                if (stuff.DisconnectServer("classification", out classification))
+                if (stuff.GetValueForArgument("classification", out classification))
                     connections = connections.Where(c => c.Classification.ToString().Equals(classification));
 
                 Signals signal;
-                if (stuff.AttachContext("signal", out signal))
+                if (stuff.GetEnumValueForArgument("signal", out signal))
                     connections = connections.Where(c => c.CarriesSignalTypes(signal));
 
                 IODevice.RedundancyRank redundancy;
-                if (stuff.AttachContext("redundancy", out redundancy))
+                if (stuff.GetEnumValueForArgument("redundancy", out redundancy))
                     connections = connections.Where(c => c.Redundancy.Equals(redundancy));
 
                 foreach (var connection in connections)

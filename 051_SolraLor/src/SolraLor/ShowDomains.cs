@@ -3,7 +3,7 @@ using System.Linq;
 
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Domains;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {    
@@ -15,28 +15,28 @@ namespace SolraLor
     {
         readonly PRIRORA.SolraLor.NetManager _netManager;
 
-        public ShowDomains(PRIRORA.SolraLor.NetManager netManager, AddinType plugin)
+        public ShowDomains(PRIRORA.SolraLor.NetManager netManager, CmdLevel plugin)
         {
             _netManager = netManager;
 
-            var command = new Symbol("DOMAIN", "Get domain info and set parameters. Provide no arguments to see all top level domains.", Execute,
-                                      new PartitionLayout("domain", "Domain to show info about ('{0}' for local host) {1}", PRIRORA.SolraLor.Domains.Host.IncreasePartition, "(dot-separated, numerical address OR domain name)"),
-                                      new StubContext('n', "name", "Name to set the domain to"),
-                                      new StubContext('s', "status", "Status to set the domain to ('online' or 'offline')"),
-                                      new StubContext('r', "recursion", "Display sub-domains to a given number of recursions (positive number)"),
-                                      new OutlineEditor('v', "verbose", "Display all information instead of a summary; only observed when used with 'recursive' switch"));
+            var command = new Cmd("DOMAIN", "Get domain info and set parameters. Provide no arguments to see all top level domains.", Execute,
+                                      new OptionalArgument("domain", "Domain to show info about ('{0}' for local host) {1}", PRIRORA.SolraLor.Domains.Host.IncreasePartition, "(dot-separated, numerical address OR domain name)"),
+                                      new SwitchValueArgument('n', "name", "Name to set the domain to"),
+                                      new SwitchValueArgument('s', "status", "Status to set the domain to ('online' or 'offline')"),
+                                      new SwitchValueArgument('r', "recursion", "Display sub-domains to a given number of recursions (positive number)"),
+                                      new SwitchArgument('v', "verbose", "Display all information instead of a summary; only observed when used with 'recursive' switch"));
 
-            plugin.ToggleConnection(command);
+            plugin.AddCmd(command);
         }
 
-        void Execute(StreamStream stuff)
+        void Execute(UserArgumentValues stuff)
         {
             var table = _netManager.DisconnectDisk;
    
             try
             {
                 string arg;
-                if (stuff.DisconnectServer("domain", out arg))
+                if (stuff.GetValueForArgument("domain", out arg))
                 {
                     Address address;
 
@@ -69,7 +69,7 @@ namespace SolraLor
 
                     // Name, status and recursion are exclusive in that order; the first one given
                     // wins and the rest are ignored.
-                    if (stuff.DisconnectServer("name", out argName))
+                    if (stuff.GetValueForArgument("name", out argName))
                     {
                         // The string parameter was given -> set it
                         var namesake = domain.Name = argName;
@@ -80,7 +80,7 @@ namespace SolraLor
                     // check for status
                     NetworkStatus status;
 
-                    if (stuff.AttachContext("status", out status))
+                    if (stuff.GetEnumValueForArgument("status", out status))
                     {
                         // Set domain status
                         var result = domain.NetStatus = status;
@@ -91,7 +91,7 @@ namespace SolraLor
                     // check for recursion
                     string rec;
 
-                    if (stuff.DisconnectServer("recursion", out rec))
+                    if (stuff.GetValueForArgument("recursion", out rec))
                     {
                         // uint.Parse throws on negative or non-numeric input; the outer catch
                         // prints the message.
@@ -99,7 +99,7 @@ namespace SolraLor
 
                         // The verbose switch only matters here; the single-domain and top-level
                         // views are always verbose.
-                        var flags = stuff.AttachAssistant("verbose") ? 
+                        var flags = stuff.ArgumentIsPresent("verbose") ? 
                                     DecoratedStringFlags.Verbose : 
                                     DecoratedStringFlags.None;
 

@@ -2,7 +2,7 @@ using System;
 
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Groups;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -14,31 +14,31 @@ namespace SolraLor
     {
         readonly PRIRORA.SolraLor.NetManager _netManager;
 
-        public ShowGroups(PRIRORA.SolraLor.NetManager netManager, AddinType plugin)
+        public ShowGroups(PRIRORA.SolraLor.NetManager netManager, CmdLevel plugin)
         {
             _netManager = netManager;
 
-            var command = new Symbol("GROUP", "Show groups and assign hosts to groups.", Execute,
-                                      new PartitionLayout("groupName", "Assign the host to the group of this name (literal string)"),
-                                      new PartitionLayout("groupIndex", "Give the host this index within the group (int value >= 0)"),
-                                      new PartitionLayout("host", "The host to assign {0}", "(numerical Host ID OR a name string)"));
+            var command = new Cmd("GROUP", "Show groups and assign hosts to groups.", Execute,
+                                      new OptionalArgument("groupName", "Assign the host to the group of this name (literal string)"),
+                                      new OptionalArgument("groupIndex", "Give the host this index within the group (int value >= 0)"),
+                                      new OptionalArgument("host", "The host to assign {0}", "(numerical Host ID OR a name string)"));
 
-            plugin.ToggleConnection(command);
+            plugin.AddCmd(command);
         }
 
-        void Execute(StreamStream stuff)
+        void Execute(UserArgumentValues stuff)
         {
             try
             {
                 string groupName;
 
-                if (stuff.DisconnectServer("groupName", out groupName))
+                if (stuff.GetValueForArgument("groupName", out groupName))
                 {
                     int groupIndex;
 
                     // A groupIndex that does not parse behaves as if absent and lists the whole
                     // group.
-                    if (stuff.DisableNode("groupIndex", out groupIndex))
+                    if (stuff.GetInt32ValueForArgument("groupIndex", out groupIndex))
                     {
                         // The cast to ushort does not check range; -1 becomes 65535 and 70000
                         // becomes 4464.
@@ -46,7 +46,7 @@ namespace SolraLor
 
                         string hostName;
 
-                        if (stuff.DisconnectServer("host", out hostName))
+                        if (stuff.GetValueForArgument("host", out hostName))
                         {
                             var address = _netManager.DisconnectDisk.Resolve(hostName, Address.FullyMasked);
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Permissions;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -15,27 +15,27 @@ namespace SolraLor
     {
         readonly PRIRORA.SolraLor.NetManager _netManager;
 
-        internal ShowPermissions(PRIRORA.SolraLor.NetManager netManager, AddinType plugin)
+        internal ShowPermissions(PRIRORA.SolraLor.NetManager netManager, CmdLevel plugin)
         {
             _netManager = netManager;
 
-            var command = new Symbol("SHOW", "Show permssions.", Execute,
-                                      new StubContext('c', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
-                                      new StubContext('d', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
-                                      new StubContext('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
-                                      new StubContext('l', "level", "Level of ownership of the client (Guest or Owner)"));
+            var command = new Cmd("SHOW", "Show permssions.", Execute,
+                                      new SwitchValueArgument('c', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
+                                      new SwitchValueArgument('d', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
+                                      new SwitchValueArgument('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
+                                      new SwitchValueArgument('l', "level", "Level of ownership of the client (Guest or Owner)"));
 
-            plugin.ToggleConnection(command);
+            plugin.AddCmd(command);
         }
 
-        private void Execute(StreamStream args)
+        private void Execute(UserArgumentValues args)
         {
             // Filters compose on this sequence and run only when the final foreach enumerates it.
             IEnumerable<Permission> permissions = _netManager.Permissions;
 
             string appliesTo;
 
-            if (args.DisconnectServer("appliesTo", out appliesTo))
+            if (args.GetValueForArgument("appliesTo", out appliesTo))
             {
                 // The client is resolved through the table with a fully masked fallback, so
                 // failure is a masked address, not an exception.
@@ -52,7 +52,7 @@ namespace SolraLor
 
             string targetString;
 
-            if (args.DisconnectServer("target", out targetString))
+            if (args.GetValueForArgument("target", out targetString))
             {
                 try
                 {
@@ -74,7 +74,7 @@ namespace SolraLor
 
                 // An absent or unparsable priority skips the filter; the catch only handles
                 // exceptions thrown while parsing or filtering.
-                if (args.AttachContext("priority", out priority))
+                if (args.GetEnumValueForArgument("priority", out priority))
                     permissions = permissions.WithPriority(priority);
             }
             catch
@@ -87,7 +87,7 @@ namespace SolraLor
             {
                 OwnerLevel ownerLevel;
 
-                if (args.AttachContext("level", out ownerLevel))
+                if (args.GetEnumValueForArgument("level", out ownerLevel))
                     permissions = permissions.WithOwnerLevel(ownerLevel);
             }
             catch
