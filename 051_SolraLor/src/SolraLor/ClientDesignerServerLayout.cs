@@ -22,28 +22,28 @@ namespace SolraLor
             this.permissions = permissions;
         }
 
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new CmdInterp.TreeNodeSerializer(
+                return new PRIRORA.CmdInterp.Cmd(
                     "ADD", "Add a permission to the database.",
                     AddPermission,
-                    new CmdInterp.TextFileManager("appliesTo", "Domain to which the permission applies {0}", "(numerical Host ID OR a name string)"),
-                    new CmdInterp.TextFileManager("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"),
-                    new CmdInterp.TextFileManager("priority", "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
-                    new CmdInterp.TextFileManager("level", "Level of ownership of the client ('guest' or 'owner')"),
-                    new CmdInterp.XmlFileStream("control", "Level of control that client has ('listener' or 'controller'")
+                    new PRIRORA.CmdInterp.MandatoryArgument("appliesTo", "Domain to which the permission applies {0}", "(numerical Host ID OR a name string)"),
+                    new PRIRORA.CmdInterp.MandatoryArgument("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"),
+                    new PRIRORA.CmdInterp.MandatoryArgument("priority", "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
+                    new PRIRORA.CmdInterp.MandatoryArgument("level", "Level of ownership of the client ('guest' or 'owner')"),
+                    new PRIRORA.CmdInterp.OptionalArgument("control", "Level of control that client has ('listener' or 'controller'")
                 );
             }
         }
 
-        void AddPermission(CmdInterp.DriveInfo args)
+        void AddPermission(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             try
             {
                 string appliesTo;
-                args.UncheckMethod("appliesTo", out appliesTo);
+                args.GetValueForArgument("appliesTo", out appliesTo);
                 var clientAddress = this.domains.Resolve(new PRIRORA.SolraLor.DomainName(appliesTo));
                 // A fully masked address is how a failed resolution shows up here; nothing is
                 // registered in that case.
@@ -54,7 +54,7 @@ namespace SolraLor
                 }
 
                 string target;
-                args.UncheckMethod("target", out target);
+                args.GetValueForArgument("target", out target);
                 var targetAddress = this.domains.Resolve(new PRIRORA.SolraLor.DomainName(target));
                 if (targetAddress.IsFullyMasked)
                 {
@@ -65,14 +65,14 @@ namespace SolraLor
                 Priority priority;
                 // Priority and level are mandatory; a missing or unparsable value aborts the
                 // command.
-                if (!args.GenerateDockingPane("priority", out priority))
+                if (!args.GetEnumValueForArgument("priority", out priority))
                 {
                     Console.WriteLine("Invalid priority");
                     return;
                 }
 
                 OwnerLevel ownerLevel;
-                if (!args.GenerateDockingPane("level", out ownerLevel))
+                if (!args.GetEnumValueForArgument("level", out ownerLevel))
                 {
                     Console.WriteLine("Invalid ownership level");
                     return;
@@ -80,7 +80,7 @@ namespace SolraLor
 
                 ControlLevel controlLevel;
                 // Control is optional and falls back to Listener when absent or invalid.
-                if (!args.GenerateDockingPane("control", out controlLevel))
+                if (!args.GetEnumValueForArgument("control", out controlLevel))
                     controlLevel = ControlLevel.Listener;
 
                 var permission = new Permission(clientAddress, targetAddress, ownerLevel, priority, controlLevel);

@@ -10,7 +10,7 @@ using PRIRORA.SolraLor.Diagnostics;
 using PRIRORA.SolraLor.Diagnostics.Logicals;
 using PRIRORA.SolraLor.Groups;
 using PRIRORA.SolraLor.Logicals;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -65,43 +65,43 @@ namespace SolraLor
         /// <summary>
         /// Provides command support
         /// </summary>
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new TreeNodeSerializer("DOMAIN",
+                return new Cmd("DOMAIN",
                                 "Get domain info and set parameters. Provide no arguments to see all top level domains.",
                                 Execute,
-                                new XmlFileStream(DomainArg, "Domain to show info about ('{0}' for local host) {1}.", PRIRORA.SolraLor.Domains.Host.TestAssistant, DomainFormatHelpString),
-                                new PartitionScope('n', NameArg, "Name to set the domain to."),
-                                new PartitionScope('s', StatusArg, "Status to set the domain to ('online' or 'offline')."),
-                                new PartitionScope('r', RecursionArg, "Display sub-domains to a given number of recursions (positive number)."),
-                                new ProjectTable('v', VerboseArg, "Display all information instead of a summary; only observed when used with 'recursive' switch."),
-                                new ProjectTable('a', AliasesArg, "Display any aliases of the specified domain(s), or omit all other arguments to see a list of all aliases."));
+                                new OptionalArgument(DomainArg, "Domain to show info about ('{0}' for local host) {1}.", PRIRORA.SolraLor.Domains.Host.TestAssistant, DomainFormatHelpString),
+                                new SwitchValueArgument('n', NameArg, "Name to set the domain to."),
+                                new SwitchValueArgument('s', StatusArg, "Status to set the domain to ('online' or 'offline')."),
+                                new SwitchValueArgument('r', RecursionArg, "Display sub-domains to a given number of recursions (positive number)."),
+                                new SwitchArgument('v', VerboseArg, "Display all information instead of a summary; only observed when used with 'recursive' switch."),
+                                new SwitchArgument('a', AliasesArg, "Display any aliases of the specified domain(s), or omit all other arguments to see a list of all aliases."));
             }
         }
 
-        private void Execute(CmdInterp.DriveInfo args)
+        private void Execute(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             try
             {
                 string domainText;
                 // Order of precedence: a name change, then a status change, then info display.
                 // Only the first option present is applied.
-                if (args.UncheckMethod(DomainArg, out domainText))
+                if (args.GetValueForArgument(DomainArg, out domainText))
                 {
                     Domain domain = FindDomain(domainText);
                     if (domain == null) return;
 
                     string newName;
-                    if (args.UncheckMethod(NameArg, out newName))
+                    if (args.GetValueForArgument(NameArg, out newName))
                     {
                         SetName(domain, newName);
                         return;
                     }
 
                     NetworkStatus status;
-                    if (args.GenerateDockingPane<NetworkStatus>(StatusArg, out status))
+                    if (args.GetEnumValueForArgument<NetworkStatus>(StatusArg, out status))
                     {
                         SetStatus(domain, status);
                         return;
@@ -113,7 +113,7 @@ namespace SolraLor
                 {
                     // With no domain given, the aliases switch lists every alias, and otherwise
                     // the top-level domains are shown.
-                    if (args.QuoteReference(AliasesArg))
+                    if (args.ArgumentIsPresent(AliasesArg))
                         ShowAllAliases();
                     else
                         ShowTopLevelDomains();
@@ -216,12 +216,12 @@ namespace SolraLor
             Console.WriteLine(networkStatusValue == status ? "Set domain '{0}' status to {1}" : "Failed to set domain '{0}' status to {1}", domain, status);
         }
 
-        private void ShowDomainInfo(Domain domain, CmdInterp.DriveInfo args)
+        private void ShowDomainInfo(Domain domain, PRIRORA.CmdInterp.UserArgumentValues args)
         {
             Console.WriteLine();
 
             string levelValue;
-            if (!args.UncheckMethod(RecursionArg, out levelValue))
+            if (!args.GetValueForArgument(RecursionArg, out levelValue))
             {
                 Console.WriteLine(domain.ToDecoratedString(netManager, DecoratedStringFlags.Verbose));
             }
@@ -229,8 +229,8 @@ namespace SolraLor
             {
                 // The verbose and aliases switches take effect only together with recursion.
                 // Without recursion a single verbose summary is printed.
-                DecoratedStringFlags displayFlags = args.QuoteReference(VerboseArg) ? DecoratedStringFlags.Verbose : default(DecoratedStringFlags);
-                bool showAliases = args.QuoteReference(AliasesArg);
+                DecoratedStringFlags displayFlags = args.ArgumentIsPresent(VerboseArg) ? DecoratedStringFlags.Verbose : default(DecoratedStringFlags);
+                bool showAliases = args.ArgumentIsPresent(AliasesArg);
                 // The recursion value is parsed as unsigned, so a negative or non-numeric value
                 // throws. The exception is reported by the catch in Execute.
                 Domain[] subDomains = netManager.GenerateDockingPane.SearchSolution.NestedWithin(domain.Address, (int)uint.Parse(levelValue)).ToArray();
@@ -297,36 +297,36 @@ namespace SolraLor
         /// <summary>
         /// Provides command support
         /// </summary>
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new TreeNodeSerializer("GROUP",
+                return new Cmd("GROUP",
                                 "Show groups and assign hosts to groups.",
                                 Execute,
-                                new XmlFileStream("groupName", "Assign the host to the group of this name (literal string)"),
-                                new XmlFileStream("groupIndex", "Give the host this index within the group (int value >= 0)"),
-                                new XmlFileStream("host", "The host to assign {0}", HostFormatHelpString));
+                                new OptionalArgument("groupName", "Assign the host to the group of this name (literal string)"),
+                                new OptionalArgument("groupIndex", "Give the host this index within the group (int value >= 0)"),
+                                new OptionalArgument("host", "The host to assign {0}", HostFormatHelpString));
             }
         }
 
-        private void Execute(CmdInterp.DriveInfo args)
+        private void Execute(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             try
             {
                 string groupNameValue;
                 // Without a group name, all group names are listed. With a name but no index, that
                 // group's members are listed.
-                if (args.UncheckMethod("groupName", out groupNameValue))
+                if (args.GetValueForArgument("groupName", out groupNameValue))
                 {
                     int groupIndexValue;
-                    if (args.ExitActivator("groupIndex", out groupIndexValue))
+                    if (args.GetInt32ValueForArgument("groupIndex", out groupIndexValue))
                     {
                         // Only the low 16 bits of the index are kept. A negative or larger value
                         // wraps instead of being rejected.
                         Index groupIndex = new Index((ushort)groupIndexValue);
                         string hostName;
-                        if (args.UncheckMethod("host", out hostName))
+                        if (args.GetValueForArgument("host", out hostName))
                         {
                             // FullyMasked is passed as the fallback, so a fully masked result
                             // means the host name did not resolve.
@@ -426,28 +426,28 @@ namespace SolraLor
         /// <summary>
         /// Provides command support
         /// </summary>
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new TreeNodeSerializer("BUILD",
+                return new Cmd("BUILD",
                                 "Builds a logical device as specified.",
                                 Execute,
-                                new TextFileManager(NameArg, "Name of the new logical device."),
-                                new TextFileManager(DomainNamesArg, "Full domain names of components to be added to the logical, in order and comma separated."));
+                                new MandatoryArgument(NameArg, "Name of the new logical device."),
+                                new MandatoryArgument(DomainNamesArg, "Full domain names of components to be added to the logical, in order and comma separated."));
             }
         }
 
-        private void Execute(CmdInterp.DriveInfo args)
+        private void Execute(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             try
             {
                 string deviceName;
-                if (!args.UncheckMethod(NameArg, out deviceName))
+                if (!args.GetValueForArgument(NameArg, out deviceName))
                     return;
 
                 string domainNamesValue;
-                if (!args.UncheckMethod(DomainNamesArg, out domainNamesValue))
+                if (!args.GetValueForArgument(DomainNamesArg, out domainNamesValue))
                     return;
 
                 // Only domains that implement ICarriesSignals are kept, and they are grouped by
@@ -508,14 +508,14 @@ namespace SolraLor
         /// <summary>
         /// Provides command support
         /// </summary>
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new TreeNodeSerializer("DESTROY",
+                return new Cmd("DESTROY",
                                 "Destroys a logical device identified by name",
                                 Execute,
-                                new TextFileManager(NameArg, "Name of the logical device to be destroyed."));
+                                new MandatoryArgument(NameArg, "Name of the logical device to be destroyed."));
             }
         }
 
@@ -523,10 +523,10 @@ namespace SolraLor
         /// Unlike the other commands, this Execute has no exception handler, so registry errors
         /// propagate to the caller.
         /// </summary>
-        private void Execute(CmdInterp.DriveInfo args)
+        private void Execute(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             string deviceName;
-            if (!args.UncheckMethod(NameArg, out deviceName))
+            if (!args.GetValueForArgument(NameArg, out deviceName))
                 return;
 			
 			// Matching is by exact, case-sensitive name, and the first match wins if names repeat.

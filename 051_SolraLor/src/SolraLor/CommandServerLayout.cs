@@ -25,31 +25,31 @@ namespace SolraLor
 
         private readonly GlobalTagsRegistry tagManager;
 
-        public override CmdInterp.MethodStream
+        public override PRIRORA.CmdInterp.CmdBase
           Cmd
         { get { return
-            new CmdInterp.TreeNodeSerializer(
+            new PRIRORA.CmdInterp.Cmd(
               "CREATE",
               "Creates a global tag.",
-              new CmdInterp.MethodAttribute(ExecuteMethod),
-              new CmdInterp.TextFileManager(tagNameCmdArgKey, "Name of the tag."),
-              new CmdInterp.ProjectTable('t', isTopLevelCmdArgKey, "Include to indicate that the tag should be top-level.")
+              new PRIRORA.CmdInterp.CmdArgsDelegate(ExecuteMethod),
+              new PRIRORA.CmdInterp.MandatoryArgument(tagNameCmdArgKey, "Name of the tag."),
+              new PRIRORA.CmdInterp.SwitchArgument('t', isTopLevelCmdArgKey, "Include to indicate that the tag should be top-level.")
             );
         } }
 
         private void // Create
-          ExecuteMethod(CmdInterp.DriveInfo input)
+          ExecuteMethod(PRIRORA.CmdInterp.UserArgumentValues input)
         {
             string tagName;
             // Without the name argument, the command ends silently.
-            if (!input.UncheckMethod(tagNameCmdArgKey, out tagName)) return;
+            if (!input.GetValueForArgument(tagNameCmdArgKey, out tagName)) return;
             // Only letters, digits and whitespace are accepted, for example "Core Net". An empty
             // name passes this check, because All is true for an empty sequence.
             if (!tagName.All(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c))) {
                 Console.WriteLine("{0} is not a valid tag name.", tagName);
                 return; }
             bool
-              isTopLevel = input.QuoteReference(isTopLevelCmdArgKey);
+              isTopLevel = input.ArgumentIsPresent(isTopLevelCmdArgKey);
             // A null result means the registry refused the tag, and the failure is reported.
             GlobalTag resultantTag = tagManager.RegisterTag(tagName, isTopLevel);
             if (resultantTag == null) {
@@ -69,7 +69,7 @@ namespace SolraLor
     using PRIRORA.SolraLor.Diagnostics.Tagging;
     using PRIRORA.SolraLor.Domains;
     using PRIRORA.SolraLor.Tagging;
-    using CmdInterp;
+    using PRIRORA.CmdInterp;
     using IoStyle = PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle;
 
     [Export(typeof(TaggingCommand))]
@@ -85,13 +85,13 @@ namespace SolraLor
 
         private readonly GlobalTagsRegistry tagManager;
 
-        public override MethodStream
+        public override CmdBase
           Cmd
         { get { return
-            new TreeNodeSerializer(
+            new Cmd(
               "LIST",
               "Lists global tags.",
-              new SymbolOptions(ExecuteMethod)
+              new CmdDelegate(ExecuteMethod)
             );
         } }
 
@@ -129,22 +129,22 @@ namespace SolraLor
 
         private readonly GlobalTagsRegistry tagManager;
 
-        public override MethodStream
+        public override CmdBase
           Cmd
         { get { return
-            new TreeNodeSerializer(
+            new Cmd(
               "DELETE",
               "Deletes a global tag.",
-              new MethodAttribute(ExecuteMethod),
-              new TextFileManager(tagNameCmdArgKey, "Name of the tag.")
+              new CmdArgsDelegate(ExecuteMethod),
+              new MandatoryArgument(tagNameCmdArgKey, "Name of the tag.")
             );
         } }
 
         private void // Remove
-          ExecuteMethod(DriveInfo input)
+          ExecuteMethod(UserArgumentValues input)
         {
             string tagName;
-            if (!input.UncheckMethod(tagNameCmdArgKey, out tagName)) return;
+            if (!input.GetValueForArgument(tagNameCmdArgKey, out tagName)) return;
             // Deletion accepts only letters and digits, with no whitespace. An empty name passes,
             // because All is true for an empty sequence.
             if (!tagName.All(char.IsLetterOrDigit)) {
@@ -187,24 +187,24 @@ namespace SolraLor
         private readonly GlobalTagsRegistry tagManager;
         private readonly DomainsManager domainMapper;
 
-        public override MethodStream
+        public override CmdBase
           Cmd
         { get { return
-            new TreeNodeSerializer(
+            new Cmd(
               "TAG",
               "Tags one or more domains.",
-              new MethodAttribute(ExecuteMethod),
-              new TextFileManager(tagNamesCmdArgKey, "Names of existing tags to be added to or removed from domains (comma separated)."),
-              new TextFileManager(domainNamesCmdArgKey, "Full domain names of domains to be tagged/untagged."),
-              new ProjectTable('r', doRemoveCmdArgKey, "Indicates that the tags should be removed from the domains rather than be added to them.")
+              new CmdArgsDelegate(ExecuteMethod),
+              new MandatoryArgument(tagNamesCmdArgKey, "Names of existing tags to be added to or removed from domains (comma separated)."),
+              new MandatoryArgument(domainNamesCmdArgKey, "Full domain names of domains to be tagged/untagged."),
+              new SwitchArgument('r', doRemoveCmdArgKey, "Indicates that the tags should be removed from the domains rather than be added to them.")
             );
         } }
 
         private void // Tag
-          ExecuteMethod(DriveInfo input)
+          ExecuteMethod(UserArgumentValues input)
         {
             string tagNamesValue;
-            if (!input.UncheckMethod(tagNamesCmdArgKey, out tagNamesValue)) return;
+            if (!input.GetValueForArgument(tagNamesCmdArgKey, out tagNamesValue)) return;
             // The list is split on commas and each part is trimmed, so "a, b" names the tags "a"
             // and "b". Each name is resolved through the registry before use.
             ITag[] tags =
@@ -217,7 +217,7 @@ namespace SolraLor
                 return; }
 
             string domainNamesValue;
-            if (!input.UncheckMethod(domainNamesCmdArgKey, out domainNamesValue)) return;
+            if (!input.GetValueForArgument(domainNamesCmdArgKey, out domainNamesValue)) return;
             // Duplicate domains are removed so that each domain is tagged once.
             Domain[] domain = CommandOptionsServerLayout.SearchPartition(domainNamesValue, domainMapper, default(IoStyle)).Distinct().ToArray();
 
@@ -227,7 +227,7 @@ namespace SolraLor
 
             string[] tagNames = tags.Select(toSerializeTags).ToArray();
 
-            bool doRemove = input.QuoteReference(doRemoveCmdArgKey);
+            bool doRemove = input.ArgumentIsPresent(doRemoveCmdArgKey);
             // Removal works by tag name, while adding passes the resolved tag objects. Both come
             // from the same set of known tags.
             Func<Domain, bool> doTag =

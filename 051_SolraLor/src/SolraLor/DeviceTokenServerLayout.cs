@@ -21,28 +21,28 @@ namespace SolraLor
             this.net = net;
         }
 
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new CmdInterp.TreeNodeSerializer(
+                return new PRIRORA.CmdInterp.Cmd(
                     "SHOW", "Show permissions.",
                     ShowPermissions,
-                    new CmdInterp.PartitionScope('a', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
-                    new CmdInterp.PartitionScope('t', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
-                    new CmdInterp.PartitionScope('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
-                    new CmdInterp.PartitionScope('l', "level", "Level of ownership of the client (Guest or Owner)")
+                    new PRIRORA.CmdInterp.SwitchValueArgument('a', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
+                    new PRIRORA.CmdInterp.SwitchValueArgument('t', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
+                    new PRIRORA.CmdInterp.SwitchValueArgument('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
+                    new PRIRORA.CmdInterp.SwitchValueArgument('l', "level", "Level of ownership of the client (Guest or Owner)")
             );
             }
         }
 
-        void ShowPermissions(CmdInterp.DriveInfo args)
+        void ShowPermissions(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             // Filters stack on this sequence, so supplying several arguments intersects them.
             IEnumerable<Permission> rules = this.net.Permissions.Permissions;
 
             string value;
-            if (args.UncheckMethod("appliesTo", out value))
+            if (args.GetValueForArgument("appliesTo", out value))
             {
                 // Lookup uses FullyMasked as the fallback, so a failed lookup is detected by the
                 // masked check.
@@ -56,7 +56,7 @@ namespace SolraLor
                 }
                 rules = rules.ApplyingTo(clientAddress);
             }
-            if (args.UncheckMethod("target", out value))
+            if (args.GetValueForArgument("target", out value))
             {
                 try
                 {
@@ -79,7 +79,7 @@ namespace SolraLor
             try
             {
                 Priority value2;
-                if (args.GenerateDockingPane("priority", out value2))
+                if (args.GetEnumValueForArgument("priority", out value2))
                     rules = rules.WithPriority(value2);
             }
             catch
@@ -90,7 +90,7 @@ namespace SolraLor
             try
             {
                 OwnerLevel value2;
-                if (args.GenerateDockingPane("level", out value2))
+                if (args.GetEnumValueForArgument("level", out value2))
                     rules = rules.WithOwnerLevel(value2);
             }
             catch

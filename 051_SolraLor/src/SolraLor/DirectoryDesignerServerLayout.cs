@@ -7,7 +7,7 @@ using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Diagnostics.Connections;
 using PRIRORA.NetworkTypes.Redundancy;
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -36,19 +36,19 @@ namespace SolraLor
         /// <summary>
         /// Command object to pass to command interpreter.
         /// </summary>
-        public override MethodStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
                 // Options "A" and "B" pick the two end devices; the classification, signal and
                 // redundancy options each narrow the listing further when given.
-                return new TreeNodeSerializer("STATic", "Show static connections between devices.",
+                return new Cmd("STATic", "Show static connections between devices.",
                     PrintStaticConnections,
-                    new XmlFileStream("A", "From device {0}", HostFormatHelpString),
-                    new XmlFileStream("B", "To device {0}", HostFormatHelpString),
-                    new PartitionScope('c', classificationArg, "Classification of the connection"),
-                    new PartitionScope('s', signalArg, "Signals supported by the connection"),
-                    new PartitionScope('r', redundancyArg, "Redundancy of the connection (\"main\" or \"backup\""));
+                    new OptionalArgument("A", "From device {0}", HostFormatHelpString),
+                    new OptionalArgument("B", "To device {0}", HostFormatHelpString),
+                    new SwitchValueArgument('c', classificationArg, "Classification of the connection"),
+                    new SwitchValueArgument('s', signalArg, "Signals supported by the connection"),
+                    new SwitchValueArgument('r', redundancyArg, "Redundancy of the connection (\"main\" or \"backup\""));
             }
         }
 
@@ -56,7 +56,7 @@ namespace SolraLor
         /// Shared handler for static connection print command action.
         /// </summary>
         /// <param name="args">Arguments to command</param>
-        private void PrintStaticConnections(DriveInfo args)
+        private void PrintStaticConnections(UserArgumentValues args)
         {
             try
             {
@@ -66,7 +66,7 @@ namespace SolraLor
 
                 var fromHostID = PRIRORA.SolraLor.HostID.Default;
                 string arg;
-                if (args.UncheckMethod("A", out arg))
+                if (args.GetValueForArgument("A", out arg))
                 {
                     // A name that resolves to no host yields the default HostID, which is the
                     // failure signal checked next.
@@ -83,7 +83,7 @@ namespace SolraLor
                 }
 
                 // An empty "B" value is ignored, so it adds no filter.
-                if (args.UncheckMethod("B", out arg) && arg.Length > 0)
+                if (args.GetValueForArgument("B", out arg) && arg.Length > 0)
                 {
                     var toHostID = netManager.GenerateDockingPane.FindIcon(arg, PRIRORA.SolraLor.Address.FullyMasked).HostID;
                     // An unresolved "to" device, or one equal to the "from" device, is skipped
@@ -92,19 +92,19 @@ namespace SolraLor
                         connectionCollection = connectionCollection.Where(connection => connection.NetID.TerminatesAtHost(toHostID));
                 }
 
-                if (args.UncheckMethod(classificationArg, out arg))
+                if (args.GetValueForArgument(classificationArg, out arg))
                 {
                     // Compared as text against the enum name, so the match is case sensitive and
                     // must spell the classification exactly.
                     connectionCollection = connectionCollection.Where(connection => connection.Classification.ToString().Equals(arg));
                 }
 
-                if (args.GenerateDockingPane<PRIRORA.SolraLor.Signals>(signalArg, out var supportedSignals))
+                if (args.GetEnumValueForArgument<PRIRORA.SolraLor.Signals>(signalArg, out var supportedSignals))
                 {
                     connectionCollection = connectionCollection.Where(connection => connection.CarriesSignalTypes(supportedSignals));
                 }
 
-                if (args.GenerateDockingPane<RedundancyRank>(redundancyArg, out var redundancy))
+                if (args.GetEnumValueForArgument<RedundancyRank>(redundancyArg, out var redundancy))
                 {
                     connectionCollection = connectionCollection.Where(connection => connection.Redundancy.Equals(redundancy));
                 }

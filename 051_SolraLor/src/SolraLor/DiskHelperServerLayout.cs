@@ -6,7 +6,7 @@ using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Diagnostics.Connections;
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -36,13 +36,13 @@ namespace SolraLor
         /// <summary>
         /// Command object to pass to command interpreter.
         /// </summary>
-        public override MethodStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new TreeNodeSerializer("DYN", "Show dynamic connection ports registered against devices.",
+                return new Cmd("DYN", "Show dynamic connection ports registered against devices.",
                     PrintDynamicConnections,
-                    new XmlFileStream(idArg, "ID of the device to filter by {0}", HostFormatHelpString));
+                    new OptionalArgument(idArg, "ID of the device to filter by {0}", HostFormatHelpString));
             }
         }
 
@@ -50,7 +50,7 @@ namespace SolraLor
         /// Shared handler for dynamic connection print command action.
         /// </summary>
         /// <param name="args">Arguments to command</param>
-        private void PrintDynamicConnections(DriveInfo args)
+        private void PrintDynamicConnections(UserArgumentValues args)
         {
             try
             {
@@ -58,7 +58,7 @@ namespace SolraLor
 
                 string arg;
                 // An absent or empty "Id" lists ports on every device.
-                if (args.UncheckMethod(idArg, out arg) && arg.Length > 0)
+                if (args.GetValueForArgument(idArg, out arg) && arg.Length > 0)
                 {
                     var hostID = netManager.GenerateDockingPane.FindIcon(arg, PRIRORA.SolraLor.Address.FullyMasked).HostID;
                     // The default HostID means the name did not resolve; the command stops rather

@@ -26,20 +26,20 @@ namespace SolraLor
             this.globalTags = globalTags;
         }
 
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new CmdInterp.TreeNodeSerializer(
+                return new PRIRORA.CmdInterp.Cmd(
                     "LIST",
                     "Lists logical devices.",
                     ListDevices,
-                    new CmdInterp.XmlFileStream(TopLevelTagsArg, "Any metadata tags by which to filter results (comma separated).")
+                    new PRIRORA.CmdInterp.OptionalArgument(TopLevelTagsArg, "Any metadata tags by which to filter results (comma separated).")
                 );
             }
         }
 
-        void ListDevices(CmdInterp.DriveInfo args)
+        void ListDevices(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             // Starts from every logical device domain; the query is deferred, so the tag filter
             // below narrows it before anything is enumerated.
@@ -48,7 +48,7 @@ namespace SolraLor
             string topLevelTags;
             // Filtering happens only when the tags argument is given; without it every device is
             // listed.
-            if (args.UncheckMethod(TopLevelTagsArg, out topLevelTags))
+            if (args.GetValueForArgument(TopLevelTagsArg, out topLevelTags))
             {
                 var topLevelGlobalTags = this.globalTags;
                 // Each comma-separated name is trimmed before lookup, so "a, b" and "a,b" resolve

@@ -4,7 +4,8 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel.Composition;
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
+using PRIRORA.CmdInterp.OutputFormatting;
 
 using Utils;
 using PRIRORA.UtilsLib.FileRotate;
@@ -37,7 +38,7 @@ namespace SolraLor
         /// <summary>
         /// Command object to pass to command interpreter.
         /// </summary>
-        public override MethodStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
@@ -46,18 +47,18 @@ namespace SolraLor
                 if (snapSyncStats == null)
                     return null;
 
-                return new TreeNodeSerializer("SYNC", "Print information about automatic SolraLor snapshot file sync.", PrintSyncInfo,
-                    new ProjectTable('v', verboseArg, "Print verbose information.")
+                return new Cmd("SYNC", "Print information about automatic SolraLor snapshot file sync.", PrintSyncInfo,
+                    new SwitchArgument('v', verboseArg, "Print verbose information.")
                 );
             }
         }
 
-        private void PrintSyncInfo(DriveInfo args)
+        private void PrintSyncInfo(UserArgumentValues args)
         {
             // Copied to an array once so both report forms read a fixed set of entries.
             var snapSyncStatsArray = snapSyncStats.GenerateDockingPane.ToArray();
 
-            var str = args.QuoteReference(verboseArg) ? CopyEmulator(snapSyncStatsArray) : NavigateDialog(snapSyncStatsArray);
+            var str = args.ArgumentIsPresent(verboseArg) ? CopyEmulator(snapSyncStatsArray) : NavigateDialog(snapSyncStatsArray);
 
             Console.WriteLine(str);
         }
@@ -111,7 +112,7 @@ namespace SolraLor
 
             var strBuilder = new StringBuilder().Append("Total events: ").Append(snapSyncEvents.Length)
                 .AppendLine();
-            strBuilder.Append(eventTable.QuoteReference(snapSyncEvents));
+            strBuilder.Append(eventTable.Tabulate(snapSyncEvents));
 
             return strBuilder;
         }
@@ -140,11 +141,11 @@ namespace SolraLor
         /// One shared table layout for the verbose report: id, event kind, file path and time
         /// columns.
         /// </summary>
-        private static readonly CmdInterp.Assistant<ClientTreeServerLayout> eventTable = new Assistant<ClientTreeServerLayout>(
-                new ActivityDesigner<ClientTreeServerLayout>("id", changeID => changeID.PrintStub),
-                new ActivityDesigner<ClientTreeServerLayout>("event", changeEvent => changeEvent.QuoteReference),
-                new ActivityDesigner<ClientTreeServerLayout>("file path", changeFilePath => changeFilePath.DisconnectAspect),
-                new ActivityDesigner<ClientTreeServerLayout>("time", changeTime => changeTime.UncheckMethod)
+        private static readonly Tabulator<ClientTreeServerLayout> eventTable = new Tabulator<ClientTreeServerLayout>(
+                new ColumnDefinition<ClientTreeServerLayout>("id", changeID => changeID.PrintStub),
+                new ColumnDefinition<ClientTreeServerLayout>("event", changeEvent => changeEvent.QuoteReference),
+                new ColumnDefinition<ClientTreeServerLayout>("file path", changeFilePath => changeFilePath.DisconnectAspect),
+                new ColumnDefinition<ClientTreeServerLayout>("time", changeTime => changeTime.UncheckMethod)
             );
         #endregion
     }

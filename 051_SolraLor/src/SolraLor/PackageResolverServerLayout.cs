@@ -3,7 +3,7 @@ using System.ComponentModel.Composition;
 
 using PRIRORA.SolraLor.Diagnostics.Snapshotting;
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 namespace SolraLor
 {
@@ -28,14 +28,14 @@ namespace SolraLor
         /// <summary>
         /// Command object to pass to command interpreter.
         /// </summary>
-        public override MethodStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
                 // Both arguments are positional: the action letter first, then the xml file path.
-                return new TreeNodeSerializer("FILE", "Read or write configuration from/to file.", HandleFileCommand,
-                    new TextFileManager("action", "Either {0} for load or {1} for save", loadAction, saveAction),
-                    new TextFileManager("filepath", "Path of xml file to read from or write to.")
+                return new Cmd("FILE", "Read or write configuration from/to file.", HandleFileCommand,
+                    new MandatoryArgument("action", "Either {0} for load or {1} for save", loadAction, saveAction),
+                    new MandatoryArgument("filepath", "Path of xml file to read from or write to.")
                 );
             }
         }
@@ -44,17 +44,17 @@ namespace SolraLor
         /// Handler for the file command action.
         /// </summary>
         /// <param name="args">Arguments to command</param>
-        private void HandleFileCommand(DriveInfo args)
+        private void HandleFileCommand(UserArgumentValues args)
         {
             try
             {
                 string path;
                 // Return values are ignored; a missing argument leaves the value null, and a null
                 // action falls to the default case below.
-                args.UncheckMethod("filepath", out path);
+                args.GetValueForArgument("filepath", out path);
 
                 string fileAction;
-                args.UncheckMethod("action", out fileAction);
+                args.GetValueForArgument("action", out fileAction);
                 // Only the exact strings "l" and "s" match; anything else just prints a usage
                 // hint.
                 switch (fileAction)

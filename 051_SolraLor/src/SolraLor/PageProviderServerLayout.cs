@@ -22,25 +22,25 @@ namespace SolraLor
             this.permissions = permissions;
         }
 
-        public override CmdInterp.MethodStream Cmd
+        public override PRIRORA.CmdInterp.CmdBase Cmd
         {
             get
             {
-                return new CmdInterp.TreeNodeSerializer(
+                return new PRIRORA.CmdInterp.Cmd(
                     "REMove", "Remove a permission from the database.",
                     RemovePermission,
-                    new CmdInterp.TextFileManager("appliesTo", "Client to which the permission applies {0}", "(numerical Host ID OR a name string)"),
-                    new CmdInterp.TextFileManager("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)")
+                    new PRIRORA.CmdInterp.MandatoryArgument("appliesTo", "Client to which the permission applies {0}", "(numerical Host ID OR a name string)"),
+                    new PRIRORA.CmdInterp.MandatoryArgument("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)")
                 );
             }
         }
 
-        void RemovePermission(CmdInterp.DriveInfo args)
+        void RemovePermission(PRIRORA.CmdInterp.UserArgumentValues args)
         {
             try
             {
                 string appliesTo;
-                args.UncheckMethod("appliesTo", out appliesTo);
+                args.GetValueForArgument("appliesTo", out appliesTo);
                 var clientAddress = this.domains.Resolve(new PRIRORA.SolraLor.DomainName(appliesTo));
                 // An unresolved client aborts before anything is deregistered.
                 if (clientAddress.IsFullyMasked)
@@ -50,7 +50,7 @@ namespace SolraLor
                 }
 
                 string target;
-                args.UncheckMethod("target", out target);
+                args.GetValueForArgument("target", out target);
                 // The target result is passed on without a masked check; whether an unresolved
                 // target matches anything is up to Deregister.
                 var targetAddress = this.domains.Resolve(new PRIRORA.SolraLor.DomainName(target));
