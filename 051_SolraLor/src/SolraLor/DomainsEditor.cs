@@ -1,4 +1,4 @@
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Diagnostics;
 using PRIRORA.SolraLor.Diagnostics.Domains;
@@ -67,7 +67,7 @@ namespace SolraLor
             this.domainsPrinter = new DomainsPrinter(this.netManager);
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
@@ -76,37 +76,37 @@ namespace SolraLor
                 const String DESCR = "Get domain info and set parameters." +
                                      " Provide no arguments to see all top level domains.";
 
-                StoreSet responder = this.Execute;
+                CmdArgsDelegate responder = this.Execute;
 
-                SolutionLoader[] args = {
-                    new PathHelper(
+                Argument[] args = {
+                    new OptionalArgument(
                         DomainArg,
                         "Domain to show info about ('{0}' for local host) {1}.",
                         Host.EnablePackageAndTestStream, DomainFormatHelpString),
 
-                    new DockingPaneEventArgs(
+                    new SwitchValueArgument(
                         'n', DomainCommand.NameArg,
                         "Name to set the domain to."),
-                    new DockingPaneEventArgs(
+                    new SwitchValueArgument(
                         's', StatusArg,
                         "Status to set the domain to ('online' or 'offline')."),
 
-                    new DockingPaneEventArgs(
+                    new SwitchValueArgument(
                         'r', RecursionArg,
                         "Display sub-domains to a given number of recursions (positive number)."),
 
-                    new SelectionConverter(
+                    new SwitchArgument(
                         'v', DomainCommand.VerboseArg,
                         "Display verbose information instead of a summary."),
-                    new SelectionConverter(
+                    new SwitchArgument(
                         'a', DomainCommand.AliasesArg,
                         "Display only domains that have aliases."),
-                    new SelectionConverter(
+                    new SwitchArgument(
                         'p', DomainCommand.ParametersArg,
                         "Display parameters of the domains rather than the domains themselves.")
                 };
 
-                return new PcitureScope(NAME, DESCR, responder, args);
+                return new Cmd(NAME, DESCR, responder, args);
             }
         }
 
@@ -116,17 +116,17 @@ namespace SolraLor
         /// top-level listing. Every exception is reported as a message, so a bad argument never
         /// ends the console session.
         /// </summary>
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
-                bool verbose = args.LoadControl(
+                bool verbose = args.ArgumentIsPresent(
                     DomainCommand.VerboseArg);
-                bool showParameters = args.LoadControl(
+                bool showParameters = args.ArgumentIsPresent(
                     DomainCommand.ParametersArg);
 
                 string domainArg;
-                if (args.QuoteOptions(DomainArg, out domainArg))
+                if (args.GetValueForArgument(DomainArg, out domainArg))
                 {
                     Domain domain = this.FindDomain(domainArg);
                     // FindDomain has already printed the reason, so this returns quietly.
@@ -136,7 +136,7 @@ namespace SolraLor
                     }
 
                     string name;
-                    if (args.QuoteOptions(DomainCommand.NameArg,
+                    if (args.GetValueForArgument(DomainCommand.NameArg,
                         out name))
                     {
                         // Returning here means a status given in the same call as a name is
@@ -146,7 +146,7 @@ namespace SolraLor
                     }
 
                     NetworkStatus status;
-                    if (args.NavigateSolution(StatusArg,
+                    if (args.GetEnumValueForArgument(StatusArg,
                         out status))
                     {
                         DomainCommand.SetStatus(domain, status);
@@ -158,7 +158,7 @@ namespace SolraLor
                 }
                 else
                 {
-                    if (args.LoadControl(AliasesArg))
+                    if (args.ArgumentIsPresent(AliasesArg))
                     {
                         this.ShowAliasedDomains(showParameters, verbose);
                         return;
@@ -220,7 +220,7 @@ namespace SolraLor
         /// list the sub-domains nested within it instead.
         /// </summary>
         private void ShowDomain(Domain domain,
-            IconDesigner args,
+            UserArgumentValues args,
             bool showParameters,
             bool verbose)
         {
@@ -228,7 +228,7 @@ namespace SolraLor
             // Parsing through uint rejects negative depths with an exception, which Execute's
             // catch turns into a message. A value above int.MaxValue wraps to a negative int in
             // the cast.
-            int? depth = args.QuoteOptions(
+            int? depth = args.GetValueForArgument(
                 RecursionArg, out recursion) ?
                     ((int?)uint.Parse(recursion)) :
                     null;

@@ -1,4 +1,4 @@
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Diagnostics;
 using System;
@@ -23,25 +23,25 @@ namespace SolraLor
             this.netManager = netManager;
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
                 const String NAME = "GROUP";
                 const String DESCR = "Show groups and assign hosts to groups.";
 
-                StoreSet responder = this.Execute;
+                CmdArgsDelegate responder = this.Execute;
 
-                SolutionLoader[] args = {
-                    new PathHelper("groupName",
+                Argument[] args = {
+                    new OptionalArgument("groupName",
                                     "Assign the host to the group of this name (literal string)"),
-                    new PathHelper(
+                    new OptionalArgument(
                         "groupIndex",
                         "Give the host this index within the group (int value >= 0)"),
-                    new PathHelper("host", "The host to assign {0}", HostFormatHelpString)
+                    new OptionalArgument("host", "The host to assign {0}", HostFormatHelpString)
                               };
 
-                return new PcitureScope(NAME, DESCR, responder, args);
+                return new Cmd(NAME, DESCR, responder, args);
             }
         }
 
@@ -50,22 +50,22 @@ namespace SolraLor
         /// members. A name and an index shows one member. Adding a host assigns the host to that
         /// slot.
         /// </summary>
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
                 string groupName;
-                if (args.QuoteOptions("groupName", out groupName))
+                if (args.GetValueForArgument("groupName", out groupName))
                 {
                     int groupIndex;
-                    if (args.DisconnectDialog("groupIndex", out groupIndex))
+                    if (args.GetInt32ValueForArgument("groupIndex", out groupIndex))
                     {
                         // The cast to ushort truncates. An index of 65536 becomes 0, and a
                         // negative index wraps to a large value.
                         Groups.Index index = new Groups.Index((ushort)groupIndex);
 
                         string hostName;
-                        if (args.QuoteOptions("host", out hostName))
+                        if (args.GetValueForArgument("host", out hostName))
                         {
                             // Address.FullyMasked is the fallback when the host name does not
                             // resolve, and it is detected on the next line.

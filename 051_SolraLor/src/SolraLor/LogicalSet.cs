@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Linq;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Logicals;
 using PRIRORA.SolraLor.Diagnostics.Logicals;
@@ -32,41 +32,41 @@ namespace SolraLor
             this.domainsManager = domainsManager;
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
                 const String NAME = "BUILD";
                 const string DESCR = "Builds a logical device as specified.";
 
-                StoreSet responder = this.Execute;
+                CmdArgsDelegate responder = this.Execute;
 
-                SolutionLoader[] args = {
-                    new ComponentCollection(
+                Argument[] args = {
+                    new MandatoryArgument(
                         BuildLogicalCommand.NameArg,
                         "Name of the new logical device."),
 
-                    new ComponentCollection(
+                    new MandatoryArgument(
                         BuildLogicalCommand.DomainNamesArg,
                         "Full domain names of components to be added to the logical, in order and comma separated."),
                 };
 
-                return new PcitureScope(NAME, DESCR, responder, args);
+                return new Cmd(NAME, DESCR, responder, args);
             }
         }
 
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
                 string name;
-                if (!args.QuoteOptions(NameArg, out name))
+                if (!args.GetValueForArgument(NameArg, out name))
                 {
                     return;
                 }
 
                 string domainNames;
-                if (!args.QuoteOptions(DomainNamesArg, out domainNames))
+                if (!args.GetValueForArgument(DomainNamesArg, out domainNames))
                 {
                     return;
                 }
@@ -144,7 +144,7 @@ namespace SolraLor
             this.logicalDevicesRegistry = logicalDevicesRegistry;
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
@@ -152,15 +152,15 @@ namespace SolraLor
 
                 const string DESCR = "Destroys a logical device identified by name";
 
-                StoreSet responder = this.Execute;
+                CmdArgsDelegate responder = this.Execute;
 
-                SolutionLoader[] args = {
-                    new ComponentCollection(
+                Argument[] args = {
+                    new MandatoryArgument(
                         DestroyLogicalCommand.NameArg,
                         "Name of the logical device to be destroyed.")
                 };
 
-                return new PcitureScope(NAME, DESCR, responder, args);
+                return new Cmd(NAME, DESCR, responder, args);
             }
         }
 
@@ -168,10 +168,10 @@ namespace SolraLor
         /// This command has no catch, unlike BuildLogicalCommand, so registry exceptions propagate
         /// to the caller.
         /// </summary>
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             string name;
-            if (!args.QuoteOptions(NameArg, out name))
+            if (!args.GetValueForArgument(NameArg, out name))
             {
                 return;
             }

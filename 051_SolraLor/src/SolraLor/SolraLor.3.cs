@@ -6,7 +6,7 @@ using System.Threading;
 
 using Utils;
 using PRIRORA.NetworkTypes;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using TaggingCommand = PRIRORA.SolraLor.Diagnostics.Tagging.TaggingCommand;
 using GlobalTag = PRIRORA.SolraLor.Tagging.GlobalTag;
 using GlobalTagsRegistry = PRIRORA.SolraLor.Tagging.GlobalTagsRegistry;
@@ -40,30 +40,30 @@ namespace SolraLor
             this.reg = reg;
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                     "CREATE",
                     "Creates a global tag.",
                     DisconnectDialog,
-                    new SolutionLoader[] {
-                      new ComponentCollection(
+                    new Argument[] {
+                      new MandatoryArgument(
                           NameOption,
                           "Name of the tag."),
 
-                      new SelectionConverter('t', TopLevelOption, "Include to indicate that the tag should be top-level."),
+                      new SwitchArgument('t', TopLevelOption, "Include to indicate that the tag should be top-level."),
                     }
                 );
             }
         }
 
-        private void DisconnectDialog(IconDesigner input)
+        private void DisconnectDialog(UserArgumentValues input)
         {
             string name;
             // If the option is missing, the command returns without printing anything of its own.
-            if (!input.QuoteOptions(NameOption, out name))
+            if (!input.GetValueForArgument(NameOption, out name))
             {
                 return;
             }
@@ -76,7 +76,7 @@ namespace SolraLor
                 return;
             }
 
-            bool topLevel = input.LoadControl(TopLevelOption);
+            bool topLevel = input.ArgumentIsPresent(TopLevelOption);
             GlobalTag tag = reg.RegisterTag(name, topLevel);
             // A null tag means the registry refused the name or the top-level flag. Nothing was
             // created.
@@ -102,14 +102,14 @@ namespace SolraLor
             this.reg = reg;
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                     "LIST",
                     "Lists global tags.",
-                    new PartitionInfo(DisconnectDialog)
+                    new CmdDelegate(DisconnectDialog)
                 );
             }
         }
@@ -137,16 +137,16 @@ namespace SolraLor
             this.reg = reg;
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                     "DELETE",
                     "Deletes a global tag.",
                     DisconnectDialog,
-                    new SolutionLoader[] {
-                      new ComponentCollection(
+                    new Argument[] {
+                      new MandatoryArgument(
                           NameOption,
                           "Name of the tag."),
                     }
@@ -154,10 +154,10 @@ namespace SolraLor
             }
         }
 
-        private void DisconnectDialog(IconDesigner input)
+        private void DisconnectDialog(UserArgumentValues input)
         {
             string name;
-            if (!input.QuoteOptions(NameOption, out name))
+            if (!input.GetValueForArgument(NameOption, out name))
             {
                 return;
             }
@@ -198,33 +198,33 @@ namespace SolraLor
             this.domMan = domMan;
         }
 
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                     "TAG",
                     "Tags one or more domains.",
                     DisconnectDialog,
-                    new SolutionLoader[] {
-                      new ComponentCollection(
+                    new Argument[] {
+                      new MandatoryArgument(
                           TagNamesOption,
                           "Names of existing tags to be added to or removed from domains (comma separated)."),
 
-                      new ComponentCollection(
+                      new MandatoryArgument(
                           DomainNamesOption,
                           "Full domain names of domains to be tagged/untagged."),
 
-                      new SelectionConverter('r', RemoveOption, "Indicates that the tags should be removed from the domains rather than be added to them."),
+                      new SwitchArgument('r', RemoveOption, "Indicates that the tags should be removed from the domains rather than be added to them."),
                     }
                 );
             }
         }
 
-        private void DisconnectDialog(IconDesigner input)
+        private void DisconnectDialog(UserArgumentValues input)
         {
             string tagNames;
-            if (!input.QuoteOptions(TagNamesOption, out tagNames))
+            if (!input.GetValueForArgument(TagNamesOption, out tagNames))
             {
                 return;
             }
@@ -246,7 +246,7 @@ namespace SolraLor
             string domainNames;
             // Tags are resolved first, so an unknown tag list is reported before domain names are
             // read.
-            if (!input.QuoteOptions(DomainNamesOption, out domainNames))
+            if (!input.GetValueForArgument(DomainNamesOption, out domainNames))
             {
                 return;
             }
@@ -260,7 +260,7 @@ namespace SolraLor
                 return;
             }
 
-            bool remove = input.LoadControl(RemoveOption);
+            bool remove = input.ArgumentIsPresent(RemoveOption);
 
             string[] namesOfTagsToWorkWith = tags.Select(t => t.Name).ToArray();
 

@@ -1,6 +1,6 @@
 #region Using Directives
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Logicals;
@@ -35,26 +35,26 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
         }
         #endregion Constructors
         #region Properties
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                   "LIST",
                   "Lists logical devices.",
                   this.Execute,
-                  new PathHelper(TagsArgument, "Any metadata tags by which to filter results (comma separated).")
+                  new OptionalArgument(TagsArgument, "Any metadata tags by which to filter results (comma separated).")
                 );
             }
         }
         #endregion Properties
 
         #region Methods
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             Slot[] slots = this.logicalDevices.AllLogicalDeviceDomains.ToArray();
             string tagList;
-            if (args.QuoteOptions(TagsArgument, out tagList))
+            if (args.GetValueForArgument(TagsArgument, out tagList))
             {
                 GlobalTagsRegistry tags = this.globalTags;
                 // Each comma-separated name is trimmed before lookup, so "a, b" and "a,b" filter

@@ -1,6 +1,6 @@
 #region Using Directives
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Permissions;
@@ -28,30 +28,30 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             this.domains = domains;
             this.permissions = permissions;
         }
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                   "ADD",
                   "Add a permission to the database.",
                   this.Execute,
-                  new ComponentCollection("appliesTo", "Domain to which the permission applies {0}", "(numerical Host ID OR a name string)"),
-                  new ComponentCollection("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"),
-                  new ComponentCollection("priority", "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
-                  new ComponentCollection("level", "Level of ownership of the client ('guest' or 'owner')"),
-                  new PathHelper("control", "Level of control that client has ('listener' or 'controller'")
+                  new MandatoryArgument("appliesTo", "Domain to which the permission applies {0}", "(numerical Host ID OR a name string)"),
+                  new MandatoryArgument("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)"),
+                  new MandatoryArgument("priority", "Priority of the client with respect to other clients ('interruptible', 'overriding' or 'exclusive')"),
+                  new MandatoryArgument("level", "Level of ownership of the client ('guest' or 'owner')"),
+                  new OptionalArgument("control", "Level of control that client has ('listener' or 'controller'")
                 );
             }
         }
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
                 // The return value is ignored; a missing appliesTo argument leaves the name to be
                 // resolved as it is, and a failure is reported through the masked check below or
                 // the catch.
-                args.QuoteOptions("appliesTo", out string appliesToName);
+                args.GetValueForArgument("appliesTo", out string appliesToName);
                 Address appliesTo = this.domains.Resolve(new DomainName(appliesToName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.LastMatching);
                 // A fully masked address is the resolver's not-found result here, so the command
                 // stops before touching the permission store.
@@ -60,7 +60,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
                     Console.WriteLine("Unable to resolve domain '{0}'", appliesToName);
                     return;
                 }
-                args.QuoteOptions("target", out string targetName);
+                args.GetValueForArgument("target", out string targetName);
                 Address target = this.domains.Resolve(new DomainName(targetName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.LastMatching);
                 if (target.IsFullyMasked)
                 {
@@ -69,18 +69,18 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
                 }
                 // Priority and level are required; a value that does not parse aborts the command
                 // with a message.
-                if (!args.NavigateSolution("priority", out Priority priority))
+                if (!args.GetEnumValueForArgument("priority", out Priority priority))
                 {
                     Console.WriteLine("Invalid priority");
                     return;
                 }
-                if (!args.NavigateSolution("level", out OwnerLevel level))
+                if (!args.GetEnumValueForArgument("level", out OwnerLevel level))
                 {
                     Console.WriteLine("Invalid ownership level");
                     return;
                 }
                 // Control is optional and falls back to Listener when absent or unparseable.
-                if (!args.NavigateSolution("control", out ControlLevel control))
+                if (!args.GetEnumValueForArgument("control", out ControlLevel control))
                 {
                     control = ControlLevel.Listener;
                 }

@@ -1,6 +1,6 @@
 #region Using Directives
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Permissions;
@@ -28,24 +28,24 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             this.domains = domains;
             this.permissions = permissions;
         }
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                   "REMove",
                   "Remove a permission from the database.",
                   this.Execute,
-                  new ComponentCollection("appliesTo", "Client to which the permission applies {0}", "(numerical Host ID OR a name string)"),
-                  new ComponentCollection("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)")
+                  new MandatoryArgument("appliesTo", "Client to which the permission applies {0}", "(numerical Host ID OR a name string)"),
+                  new MandatoryArgument("target", "Domain targeted by the permission {0}", "(dot-separated, numerical address OR domain name)")
                 );
             }
         }
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
-                args.QuoteOptions("appliesTo", out string appliesToName);
+                args.GetValueForArgument("appliesTo", out string appliesToName);
                 Address appliesTo = this.domains.Resolve(new DomainName(appliesToName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.LastMatching);
                 // Only the client is checked for a fully masked result; the resolved target goes
                 // straight to Deregister, whose Result reports any failure.
@@ -54,7 +54,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
                     Console.WriteLine("Unable to resolve client '{0}'", appliesToName);
                     return;
                 }
-                args.QuoteOptions("target", out string targetName);
+                args.GetValueForArgument("target", out string targetName);
                 Address target = this.domains.Resolve(new DomainName(targetName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.LastMatching);
                 // Removal is keyed on the appliesTo and target pair alone; priority, level and
                 // control play no part.

@@ -1,6 +1,6 @@
 #region Using Directives
 
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 using PRIRORA.SolraLor.Permissions;
 
@@ -26,27 +26,27 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
         {
             this.netManager = netManager;
         }
-        public override ToolbarStream Cmd
+        public override CmdBase Cmd
         {
             get
             {
-                return new PcitureScope(
+                return new Cmd(
                   "SHOW",
                   "Show permissions.",
                   this.Execute,
-                  new DockingPaneEventArgs('c', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
-                  new DockingPaneEventArgs('d', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
-                  new DockingPaneEventArgs('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
-                  new DockingPaneEventArgs('l', "level", "Level of ownership of the client (Guest or Owner)")
+                  new SwitchValueArgument('c', "appliesTo", "Domain to which permissions apply {0}", "(numerical Host ID OR a name string)"),
+                  new SwitchValueArgument('d', "target", "Domain targeted by the permissions {0}", "(dot-separated, numerical address OR domain name)"),
+                  new SwitchValueArgument('p', "priority", "Priority of the client with respect to other clients (Interruptible, Overriding or Exclusive)"),
+                  new SwitchValueArgument('l', "level", "Level of ownership of the client (Guest or Owner)")
                 );
             }
         }
-        private void Execute(IconDesigner args)
+        private void Execute(UserArgumentValues args)
         {
             IEnumerable<Permission> permissions = this.netManager.Permissions.Permissions;
             // Filters stack in order: client, target, priority, then ownership level, each applied
             // to the result of the one before.
-            if (args.QuoteOptions("appliesTo", out string appliesToName))
+            if (args.GetValueForArgument("appliesTo", out string appliesToName))
             {
                 // The client name goes through a different lookup than the target, with
                 // FullyMasked supplied as the not-found value checked just below.
@@ -58,7 +58,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
                 }
                 permissions = permissions.ApplyingTo(appliesTo);
             }
-            if (args.QuoteOptions("target", out string targetName))
+            if (args.GetValueForArgument("target", out string targetName))
             {
                 try
                 {
@@ -79,7 +79,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             // option simply skips the filter.
             try
             {
-                if (args.NavigateSolution("priority", out Priority priority))
+                if (args.GetEnumValueForArgument("priority", out Priority priority))
                 {
                     permissions = permissions.WithPriority(priority);
                 }
@@ -91,7 +91,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             }
             try
             {
-                if (args.NavigateSolution("level", out OwnerLevel level))
+                if (args.GetEnumValueForArgument("level", out OwnerLevel level))
                 {
                     permissions = permissions.WithOwnerLevel(level);
                 }
