@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using System.ComponentModel.Composition;
-using CmdInterp;
-using CmdInterp.OutputFormatting;
+using PRIRORA.CmdInterp;
+using PRIRORA.CmdInterp.OutputFormatting;
 using DanteDotNet.ConMon;
 using DanteFacade.ConMon;
 using DanteFacade;

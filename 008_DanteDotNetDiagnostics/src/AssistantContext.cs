@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using DanteDotNet.ConMon;
 using DanteFacade.ConMon;
 using DanteFacade;
 using DanteDotNet.Profiling;
-using CmdInterp.OutputFormatting;
+using PRIRORA.CmdInterp.OutputFormatting;
 
 namespace DanteDotNet.Diagnostics
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using CmdInterp;
-using CmdInterp.OutputFormatting;
+using PRIRORA.CmdInterp;
+using PRIRORA.CmdInterp.OutputFormatting;
 using DanteFacade.Routing;
 using DanteDotNet.Routing;
 using DanteDotNet.ConMon;

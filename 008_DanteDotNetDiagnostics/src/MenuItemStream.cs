@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using CmdInterp;
-using CmdInterp.OutputFormatting;
+using PRIRORA.CmdInterp;
+using PRIRORA.CmdInterp.OutputFormatting;
 using DanteFacade.Routing;
 using DanteDotNet.Routing;
 using DanteDotNet.ConMon;

@@ -1,5 +1,5 @@
 using System;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using DanteFacade.Routing;
 using DanteDotNet.Routing;
 using DanteDotNet.ConMon;

@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using UtilsLib;
 using UtilsLib.Composition;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Diagnostics.Connections;

@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Diagnostics.Contracts;
 using System.Runtime.Versioning;
 using System.Security.Cryptography;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using Severity;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;

@@ -11,7 +11,7 @@ using System.Globalization;
 using Telnet;
 using NetworkUtils.Platform;
 using TermMan;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using NetworkTypes;
 
 namespace NetworkIOController

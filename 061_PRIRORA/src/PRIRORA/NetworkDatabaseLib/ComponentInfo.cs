@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 
 
 namespace PRIRORA.NetworkDatabaseLib

@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using TempestDante.IODevice.Destruction;
 using TempestDante.IODevice.Diagnostics;
 

@@ -1,6 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Linq;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using TempestDante.IODevice.Diagnostics;
 
 #pragma warning disable CS1591

@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using CmdInterp;
+using PRIRORA.CmdInterp;
 using NetworkTypes.IODevice;
 using TempestDante.IODevice.Construction;
 using TempestDante.IODevice.Diagnostics;
