@@ -27,7 +27,7 @@ namespace DanteDotNet.Diagnostics
 
             // The parse result is ignored, so a value that does not parse leaves shouldRun false
             // and stops the thread.
-            args.GetBoolValueForArgment(@"shouldRun", out bool shouldRun);
+            args.GetBoolValueForArgument(@"shouldRun", out bool shouldRun);
 
             if (shouldRun)
             {

@@ -74,7 +74,7 @@ namespace AssignerGroups
         {
             bool value;
             // If the argument cannot be read as a bool, the current setting is left unchanged.
-            if (arguments.GetBoolValueForArgment("Enabled", out value))
+            if (arguments.GetBoolValueForArgument("Enabled", out value))
             {
                 TemplateInvoker.outputEnabled = value;
             }

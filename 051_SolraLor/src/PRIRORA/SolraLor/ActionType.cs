@@ -33,7 +33,7 @@ namespace PRIRORA.SolraLor
                 {
                 // The same constant is used as the command name and its address argument name, so
                 // renaming one renames both.
-                return new Cmd(rootVersion, "Permanently remove the Domain at the specified Address from SolraLor.", CmdArgsDelegate.Create(ChangeOptions), new MandatoryArgument(rootVersion, "The Address of the Domain to remove"), new OptionalArgument(rootKeywords, "Whether the Domain is a source or dest ('s' or 'd') if applicable."));
+                return new Cmd(rootVersion, "Permanently remove the Domain at the specified Address from SolraLor.", new CmdArgsDelegate(ChangeOptions), new MandatoryArgument(rootVersion, "The Address of the Domain to remove"), new OptionalArgument(rootKeywords, "Whether the Domain is a source or dest ('s' or 'd') if applicable."));
                 }
             }
 

@@ -34,7 +34,7 @@ namespace PRIRORA.SolraLor
             {
             get
                 {
-                var Cmd = new Cmd("Parameter", "Displays information about parameters.", CmdArgsDelegate.Create(GenerateSolution), new MandatoryArgument(rootVersion, "Parameter UID to find."), new SwitchArgument('v', rootKeywords, "Print verbose information instead of a summary."));
+                var Cmd = new Cmd("Parameter", "Displays information about parameters.", new CmdArgsDelegate(GenerateSolution), new MandatoryArgument(rootVersion, "Parameter UID to find."), new SwitchArgument('v', rootKeywords, "Print verbose information instead of a summary."));
                 return Cmd;
                 }
             }

@@ -139,7 +139,7 @@ namespace PRIRORA.SolraLor
                 // With no file rotator there is nothing to report, so no SYNC command is produced;
                 // callers must accept a null command.
                 if (generatorCache == null) return null;
-                return new Cmd("SYNC", "Print information about automatic SolraLor snapshot file sync.", CmdArgsDelegate.Create(InsertPlugin), new SwitchArgument('v', rootVersion, "Print verbose information."));
+                return new Cmd("SYNC", "Print information about automatic SolraLor snapshot file sync.", new CmdArgsDelegate(InsertPlugin), new SwitchArgument('v', rootVersion, "Print verbose information."));
                 }
             }
 

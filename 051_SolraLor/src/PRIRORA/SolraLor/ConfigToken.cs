@@ -30,7 +30,7 @@ namespace PRIRORA.SolraLor
         internal ConfigToken()
             {
             Cmd = new Cmd("AddLabelAssociation", "Add label association to specified labelling system.",
-                          CmdArgsDelegate.Create(JoinComponent),
+                          new CmdArgsDelegate(JoinComponent),
                           new MandatoryArgument(rootVersion, "The labelling system to add label to"),
                           new MandatoryArgument(generatorCache, "The associated SolraLor Address"),
                           new MandatoryArgument(rootKeywords, "The label id"));

@@ -27,7 +27,7 @@ namespace PRIRORA.SolraLor
         internal MemoryStream()
             {
             Cmd = new Cmd("RemoveLabel", "Remove label from specified labelling system.",
-                          CmdArgsDelegate.Create(GenerateSolution), new MandatoryArgument(rootVersion, "The labelling system to remove label from"),
+                          new CmdArgsDelegate(GenerateSolution), new MandatoryArgument(rootVersion, "The labelling system to remove label from"),
                           new MandatoryArgument(rootKeywords, "The label id"));
             }
 

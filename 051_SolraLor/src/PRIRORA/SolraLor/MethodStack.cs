@@ -30,7 +30,7 @@ namespace PRIRORA.SolraLor
         internal MethodStack()
             {
             Cmd = new Cmd("AddLabel", "Add label to specified labelling system.",
-                          CmdArgsDelegate.Create(JoinComponent), new MandatoryArgument(rootVersion, "The labelling system to add label to"),
+                          new CmdArgsDelegate(JoinComponent), new MandatoryArgument(rootVersion, "The labelling system to add label to"),
                           new MandatoryArgument(rootKeywords, "The label id"),
                           new MandatoryArgument(generatorCache, "The label name"));
             }

@@ -21,7 +21,7 @@ namespace PRIRORA.SolraLor
         internal SymbolResolver()
             {
             Cmd = new Cmd("ShowAllLabelAssociations", "Show all label associations currently registered.",
-                          CmdArgsDelegate.Create(BatchBuildPackage));
+                          new CmdArgsDelegate(BatchBuildPackage));
             }
 
         /// <summary>

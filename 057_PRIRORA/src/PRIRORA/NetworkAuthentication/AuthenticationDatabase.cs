@@ -791,7 +791,7 @@ namespace PRIRORA.NetworkAuthentication
         {
             if (uav.ArgumentIsPresent("allow"))
             {
-                uav.GetBoolValueForArgment("allow", out bool newVal);
+                uav.GetBoolValueForArgument("allow", out bool newVal);
                 m_RemoteConnectionsAllowed = newVal;
             }
             Console.WriteLine("Remote connections allowed {0}", m_RemoteConnectionsAllowed);

@@ -1,2 +1,0 @@
-using Xunit;
-public class Placeholder { [Fact] public void Runs() { Assert.True(true); } }
