@@ -8,6 +8,7 @@ using Xunit;
 /// The command interpreter run on typed input. The interpreter is one per process, so each test
 /// registers its own level name.
 /// </summary>
+[Collection("Console")]
 public class CmdInterpTests
 {
     private static Interp Interp

@@ -26,6 +26,7 @@ namespace PRIRORA.CmdInterp
         private List<CmdLevel> path = new List<CmdLevel>();
         private CommandLine line = CommandLine.Empty;
         private TextWriter writer;
+        private bool exitTyped;
 
         public Interp()
         {
@@ -68,7 +69,7 @@ namespace PRIRORA.CmdInterp
             }
         }
 
-        /// <summary>Adds the top-level EXIT command, which closes the application.</summary>
+        /// <summary>Adds the top-level EXIT command, which ends the interpreter loop.</summary>
         public void AddExitCommand()
         {
             lock (root)
@@ -77,20 +78,21 @@ namespace PRIRORA.CmdInterp
                 {
                     return;
                 }
-                root.AddCmd(new Cmd("EXIT", "Close the application.", Exit));
+                root.AddCmd(new Cmd("EXIT", "Leave the command interpreter.", Exit));
             }
         }
 
         /// <summary>
-        /// Reads and runs commands from Console.In, one per line, until the input ends. When
+        /// Reads and runs commands from Console.In, one per line, until the input ends or EXIT is typed. When
         /// <paramref name="args"/> holds <paramref name="batchSwitch"/> followed by a file name
         /// ("-B commands.txt"), the file's lines run first.
         /// </summary>
         public void CmdInterpLoop(string[] args = null, string batchSwitch = null)
         {
             path = new List<CmdLevel>();
+            exitTyped = false;
             RunBatchFile(args, batchSwitch);
-            while (true)
+            while (!exitTyped)
             {
                 Output.Write(Prompt);
                 Output.Flush();
@@ -293,7 +295,7 @@ namespace PRIRORA.CmdInterp
         private void Exit()
         {
             Trace.TraceEvent(TraceEventType.Information, 0, "EXIT typed at the console");
-            Environment.Exit(0);
+            exitTyped = true;
         }
     }
 }
