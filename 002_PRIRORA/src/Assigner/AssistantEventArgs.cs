@@ -9,7 +9,7 @@ namespace Assigner
     using PRIRORA.AssignerLib;
     using PRIRORA.AssignerLib.Diagnostics;
     using PRIRORA.CmdInterp;
-    using PRIRORA.CmdInterp.ResultOutput;
+    using static PRIRORA.CmdInterp.ResultOutput;
 
     /// <summary>
     /// Displays a list of controls.

@@ -5,7 +5,7 @@ namespace Assigner
     using PRIRORA.AssignerLib;
     using PRIRORA.AssignerLib.Diagnostics;
     using PRIRORA.CmdInterp;
-    using PRIRORA.CmdInterp.ResultOutput;
+    using static PRIRORA.CmdInterp.ResultOutput;
 
     internal sealed class ConnectionInfo : ListFunctionsCommand
     {

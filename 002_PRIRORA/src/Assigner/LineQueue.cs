@@ -1,7 +1,7 @@
 using System.Linq;
 
 using PRIRORA.CmdInterp;
-using PRIRORA.CmdInterp.ResultOutput;
+using static PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.AssignerLib;
 using PRIRORA.AssignerLib.Diagnostics;
 

@@ -6,7 +6,7 @@ using PRIRORA.AssignerService;
 using PRIRORA.AssignerLib;
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes;
-using PRIRORA.CmdInterp.ResultOutput;
+using static PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 

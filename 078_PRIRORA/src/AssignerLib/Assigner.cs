@@ -16,7 +16,7 @@ using System.Runtime;
 using PRIRORA.Assigner;
 using PRIRORA.AssignerService;
 using PRIRORA.CmdInterp;
-using PRIRORA.CmdInterp.ResultOutput;
+using static PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.Severity;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
