@@ -22,7 +22,7 @@ namespace PRIRORA.EmbeddedUtils {
 	
 		// Initializes the code component. Only call if the code component should respond to system state changes!
 		public void Init() {
-			if (ProcessUtil.IsRunningOnWindowsEmbedded) {
+			if (UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded) {
 				// Starts signaled so that instances not holding drive locks do not block on resume
 				// until a suspend actually locks drives.
 				suspendResumeEvent = new EventWaitHandle(true, EventResetMode.ManualReset, "PRIRORA_DriveUnlockedEvent");
@@ -142,7 +142,7 @@ namespace PRIRORA.EmbeddedUtils {
 		}
 
 		private void InfoCmd() {
-			bool bIsEmb = ProcessUtil.IsRunningOnWindowsEmbedded;
+			bool bIsEmb = UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded;
 			Console.WriteLine ("Running on Windows Embedded: {0}", bIsEmb);
 			if (bIsEmb)
 				Console.WriteLine ("HORM on Drive C: is {0}", WindowsEmbedded.IsHORMActivated ('C') ? "Activated" : "Deactivated");

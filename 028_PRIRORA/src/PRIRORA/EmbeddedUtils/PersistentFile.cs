@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
-using PRIRORA.UtilsLib;
+using PRIRORA.UtilsLib.Platform;
 
 namespace PRIRORA.EmbeddedUtils {
 	/// <summary>
