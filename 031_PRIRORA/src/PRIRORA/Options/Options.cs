@@ -24,6 +24,7 @@ namespace PRIRORA.Options
             GroupSnoop,
             DanteDotNetTest,
             DanteUpdateTest,
+            TestHarness,
         }
 
         private static readonly ProductFamily sm_Family = FamilyFromExecutable();
@@ -38,6 +39,7 @@ namespace PRIRORA.Options
         public static bool IsGroupSnoopFamily => sm_Family == ProductFamily.GroupSnoop;
         public static bool IsDanteDotNetTestFamily => sm_Family == ProductFamily.DanteDotNetTest;
         public static bool IsDanteUpdateTestFamily => sm_Family == ProductFamily.DanteUpdateTest;
+        public static bool IsATestHarness => sm_Family == ProductFamily.TestHarness;
 
         public static bool HasLiveFileStructure => IsLiveFamily;
         public static bool HasBroadcastFileStructure => IsBroadcastFamily;

@@ -103,7 +103,7 @@ namespace PRIRORA.TalbeVik
             catch (Exception ex)
             {
                 TraceSource.TraceEvent(TraceEventType.Error, 0, "Failed to store collection sizes {0}", ex);
-                if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+                if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
                 {
                     // Rethrowing from a timer callback is unhandled and ends the process;
                     // otherwise the error is only traced and the next tick retries.

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Management;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
+using PRIRORA.UtilsLib.Platform;
 
 namespace PRIRORA.TalbeVik
 {
@@ -187,7 +188,7 @@ namespace PRIRORA.TalbeVik
             ConsoleSerialNumber = new HardwareInformationItem("Console Serial Number");
             HardwareInformationItems.Add(ConsoleSerialNumber);
             // Off a console the file is not read at all unless the pretend flag is set.
-            if (!ProcessUtil.IsOnAConsole && !ProcessUtil.PretendOnAConsole)
+            if (!UtilsLib.ProcessUtil.IsOnAConsole && !UtilsLib.ProcessUtil.PretendOnAConsole)
             {
                 ConsoleSerialNumber.Value = NotAvailable;
                 return;
@@ -234,7 +235,7 @@ namespace PRIRORA.TalbeVik
             HardwareInformationItems.Add(SsdModel);
             // This gate uses the Windows Embedded check, not the console check used by the other
             // sections.
-            if (!ProcessUtil.IsRunningOnWindowsEmbedded && !ProcessUtil.PretendOnAConsole)
+            if (!UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded && !UtilsLib.ProcessUtil.PretendOnAConsole)
             {
                 SsdSerialNumber.Value = NotAvailable;
                 SsdModel.Value = NotAvailable;
@@ -338,7 +339,7 @@ namespace PRIRORA.TalbeVik
         private static void InitNetworkAdapterData()
         {
             // Off a console this section adds no rows at all, not even "N/A" rows.
-            if (!ProcessUtil.IsOnAConsole && !ProcessUtil.PretendOnAConsole)
+            if (!UtilsLib.ProcessUtil.IsOnAConsole && !UtilsLib.ProcessUtil.PretendOnAConsole)
             {
                 return;
             }
@@ -421,7 +422,7 @@ namespace PRIRORA.TalbeVik
             HardwareInformationItems.Add(MotherboardManufacturer);
             MotherboardProduct = new HardwareInformationItem("Motherboard Product");
             HardwareInformationItems.Add(MotherboardProduct);
-            if (!ProcessUtil.IsOnAConsole && !ProcessUtil.PretendOnAConsole)
+            if (!UtilsLib.ProcessUtil.IsOnAConsole && !UtilsLib.ProcessUtil.PretendOnAConsole)
             {
                 MotherboardManufacturer.Value = NotAvailable;
                 MotherboardProduct.Value = NotAvailable;
@@ -455,7 +456,7 @@ namespace PRIRORA.TalbeVik
             HardwareInformationItems.Add(BiosVersion);
             BiosReleaseDate = new HardwareInformationItem("BIOS Release Date");
             HardwareInformationItems.Add(BiosReleaseDate);
-            if (!ProcessUtil.IsOnAConsole && !ProcessUtil.PretendOnAConsole)
+            if (!UtilsLib.ProcessUtil.IsOnAConsole && !UtilsLib.ProcessUtil.PretendOnAConsole)
             {
                 BiosManufacturer.Value = NotAvailable;
                 BiosVersion.Value = NotAvailable;

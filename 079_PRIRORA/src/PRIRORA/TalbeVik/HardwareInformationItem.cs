@@ -1,5 +1,4 @@
 using PRIRORA.Severity;
-using PRIRORA.NetworkTypes;
 using System.Xml.Serialization;
 using System.Management;
 

@@ -8,7 +8,7 @@ namespace PRIRORA.TalbeVik
 
     public class InitParameters
     {
-        private readonly Dictionary<string, ComponentScope> parameters = new Dictionary<string, ComponentScope>();
+        private readonly Dictionary<string, ISettingValue> parameters = new Dictionary<string, ISettingValue>();
 
         public InitParameters()
         {
@@ -17,12 +17,12 @@ namespace PRIRORA.TalbeVik
         public void AddParameter<T>(string name, T parameter)
         {
             // Re-adding a name replaces the earlier value even when its type differs.
-            parameters[name] = new StoredParameter<T>(parameter);
+            parameters[name] = new SettingValue<T>(parameter);
         }
 
         public bool TryGetParameter<T>(string name, out T value)
         {
-            ComponentScope found;
+            ISettingValue found;
             bool rv;
             if (parameters.TryGetValue(name, out found))
             {
@@ -30,14 +30,14 @@ namespace PRIRORA.TalbeVik
                 {
                     // The type must match exactly: a parameter stored as a derived type cannot be
                     // read as its base or an interface.
-                    value = found.JoinPane<T>();
+                    value = found.GetValue<T>();
                     rv = true;
                 }
                 catch (InvalidCastException)
                 {
                     // Rethrown with the parameter name and stored type so a mismatch can be traced
                     // to its source.
-                    throw new InvalidCastException(string.Format(CultureInfo.InvariantCulture, "Cannot get parameter {0} of type {1} as type {2}", name, found.GenerateAspect(), typeof(T)));
+                    throw new InvalidCastException(string.Format(CultureInfo.InvariantCulture, "Cannot get parameter {0} of type {1} as type {2}", name, found.GetValueType(), typeof(T)));
                 }
             }
             else
@@ -50,11 +50,11 @@ namespace PRIRORA.TalbeVik
 
         public void Print(StringBuilder stringBuilder)
         {
-            foreach (KeyValuePair<string, ComponentScope> kvp in parameters)
+            foreach (KeyValuePair<string, ISettingValue> kvp in parameters)
             {
                 // A null value throws here because the stored type and text are read from the
                 // value itself.
-                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}: ({1}) {2}", kvp.Key, kvp.Value.GenerateAspect(), kvp.Value.SelectSolution()).AppendLine();
+                stringBuilder.AppendFormat(CultureInfo.InvariantCulture, "{0}: ({1}) {2}", kvp.Key, kvp.Value.GetValueType(), kvp.Value.GetValueString()).AppendLine();
             }
         }
     }

@@ -6,8 +6,6 @@ using System.IO;
 namespace PRIRORA.TalbeVik.Initialisation {
     using CmdInterp;
 
-    using NetworkTypes;
-
     using Severity;
 
     using Telnet;
@@ -131,7 +129,7 @@ namespace PRIRORA.TalbeVik.Initialisation {
         private static bool? telnetEnabledFromProperty;
 
         private static bool ApplicationIsEmbedded {
-            get { return ProcessUtil.HardwarePlatform.IsEmbedded(); }
+            get { return TalbeVik.ProcessUtil.HardwarePlatform.IsEmbedded(); }
         }
 
         private static string TelnetFileSettingAsString {
