@@ -1,6 +1,6 @@
 namespace TalbeVik.Platform
 {
-    using Options;
+    using PRIRORA.Options;
     using PRIRORA.TalbeVik.Cryptography;
     using System;
     using System.Security.Cryptography;
@@ -38,7 +38,7 @@ namespace TalbeVik.Platform
             else if (Options.IsControlRoomCoreFamily)
                 salt = new byte[32]; // placeholder salt
             else
-                RalvoBex.Fail("Unknown product family");
+                PriroraAssert.Fail("Unknown product family");
         }
 
         /// <summary>
@@ -84,9 +84,9 @@ namespace TalbeVik.Platform
                     // Universal has no DPAPI counterpart, so it is rejected instead of being
                     // mapped to another scope.
                     throw new ArgumentOutOfRangeException("protectionScope", "Universal protection scope not supported");
-                case ProtectionScope.LocalMachine:
+                case ProtectionScope.PerProductPerMachine:
                     return DataProtectionScope.LocalMachine;
-                case ProtectionScope.CurrentUser:
+                case ProtectionScope.PerProductPerUserPerMachine:
                 // Any value not listed falls back to per-user protection.
                 default:
                     return DataProtectionScope.CurrentUser;
