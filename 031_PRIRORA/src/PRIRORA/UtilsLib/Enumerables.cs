@@ -17,5 +17,13 @@ namespace PRIRORA.UtilsLib
         {
             return sequences.Where(sequence => sequence != null).SelectMany(sequence => sequence);
         }
+
+        /// <summary>
+        /// The items of the sequence that are not null, in order.
+        /// </summary>
+        public static IEnumerable<T> WhereNotNull<T>(this IEnumerable<T> source) where T : class
+        {
+            return source.Where(item => item != null);
+        }
     }
 }

@@ -50,7 +50,7 @@ namespace PRIRORA.SerialUpdate
         /// Returns null if the file can not be used.
         /// </summary>
         /// <returns></returns>
-        internal global::SerialUpdate.ClientList ReplacePane()
+        internal global::SerialUpdate.ProgramDataBlock ReplacePane()
         {
             string binFilePath;
             uint startAddress;
@@ -74,14 +74,14 @@ namespace PRIRORA.SerialUpdate
             if (progBytes == null)
                 return null;
 
-            var programmer = new global::SerialUpdate.ClientList(progBytes, startAddress)
+            var programmer = new global::SerialUpdate.ProgramDataBlock(progBytes, startAddress)
             {
                 InterPageDelayMilliseconds = InterPageDelayMilliseconds, ConfirmPages = this.ConfirmPages
             };
                 
             // Only a positive value replaces the programmer's own page size.
             if(BytesPerPage > 0)
-                programmer.PublishActivator = BytesPerPage;
+                programmer.MaxPayloadSize = BytesPerPage;
                 
             return programmer;
         }

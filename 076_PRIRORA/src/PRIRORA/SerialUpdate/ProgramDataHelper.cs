@@ -24,7 +24,7 @@ namespace PRIRORA.SerialUpdate
         public static void PlaceConfigFileInDirectory(string directoryPath, Dictionary<IndexedMemoryBlockId, string> fileNamesByMemoryBlock, uint id = 1)
         {
             PrepareDirectoryPath(ref directoryPath);
-            var d = ConfigXmlGenerator.Create(id, fileNamesByMemoryBlock);
+            var d = ConfigXml.CreateDocument(id, fileNamesByMemoryBlock);
 
             // Plain concatenation works because the path preparation guarantees a trailing
             // backslash.
@@ -57,7 +57,7 @@ namespace PRIRORA.SerialUpdate
                 // Any load failure, including a missing file, is reported as version 0.
                 return 0;
             }
-            return xDocument.GetVersionId();
+            return ConfigXml.GetVersion(xDocument);
         }
 
         public static Dictionary<IndexedMemoryBlockId, string> GetFilePaths(string directoryPath)
@@ -72,7 +72,7 @@ namespace PRIRORA.SerialUpdate
             {
                 return null;
             }
-            return xDocument.GenerateFilenameByIndexedMemoryBlock(directoryPath);
+            return ConfigXml.GetFilePaths(xDocument, directoryPath);
         }
 
         /// <summary>

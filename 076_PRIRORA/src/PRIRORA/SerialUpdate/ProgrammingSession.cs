@@ -81,7 +81,7 @@ namespace PRIRORA.SerialUpdate
 
         private readonly MemoryBlockProgrammingSpecification memoryBlockProgrammingSpecification;
 
-        private readonly ClientList programData;
+        private readonly ProgramDataBlock programData;
 
         /// <summary>
         /// The page list is built once here and kept for the whole session; a null result fails
@@ -90,7 +90,7 @@ namespace PRIRORA.SerialUpdate
         protected ProgrammingSession(MemoryBlockProgrammingSpecification memoryBlockProgrammingSpecification)
         {
             this.memoryBlockProgrammingSpecification = memoryBlockProgrammingSpecification;
-            programData = memoryBlockProgrammingSpecification.ClientList();
+            programData = memoryBlockProgrammingSpecification.ReplacePane();
             if (programData == null)
                 throw new ArgumentException("Failed to build program data specification.", "memoryBlockProgrammingSpecification");
         }
@@ -109,12 +109,12 @@ namespace PRIRORA.SerialUpdate
         {
             // The start address and lengths come from the page list built in the constructor, not
             // from the specification.
-            get { return programData.TransmitBuffer; }
+            get { return programData.FileBlockSize; }
         }
 
         public uint ProgramDataLength
         {
-            get { return programData.LongAmount; }
+            get { return programData.Length; }
         }
 
         public IProgrammingStatus StatusListener { get; internal set; }
@@ -261,7 +261,7 @@ namespace PRIRORA.SerialUpdate
         {
             // Page numbers are 1-based; totalPages comes from the page list, while the loop runs
             // over what the disk helper yields and stops early once totalPages pages have gone.
-            uint currentPageNumber = 1, totalPages = programData.ShortAmount;
+            uint currentPageNumber = 1, totalPages = programData.PageCount;
             var performConfirm = programData.ConfirmPages;
 
             // Retries only make sense when pages are confirmed; without confirm each page is sent
@@ -271,7 +271,7 @@ namespace PRIRORA.SerialUpdate
 
             var interPageDelayMilliseconds = programData.InterPageDelayMilliseconds;
             var percentDone = 0;
-            using (var diskHelper = new DiskHelper(programData))
+            using (var diskHelper = new ProgramDataMessageQueue(programData))
             {
                 foreach (TxMessage txMessage in diskHelper)
                 {
@@ -388,8 +388,8 @@ namespace PRIRORA.SerialUpdate
             string errorString;
             // The full program length and CRC travel with the save command; the length is cast to
             // int.
-            var programSaveSize = programData.LongAmount;
-            if (!Commands.SendSaveDownload(ConnectionToTarget, (int)programSaveSize, programData.CRC, out errorString))
+            var programSaveSize = programData.Length;
+            if (!Commands.SendSaveDownload(ConnectionToTarget, (int)programSaveSize, programData.Md5Hash, out errorString))
             {
                 ReportStatus(TraceEventType.Error, errorString);
                 AnnounceState(0, States.Saving | States.LocalError);
