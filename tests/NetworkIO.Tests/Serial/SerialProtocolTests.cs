@@ -56,5 +56,21 @@ namespace NetworkIO.Tests.Serial
             driver.Input.WriteData(new byte[] { 0x10, 0x00, 0x10 });
             Assert.Null(connection.Receive(0));
         }
+
+        [Fact]
+        public void Receive_reads_a_frame_with_the_largest_payload()
+        {
+            var connection = new Connection("loop", new InMemoryCommsDriver());
+            var tx = TxMessage.Allocate(0x20);
+            tx.AddBuffer(new byte[255]);
+            tx.End();
+            connection.Send(tx);
+            TxMessage.Return(tx);
+
+            var rx = connection.Receive(0);
+            Assert.NotNull(rx);
+            Assert.Equal(255, rx.PayloadLength);
+            RxMessage.Return(rx);
+        }
     }
 }

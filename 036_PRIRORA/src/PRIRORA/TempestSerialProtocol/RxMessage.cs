@@ -16,7 +16,7 @@ namespace PRIRORA.TempestSerialProtocol
         static private int allocatedCount=0;
 
         public RxMessage()
-            : base (headerSize,maxPayloadSize,codeIndex,lengthIndex)
+            : base (headerSize,maxPayloadSize + 1,codeIndex,lengthIndex)
         { }
 
         static private readonly MemoryPool<RxMessage> pool = new MemoryPool<RxMessage>(true);
