@@ -1,6 +1,6 @@
 using System;
 using System.Timers;
-using Diagnostics;
+using PRIRORA.Diagnostics.Platform;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using Timer = System.Timers.Timer;
