@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using PRIRORA.CmdInterp;
+using PRIRORA.Diagnostics;
+using PRIRORA.Diagnostics.Environmental;
+using PRIRORA.Diagnostics.Platform;
+using PRIRORA.UtilsLib;
+using Xunit;
+
+/// <summary>
+/// The Diagnostics console levels, registered the way the program registers them and run on typed
+/// input. Each level is registered once per process.
+/// </summary>
+[Collection("Console")]
+public class DiagnosticsCommandTests
+{
+    private static readonly Lazy<bool> Registered = new Lazy<bool>(() =>
+    {
+        ProfilingInit.AddCommands();
+        ListThreads.Init();
+        ListThreads.AddCommands();
+        new GarbageTest();
+        new ThreadTest(startThreads: false);
+        Singleton<Interp>.Instance.AddCmd(CommandsBuilder.Build());
+        return true;
+    });
+
+    private static string Type(string input)
+    {
+        bool unused = Registered.Value;
+        var output = new StringWriter();
+        var consoleOut = Console.Out;
+        var consoleIn = Console.In;
+        Console.SetOut(output);
+        Console.SetIn(new StringReader(input));
+        try
+        {
+            Singleton<Interp>.Instance.SetWriter(output);
+            Singleton<Interp>.Instance.RootPrompt = "Root";
+            Singleton<Interp>.Instance.CmdInterpLoop(null, "-B");
+        }
+        finally
+        {
+            Console.SetOut(consoleOut);
+            Console.SetIn(consoleIn);
+        }
+        return output.ToString();
+    }
+
+    [Fact]
+    public void ProfilingListsAndShowsStopwatchesAndCounters()
+    {
+        var stopwatch = new ProfilingStopwatch("DiagTestWatch");
+        stopwatch.Start();
+        stopwatch.Stop();
+        var counter = new ProfilingCounter("DiagTestCounter");
+        counter.Increment();
+        counter.Increment();
+
+        string output = Type("PROFiling ListSW\nPROFiling ShowSW DiagTestWatch\nPROFiling ShowSW Nonesuch\nPROFiling ShowAllC\n");
+
+        Assert.Contains("DiagTestWatch: count 1, total", output);
+        Assert.Contains("No profiling stopwatch named \"Nonesuch\".", output);
+        Assert.Contains("DiagTestCounter: 2", output);
+    }
+
+    [Fact]
+    public void ThreadsListsRegisteredThreadsAndDumpsTheirStacks()
+    {
+        using (var release = new ManualResetEventSlim())
+        {
+            var worker = new Thread(() => release.Wait()) { Name = "DiagTestWorker", IsBackground = true };
+            ThreadManager.Add(worker);
+            worker.Start();
+            try
+            {
+                string output = Type("THReads List\nTHReads STack\n");
+
+                Assert.Contains(" DiagTestWorker", output);
+                Assert.Contains("--- Thread " + worker.ManagedThreadId + " \"DiagTestWorker\"", output);
+            }
+            finally
+            {
+                release.Set();
+            }
+        }
+    }
+
+    [Fact]
+    public void GarbageGrabsAndFreesMemory()
+    {
+        string output = Type("Garbage GRAB 2048 3\nGarbage FREE\nGarbage Show\n");
+
+        Assert.Contains("2.00KB", output);
+        Assert.Contains("Freed 6.00KB in total. Now 0 chunks left.", output);
+    }
+
+    [Fact]
+    public void ThreadtestShowsThePool()
+    {
+        ThreadPool.GetAvailableThreads(out int workers, out int ports);
+
+        string output = Type("Threadtest POol\n");
+
+        Assert.Contains(workers.ToString(), output);
+    }
+
+    [Fact]
+    public void ProcessUtilShowsItsProperties()
+    {
+        string output = Type("ProcessUtil Show\n");
+
+        Assert.Contains("MachineName", output);
+        Assert.Contains(Environment.MachineName, output);
+    }
+
+    [Fact]
+    public void QueryAppliesFiltersInOrderAndPassesNullWithout()
+    {
+        int[] source = { 1, 2, 3, 4, 5, 6 };
+        using (var query = new Query<int>(filter => (filter == null ? source : filter(source)).ToArray()))
+        {
+            Assert.Equal(source, query.Run());
+
+            query.AddFilter(items => items.Where(i => i % 2 == 0));
+            query.AddFilter(items => items.Take(2));
+
+            Assert.Equal(new[] { 2, 4 }, query.Run());
+        }
+    }
+}
