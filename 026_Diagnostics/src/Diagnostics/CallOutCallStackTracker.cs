@@ -60,7 +60,7 @@ namespace Diagnostics
         /// the method this tracker is tracking.
         /// </summary>
         /// <param name="operationInfo">Operation that was just posted.</param>
-        public virtual void OnOperationPosted(SymbolStream operationInfo)
+        public virtual void OnOperationPosted(DispatcherOperationInfo operationInfo)
         {
             if (Method(operationInfo))
             {
@@ -74,7 +74,7 @@ namespace Diagnostics
         /// the provided operation has completed or was aborted.
         /// </summary>
         /// <param name="operationInfo">Ended operation.</param>
-        public virtual void OnOperationEnded(SymbolStream operationInfo)
+        public virtual void OnOperationEnded(DispatcherOperationInfo operationInfo)
         {
         }
 

@@ -185,7 +185,7 @@ namespace Diagnostics
         /// <summary>
         /// <see cref="TicksSinceCreation"/> as milliseconds.
         /// </summary>
-        public float MillisecondsSinceCreation => OutlineQueue.ReplaceMemory(TicksSinceCreation);
+        public float MillisecondsSinceCreation => DispatcherExtensions.TicksToMilliseconds(TicksSinceCreation);
 
         /// <summary>
         /// Stopwatch ticks from the operation becoming pending for processing to its completion, or -1 if unknown.
@@ -230,7 +230,7 @@ namespace Diagnostics
                 {
                     return -1;
                 }
-                return OutlineQueue.ReplaceMemory(_longOrDefault);
+                return DispatcherExtensions.TicksToMilliseconds(_longOrDefault);
             }
         }
 
@@ -243,7 +243,7 @@ namespace Diagnostics
                 {
                     return -1;
                 }
-                return OutlineQueue.ReplaceMemory(_longOrDefault);
+                return DispatcherExtensions.TicksToMilliseconds(_longOrDefault);
             }
         }
 
@@ -273,8 +273,8 @@ namespace Diagnostics
             // The pending timestamp is set only on the change from a non-processed priority to a
             // processed one. It is cleared when a live operation drops back, and kept once the
             // operation has finished.
-            bool flag = OutlineQueue.ExtractAssembly(priority);
-            if (OutlineQueue.ExtractAssembly(lastPriority))
+            bool flag = DispatcherExtensions.IsRealPriority(priority);
+            if (DispatcherExtensions.IsRealPriority(lastPriority))
             {
                 if (!flag)
                 {
@@ -350,7 +350,7 @@ namespace Diagnostics
             if (Target is DispatcherTimer timer)
             {
                 string callOutInfo = "DispatcherTimer " + info;
-                string timerInfo = OutlineQueue.ProcessContext(timer);
+                string timerInfo = DispatcherExtensions.GetTickHandlersDescription(timer);
                 // An empty string means there is no extra timer detail, so only the one-line
                 // summary is returned.
                 if (timerInfo != string.Empty)

@@ -1,8 +1,14 @@
 namespace Diagnostics
 {
-    internal sealed class EditorLayout : DeploymentManager, System.IEquatable<EditorLayout>
+    internal sealed class EditorLayout : CallOutCallStackTracker, System.IEquatable<EditorLayout>
     {
         private readonly string currentKeywords;
+
+        public EditorLayout(string methodName)
+            : base(new ClientHelper { currentKeywords = methodName }.ProcessContext)
+        {
+            this.currentKeywords = methodName;
+        }
 
         public string UnregisterDialog
         {
@@ -55,9 +61,9 @@ namespace Diagnostics
         {
             public string currentKeywords;
 
-            internal bool ProcessContext(SymbolStream currentKeywords)
+            internal bool ProcessContext(DispatcherOperationInfo currentKeywords)
             {
-                return currentKeywords.EnableDisk.Contains(this.currentKeywords);
+                return currentKeywords.Name.Contains(this.currentKeywords);
             }
         }
     }

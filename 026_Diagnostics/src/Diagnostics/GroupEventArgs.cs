@@ -50,7 +50,7 @@ namespace Diagnostics
             var methodCallProfiler =
                 this.m_profiler.MethodCallProfiler;
 
-            var methodNames = methodCallProfiler.ProcessStore.AsEnumerable();
+            var methodNames = methodCallProfiler.ModuleNames.AsEnumerable();
 
             string filter;
             if (inArgs.GetValueForArgument(

@@ -79,7 +79,7 @@ namespace Diagnostics
             // Only the first method whose name contains the fragment is used; its actual name
             // comes back in methodName.
             Dictionary<DateTime, uint> timestampsToCallCounts =
-                methodCallProfiler.EnableDisk(
+                methodCallProfiler.GetCallCounts(
                     methodNameFragment,
                     out string methodName);
 

@@ -15,7 +15,7 @@ namespace Diagnostics
         private const string RegisterArg = "register";
         private const string DeregisterArg = "deregister";
         private const string ClearArg = "clear";
-        private readonly EmulatorScope m_monitorMap;
+        private readonly CallStackTracker m_monitorMap;
         private Cmd m_Cmd;
         #endregion // Private data members
 
@@ -23,7 +23,7 @@ namespace Diagnostics
         public
         IconEventArgs(DispatcherProfiler profiler)
         {
-            m_monitorMap = profiler.OperationsTracker.ResolveGroup;
+            m_monitorMap = profiler.OperationsTracker.CallStackTracker;
 
             Cmd = new Cmd(
                 "MONitor",
@@ -111,8 +111,8 @@ namespace Diagnostics
         PrintMonitor(string partialMethodName)
         {
             // A null monitor means no registered monitor matched the partial name.
-            DeploymentManager monitor =
-                this.m_monitorMap.ExtractAssembly(partialMethodName);
+            CallOutCallStackTracker monitor =
+                this.m_monitorMap.GetTracker(partialMethodName);
             if (monitor is null)
             {
                 Console.WriteLine(
@@ -127,7 +127,7 @@ namespace Diagnostics
             Console.WriteLine(monitor);
 
             int i = 1;
-            foreach (StackTrace st in monitor.ResolveRegistry)
+            foreach (StackTrace st in monitor.SampleStackTraces)
             {
                 PrintSeparator();
                 Console.WriteLine("Stack trace number {0}:", i++);
@@ -143,7 +143,7 @@ namespace Diagnostics
         {
             // The boolean result decides which message is shown; a false result is reported but
             // not explained.
-            if (this.m_monitorMap.FreeAssembly(partialMethodName))
+            if (this.m_monitorMap.Register(partialMethodName))
             {
                 Console.WriteLine(
                     "Registered operations-monitor for \"{0}\".",
@@ -162,7 +162,7 @@ namespace Diagnostics
         DeregisterMonitor(string methodSubString)
         {
             // Deregistration goes by the same substring that was used to register.
-            if (this.m_monitorMap.UnregisterDialog(methodSubString))
+            if (this.m_monitorMap.Unregister(methodSubString))
             {
                 Console.WriteLine(
                     "Deregistered operations-monitor for \"{0}\".",
@@ -183,7 +183,7 @@ namespace Diagnostics
         private void
         ClearMonitors()
         {
-            this.m_monitorMap.ResolveGroup();
+            this.m_monitorMap.UnregisterAll();
             Console.WriteLine("Deregistered all operations-monitoring.");
         }
 
@@ -192,7 +192,7 @@ namespace Diagnostics
         PrintSummary()
         {
             Console.WriteLine("Operations-monitoring is configured as follows:");
-            foreach (DeploymentManager monitor in this.m_monitorMap.ReplaceMemory)
+            foreach (CallOutCallStackTracker monitor in this.m_monitorMap.Trackers)
             {
                 Console.WriteLine(monitor);
             }

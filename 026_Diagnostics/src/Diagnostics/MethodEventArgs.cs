@@ -13,7 +13,7 @@ namespace Diagnostics
     internal sealed class MethodEventArgs
     {
         #region Private data members ..........................................................................................
-        private readonly OptionsLayout m_profilerData;
+        private readonly OperationsTracker m_profilerData;
         private readonly Cmd m_Cmd;
         #endregion // Private data members
 
@@ -94,7 +94,7 @@ namespace Diagnostics
         private void
         ClearRecords()
         {
-            this.m_profilerData.EnableDisk();
+            this.m_profilerData.ClearLaggyOperations();
             Console.WriteLine("Cleared all records of laggy operations.");
         }
 
@@ -139,13 +139,13 @@ namespace Diagnostics
                 this.m_profilerData.LaggyCompletionTimeThresholdMilliseconds);
 
             // Filtering uses a case-sensitive substring match on the method name.
-            SymbolStream[] filteredProfiles =
-                this.m_profilerData.ResolveRegistry;
+            DispatcherOperationInfo[] filteredProfiles =
+                this.m_profilerData.LaggyOperations;
 
             if (filter is object)
             {
                 filteredProfiles = filteredProfiles
-                    .Where(profile => profile.EnableDisk.Contains(filter))
+                    .Where(profile => profile.Name.Contains(filter))
                     .ToArray();
             }
 
@@ -161,7 +161,7 @@ namespace Diagnostics
 
             // Groups by the priority at execution, highest first; inside each priority, methods
             // are sorted by their worst completion time, slowest first.
-            foreach (IGrouping<DispatcherPriority, SymbolStream> operationsAtPriority in
+            foreach (IGrouping<DispatcherPriority, DispatcherOperationInfo> operationsAtPriority in
                     filteredProfiles.GroupBy(profile => profile.PriorityAtExecution)
                         .OrderByDescending(grouping => grouping.Key))
             {
@@ -170,9 +170,9 @@ namespace Diagnostics
                     "Operations completed at priority \"{0}\"",
                     operationsAtPriority.Key);
 
-                foreach (IGrouping<string, SymbolStream> profileGroup in
-                        operationsAtPriority.GroupBy(profile => profile.EnableDisk)
-                            .OrderByDescending(group => group.Max(profile => profile.ProcessTextFile)))
+                foreach (IGrouping<string, DispatcherOperationInfo> profileGroup in
+                        operationsAtPriority.GroupBy(profile => profile.Name)
+                            .OrderByDescending(group => group.Max(profile => profile.ProcessingMilliseconds)))
                 {
                     Console.WriteLine(
                         " {0} {1}",
@@ -188,7 +188,7 @@ namespace Diagnostics
 
 
         private void
-        PrintExecutionTimes(SymbolStream[] filteredProfiles)
+        PrintExecutionTimes(DispatcherOperationInfo[] filteredProfiles)
         {
             // Guard for callers other than PrintLaggyOperations, which returns before this when
             // nothing matched.
@@ -197,10 +197,10 @@ namespace Diagnostics
                 return;
             }
 
-            foreach (SymbolStream profile in filteredProfiles)
+            foreach (DispatcherOperationInfo profile in filteredProfiles)
             {
                 Console.WriteLine(
-                    $"{profile.EnableDisk}: executed in: {profile.UncheckRegistry} ms");
+                    $"{profile.Name}: executed in: {profile.ExecutionMilliseconds} ms");
             }
         }
 
@@ -228,20 +228,20 @@ namespace Diagnostics
         /// range, for example "[count: 3][completion time: 12 to 40ms]".
         /// </summary>
         private static string
-        DescribeProfiles(IEnumerable<SymbolStream> profiles)
+        DescribeProfiles(IEnumerable<DispatcherOperationInfo> profiles)
         {
             // Materialised once so Length, Min and Max do not re-enumerate the grouping.
-            SymbolStream[] all = profiles.ToArray();
+            DispatcherOperationInfo[] all = profiles.ToArray();
             int count = all.Length;
             string completionTime;
             if (count == 1)
             {
-                completionTime = string.Format("{0}ms", all[0].ProcessTextFile);
+                completionTime = string.Format("{0}ms", all[0].ProcessingMilliseconds);
             }
             else
             {
-                float min = all.Min(profile => profile.ProcessTextFile);
-                float max = all.Max(profile => profile.ProcessTextFile);
+                float min = all.Min(profile => profile.ProcessingMilliseconds);
+                float max = all.Max(profile => profile.ProcessingMilliseconds);
                 completionTime = string.Format("{0} to {1}ms", min, max);
             }
 

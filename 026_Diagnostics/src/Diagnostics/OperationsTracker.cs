@@ -52,7 +52,7 @@ namespace Diagnostics
         /// <summary>
         /// Gets a snapshot of the laggy completed operations.
         /// </summary>
-        public SymbolStream[] LaggyOperations
+        public DispatcherOperationInfo[] LaggyOperations
         {
             get
             {
@@ -91,9 +91,9 @@ namespace Diagnostics
         /// To be called when a Dispatcher operation posts.
         /// </summary>
         /// <param name="operation">Dispatcher operation that just posted.</param>
-        public SymbolStream OnOperationPosted(DispatcherOperation operation)
+        public DispatcherOperationInfo OnOperationPosted(DispatcherOperation operation)
         {
-            var opInfo = new SymbolStream(operation);
+            var opInfo = new DispatcherOperationInfo(operation);
 
             // TryAdd ignores an operation already present, so a repeated post keeps the first
             // record.
@@ -114,15 +114,15 @@ namespace Diagnostics
         /// </summary>
         /// <param name="operation">Dispatcher operation whose priority just
         /// changed.</param>
-        public SymbolStream OnOperationPriorityChanged(DispatcherOperation operation)
+        public DispatcherOperationInfo OnOperationPriorityChanged(DispatcherOperation operation)
         {
             PriroraAssert.Assert(operation != null);
-            if (!_outstandingOperations.TryGetValue(operation, out SymbolStream operationInfo))
+            if (!_outstandingOperations.TryGetValue(operation, out DispatcherOperationInfo operationInfo))
             {
                 return null;
             }
 
-            operationInfo.HideReference();
+            operationInfo.OnPriorityChanged();
             return operationInfo;
         }
 
@@ -130,15 +130,15 @@ namespace Diagnostics
         /// To be called when a Dispatcher operation begins execution.
         /// </summary>
         /// <param name="operation">Dispatcher operation that just started.</param>
-        public SymbolStream OnOperationStarted(DispatcherOperation operation)
+        public DispatcherOperationInfo OnOperationStarted(DispatcherOperation operation)
         {
             PriroraAssert.Assert(operation != null);
-            if (!_outstandingOperations.TryGetValue(operation, out SymbolStream operationInfo))
+            if (!_outstandingOperations.TryGetValue(operation, out DispatcherOperationInfo operationInfo))
             {
                 return null;
             }
 
-            operationInfo.NavigateMenu();
+            operationInfo.OnStarted();
             return operationInfo;
         }
 
@@ -146,13 +146,13 @@ namespace Diagnostics
         /// To be called when a Dispatcher operation completes.
         /// </summary>
         /// <param name="operation">Dispatcher operation that just completed.</param>
-        public SymbolStream OnOperationCompleted(DispatcherOperation operation)
+        public DispatcherOperationInfo OnOperationCompleted(DispatcherOperation operation)
         {
             PriroraAssert.Assert(operation != null);
 
             // TryRemove makes sure each operation is ended at most once, whether it completes or
             // is aborted.
-            if (!_outstandingOperations.TryRemove(operation, out SymbolStream operationInfo))
+            if (!_outstandingOperations.TryRemove(operation, out DispatcherOperationInfo operationInfo))
             {
                 return null;
             }
@@ -164,8 +164,8 @@ namespace Diagnostics
                     System.Diagnostics.TraceEventType.Verbose,
                     0,
                     "{0} took {1} ms to complete",
-                    operationInfo.EnableDisk,
-                    operationInfo.ProcessTextFile);
+                    operationInfo.Name,
+                    operationInfo.ProcessingMilliseconds);
             }
 
             // Tell our trackers about this completed operation.
@@ -175,7 +175,7 @@ namespace Diagnostics
             }
 
             // Save if laggy
-            if (operationInfo.ProcessTextFile > LaggyCompletionTimeThresholdMilliseconds)
+            if (operationInfo.ProcessingMilliseconds > LaggyCompletionTimeThresholdMilliseconds)
             {
                 AddLaggyOperation(operationInfo);
             }
@@ -187,12 +187,12 @@ namespace Diagnostics
         /// To be called when a Dispatcher operation is aborted.
         /// </summary>
         /// <param name="operation">Dispatcher operation that just aborted.</param>
-        public SymbolStream OnOperationAborted(DispatcherOperation operation)
+        public DispatcherOperationInfo OnOperationAborted(DispatcherOperation operation)
         {
             PriroraAssert.Assert(operation != null);
 
             // Aborted operations are never counted as laggy, since they never ran to completion.
-            if (!_outstandingOperations.TryRemove(operation, out SymbolStream operationInfo))
+            if (!_outstandingOperations.TryRemove(operation, out DispatcherOperationInfo operationInfo))
             {
                 return null;
             }
@@ -226,7 +226,7 @@ namespace Diagnostics
         /// Tracks a new laggy Dispatcher operation.
         /// </summary>
         /// <param name="operationInfo">Laggy operation.</param>
-        private void AddLaggyOperation(SymbolStream operationInfo)
+        private void AddLaggyOperation(DispatcherOperationInfo operationInfo)
         {
             PriroraAssert.Assert(operationInfo != null);
 
@@ -270,15 +270,15 @@ namespace Diagnostics
         /// <summary>
         /// A concurrent dictionary, since hook callbacks and Reset may run on different threads.
         /// </summary>
-        private readonly ConcurrentDictionary<DispatcherOperation, SymbolStream> _outstandingOperations =
-            new ConcurrentDictionary<DispatcherOperation, SymbolStream>();
+        private readonly ConcurrentDictionary<DispatcherOperation, DispatcherOperationInfo> _outstandingOperations =
+            new ConcurrentDictionary<DispatcherOperation, DispatcherOperationInfo>();
 
         private readonly CallStackTracker _callStackTracker = new CallStackTracker();
 
         /// <summary>
         /// This list is guarded by locking on itself; every access must take that lock.
         /// </summary>
-        private readonly List<SymbolStream> _laggyCompletedOperations = new List<SymbolStream>();
+        private readonly List<DispatcherOperationInfo> _laggyCompletedOperations = new List<DispatcherOperationInfo>();
 
         #endregion
     }

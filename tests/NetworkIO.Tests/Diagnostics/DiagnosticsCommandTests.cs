@@ -27,7 +27,7 @@ public class DiagnosticsCommandTests
         return true;
     });
 
-    private static string Type(string input)
+    internal static string Type(string input)
     {
         bool unused = Registered.Value;
         var output = new StringWriter();
@@ -100,11 +100,12 @@ public class DiagnosticsCommandTests
     [Fact]
     public void ThreadtestShowsThePool()
     {
-        ThreadPool.GetAvailableThreads(out int workers, out int ports);
+        ThreadPool.GetMaxThreads(out int workers, out int ports);
 
         string output = Type("Threadtest POol\n");
 
-        Assert.Contains(workers.ToString(), output);
+        Assert.Contains("Worker Threads ..........  Min:", output);
+        Assert.Contains("Max" + workers + " Available", output);
     }
 
     [Fact]

@@ -10,7 +10,7 @@ namespace PRIRORA.UtilsLib
         /// <summary>
         /// Converts a difference of Stopwatch timestamps to milliseconds.
         /// </summary>
-        public static float TimestampTicksToMilliseconds(long timestampTicks)
+        public static float TimestampTicksToMilliseconds(this long timestampTicks)
         {
             return (float)(timestampTicks * 1000.0 / Stopwatch.Frequency);
         }

@@ -48,7 +48,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
         /// <summary>
         /// Gets the profiler that samples Dispatcher method calls.
         /// </summary>
-        internal OutlineLayout MethodCallProfiler { get { return methodCallProfiler; } }
+        internal MethodCallFrequencyProfiler MethodCallProfiler { get { return methodCallProfiler; } }
 
         /// <summary>
         /// Gets the tracker of Dispatcher operations.
@@ -68,8 +68,8 @@ namespace PRIRORA.Diagnostics.DispatcherWork
         {
             // The sampling period lives in the method call profiler, so this property stores
             // nothing of its own and takes effect there at once.
-            get { return MethodCallProfiler.ResolveRegistry; }
-            set { MethodCallProfiler.ResolveRegistry = value; }
+            get { return MethodCallProfiler.SampleInterval; }
+            set { MethodCallProfiler.SampleInterval = value; }
         }
         
         /// <summary>
@@ -181,7 +181,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
                 this.AttachHooks();
                 isProfiling = true;
 
-                MethodCallProfiler.CloneProject();
+                MethodCallProfiler.Start();
 
                 return true;
             }
@@ -209,7 +209,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
 
             // The sampler is stopped after the hooks are gone, so no completed operation feeds it
             // once it has stopped.
-            MethodCallProfiler.BatchBuildAspect();
+            MethodCallProfiler.Stop();
 
             LastStopTime = DateTime.Now;
 
@@ -235,7 +235,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
 
             // Operation data is cleared first, then the sampler's data, and only then is the reset
             // time stamped.
-            MethodCallProfiler.CopyLine();
+            MethodCallProfiler.Clear();
 
             LastResetTime = DateTime.Now;
             if (IsRunning)
@@ -360,11 +360,11 @@ namespace PRIRORA.Diagnostics.DispatcherWork
 
             // Null when the operation was posted before profiling started or before a reset, so it
             // is not fed to the sampler.
-            SymbolStream operationInfo = OperationsTracker.OnOperationCompleted(e.Operation);
+            DispatcherOperationInfo operationInfo = OperationsTracker.OnOperationCompleted(e.Operation);
 
             if (operationInfo != null)
             {
-                MethodCallProfiler.SaveMemory(operationInfo.EnableDisk);
+                MethodCallProfiler.RecordCall(operationInfo.Name);
             }
         }
 
@@ -391,7 +391,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
         private volatile bool isProfiling;
 
         private readonly Dispatcher dispatcher;
-        private readonly OutlineLayout methodCallProfiler;
+        private readonly MethodCallFrequencyProfiler methodCallProfiler;
         private readonly OperationsTracker operationsTracker = new OperationsTracker();
 
         private readonly ResourceResolver autoResetter;
@@ -523,7 +523,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
             }
 
             this.dispatcher = dispatcher;
-            this.methodCallProfiler = new OutlineLayout(samplingPeriodInMilliseconds);
+            this.methodCallProfiler = new MethodCallFrequencyProfiler(samplingPeriodInMilliseconds);
             this.LastResetTime = DateTime.Now;
 
             autoResetter = new ResourceResolver(this);

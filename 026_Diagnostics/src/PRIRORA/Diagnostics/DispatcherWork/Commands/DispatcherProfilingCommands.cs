@@ -32,7 +32,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork.Commands
 
             // The result is not kept; the object is created for what its constructor does with the
             // command group and dispatcher.
-            new PcitureToken(dispatcherProfilingCommandGroup, profiler.Dispatcher, 0);
+            new DispatcherLatencyMonitor(dispatcherProfilingCommandGroup, profiler.Dispatcher, 0);
 
             // Add the Dispatcher profiling commands to the top level of
             // the interpreter.
