@@ -3,18 +3,22 @@ using System.Diagnostics;
 namespace PRIRORA.UtilsLib
 {
     /// <summary>
-    /// Converts between <see cref="Stopwatch"/> timestamp ticks (<see cref="Stopwatch.GetTimestamp"/>) and milliseconds.
+    /// Conversions between Stopwatch timestamp ticks (Stopwatch.GetTimestamp) and milliseconds.
     /// </summary>
     public static class StopwatchHelperFunctions
     {
-        /// <summary>Milliseconds spanned by <paramref name="timestampTicks"/> Stopwatch ticks.</summary>
-        public static long TimestampTicksToMilliseconds(this long timestampTicks)
+        /// <summary>
+        /// Converts a difference of Stopwatch timestamps to milliseconds.
+        /// </summary>
+        public static float TimestampTicksToMilliseconds(this long timestampTicks)
         {
-            return timestampTicks * 1000 / Stopwatch.Frequency;
+            return (float)(timestampTicks * 1000.0 / Stopwatch.Frequency);
         }
 
-        /// <summary>Stopwatch ticks spanned by <paramref name="milliseconds"/>.</summary>
-        public static long MillisecondsToTimestampTicks(this long milliseconds)
+        /// <summary>
+        /// Converts milliseconds to a difference of Stopwatch timestamps.
+        /// </summary>
+        public static long MillisecondsToTimestampTicks(int milliseconds)
         {
             return milliseconds * Stopwatch.Frequency / 1000;
         }
