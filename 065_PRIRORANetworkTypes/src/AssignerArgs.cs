@@ -5,8 +5,6 @@ using System.Globalization;
 using System.Runtime.Serialization;
 using ProtoBuf;
 
-using PRIRORA.UtilsLib.MemoryPool;
-
 
 
 namespace PRIRORA.NetworkTypes

@@ -7,7 +7,6 @@ using PRIRORA.NetworkTypes.AudioProcessingAssignerArgs;
 using PRIRORA.NetworkTypes.Enums;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.NetworkTypes.OSC;
-using PRIRORA.NetworkTypes.Redundancy;
 using PRIRORA.NetworkTypes.TimecodeLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Collections;
