@@ -14,7 +14,55 @@ namespace PRIRORA.NetworkTypes
     [ProtoContract]
     [DataContract]
     [KnownType("GetKnownTypes")]
-//PROTOINCLUDES
+    [ProtoInclude(100, typeof(PRIRORA.NetworkTypes.AccessControlArgs.AccessControlLevelEventArgs))]
+    [ProtoInclude(101, typeof(PRIRORA.NetworkTypes.AccessControlArgs.AccessLevelDescriptorsEventArgs))]
+    [ProtoInclude(102, typeof(PRIRORA.NetworkTypes.AccessControlArgs.ActiveAccessControlLevelEventArgs))]
+    [ProtoInclude(103, typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewAnchorChannelViewValueEventArgs))]
+    [ProtoInclude(104, typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewDisplayListValueEventArgs))]
+    [ProtoInclude(105, typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewSelectListValueEventArgs))]
+    [ProtoInclude(106, typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewValueEventArgs))]
+    [ProtoInclude(107, typeof(BoolListValueEventArgs))]
+    [ProtoInclude(108, typeof(BoolValueEventArgs))]
+    [ProtoInclude(109, typeof(ConsoleConfigPathInfoListEventArgs))]
+    [ProtoInclude(110, typeof(CrossfadeFilterValueEventArgs))]
+    [ProtoInclude(111, typeof(DeltaValueEventArgs))]
+    [ProtoInclude(112, typeof(PRIRORA.NetworkTypes.OfflineConfig.ExportValueEventArgs))]
+    [ProtoInclude(113, typeof(FileCmdAssignerArgs))]
+    [ProtoInclude(114, typeof(PRIRORA.NetworkTypes.FileAssignerArgs.Display.FileSystemEntryListValueEventArgs))]
+    [ProtoInclude(115, typeof(GenericValueEventArgs))]
+    [ProtoInclude(116, typeof(PRIRORA.NetworkTypes.OfflineConfig.ImportValueEventArgs))]
+    [ProtoInclude(117, typeof(IntFloatDictionaryValueEventArgs))]
+    [ProtoInclude(118, typeof(IntHashSetValueEventArgs))]
+    [ProtoInclude(119, typeof(IntValueEventArgs))]
+    [ProtoInclude(120, typeof(IpSettingsValueEventArgs))]
+    [ProtoInclude(121, typeof(JellyfishSelectedLegsValueEventArgs))]
+    [ProtoInclude(122, typeof(KeyCommandValueEventArgs))]
+    [ProtoInclude(123, typeof(LayerBankEventArgs))]
+    [ProtoInclude(124, typeof(LayerPositionValueEventArgs))]
+    [ProtoInclude(125, typeof(LedValueEventArgs))]
+    [ProtoInclude(126, typeof(PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceDetailsListValueEventArgs))]
+    [ProtoInclude(127, typeof(PRIRORA.NetworkTypes.LicenceManagerArgs.LicensedFeaturesValueEventArgs))]
+    [ProtoInclude(128, typeof(MatrixBankValueEventArgs))]
+    [ProtoInclude(129, typeof(MatrixCrosspointValueEventArgs))]
+    [ProtoInclude(130, typeof(NullableIntValueEventArgs))]
+    [ProtoInclude(131, typeof(PathDisplayNumMapValueEventArgs))]
+    [ProtoInclude(132, typeof(ProcessingOrderValueEventArgs))]
+    [ProtoInclude(133, typeof(ProgressPopupValueEventArgs))]
+    [ProtoInclude(134, typeof(ProtectFilterValueEventArgs))]
+    [ProtoInclude(135, typeof(RemoteMachineCommandValueEventArgs))]
+    [ProtoInclude(136, typeof(RemoteMachineListValueEventArgs))]
+    [ProtoInclude(137, typeof(SceneFilterValueEventArgs))]
+    [ProtoInclude(138, typeof(PRIRORA.NetworkTypes.IODevice.SdpDeviceListValueEventArgs))]
+    [ProtoInclude(139, typeof(PRIRORA.NetworkTypes.Project.Commands.ServerCommandInfoListValueEventArgs))]
+    [ProtoInclude(140, typeof(ServerConnectionChangeValueEventArgs))]
+    [ProtoInclude(141, typeof(PRIRORA.NetworkTypes.Connectivity.ServerToClientSlotAssignmentValueEventArgs))]
+    [ProtoInclude(142, typeof(StringListValueEventArgs))]
+    [ProtoInclude(143, typeof(SwitchValueEventArgs))]
+    [ProtoInclude(144, typeof(TextValueEventArgs))]
+    [ProtoInclude(145, typeof(TileListValueEventArgs))]
+    [ProtoInclude(146, typeof(TileNamesValueEventArgs))]
+    [ProtoInclude(147, typeof(TileValueEventArgs))]
+    [ProtoInclude(148, typeof(VersionListValueEventArgs))]
     public abstract class ValueEventArgs : AssignerArgs
     {
         // The known-type list that DataContractSerializer reaches through the
@@ -22,7 +70,55 @@ namespace PRIRORA.NetworkTypes
         // must hold.
         private static readonly HashSet<Type> s_knownTypes = new HashSet<Type>
         {
-//KNOWNTYPES
+            typeof(PRIRORA.NetworkTypes.AccessControlArgs.AccessControlLevelEventArgs),
+            typeof(PRIRORA.NetworkTypes.AccessControlArgs.AccessLevelDescriptorsEventArgs),
+            typeof(PRIRORA.NetworkTypes.AccessControlArgs.ActiveAccessControlLevelEventArgs),
+            typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewAnchorChannelViewValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewDisplayListValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewSelectListValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.ApplicationViewControllerArgs.ApplicationViewValueEventArgs),
+            typeof(BoolListValueEventArgs),
+            typeof(BoolValueEventArgs),
+            typeof(ConsoleConfigPathInfoListEventArgs),
+            typeof(CrossfadeFilterValueEventArgs),
+            typeof(DeltaValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.OfflineConfig.ExportValueEventArgs),
+            typeof(FileCmdAssignerArgs),
+            typeof(PRIRORA.NetworkTypes.FileAssignerArgs.Display.FileSystemEntryListValueEventArgs),
+            typeof(GenericValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.OfflineConfig.ImportValueEventArgs),
+            typeof(IntFloatDictionaryValueEventArgs),
+            typeof(IntHashSetValueEventArgs),
+            typeof(IntValueEventArgs),
+            typeof(IpSettingsValueEventArgs),
+            typeof(JellyfishSelectedLegsValueEventArgs),
+            typeof(KeyCommandValueEventArgs),
+            typeof(LayerBankEventArgs),
+            typeof(LayerPositionValueEventArgs),
+            typeof(LedValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.LicenceManagerArgs.LicenceDetailsListValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.LicenceManagerArgs.LicensedFeaturesValueEventArgs),
+            typeof(MatrixBankValueEventArgs),
+            typeof(MatrixCrosspointValueEventArgs),
+            typeof(NullableIntValueEventArgs),
+            typeof(PathDisplayNumMapValueEventArgs),
+            typeof(ProcessingOrderValueEventArgs),
+            typeof(ProgressPopupValueEventArgs),
+            typeof(ProtectFilterValueEventArgs),
+            typeof(RemoteMachineCommandValueEventArgs),
+            typeof(RemoteMachineListValueEventArgs),
+            typeof(SceneFilterValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.IODevice.SdpDeviceListValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.Project.Commands.ServerCommandInfoListValueEventArgs),
+            typeof(ServerConnectionChangeValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.Connectivity.ServerToClientSlotAssignmentValueEventArgs),
+            typeof(StringListValueEventArgs),
+            typeof(SwitchValueEventArgs),
+            typeof(TextValueEventArgs),
+            typeof(TileListValueEventArgs),
+            typeof(TileNamesValueEventArgs),
+            typeof(TileValueEventArgs),
+            typeof(VersionListValueEventArgs)
         };
 
         /// <summary>
