@@ -8,7 +8,7 @@ namespace SolraLor
     using PRIRORA.SolraLor;
     using PRIRORA.SolraLor.Connections;
     using PRIRORA.SolraLor.Diagnostics.Connections;
-    using PRIRORA.NetworkTypes.Redundancy;
+    using PRIRORA.NetworkTypes.IODevice;
 
     // ReSharper disable once RedundantNameQualifier -- Avoid issues due to C#'s "using" gone wild...
     using Signals = PRIRORA.SolraLor.Signals;

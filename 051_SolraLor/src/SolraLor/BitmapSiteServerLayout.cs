@@ -133,7 +133,7 @@ namespace SolraLor
             return each =>
                    !this.visitedHosts.Contains(each.ToTerminal.HostID) &&
                    each.CarriesSignalTypes(this.signals) &&
-                   each.Redundancy.Equals(PRIRORA.NetworkTypes.Redundancy.RedundancyRank.Nonredundant);
+                   each.Redundancy.Equals(PRIRORA.NetworkTypes.IODevice.RedundancyRank.Nonredundant);
         }
 
         /// <summary>

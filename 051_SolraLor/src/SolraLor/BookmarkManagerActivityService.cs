@@ -101,7 +101,7 @@ namespace SolraLor
                    where connection.FromTerminal.HostID == host
                          && !visitedHosts.Contains(connection.ToTerminal.HostID)
                          && connection.CarriesSignalTypes(signals)
-                         && connection.Redundancy.Equals(PRIRORA.NetworkTypes.Redundancy.RedundancyRank.NonRedundant)
+                         && connection.Redundancy.Equals(PRIRORA.NetworkTypes.IODevice.RedundancyRank.NonRedundant)
                    select connection.NetID;
         }
         

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 using Connections = PRIRORA.SolraLor.Connections;
 using Diagnostics = PRIRORA.SolraLor.Diagnostics;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.UtilsLib;
 
 namespace SolraLor

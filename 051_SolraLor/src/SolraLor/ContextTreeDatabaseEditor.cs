@@ -108,7 +108,7 @@ sealed class ContextTreeDatabaseEditor
  .Where(connection => connection.FromTerminal.HostID == host) // connection from terminal on this host
  .Where(connection => ! visitedHosts.Contains(connection.ToTerminal.HostID)) // avoid host-cycles
  .Where(connection => connection.CarriesSignalTypes(signalTypes))
- .Where(connection => connection.Redundancy.Equals(PRIRORA.NetworkTypes.Redundancy.RedundancyRank.Normal))
+ .Where(connection => connection.Redundancy.Equals(PRIRORA.NetworkTypes.IODevice.RedundancyRank.Normal))
  .Select(connection => connection.NetID);
  }
 

@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Diagnostics.Connections;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 
 using PRIRORA.CmdInterp;
 

@@ -7,7 +7,7 @@ using PRIRORA.SolraLor.Diagnostics.Connections;
 using PRIRORA.SolraLor.Diagnostics.Domains;
 using PRIRORA.SolraLor.Diagnostics.Parameters;
 using PRIRORA.SolraLor.Domains;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.UtilsLib;
 
 namespace SolraLor

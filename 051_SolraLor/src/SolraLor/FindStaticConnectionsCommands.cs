@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.CmdInterp;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Diagnostics.Connections;

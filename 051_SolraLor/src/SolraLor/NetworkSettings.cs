@@ -120,7 +120,7 @@ namespace SolraLor
 													connection => connection.FromTerminal.HostID == host
 																	&& !visitedHosts.Contains(connection.ToTerminal.HostID)
                                                                     && connection.CarriesSignalTypes(signals)
-																	&& connection.Redundancy.Equals(default(PRIRORA.NetworkTypes.Redundancy.RedundancyRank))),
+																	&& connection.Redundancy.Equals(default(PRIRORA.NetworkTypes.IODevice.RedundancyRank))),
 					connection => connection.NetID);
 		}
 

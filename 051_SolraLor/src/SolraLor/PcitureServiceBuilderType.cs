@@ -8,7 +8,7 @@ using PRIRORA.Utils;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Diagnostics.Connections;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 
 namespace SolraLor
 {

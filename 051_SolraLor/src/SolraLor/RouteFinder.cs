@@ -131,7 +131,7 @@ namespace SolraLor
                     (connection.FromTerminal.HostID == host) &&
                     !visitedHosts.Contains(connection.ToTerminal.HostID) &&
                     connection.CarriesSignalTypes(signals) &&
-                    connection.Redundancy.Equals(PRIRORA.NetworkTypes.Redundancy.RedundancyRank.Primary);
+                    connection.Redundancy.Equals(PRIRORA.NetworkTypes.IODevice.RedundancyRank.Primary);
             PRIRORA.SolraLor.Connections.ConnectionID ToConnectionID(PRIRORA.SolraLor.Connections.Connection connection) => connection.NetID;
         }
 

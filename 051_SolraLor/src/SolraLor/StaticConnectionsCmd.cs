@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
-using RedundancyRank = PRIRORA.NetworkTypes.Redundancy.RedundancyRank;
+using RedundancyRank = PRIRORA.NetworkTypes.IODevice.RedundancyRank;
 using ConnectionsPrinter = PRIRORA.SolraLor.Diagnostics.Connections.ConnectionsPrinter;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib;

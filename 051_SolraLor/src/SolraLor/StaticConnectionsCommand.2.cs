@@ -3,7 +3,7 @@ using System.Linq;
 
 using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor.Diagnostics.Connections;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor;
 

@@ -85,7 +85,7 @@ namespace SolraLor
                     c => c.FromTerminal.HostID == host
                          && !this.affectedHosts.Contains(c.ToTerminal.HostID)
                          && c.CarriesSignalTypes(this.signals)
-                         && c.Redundancy.Equals(PRIRORA.NetworkTypes.Redundancy.RedundancyRank.Primary))
+                         && c.Redundancy.Equals(PRIRORA.NetworkTypes.IODevice.RedundancyRank.Primary))
                     .Select(c => c.NetID);
         }
 

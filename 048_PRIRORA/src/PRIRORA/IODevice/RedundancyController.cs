@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 
 namespace PRIRORA.IODevice
 {

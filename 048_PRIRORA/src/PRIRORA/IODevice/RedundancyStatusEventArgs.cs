@@ -1,4 +1,4 @@
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 
 namespace PRIRORA.IODevice
 {

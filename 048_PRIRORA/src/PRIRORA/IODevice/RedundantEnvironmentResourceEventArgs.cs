@@ -1,5 +1,5 @@
 using System;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 
 namespace PRIRORA.IODevice
 {

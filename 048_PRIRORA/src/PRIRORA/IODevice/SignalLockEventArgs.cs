@@ -1,5 +1,4 @@
 using PRIRORA.NetworkTypes.IODevice;
-using PRIRORA.NetworkTypes.Redundancy;
 
 namespace PRIRORA.IODevice
 {

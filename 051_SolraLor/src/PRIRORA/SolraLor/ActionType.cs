@@ -52,7 +52,7 @@ namespace PRIRORA.SolraLor
 
                 // With no IOStyle argument, or any value other than s or d, the address is built
                 // as Undefined.
-                IoStyle ioStyle = IoStyle.Undefined;
+                IoStyle ioStyle = IoStyle.None;
 
                 string ioStyleStr;
                 if (values.GetValueForArgument(rootKeywords, out ioStyleStr))
@@ -61,7 +61,7 @@ namespace PRIRORA.SolraLor
                     if (ioStyleStr.ToLower() == "s")
                         ioStyle = IoStyle.Source;
                     else if (ioStyleStr.ToLower() == "d")
-                        ioStyle = IoStyle.Dest;
+                        ioStyle = IoStyle.Destination;
                     }
 
                 // The address string goes straight to the constructor; a malformed value surfaces

@@ -71,9 +71,9 @@ namespace PRIRORA.SolraLor
             get
             {
                 if ( this.IsSource )
-                    return IoStyle.Src;
+                    return IoStyle.Source;
                 if ( this.IsDestination )
-                    return IoStyle.Dest;
+                    return IoStyle.Destination;
                 return IoStyle.None;
             }
         }
@@ -707,8 +707,8 @@ namespace PRIRORA.SolraLor
                     return false;
                 switch ( fields[ styleIndex ] )
                 {
-                    case 's': ioStyle = IoStyle.Src; break;
-                    case 'd': ioStyle = IoStyle.Dest; break;
+                    case 's': ioStyle = IoStyle.Source; break;
+                    case 'd': ioStyle = IoStyle.Destination; break;
                     default: return false;
                 }
 
@@ -726,7 +726,7 @@ namespace PRIRORA.SolraLor
             // masked rather than rejected.
             if ( ioStyle != IoStyle.None
                  && ioIndex < DestinationFlag )
-                m_index = ioStyle == IoStyle.Src ? ioIndex : (ushort) ( ioIndex | DestinationFlag );
+                m_index = ioStyle == IoStyle.Source ? ioIndex : (ushort) ( ioIndex | DestinationFlag );
             else
                 m_index = Mask;
         }

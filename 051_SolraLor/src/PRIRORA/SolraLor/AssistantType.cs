@@ -50,7 +50,7 @@ namespace PRIRORA.SolraLor
             else
                 {
                 // A fully masked address is taken to mean the name did not resolve.
-                address = netManager.Domains.Resolve(new DomainName(argString), IoStyle.Undefined);
+                address = netManager.Domains.Resolve(new DomainName(argString), IoStyle.None);
                 if (address.IsFullyMasked)
                     {
                     Console.WriteLine("Unable to resolve '{0}'.", argString);

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor.Diagnostics.Connections;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 
 namespace PRIRORA.SolraLor
 {

@@ -110,7 +110,7 @@ namespace PRIRORA.SolraLor
                    where connection.FromTerminal.HostID == host
                          && !this.visitedHosts.Contains(connection.ToTerminal.HostID)
                          && connection.CarriesSignalTypes(this.signals)
-                         && connection.Redundancy.Equals(PRIRORA.NetworkTypes.Redundancy.RedundancyRank.Primary)
+                         && connection.Redundancy.Equals(PRIRORA.NetworkTypes.IODevice.RedundancyRank.Primary)
                    select connection.NetID;
         }
         protected override void Dispose(bool disposing)

@@ -1,5 +1,5 @@
 using PRIRORA.SolraLor.Connections;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.UtilsLib;
 using System.Collections.Generic;
 using System.Linq;

@@ -43,7 +43,7 @@ namespace PRIRORA.SolraLor
 
                 // An optional style other than "s" or "d" in any case falls back to NotSpecified
                 // without a warning.
-                var ioStyle = RoutingAssignerArgs.IoStyle.NotSpecified;
+                var ioStyle = RoutingAssignerArgs.IoStyle.None;
                 if (arguments.GetValueForArgument(IOStyle, out var ioName))
                 {
                     if (ioName.ToLower() == "s")

@@ -4,7 +4,7 @@ namespace PRIRORA.SolraLor
    using System.Collections.Generic;
    using System.Linq;
    using PRIRORA.SolraLor.Connections;
-   using PRIRORA.NetworkTypes.Redundancy;
+   using PRIRORA.NetworkTypes.IODevice;
    using PRIRORA.UtilsLib;
 
    /// <summary>

@@ -1,6 +1,6 @@
 using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor.Connections;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -129,7 +129,7 @@ namespace PRIRORA.SolraLor
         c.FromTerminal.HostID == host
         && !this.visitedHosts.Contains(c.ToTerminal.HostID)
         && c.CarriesSignalTypes(this.signals)
-        && c.Redundancy.Equals(default(PRIRORA.NetworkTypes.Redundancy.RedundancyRank))).Select(x => x.NetID);
+        && c.Redundancy.Equals(default(PRIRORA.NetworkTypes.IODevice.RedundancyRank))).Select(x => x.NetID);
     }
     #endregion Methods
     #region Disposable

@@ -162,7 +162,7 @@ namespace PRIRORA.SolraLor
                     connections = connections.Where((conn) => conn.CarriesSignalTypes(chkSigTypes));
                 }
 
-                if (args.GetEnumValueForArgument(redundancy, out NetworkTypes.Redundancy.RedundancyRank rank))
+                if (args.GetEnumValueForArgument(redundancy, out NetworkTypes.IODevice.RedundancyRank rank))
                 {
                     connections = connections.Where((conn) => conn.Redundancy.Equals(rank));
                 }

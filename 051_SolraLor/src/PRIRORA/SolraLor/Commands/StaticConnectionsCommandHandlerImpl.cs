@@ -5,7 +5,7 @@ using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Diagnostics.Connections;
 using PRIRORA.SolraLor.Diagnostics.Signals;
-using PRIRORA.NetworkTypes.Redundancy;
+using PRIRORA.NetworkTypes.IODevice;
 
 namespace PRIRORA.SolraLor.Commands
 {

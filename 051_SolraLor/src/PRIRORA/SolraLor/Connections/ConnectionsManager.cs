@@ -8,7 +8,7 @@ namespace PRIRORA.SolraLor.Connections
     using System.Text;
     using PRIRORA.SolraLor.Domains;
     using PRIRORA.SolraLor.Hosts;
-    using PRIRORA.NetworkTypes.Redundancy;
+    using PRIRORA.NetworkTypes.IODevice;
     using PRIRORA.UtilsLib;
     using global::SolraLor;
 

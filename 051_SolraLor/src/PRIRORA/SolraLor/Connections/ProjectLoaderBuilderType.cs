@@ -146,7 +146,7 @@ namespace PRIRORA.SolraLor.Connections
                    where connection.FromTerminal.HostID == origin
                    where !visitedHosts.Contains(connection.ToTerminal.HostID)
                    where connection.CarriesSignalTypes(signalFlags)
-                   where connection.Redundancy.Equals(NetworkTypes.Redundancy.RedundancyRank.None)
+                   where connection.Redundancy.Equals(NetworkTypes.IODevice.RedundancyRank.None)
                    select connection.NetID;
         }
 
