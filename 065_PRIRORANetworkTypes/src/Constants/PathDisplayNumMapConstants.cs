@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Options;
+using PRIRORA.Options;
 
 namespace PRIRORA.NetworkTypes.Constants
 {

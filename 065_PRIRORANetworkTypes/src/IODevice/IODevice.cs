@@ -5,7 +5,7 @@ using System.Text;
 using ProtoBuf;
 using PRIRORA.NetworkTypes.IODevice.StageBox;
 using PRIRORA.UtilsLib;
-using Options;
+using PRIRORA.Options;
 
 namespace PRIRORA.NetworkTypes.IODevice
 {
