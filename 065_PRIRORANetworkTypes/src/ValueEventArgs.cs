@@ -63,6 +63,7 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(146, typeof(TileNamesValueEventArgs))]
     [ProtoInclude(147, typeof(TileValueEventArgs))]
     [ProtoInclude(148, typeof(VersionListValueEventArgs))]
+    [ProtoInclude(149, typeof(MsgValueEventArgs))]
     public abstract class ValueEventArgs : AssignerArgs
     {
         // The known-type list that DataContractSerializer reaches through the
@@ -118,7 +119,8 @@ namespace PRIRORA.NetworkTypes
             typeof(TileListValueEventArgs),
             typeof(TileNamesValueEventArgs),
             typeof(TileValueEventArgs),
-            typeof(VersionListValueEventArgs)
+            typeof(VersionListValueEventArgs),
+            typeof(MsgValueEventArgs)
         };
 
         /// <summary>
