@@ -14,7 +14,7 @@ namespace NetworkIO.Tests.TalbeVik
     [Collection("Console")]
     public class TalbeVikLevelTests
     {
-        private static string Type(string input)
+        internal static string Type(string input)
         {
             var output = new StringWriter();
             var consoleOut = Console.Out;

@@ -60,7 +60,7 @@ namespace PRIRORA.TalbeVik.HardwareMonitorLib
 
 			// Off a console, or in a family that is neither live nor broadcast, no reader is made.
 			// The timer then refreshes hardware only.
-			if (ProcessUtil.IsOnAConsole || ProcessUtil.PretendOnAConsole)
+			if (PRIRORA.UtilsLib.ProcessUtil.IsOnAConsole || PRIRORA.UtilsLib.ProcessUtil.PretendOnAConsole)
 			{
 				if (Options.Options.IsLiveFamily)
 				{
@@ -130,7 +130,7 @@ namespace PRIRORA.TalbeVik.HardwareMonitorLib
 				s_trace.TraceEvent(TraceEventType.Error, 0, "TimerTick failed with {0}", ex);
 				// The exception is rethrown only when the process is set to die on unhandled
 				// exceptions. Otherwise the error is logged and polling goes on at the next tick.
-				if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+				if (PRIRORA.UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
 					throw;
 				return;
 			}
