@@ -21,6 +21,7 @@ public class DiagnosticsCommandTests
         ProfilingInit.AddCommands();
         ListThreads.Init();
         ListThreads.AddCommands();
+        ListQueues.AddCommands();
         new GarbageTest();
         new ThreadTest(startThreads: false);
         Singleton<Interp>.Instance.AddCmd(CommandsBuilder.Build());
@@ -115,6 +116,24 @@ public class DiagnosticsCommandTests
 
         Assert.Contains("MachineName", output);
         Assert.Contains(Environment.MachineName, output);
+    }
+
+    [Fact]
+    public void QueueListShowsEachQueuesDepths()
+    {
+        using (var release = new ManualResetEventSlim())
+        using (var queue = new PcActionQueue("DiagTestQueue", null))
+        {
+            queue.EnqueueTask(() => release.Wait());
+            queue.EnqueueTask(() => { });
+            queue.EnqueueTask(() => { });
+            SpinWait.SpinUntil(() => queue.Running, 5000);
+
+            string output = Type("QueueList List\n");
+            release.Set();
+
+            Assert.Matches(@"DiagTestQueue\s+2\s+[23]\s+Inf\. True", output);
+        }
     }
 
     [Fact]

@@ -18,7 +18,17 @@ namespace NetworkIO.Tests.TalbeVik
 
             Assert.NotEqual("device password", secret);
             Assert.Equal("device password", provider.Decrypt(secret, "key"));
-            Assert.ThrowsAny<CryptographicException>(() => provider.Decrypt(secret, "other key"));
+            // Another password fails the padding check, or (rarely) passes it with other text.
+            string other;
+            try
+            {
+                other = provider.Decrypt(secret, "other key");
+            }
+            catch (CryptographicException)
+            {
+                other = null;
+            }
+            Assert.NotEqual("device password", other);
         }
     }
 }
