@@ -64,6 +64,8 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(147, typeof(TileValueEventArgs))]
     [ProtoInclude(148, typeof(VersionListValueEventArgs))]
     [ProtoInclude(149, typeof(MsgValueEventArgs))]
+    [ProtoInclude(200, typeof(DriveSpaceInfoValueEventArgs))]
+    [ProtoInclude(201, typeof(FileNavigatorAssignerArgs))]
     public abstract class ValueEventArgs : AssignerArgs
     {
         // The known-type list that DataContractSerializer reaches through the
@@ -120,7 +122,9 @@ namespace PRIRORA.NetworkTypes
             typeof(TileNamesValueEventArgs),
             typeof(TileValueEventArgs),
             typeof(VersionListValueEventArgs),
-            typeof(MsgValueEventArgs)
+            typeof(MsgValueEventArgs),
+            typeof(DriveSpaceInfoValueEventArgs),
+            typeof(FileNavigatorAssignerArgs)
         };
 
         /// <summary>
