@@ -64,6 +64,17 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(147, typeof(TileValueEventArgs))]
     [ProtoInclude(148, typeof(VersionListValueEventArgs))]
     [ProtoInclude(149, typeof(MsgValueEventArgs))]
+    [ProtoInclude(150, typeof(DoubleListValueEventArgs))]
+    [ProtoInclude(151, typeof(FunctionIdValueEventArgs))]
+    [ProtoInclude(152, typeof(IntListValueEventArgs))]
+    [ProtoInclude(153, typeof(LayerCueEventArgs))]
+    [ProtoInclude(154, typeof(LongNameSetValueEventArgs))]
+    [ProtoInclude(155, typeof(MatrixInputValueEventArgs))]
+    [ProtoInclude(156, typeof(NameDisplayValueEventArgs))]
+    [ProtoInclude(157, typeof(NameValueEventArgs))]
+    [ProtoInclude(158, typeof(PathListValueEventArgs))]
+    [ProtoInclude(159, typeof(RealValueEventArgs))]
+    [ProtoInclude(160, typeof(RegularityRegularValueEventArgs))]
     public abstract class ValueEventArgs : AssignerArgs
     {
         // The known-type list that DataContractSerializer reaches through the
@@ -120,7 +131,18 @@ namespace PRIRORA.NetworkTypes
             typeof(TileNamesValueEventArgs),
             typeof(TileValueEventArgs),
             typeof(VersionListValueEventArgs),
-            typeof(MsgValueEventArgs)
+            typeof(MsgValueEventArgs),
+            typeof(DoubleListValueEventArgs),
+            typeof(FunctionIdValueEventArgs),
+            typeof(IntListValueEventArgs),
+            typeof(LayerCueEventArgs),
+            typeof(LongNameSetValueEventArgs),
+            typeof(MatrixInputValueEventArgs),
+            typeof(NameDisplayValueEventArgs),
+            typeof(NameValueEventArgs),
+            typeof(PathListValueEventArgs),
+            typeof(RealValueEventArgs),
+            typeof(RegularityRegularValueEventArgs)
         };
 
         /// <summary>

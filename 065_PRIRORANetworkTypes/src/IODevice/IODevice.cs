@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Text;
 using ProtoBuf;
-using PRIRORA.NetworkTypes.IODevice.StageBox;
 using PRIRORA.UtilsLib;
 using PRIRORA.Options;
 

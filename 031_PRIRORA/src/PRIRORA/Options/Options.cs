@@ -50,6 +50,10 @@ namespace PRIRORA.Options
         public static bool HasGroupSnoopFileStructure => IsGroupSnoopFamily;
         public static bool HasDanteDotNetTestFileStructure => IsDanteDotNetTestFamily;
 
+        // Only the broadcast family has two channel views (its network components list
+        // BroadcastChannelView1 and BroadcastChannelView2; the live family has one).
+        public static bool HasSeparateChannelViews => IsBroadcastFamily;
+
         private static ProductFamily FamilyFromExecutable()
         {
             string name;

@@ -1,0 +1,27 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace PRIRORA.UtilsLib
+{
+    /// <summary>
+    /// Writes sequences as text.
+    /// </summary>
+    public static class EnumerableExtensions
+    {
+        /// <summary>
+        /// The items of <paramref name="items"/> as text (null items as "null"): one a line when
+        /// <paramref name="newLineDelimit"/>, else separated by a space when
+        /// <paramref name="spaceDelimit"/>, else by <paramref name="delimiter"/>. A null sequence
+        /// gives "".
+        /// </summary>
+        public static string AsString<T>(this IEnumerable<T> items, bool newLineDelimit = false, bool spaceDelimit = false, string delimiter = ", ")
+        {
+            if (items == null)
+                return string.Empty;
+
+            var separator = newLineDelimit ? Environment.NewLine : spaceDelimit ? " " : delimiter;
+            return string.Join(separator, items.Select(item => item?.ToString() ?? "null"));
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace PRIRORA.NetworkTypes
+{
+    /// <summary>
+    /// Text for an <see cref="AssignerRegularity"/> in trace and diagnostic strings.
+    /// </summary>
+    public static class AssignerRegularityHelper
+    {
+        /// <summary>
+        /// The regularity's member name, e.g. "PerChan".
+        /// </summary>
+        public static string Label(AssignerRegularity regularity)
+        {
+            return regularity.ToString();
+        }
+    }
+}
