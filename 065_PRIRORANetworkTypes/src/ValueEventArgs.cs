@@ -64,6 +64,17 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(147, typeof(TileValueEventArgs))]
     [ProtoInclude(148, typeof(VersionListValueEventArgs))]
     [ProtoInclude(149, typeof(MsgValueEventArgs))]
+    [ProtoInclude(150, typeof(DoubleListValueEventArgs))]
+    [ProtoInclude(151, typeof(FunctionIdValueEventArgs))]
+    [ProtoInclude(152, typeof(IntListValueEventArgs))]
+    [ProtoInclude(153, typeof(LayerCueEventArgs))]
+    [ProtoInclude(154, typeof(LongNameSetValueEventArgs))]
+    [ProtoInclude(155, typeof(MatrixInputValueEventArgs))]
+    [ProtoInclude(156, typeof(NameDisplayValueEventArgs))]
+    [ProtoInclude(157, typeof(NameValueEventArgs))]
+    [ProtoInclude(158, typeof(PathListValueEventArgs))]
+    [ProtoInclude(159, typeof(RealValueEventArgs))]
+    [ProtoInclude(160, typeof(RegularityRegularValueEventArgs))]
     [ProtoInclude(200, typeof(DriveSpaceInfoValueEventArgs))]
     [ProtoInclude(201, typeof(FileNavigatorAssignerArgs))]
     public abstract class ValueEventArgs : AssignerArgs
@@ -123,6 +134,17 @@ namespace PRIRORA.NetworkTypes
             typeof(TileValueEventArgs),
             typeof(VersionListValueEventArgs),
             typeof(MsgValueEventArgs),
+            typeof(DoubleListValueEventArgs),
+            typeof(FunctionIdValueEventArgs),
+            typeof(IntListValueEventArgs),
+            typeof(LayerCueEventArgs),
+            typeof(LongNameSetValueEventArgs),
+            typeof(MatrixInputValueEventArgs),
+            typeof(NameDisplayValueEventArgs),
+            typeof(NameValueEventArgs),
+            typeof(PathListValueEventArgs),
+            typeof(RealValueEventArgs),
+            typeof(RegularityRegularValueEventArgs),
             typeof(DriveSpaceInfoValueEventArgs),
             typeof(FileNavigatorAssignerArgs)
         };
