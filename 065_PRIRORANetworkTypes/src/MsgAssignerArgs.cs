@@ -7,7 +7,8 @@ namespace PRIRORA.NetworkTypes
     {
         /// <summary>
         /// How long a status message stays up; <see cref="StatusMessageDurationHelper"/> gives the
-        /// seconds (Persistent 0, meaning it stays).
+        /// seconds (Persistent 0, meaning it stays). NormalDuration and WarningTimeout are not in
+        /// its map and get the Standard length.
         /// </summary>
         public enum StatusMessageDuration
         {
@@ -15,6 +16,8 @@ namespace PRIRORA.NetworkTypes
             Short,
             Standard,
             Long,
+            NormalDuration,
+            WarningTimeout,
         }
     }
 }

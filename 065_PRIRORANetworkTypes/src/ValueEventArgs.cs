@@ -77,6 +77,8 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(160, typeof(RegularityRegularValueEventArgs))]
     [ProtoInclude(200, typeof(DriveSpaceInfoValueEventArgs))]
     [ProtoInclude(201, typeof(FileNavigatorAssignerArgs))]
+    [ProtoInclude(202, typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeValueEventArgs))]
+    [ProtoInclude(203, typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeSourceValueEventArgs))]
     public abstract class ValueEventArgs : AssignerArgs
     {
         // The known-type list that DataContractSerializer reaches through the
@@ -146,7 +148,9 @@ namespace PRIRORA.NetworkTypes
             typeof(RealValueEventArgs),
             typeof(RegularityRegularValueEventArgs),
             typeof(DriveSpaceInfoValueEventArgs),
-            typeof(FileNavigatorAssignerArgs)
+            typeof(FileNavigatorAssignerArgs),
+            typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeSourceValueEventArgs)
         };
 
         /// <summary>
