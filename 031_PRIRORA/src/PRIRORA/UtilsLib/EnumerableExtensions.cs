@@ -23,5 +23,14 @@ namespace PRIRORA.UtilsLib
             var separator = newLineDelimit ? Environment.NewLine : spaceDelimit ? " " : delimiter;
             return string.Join(separator, items.Select(item => item?.ToString() ?? "null"));
         }
+
+        /// <summary>
+        /// Runs <paramref name="action"/> on each item of <paramref name="items"/> in order.
+        /// </summary>
+        public static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+        {
+            foreach (T item in items)
+                action(item);
+        }
     }
 }

@@ -59,7 +59,7 @@ namespace TalbeVik.Platform
 			if ( index >= 0 )
 			{
 				_BasicPrimaryRoot = drives[index];
-				if ( ProcessUtil.SoftwarePlatform == SoftwarePlatform.Mac )
+				if ( PRIRORA.TalbeVik.ProcessUtil.SoftwarePlatform == SoftwarePlatform.MacOsx )
 				{
 					// On Mac the drive listed right after C: becomes the primary root; if C: is
 					// the last drive this throws IndexOutOfRangeException.
@@ -232,7 +232,7 @@ namespace TalbeVik.Platform
 			{
 				// On Mac the C: drive is the system volume and gets "SYS" rather than a hard-disk
 				// label.
-				if ( ProcessUtil.SoftwarePlatform == SoftwarePlatform.Mac && drive.Name == BasicPrimaryRootName )
+				if ( PRIRORA.TalbeVik.ProcessUtil.SoftwarePlatform == SoftwarePlatform.MacOsx && drive.Name == BasicPrimaryRootName )
 				{
 					return SystemName;
 				}
@@ -261,7 +261,7 @@ namespace TalbeVik.Platform
 			{
 				bool isGoodRemovable = drive.DriveType == DriveType.Removable;
 				bool isGoodFixedDrive;
-				if ( ProcessUtil.SoftwarePlatform == SoftwarePlatform.Mac )
+				if ( PRIRORA.TalbeVik.ProcessUtil.SoftwarePlatform == SoftwarePlatform.MacOsx )
 				{
 					// On Mac only the primary root counts among fixed drives; on Windows any fixed
 					// drive whose root is not read-only counts.

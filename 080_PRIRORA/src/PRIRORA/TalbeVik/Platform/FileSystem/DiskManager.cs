@@ -39,7 +39,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 		/// </summary>
 		private const long SystemPartitionSize = 0x80000000; // This is how we work out our disk size is off by - typically 2GB for some reason.
 
-		private readonly WmiWatcher _diskWatcher;
+		private readonly PRIRORA.UtilsLib.Platform.WmiWatcher _diskWatcher;
 
 		private DiskChangeHandler _diskAddHandler;
 		private DiskChangeHandler _diskRemHandler;
@@ -116,7 +116,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 		{
 
 			// Register for the end of the world.
-			LifetimeManagement.OnShutDown += OnShutDown;
+			PRIRORA.UtilsLib.LifetimeManagement.OnShutDown += OnShutDown;
 
 			// Initialize our Primary Root Directories.
 			_Manager.InitializePrimaryRoots();
@@ -130,7 +130,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
 			// Win32_VolumeChangeEvent reports EventType 2 for arrival and 3 for removal, handled
 			// in DiskEventArrivedHandler.
-			_diskWatcher = new WmiWatcher(queryString, DiskEventArrivedHandler, Tracer);
+			_diskWatcher = new PRIRORA.UtilsLib.Platform.WmiWatcher(queryString, DiskEventArrivedHandler, Tracer);
 
 			// Create and Start our Update Timer.
 			_updateTimer = new System.Threading.Timer(CheckerThread, null, CheckInterval, CheckInterval);

@@ -1,6 +1,7 @@
 #define TRACE
 
 using PRIRORA.NetworkTypes;
+using PRIRORA.TalbeVik.FileSystem;
 using PRIRORA.Severity;
 using System;
 using System.Collections.Generic;
@@ -411,16 +412,16 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
             switch (cmd.FileCmd)
             {
-                case FileCommand.ChangeDirectory:
+                case FileCommand.ChangeDir:
                     // FirstArgument must hold at least one entry, or First throws. The same
                     // applies to every case that uses First. An empty name in ChangeDirectory
                     // means going up one level.
                     ChangeDirectory(cmd.PaneType, cmd.FirstArgument.First());
                     break;
-                case FileCommand.ChangeDrive:
+                case FileCommand.ChangeDisk:
                     ChangeDisk(cmd.PaneType, GetRootDir(cmd.FirstArgument.First()));
                     break;
-                case FileCommand.GoToPath:
+                case FileCommand.LocateDir:
                     // GoToPath always drives the left pane, whatever PaneType is. It sets CurPos
                     // directly, and the later refresh falls back to the limit if the path does not
                     // exist.
@@ -431,31 +432,31 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
                         ? Path.Combine(cmd.FirstArgument.First(), cmd.SecondArgument)
                         : null;
                     break;
-                case FileCommand.GoToSystemDir:
+                case FileCommand.SetSystemTemplateFilesMode:
                     GoToShortcut(cmd.PaneType, SystemTopLevelDir);
                     break;
-                case FileCommand.GoToTemplatesDir:
+                case FileCommand.SetUserTemplateFilesMode:
                     GoToShortcut(cmd.PaneType, UserTemplatesTopLevelDir);
                     break;
-                case FileCommand.GoToUserDir:
+                case FileCommand.SetUserFilesMode:
                     GoToShortcut(cmd.PaneType, UserTopLevelDir);
                     break;
-                case FileCommand.DeleteFiles:
+                case FileCommand.Delete:
                     // The banned paths guard delete, move and rename. Copy is not given them
                     // because it leaves the source in place.
                     FileSystemFuncs.UserDeleteFiles(cmd.FirstArgument, BannedPathsInfo);
                     break;
-                case FileCommand.CopyFiles:
+                case FileCommand.Copy:
                     FileSystemFuncs.UserCopyFiles(cmd.FirstArgument, cmd.SecondArgument, GetExtensionFilterList());
                     break;
-                case FileCommand.MoveFiles:
+                case FileCommand.Move:
                     FileSystemFuncs.UserMoveFiles(cmd.FirstArgument, cmd.SecondArgument, BannedPathsInfo, GetExtensionFilterList());
                     break;
-                case FileCommand.CreateNewFolder:
+                case FileCommand.NewDir:
                     var newFile = FileSystemFuncs.UserCreateNewFolder(cmd.FirstArgument.First());
                     m_highlightedPath = newFile.FullName;
                     break;
-                case FileCommand.RenamePath:
+                case FileCommand.Rename:
                     FileSystemFuncs.UserRenamePath(cmd.FirstArgument.First(), cmd.SecondArgument, BannedPathsInfo);
                     break;
                 case FileCommand.SetAttributes:
@@ -534,7 +535,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
         private void SetPaneDirInfo(BrowserPaneType pane, LimitDirInfo dirInfo)
         {
-            if (pane == BrowserPaneType.LHS)
+            if (pane == BrowserPaneType.LeftPane)
             {
                 m_leftBrowseDirInfo = dirInfo;
             }
@@ -546,7 +547,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
         private LimitDirInfo GetPaneDirInfo(BrowserPaneType pane)
         {
-            return pane == BrowserPaneType.LHS ? m_leftBrowseDirInfo : m_rightBrowseDirInfo;
+            return pane == BrowserPaneType.LeftPane ? m_leftBrowseDirInfo : m_rightBrowseDirInfo;
         }
 
         /// <summary>
@@ -612,12 +613,12 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
                 // the user directory.
                 if (m_leftBrowseDirInfo.CurPos.Root.Name.Contains(diskName))
                 {
-                    ChangeDisk(BrowserPaneType.LHS, FileSystemFuncs.DiskMgr.UserDataDriveName);
+                    ChangeDisk(BrowserPaneType.LeftPane, FileSystemFuncs.DiskMgr.UserDataDriveName);
                 }
 
                 if (m_sendBothLeftAndRight && m_rightBrowseDirInfo.CurPos.Root.Name.Contains(diskName))
                 {
-                    ChangeDisk(BrowserPaneType.RHS, FileSystemFuncs.DiskMgr.UserDataDriveName);
+                    ChangeDisk(BrowserPaneType.RightPane, FileSystemFuncs.DiskMgr.UserDataDriveName);
                 }
 
                 UpdateBrowser();
@@ -629,7 +630,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
         /// </summary>
         protected void ChangeDisk(BrowserPaneType pane, string drivePath)
         {
-            if (pane == BrowserPaneType.LHS)
+            if (pane == BrowserPaneType.LeftPane)
             {
                 // Position and limit are both set to the mapped root, so after a drive change the
                 // pane cannot ascend above the root.

@@ -2,6 +2,7 @@ using PRIRORA.Severity;
 
 using PRIRORA.NetworkTypes;
 using PRIRORA.TalbeVik;
+using PRIRORA.TalbeVik.FileSystem;
 
 using System;
 using System.Collections.Generic;

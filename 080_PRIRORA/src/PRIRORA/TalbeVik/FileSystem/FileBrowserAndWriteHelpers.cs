@@ -1,6 +1,7 @@
 namespace PRIRORA.TalbeVik.FileSystem
 {
     using PRIRORA.NetworkTypes;
+    using PRIRORA.TalbeVik.Platform.FileSystem;
     using PRIRORA.Severity;
     using System;
     using System.Collections.Generic;

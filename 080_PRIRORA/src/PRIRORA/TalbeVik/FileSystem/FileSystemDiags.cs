@@ -7,6 +7,7 @@ namespace PRIRORA.TalbeVik.FileSystem
     using System.Text;
     using PRIRORA.CmdInterp;
     using PRIRORA.NetworkTypes;
+    using PRIRORA.TalbeVik.Platform.FileSystem;
 
     /// <summary>
     /// Contains the file system commands for diagnostic CmdInterp 
