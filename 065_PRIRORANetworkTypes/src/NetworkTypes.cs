@@ -107,6 +107,8 @@ namespace PRIRORA.NetworkTypes
 		DscopeManager,
 		[Description("App Manager")]
 		AppManager,
+		[Description("Presenter")]
+		Presenter,
 	}
 
     public enum ConnectivityMode
@@ -623,6 +625,8 @@ namespace PRIRORA.NetworkTypes
 		ChangeDisk,
 		LocateDir,
 		SetUserTemplateFilesMode,
+		Restore,
+		ImportEdls,
 	}
 
 	public enum FilterUpdateMode
