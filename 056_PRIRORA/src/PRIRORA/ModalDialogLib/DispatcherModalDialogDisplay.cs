@@ -6,8 +6,6 @@ using PRIRORA.Severity;
 
 namespace PRIRORA.ModalDialogLib
 {
-	public delegate void DialogStatusChangeEventHandler(DisplayData data);
-
 	/// <summary>
 	/// Shows one dialog at a time on a single Dispatcher thread; every private method runs on that
 	/// thread.

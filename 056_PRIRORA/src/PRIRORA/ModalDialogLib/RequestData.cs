@@ -149,8 +149,8 @@ namespace PRIRORA.ModalDialogLib {
     /// </returns>
     public static List<ComponentType> SetupMenuAppComponents() {
       return PRIRORA.Options.Options.IsBroadcastFamily
-               ? new List<ComponentType> {ComponentType.Setup, ComponentType.Presenter}
-               : new List<ComponentType> {ComponentType.Setup};
+               ? new List<ComponentType> {ComponentType.SetupMenu, ComponentType.Presenter}
+               : new List<ComponentType> {ComponentType.SetupMenu};
     }
 
     /// <summary>
