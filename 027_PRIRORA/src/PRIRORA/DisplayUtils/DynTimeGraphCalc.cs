@@ -354,7 +354,7 @@ namespace PRIRORA.DisplayUtils
                         yVal = 0.0;
                     }
 
-                    if (PlotType == DynTimePlotType.Release)
+                    if (PlotType == DynTimePlotType.StartOpen)
                     {
                         // A release plot shows the inverted envelope, rising from 0 to 1 where the
                         // other plots fall.

@@ -229,9 +229,9 @@ namespace PRIRORA.DisplayUtils
 			foreach (MeterPrepareEventArgs.SourceInfo si in sourceInfo)
 			{
 				MeterSourceFormattingInfo fi = si.FormattingInfo;
-				// Component types other than LFE and Normal are dropped and reach no bar.
-				if (fi.ComponentType == FormatComponentType.LFE) { lfe.MeterEntries.Add(si.MeterEntry); }
-				else if (fi.ComponentType == FormatComponentType.Normal)
+				// Component types other than Sub (LFE) and Xyz are dropped and reach no bar.
+				if (fi.ComponentType == FormatComponentType.Sub) { lfe.MeterEntries.Add(si.MeterEntry); }
+				else if (fi.ComponentType == FormatComponentType.Xyz)
 				{
 					if (fi.YPos == 0f)
 					{

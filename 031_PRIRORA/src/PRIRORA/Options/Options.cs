@@ -54,6 +54,14 @@ namespace PRIRORA.Options
         // BroadcastChannelView1 and BroadcastChannelView2; the live family has one).
         public static bool HasSeparateChannelViews => IsBroadcastFamily;
 
+        // Each desk family runs its own DSP; the other programs run none.
+        public static bool UsesLiveDsp => IsLiveFamily;
+        public static bool UsesBroadcastDsp => IsBroadcastFamily;
+
+        // Immersive formats with side and top speakers (7.1, 5.1.2 ... 7.1.4) are broadcast ones.
+        public static bool SupportsTopSpeakers => IsBroadcastFamily;
+        public static bool SupportsSideSpeakers => IsBroadcastFamily;
+
         private static ProductFamily FamilyFromExecutable()
         {
             string name;
