@@ -21,10 +21,10 @@ namespace PRIRORA.DisplayUtils
         {
             switch (soloFeedPoint)
             {
-                case (PathMainSoloFeedPoint.None): return "None";
-                case (PathMainSoloFeedPoint.Pre): return "Pre";
-                case (PathMainSoloFeedPoint.Post): return "Post";
-                case (PathMainSoloFeedPoint.Default): return "Dflt";
+                case (PathMainSoloFeedPoint.NoFeed): return "None";
+                case (PathMainSoloFeedPoint.PreFader): return "Pre";
+                case (PathMainSoloFeedPoint.PostAll): return "Post";
+                case (PathMainSoloFeedPoint.UseBusDefault): return "Dflt";
                 default: return soloFeedPoint.ToString().Truncate(4);
             }
         }
@@ -37,10 +37,10 @@ namespace PRIRORA.DisplayUtils
         {
             switch (soloFeedPoint)
             {
-                case (PathMainSoloFeedPoint.None): return "NF";
-                case (PathMainSoloFeedPoint.Pre): return "Pr";
-                case (PathMainSoloFeedPoint.Post): return "Po";
-                case (PathMainSoloFeedPoint.Default): return "Df";
+                case (PathMainSoloFeedPoint.NoFeed): return "NF";
+                case (PathMainSoloFeedPoint.PreFader): return "Pr";
+                case (PathMainSoloFeedPoint.PostAll): return "Po";
+                case (PathMainSoloFeedPoint.UseBusDefault): return "Df";
                 default: return soloFeedPoint.ToString().Truncate(2);
             }
         }

@@ -8,16 +8,16 @@ namespace PRIRORA.DisplayUtils.DisplayNames
     {
         private static readonly Dictionary<SampleRate, string> _names = new Dictionary<SampleRate, string>
         {
-            { SampleRate.Unset, "n/a" },
-            { SampleRate.Standard, "48 kHz" },
-            { SampleRate.Double, "96 kHz" },
-            { SampleRate.Half, "32 kHz" },
-            { SampleRate.DAD, "38.4 kHz" },
-            { SampleRate.CD, "44.1 kHz" },
-            { SampleRate.Video, "64 kHz" },
-            { SampleRate.DVD, "88.2 kHz" },
-            { SampleRate.DVD_Double, "176.4 kHz" },
-            { SampleRate.Double_DAD, "192 kHz" }
+            { SampleRate.NoSampleRate, "n/a" },
+            { SampleRate.Rate48000, "48 kHz" },
+            { SampleRate.Rate96000, "96 kHz" },
+            { SampleRate.Rate32000, "32 kHz" },
+            { SampleRate.Rate38400, "38.4 kHz" },
+            { SampleRate.Rate44100, "44.1 kHz" },
+            { SampleRate.Rate64000, "64 kHz" },
+            { SampleRate.Rate88200, "88.2 kHz" },
+            { SampleRate.Rate176400, "176.4 kHz" },
+            { SampleRate.Rate192000, "192 kHz" }
         };
 
         /// <summary>

@@ -9,15 +9,15 @@ namespace PRIRORA.DisplayUtils.DisplayStrings
 		static readonly Dictionary<SyncSource, string> displayStrings = new()
 		{
 			[SyncSource.Internal] = "Int",
-			[SyncSource.WordClock] = "Word",
+			[SyncSource.Word] = "Word",
 			[SyncSource.Aes] = "AES",
-			[SyncSource.Pal] = "PAL",
-			[SyncSource.Ntsc] = "NTSC",
+			[SyncSource.VideoPal] = "PAL",
+			[SyncSource.VideoNtsc] = "NTSC",
 			[SyncSource.Madi] = "MADI",
-			[SyncSource.OpticalCpu] = "OCP",
-			[SyncSource.BlieXLight] = "BLII/X-Light",
-			[SyncSource.DanteExpander] = "Dante Expander",
-			[SyncSource.BlieMadi] = "BLII MADI",
+			[SyncSource.Ocp] = "OCP",
+			[SyncSource.Blacklight] = "BLII/X-Light",
+			[SyncSource.Dante] = "Dante Expander",
+			[SyncSource.MadiOnBlacklight] = "BLII MADI",
 			[SyncSource.Video] = "Video"
 		};
 
@@ -53,9 +53,9 @@ namespace PRIRORA.DisplayUtils.DisplayStrings
 			switch (syncSource)
 			{
 				case SyncSource.Madi:
-				case SyncSource.OpticalCpu:
-				case SyncSource.BlieXLight:
-				case SyncSource.BlieMadi:
+				case SyncSource.Ocp:
+				case SyncSource.Blacklight:
+				case SyncSource.MadiOnBlacklight:
 				case SyncSource.Video:
 					return true;
 				default:
