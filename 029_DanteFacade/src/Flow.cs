@@ -302,7 +302,7 @@ namespace DanteFacade
     /// Error codes returned by the native library. NumErrors counts the values and is not an error
     /// itself.
     /// </summary>
-    public enum FenrovoError
+    public enum Result
     {
         Success = 0,
         /// <summary>

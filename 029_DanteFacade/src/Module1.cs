@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Threading;
 
-internal unsafe partial class Module1 {
+internal unsafe partial class Module1 : NativeMethods {
 
   /// <summary>
   /// FixedAddressValueType gives each AppDomain one copy of this static at a fixed address, so
@@ -60,6 +60,8 @@ internal unsafe partial class Module1 {
   [FixedAddressValueType]
   internal static delegate*<void>* __onexitbegin_app_domain;
 
+// The native functions below are linked from the Dante API; here NativeMethods (stubs/DanteApi), the base of Module1, holds them.
+#if NATIVE_DANTE_API
   [DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
   [global::System.Security.SuppressUnmanagedCodeSecurity]
   [System.Runtime.ConstrainedExecution.ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
@@ -1591,6 +1593,7 @@ internal unsafe partial class Module1 {
   [MethodImpl(MethodImplOptions.Unmanaged)]
   [global::System.Security.SuppressUnmanagedCodeSecurity]
   internal static extern void terminate();
+#endif
 
   internal static string ResultToMessage(uint error) {
     // The uint is reinterpreted through int without a range check. Codes above int.MaxValue become

@@ -64,7 +64,7 @@ namespace DanteFacade.Runtime
             unsafe
             {
                 dapi* pDapi = (dapi *) dapiEnvironment.Id.ToPointer();
-                m_runtime = DapiRouting_CPP.dapi_get_runtime(pDapi);
+                m_runtime = NativeMethods.dapi_get_runtime(pDapi);
             }
         }       
 
@@ -77,7 +77,7 @@ namespace DanteFacade.Runtime
         {
             m_trace.TraceEvent(TraceEventType.Information, 0, "Dante Event Loop starting");
             // Taken before the first pass so the first interval measures only loop latency.
-            m_lastProcessTick = Win32.GetTickCount64();
+            m_lastProcessTick = NativeMethods.GetTickCount64();
 
             try
             {
@@ -94,7 +94,7 @@ namespace DanteFacade.Runtime
                         UInt32 err = RuntimeStep(m_runtime);
 
                         // On error, trace to the error
-                        if (err != 0) m_trace.TraceEvent(TraceEventType.Error,0, "RuntimeStep returned: {0}", DapiRouting_CPP.ResultToString((Result) err));
+                        if (err != 0) m_trace.TraceEvent(TraceEventType.Error,0, "RuntimeStep returned: {0}", new string(NativeMethods.aud_error_message(err, null)));
                     }
                     catch (Exception ex)
                     {
@@ -125,7 +125,7 @@ namespace DanteFacade.Runtime
 
         unsafe void InitRuntime(dapi* dapi)
         {
-            m_runtime = DapiRouting_CPP.dapi_get_runtime(dapi);
+            m_runtime = NativeMethods.dapi_get_runtime(dapi);
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace DanteFacade.Runtime
         void CheckPunctuality()
         {
             // Current Tick count
-            ulong tickCount = Win32.GetTickCount64();
+            ulong tickCount = NativeMethods.GetTickCount64();
 
             // Last time since process had been called
             ulong processInterval = tickCount - m_lastProcessTick;
@@ -157,7 +157,7 @@ namespace DanteFacade.Runtime
         /// </summary>
         void ProcessTimingTrace(ulong tickCount)
         {
-            ulong processEndTime = Win32.GetTickCount64();
+            ulong processEndTime = NativeMethods.GetTickCount64();
 
             // Last time it took to process
             ulong processTime = processEndTime - tickCount;
