@@ -1,0 +1,51 @@
+using System.Diagnostics;
+using System.Threading;
+using DanteFacade;
+using DanteFacade.Browsing;
+using DanteFacade.Runtime;
+using Xunit;
+
+namespace NetworkIO.Tests.DanteFacadeTests
+{
+    public class DanteFacadeTests
+    {
+        class TestRuntime : DanteRuntime
+        {
+            public int Submits;
+            public TestRuntime(DapiEnvironment env) : base(env, new TraceSource("DanteRuntimeTest")) { }
+            protected override bool RuntimeWorkIsAvailable() => false;
+            protected override void RuntimeSubmitExternalRequests(uint remainingMs) => Submits++;
+        }
+
+        class TestBrowser : Browser
+        {
+            public TestBrowser(DapiEnvironment env) : base(env, false, new TraceSource("BrowserTest")) { }
+        }
+
+        [Fact]
+        public void EventLoopRunsPassesAndReturnsWhenToldToStop()
+        {
+            using (var env = new DapiEnvironment())
+            {
+                var runtime = new TestRuntime(env);
+                int passes = 0;
+                Assert.Equal(0u, runtime.DanteEventLoop(() => ++passes <= 3));
+                Assert.Equal(3, runtime.Submits);
+            }
+        }
+
+        [Fact]
+        public void BrowsingANetworkWithoutDanteDevicesFindsNone()
+        {
+            using (var env = new DapiEnvironment())
+            using (var browser = new TestBrowser(env))
+            {
+                Assert.True(browser.Start(new[] { 1 }));
+                Assert.Equal(0u, browser.NumDevices);
+                Assert.Empty(browser.Devices);
+                Assert.Empty(Device.GetAllValidDevices());
+                Assert.True(browser.Stop());
+            }
+        }
+    }
+}
