@@ -51,7 +51,7 @@ namespace PRIRORA.NetworkUtils
         {
             return new NetTcpBinding()
             {
-                Security = new TcpSecurity
+                Security = new NetTcpSecurity
                 {
                     Mode = SecurityMode.None,
                 },
