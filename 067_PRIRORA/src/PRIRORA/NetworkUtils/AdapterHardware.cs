@@ -158,7 +158,7 @@ namespace PRIRORA.NetworkUtils
         {
             // Subscribes before the map is filled, so a detector raising during this loop would
             // find no config and log an error.
-            DetectionInfo.AdapterDetected += OnAdapterDetected;
+            DetectionInfo.NetAdapterDetected += OnAdapterDetected;
 
             foreach (var adapterId in DetectionInfo.DetectableAdapterIds())
             {

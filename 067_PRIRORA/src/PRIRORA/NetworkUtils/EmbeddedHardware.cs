@@ -63,7 +63,7 @@ namespace PRIRORA.NetworkUtils
             }
 
             // For the initial detection we call DetectCheckAndRestore() prior to starting the polling threads
-            if (AdapterDetectionScope == DetectionScope.InitialDetection)
+            if (AdapterDetectionScope == DetectionScope.LanOnly)
             {
                 // Runs synchronously on the caller's thread, so the first detection completes
                 // before any polling thread starts.
@@ -171,7 +171,7 @@ namespace PRIRORA.NetworkUtils
             {
                 // Initial detection covers only the LAN adapter; any other scope covers every
                 // created adapter.
-                return AdapterDetectionScope != DetectionScope.InitialDetection ? GetAllAdapters() : GetAllAdapters().Where(x => x.Id == NetAdapterId.Lan);
+                return AdapterDetectionScope != DetectionScope.LanOnly ? GetAllAdapters() : GetAllAdapters().Where(x => x.Id == NetAdapterId.Lan);
             }
         }
 

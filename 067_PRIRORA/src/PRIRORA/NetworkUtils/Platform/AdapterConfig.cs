@@ -105,10 +105,10 @@ namespace PRIRORA.NetworkUtils.Platform
             private set { ipSubnetClashErrorStr = value; }
         }
         /// <summary>
-        /// HardwareDetected is true for every state except DetectedButNotInitialisedYet, including
+        /// HardwareDetected is true for every state except HardwareNotDetected, including
         /// InitialisationFailed.
         /// </summary>
-        public bool HardwareDetected { get { return State != InitState.DetectedButNotInitialisedYet; } }
+        public bool HardwareDetected { get { return State != InitState.HardwareNotDetected; } }
         public bool Initialising { get { return State == InitState.DetectedAndInitialising; } }
         public bool AvailableForUse { get { return State == InitState.InitialisedOk; } }
         public string ConnectionName { get { return CurrentHwSettings.NetConnectionId; } } // S/W configured connection name set on CST host
@@ -234,7 +234,7 @@ namespace PRIRORA.NetworkUtils.Platform
         /// </summary>
         private bool CheckForCorrectHardwareInitialisation(HwSettings hwSett)
         {
-            if (hwSett.ConfigManagerErrCode == ConfigManagerErrorCode.NoErrorWorking && hwSett.Availability == DeviceAvailablity.RunningOrFullPower)
+            if (hwSett.ConfigManagerErrCode == ConfigManagerErrorCode.DeviceOk && hwSett.Availability == DeviceAvailablity.RunningOrFullPower)
             {
                 State = InitState.InitialisedOk;
                 lock (availabilityLock)
@@ -251,7 +251,7 @@ namespace PRIRORA.NetworkUtils.Platform
         {
             trace.TraceEvent(TraceEventType.Information, 0, "Interface '{0}' ({1}) initialised with {2} IP [\"{3}\" \"{4}\"] and connection state \"{5}\"",
                 Id, ConnectionName, ipSettings.DhcpMode ? "DHCP" : "Static", ipSettings.IpAddr, ipSettings.NetMask, hwSettings.MediaConnectionStatus);
-            if (hwSettings.ConfigManagerErrCode != ConfigManagerErrorCode.NoErrorWorking)
+            if (hwSettings.ConfigManagerErrCode != ConfigManagerErrorCode.DeviceOk)
             {
                 trace.TraceEvent(TraceEventType.Warning, 0, "ValidateInitialSettings: adapter {0} has config manager error code of {1}", Id, hwSettings.ConfigManagerErrCode);
             }
@@ -380,7 +380,7 @@ namespace PRIRORA.NetworkUtils.Platform
                 {
                     trace.TraceEvent(TraceEventType.Warning, 0, "FixAdapterStatus: adapter {0} has DeviceAvailablity '{1}'", Id, hwSett.Availability);
                 }
-                if (hwSett.ConfigManagerErrCode != ConfigManagerErrorCode.NoErrorWorking)
+                if (hwSett.ConfigManagerErrCode != ConfigManagerErrorCode.DeviceOk)
                 {
                     trace.TraceEvent(TraceEventType.Warning, 0, "FixAdapterStatus: adapter {0} has ConfigManagerErrorCode '{1}'", Id, hwSett.ConfigManagerErrCode);
                 }

@@ -288,7 +288,7 @@ namespace PRIRORA.NetworkUtils.Platform
 			}
 			if (pciBusNumber == -1)
 			{
-				s_trace.TraceEvent(TraceEventType.Error, "FindPciBusNumberOfAdapterMob returning invalid value (-1)");
+				s_trace.TraceEvent(TraceEventType.Error, 0, "FindPciBusNumberOfAdapterMob returning invalid value (-1)");
 			}
 			return pciBusNumber;
 		}

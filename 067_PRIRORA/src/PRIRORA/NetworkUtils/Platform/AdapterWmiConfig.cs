@@ -429,7 +429,7 @@ namespace PRIRORA.NetworkUtils.Platform
                 trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "RestartAction: Exception: {0}", e);
 
                 // Rethrowing from a Task.Run body faults the task, which nothing here observes.
-                if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+                if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
                 {
                     throw; // rethrow if enabled so someone sees something. 
                 }

@@ -34,7 +34,7 @@ namespace PRIRORA.NetworkUtils.Platform
         {
             // Systems without the embedded network hardware report success without checking
             // anything.
-            if (!ProcessUtil.HasEmbeddedNetworkHardware) return true;
+            if (!UtilsLib.ProcessUtil.HasEmbeddedNetworkHardware) return true;
 
             var retval = ConfigManagerErrorCode.InvalidOrError;
             var mi = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(id);
@@ -50,7 +50,7 @@ namespace PRIRORA.NetworkUtils.Platform
                 return false;
             }
             // The adapter is restarted only when the config manager reports an error code.
-            if (retval == ConfigManagerErrorCode.NoErrorCode) return true;
+            if (retval == ConfigManagerErrorCode.DeviceOk) return true;
 
             Log.TraceEvent(
                 TraceEventType.Error,
@@ -67,7 +67,7 @@ namespace PRIRORA.NetworkUtils.Platform
                 // read again.
                 Thread.Sleep(5000);
                 retval = mi.GetConfigManagerErrorCode();
-                if (retval == ConfigManagerErrorCode.NoErrorCode)
+                if (retval == ConfigManagerErrorCode.DeviceOk)
                     return true;
                 Log.TraceEvent(
                     TraceEventType.Error,

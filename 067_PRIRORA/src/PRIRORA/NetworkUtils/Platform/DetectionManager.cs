@@ -89,7 +89,7 @@ namespace PRIRORA.NetworkUtils.Platform
         }
         private bool ShouldKeepPolling()
         {
-            return adapterConfig.State == InitState.NotDetectedOrAdded
+            return adapterConfig.State == InitState.HardwareNotDetected
                    || adapterConfig.State == InitState.DetectedAndInitialising
                    || RestorePending();
         }

@@ -53,7 +53,7 @@ namespace PRIRORA.NetworkUtils.Platform
         public bool SetNewMachineName(string newName)
         {
             // Off a console this returns false without touching the registry or the settings file.
-            if (!TempestUtils.ProcessUtil.IsOnAConsole)
+            if (!UtilsLib.ProcessUtil.IsOnAConsole)
             {
                 NetworkFeedback.TraceEvent(TraceEventType.Error, 0,
                     "Cannot set the console name unless on an embedded Windows OS");
@@ -115,9 +115,9 @@ namespace PRIRORA.NetworkUtils.Platform
         /// </summary>
         public void TryUpdateHostNameFromDefault(string macAddressStr)
         {
-            if (!TempestUtils.ProcessUtil.IsOnAConsole)
+            if (!UtilsLib.ProcessUtil.IsOnAConsole)
                 return;
-            var machineName = ProcessUtil.MachineName;
+            var machineName = UtilsLib.ProcessUtil.MachineName;
             // Only a machine still carrying the factory default name, in any letter case, is
             // renamed; any other name is kept and only recorded in the settings file.
             if (DefaultInstallName.Equals(machineName, StringComparison.InvariantCultureIgnoreCase))

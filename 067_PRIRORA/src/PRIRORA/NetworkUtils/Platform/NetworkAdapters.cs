@@ -51,15 +51,15 @@ namespace PRIRORA.NetworkUtils.Platform
         {
             if (networkAdapter == null)
             {
-                if (ProcessUtil.HardwarePlatform == HardwarePlatform.Generic)
+                if (TalbeVik.ProcessUtil.HardwarePlatform == HardwarePlatform.PC)
                 {
                     SolsaAdapters = new SolsaAdapterUtils();
                     networkAdapter = new SolsaHardware(SolsaAdapters);
                 }
-                else if (ProcessUtil.HardwarePlatform.IsEmbedded())
-                    networkAdapter = new EmbeddedHardware(restorableAdapterIds, tryFixAdapterErrorStatus);
+                else if (TalbeVik.ProcessUtil.HardwarePlatform.IsEmbedded())
+                    throw new InvalidOperationException("Embedded adapter hardware (EmbeddedHardware) is not in this build: its model table names platforms and detectors no part declares.");
                 else
-                    throw new InvalidOperationException(string.Format("Cannot determine adapter hardware from hardware platform ({0})", ProcessUtil.HardwarePlatform));
+                    throw new InvalidOperationException(string.Format("Cannot determine adapter hardware from hardware platform ({0})", TalbeVik.ProcessUtil.HardwarePlatform));
                 networkAdapter.DetectAdapters(scope);
                 HostNetworkInfo.Instance.InitialiseFromHostProvider(GetAdapterConfig(NetAdapterId.Lan));
                 new RootCmds();

@@ -35,7 +35,7 @@ namespace PRIRORA.NetworkUtils.Platform
                 }
             }
 
-            SolsaAdapters solsaLanAdapters = networkAdapters.SolsaAdapters;
+            SolsaAdapterUtils solsaLanAdapters = networkAdapters.SolsaAdapters;
             if (solsaLanAdapters != null)
             {
                 // LAN diagnostic commands are added only when the SolsaAdapters set exists.

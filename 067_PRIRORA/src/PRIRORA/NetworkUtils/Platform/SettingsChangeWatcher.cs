@@ -117,7 +117,7 @@ public class SettingsChangeWatcher : Singleton<SettingsChangeWatcher>
 				var managementScope = new ManagementScope(@"\\.\ROOT\cimv2");
 
 				// WMI is skipped once shutdown has begun; the IP check below still runs.
-				if (!LifetimeManagement.ApplicationHasBegunShuttingDown)
+				if (!UtilsLib.LifetimeManagement.ApplicationHasBegunShuttingDown)
 				{
 					using (var adapterManagementObjectSearcher = new ManagementObjectSearcher(managementScope, new ObjectQuery(currentUri)))
 					{
@@ -277,7 +277,7 @@ public class SettingsChangeWatcher : Singleton<SettingsChangeWatcher>
 				s_trace.TraceEvent(TraceEventType.Error, 0, "ForceCheckForSettingsChanges: Exception: {0}", e);
 				// Rethrowing from a Task.Run body faults the task instead of crashing the process
 				// directly; the flag only decides whether the exception is propagated.
-				if (ProcessUtil.UnhandledExceptionsTerminateProcess)
+				if (UtilsLib.ProcessUtil.UnhandledExceptionsTerminateProcess)
 				{
 					throw;
 				}

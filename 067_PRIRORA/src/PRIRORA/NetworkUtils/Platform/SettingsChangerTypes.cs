@@ -111,7 +111,11 @@ namespace PRIRORA.NetworkUtils.Platform {
         Unset = 0x7FFFFFFF
     }
 
-    public enum DetectionScope { LanOnly, All };
+    /// <summary>
+    /// What DetectAdapters covers: LanOnly covers the LAN adapter only; every other scope (the
+    /// controller asks for UserFacing, the updater for Core or Rtp) covers all adapters.
+    /// </summary>
+    public enum DetectionScope { LanOnly, All, UserFacing, Core, Rtp };
 
     // ReSharper restore InconsistentNaming
 

@@ -9,7 +9,6 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 
 using NetworkUtils;
-using NetworkUtils.Win32;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 

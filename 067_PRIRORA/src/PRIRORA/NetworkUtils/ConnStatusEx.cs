@@ -1,3 +1,4 @@
+using PRIRORA.NetworkUtils.Platform;
 namespace PRIRORA.NetworkUtils
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using PRIRORA.NetworkUtils.Platform;
 using System;
 using System.Linq;
 using PRIRORA.Severity;
