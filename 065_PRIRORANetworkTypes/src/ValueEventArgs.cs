@@ -79,7 +79,7 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(201, typeof(FileNavigatorAssignerArgs))]
     [ProtoInclude(202, typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeValueEventArgs))]
     [ProtoInclude(203, typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeSourceValueEventArgs))]
-    public abstract class ValueEventArgs : AssignerArgs
+    public class ValueEventArgs : AssignerArgs
     {
         // The known-type list that DataContractSerializer reaches through the
         // KnownType("GetKnownTypes") attribute; it also names every value type the protobuf model

@@ -15,7 +15,7 @@ namespace Assigner
 
         // constructor
         public AssignerVariableFunction(string name, int regular, AssignerRegularity regularity, int index)
-            : base(name, regularity, regular, index, DisplayAs.NotForDisplay, null, InputValidity.Valid, OutputValidity.Valid, DisplayUnits.Units, baseColour: LedColourType.Red, isInverted: true)
+            : base(name, regularity, regular, index, DisplayAs.DisplayAsNothing, null, InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, baseColour: LedColourType.Red, addFunction: true)
         {
         }
         #endregion

@@ -6,10 +6,10 @@ namespace Assigner
 	/// <summary>
 	/// Bitmap area with no function of its own; it takes no input and reacts to no touches.
 	/// </summary>
-	internal class BitmapSite : AssignerFunction
+	internal class AssignotronFunction : AssignerFunction
 	{
-		internal BitmapSite() :
-			base(CommonFunctionIds.NoFunctionId, DisplayAs.BitmapSite, null, InputValidity.PriroraDisplay, OutputValidity.PriroraDisplay, DisplayUnits.First)
+		internal AssignotronFunction() :
+			base(CommonFunctionIds.NoFunctionId, DisplayAs.DisplayAsNothing, null, InputValidity.InputInvalid, OutputValidity.OutputInvalid, DisplayUnits.DisplayUnitsUnknown)
 		{
 		}
 

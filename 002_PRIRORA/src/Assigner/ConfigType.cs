@@ -9,11 +9,11 @@ namespace Assigner
     /// Builds the "Assign" command, which takes ten mandatory arguments: five describing the
     /// function, then five describing the control.
     /// </summary>
-    sealed class ConfigType
+    sealed class SetFunctionForTouchPanelCommand
     {
         readonly Cmd cmd;
 
-        public ConfigType()
+        public SetFunctionForTouchPanelCommand()
         {
             // Argument names here must match the strings read back in Assign exactly, or the
             // values cannot be found.

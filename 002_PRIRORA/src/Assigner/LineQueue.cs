@@ -3,18 +3,18 @@ using System.Linq;
 using PRIRORA.CmdInterp;
 using static PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerLib.Diagnostics;
+using PRIRORA.Diagnostics;
 
 namespace Assigner
 {
     /// <summary>
     /// Command that lists assignable functions, filtered by the standard arguments.
     /// </summary>
-    sealed class LineQueue : ListFunctionsCommand
+    sealed class FilterableFunctionsCmd : ListFunctionsCommand
     {
         readonly GetResults<AssignableFunction> getResults;
 
-        public LineQueue(string name, string description, GetResults<AssignableFunction> results)
+        public FilterableFunctionsCmd(string name, string description, GetResults<AssignableFunction> results)
         {
             getResults = results;
 

@@ -3,18 +3,18 @@ using System.Linq;
 using PRIRORA.CmdInterp;
 using static PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.AssignerLib;
-using PRIRORA.AssignerLib.Diagnostics;
+using PRIRORA.Diagnostics;
 
 namespace Assigner
 {
     /// <summary>
     /// Command that lists assignable controls, filtered by the standard arguments.
     /// </summary>
-    sealed class NetworkList : ListControlsCommand
+    sealed class FilterableControlsCmd : ListControlsCommand
     {
         readonly GetResults<AssignableControl> getResults;
 
-        public NetworkList(string name, string description, GetResults<AssignableControl> results)
+        public FilterableControlsCmd(string name, string description, GetResults<AssignableControl> results)
         {
             getResults = results;
 

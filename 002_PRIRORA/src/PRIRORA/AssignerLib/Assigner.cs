@@ -142,10 +142,10 @@ namespace PRIRORA.AssignerLib
             // This installs the fixed Led off and Led on functions.
             // ReSharper disable ObjectCreationAsStatement
             
-            new ReadonlyLedAssignerFunction("LedOff", AssignerRegularity.CompleteGlobal, 0, 0, LedStatus.Off);
+            new ReadonlyLedAssignerFunction("LedOff", AssignerRegularity.PerAssigner, 0, 0, LedStatus.Off);
             // These objects are not kept. They are created only for their construction side
             // effect, which registers the fixed LED functions.
-            new ReadonlyLedAssignerFunction("LedOn", AssignerRegularity.CompleteGlobal, 0, 0, LedStatus.On);
+            new ReadonlyLedAssignerFunction("LedOn", AssignerRegularity.PerAssigner, 0, 0, LedStatus.On);
 
             // ReSharper restore ObjectCreationAsStatement
 
@@ -620,7 +620,7 @@ namespace PRIRORA.AssignerLib
             AssignerFunctionLocation functionLocation)
         {
             // A control passed as an object is always treated as Local.
-            this.AssignByIdOrByReference(control.Id, AssignerControlLocation.Local, functionId, functionLocation, control);
+            this.AssignByIdOrByReference(control.Id, AssignerControlLocation.Here, functionId, functionLocation, control);
         }
 
         /// <summary>
@@ -635,7 +635,7 @@ namespace PRIRORA.AssignerLib
             AssignableFunction function)
         {
             // A function passed as an object is always treated as Local.
-            this.AssignByIdOrByReference(controlId, controlLocation, function.Id, AssignerFunctionLocation.Local, null, function);
+            this.AssignByIdOrByReference(controlId, controlLocation, function.Id, AssignerFunctionLocation.Here, null, function);
         }
 
         /// <summary>
@@ -944,7 +944,7 @@ namespace PRIRORA.AssignerLib
                         surfaceIds.Add((SurfaceId)i);
                     }
 
-                    Console.WriteLine($"Function {func} touched by {surfaceIds.ToAllString()}");
+                    Console.WriteLine($"Function {func} touched by {surfaceIds.AsString()}");
                 }
             }
         }

@@ -27,7 +27,7 @@ namespace PRIRORA.AssignerLib
         protected AssignerControl(ControlId controlId) : base(controlId)
         {
             // Registers during construction, before any derived constructor body has run.
-            Assigner.TheAssigner.ListTextFile(this);
+            Assigner.TheAssigner.AddControl(this);
             defaultMessageDisplayContainer = globalMessageDisplayContainer;
         }
 

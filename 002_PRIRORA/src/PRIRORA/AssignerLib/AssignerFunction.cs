@@ -21,7 +21,7 @@ namespace PRIRORA.AssignerLib
                                    DisplayAs displayAs, ValueEventArgs initialValue = null,
                                    InputValidity inputValid = DefaultInputValidity, 
                                    OutputValidity outputValid = DefaultOutputValidity,
-                                   DisplayUnits displayUnits = DisplayUnits.Default, LedColourType baseColour = LedColourType.None,
+                                   DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown, LedColourType baseColour = LedColourType.NotSet,
                                    bool addFunction = true)
             : this(new FunctionId(name, regularity, regular, index), displayAs, initialValue,
                                   inputValid, outputValid, displayUnits, baseColour, addFunction)
@@ -34,7 +34,7 @@ namespace PRIRORA.AssignerLib
         protected AssignerFunction(FunctionId functionId, DisplayAs displayAs, ValueEventArgs initialValue = null,
                                    InputValidity inputValid = DefaultInputValidity,
                                    OutputValidity outputValid = DefaultOutputValidity,
-                                   DisplayUnits displayUnits = DisplayUnits.Default, LedColourType baseColour = LedColourType.None,
+                                   DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown, LedColourType baseColour = LedColourType.NotSet,
                                    bool addFunction = true)
             : base(functionId, initialValue)
         {
@@ -51,7 +51,7 @@ namespace PRIRORA.AssignerLib
             {
                 // Registers this object from inside the constructor, before any derived
                 // constructor body has run.
-                Assigner.TheAssigner.FindBookmark(this);
+                Assigner.TheAssigner.AddFunction(this);
             }
         }
 
@@ -103,12 +103,12 @@ namespace PRIRORA.AssignerLib
         /**********************************************************************************
          Default input validity.
         */
-        protected const InputValidity DefaultInputValidity = InputValidity.Always;
+        protected const InputValidity DefaultInputValidity = InputValidity.InputValid;
 
         /**********************************************************************************
          Default output validity.
         */
-        protected const OutputValidity DefaultOutputValidity = OutputValidity.Always;
+        protected const OutputValidity DefaultOutputValidity = OutputValidity.OutputValid;
 
         /**********************************************************************************
          Returns the current inpt validity.
@@ -331,7 +331,7 @@ namespace PRIRORA.AssignerLib
         protected override void CheckPrepare()
         {
             // check that the prepare data at least has valid validities
-            if ((PrepareData.InputValid == InputValidity.Undefined) || (PrepareData.OutputValid == OutputValidity.Undefined))
+            if ((PrepareData.InputValid == InputValidity.InputValidUnknown) || (PrepareData.OutputValid == OutputValidity.OutputValidUnknown))
             {
                 // Undefined values mean a derived override skipped the base collation, so the data
                 // would reach controls half built.
@@ -388,7 +388,7 @@ namespace PRIRORA.AssignerLib
             // make sure we've got the valid event type
             if (value is TouchValueEventArgs touch)
             {
-                if (touch.TouchValue == TouchEventType.Attach)
+                if (touch.TouchValue == TouchEventType.TouchOn)
                 {
                     lock (touchLock)
                     {
@@ -402,7 +402,7 @@ namespace PRIRORA.AssignerLib
                         result = touchingSurfaces.Add(touch.SurfaceId);
                     }
                 }
-                else if (touch.TouchValue == TouchEventType.Detach)
+                else if (touch.TouchValue == TouchEventType.TouchOff)
                 {
                     lock (touchLock)
                     {
@@ -490,7 +490,7 @@ namespace PRIRORA.AssignerLib
 
             // refuse to communicate unless our input validity is on - unless it's a touch message
             // as our display is allowed to remain out of sync with our assigned function
-            if ((inputValidity == InputValidity.Always) | isTouch)
+            if ((inputValidity == InputValidity.InputValid) | isTouch)
             {
                 // Timing covers the touch re-prepare and the base handling, including display
                 // updates.

@@ -33,12 +33,12 @@ namespace PRIRORA.AssignerLib
             string functionName = name + "_Function";
 
             // if application-defined location used, set up an assigner function, assign control, and attach function to control
-            if (location == AssignerFunctionLocation.ApplicationDefined)
+            if (location == AssignerFunctionLocation.Here)
             {
                 // are there any existing assigner functions
                 if (!s_assignerFunctions.ContainsKey(name))
                 {
-                    var assignerFunction = new global::Assigner.AssignerVariableFunction<T>(functionName, 0, AssignerRegularity.OneOf, 0);
+                    var assignerFunction = new global::Assigner.AssignerVariableFunction<T>(functionName, 0, AssignerRegularity.PerAssigner, 0);
                     s_assignerFunctions.Add(name, assignerFunction);
                 }
 
@@ -59,13 +59,13 @@ namespace PRIRORA.AssignerLib
             {
                 // The control is assigned by function name and location, and from then on it
                 // reports display and prepare changes for that function.
-                m_assignerControl = new AutoEventAssignerControl(name + "_Control", AssignerRegularity.Regulars4, 0, 0);
+                m_assignerControl = new AutoEventAssignerControl(name + "_Control", AssignerRegularity.PerAutomatic, 0, 0);
                 m_assignerControl.DisplayChanged += Function_ValueChanged;
                 m_assignerControl.PrepareChanged += ControlPrepareChanged;
 
                 // Event handlers are attached before assignment so that no callback raised during
                 // assignment is lost.
-                Assigner.TheAssigner.AssignByName(m_assignerControl, functionName, AssignerRegularity.OneOf, 0, 0, location);
+                Assigner.TheAssigner.AssignByName(m_assignerControl, functionName, AssignerRegularity.PerAssigner, 0, 0, location);
             }
 
             // Registered last, after construction has finished.

@@ -13,10 +13,10 @@ namespace PRIRORA.AssignerLib
         /// each instance gets a distinct id and an empty name becomes "Automatic". Other
         /// regularities keep the name and regular passed in.
         /// </summary>
-        public AutoEventAssignerControl(string name = ForwardingProgressBarName, AssignerRegularity regularity = AssignerRegularity.Message,
+        public AutoEventAssignerControl(string name = ForwardingProgressBarName, AssignerRegularity regularity = AssignerRegularity.PerAutomatic,
                                         int regular = 0, int index = 0) : base(
-                regularity == AssignerRegularity.Message && string.IsNullOrEmpty(name) ? ForwardingProgressBarName : name, regularity,
-                regularity == AssignerRegularity.Message ? Interlocked.Increment(ref categoryInstance) : regular, index) { }
+                regularity == AssignerRegularity.PerAutomatic && string.IsNullOrEmpty(name) ? ForwardingProgressBarName : name, regularity,
+                regularity == AssignerRegularity.PerAutomatic ? Interlocked.Increment(ref categoryInstance) : regular, index) { }
 
         /// <summary>Name of Automagically created Progress Bar</summary>
         private const string ForwardingProgressBarName = "Automatic";

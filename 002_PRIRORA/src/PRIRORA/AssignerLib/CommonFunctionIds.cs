@@ -12,6 +12,6 @@ namespace PRIRORA.AssignerLib
         /// is assigned.
         /// </summary>
         public static readonly FunctionId NoFunctionId
-            = new FunctionId("No Function", AssignerRegularity.Other, 0, 0);
+            = new FunctionId("No Function", AssignerRegularity.NotSet, 0, 0);
     }
 }

@@ -15,8 +15,8 @@ namespace PRIRORA.AssignerLib
                                               ValueEventArgs initialValue = null,
                                               InputValidity inputValid = DefaultInputValidity,
                                               OutputValidity outputValid = DefaultOutputValidity,
-                                              DisplayUnits displayUnits = DisplayUnits.Default,
-                                              LedColourType baseColour = LedColourType.None)
+                                              DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown,
+                                              LedColourType baseColour = LedColourType.NotSet)
             : this(new FunctionId(name, regularity, regular, index), displayAs, initialValue,
                                   inputValid, outputValid, displayUnits, baseColour)
         {
@@ -29,8 +29,8 @@ namespace PRIRORA.AssignerLib
                                               ValueEventArgs initialValue = null,
                                               InputValidity inputValid = DefaultInputValidity,
                                               OutputValidity outputValid = DefaultOutputValidity,
-                                              DisplayUnits displayUnits = DisplayUnits.Default,
-                                              LedColourType baseColour = LedColourType.None)
+                                              DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown,
+                                              LedColourType baseColour = LedColourType.NotSet)
             : base(functionId, displayAs, initialValue, inputValid, outputValid,
                                    displayUnits, baseColour)
         {
@@ -81,13 +81,13 @@ namespace PRIRORA.AssignerLib
             {
                 // Both setters run with re-prepare off so at most one PrepareAgain follows both
                 // changes.
-                results = SetInputValidity(InputValidity.Always, prepareAgain: false);
-                results |= SetOutputValidity(OutputValidity.Always, prepareAgain: false);
+                results = SetInputValidity(InputValidity.InputValid, prepareAgain: false);
+                results |= SetOutputValidity(OutputValidity.OutputValid, prepareAgain: false);
             }
             else
             {
-                results = SetInputValidity(InputValidity.Never, prepareAgain: false);
-                results |= SetOutputValidity(OutputValidity.Never, prepareAgain: false);
+                results = SetInputValidity(InputValidity.InputInvalid, prepareAgain: false);
+                results |= SetOutputValidity(OutputValidity.OutputInvalid, prepareAgain: false);
             }
 
             if (results)
@@ -142,7 +142,7 @@ namespace PRIRORA.AssignerLib
         {
             // While disabled the effective value is Never regardless of the request; for example
             // requested Always gives Never until re-enabled.
-            InputValidity result = functionEnableState == FunctionEnableState.Enabled ? requestedInputValidity : InputValidity.Never;
+            InputValidity result = functionEnableState == FunctionEnableState.Enabled ? requestedInputValidity : InputValidity.InputInvalid;
 
             return base.SetInputValidity(result, prepareAgain);
         }
@@ -153,7 +153,7 @@ namespace PRIRORA.AssignerLib
         */
         private bool UpdateOutputValidity(bool prepareAgain = true)
         {
-            OutputValidity result = functionEnableState == FunctionEnableState.Enabled ? requestedOutputValidity : OutputValidity.Never;
+            OutputValidity result = functionEnableState == FunctionEnableState.Enabled ? requestedOutputValidity : OutputValidity.OutputInvalid;
 
             return base.SetOutputValidity(result, prepareAgain);
         }

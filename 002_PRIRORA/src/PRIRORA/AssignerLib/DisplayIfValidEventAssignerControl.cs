@@ -28,7 +28,7 @@ namespace PRIRORA.AssignerLib
         public override void Prepare(PrepareEventArgs e)
         {
             base.Prepare(e);
-            childSession = e.OutputValid == OutputValidity.ValueValid;
+            childSession = e.OutputValid == OutputValidity.OutputValid;
             if (!childSession)
                 DisplayIfValidChanged?.Invoke(this, null);
         }

@@ -12,7 +12,7 @@ namespace PRIRORA.AssignerLib
 		private TEnum[] outputCollection;
 
 		protected EnumAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, TEnum initialValue, TEnum[] validEntries = null) : 
-			base (name, regularity, regular, index, DisplayAs.EnumMonostate, new EnumValueEventArgs<TEnum> (initialValue), InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First, LedColourType.Blue)
+			base (name, regularity, regular, index, DisplayAs.DisplayAsEnum, new EnumValueEventArgs<TEnum> (initialValue), InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, LedColourType.Blue)
 		{
 			// A null list is kept as is and handed on unchanged in the prepare data.
 			outputCollection = validEntries;

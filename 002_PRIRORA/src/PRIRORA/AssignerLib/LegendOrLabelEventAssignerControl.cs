@@ -46,7 +46,7 @@ namespace PRIRORA.AssignerLib
                 // Empty text is sent when the output is invalid or the value is not text, so the
                 // label is cleared.
                 var dblRpt = string.Empty;
-                if (prepEvArgs.OutputValid == OutputValidity.ValueValid)
+                if (prepEvArgs.OutputValid == OutputValidity.OutputValid)
                 {
                     if (e is TextValueEventArgs tvea)
                         dblRpt = tvea.TxtValue;
@@ -64,13 +64,13 @@ namespace PRIRORA.AssignerLib
             prepEvArgs = e;
             if (HandleARecipe(e))
                 ProcessARecipe(e);
-            else if (e.OutputValid != OutputValidity.ValueValid)
+            else if (e.OutputValid != OutputValidity.OutputValid)
                 ConstrictTooLongDecays(String.Empty);
         }
 
         private PrepareEventArgs prepEvArgs;
         private int? maximumLegendLength;
-        private bool HandleARecipe(PrepareEventArgs evArgs) { return evArgs != null && evArgs.DisplayAs != DisplayAs.DsplNilStrategy; }
+        private bool HandleARecipe(PrepareEventArgs evArgs) { return evArgs != null && evArgs.DisplayAs != DisplayAs.DisplayAsNothing; }
         private void ProcessARecipe(PrepareEventArgs evArgs)
         {
             // For example, with a limit of 10, the legend is chosen by LegendNotLongerThan(10);

@@ -20,7 +20,7 @@ namespace PRIRORA.AssignerLib
 
         }
 
-        public override NetworkTypes.ServerLocation Location { get { return NetworkTypes.ServerLocation.AssignerLocal; } }
+        public override NetworkTypes.ServerLocation Location { get { return NetworkTypes.ServerLocation.Standalone; } }
 
         /// <summary>
         /// A location other than AssignerLocal is only traced as an error; the lookup still runs
@@ -28,8 +28,8 @@ namespace PRIRORA.AssignerLib
         /// </summary>
         protected internal override AssignableFunction FindFunction(NetworkTypes.FunctionId functionId, NetworkTypes.AssignerFunctionLocation functionLocation)
         {
-            if (functionLocation != NetworkTypes.AssignerFunctionLocation.AssignerLocal)
-                TraceSource.TraceEvent(TraceEventType.Error, 0, "FindFunction for function [{0}] passed location [{1}] but expected [{2}].", functionId, functionLocation, NetworkTypes.AssignerFunctionLocation.AssignerLocal);
+            if (functionLocation != NetworkTypes.AssignerFunctionLocation.Here)
+                TraceSource.TraceEvent(TraceEventType.Error, 0, "FindFunction for function [{0}] passed location [{1}] but expected [{2}].", functionId, functionLocation, NetworkTypes.AssignerFunctionLocation.Here);
             return ((IAssignerInternals)this).FindFunctionLocally(functionId);
         }
 
@@ -46,7 +46,7 @@ namespace PRIRORA.AssignerLib
             catch (Exception exc)
             {
                 TraceSource.TraceEvent(TraceEventType.Error, 0, "AssignByIdOrByReference FAILED assigning Function:[{0} {1}] -> Control:[{2} {3}]",
-                    functionId, functionLocation, controlId, NetworkTypes.AssignerControlLocation.AssignerLocal);
+                    functionId, functionLocation, controlId, NetworkTypes.AssignerControlLocation.Here);
                 TraceSource.TraceEvent(TraceEventType.Error, 0, "{0}", exc);
                 // When exceptions do not terminate the process, a failed assignment is logged and
                 // swallowed, so callers see no error.

@@ -9,10 +9,10 @@ namespace PRIRORA.AssignerLib
     public class NetworkControlId : ControlId
     {
         private readonly AssignerControlLocation location;
-        public NetworkControlId(string name, AssignerRegularity regularity, int regular, int index, AssignerControlLocation location = AssignerControlLocation.AssignerLocal) :
+        public NetworkControlId(string name, AssignerRegularity regularity, int regular, int index, AssignerControlLocation location = AssignerControlLocation.Here) :
             base(name, regularity, regular, index) { this.location = location; }
 
-        public NetworkControlId(ControlId controlId, AssignerControlLocation location = AssignerControlLocation.AssignerLocal) : base(controlId) { this.location = location; }
+        public NetworkControlId(ControlId controlId, AssignerControlLocation location = AssignerControlLocation.Here) : base(controlId) { this.location = location; }
         public AssignerControlLocation Location { get { return location; } }
 
         public override string ToString() { return base.ToString() + " " + Location; }

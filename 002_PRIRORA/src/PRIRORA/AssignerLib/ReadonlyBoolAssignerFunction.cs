@@ -9,7 +9,7 @@ namespace PRIRORA.AssignerLib
 	public class ReadonlyBoolAssignerFunction : DisableableAssignerFunction
 	{
 		public ReadonlyBoolAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, BoolValueEventArgs initialValue, string[] legends = null) :
-			base (name, regularity, regular, index, DisplayAs.BoolMonostate, initialValue, InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First)
+			base (name, regularity, regular, index, DisplayAs.DisplayAsBool, initialValue, InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown)
 		{
 			if (legends != null)
 			{

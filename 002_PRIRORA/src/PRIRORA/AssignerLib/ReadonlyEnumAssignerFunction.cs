@@ -13,7 +13,7 @@ namespace PRIRORA.AssignerLib
 		{
 			// Sets the LocalComms input validity with the flag true, apart from what the base
 			// constructor already set.
-			SetInputValidity(InputValidity.LocalComms, true);
+			SetInputValidity(InputValidity.InputInvalid, true);
 		}
 
 		protected internal override void Input (ValueEventArgs e)

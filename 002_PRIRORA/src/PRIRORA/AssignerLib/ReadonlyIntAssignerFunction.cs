@@ -8,7 +8,7 @@ namespace PRIRORA.AssignerLib
 	public class ReadonlyIntAssignerFunction : DisableableAssignerFunction
 	{
 		public ReadonlyIntAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, int initialValue, LedColourType baseColour = LedColourType.Blue, string[] legends = null) : 
-			base (name, regularity, regular, index, DisplayAs.IntMonostate, new IntValueEventArgs (initialValue), InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First, baseColour)
+			base (name, regularity, regular, index, DisplayAs.DisplayAsInt, new IntValueEventArgs (initialValue), InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, baseColour)
 		{
 			if (legends != null)
 			{

@@ -8,7 +8,7 @@ namespace PRIRORA.AssignerLib
 	public class ReadonlyLedAssignerFunction : DisableableAssignerFunction
 	{
 		public ReadonlyLedAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, LedValueEventArgs initialValue, string[] legends = null, LedColourType baseColour = LedColourType.Blue) :
-			base (name, regularity, regular, index, DisplayAs.Led, initialValue, InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First, baseColour)
+			base (name, regularity, regular, index, DisplayAs.DisplayAsSwitch, initialValue, InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, baseColour)
 		{
 			if (legends != null)
 			{

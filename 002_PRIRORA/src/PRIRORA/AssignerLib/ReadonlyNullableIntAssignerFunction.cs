@@ -8,7 +8,7 @@ namespace PRIRORA.AssignerLib
 	public class ReadonlyNullableIntAssignerFunction : DisableableAssignerFunction
 	{
 		public ReadonlyNullableIntAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, int? initialValue, LedColourType baseColour = LedColourType.Blue) : 
-			base (name, regularity, regular, index, DisplayAs.IntMonostate, new NullableIntValueEventArgs(initialValue), InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First, baseColour)
+			base (name, regularity, regular, index, DisplayAs.DisplayAsNullableInt, new NullableIntValueEventArgs(initialValue), InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, baseColour)
 		{
 		}
 

@@ -11,7 +11,7 @@ namespace PRIRORA.AssignerLib
 		/// A null initial value becomes NotSet, so the display never starts with a null value.
 		/// </summary>
 		public ReadonlyRegularityRegularAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, RegularityRegularValueEventArgs initialValue = null, LedColourType baseColour = LedColourType.Blue, string[] legends = null) :
-			base (name, regularity, regular, index, DisplayAs.LedRegularity, initialValue ?? RegularityRegularValueEventArgs.NotSet, InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First, baseColour)
+			base (name, regularity, regular, index, DisplayAs.DisplayAsRegularityAndRegular, initialValue ?? RegularityRegularValueEventArgs.NotSet, InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, baseColour)
 		{
 			if (legends != null)
 			{

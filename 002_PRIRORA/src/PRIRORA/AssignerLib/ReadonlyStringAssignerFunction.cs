@@ -8,7 +8,7 @@ namespace PRIRORA.AssignerLib
 	public class ReadonlyStringAssignerFunction : DisableableAssignerFunction
 	{
 		public ReadonlyStringAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, string initialString, string[] legends = null) : 
-			base (name, regularity, regular, index, DisplayAs.Text, new TextValueEventArgs (initialString), InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First)
+			base (name, regularity, regular, index, DisplayAs.DisplayAsString, new TextValueEventArgs (initialString), InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown)
 		{
 			if (legends != null)
 			{

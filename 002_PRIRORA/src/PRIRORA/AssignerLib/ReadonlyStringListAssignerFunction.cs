@@ -9,7 +9,7 @@ namespace PRIRORA.AssignerLib
 	public class ReadonlyStringListAssignerFunction : AssignerFunction
 	{
 		public ReadonlyStringListAssignerFunction (FunctionId functionId, StringListValueEventArgs initialValue = null, string[] legends = null) : 
-			base (functionId, DisplayAs.StringListReadonlyTextbox, initialValue, InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First)
+			base (functionId, DisplayAs.DisplayAsStringList, initialValue, InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown)
 		{
 			if (legends != null)
 			{

@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Linq;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.Utils;
+using PRIRORA.UtilsLib;
 
 namespace PRIRORA.AssignerLib
 {
@@ -40,7 +40,7 @@ namespace PRIRORA.AssignerLib
     public RealToLed(FunctionId realFunctionId,
       string ledFunctionName, string[] ledFunctionLegends,
       SortedDictionary<double, LedValueEventArgs> ledStates, LedValueEventArgs defaultLedState,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal)
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here)
     {
       // Assignment happens after both members are built, so an early Display or Prepare can reach
       // them.
@@ -83,7 +83,7 @@ namespace PRIRORA.AssignerLib
       AssignerRegularity realFunctionRegularity, int realFunctionRegular, int realFunctionIndex,
       string ledFunctionName, string[] ledFunctionLegends,
       SortedDictionary<double, LedValueEventArgs> ledStates, LedValueEventArgs defaultLedState,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal)
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here)
       : this(new FunctionId(realFunctionName, realFunctionRegularity, realFunctionRegular, realFunctionIndex),
         ledFunctionName, ledFunctionLegends, ledStates, defaultLedState, realFunctionLocation)
     {

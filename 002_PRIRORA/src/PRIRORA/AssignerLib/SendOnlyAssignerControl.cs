@@ -25,7 +25,7 @@ namespace PRIRORA.AssignerLib
         {
             // Anything other than ValueValid counts as invalid. Until the first Prepare this is
             // false.
-            InputValid = e.InputValid == InputValidity.ValueValid;
+            InputValid = e.InputValid == InputValidity.InputValid;
         }
     }
 }

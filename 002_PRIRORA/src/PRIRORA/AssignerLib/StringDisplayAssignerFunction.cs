@@ -9,7 +9,7 @@ namespace PRIRORA.AssignerLib
 	public class StringDisplayAssignerFunction : AssignerFunction
 	{
 		public StringDisplayAssignerFunction (FunctionId functionId, TextValueEventArgs initialValue = null, string[] legends = null) : 
-			base (functionId, DisplayAs.Text, initialValue, InputValidity.LocalComms, OutputValidity.LocalComms, DisplayUnits.First)
+			base (functionId, DisplayAs.DisplayAsString, initialValue, InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown)
 		{
 			if (legends != null)
 			{

@@ -65,6 +65,12 @@ namespace PRIRORA.Severity
             TraceEventAlways(TraceEventType.Information, 0, "Startup complete in {0:0.000} s", (DateTime.Now - startTime).TotalSeconds);
         }
 
+        /// <summary>Traces a formatted event with id 0.</summary>
+        public void TraceEvent(TraceEventType eventType, string format, params object[] args)
+        {
+            TraceEvent(eventType, 0, format, args);
+        }
+
         /// <summary>Traces the event whatever the level of the source's switch.</summary>
         public void TraceEventAlways(TraceEventType eventType, int id, string format, params object[] args)
         {

@@ -71,7 +71,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             int originalFunctionIndex, string mappedLedSwitchFunctionName,
             Dictionary<LedStatus, LedValueEventArgs> mappingDictionary,
             string[] mappedLedSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
             : this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex),
             mappedLedSwitchFunctionName, mappingDictionary, mappedLedSwitchFunctionLegends, originalFunctionLocation)
 
@@ -94,7 +94,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         public MappedLedValueSwitch(FunctionId originalFunctionId, string mappedLedSwitchFunctionName,
             Dictionary<LedStatus, LedValueEventArgs> mappingDictionary,
             string[] mappedLedSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
 
         {
             // The assigner is fetched first so that the control and the function below can be
@@ -276,7 +276,7 @@ namespace PRIRORA.AssignerLib.Adaptors
                 int functionToCreateRegular, int functionToCreateIndex, MappedLedValueSwitch adaptor, string[] legends)
                 : base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex,
                 DisplayAs.Button, null, InputValidity.NotUsed, OutputValidity.Assigned,
-                DisplayUnits.CurrentFunctionUnits, LedColourType.Default, true)
+                DisplayUnits.CurrentFunctionUnits, LedColourType.NotSet, true)
             {
                 // Set before AddLegends so the adaptor reference is in place before this function
                 // is used.

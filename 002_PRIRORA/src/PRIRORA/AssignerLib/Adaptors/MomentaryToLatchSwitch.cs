@@ -76,7 +76,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             int originalFunctionIndex, string latchingSwitchFunctionName,
             bool pressMomentaryHoldLatching = false,
             string[] latchingSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
             : this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex),
             latchingSwitchFunctionName, pressMomentaryHoldLatching, latchingSwitchFunctionLegends,
             originalFunctionLocation)
@@ -99,7 +99,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         public MomentaryToLatchSwitch(FunctionId originalFunctionId, string latchingSwitchFunctionName,
             bool pressMomentaryHoldLatching = false,
             string[] latchingSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
 
         {
             // The assigner is fetched first, but AssignById is left until the end so the control
@@ -299,7 +299,7 @@ namespace PRIRORA.AssignerLib.Adaptors
                 int functionToCreateRegular, int functionToCreateIndex, MomentaryToLatchSwitch adaptor, string[] legends)
                 : base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex,
                 DisplayAs.Button, null, InputValidity.NotUsed, OutputValidity.Assigned,
-                DisplayUnits.CurrentFunctionUnits, LedColourType.Default, true)
+                DisplayUnits.CurrentFunctionUnits, LedColourType.NotSet, true)
             {
                 // Set before AddLegends so Input can reach the adaptor's control and flags as soon
                 // as this function is used.

@@ -1,4 +1,4 @@
-namespace PRIRORA.Assigner {
+namespace PRIRORA.Diagnostics {
     using NetworkTypes;
     using AssignerLib;
     using CmdInterp;
@@ -10,13 +10,13 @@ namespace PRIRORA.Assigner {
     /// <summary>
     /// Base class for commands that need to report Control data.
     /// </summary>
-    abstract class ProjectDesigner {
+    abstract class ListControlsCommand {
         private const string NameKey = "name";
         private const string RegularityKey = "regularity";
         private const string RegularKey = "regular";
         private const string IndexKey = "index";
 
-        protected ProjectDesigner() { }
+        protected ListControlsCommand() { }
 
         protected static readonly Argument dataList =
                                new SwitchValueArgument('n', NameKey, "Control name enclosed in quotes.");
@@ -27,7 +27,7 @@ namespace PRIRORA.Assigner {
         protected static readonly Argument pathLength =
                                new SwitchValueArgument('i', IndexKey, "Control index.");
 
-        protected static Argument[] ViewDeployment {
+        protected static Argument[] StandardArguments {
             get {
                 return new Argument[]{
                     dataList,
@@ -50,7 +50,7 @@ namespace PRIRORA.Assigner {
         /// <param name="values">Arguments.</param>
         /// <param name="query">Query.</param>
         /// <returns></returns>
-        protected virtual Query<AssignableControl> FindResource(UserArgumentValues values, Query<AssignableControl> query) {
+        protected virtual Query<AssignableControl> AddFiltersToQuery(UserArgumentValues values, Query<AssignableControl> query) {
             string name;
             AssignerRegularity regularity;
             int regular, index;
@@ -81,7 +81,7 @@ namespace PRIRORA.Assigner {
         /// </summary>
         /// <param name="values">Arguments.</param>
         /// <param name="queries">Queries.</param>
-        public void JoinMemory(UserArgumentValues values, params Query<AssignableControl>[] queries) {
+        public void RunQueries(UserArgumentValues values, params Query<AssignableControl>[] queries) {
             // Results from all the queries are concatenated without removing duplicates, so a
             // control matched by two queries is listed twice.
             var controls = queries.SelectMany(query => query.Run());
@@ -95,7 +95,7 @@ namespace PRIRORA.Assigner {
 
         protected static void FindOptions(AssignableControl control) {
             Console.WriteLine("{0}", control);
-            Console.WriteLine("{0}", control.ProcessDisk());
+            Console.WriteLine("{0}", control.DetachTreeNode());
         }
     }
 }

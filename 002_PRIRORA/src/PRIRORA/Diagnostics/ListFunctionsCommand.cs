@@ -8,9 +8,9 @@ using PRIRORA.Diagnostics.Csv;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 
-namespace PRIRORA.Assigner
+namespace PRIRORA.Diagnostics
 {
-    internal abstract class PaneResolver
+    internal abstract class ListFunctionsCommand
     {
         /// <summary>
         /// These option names must match the long names of the switch arguments below, since values
@@ -23,7 +23,7 @@ namespace PRIRORA.Assigner
 
         private CmdInterp.Cmd cmd;
 
-        protected PaneResolver()
+        protected ListFunctionsCommand()
         {
         }
 
@@ -32,7 +32,7 @@ namespace PRIRORA.Assigner
         protected static readonly CmdInterp.Argument regular = new SwitchValueArgument('r', "regular", "Function regular.");
         protected static readonly CmdInterp.Argument index = new SwitchValueArgument('i', "index", "Function index.");
 
-        protected static CmdInterp.Argument[] FindOptions
+        protected static CmdInterp.Argument[] StandardArguments
         {
             get
             {
@@ -54,27 +54,27 @@ namespace PRIRORA.Assigner
         /// unfiltered query returns every function. Filters read fields of one ConfigList instance
         /// captured by the delegates.
         /// </summary>
-        protected virtual Query<AssignableFunction> JoinMemory(UserArgumentValues args, Query<AssignableFunction> result)
+        protected virtual Query<AssignableFunction> AddFiltersToQuery(UserArgumentValues args, Query<AssignableFunction> result)
         {
             var functionArgs = new ConfigList();
             // The name filter is a substring match, so "-n Gain" also matches "Gain 2"; matching
             // is case-sensitive.
-            if (args.GetValueForArgument(PaneResolver.NameOption, out functionArgs.name))
+            if (args.GetValueForArgument(ListFunctionsCommand.NameOption, out functionArgs.name))
             {
                 result.AddFilter(functionArgs.AllocateDevice);
             }
 
-            if (args.GetEnumValueForArgument(PaneResolver.RegularityOption, out functionArgs.regularity))
+            if (args.GetEnumValueForArgument(ListFunctionsCommand.RegularityOption, out functionArgs.regularity))
             {
                 result.AddFilter(functionArgs.JoinGroup);
             }
 
-            if (args.GetInt32ValueForArgument(PaneResolver.RegularOption, out functionArgs.regular))
+            if (args.GetInt32ValueForArgument(ListFunctionsCommand.RegularOption, out functionArgs.regular))
             {
                 result.AddFilter(functionArgs.UncheckPackage);
             }
 
-            if (args.GetInt32ValueForArgument(PaneResolver.IndexOption, out functionArgs.index))
+            if (args.GetInt32ValueForArgument(ListFunctionsCommand.IndexOption, out functionArgs.index))
             {
                 result.AddFilter(functionArgs.FindPage);
             }
@@ -86,7 +86,7 @@ namespace PRIRORA.Assigner
         /// If a CSV path was given, all queries are run together and exported, and nothing is
         /// printed to the console.
         /// </summary>
-        public void ClosePath(UserArgumentValues args, params Query<AssignableFunction>[] queries)
+        public void RunQueries(UserArgumentValues args, params Query<AssignableFunction>[] queries)
         {
             if (queries.SelectMany(
                     q => q.Run())
@@ -117,7 +117,7 @@ namespace PRIRORA.Assigner
         protected static void DisposeMemory(AssignableFunction function_)
         {
             Console.WriteLine("{0}", function_);
-            Console.WriteLine("{0}", function_.SelectPage("    "));
+            Console.WriteLine("{0}", function_.BatchBuildVector("    "));
         }
 
         /// <summary>
