@@ -3,7 +3,7 @@ using System;
 using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerLib;
 
-namespace Assigner
+namespace PRIRORA.AssignerLib
 {
     /// <summary>
     /// An application-side function holding one shared value; input from the network is passed out

@@ -1,7 +1,7 @@
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 
-namespace Assigner
+namespace PRIRORA.AssignerLib
 {
 	/// <summary>
 	/// Bitmap area with no function of its own; it takes no input and reacts to no touches.

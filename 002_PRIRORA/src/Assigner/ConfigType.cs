@@ -3,7 +3,7 @@ using System;
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes;
 
-namespace Assigner
+namespace PRIRORA.AssignerLib
 {
     /// <summary>
     /// Builds the "Assign" command, which takes ten mandatory arguments: five describing the

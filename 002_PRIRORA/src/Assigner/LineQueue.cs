@@ -5,7 +5,7 @@ using static PRIRORA.CmdInterp.ResultOutput;
 using PRIRORA.AssignerLib;
 using PRIRORA.Diagnostics;
 
-namespace Assigner
+namespace PRIRORA.AssignerLib
 {
     /// <summary>
     /// Command that lists assignable functions, filtered by the standard arguments.

@@ -137,7 +137,7 @@ namespace PRIRORA.AssignerLib
             // construction may reach the assigner through TheAssigner.
             theOneAndOnlyAssigner = this;
 
-            this.noFunction = new global::Assigner.AssignotronFunction();
+            this.noFunction = new AssignotronFunction();
 
             // This installs the fixed Led off and Led on functions.
             // ReSharper disable ObjectCreationAsStatement
@@ -909,11 +909,11 @@ namespace PRIRORA.AssignerLib
             // Create the Assigner commands, and add commands to the CmdLevel
             this.CmdLevel = new CmdLevel("ASSigner", "Assigner diagnostics");
             this.CmdLevel.AddCmd(new Cmd("STats", "Show some interesting stats.", this.StatsCmd));
-            this.CmdLevel.AddCmd(new global::Assigner.FilterableFunctionsCmd("LFuncs", "[options] List LOCAL functions (case sensitive). Help for options.", this.LFuncs).Cmd);
-            this.CmdLevel.AddCmd(new global::Assigner.FilterableControlsCmd("LCons", "[options] List LOCAL controls (case sensitive). Help for options", this.LCons).Cmd);
+            this.CmdLevel.AddCmd(new FilterableFunctionsCmd("LFuncs", "[options] List LOCAL functions (case sensitive). Help for options.", this.LFuncs).Cmd);
+            this.CmdLevel.AddCmd(new FilterableControlsCmd("LCons", "[options] List LOCAL controls (case sensitive). Help for options", this.LCons).Cmd);
             this.CmdLevel.AddCmd(new Cmd("FCHist", "Show function control histogram.", this.FCHist));
             this.CmdLevel.AddCmd(new Cmd("LAtency", "Set the latency mode", this.SetUserExperience, new MandatoryArgument("latency mode", "Latency Mode")));
-            this.CmdLevel.AddCmd(new global::Assigner.SetFunctionForTouchPanelCommand().Cmd);
+            this.CmdLevel.AddCmd(new SetFunctionForTouchPanelCommand().Cmd);
             this.CmdLevel.AddCmd(new Cmd("MESSage", "<message> Send a message using the Assigner's status event", this.Message));
             this.CmdLevel.AddCmd(new Cmd("Touch", "[-e exclude last] Cause the next function actioned to output its details", this.Touch, new SwitchArgument('e', "excludeLast", "Exclude the last function shown from being shown again")));
             this.CmdLevel.AddCmd(new Cmd("NFIDStats", "Show NetworkFunctionId cache stats.", NetworkFunctionId.ShowCacheStats));

@@ -38,13 +38,13 @@ namespace PRIRORA.AssignerLib
                 // are there any existing assigner functions
                 if (!s_assignerFunctions.ContainsKey(name))
                 {
-                    var assignerFunction = new global::Assigner.AssignerVariableFunction<T>(functionName, 0, AssignerRegularity.PerAssigner, 0);
+                    var assignerFunction = new AssignerVariableFunction<T>(functionName, 0, AssignerRegularity.PerAssigner, 0);
                     s_assignerFunctions.Add(name, assignerFunction);
                 }
 
                 // If the existing function was created for a different T, the cast yields null and
                 // this variable gets no function, no events and no initial value.
-                m_assignerFunction = s_assignerFunctions[name] as global::Assigner.AssignerVariableFunction<T>;
+                m_assignerFunction = s_assignerFunctions[name] as AssignerVariableFunction<T>;
 
                 if (m_assignerFunction != null)
                 {
@@ -97,7 +97,7 @@ namespace PRIRORA.AssignerLib
 
         #region Private Constants and Members
 
-        private readonly global::Assigner.AssignerVariableFunction<T> m_assignerFunction;
+        private readonly AssignerVariableFunction<T> m_assignerFunction;
         private readonly AutoEventAssignerControl m_assignerControl;
         #endregion
 

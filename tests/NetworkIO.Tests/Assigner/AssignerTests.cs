@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using PRIRORA.AssignerLib;
+using PRIRORA.CmdInterp;
+using PRIRORA.NetworkTypes;
+using PRIRORA.UtilsLib;
+using Xunit;
+
+/// <summary>
+/// The local assigner as the Controller builds one (ControllerAssigner: dictionary sizes, no
+/// latency manager, multi-threaded input). Only one assigner may exist in a process, so all the
+/// tests share it.
+/// </summary>
+[Collection("Console")]
+public class AssignerTests
+{
+    private sealed class ProgramAssigner : LocalAssigner
+    {
+        public ProgramAssigner() : base(256, 256, null, false)
+        {
+        }
+    }
+
+    private static readonly Assigner TheAssigner = Assigner.TheAssigner ?? new ProgramAssigner();
+
+    private static string Type(string input)
+    {
+        var output = new StringWriter();
+        var consoleOut = Console.Out;
+        var consoleIn = Console.In;
+        Console.SetOut(output);
+        Console.SetIn(new StringReader(input));
+        try
+        {
+            Singleton<Interp>.Instance.SetWriter(output);
+            Singleton<Interp>.Instance.RootPrompt = "Root";
+            Singleton<Interp>.Instance.CmdInterpLoop(null, "-B");
+        }
+        finally
+        {
+            Console.SetOut(consoleOut);
+            Console.SetIn(consoleIn);
+        }
+        return output.ToString();
+    }
+
+    [Fact]
+    public void AssignedControlPassesValueToFunctionAndBack()
+    {
+        var variable = new AssignerVariable<int>("RoundTrip", AssignerFunctionLocation.Here);
+        int received = 0;
+        variable.OnValueChanged += (name, value) => received = value;
+        var control = new EventAssignerControl("RoundTripControl", AssignerRegularity.PerAutomatic, 1, 0);
+        object displayed = null;
+        control.DisplayChanged += (sender, e) => displayed = (e as GenericValueEventArgs)?.Value;
+
+        TheAssigner.AssignByName(control, "RoundTrip_Function", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
+        control.Send(new GenericValueEventArgs(5));
+        variable.Value = 7;
+
+        Assert.Equal(5, received);
+        Assert.Equal(7, displayed);
+    }
+
+    [Fact]
+    public void AssignerCommandsListFunctionsAndControls()
+    {
+        new ReadonlyStringAssignerFunction("ListedFunction", AssignerRegularity.PerAssigner, 3, 0, "text");
+        var control = new EventAssignerControl("ListedControl", AssignerRegularity.PerAutomatic, 4, 0);
+        TheAssigner.AssignByName(control, "ListedFunction", AssignerRegularity.PerAssigner, 3, 0, AssignerFunctionLocation.Here);
+
+        string functions = Type("ASSigner LFuncs -n ListedF\n");
+        string controls = Type("ass lcons -n Listed\n");
+
+        Assert.Contains("ListedFunction", functions);
+        Assert.DoesNotContain("LedOff", functions);
+        Assert.Contains("ListedControl", controls);
+        Assert.Contains("ListedFunction", controls);
+    }
+}
