@@ -4,7 +4,7 @@ namespace PRIRORA.AssignerLib
     using System.Diagnostics;
     using System.Linq;
 
-    using global::Assigner;
+    using Assigner;
 
     using PRIRORA.NetworkTypes;
     using PRIRORA.UtilsLib;
@@ -33,7 +33,7 @@ namespace PRIRORA.AssignerLib
         /// <param name="switchFunctionLegends"> The switch function legends. </param>
         /// <param name="deltaPercentage"> The delta percentage value - directly set the delta value for delta assigner control. </param>
         /// <param name="realFunctionLocation"> Optionally specify where to find the real Function. </param>
-        public DeltaToDeltaSwitch(FunctionId realFunctionId, string switchFunctionName, string[] switchFunctionLegends, int deltaPercentage, AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here)
+        public DeltaToDeltaSwitch(FunctionId realFunctionId, string switchFunctionName, string[] switchFunctionLegends, int deltaPercentage, AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Contrologix)
             : base(realFunctionId, switchFunctionName, switchFunctionLegends, realFunctionLocation)
         {
             // A zero percentage would send a step that changes nothing.

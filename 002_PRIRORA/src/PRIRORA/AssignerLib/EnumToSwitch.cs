@@ -5,7 +5,7 @@ namespace PRIRORA.AssignerLib
     using System.Linq;
     using System.Runtime.CompilerServices;
 
-    using global::Assigner;
+    using Assigner;
 
     using PRIRORA.NetworkTypes;
 
@@ -94,7 +94,7 @@ namespace PRIRORA.AssignerLib
             string switchFunctionName,
             string[] switchFunctionLegends,
             TEnum enumValue,
-            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Here,
+            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Contrologix,
             LedColourType? switchFunctionBaseColour = null,
             TEnum? switchOffValue = null,
             bool allowSwitchOnOff = true,
@@ -138,7 +138,7 @@ namespace PRIRORA.AssignerLib
             string[] switchFunctionLegends = null,
             List<TEnum> enumValues = null,
             Dictionary<TEnum, LedValueEventArgs> switchLedValues = null,
-            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Here,
+            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Contrologix,
             LedColourType? switchFunctionBaseColour = null,
             TEnum? switchOnValue = null,
             TEnum? switchOffValue = null,
@@ -179,7 +179,7 @@ namespace PRIRORA.AssignerLib
             string[] switchFunctionLegends = null,
             List<TEnum> enumValues = null,
             Dictionary<TEnum, LedValueEventArgs> switchLedValues = null,
-            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Here,
+            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Contrologix,
             LedColourType? switchFunctionBaseColour = null,
             TEnum? switchOnValue = null,
             TEnum? switchOffValue = null,

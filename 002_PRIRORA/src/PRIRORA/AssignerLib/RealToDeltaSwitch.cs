@@ -4,7 +4,7 @@ namespace PRIRORA.AssignerLib
     using System.Diagnostics;
     using System.Linq;
 
-    using global::Assigner;
+    using Assigner;
 
     using PRIRORA.NetworkTypes;
     using PRIRORA.UtilsLib;
@@ -41,7 +41,7 @@ namespace PRIRORA.AssignerLib
         /// <param name="switchFunctionLegends"> The switch function legends. </param>
         /// <param name="delta"> The delta value - whilst also set the initial delta value for delta assigner control. </param>
         /// <param name="realFunctionLocation"> Optionally specify where to find the real function. </param>
-        public RealToDeltaSwitch(FunctionId realFunctionId, string switchFunctionName, string[] switchFunctionLegends, double delta, AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here)
+        public RealToDeltaSwitch(FunctionId realFunctionId, string switchFunctionName, string[] switchFunctionLegends, double delta, AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Contrologix)
             : base(realFunctionId, switchFunctionName, switchFunctionLegends, realFunctionLocation)
         {
             this.Delta = delta;

@@ -1,7 +1,7 @@
 using System.Diagnostics;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.UtilsLib;
+using PRIRORA.Utils;
 
 namespace PRIRORA.AssignerLib
 {
@@ -49,7 +49,7 @@ namespace PRIRORA.AssignerLib
     /// <param name="switchFunctionName">Unique name to assign to the switch function.</param>
     /// <param name="switchFunctionLegends">Legends to assign to the switch function as a list of 10 4-character strings.</param>
     protected RealToDeltaSwitchBase(FunctionId realFunctionId, string switchFunctionName, string[] switchFunctionLegends,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here)
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal)
     {
       // The control name is derived from the switch function name, so a switch named "Zoom" gets a
       // control named "ZoomRealToDeltaSwitchControl"; unique switch names therefore keep the
@@ -395,7 +395,7 @@ namespace PRIRORA.AssignerLib
     /// <param name="switchFunctionLegends">Legends to assign to the switch function as a list of 10 4-character strings.</param>
     /// <param name="scrollValue">The scroll value to send when the switch is operated</param>
     public ScrollToDeltaSwitch(FunctionId realFunctionId, string switchFunctionName, string[] switchFunctionLegends, int scrollValue,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here)
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal)
       : base(realFunctionId, switchFunctionName, switchFunctionLegends, realFunctionLocation)
     {
       // The scroll value can still be changed later through the public setter, and each action

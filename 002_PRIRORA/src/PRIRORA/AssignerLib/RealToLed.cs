@@ -211,8 +211,8 @@ namespace PRIRORA.AssignerLib
         AssignerRegularity functionToCreateRegularity, int functionToCreateRegular, int functionToCreateIndex, 
         string[] legends, RealToLed adaptor)
         : base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex, 
-        DisplayAs.Switch, null,
-        InputValidity.Inhibited, OutputValidity.Valid, DisplayUnits.NotApplicable, LedColourType.White, true)
+        DisplayAs.DisplayAsSwitch, null,
+        InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, LedColourType.White, true)
       {
         // Legends are added once at construction; prepare data forwarded later may supersede them.
         this.owner = adaptor;

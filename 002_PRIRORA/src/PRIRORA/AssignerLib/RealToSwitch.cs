@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.UtilsLib;
+using PRIRORA.Utils;
 
 namespace PRIRORA.AssignerLib
 {
@@ -67,7 +67,7 @@ namespace PRIRORA.AssignerLib
       int realFunctionRegular, int realFunctionIndex,
       string switchFunctionName, string[] switchFunctionLegends, double realValue,
       LedValueEventArgs onLedValue = null, LedValueEventArgs offLedValue = null,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here, 
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal, 
       double ledTolerance = DefaultLedTolerance, LedColourType? switchFunctionBaseColour = null,
       double? switchOffValue = null)
       : this(new FunctionId(realFunctionName, realFunctionRegularity, realFunctionRegular, realFunctionIndex),
@@ -99,7 +99,7 @@ namespace PRIRORA.AssignerLib
       int realFunctionRegular, int realFunctionIndex,
       FunctionId switchFunctionId, string[] switchFunctionLegends, double realValue,
       LedValueEventArgs onLedValue = null, LedValueEventArgs offLedValue = null,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here, 
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal, 
       double ledTolerance = DefaultLedTolerance, LedColourType? switchFunctionBaseColour = null,
       double? switchOffValue = null)
       : this(new FunctionId(realFunctionName, realFunctionRegularity, realFunctionRegular, realFunctionIndex),
@@ -125,7 +125,7 @@ namespace PRIRORA.AssignerLib
     public RealToSwitch(FunctionId realFunctionId,
       string switchFunctionName, string[] switchFunctionLegends, double realValue,
       LedValueEventArgs onLedValue = null, LedValueEventArgs offLedValue = null,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here,
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal,
       double ledTolerance = DefaultLedTolerance, LedColourType? switchFunctionBaseColour = null, double? switchOffValue = null)
       : this(realFunctionId,
         new FunctionId(switchFunctionName, realFunctionId.Regularity, realFunctionId.Regular, realFunctionId.Index), switchFunctionLegends,
@@ -149,7 +149,7 @@ namespace PRIRORA.AssignerLib
     /// <param name="switchFunctionBaseColour"></param>
     public RealToSwitch(FunctionId realFunctionId, FunctionId switchFunctionId, string[] switchFunctionLegends, double realValue,
       LedValueEventArgs onLedValue = null, LedValueEventArgs offLedValue = null,
-      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.Here,
+      AssignerFunctionLocation realFunctionLocation = AssignerFunctionLocation.GroupOrUniversal,
       double ledTolerance = DefaultLedTolerance, LedColourType? switchFunctionBaseColour = null, double? switchOffValue = null)
     {
       // A null on state falls back to plain On.

@@ -270,7 +270,7 @@ namespace PRIRORA.AssignerLib
     /// <param name="overrideLegends">Optional override of legends in eventual assignment.</param>
     /// <param name="preserveBlankLegends">Optional override of blank legends preservation in eventual assignment.</param>
     public StraightThroughFunctionControlPair(FunctionId functionId, FunctionId originalFunctionId,
-      AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here,
+      AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.GroupOrUniversal,
       System.Nullable<LedColourType> overrideColour = null, string[] overrideLegends = null, bool preserveBlankLegends = true)
       : this(functionId, new ControlId(functionId.Name + "_control", functionId.Regularity, functionId.Regular, functionId.Index),
         overrideColour, overrideLegends, preserveBlankLegends)
@@ -313,7 +313,7 @@ namespace PRIRORA.AssignerLib
     /// </summary>
     /// <param name="functionId">Function name+Regularity+index to assign the containing control to.</param>
     /// <param name="functionLocation">Whether the function is located in the universal section or a group.</param>
-    public void AssignToFunction(FunctionId functionId, AssignerFunctionLocation functionLocation = AssignerFunctionLocation.Here)
+    public void AssignToFunction(FunctionId functionId, AssignerFunctionLocation functionLocation = AssignerFunctionLocation.GroupOrUniversal)
     {
       // It can be called again to assign the same control to another function.
       Assigner.TheAssigner.AssignById(control, functionId, functionLocation);

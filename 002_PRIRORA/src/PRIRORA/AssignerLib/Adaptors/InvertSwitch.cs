@@ -14,7 +14,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 	{
 		public InvertSwitch(FunctionId originalFunctionId, string invertSwitchFunctionName,
 			string[] invertSwitchFunctionLegends = null, bool outputAlwaysValid = false,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
 		{
 			Assigner theAssigner = Assigner.TheAssigner;
 			_outputAlwaysValid = outputAlwaysValid;
@@ -40,7 +40,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 			int originalFunctionRegular,
 			int originalFunctionIndex, string invertSwitchFunctionName, string[] invertSwitchFunctionLegends = null,
 			bool outputAlwaysValid = true,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
 			: this(
 				new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular,
 					originalFunctionIndex), invertSwitchFunctionName, invertSwitchFunctionLegends,

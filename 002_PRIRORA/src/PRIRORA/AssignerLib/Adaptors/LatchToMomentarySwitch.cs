@@ -14,7 +14,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 		public LatchToMomentarySwitch(string originalFunctionName, AssignerRegularity originalFunctionRegularity, int originalFunctionRegular,
 			int originalFunctionIndex, string momentarySwitchFunctionName, bool pressLatchHoldMomentary = false,
 			string[] momentarySwitchFunctionLegends = null,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
 			: this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex), momentarySwitchFunctionName,
 				pressLatchHoldMomentary, momentarySwitchFunctionLegends, originalFunctionLocation)
 		{
@@ -22,7 +22,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 
 		public LatchToMomentarySwitch(FunctionId originalFunctionId, string momentarySwitchFunctionName,
 			bool pressLatchHoldMomentary = false, string[] momentarySwitchFunctionLegends = null,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
 		{
 			Assigner theAssigner = Assigner.TheAssigner;
 			_pressLatchHoldMomentary = pressLatchHoldMomentary;
@@ -211,7 +211,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         public LatchToCancellableMomentarySwitch(string originalFunctionName, AssignerRegularity originalFunctionRegularity, int originalFunctionRegular,
             int originalFunctionIndex, string momentarySwitchFunctionName, MomentaryIntercancelSet momentaryIntercancelSet,
             string[] momentarySwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
             : this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex), momentarySwitchFunctionName,
                 momentaryIntercancelSet, momentarySwitchFunctionLegends, originalFunctionLocation)
         {
@@ -219,7 +219,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 
         public LatchToCancellableMomentarySwitch(FunctionId originalFunctionId, string momentarySwitchFunctionName,
             MomentaryIntercancelSet momentaryIntercancelSet, string[] momentarySwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
             : base(originalFunctionId, momentarySwitchFunctionName, true, momentarySwitchFunctionLegends, originalFunctionLocation)
         {
             // The base constructor is called with pressLatchHoldMomentary true, which the cancel

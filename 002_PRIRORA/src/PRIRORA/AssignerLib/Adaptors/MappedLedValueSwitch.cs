@@ -71,7 +71,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             int originalFunctionIndex, string mappedLedSwitchFunctionName,
             Dictionary<LedStatus, LedValueEventArgs> mappingDictionary,
             string[] mappedLedSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
             : this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex),
             mappedLedSwitchFunctionName, mappingDictionary, mappedLedSwitchFunctionLegends, originalFunctionLocation)
 
@@ -94,7 +94,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         public MappedLedValueSwitch(FunctionId originalFunctionId, string mappedLedSwitchFunctionName,
             Dictionary<LedStatus, LedValueEventArgs> mappingDictionary,
             string[] mappedLedSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
 
         {
             // The assigner is fetched first so that the control and the function below can be
@@ -276,7 +276,7 @@ namespace PRIRORA.AssignerLib.Adaptors
                 int functionToCreateRegular, int functionToCreateIndex, MappedLedValueSwitch adaptor, string[] legends)
                 : base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex,
                 DisplayAs.Button, null, InputValidity.NotUsed, OutputValidity.Assigned,
-                DisplayUnits.CurrentFunctionUnits, LedColourType.NotSet, true)
+                DisplayUnits.CurrentFunctionUnits, LedColourType.Default, true)
             {
                 // Set before AddLegends so the adaptor reference is in place before this function
                 // is used.

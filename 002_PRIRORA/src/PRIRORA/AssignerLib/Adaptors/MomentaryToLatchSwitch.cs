@@ -76,7 +76,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             int originalFunctionIndex, string latchingSwitchFunctionName,
             bool pressMomentaryHoldLatching = false,
             string[] latchingSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
             : this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex),
             latchingSwitchFunctionName, pressMomentaryHoldLatching, latchingSwitchFunctionLegends,
             originalFunctionLocation)
@@ -99,7 +99,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         public MomentaryToLatchSwitch(FunctionId originalFunctionId, string latchingSwitchFunctionName,
             bool pressMomentaryHoldLatching = false,
             string[] latchingSwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
 
         {
             // The assigner is fetched first, but AssignById is left until the end so the control
@@ -299,7 +299,7 @@ namespace PRIRORA.AssignerLib.Adaptors
                 int functionToCreateRegular, int functionToCreateIndex, MomentaryToLatchSwitch adaptor, string[] legends)
                 : base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex,
                 DisplayAs.Button, null, InputValidity.NotUsed, OutputValidity.Assigned,
-                DisplayUnits.CurrentFunctionUnits, LedColourType.NotSet, true)
+                DisplayUnits.CurrentFunctionUnits, LedColourType.Default, true)
             {
                 // Set before AddLegends so Input can reach the adaptor's control and flags as soon
                 // as this function is used.

@@ -84,8 +84,8 @@ namespace PRIRORA.AssignerLib.Adaptors
             string onSwitchFunctionName, string offSwitchFunctionName,
             string[] onSwitchFunctionLegends = null,
             string[] offSwitchFunctionLegends = null,
-            LedColourType onSwitchBaseColour = LedColourType.NotSet,
-            LedColourType offSwitchBaseColour = LedColourType.NotSet)
+            LedColourType onSwitchBaseColour = LedColourType.Default,
+            LedColourType offSwitchBaseColour = LedColourType.Default)
             : this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex),
             onSwitchFunctionName, offSwitchFunctionName, onSwitchFunctionLegends, offSwitchFunctionLegends,
             onSwitchBaseColour, offSwitchBaseColour, originalFunctionLocation)
@@ -111,9 +111,9 @@ namespace PRIRORA.AssignerLib.Adaptors
             string onSwitchFunctionName, string offSwitchFunctionName,
             string[] onSwitchFunctionLegends = null,
             string[] offSwitchFunctionLegends = null,
-            LedColourType onSwitchBaseColour = LedColourType.NotSet,
-            LedColourType offSwitchBaseColour = LedColourType.NotSet,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+            LedColourType onSwitchBaseColour = LedColourType.Default,
+            LedColourType offSwitchBaseColour = LedColourType.Default,
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CurrentLocation)
 
         {
             // Setup Control
@@ -142,10 +142,10 @@ namespace PRIRORA.AssignerLib.Adaptors
 
             // A base colour of Default means the underlying function's colour is passed through.
             // Any other colour is kept as this button's own.
-            _passBaseColourThroughToOnSwitch = onSwitchBaseColour == LedColourType.NotSet;
+            _passBaseColourThroughToOnSwitch = onSwitchBaseColour == LedColourType.Default;
             // Set, like the On flag, before AssignById, so both flags are in place before the
             // control is assigned.
-            _passBaseColourThroughToOffSwitch = offSwitchBaseColour == LedColourType.NotSet;
+            _passBaseColourThroughToOffSwitch = offSwitchBaseColour == LedColourType.Default;
 
             // Now go and assign control to function. Control will handle all data flows.
             Assigner.TheAssigner.AssignById(_control, originalFunctionId, originalFunctionLocation);

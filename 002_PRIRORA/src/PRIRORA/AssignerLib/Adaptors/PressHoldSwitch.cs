@@ -78,7 +78,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 
 		public PressHoldSwitch(FunctionId originalFunctionId, string holdSwitchFunctionName, bool shortPressOff = false,
 			bool shortPressOn = false, string[] holdSwitchFunctionLegends = null,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here) // Constructor that accepts a function Id
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Main) // Constructor that accepts a function Id
 		{
 			this.shortPressOff = shortPressOff;
 			this.shortPressOn = shortPressOn;

@@ -20,7 +20,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 
 		public PressReleaseSwitch(FunctionId originalFunctionId, string pressReleaseSwitchFunctionName,
 			string[] releaseSwitchFunctionLegends = null,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here) // Constructor that accepts a function Id
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Main) // Constructor that accepts a function Id
 		{
 			// Must be read before the null legends are replaced by the defaults.
 			passLegendsThrough = releaseSwitchFunctionLegends == null;

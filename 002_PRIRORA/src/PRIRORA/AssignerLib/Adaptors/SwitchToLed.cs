@@ -15,7 +15,7 @@ namespace PRIRORA.AssignerLib.Adaptors {
 		private static readonly string[] s_defaultLegends = { "----" };
 		private readonly LedOutputFunction ledFunction;
 
-		public SwitchToLed(FunctionId originalFunctionId, string ledFunctionName, string[] ledFunctionLegends = null, AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here) {
+		public SwitchToLed(FunctionId originalFunctionId, string ledFunctionName, string[] ledFunctionLegends = null, AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.BehindPanel) {
 			Assigner instance = Assigner.TheAssigner;
 			// Legends are passed through from the original function only when the caller gives
 			// none; the placeholder legend is shown until then.
@@ -28,7 +28,7 @@ namespace PRIRORA.AssignerLib.Adaptors {
 			ledFunction = new LedOutputFunction(ledFunctionName, originalFunctionId.Regularity, originalFunctionId.Regular, originalFunctionId.Index, legendsSource);
 			instance.AssignById(switchControl, originalFunctionId, originalFunctionLocation);
 		}
-		public SwitchToLed(string originalFunctionName, AssignerRegularity originalFunctionRegularity, int originalFunctionRegular, int originalFunctionIndex, string ledFunctionName, string[] ledFunctionLegends=null, AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
+		public SwitchToLed(string originalFunctionName, AssignerRegularity originalFunctionRegularity, int originalFunctionRegular, int originalFunctionIndex, string ledFunctionName, string[] ledFunctionLegends=null, AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.BehindPanel)
 			: this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex), ledFunctionName, ledFunctionLegends, originalFunctionLocation) {
 		}
 

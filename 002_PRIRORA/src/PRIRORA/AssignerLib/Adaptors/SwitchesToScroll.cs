@@ -23,8 +23,8 @@ namespace PRIRORA.AssignerLib.Adaptors {
 			FunctionId downOriginalSwitchFunctionId, 
 			string scrollFunctionName, 
 			string[] scrollFunctionLegends,
-			AssignerFunctionLocation upOriginalSwitchFunctionLocation = AssignerFunctionLocation.Here,
-			AssignerFunctionLocation downOriginalSwitchFunctionLocation = AssignerFunctionLocation.Here,
+			AssignerFunctionLocation upOriginalSwitchFunctionLocation = AssignerFunctionLocation.PanelOrLocal,
+			AssignerFunctionLocation downOriginalSwitchFunctionLocation = AssignerFunctionLocation.PanelOrLocal,
 			LedColourType? baseColour = null
 		) {
 			// If only one original id is given, both controls take the same id so neither is built
