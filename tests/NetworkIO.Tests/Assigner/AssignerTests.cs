@@ -77,4 +77,21 @@ public class AssignerTests
         Assert.Contains("ListedControl", controls);
         Assert.Contains("ListedFunction", controls);
     }
+
+    [Fact]
+    public void DisabledFunctionDropsControlInputUntilEnabledAgain()
+    {
+        var chosen = new System.Collections.Generic.List<AssignerLatencyMode>();
+        var function = new EventEnumAssignerFunction<AssignerLatencyMode>("Mode", AssignerRegularity.PerAssigner, 9, 0,
+            AssignerLatencyMode.Normal, chosen.Add);
+        var control = new EventAssignerControl("ModeControl", AssignerRegularity.PerAutomatic, 9, 0);
+        TheAssigner.Assign(control, function);
+
+        function.SetEnable(FunctionEnableState.Disabled);
+        control.Send(new EnumValueEventArgs<AssignerLatencyMode>(AssignerLatencyMode.SustainedLowWhenThingsChange));
+        function.SetEnable(FunctionEnableState.Enabled);
+        control.Send(new EnumValueEventArgs<AssignerLatencyMode>(AssignerLatencyMode.AlwaysSustainedLow));
+
+        Assert.Equal(AssignerLatencyMode.AlwaysSustainedLow, Assert.Single(chosen));
+    }
 }
