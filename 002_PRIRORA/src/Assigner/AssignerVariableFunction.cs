@@ -3,7 +3,7 @@ using System;
 using PRIRORA.NetworkTypes;
 using PRIRORA.AssignerLib;
 
-namespace Assigner
+namespace PRIRORA.AssignerLib
 {
     /// <summary>
     /// An application-side function holding one shared value; input from the network is passed out
@@ -15,7 +15,7 @@ namespace Assigner
 
         // constructor
         public AssignerVariableFunction(string name, int regular, AssignerRegularity regularity, int index)
-            : base(name, regularity, regular, index, DisplayAs.NotForDisplay, null, InputValidity.Valid, OutputValidity.Valid, DisplayUnits.Units, baseColour: LedColourType.Red, isInverted: true)
+            : base(name, regularity, regular, index, DisplayAs.DisplayAsNothing, null, InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, baseColour: LedColourType.Red, addFunction: true)
         {
         }
         #endregion

@@ -3,17 +3,17 @@ using System;
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes;
 
-namespace Assigner
+namespace PRIRORA.AssignerLib
 {
     /// <summary>
     /// Builds the "Assign" command, which takes ten mandatory arguments: five describing the
     /// function, then five describing the control.
     /// </summary>
-    sealed class ConfigType
+    sealed class SetFunctionForTouchPanelCommand
     {
         readonly Cmd cmd;
 
-        public ConfigType()
+        public SetFunctionForTouchPanelCommand()
         {
             // Argument names here must match the strings read back in Assign exactly, or the
             // values cannot be found.

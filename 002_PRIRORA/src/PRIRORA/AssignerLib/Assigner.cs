@@ -137,15 +137,15 @@ namespace PRIRORA.AssignerLib
             // construction may reach the assigner through TheAssigner.
             theOneAndOnlyAssigner = this;
 
-            this.noFunction = new global::Assigner.AssignotronFunction();
+            this.noFunction = new AssignotronFunction();
 
             // This installs the fixed Led off and Led on functions.
             // ReSharper disable ObjectCreationAsStatement
             
-            new ReadonlyLedAssignerFunction("LedOff", AssignerRegularity.CompleteGlobal, 0, 0, LedStatus.Off);
+            new ReadonlyLedAssignerFunction("LedOff", AssignerRegularity.PerAssigner, 0, 0, LedStatus.Off);
             // These objects are not kept. They are created only for their construction side
             // effect, which registers the fixed LED functions.
-            new ReadonlyLedAssignerFunction("LedOn", AssignerRegularity.CompleteGlobal, 0, 0, LedStatus.On);
+            new ReadonlyLedAssignerFunction("LedOn", AssignerRegularity.PerAssigner, 0, 0, LedStatus.On);
 
             // ReSharper restore ObjectCreationAsStatement
 
@@ -620,7 +620,7 @@ namespace PRIRORA.AssignerLib
             AssignerFunctionLocation functionLocation)
         {
             // A control passed as an object is always treated as Local.
-            this.AssignByIdOrByReference(control.Id, AssignerControlLocation.Local, functionId, functionLocation, control);
+            this.AssignByIdOrByReference(control.Id, AssignerControlLocation.Here, functionId, functionLocation, control);
         }
 
         /// <summary>
@@ -635,7 +635,7 @@ namespace PRIRORA.AssignerLib
             AssignableFunction function)
         {
             // A function passed as an object is always treated as Local.
-            this.AssignByIdOrByReference(controlId, controlLocation, function.Id, AssignerFunctionLocation.Local, null, function);
+            this.AssignByIdOrByReference(controlId, controlLocation, function.Id, AssignerFunctionLocation.Here, null, function);
         }
 
         /// <summary>
@@ -909,11 +909,11 @@ namespace PRIRORA.AssignerLib
             // Create the Assigner commands, and add commands to the CmdLevel
             this.CmdLevel = new CmdLevel("ASSigner", "Assigner diagnostics");
             this.CmdLevel.AddCmd(new Cmd("STats", "Show some interesting stats.", this.StatsCmd));
-            this.CmdLevel.AddCmd(new global::Assigner.FilterableFunctionsCmd("LFuncs", "[options] List LOCAL functions (case sensitive). Help for options.", this.LFuncs).Cmd);
-            this.CmdLevel.AddCmd(new global::Assigner.FilterableControlsCmd("LCons", "[options] List LOCAL controls (case sensitive). Help for options", this.LCons).Cmd);
+            this.CmdLevel.AddCmd(new FilterableFunctionsCmd("LFuncs", "[options] List LOCAL functions (case sensitive). Help for options.", this.LFuncs).Cmd);
+            this.CmdLevel.AddCmd(new FilterableControlsCmd("LCons", "[options] List LOCAL controls (case sensitive). Help for options", this.LCons).Cmd);
             this.CmdLevel.AddCmd(new Cmd("FCHist", "Show function control histogram.", this.FCHist));
             this.CmdLevel.AddCmd(new Cmd("LAtency", "Set the latency mode", this.SetUserExperience, new MandatoryArgument("latency mode", "Latency Mode")));
-            this.CmdLevel.AddCmd(new global::Assigner.SetFunctionForTouchPanelCommand().Cmd);
+            this.CmdLevel.AddCmd(new SetFunctionForTouchPanelCommand().Cmd);
             this.CmdLevel.AddCmd(new Cmd("MESSage", "<message> Send a message using the Assigner's status event", this.Message));
             this.CmdLevel.AddCmd(new Cmd("Touch", "[-e exclude last] Cause the next function actioned to output its details", this.Touch, new SwitchArgument('e', "excludeLast", "Exclude the last function shown from being shown again")));
             this.CmdLevel.AddCmd(new Cmd("NFIDStats", "Show NetworkFunctionId cache stats.", NetworkFunctionId.ShowCacheStats));
@@ -944,7 +944,7 @@ namespace PRIRORA.AssignerLib
                         surfaceIds.Add((SurfaceId)i);
                     }
 
-                    Console.WriteLine($"Function {func} touched by {surfaceIds.ToAllString()}");
+                    Console.WriteLine($"Function {func} touched by {surfaceIds.AsString()}");
                 }
             }
         }
