@@ -5,6 +5,7 @@ using System.Text;
 
 
 using msclr.interop;
+using static NativeMethods;
 
 namespace DanteFacade
 {
@@ -362,5 +363,11 @@ namespace DanteFacade
         NotRunning = 48,
 
         NumErrors = 49,
+
+        /// <summary>
+        /// Not a native code: a pending request cancelled on the managed side before the native
+        /// side answered.
+        /// </summary>
+        Cancelled = 50,
     }
 }

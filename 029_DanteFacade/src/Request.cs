@@ -12,8 +12,7 @@ namespace DanteFacade
         static long s_lastRequestId;
 
         readonly Stopwatch m_age = Stopwatch.StartNew();
-        /// <summary>Native error codes (the Result enum of Flow.cs): AUD_SUCCESS and in-progress.</summary>
-        const uint Success = 0, InProgress = 28;
+        const uint Success = (uint)Result.Success, InProgress = (uint)Result.InProgress;
 
         uint m_result = InProgress;
 
@@ -32,9 +31,9 @@ namespace DanteFacade
         }
 
         /// <summary>The native error code of the response; InProgress while pending.</summary>
-        public uint ResultCode
+        public Result Result
         {
-            get { return m_result; }
+            get { return (Result)m_result; }
         }
 
         public bool WasSuccessful
@@ -69,6 +68,16 @@ namespace DanteFacade
         internal virtual void ProcessResponse(uint error)
         {
             m_result = error;
+        }
+
+        internal void ProcessResponse(Result result)
+        {
+            ProcessResponse((uint)result);
+        }
+
+        /// <summary>Frees what the request holds for the native side while it is pending; nothing by default.</summary>
+        internal virtual void FreeResources()
+        {
         }
 
         public override string ToString()

@@ -72,6 +72,12 @@ public abstract unsafe partial class NativeMethods
         }
     }
 
+    /// <summary>The vendor id Fenrovo's own device status messages carry (CONMON_VENDOR_ID_FENROVO).</summary>
+    public static readonly conmon_vendor_id_t* CONMON_VENDOR_ID_FENROVO = (conmon_vendor_id_t*)Alloc<conmon_vendor_id_t>();
+    public static uint conmon_vendor_id_equals(conmon_vendor_id_t* p0, conmon_vendor_id_t* p1) { if (p0 == null || p1 == null) return 0; for (int i = 0; i < 8; i++) if (((byte*)p0)[i] != ((byte*)p1)[i]) return 0; return 1; }
+    public static dante_instance_id* conmon_message_head_get_source(conmon_message_head* p0) { return null; }
+    public static void* dr_allocate_block(ulong p0) { return AllocateBlock(p0); }
+    public static void dr_free_block(void* p0) { FreeBlockSized(p0); }
     public static void* DecodePointer(void* _Ptr) { return _Ptr; }
     public static void* EncodePointer(void* _Ptr) { return _Ptr; }
     public static uint db_browse_restart(db_browse* p0) { return default; }

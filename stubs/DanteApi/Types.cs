@@ -44,7 +44,7 @@ public struct dante_ipv4_address { }
 public struct dante_runtime { }
 public struct dante_sdp_descriptor { }
 public struct dante_sockets { public int n; public fd_set read_fds; }
-public struct dante_version { }
+public struct dante_version { public byte major; public byte minor; public ushort bugfix; }
 public struct dante_version_build { }
 public struct dapi { }
 public struct db_browse { }

@@ -5,7 +5,7 @@ namespace DanteFacade.ConMon
 	/// <summary>
 	/// Abstract base Client class for ConMon API.
 	/// </summary>
-	public abstract unsafe class Client : IDisposable
+	public abstract unsafe partial class Client : IDisposable
 	{
 		/// <summary>
 		/// Invalidates the client if it still holds a ConMon resource.
@@ -63,7 +63,7 @@ namespace DanteFacade.ConMon
 			{
 				// A null result means the server version is not available yet, so Version.Null is
 				// returned instead of dereferencing the pointer.
-				var version = Conmon.conmon_client_get_server_version((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+				var version = NativeMethods.conmon_client_get_server_version((conmon_client*)m_dapiResourceId.ToPointer());
 				if (version != null)
 				{
 					return new Version(*version);
@@ -79,7 +79,7 @@ namespace DanteFacade.ConMon
 		{
 			get
 			{
-				return new string(Conmon.conmon_client_get_dante_device_name((Conmon.ConmonClient*)m_dapiResourceId.ToPointer()));
+				return new string(NativeMethods.conmon_client_get_dante_device_name((conmon_client*)m_dapiResourceId.ToPointer()));
 			}
 		}
 
@@ -92,7 +92,7 @@ namespace DanteFacade.ConMon
 			{
 				// Returns null rather than an empty id when the native call gives no instance id,
 				// so callers must check for null.
-				var instanceId = Conmon.conmon_client_get_instance_id((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+				var instanceId = NativeMethods.conmon_client_get_instance_id((conmon_client*)m_dapiResourceId.ToPointer());
 				if (instanceId != null)
 				{
 					return new InstanceId(*instanceId);
@@ -108,7 +108,7 @@ namespace DanteFacade.ConMon
 		{
 			get
 			{
-				return new string(Conmon.conmon_client_get_dns_domain_name((Conmon.ConmonClient*)m_dapiResourceId.ToPointer()));
+				return new string(NativeMethods.conmon_client_get_dns_domain_name((conmon_client*)m_dapiResourceId.ToPointer()));
 			}
 		}
 
@@ -121,7 +121,7 @@ namespace DanteFacade.ConMon
 			{
 				// The native call reports the metering channel as active only when it returns
 				// exactly 1; any other value reads as inactive.
-				return Conmon.conmon_client_is_metering_channel_active((Conmon.ConmonClient*)m_dapiResourceId.ToPointer()) == 1u;
+				return NativeMethods.conmon_client_is_metering_channel_active((conmon_client*)m_dapiResourceId.ToPointer()) == 1u;
 			}
 		}
 
@@ -182,7 +182,7 @@ namespace DanteFacade.ConMon
 				// Pending requests are dropped and the native client deleted under the request
 				// lock, so CancelRequest cannot reach the native handle while it is being freed.
 				m_requests.Clear();
-				Conmon.conmon_client_delete((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+				NativeMethods.conmon_client_delete((conmon_client*)m_dapiResourceId.ToPointer());
 				// Deregistration uses the handle as its key, so it must happen before the handle
 				// is zeroed on the next line.
 				Instances.Deregister(m_dapiResourceId);
@@ -200,7 +200,7 @@ namespace DanteFacade.ConMon
 			m_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "RECV: Connection State Changed.");
 
 			// Handle state change.
-			var connectionState = (ClientState)Conmon.conmon_client_state((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+			var connectionState = (ClientState)NativeMethods.conmon_client_state((conmon_client*)m_dapiResourceId.ToPointer());
 			if (connectionState != m_connectionState)
 			{
 				var oldState = m_connectionState;
@@ -245,11 +245,11 @@ namespace DanteFacade.ConMon
 		/// <summary>
 		/// Must be called from ConMon when an event occurs.
 		/// </summary>
-		internal void ProcessEvent(Conmon.ConmonClientEvent* ev)
+		internal void ProcessEvent(conmon_client_event* ev)
 		{
 			// The event flags are a bit set, and each handler below runs for its own bit, so one
 			// event can trigger several handlers in this fixed order.
-			var flags = Conmon.conmon_client_event_get_flags(ev);
+			var flags = NativeMethods.conmon_client_event_get_flags(ev);
 
 			// Optional handle of domain changing event.
 			if ((flags & 1u) != 0)
@@ -267,7 +267,7 @@ namespace DanteFacade.ConMon
 			if ((flags & 4u) != 0)
 			{
 				// Any non-zero value from the native call counts as connected.
-				var connected = Conmon.conmon_client_get_ddm_is_connected((Conmon.ConmonClient*)m_dapiResourceId.ToPointer()) == 0 ? false : true;
+				var connected = NativeMethods.conmon_client_get_ddm_is_connected((conmon_client*)m_dapiResourceId.ToPointer()) == 0 ? false : true;
 				HandleDdmConnectionChangedEvent(connected);
 			}
 
@@ -289,7 +289,7 @@ namespace DanteFacade.ConMon
 		/// <summary>
 		/// Must be called from ConMon when a ConMon control message is received.
 		/// </summary>
-		internal void ProcessControlMessage(ConmonMessageHead* head, ConmonMessageBodyT* body)
+		internal void ProcessControlMessage(conmon_message_head* head, conmon_message_body_t* body)
 		{
 			var headAndBody = new RxMessage(head, body);
 			m_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "RECV: Control Message ({0}).", headAndBody.Head.SourceDeviceId);
@@ -314,7 +314,7 @@ namespace DanteFacade.ConMon
 		/// <summary>
 		/// Must be called from ConMon when a ConMon monitoring message is received.
 		/// </summary>
-		internal void ProcessMonitoringMessage(ushort channelType, ushort channelDirection, ConmonMessageHead* head, ConmonMessageBodyT* body)
+		internal void ProcessMonitoringMessage(ushort channelType, ushort channelDirection, conmon_message_head* head, conmon_message_body_t* body)
 		{
 			var chType = (ChannelType)channelType;
 			var chDirection = (ChannelDirection)channelDirection;
@@ -327,7 +327,7 @@ namespace DanteFacade.ConMon
 			// Fenrovo vendor messages are handled here and never reach the virtual
 			// ProcessMonitoringMessage; other vendors' messages reach it only for a channel type
 			// other than None.
-			if (Conmon.conmon_vendor_id_equals(Conmon.conmon_message_head_get_vendor_id(head), Conmon.CONMON_VENDOR_ID_FENROVO) != 0)
+			if (NativeMethods.conmon_vendor_id_equals(NativeMethods.conmon_message_head_get_vendor_id(head), NativeMethods.CONMON_VENDOR_ID_FENROVO) != 0)
 			{
 				m_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "RECV: Monitoring Message ({0}, {1}).", chType, chDirection);
 
@@ -387,7 +387,7 @@ namespace DanteFacade.ConMon
 				// This count comes from the native client, while RequestCollectionCount counts the
 				// managed collection; the two can differ, which is what HandleStateChanged checks
 				// after cancelling.
-				return Conmon.conmon_client_requests_pending((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+				return NativeMethods.conmon_client_requests_pending((conmon_client*)m_dapiResourceId.ToPointer());
 			}
 		}
 
@@ -423,7 +423,7 @@ namespace DanteFacade.ConMon
 			{
 				// The native cancel and the removal from the collection happen under one lock, so
 				// the request cannot be cancelled and still be found in the collection.
-				Conmon.conmon_client_request_cancel((Conmon.ConmonClient*)m_dapiResourceId.ToPointer(), request.Id);
+				NativeMethods.conmon_client_request_cancel((conmon_client*)m_dapiResourceId.ToPointer(), request.Id);
 				m_requests.Remove(request);
 			}
 
@@ -444,7 +444,7 @@ namespace DanteFacade.ConMon
 		{
 			get
 			{
-				return Conmon.conmon_client_max_subscriptions((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+				return NativeMethods.conmon_client_max_subscriptions((conmon_client*)m_dapiResourceId.ToPointer());
 			}
 		}
 
@@ -455,8 +455,8 @@ namespace DanteFacade.ConMon
 		{
 			get
 			{
-				var client = (Conmon.ConmonClient*)m_dapiResourceId.ToPointer();
-				var maxSubscriptions = Conmon.conmon_client_max_subscriptions(client);
+				var client = (conmon_client*)m_dapiResourceId.ToPointer();
+				var maxSubscriptions = NativeMethods.conmon_client_max_subscriptions(client);
 				ushort i;
 				ushort count = 0;
 
@@ -464,7 +464,7 @@ namespace DanteFacade.ConMon
 				// only the non-null ones are counted.
 				for (i = 0; i < maxSubscriptions; ++i)
 				{
-					var conMonSubscription = Conmon.conmon_client_subscription_at_index(client, i);
+					var conMonSubscription = NativeMethods.conmon_client_subscription_at_index(client, i);
 					if (conMonSubscription != null)
 					{
 						count++;
@@ -482,15 +482,15 @@ namespace DanteFacade.ConMon
 			get
 			{
 				var subUnits = new System.Collections.Generic.List<ClientSubscription>();
-				var client = (Conmon.ConmonClient*)m_dapiResourceId.ToPointer();
-				var maxSubscriptions = Conmon.conmon_client_max_subscriptions(client);
+				var client = (conmon_client*)m_dapiResourceId.ToPointer();
+				var maxSubscriptions = NativeMethods.conmon_client_max_subscriptions(client);
 				ushort i;
 
 				for (i = 0; i < maxSubscriptions; ++i)
 				{
 					unsafe
 					{
-						var conMonSubscription = Conmon.conmon_client_subscription_at_index(client, i);
+						var conMonSubscription = NativeMethods.conmon_client_subscription_at_index(client, i);
 						if (conMonSubscription != null)
 						{
 							var subPtr = new IntPtr(conMonSubscription);
@@ -517,7 +517,7 @@ namespace DanteFacade.ConMon
 		/// </summary>
 		protected bool IsGloballySubscribedOnChannel(ChannelType channelType)
 		{
-			return Conmon.conmon_client_is_subscribed_global((Conmon.ConmonClient*)m_dapiResourceId.ToPointer(), (ushort)channelType) == 0 ? false : true;
+			return NativeMethods.conmon_client_is_subscribed_global((conmon_client*)m_dapiResourceId.ToPointer(), (ushort)channelType) == 0 ? false : true;
 		}
 
 		/// <summary>
@@ -547,8 +547,8 @@ namespace DanteFacade.ConMon
 			// differ between server connections.
 			if (m_connectionState == ClientState.Connected)
 			{
-				s_controlMessageMaxBodySize = (uint)Conmon.conmon_client_control_message_max_body_size((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
-				s_monitoringMessageMaxBodySize = (uint)Conmon.conmon_client_monitoring_message_max_body_size((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+				s_controlMessageMaxBodySize = (uint)NativeMethods.conmon_client_control_message_max_body_size((conmon_client*)m_dapiResourceId.ToPointer());
+				s_monitoringMessageMaxBodySize = (uint)NativeMethods.conmon_client_monitoring_message_max_body_size((conmon_client*)m_dapiResourceId.ToPointer());
 			}
 
 			// If disconnection occurred then also cleanup requests.
@@ -613,13 +613,13 @@ namespace DanteFacade.ConMon
 			{
 				// The first report is due at once; each later one is due 15000 ms after the
 				// previous due time, not after the previous report.
-				var nextRunTime = Win32.GetTickCount64();
+				var nextRunTime = NativeMethods.GetTickCount64();
 
 				m_runDiagnosticSummary = true;
 				do
 				{
 					// 64-bit timer support.
-					var currentTime = Win32.GetTickCount64();
+					var currentTime = NativeMethods.GetTickCount64();
 					// GetTickCount64 gives a 64-bit tick count, so this comparison does not fail
 					// when a 32-bit tick count would wrap after about 49.7 days.
 					if (currentTime >= nextRunTime)
@@ -788,12 +788,12 @@ namespace DanteFacade.ConMon
 				return;
 			}
 
-			var ev = (Conmon.ConmonClient*)m_dapiResourceId.ToPointer();
+			var ev = (conmon_client*)m_dapiResourceId.ToPointer();
 			unsafe
 			{
 				if (config.RequestLimit == null)
 				{
-					var requestLimit = Conmon.conmon_client_request_limit(ev);
+					var requestLimit = NativeMethods.conmon_client_request_limit(ev);
 					m_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Using default request limit of {0}.", requestLimit);
 				}
 				else
@@ -802,7 +802,7 @@ namespace DanteFacade.ConMon
 					// The native call returns the limit that was actually applied, which can
 					// differ from the one asked for, so the two are compared and a mismatch is
 					// logged as a warning.
-					var actualLimit = Conmon.conmon_client_set_request_limit(ev, desiredLimit);
+					var actualLimit = NativeMethods.conmon_client_set_request_limit(ev, desiredLimit);
 					if (actualLimit == desiredLimit)
 					{
 						m_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "Request limit of {0} was successfully configured.", desiredLimit);
@@ -820,8 +820,8 @@ namespace DanteFacade.ConMon
 		/// </summary>
 		private void HandleMaxBodySizeChangedEvent()
 		{
-			s_controlMessageMaxBodySize = (uint)Conmon.conmon_client_control_message_max_body_size((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
-			s_monitoringMessageMaxBodySize = (uint)Conmon.conmon_client_monitoring_message_max_body_size((Conmon.ConmonClient*)m_dapiResourceId.ToPointer());
+			s_controlMessageMaxBodySize = (uint)NativeMethods.conmon_client_control_message_max_body_size((conmon_client*)m_dapiResourceId.ToPointer());
+			s_monitoringMessageMaxBodySize = (uint)NativeMethods.conmon_client_monitoring_message_max_body_size((conmon_client*)m_dapiResourceId.ToPointer());
 		}
 
 		//--------------------------------------------------------------------------------------------

@@ -49,7 +49,7 @@ namespace DanteFacade.Routing
                     // Will throw an exception if channel has been invalidated
                     var _dummy = this.Invalidated;
 
-                    return new String(DanteRouting_Unmanaged.dr_rxchannel_get_name((dr_rxchannel*)m_id.ToPointer()));
+                    return new String(NativeMethods.dr_rxchannel_get_name((dr_rxchannel*)m_id.ToPointer()));
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace DanteFacade.Routing
                     if (Invalidated) return false;
                     // Native flag is compared to 1 exactly; any other nonzero value reads as
                     // unmuted.
-                    return DanteRouting_Unmanaged.dr_rxchannel_is_muted((dr_rxchannel*)m_id.ToPointer()) == 1 ? true : false;
+                    return NativeMethods.dr_rxchannel_is_muted((dr_rxchannel*)m_id.ToPointer()) == 1 ? true : false;
                 }
             }
         }
@@ -83,7 +83,7 @@ namespace DanteFacade.Routing
                 {
                     if (Invalidated) return null;
 
-                    sbyte* subscription_name = DanteRouting_Unmanaged.dr_rxchannel_get_subscription((dr_rxchannel*)m_id.ToPointer());
+                    sbyte* subscription_name = NativeMethods.dr_rxchannel_get_subscription((dr_rxchannel*)m_id.ToPointer());
                     // Null means no subscription; the native text is copied into a managed string
                     // while still under the lock.
                     if (subscription_name == null) return null;
@@ -107,7 +107,7 @@ namespace DanteFacade.Routing
                     // Zero is returned both when disposed and for a real zero latency; the two
                     // cannot be told apart.
                     if (Invalidated) return 0;
-                    return DanteRouting_Unmanaged.dr_rxchannel_get_subscription_latency_us((dr_rxchannel*)m_id.ToPointer());
+                    return NativeMethods.dr_rxchannel_get_subscription_latency_us((dr_rxchannel*)m_id.ToPointer());
                 }
             }
         }
@@ -126,7 +126,7 @@ namespace DanteFacade.Routing
                 lock (m_lock)
                 {
                     if (Invalidated) return false;
-                    return (DanteRouting_Unmanaged.dr_rxchannel_can_subscribe_to_self((dr_rxchannel*)m_id.ToPointer()) == 1) ? true : false;
+                    return (NativeMethods.dr_rxchannel_can_subscribe_to_self((dr_rxchannel*)m_id.ToPointer()) == 1) ? true : false;
                 }
             }
         }
@@ -146,7 +146,7 @@ namespace DanteFacade.Routing
                     // RxStatus.None stands for a disposed channel.
                     if (Invalidated) return RxStatus.None;
 
-                    return (RxStatus)DanteRouting_Unmanaged.dr_rxchannel_get_status((dr_rxchannel*)m_id.ToPointer());
+                    return (RxStatus)NativeMethods.dr_rxchannel_get_status((dr_rxchannel*)m_id.ToPointer());
                 }
             }
         }
@@ -168,7 +168,7 @@ namespace DanteFacade.Routing
 
                 if (Invalidated) return;
 
-                if (DanteRouting_Unmanaged.dr_rxchannel_is_stale((dr_rxchannel*)m_id.ToPointer())!= 0)
+                if (NativeMethods.dr_rxchannel_is_stale((dr_rxchannel*)m_id.ToPointer())!= 0)
                 {
                     ++m_foundStaleCount;
                 }
@@ -203,7 +203,7 @@ namespace DanteFacade.Routing
 
                 dr_rxchannel* rxChannel = (dr_rxchannel*)m_id.ToPointer();
 
-                 deviceHandle = new IntPtr(DanteRouting_Unmanaged.dr_rxchannel_get_device(rxChannel));
+                 deviceHandle = new IntPtr(NativeMethods.dr_rxchannel_get_device(rxChannel));
 
                 if (deviceHandle == IntPtr.Zero)
                 {
@@ -282,7 +282,7 @@ namespace DanteFacade.Routing
                 if (Invalidated) return;
 
                 ++m_markedStaleCount;
-                DanteRouting_Unmanaged.dr_rxchannel_mark_stale((dr_rxchannel*)m_id.ToPointer());
+                NativeMethods.dr_rxchannel_mark_stale((dr_rxchannel*)m_id.ToPointer());
             }
         }
 
@@ -311,7 +311,7 @@ namespace DanteFacade.Routing
                 {
                     if (Invalidated) return null;
 
-                    sbyte* subscription_name = DanteRouting_Unmanaged.dr_rxchannel_get_subscription_device((dr_rxchannel*)m_id.ToPointer());
+                    sbyte* subscription_name = NativeMethods.dr_rxchannel_get_subscription_device((dr_rxchannel*)m_id.ToPointer());
                     if (subscription_name == null) return null;
                     else return new String(subscription_name);
                 }
@@ -333,7 +333,7 @@ namespace DanteFacade.Routing
                 {
                     if (Invalidated) return null;
 
-                    sbyte* subscription_name = DanteRouting_Unmanaged.dr_rxchannel_get_subscription_channel((dr_rxchannel*)m_id.ToPointer());
+                    sbyte* subscription_name = NativeMethods.dr_rxchannel_get_subscription_channel((dr_rxchannel*)m_id.ToPointer());
                     if (subscription_name == null) return null;
                     else return new String(subscription_name);
                 }
@@ -365,7 +365,7 @@ namespace DanteFacade.Routing
                     // Throws instead of returning a default, since no placeholder id could be told
                     // apart from a real one.
                     if (Invalidated) throw new ObjectDisposedException("RxChannel has been disposed, so Dante ID can not be obtained");
-                    return DanteRouting_Unmanaged.dr_rxchannel_get_id((dr_rxchannel*)m_id.ToPointer());
+                    return NativeMethods.dr_rxchannel_get_id((dr_rxchannel*)m_id.ToPointer());
                 }
             }
         }
@@ -383,7 +383,7 @@ namespace DanteFacade.Routing
                     if (Invalidated) return false;
                     // Exactly 1 means stale; RefreshProperties instead treats any nonzero value as
                     // stale.
-                    return DanteRouting_Unmanaged.dr_rxchannel_is_stale((dr_rxchannel*)m_id.ToPointer()) == 1 ? true : false;
+                    return NativeMethods.dr_rxchannel_is_stale((dr_rxchannel*)m_id.ToPointer()) == 1 ? true : false;
                 }
             }
         }
@@ -395,7 +395,7 @@ namespace DanteFacade.Routing
                 lock (m_lock)
                 {
                     if (Invalidated) throw new ObjectDisposedException("RxChannel has been disposed, so available connections can not be obtained");
-                    return DanteRouting_Unmanaged.dr_rxchannel_get_connections_available((dr_rxchannel*)m_id.ToPointer());
+                    return NativeMethods.dr_rxchannel_get_connections_available((dr_rxchannel*)m_id.ToPointer());
                 }
             }
         }
@@ -407,7 +407,7 @@ namespace DanteFacade.Routing
                 lock (m_lock)
                 {
                     if (Invalidated) throw new ObjectDisposedException("RxChannel has been disposed, so active connections can not be obtained");
-                    return DanteRouting_Unmanaged.dr_rxchannel_get_connections_active((dr_rxchannel*)m_id.ToPointer());
+                    return NativeMethods.dr_rxchannel_get_connections_active((dr_rxchannel*)m_id.ToPointer());
                 }
             }
         }

@@ -2,6 +2,7 @@ using System.Diagnostics;
 using System.Threading;
 using DanteFacade;
 using DanteFacade.Browsing;
+using DanteFacade.ConMon;
 using DanteFacade.Runtime;
 using Xunit;
 
@@ -20,6 +21,27 @@ namespace NetworkIO.Tests.DanteFacadeTests
         class TestBrowser : Browser
         {
             public TestBrowser(DapiEnvironment env) : base(env, false, new TraceSource("BrowserTest")) { }
+        }
+
+        class TestClient : Client
+        {
+            public TestClient(ClientConfig config, DapiEnvironment env) : base(config, env, new TraceSource("ConMonTest")) { }
+            public override string Name => "test";
+        }
+
+        [Fact]
+        public void ConMonClientStartsWithoutAServerAndFreesItsHandle()
+        {
+            using (var env = new DapiEnvironment())
+            using (var config = new ClientConfig("test") { RequestLimit = 8 })
+            {
+                var client = new TestClient(config, env);
+                Assert.Equal(ClientState.Disconnected, client.State);
+                Assert.Equal(DanteFacade.Version.Null, client.ServerVersion);
+                Assert.Null(client.InstanceId);
+                client.Dispose();
+                client.Dispose();
+            }
         }
 
         [Fact]

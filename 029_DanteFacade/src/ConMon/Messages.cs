@@ -1,0 +1,202 @@
+using System;
+using System.Linq;
+
+namespace DanteFacade.ConMon
+{
+	/// <summary>The body of a ConMon message, held as its bytes.</summary>
+	public class MessagePayload
+	{
+		/// <summary>The largest body a ConMon control or monitoring message can carry on any connection.</summary>
+		public const uint MaxStaticSizeBytes = 1448u;
+
+		readonly byte[] m_data;
+
+		public MessagePayload(byte[] data)
+		{
+			if (data == null) throw new ArgumentNullException("data");
+			if (data.Length > MaxSizeBytes) throw new ArgumentException("A message payload holds at most " + MaxSizeBytes + " bytes.", "data");
+			m_data = (byte[])data.Clone();
+		}
+
+		/// <summary>The largest body the connected ConMon server takes for a control message.</summary>
+		public static uint MaxSizeBytes
+		{
+			get { return Client.ControlMessageMaxBodySizeBytes; }
+		}
+
+		public byte[] Data
+		{
+			get { return (byte[])m_data.Clone(); }
+		}
+
+		public int Length
+		{
+			get { return m_data.Length; }
+		}
+	}
+
+	/// <summary>A ConMon message to send: to one device by name, or to every subscriber when no device is named.</summary>
+	public class TxMessage
+	{
+		public TxMessage(Id64 vendorId, MessagePayload payload) : this(null, vendorId, payload, null)
+		{
+		}
+
+		public TxMessage(Id64 vendorId, MessagePayload payload, string description) : this(null, vendorId, payload, description)
+		{
+		}
+
+		public TxMessage(string destinationDeviceName, Id64 vendorId, MessagePayload payload) : this(destinationDeviceName, vendorId, payload, null)
+		{
+		}
+
+		public TxMessage(string destinationDeviceName, Id64 vendorId, MessagePayload payload, string description)
+		{
+			if (vendorId == null) throw new ArgumentNullException("vendorId");
+			if (payload == null) throw new ArgumentNullException("payload");
+			DestinationDeviceName = destinationDeviceName;
+			VendorId = vendorId;
+			Payload = payload;
+			Description = description;
+		}
+
+		/// <summary>The device the message goes to; null for a message to all subscribers.</summary>
+		public string DestinationDeviceName { get; }
+
+		public Id64 VendorId { get; }
+
+		public MessagePayload Payload { get; }
+
+		/// <summary>What the message is for, for traces; may be null.</summary>
+		public string Description { get; }
+
+		public override string ToString()
+		{
+			return (Description ?? "message") + " (" + Payload.Length + " bytes) to " + (DestinationDeviceName ?? "all");
+		}
+	}
+
+	/// <summary>A request to send a <see cref="TxMessage"/>; answered once the ConMon server has taken it.</summary>
+	public class TxMessageRequest : RequestWithCallback<TxMessageRequest>
+	{
+		public TxMessageRequest(TxMessage message)
+		{
+			if (message == null) throw new ArgumentNullException("message");
+			Message = message;
+		}
+
+		public TxMessage Message { get; }
+
+		public override string ToString()
+		{
+			return base.ToString() + " " + Message;
+		}
+	}
+
+	/// <summary>The head of a received ConMon message.</summary>
+	public unsafe class MessageHead
+	{
+		internal MessageHead(conmon_message_head* head)
+		{
+			conmon_vendor_id_t* vendorId = NativeMethods.conmon_message_head_get_vendor_id(head);
+			VendorId = vendorId != null ? new Id64((byte*)vendorId) : null;
+			dante_instance_id* source = NativeMethods.conmon_message_head_get_source(head);
+			SourceDeviceId = source != null ? new InstanceId(source).DanteDeviceId : null;
+			BodySize = NativeMethods.conmon_message_head_get_body_size(head);
+		}
+
+		public Id64 VendorId { get; }
+
+		/// <summary>The device that sent the message; null when the head names none.</summary>
+		public DeviceId SourceDeviceId { get; }
+
+		public ushort BodySize { get; }
+	}
+
+	/// <summary>A received ConMon message: its head and a copy of its body.</summary>
+	public unsafe class RxMessage
+	{
+		internal RxMessage(conmon_message_head* head, conmon_message_body_t* body)
+		{
+			Head = new MessageHead(head);
+			byte[] data = new byte[Head.BodySize];
+			for (int i = 0; i < data.Length; i++) data[i] = ((byte*)body)[i];
+			Payload = new MessagePayload(data);
+		}
+
+		public MessageHead Head { get; }
+
+		public MessagePayload Payload { get; }
+	}
+
+	/// <summary>A received metering message: the peak levels of a device's channels.</summary>
+	public unsafe class MeteringRxMessage : RxMessage
+	{
+		internal MeteringRxMessage(conmon_message_head* head, conmon_message_body_t* body) : base(head, body)
+		{
+			byte version;
+			ushort numTxChannels, numRxChannels;
+			uint result = NativeMethods.conmon_metering_message_parse(body, &version, &numTxChannels, &numRxChannels);
+			byte* peaks = result == 0 ? NativeMethods.conmon_metering_message_get_peaks_const(body, 0) : null;
+			TxPeaks = new byte[peaks != null ? numTxChannels : 0];
+			RxPeaks = new byte[peaks != null ? numRxChannels : 0];
+			if (peaks != null)
+			{
+				for (int i = 0; i < numTxChannels; i++) TxPeaks[i] = peaks[i];
+				for (int i = 0; i < numRxChannels; i++) RxPeaks[i] = peaks[numTxChannels + i];
+			}
+		}
+
+		public byte[] TxPeaks { get; }
+
+		public byte[] RxPeaks { get; }
+	}
+
+	/// <summary>A request to start or stop receiving the monitoring messages of one channel and direction.</summary>
+	public class MonitoringMessageRequest : RequestWithCallback<MonitoringMessageRequest>
+	{
+		public MonitoringMessageRequest(ChannelType channelType, ChannelDirection channelDirection, bool enable)
+		{
+			ChannelType = channelType;
+			ChannelDirection = channelDirection;
+			Enable = enable;
+		}
+
+		public ChannelType ChannelType { get; }
+
+		public ChannelDirection ChannelDirection { get; }
+
+		public bool Enable { get; }
+
+		public override string ToString()
+		{
+			return base.ToString() + " " + ChannelType + "/" + ChannelDirection + (Enable ? " on" : " off");
+		}
+	}
+
+	/// <summary>A request to subscribe to a channel of every device on the network.</summary>
+	public class GlobalSubscriptionRequest : RequestWithCallback<GlobalSubscriptionRequest>
+	{
+		public GlobalSubscriptionRequest(ChannelType channelType)
+		{
+			ChannelType = channelType;
+		}
+
+		public ChannelType ChannelType { get; }
+
+		public override string ToString()
+		{
+			return base.ToString() + " " + ChannelType;
+		}
+	}
+
+	/// <summary>
+	/// Told about the control, monitoring and keepalive messages whose vendor id is Fenrovo's (the
+	/// device status the Dante firmware itself reports).
+	/// </summary>
+	public abstract class FenrovoVendorMessagesHandler
+	{
+		/// <summary>Takes one Fenrovo message; the head and body are valid only during the call.</summary>
+		internal protected abstract unsafe void ProcessMessage(ChannelType channelType, ChannelDirection channelDirection, conmon_message_head* head, conmon_message_body_t* body);
+	}
+}
