@@ -34,8 +34,8 @@ public struct dante_clock_grandmaster_uuid_t { }
 public struct dante_clock_subdomain_name_t { }
 public unsafe struct dante_device_id { public fixed byte data[8]; }
 public struct dante_domain_handler { }
-public struct dante_domain_info { }
-public struct dante_domain_uuid { }
+public unsafe struct dante_domain_info { public dante_domain_uuid id; public fixed sbyte name[64]; }
+public unsafe struct dante_domain_uuid { public fixed byte data[16]; }
 public struct dante_format { }
 public struct dante_formats { }
 public unsafe struct dante_id64 { public fixed byte data[8]; }

@@ -3,6 +3,7 @@ using System.Threading;
 using DanteFacade;
 using DanteFacade.Browsing;
 using DanteFacade.ConMon;
+using DanteFacade.Domains;
 using DanteFacade.Runtime;
 using Xunit;
 
@@ -41,6 +42,31 @@ namespace NetworkIO.Tests.DanteFacadeTests
                 Assert.Null(client.InstanceId);
                 client.Dispose();
                 client.Dispose();
+            }
+        }
+
+        class TestDomainHandler : DomainHandler
+        {
+            public TestDomainHandler(DapiEnvironment env) : base(env, new TraceSource("DomainTest")) { }
+            public DomainHandlerState State => LastKnownState;
+            public GetCurrentDomainInfoRequest Current()
+            {
+                var request = new GetCurrentDomainInfoRequest();
+                GetCurrentDomainInfo(request);
+                return request;
+            }
+        }
+
+        [Fact]
+        public void DomainHandlerWithoutADomainManagerIsDisconnectedInTheAdHocDomain()
+        {
+            using (var env = new DapiEnvironment())
+            using (var handler = new TestDomainHandler(env))
+            {
+                Assert.Equal(DomainHandlerState.Disconnected, handler.State);
+                var request = handler.Current();
+                Assert.Equal(Result.Success, request.Result);
+                Assert.True(request.CurrentDomainInfo.IsAdHocDomain);
             }
         }
 
