@@ -34,8 +34,8 @@ public struct dante_clock_grandmaster_uuid_t { }
 public struct dante_clock_subdomain_name_t { }
 public unsafe struct dante_device_id { public fixed byte data[8]; }
 public struct dante_domain_handler { }
-public struct dante_domain_info { }
-public struct dante_domain_uuid { }
+public unsafe struct dante_domain_info { public dante_domain_uuid id; public fixed sbyte name[64]; }
+public unsafe struct dante_domain_uuid { public fixed byte data[16]; }
 public struct dante_format { }
 public struct dante_formats { }
 public unsafe struct dante_id64 { public fixed byte data[8]; }
@@ -44,7 +44,7 @@ public struct dante_ipv4_address { }
 public struct dante_runtime { }
 public struct dante_sdp_descriptor { }
 public struct dante_sockets { public int n; public fd_set read_fds; }
-public struct dante_version { }
+public struct dante_version { public byte major; public byte minor; public ushort bugfix; }
 public struct dante_version_build { }
 public struct dapi { }
 public struct db_browse { }

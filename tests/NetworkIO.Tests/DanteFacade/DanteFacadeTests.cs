@@ -2,6 +2,8 @@ using System.Diagnostics;
 using System.Threading;
 using DanteFacade;
 using DanteFacade.Browsing;
+using DanteFacade.ConMon;
+using DanteFacade.Domains;
 using DanteFacade.Runtime;
 using Xunit;
 
@@ -20,6 +22,52 @@ namespace NetworkIO.Tests.DanteFacadeTests
         class TestBrowser : Browser
         {
             public TestBrowser(DapiEnvironment env) : base(env, false, new TraceSource("BrowserTest")) { }
+        }
+
+        class TestClient : Client
+        {
+            public TestClient(ClientConfig config, DapiEnvironment env) : base(config, env, new TraceSource("ConMonTest")) { }
+            public override string Name => "test";
+        }
+
+        [Fact]
+        public void ConMonClientStartsWithoutAServerAndFreesItsHandle()
+        {
+            using (var env = new DapiEnvironment())
+            using (var config = new ClientConfig("test") { RequestLimit = 8 })
+            {
+                var client = new TestClient(config, env);
+                Assert.Equal(ClientState.Disconnected, client.State);
+                Assert.Equal(DanteFacade.Version.Null, client.ServerVersion);
+                Assert.Null(client.InstanceId);
+                client.Dispose();
+                client.Dispose();
+            }
+        }
+
+        class TestDomainHandler : DomainHandler
+        {
+            public TestDomainHandler(DapiEnvironment env) : base(env, new TraceSource("DomainTest")) { }
+            public DomainHandlerState State => LastKnownState;
+            public GetCurrentDomainInfoRequest Current()
+            {
+                var request = new GetCurrentDomainInfoRequest();
+                GetCurrentDomainInfo(request);
+                return request;
+            }
+        }
+
+        [Fact]
+        public void DomainHandlerWithoutADomainManagerIsDisconnectedInTheAdHocDomain()
+        {
+            using (var env = new DapiEnvironment())
+            using (var handler = new TestDomainHandler(env))
+            {
+                Assert.Equal(DomainHandlerState.Disconnected, handler.State);
+                var request = handler.Current();
+                Assert.Equal(Result.Success, request.Result);
+                Assert.True(request.CurrentDomainInfo.IsAdHocDomain);
+            }
         }
 
         [Fact]
