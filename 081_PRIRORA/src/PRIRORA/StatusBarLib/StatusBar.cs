@@ -27,9 +27,9 @@ namespace PRIRORA.StatusBarLib
             private readonly StatusBar statusBar;
 
             public StatusBarAssignerFunction(StatusBar owner, string name, NetworkTypes.AssignerRegularity regularity, int regular, int index) :
-                base(name, regularity, regular, index, NetworkTypes.DisplayAs.Undetermined, null,
-                    NetworkTypes.InputValidity.Unknown, NetworkTypes.OutputValidity.Unknown,
-                    NetworkTypes.DisplayUnits.None, NetworkTypes.LedColourType.Information,
+                base(name, regularity, regular, index, NetworkTypes.DisplayAs.DisplayAsUnknown, null,
+                    NetworkTypes.InputValidity.InputValidUnknown, NetworkTypes.OutputValidity.OutputValidUnknown,
+                    NetworkTypes.DisplayUnits.DisplayUnitsUnknown, NetworkTypes.LedColourType.NotSet,
                     true)
             {
                 statusBar = owner;

@@ -35,7 +35,7 @@ namespace PRIRORA.StatusBarLib
             private static int useCounter = 1;
             private readonly CombinerFunction combinerFunc;
 
-            public BarControl(CombinerFunction combinerFunction) : base("Status Bar Combiner", NetworkTypes.AssignerRegularity.Automatic, useCounter++, 0)
+            public BarControl(CombinerFunction combinerFunction) : base("Status Bar Combiner", NetworkTypes.AssignerRegularity.PerAutomatic, useCounter++, 0)
             {
                 combinerFunc = combinerFunction;
             }
@@ -66,8 +66,8 @@ namespace PRIRORA.StatusBarLib
 
         private class CombinerFunction : AssignerFunction
         {
-            public CombinerFunction(NetworkTypes.FunctionId functionUuid) : base(functionUuid, NetworkTypes.DisplayAs.PushButton, null,
-                NetworkTypes.InputValidity.Unknown, NetworkTypes.OutputValidity.Unknown, NetworkTypes.DisplayUnits.None, NetworkTypes.LedColourType.Information,
+            public CombinerFunction(NetworkTypes.FunctionId functionUuid) : base(functionUuid, NetworkTypes.DisplayAs.DisplayAsSwitch, null,
+                NetworkTypes.InputValidity.InputValidUnknown, NetworkTypes.OutputValidity.OutputValidUnknown, NetworkTypes.DisplayUnits.DisplayUnitsUnknown, NetworkTypes.LedColourType.NotSet,
                 true)
             {
             }
