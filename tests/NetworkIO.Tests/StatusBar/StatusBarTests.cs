@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using PRIRORA.CmdInterp;
+using PRIRORA.NetworkTypes;
+using PRIRORA.StatusBarLib;
+using PRIRORA.UtilsLib;
+using Xunit;
+
+/// <summary>
+/// The status bar as the Controller starts it (Program.InitStatusBar): messages sent through
+/// StatusBar.SendMessage are queued and shown by the StatusBar console level.
+/// </summary>
+[Collection("Console")]
+public class StatusBarTests
+{
+    private static readonly StatusBar Bar = Initialise();
+
+    private static StatusBar Initialise()
+    {
+        // The status bar's function needs the process's one assigner.
+        Assert.NotNull(AssignerTests.TheAssigner);
+        Singleton<StatusBar>.Instance.Initialise("Test Status Bar", AssignerRegularity.PerAssigner, 0);
+        return Singleton<StatusBar>.Instance;
+    }
+
+    private static string Type(string input)
+    {
+        var output = new StringWriter();
+        var consoleOut = Console.Out;
+        var consoleIn = Console.In;
+        Console.SetOut(output);
+        Console.SetIn(new StringReader(input));
+        try
+        {
+            Singleton<Interp>.Instance.SetWriter(output);
+            Singleton<Interp>.Instance.RootPrompt = "Root";
+            Singleton<Interp>.Instance.CmdInterpLoop(null, "-B");
+        }
+        finally
+        {
+            Console.SetOut(consoleOut);
+            Console.SetIn(consoleIn);
+        }
+        return output.ToString();
+    }
+
+    [Fact]
+    public void SentMessageIsShownByShowQueueCommand()
+    {
+        Assert.NotNull(Bar);
+        StatusBar.SendMessage(new StatusMsgEventArgs("Device settings applied"));
+
+        string shown = Type("StatusBar ShowQueue\n");
+
+        Assert.Contains("'Device settings applied'", shown);
+    }
+
+    [Fact]
+    public void ErrorCommandQueuesAnErrorMessage()
+    {
+        Assert.NotNull(Bar);
+
+        string shown = Type("StatusBar Error \"Disk full\"\nStatusBar ShowQueue\n");
+
+        Assert.Contains("'Disk full'", shown);
+    }
+}
