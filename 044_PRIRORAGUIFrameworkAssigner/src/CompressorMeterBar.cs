@@ -120,7 +120,7 @@ namespace PRIRORA.GUIFramework.Assigner
             {
                 foreach (MeterEntry meterEntry in MeterInfo.MeterEntries)
                 {
-                    double rawValue = MeterSlots.GetRawMeterValue(meterEntry);
+                    double rawValue = MeterSlotsLib.MeterSlots.GetRawMeterValue(meterEntry);
 
                     double valDb;
                     // Non-positive or NaN raw values map to 0 dB; otherwise the value is converted

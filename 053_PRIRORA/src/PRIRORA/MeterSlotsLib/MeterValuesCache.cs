@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
-using PRIRORA.Assigner;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
-using PRIRORA.Utils;
 
 namespace PRIRORA.MeterSlotsLib
 {
@@ -27,7 +25,7 @@ namespace PRIRORA.MeterSlotsLib
 
             // One factory is taken from the profile and called once per cell, so every slot has
             // its own object and no two cells share state.
-            var factory = meteringProfile.BatchBuildServer();
+            var factory = meteringProfile.DecideRefreshMethod();
 
             // First index is the meter type, second the slot; every access below checks both
             // against the profile before indexing.

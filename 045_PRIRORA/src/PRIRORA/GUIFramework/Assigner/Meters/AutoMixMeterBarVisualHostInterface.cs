@@ -135,7 +135,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             {
                 foreach (var meterEntry in FirstSingleMeterBarInfo.MeterEntries)
                 {
-                    var rawValue = MeterSlots.GetRawMeterValue(meterEntry);
+                    var rawValue = MeterSlotsLib.MeterSlots.GetRawMeterValue(meterEntry);
                     // 0 means no data 
                     if (double.IsNaN(rawValue) || rawValue <= 0)
                     {

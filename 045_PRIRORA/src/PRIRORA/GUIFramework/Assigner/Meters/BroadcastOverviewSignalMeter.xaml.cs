@@ -139,7 +139,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                     foreach (MeterEntry entry in singleMeterInfo.MeterEntries)
                     {
                         // Overload takes priority for the whole meter bar, so stop checking this bar's entries.
-                        if (MeterSlots.GetMeterOverload(entry))
+                        if (MeterSlotsLib.MeterSlots.GetMeterOverload(entry))
                         {
                             currentOverloadState = true;
                             break;

@@ -187,7 +187,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                     double rawValue, dbF;
                     foreach (var descriptor in MeterInfo.MeterEntries)
                     {
-                        rawValue = MeterSlots.GetRawMeterValue(descriptor);
+                        rawValue = MeterSlotsLib.MeterSlots.GetRawMeterValue(descriptor);
                         // Log10 of zero gives -Infinity, and of a negative number or NaN gives
                         // NaN, so these readings are floored to -120 dB instead.
                         if (Double.IsNaN(rawValue) || rawValue <= 0.0)

@@ -114,7 +114,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             // Only single-entry bars are read; otherwise the last width is redrawn unchanged.
             if (MeterInfo != null && IsVisible && MeterInfo.MeterEntries.Count == 1)
             {
-                double level = MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);   // GUI Thread
+                double level = MeterSlotsLib.MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);   // GUI Thread
                 width = double.IsNaN(level) ? 0.0 : level;
                 // Readings within ±0.005 count as zero, so near-silence shows Off instead of
                 // flickering between colours.

@@ -165,7 +165,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             if ((MeterInfo != null) && IsVisible && (MeterInfo.MeterEntries.Count == 1))
             {
-                double meterReading = MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);
+                double meterReading = MeterSlotsLib.MeterSlots.GetRawMeterValue(MeterInfo.MeterEntries[0]);
                 currentReading = double.IsNaN(meterReading) ? 0.0 : meterReading;
 
                 // check if signal level is sufficiently low

@@ -224,7 +224,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             {
                 foreach (var entry in MeterInfo.MeterEntries)
                 {
-                    var currPeak = MeterSlots.GetRawAndPeakMeterValue(entry);
+                    var currPeak = MeterSlotsLib.MeterSlots.GetRawAndPeakMeterValue(entry);
 
                     Double from_meterValue = Double.IsNaN(currPeak[0]) || currPeak[0] <= 0
                         ? m_pauseAtThisReading

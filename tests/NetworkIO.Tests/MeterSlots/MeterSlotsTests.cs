@@ -1,0 +1,41 @@
+using PRIRORA.MeterSlotsLib;
+using PRIRORA.NetworkTypes;
+using Xunit;
+
+/// <summary>
+/// Meters registered through MeterSlots.RegisterMetering are fed through the cache it returns and
+/// read back by entry, the way the meter bars read them.
+/// </summary>
+public class MeterSlotsTests
+{
+    [Fact]
+    public void RegisteredMeterGivesRawAndPeakBack()
+    {
+        var cache = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Daw, 2, 8));
+
+        cache.UpdateFullMeter(1, 5, 0.25, 0.75, true);
+
+        var entry = new MeterEntry(MeterDomain.Daw, 1, 5);
+        Assert.Equal(new[] { 0.25, 0.75 }, PRIRORA.MeterSlotsLib.MeterSlots.GetRawAndPeakMeterValue(entry));
+        Assert.Equal(0.25, PRIRORA.MeterSlotsLib.MeterSlots.GetRawMeterValue(entry));
+        Assert.True(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(entry));
+    }
+
+    [Fact]
+    public void OverloadIsDroppedByTheNextQuietLevelUnlessLatched()
+    {
+        var plain = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dsp, 1, 1));
+        var latching = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dante, 1, 1) { LatchOverloads = true });
+
+        foreach (var cache in new[] { plain, latching })
+        {
+            cache.UpdateMeter(0, 0, 1.0, true);
+            cache.UpdateMeter(0, 0, 0.1, false);
+        }
+
+        Assert.False(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dsp, 0, 0)));
+        Assert.True(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dante, 0, 0)));
+        Assert.True(latching.ResetLatchedOverload(0, 0));
+        Assert.False(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dante, 0, 0)));
+    }
+}
