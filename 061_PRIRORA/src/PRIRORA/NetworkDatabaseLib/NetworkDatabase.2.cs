@@ -50,7 +50,7 @@ namespace PRIRORA.NetworkDatabaseLib
         public void StartDiscovering(NetworkComponentType componentType)
         {
             ComponentType = componentType;
-            NetworkServiceManager.Instance.SetComponentTypePart(NetworkComponentTypeHelper.ShortEnumName(componentType));
+            NetworkServiceManagerLib.NetworkServiceManager.Instance.SetComponentTypePart(NetworkComponentTypeHelper.ShortEnumName(componentType));
             var service = new AnnouncementService();
             service.OnlineAnnouncementReceived += OnAnnounceOnline;
             service.OfflineAnnouncementReceived += OnAnnounceOffline;
@@ -74,7 +74,7 @@ namespace PRIRORA.NetworkDatabaseLib
         {
             // Any change in service state re-announces us online, so peers refresh the list of
             // services we expose.
-            NetworkServiceManager.Instance.ServiceStateChanged += OnServiceStateChanged;
+            NetworkServiceManagerLib.NetworkServiceManager.Instance.ServiceStateChanged += OnServiceStateChanged;
             var infoService = new InformationService();
             _informationService = new SingletonManagedService<IInformationService>(infoService, new[] {DefaultBindings.MakeDefaultTcpBinding()}, null);
             _informationService.MakeDiscoverable(false);
@@ -482,7 +482,7 @@ namespace PRIRORA.NetworkDatabaseLib
         private SingletonManagedService<IInformationService> _informationService;
         private readonly object _localEndpointsLockObject = new object();
         private List<string> _localEndpoints;
-        private global::NetworkDatabase.DiskHelper _discoveryClient = new global::NetworkDatabase.DiskHelper();
+        private global::NetworkDatabase.DiscoveryClientManager _discoveryClient = new global::NetworkDatabase.DiscoveryClientManager();
         /// <summary>
         /// Shared flag checked by both discovery threads to back off. It is also toggled by the
         /// Pause command, so "reset in progress" can really mean paused.
@@ -587,7 +587,7 @@ namespace PRIRORA.NetworkDatabaseLib
 
                 // Runs after all tables are cleared. DiscoverEndpoints makes the same call after a
                 // failed probe.
-                _discoveryClient.PrintEditor();
+                _discoveryClient.KillDiscoveryClient();
                 waitTimeMs = Environment.TickCount - clearStart;
                 _traceInfo.TraceEvent(TraceEventType.Information, 0, $"ResetDiscovery: Clearing data took {waitTimeMs}mS.");
             }
@@ -1147,7 +1147,7 @@ namespace PRIRORA.NetworkDatabaseLib
             FindResponse findResponse = null;
             try
             {
-                var dc = _discoveryClient.QuoteSolution();
+                var dc = _discoveryClient.GetDiscoveryClient();
                 // Probes for 5 seconds. Together with the 10 second sleep this sets the network
                 // cycle to at least about 15 seconds.
                 var fc = new FindCriteria(typeof(IInformationService)) {Duration = TimeSpan.FromSeconds(5)};
@@ -1173,12 +1173,12 @@ namespace PRIRORA.NetworkDatabaseLib
                     _trace.TraceEvent(TraceEventType.Error, 0, $"DiscoverEndpoints: Discovery failed with TargetInvocationException (failed to summarise): {targetInvocationException}");
                 }
 
-                _discoveryClient.PrintEditor();
+                _discoveryClient.KillDiscoveryClient();
             }
             catch (Exception exception)
             {
                 _trace.TraceEvent(TraceEventType.Error, 0, $"DiscoverEndpoints: Discovery failed with: {exception}");
-                _discoveryClient.PrintEditor();
+                _discoveryClient.KillDiscoveryClient();
             }
 
             if (findResponse != null && findResponse.Endpoints.Any())

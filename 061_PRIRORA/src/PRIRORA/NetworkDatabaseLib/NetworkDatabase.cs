@@ -163,7 +163,7 @@ namespace PRIRORA.NetworkDatabaseLib
                     $"InformationService.AvailableServices");
 
                 var retVal = new List<ServiceInformation>();
-                foreach (var mgService in NetworkServiceManager.Instance.GetServiceList())
+                foreach (var mgService in NetworkServiceManagerLib.NetworkServiceManager.Instance.GetServiceList())
                 {
                     if (mgService.ServiceAvailable)
                     {

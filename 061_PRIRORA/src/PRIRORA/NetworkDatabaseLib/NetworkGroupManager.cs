@@ -145,7 +145,7 @@ namespace PRIRORA.NetworkDatabaseLib
 
         private int networkIndex = DefaultNetworkIndex;
 
-        private bool partOfMainControlArea = ProcessUtil.IsRunningOnWindowsEmbedded;
+        private bool partOfMainControlArea = UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded;
 
         private MachineRank machineRank = DefaultMachineRank;
 
@@ -363,7 +363,7 @@ namespace PRIRORA.NetworkDatabaseLib
 
                 NetworkIndex = DefaultNetworkIndex,
 
-                PartOfMainControlSurface = ProcessUtil.IsRunningOnWindowsEmbedded,
+                PartOfMainControlSurface = UtilsLib.Platform.ProcessUtil.IsRunningOnWindowsEmbedded,
 
                 MachineRankName = DefaultMachineRank.ToString(),
 
