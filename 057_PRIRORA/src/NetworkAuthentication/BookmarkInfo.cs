@@ -25,9 +25,9 @@ namespace NetworkAuthentication
 
         public void PleaseDisconnect(string ipAddress, string networkComponentType)
         {
-            // A disconnect request from the service unchecks the matching package for that address
+            // A disconnect request from the service is handed to the client for that address
             // and component type.
-            NetworkAuthenticationClient.Instance.UncheckPackage(ipAddress, networkComponentType);
+            NetworkAuthenticationClient.Instance.HandlePleaseDisconnect(ipAddress, networkComponentType);
         }
 
         public string CheckStatus(string ipAddress, string networkComponentType)

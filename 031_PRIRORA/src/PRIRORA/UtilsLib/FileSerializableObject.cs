@@ -44,11 +44,14 @@ namespace PRIRORA.UtilsLib
             }
         }
 
-        public static T DeserializeViaBinaryFormatter(string filePath)
+        /// <summary>
+        /// A non-null <paramref name="binder"/> chooses the types that the file's type names are read as.
+        /// </summary>
+        public static T DeserializeViaBinaryFormatter(string filePath, SerializationBinder binder = null)
         {
             using (var stream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
             {
-                return (T)new BinaryFormatter().Deserialize(stream);
+                return (T)new BinaryFormatter { Binder = binder }.Deserialize(stream);
             }
         }
 

@@ -276,7 +276,7 @@ namespace PRIRORA.NetworkAuthentication
                         AllowConnection(ipAddress, networkComponentType);
                     }
 
-                    if (NetworkDatabase.Instance.MachineInSameNetworkGroupAsUs(ipAddress))
+                    if (NetworkDatabaseLib.NetworkDatabase.Instance.MachineInSameNetworkGroupAsUs(ipAddress))
                     {
                         AllowConnection(ipAddress, networkComponentType);
                     }
@@ -342,7 +342,7 @@ namespace PRIRORA.NetworkAuthentication
             // (for instance say they once had an ip address of someone we know but in the meantime
             // that ip address is no longer allocated to someone known, or vice versa!)
 
-            bool weKnowAboutThem = NetworkDatabase.Instance.GetNetworkGroup(ipAddress) != null;
+            bool weKnowAboutThem = NetworkDatabaseLib.NetworkDatabase.Instance.GetNetworkGroup(ipAddress) != null;
             bool generateWarning = false;
 
             lock (authenticatingSubscriberInformationDictionary)
@@ -442,7 +442,7 @@ namespace PRIRORA.NetworkAuthentication
             }
 
             // Other networks in the same network group as us can auto connect to us
-            if (NetworkDatabase.Instance.MachineInSameNetworkGroupAsUs(ipAddress))
+            if (NetworkDatabaseLib.NetworkDatabase.Instance.MachineInSameNetworkGroupAsUs(ipAddress))
             {
                 SetPasswordNeededForIpAddress(ipAddress, componentType, "No (they are in the same network group as us).");
                 return false;
@@ -545,7 +545,7 @@ namespace PRIRORA.NetworkAuthentication
                     try
                     {
                         operationContext.GetCallbackChannel<IAuthenticationServiceCallback>().PleaseDisconnect(Singleton<HostNetworkInfo>.Instance.GetMainIpAddress(),
-                                                                                                                NetworkDatabase.Instance.ComponentType.ToString());
+                                                                                                                NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString());
                         requestedDisconnectionOk = true;
                     }
                     catch (Exception e1)
@@ -597,7 +597,7 @@ namespace PRIRORA.NetworkAuthentication
                         {
                             string status =
                                 kvp.Value.GetCallbackChannel<IAuthenticationServiceCallback>().CheckStatus(Singleton<HostNetworkInfo>.Instance.GetMainIpAddress(),
-                                                                                                           NetworkDatabase.Instance.ComponentType.ToString());
+                                                                                                           NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString());
 
                             if (TraceSource.Switch.ShouldTrace(TraceEventType.Verbose))
                             {

@@ -395,7 +395,7 @@ namespace PRIRORA.NetworkAuthentication
                         try
                         {
                             string ourIpAddress = Singleton<HostNetworkInfo>.Instance.GetMainIpAddress();
-                            string ourType = NetworkDatabase.Instance.ComponentType.ToString();
+                            string ourType = NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString();
 
                             // The whole remote conversation runs under the client's lock. This
                             // keeps concurrent authentications against the same client from
@@ -507,7 +507,7 @@ namespace PRIRORA.NetworkAuthentication
                                     if (otherEndKnows)
                                     {   // The remote end knows about us - we can proceed.
                                         // Check if a password is required.
-                                        bool passwordRequired = authenticationClient.Client.IsPasswordRequired(ourIpAddress, NetworkDatabase.Instance.ComponentType.ToString());
+                                        bool passwordRequired = authenticationClient.Client.IsPasswordRequired(ourIpAddress, NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString());
                                         // Cached for diagnostics and for ClientsUpdated
                                         // subscribers.
                                         SetPasswordRequired(ipAddress, componentType, passwordRequired);
@@ -575,7 +575,7 @@ namespace PRIRORA.NetworkAuthentication
                                             // Without a password the remote hands out the key
                                             // directly. Null means it gave none, and false is
                                             // returned.
-                                            int? intKey = authenticationClient.Client.GetKeyForIpAddress(ourIpAddress, NetworkDatabase.Instance.ComponentType.ToString());
+                                            int? intKey = authenticationClient.Client.GetKeyForIpAddress(ourIpAddress, NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString());
                                             if (intKey != null)
                                             {   // Cache the key for next time.
                                                 authenticationOk = true;
@@ -673,7 +673,7 @@ namespace PRIRORA.NetworkAuthentication
                                     // progress.
                                     lock (dummyClient.ClientLock)
                                     {   // Remove any connection indexes which may be stored remotely.
-                                        dummyClient.Client.Unsubscribe(Singleton<HostNetworkInfo>.Instance.GetMainIpAddress(), NetworkDatabase.Instance.ComponentType.ToString());
+                                        dummyClient.Client.Unsubscribe(Singleton<HostNetworkInfo>.Instance.GetMainIpAddress(), NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString());
                                     }
                                 }
                             }
@@ -1118,7 +1118,7 @@ namespace PRIRORA.NetworkAuthentication
                     clientRemoved = true;
                 }
                 // Get the end point and create a new client.
-                Uri endPointUri = NetworkDatabase.Instance.FindEndpoint(typeof(IAuthenticationService).ToString(), Uri.UriSchemeNetTcp,
+                Uri endPointUri = NetworkDatabaseLib.NetworkDatabase.Instance.FindEndpoint(typeof(IAuthenticationService).ToString(), Uri.UriSchemeNetTcp,
                                         componentType, ipAddress);  // Find endpoint to call service.
                 if (endPointUri != null)
                 {   // Found end point - create client.

@@ -46,5 +46,7 @@ namespace PRIRORA.NetworkDatabaseLib
         HelpBrowser,
         GroupSnoop,
         DscopeManager,
+
+        NC_DDC_LOGGING_SERVICE,
     }
 }
