@@ -339,7 +339,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
                 try
                 {
                     ThreadManager.AddAndSetDebugName("InformSubscriberOfComponentEndpointChangeAsync");
-                    context.GetCallbackChannel<IConnectionServiceCallback>().EndpointForComponentChanged(NetworkDatabase.Instance.ComponentType.ToString(), changedComponent.ToString());
+                    context.GetCallbackChannel<IConnectionServiceCallback>().EndpointForComponentChanged(NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString(), changedComponent.ToString());
                 }
                 catch (Exception ex)
                 {
@@ -448,7 +448,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
                         {
                             // Subscribing registers this component with the remote side, so it can
                             // push endpoint and surface-ID changes back over the duplex callback.
-                            duplexManagedClient.Client.Subscribe(NetworkDatabase.Instance.ComponentType.ToString());
+                            duplexManagedClient.Client.Subscribe(NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString());
                         }
                         this.m_clients.Add(componentType, duplexManagedClient);
                         return duplexManagedClient;
@@ -471,7 +471,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
                         {
                             lock (duplexManagedClient.ClientLock)
                             {
-                                string text = duplexManagedClient.Client.GetEndpointForComponentAndService(NetworkDatabase.Instance.ComponentType.ToString(), componentType.ToString(), serviceType, authenticate);
+                                string text = duplexManagedClient.Client.GetEndpointForComponentAndService(NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString(), componentType.ToString(), serviceType, authenticate);
                                 return (text != null) ? new Uri(text) : null;
                             }
                         }
@@ -697,7 +697,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
                     });
                     return null;
                 }
-                Uri uri = NetworkDatabase.Instance.FindEndpoint(serviceType, "net.tcp", componentType, text);
+                Uri uri = NetworkDatabaseLib.NetworkDatabase.Instance.FindEndpoint(serviceType, "net.tcp", componentType, text);
                 NetworkConnectionManager.s_trace.TraceEvent(TraceEventType.Verbose, 0, "GetEndpointForComponentAndService: (Component {0} Service {1}) Found endpoint {2}.", new object[]
                 {
                     componentType,
@@ -731,7 +731,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
             // endpoints are returned without authentication.
             if (schemeToMatch != "net.tcp")
             {
-                Uri uri = NetworkDatabase.Instance.FindEndpoint(serviceType, "net.pipe", componentType, text2);
+                Uri uri = NetworkDatabaseLib.NetworkDatabase.Instance.FindEndpoint(serviceType, "net.pipe", componentType, text2);
                 if (uri != null)
                 {
                     NetworkConnectionManager.s_trace.TraceEvent(TraceEventType.Verbose, 0, "GetEndpointForComponentAndService: (Component {0} Service {1}) Found local pipe {2}.", new object[]
@@ -743,7 +743,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
                     return uri;
                 }
             }
-            Uri uri2 = NetworkDatabase.Instance.FindEndpoint(serviceType, "net.tcp", componentType, text2);
+            Uri uri2 = NetworkDatabaseLib.NetworkDatabase.Instance.FindEndpoint(serviceType, "net.tcp", componentType, text2);
             if (uri2 != null)
             {
                 NetworkConnectionManager.s_trace.TraceEvent(TraceEventType.Verbose, 0, "GetEndpointForComponentAndService: (Component {0} Service {1}) Found local TCP/IP endpoint {2}.", new object[]
@@ -772,7 +772,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
             }
             if (flag)
             {
-                Uri uri3 = NetworkDatabase.Instance.FindGroupedEndpoint(serviceType, componentType, networkGroupResolve.MachineRanks.ToArray<MachineRank>(), networkGroupResolve.NetworkIndex);
+                Uri uri3 = NetworkDatabaseLib.NetworkDatabase.Instance.FindGroupedEndpoint(serviceType, componentType, networkGroupResolve.MachineRanks.ToArray<MachineRank>(), networkGroupResolve.NetworkIndex);
                 NetworkConnectionManager.s_trace.TraceEvent(TraceEventType.Verbose, 0, "GetEndpointForComponentAndService: (Component {0} Service {1}) Found grouped endpoint {2}.", new object[]
                 {
                     componentType,
@@ -1029,7 +1029,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
                     // callback. They are only logged.
                     if (num >= 3)
                     {
-                        context.GetCallbackChannel<IConnectionServiceCallback>().SurfaceIdForComponentChanged(NetworkDatabase.Instance.ComponentType.ToString(), surfaceIdAsShort);
+                        context.GetCallbackChannel<IConnectionServiceCallback>().SurfaceIdForComponentChanged(NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString(), surfaceIdAsShort);
                     }
                     else
                     {
@@ -1316,7 +1316,7 @@ namespace PRIRORA.NetworkConnectionManagerLib
                             lock (clientLock)
                             {
                                 SurfaceId? surfaceId = null;
-                                short? surfaceIdOfComponent = duplexManagedClient.Client.GetSurfaceIdOfComponent(NetworkDatabase.Instance.ComponentType.ToString());
+                                short? surfaceIdOfComponent = duplexManagedClient.Client.GetSurfaceIdOfComponent(NetworkDatabaseLib.NetworkDatabase.Instance.ComponentType.ToString());
                                 if (surfaceIdOfComponent != null)
                                 {
                                     surfaceId = new SurfaceId?(new SurfaceId(surfaceIdOfComponent.Value));
