@@ -34,8 +34,8 @@ namespace PRIRORA.NetworkConnectedClientManagerLib
             serviceTypeName = serviceType;
             useAuthentication = authenticate;
             if (bindings != null) { bindingList = bindings.ToList() ; }
-            NetworkConnectionManager.Instance.DisconnectFromComponent += OnDisconnectFromComponent;
-            NetworkConnectionManager.Instance.ComponentEndpointChanged += OnComponentEndpointChanged;
+            NetworkConnectionManagerLib.NetworkConnectionManager.Instance.DisconnectFromComponent += OnDisconnectFromComponent;
+            NetworkConnectionManagerLib.NetworkConnectionManager.Instance.ComponentEndpointChanged += OnComponentEndpointChanged;
             // Only the change notification is used here; the returned current address is ignored.
             Singleton<HostNetworkInfo>.Instance.RegisterAndGetCurrentIpAddress( OnIpAddressChanged );
             // The first check is delayed so subscribers can attach and StartConnecting can be
@@ -297,11 +297,11 @@ namespace PRIRORA.NetworkConnectedClientManagerLib
 
             if (useAuthentication)
             {
-                uri = NetworkConnectionManager.Instance.GetAuthenticatedEndpointForComponentAndService( targetComponent, serviceTypeName );
+                uri = NetworkConnectionManagerLib.NetworkConnectionManager.Instance.GetAuthenticatedEndpointForComponentAndService( targetComponent, serviceTypeName );
             }
             else
             {
-                uri = NetworkConnectionManager.Instance.GetEndpointForComponentAndService(targetComponent, serviceTypeName);
+                uri = NetworkConnectionManagerLib.NetworkConnectionManager.Instance.GetEndpointForComponentAndService(targetComponent, serviceTypeName);
             }
 
             return uri;
