@@ -398,7 +398,7 @@ namespace PRIRORA.NetworkAuthentication
 
                 if (SetPasswordForIpAddress(ipAddress, networkComponentType, password))
                 {
-                    GenerateAndSetKeyForIpAddress(ipAddress, networkComponentType);
+                    return GenerateAndSetKeyForIpAddress(ipAddress, networkComponentType);
                 }
             }
 
