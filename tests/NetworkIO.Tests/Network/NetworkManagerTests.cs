@@ -109,6 +109,14 @@ public class NetworkManagerTests
         Assert.Contains("Diag password cleared.", output);
     }
 
+    [Fact]
+    public void ConnectionsMachinesCommandReportsNoPermanentMachines()
+    {
+        Assert.NotNull(PRIRORA.NetworkConnectionManagerLib.NetworkConnectionManager.Instance);
+        string output = Type("Network CONnections Machines\n");
+        Assert.Contains("No permanent machines configured.", output);
+    }
+
     /// <summary>
     /// WS-Discovery's UDP transport lives in System.ServiceModel.Channels, which Mono lacks, so the
     /// component is registered through the database's local discovery pass instead: its information
