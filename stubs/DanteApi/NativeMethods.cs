@@ -15,6 +15,9 @@ public abstract unsafe partial class NativeMethods
     public const uint Success = 0;
     /// <summary>aud_error_t AUD_ERR_NOTFOUND, what the API answers for a device name that no device carries.</summary>
     public const uint NotFound = 11;
+    /// <summary>dr_device status flags (dr_device_get_status_flags) the facade reads: the device is unlicensed,
+    /// the device is in lockdown. Stand-in values: no device of this stand-in ever sets them.</summary>
+    public const uint DR_DEVICE_STATUS_FLAG_UNLICENSED = 0x1, DR_DEVICE_STATUS_FLAG_LOCKDOWN = 0x2;
 
     static readonly Dictionary<uint, IntPtr> s_messages = new Dictionary<uint, IntPtr>();
     static readonly Dictionary<IntPtr, IntPtr[]> s_children = new Dictionary<IntPtr, IntPtr[]>();
@@ -88,6 +91,7 @@ public abstract unsafe partial class NativeMethods
     public static uint db_browse_rediscover(db_browse* p0, uint p1) { return default; }
     public static uint db_browse_network_get_num_devices(db_browse_network* p0) { return 0; }
     public static void delete(void* p0, ulong p1) {  }
+    public static void delete(void* p0) {  }
     public static db_browse_device* db_browse_network_device_with_name(db_browse_network* p0, sbyte* p1) { return null; }
     public static uint db_browse_start(db_browse* p0) { return default; }
     public static void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1) {  }

@@ -14,6 +14,12 @@ namespace DanteFacade.Routing
 
         unsafe SByte* m_stringChars = null;
 
+        public unsafe ApplyStringRequest(string value)
+        {
+            m_string = value;
+            m_stringChars = m_marshalContext.marshal_as(value);
+        }
+
         public string String
         {
             get

@@ -63,7 +63,7 @@ namespace DanteFacade.Routing
     private static string s_verboseTraceFilter;
 
     /// <summary>All open instances, indexed by resource ID.</summary>
-    internal static DeviceRegistry
+    internal static Registry<Device>
       Instances;
 
 
@@ -185,7 +185,7 @@ namespace DanteFacade.Routing
     {
       // The registry and the flag-name table are built once, before any device exists.
       // HandleChanged can format flags from the first notice.
-      Instances = new DeviceRegistry();
+      Instances = new Registry<Device>();
       s_changeFlagNames = new Dictionary<int, string>();
       s_changeFlagNames.Add(DR_DEVICE_CHANGE_FLAG_TXCHANNELS, "TX Channels");
       s_changeFlagNames.Add(DR_DEVICE_CHANGE_FLAG_RXCHANNELS, "RX Channels");
@@ -1120,11 +1120,11 @@ namespace DanteFacade.Routing
           {
             // Outside the Error state, or when closed, the text for AUD_SUCCESS is returned
             // instead of a native error.
-            return AudioToString(Result.AUD_SUCCESS);
+            return AudioToString(Result.Success);
           }
           if (m_state != DeviceState.Error)
           {
-            return AudioToString(Result.AUD_SUCCESS);
+            return AudioToString(Result.Success);
           }
           unsafe
           {
@@ -1548,7 +1548,7 @@ namespace DanteFacade.Routing
       }
       // The response is delivered after both locks are released, except when the caller itself
       // holds m_dapiResourceIdLock, as Close does.
-      request.ProcessResponse(isTimeOut ? Result.REQUEST_TIMEOUT : Result.CANCELLED);
+      request.ProcessResponse(isTimeOut ? Result.TimedOut : Result.Cancelled);
     }
 
     #endregion

@@ -24,6 +24,23 @@ namespace DanteFacade.Routing
         object m_handleLock = new object();
 
         /// <summary>
+        /// Opens the routing devices collection of the DAPI environment, with at most
+        /// <paramref name="requestLimit"/> native requests outstanding at once.
+        /// </summary>
+        protected unsafe Devices(DapiEnvironment dapiEnvironment, uint requestLimit)
+        {
+            dr_devices* pDevices = null;
+            uint result = NativeMethods.dr_devices_new_dapi((dapi*)dapiEnvironment.Id.ToPointer(), &pDevices);
+            if (result != 0)
+            {
+                throw new InvalidOperationException("dr_devices_new_dapi failed: " + new string(NativeMethods.aud_error_message(result, null)));
+            }
+            NativeMethods.dr_devices_set_request_limit(pDevices, requestLimit);
+            m_handle = new IntPtr(pDevices);
+            Instances.Register(m_handle, this);
+        }
+
+        /// <summary>
         /// Releases the resources.
         /// </summary>
         protected virtual void Dispose(bool disposing)
@@ -48,7 +65,7 @@ namespace DanteFacade.Routing
                         // wrapper whose native structure is gone.
                         instances.Deregister(m_handle);
 
-                        UInt32 result3 = DapiRouting_CPP.dr_devices_delete(pDevices2);
+                        UInt32 result3 = NativeMethods.dr_devices_delete(pDevices2);
                         if (result3 != 0)
                         {
                             // A failed delete is only traced; the handle is still cleared below,
@@ -104,7 +121,7 @@ namespace DanteFacade.Routing
                         return 0;
                     }
 
-                    return DapiRouting_CPP.dr_devices_num_requests_pending(pDevices);
+                    return NativeMethods.dr_devices_num_requests_pending(pDevices);
                 }
             }
         }

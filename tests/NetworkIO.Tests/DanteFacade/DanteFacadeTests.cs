@@ -30,6 +30,44 @@ namespace NetworkIO.Tests.DanteFacadeTests
             public override string Name => "test";
         }
 
+        class TestDevices : DanteFacade.Routing.Devices
+        {
+            public TestDevices(DapiEnvironment env) : base(env, 8) { }
+        }
+
+        class TestDevice : DanteFacade.Routing.Device
+        {
+            public TestDevice(DanteFacade.Routing.Devices devices) : base(new[] { 1 }, devices) { }
+            public void Open(DanteFacade.Routing.OpenRemoteRequest request) => OpenRemote(request);
+            protected override void RefreshTxChannels() { }
+            protected override void RefreshRxChannels() { }
+            protected override void RefreshTxLabels() { }
+            protected override void TxChannelMarkStale(uint index) { }
+            protected override void RxChannelMarkStale(uint index) { }
+            protected override void InvalidateAllChannels() { }
+            protected override void TraceEvent(System.Enum level, int id, string message) { }
+            protected override void QueryCapabilities() { }
+            protected override void UpdateStaleComponent(DanteFacade.Routing.DeviceComponentId deviceComponentId) { }
+        }
+
+        [Fact]
+        public void OpeningARoutingDeviceByNameThatNoDeviceCarriesFailsWithNotFound()
+        {
+            using (var env = new DapiEnvironment())
+            using (var devices = new TestDevices(env))
+            using (var device = new TestDevice(devices))
+            {
+                DanteFacade.Routing.OpenRemoteRequest answered = null;
+                var request = new DanteFacade.Routing.OpenRemoteRequest("no-such-device", false) { Callback = r => answered = r };
+                device.Open(request);
+                Assert.Same(request, answered);
+                Assert.Equal(Result.NotFound, request.Result);
+                Assert.False(device.IsOpen);
+                Assert.Equal(DanteFacade.Routing.DeviceState.Closed, device.State);
+                Assert.Equal(1u, device.OpenAttemptsCount);
+            }
+        }
+
         [Fact]
         public void ConMonClientStartsWithoutAServerAndFreesItsHandle()
         {
