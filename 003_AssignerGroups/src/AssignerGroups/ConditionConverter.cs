@@ -42,7 +42,7 @@ namespace AssignerGroups
         {
             // The LED state is used only after a Prepare has reported valid output; before any
             // Prepare, or while the output is invalid, Display is ignored.
-            if (prepareArgs != null && prepareArgs.OutputValid == OutputValidity.Valid)
+            if (prepareArgs != null && prepareArgs.OutputValid == OutputValidity.OutputValid)
             {
                 if (e is LedValueEventArgs led_args)
                     SetLedState(led_args.LedStatus == LedStatus.On);
@@ -55,7 +55,7 @@ namespace AssignerGroups
             prepareArgs = e;
 
             // one that we are interested in has failed, so reset
-            if (prepareArgs.OutputValid != OutputValidity.Valid)
+            if (prepareArgs.OutputValid != OutputValidity.OutputValid)
             {
                 // Invalid output is treated as LED off, which sends the switch-off through the
                 // owner.

@@ -105,7 +105,7 @@ namespace AssignerGroups
         /// </param>
         /// <param name="categoryMap">The function to assign to the control.
         /// </param>
-        public void SearchResource(NetworkControlId parentTimer, NetworkFunctionId categoryMap)
+        public void DeployDeployment(NetworkControlId parentTimer, NetworkFunctionId categoryMap)
         {
             var parentCategory = new BitmapFactory(parentTimer, categoryMap);
             // Producers and the service thread swap the dictionary under this lock; touching it

@@ -17,7 +17,7 @@ namespace PRIRORA.AssignerGroups
    public class ControlGroup
    {
       private static readonly SeverityTraceSource log = new SeverityTraceSource("ControlGroup");
-      public ControlGroup(ControlGroupId controlGroupId, AssignerControlLocation defaultLocation = AssignerControlLocation.Local)
+      public ControlGroup(ControlGroupId controlGroupId, AssignerControlLocation defaultLocation = AssignerControlLocation.Here)
       {
          id = controlGroupId;
          this.defaultLocation = defaultLocation;
@@ -28,7 +28,7 @@ namespace PRIRORA.AssignerGroups
          Singleton<GroupManager>.Instance.AddControlGroup(this);
       }
 
-      public ControlGroup(string name, AssignerRegularity regularity, int regular, int index, AssignerControlLocation defaultLocation = AssignerControlLocation.Local)
+      public ControlGroup(string name, AssignerRegularity regularity, int regular, int index, AssignerControlLocation defaultLocation = AssignerControlLocation.Here)
          : this(new ControlGroupId(name, regularity, regular, index), defaultLocation)
       {
       }
@@ -78,8 +78,8 @@ namespace PRIRORA.AssignerGroups
          return ReferenceEquals(controlId, dummyControlId);
       }
 
-      private static readonly NetworkFunctionId noFunctionId = new NetworkFunctionId("No Function", AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Local);
-      private static readonly NetworkControlId dummyControlId = new NetworkControlId("ControlGroup.DummyControlId", AssignerRegularity.Any, 0, 0, AssignerControlLocation.Local);
+      private static readonly NetworkFunctionId noFunctionId = new NetworkFunctionId("No Function", AssignerRegularity.NotSet, 0, 0, AssignerFunctionLocation.Here);
+      private static readonly NetworkControlId dummyControlId = new NetworkControlId("ControlGroup.DummyControlId", AssignerRegularity.NotSet, 0, 0, AssignerControlLocation.Here);
 
       public ControlGroup AddControl(string controlName, AssignerRegularity? regularity = null, int? regular = null, int? index = null, AssignerControlLocation? location = null)
       {

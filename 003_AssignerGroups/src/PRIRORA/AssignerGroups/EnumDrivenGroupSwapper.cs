@@ -253,7 +253,7 @@ namespace PRIRORA.AssignerGroups
 				// Only when the output is valid
                 var prepare = lastPrepare;
                 // Before any Prepare has been received, displayed values are ignored.
-                if (prepare != null && prepare.OutputValid == OutputValidity.Valid)
+                if (prepare != null && prepare.OutputValid == OutputValidity.OutputValid)
 				{
 					// Select a match if available
 					if (e is EnumValueEventArgs<TEnum> value)
@@ -276,7 +276,7 @@ namespace PRIRORA.AssignerGroups
 				lastPrepare = e;
 
 				// Revert to the default groups when the output is not valid
-				if (lastPrepare.OutputValid != OutputValidity.Valid)
+				if (lastPrepare.OutputValid != OutputValidity.OutputValid)
 					owner.SelectGroups(default(TEnum?));
 			}
 		}

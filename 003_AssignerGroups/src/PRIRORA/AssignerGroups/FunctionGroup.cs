@@ -14,8 +14,8 @@ namespace PRIRORA.AssignerGroups
     [PublicAPI]
     public class FunctionGroup
     {
-        private static readonly NetworkFunctionId noFunctionId = new NetworkFunctionId("No Function", AssignerRegularity.Unknown, 0, 0, AssignerFunctionLocation.WhileInUse);
-        public static readonly FunctionGroupId BlankFunctionGroupId = new FunctionGroupId("BlankFunctionGroup", AssignerRegularity.Unknown, 0, 0);
+        private static readonly NetworkFunctionId noFunctionId = new NetworkFunctionId("No Function", AssignerRegularity.NotSet, 0, 0, AssignerFunctionLocation.Here);
+        public static readonly FunctionGroupId BlankFunctionGroupId = new FunctionGroupId("BlankFunctionGroup", AssignerRegularity.NotSet, 0, 0);
 
         private readonly FunctionGroupId id;
         private readonly List<NetworkFunctionId> functionIds = new List<NetworkFunctionId>();
@@ -127,7 +127,7 @@ namespace PRIRORA.AssignerGroups
         }
 
 
-        public FunctionGroup AddFunction(string functionName, AssignerRegularity? regularity = null, int? regular = null, int? index = null, AssignerFunctionLocation location = AssignerFunctionLocation.WhileInUse)
+        public FunctionGroup AddFunction(string functionName, AssignerRegularity? regularity = null, int? regular = null, int? index = null, AssignerFunctionLocation location = AssignerFunctionLocation.Here)
         {
             return AddFunction(new NetworkFunctionId(functionName, regularity ?? Id.Regularity, regular ?? Id.Regular, index ?? Id.Index, location));
         }
@@ -154,7 +154,7 @@ namespace PRIRORA.AssignerGroups
 
         public FunctionGroup AddFunction(FunctionId functionId)
         {
-            AddFunction(new NetworkFunctionId(functionId, AssignerFunctionLocation.WhileInUse));
+            AddFunction(new NetworkFunctionId(functionId, AssignerFunctionLocation.Here));
             return this;
         }
 

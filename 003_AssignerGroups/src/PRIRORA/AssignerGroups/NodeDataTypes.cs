@@ -184,7 +184,7 @@ namespace PRIRORA.AssignerGroups
 		{
 			NetworkFunctionId = networkFunctionId;
 
-			var assignerFunction = Assigner.TheAssigner.FindFunctionLocally(networkFunctionId.Name, networkFunctionId.Regularity, networkFunctionId.Regular, networkFunctionId.Index);
+			var assignerFunction = ((IAssignerInternals)Assigner.TheAssigner).FindFunctionLocally(networkFunctionId.Name, networkFunctionId.Regularity, networkFunctionId.Regular, networkFunctionId.Index);
 
 			// A function not found locally still yields a node, with placeholder text in place of
 			// the details.
