@@ -21,7 +21,7 @@ public class AssignerTests
         }
     }
 
-    private static readonly Assigner TheAssigner = Assigner.TheAssigner ?? new ProgramAssigner();
+    internal static readonly Assigner TheAssigner = Assigner.TheAssigner ?? new ProgramAssigner();
 
     private static string Type(string input)
     {
