@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using PRIRORA.CmdInterp;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkUtils;
+using PRIRORA.NetworkUtils.Platform;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
@@ -77,12 +78,12 @@ namespace PRIRORA.AssignerService
         /// Callbacks to one subscriber are queued here so that a slow or faulted client channel
         /// does not block the WCF call that raised them.
         /// </summary>
-        private readonly PcQueue currentFilter = new PcQueue("Assigner Service Reply Queue", sessionID);
+        private readonly PcActionQueue currentFilter = new PcActionQueue("Assigner Service Reply Queue", sessionID);
         /// <summary>
         /// Connection-change events are raised from this queue. They leave the service lock and the
         /// calling thread, and keep their order.
         /// </summary>
-        private readonly PcQueue rootWrapper = new PcQueue("Assigner Service Connection Change Queue", sessionID);
+        private readonly PcActionQueue rootWrapper = new PcActionQueue("Assigner Service Connection Change Queue", sessionID);
         /// <summary>
         /// Delay before the first keep-alive round once the service is built.
         /// </summary>
@@ -1209,7 +1210,7 @@ namespace PRIRORA.AssignerService
 
         private void ProcessProcess(ComponentType componentType)
         {
-            AdapterConfig adapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.deviceNetwork);
+            AdapterConfig adapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.Lan);
             if (adapterConfig != null)
             {
                 // The MAC address stays the placeholder until the adapter reports settings. If no
