@@ -22,7 +22,7 @@ namespace PRIRORA.AssignerGroups
         private static readonly object intLock = new object();
         private static readonly object ledLock = new object();
 
-        public static FunctionId GetDisplayFunctionId(string displayString, LedColourType displayColour = LedColourType.NotSet, string altDisplayString = null)
+        public static FunctionId GetDisplayFunctionId(string displayString, LedColourType displayColour = LedColourType.Off, string altDisplayString = null)
         {
             DisplayFunction displayFunction;
             // The key joins the two strings with no separator. For example, "AB" + null and "A" +
@@ -64,7 +64,7 @@ namespace PRIRORA.AssignerGroups
         }
 
 
-        public static FunctionId GetIntFunctionId(int integerValue, LedColourType displayColour = LedColourType.NotSet)
+        public static FunctionId GetIntFunctionId(int integerValue, LedColourType displayColour = LedColourType.Off)
         {
             ReadonlyIntAssignerFunction intFunction;
             var lookup = new Tuple<int, LedColourType>(integerValue, displayColour);

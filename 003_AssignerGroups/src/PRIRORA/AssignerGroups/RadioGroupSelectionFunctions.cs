@@ -51,7 +51,7 @@ namespace PRIRORA.AssignerGroups
             /// <param name="selectOnSwitchOff">if there is no function that is currently selected, then this
             /// function will be selected when the radio functions are switched off.</param>
             public FunctionDetails(string name, string[] legends, string newContainedGroupName,
-                FunctionGroupSpecifier groupSpecifier = null, LedColourType baseColour = LedColourType.NotSet,
+                FunctionGroupSpecifier groupSpecifier = null, LedColourType baseColour = LedColourType.None,
                 bool selectOnSwitchOff = false) :
                     this(name, legends, new[] { newContainedGroupName }, new[] { groupSpecifier }, baseColour, selectOnSwitchOff) { }
 
@@ -71,7 +71,7 @@ namespace PRIRORA.AssignerGroups
             /// <param name="selectOnSwitchOff">if there is no function that is currently selected, then this
             /// function will be selected when the radio functions are switched off.</param>
             public FunctionDetails(string name, string[] legends, string[] newContainedGroupNames,
-                FunctionGroupSpecifier[] groupSpecifiers = null, LedColourType baseColour = LedColourType.NotSet,
+                FunctionGroupSpecifier[] groupSpecifiers = null, LedColourType baseColour = LedColourType.None,
                 bool selectOnSwitchOff = false)
             {
                 Name = name;
@@ -148,7 +148,7 @@ namespace PRIRORA.AssignerGroups
         /// <param name="baseColour">The base colour of the switches (if not overridden in their function detail specification).</param>
         public RadioGroupSelectionFunctions(AssignerRegularity selFunctionRegularity, int selFunctionRegular, int selFunctionIndex,
             string[] parentGroupNames, string[] swapPoints, FunctionGroupSpecifier[] parentGroupSpecifiers,
-                FunctionDetails[] functionDetails, LedColourType baseColour = LedColourType.NotSet)
+                FunctionDetails[] functionDetails, LedColourType baseColour = LedColourType.None)
         {
             int parentNameCount = swapPoints.Length;
             // Computed up front because every selector's last argument depends on whether any
@@ -167,7 +167,7 @@ namespace PRIRORA.AssignerGroups
                 // not.
                 var group_selector = new GroupSelectionFunction(functionDetail.Name, selFunctionRegularity,
                                                    selFunctionRegular, selFunctionIndex, functionDetail.Legends, intercancelSet,
-                                                   functionDetail.BaseColour == LedColourType.NotSet
+                                                   functionDetail.BaseColour == LedColourType.None
                                                         ? baseColour : functionDetail.BaseColour, did_not_select_on_switch_off,
                                                    have_select_on_switch_off && !functionDetail.SelectOnSwitchOff);
 
@@ -228,7 +228,7 @@ namespace PRIRORA.AssignerGroups
         /// <param name="baseColour">The base colour of the switches (if not overridden in their function detail specification).</param>
         public RadioGroupSelectionFunctions(AssignerRegularity selFunctionRegularity, int selFunctionRegular, int selFunctionIndex,
             string[] parentGroupNames, string swapPoint, FunctionGroupSpecifier[] parentGroupSpecifiers,
-                FunctionDetails[] functionDetails, LedColourType baseColour = LedColourType.NotSet) :
+                FunctionDetails[] functionDetails, LedColourType baseColour = LedColourType.None) :
             this(selFunctionRegularity, selFunctionRegular, selFunctionIndex, parentGroupNames,
                 // add swapPoint as necessary to make there be one for each parent group name
                 parentGroupNames.Length == 1 ? new[] { swapPoint } : Enumerable.Repeat(swapPoint, parentGroupNames.Length).ToArray(),
@@ -259,7 +259,7 @@ namespace PRIRORA.AssignerGroups
         /// <param name="baseColour">The base colour of the switches (if not overridden in their function detail specification).</param>
         public RadioGroupSelectionFunctions(AssignerRegularity selFunctionRegularity, int selFunctionRegular, int selFunctionIndex,
             string parentGroupName, string swapPoint, FunctionGroupSpecifier[] parentGroupSpecifiers,
-                FunctionDetails[] functionDetails, LedColourType baseColour = LedColourType.NotSet) :
+                FunctionDetails[] functionDetails, LedColourType baseColour = LedColourType.None) :
                     this(selFunctionRegularity, selFunctionRegular, selFunctionIndex,
                         new[] { parentGroupName }, new[] { swapPoint }, parentGroupSpecifiers, functionDetails, baseColour)
         {
