@@ -101,32 +101,13 @@ namespace PRIRORA.AssignerGroups
         }
 
         /// <summary>
-        /// Assigns a function group to a control group; a null function group applies "No Function"
-        /// to all the controls of the control group.
+        /// Assigns a function group to a control group: the function group's functions go to the
+        /// controls and its contained groups to the contained control groups.
         /// </summary>
         public void Assign(ControlGroup controlGroup, FunctionGroup functionGroup)
         {
             lock (GroupContentLock)
-            {
-                if (functionGroup == null)
-                    controlGroup.SaveBuilder();
-                else
-                    controlGroup.HideDomain(functionGroup);
-            }
-        }
-
-        public void Assign(ControlGroupId controlGroupId, FunctionGroupId functionGroupId)
-        {
-            var controlGroup = FindControlGroup(controlGroupId);
-            if (controlGroup == null)
-            {
-                trace.TraceEvent(TraceEventType.Error, 0, "Assign failed to find ControlGroup {0}", controlGroupId);
-                return;
-            }
-            var functionGroup = FindFunctionGroup(functionGroupId);
-            if (functionGroup == null)
-                trace.TraceEvent(TraceEventType.Error, 0, "Assign failed to find FunctionGroup {0}", functionGroupId);
-            Assign(controlGroup, functionGroup);
+                controlGroup.HideDomain(functionGroup);
         }
     }
 }
