@@ -154,13 +154,13 @@ namespace PRIRORA.WpfCustomControls {
                 return new Point(0, 0);
             switch(pointId) {
                 case PointId.Attack:
-                    // For a Cut plot the attack marker sits at the top and the release marker at
+                    // For a StartClosed plot the attack marker sits at the top and the release marker at
                     // the bottom; any other plot type swaps them.
                     return new Point(GetStandardIndexScreenXOrdinate(GraphCalc.AttackPoint),
-                                     GraphCalc.PlotType==DynTimePlotType.Cut ? 0 : ActualHeight);
+                                     GraphCalc.PlotType==DynTimePlotType.StartClosed ? 0 : ActualHeight);
                 case PointId.Release:
                     return new Point(GetStandardIndexScreenXOrdinate(GraphCalc.ReleasePoint),
-                                     GraphCalc.PlotType == DynTimePlotType.Cut ? ActualHeight : 0);
+                                     GraphCalc.PlotType == DynTimePlotType.StartClosed ? ActualHeight : 0);
                 default: throw new ArgumentOutOfRangeException("pointId");
             }
         }

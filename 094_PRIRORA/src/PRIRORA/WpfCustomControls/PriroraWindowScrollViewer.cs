@@ -1,5 +1,5 @@
 using System.Windows.Controls;
-using PRIRORA.TempestUtils;
+using PRIRORA.UtilsLib;
 
 namespace PRIRORA.WpfCustomControls
 {

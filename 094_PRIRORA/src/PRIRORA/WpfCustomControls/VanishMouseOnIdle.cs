@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using PRIRORA.TempestUtils;
+using PRIRORA.UtilsLib;
 using PRIRORA.Severity;
 
 namespace PRIRORA.WpfCustomControls

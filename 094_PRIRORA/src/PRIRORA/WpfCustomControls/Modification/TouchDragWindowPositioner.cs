@@ -22,7 +22,7 @@ namespace PRIRORA.WpfCustomControls.Modification
         /// the input element.
         /// </summary>
         private static bool ShouldConvertToScreenCoordinates =>
-            PRIRORA.TempestUtils.ProcessUtil.IsOnAConsole || PRIRORA.TempestUtils.ProcessUtil.PretendOnAConsole;
+            PRIRORA.UtilsLib.ProcessUtil.IsOnAConsole || PRIRORA.UtilsLib.ProcessUtil.PretendOnAConsole;
 
         public bool DragUnderway => currentTouchDeviceId != nonexisting;
 
