@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Threading;
 using DanteFacade;
 using DanteFacade.Domains;
-using PRIRORA.DanteDotNet.DanteRuntime;
+using static PRIRORA.DanteDotNet.DanteRuntime;
 using PRIRORA.Severity;
 
 namespace PRIRORA.DanteDotNet.Domains
@@ -16,7 +16,7 @@ namespace PRIRORA.DanteDotNet.Domains
         /// Upper bound for the synchronous GetCurrentDomainInfo wait: 10000 ms, i.e. ten seconds.
         /// </summary>
         private const int RequestTimeoutMilliseconds = 10000;
-        private readonly DanteRuntime.DanteRuntime danteRuntime;
+        private readonly DanteRuntime danteRuntime;
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("DomainHandler", SourceLevels.Information);
         /// <summary>
         /// Public Request methods may run on any thread; they only enqueue, and the actions run
@@ -26,7 +26,7 @@ namespace PRIRORA.DanteDotNet.Domains
         private EventHandler stateChanged;
         private EventHandler domainDataChanged;
 
-        public DomainHandler(DapiEnvironment dapiEnvironment, DanteRuntime.DanteRuntime danteRuntime) : base(dapiEnvironment, traceSource)
+        public DomainHandler(DapiEnvironment dapiEnvironment, DanteRuntime danteRuntime) : base(dapiEnvironment, traceSource)
         {
             this.danteRuntime = danteRuntime;
 
@@ -36,7 +36,7 @@ namespace PRIRORA.DanteDotNet.Domains
             this.DanteRuntime.UnregisterCommand(HasQueuedWork);
         }
 
-        private DanteRuntime.DanteRuntime DanteRuntime
+        private DanteRuntime DanteRuntime
         {
             get { return danteRuntime; }
         }
