@@ -30,7 +30,7 @@ namespace PRIRORA.DanteDotNet.Domains
         /// </summary>
         public static string GetCheckedName(this DanteDomainInfo danteDomainInfo)
         {
-            return danteDomainInfo.IsAdHocDomain ? PreferredAdHocName : danteDomainInfo.Name;
+            return danteDomainInfo.IsAdHocDomain ? PreferredAdHocName : danteDomainInfo.DomainName;
         }
     }
 }
