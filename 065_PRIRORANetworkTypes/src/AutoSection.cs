@@ -1,7 +1,7 @@
 namespace PRIRORA.NetworkTypes
 {
     /// <summary>
-    /// NotSet = 0 is the default. The values run without gaps from 0 to 57, and new sections are
+    /// NotSet = 0 is the default. The values run without gaps from 0 to 58, and new sections are
     /// appended after the last one to keep stored numbers stable.
     /// </summary>
     public enum AutoSection
@@ -64,5 +64,6 @@ namespace PRIRORA.NetworkTypes
         Osc = 55,
         PathEvents = 56,
         FxParamsShowfileSceneOnly = 57,
+        NotAutomatable = 58,
     }
 }

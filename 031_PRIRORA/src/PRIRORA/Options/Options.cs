@@ -62,6 +62,9 @@ namespace PRIRORA.Options
         public static bool SupportsTopSpeakers => IsBroadcastFamily;
         public static bool SupportsSideSpeakers => IsBroadcastFamily;
 
+        // Dynamic automation records and replays moves on a mixing desk, so only the desk families have it.
+        public static bool SupportsDynamicAutomation => IsLiveFamily || IsBroadcastFamily;
+
         private static ProductFamily FamilyFromExecutable()
         {
             string name;

@@ -20,7 +20,7 @@ public class ActionLinkableKnobGenericAssignerFunction : KnobGenericAssignerFunc
     /// <param name="scale">The <see cref="ScaleType">scale</see> of the knob.</param>
     /// <param name="travelMultiplier">Travel multiplier.</param>
     /// <param name="displayUnits">The display units for this function used in an <seealso cref="IMultipleDisplayedAssignerFunction" />.</param>
-    public ActionLinkableKnobGenericAssignerFunction(FunctionId functionId, DisplayAs displayAs, string[] legends, RealGenericFunction genFunc, bool inverted = false, ScaleType scale = ScaleType.None, double travelMultiplier = 1, DisplayUnits displayUnits = DisplayUnits.Unknown)
+    public ActionLinkableKnobGenericAssignerFunction(FunctionId functionId, DisplayAs displayAs, string[] legends, RealGenericFunction genFunc, bool inverted = false, ScaleType scale = ScaleType.Linear, double travelMultiplier = 1, DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown)
         : base(functionId, displayAs, legends, genFunc, inverted, scale, double.NaN, double.NaN, travelMultiplier, displayUnits, KnobGenericAssignerFunction.LinkBehaviour.Auto, false, false)
     {
     }

@@ -45,7 +45,7 @@ namespace PRIRORA.GenericFunctionLib
         s_trace.TraceEvent(TraceEventType.Error, "Unable to create config file directory with {0}", exception);
       }
 
-      string executableName = ProcessUtil.ExecutableName;
+      string executableName = PRIRORA.UtilsLib.ProcessUtil.ExecutableName;
       // These executables share their config file with the name they are mapped to here.
       if (string.Equals(executableName, "LiveAudioServer", StringComparison.Ordinal))
       {

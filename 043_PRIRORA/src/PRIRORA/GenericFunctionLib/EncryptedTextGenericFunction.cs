@@ -3,7 +3,7 @@ namespace PRIRORA.GenericFunctionLib;
 using NetworkTypes;
 using Severity;
 using TalbeVik.Cryptography;
-using TalbeVik.Cryptography.Cryptography;
+using static PRIRORA.TalbeVik.Cryptography.Cryptography;
 
 /// <summary>Class implementing a function for sharing transferable encrypted text within a system.</summary>
 public abstract class EncryptedTextGenericFunction : GenericFunction

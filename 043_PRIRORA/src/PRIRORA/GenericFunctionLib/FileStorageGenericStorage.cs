@@ -111,7 +111,7 @@ namespace PRIRORA.GenericFunctionLib
         /// Class to couple all the FileStorageStorageObjects that are storing to
         /// the same file together for saving and loading.
         /// </summary>
-        protected class FileStorage: IDisposable
+        protected internal class FileStorage: IDisposable
         {
             private readonly SeverityTraceSource m_trace;
 
@@ -377,7 +377,7 @@ namespace PRIRORA.GenericFunctionLib
                                     // The Loading flag marks the value as coming from the file
                                     // rather than from a user change while it is applied.
                                     matchingGenericStorage.Loading = true;
-                                    matchingGenericStorage.GenericFunction.DetachVector(valueToUse, detachedFromNetwork: false, valueOrigin: FunctionNewValueOrigin.Unknown);
+                                    matchingGenericStorage.GenericFunction.SetValue(valueToUse, dontIgnoreOnRecallThread: false, valueOrigin: FunctionNewValueOrigin.Unknown);
                                     matchingGenericStorage.Loading = false;
                                 }
                             }

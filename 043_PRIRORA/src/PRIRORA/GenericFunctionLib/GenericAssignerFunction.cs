@@ -37,8 +37,8 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
     /// <param name="legends">The predefined legends for this function.</param>
     /// <param name="genFunc">The corresponding generic function.</param>
     /// <param name="displayUnits">The display units for this function used in an <seealso cref="IMultipleDisplayedAssignerFunction" />.</param>
-    protected GenericAssignerFunction(FunctionId functionId, DisplayAs displayAs, string[] legends, GenericFunction genFunc, DisplayUnits displayUnits = DisplayUnits.Unknown)
-        : base(functionId, displayAs, null, InputValidity.Regular, OutputValidity.Regular, displayUnits)
+    protected GenericAssignerFunction(FunctionId functionId, DisplayAs displayAs, string[] legends, GenericFunction genFunc, DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown)
+        : base(functionId, displayAs, null, InputValidity.InputValid, OutputValidity.OutputValid, displayUnits)
     {
         this.genericFunction = genFunc;
         this.AddLegends(legends);
@@ -53,7 +53,7 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
     /// <param name="legends">The predefined legends for this function.</param>
     /// <param name="genFunc">The corresponding generic function.</param>
     /// <param name="displayUnits">The display units for this function used in an <seealso cref="IMultipleDisplayedAssignerFunction" />.</param>
-    protected GenericAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs, string[] legends, GenericFunction genFunc, DisplayUnits displayUnits = DisplayUnits.Unknown)
+    protected GenericAssignerFunction(string name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs, string[] legends, GenericFunction genFunc, DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown)
         : this(new FunctionId(name, regularity, regular, index), displayAs, legends, genFunc, displayUnits)
     {
     }
@@ -106,9 +106,9 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
         if ((touchArgs = rawVal as TouchValueEventArgs) != null)
         {
             // no linking
-            if (touchArgs.TouchValue == TouchEventType.Active && this.ShouldReplayOnTouch())
+            if (touchArgs.TouchValue == TouchEventType.TouchOn && this.ShouldReplayOnTouch())
             {
-                base.Input(new AutomationReplayValueEventArgs()
+                this.Input(new AutomationReplayValueEventArgs()
                 {
                     SurfaceId = touchArgs.SurfaceId
                 });
@@ -128,13 +128,13 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
             {
                 foreach (var activator in localLinkGroups)
                 {
-                    activator.SetTouchState(this, touchArgs.TouchValue == TouchEventType.Inactive, sourceSurface);
+                    activator.SetTouchState(this, touchArgs.TouchValue == TouchEventType.TouchOff, sourceSurface);
                 }
             }
 
-            if (touchArgs.TouchValue == TouchEventType.Inactive && this.ShouldWriteOnTouch())
+            if (touchArgs.TouchValue == TouchEventType.TouchOff && this.ShouldWriteOnTouch())
             {
-                base.Input(new AutomationWriteValueEventArgs()
+                this.Input(new AutomationWriteValueEventArgs()
                 {
                     SurfaceId = touchArgs.SurfaceId
                 });
@@ -174,7 +174,7 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
                         foreach (var linkedInput in linkedInputs)
                         {
                             // Only handle active links
-                            if (linkedInput.InputValid != InputValidity.Regular)
+                            if (linkedInput.InputValid != InputValidity.InputValid)
                             {
                                 continue;
                             }
@@ -278,7 +278,7 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
     private bool ShouldReplayOnTouch()
     {
         var respond = false;
-        var editor = this.GenericFunction.ExtractEditor();
+        var editor = this.GenericFunction.GetAutomatedEntity();
         if (editor != null)
         {
             if (editor.SnapModeCurrentlyActive())
@@ -304,7 +304,7 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
     private bool ShouldWriteOnTouch()
     {
         var suitable = false;
-        var editor = this.GenericFunction.ExtractEditor();
+        var editor = this.GenericFunction.GetAutomatedEntity();
         if (editor != null)
         {
             if (editor.WriteOnTouchCurrentlyActive())
@@ -317,7 +317,7 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
 
     public void FakeAssignerInput(ValueEventArgs inputVal)
     {
-        base.Input(inputVal);
+        this.Input(inputVal);
     }
     #endregion
 }

@@ -141,7 +141,7 @@ namespace PRIRORA.GenericFunctionLib
                     ShowfileStorageGenericStorage storage;
                     if (m_legacyShowfileStorageGenericStorageDictionary.TryGetValue(funcStore.NameKey, out storage))
                     {
-                        storage.ApplyLoadedShowfileValue(funcStore.FuncVal, forceClear: false);
+                        storage.ApplyLoadedShowfileValue(funcStore.FuncVal, clearing: false);
                     }
                     else
                     {
@@ -255,7 +255,7 @@ namespace PRIRORA.GenericFunctionLib
                     return true;
                 }
 
-                storageToLoadInto.ApplyLoadedShowfileValue(funcStore.FuncVal, forceClear: false);
+                storageToLoadInto.ApplyLoadedShowfileValue(funcStore.FuncVal, clearing: false);
                 return true;
             }
 
@@ -328,7 +328,7 @@ namespace PRIRORA.GenericFunctionLib
             // clear all full bandwidth and clear only storage
             foreach (var ss in m_clearOnlyShowfileStorageGenericStorageList)
             {
-                ss.ApplyLoadedShowfileValue(ss.GenericFunction.InitValue, forceClear: true);
+                ss.ApplyLoadedShowfileValue(ss.GenericFunction.InitValue, clearing: true);
             }
             m_unsavedChanges = true;
         }

@@ -96,7 +96,7 @@ namespace PRIRORA.GenericFunctionLib
 
             bool isLegacy = type == GenericStorageProjectItemType.LegacyBeforeLoad || type == GenericStorageProjectItemType.LegacyLoadOnly;
 
-            m_agilityClient.AddProjectItem(proc, MementoSerializationScheme.DataContractLz4Json, isLegacy);
+            m_agilityClient.AddProjectItem(proc, MementoSerializationScheme.DataContractLz4, isLegacy);
             // The memento type is declared as known so the Lz4 data-contract serializer can
             // round-trip GenericStorageMemento.
             m_agilityClient.AddDataContractLz4Serialization(proc, new List<Type> { typeof(GenericStorageMemento) });

@@ -27,7 +27,7 @@ namespace PRIRORA.GenericFunctionLib {
         /// A value reaches the base only if the set allows it. Functions with no set always pass
         /// their value through.
         /// </summary>
-        internal override void ViewPlugin(ValueEventArgs value) {
+        internal override void ApplyDisplayValue(ValueEventArgs value) {
             bool ok;
 
             if (_intercancelSet == null) {
@@ -46,7 +46,7 @@ namespace PRIRORA.GenericFunctionLib {
 			}
 
             if (ok) {
-                base.ViewPlugin(value);
+                base.ApplyDisplayValue(value);
             }
         }
     }

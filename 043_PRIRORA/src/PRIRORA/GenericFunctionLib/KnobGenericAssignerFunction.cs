@@ -159,15 +159,15 @@ public class KnobGenericAssignerFunction : GenericAssignerFunction {
 		ignoreAction = false;
 		RealValueEventArgs realRawInputVal;
 		if ((realRawInputVal = linkedRawInputVal as RealValueEventArgs) == null) {
-			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "linkedRawInputVal is not a RealValueEventArgs");
-			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "StackTrace:\n{0}", Environment.StackTrace);
+			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, 0, "linkedRawInputVal is not a RealValueEventArgs");
+			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, 0, "StackTrace:\n{0}", Environment.StackTrace);
 			throw new ArgumentOutOfRangeException(nameof(linkedRawInputVal), linkedRawInputVal, "linkedRawInputVal is not a RealValueEventArgs");
 		}
 
 		double retValue;
 		RealGenericFunction riFunc;
 		if ((riFunc = this.GenericFunction as RealGenericFunction) == null) {
-			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "genericFunc isn't a RealGenericFunction - Not limiting range");
+			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, 0, "genericFunc isn't a RealGenericFunction - Not limiting range");
 			throw new InvalidOperationException("genericFunc isn't a RealGenericFunction");
 		}
 
@@ -193,7 +193,7 @@ public class KnobGenericAssignerFunction : GenericAssignerFunction {
 		ValueEventArgs retVal;
 		// On a type mismatch the display value is passed through as it is instead of throwing.
 		if (currentDispValue == null || newVal == null) {
-			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "ConvertToOutput called, but value isn't RealValueEventArgs {0} {1}", currentDisplayVal.GetType(), currentVal.GetType());
+			KnobGenericAssignerFunction.s_traceSource.TraceEvent(TraceEventType.Error, 0, "ConvertToOutput called, but value isn't RealValueEventArgs {0} {1}", currentDisplayVal.GetType(), currentVal.GetType());
 			retVal = currentDisplayVal;
 		} else {
 			retVal = new DisplayRealValueEventArgs(currentDispValue.RealValue, newVal.RealValue);
@@ -202,7 +202,7 @@ public class KnobGenericAssignerFunction : GenericAssignerFunction {
 		return retVal;
 	}
 
-	public KnobGenericAssignerFunction(FunctionId functionId, DisplayAs displayAs, String[] legends, RealGenericFunction genFunc, Boolean inverted = DefaultInverted, ScaleType scale = DefaultScaleType, Double accelerateBelow = Double.NaN, Double accelerateAbove = Double.NaN, Double travelMultiplier = DefaultTravelMultiplier, DisplayUnits displayUnits = DisplayUnits.Normalised, LinkBehaviour linkingBehaviour = DefaultLinkingBehaviour, Boolean infiniteRotation = DefaultInfiniteRotation, Boolean topDownVerticalTravel = DefaultTopDownVerticalTravel) : base(functionId, displayAs, legends, genFunc, displayUnits) {
+	public KnobGenericAssignerFunction(FunctionId functionId, DisplayAs displayAs, String[] legends, RealGenericFunction genFunc, Boolean inverted = DefaultInverted, ScaleType scale = DefaultScaleType, Double accelerateBelow = Double.NaN, Double accelerateAbove = Double.NaN, Double travelMultiplier = DefaultTravelMultiplier, DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown, LinkBehaviour linkingBehaviour = DefaultLinkingBehaviour, Boolean infiniteRotation = DefaultInfiniteRotation, Boolean topDownVerticalTravel = DefaultTopDownVerticalTravel) : base(functionId, displayAs, legends, genFunc, displayUnits) {
 		// Only all-default inversion, acceleration, rotation and travel qualify for shared
 		// settings; anything else gets a private copy.
 		if (!inverted && Double.IsNaN(accelerateBelow) && Double.IsNaN(accelerateAbove) && !infiniteRotation && !topDownVerticalTravel) {
@@ -212,7 +212,7 @@ public class KnobGenericAssignerFunction : GenericAssignerFunction {
 		}
 	}
 
-	public KnobGenericAssignerFunction(String name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs, String[] legends, RealGenericFunction genFunc, Boolean inverted = DefaultInverted, ScaleType scale = DefaultScaleType, Double accelerateBelow = Double.NaN, Double accelerateAbove = Double.NaN, Double travelMultiplier = DefaultTravelMultiplier, DisplayUnits displayUnits = DisplayUnits.Normalised, LinkBehaviour linkingBehaviour = DefaultLinkingBehaviour, Boolean infiniteRotation = DefaultInfiniteRotation, Boolean topDownVerticalTravel = DefaultTopDownVerticalTravel) : this(new FunctionId(name, regularity, regular, index), displayAs, legends, genFunc, inverted, scale, accelerateBelow, accelerateAbove, travelMultiplier, displayUnits, linkingBehaviour, infiniteRotation, topDownVerticalTravel) {
+	public KnobGenericAssignerFunction(String name, AssignerRegularity regularity, int regular, int index, DisplayAs displayAs, String[] legends, RealGenericFunction genFunc, Boolean inverted = DefaultInverted, ScaleType scale = DefaultScaleType, Double accelerateBelow = Double.NaN, Double accelerateAbove = Double.NaN, Double travelMultiplier = DefaultTravelMultiplier, DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown, LinkBehaviour linkingBehaviour = DefaultLinkingBehaviour, Boolean infiniteRotation = DefaultInfiniteRotation, Boolean topDownVerticalTravel = DefaultTopDownVerticalTravel) : this(new FunctionId(name, regularity, regular, index), displayAs, legends, genFunc, inverted, scale, accelerateBelow, accelerateAbove, travelMultiplier, displayUnits, linkingBehaviour, infiniteRotation, topDownVerticalTravel) {
 	}
 
 	protected override void CollatePrepareData() {
@@ -254,9 +254,9 @@ public class KnobGenericAssignerFunction : GenericAssignerFunction {
 			// On a type mismatch the error is logged and the master's new display value is
 			// returned unchanged.
 			if (oldInputDisplayValue == null || newInputDisplayValue == null) {
-				s_traceSource.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "GetLinkedInputValue called, but value isn't RealValueEventArgs {0} {1}.", inputFunctionPreviousDisplayValue.GetType(), inputFunctionNewDisplayValue.GetType());
+				s_traceSource.TraceEvent(TraceEventType.Error, 0, "GetLinkedInputValue called, but value isn't RealValueEventArgs {0} {1}.", inputFunctionPreviousDisplayValue.GetType(), inputFunctionNewDisplayValue.GetType());
 			} else if (myOldValue == null) {
-				s_traceSource.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "GetLinkedInputValue called but function's value isn't RealValueEventArgs {0}.", this.GenericFunction.CurrentDisplayValue.GetType());
+				s_traceSource.TraceEvent(TraceEventType.Error, 0, "GetLinkedInputValue called but function's value isn't RealValueEventArgs {0}.", this.GenericFunction.CurrentDisplayValue.GetType());
 			} else {
 				Double oldInput = oldInputDisplayValue.RealValue;
 				Double newInput = newInputDisplayValue.RealValue;

@@ -39,7 +39,7 @@ namespace PRIRORA.GenericFunctionLib
 			double accelerateBelow = double.NaN,
 			double accelerateAbove = double.NaN,
 			double travelMultiplier = 1.0,
-			DisplayUnits displayUnits = DisplayUnits.Unknown,
+			DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown,
 			LinkBehaviour linkingBehaviour = LinkBehaviour.Auto,
 			bool infiniteRotation = false)
 			: this(new FunctionId(name, regularity, regular, index), displayAs, legends, genFunc, funcMinMapPoint, funcMaxMapPoint, funcMidMapPoint,
@@ -55,7 +55,7 @@ namespace PRIRORA.GenericFunctionLib
 			double accelerateBelow = double.NaN,
 			double accelerateAbove = double.NaN,
 			double travelMultiplier = 1.0,
-			DisplayUnits displayUnits = DisplayUnits.Unknown,
+			DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown,
 			LinkBehaviour linkingBehaviour = LinkBehaviour.Auto,
 			bool infiniteRotation = false)
 			: base(functionId, displayAs, legends, genFunc, inverted, scale, accelerateBelow, accelerateAbove, travelMultiplier, displayUnits, linkingBehaviour,

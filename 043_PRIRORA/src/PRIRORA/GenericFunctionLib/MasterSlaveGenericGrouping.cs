@@ -199,7 +199,7 @@ namespace PRIRORA.GenericFunctionLib
             ValueEventArgs slaveGroupingVal = SlaveUngroupedValueRequiredByGroupChange(GroupingAction.Add, newMaster.CurrentValue, GenericFunction.CurrentUngroupedValue);
             if (slaveGroupingVal != null)
             {
-              GenericFunction.InsertContext(slaveGroupingVal);
+              GenericFunction.SetUngroupedValue(slaveGroupingVal);
             }
           }
           else
@@ -210,12 +210,12 @@ namespace PRIRORA.GenericFunctionLib
 
             if (linkUngroupedToMaster && !suspendAsSlave)
             {
-              GenericFunction.InsertContext(newMaster.CurrentUngroupedValue);
+              GenericFunction.SetUngroupedValue(newMaster.CurrentUngroupedValue);
             }
             else
             {
               // Without a link to the master, the slave is reset to its own init value.
-              GenericFunction.DetachVector(GenericFunction.InitValue, true, FunctionNewValueOrigin.Unknown);
+              GenericFunction.SetValue(GenericFunction.InitValue, true, FunctionNewValueOrigin.Unknown);
             }
           }
 
@@ -260,7 +260,7 @@ namespace PRIRORA.GenericFunctionLib
             ValueEventArgs slaveUngroupedVal = SlaveUngroupedValueRequiredByGroupChange(GroupingAction.Remove, function.CurrentValue, this.GenericFunction.CurrentUngroupedValue);
             if (slaveUngroupedVal != null)
             {
-              this.GenericFunction.InsertContext(slaveUngroupedVal);
+              this.GenericFunction.SetUngroupedValue(slaveUngroupedVal);
             }
 
             ((MasterSlaveGenericGrouping)function.GenericGrouping).UnregisterSlave(this.GenericFunction);
@@ -412,7 +412,7 @@ namespace PRIRORA.GenericFunctionLib
 
       // Our own display is updated before any slave is reprocessed, so slaves read our new
       // CurrentDisplayValue.
-      GenericFunction.ViewPlugin(displayVal);
+      GenericFunction.ApplyDisplayValue(displayVal);
 
       GenericFunction[] fns = null;
       lock (s_groupingLock)
@@ -425,7 +425,7 @@ namespace PRIRORA.GenericFunctionLib
             if (slaveGrouping.linkUngroupedToMaster && !slaveGrouping.suspendAsSlave)
             {
               // A linked slave takes our ungrouped value as its own.
-              function.InsertContext(ungroupedVal);
+              function.SetUngroupedValue(ungroupedVal);
             }
 
             // A slave whose control is not touched keeps its baseline and follows the master,
@@ -447,7 +447,7 @@ namespace PRIRORA.GenericFunctionLib
               ValueEventArgs resetUngroupedVal = slaveGrouping.FindUngroupedVal(currentAppliedValueToPassAMasterReset, false);
               if (resetUngroupedVal != null)
               {
-                function.InsertContext(resetUngroupedVal);
+                function.SetUngroupedValue(resetUngroupedVal);
               }
             }
           }

@@ -221,7 +221,7 @@ namespace PRIRORA.GenericFunctionLib
                 foreach (var genericStorage in m_genericStorageList)
                 {
                     // set function to its init value
-                    genericStorage.GenericFunction.DetachVector(
+                    genericStorage.GenericFunction.SetValue(
                         genericStorage.GenericFunction.InitValue,
                         false,
                         FunctionNewValueOrigin.Unknown);

@@ -81,7 +81,7 @@ namespace PRIRORA.GenericFunctionLib
                 {
                     Loading = true;
                     // detach takes care of all the necessary events and behaviour, including calling LatchValue
-                    this.GenericFunction.DetachVector(loadedValue, false, FunctionNewValueOrigin.Unknown);
+                    this.GenericFunction.SetValue(loadedValue, false, FunctionNewValueOrigin.Unknown);
                 }
             }
             catch (Exception ex)

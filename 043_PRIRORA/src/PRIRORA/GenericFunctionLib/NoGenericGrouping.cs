@@ -21,7 +21,7 @@ namespace PRIRORA.GenericFunctionLib
     /// <param name="ungroupedVal">The value that we have NOW and want to display</param>
     public override void ProcessGrouping(ValueEventArgs ungroupedVal)
     {
-      GenericFunction.ViewPlugin(ungroupedVal);
+      GenericFunction.ApplyDisplayValue(ungroupedVal);
     }
 
     /// <param name="displayVal">The value that we have NOW and want to display</param>

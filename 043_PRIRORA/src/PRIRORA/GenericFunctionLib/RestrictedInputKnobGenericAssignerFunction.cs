@@ -27,7 +27,7 @@ namespace PRIRORA.GenericFunctionLib
 			double accelerateBelow = double.NaN,
 			double accelerateAbove = double.NaN,
 			double travelMultiplier = 1.0,
-			DisplayUnits displayUnits = DisplayUnits.Unknown)
+			DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown)
 			: base(functionId, displayAs, legends, genFunc, inverted, scale, accelerateBelow, accelerateAbove, travelMultiplier, displayUnits)
 		{
 			this.restrictedInputFunction = genFunc;
@@ -38,7 +38,7 @@ namespace PRIRORA.GenericFunctionLib
 			double accelerateBelow = double.NaN,
 			double accelerateAbove = double.NaN,
 			double travelMultiplier = 1.0,
-			DisplayUnits displayUnits = DisplayUnits.Unknown) : this(new FunctionId(name, regularity, regular, index), displayAs, legends, genFunc,
+			DisplayUnits displayUnits = DisplayUnits.DisplayUnitsUnknown) : this(new FunctionId(name, regularity, regular, index), displayAs, legends, genFunc,
 				inverted, scale, accelerateBelow, accelerateAbove, travelMultiplier, displayUnits)
 		{ }
 

@@ -255,7 +255,7 @@ namespace PRIRORA.GenericFunctionLib
             m_legacyLoadOnly = legacyLoadOnly;
             // The project item for this storage type must already be registered, otherwise
             // construction fails.
-            m_showfileStorageItem = GenericStorageProjectItemDictionary.TheItemDictionary.DeployDeployment(storageType);
+            m_showfileStorageItem = GenericStorageProjectItemDictionary.TheItemDictionary.FindItemByType(storageType);
             if (m_showfileStorageItem == null) throw new InvalidOperationException(string.Format(
                 "NULL GenericStorageProjectItem for type \"{0}\"! This type needs to be registered during init.", storageType));
 
@@ -316,7 +316,7 @@ namespace PRIRORA.GenericFunctionLib
                 // ShowfileClearing and Loading are only true while DetachVector runs, so handlers
                 // reached from it can tell a load or clear apart.
                 ShowfileClearing = clearing;
-                this.GenericFunction.DetachVector(loadedValue, false, FunctionNewValueOrigin.Unknown);
+                this.GenericFunction.SetValue(loadedValue, false, FunctionNewValueOrigin.Unknown);
                 ShowfileClearing = false;
                 Loading = false;
             }

@@ -32,7 +32,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// Regular and Index commands.
 		/// </summary>
 		private static string s_debugName = "FaderGain";
-		private static AssignerRegularity s_debugRegularity = AssignerRegularity.CostasLite;
+		private static AssignerRegularity s_debugRegularity = AssignerRegularity.PerChan;
 
 		/// <summary>
 		/// -1 means every regular or index matches in DebugMe.
@@ -479,7 +479,7 @@ namespace PRIRORA.GenericFunctionLib
 					// Loading stays true for the duration of DetachVector so StoreEvent can tell
 					// that the resulting events come from our own playout and not from the user.
 					Loading = true;
-					GenericFunction.DetachVector(ungroupedVal, true, valueOrigin);
+					GenericFunction.SetValue(ungroupedVal, true, valueOrigin);
 					Loading = false;
 				}
 				else
@@ -532,7 +532,7 @@ namespace PRIRORA.GenericFunctionLib
 					Loading = true;
 					// Put the function back for its last recorded value (a call to PlayoutValue
 					//   sets the value even though it is suspended).
-					GenericFunction.DetachVector(childReason, false, FunctionNewValueOrigin.Unknown);
+					GenericFunction.SetValue(childReason, false, FunctionNewValueOrigin.Unknown);
 					// Stop using the stored value to hold while the storage is suspended
 					lock (nextCaption)
 					{
@@ -975,6 +975,16 @@ namespace PRIRORA.GenericFunctionLib
 				crossfadeCollection.Add(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, m_autoSection, this, TransitionStyle.SwitchAt);
 			else
 				crossfadeCollection.Add(filterArgs.Regularity, filterArgs.Regular, m_autoSection, this, TransitionStyle.SwitchAt);
+		}
+
+		/// <summary>
+		/// Moves the function part way through a crossfade to its recalled value. A storage that
+		/// cannot fade switches to the value once the fade completes.
+		/// </summary>
+		public virtual void FirePercentage(double percentage)
+		{
+			if (percentage >= 1)
+				((ISnapshottable)this).Fire();
 		}
 
 		void ISnapshottable.FireToCrossfade(ISnapshotCrossfadeCollection windowID, SnapshotFilterArgs containerHeader)

@@ -45,7 +45,7 @@ namespace PRIRORA.GenericFunctionLib {
             // A failure is only logged, so the storage is still created. Reads and writes of the
             // file may then fail later.
             try {
-                Directory.CreateDirectory(SystemFilePaths.ProductPerUserHiddenDataDir);
+                Directory.CreateDirectory(SystemFilePaths.ProductUserDataDir);
             } catch(Exception ex) {
                 TraceSource.TraceEvent(TraceEventType.Error, "Unable to create product user data directory with {0}",
                                        ex);
@@ -55,7 +55,7 @@ namespace PRIRORA.GenericFunctionLib {
             // "AppUserStorage.cfg" in the per-user hidden data directory.
             FileStorage = new FileStorageGenericStorageFileStorage(
                 new SeverityTraceSource("UserStorageGenericStorage.FileStorage", SourceLevels.Information),
-                Path.Combine(SystemFilePaths.ProductPerUserHiddenDataDir, ProcessUtil.ExecutableName + "UserStorage" + ".cfg"));
+                Path.Combine(SystemFilePaths.ProductUserDataDir, PRIRORA.UtilsLib.ProcessUtil.ExecutableName + "UserStorage" + ".cfg"));
 		}
 
         private static void RegisterCommands() {
