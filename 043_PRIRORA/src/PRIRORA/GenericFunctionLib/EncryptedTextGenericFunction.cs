@@ -10,7 +10,7 @@ public abstract class EncryptedTextGenericFunction : GenericFunction
 {
     #region Constructors
 
-    protected EncryptedTextGenericFunction(TextValueEventArgs initValue, string password = null, ProtectionScope protectionScope = ProtectionScope.CurrentUser)
+    protected EncryptedTextGenericFunction(TextValueEventArgs initValue, string password = null, ProtectionScope protectionScope = ProtectionScope.PerProductPerUserPerMachine)
         : base(new TextValueEventArgs(CryptographyProvider.Encrypt(initValue.TxtValue, password, protectionScope)), false)
     {
         this.password = password;

@@ -41,7 +41,7 @@ namespace PRIRORA.GenericFunctionLib
 			private readonly LedColourType m_MainColour;
 			private readonly LedColourType m_AltColour;
 
-			public LedValue(LedStatus ledStatus, LedColourType mainColour = LedColourType.NotSet, LedColourType altColour = LedColourType.NotSet)
+			public LedValue(LedStatus ledStatus, LedColourType mainColour = LedColourType.Transparent, LedColourType altColour = LedColourType.Transparent)
 			{
 				this.m_LedStatus = ledStatus;
 				this.m_MainColour = mainColour;
