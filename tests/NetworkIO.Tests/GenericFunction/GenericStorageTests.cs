@@ -19,12 +19,12 @@ namespace NetworkIO.Tests.GenericFunction
     {
         private sealed class Level : RealGenericFunction
         {
-            public Level(string name)
+            public Level(string name, Func<Level, GenericStorage> storage)
                 : base(new RealValueEventArgs(0.5), 0, 1)
             {
                 SetFunctions(new KnobGenericAssignerFunction(name, AssignerRegularity.PerConsole, 0, 0, DisplayAs.DisplayAsReal,
                         new[] { name }, this),
-                    new ConsoleStorageGenericStorage(this),
+                    storage(this),
                     new NoGenericGrouping(this));
             }
 
@@ -68,6 +68,29 @@ namespace NetworkIO.Tests.GenericFunction
             }
         }
 
+        /// <summary>
+        /// Loads the level's file as the programs do at start, then sets a value, types SAVE,
+        /// changes the value and types LOAD; returns the value LOAD brought back and the output.
+        /// </summary>
+        private static double SaveChangeLoad(string levelName, string file, Func<Level, GenericStorage> storage, Action loadAtStart, out string output)
+        {
+            Assert.NotNull(AssignerTests.TheAssigner);
+            File.Delete(file);
+            var level = new Level(levelName + "TestLevel", storage);
+            loadAtStart();
+            level.SetValue(new RealValueEventArgs(0.25));
+
+            Type(levelName + " SAVE\n");
+            // Under the 5 s delay of the save a value change schedules, so only SAVE can write it in time.
+            for (int i = 0; i < 60 && !Saved(file, levelName + "TestLevel"); i++)
+            {
+                Thread.Sleep(50);
+            }
+            level.SetValue(new RealValueEventArgs(0.75));
+            output = Type(levelName + " LOAD\nGSstats\n");
+            return level.CurrentRealValue.RealValue;
+        }
+
         [Fact]
         public void CsgsSaveAndLoadBringBackAValue()
         {
@@ -75,25 +98,24 @@ namespace NetworkIO.Tests.GenericFunction
             {
                 SystemFilePaths.SetProductFileStructure("NetworkIOUpdater");
             }
-            Assert.NotNull(AssignerTests.TheAssigner);
             string file = Path.Combine(SystemFilePaths.ConfigFileDir, ProcessUtil.ExecutableName + "ConsoleStorage.cfg");
-            File.Delete(file);
 
-            var level = new Level("CsgsTestLevel");
-            ConsoleStorageGenericStorage.LoadValuesFromFile();
-            level.SetValue(new RealValueEventArgs(0.25));
+            double loaded = SaveChangeLoad("CSGS", file, f => new ConsoleStorageGenericStorage(f), ConsoleStorageGenericStorage.LoadValuesFromFile, out string output);
 
-            Type("CSGS SAVE\n");
-            // Under the 5 s delay of the save a value change schedules, so only SAVE can write it in time.
-            for (int i = 0; i < 60 && !Saved(file, "CsgsTestLevel"); i++)
-            {
-                Thread.Sleep(50);
-            }
-            level.SetValue(new RealValueEventArgs(0.75));
-            string output = Type("CSGS LOAD\nGSstats\n");
-
-            Assert.Equal(0.25, level.CurrentRealValue.RealValue);
+            Assert.Equal(0.25, loaded);
             Assert.Contains("Generic function stats", output);
+        }
+
+        [Fact]
+        public void UsgsSaveAndLoadUseThePerUserFile()
+        {
+            if (!SystemFilePaths.ProductFileStructureKnown)
+            {
+                SystemFilePaths.SetProductFileStructure("NetworkIOUpdater");
+            }
+            string file = Path.Combine(SystemFilePaths.ProductUserDataDir, ProcessUtil.ExecutableName + "UserStorage.cfg");
+
+            Assert.Equal(0.25, SaveChangeLoad("USGS", file, f => new UserStorageGenericStorage(f), UserStorageGenericStorage.LoadValuesFromFile, out _));
         }
     }
 }
