@@ -4,7 +4,7 @@ using System;
 using NetworkTypes;
 using Severity;
 using TalbeVik.Cryptography;
-using static PRIRORA.TalbeVik.Cryptography.Cryptography;
+using TalbeVik.Cryptography.Cryptography;
 
 /// <summary>
 /// Class for handling the interaction between your <see cref="PRIRORA.AssignerLib.Assigner">Assigner</see>/<see cref="PRIRORA.AssignerLib.Assigner">Panel</see> and <see cref="T:GenericFunction" /> objects.
