@@ -3,14 +3,14 @@ namespace PRIRORA.GenericFunctionLib;
 using NetworkTypes;
 using Severity;
 using TalbeVik.Cryptography;
-using TalbeVik.Cryptography.Cryptography;
+using static PRIRORA.TalbeVik.Cryptography.Cryptography;
 
 /// <summary>Class implementing a function for sharing transferable encrypted text within a system.</summary>
 public abstract class EncryptedTextGenericFunction : GenericFunction
 {
     #region Constructors
 
-    protected EncryptedTextGenericFunction(TextValueEventArgs initValue, string password = null, ProtectionScope protectionScope = ProtectionScope.CurrentUser)
+    protected EncryptedTextGenericFunction(TextValueEventArgs initValue, string password = null, ProtectionScope protectionScope = ProtectionScope.PerProductPerUserPerMachine)
         : base(new TextValueEventArgs(CryptographyProvider.Encrypt(initValue.TxtValue, password, protectionScope)), false)
     {
         this.password = password;
