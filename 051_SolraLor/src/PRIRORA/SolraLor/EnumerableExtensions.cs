@@ -23,8 +23,8 @@ namespace PRIRORA.SolraLor {
         /// Returns the io style of the first addressable, or the default if there are none.
         /// </summary>
         /// <param name="addressables">The addressables.</param>
-        /// <returns>The resulting <see cref="RoutingAssignerArgs.IoStyle"/>.</returns>
-        public static RoutingAssignerArgs.IoStyle ExtractCommonIoStyle(this IEnumerable<NetEntity<Address>> addressables) {
+        /// <returns>The resulting <see cref="NetworkTypes.RoutingAssignerArgs.IoStyle"/>.</returns>
+        public static NetworkTypes.RoutingAssignerArgs.IoStyle ExtractCommonIoStyle(this IEnumerable<NetEntity<Address>> addressables) {
             // With no addressables this returns the enum default.
             return addressables.Select(addressable => addressable.NetID.IOStyle).FirstOrDefault();
         }

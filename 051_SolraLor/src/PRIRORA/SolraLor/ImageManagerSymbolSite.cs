@@ -43,13 +43,13 @@ namespace PRIRORA.SolraLor
 
                 // An optional style other than "s" or "d" in any case falls back to NotSpecified
                 // without a warning.
-                var ioStyle = RoutingAssignerArgs.IoStyle.None;
+                var ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None;
                 if (arguments.GetValueForArgument(IOStyle, out var ioName))
                 {
                     if (ioName.ToLower() == "s")
-                        ioStyle = RoutingAssignerArgs.IoStyle.Source;
+                        ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.Source;
                     else if (ioName.ToLower() == "d")
-                        ioStyle = RoutingAssignerArgs.IoStyle.Destination;
+                        ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.Destination;
                 }
                 // The constructor does the parsing, so bad address text throws and is reported by
                 // the catch below.

@@ -14,14 +14,14 @@ namespace PRIRORA.SolraLor {
         /// <summary>
         /// The m_io style.
         /// </summary>
-        private readonly RoutingAssignerArgs.IoStyle m_ioStyle;
+        private readonly NetworkTypes.RoutingAssignerArgs.IoStyle m_ioStyle;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="IoFamilyProfile"/> class.
         /// </summary>
         /// <param name="slot">The slot.</param>
         /// <param name="ioStyle">The io style.</param>
-        public IoFamilyProfile(Slot slot, RoutingAssignerArgs.IoStyle ioStyle) {
+        public IoFamilyProfile(Slot slot, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle) {
             // The slot and style are fixed at construction; a profile is immutable.
             this.m_slot = slot;
             this.m_ioStyle = ioStyle;
@@ -41,7 +41,7 @@ namespace PRIRORA.SolraLor {
         /// Gets the io style.
         /// </summary>
         /// <value>The io style.</value>
-        public RoutingAssignerArgs.IoStyle IoStyle {
+        public NetworkTypes.RoutingAssignerArgs.IoStyle IoStyle {
             get {
                 return m_ioStyle;
             }

@@ -12,7 +12,6 @@ using PRIRORA.SolraLor.Logicals;
 using PRIRORA.SolraLor.Permissions;
 using PRIRORA.SolraLor.Snapshotting;
 using PRIRORA.SolraLor.Tagging;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SolraLor

@@ -8,7 +8,6 @@ using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Hosts;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SolraLor
@@ -165,7 +164,7 @@ namespace PRIRORA.SolraLor
 		/// The local-host name is swapped for the real local name, keeping any further parts of the
 		/// given name.
 		/// </summary>
-		public Address Resolve( DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.None )
+		public Address Resolve( DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None )
 		{			
 			using ( LOCK.Read() )
 			{
@@ -290,7 +289,7 @@ namespace PRIRORA.SolraLor
 		/// Returns null when the address is not a container; the filters apply only when their
 		/// argument is not None.
 		/// </summary>
-		internal Domain[] GetDomains( Address signalId, Func<IContainsDomains, IEnumerable<Domain>> getter, RoutingAssignerArgs.IoStyle ioStyle, Signals watchedSignals )
+		internal Domain[] GetDomains( Address signalId, Func<IContainsDomains, IEnumerable<Domain>> getter, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle, Signals watchedSignals )
 		{
 			using ( LOCK.Read() )
 			{
@@ -301,7 +300,7 @@ namespace PRIRORA.SolraLor
 
 				var domains = getter( container );
 
-				if ( ioStyle != RoutingAssignerArgs.IoStyle.None )
+				if ( ioStyle != NetworkTypes.RoutingAssignerArgs.IoStyle.None )
 					domains = domains.FilterByIOStyle( ioStyle );
 
 				if ( watchedSignals != Signals.None )

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PRIRORA.DocContainers;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Groups;
@@ -35,7 +33,7 @@ namespace PRIRORA.SolraLor
 			}
 		}
 		
-		public static Domain[] GetSubDomains( this NetTable netTable, Address address, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.None, Signals watchedSignals = Signals.None )
+		public static Domain[] GetSubDomains( this NetTable netTable, Address address, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None, Signals watchedSignals = Signals.None )
 		{
 			return netTable.GetDomains( address, d => d.SubDomains, ioStyle, watchedSignals );
 		}
@@ -45,7 +43,7 @@ namespace PRIRORA.SolraLor
 		/// Same as GetSubDomains except that every nested level is included rather than only direct
 		/// children.
 		/// </summary>
-		public static Domain[] GetNestedDomains( this NetTable netTable, Address address, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.None, Signals watchedSignals = Signals.None )
+		public static Domain[] GetNestedDomains( this NetTable netTable, Address address, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None, Signals watchedSignals = Signals.None )
 		{
 			return netTable.GetDomains( address, d => d.GetNestedDomains(), ioStyle, watchedSignals );
 		}

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using PRIRORA.Utils;
 
 namespace PRIRORA.SolraLor
 {

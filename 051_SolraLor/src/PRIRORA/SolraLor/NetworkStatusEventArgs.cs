@@ -1,5 +1,4 @@
 using System;
-using PRIRORA.Utils;
 
 namespace PRIRORA.SolraLor
 {

@@ -42,7 +42,7 @@ namespace PRIRORA.SolraLor
             }
             else
             {
-                address = netManager.Domains.Resolve(new DomainName(domainText), default(RoutingAssignerArgs.IoStyle));
+                address = netManager.Domains.Resolve(new DomainName(domainText), default(NetworkTypes.RoutingAssignerArgs.IoStyle));
                 // A fully masked address means the name did not resolve.
                 if (address.IsFullyMasked)
                 {

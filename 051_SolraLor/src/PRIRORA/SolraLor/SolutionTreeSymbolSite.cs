@@ -45,7 +45,7 @@ namespace PRIRORA.SolraLor
             {
                 // Resolve is asked with no source or dest style, so the lookup is not tied to a
                 // direction.
-                address = netManager.Domains.Resolve(new DomainName(addressOrName), RoutingAssignerArgs.IoStyle.None);
+                address = netManager.Domains.Resolve(new DomainName(addressOrName), NetworkTypes.RoutingAssignerArgs.IoStyle.None);
                 // A fully masked address from Resolve means the name did not resolve.
                 if(address.IsFullyMasked)
                 {

@@ -18,7 +18,7 @@ namespace PRIRORA.SolraLor {
     /// <param name="manager">The manager that resolves the names.</param>
     /// <param name="ioStyle">IO style.</param>
     /// <returns>The resolved domains.</returns>
-    public static IEnumerable<Domain> ConnectConfig(this string domainsStr, DomainsManager manager, RoutingAssignerArgs.IoStyle ioStyle = default(RoutingAssignerArgs.IoStyle)) {
+    public static IEnumerable<Domain> ConnectConfig(this string domainsStr, DomainsManager manager, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = default(NetworkTypes.RoutingAssignerArgs.IoStyle)) {
       // Blank or unknown names are dropped, not errors: an address with no domain yields null and
       // WhereNotNull removes it. An empty input gives one empty name.
       return (from domainName in

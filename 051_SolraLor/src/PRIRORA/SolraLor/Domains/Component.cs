@@ -37,7 +37,7 @@ namespace PRIRORA.SolraLor.Domains
             uint summingCount)
             : base(
                 index,
-                io.Address.CreateNested(index, RoutingAssignerArgs.IoStyle.SlashIoSlashIndex),
+                io.Address.CreateNested(index, NetworkTypes.RoutingAssignerArgs.IoStyle.SlashIoSlashIndex),
                 name)
         {
             // Signals are stored by reference, and the copy constructor shares them in the same
@@ -84,7 +84,7 @@ namespace PRIRORA.SolraLor.Domains
         {
             // The index is kept while the host part is replaced, so the component keeps its slot
             // under the new parent.
-            Address = addressed.Address.CreateNested(Index, RoutingAssignerArgs.IoStyle.SlashIoSlashIndex);
+            Address = addressed.Address.CreateNested(Index, NetworkTypes.RoutingAssignerArgs.IoStyle.SlashIoSlashIndex);
         }
         /// <summary>
         /// Gets the parts to populate <see cref="Domain.VerboseString"/> with.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Collections;
-using PRIRORA.SolraLor.Mapping;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.SolraLor.Tagging;
 using PRIRORA.Severity;

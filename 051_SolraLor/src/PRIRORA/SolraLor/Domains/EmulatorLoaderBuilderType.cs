@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Domains;
 
 namespace PRIRORA.SolraLor.Domains
 {

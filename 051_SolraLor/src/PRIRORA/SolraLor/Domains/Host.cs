@@ -282,7 +282,7 @@ namespace PRIRORA.SolraLor.Domains
         }
 
         [SuppressMessage("ReSharper", "VariableHidesOuterVariable")]
-        public Address Resolve(DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle)
+        public Address Resolve(DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
         {
            var name = domainName.SubHost;
             if (name != string.Empty)

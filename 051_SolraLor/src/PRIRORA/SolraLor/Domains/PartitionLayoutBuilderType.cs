@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
-using PRIRORA.NetworkTypes.Domains;
 
 namespace PRIRORA.SolraLor.Domains
 {

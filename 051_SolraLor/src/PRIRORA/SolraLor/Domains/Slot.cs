@@ -231,7 +231,7 @@ namespace PRIRORA.SolraLor.Domains
         /// <returns>
         /// The Address or FullyMasked if not found.
         /// </returns>
-        public Address Resolve(DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle)
+        public Address Resolve(DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
         {
             var i = domainName.IOIndex;
             // An empty IO field in the name cannot match any Io, so the lookup falls through to
@@ -243,7 +243,7 @@ namespace PRIRORA.SolraLor.Domains
                     // Names are not required to be unique, so the first Io in insertion order that
                     // passes the style filter wins.
                     var io = children.Values.Where(io1 => (io1.Name == i));
-                    if (ioStyle != RoutingAssignerArgs.IoStyle.Both)
+                    if (ioStyle != NetworkTypes.RoutingAssignerArgs.IoStyle.Both)
                     {
                         io = io.Where(io1 => io1.IOStyle == ioStyle);
                     }

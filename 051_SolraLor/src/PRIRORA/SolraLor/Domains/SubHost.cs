@@ -207,7 +207,7 @@ namespace PRIRORA.SolraLor.Domains
         /// <returns>
         /// The Address or FullyMasked if not found.
         /// </returns>
-        public Address Resolve(DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle)
+        public Address Resolve(DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
         {
             var d = domainName.Slot;
             if (d != string.Empty)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.SolraLor.Permissions;
-using PRIRORA.SolraLor.Serialpacket;
 
 namespace PRIRORA.SolraLor.Parameters
 {

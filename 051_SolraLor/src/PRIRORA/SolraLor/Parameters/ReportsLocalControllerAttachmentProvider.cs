@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using PRIRORA.SolraLor.Serialpacket;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SolraLor.Parameters

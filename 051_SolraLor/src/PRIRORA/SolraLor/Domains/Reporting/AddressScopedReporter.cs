@@ -107,7 +107,7 @@ namespace PRIRORA.SolraLor.Domains.Reporting
                     yield return domain;
                     // IoStyle.Both and Signals.None pass no style or signal filter into
                     // GetNestedDomains.
-                    foreach (var subDomain in DomainsManager.GetNestedDomains(ScopingAddress, RoutingAssignerArgs.IoStyle.Both, Signals.None))
+                    foreach (var subDomain in DomainsManager.GetNestedDomains(ScopingAddress, NetworkTypes.RoutingAssignerArgs.IoStyle.Both, Signals.None))
                     {
                         yield return subDomain;
                     }
