@@ -20,13 +20,13 @@ namespace SolraLor
         #region Private Fields
         private readonly Options mappings;
         private readonly Options reverseMappings;
-        private readonly BitmapOptionsMethodTree domains;
+        private readonly IContainsDomains domains;
 		internal static readonly SeverityTraceSource traceSource = Domain.syncObjectIDAndpreviousLine;
 		#endregion
 
 		#region Constructors
 
-		public AddressMappingTable(BitmapOptionsMethodTree domains)
+		public AddressMappingTable(IContainsDomains domains)
         {
             this.domains = domains;
             mappings = new Options();
@@ -40,7 +40,7 @@ namespace SolraLor
             this.reverseMappings = new Options(other.reverseMappings);
         }
 
-        public AddressMappingTable(BitmapOptionsMethodTree domains, AddressMappingTable other)
+        public AddressMappingTable(IContainsDomains domains, AddressMappingTable other)
         {
             this.domains = domains;
             this.mappings = new Options(other.mappings);

@@ -15,11 +15,11 @@ namespace SolraLor
         private readonly AddressMappingTable mappings;
         private readonly ReaderWriterLockSlim syncLock;
 
-        public AffinityRegistry(BitmapOptionsMethodTree domains, ReaderWriterLockSlim syncLock)
+        public AffinityRegistry(IContainsDomains domains, ReaderWriterLockSlim syncLock)
             : this(new AddressMappingTable(domains), syncLock)
         { }
 
-        public AffinityRegistry(BitmapOptionsMethodTree domains, ReaderWriterLockSlim syncLock, AffinityRegistry other)
+        public AffinityRegistry(IContainsDomains domains, ReaderWriterLockSlim syncLock, AffinityRegistry other)
             : this(new AddressMappingTable(domains, other.mappings), syncLock)
         { }
 

@@ -11,7 +11,7 @@ namespace PRIRORA.SolraLor
 
         private readonly string m_name;
 
-        public abstract Connection BuildConnection(ConnectionID id, Redundancy.RedundancyRank redundancy = Redundancy.RedundancyRank.Primary);
+        public abstract Connection BuildConnection(ConnectionID id, NetworkTypes.IODevice.RedundancyRank redundancy = NetworkTypes.IODevice.RedundancyRank.Main);
 
         /// <summary>
         /// Constructing a protocol registers it at once; a second instance with the same name makes

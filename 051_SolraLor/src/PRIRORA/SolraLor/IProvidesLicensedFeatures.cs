@@ -1,7 +1,7 @@
 namespace PRIRORA.SolraLor
 {
     using System;
-    using NetworkTypes.LicenceManagerArgs.LicenceFeatures;
+    using static NetworkTypes.LicenceManagerArgs.LicenceFeatures;
 
     /// <summary>
     /// Provides licensed features.

@@ -45,7 +45,7 @@ namespace PRIRORA.SolraLor
 
         private IProvidesLicensedFeatures registeredProvider;
 
-        public bool IsFeatureLicensed(LicenceManagerArgs.LicenceFeatures.LicensedFeature feature)
+        public bool IsFeatureLicensed(NetworkTypes.LicenceManagerArgs.LicenceFeatures.LicensedFeature feature)
         {
             // With no provider registered every feature reads as unlicensed.
             return registeredProvider?.IsFeatureLicensed(feature) ?? false;

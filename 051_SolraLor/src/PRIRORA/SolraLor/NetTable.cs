@@ -9,6 +9,7 @@ using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Hosts;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using SolraLor;
 
 namespace PRIRORA.SolraLor
 {
@@ -351,8 +352,8 @@ namespace PRIRORA.SolraLor
 					return false;
 				}
 
-				m_domainRedirector.RemoveRedirects( address );
-				m_affinityRegistry.RemoveAffinities( address );
+				m_domainRedirector.StopRedirectionUnlocked( address );
+				m_affinityRegistry.DeregisterCore( address );
 
 				if ( !m_domainDatabase.Remove( address ) )
 					PriroraAssert.Assert( false, "Presence of record was checked but removal still failed" );

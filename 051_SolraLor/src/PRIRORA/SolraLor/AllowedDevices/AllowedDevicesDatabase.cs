@@ -3,9 +3,8 @@ namespace PRIRORA.SolraLor.AllowedDevices
     using System;
     using System.Diagnostics;
     using NetworkTypes;
-    using NetworkTypes.LicenceManagerArgs.LicenceFeatures;
+    using static NetworkTypes.LicenceManagerArgs.LicenceFeatures;
     using Severity;
-    using TalbeVik;
     using UtilsLib;
     using Xml;
 
@@ -67,7 +66,7 @@ namespace PRIRORA.SolraLor.AllowedDevices
             // The loader returns null when the file is absent or cannot be read or deserialised.
             // m_allowedDevices then stays null, and while the feature is active that allows no
             // device at all.
-            var xml = global::SolraLor.AllowedDevicesXmlFileLoader.Load(ConfigurationDirectoryPath);
+            var xml = AllowedDevicesXmlFileLoader.Load(ConfigurationDirectoryPath);
             if (xml != null)
             {
                 // TranslateXml can also return null, for a missing or unsupported version or no

@@ -37,7 +37,7 @@ namespace PRIRORA.SolraLor.Domains
             uint summingCount)
             : base(
                 index,
-                io.Address.CreateNested(index, NetworkTypes.RoutingAssignerArgs.IoStyle.SlashIoSlashIndex),
+                io.Address.CreateNested(index, NetworkTypes.RoutingAssignerArgs.IoStyle.None),
                 name)
         {
             // Signals are stored by reference, and the copy constructor shares them in the same
@@ -80,11 +80,11 @@ namespace PRIRORA.SolraLor.Domains
         /// have the identity of the given addressed object.
         /// </summary>
         /// <param name="addressed">The IAddressed object to change the host's identity to.</param>
-        internal override void RemoveAssistantAndAddCommand(IAddressed addressed)
+        internal override void AdjustParentAddress(IAddressed addressed)
         {
             // The index is kept while the host part is replaced, so the component keeps its slot
             // under the new parent.
-            Address = addressed.Address.CreateNested(Index, NetworkTypes.RoutingAssignerArgs.IoStyle.SlashIoSlashIndex);
+            Address = addressed.Address.CreateNested(Index, NetworkTypes.RoutingAssignerArgs.IoStyle.None);
         }
         /// <summary>
         /// Gets the parts to populate <see cref="Domain.VerboseString"/> with.

@@ -48,7 +48,7 @@ namespace PRIRORA.SolraLor.Domains
             m_defaultName = string.Empty;
         }
 
-        internal abstract void RemoveReference(IAddressed item);
+        internal abstract void AdjustParentAddress(IAddressed item);
 
         public abstract object DeepClone();
 

@@ -237,7 +237,7 @@ namespace PRIRORA.SolraLor.Domains
             {
                 // NotifyDeregistrationRequested always returns true, so every nested domain is
                 // notified and then deregistered in the order the query returns them.
-                return global::SolraLor.SolutionTokenDriveConverter.CheckComponent(Table, address, IoStyle.Read, Signals.None)
+                return Table.GetNestedDomains(address, IoStyle.None, Signals.None)
                     .Where(NotifyDeregistrationRequested).Where(DeregisterDomain).ToArray();
             }
         }
@@ -254,16 +254,16 @@ namespace PRIRORA.SolraLor.Domains
         {
             return Table.GetDomain(address);
         }
-        public Domain[] GetSubDomains(Address address, IoStyle ioStyle = IoStyle.Read, Signals signals = Signals.None)
+        public Domain[] GetSubDomains(Address address, IoStyle ioStyle = IoStyle.None, Signals signals = Signals.None)
         {
             // A null result becomes an empty array, so callers never receive null.
-            return global::SolraLor.SolutionTokenDriveConverter.AddCommand(Table, address, ioStyle, signals) ?? new Domain[0];
+            return Table.GetSubDomains(address, ioStyle, signals) ?? new Domain[0];
         }
-        public Domain[] GetNestedDomains(Address address, IoStyle ioStyle = IoStyle.Read, Signals signals = Signals.None)
+        public Domain[] GetNestedDomains(Address address, IoStyle ioStyle = IoStyle.None, Signals signals = Signals.None)
         {
-            return global::SolraLor.SolutionTokenDriveConverter.CheckComponent(Table, address, ioStyle, signals) ?? new Domain[0];
+            return Table.GetNestedDomains(address, ioStyle, signals) ?? new Domain[0];
         }
-        public Address Resolve(DomainName domainName, IoStyle ioStyle = IoStyle.Read)
+        public Address Resolve(DomainName domainName, IoStyle ioStyle = IoStyle.None)
         {
             PriroraAssert.Assert(domainName != null);
             return Table.Resolve(domainName, ioStyle);
@@ -308,7 +308,7 @@ namespace PRIRORA.SolraLor.Domains
                     // Domains without a grouping ID contribute a null name, which Distinct keeps
                     // as one entry, so the result can contain null.
                     return (from groupName in
-                                (from o in global::SolraLor.SolutionTokenDriveConverter.OrderResource(Table)
+                                (from o in Table.GetGroupables()
                                  select o.GroupingID != null ? o.GroupingID.GroupName : null).Distinct()
                             orderby groupName
                             select groupName).ToArray();
@@ -336,7 +336,7 @@ namespace PRIRORA.SolraLor.Domains
                 // Entries with no grouping ID are left out. ToDictionary on the indices throws
                 // ArgumentException if two domains in one group share an index.
                 return (from entry in
-                            (from o in global::SolraLor.SolutionTokenDriveConverter.OrderResource(Table)
+                            (from o in Table.GetGroupables()
                              select new { groupableDomain = o, data = new { Id = o.GroupingID, Domain = o as Domain } })
                         where entry.data.Id != null
                         group entry.groupableDomain by entry.data.Id.GroupName into grouped
@@ -358,7 +358,7 @@ namespace PRIRORA.SolraLor.Domains
         {
             PriroraAssert.Assert(groupName != null);
             // Throws ArgumentException if two domains in the group share an index.
-            return (from o in global::SolraLor.SolutionTokenDriveConverter.OrderResource(Table)
+            return (from o in Table.GetGroupables()
                     select new { groupingId = o.GroupingID, domain = o as Domain } into entry
                     where entry.groupingId != null && entry.groupingId.GroupName == groupName
                     select entry).ToDictionary(e => e.groupingId.Index, e => e.domain);
@@ -461,7 +461,7 @@ namespace PRIRORA.SolraLor.Domains
         {
             // Comparison uses the == operator of GroupingID; the first match in table order is
             // returned, or null.
-            return (from o in global::SolraLor.SolutionTokenDriveConverter.OrderResource(Table)
+            return (from o in Table.GetGroupables()
                     select new { groupingId = o.GroupingID, groupable = o } into entry
                     where entry.groupingId != null && entry.groupingId == groupingId
                     select entry).FirstOrDefault()?.groupable;

@@ -13,7 +13,7 @@ namespace PRIRORA.SolraLor.Domains
         /// no domain are dropped by WhereNotNull.
         /// </summary>
         public static IEnumerable< Domain > ResolveDomains(
-            this string input, DomainsManager manager, NetworkTypes.RoutingAssignerArgs.IoStyle io = NetworkTypes.RoutingAssignerArgs.IoStyle.Default)
+            this string input, DomainsManager manager, NetworkTypes.RoutingAssignerArgs.IoStyle io = NetworkTypes.RoutingAssignerArgs.IoStyle.None)
         {
             // An empty input still yields one empty name, which then goes through resolution like
             // any other.

@@ -16,7 +16,7 @@ namespace PRIRORA.SolraLor.Domains
 {
     [DataContract(Name = "Host")]
     [KnownType(typeof(DeviceID))]
-    [KnownType(typeof(IODevice.Classification))]
+    [KnownType(typeof(NetworkTypes.IODevice.Classification))]
     [KnownType(typeof(Alias))]
     [KnownType(typeof(PRIRORA.SolraLor.Groups.GroupingID))]
     public sealed class Host : Domain, IContainsDomains, IGroupable
@@ -28,7 +28,7 @@ namespace PRIRORA.SolraLor.Domains
         private DeviceID m_deviceID;
 
         [DataMember]
-        private IODevice.Classification m_classification = IODevice.Classification.None;
+        private NetworkTypes.IODevice.Classification m_classification = NetworkTypes.IODevice.Classification.None;
 
         private ReaderWriterLockSlim m_rwLockForAliases = new ReaderWriterLockSlim();
 
@@ -37,7 +37,7 @@ namespace PRIRORA.SolraLor.Domains
         [DataMember(Name = "GroupID")] 
         private GroupingID m_groupingID;
 
-        public Host(string name, DeviceID deviceId, IODevice.Classification classification)
+        public Host(string name, DeviceID deviceId, NetworkTypes.IODevice.Classification classification)
             : base(HostID.Default.Value, new Address(HostID.Default), name)
         {
             PriroraAssert.Assert(name != null, $"!{nameof(ReferenceEquals)}({nameof(name)}, null)");
@@ -140,7 +140,7 @@ namespace PRIRORA.SolraLor.Domains
             internal set => m_deviceID = value;
         }
 
-        public IODevice.Classification Classification
+        public NetworkTypes.IODevice.Classification Classification
         {
             get => m_classification;
 
@@ -215,7 +215,7 @@ namespace PRIRORA.SolraLor.Domains
             }
         }
 
-        public IODevice.Arrangement ArrangementOfSubDomains => IODevice.Arrangement.ComponentWise;
+        public NetworkTypes.IODevice.Arrangement ArrangementOfSubDomains => NetworkTypes.IODevice.Arrangement.ComponentWise;
 
         public Domain Get(Address address)
         {
@@ -253,7 +253,7 @@ namespace PRIRORA.SolraLor.Domains
                     // this host's net status and takes its address from this host.
                     m_subHosts[subDomainAddress.SubHost] = subhost;
                     subhost.NetStatus = NetStatus;
-                    subhost.RemoveAssistantAndAddCommand(this);
+                    subhost.AdjustParentAddress(this);
                 }
 
                 return true;
@@ -376,7 +376,7 @@ namespace PRIRORA.SolraLor.Domains
             UpdateSubHostAddresses();
         }
 
-        internal override void RemoveAssistantAndAddCommand(IAddressed other)
+        internal override void AdjustParentAddress(IAddressed other)
         {
             // The host address is rebuilt from Index alone; the other argument is not used here.
             Address = new Address(new HostID(Index));
@@ -390,7 +390,7 @@ namespace PRIRORA.SolraLor.Domains
             {
                 foreach (var subHost in m_subHosts.Values)
                 {
-                    subHost.RemoveAssistantAndAddCommand(this);
+                    subHost.AdjustParentAddress(this);
                 }
             }
         }

@@ -16,6 +16,6 @@ namespace PRIRORA.SolraLor.Domains
         /// <summary>
         /// Returns the arrangement of the sub-domains.
         /// </summary>
-        IODevice.Arrangement ArrangementOfSubDomains { get; }
+        NetworkTypes.IODevice.Arrangement ArrangementOfSubDomains { get; }
     }
 }

@@ -32,8 +32,8 @@ namespace PRIRORA.SolraLor.Domains {
 		/// Defaults are input style with no signal filter, so callers that omit them get the input
 		/// view.
 		/// </summary>
-		Domain[] GetSubDomains(Address address, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.Input, Signals signals = Signals.None);
-		Domain[] GetNestedDomains(Address address, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.Input, Signals signals = Signals.None);
+		Domain[] GetSubDomains(Address address, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None, Signals signals = Signals.None);
+		Domain[] GetNestedDomains(Address address, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None, Signals signals = Signals.None);
 		Address Resolve(DomainName domainName);
 		/// <summary>
 		/// The context address anchors resolution of a free-form string, unlike the DomainName

@@ -93,14 +93,14 @@ namespace PRIRORA.SolraLor.Domains {
 
 		#region Overrides of Domain
 
-		internal override void AssignAddress(IAddressed parentDomain) {
+		internal override void AdjustParentAddress(IAddressed parentDomain) {
 			// The I/O address is rebuilt from the parent first, because each component derives its
 			// own address from this one in the loop below.
 			Address = parentDomain.Address.CreateNested(Index, IOStyle);
 
 			lock (components) {
 				foreach (var component in components.Values) {
-					component.AssignAddress(this);
+					component.AdjustParentAddress(this);
 				}
 			}
 		}

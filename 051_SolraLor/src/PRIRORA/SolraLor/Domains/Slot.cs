@@ -17,9 +17,9 @@ namespace PRIRORA.SolraLor.Domains
     public sealed class Slot : Domain, IContainsDomains
     {
         // Default to interlaces to retain legacy behavior
-        private const IODevice.Arrangement defaultIOArrangement = IODevice.Arrangement.Interlaced;
+        private const NetworkTypes.IODevice.Arrangement defaultIOArrangement = NetworkTypes.IODevice.Arrangement.Interlaced;
 
-        private IODevice.Arrangement ioArrangement;
+        private NetworkTypes.IODevice.Arrangement ioArrangement;
         // Use IndexedDictionary as children need to be accessed by index and in order they were added
         private IndexedDictionary<int, Io> children = new IndexedDictionary<int, Io>();
 
@@ -33,7 +33,7 @@ namespace PRIRORA.SolraLor.Domains
         /// <param name="name">The name.</param>
         /// <param name="ioArrangement">The arrangement of ios under the subHost to which this drive belongs.</param>
         public Slot(SubHost subHost, ushort index, string name,
-            IODevice.Arrangement ioArrangement = defaultIOArrangement )
+            NetworkTypes.IODevice.Arrangement ioArrangement = defaultIOArrangement )
             : base(index, subHost.Address.CreateNested(index), name)
         {
             // Runs after the base constructor, which already dereferenced subHost.Address, so a
@@ -101,7 +101,7 @@ namespace PRIRORA.SolraLor.Domains
         /// Gets the arrangement of subDomains.
         /// </summary>
         [DataMember(IsRequired = false)]  // For back-compat deserialization
-        public IODevice.Arrangement ArrangementOfSubDomains
+        public NetworkTypes.IODevice.Arrangement ArrangementOfSubDomains
         { 
             get { return ioArrangement; }
             set { ioArrangement = value; }

@@ -109,10 +109,10 @@ namespace PRIRORA.SolraLor.Domains
         /// <summary>
         /// Gets the arrangement of subDomains.
         /// </summary>
-        public IODevice.Arrangement ArrangementOfSubDomains
+        public NetworkTypes.IODevice.Arrangement ArrangementOfSubDomains
         {
             // Always Sequential; unlike Slot, this arrangement is neither stored nor serialized.
-            get { return IODevice.Arrangement.Sequential; }
+            get { return NetworkTypes.IODevice.Arrangement.Sequential; }
         }
 
         internal override void AdjustParentAddress(IAddressed addressed)

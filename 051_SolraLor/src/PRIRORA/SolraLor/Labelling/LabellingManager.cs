@@ -5,6 +5,7 @@ using System.Linq;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Logicals;
 using PRIRORA.Severity;
+using JetBrains.Annotations;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SolraLor.Labelling

@@ -19,7 +19,7 @@ namespace PRIRORA.SolraLor.Logicals
             get
             {
                 // The host is found by name, resolved with the In IO style.
-                return DomainsManager.Resolve(new DomainName(LogicalsHostName), NetworkTypes.RoutingAssignerArgs.IoStyle.In);
+                return DomainsManager.Resolve(new DomainName(LogicalsHostName), NetworkTypes.RoutingAssignerArgs.IoStyle.None);
             }
         }
 

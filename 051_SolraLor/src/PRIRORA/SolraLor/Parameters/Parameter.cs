@@ -165,7 +165,7 @@ namespace PRIRORA.SolraLor.Parameters
         /// <summary>
         /// Propagates the value of the Parameter to the chosen mapped Controller.
         /// </summary>
-        internal abstract bool BroadcastValueToChosenController( IMapsToParameter mapped, ControlLevel controlLevel );
+        internal abstract bool RefreshAttachment( IMapsToParameter mapped, ControlLevel controlLevel );
 
         /// <summary>
         /// Propagates the value of the Parameter to the mapped Controllers without regard to the propagation policy.

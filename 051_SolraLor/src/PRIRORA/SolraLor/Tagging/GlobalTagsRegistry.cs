@@ -32,7 +32,7 @@ namespace PRIRORA.SolraLor.Tagging
             {
                 PriroraAssert.Assert(!m_isInitialised, "!m_isInitialised");
 
-                m_globalTagsLookup = new global::SolraLor.ViewTokenDriveConverter(globalTagUidsGenerator);
+                m_globalTagsLookup = new GlobalTagManagerExtensions(globalTagUidsGenerator);
                 m_isInitialised = true;
             }
         }
@@ -59,7 +59,7 @@ namespace PRIRORA.SolraLor.Tagging
         /// This is a snapshot array. BatchBuildEmulator and DeployCommand capture it before
         /// changing the lookup so they can work out which events to raise.
         /// </summary>
-        public GlobalTag[] AllTags => m_globalTagsLookup.SortMenuItemAndAddCommand;
+        public GlobalTag[] AllTags => m_globalTagsLookup.CurrentState;
 
         #endregion
 
@@ -69,7 +69,7 @@ namespace PRIRORA.SolraLor.Tagging
 
         #region GetTag overloads
 
-        public GlobalTag GetTag(string name) { return m_globalTagsLookup.ConnectPaneAndAddCommand(name); }
+        public GlobalTag GetTag(string name) { return m_globalTagsLookup.GetTagByName(name); }
 
         #endregion
 
@@ -84,7 +84,7 @@ namespace PRIRORA.SolraLor.Tagging
 
             return
                 tag != null &&
-                m_globalTagsLookup.ClearActivityAndAddCommand(tag, isTopLevel);
+                m_globalTagsLookup.ToggleGlobal(tag, isTopLevel);
         }
 
         #endregion
@@ -105,11 +105,11 @@ namespace PRIRORA.SolraLor.Tagging
 
             lock(m_lock)
             {
-                tag = m_globalTagsLookup.ClosePartitionAndAddCommand(name, string.Empty);
+                tag = m_globalTagsLookup.CreateTag(name, string.Empty);
 
                 if (tag != null)
                 {
-                    m_globalTagsLookup.ClearActivityAndAddCommand(tag, isTopLevel);
+                    m_globalTagsLookup.ToggleGlobal(tag, isTopLevel);
                 }
             }
 
@@ -139,7 +139,7 @@ namespace PRIRORA.SolraLor.Tagging
             lock(m_lock)
             {
                 tag = GetTag(name);
-                wasRemoved = tag != null && m_globalTagsLookup.EnableMemoryAndAddCommand(tag);
+                wasRemoved = tag != null && m_globalTagsLookup.RemoveTag(tag);
             }
 
             if (wasRemoved)
@@ -228,7 +228,7 @@ namespace PRIRORA.SolraLor.Tagging
             lock(m_lock)
             {
                 tag = GetTag(name);
-                wasReordered = tag != null && m_globalTagsLookup.DeployDockingPaneAndAddCommand(tag, newIndex);
+                wasReordered = tag != null && m_globalTagsLookup.MoveTag(tag, newIndex);
             }
 
             if (wasReordered)
@@ -249,7 +249,7 @@ namespace PRIRORA.SolraLor.Tagging
         /// </summary>
         public bool SortTags(bool orderTopLevelTags, bool orderNonTopLevelTags)
         {
-            if (m_globalTagsLookup.GenerateIconAndAddCommand(orderTopLevelTags, orderNonTopLevelTags))
+            if (m_globalTagsLookup.CheckOptions(orderTopLevelTags, orderNonTopLevelTags))
             {
                 RaiseTagsSortedEvent();
             }
@@ -310,7 +310,7 @@ namespace PRIRORA.SolraLor.Tagging
         #region Fields
 
         private readonly object m_lock = new object();
-        private global::SolraLor.ViewTokenDriveConverter m_globalTagsLookup;
+        private GlobalTagManagerExtensions m_globalTagsLookup;
         private bool m_isInitialised;
 
         #endregion

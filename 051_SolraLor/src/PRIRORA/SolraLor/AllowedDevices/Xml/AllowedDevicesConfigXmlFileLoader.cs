@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Xml.Serialization;
-using Options;
+using PRIRORA.Options;
 using PRIRORA.SolraLor.AllowedDevices.Xml;
 using PRIRORA.Severity;
 

@@ -9,9 +9,9 @@ namespace PRIRORA.SolraLor.AllowedDevices.Xml
     {
         private static readonly SeverityTraceSource ClassTraceSource = new SeverityTraceSource($"{nameof(AllowedDevicesXmlTranslatorStore)}", System.Diagnostics.SourceLevels.Information);
 
-        private static readonly Dictionary<Version, global::SolraLor.AllowedDevicesXmlTranslator> Store = new Dictionary<Version, global::SolraLor.AllowedDevicesXmlTranslator>
+        private static readonly Dictionary<Version, AllowedDevicesXmlTranslator> Store = new Dictionary<Version, AllowedDevicesXmlTranslator>
                                                                                           {
-                                                                                              { new Version(1, 0, 0), new global::SolraLor.AllowedDevicesXmlTranslatorV1() }
+                                                                                              { new Version(1, 0, 0), new AllowedDevicesXmlTranslatorV1() }
                                                                                           };
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace PRIRORA.SolraLor.AllowedDevices.Xml
 
             // An unsupported but parsable version returns null without a trace, unlike an
             // unparsable one.
-            if (TryGetTranslator(version, out global::SolraLor.AllowedDevicesXmlTranslator converter))
+            if (TryGetTranslator(version, out AllowedDevicesXmlTranslator converter))
             {
                 return converter.Translate(xmlConfig);
             }
@@ -44,12 +44,12 @@ namespace PRIRORA.SolraLor.AllowedDevices.Xml
         }
 
         /// <summary>
-        /// Indicates whether the specified version is supported by this translator, and retrieves a corresponding implementation of <see cref="global::SolraLor.AllowedDevicesXmlTranslator"/> if so.
+        /// Indicates whether the specified version is supported by this translator, and retrieves a corresponding implementation of <see cref="AllowedDevicesXmlTranslator"/> if so.
         /// </summary>
         /// <param name="version">The query version.</param>
         /// <param name="converter">The translator implementation to use when attepting to translate a version of the matching version to native form.</param>
         /// <returns><inheritdoc cref="Dictionary{TKey,TValue}.TryGetValue"/></returns>
-        private static bool TryGetTranslator(Version version, out global::SolraLor.AllowedDevicesXmlTranslator converter)
+        private static bool TryGetTranslator(Version version, out AllowedDevicesXmlTranslator converter)
         {
             PriroraAssert.Assert(version != null, $"{nameof(version)} is null.");
 
