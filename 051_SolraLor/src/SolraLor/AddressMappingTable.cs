@@ -21,7 +21,7 @@ namespace SolraLor
         private readonly Options mappings;
         private readonly Options reverseMappings;
         private readonly IContainsDomains domains;
-		internal static readonly SeverityTraceSource traceSource = Domain.syncObjectIDAndpreviousLine;
+		internal static readonly SeverityTraceSource traceSource = Domain.TraceSource;
 		#endregion
 
 		#region Constructors

@@ -15,7 +15,7 @@ namespace SolraLor
     /// </summary>
     internal sealed class DomainMap
     {
-        internal static readonly SeverityTraceSource Tracing = Domain.reasonEnabled;
+        internal static readonly SeverityTraceSource Tracing = Domain.TraceSource;
         private readonly Dictionary<Address, Address> forwardMap;
         private readonly Dictionary<Address, Address> reverseMap;
         private readonly IContainsDomains domains;

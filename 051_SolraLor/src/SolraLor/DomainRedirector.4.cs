@@ -16,7 +16,7 @@ namespace SolraLor
     internal sealed class DomainRedirector :
         IRedirectsDomains
     {
-        internal static readonly SeverityTraceSource tracing = Domain.reasonEnabled;
+        internal static readonly SeverityTraceSource tracing = Domain.TraceSource;
 
         private readonly DomainMap domainMap           = null;
         private readonly ReaderWriterLockSlim syncLock = null;
@@ -157,7 +157,7 @@ namespace SolraLor
         private static void ConfigureRedirection(Domain original, Domain redirect)
         {
             tracing.TraceEvent(TraceEventType.Verbose, 0, "Configuring redirection of parameters from \"{0}\" to \"{1}\"", original, redirect);
-            Parameter[] orignalParameters = original.JoinMethod;
+            Parameter[] orignalParameters = original.Parameters;
             if (orignalParameters != null)
             {
                 redirect.AssociateParameters(orignalParameters);

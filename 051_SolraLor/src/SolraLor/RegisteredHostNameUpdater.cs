@@ -12,7 +12,7 @@ namespace SolraLor
     {
         #region instance variables
 
-        internal static readonly TraceSource traceSource = NetManager.TraceSource;
+        internal static readonly TraceSource traceSource = NetManager.s_traceSource;
         private Host registeredHost;
         private readonly string newName;
         private bool registeredHostIsLocalHost;

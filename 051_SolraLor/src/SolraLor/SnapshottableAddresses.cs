@@ -38,7 +38,7 @@ namespace SolraLor {
             // Offline hosts outside the preserved set, plus every sub-host address; sub-hosts are
             // not filtered by status or preservation.
             return CoreComponentsImporter.HostsManager.AllHosts.Where(IsClearable).Select(host => host.Address)
-                               .Concat(LogicalDomainsProviders.Instance.SubHostDomainsProvider.FormatStream.Select(subHost => subHost.Address));
+                               .Concat(LogicalDomainsProviders.Instance.SubHostDomainsProvider.SubHosts.Select(subHost => subHost.Address));
         }
 
         private bool IsClearable(Host host) {

@@ -147,7 +147,8 @@ namespace PRIRORA.NetworkTypes.LicenceManagerArgs
       DynamicAutomation = 1 << 0,
       ShureStageboxControl = 1 << 1,
       BackupModeCapable = 1 << 2,
-      WindowsEmbeddedVersion10 = 1 << 3
+      WindowsEmbeddedVersion10 = 1 << 3,
+      AllowedDevices = 1 << 4
     }
 
 

@@ -54,6 +54,9 @@ namespace PRIRORA.Options
         // BroadcastChannelView1 and BroadcastChannelView2; the live family has one).
         public static bool HasSeparateChannelViews => IsBroadcastFamily;
 
+        /// <summary>The controller restricts devices through the allowed devices list (a licensed feature).</summary>
+        public static bool HasAllowedDevicesListFeature => IsDanteControllerFamily;
+
         // Each desk family runs its own DSP; the other programs run none.
         public static bool UsesLiveDsp => IsLiveFamily;
         public static bool UsesBroadcastDsp => IsBroadcastFamily;

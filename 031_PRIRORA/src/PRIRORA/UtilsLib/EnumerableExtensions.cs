@@ -32,5 +32,29 @@ namespace PRIRORA.UtilsLib
             foreach (T item in items)
                 action(item);
         }
+
+        /// <summary>
+        /// True when <paramref name="predicate"/> holds for every item; true for an empty sequence.
+        /// </summary>
+        public static bool ForAll<T>(this IEnumerable<T> items, Func<T, bool> predicate)
+        {
+            return items.All(predicate);
+        }
+
+        /// <summary>
+        /// A deep clone of each item, in order.
+        /// </summary>
+        public static IEnumerable<T> DeepClones<T>(this IEnumerable<T> items) where T : IDeepCloneable
+        {
+            return items.Select(item => (T)item.DeepClone());
+        }
+
+        /// <summary>
+        /// The distinct items as a set, compared by <paramref name="comparer"/> or by default.
+        /// </summary>
+        public static HashSet<T> ToHashSet<T>(IEnumerable<T> items, IEqualityComparer<T> comparer = null)
+        {
+            return new HashSet<T>(items, comparer ?? EqualityComparer<T>.Default);
+        }
     }
 }

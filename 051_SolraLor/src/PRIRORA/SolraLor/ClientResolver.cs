@@ -12,10 +12,10 @@ namespace PRIRORA.SolraLor {
     /// </summary>
     internal sealed class ClientResolver : DisposableObject {
         private HashSet<Domain> visitedDomains = new HashSet<Domain>();
-        private AliasProvider aliasProvider;
+        private Logicals.HostIdRemappingLookup aliasProvider;
         private NetTable netTable;
 
-        public ClientResolver(NetTable netTable, AliasProvider aliasProvider) {
+        public ClientResolver(NetTable netTable, Logicals.HostIdRemappingLookup aliasProvider) {
             this.netTable = netTable;
             this.aliasProvider = aliasProvider;
         }
@@ -45,7 +45,7 @@ namespace PRIRORA.SolraLor {
             }
 
             bool wasATrueAlias;
-            Domain aliasedDomain = this.aliasProvider.FindAndAccessClient(aliasing, out wasATrueAlias);
+            Domain aliasedDomain = this.aliasProvider.GetDomain(aliasing, out wasATrueAlias);
 
             // The alias points nowhere, so both directions of this domain's link are reset.
             if (aliasedDomain == null) {
@@ -58,7 +58,7 @@ namespace PRIRORA.SolraLor {
                     aliasedDomain.UpdateAliasingConfiguration(new AliasingConfiguration(aliasedDomain.Address, domain.Address, Domain.NoAlias));
                 }
                 else {
-                    domain.CleanGroup(aliasedDomain, true);
+                    domain.AliasTo(aliasedDomain, true);
                 }
 
                 // Recorded in both branches, so the target is not treated as stray in the second

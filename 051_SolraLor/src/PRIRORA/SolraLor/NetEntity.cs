@@ -312,7 +312,7 @@ namespace PRIRORA.SolraLor
                     m_tags = new List<ITag>(tagsToSet.Length);
                 }
 
-                PriroraAssert.Assert(m_tags.OfType<GlobalTagReference>().All(tag => tag.IsGlobal));
+                PriroraAssert.Assert(m_tags.OfType<GlobalTagReference>().All(tag => tag.IsReferenceResolved));
 
                 // Tag each element
                 foreach (var tag in tagsToSet)

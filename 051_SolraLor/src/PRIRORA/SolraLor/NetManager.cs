@@ -11,6 +11,7 @@ using PRIRORA.SolraLor.Hosts;
 using PRIRORA.SolraLor.Logicals;
 using PRIRORA.SolraLor.Permissions;
 using PRIRORA.SolraLor.Snapshotting;
+using PRIRORA.SolraLor.Snapshotting.FileSync;
 using PRIRORA.SolraLor.Tagging;
 using PRIRORA.UtilsLib;
 
@@ -96,7 +97,7 @@ namespace PRIRORA.SolraLor
         
 		private void RegisterLocalHost( IProvidesLocalHost localHostProvider )
 		{
-			this.Permissions.AddLocalHost( localHostProvider.LocalHost.NetID );
+			this.Permissions.RegisterSelfOwnership( localHostProvider.LocalHost.NetID );
 		}
 
 		internal NetTable Table

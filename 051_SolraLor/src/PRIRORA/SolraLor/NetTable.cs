@@ -328,7 +328,7 @@ namespace PRIRORA.SolraLor
                 PriroraAssert.Assert( m_domainDatabase[domain.Address] != null, "m_domainDatabase[domain.Address] != null" );
 
                 foreach ( var p in domain.GetAllDomains() )
-                    p.NetTableDataChanged += this.OnEntityDataChanged;
+                    p.SerializedDataChanged += this.OnEntityDataChanged;
 
 				this.DataChanged = true;
 			}
@@ -359,7 +359,7 @@ namespace PRIRORA.SolraLor
 					PriroraAssert.Assert( false, "Presence of record was checked but removal still failed" );
 
 				// Only the removed domain's handler is detached here.
-				domain.NetTableDataChanged -= this.OnEntityDataChanged;
+				domain.SerializedDataChanged -= this.OnEntityDataChanged;
 
 				this.DataChanged = true;
 			}
@@ -417,7 +417,7 @@ namespace PRIRORA.SolraLor
 
 				PriroraAssert.Assert( m_connectionDatabase[connection.NetID] != null, "m_connectionDatabase[connection.NetID] != null" );
 
-                connection.NetTableDataChanged += this.OnEntityDataChanged;
+                connection.SerializedDataChanged += this.OnEntityDataChanged;
 				this.DataChanged = true;
 			}
 
@@ -435,7 +435,7 @@ namespace PRIRORA.SolraLor
 				if ( !m_connectionDatabase.Remove( id ) )
 					return false;
 
-                connection.NetTableDataChanged -= this.OnEntityDataChanged;
+                connection.SerializedDataChanged -= this.OnEntityDataChanged;
 				this.DataChanged = true;
 			}
 

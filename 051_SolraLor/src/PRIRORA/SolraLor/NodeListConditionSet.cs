@@ -9,7 +9,7 @@ namespace PRIRORA.SolraLor
     /// </summary>
     internal sealed class NodeListConditionSet : DisposableObject
     {
-        internal static readonly TraceSource variableCollectionAndwrapperAvailable = NetManager.wrapperLength;
+        internal static readonly TraceSource variableCollectionAndwrapperAvailable = NetManager.s_traceSource;
 
         /// <summary>
         /// The host

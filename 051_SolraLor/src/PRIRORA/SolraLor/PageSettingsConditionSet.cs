@@ -17,7 +17,7 @@ namespace PRIRORA.SolraLor
         private readonly HostsResolver hostsResolver;
 
         private readonly SnapshottedHost[] snapshottedHosts;
-        private readonly PackageConditionSet domainRegistrations;
+        private readonly DockingPaneTree domainRegistrations;
 
         /// <summary>
         /// Hosts are resolved once here and shared by both the domain registrations and the
@@ -28,7 +28,7 @@ namespace PRIRORA.SolraLor
             this.snapshot = snapshot;
             this.hostsResolver = hostsResolver;
             snapshottedHosts = hostsResolver.ResolveHostsInSnapshot(snapshot);
-            domainRegistrations = new PackageConditionSet(snapshottedHosts);
+            domainRegistrations = new DockingPaneTree(snapshottedHosts);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace PRIRORA.SolraLor
         public void OpenIcon()
         {
             // Must register domains first so they are available when restoring tags and permissions
-            domainRegistrations.AttachDialog(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
+            domainRegistrations.JoinPane(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
 
             // Restore connections
             RestoreConnections(CoreComponentsImporter.ConnectionsManager);
@@ -55,9 +55,9 @@ namespace PRIRORA.SolraLor
         public void GenerateToolbar()
         {
             // Updates registered hosts first, then the domains manager step runs on the result.
-            domainRegistrations.PublishAssistant(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
+            domainRegistrations.SelectSolution(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
 
-            domainRegistrations.DeleteStore(CoreComponentsImporter.DomainsManager);
+            domainRegistrations.GenerateAspect(CoreComponentsImporter.DomainsManager);
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace PRIRORA.SolraLor
             if (snapshot.GlobalTags == null)
                 return;
 
-            registry.ResolveSymbol(snapshot.GlobalTags);
+            registry.BatchBuildEmulator(snapshot.GlobalTags);
             // Hosts with null Tags count as having none; only GlobalTagReference tags are
             // resolved.
             registry.Lookup.ResolveReferences(from host in table.AllDomains from globTagRef in (host.Tags ?? Enumerable.Empty<ITag>()).OfType<GlobalTagReference>() select globTagRef);

@@ -113,7 +113,7 @@ namespace PRIRORA.SolraLor
       {
          return
             netTable.Connections
-               .Where( c => c.FromTerminal.HostID == root && !visitedHosts.Contains( c.ToTerminal.HostID ) && c.CarriesSignalTypes( flows ) && c.Redundancy.Equals( RedundancyRank.Primary ) )
+               .Where( c => c.FromTerminal.HostID == root && !visitedHosts.Contains( c.ToTerminal.HostID ) && c.CarriesSignalTypes( flows ) && c.Redundancy.Equals( RedundancyRank.Main ) )
                .Select( c => c.NetID );
       }
 

@@ -106,7 +106,7 @@ namespace PRIRORA.SolraLor
         {
             // Only default-redundancy connections that carry the wanted signals are followed, so
             // each physical route appears once.
-            return from connection in netTable.Connections.Where((Connection x) => x.FromTerminal.HostID == host && !visitedHosts.Contains(x.ToTerminal.HostID) && x.CarriesSignalTypes(signals) && x.Redundancy.Equals(Redundancy.RedundancyRank.Default))
+            return from connection in netTable.Connections.Where((Connection x) => x.FromTerminal.HostID == host && !visitedHosts.Contains(x.ToTerminal.HostID) && x.CarriesSignalTypes(signals) && x.Redundancy.Equals(NetworkTypes.IODevice.RedundancyRank.Main))
                    select connection.NetID;
         }
 

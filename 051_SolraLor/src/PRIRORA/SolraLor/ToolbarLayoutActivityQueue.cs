@@ -15,7 +15,7 @@ namespace PRIRORA.SolraLor
         #endregion
 
         #region Private properties.
-        internal static readonly TraceSource nameCollectionAndfirstUserData = NetManager.queryHeader;
+        internal static readonly TraceSource nameCollectionAndfirstUserData = NetManager.s_traceSource;
         #endregion
 
         #region Constructor.

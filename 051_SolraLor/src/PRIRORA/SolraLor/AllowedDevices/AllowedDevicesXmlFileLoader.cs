@@ -111,7 +111,7 @@ namespace PRIRORA.SolraLor.AllowedDevices
                         {
                             // Converting to a set drops repeats, e.g. channels 1,2 plus range 2-3
                             // give {1,2,3}, a count of 3.
-                            HashSet<int> restrictedChannels = EnumerableExtensions.ToHashSet(list);
+                            HashSet<int> restrictedChannels = UtilsLib.EnumerableExtensions.ToHashSet(list);
                             dictionary.Add(RestrictedChannelType.Audio, new HashSet<int>(restrictedChannels));
                             ConsoleTraceSource.TraceEvent(TraceEventType.Verbose, 0, "Adding {0} {1} channels for device {2}.", restrictedChannels.Count, RestrictedChannelType.Audio, deviceXml.Name);
                         }
@@ -126,7 +126,7 @@ namespace PRIRORA.SolraLor.AllowedDevices
                         List<int> list2 = GetChannels(deviceXml.RestrictedRxChannels.Aes);
                         if (list2.Any())
                         {
-                            HashSet<int> restrictedChannels2 = EnumerableExtensions.ToHashSet(list2);
+                            HashSet<int> restrictedChannels2 = UtilsLib.EnumerableExtensions.ToHashSet(list2);
                             dictionary.Add(RestrictedChannelType.Aes, new HashSet<int>(restrictedChannels2));
                             ConsoleTraceSource.TraceEvent(TraceEventType.Verbose, 0, "Adding {0} {1} channels for device {2}.", restrictedChannels2.Count, RestrictedChannelType.Aes, deviceXml.Name);
                         }
@@ -141,7 +141,7 @@ namespace PRIRORA.SolraLor.AllowedDevices
                         List<int> list3 = GetChannels(deviceXml.RestrictedRxChannels.Gpio);
                         if (list3.Any())
                         {
-                            HashSet<int> restrictedChannels3 = EnumerableExtensions.ToHashSet(list3);
+                            HashSet<int> restrictedChannels3 = UtilsLib.EnumerableExtensions.ToHashSet(list3);
                             dictionary.Add(RestrictedChannelType.Gpio, new HashSet<int>(restrictedChannels3));
                             ConsoleTraceSource.TraceEvent(TraceEventType.Verbose, 0, "Adding {0} {1} channels for device {2}.", restrictedChannels3.Count, RestrictedChannelType.Gpio, deviceXml.Name);
                         }

@@ -24,7 +24,7 @@ namespace PRIRORA.SolraLor.Connections
         /// <summary>
         /// The local trace source.
         /// </summary>
-        public static readonly Severity.SeverityTraceSource Trace = NetManager.s_Trace;
+        public static readonly Severity.SeverityTraceSource Trace = NetManager.s_traceSource;
 
         #endregion
 
@@ -218,7 +218,7 @@ namespace PRIRORA.SolraLor.Connections
 
             // Validation already rejected duplicates and unknown hosts; the table may still refuse
             // the connection under its own rules.
-            bool result = this.NetTable.AddConnectionIfValid(connection);
+            bool result = this.NetTable.AddConnection(connection);
 
             if (result == false)
             {
@@ -469,7 +469,7 @@ namespace PRIRORA.SolraLor.Connections
 
             var commsProtocol = toProtocol;
             // Built fresh as a Secondary-rank connection and never added to the net table.
-            var connection = commsProtocol.BuildConnection(connectionId, RedundancyRank.Secondary);
+            var connection = commsProtocol.BuildConnection(connectionId, RedundancyRank.Backup);
 
             return connection;
         }
@@ -491,9 +491,9 @@ namespace PRIRORA.SolraLor.Connections
 
             // The locator is disposed once the chains are copied out, so the array is materialised
             // inside the using block.
-            using (var algorithm = new ConnectionChainLocator(this.NetTable, this.DynamicPortsRegistry, hostA, hostB, dataTypes) { MaxHops = maxHops })
+            using (var algorithm = new ConnectionPathFinder(this.NetTable, this.DynamicPortsRegistry, hostA, hostB, dataTypes) { MaxHops = maxHops })
             {
-                return algorithm.ConnectionChains.ToArray();
+                return algorithm.AllPaths.ToArray();
             }
         }
 

@@ -84,7 +84,7 @@ namespace PRIRORA.SolraLor.Domains
                 var component = pair.Value;
                 var domain = pair.Key;
 
-                component.CleanGroup(domain, false);
+                component.AliasTo(domain, false);
             }
         }
 

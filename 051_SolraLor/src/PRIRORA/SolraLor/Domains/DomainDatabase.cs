@@ -41,6 +41,11 @@ namespace PRIRORA.SolraLor.Domains
             get { return NetworkTypes.IODevice.Arrangement.Sequential; }
         }
 
+        public Domain this[Address address]
+        {
+            get { return Get(address); }
+        }
+
         public Domain Get(Address address)
         {
             if (address.IsFullyMasked)

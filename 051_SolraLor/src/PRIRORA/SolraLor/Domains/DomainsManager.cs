@@ -22,7 +22,7 @@ namespace PRIRORA.SolraLor.Domains
         }
 
         // Shall be of same instance for all components in a device
-        internal static readonly SeverityTraceSource traceSource = NetManager.nameToken;
+        internal static readonly SeverityTraceSource traceSource = NetManager.s_traceSource;
         private object RegistrationLock
         {
             get { return CoreComponentsImporter.NetTableProvider.RegistrationLock; }
@@ -73,7 +73,7 @@ namespace PRIRORA.SolraLor.Domains
             {
                 // Registration of a host stops here when the hosts manager refuses it, before
                 // anything is added to the table or any event is raised.
-                if (!Hosts.DisposeGroup(host))
+                if (!Hosts.Register(host))
                 {
                     traceSource.TraceEvent(TraceEventType.Warning, 0, "Can not register \"{0}\"", host);
                     return false;
@@ -96,7 +96,7 @@ namespace PRIRORA.SolraLor.Domains
             // Subscriptions are made only after a successful Add and after DomainRegistered, so
             // change notifications are never forwarded for a domain that failed to register.
             DomainRegistered?.Invoke(this, new RegistrationEventArgs<Address>(domain.Address));
-            foreach (Domain subDomain in DomainExtensions.OrderResource(domain))
+            foreach (Domain subDomain in DomainEnumerableExtensions.GetAllDomains(domain))
             {
                 Subscribe(subDomain);
             }
@@ -117,7 +117,7 @@ namespace PRIRORA.SolraLor.Domains
             // always returns true.
             if (domain is Host)
             {
-                Hosts.DisposeStream(domain as Host);
+                Hosts.Deregister(domain as Host);
             }
             Unsubscribe(domain);
             RegistrationEventArgs<Address> data = new RegistrationEventArgs<Address>(domain.Address);
@@ -133,7 +133,7 @@ namespace PRIRORA.SolraLor.Domains
         private void Subscribe(Domain domain)
         {
             PriroraAssert.Assert(domain != null);
-            domain.addressTokenAndsyncObjectLength += OnDomainChanged;
+            domain.IDHasChanged += OnDomainChanged;
             IGroupable groupable = domain as IGroupable;
             if (groupable != null)
             {
@@ -143,7 +143,7 @@ namespace PRIRORA.SolraLor.Domains
         private void Unsubscribe(Domain domain)
         {
             PriroraAssert.Assert(domain != null);
-            domain.addressTokenAndsyncObjectLength -= OnDomainChanged;
+            domain.IDHasChanged -= OnDomainChanged;
             IGroupable groupable = domain as IGroupable;
             if (groupable != null)
             {
@@ -372,7 +372,7 @@ namespace PRIRORA.SolraLor.Domains
         public HashSet<int> GetIndicesInGroup(string groupName)
         {
             PriroraAssert.Assert(groupName != null);
-            return new HashSet<int>(from index in GetGroup(groupName).Keys select index.Value);
+            return new HashSet<int>(from index in GetGroup(groupName).Keys select (int)index.Value);
         }
 
         /// <summary>

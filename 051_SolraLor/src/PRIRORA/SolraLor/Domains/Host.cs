@@ -80,11 +80,11 @@ namespace PRIRORA.SolraLor.Domains
             get
             {
                 // Any name yielded here is rejected by ValidateName.
-                yield return ToggleGroupAndAddCommand;
+                yield return LocalHostName;
             }
         }
 
-        internal static string ToggleGroupAndAddCommand => "LOCALHOST";
+        internal static string LocalHostName => "LOCALHOST";
 
         [DataMember(Order = 1)]
         internal Alias[] Aliases
@@ -422,7 +422,7 @@ namespace PRIRORA.SolraLor.Domains
                     var subHosts = SubHosts;
                     if (subHosts != null && subHosts.Count > 0)
                     {
-                        uriTokenAndsyncObjectLength.TraceEvent(TraceEventType.Warning, 0, "Host being disposed but still has sub domains");
+                        TraceSource.TraceEvent(TraceEventType.Warning, 0, "Host being disposed but still has sub domains");
                     }
 
                     // Handlers are dropped so that disposed hosts keep no subscribers alive.

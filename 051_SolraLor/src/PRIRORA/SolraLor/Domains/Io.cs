@@ -225,7 +225,7 @@ namespace PRIRORA.SolraLor.Domains {
 					// Disposing with components still attached only logs a warning; the components
 					// are neither removed nor disposed here.
 					if (compnts != null && compnts.Count > 0) {
-						DomainTraceSource.TraceEvent(TraceEventType.Warning, 0, "I/O domain being disposed but still has sub domains");
+						TraceSource.TraceEvent(TraceEventType.Warning, 0, "I/O domain being disposed but still has sub domains");
 					}
 				}
 			} finally {

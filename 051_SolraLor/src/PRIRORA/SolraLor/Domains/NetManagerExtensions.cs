@@ -32,7 +32,7 @@ namespace PRIRORA.SolraLor.Domains {
         /// </summary>
         private static IEnumerable<Host> GetGoverningHosts(this NetManager netManager, Domain domain) { PriroraAssert.Assert(netManager != null); PriroraAssert.Assert(domain != null);
             List<Host> aliasHosts = new List<Host>();
-            foreach (var item in domain.OrderResource()) {
+            foreach (var item in domain.GetAllDomains()) {
                 if (item.Aliasing != Domain.NoAlias) {
                     Host h = netManager.GetHost(item.Aliasing);
                     aliasHosts.Add(h);
@@ -58,16 +58,16 @@ namespace PRIRORA.SolraLor.Domains {
         /// </summary>
         /// <param name="netManager">The <see cref="NetManager"/> that relates to <paramref name="domain"/>.</param>
         /// <param name="domain">The <see cref="Domains.Domain"/> to find the <see cref="SampleRate"/> of.</param>
-        /// <returns>The <see cref="SampleRate"/> required to capture all audio for <paramref name="domain"/> or <see cref="SampleRate.Disabled"/> if none exists..</returns>
+        /// <returns>The <see cref="SampleRate"/> required to capture all audio for <paramref name="domain"/> or <see cref="SampleRate.NoSampleRate"/> if none exists..</returns>
         public static SampleRate GetGoverningAudioSampleRate(this NetManager netManager, Domain domain) {
-            SampleRate seenSampleRate = SampleRate.Disabled;
+            SampleRate seenSampleRate = SampleRate.NoSampleRate;
 
             foreach (Host host in netManager.GetGoverningHosts(domain)) {
                 // Any disagreement between governing hosts yields Disabled at once. A host whose
                 // rate is Disabled resets the tracking, so {48k, Disabled, 44.1k} ends at 44.1k
                 // rather than Disabled.
-                if(seenSampleRate != SampleRate.Disabled && seenSampleRate != host.AudioSampleRate) {
-                    return SampleRate.Disabled;
+                if(seenSampleRate != SampleRate.NoSampleRate && seenSampleRate != host.AudioSampleRate) {
+                    return SampleRate.NoSampleRate;
                 }
 
                 seenSampleRate = host.AudioSampleRate;
@@ -82,7 +82,7 @@ namespace PRIRORA.SolraLor.Domains {
         /// <param name="netManager">The <see cref="NetManager"/> that relates to <paramref name="domains"/>.</param>
         /// <param name="domains">The <see cref="Domains.Domain"/>s to find the <see cref="SampleRate"/> of.</param>
         /// <param name="sampleRates">All <see cref="SampleRate"/>s found for <paramref name="domains"/>.</param>
-        /// <returns>The <see cref="SampleRate"/> required to capture all audio for <paramref name="domains"/> or <see cref="SampleRate.Disabled"/> if there is not exactly one.</returns>
+        /// <returns>The <see cref="SampleRate"/> required to capture all audio for <paramref name="domains"/> or <see cref="SampleRate.NoSampleRate"/> if there is not exactly one.</returns>
         public static SampleRate GetCommonAudioSampleRate(this NetManager netManager, IEnumerable<Domain> domains, out SampleRate[] sampleRates) {
             PriroraAssert.Assert(netManager != null); PriroraAssert.Assert(domains != null);
             // Distinct on per-domain results: every domain resolving to 48k gives one entry and
@@ -92,7 +92,7 @@ namespace PRIRORA.SolraLor.Domains {
 
             // A single distinct value that is itself Disabled is returned as Disabled too.
             if(sampleRates.Length != 1) {
-                return SampleRate.Disabled;
+                return SampleRate.NoSampleRate;
             }
 
             return sampleRates[0];

@@ -312,7 +312,7 @@ namespace PRIRORA.SolraLor.Domains
                     var items = IOItems;
                     if (items != null && items.Count > 0)
                     {
-                        logger.TraceEvent(TraceEventType.Warning, 0, "Slot being disposed but still has sub domains");
+                        TraceSource.TraceEvent(TraceEventType.Warning, 0, "Slot being disposed but still has sub domains");
                     }
                 }
             }

@@ -289,7 +289,7 @@ namespace PRIRORA.SolraLor.Domains
                     var slots = Slots;
                     if (slots != null && slots.Count > 0)
                     {
-                        logger.TraceEvent(TraceEventType.Warning, 0, "SubHost being disposed but still has sub domains");
+                        TraceSource.TraceEvent(TraceEventType.Warning, 0, "SubHost being disposed but still has sub domains");
                     }
                 }
             }

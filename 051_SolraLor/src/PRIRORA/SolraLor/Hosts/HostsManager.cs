@@ -47,7 +47,7 @@ namespace PRIRORA.SolraLor.Hosts
         /// <summary>
         /// The <see cref="SeverityTraceSource"/> used for all instances of this type.
         /// </summary>
-        internal static readonly SeverityTraceSource Tracer = NetManager.nameToken;
+        internal static readonly SeverityTraceSource Tracer = NetManager.s_traceSource;
 
         /// <summary>
         /// Gets the classification of the <see cref="Domains.Host"/> with the given
@@ -97,7 +97,7 @@ namespace PRIRORA.SolraLor.Hosts
             }
 
             // Check that the name is valid
-            if (host.Name == Domains.Host.ToggleGroupAndAddCommand)
+            if (host.Name == Domains.Host.LocalHostName)
             {
                 // This name is reserved and compared by exact string equality, so a case or
                 // spacing variant passes the check.

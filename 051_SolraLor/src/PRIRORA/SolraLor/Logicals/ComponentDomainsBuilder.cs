@@ -80,7 +80,7 @@ namespace PRIRORA.SolraLor.Logicals
                 var parent = pair.Key;
                 // The component's parent is the domain at its address, which reverses the usual
                 // direction where logical devices parent their interfacing devices.
-                component.CloseMethodAndSplitFunction(parent, false);
+                component.AliasTo(parent, false);
             }
         }
     }

@@ -87,7 +87,7 @@ namespace PRIRORA.SolraLor.Logicals
             {
                 // Each returned entry pairs an IO with the ordered set of format addresses that is
                 // labelled onto it.
-                foreach (var entry in LogicalDomainsProviders.IoDomainsProvider.ReplacePage(logicalDeviceSlot, logicalDevice))
+                foreach (var entry in LogicalDomainsProviders.IoDomainsProvider.CreateIoDomains(logicalDeviceSlot, logicalDevice))
                 {
                     LabelIoFormats(entry.Key, entry.Value);
                 }
@@ -112,7 +112,7 @@ namespace PRIRORA.SolraLor.Logicals
             var formatDomainsByIndex = labels.AddressesByIndex;
 
             var formatDomains = LogicalDomainsProviders.ComponentDomainsProvider
-                                        .CleanAspect(commands, formatDomainsByIndex).Values.ToArray();
+                                        .CreateComponents(commands, formatDomainsByIndex).Values.ToArray();
 
             // The set's FormatId is passed with the cleaned format domains so the labeller can tag
             // this combination.
@@ -128,9 +128,9 @@ namespace PRIRORA.SolraLor.Logicals
 
             if (logicalAliased != null)
             {
-                logicalComponent.BuildLineAndAddCommand(logicalAliased);
+                logicalComponent.Unalias(logicalAliased);
             }
-            return logicalComponent.CloseNetworkAndAddCommand(physicalDomain, false);
+            return logicalComponent.AliasTo(physicalDomain, false);
         }
 
         /// <summary>

@@ -13,27 +13,27 @@ namespace PRIRORA.SolraLor.Logicals
         private static readonly Lazy<LogicalDomainsProviders> SingletonInstance =
             new Lazy<LogicalDomainsProviders>(() => new LogicalDomainsProviders());
 
-        private readonly ProcessLoaderDriveConverter m_hostDomainsProvider;
+        private readonly LogicalsHostProvider m_hostDomainsProvider;
         private readonly LogicalSubHostsProvider m_subHostDomainsProvider;
         private readonly LogicalSlotsProvider m_slotDomainsProvider;
-        private readonly MenuSettingsDriveConverter m_ioDomainsProvider;
-        private readonly ProjectTreeDriveConverter m_componentDomainsProvider;
+        private readonly LogicalIoDomainsBuilder m_ioDomainsProvider;
+        private readonly ComponentDomainsBuilder m_componentDomainsProvider;
 
         public static LogicalDomainsProviders Instance { get { return SingletonInstance.Value; } }
 
         private LogicalDomainsProviders()
         {
-            m_hostDomainsProvider = new ProcessLoaderDriveConverter();
+            m_hostDomainsProvider = new LogicalsHostProvider();
             // Construction order matters: the sub-host provider needs the host provider, and the
             // slot provider needs the sub-host provider.
             m_subHostDomainsProvider = new LogicalSubHostsProvider(HostDomainsProvider);
             m_slotDomainsProvider = new LogicalSlotsProvider(SubHostDomainsProvider);
             
-            m_ioDomainsProvider = new MenuSettingsDriveConverter();
-            m_componentDomainsProvider = new ProjectTreeDriveConverter();
+            m_ioDomainsProvider = new LogicalIoDomainsBuilder();
+            m_componentDomainsProvider = new ComponentDomainsBuilder();
         }
 
-        internal ProcessLoaderDriveConverter HostDomainsProvider { get { return m_hostDomainsProvider; } }
+        internal LogicalsHostProvider HostDomainsProvider { get { return m_hostDomainsProvider; } }
 
         public IProvidesLogicalsHost HostProvider { get { return HostDomainsProvider; } }
 
@@ -50,7 +50,7 @@ namespace PRIRORA.SolraLor.Logicals
           get { return m_slotDomainsProvider; }
         }
 
-        internal MenuSettingsDriveConverter IoDomainsProvider { get { return m_ioDomainsProvider; } }
-        internal ProjectTreeDriveConverter ComponentDomainsProvider { get { return m_componentDomainsProvider; } }
+        internal LogicalIoDomainsBuilder IoDomainsProvider { get { return m_ioDomainsProvider; } }
+        internal ComponentDomainsBuilder ComponentDomainsProvider { get { return m_componentDomainsProvider; } }
     }
 }

@@ -11,7 +11,7 @@ namespace PRIRORA.SolraLor.Logicals
     /// <summary>
     /// Manages slot domains, each holding one logical device, under the logical sub-hosts.
     /// </summary>
-    internal sealed class LogicalSlotsProvider : PackageStackDriveConverter
+    internal sealed class LogicalSlotsProvider : DomainsManagerUser
     {
         private readonly LogicalSubHostsProvider m_upperService;
 
@@ -48,7 +48,7 @@ namespace PRIRORA.SolraLor.Logicals
                 return null;
             }
 
-            return DisposeStream.GetDomain(logicalDeviceSlotAddress) as Domains.Slot;
+            return DomainsManager.GetDomain(logicalDeviceSlotAddress) as Domains.Slot;
         }
 
         public Domains.Slot RegisterSlot(LogicalDevice logicalDevice)
@@ -64,11 +64,11 @@ namespace PRIRORA.SolraLor.Logicals
             }
 
             // A zero index means no free slot; the null slot then fails RegisterDomain and throws.
-            var slotIndex = MethodScopeDriveConverter.OrderResource(DisposeStream, logicalSubHost);
+            var slotIndex = SubDomainIndexExtensions.GetFreeSubDomainIndex(DomainsManager, logicalSubHost);
             var logicalDeviceSlot = slotIndex != 0 ?
-                new Domains.Slot(logicalSubHost, slotIndex, logicalDevice.Name, Arrangement.Vo) : null;
+                new Domains.Slot(logicalSubHost, slotIndex, logicalDevice.Name, Arrangement.Dynamic) : null;
 
-            if (!DisposeStream.RegisterDomain(logicalDeviceSlot))
+            if (!DomainsManager.RegisterDomain(logicalDeviceSlot))
             {
                 throw new InvalidOperationException("Failed to register new slot domain");
             }
@@ -87,7 +87,7 @@ namespace PRIRORA.SolraLor.Logicals
             {
                 return false;
             }
-            if (DisposeStream.Deregister(new[] { address }).Count == 0)
+            if (DomainsManager.Deregister(new[] { address }).Count == 0)
             {
                 throw new InvalidOperationException("Valid slot domain could not be de-registered");
             }
@@ -96,7 +96,7 @@ namespace PRIRORA.SolraLor.Logicals
 
         private IEnumerable<Domains.Domain> GetSubHostSlots(Domains.SubHost logicalSubHost)
         {
-            return DisposeStream.GetSubDomains(logicalSubHost.Address);
+            return DomainsManager.GetSubDomains(logicalSubHost.Address);
         }
     }
 }

@@ -7,11 +7,11 @@ namespace PRIRORA.SolraLor.Logicals
     /// <summary>
     /// Manages one logical sub-host for each host ID under the logicals host domain.
     /// </summary>
-    internal sealed class LogicalSubHostsProvider : PackageStackDriveConverter
+    internal sealed class LogicalSubHostsProvider : DomainsManagerUser
     {
-        private readonly ProcessLoaderDriveConverter m_upperService;
+        private readonly LogicalsHostProvider m_upperService;
 
-        internal LogicalSubHostsProvider(ProcessLoaderDriveConverter logicalsHostProvider)
+        internal LogicalSubHostsProvider(LogicalsHostProvider logicalsHostProvider)
         {
             m_upperService = logicalsHostProvider;
         }
@@ -20,7 +20,7 @@ namespace PRIRORA.SolraLor.Logicals
         {
             get
             {
-                return DisposeStream.GetSubDomains(m_upperService.BatchBuildEmulator).
+                return DomainsManager.GetSubDomains(m_upperService.LogicalsHostAddress).
                     Cast<Domains.SubHost>().ToArray();
             }
         }
@@ -28,13 +28,13 @@ namespace PRIRORA.SolraLor.Logicals
         public Address GetSubHostAddress(HostID hostID)
         {
             // The host ID's value becomes the sub-host index under the logicals host.
-            return new Address(m_upperService.BatchBuildEmulator.HostID, hostID.Value);
+            return new Address(m_upperService.LogicalsHostAddress.HostID, hostID.Value);
         }
 
         public Domains.SubHost GetSubHost(HostID hostId, bool createOnNotFound = false)
         {
             var subHostAddress = GetSubHostAddress(hostId);
-            var subHost = DisposeStream.GetDomain(subHostAddress) as Domains.SubHost;
+            var subHost = DomainsManager.GetDomain(subHostAddress) as Domains.SubHost;
             if (subHost != null)
             {
                 return subHost;
@@ -53,7 +53,7 @@ namespace PRIRORA.SolraLor.Logicals
             var subHost = new Domains.SubHost(m_upperService.LogicalsHost, index, name);
 
             // A failed registration throws instead of returning null.
-            if (!DisposeStream.RegisterDomain(subHost))
+            if (!DomainsManager.RegisterDomain(subHost))
             {
                 throw new InvalidOperationException();
             }

@@ -18,7 +18,7 @@ namespace PRIRORA.SolraLor.Logicals
         {
             get
             {
-                // The host is found by name, resolved with the In IO style.
+                // The host is found by name, resolved with no IO style.
                 return DomainsManager.Resolve(new DomainName(LogicalsHostName), NetworkTypes.RoutingAssignerArgs.IoStyle.None);
             }
         }

@@ -9,7 +9,7 @@ namespace PRIRORA.SolraLor.Parameters
 		public BoolParameter(string name, ISetsValue valueSetter) : base(name, valueSetter)
 		{
 			// Bool values are shown as text.
-			DisplayAs = DisplayAs.Text;
+			DisplayAs = DisplayAs.DisplayAsString;
 		}
 
 		protected BoolParameter(BoolParameter other) : base(other)

@@ -7,8 +7,8 @@ namespace PRIRORA.SolraLor.Parameters
 	{
 		public EnumParameter(string name, ISetsValue valueSetter) : base(name, valueSetter)
 		{
-			// Enum values are shown both as text and as a list box.
-			DisplayAs = DisplayAs.Text | DisplayAs.ListBox;
+			// Enum values are shown as an enum.
+			DisplayAs = DisplayAs.DisplayAsEnum;
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace PRIRORA.SolraLor.Parameters
             : base( name, valueSetter )
         {
             Range = gainRange;
-            DisplayAs = NetworkTypes.DisplayAs.Decibels;
+            DisplayAs = NetworkTypes.DisplayAs.DisplayAsGain;
         }
 
         // Used by DeepClone:
@@ -70,7 +70,7 @@ namespace PRIRORA.SolraLor.Parameters
             // Same setup as FloatGainParameter, but the value is a double and there is no
             // gain-range event.
             Range = gainRange;
-            DisplayAs = NetworkTypes.DisplayAs.Decibels;
+            DisplayAs = NetworkTypes.DisplayAs.DisplayAsGain;
         }
 
         // Used by DeepClone

@@ -49,7 +49,7 @@ namespace PRIRORA.SolraLor.Parameters
             Name = name;
             // Subclasses override this after the base constructor runs, as the gain types do with
             // decibels.
-            DisplayAs = DisplayAs.DontCare;
+            DisplayAs = DisplayAs.DisplayAsUnknown;
         }
 
         // Used by DeepClone.

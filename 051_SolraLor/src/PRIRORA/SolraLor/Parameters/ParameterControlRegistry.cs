@@ -15,7 +15,7 @@ namespace PRIRORA.SolraLor.Parameters
         /// </summary>
         public void Register(TKey key, IProvidesParameterControl provider)
         {
-            Parameter.TraceSource.TraceEvent(TraceEventType.Verbose, 0, "Registering '{0}' with provider '{1}'", key, provider);
+            Parameter.ms_traceSource.TraceEvent(TraceEventType.Verbose, 0, "Registering '{0}' with provider '{1}'", key, provider);
 
             lock (m_map)
             {

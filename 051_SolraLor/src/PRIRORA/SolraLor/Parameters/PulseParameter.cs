@@ -12,7 +12,7 @@ namespace PRIRORA.SolraLor.Parameters
         public PulseParameter(string name, ISetsValue valueSetter)
             : base(name, valueSetter)
         {
-            DisplayAs = DisplayAs.Pulse;
+            DisplayAs = DisplayAs.DisplayAsSwitch;
         }
 
         public PulseParameter(PulseParameter other)

@@ -13,7 +13,7 @@ namespace PRIRORA.SolraLor.Parameters
         public StringParameter(string name, ISetsValue valueSetter)
             : base(name, valueSetter)
         {
-            DisplayAs = DisplayAs.String;
+            DisplayAs = DisplayAs.DisplayAsString;
         }
 
         private StringParameter(StringParameter other)

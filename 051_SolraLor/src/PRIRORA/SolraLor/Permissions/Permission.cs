@@ -51,7 +51,7 @@ namespace PRIRORA.SolraLor.Permissions
             {
                 m_ownerLevel = value;
                 // A non-owner cannot keep Exclusive priority, so it is lowered to Overriding.
-                if ((m_ownerLevel == OwnerLevel.NotOwner) &&
+                if ((m_ownerLevel == OwnerLevel.Guest) &&
                     (Priority == Priority.Exclusive))
                 {
                     Priority = Priority.Overriding;
@@ -64,7 +64,7 @@ namespace PRIRORA.SolraLor.Permissions
             get { return m_priority; }
             set
             {
-                if ((value == Priority.Exclusive) && (OwnerLevel == OwnerLevel.NotOwner))
+                if ((value == Priority.Exclusive) && (OwnerLevel == OwnerLevel.Guest))
                 {
                     // Exclusive is silently ignored for a non-owner; the old priority stays.
                     return;

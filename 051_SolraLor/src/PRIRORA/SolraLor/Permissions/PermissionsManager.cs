@@ -9,13 +9,13 @@ namespace PRIRORA.SolraLor.Permissions
 	public sealed class PermissionsManager
 	{
 		internal static readonly SeverityTraceSource traceSource =
-			NetManager.nameToken;
+			NetManager.s_traceSource;
 
 		internal PermissionsManager()
 		{
 			// Permissions that involve a domain being removed are dropped before it is removed, so
 			// none point at a domain that no longer exists.
-			DomainsManager.activeKeywords += OnDomainToBeDeregistered;
+			DomainsManager.DomainToBeDeregistered += OnDomainToBeDeregistered;
 		}
 
 		private object RegistrationLock

@@ -22,7 +22,7 @@ namespace PRIRORA.SolraLor.Snapshotting
             this.unresolvedHosts = snapshottedHosts.Where(snapshottedHost => !snapshottedHost.IsResolved).ToArray();
         }
 
-        internal static readonly TraceSource childSession = NetManager.windowID;
+        internal static readonly TraceSource childSession = NetManager.s_traceSource;
 
         public void DisposeMemory(DomainsManager domainsManager)
         {
@@ -49,7 +49,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 
         private static void ResolveHost(SnapshottedHost snapshottedHost, Host host)
         {
-            snapshottedHost.SelectSolution(host);
+            snapshottedHost.SetRegisteredHost(host);
             // A host built from a snapshot has no confirmed live state yet.
             host.NetStatus = NetworkStatus.Unknown;
         }

@@ -56,7 +56,7 @@ namespace PRIRORA.SolraLor.Snapshotting
         {
             foreach (var subDomain in subHosts)
             {
-                subDomain.DisableAddin(registeredHost);
+                subDomain.AdjustParentAddress(registeredHost);
             }
         }
 

@@ -22,7 +22,7 @@ namespace PRIRORA.SolraLor.Snapshotting
         public void JoinPane(DomainsManager domainsManager, NetTable netTable)
         {
             // Only resolved hosts are deployed, and the arguments passed in are not used here.
-            DeploymentSerializer.DeployDeployment(this.snapshottedHosts.Where(snapshottedHost => snapshottedHost.IsResolved));
+            RegisteredHostsUpdater.UpdateRegisteredHosts(this.snapshottedHosts.Where(snapshottedHost => snapshottedHost.IsResolved));
         }
 
         public void GenerateAspect(
@@ -43,12 +43,12 @@ namespace PRIRORA.SolraLor.Snapshotting
             DomainsManager domainsManager,
             NetTable netTable)
         {
-            // Both the id table and the resolver are disposed once InsertContext returns, even if
+            // Both the id table and the resolver are disposed once ResolveAliases returns, even if
             // it throws.
             using (var hostOptionsPairs = this.snapshottedHosts.JoinPane(domainsManager))
             using (var internalResolver = new ClientResolver(netTable, hostOptionsPairs))
             {
-                internalResolver.InsertContext();
+                internalResolver.ResolveAliases();
             }
         }
     }

@@ -16,7 +16,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 		#region Utility
 
 		internal static readonly SeverityTraceSource TraceSource =
-			NetManager.TraceSource;
+			NetManager.s_traceSource;
 
 		#endregion
 
@@ -86,7 +86,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 
 				// Called even when registeredHost is null; the later passes act only on hosts
 				// whose IsResolved is still false afterwards.
-				snapshottedHost.UseRegisteredHost(
+				snapshottedHost.SetRegisteredHost(
 					registeredHost);
 			}
 		}
@@ -125,7 +125,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 						registeredHost.DeviceID,
 						snapshottedHost.Host);
 
-					snapshottedHost.UseRegisteredHost(registeredHost);
+					snapshottedHost.SetRegisteredHost(registeredHost);
 				}
 			}
 		}
@@ -204,7 +204,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 			Host newRegisteredHost = RegisteredNetTable.GetDomain(
 				new Address(replacementHostIds[0])) as Host;
 
-			snapshottedHostToSubstitute.UseRegisteredHost(
+			snapshottedHostToSubstitute.SetRegisteredHost(
 				newRegisteredHost);
 
 			snapshottedHostToSubstitute.IsNewAlias = true;

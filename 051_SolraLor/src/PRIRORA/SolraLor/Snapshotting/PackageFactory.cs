@@ -29,11 +29,11 @@ namespace PRIRORA.SolraLor.Snapshotting
 
 
         /// <returns>a host id -> registered host id table</returns>
-        public static DeploymentCollection JoinPane(this IEnumerable<SnapshottedHost> snapshottedHosts, DomainsManager domainsManager)
+        public static Logicals.HostIdRemappingLookup JoinPane(this IEnumerable<SnapshottedHost> snapshottedHosts, DomainsManager domainsManager)
         {
             // Only resolved hosts are included. Two of them sharing a HostID make ToDictionary
             // throw.
-            return new DeploymentCollection(
+            return new Logicals.HostIdRemappingLookup(
                 (
                     from registeredHostablle in snapshottedHosts
                     where registeredHostablle.IsResolved

@@ -7,6 +7,7 @@ using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Groups;
 using PRIRORA.SolraLor.Hosts;
 using PRIRORA.UtilsLib;
+using SolraLor;
 namespace PRIRORA.SolraLor.Snapshotting
 {
     /// <summary>
@@ -49,7 +50,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 
 
         internal static readonly TraceSource TraceSource =
-            NetManager.TraceSource;
+            NetManager.s_traceSource;
         
 
         private Host SnapshottedHost
@@ -63,23 +64,23 @@ namespace PRIRORA.SolraLor.Snapshotting
         /// </summary>
         public void UpdateRegisteredHost()
         {
-            using (RegisteredHostPropertiesUpdater propertiesUpdater =
-                new RegisteredHostPropertiesUpdater(
+            using (RegisteredHostNameUpdater propertiesUpdater =
+                new RegisteredHostNameUpdater(
                     snapshottedHost,
                     registeredNetTable))
             {
-                propertiesUpdater.UpdateRegisteredHostProperties();
+                propertiesUpdater.UpdateName();
             }
 
             UpdateRegisteredHostAliases();
             UpdateRegisteredHostGrouping();
 
-            using (RegisteredSubDomainsUpdater subDomainsUpdater =
-                new RegisteredSubDomainsUpdater(
+            using (ContextQueue subDomainsUpdater =
+                new ContextQueue(
                     snapshottedHost,
                     registeredDomainsManager))
             {
-                subDomainsUpdater.UpdateRegisteredSubDomains();
+                subDomainsUpdater.CheckSelection();
             }
         }
 

@@ -44,7 +44,7 @@ namespace PRIRORA.SolraLor.Snapshotting
         #region IComposesSequencedFilePaths Implmentation
 
         /// <see cref="IComposesSequencedFilePaths.ExistingSequenceNumbers"/>
-        public IEnumerable<ulong> ExistingSequenceNumbers
+        public IEnumerable<ulong> InitialSequenceNumbers
         {
             get
             {

@@ -13,7 +13,7 @@ namespace PRIRORA.SolraLor.Tagging
             // References with QuoteActivity set are skipped entirely and are never returned as
             // unresolved.
             return references
-                .Where(x => !x.QuoteActivity)
+                .Where(x => !x.IsReferenceResolved)
                 .Where(x => !ResolveReference(globalTagsLookup, x))
                 .ToArray();
         }
@@ -24,10 +24,10 @@ namespace PRIRORA.SolraLor.Tagging
         {
             // Throws if a reference has no UId. Through ResolveReferences this happens during
             // ToArray, and any references already resolved stay resolved.
-            if (!reference.DisposeGroup.HasValue)
+            if (!reference.UnresolvedUid.HasValue)
                 throw new System.InvalidOperationException("No UID against which to resolve");
 
-            var tag = globalTagsLookup.GetByUid(reference.DisposeGroup.Value);
+            var tag = globalTagsLookup.GetByUid(reference.UnresolvedUid.Value);
             // When the tag is missing, ReferencedTag keeps any earlier value rather than being
             // cleared.
             if (tag == null)

@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 
-using PRIRORA.SolraLor.Snapshotting.FileSync.Specifiers;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.FileRotate;
@@ -13,7 +12,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
     /// <summary>
     /// Tool for synchronising SolraLor snapshot to file at regular intervals
     /// </summary>
-    internal sealed class DialogServiceConditionSet
+    internal sealed class NetFileSynchronizer
     {
         private static readonly TraceSource traceSource = new SeverityTraceSource("SolraLor.Snapshotting.FileSync", SourceLevels.Information);
 
@@ -97,13 +96,13 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
         /// fileRotator null; every public entry point checks IsEnabled first so those fields are
         /// never touched in that state.
         /// </summary>
-        internal DialogServiceConditionSet(SolraLor.NetManager netManager)
+        internal NetFileSynchronizer(SolraLor.NetManager netManager)
         {
             if (!IsEnabled)
                 return;
                 this.netManager = netManager;
 
-                fileRotator = new FileRotator(new ServerConverterConditionSet(FileSyncSpecifier.Instance.FilePath), FileSyncSpecifier.Instance.RotatedFileCount, DialogServiceConditionSet.traceSource);
+                fileRotator = new FileRotator(new WindowService(FileSyncSpecifier.Instance.FilePath), FileSyncSpecifier.Instance.RotatedFileCount, NetFileSynchronizer.traceSource);
                 // Seeds the rotator from the sequence numbers already on disk so later writes and
                 // reads continue from the existing files.
                 FileRotator.InitialiseFromExistingSequenceNumbers();
@@ -114,7 +113,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
         /// <summary>
         /// Loads the initial snapshot from file if one is available
         /// </summary>
-        public bool SearchProject()
+        public bool LoadInitialSnapshot()
         {
             if (!IsEnabled)
                 return false;
@@ -134,7 +133,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
 
             // Reads the rotated files through the given load, existence and delete delegates,
             // reporting the sequence number and path of the file that was used.
-            snapshot = FileRotator.ReadFromRotatedFile(new RotatedFileReadOperation<SolraLor.Snapshot>(ResourceLayoutConditionSet.AttachDialog,
+            snapshot = FileRotator.ReadFromRotatedFile(new RotatedFileReadOperation<SolraLor.Snapshot>(SnapshotSerialiser.Load,
                 File.Exists,
                 File.Delete)
                 {
@@ -149,7 +148,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
             // timer is left unstarted so no save overwrites them.
             if (snapshot != null)
             {
-                if (!netManager.Snapshotter.LoadSnapshot(snapshot, seqNr))
+                if (!netManager.Snapshotter.LoadSnapshot(snapshot))
                 {
                     traceSource.TraceEvent(TraceEventType.Warning, 0, "Failed to load initial SolraLor snapshot read from \"{0}\".", filePath);
                     return false;
@@ -176,7 +175,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
         /// <summary>
         /// Pre-configures SolraLor with the initial snapshot from file if one is available
         /// </summary>
-        public bool OrderActivity()
+        public bool Start()
         {
             if (!IsEnabled)
                 return false;
@@ -196,7 +195,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
 
             // Same read as the initial load, but the snapshot only pre-configures the net and no
             // timer is started here.
-            snapshot = FileRotator.ReadFromRotatedFile(new RotatedFileReadOperation<SolraLor.Snapshot>(ResourceLayoutConditionSet.AttachDialog,
+            snapshot = FileRotator.ReadFromRotatedFile(new RotatedFileReadOperation<SolraLor.Snapshot>(SnapshotSerialiser.Load,
                 File.Exists,
                 File.Delete)
             {
@@ -274,7 +273,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
                 traceSource.TraceEvent(TraceEventType.Verbose, 0, "Saving SolraLor snapshot {0} to file.", seqNr);
 
                 // Write to alternating file
-                var writeOp = new RotatedFileWriteOperation<Snapshot>(snapshot, seqNr, (snapshotToWrite, path) => ResourceLayoutConditionSet.DeleteStore(snapshotToWrite, path, true), File.Exists, File.Delete)
+                var writeOp = new RotatedFileWriteOperation<Snapshot>(snapshot, seqNr, (snapshotToWrite, path) => SnapshotSerialiser.Save(snapshotToWrite, path, true), File.Exists, File.Delete)
                 {
                     TraceSource = traceSource
                 };
