@@ -7,12 +7,12 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 namespace PRIRORA.SolraLor {
     internal static class Activity {
-        public static PRIRORA.SolraLor.Domains.Domain[] ProcessContext(this PRIRORA.SolraLor.NetTable currentKeywords, PRIRORA.SolraLor.Address activeUserData, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle categoryInstance = NetworkTypes.RoutingAssignerArgs.IoStyle.None, PRIRORA.SolraLor.Signals currentSyncObject = Signals.None) {
+        public static PRIRORA.SolraLor.Domains.Domain[] ProcessContext(this PRIRORA.SolraLor.NetTable currentKeywords, PRIRORA.SolraLor.Address activeUserData, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle categoryInstance = RoutingAssignerArgs.IoStyle.None, PRIRORA.SolraLor.Signals currentSyncObject = Signals.None) {
             // Lists only the direct subdomains of each domain; the filters and flags pass through
             // unchanged.
             return currentKeywords.ToggleResource(activeUserData, domain => domain.SubDomains, categoryInstance, currentSyncObject);
         }
-        public static PRIRORA.SolraLor.Domains.Domain[] ReplaceMemory(this PRIRORA.SolraLor.NetTable currentKeywords, PRIRORA.SolraLor.Address activeUserData, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle categoryInstance = NetworkTypes.RoutingAssignerArgs.IoStyle.None, PRIRORA.SolraLor.Signals currentSyncObject = Signals.None) {
+        public static PRIRORA.SolraLor.Domains.Domain[] ReplaceMemory(this PRIRORA.SolraLor.NetTable currentKeywords, PRIRORA.SolraLor.Address activeUserData, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle categoryInstance = RoutingAssignerArgs.IoStyle.None, PRIRORA.SolraLor.Signals currentSyncObject = Signals.None) {
             // Same lookup as ProcessContext but walks the full nested domain tree instead of
             // direct children.
             return currentKeywords.ToggleResource(activeUserData, domain => domain.GetNestedDomains(), categoryInstance, currentSyncObject);

@@ -15,7 +15,7 @@ namespace PRIRORA.SolraLor
     /// </summary>
     internal sealed class BookmarkTypeConditionSet : DisposableObject
     {
-        internal static readonly TraceSource variableCollectionAndwrapperAvailable = NetManager.s_traceSource;
+        internal static readonly TraceSource variableCollectionAndwrapperAvailable = NetManager.wrapperLength;
 
         /// <summary>
         /// Gets the snapshotted host

@@ -4,6 +4,7 @@ using System.Linq;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.UtilsLib;
 using PRIRORA.SolraLor.Options;
+using PRIRORA.UtilsLib.Debugging;
 
 namespace PRIRORA.SolraLor
 {

@@ -12,7 +12,7 @@ namespace PRIRORA.SolraLor
     /// </summary>
     internal abstract class IconOptionsMemoryResolver : VectorTypeMemoryResolver, IHasSubDomains, IGetsDomains
     {
-        public abstract Address Resolve(DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle);
+        public abstract Address Resolve(DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle);
 
         public abstract DomainName Lookup(Address address, List<string> fields);
 
@@ -45,7 +45,7 @@ namespace PRIRORA.SolraLor
         /// to a domain are dropped, so the result may be shorter than the list or empty.
         /// </summary>
         public static IEnumerable<Domain> ProcessIcon(this string domainNames,
-            DomainsManager domainsManager, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None)
+            DomainsManager domainsManager, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.None)
         {
             return domainNames.Split(',')
                 .Select(x => x.Trim())

@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using System.Linq;
-using static PRIRORA.SolraLor.CoreComponentsImporter;
+using PRIRORA.SolraLor.CoreComponentsImporter;
 using PRIRORA.SolraLor.Snapshotting;
 using PRIRORA.UtilsLib;
 

@@ -8,6 +8,7 @@ namespace PRIRORA.SolraLor
     using CmdInterp.OutputFormatting;
     using UtilsLib;
     using UtilsLib.FileRotate;
+    using UtilsLib.Logging.Display;
 
     /// <summary>
     /// Formats the event history of rotated snapshot files for the SYNC command, either as summary

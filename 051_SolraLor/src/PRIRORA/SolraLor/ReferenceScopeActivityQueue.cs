@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static PRIRORA.SolraLor.CoreComponentsImporter;
+using PRIRORA.SolraLor.CoreComponentsImporter;
 using PRIRORA.SolraLor.Logicals;
 using PRIRORA.UtilsLib;
 

@@ -15,7 +15,7 @@ namespace PRIRORA.SolraLor
         #endregion
 
         #region Private properties.
-        internal static readonly TraceSource nameCollectionAndfirstUserData = NetManager.s_traceSource;
+        internal static readonly TraceSource nameCollectionAndfirstUserData = NetManager.queryHeader;
         #endregion
 
         #region Constructor.

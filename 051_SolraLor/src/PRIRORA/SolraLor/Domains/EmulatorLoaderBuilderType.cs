@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.Domains;
 
 namespace PRIRORA.SolraLor.Domains
 {

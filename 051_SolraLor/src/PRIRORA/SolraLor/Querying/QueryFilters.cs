@@ -16,7 +16,7 @@ namespace PRIRORA.SolraLor.Querying
             IOStyle = QuerySubjects.IOStyle.GetOppositeStyle();
             // Results are of the opposite style to the subjects, so an Invalid style here means
             // the subjects gave no usable direction.
-            PriroraAssert.Assert(IOStyle != NetworkTypes.RoutingAssignerArgs.IoStyle.Invalid, "Unable to set IoStyle.");
+            PriroraAssert.Assert(IOStyle != RoutingAssignerArgs.IoStyle.Invalid, "Unable to set IoStyle.");
 
             SubjectsSampleRate = QuerySubjects.AudioSampleRate;
 
@@ -35,7 +35,7 @@ namespace PRIRORA.SolraLor.Querying
 
         public HashSet<string> GroupNames { get; set; }
         public AddressingScope AddressingScope { get; set; } = PRIRORA.SolraLor.AddressingScope.Any;
-        public NetworkTypes.RoutingAssignerArgs.IoStyle IOStyle { get; private set; }
+        public RoutingAssignerArgs.IoStyle IOStyle { get; private set; }
         public SampleRate SubjectsSampleRate { get; }
         public Signals CarriedSignals { get; set; }
         public Layers LayerFilter { get; set; }

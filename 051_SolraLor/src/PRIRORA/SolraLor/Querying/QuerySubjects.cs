@@ -50,7 +50,7 @@ namespace PRIRORA.SolraLor.Querying
             var ioStyle = redirectedDomains.ExtractCommonIoStyle();
 
             // Subjects whose IO styles cannot be reduced to one common style give no query.
-            if (ioStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Invalid)
+            if (ioStyle == RoutingAssignerArgs.IoStyle.Invalid)
             {
                 return null;
             }
@@ -67,9 +67,9 @@ namespace PRIRORA.SolraLor.Querying
         /// <summary>
         /// Creates a QuerySubjects without any domains for the specified IO style.
         /// </summary>
-        public static QuerySubjects GetEmpty(NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
+        public static QuerySubjects GetEmpty(RoutingAssignerArgs.IoStyle ioStyle)
         {
-            PriroraAssert.Assert(ioStyle != NetworkTypes.RoutingAssignerArgs.IoStyle.Invalid);
+            PriroraAssert.Assert(ioStyle != RoutingAssignerArgs.IoStyle.Invalid);
             return new QuerySubjects(new Domain[0], ioStyle);
         }
 
@@ -99,10 +99,10 @@ namespace PRIRORA.SolraLor.Querying
             return false;
         }
 
-        private QuerySubjects(Domain[] domains, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
+        private QuerySubjects(Domain[] domains, RoutingAssignerArgs.IoStyle ioStyle)
         {
             PriroraAssert.Assert(domains != null);
-            PriroraAssert.Assert(ioStyle != NetworkTypes.RoutingAssignerArgs.IoStyle.Invalid);
+            PriroraAssert.Assert(ioStyle != RoutingAssignerArgs.IoStyle.Invalid);
 
             Domains = domains;
             IOStyle = ioStyle;
@@ -126,7 +126,7 @@ namespace PRIRORA.SolraLor.Querying
                 return m_addressesForRouting;
             }
         }
-        public NetworkTypes.RoutingAssignerArgs.IoStyle IOStyle { get; }
+        public RoutingAssignerArgs.IoStyle IOStyle { get; }
 
         public SampleRate AudioSampleRate { get; private set; }
 
