@@ -11,8 +11,8 @@ using PRIRORA.SolraLor.Hosts;
 using PRIRORA.SolraLor.Logicals;
 using PRIRORA.SolraLor.Permissions;
 using PRIRORA.SolraLor.Snapshotting;
+using PRIRORA.SolraLor.Snapshotting.FileSync;
 using PRIRORA.SolraLor.Tagging;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SolraLor
@@ -97,7 +97,7 @@ namespace PRIRORA.SolraLor
         
 		private void RegisterLocalHost( IProvidesLocalHost localHostProvider )
 		{
-			this.Permissions.AddLocalHost( localHostProvider.LocalHost.NetID );
+			this.Permissions.RegisterSelfOwnership( localHostProvider.LocalHost.NetID );
 		}
 
 		internal NetTable Table

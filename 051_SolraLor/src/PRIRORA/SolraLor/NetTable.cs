@@ -8,8 +8,8 @@ using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Hosts;
 using PRIRORA.NetworkTypes;
-using PRIRORA.Utils;
 using PRIRORA.UtilsLib;
+using SolraLor;
 
 namespace PRIRORA.SolraLor
 {
@@ -165,7 +165,7 @@ namespace PRIRORA.SolraLor
 		/// The local-host name is swapped for the real local name, keeping any further parts of the
 		/// given name.
 		/// </summary>
-		public Address Resolve( DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle = RoutingAssignerArgs.IoStyle.None )
+		public Address Resolve( DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle = NetworkTypes.RoutingAssignerArgs.IoStyle.None )
 		{			
 			using ( LOCK.Read() )
 			{
@@ -290,7 +290,7 @@ namespace PRIRORA.SolraLor
 		/// Returns null when the address is not a container; the filters apply only when their
 		/// argument is not None.
 		/// </summary>
-		internal Domain[] GetDomains( Address signalId, Func<IContainsDomains, IEnumerable<Domain>> getter, RoutingAssignerArgs.IoStyle ioStyle, Signals watchedSignals )
+		internal Domain[] GetDomains( Address signalId, Func<IContainsDomains, IEnumerable<Domain>> getter, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle, Signals watchedSignals )
 		{
 			using ( LOCK.Read() )
 			{
@@ -301,7 +301,7 @@ namespace PRIRORA.SolraLor
 
 				var domains = getter( container );
 
-				if ( ioStyle != RoutingAssignerArgs.IoStyle.None )
+				if ( ioStyle != NetworkTypes.RoutingAssignerArgs.IoStyle.None )
 					domains = domains.FilterByIOStyle( ioStyle );
 
 				if ( watchedSignals != Signals.None )
@@ -328,7 +328,7 @@ namespace PRIRORA.SolraLor
                 PriroraAssert.Assert( m_domainDatabase[domain.Address] != null, "m_domainDatabase[domain.Address] != null" );
 
                 foreach ( var p in domain.GetAllDomains() )
-                    p.NetTableDataChanged += this.OnEntityDataChanged;
+                    p.SerializedDataChanged += this.OnEntityDataChanged;
 
 				this.DataChanged = true;
 			}
@@ -352,14 +352,14 @@ namespace PRIRORA.SolraLor
 					return false;
 				}
 
-				m_domainRedirector.RemoveRedirects( address );
-				m_affinityRegistry.RemoveAffinities( address );
+				m_domainRedirector.StopRedirectionUnlocked( address );
+				m_affinityRegistry.DeregisterCore( address );
 
 				if ( !m_domainDatabase.Remove( address ) )
 					PriroraAssert.Assert( false, "Presence of record was checked but removal still failed" );
 
 				// Only the removed domain's handler is detached here.
-				domain.NetTableDataChanged -= this.OnEntityDataChanged;
+				domain.SerializedDataChanged -= this.OnEntityDataChanged;
 
 				this.DataChanged = true;
 			}
@@ -417,7 +417,7 @@ namespace PRIRORA.SolraLor
 
 				PriroraAssert.Assert( m_connectionDatabase[connection.NetID] != null, "m_connectionDatabase[connection.NetID] != null" );
 
-                connection.NetTableDataChanged += this.OnEntityDataChanged;
+                connection.SerializedDataChanged += this.OnEntityDataChanged;
 				this.DataChanged = true;
 			}
 
@@ -435,7 +435,7 @@ namespace PRIRORA.SolraLor
 				if ( !m_connectionDatabase.Remove( id ) )
 					return false;
 
-                connection.NetTableDataChanged -= this.OnEntityDataChanged;
+                connection.SerializedDataChanged -= this.OnEntityDataChanged;
 				this.DataChanged = true;
 			}
 

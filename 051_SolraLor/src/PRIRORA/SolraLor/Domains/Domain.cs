@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Collections;
-using PRIRORA.SolraLor.Mapping;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.SolraLor.Tagging;
 using PRIRORA.Severity;
@@ -49,7 +48,7 @@ namespace PRIRORA.SolraLor.Domains
             m_defaultName = string.Empty;
         }
 
-        internal abstract void RemoveReference(IAddressed item);
+        internal abstract void AdjustParentAddress(IAddressed item);
 
         public abstract object DeepClone();
 

@@ -17,9 +17,9 @@ namespace PRIRORA.SolraLor.Domains
     public sealed class Slot : Domain, IContainsDomains
     {
         // Default to interlaces to retain legacy behavior
-        private const IODevice.Arrangement defaultIOArrangement = IODevice.Arrangement.Interlaced;
+        private const NetworkTypes.IODevice.Arrangement defaultIOArrangement = NetworkTypes.IODevice.Arrangement.Interlaced;
 
-        private IODevice.Arrangement ioArrangement;
+        private NetworkTypes.IODevice.Arrangement ioArrangement;
         // Use IndexedDictionary as children need to be accessed by index and in order they were added
         private IndexedDictionary<int, Io> children = new IndexedDictionary<int, Io>();
 
@@ -33,7 +33,7 @@ namespace PRIRORA.SolraLor.Domains
         /// <param name="name">The name.</param>
         /// <param name="ioArrangement">The arrangement of ios under the subHost to which this drive belongs.</param>
         public Slot(SubHost subHost, ushort index, string name,
-            IODevice.Arrangement ioArrangement = defaultIOArrangement )
+            NetworkTypes.IODevice.Arrangement ioArrangement = defaultIOArrangement )
             : base(index, subHost.Address.CreateNested(index), name)
         {
             // Runs after the base constructor, which already dereferenced subHost.Address, so a
@@ -101,7 +101,7 @@ namespace PRIRORA.SolraLor.Domains
         /// Gets the arrangement of subDomains.
         /// </summary>
         [DataMember(IsRequired = false)]  // For back-compat deserialization
-        public IODevice.Arrangement ArrangementOfSubDomains
+        public NetworkTypes.IODevice.Arrangement ArrangementOfSubDomains
         { 
             get { return ioArrangement; }
             set { ioArrangement = value; }
@@ -231,7 +231,7 @@ namespace PRIRORA.SolraLor.Domains
         /// <returns>
         /// The Address or FullyMasked if not found.
         /// </returns>
-        public Address Resolve(DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle)
+        public Address Resolve(DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
         {
             var i = domainName.IOIndex;
             // An empty IO field in the name cannot match any Io, so the lookup falls through to
@@ -243,7 +243,7 @@ namespace PRIRORA.SolraLor.Domains
                     // Names are not required to be unique, so the first Io in insertion order that
                     // passes the style filter wins.
                     var io = children.Values.Where(io1 => (io1.Name == i));
-                    if (ioStyle != RoutingAssignerArgs.IoStyle.Both)
+                    if (ioStyle != NetworkTypes.RoutingAssignerArgs.IoStyle.Both)
                     {
                         io = io.Where(io1 => io1.IOStyle == ioStyle);
                     }
@@ -312,7 +312,7 @@ namespace PRIRORA.SolraLor.Domains
                     var items = IOItems;
                     if (items != null && items.Count > 0)
                     {
-                        logger.TraceEvent(TraceEventType.Warning, 0, "Slot being disposed but still has sub domains");
+                        TraceSource.TraceEvent(TraceEventType.Warning, 0, "Slot being disposed but still has sub domains");
                     }
                 }
             }

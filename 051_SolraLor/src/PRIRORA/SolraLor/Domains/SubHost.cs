@@ -109,10 +109,10 @@ namespace PRIRORA.SolraLor.Domains
         /// <summary>
         /// Gets the arrangement of subDomains.
         /// </summary>
-        public IODevice.Arrangement ArrangementOfSubDomains
+        public NetworkTypes.IODevice.Arrangement ArrangementOfSubDomains
         {
             // Always Sequential; unlike Slot, this arrangement is neither stored nor serialized.
-            get { return IODevice.Arrangement.Sequential; }
+            get { return NetworkTypes.IODevice.Arrangement.Sequential; }
         }
 
         internal override void AdjustParentAddress(IAddressed addressed)
@@ -207,7 +207,7 @@ namespace PRIRORA.SolraLor.Domains
         /// <returns>
         /// The Address or FullyMasked if not found.
         /// </returns>
-        public Address Resolve(DomainName domainName, RoutingAssignerArgs.IoStyle ioStyle)
+        public Address Resolve(DomainName domainName, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
         {
             var d = domainName.Slot;
             if (d != string.Empty)
@@ -289,7 +289,7 @@ namespace PRIRORA.SolraLor.Domains
                     var slots = Slots;
                     if (slots != null && slots.Count > 0)
                     {
-                        logger.TraceEvent(TraceEventType.Warning, 0, "SubHost being disposed but still has sub domains");
+                        TraceSource.TraceEvent(TraceEventType.Warning, 0, "SubHost being disposed but still has sub domains");
                     }
                 }
             }

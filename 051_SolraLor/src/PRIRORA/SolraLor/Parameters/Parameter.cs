@@ -49,7 +49,7 @@ namespace PRIRORA.SolraLor.Parameters
             Name = name;
             // Subclasses override this after the base constructor runs, as the gain types do with
             // decibels.
-            DisplayAs = DisplayAs.DontCare;
+            DisplayAs = DisplayAs.DisplayAsUnknown;
         }
 
         // Used by DeepClone.
@@ -165,7 +165,7 @@ namespace PRIRORA.SolraLor.Parameters
         /// <summary>
         /// Propagates the value of the Parameter to the chosen mapped Controller.
         /// </summary>
-        internal abstract bool BroadcastValueToChosenController( IMapsToParameter mapped, ControlLevel controlLevel );
+        internal abstract bool RefreshAttachment( IMapsToParameter mapped, ControlLevel controlLevel );
 
         /// <summary>
         /// Propagates the value of the Parameter to the mapped Controllers without regard to the propagation policy.
