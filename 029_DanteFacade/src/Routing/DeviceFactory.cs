@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace DanteFacade.Routing
 {
-	public partial class DeviceFactory : IDisposable
+	public class DeviceFactory : IDisposable
 	{
 		internal struct Id
 		{
