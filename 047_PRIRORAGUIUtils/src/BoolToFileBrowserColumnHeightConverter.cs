@@ -4,9 +4,6 @@ using System.Windows.Data;
 using System.Windows.Threading;
 using System.Diagnostics;
 using System.Windows.Controls;
-using PRIRORA.DisplayUtils.XamlUtils;
-using PRIRORA.UtilsLib.Strings.FormattedLogDisplay;
-using PRIRORA.Assist.Site.GUIControls.XamlResource;
 using GUIUtils;
 
 namespace PRIRORA.GUIUtils
@@ -42,7 +39,7 @@ namespace PRIRORA.GUIUtils
                 return showHeight ? GridRowStdHeight : 0;
             }
             
-            AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnHeightConverter.Convert: Cannot convert non-bool value to double. value is {0}", value));                  
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnHeightConverter.Convert: Cannot convert non-bool value to double. value is {0}", value));                  
             return DependencyProperty.UnsetValue;
         }
 
@@ -53,7 +50,7 @@ namespace PRIRORA.GUIUtils
             System.Globalization.CultureInfo culture)
         {
             //this is a one way converter- shouldn't really be used in bindings
-            AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, "BoolToFileBrowserColumnHeightConverter: ConvertBack not supported");                                   
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, "BoolToFileBrowserColumnHeightConverter: ConvertBack not supported");                                   
             return DependencyProperty.UnsetValue;
         }
         #endregion IValueConverter Members

@@ -4,9 +4,6 @@ using System.Windows.Data;
 using System.Windows.Threading;
 using System.Diagnostics;
 using System.Windows.Controls;
-using PRIRORA.DisplayUtils.XamlUtils;
-using PRIRORA.UtilsLib.Strings.FormattedLogDisplay;
-using PRIRORA.Assist.Site.GUIControls.XamlResource;
 using GUIUtils;
 
 namespace PRIRORA.GUIUtils
@@ -70,7 +67,7 @@ namespace PRIRORA.GUIUtils
                             }
                             default:
                             {
-                                AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert non-string value to GridLength. value is {0}", parameter));                  
+                                GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert non-string value to GridLength. value is {0}", parameter));                  
                                 return DependencyProperty.UnsetValue;
                             }
                         }
@@ -80,7 +77,7 @@ namespace PRIRORA.GUIUtils
             }
 
             // Reached when either flag is not a bool or the parameter is not a string.
-            AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert the values array to GridLength. Values array is {0}", values));                  
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, String.Format("BoolToFileBrowserColumnWidthConverter.Convert: Cannot convert the values array to GridLength. Values array is {0}", values));                  
             return DependencyProperty.UnsetValue;
         }
 
@@ -91,7 +88,7 @@ namespace PRIRORA.GUIUtils
             System.Globalization.CultureInfo culture)
         {
             //this is a one way converter- shouldn't really be used in bindings
-            AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, "BoolToFileBrowserColumnWidthConverter: ConvertBack not supported");                                   
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, "BoolToFileBrowserColumnWidthConverter: ConvertBack not supported");                                   
             return new object[]{DependencyProperty.UnsetValue, DependencyProperty.UnsetValue};                
         }
         #endregion IMultiValueConverter Members

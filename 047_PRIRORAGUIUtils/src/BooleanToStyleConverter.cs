@@ -4,9 +4,6 @@ using System.Windows.Data;
 using System.Windows.Threading;
 using System.Diagnostics;
 using System.Windows.Controls;
-using PRIRORA.DisplayUtils.XamlUtils;
-using PRIRORA.UtilsLib.Strings.FormattedLogDisplay;
-using PRIRORA.Assist.Site.GUIControls.XamlResource;
 using System.Globalization;
 using GUIUtils;
 
@@ -42,7 +39,7 @@ namespace PRIRORA.GUIUtils
                 return TrueStyle;
             }
             
-            AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, String.Format("BooleanToStyleConverter.Convert: Cannot convert non-bool value to Style. value is {0}", value));                  
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, String.Format("BooleanToStyleConverter.Convert: Cannot convert non-bool value to Style. value is {0}", value));                  
             return DependencyProperty.UnsetValue;
         }
 
@@ -53,7 +50,7 @@ namespace PRIRORA.GUIUtils
             System.Globalization.CultureInfo culture)
         {
             //this is a one way converter- shouldn't really be used in bindings
-            AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, "BooleanToStyleConverter: ConvertBack not supported");                                   
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, "BooleanToStyleConverter: ConvertBack not supported");                                   
             return DependencyProperty.UnsetValue;
         }
         #endregion IValueConverter Members

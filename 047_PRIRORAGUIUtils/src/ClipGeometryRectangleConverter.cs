@@ -29,7 +29,7 @@ namespace PRIRORA.GUIUtils
         {
             if (values == null || values.Length != 4)
             {
-                AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: Wrong number of input values");
+                GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: Wrong number of input values");
                 return DependencyProperty.UnsetValue;
             }
 
@@ -38,7 +38,7 @@ namespace PRIRORA.GUIUtils
                 // UnsetValue inputs are normal while bindings are still resolving, so only real
                 // wrong types are logged.
                 if (values.Any(v => v != DependencyProperty.UnsetValue && !(v is double)))
-                    AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: Bad input values: {0} {1} {2} {3}", values[0], values[1], values[2], values[3]);
+                    GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: Bad input values: {0} {1} {2} {3}", values[0], values[1], values[2], values[3]);
                 
                 return DependencyProperty.UnsetValue;
             }
@@ -61,14 +61,14 @@ namespace PRIRORA.GUIUtils
             }
             catch (Exception e)
             {
-                AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: Exception during conversion: {0}", e);
+                GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: Exception during conversion: {0}", e);
                 return DependencyProperty.UnsetValue;
             }
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: ConvertBack not supported");
+            GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleConverter: ConvertBack not supported");
             return null;
         }
     }

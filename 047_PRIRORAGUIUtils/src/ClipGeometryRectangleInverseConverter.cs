@@ -31,14 +31,14 @@ namespace PRIRORA.GUIUtils
         {
             if (values == null || values.Length != 4)
             {
-                AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: Wrong number of input values");
+                GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: Wrong number of input values");
                 return DependencyProperty.UnsetValue;
             }
 
             if (!(values[0] is double) || !(values[1] is double) || !(values[2] is double) || !(values[3] is double))
             {
                 if (values.Any(v => v != DependencyProperty.UnsetValue && !(v is double)))
-                    AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: Bad input values: {0} {1} {2} {3}", values[0], values[1], values[2], values[3]);
+                    GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: Bad input values: {0} {1} {2} {3}", values[0], values[1], values[2], values[3]);
 
                 return DependencyProperty.UnsetValue;
             }
@@ -61,14 +61,14 @@ namespace PRIRORA.GUIUtils
             }
             catch (Exception e)
             {
-                AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: Exception during conversion: {0}", e);
+                GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: Exception during conversion: {0}", e);
                 return DependencyProperty.UnsetValue;
             }
         }
 
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
-            AssistantSite.Default.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: ConvertBack not supported");
+            GuiTrace.Log.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "ClipGeometryRectangleInverseConverter: ConvertBack not supported");
             return null;
         }
     }

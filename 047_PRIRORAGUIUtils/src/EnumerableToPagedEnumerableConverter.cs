@@ -29,7 +29,7 @@ namespace PRIRORA.GUIUtils
             var enumerable = value as IEnumerable<object>;
             if (enumerable == null)
             {
-                AssistantSite.TraceSource.TraceEvent(TraceEventType.Error, 0,
+                GuiTrace.Log.TraceEvent(TraceEventType.Error, 0,
                     "{0}: conversion requires an enumerable value argument", typeof(EnumerableToPagedEnumerableConverter));
                 return DependencyProperty.UnsetValue;
             }
@@ -37,7 +37,7 @@ namespace PRIRORA.GUIUtils
             int pageSize = GetPageSizeFromParam(parameter);
             if (pageSize <= 0)
             {
-                AssistantSite.TraceSource.TraceEvent(TraceEventType.Error, 0,
+                GuiTrace.Log.TraceEvent(TraceEventType.Error, 0,
                     "EnumerableToPagedEnumerableConverter: Page size must be greater than 0");
                 return DependencyProperty.UnsetValue;
             }
@@ -68,7 +68,7 @@ namespace PRIRORA.GUIUtils
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            AssistantSite.TraceSource.TraceEvent(TraceEventType.Error, 0,
+            GuiTrace.Log.TraceEvent(TraceEventType.Error, 0,
                 "{0}: convert-back is not supported", typeof(EnumerableToPagedEnumerableConverter));
             return DependencyProperty.UnsetValue;
         }
@@ -82,7 +82,7 @@ namespace PRIRORA.GUIUtils
 
             if (parameter == null)
             {
-                AssistantSite.TraceSource.TraceEvent(TraceEventType.Error,
+                GuiTrace.Log.TraceEvent(TraceEventType.Error,
                     0, "EnumerableToPagedEnumerableConverter: Page size must be specified in parameter");
                 return 0;
             }
@@ -90,7 +90,7 @@ namespace PRIRORA.GUIUtils
             {
                 if (!int.TryParse((string)parameter, out pageSize))
                 {
-                    AssistantSite.TraceSource.TraceEvent(TraceEventType.Error, 0,
+                    GuiTrace.Log.TraceEvent(TraceEventType.Error, 0,
                         "EnumerableToPagedEnumerableConverter: Parameter must specify the page size. \"" + parameter +
                         "\" cannot be cast to int");
                 }
@@ -105,7 +105,7 @@ namespace PRIRORA.GUIUtils
                 }
                 catch (InvalidCastException)
                 {
-                    AssistantSite.TraceSource.TraceEvent(TraceEventType.Error, 0,
+                    GuiTrace.Log.TraceEvent(TraceEventType.Error, 0,
                         "EnumerableToPagedEnumerableConverter: Parameter must specify the page size as a value that can be cast to int");
                 }
             }

@@ -1,5 +1,5 @@
 using System;
-using PRIRORA.DisplayUtils.Laws;
+using PRIRORA.TalbeVik.Laws;
 
 namespace PRIRORA.GUIUtils
 {

@@ -39,7 +39,7 @@ namespace PRIRORA.GUIUtils
 
         public object[] ConvertBack( object value, Type[] targetTypes, object parameter, CultureInfo culture )
         {
-            AssistantSite.TraceSource.TraceEvent( TraceEventType.Error, 0, "ListContainsValueConverter: ConvertBack not supported" );
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, "ListContainsValueConverter: ConvertBack not supported" );
             // Returns null rather than an array of unset values.
             return null;
         }

@@ -36,7 +36,7 @@ namespace PRIRORA.GUIUtils
                     input = (bool)values[0];
                 else
                 {
-                    AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, "TernaryOperatorConverter: 1st value must be a bool");                           
+                    GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, "TernaryOperatorConverter: 1st value must be a bool");                           
                     return convertedVal;
                 }
 
@@ -45,7 +45,7 @@ namespace PRIRORA.GUIUtils
                 convertedVal = input ? values[1] : values[2];
             }
             else
-                AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, "TernaryOperatorConverter: invalid values specified");       
+                GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, "TernaryOperatorConverter: invalid values specified");       
             
             return convertedVal;
             
@@ -54,7 +54,7 @@ namespace PRIRORA.GUIUtils
         public object[] ConvertBack( object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
             //this is a one way converter- shouldn't really be used in bindings
-            AssistantSite.windowID.TraceEvent( TraceEventType.Error, 0, "TernaryOperatorConverter: ConvertBack not supported");                        
+            GuiTrace.Log.TraceEvent( TraceEventType.Error, 0, "TernaryOperatorConverter: ConvertBack not supported");                        
             return null;
         }
         #endregion IMultiValueConverter Members

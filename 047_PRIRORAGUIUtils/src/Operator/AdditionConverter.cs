@@ -48,9 +48,9 @@ namespace PRIRORA.GUIUtils.Operator
 
       if (values == null)
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: values must be non-null");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: values must be non-null");
         }
 
         return DependencyProperty.UnsetValue;
@@ -76,9 +76,9 @@ namespace PRIRORA.GUIUtils.Operator
     /// <returns>Converted set of values</returns>
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
     {
-      if (GUIUtilsAssistant.InternalError != null)
+      if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
       {
-        GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: ConvertBack not supported");
+        GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "AdditionConverter: ConvertBack not supported");
         return null;
       }
 

@@ -67,9 +67,9 @@ namespace PRIRORA.GUIUtils.Operator
       }
       else
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | value must be non-null.");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | value must be non-null.");
         }
 
         return DependencyProperty.UnsetValue;
@@ -79,9 +79,9 @@ namespace PRIRORA.GUIUtils.Operator
       // even when the other style would have been chosen.
       if (this.TrueStyle == null)
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | TrueStyle must be non-null.");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | TrueStyle must be non-null.");
         }
 
         return DependencyProperty.UnsetValue;
@@ -89,9 +89,9 @@ namespace PRIRORA.GUIUtils.Operator
 
       if (this.FalseStyle == null)
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | FalseStyle must be non-null.");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter | FalseStyle must be non-null.");
         }
 
         return DependencyProperty.UnsetValue;
@@ -116,9 +116,9 @@ namespace PRIRORA.GUIUtils.Operator
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
       // Conversion is one-way; the binding always gets UnsetValue back.
-      if (GUIUtilsAssistant.InternalError != null)
+      if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
       {
-        GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter: ConvertBack not supported");
+        GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "BoolToStyleConverter: ConvertBack not supported");
       }
 
       return DependencyProperty.UnsetValue;

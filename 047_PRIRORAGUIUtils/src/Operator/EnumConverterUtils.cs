@@ -21,9 +21,9 @@ namespace PRIRORA.GUIUtils.Operator
       // Null also takes this branch, so it yields an empty string.
       if (value is Enum == false)
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.EnumToString: value {0} provided is not an Enum entry.", value);
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.EnumToString: value {0} provided is not an Enum entry.", value);
         }
 
         return defaultString;
@@ -63,17 +63,17 @@ namespace PRIRORA.GUIUtils.Operator
         }
         catch (Exception exp)
         {
-          if (GUIUtilsAssistant.InternalError != null)
+          if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
           {
-            GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Conversion failed with {0}", exp.ToString());
+            GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Conversion failed with {0}", exp.ToString());
           }
         }
       }
       else
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Cannot convert non-Enum type to Enum");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "EnumConverterUtils.StringToEnum: Cannot convert non-Enum type to Enum");
         }
       }
 

@@ -44,9 +44,9 @@ namespace PRIRORA.GUIUtils.Operator
     {
       if (values == null)
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
         }
 
         return DependencyProperty.UnsetValue;
@@ -73,9 +73,9 @@ namespace PRIRORA.GUIUtils.Operator
     /// <returns>Converted set of values</returns>
     object[] IMultiValueConverter.ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)
     {
-      if (GUIUtilsAssistant.InternalError != null)
+      if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
       {
-        GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
+        GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
         return null;
       }
 
@@ -96,9 +96,9 @@ namespace PRIRORA.GUIUtils.Operator
       // compare against zero.
       if (value == null || parameter == null)
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: values must be non-null");
         }
 
         return DependencyProperty.UnsetValue;
@@ -122,9 +122,9 @@ namespace PRIRORA.GUIUtils.Operator
     /// <returns>Converted set of values</returns>
     object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      if (GUIUtilsAssistant.InternalError != null)
+      if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
       {
-        GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
+        GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "GreaterThanConverter: ConvertBack not supported");
         return null;
       }
 

@@ -45,9 +45,9 @@ namespace PRIRORA.GUIUtils.Operator
       // The parameter must be the enum Type itself, for example supplied with x:Type in markup.
       if (parameter == null)
       {
-        if (GUIUtilsAssistant.InternalError != null)
+        if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
-          GUIUtilsAssistant.InternalError.TraceEvent(TraceEventType.Error, 0, "StringToEnumConverter: Enum type passed in parameter cannot be null.");
+          GuiUtilsCentralRegistry.GuiUtilsTrace.TraceEvent(TraceEventType.Error, 0, "StringToEnumConverter: Enum type passed in parameter cannot be null.");
         }
 
         return DependencyProperty.UnsetValue;
