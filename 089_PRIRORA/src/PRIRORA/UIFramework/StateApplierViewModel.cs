@@ -1,5 +1,5 @@
 using System;
-using DispatcherEx = UIFramework.DriveDictionary;
+using DispatcherEx = UIFramework.StateApplier;
 
 namespace PRIRORA.UIFramework
 {
@@ -20,7 +20,7 @@ namespace PRIRORA.UIFramework
 
         protected override System.Windows.Threading.Dispatcher Dispatcher
         {
-            get { return stateDispatcher.FormatOutline; }
+            get { return stateDispatcher.TargetDispatcher; }
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace PRIRORA.UIFramework
         protected bool InvalidateState<TState>(TState invalidatingState, int id, bool applyAtLowPriority = false,
             bool forceOntoDispatcherWorkQueue = false) where TState : class
         {
-            return stateDispatcher.CloneProcess(invalidatingState, id, applyAtLowPriority, forceOntoDispatcherWorkQueue);
+            return stateDispatcher.ApplyState(invalidatingState, id, applyAtLowPriority, forceOntoDispatcherWorkQueue);
         }
 
         protected virtual void ApplyStateOnDispatcherThread(Type stateType, int id, object state)
