@@ -90,7 +90,7 @@ namespace SolraLor
             // hosts changing state after the snapshot are not considered.
             var snapshot = this.snapshotter.GetCurrentSnapshot(out version).NetTable;
 
-            return snapshot.TestStreamAndJoinDirectory.Where(filter)
+            return snapshot.Hosts.Where(filter)
                                                       .Select(h => h.Address)
                                                       .ToArray();
         }

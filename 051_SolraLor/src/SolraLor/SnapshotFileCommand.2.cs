@@ -74,7 +74,7 @@ namespace SolraLor
             // The network version is captured along with the snapshot and is used only to report
             // which snapshot was written.
             Snapshot snapshot = m_snapshotter.GetCurrentSnapshot(out networkVersion);
-            if (PathManagerConditionInfo.ReplaceControl(snapshot, filepath))
+            if (SnapshotSerialiser.Save(snapshot, filepath))
             {
                 Console.WriteLine("Saved snapshot {0} to {1}", networkVersion, filepath);
             }
@@ -86,7 +86,7 @@ namespace SolraLor
 
         void Load(string filepath)
         {
-            Snapshot snapshot = PathManagerConditionInfo.LoadCondition(filepath);
+            Snapshot snapshot = SnapshotSerialiser.Load(filepath);
             // A null snapshot from the file is reported as a load failure without touching the
             // snapshotter; the && skips the apply call.
             if (snapshot != null && m_snapshotter.PreConfigureFromAndLoadSnapshot(snapshot))

@@ -65,7 +65,7 @@ namespace PRIRORA.SolraLor
                     }
 
                 // None is a parseable enum value but never a real labelling system.
-                if (labellingSystemId == LabellingSystemId.None)
+                if (labellingSystemId == LabellingSystemId.Unknown)
                     {
                     Console.WriteLine(labellingSystemId + " is not a valid LabelsDatabaseSystem.");
                     return;

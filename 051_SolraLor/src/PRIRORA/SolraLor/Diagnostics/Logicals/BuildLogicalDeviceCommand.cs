@@ -6,6 +6,7 @@ using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Logicals;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using SolraLor;
 
 namespace PRIRORA.SolraLor.Diagnostics.Logicals
 {
@@ -61,10 +62,10 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
 
                 // Domains are resolved in the order written, and that order later becomes each
                 // domain's index within its signal group.
-                var found = ContextProviderBuilderType.SearchDevice(
+                var found = Extensions.ResolveDomains(
                             domainNames,
                             this.domainsManager,
-                            IoStyle.Read);
+                            IoStyle.None);
 
                 // Domains that carry no signals are dropped here, so a list made only of them
                 // yields no slots.

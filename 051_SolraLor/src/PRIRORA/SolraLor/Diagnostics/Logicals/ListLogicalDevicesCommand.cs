@@ -10,12 +10,12 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
     {
         private const string TopLevelTagsArgument = "topLevelTags";
         private readonly SolraLor.Logicals.LogicalDevicesRegistry logicalDevicesRegistry;
-        private readonly Tagging.GlobalTagsRegistry globalTagsRegistry;
+        private readonly SolraLor.Tagging.GlobalTagsRegistry globalTagsRegistry;
 
         [ImportingConstructor]
         private ListLogicalDevicesCommand (
             [Import] SolraLor.Logicals.LogicalDevicesRegistry logicalDevicesRegistry,
-            [Import] Tagging.GlobalTagsRegistry globalTagsRegistry
+            [Import] SolraLor.Tagging.GlobalTagsRegistry globalTagsRegistry
             )
         {
             this.logicalDevicesRegistry = logicalDevicesRegistry;
@@ -84,7 +84,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
             return tag.Trim();
         }
 
-        private static string GetTagName (Tagging.GlobalTag tag)
+        private static string GetTagName (SolraLor.Tagging.GlobalTag tag)
         {
             return tag.Name;
         }

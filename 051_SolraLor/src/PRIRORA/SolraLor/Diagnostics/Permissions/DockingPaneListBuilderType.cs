@@ -50,7 +50,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             {
                 // The host is looked up through the search stream with a fully masked default. A
                 // masked result therefore means no match was found.
-                var hostID = netManager.SearchStream.AllocateFileAndClearCommand(hostPiece, Address.FullyMasked);
+                var hostID = netManager.Domains.Resolve(hostPiece);
                 if (hostID.IsFullyMasked)
                 {
                     Console.WriteLine(" Unable to resolve domain '{0}'", hostPiece);
@@ -114,7 +114,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             // Dump the permissions to the console
             foreach (var permission in permissions)
             {
-                Console.WriteLine(" {0}", permission.ToDecoratedString(netManager, DecoratedStringFlags.None));
+                Console.WriteLine(" {0}", permission.ToDecoratedString(DecoratedStringFlags.None));
             }
 
         }

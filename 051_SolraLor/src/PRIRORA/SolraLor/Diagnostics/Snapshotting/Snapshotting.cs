@@ -25,7 +25,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Snapshotting
         readonly FileRotator fileRotator;
 
         [ImportingConstructor]
-        Snapshotting(DriveTop parent) { fileRotator = parent.FileRotator; }
+        Snapshotting(SolraLor.Snapshotting.FileSync.NetFileSynchronizer parent) { fileRotator = parent.FileRotator; }
 
         static Snapshotting()
         {

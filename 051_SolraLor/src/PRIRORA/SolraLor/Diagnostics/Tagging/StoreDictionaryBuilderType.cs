@@ -82,7 +82,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Tagging
 
 			// Distinct keeps a domain named twice from being tagged twice and from producing a
 			// duplicate key in the dictionary below.
-			var domains = ContextProviderBuilderType.SearchDevice(domainNamesToUse, domainManager).Distinct().ToArray();
+			var domains = Extensions.ResolveDomains(domainNamesToUse, domainManager).Distinct().ToArray();
 			
 			if (domains.Length == 0)
 			{
