@@ -1,0 +1,193 @@
+using System;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Linq;
+using PRIRORA.CmdInterp;
+using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.SolraLor;
+using PRIRORA.SolraLor.Connections;
+using PRIRORA.SolraLor.Diagnostics;
+using PRIRORA.SolraLor.Diagnostics.Labelling;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.SolraLor.Groups;
+using PRIRORA.SolraLor.Logicals;
+using PRIRORA.SolraLor.Permissions;
+using PRIRORA.UtilsLib;
+using Xunit;
+using Classification = PRIRORA.NetworkTypes.IODevice.Classification;
+
+namespace NetworkIO.Tests.SolraLor
+{
+    /// <summary>
+    /// The Logicals, Permission, Tagging, SNAPshot and LABels levels composed by MEF from the 051
+    /// assembly (the core services given as exported values, since the built core exports none),
+    /// hung under SOLRALOR and run on typed input.
+    /// </summary>
+    [Collection("Console")]
+    public class SolraLorCommandLevelsTests
+    {
+        private static readonly object sm_Lock = new object();
+        private static NetManager sm_Net;
+
+        private static NetManager Start()
+        {
+            lock (sm_Lock)
+            {
+                if (sm_Net == null)
+                {
+                    var net = CoreComponentsTests.Start();
+                    var container = new CompositionContainer(new AssemblyCatalog(typeof(NetManager).Assembly));
+                    container.ComposeExportedValue(net);
+                    container.ComposeExportedValue(net.Domains);
+                    container.ComposeExportedValue(net.Permissions);
+                    container.ComposeExportedValue(net.GlobalTagsRegistry);
+                    container.ComposeExportedValue(net.LogicalDevicesRegistry);
+                    container.ComposeExportedValue(net.Snapshotter);
+                    container.ComposeExportedValue(Singleton<LocalHostProviderManager>.Instance.LocalHostProvider);
+                    container.ComposeExportedValue(LogicalDomainsProviders.Instance.HostProvider);
+
+                    var root = Singleton<Interp>.Instance.FindOrAddLevel("SOLRALOR", "Commands related to SolraLor.");
+                    foreach (var command in container.GetExportedValues<Command>())
+                    {
+                        root.AddCmd(command.Cmd);
+                    }
+                    root.AddCmd(new LabellingCommands().Cmd);
+                    sm_Net = net;
+                }
+                return sm_Net;
+            }
+        }
+
+        private static string Type(string input)
+        {
+            var output = new StringWriter();
+            var consoleOut = Console.Out;
+            var consoleIn = Console.In;
+            Console.SetOut(output);
+            Console.SetIn(new StringReader(input));
+            try
+            {
+                Singleton<Interp>.Instance.SetWriter(output);
+                Singleton<Interp>.Instance.CmdInterpLoop(null, "-B");
+            }
+            finally
+            {
+                Console.SetOut(consoleOut);
+                Console.SetIn(consoleIn);
+            }
+            return output.ToString();
+        }
+
+        private static Host RegisterHost(NetManager net, string name)
+        {
+            var host = new Host(name, new DeviceID(name), new Classification("SB 32.24", false));
+            Assert.True(net.Domains.RegisterDomain(host));
+            return host;
+        }
+
+        [Fact]
+        public void LogicalDeviceIsBuiltListedAndDestroyed()
+        {
+            Start();
+
+            string output = Type("SOLRALOR Logicals LIST\nSOLRALOR Logicals BUILD Mix NoSuchDomain\nSOLRALOR Logicals DESTROY Mix\n");
+
+            Assert.Contains("No logical devices found.", output);
+            Assert.Contains("No suitable domains resolved from NoSuchDomain.", output);
+            Assert.Contains("Failed to find logical device with name Mix.", output);
+        }
+
+        [Fact]
+        public void PermissionIsAddedShownAndRemoved()
+        {
+            var net = Start();
+            RegisterHost(net, "PermClient");
+            RegisterHost(net, "PermTarget");
+
+            string output = Type(
+                "SOLRALOR Permission ADD PermClient PermTarget overriding owner controller\n" +
+                "SOLRALOR Permission ADD PermClient PermTarget sideways owner\n" +
+                "SOLRALOR Permission ADD NoSuchClient PermTarget overriding owner\n" +
+                "SOLRALOR Permission SHOW -a PermClient\n" +
+                "SOLRALOR Permission REMove PermClient PermTarget\n");
+
+            Assert.Contains("Registered permission OK", output);
+            Assert.Contains("Invalid priority", output);
+            Assert.Contains("Unable to resolve domain 'NoSuchClient'", output);
+            Assert.Contains("'PermClient' is overriding controller owner of 'PermTarget'", output);
+            Assert.Contains("Removed permission OK", output);
+            Assert.Empty(net.Permissions.Permissions.ApplyingTo(net.Domains.Resolve("PermClient")));
+        }
+
+        [Fact]
+        public void TagIsCreatedListedAppliedAndDeleted()
+        {
+            var net = Start();
+            RegisterHost(net, "TagBox");
+
+            string output = Type(
+                "SOLRALOR Tagging CREATE Stage\n" +
+                "SOLRALOR Tagging LIST\n" +
+                "SOLRALOR Tagging TAG Nonesuch TagBox\n" +
+                "SOLRALOR Tagging TAG Stage TagBox\n" +
+                "SOLRALOR Tagging DELETE Stage\n");
+
+            Assert.Contains("No known global tags specified in Nonesuch.", output);
+            Assert.Contains("Added tags to TagBox", output);
+            Assert.Null(net.GlobalTagsRegistry.GetTag("Stage"));
+        }
+
+        [Fact]
+        public void LabelIsAddedShownAndRemoved()
+        {
+            Start();
+
+            string output = Type(
+                "SOLRALOR LABels AddLabel TestSystem 7 Drums\n" +
+                "SOLRALOR LABels ShowAllLabels\n" +
+                "SOLRALOR LABels RemoveLabel TestSystem 7\n" +
+                "SOLRALOR LABels RemoveLabel TestSystem 7\n" +
+                "SOLRALOR LABels RemoveLabel Unknown 7\n");
+
+            Assert.Contains("Label Id, Name: '7', 'Drums'", output);
+            Assert.Contains("Unable to remove label 7, probably does not exist.", output);
+            Assert.Contains("Unknown is not a valid LabelsDatabaseSystem.", output);
+        }
+
+        [Fact]
+        public void SnapshotFileSavesAndLoadsTheModelBack()
+        {
+            var net = Start();
+            var a = RegisterHost(net, "SnapA");
+            var b = RegisterHost(net, "SnapB");
+            var id = new ConnectionID(new Terminal(a.Address.HostID, 1), new Terminal(b.Address.HostID, 1), SignalFlows.Tx);
+            net.Connections.Register(new Connection(id, new PRIRORA.SolraLor.Connections.Classification("Dante"), Signals.Audio));
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+
+            try
+            {
+                string output = Type(
+                    "SOLRALOR Tagging CREATE SnapTag\n" +
+                    "SOLRALOR Tagging TAG SnapTag SnapA\n" +
+                    "SOLRALOR SNAPshot FILE s " + path + "\n" +
+                    "SOLRALOR SNAPshot ClearPhysicalDevices -a\n" +
+                    "SOLRALOR Tagging DELETE SnapTag\n");
+                Assert.Contains("to " + path, output);
+                Assert.True(net.Domains.Resolve("SnapA").IsFullyMasked);
+                Assert.Null(net.Connections.GetConnection(id));
+
+                output = Type("SOLRALOR SNAPshot FILE l " + path + "\n");
+
+                Assert.Contains("Loaded snapshot from '" + path + "'", output);
+                Assert.False(net.Domains.Resolve("SnapB").IsFullyMasked);
+                Assert.NotNull(net.GlobalTagsRegistry.GetTag("SnapTag"));
+                Assert.NotNull(net.Connections.GetConnection(id));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+    }
+}
