@@ -120,7 +120,7 @@ namespace SolraLor
             else
             {
                 // Otherwise we'll treat it as a domain name and try to resolve that.
-                address = netManager.Domains.Resolve(new DomainName(value), default(RoutingAssignerArgs.IoStyle));
+                address = netManager.Domains.Resolve(new DomainName(value), default(PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle));
                 // A fully masked address is how the resolver reports that the name was not found.
                 if (address.IsFullyMasked)
                 {

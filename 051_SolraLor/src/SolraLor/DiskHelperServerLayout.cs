@@ -60,7 +60,7 @@ namespace SolraLor
                 // An absent or empty "Id" lists ports on every device.
                 if (args.GetValueForArgument(idArg, out arg) && arg.Length > 0)
                 {
-                    var hostID = netManager.GenerateDockingPane.FindIcon(arg, PRIRORA.SolraLor.Address.FullyMasked).HostID;
+                    var hostID = netManager.Table.Resolve(arg, PRIRORA.SolraLor.Address.FullyMasked).HostID;
                     // The default HostID means the name did not resolve; the command stops rather
                     // than printing an unfiltered list.
                     if (hostID.Equals(PRIRORA.SolraLor.HostID.Default))
@@ -75,7 +75,7 @@ namespace SolraLor
                 PRIRORA.SolraLor.CommunicationsProtocol protocol;
                 foreach (var con in connectionCollection)
                 {
-                    string decoratedTerminalText = con.ToDecoratedString(netManager, PRIRORA.SolraLor.DecoratedStringFlags.None);
+                    string decoratedTerminalText = con.ToDecoratedString(PRIRORA.SolraLor.DecoratedStringFlags.None);
 
                     // Ports with no protocol recorded in the registry are left out of the output
                     // entirely.

@@ -43,7 +43,7 @@ namespace SolraLor
          get
          {
             return new Cmd("Domain", "Get domain info and set parameters. Provide no arguments to see all top level domains.", Execute,
-               new OptionalArgument(DomainArgument, "Domain to show info about ('{0}' for local host) {1}.", Host.SearchProcessAndJoinDirectory, DomainFormatHelpString),
+               new OptionalArgument(DomainArgument, "Domain to show info about ('{0}' for local host) {1}.", Host.LocalHostName, DomainFormatHelpString),
                new SwitchValueArgument('n', NameArgument, "Name to set the domain to."),
                new SwitchValueArgument('s', StatusArgument, "Net status to filter by: {0}.", Enum.GetNames(typeof(NetworkStatus)).AsString(false, false, ",")),
                new SwitchValueArgument('r', RecursionArgument, "Display sub-domains to a given number of recursions (positive number)."),
@@ -78,7 +78,7 @@ namespace SolraLor
             // argument they are ignored.
             if (domainGiven)
             {
-               Domain domain = DiskMemoryResolver.ProcessIcon(domainArgument, this.netManager);
+               Domain domain = PRIRORA.SolraLor.DomainLookup.ResolveDomain(domainArgument, this.netManager);
                // A null result means the argument did not resolve to a domain, so the command
                // prints nothing further here.
                if (domain == null)
@@ -124,7 +124,7 @@ namespace SolraLor
          DomainStatusFilter filter = new DomainStatusFilter() { status = status, };
          // Filters by alias first, then status; the array is materialised so the count and the
          // printed list come from the same snapshot.
-         Domain[] domains = this.netManager.Table.QuoteDriveAndJoinDirectory
+         Domain[] domains = this.netManager.Table.AllDomains
             .Where(HasAlias)
             .Where(filter.Matches)
             .ToArray();
@@ -153,7 +153,7 @@ namespace SolraLor
       private void PrintTopLevelDomains(bool verbose, NetworkStatus? status)
       {
          HostStatusFilter filter = new HostStatusFilter() { status = status, };
-         Host[] hosts = this.netManager.Table.TestStreamAndJoinDirectory;
+         Host[] hosts = this.netManager.Table.Hosts;
          // HostStatusFilter.Matches reads status.Value without a null check, so it may only run
          // when a status was given; removing this guard throws InvalidOperationException.
          if (filter.status.HasValue)
@@ -210,7 +210,7 @@ namespace SolraLor
          {
             foreach (Domain domain in domains)
             {
-               string description = domain.ToDecoratedString(this.netManager, DecoratedStringFlags.SingleLine);
+               string description = domain.ToDecoratedString(DecoratedStringFlags.SingleLine);
                int parameters = domain.ParameterCount;
                // Domains without parameters still get a line, so the output accounts for every
                // domain passed in.
@@ -221,7 +221,7 @@ namespace SolraLor
                else
                {
                   Console.WriteLine(String.Format("Parameters at {0} ({1} in total):", description, parameters));
-                  printer.Print(domain.PrintLineAndJoinDirectory, verbose);
+                  printer.Print(domain.Parameters, verbose);
                }
             }
          }
@@ -246,10 +246,10 @@ namespace SolraLor
 
          // Nested domains are filtered by status independently of each other, so a matching domain
          // is kept even if its parent does not match.
-         Domain[] domains = this.netManager.Table.QuoteDriveAndJoinDirectory.NestedWithin(domain.Address, recursions.Value).Where(filter.Matches).ToArray();
+         Domain[] domains = this.netManager.Table.AllDomains.NestedWithin(domain.Address, recursions.Value).Where(filter.Matches).ToArray();
          if (domains.Length == 0)
          {
-            Console.WriteLine(String.Format("No domains within {0} (recursion depth {1}).", domain.ToDecoratedString(this.netManager, DecoratedStringFlags.SingleLine), recursions));
+            Console.WriteLine(String.Format("No domains within {0} (recursion depth {1}).", domain.ToDecoratedString(DecoratedStringFlags.SingleLine), recursions));
          }
          else
          {

@@ -146,6 +146,22 @@ namespace SolraLor
             }
         }
 
+        /// <summary>
+        /// A copy of the original-to-redirected address pairs, taken under the read lock.
+        /// </summary>
+        internal Dictionary<Address, Address> GetRedirections()
+        {
+            syncLock.EnterReadLock();
+            try
+            {
+                return domainMap.Mappings;
+            }
+            finally
+            {
+                syncLock.ExitReadLock();
+            }
+        }
+
         #endregion
 
         #region Private Support Methods

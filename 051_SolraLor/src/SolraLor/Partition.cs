@@ -36,14 +36,14 @@ namespace SolraLor
         {
             try
             {
-                IEnumerable<Connection> connections = this.activePath.RebuildMenu.Connections;
+                IEnumerable<Connection> connections = this.activePath.Table.Connections;
 
                 HostID restrainedHost = HostID.Default;
                 // If A is given but does not resolve, the command stops instead of listing
                 // everything.
                 if (activePath.GetValueForArgument("A", out string nodeA))
                 {
-                    restrainedHost = this.activePath.RebuildMenu.Resolve(nodeA).HostID;
+                    restrainedHost = this.activePath.Domains.Resolve(nodeA).HostID;
                     if (restrainedHost.Equals(HostID.Default))
                     {
                         Console.WriteLine("Could not resolve Host '{0}'", nodeA);
@@ -56,7 +56,7 @@ namespace SolraLor
                 // listing then falls back to A's filter alone.
                 if (activePath.GetValueForArgument("B", out string nodeB) && nodeB.Length > 0)
                 {
-                    var connectionsOnA = this.activePath.RebuildMenu.Resolve(nodeB).HostID;
+                    var connectionsOnA = this.activePath.Domains.Resolve(nodeB).HostID;
                     // If B resolves to the same host as A, no second filter is added, since A
                     // already limits the list to that host.
                     if (!connectionsOnA.Equals(HostID.Default) && !connectionsOnA.Equals(restrainedHost))
@@ -75,7 +75,7 @@ namespace SolraLor
                     connections = connections.Where(_ => _.Redundancy.Equals(redundancy));
 
                 foreach (var connection in connections)
-                    Console.WriteLine(connection.ToDecoratedString(this.activePath, DecoratedStringFlags.None));
+                    Console.WriteLine(connection.ToDecoratedString(DecoratedStringFlags.None));
             }
             catch (Exception e)
             {

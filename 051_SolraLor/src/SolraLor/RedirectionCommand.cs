@@ -51,7 +51,7 @@ namespace SolraLor
          Address filter;
          // The redirections are resolved once per command run, so the filtered and unfiltered
          // views come from the same dictionary.
-         Dictionary<Address, Address> redirects = netManager.Domains.Redirector.ResolveOutline();
+         Dictionary<Address, Address> redirects = ((DomainRedirector)netManager.Domains.Redirector).GetRedirections();
          bool verbose = arguments.ArgumentIsPresent(VerboseArgument);
 
          string filterText;

@@ -41,7 +41,7 @@ namespace SolraLor
                     return;
                 }
 
-                var ioStyle = IoStyle.Unspecified;
+                var ioStyle = IoStyle.None;
                 string ioStyleValue;
                 // Only 's' or 'd', in either case, are recognised; any other value leaves the
                 // style Unspecified without warning.
@@ -53,7 +53,7 @@ namespace SolraLor
                     }
                     else if (ioStyleValue.ToLower() == "d")
                     {
-                        ioStyle = IoStyle.Dest;
+                        ioStyle = IoStyle.Destination;
                     }
                 }
 

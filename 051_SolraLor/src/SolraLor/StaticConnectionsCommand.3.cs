@@ -62,14 +62,14 @@ namespace SolraLor
             ConnectionFilter filter = new ConnectionFilter();
             // Filters are chained lazily onto this sequence and run only when the printer
             // enumerates it, so the filter fields must not change after being set.
-            IEnumerable<Connection> result = this.netManager.Table.ShowGroupAndJoinDirectory;
+            IEnumerable<Connection> result = this.netManager.Table.Connections;
 
             // Filter by from host if given.
             filter.fromHost = HostID.Default;
             string hostArgument;
             if (args.GetValueForArgument(FromHostID, out hostArgument))
             {
-               filter.fromHost = this.netManager.Table.CopyPaneAndJoinDirectory(hostArgument, Address.FullyMasked).HostID;
+               filter.fromHost = this.netManager.Table.Resolve(hostArgument, Address.FullyMasked).HostID;
                // An unresolvable from host aborts the whole command rather than silently showing
                // unfiltered connections.
                if (filter.fromHost.Equals(HostID.Default))
@@ -87,7 +87,7 @@ namespace SolraLor
             if (args.GetValueForArgument(ToHostID, out toHostArgument) && toHostArgument.Length > 0)
             {
                ToHostFilter toHostFilter = new ToHostFilter();
-               toHostFilter.toHost = this.netManager.Table.CopyPaneAndJoinDirectory(toHostArgument, Address.FullyMasked).HostID;
+               toHostFilter.toHost = this.netManager.Table.Resolve(toHostArgument, Address.FullyMasked).HostID;
                // An unresolvable to host is ignored without a message, unlike the from host, and
                // leaves the result unfiltered by destination. When it equals the from host, the
                // from-host filter already covers it.

@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
-using PRIRORA.SolraLor.Diagnostics.Logicals;
 using PRIRORA.CmdInterp;
-using PRIRORA.UtilsLib.Composition;
+using PRIRORA.UtilsLib.Platform.Composition;
 
 namespace PRIRORA.SolraLor.Diagnostics
 {
@@ -15,6 +14,17 @@ namespace PRIRORA.SolraLor.Diagnostics
     {
         [Import]
         private CmdLevelProvider CmdLevelProvider { get; set; }
+
+        public void TraceConstruction()
+        {
+            this.TraceConstructionExtension();
+        }
+
+        CommandsBootstrapper()
+        {
+            TraceConstruction();
+        }
+
         protected override void HandleImportsSatisfied()
         {
             // Base handling runs first so that Components is filled before the loop reads it.

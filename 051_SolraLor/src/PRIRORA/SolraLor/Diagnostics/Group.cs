@@ -49,7 +49,7 @@ namespace PRIRORA.SolraLor.Diagnostics
                         {
                             // FullyMasked is passed as the not-found value and tested right after,
                             // so an unresolved host is reported rather than assigned.
-                            var ip = all.Routing.ResolveDomain(hostFormString, Address.FullyMasked);
+                            var ip = all.Table.Resolve(hostFormString, Address.FullyMasked);
                             if (ip.IsFullyMasked)
                             {
                                 Console.WriteLine("Unable to resolve domain '{0}'", hostFormString);

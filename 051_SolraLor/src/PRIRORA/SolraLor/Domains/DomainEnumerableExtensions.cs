@@ -30,6 +30,15 @@ namespace PRIRORA.SolraLor.Domains
         }
 
         /// <summary>
+        /// The domains at or under the given address, at most the given number of levels below it.
+        /// </summary>
+        public static IEnumerable<Domain> NestedWithin(this IEnumerable<Domain> domains, Address address, int depth)
+        {
+            return domains.Where(domain => address.EqualsOrNests(domain.Address)
+                && domain.Address.QualifiedTo - address.QualifiedTo <= depth);
+        }
+
+        /// <summary>
         /// The domains that carry at least one of the given signals.
         /// </summary>
         public static IEnumerable<Domain> FilterByCarriedSignal(this IEnumerable<Domain> domains, Signals signals)

@@ -43,7 +43,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Parameters {
 		/// blank cell rather than 0.
 		/// </summary>
 		private static object NullIfDefault(int count) => count == 0 ? null : (object)count;
-		private static object NullIfDefault(DisplayAs displayAs) => displayAs == DisplayAs.Unspecified ? null : (object)displayAs;
+		private static object NullIfDefault(DisplayAs displayAs) => displayAs == DisplayAs.DisplayAsUnknown ? null : (object)displayAs;
 
 		public void Print(IEnumerable<Parameter> parameters, bool verbose) {
 			// Dispose sets the tabulator to null, so a null tabulator marks this instance as
