@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Linq;
 using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
+using PRIRORA.SolraLor.Diagnostics.Connections;
 using PRIRORA.NetworkTypes.IODevice;
 
 namespace SolraLor
@@ -12,21 +14,23 @@ namespace SolraLor
     /// Console command CONNection: lists connections, narrowed by optional endpoint hosts,
     /// classification, signal mask and redundancy.
     /// </summary>
-    internal class Partition
+    [Export(typeof(ConnectionsCommand))]
+    internal class Partition : ConnectionsCommand
     {
         private readonly NetManager activePath;
 
-        public Partition(NetManager activePath, CmdLevel optionsPosition)
+        [ImportingConstructor]
+        public Partition(NetManager activePath)
         {
             this.activePath = activePath;
+        }
 
-            optionsPosition.AddCmd(new Cmd("CONNection", "Show device interconnections.", ProcessDevice,
+        public override CmdBase Cmd => new Cmd("CONNection", "Show device interconnections.", ProcessDevice,
                 new OptionalArgument("A", "From device {0}", "(numerical Host ID OR a name string)"),
                 new OptionalArgument("B", "To device {0}", "(numerical Host ID OR a name string)"),
                 new SwitchValueArgument('c', "classification", "Classification of the connection"),
                 new SwitchValueArgument('s', "signal", "Signals supported by the connection"),
-                new SwitchValueArgument('r', "redundancy", "Redundancy of the connection (\"main\" or \"backup\"")));
-        }
+                new SwitchValueArgument('r', "redundancy", "Redundancy of the connection (\"main\" or \"backup\""));
 
         /// <summary>
         /// The filters are chained lazily with LINQ and only run in the foreach, so errors from

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Linq;
 using PRIRORA.CmdInterp;
 using PRIRORA.CmdInterp.OutputFormatting;
 using PRIRORA.SolraLor;
+using PRIRORA.SolraLor.Diagnostics;
 
 namespace SolraLor
 {
@@ -11,7 +13,8 @@ namespace SolraLor
    /// Lists domain address redirections as a table, with the name of the domain looked up for each
    /// side of the pair.
    /// </summary>
-   internal class RedirectionCommand
+   [Export(typeof(Command))]
+   internal class RedirectionCommand : Command
    {
       private const string VerboseArgument = "Verbose";
       private const string AddressFilterArgument = "AddressFilter";
@@ -32,7 +35,7 @@ namespace SolraLor
          );
       }
 
-      public CmdBase Command
+      public override CmdBase Cmd
       {
          get
          {

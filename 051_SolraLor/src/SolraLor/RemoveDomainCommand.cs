@@ -1,7 +1,9 @@
 using System;
 using System.Linq;
+using System.ComponentModel.Composition;
 using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
+using PRIRORA.SolraLor.Diagnostics;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
@@ -10,12 +12,13 @@ namespace SolraLor
     /// <summary>
     /// Console command that deregisters a domain by address, optionally as source or dest.
     /// </summary>
-    internal sealed class RemoveDomainCommand
+    [Export(typeof(Command))]
+    internal sealed class RemoveDomainCommand : Command
     {
         private const string CommandName = "RemoveDomain";
         private const string IoStyleArgument = "IOStyle";
 
-        public CmdBase Cmd
+        public override CmdBase Cmd
         {
             get
             {

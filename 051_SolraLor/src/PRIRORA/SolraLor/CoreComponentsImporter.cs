@@ -1,3 +1,4 @@
+using System.ComponentModel.Composition;
 using PRIRORA.SolraLor.AllowedDevices;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Domains;
@@ -37,6 +38,11 @@ namespace PRIRORA.SolraLor {
         /// <value>The connections manager.</value>
         public static ConnectionsManager ConnectionsManager { get; private set; }
         /// <summary>
+        /// Gets the dynamic ports registry of the connections manager, for the commands composed by MEF.
+        /// </summary>
+        [Export]
+        public static DynamicPortsRegistry DynamicPortsRegistry => ConnectionsManager?.DynamicPortsRegistry;
+        /// <summary>
         /// Gets the permissions manager.
         /// </summary>
         /// <value>The permissions manager.</value>
@@ -55,6 +61,7 @@ namespace PRIRORA.SolraLor {
         /// Gets the network manager.
         /// </summary>
         /// <value>The network manager.</value>
+        [Export]
         public static NetManager NetManager { get; private set; }
         /// <summary>
         /// Instantiates all io net services. This method must be called first before any services can be accessed.
