@@ -28,7 +28,7 @@ namespace NetworkIO.Tests.SolraLor
         private static readonly object sm_Lock = new object();
         private static bool sm_Registered;
 
-        private static NetManager Start()
+        internal static NetManager Start()
         {
             lock (sm_Lock)
             {

@@ -10,6 +10,7 @@ namespace NetworkIO.Tests.UtilsLib
     /// The MEF start-up: the server bootstrap finds the exports in the assemblies beside the
     /// program (this test assembly among them) and constructs them, early ones first.
     /// </summary>
+    [Collection("Console")]
     public class BootstrapCompositionTests
     {
         private static int sm_Order;
@@ -32,6 +33,9 @@ namespace NetworkIO.Tests.UtilsLib
         public void RunConstructsTheExportsFoundBesideTheProgram()
         {
             var trace = new TraceSource("BootstrapCompositionTests");
+            // The programs initialise the core components before the bootstrap composes the
+            // SolraLor commands that import them.
+            NetworkIO.Tests.SolraLor.CoreComponentsTests.Start();
 
             BootstrapComposition.Run<IServerEarlyBootstrapComponent>(trace);
             Assert.True(RecordingEarlyComponent.ConstructedAt > 0);
