@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Linq;
 using PRIRORA.CmdInterp;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Connections;
+using PRIRORA.SolraLor.Diagnostics.Connections;
 using PRIRORA.NetworkTypes.IODevice;
 
 namespace SolraLor
@@ -12,21 +14,23 @@ namespace SolraLor
     /// Console command CONNection: lists connections, narrowed by optional endpoint hosts,
     /// classification, signal mask and redundancy.
     /// </summary>
-    internal class Partition
+    [Export(typeof(ConnectionsCommand))]
+    internal class Partition : ConnectionsCommand
     {
         private readonly NetManager activePath;
 
-        public Partition(NetManager activePath, CmdLevel optionsPosition)
+        [ImportingConstructor]
+        public Partition(NetManager activePath)
         {
             this.activePath = activePath;
+        }
 
-            optionsPosition.AddCmd(new Cmd("CONNection", "Show device interconnections.", ProcessDevice,
+        public override CmdBase Cmd => new Cmd("CONNection", "Show device interconnections.", ProcessDevice,
                 new OptionalArgument("A", "From device {0}", "(numerical Host ID OR a name string)"),
                 new OptionalArgument("B", "To device {0}", "(numerical Host ID OR a name string)"),
                 new SwitchValueArgument('c', "classification", "Classification of the connection"),
                 new SwitchValueArgument('s', "signal", "Signals supported by the connection"),
-                new SwitchValueArgument('r', "redundancy", "Redundancy of the connection (\"main\" or \"backup\"")));
-        }
+                new SwitchValueArgument('r', "redundancy", "Redundancy of the connection (\"main\" or \"backup\""));
 
         /// <summary>
         /// The filters are chained lazily with LINQ and only run in the foreach, so errors from
@@ -36,14 +40,14 @@ namespace SolraLor
         {
             try
             {
-                IEnumerable<Connection> connections = this.activePath.RebuildMenu.Connections;
+                IEnumerable<Connection> connections = this.activePath.Table.Connections;
 
                 HostID restrainedHost = HostID.Default;
                 // If A is given but does not resolve, the command stops instead of listing
                 // everything.
                 if (activePath.GetValueForArgument("A", out string nodeA))
                 {
-                    restrainedHost = this.activePath.RebuildMenu.Resolve(nodeA).HostID;
+                    restrainedHost = this.activePath.Domains.Resolve(nodeA).HostID;
                     if (restrainedHost.Equals(HostID.Default))
                     {
                         Console.WriteLine("Could not resolve Host '{0}'", nodeA);
@@ -56,7 +60,7 @@ namespace SolraLor
                 // listing then falls back to A's filter alone.
                 if (activePath.GetValueForArgument("B", out string nodeB) && nodeB.Length > 0)
                 {
-                    var connectionsOnA = this.activePath.RebuildMenu.Resolve(nodeB).HostID;
+                    var connectionsOnA = this.activePath.Domains.Resolve(nodeB).HostID;
                     // If B resolves to the same host as A, no second filter is added, since A
                     // already limits the list to that host.
                     if (!connectionsOnA.Equals(HostID.Default) && !connectionsOnA.Equals(restrainedHost))
@@ -75,7 +79,7 @@ namespace SolraLor
                     connections = connections.Where(_ => _.Redundancy.Equals(redundancy));
 
                 foreach (var connection in connections)
-                    Console.WriteLine(connection.ToDecoratedString(this.activePath, DecoratedStringFlags.None));
+                    Console.WriteLine(connection.ToDecoratedString(DecoratedStringFlags.None));
             }
             catch (Exception e)
             {
