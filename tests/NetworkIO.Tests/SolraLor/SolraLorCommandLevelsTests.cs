@@ -45,24 +45,10 @@ namespace NetworkIO.Tests.SolraLor
             {
                 if (sm_Net == null)
                 {
-                    var net = CoreComponentsTests.Start();
+                    var net = SolraLorCommandsTests.Start();
                     net.GlobalTagsRegistry.Initialise(new NextFreeUid());
-                    var container = new CompositionContainer(new AssemblyCatalog(typeof(NetManager).Assembly));
-                    container.ComposeExportedValue(net);
-                    container.ComposeExportedValue(net.Domains);
-                    container.ComposeExportedValue(net.Permissions);
-                    container.ComposeExportedValue(net.GlobalTagsRegistry);
-                    container.ComposeExportedValue(net.LogicalDevicesRegistry);
-                    container.ComposeExportedValue(net.Snapshotter);
-                    container.ComposeExportedValue(Singleton<LocalHostProviderManager>.Instance.LocalHostProvider);
-                    container.ComposeExportedValue(LogicalDomainsProviders.Instance.HostProvider);
-
-                    var root = Singleton<Interp>.Instance.FindOrAddLevel("SOLRALOR", "Commands related to SolraLor.");
-                    foreach (var command in container.GetExportedValues<Command>())
-                    {
-                        root.AddCmd(command.Cmd);
-                    }
-                    root.AddCmd(new LabellingCommands().Cmd);
+                    Singleton<Interp>.Instance.FindOrAddLevel("SOLRALOR", "Commands related to SolraLor.")
+                        .AddCmd(new LabellingCommands().Cmd);
                     sm_Net = net;
                 }
                 return sm_Net;

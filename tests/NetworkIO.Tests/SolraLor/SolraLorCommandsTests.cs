@@ -26,7 +26,7 @@ namespace NetworkIO.Tests.SolraLor
         private static readonly object sm_Lock = new object();
         private static bool sm_Composed;
 
-        private static NetManager Start()
+        internal static NetManager Start()
         {
             lock (sm_Lock)
             {
@@ -35,7 +35,15 @@ namespace NetworkIO.Tests.SolraLor
                 {
                     // A container of its own over the 051 assembly: the process-wide one of
                     // BootstrapComposition is left to BootstrapCompositionTests.
+                    // The core services the sub-commands import are handed in as the program's start would.
                     var container = new CompositionContainer(new AssemblyCatalog(typeof(CmdLevelProvider).Assembly));
+                    container.ComposeExportedValue(net.Domains);
+                    container.ComposeExportedValue(net.Permissions);
+                    container.ComposeExportedValue(net.GlobalTagsRegistry);
+                    container.ComposeExportedValue(net.LogicalDevicesRegistry);
+                    container.ComposeExportedValue(net.Snapshotter);
+                    container.ComposeExportedValue(Singleton<LocalHostProviderManager>.Instance.LocalHostProvider);
+                    container.ComposeExportedValue(PRIRORA.SolraLor.Logicals.LogicalDomainsProviders.Instance.HostProvider);
                     container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
                     sm_Composed = true;
                 }

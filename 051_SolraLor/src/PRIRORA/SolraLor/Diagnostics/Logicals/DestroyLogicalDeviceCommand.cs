@@ -40,7 +40,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
             // what the user typed.
             if (!args.GetValueForArgument(NameArgument, out matcher.name)) return;
 
-            Domains.Slot found;
+            SolraLor.Domains.Slot found;
             
             // Only the first slot whose Name is an exact, case-sensitive match is removed, even if
             // more share that name.
@@ -74,7 +74,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
             {
             }
 
-            public bool Matches (Domains.Slot slot)
+            public bool Matches (SolraLor.Domains.Slot slot)
             {
                 return slot.Name == this.name;
             }

@@ -99,7 +99,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
             public TagsFilter()
             {}
 
-            public bool Matches (Domains.Slot slot)
+            public bool Matches (SolraLor.Domains.Slot slot)
             {
                 return slot.HasTags(this.tags);
             }
