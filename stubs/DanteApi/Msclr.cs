@@ -113,3 +113,51 @@ namespace msclr.interop.details
         public void* Block;
     }
 }
+
+/// <summary>The native CRT start-up state of a mixed module (vcstartup's __scrt_native_startup_state).</summary>
+public enum __scrt_native_startup_state
+{
+    uninitialized,
+    initializing,
+    initialized,
+}
+
+/// <summary>
+/// The C++/CLI runtime's module start-up and exit plumbing that 029's Module1 start-up code calls
+/// (the CRT's per-module state, at-exit lists and fiber-local value, as the decompiler names them).
+/// A managed assembly has no native CRT to start: the counters and flags hold their state, the
+/// steps that would start or stop the native CRT do nothing.
+/// </summary>
+public abstract unsafe partial class NativeMethods
+{
+    /// <summary>How many clients use the module (the count OnUnloadEvent takes to zero).</summary>
+    public static int es;
+    /// <summary>The module's exit steps have been registered (er), the native CRT was started by it (eu),
+    /// the native CRT is being initialized (ey), an unload is pending (ep).</summary>
+    public static bool er, eu, ey, ep;
+    /// <summary>The module's at-exit list: its encoded begin and end, its size in 8-byte slots.</summary>
+    public static delegate*<void>* fk, fo;
+    public static ulong fl;
+    /// <summary>DllMain's reason of the native start-up (DLL_PROCESS_ATTACH = 1).</summary>
+    public static uint __scrt_native_dllmain_reason;
+    public static __scrt_native_startup_state __scrt_current_native_startup_state;
+
+    static object s_fiberValue;
+
+    /// <summary>Runs when the last client of the module goes: no native CRT to stop.</summary>
+    public static void ip() { }
+    /// <summary>Whether the module's managed/native start-up ran in the default app domain (hr) or in this one (hs).</summary>
+    public static bool hr() { return false; }
+    public static bool hs() { return false; }
+    /// <summary>Initializes the default app domain's part of the module: nothing to do.</summary>
+    public static void hv() { }
+    /// <summary>Initializes the module's language support: nothing to do.</summary>
+    public static void il(b.LanguageSupport* languageSupport) { }
+    /// <summary>The fiber-local value: set (jd), read (je), freed (jf).</summary>
+    public static void jd(object value) { s_fiberValue = value; }
+    public static object je() { return s_fiberValue; }
+    public static void jf() { s_fiberValue = null; }
+    /// <summary>The module's at-exit callbacks: none registered.</summary>
+    public static void _exit_callback() { }
+    public static void _app_exit_callback() { }
+}

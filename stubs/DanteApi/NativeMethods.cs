@@ -277,7 +277,7 @@ public abstract unsafe partial class NativeMethods
     public static cmm_config* cmm_state_get_pending_config(cmm_state* p0) { return null; }
     public static uint cmm_client_has_active_request(cmm_client* p0) { return default; }
     public static cmm_interface* cmm_config_interface_at_index(cmm_config* p0, ushort p1) { return null; }
-    public static void cmm_client_delete(cmm_client* p0) {  }
+    public static void cmm_client_delete(cmm_client* p0) { Free(p0); }
     public static cmm_config* cmm_state_get_current_config(cmm_state* p0) { return null; }
     public static cmm_interface* cmm_options_interface_with_name(cmm_options* p0, char* p1) { return null; }
     public static cmm_state* cmm_client_get_system_state(cmm_client* p0) { return null; }
@@ -285,7 +285,7 @@ public abstract unsafe partial class NativeMethods
     public static ushort cmm_options_num_interfaces(cmm_options* p0) { return default; }
     public static cmm_interface* cmm_options_interface_at_index(cmm_options* p0, ushort p1) { return null; }
     public static cmm_connection_state_t cmm_client_get_connection_state(cmm_client* p0) { return default; }
-    public static cmm_client* cmm_client_new_dapi(dapi* p0) { return null; }
+    public static cmm_client* cmm_client_new_dapi(dapi* p0) { return Alloc<cmm_client>(); }
     public static void cmm_client_terminate(cmm_client* p0) {  }
     public static uint cmm_client_cancel_active_request(cmm_client* p0) { return default; }
     public static char* cmm_interface_get_name(cmm_interface* p0) { return null; }

@@ -15,7 +15,30 @@ namespace DanteFacade.Browsing
             NodeId = id;
         }
 
+        /// <summary>A node that keeps its own native handle (a label, a channel).</summary>
+        protected NetworkNode() : this(IntPtr.Zero)
+        {
+        }
+
         internal IntPtr NodeId { get; }
+
+        public abstract string Name { get; }
+
+        /// <summary>Reads the node's data again from the native node.</summary>
+        internal virtual void Refresh()
+        {
+        }
+
+        /// <summary>Drops the node's native handle: the node has gone from the network.</summary>
+        internal virtual void Invalidate()
+        {
+        }
+
+        /// <summary>Asks the network to confirm the node (and its children) again; NotSupported for a node that can't be.</summary>
+        public virtual uint Reconfirm(bool includeChildren)
+        {
+            return (uint)Result.NotSupported;
+        }
     }
 
     /// <summary>A Dante device found by browsing (db_browse_device).</summary>
@@ -25,9 +48,18 @@ namespace DanteFacade.Browsing
         {
         }
 
-        public unsafe string Name
+        public override unsafe string Name
         {
             get { return new string(NativeMethods.db_browse_device_get_name((db_browse_device*)NodeId.ToPointer())); }
+        }
+
+        /// <summary>
+        /// db_browse_device_reconfirm: the meaning of its two native arguments is not known here;
+        /// they are passed as (0, includeChildren).
+        /// </summary>
+        public override unsafe uint Reconfirm(bool includeChildren)
+        {
+            return NativeMethods.db_browse_device_reconfirm((db_browse_device*)NodeId.ToPointer(), 0, includeChildren ? 1u : 0u);
         }
 
         public unsafe InstanceId DanteInstanceId

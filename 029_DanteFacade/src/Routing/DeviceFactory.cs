@@ -4,7 +4,7 @@ using System.Threading;
 
 namespace DanteFacade.Routing
 {
-	public class DeviceFactory : IDisposable
+	public partial class DeviceFactory : IDisposable
 	{
 		internal struct Id
 		{

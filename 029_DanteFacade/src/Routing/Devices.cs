@@ -38,7 +38,11 @@ namespace DanteFacade.Routing
             NativeMethods.dr_devices_set_request_limit(pDevices, requestLimit);
             m_handle = new IntPtr(pDevices);
             Instances.Register(m_handle, this);
+            DapiEnvironment = dapiEnvironment;
         }
+
+        /// <summary>The DAPI environment the domain was opened in.</summary>
+        internal DapiEnvironment DapiEnvironment { get; }
 
         /// <summary>
         /// Releases the resources.

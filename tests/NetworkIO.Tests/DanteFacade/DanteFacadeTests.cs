@@ -133,5 +133,34 @@ namespace NetworkIO.Tests.DanteFacadeTests
                 Assert.True(browser.Stop());
             }
         }
+
+        [Fact]
+        public void ManagerClientStartsWithoutAManagerAndOffersNoInterfaces()
+        {
+            using (var env = new DapiEnvironment())
+            using (var manager = new ManagerClient(env, new TraceSource("ManagerTest"), "test"))
+            {
+                Assert.True(manager.ClientConnect());
+                Assert.False(manager.IsReady);
+                Assert.False(manager.SystemOptionsValid);
+                Assert.Null(manager.AvailableInterfaces);
+                Assert.Equal(DanteFacade.Version.Null, manager.ManagerVersion);
+                Assert.False(manager.SetActiveInterfaces(new[] { "eth0" }));
+            }
+        }
+
+        [Fact]
+        public void DeviceFactoryStartsItsWorkerOnceAndStopsIt()
+        {
+            using (var env = new DapiEnvironment())
+            using (var devices = new TestDevices(env))
+            using (var factory = new DanteFacade.Routing.DeviceFactory(devices, new TraceSource("FactoryTest")))
+            {
+                Assert.True(factory.Start());
+                Assert.False(factory.Start());
+                Assert.True(factory.Stop(true));
+                Assert.False(factory.Stop(true));
+            }
+        }
     }
 }
