@@ -36,8 +36,15 @@ internal unsafe partial class Module1 : NativeMethods {
   [FixedAddressValueType]
   internal static b.Progress ProgressD;
 
+  // Mono (which runs the tests) aborts on reflecting a field typed as a pointer to a function
+  // pointer (metadata.c:3035, e.g. when MEF scans this assembly): outside the native build the
+  // two at-exit list fields are held as void*, which the casts below still convert to.
   [FixedAddressValueType]
+#if NATIVE_DANTE_API
   internal static delegate*<void>* __onexitend_app_domain;
+#else
+  internal static void* __onexitend_app_domain;
+#endif
 
   [FixedAddressValueType]
   internal static void* FiberValue;
@@ -58,7 +65,11 @@ internal unsafe partial class Module1 : NativeMethods {
   /// Stored in encoded form. Pass it through DecodePointer before use.
   /// </summary>
   [FixedAddressValueType]
+#if NATIVE_DANTE_API
   internal static delegate*<void>* __onexitbegin_app_domain;
+#else
+  internal static void* __onexitbegin_app_domain;
+#endif
 
 // The native functions below are linked from the Dante API; here NativeMethods (stubs/DanteApi), the base of Module1, holds them.
 #if NATIVE_DANTE_API

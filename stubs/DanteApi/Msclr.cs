@@ -135,8 +135,10 @@ public abstract unsafe partial class NativeMethods
     /// <summary>The module's exit steps have been registered (er), the native CRT was started by it (eu),
     /// the native CRT is being initialized (ey), an unload is pending (ep).</summary>
     public static bool er, eu, ey, ep;
-    /// <summary>The module's at-exit list: its encoded begin and end, its size in 8-byte slots.</summary>
-    public static delegate*<void>* fk, fo;
+    /// <summary>The module's at-exit list: its encoded begin and end, its size in 8-byte slots.
+    /// Held as void* (not delegate*&lt;void&gt;*): Mono aborts on reflecting a field typed as a
+    /// pointer to a function pointer.</summary>
+    public static void* fk, fo;
     public static ulong fl;
     /// <summary>DllMain's reason of the native start-up (DLL_PROCESS_ATTACH = 1).</summary>
     public static uint __scrt_native_dllmain_reason;
