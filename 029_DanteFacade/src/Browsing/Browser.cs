@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Threading;
 
 namespace DanteFacade.Browsing
 {
@@ -10,9 +11,12 @@ namespace DanteFacade.Browsing
     /// </summary>
     public abstract class NetworkNode
     {
+        static int s_lastNetworkNodeId;
+
         protected NetworkNode(IntPtr id)
         {
             NodeId = id;
+            NetworkNodeId = (uint)Interlocked.Increment(ref s_lastNetworkNodeId);
         }
 
         /// <summary>A node that keeps its own native handle (a label, a channel).</summary>
@@ -21,6 +25,12 @@ namespace DanteFacade.Browsing
         }
 
         internal IntPtr NodeId { get; }
+
+        /// <summary>Identifies the node within this process, from its creation on.</summary>
+        public uint NetworkNodeId { get; }
+
+        /// <summary>True once the node has gone from the network (<see cref="Invalidate"/>).</summary>
+        public bool IsInvalidated { get; private set; }
 
         public abstract string Name { get; }
 
@@ -32,6 +42,7 @@ namespace DanteFacade.Browsing
         /// <summary>Drops the node's native handle: the node has gone from the network.</summary>
         internal virtual void Invalidate()
         {
+            IsInvalidated = true;
         }
 
         /// <summary>Asks the network to confirm the node (and its children) again; NotSupported for a node that can't be.</summary>
@@ -62,6 +73,18 @@ namespace DanteFacade.Browsing
             return NativeMethods.db_browse_device_reconfirm((db_browse_device*)NodeId.ToPointer(), 0, includeChildren ? 1u : 0u);
         }
 
+        /// <summary>True while some browse type still finds the device on the network.</summary>
+        public unsafe bool InContact
+        {
+            get { return !IsInvalidated && NativeMethods.db_browse_device_get_browse_types((db_browse_device*)NodeId.ToPointer()) != 0; }
+        }
+
+        /// <summary>True when the device is still known but no browse type finds it any more.</summary>
+        public bool LostContact
+        {
+            get { return !IsInvalidated && !InContact; }
+        }
+
         public unsafe InstanceId DanteInstanceId
         {
             get { return NodeId == IntPtr.Zero ? null : new InstanceId(NativeMethods.db_browse_device_get_instance_id((db_browse_device*)NodeId.ToPointer())); }
@@ -72,6 +95,35 @@ namespace DanteFacade.Browsing
         {
             return Browser.Instances.All.SelectMany(browser => browser.Devices).ToList();
         }
+    }
+
+    /// <summary>An SDP session description found by browsing (db_browse_sdp).</summary>
+    public class Sdp : NetworkNode
+    {
+        internal Sdp(IntPtr dapiResourceId) : base(dapiResourceId)
+        {
+        }
+
+        public override unsafe string Name
+        {
+            get
+            {
+                dante_sdp_descriptor* descriptor = null;
+                NativeMethods.db_browse_sdp_get_descriptor((db_browse_sdp*)NodeId.ToPointer(), &descriptor);
+                return descriptor == null ? null : new string(NativeMethods.dante_sdp_get_session_name(descriptor));
+            }
+        }
+    }
+
+    /// <summary>A request to reconfirm a device: it resends its full DNS records.</summary>
+    public class ReconfirmRequest : RequestWithCallback<ReconfirmRequest>
+    {
+        public ReconfirmRequest(Device device)
+        {
+            Device = device;
+        }
+
+        public Device Device { get; }
     }
 
     /// <summary>A request to rediscover the network.</summary>
@@ -165,6 +217,11 @@ namespace DanteFacade.Browsing
             request.ProcessResponse(NativeMethods.db_browse_restart((db_browse*)m_id.ToPointer()));
         }
 
+        protected void Reconfirm(ReconfirmRequest request)
+        {
+            request.ProcessResponse(request.Device.Reconfirm(false));
+        }
+
         protected virtual void OnNetworkChanged()
         {
         }
@@ -196,7 +253,11 @@ namespace DanteFacade.Browsing
                 {
                     device = new Device(id);
                 }
-                if (change == db_node_change_t.DB_NODE_CHANGE_REMOVED) m_devices.Remove(id);
+                if (change == db_node_change_t.DB_NODE_CHANGE_REMOVED)
+                {
+                    m_devices.Remove(id);
+                    device.Invalidate();
+                }
                 else m_devices[id] = device;
             }
             switch (change)

@@ -6,7 +6,7 @@ namespace DanteFacade.Runtime
     {
         /// <summary>
         /// One pass of the event loop: waits on the runtime's sockets for at most its timeout (kept
-        /// within MinDanteTimeoutMs..MaxDanteTimeoutMs), submits external work when none is ready,
+        /// within MinDanteTimeoutMs..MaxDanteTimeoutMs), submits external work when some is waiting,
         /// then lets the runtime process what arrived.
         /// </summary>
         unsafe UInt32 RuntimeStep(dante_runtime* runtime)
@@ -17,7 +17,7 @@ namespace DanteFacade.Runtime
             if (result != 0) return result;
 
             UInt32 timeoutMs = (UInt32)Math.Min(Math.Max(timeout.tv_sec * 1000L + timeout.tv_usec / 1000, MinDanteTimeoutMs), MaxDanteTimeoutMs);
-            if (!RuntimeWorkIsAvailable())
+            if (RuntimeWorkIsAvailable())
             {
                 RuntimeSubmitExternalRequests(timeoutMs);
             }

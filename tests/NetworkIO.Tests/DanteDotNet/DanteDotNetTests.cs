@@ -15,5 +15,15 @@ namespace NetworkIO.Tests.DanteDotNet
             Assert.Equal(DomainHandlerState.Disconnected, domainHandler.State);
             Assert.True(domainHandler.IsInUnmanagedDomain());
         }
+
+        [Fact]
+        public void TheBrowserDanteAPIStartsFindsAnEmptyNetworkAndStops()
+        {
+            var browser = DanteAPI.Browser;
+
+            Assert.Empty(browser.Devices);
+            Assert.Equal(0u, browser.NumDevices);
+            Assert.True(browser.Stop());
+        }
     }
 }

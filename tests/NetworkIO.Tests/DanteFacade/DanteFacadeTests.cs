@@ -15,7 +15,7 @@ namespace NetworkIO.Tests.DanteFacadeTests
         {
             public int Submits;
             public TestRuntime(DapiEnvironment env) : base(env, new TraceSource("DanteRuntimeTest")) { }
-            protected override bool RuntimeWorkIsAvailable() => false;
+            protected override bool RuntimeWorkIsAvailable() => true;
             protected override void RuntimeSubmitExternalRequests(uint remainingMs) => Submits++;
         }
 

@@ -1,5 +1,9 @@
 using System;
+using System.Diagnostics;
+using System.Net.NetworkInformation;
+using PRIRORA.DanteDotNet.Browsing;
 using PRIRORA.DanteDotNet.Domains;
+using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.DanteDotNet
 {
@@ -12,6 +16,20 @@ namespace PRIRORA.DanteDotNet
         private static readonly Lazy<DomainHandler> domainHandler = new Lazy<DomainHandler>(
             () => new DomainHandler(DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteRuntime));
 
+        private static readonly Lazy<Browser> browser = new Lazy<Browser>(() =>
+        {
+            BrowserProvider.Instance.BuildBrowser(DapiEnvironmentAccessor.Instance.DapiEnvironment, new TraceSource("Browser"));
+            var built = BrowserProvider.Instance.Browser;
+            built.Start(null);
+            return built;
+        });
+
+        static DanteAPI()
+        {
+            NetworkChange.NetworkAvailabilityChanged += (sender, e) =>
+                DanteNetworkConnectionAvailableChanged?.Invoke(null, BoolValueEventArgs.GetBoolValueEventArgs(e.IsAvailable));
+        }
+
         /// <summary>
         /// The Dante runtime all of the layer's objects share.
         /// </summary>
@@ -21,5 +39,20 @@ namespace PRIRORA.DanteDotNet
         /// The handler of the Dante domain this process is in.
         /// </summary>
         public static DomainHandler DomainHandler => domainHandler.Value;
+
+        /// <summary>
+        /// The network browser, built and started on first use.
+        /// </summary>
+        public static Browser Browser => browser.Value;
+
+        /// <summary>
+        /// True while a network connection is available to reach Dante devices.
+        /// </summary>
+        public static bool DanteNetworkConnectionAvailable => NetworkInterface.GetIsNetworkAvailable();
+
+        /// <summary>
+        /// Raised when a network connection becomes available or is lost.
+        /// </summary>
+        public static event EventHandler<BoolValueEventArgs> DanteNetworkConnectionAvailableChanged;
     }
 }

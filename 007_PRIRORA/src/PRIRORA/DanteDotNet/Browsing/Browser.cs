@@ -17,7 +17,7 @@ namespace PRIRORA.DanteDotNet.Browsing
     /// <summary>
     ///     .NET implementation of a network browser.
     /// </summary>
-    public sealed class Browser : DanteFacade.Browsing.Browser
+    public sealed partial class Browser : DanteFacade.Browsing.Browser
     {
         #region Constructors and destructors
 
@@ -321,32 +321,6 @@ namespace PRIRORA.DanteDotNet.Browsing
         }
 
         /// <summary>
-        ///     Reports the results of sending rescue device ping to
-        ///     determine whether the device can be communicated with.
-        /// </summary>
-        /// <remarks>
-        ///     This is used to expedite the process of marking a device as
-        ///     offline.
-        /// </remarks>
-        /// <param name="routingDevice">The routing device to be pinged.</param>
-        /// <param name="success">Whether or not the rescue ping was successful.</param>
-        public void ReportDevicePingResult(RoutingDevice routingDevice, bool success)
-        {
-            // Only failed pings are queued. A device name that cannot be resolved is dropped
-            // silently.
-            if (!success)
-            {
-                var device = DeviceExtensions.GetDevice(routingDevice.Names.ProvisionalName);
-                if (device != null)
-                {
-                    // This is queued rather than handled directly, so that reconfirmation is
-                    // decided on the activity thread.
-                    BrowserActivityQueue.Add(new ProjectEventArgs(PathSettings.ReportDevicePingFailed, device));
-                }
-            }
-        }
-
-        /// <summary>
         ///     Request that the specified devices be reconfirmed.
         /// </summary>
         /// <remarks>
@@ -469,7 +443,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         protected override void Dispose(bool disposing)
         {
             // Teardown runs only when HideDomain returns true. Otherwise the browser is passed to
-            // FindBookmark and base.Dispose is not called here.
+            // ListTextFile and base.Dispose is not called here.
             if (DanteRuntime.HideDomain())
             {
                 try
@@ -501,7 +475,7 @@ namespace PRIRORA.DanteDotNet.Browsing
             }
             else
             {
-                DanteRuntime.FindBookmark(this);
+                DanteRuntime.ListTextFile(this);
             }
         }
 

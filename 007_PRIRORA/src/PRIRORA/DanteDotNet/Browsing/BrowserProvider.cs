@@ -50,7 +50,7 @@ namespace PRIRORA.DanteDotNet.Browsing
                 "Browser already built (m_browser != null)");
             // If the Browser constructor throws, m_browser stays null and the build time is not
             // set.
-            m_browser = new Browser(dapiEnvironment, traceSource);
+            m_browser = new Browser(dapiEnvironment, true, DanteAPI.DanteRuntime);
             // Local time, recorded after the browser exists.
             m_browserBuildTime = DateTime.Now;
         }
