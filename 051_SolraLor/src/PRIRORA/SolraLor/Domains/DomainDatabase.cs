@@ -28,7 +28,17 @@ namespace PRIRORA.SolraLor.Domains
         private Host[] HostItems
         {
             get { return Hosts; }
-            set { m_hosts = (value ?? new Host[0]).ToDictionary(host => host.Address.HostID); }
+            set
+            {
+                // Addresses are not serialised: each host rebuilds its own (and its sub-domains')
+                // from its index, as on registration.
+                m_hosts = new Dictionary<HostID, Host>();
+                foreach (var host in value ?? new Host[0])
+                {
+                    host.AdjustParentAddress(host);
+                    m_hosts[host.Address.HostID] = host;
+                }
+            }
         }
 
         public IEnumerable<Domain> SubDomains
