@@ -16,7 +16,7 @@ public class CmdInterpTests
         get { return Singleton<Interp>.Instance; }
     }
 
-    private static string Type(string input, string[] args = null)
+    internal static string Type(string input, string[] args = null)
     {
         var output = new StringWriter();
         var consoleOut = Console.Out;

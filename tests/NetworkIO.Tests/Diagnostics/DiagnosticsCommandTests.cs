@@ -31,23 +31,7 @@ public class DiagnosticsCommandTests
     internal static string Type(string input)
     {
         bool unused = Registered.Value;
-        var output = new StringWriter();
-        var consoleOut = Console.Out;
-        var consoleIn = Console.In;
-        Console.SetOut(output);
-        Console.SetIn(new StringReader(input));
-        try
-        {
-            Singleton<Interp>.Instance.SetWriter(output);
-            Singleton<Interp>.Instance.RootPrompt = "Root";
-            Singleton<Interp>.Instance.CmdInterpLoop(null, "-B");
-        }
-        finally
-        {
-            Console.SetOut(consoleOut);
-            Console.SetIn(consoleIn);
-        }
-        return output.ToString();
+        return CmdInterpTests.Type(input);
     }
 
     [Fact]

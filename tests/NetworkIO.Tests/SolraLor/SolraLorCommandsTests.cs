@@ -53,22 +53,7 @@ namespace NetworkIO.Tests.SolraLor
 
         private static string Type(string input)
         {
-            var output = new StringWriter();
-            var consoleOut = Console.Out;
-            var consoleIn = Console.In;
-            Console.SetOut(output);
-            Console.SetIn(new StringReader(input));
-            try
-            {
-                Singleton<Interp>.Instance.SetWriter(output);
-                Singleton<Interp>.Instance.CmdInterpLoop(null, "-B");
-            }
-            finally
-            {
-                Console.SetOut(consoleOut);
-                Console.SetIn(consoleIn);
-            }
-            return output.ToString();
+            return CmdInterpTests.Type(input);
         }
 
         private static Host RegisterHost(NetManager net, string name)

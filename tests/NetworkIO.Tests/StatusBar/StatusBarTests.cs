@@ -25,23 +25,7 @@ public class StatusBarTests
 
     private static string Type(string input)
     {
-        var output = new StringWriter();
-        var consoleOut = Console.Out;
-        var consoleIn = Console.In;
-        Console.SetOut(output);
-        Console.SetIn(new StringReader(input));
-        try
-        {
-            Singleton<Interp>.Instance.SetWriter(output);
-            Singleton<Interp>.Instance.RootPrompt = "Root";
-            Singleton<Interp>.Instance.CmdInterpLoop(null, "-B");
-        }
-        finally
-        {
-            Console.SetOut(consoleOut);
-            Console.SetIn(consoleIn);
-        }
-        return output.ToString();
+        return CmdInterpTests.Type(input);
     }
 
     [Fact]
