@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
 using System.Threading;
 
 namespace DanteFacade.Browsing
@@ -90,10 +91,82 @@ namespace DanteFacade.Browsing
             get { return NodeId == IntPtr.Zero ? null : new InstanceId(NativeMethods.db_browse_device_get_instance_id((db_browse_device*)NodeId.ToPointer())); }
         }
 
+        /// <summary>True when the device runs Dante (it has a Dante instance id).</summary>
+        public unsafe bool IsDanteEnabled
+        {
+            get { return !IsInvalidated && NativeMethods.db_browse_device_get_instance_id((db_browse_device*)NodeId.ToPointer()) != null; }
+        }
+
+        /// <summary>When the browser first found the device.</summary>
+        public DateTime InitialDiscoveryTime { get; } = DateTime.Now;
+
+        /// <summary>When the device's data last changed.</summary>
+        public DateTime LastRefreshTime { get; private set; } = DateTime.Now;
+
+        public unsafe string DefaultName
+        {
+            get { return Text(NativeMethods.db_browse_device_get_default_name((db_browse_device*)NodeId.ToPointer())); }
+        }
+
+        public unsafe Id64 ModelId
+        {
+            get { return ToId64(NativeMethods.db_browse_device_get_model_id((db_browse_device*)NodeId.ToPointer())); }
+        }
+
+        public unsafe Id64 ConMonVendorId
+        {
+            get { return ToId64(NativeMethods.db_browse_device_get_vendor_id((db_browse_device*)NodeId.ToPointer())); }
+        }
+
+        /// <summary>The manufacturer id as text (its bytes as characters, trailing zeros dropped).</summary>
+        public unsafe string ManufacturerIdCharsAsString
+        {
+            get
+            {
+                dante_id64* id = NativeMethods.db_browse_device_get_manufacturer_id((db_browse_device*)NodeId.ToPointer());
+                return id == null ? null : new string((sbyte*)id->data, 0, 8).TrimEnd('\0');
+            }
+        }
+
+        public unsafe string RouterInfo
+        {
+            get { return Text(NativeMethods.db_browse_device_get_router_info((db_browse_device*)NodeId.ToPointer())); }
+        }
+
+        public unsafe Version RouterVersion
+        {
+            get
+            {
+                dante_version* version = NativeMethods.db_browse_device_get_router_version((db_browse_device*)NodeId.ToPointer());
+                return version == null ? Version.Null : new Version(*version);
+            }
+        }
+
+        internal override void Refresh()
+        {
+            LastRefreshTime = DateTime.Now;
+        }
+
+        static unsafe string Text(sbyte* text)
+        {
+            return text == null ? null : new string(text);
+        }
+
+        static unsafe Id64 ToId64(dante_id64* id)
+        {
+            return id == null ? null : new Id64(id->data);
+        }
+
         /// <summary>All devices on the networks of the running browsers.</summary>
         public static IEnumerable<Device> GetAllValidDevices()
         {
             return Browser.Instances.All.SelectMany(browser => browser.Devices).ToList();
+        }
+
+        /// <summary>The devices the running browsers have seen go from the network.</summary>
+        public static IEnumerable<Device> GetAllInvalidatedDevices()
+        {
+            return Browser.Instances.All.SelectMany(browser => browser.InvalidatedDevices).ToList();
         }
     }
 
@@ -112,6 +185,112 @@ namespace DanteFacade.Browsing
                 NativeMethods.db_browse_sdp_get_descriptor((db_browse_sdp*)NodeId.ToPointer(), &descriptor);
                 return descriptor == null ? null : new string(NativeMethods.dante_sdp_get_session_name(descriptor));
             }
+        }
+
+        /// <summary>The session part of the descriptor; all empty when it has none.</summary>
+        public unsafe SessionData Session
+        {
+            get { return new SessionData(Descriptor); }
+        }
+
+        /// <summary>The media descriptions of the descriptor's group.</summary>
+        public unsafe IList<MediaData> Medias
+        {
+            get
+            {
+                dante_sdp_descriptor* descriptor = Descriptor;
+                int count = descriptor == null ? 0 : NativeMethods.dante_sdp_get_group_mdesc_count(descriptor);
+                return Enumerable.Range(0, count).Select(index => new MediaData(descriptor, (byte)index)).ToList();
+            }
+        }
+
+        unsafe dante_sdp_descriptor* Descriptor
+        {
+            get
+            {
+                dante_sdp_descriptor* descriptor = null;
+                if (NodeId != IntPtr.Zero) NativeMethods.db_browse_sdp_get_descriptor((db_browse_sdp*)NodeId.ToPointer(), &descriptor);
+                return descriptor;
+            }
+        }
+
+        static unsafe string Text(sbyte* text)
+        {
+            return text == null ? null : new string(text);
+        }
+
+        /// <summary>An IPv4 address in network byte order as the native side gives it.</summary>
+        static IPAddress ToAddress(uint address)
+        {
+            return new IPAddress(address);
+        }
+
+        /// <summary>The valid SDP descriptors the running browsers hold.</summary>
+        public static IEnumerable<Sdp> GetAllValidSdpDescriptors()
+        {
+            return Browser.Instances.All.SelectMany(browser => browser.Sdps).ToList();
+        }
+
+        /// <summary>The SDP descriptors the running browsers have seen go from the network.</summary>
+        public static IEnumerable<Sdp> GetAllInvalidSdpDescriptors()
+        {
+            return Browser.Instances.All.SelectMany(browser => browser.InvalidatedSdps).ToList();
+        }
+
+        /// <summary>The session-level fields of an SDP descriptor, read when created.</summary>
+        public class SessionData
+        {
+            internal unsafe SessionData(dante_sdp_descriptor* d)
+            {
+                if (d == null) return;
+                OriginatorUserName = Text(NativeMethods.dante_sdp_get_origin_username(d));
+                Id = NativeMethods.dante_sdp_get_session_id(d);
+                OriginatorIpAddress = ToAddress(NativeMethods.dante_sdp_get_origin_addr(d));
+                Name = Text(NativeMethods.dante_sdp_get_session_name(d));
+                Information = Text(NativeMethods.dante_sdp_get_session_information(d));
+                ConnectionAddress = ToAddress(NativeMethods.dante_sdp_get_session_conn_addr(d));
+                dante_clock_grandmaster_uuid_t* reference = NativeMethods.dante_sdp_get_network_clock_ref(d);
+                NetworkClockReference = reference == null ? null : new Id64((byte*)reference).ToString();
+                NetworkClockSubdomain = Text((sbyte*)NativeMethods.dante_sdp_get_network_clock_ref_domain(d));
+                StreamNumChannels = NativeMethods.dante_sdp_get_stream_num_chans(d);
+                StreamEncoding = NativeMethods.dante_sdp_get_stream_encoding(d);
+                StreamSampleRate = NativeMethods.dante_sdp_get_stream_sample_rate(d);
+                StreamPort = NativeMethods.dante_sdp_stream_get_port(d);
+                StreamPayloadType = NativeMethods.dante_sdp_get_stream_payload_type(d);
+            }
+
+            public string OriginatorUserName { get; }
+            public ulong Id { get; }
+            public IPAddress OriginatorIpAddress { get; }
+            public string Name { get; }
+            public string Information { get; }
+            public IPAddress ConnectionAddress { get; }
+            public string NetworkClockReference { get; }
+            public string NetworkClockSubdomain { get; }
+            public ushort StreamNumChannels { get; }
+            public ushort StreamEncoding { get; }
+            public uint StreamSampleRate { get; }
+            public ushort StreamPort { get; }
+            public byte StreamPayloadType { get; }
+        }
+
+        /// <summary>One media description of an SDP descriptor, read when created.</summary>
+        public class MediaData
+        {
+            internal unsafe MediaData(dante_sdp_descriptor* d, byte index)
+            {
+                Id = Text(NativeMethods.dante_sdp_get_mdesc_id(d, index));
+                ClockOffset = NativeMethods.dante_sdp_get_mdesc_clock_offset(d, index);
+                Title = Text(NativeMethods.dante_sdp_get_mdesc_title(d, index));
+                ConnectionAddress = ToAddress(NativeMethods.dante_sdp_get_mdesc_conn_addr(d, index));
+                Port = NativeMethods.dante_sdp_get_mdesc_stream_port(d, index);
+            }
+
+            public string Id { get; }
+            public uint ClockOffset { get; }
+            public string Title { get; }
+            public IPAddress ConnectionAddress { get; }
+            public ushort Port { get; }
         }
     }
 
@@ -148,6 +327,9 @@ namespace DanteFacade.Browsing
         IntPtr m_id;
         readonly TraceSource m_trace;
         readonly Dictionary<IntPtr, Device> m_devices = new Dictionary<IntPtr, Device>();
+        readonly List<Device> m_invalidatedDevices = new List<Device>();
+        readonly Dictionary<IntPtr, Sdp> m_sdps = new Dictionary<IntPtr, Sdp>();
+        readonly List<Sdp> m_invalidatedSdps = new List<Sdp>();
 
         protected unsafe Browser(DapiEnvironment dapiEnvironment, bool browseForSdps, TraceSource traceSource)
         {
@@ -183,6 +365,24 @@ namespace DanteFacade.Browsing
                     return m_devices.Values.ToList();
                 }
             }
+        }
+
+        /// <summary>The devices that have gone from the browse network.</summary>
+        public IList<Device> InvalidatedDevices
+        {
+            get { lock (m_devices) return m_invalidatedDevices.ToList(); }
+        }
+
+        /// <summary>The SDP descriptors the browse network holds now.</summary>
+        public IList<Sdp> Sdps
+        {
+            get { lock (m_devices) return m_sdps.Values.ToList(); }
+        }
+
+        /// <summary>The SDP descriptors that have gone from the browse network.</summary>
+        public IList<Sdp> InvalidatedSdps
+        {
+            get { lock (m_devices) return m_invalidatedSdps.ToList(); }
         }
 
         /// <summary>The number of devices on the browse network, as the native side counts them.</summary>
@@ -257,8 +457,13 @@ namespace DanteFacade.Browsing
                 {
                     m_devices.Remove(id);
                     device.Invalidate();
+                    m_invalidatedDevices.Add(device);
                 }
-                else m_devices[id] = device;
+                else
+                {
+                    if (change == db_node_change_t.DB_NODE_CHANGE_MODIFIED) device.Refresh();
+                    m_devices[id] = device;
+                }
             }
             switch (change)
             {
