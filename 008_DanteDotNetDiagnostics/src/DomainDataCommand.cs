@@ -20,7 +20,7 @@ namespace DanteDotNet.Diagnostics
         /// </summary>
         private void Execute() => DanteAPI.DomainHandler.RequestGetDomainData(new GetDomainDataRequest()
         {
-            Callback = new Action<GetDomainDataRequest>(this.OnDomainDataReceived)
+            Callback = this.OnDomainDataReceived
         });
 
         private void OnDomainDataReceived(GetDomainDataRequest request)

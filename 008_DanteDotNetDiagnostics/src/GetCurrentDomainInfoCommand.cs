@@ -16,7 +16,7 @@ namespace DanteDotNet.Diagnostics
 
         private void Execute() => DanteAPI.DomainHandler.RequestGetCurrentDomainInfo(new GetCurrentDomainInfoRequest()
         {
-            Callback = new Action<GetCurrentDomainInfoRequest>(this.OnCurrentDomainInfoReceived)
+            Callback = this.OnCurrentDomainInfoReceived
         });
 
         private void OnCurrentDomainInfoReceived(GetCurrentDomainInfoRequest request)

@@ -37,7 +37,7 @@ namespace DanteDotNet.Diagnostics
                 args.GetValueForArgument("DeviceName", out deviceName);
                 DanteAPI.DomainHandler.QueryWritePermissions(new QueryWritePermissionRequest(result, deviceName)
                 {
-                    Callback = new Action<QueryWritePermissionRequest>(this.OnQueryCompleted)
+                    Callback = this.OnQueryCompleted
                 });
             }
         }

@@ -59,6 +59,15 @@ namespace DanteFacade.Domains
 
         public string DomainName { get; }
 
+        /// <summary>The domain's access control policy; the native domain info carries none, so null.</summary>
+        public string AccessControlPolicySummary { get; internal set; }
+
+        /// <summary>The domain's clock subdomain; the native domain info carries none, so null.</summary>
+        public string ClockSubdomainName { get; internal set; }
+
+        /// <summary>The user's role in the domain; the native domain info carries none, so null.</summary>
+        public string Role { get; internal set; }
+
         /// <summary>True for the unmanaged (ad-hoc) network.</summary>
         public bool IsAdHocDomain
         {
@@ -85,7 +94,7 @@ namespace DanteFacade.Domains
     {
         public DanteDomainInfo CurrentDomainInfo { get; internal set; }
 
-        public DanteDomainInfo[] AvailableDomains { get; internal set; }
+        public List<DanteDomainInfo> DomainData { get; internal set; }
     }
 
     /// <summary>Moves to a domain given by uuid or by name.</summary>
@@ -139,7 +148,7 @@ namespace DanteFacade.Domains
     /// <summary>Asks for the address and port of the domain manager in use.</summary>
     public class GetAddressRequest : RequestWithCallback<GetAddressRequest>
     {
-        public string Address { get; internal set; }
+        public string HostnameOrIpAddress { get; internal set; }
 
         public ushort Port { get; internal set; }
     }
@@ -232,7 +241,7 @@ namespace DanteFacade.Domains
             uint result = NativeMethods.dante_domain_handler_get_address(m_handler, &address, &port);
             if (result == (uint)Result.Success)
             {
-                request.Address = address != null ? new string(address) : null;
+                request.HostnameOrIpAddress = address != null ? new string(address) : null;
                 request.Port = port;
             }
             request.ProcessResponse(result);
@@ -248,9 +257,9 @@ namespace DanteFacade.Domains
         {
             request.CurrentDomainInfo = new DanteDomainInfo(NativeMethods.dante_domain_handler_get_current_domain(m_handler));
             uint count = NativeMethods.dante_domain_handler_num_available_domains(m_handler);
-            request.AvailableDomains = Enumerable.Range(0, (int)count)
+            request.DomainData = Enumerable.Range(0, (int)count)
                 .Select(i => new DanteDomainInfo(NativeMethods.dante_domain_handler_available_domain_at_index(m_handler, (uint)i)))
-                .ToArray();
+                .ToList();
             request.ProcessResponse(Result.Success);
         }
 

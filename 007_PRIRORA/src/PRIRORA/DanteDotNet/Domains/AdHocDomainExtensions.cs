@@ -19,7 +19,7 @@ namespace PRIRORA.DanteDotNet.Domains
         /// <summary>
         /// Returns false for null, since Equals(null) is false for every entry.
         /// </summary>
-        public static bool IsAdHocDomainName(string domainName)
+        public static bool IsAdHocDomainName(this string domainName)
         {
             return adHocDomainNames.Any(adHocName => adHocName.Equals(domainName, StringComparison.InvariantCultureIgnoreCase));
         }
