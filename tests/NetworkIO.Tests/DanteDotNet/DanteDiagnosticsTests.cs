@@ -16,19 +16,26 @@ namespace NetworkIO.Tests.DanteDotNet
     [Collection("Console")]
     public class DanteDiagnosticsTests
     {
-        [Fact]
-        public void TheDanteLevelIsComposedByMefAndEntered()
+        /// <summary>
+        /// A container of its own over the 008 assembly, as BootstrapComposition would compose it;
+        /// composed once, since each composition adds its DANTE level to the shared interpreter.
+        /// </summary>
+        private static readonly Lazy<CompositionContainer> Composed = new Lazy<CompositionContainer>(() =>
         {
-            // A container of its own over the 008 assembly, as BootstrapComposition would compose it.
             var container = new CompositionContainer(new AssemblyCatalog(
                 typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand).Assembly));
             container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
+            return container;
+        });
 
+        private static string Type(string input)
+        {
+            var unused = Composed.Value;
             var output = new StringWriter();
             var consoleOut = Console.Out;
             var consoleIn = Console.In;
             Console.SetOut(output);
-            Console.SetIn(new StringReader("DANTE\n..\n"));
+            Console.SetIn(new StringReader(input));
             try
             {
                 Singleton<Interp>.Instance.SetWriter(output);
@@ -39,10 +46,34 @@ namespace NetworkIO.Tests.DanteDotNet
                 Console.SetOut(consoleOut);
                 Console.SetIn(consoleIn);
             }
+            return output.ToString();
+        }
+
+        [Fact]
+        public void TheDanteLevelIsComposedByMefAndEntered()
+        {
+            var output = Type("DANTE\n..\n");
 
             // The prompt of the entered level; an unknown level would be refused instead.
-            Assert.Contains(">DANTE>", output.ToString());
-            Assert.DoesNotContain("Unknown command", output.ToString());
+            Assert.Contains(">DANTE>", output);
+            Assert.DoesNotContain("Unknown command", output);
+        }
+
+        [Fact]
+        public void BrowsingDevicesReportsAnEmptyNetwork()
+        {
+            // Device.GetAllValidDevices reads the registered browsers, started or stopped.
+            var output = Type("DANTE\nBrowsing\nDevices\n..\n..\n");
+
+            Assert.Contains("No devices.", output);
+        }
+
+        [Fact]
+        public void DomainsStateShowsTheDomainHandlersState()
+        {
+            var output = Type("DANTE\nDomains\nState\n..\n..\n");
+
+            Assert.Contains("State is: Disconnected", output);
         }
     }
 }
