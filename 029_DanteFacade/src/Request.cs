@@ -65,8 +65,12 @@ namespace DanteFacade
             m_age.Restart();
         }
 
+        /// <summary>How many responses the request has had, over all its submissions.</summary>
+        public uint ResponseCount { get; private set; }
+
         internal virtual void ProcessResponse(uint error)
         {
+            ResponseCount++;
             m_result = error;
         }
 

@@ -99,13 +99,13 @@ namespace DanteFacade.ConMon
 		internal MessageHead(conmon_message_head* head)
 		{
 			conmon_vendor_id_t* vendorId = NativeMethods.conmon_message_head_get_vendor_id(head);
-			VendorId = vendorId != null ? new Id64((byte*)vendorId) : null;
+			VendorId = vendorId != null ? new VendorId((byte*)vendorId) : null;
 			dante_instance_id* source = NativeMethods.conmon_message_head_get_source(head);
 			SourceDeviceId = source != null ? new InstanceId(source).DanteDeviceId : null;
 			BodySize = NativeMethods.conmon_message_head_get_body_size(head);
 		}
 
-		public Id64 VendorId { get; }
+		public VendorId VendorId { get; }
 
 		/// <summary>The device that sent the message; null when the head names none.</summary>
 		public DeviceId SourceDeviceId { get; }
@@ -175,6 +175,44 @@ namespace DanteFacade.ConMon
 	}
 
 	/// <summary>A request to subscribe to a channel of every device on the network.</summary>
+	/// <summary>The id of the vendor a ConMon message belongs to (conmon_vendor_id: 8 bytes, shorter ids zero-padded).</summary>
+	public class VendorId : Id64
+	{
+		public VendorId(byte[] bytes) : base(Pad(bytes))
+		{
+		}
+
+		public unsafe VendorId(byte* bytes) : base(bytes)
+		{
+		}
+
+		static byte[] Pad(byte[] bytes)
+		{
+			var padded = new byte[8];
+			Array.Copy(bytes, padded, Math.Min(bytes.Length, 8));
+			return padded;
+		}
+	}
+
+	/// <summary>A request to subscribe a client to (or unsubscribe it from) a channel of the named device.</summary>
+	public class SubscriptionRequest : RequestWithCallback<SubscriptionRequest>
+	{
+		public SubscriptionRequest(ChannelType channel, string deviceName)
+		{
+			Channel = channel;
+			DeviceName = deviceName;
+		}
+
+		public ChannelType Channel { get; }
+
+		public string DeviceName { get; }
+
+		public override string ToString()
+		{
+			return base.ToString() + " " + Channel + "@" + DeviceName;
+		}
+	}
+
 	public class GlobalSubscriptionRequest : RequestWithCallback<GlobalSubscriptionRequest>
 	{
 		public GlobalSubscriptionRequest(ChannelType channelType)

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
-using DanteDotNet;
+using PRIRORA.DanteDotNet;
 using NetworkTypes;
 using PRIRORA.DanteDotNet.Profiling;
 using PRIRORA.Severity;

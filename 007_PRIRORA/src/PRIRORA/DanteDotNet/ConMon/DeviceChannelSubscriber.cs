@@ -54,7 +54,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 
             // The false argument marks a first submission. Retries from the response handler pass
             // true.
-            Client.ListTextFile( request, false);
+            Client.RequestSubscribe( request, false);
             return true;
         }
 
@@ -67,11 +67,11 @@ namespace PRIRORA.DanteDotNet.ConMon
             // Unsubscribe has no limit check because it only frees a slot.
             request.Callback += ProcessUnsubscribeResponse;
 
-            Client.UnregisterConnection( request, false);
+            Client.RequestUnsubscribe( request, false);
             return true;
         }
 
-        internal void BatchBuildServer()
+        internal void Revert()
         {
             traceSource.TraceEvent( TraceEventType.Verbose, 0, "Remaking invalidated subscriptions.");
 
@@ -83,7 +83,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     Subscribe( invalidSub);
         }
 
-        internal void FormatOutline()
+        internal void Invalidate()
         {
             traceSource.TraceEvent( TraceEventType.Verbose, 0, "Invalidating subscriptions.");
 
@@ -98,7 +98,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// Merges entries by match, so an entry already present is replaced in place and no
         /// duplicate is added.
         /// </summary>
-        internal void DeleteIcon( ClientSubscription[] newSubscriptions)
+        internal void ProcessSubscriptionChanges( ClientSubscription[] newSubscriptions)
         {
             foreach( ClientSubscription sub in newSubscriptions)
                 AddOrReplaceSubscription( sub);
@@ -113,7 +113,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // request.
             if( request.WasSuccessful)
             {
-                var subscription = client.FormatLine( channel, deviceName);
+                var subscription = client.GetSubscription( channel, deviceName);
                 if( subscription != null)
                 {
                     traceSource.TraceEvent( TraceEventType.Verbose, 0, "Successfully subscribed to device channel ({0} {1})", request.DeviceName, request.Channel);
@@ -138,7 +138,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     // Resets the result state so the same request object, with its callback still
                     // attached, can be sent again.
                     request.ResetForResubmission();
-                    client.ListTextFile( request, true);
+                    client.RequestSubscribe( request, true);
                 }
                 else
                     traceSource.TraceEvent( TraceEventType.Error, 0, "ProcessSubscribeResponse({0}): request failed ({1}), not resubmitting ({2})", request, request.ResultString, request.ResponseCount);
@@ -152,7 +152,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 
             if( request.WasSuccessful)
             {
-                var subscription = client.FormatLine( channel, deviceName);
+                var subscription = client.GetSubscription( channel, deviceName);
                 if( subscription != null)
                 {
                     traceSource.TraceEvent( TraceEventType.Verbose, 0, "Successfully unsubscribed from device channel ({0} {1})", request.DeviceName, request.Channel);
@@ -168,7 +168,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     traceSource.TraceEvent( TraceEventType.Warning, 0, "ProcessUnsubscribeResponse({0}): request failed ({1}), resubmitting ({2})", request, request.ResultString, request.ResponseCount);
 
                     request.ResetForResubmission();
-                    client.UnregisterConnection( request, true);
+                    client.RequestUnsubscribe( request, true);
                 }
                 else
                     traceSource.TraceEvent( TraceEventType.Error, 0, "ProcessUnsubscribeResponse({0}): request failed ({1}), not resubmitting ({2})", request, request.ResultString, request.ResponseCount);
