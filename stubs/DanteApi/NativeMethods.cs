@@ -173,7 +173,17 @@ public abstract unsafe partial class NativeMethods
     public static dante_instance_id* conmon_client_get_instance_id(conmon_client* p0) { return null; }
     public static uint conmon_client_new_dapi(dapi* p0, conmon_client_config* p1, conmon_client** p2) { *p2 = Alloc<conmon_client>(); return Success; }
     public static conmon_client* conmon_client_event_get_client(conmon_client_event* p0) { return null; }
-    public static ushort conmon_client_max_subscriptions(conmon_client* p0) { return default; }
+    /// <summary>Stand-in capacity: the subscriptions a client can hold.</summary>
+    public static ushort conmon_client_max_subscriptions(conmon_client* p0) { return 64; }
+    // Requests to the ConMon server: taken (AUD_SUCCESS); with no server here, none is ever answered.
+    public static uint conmon_client_subscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return Success; }
+    public static uint conmon_client_unsubscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return Success; }
+    public static uint conmon_client_subscribe_global(conmon_client* p0, void* request, ushort channel) { return Success; }
+    public static uint conmon_client_unsubscribe_global(conmon_client* p0, void* request, ushort channel) { return Success; }
+    public static uint conmon_client_send_control_message(conmon_client* p0, void* request, sbyte* deviceName, conmon_vendor_id_t* vendorId, byte* body, ushort size) { return Success; }
+    public static uint conmon_client_send_monitoring_message(conmon_client* p0, void* request, ushort channel, conmon_vendor_id_t* vendorId, byte* body, ushort size) { return Success; }
+    public static uint conmon_client_register_control_messages(conmon_client* p0, void* request, uint enable) { return Success; }
+    public static uint conmon_client_register_monitoring_messages(conmon_client* p0, void* request, ushort channel, ushort direction, uint enable) { return Success; }
     public static conmon_client_state conmon_client_state(conmon_client* p0) { return global::conmon_client_state.CONMON_CLIENT_NO_CONNECTION; }
     public static uint conmon_client_requests_pending(conmon_client* p0) { return default; }
     public static uint conmon_client_event_get_flags(conmon_client_event* p0) { return default; }

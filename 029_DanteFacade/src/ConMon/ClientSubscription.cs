@@ -8,7 +8,7 @@ namespace DanteFacade.ConMon
 	/// </summary>
 	public unsafe class ClientSubscription
 	{
-		readonly conmon_client_subscription* m_subscription;
+		conmon_client_subscription* m_subscription;
 		readonly ChannelType m_channel;
 		readonly string m_deviceName;
 
@@ -66,6 +66,18 @@ namespace DanteFacade.ConMon
 		public bool Matches(ChannelType channelType, string deviceName)
 		{
 			return m_channel == channelType && string.Equals(m_deviceName, deviceName, StringComparison.Ordinal);
+		}
+
+		/// <summary>True when both are subscriptions to the same channel of the same device.</summary>
+		public bool Matches(ClientSubscription other)
+		{
+			return other != null && Matches(other.m_channel, other.m_deviceName);
+		}
+
+		/// <summary>Marks the subscription as no longer held by the client (it stays listed, not valid).</summary>
+		public void Invalidate()
+		{
+			m_subscription = null;
 		}
 
 		public override string ToString()

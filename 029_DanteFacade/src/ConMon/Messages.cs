@@ -157,24 +157,24 @@ namespace DanteFacade.ConMon
 	{
 		public MonitoringMessageRequest(ChannelType channelType, ChannelDirection channelDirection, bool enable)
 		{
-			ChannelType = channelType;
-			ChannelDirection = channelDirection;
-			Enable = enable;
+			Channel = channelType;
+			Direction = channelDirection;
+			Status = enable;
 		}
 
-		public ChannelType ChannelType { get; }
+		public ChannelType Channel { get; }
 
-		public ChannelDirection ChannelDirection { get; }
+		public ChannelDirection Direction { get; }
 
-		public bool Enable { get; }
+		/// <summary>True to start receiving, false to stop.</summary>
+		public bool Status { get; }
 
 		public override string ToString()
 		{
-			return base.ToString() + " " + ChannelType + "/" + ChannelDirection + (Enable ? " on" : " off");
+			return base.ToString() + " " + Channel + "/" + Direction + (Status ? " on" : " off");
 		}
 	}
 
-	/// <summary>A request to subscribe to a channel of every device on the network.</summary>
 	/// <summary>The id of the vendor a ConMon message belongs to (conmon_vendor_id: 8 bytes, shorter ids zero-padded).</summary>
 	public class VendorId : Id64
 	{
@@ -213,18 +213,19 @@ namespace DanteFacade.ConMon
 		}
 	}
 
+	/// <summary>A request to subscribe to a channel of every device on the network.</summary>
 	public class GlobalSubscriptionRequest : RequestWithCallback<GlobalSubscriptionRequest>
 	{
 		public GlobalSubscriptionRequest(ChannelType channelType)
 		{
-			ChannelType = channelType;
+			Channel = channelType;
 		}
 
-		public ChannelType ChannelType { get; }
+		public ChannelType Channel { get; }
 
 		public override string ToString()
 		{
-			return base.ToString() + " " + ChannelType;
+			return base.ToString() + " " + Channel;
 		}
 	}
 

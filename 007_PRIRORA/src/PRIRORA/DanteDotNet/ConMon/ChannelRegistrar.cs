@@ -25,7 +25,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// also its own lock object.
         /// </summary>
         private readonly Dictionary<ChannelDirection, List<ChannelType>> monitoringChannels  =
-            new[] { ChannelDirection.INBOUND, ChannelDirection.OUTBOUND }.ToDictionary(direction => direction, direction => new List<ChannelType>());
+            new[] { ChannelDirection.Inbound, ChannelDirection.Outbound }.ToDictionary(direction => direction, direction => new List<ChannelType>());
 
         internal ChannelRegistrar(Client client)
         {
@@ -54,7 +54,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // change the list.
             get
             {
-                var list = GetChannelList(ChannelDirection.INBOUND);
+                var list = GetChannelList(ChannelDirection.Inbound);
                 lock (list)
                 {
                     return list.ToArray();
@@ -67,7 +67,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             get
             {
-                var list = GetChannelList(ChannelDirection.OUTBOUND);
+                var list = GetChannelList(ChannelDirection.Outbound);
                 lock (list)
                 {
                     return list.ToArray();
@@ -102,7 +102,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // The flag changes only when the callback sees success, not when the request is
             // submitted.
             request.Callback += ReceiveControlMessagesRequestCallback;
-            Client.ExitLine(request, false);
+            Client.RequestRegisterForControlMessages(request, false);
         }
 
         /// <summary>
@@ -144,14 +144,14 @@ namespace PRIRORA.DanteDotNet.ConMon
             }
 
             request.Callback += ReceiveMonitoringMessagesRequestCallback;
-            Client.RebuildNode(request, false);
+            Client.RequestRegisterForMonitoringMessages(request, false);
         }
 
         /// <summary>
         /// Resends every registration marked as active, e.g. to restore them; each request uses the
         /// usual retry callbacks.
         /// </summary>
-        internal void FormatOutline()
+        internal void RegisterChannels()
         {
             traceSource.TraceEvent(TraceEventType.Verbose, 0, "RemakeRegistrations");
 
@@ -161,7 +161,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     {
                         Callback = ReceiveControlMessagesRequestCallback
                     };
-                Client.ExitLine(request, false);
+                Client.RequestRegisterForControlMessages(request, false);
             }
 
             foreach (var listEntry in monitoringChannels)
@@ -178,7 +178,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                             {
                                 Callback = ReceiveMonitoringMessagesRequestCallback
                             };
-                        Client.RebuildNode(monitoringMessageRequest, false);
+                        Client.RequestRegisterForMonitoringMessages(monitoringMessageRequest, false);
                     }
                 }
             }
@@ -202,7 +202,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                 // The request must be reset before it is sent again; the same object is reused so
                 // ResponseCount keeps counting toward the limit.
                 request.ResetForResubmission();
-                Client.ExitLine(request, true);
+                Client.RequestRegisterForControlMessages(request, true);
             }
             else
             {
@@ -249,7 +249,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                         request.Channel, request.Direction, request.Status, request.ResultString, request.ResponseCount);
 
                     request.ResetForResubmission();
-                    Client.RebuildNode(request, true);
+                    Client.RequestRegisterForMonitoringMessages(request, true);
                 }
                 else
                 {

@@ -39,7 +39,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // serve as its time budget.
             DanteRuntime.SelectAction(DanteRuntime.ActionTree.Client, IntervalElapsed);
             // The runtime queries WorkIsAvailable to decide whether this client has work.
-            DanteRuntime.RegisterCommand(WorkIsAvailable);
+            DanteRuntime.UnregisterCommand(WorkIsAvailable);
         }
 
         #endregion
@@ -234,7 +234,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     break;
                 }
 
-                Profiler.DeployDeployment(() => CancelRequest(request, true), "SubmitCancelWork");
+                Profiler.DoWork(() => CancelRequest(request, true), "SubmitCancelWork");
 
                 counter++;
             }
@@ -289,7 +289,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 
                 try
                 {
-                    Profiler.DeployDeployment(requestWork.Action, "SubmitRequestWork (" + requestWork.Context + ")");
+                    Profiler.DoWork(requestWork.Action, "SubmitRequestWork (" + requestWork.Context + ")");
                 }
                 catch (Exception ex)
                 {
@@ -330,14 +330,14 @@ namespace PRIRORA.DanteDotNet.ConMon
             // Vendor handlers run before the event is raised. A handler exception is logged inside
             // ProcessMessage and does not stop the event.
             RelayControlMessage(message);
-            Profiler.BatchBuildServer(ReceivedControlMessage, new ControlMessageEventArgs(message));
+            Profiler.DoWork(ReceivedControlMessage, new ControlMessageEventArgs(message));
         }
 
         protected override void ProcessMonitoringMessage(DanteFacade.ConMon.ChannelType channelType, DanteFacade.ConMon.ChannelDirection channelDirection, DanteFacade.ConMon.RxMessage message)
         {
             base.ProcessMonitoringMessage(channelType, channelDirection, message);
             RelayMonitoringMessage(channelType, channelDirection, message);
-            Profiler.BatchBuildServer(ReceivedMonitoringMessage, new MonitoringMessageEventArgs(message, channelType, channelDirection));
+            Profiler.DoWork(ReceivedMonitoringMessage, new MonitoringMessageEventArgs(message, channelType, channelDirection));
         }
 
         protected override void ProcessMeteringMessage(DanteFacade.ConMon.ChannelDirection channelDirection, DanteFacade.ConMon.MeteringRxMessage message)
@@ -456,7 +456,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             {
                 // In development mode the log includes the full exception and message body.
                 // Otherwise it includes only the exception message.
-                var exString = ProcessUtil.IsInDevelopmentMode ? string.Format("\n{0}\n{1}", ex, message.Body) : ex.Message;
+                var exString = ProcessUtil.IsInDevelopmentMode ? string.Format("\n{0}\n{1}", ex, message.Payload) : ex.Message;
                 Trace.TraceEvent(TraceEventType.Error, 0, "Client encountered exception processing message from id={0} [vendor={1}]: {2}.", message.Head.SourceDeviceId, messageHandler.VendorId, exString);
             }
         }
@@ -478,7 +478,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         public event EventHandler<MeteringMessageEventArgs> ReceivedMeteringMessage;
         protected virtual void OnReceivedMeteringMessage(MeteringMessageEventArgs e)
         {
-            Profiler.BatchBuildServer(ReceivedMeteringMessage, e);
+            Profiler.DoWork(ReceivedMeteringMessage, e);
         }
 
         public override string ToString()
@@ -490,7 +490,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             // Event and runtime unhooking runs only while the runtime instance exists. Without it,
             // the client is only removed from the runtime.
-            if (DanteRuntime.HasInstance())
+            if (DanteRuntime.HideDomain())
             {
                 try
                 {
@@ -505,8 +505,8 @@ namespace PRIRORA.DanteDotNet.ConMon
 
                         // Unregistered so the runtime stops polling WorkIsAvailable and
                         // IntervalElapsed on a disposed client.
-                        DanteRuntime.UnregisterCommand(WorkIsAvailable);
-                        DanteRuntime.DeregisterAction(DanteRuntime.ActionTree.Client);
+                        DanteRuntime.ListOptions(WorkIsAvailable);
+                        DanteRuntime.FormatNetwork(DanteRuntime.ActionTree.Client);
 
                         Profiler.Dispose();
                     }
@@ -519,7 +519,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             }
             else
             {
-                DanteRuntime.RemoveClient(this);
+                DanteRuntime.ListTextFile(this);
             }
         }
 
@@ -588,13 +588,13 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             // Base disposal runs only while the runtime instance exists. Otherwise the config is
             // unregistered from the runtime instead.
-            if (DanteAPI.DanteRuntime.HasInstance())
+            if (DanteAPI.DanteRuntime.HideDomain())
             {
                 base.Dispose(disposing);
             }
             else
             {
-                DanteAPI.DanteRuntime.UnregisterNetwork(this);
+                DanteAPI.DanteRuntime.ListTextFile(this);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             }
         }
 
-        public bool IsGloballySubscribedToChannel(ChannelType channelType) => this.Client.DisableProcess(channelType);
+        public bool IsGloballySubscribedToChannel(ChannelType channelType) => this.Client.IsSubscribed(channelType);
 
         public void GlobalSubscribe(GlobalSubscriptionRequest request)
         {
@@ -60,7 +60,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             // Intercept the request callback to perform our own error handling.
             request.Callback += this.ProcessGlobalSubscribeResponse;
 
-            this.Client.FindBookmark(request, false);
+            this.Client.RequestGlobalSubscribe(request, false);
         }
 
         public void GlobalUnsubscribe(GlobalSubscriptionRequest request)
@@ -72,10 +72,10 @@ namespace PRIRORA.DanteDotNet.ConMon
             // Intercept the request callback to perform our own error handling.
             request.Callback += this.ProcessGlobalUnsubscribeResponse;
 
-            this.Client.DisableQueue(request, false);
+            this.Client.RequestGlobalUnsubscribe(request, false);
         }
 
-        internal void DeployDeployment()
+        internal void Subscribe()
         {
             traceSource.TraceEvent(TraceEventType.Verbose, 0, "Remaking subscriptions.");
 
@@ -128,7 +128,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     // handler is not added a second time.
                     request.ResetForResubmission();
 
-                    this.Client.FindBookmark(request, true);
+                    this.Client.RequestGlobalSubscribe(request, true);
                 }
                 else
                 {
@@ -175,7 +175,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 
                     request.ResetForResubmission();
 
-                    this.Client.DisableQueue(request, true);
+                    this.Client.RequestGlobalUnsubscribe(request, true);
                 }
                 else
                 {
