@@ -1,3 +1,4 @@
+using DanteFacade.ConMon;
 using DanteFacade.Domains;
 using PRIRORA.DanteDotNet;
 using Xunit;
@@ -24,6 +25,20 @@ namespace NetworkIO.Tests.DanteDotNet
             Assert.Empty(browser.Devices);
             Assert.Equal(0u, browser.NumDevices);
             Assert.True(browser.Stop());
+        }
+
+        [Fact]
+        public void TheConMonClientTakesADeviceChannelSubscriptionAndItsUnsubscribeAndHoldsThemUntilConnected()
+        {
+            var client = DanteAPI.ConMonClient;
+
+            Assert.True(DanteAPI.ConMonClientExists);
+            Assert.Equal(ClientState.Disconnected, client.State);
+            Assert.True(client.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.Status, "stagebox-1")));
+            Assert.True(client.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.Status, "stagebox-1")));
+            Assert.True(client.WorkIsAvailable());
+            // Listed only once the ConMon server has confirmed it; the stand-in has no server.
+            Assert.Empty(client.DeviceChannelSubscriber.AllSubscriptions);
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Net.NetworkInformation;
 using PRIRORA.DanteDotNet.Browsing;
+using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteDotNet.Domains;
 using PRIRORA.NetworkTypes;
 
@@ -24,6 +25,14 @@ namespace PRIRORA.DanteDotNet
             return built;
         });
 
+        private static readonly Lazy<Client> conMonClient = new Lazy<Client>(() =>
+        {
+            using (var config = new ClientConfig("DanteDotNet", VendorMessageHandlerCollection.Instance, null))
+            {
+                return new Client(config, DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteRuntime);
+            }
+        });
+
         static DanteAPI()
         {
             NetworkChange.NetworkAvailabilityChanged += (sender, e) =>
@@ -44,6 +53,16 @@ namespace PRIRORA.DanteDotNet
         /// The network browser, built and started on first use.
         /// </summary>
         public static Browser Browser => browser.Value;
+
+        /// <summary>
+        /// The process's ConMon client, built on first use on the shared runtime.
+        /// </summary>
+        public static Client ConMonClient => conMonClient.Value;
+
+        /// <summary>
+        /// True once the ConMon client has been built.
+        /// </summary>
+        public static bool ConMonClientExists => conMonClient.IsValueCreated;
 
         /// <summary>
         /// True while a network connection is available to reach Dante devices.
