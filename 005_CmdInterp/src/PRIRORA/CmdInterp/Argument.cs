@@ -82,24 +82,16 @@ namespace PRIRORA.CmdInterp
     }
 
     /// <summary>A switch followed by its value: "-x value".</summary>
-    public class SwitchValueArgument : Argument
+    public class SwitchValueArgument : SwitchArgument
     {
-        private readonly char letter;
-
         public SwitchValueArgument(char switchLetter, string name, string description, params object[] formatArgs)
-            : base(name, description, formatArgs)
+            : base(switchLetter, name, description, formatArgs)
         {
-            letter = switchLetter;
-        }
-
-        internal override char Letter
-        {
-            get { return letter; }
         }
 
         internal override string Usage
         {
-            get { return "[-" + letter + " <" + Name + ">]"; }
+            get { return "[-" + Letter + " <" + Name + ">]"; }
         }
     }
 }
