@@ -1,16 +1,19 @@
 using System;
+using System.ComponentModel.Composition;
 using PRIRORA.CmdInterp;
-using PRIRORA.SolraLor.CoreComponentsImporter;
+using PRIRORA.SolraLor.Diagnostics.Snapshotting;
+using static PRIRORA.SolraLor.CoreComponentsImporter;
 
 namespace SolraLor
 {
    /// <summary>
    /// Console command that runs snapshot validation and prints whether it passed.
    /// </summary>
-   internal class SnapshotValidationCommand
+   [Export(typeof(SnapshottingCommand))]
+   internal class SnapshotValidationCommand : SnapshottingCommand
    {
 
-      public CmdBase Command
+      public override CmdBase Cmd
       {
          get
          {

@@ -21,8 +21,7 @@ namespace NetworkIO.Tests.SolraLor
 {
     /// <summary>
     /// The Logicals, Permission, Tagging, SNAPshot and LABels levels composed by MEF from the 051
-    /// assembly (the core services given as exported values, since the built core exports none),
-    /// hung under SOLRALOR and run on typed input.
+    /// assembly (SolraLorCommandsTests.Start), hung under SOLRALOR and run on typed input.
     /// </summary>
     [Collection("Console")]
     public class SolraLorCommandLevelsTests
@@ -33,6 +32,15 @@ namespace NetworkIO.Tests.SolraLor
             public int GenerateNext(System.Collections.Generic.HashSet<int> excludedResults)
             {
                 return Enumerable.Range(1, int.MaxValue - 1).First(uid => !excludedResults.Contains(uid));
+            }
+        }
+
+        /// <summary>A domain validator that fails one named host.</summary>
+        private sealed class RejectsHost : PRIRORA.SolraLor.Validation.ISnapshotDomainValidator
+        {
+            public bool TryValidateDomain(Domain domain)
+            {
+                return domain.Name != "InvalidBox";
             }
         }
 
@@ -135,6 +143,24 @@ namespace NetworkIO.Tests.SolraLor
             Assert.Contains("Label Id, Name: '7', 'Drums'", output);
             Assert.Contains("Unable to remove label 7, probably does not exist.", output);
             Assert.Contains("Unknown is not a valid LabelsDatabaseSystem.", output);
+        }
+
+        [Fact]
+        public void ValidateSnapshotPrintsTheValidatorsVerdict()
+        {
+            var net = Start();
+            CoreComponentsImporter.SnapshotValidator.RegisterDomainValidator(new RejectsHost());
+            Assert.Contains("Validation completed successfully.", Type("SOLRALOR SNAPshot ValidateSnapshot\n"));
+
+            var host = RegisterHost(net, "InvalidBox");
+            try
+            {
+                Assert.Contains("Errors were found in the SolraLor snapshot.", Type("SOLRALOR SNAPshot ValidateSnapshot\n"));
+            }
+            finally
+            {
+                net.Domains.Deregister(host.Address);
+            }
         }
 
         [Fact]

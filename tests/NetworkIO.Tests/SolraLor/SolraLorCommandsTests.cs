@@ -35,12 +35,9 @@ namespace NetworkIO.Tests.SolraLor
                 {
                     // A container of its own over the 051 assembly: the process-wide one of
                     // BootstrapComposition is left to BootstrapCompositionTests.
-                    // The core services the sub-commands import are handed in as the program's start would.
+                    // CoreComponentsImporter and LogicalDevicesRegistry export the core services; the
+                    // snapshotter and the two host providers, which nothing in 051 exports, are handed in.
                     var container = new CompositionContainer(new AssemblyCatalog(typeof(CmdLevelProvider).Assembly));
-                    container.ComposeExportedValue(net.Domains);
-                    container.ComposeExportedValue(net.Permissions);
-                    container.ComposeExportedValue(net.GlobalTagsRegistry);
-                    container.ComposeExportedValue(net.LogicalDevicesRegistry);
                     container.ComposeExportedValue(net.Snapshotter);
                     container.ComposeExportedValue(Singleton<LocalHostProviderManager>.Instance.LocalHostProvider);
                     container.ComposeExportedValue(PRIRORA.SolraLor.Logicals.LogicalDomainsProviders.Instance.HostProvider);

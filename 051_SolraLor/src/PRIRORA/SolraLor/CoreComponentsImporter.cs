@@ -26,11 +26,13 @@ namespace PRIRORA.SolraLor {
         /// Gets the global tags registry.
         /// </summary>
         /// <value>The global tags registry.</value>
+        [Export]
         public static GlobalTagsRegistry GlobalTagsRegistry { get; private set; }
         /// <summary>
         /// Gets the domains manager.
         /// </summary>
         /// <value>The domains manager.</value>
+        [Export]
         public static DomainsManager DomainsManager { get; private set; }
         /// <summary>
         /// Gets the connections manager.
@@ -46,6 +48,7 @@ namespace PRIRORA.SolraLor {
         /// Gets the permissions manager.
         /// </summary>
         /// <value>The permissions manager.</value>
+        [Export]
         public static PermissionsManager PermissionsManager { get; private set; }
         /// <summary>
         /// Gets the allowed devices database.

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
@@ -24,6 +25,7 @@ namespace PRIRORA.SolraLor.Logicals
 
         private readonly FormatsLabeller m_commandLabeller;
 
+        [Export]
         public static LogicalDevicesRegistry Instance { get { return SingletonInstance.Value; } }
 
         private LogicalDevicesRegistry()
