@@ -35,12 +35,8 @@ namespace NetworkIO.Tests.SolraLor
                 {
                     // A container of its own over the 051 assembly: the process-wide one of
                     // BootstrapComposition is left to BootstrapCompositionTests.
-                    // CoreComponentsImporter and LogicalDevicesRegistry export the core services; the
-                    // snapshotter and the two host providers, which nothing in 051 exports, are handed in.
+                    // CoreComponentsImporter and LogicalDevicesRegistry export the core services.
                     var container = new CompositionContainer(new AssemblyCatalog(typeof(CmdLevelProvider).Assembly));
-                    container.ComposeExportedValue(net.Snapshotter);
-                    container.ComposeExportedValue(Singleton<LocalHostProviderManager>.Instance.LocalHostProvider);
-                    container.ComposeExportedValue(PRIRORA.SolraLor.Logicals.LogicalDomainsProviders.Instance.HostProvider);
                     container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
                     sm_Composed = true;
                 }

@@ -3,7 +3,9 @@ using PRIRORA.SolraLor.AllowedDevices;
 using PRIRORA.SolraLor.Connections;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Hosts;
+using PRIRORA.SolraLor.Logicals;
 using PRIRORA.SolraLor.Permissions;
+using PRIRORA.SolraLor.Snapshotting;
 using PRIRORA.SolraLor.Tagging;
 using PRIRORA.SolraLor.Validation;
 
@@ -66,6 +68,16 @@ namespace PRIRORA.SolraLor {
         /// <value>The network manager.</value>
         [Export]
         public static NetManager NetManager { get; private set; }
+        /// <summary>
+        /// Gets the snapshotter of the network manager and the registered local and logicals host
+        /// providers, for the commands composed by MEF.
+        /// </summary>
+        [Export]
+        public static Snapshotter Snapshotter => NetManager?.Snapshotter;
+        [Export]
+        public static IProvidesLocalHost LocalHostProvider => LocalHostProviderManager.Instance.LocalHostProvider;
+        [Export]
+        public static IProvidesLogicalsHost LogicalsHostProvider => LogicalDomainsProviders.Instance.HostProvider;
         /// <summary>
         /// Instantiates all io net services. This method must be called first before any services can be accessed.
         /// </summary>
