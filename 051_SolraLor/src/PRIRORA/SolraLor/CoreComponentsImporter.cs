@@ -6,6 +6,7 @@ using PRIRORA.SolraLor.Hosts;
 using PRIRORA.SolraLor.Logicals;
 using PRIRORA.SolraLor.Permissions;
 using PRIRORA.SolraLor.Snapshotting;
+using PRIRORA.SolraLor.Snapshotting.FileSync;
 using PRIRORA.SolraLor.Tagging;
 using PRIRORA.SolraLor.Validation;
 
@@ -70,7 +71,7 @@ namespace PRIRORA.SolraLor {
         public static NetManager NetManager { get; private set; }
         /// <summary>
         /// Gets the snapshotter of the network manager and the registered local and logicals host
-        /// providers, for the commands composed by MEF.
+        /// providers and the file synchroniser, for the commands composed by MEF.
         /// </summary>
         [Export]
         public static Snapshotter Snapshotter => NetManager?.Snapshotter;
@@ -78,6 +79,8 @@ namespace PRIRORA.SolraLor {
         public static IProvidesLocalHost LocalHostProvider => LocalHostProviderManager.Instance.LocalHostProvider;
         [Export]
         public static IProvidesLogicalsHost LogicalsHostProvider => LogicalDomainsProviders.Instance.HostProvider;
+        [Export]
+        internal static NetFileSynchronizer FileSync => NetManager?.FileSync;
         /// <summary>
         /// Instantiates all io net services. This method must be called first before any services can be accessed.
         /// </summary>
