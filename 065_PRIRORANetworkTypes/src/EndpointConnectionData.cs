@@ -14,8 +14,8 @@ namespace PRIRORA.NetworkTypes
 	[DataContract]
 	[KnownType( typeof (ServerConnectionData) )]
 	[ProtoContract]
-	[KnownType( typeof (ConnectivityClientConnectionData) )]
-	[ProtoInclude( 101, typeof (ConnectivityClientConnectionData) )]
+	[KnownType( typeof (ClientConnectionData) )]
+	[ProtoInclude( 101, typeof (ClientConnectionData) )]
 	[ProtoInclude( 100, typeof (ServerConnectionData) )]
 	public class EndpointConnectionData
 	{

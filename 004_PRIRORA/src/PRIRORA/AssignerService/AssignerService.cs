@@ -320,37 +320,37 @@ namespace PRIRORA.AssignerService
                     {
                         switch (callArgs.Command)
                         {
-                            case ServerConnectionCommand.clientConnect:
+                            case ServerConnectionCommand.Connect:
                                 // The server picks a fresh random ID. Any ID the client already
                                 // holds is not reused here.
                                 var client = UnregisterSymbol(callArgs);
-                                subReply.ServerStatus = ServerConnectionStatus.connected;
+                                subReply.ServerStatus = ServerConnectionStatus.ConnectedSuccessfully;
                                 subReply.ServerMessage = ConnectedOkMsg;
                                 subReply.ClientId = client.InstanceId;
                                 break;
-                            case ServerConnectionCommand.clientDisconnect:
+                            case ServerConnectionCommand.Disconnect:
                                 // The client is dropped from the subscribers and marked
                                 // disconnecting. Its channel is closed and its dataList entry
                                 // removed later, by the checker thread.
                                 ChangeDockingPane(callArgs.ClientDetails.InstanceId,
                                     "Asked to disconnect by client");
-                                subReply.ServerStatus = ServerConnectionStatus.disconnecting;
+                                subReply.ServerStatus = ServerConnectionStatus.Disconnected;
                                 subReply.ServerMessage = DisconnectingMsg;
                                 subReply.ClientId = -1;
                                 break;
-                            case ServerConnectionCommand.clientUpdate:
+                            case ServerConnectionCommand.UpdateSurfaceId:
                                 var subscriber = UnregisterBookmark(callArgs.ClientDetails.InstanceId);
                                 if (subscriber == null)
                                 {
                                     sessionID.TraceEvent(TraceEventType.Error,
                                                     0,
                                                     "UpdateSubscription: Could not find subscriber to update Surface ID.");
-                                    subReply.ServerStatus = ServerConnectionStatus.error;
+                                    subReply.ServerStatus = ServerConnectionStatus.InvalidOrError;
                                     subReply.ServerMessage = ErrorMsg;
                                 }
                                 else
                                 {
-                                    subReply.ServerStatus = ServerConnectionStatus.connected;
+                                    subReply.ServerStatus = ServerConnectionStatus.ConnectedSuccessfully;
                                     subReply.ServerMessage = ConnectedOkMsg;
                                     subReply.ClientId = subscriber.ClientInstanceId;
                                     // Index and mode are always copied. The surface ID is only
@@ -375,7 +375,7 @@ namespace PRIRORA.AssignerService
                                 sessionID.TraceEvent(TraceEventType.Error,
                                                 0,
                                                 "UpdateSubscription: Invalid command {0}", callArgs.Command);
-                                subReply.ServerStatus = ServerConnectionStatus.error;
+                                subReply.ServerStatus = ServerConnectionStatus.InvalidOrError;
                                 subReply.ServerMessage = "Invalid connection call";
                                 break;
                         }
@@ -390,7 +390,7 @@ namespace PRIRORA.AssignerService
                     sessionID.TraceEvent(TraceEventType.Error,
                                     0,
                                     "Exception during UpdateSubscription '{0}'", e);
-                    subReply.ServerStatus = ServerConnectionStatus.error;
+                    subReply.ServerStatus = ServerConnectionStatus.InvalidOrError;
                     subReply.ServerMessage = "Exception during server update: '" + e.Message + "'";
                 }
                 return subReply;
@@ -723,7 +723,7 @@ namespace PRIRORA.AssignerService
                 sessionID.TraceEvent(TraceEventType.Error, 0, "AddSubscriber: exception {0}", exc);
                 // On failure the client is marked disconnected, so the checker thread drops it on
                 // its next pass.
-                newClientInstanceID.ClientStatus = ClientConnectionStatus.disconnected;
+                newClientInstanceID.ClientStatus = ClientConnectionStatus.Disconnected;
             }
         }
 
@@ -854,7 +854,7 @@ namespace PRIRORA.AssignerService
                 // channel does nothing.
                 if (clientData != null)
                 {
-                    clientData.ClientStatus = ClientConnectionStatus.disconnected;
+                    clientData.ClientStatus = ClientConnectionStatus.Disconnected;
                     SaveStub(clientData);
                     IncreaseTemplate(clientData);
                     ConnectPath(clientData);
@@ -1120,14 +1120,14 @@ namespace PRIRORA.AssignerService
                             if (idleMs > AllocateTreeNode)
                             {
                                 // This client hasn't made contact for too long. Remove it from the list of client connections.
-                                dataPair.ClientStatus = ClientConnectionStatus.disconnected;
+                                dataPair.ClientStatus = ClientConnectionStatus.Disconnected;
                                 sessionID.TraceEvent(TraceEventType.Warning,
                                                 0,
                                                 "client {0} has not made contact for {1} ticks, removing from connections.",
                                                 dataPair.DiagName(), idleMs);
                             }
-                            if (dataPair.ClientStatus == ClientConnectionStatus.disconnected ||
-                                dataPair.ClientStatus == ClientConnectionStatus.disconnecting)
+                            if (dataPair.ClientStatus == ClientConnectionStatus.Disconnected ||
+                                dataPair.ClientStatus == ClientConnectionStatus.Disconnected)
                             {
                                 bool removed = false;
                                 // Nested lock. categoryInstance is already held, so the order is
@@ -1150,7 +1150,7 @@ namespace PRIRORA.AssignerService
                                 {
                                     // Only local-surface clients raise a visible status message.
                                     // Every removed client raises a connection-change event.
-                                    if (dataPair.EndpointType == ComponentType.LocalSurface)
+                                    if (dataPair.EndpointType == ComponentType.ControlSurface)
                                     {
                                         messageLength.SendStatusMessage(new WarningMsgEventArgs(
                                                  $"Disconnecting {dataPair.EndpointMachineName} client",
@@ -1286,7 +1286,7 @@ namespace PRIRORA.AssignerService
             {
                 foreach (AssignerServiceSubscriberInfo sub in IncreaseDomain())
                 {
-                    sub.ResolveActivity(functionId);
+                    sub.ReturnNewFunctionAdded(functionId);
                 }
             }
             catch (Exception e)
@@ -1643,7 +1643,7 @@ namespace PRIRORA.AssignerService
             // The client is stored, subscribed and marked connected before the connection-change
             // event is queued, so handlers see the connected status.
             ReplacePane(client, callArgs.ServerLocationFromClient, "ConnectClient");
-            client.ClientStatus = ClientConnectionStatus.connected;
+            client.ClientStatus = ClientConnectionStatus.ConnectedOk;
             ConnectPath(client);
             return client;
         }
@@ -1667,7 +1667,7 @@ namespace PRIRORA.AssignerService
                 }
                 // Marked disconnecting, not removed. The checker thread closes the channel and
                 // deletes the entry on its next pass.
-                clientData.ClientStatus = ClientConnectionStatus.disconnecting;
+                clientData.ClientStatus = ClientConnectionStatus.Disconnected;
                 ConnectPath(clientData);
             }
         }

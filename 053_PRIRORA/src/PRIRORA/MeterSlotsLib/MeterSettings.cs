@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using PRIRORA.AssignerLib.FunctionViewer;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
@@ -18,7 +17,7 @@ namespace PRIRORA.MeterSlotsLib
         {
             SetFunctions(new KnobGenericAssignerFunction(name, regularity, regular, index, DisplayAs.Generic,
                     legends, this, false, ScaleType.Linear, double.NaN, double.NaN, 1.0,
-                    DisplayUnits.None, KnobGenericAssignerFunction.LinkBehaviour.AbsoluteNoLink,
+                    DisplayUnits.DisplayUnitsUnknown, KnobGenericAssignerFunction.LinkBehaviour.Auto,
                     false, false),
                 new ConsoleStorageGenericStorage(this),
                 new NoGenericGrouping(this));
@@ -355,13 +354,13 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public void CreateAssignerControls()
         {
-            attackRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterAttackRate", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Regional));
+            attackRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterAttackRate", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
             attackRateFunction.ValueChanged += OnAttackRateChanged;
-            releaseRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterReleaseRate", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Regional));
+            releaseRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterReleaseRate", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
             releaseRateFunction.ValueChanged += OnReleaseRateChanged;
-            peakHoldFunction = new FunctionViewerControl(new NetworkFunctionId("MeterPeakHoldDuration", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Regional));
+            peakHoldFunction = new FunctionViewerControl(new NetworkFunctionId("MeterPeakHoldDuration", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
             peakHoldFunction.ValueChanged += OnPeakHoldChanged;
-            overloadRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterOverloadHoldDuration", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Regional));
+            overloadRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterOverloadHoldDuration", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
             overloadRateFunction.ValueChanged += OnOverloadHoldDurationChanged;
         }
 

@@ -67,7 +67,7 @@ namespace PRIRORA.AssignerLib.FunctionViewer {
 
                 // Leaving the valid state drops the stored value, so Value falls back to the
                 // default; a prepare that stays valid raises no event.
-                if (m_OutputValidity != OutputValidity.valid) {
+                if (m_OutputValidity != OutputValidity.OutputValid) {
                     // New state is not valid, so discard any previous stored value.
                     m_lastValue = null;
                     generateValueChanged = true;
@@ -83,7 +83,7 @@ namespace PRIRORA.AssignerLib.FunctionViewer {
             lock (m_dataLock) {
                 // Displays are ignored until a Prepare with valid output arrives; before any
                 // prepare, the field holds its default enum value.
-                if (m_OutputValidity != OutputValidity.valid) {
+                if (m_OutputValidity != OutputValidity.OutputValid) {
                     return;
                 }
 
