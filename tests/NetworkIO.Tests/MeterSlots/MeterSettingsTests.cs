@@ -28,7 +28,6 @@ public class MeterSettingsTests
         cache.UpdateMeter(0, 0, 0.1, false);
         Assert.Equal(0.9, cache.GetRawAndPeakMeterValue(entry)[1]);
 
-        // PerConsole stands for MeterSettings' AssignerRegularity.Regional until that is mapped.
         var knob = new EventAssignerControl("PeakHoldKnob", AssignerRegularity.PerAutomatic, 53, 0);
         AssignerTests.TheAssigner.AssignByName(knob, "MeterPeakHoldDuration", AssignerRegularity.PerConsole, 0, 0, AssignerFunctionLocation.Here);
         knob.Send(new RealValueEventArgs(0));

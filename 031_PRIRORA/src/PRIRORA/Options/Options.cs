@@ -68,6 +68,9 @@ namespace PRIRORA.Options
         // Dynamic automation records and replays moves on a mixing desk, so only the desk families have it.
         public static bool SupportsDynamicAutomation => IsLiveFamily || IsBroadcastFamily;
 
+        // No family is shown to take meter attack down to instant: the attack knob keeps its default minimum.
+        public static bool IsMeterBallisticAttackRateInstant => false;
+
         private static ProductFamily FamilyFromExecutable()
         {
             string name;

@@ -15,7 +15,7 @@ namespace PRIRORA.MeterSlotsLib
             int index, double initVal, double min, double max, string[] legends)
             : base(new RealValueEventArgs(initVal), min, max, double.NaN, double.NaN, false)
         {
-            SetFunctions(new KnobGenericAssignerFunction(name, regularity, regular, index, DisplayAs.Generic,
+            SetFunctions(new KnobGenericAssignerFunction(name, regularity, regular, index, DisplayAs.DisplayAsMeterBallisticSetting,
                     legends, this, false, ScaleType.Linear, double.NaN, double.NaN, 1.0,
                     DisplayUnits.DisplayUnitsUnknown, KnobGenericAssignerFunction.LinkBehaviour.Auto,
                     false, false),
@@ -334,13 +334,13 @@ namespace PRIRORA.MeterSlotsLib
             var minAttack = Options.Options.IsMeterBallisticAttackRateInstant
                 ? AttackRateMinInstant
                 : AttackRateMinDefault;
-            attackRateControl = new MeterSettingRealGenericFunction("MeterAttackRate", 0, AssignerRegularity.Regional,
+            attackRateControl = new MeterSettingRealGenericFunction("MeterAttackRate", 0, AssignerRegularity.PerConsole,
                 0, AttackRateInit, minAttack, AttackRateMax, new string[] {"Att", "Attack Ratio"});
-            releaseRateControl = new MeterSettingRealGenericFunction("MeterReleaseRate", 0, AssignerRegularity.Regional,
+            releaseRateControl = new MeterSettingRealGenericFunction("MeterReleaseRate", 0, AssignerRegularity.PerConsole,
                 0, ReleaseRateInit, ReleaseRateMin, ReleaseRateMax, new string[] { "Rel", "Release Ratio" });
-            peakHoldControl = new MeterSettingRealGenericFunction("MeterPeakHoldDuration", 0, AssignerRegularity.Regional,
+            peakHoldControl = new MeterSettingRealGenericFunction("MeterPeakHoldDuration", 0, AssignerRegularity.PerConsole,
                 0, PeakHoldDurationInit, PeakHoldDurationMin, PeakHoldDurationMax, new string[] { "PkH", "Peak Hold Duration" });
-            overloadRateControl = new MeterSettingRealGenericFunction("MeterOverloadHoldDuration", 0, AssignerRegularity.Regional,
+            overloadRateControl = new MeterSettingRealGenericFunction("MeterOverloadHoldDuration", 0, AssignerRegularity.PerConsole,
                 0, OverloadHoldDurationInit, OverloadHoldDurationMin, OverloadHoldDurationMax, new string[] { "OvH", "Overload Hold Duration" });
 
 
@@ -354,13 +354,13 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public void CreateAssignerControls()
         {
-            attackRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterAttackRate", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
+            attackRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterAttackRate", AssignerRegularity.PerConsole, 0, 0, AssignerFunctionLocation.Here));
             attackRateFunction.ValueChanged += OnAttackRateChanged;
-            releaseRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterReleaseRate", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
+            releaseRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterReleaseRate", AssignerRegularity.PerConsole, 0, 0, AssignerFunctionLocation.Here));
             releaseRateFunction.ValueChanged += OnReleaseRateChanged;
-            peakHoldFunction = new FunctionViewerControl(new NetworkFunctionId("MeterPeakHoldDuration", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
+            peakHoldFunction = new FunctionViewerControl(new NetworkFunctionId("MeterPeakHoldDuration", AssignerRegularity.PerConsole, 0, 0, AssignerFunctionLocation.Here));
             peakHoldFunction.ValueChanged += OnPeakHoldChanged;
-            overloadRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterOverloadHoldDuration", AssignerRegularity.Regional, 0, 0, AssignerFunctionLocation.Here));
+            overloadRateFunction = new FunctionViewerControl(new NetworkFunctionId("MeterOverloadHoldDuration", AssignerRegularity.PerConsole, 0, 0, AssignerFunctionLocation.Here));
             overloadRateFunction.ValueChanged += OnOverloadHoldDurationChanged;
         }
 
