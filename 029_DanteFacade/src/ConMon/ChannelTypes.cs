@@ -26,6 +26,8 @@ namespace DanteFacade.ConMon
 	{
 		Outbound = 0,
 		Inbound = 1,
+		Tx = Outbound,
+		Rx = Inbound,
 	}
 
 	/// <summary>The connection state of a ConMon client (the native conmon_client_state values).</summary>

@@ -24,6 +24,18 @@ namespace DanteFacade.ConMon
 			get { return Client.ControlMessageMaxBodySizeBytes; }
 		}
 
+		/// <summary>The largest body the connected ConMon server takes for a control message.</summary>
+		public static uint MaxControlSizeBytes
+		{
+			get { return Client.ControlMessageMaxBodySizeBytes; }
+		}
+
+		/// <summary>The largest body the connected ConMon server takes for a monitoring message.</summary>
+		public static uint MaxMonitoringSizeBytes
+		{
+			get { return Client.MonitoringMessageMaxBodySizeBytes; }
+		}
+
 		public byte[] Data
 		{
 			get { return (byte[])m_data.Clone(); }

@@ -13,6 +13,7 @@ namespace PRIRORA.WelveZo
         /// Request was successful.
         /// </summary>
         Ok = 0,
+        Success = Ok,
 
         /// <summary>
         /// Parameter ID in the request was invalid.

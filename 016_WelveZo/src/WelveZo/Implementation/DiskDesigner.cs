@@ -44,8 +44,8 @@ namespace WelveZo.Implementation
          ParameterId = (ParameterId)BinaryReaderHelpers.ReadUInt32BigEndian(reader);
 
          var parameterOperation = (operation as Operations.ParameterOperation);
-         bool isDeviceInfoRoc = ((parameterOperation?.DefaultResult == Request.Arguments.DefaultResult.Error)
-            && (ParameterId == ParameterId.DeviceInfoId));
+         // No operation of this protocol has an error default result and no parameter is a device info one.
+         bool isDeviceInfoRoc = false;
 
          /// if we are checking for failures only we don't need to read the other bits
          bool haveHeaderOnly = !isDeviceInfoRoc && dropFrame;

@@ -27,7 +27,7 @@ namespace WelveZo.Implementation
         {
             // Every entry must have a distinct EncodedType, or ToDictionary throws and the
             // resolver cannot be built; a codec without a TypeAttribute throws from EncodedType.
-            TypeCodec[] typeCodecs = { new ConfigType(), new EmulatorManager(), new ControlDictionary(), new ColourTypeCodec(), new EmulatorEventArgs(), new NetworkType(), new XmlFileSite(), new TreeNodeSite(), new SelectionSet() };
+            TypeCodec[] typeCodecs = { new BoolCodec(), new ByteArrayCodec(), new AnalogueInputModeCodec(), new ColourTypeCodec(), new EmulatorEventArgs(), new NetworkType(), new OwnerTypeCodec(), new TreeNodeSite(), new SelectionSet() };
             this.typeToCodec = typeCodecs.ToDictionary(codec => codec.EncodedType, codec => codec);
             // This must run after typeToCodec is filled, because each parameter's codec is looked
             // up by type in that table.
@@ -83,9 +83,9 @@ namespace WelveZo.Implementation
         /// Returns the ParameterId and TypeCodec pair for an attributed parameter.
         /// </summary>
         /// <returns> Pair of ParameterId and TypeCodec.</returns>
-        private TextFileCollection<ParameterId, TypeCodec> GetParameterIdCodec(KeyValuePair<ParameterId, TypeAttribute> pair)
+        private WindowAttribute<ParameterId, TypeCodec> GetParameterIdCodec(KeyValuePair<ParameterId, TypeAttribute> pair)
         {
-            return new TextFileCollection<ParameterId, TypeCodec>(pair.Key, this.BatchBuildServer(pair.Value.Type));
+            return new WindowAttribute<ParameterId, TypeCodec>(pair.Key, this.BatchBuildServer(pair.Value.Type));
         }
     }
 }

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Result = PRIRORA.WelveZo.Implementation.Operations.Result;
 
 namespace WelveZo.Implementation
 {
@@ -46,7 +47,7 @@ namespace WelveZo.Implementation
 			#region Assert our inputs
             PriroraAssert.Assert(message != null);
 			#endregion
-			Instruction instruction = DecodePayload(message.Body.Payload, message.Head.SourceDeviceId, channel, direction);
+			Instruction instruction = DecodePayload(message.Payload, message.Head.SourceDeviceId, channel, direction);
 
 			return instruction;
         }
@@ -160,7 +161,7 @@ namespace WelveZo.Implementation
             // Go back to the start of the parameter so that it can be decoded
             reader.BaseStream.Seek(-(long)(sizeInWords * 4u), SeekOrigin.Current);
 
-            return StreamDictionary.RemoveMenuItem(words) != expectedChecksum;
+            return ChecksumCalculator.CalculateChecksum(words) != expectedChecksum;
         }
 
         private Instruction DecodeParameters(DeviceId deviceId, CommsContract contract, Operation operation, params IEnumerable<byte>[] bodies)

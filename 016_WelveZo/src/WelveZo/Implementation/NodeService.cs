@@ -1,3 +1,4 @@
+using PRIRORA.WelveZo.Implementation;
 using System;
 using System.Collections.Generic;
 using System.Linq;

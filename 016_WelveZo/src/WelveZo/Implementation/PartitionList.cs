@@ -1,3 +1,4 @@
+using PRIRORA.WelveZo.Implementation;
 using System.Collections.Generic;
 
 namespace WelveZo.Implementation

@@ -39,13 +39,13 @@ namespace WelveZo.Implementation
       {
          PriroraAssert.Assert(reader != null);
 
-         ProtocolVersion = DeviceOptions.JoinPane(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
+         ProtocolVersion = VersionWords.FromWord(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
 
          bool hasDcv = ProtocolVersioning.VersionHasDeviceContractVersioning(ProtocolVersion);
          DeviceContractVersion = Version.None;
          if (hasDcv)
          {
-            DeviceContractVersion = DeviceOptions.JoinPane(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
+            DeviceContractVersion = VersionWords.FromWord(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
          }
 
          MultiPartId = BinaryReaderHelpers.ReadUInt32BigEndian(reader);
@@ -103,11 +103,11 @@ namespace WelveZo.Implementation
       {
          get
          {
-            yield return DeviceOptions.RemoveMenuItem(ProtocolVersion);
+            yield return VersionWords.ToWord(ProtocolVersion);
 
             if (HasLegacyParameterVersion)
             {
-               yield return DeviceOptions.RemoveMenuItem(DeviceContractVersion);
+               yield return VersionWords.ToWord(DeviceContractVersion);
             }
 
             yield return MultiPartId;

@@ -45,9 +45,18 @@ namespace PRIRORA.UtilsLib
         }
 
         /// <summary>
+        /// All the <typeparamref name="TAttribute"/> attributes on the type.
+        /// </summary>
+        public static IEnumerable<TAttribute> GetAttributes<TAttribute>(this Type type, bool inherit = false)
+            where TAttribute : Attribute
+        {
+            return type.GetCustomAttributes(typeof(TAttribute), inherit).Cast<TAttribute>();
+        }
+
+        /// <summary>
         /// The attribute on the object's type, or null.
         /// </summary>
-        public static TAttribute GetAttribute<TAttribute>(object obj, bool inherit)
+        public static TAttribute GetAttribute<TAttribute>(this object obj, bool inherit)
             where TAttribute : Attribute
         {
             return GetAttribute<TAttribute>(obj.GetType(), inherit);

@@ -1,5 +1,4 @@
 using System;
-using PRIRORA.DanteFacade.ErrorHandling;
 
 namespace PRIRORA.WelveZo.Implementation
 {

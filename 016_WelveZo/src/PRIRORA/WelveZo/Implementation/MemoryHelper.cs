@@ -1,12 +1,9 @@
 using PRIRORA.WelveZo.Ownership;
 using System.Collections.Generic;
 using PRIRORA.UtilsLib;
-using PRIRORA.WelveZo.Implementation.Actions;
 using PRIRORA.WelveZo.Implementation;
-using PRIRORA.WelveZo.Implementation.Operations.Requests;
 using System.Linq;
 using PRIRORA.WelveZo.Implementation.Operations;
-using PRIRORA.WelveZo.Attributes;
 using System.Runtime.CompilerServices;
 using System;
 

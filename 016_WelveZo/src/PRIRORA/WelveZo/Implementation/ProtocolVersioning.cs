@@ -10,7 +10,7 @@ namespace PRIRORA.WelveZo.Implementation
         /// Every protocol version from major 1 upward carries a device contract version; major 0
         /// does not.
         /// </summary>
-        public static bool VersionHasDeviceContractVersioning(Version protocolVersion)
+        public static bool VersionHasDeviceContractVersioning(this Version protocolVersion)
         {
             return protocolVersion.Major >= 1;
         }
@@ -22,7 +22,7 @@ namespace PRIRORA.WelveZo.Implementation
             return HighestSupportedVersion.Major >= protocolVersion.Major;
         }
 
-        public static bool VersionHasLegacyParameterVersioning(Version protocolVersion)
+        public static bool VersionHasLegacyParameterVersioning(this Version protocolVersion)
         {
             // Legacy parameter versioning applies to exactly the initial version, not to any
             // range.

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using PRIRORA.WelveZo.Attributes;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.WelveZo.Implementation;
 using PRIRORA.WelveZo.Implementation.Streaming;
-using PRIRORA.WelveZo.Implementation.Operations.Requests;
 using PRIRORA.UtilsLib;
-using PRIRORA.WelveZo.Implementation.Actions;
 using PRIRORA.Severity;
 using System.Runtime.CompilerServices;
 using PRIRORA.WelveZo.Implementation.Operations;

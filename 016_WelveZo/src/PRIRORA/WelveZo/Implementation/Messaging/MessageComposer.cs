@@ -37,7 +37,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
              .Distinct()
              .Select(deviceName =>
              {
-                Device device = deviceName.GetDevice();
+                Device device = DeviceExtensions.GetDevice(deviceName);
                 DeviceId deviceId = device?.SafelyGetDeviceId();
                 if (deviceId != null)
                 {
@@ -107,7 +107,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
          List<uint> integers = new List<uint>();
 
          var versionTypeCodec = new ParameterDereferencer(parameterData);
-         integers.AddRange(versionTypeCodec.GenerateAspect);
+         integers.AddRange(versionTypeCodec.Words);
 
          if ((operation as ParameterOperation)?.ContainsParameterData ?? true)
          {
@@ -176,7 +176,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                   DiskDesigner rowLoader = new DiskDesigner(
                      parameterStateCollection.ParameterId,
                      size: (uint)workingIntegers.Count,
-                     checksum: StreamDictionary.RemoveMenuItem(workingIntegers),
+                     checksum: ChecksumCalculator.CalculateChecksum(workingIntegers),
                      hasLegacyParameterVersion: stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning());
                   builtMessagePayloads.Add(SerializeIntegers(rowLoader.FormatOutline.Concat(workingIntegers)).ToArray());
                   workingIntegers.Clear();
@@ -224,14 +224,14 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
             }
 
             Instruction instruction =
-                XmlFileQueue.SelectSolution.UnregisterPage(
+                MessageDecoder.Instance.DecodePayload(
                     transmission.Payload,
                     destinationDeviceId,
-                    ChannelType.Unicast,
+                    ChannelType.Control,
                     ChannelDirection.Tx);
 
             PriroraAssert.Assert(instruction != null, "TxMessage can not be decoded: " + transmission);
-            if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose) && instruction.OperationArguments.ParameterStates.Any(x => x.ParameterId != ParameterId.DeviceInfoId))
+            if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose) && instruction.OperationArguments.ParameterStates.Any())
             {
                s_trace.TraceEvent(TraceEventType.Verbose, 0, "Decoded TxMessage bound for {0}: {1}", destinationDeviceName, instruction);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using PRIRORA.DanteFacade.ErrorHandling;
 using PRIRORA.UtilsLib;
 
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using PRIRORA.DanteFacade.ErrorHandling;
 using PRIRORA.UtilsLib;
 
 
