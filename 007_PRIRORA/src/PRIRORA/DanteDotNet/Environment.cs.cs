@@ -1,7 +1,7 @@
 namespace PRIRORA.DanteDotNet
 {
   /// <inheritdoc />
-  public class Environment : DanteFacade.Environment
+  public class Environment : DanteFacade.DapiEnvironment
   {
     /// <summary>
     /// The internal constructor keeps creation inside this assembly, where the accessor creates it.

@@ -240,7 +240,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 			}
 			else
 			{
-				DanteRuntime.SaveBuilder(this);
+				DanteRuntime.ListTextFile(this);
 			}
 		}
 

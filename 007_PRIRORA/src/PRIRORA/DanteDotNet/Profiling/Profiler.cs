@@ -40,12 +40,12 @@ namespace PRIRORA.DanteDotNet.Profiling
         {
             // Environment.TickCount is in milliseconds and wraps; subtracting the two ints still
             // gives the right duration across one wrap.
-            var startTimeTicks = Environment.TickCount;
+            var startTimeTicks = System.Environment.TickCount;
             action();
             // Although this technically represents only the interval that it took to do the work as 
             // opposed to the time interval elapsed between the start and the end of a requested activity, 
             // on a real-time operating system that isn't much time.
-            int durationTicks = Environment.TickCount - startTimeTicks;
+            int durationTicks = System.Environment.TickCount - startTimeTicks;
             
             // Compares int with uint, which promotes both to long, so a negative duration is never
             // recorded as tardy.
