@@ -65,6 +65,9 @@ namespace DanteFacade
             m_age.Restart();
         }
 
+        /// <summary>Submits the request once more when it has been cancelled (set by whoever queued it); null for none.</summary>
+        public Action ReSubmissionCallback { get; set; }
+
         /// <summary>How many responses the request has had, over all its submissions.</summary>
         public uint ResponseCount { get; private set; }
 

@@ -17,6 +17,20 @@ public abstract unsafe partial class NativeMethods
     public const uint NotFound = 11;
     /// <summary>dr_device status flags (dr_device_get_status_flags) the facade reads: the device is unlicensed,
     /// the device is in lockdown. Stand-in values: no device of this stand-in ever sets them.</summary>
+    /// <summary>conmon_fenrovo message types (conmon_fenrovo_message_get_type) the facade reads and queries.
+    /// Stand-in values: no device of this stand-in ever sends a message.</summary>
+    public const ushort CONMON_FENROVO_MESSAGE_TYPE_INTERFACE_STATUS = 0x0001, CONMON_FENROVO_MESSAGE_TYPE_INTERFACE_CONTROL = 0x0013,
+        CONMON_FENROVO_MESSAGE_TYPE_SWITCH_VLAN_STATUS = 0x0002, CONMON_FENROVO_MESSAGE_TYPE_CLOCKING_STATUS = 0x0003,
+        CONMON_FENROVO_MESSAGE_TYPE_UNICAST_CLOCKING_STATUS = 0x0004, CONMON_FENROVO_MESSAGE_TYPE_MASTER_STATUS = 0x0005,
+        CONMON_FENROVO_MESSAGE_TYPE_IFSTATS_STATUS = 0x0006, CONMON_FENROVO_MESSAGE_TYPE_AUDIO_INTERFACE_STATUS = 0x0007,
+        CONMON_FENROVO_MESSAGE_TYPE_SRATE_STATUS = 0x0008, CONMON_FENROVO_MESSAGE_TYPE_MANF_VERSIONS_STATUS = 0x0009,
+        CONMON_FENROVO_MESSAGE_TYPE_ROUTING_READY_STATUS = 0x000A, CONMON_FENROVO_MESSAGE_TYPE_IDENTIFY = 0x000B,
+        CONMON_FENROVO_MESSAGE_TYPE_TXCHANNELS_CHANGE = 0x0010, CONMON_FENROVO_MESSAGE_TYPE_RXCHANNELS_CHANGE = 0x0011,
+        CONMON_FENROVO_MESSAGE_TYPE_TXLABELS_CHANGE = 0x0012, CONMON_FENROVO_MESSAGE_TYPE_TXFLOWS_CHANGE = 0x0014,
+        CONMON_FENROVO_MESSAGE_TYPE_RXFLOWS_CHANGE = 0x0015, CONMON_FENROVO_MESSAGE_TYPE_RX_CHANNEL_RX_ERROR = 0x0016,
+        CONMON_FENROVO_MESSAGE_TYPE_RX_FLOW_ERROR_CHANGE = 0x0017, CONMON_FENROVO_MESSAGE_TYPE_TOPOLOGY_CHANGE = 0x0018;
+    /// <summary>conmon_fenrovo_interface flags: the link is up, the address is static. Stand-in values.</summary>
+    public const ushort CONMON_FENROVO_INTERFACE_FLAG_UP = 0x1, CONMON_FENROVO_INTERFACE_FLAG_STATIC = 0x2;
     public const uint DR_DEVICE_STATUS_FLAG_UNLICENSED = 0x1, DR_DEVICE_STATUS_FLAG_LOCKDOWN = 0x2;
 
     static readonly Dictionary<uint, IntPtr> s_messages = new Dictionary<uint, IntPtr>();

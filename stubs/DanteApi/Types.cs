@@ -40,7 +40,7 @@ public struct dante_format { }
 public struct dante_formats { }
 public unsafe struct dante_id64 { public fixed byte data[8]; }
 public struct dante_instance_id { public dante_device_id device_id; public ushort process_id; }
-public struct dante_ipv4_address { }
+public struct dante_ipv4_address { public uint host; public ushort port; }
 public struct dante_runtime { }
 public struct dante_sdp_descriptor { }
 public struct dante_sockets { public int n; public fd_set read_fds; }
@@ -61,7 +61,7 @@ public struct dr_handle { }
 public struct dr_rxchannel { }
 public struct dr_rxflow_config { }
 public struct dr_txchannel { }
-public struct dr_txlabel_t { }
+public unsafe struct dr_txlabel_t { public ushort id; public fixed sbyte name[32]; }
 public unsafe struct fd_set { public uint fd_count; public fixed ulong fd_array[64]; }
 public struct timeval { public int tv_sec; public int tv_usec; }
 public struct cmm_client_event_info_t { }

@@ -193,6 +193,19 @@ namespace DanteFacade.Browsing
             get { return new SessionData(Descriptor); }
         }
 
+        /// <summary>
+        /// The globally unique id of the session: the origin's user name, session id and address
+        /// (the SDP o= fields that together name a session uniquely).
+        /// </summary>
+        public string Guid
+        {
+            get
+            {
+                var session = Session;
+                return session.OriginatorUserName + " " + session.Id + " IN IP4 " + session.OriginatorIpAddress;
+            }
+        }
+
         /// <summary>The media descriptions of the descriptor's group.</summary>
         public unsafe IList<MediaData> Medias
         {

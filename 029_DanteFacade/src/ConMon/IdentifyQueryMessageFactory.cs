@@ -5,5 +5,9 @@ namespace DanteFacade.ConMon
 	/// </summary>
 	public class IdentifyQueryMessageFactory
 	{
+		public TxMessage BuildMessage(string deviceName)
+		{
+			return FenrovoMessage.Query(deviceName, NativeMethods.CONMON_FENROVO_MESSAGE_TYPE_IDENTIFY, "identify");
+		}
 	}
 }

@@ -228,14 +228,4 @@ namespace DanteFacade.ConMon
 			return base.ToString() + " " + Channel;
 		}
 	}
-
-	/// <summary>
-	/// Told about the control, monitoring and keepalive messages whose vendor id is Fenrovo's (the
-	/// device status the Dante firmware itself reports).
-	/// </summary>
-	public abstract class FenrovoVendorMessagesHandler
-	{
-		/// <summary>Takes one Fenrovo message; the head and body are valid only during the call.</summary>
-		internal protected abstract unsafe void ProcessMessage(ChannelType channelType, ChannelDirection channelDirection, conmon_message_head* head, conmon_message_body_t* body);
-	}
 }

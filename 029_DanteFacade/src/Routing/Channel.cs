@@ -33,7 +33,7 @@ namespace DanteFacade.Routing
 
         internal abstract bool IsStale { [return: MarshalAs(UnmanagedType.U1)] get; }
 
-        internal abstract void MarkChannelAsStale();
+        public abstract void MarkChannelAsStale();
 
         public int Index { get => m_index; set => m_index = value; }
 

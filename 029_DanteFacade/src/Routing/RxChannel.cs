@@ -35,6 +35,52 @@ namespace DanteFacade.Routing
         UInt32 m_refreshPropertiesCount = 0;
 
         UInt32 m_foundStaleCount = 0;       // number of times GetChannelState returned "stale"
+        protected RxChannel(IntPtr rxChannelHandle, TraceSource traceSource)
+        {
+            m_id = rxChannelHandle;
+            m_traceSource = traceSource;
+        }
+
+        /// <summary>Asks the host device to give this channel the request's name.</summary>
+        protected unsafe void SetName(ApplyStringRequest request)
+        {
+            SubmitOnHostDevice(request, () => NativeMethods.dr_rxchannel_set_name((dr_rxchannel*)m_id.ToPointer(), request.Id, request.StringChars));
+        }
+
+        /// <summary>Asks the host device to give this channel back its default name.</summary>
+        protected unsafe void RemoveName(BlankRequest request)
+        {
+            SubmitOnHostDevice(request, () => NativeMethods.dr_rxchannel_set_name((dr_rxchannel*)m_id.ToPointer(), request.Id, null));
+        }
+
+        void SubmitOnHostDevice(Request request, Func<uint> submit)
+        {
+            var device = Device.GetByHandle(GetHostDeviceHandle());
+            if (device == null || Invalidated) request.ProcessResponse(Result.NotFound);
+            else device.SubmitRequest(request, _ => submit());
+        }
+
+        /// <summary>
+        /// Reads the AES67 session id and slot of the flow this channel is subscribed through;
+        /// false when the channel sits in no AES67 flow.
+        /// </summary>
+        protected unsafe bool GetAes67FlowSubscriptionData(ref ulong sessionId, ref ushort slot)
+        {
+            lock (m_lock)
+            {
+                if (Invalidated) return false;
+                dr_rxchannel* channel = (dr_rxchannel*)m_id.ToPointer();
+                dr_device* device = (dr_device*)GetHostDeviceHandle().ToPointer();
+                dr_handle* flow = null;
+                ulong id = 0;
+                if (device == null || NativeMethods.dr_device_rxflow_with_channel(device, channel, &flow) != 0 || flow == null) return false;
+                if (NativeMethods.dr_rxflow_get_aes67_sdp_session_id(flow, &id) != 0) return false;
+                sessionId = id;
+                slot = NativeMethods.dr_rxchannel_get_flow_slot_id(channel);
+                return true;
+            }
+        }
+
 #region Public interface
 
         /// <summary>
@@ -275,7 +321,7 @@ namespace DanteFacade.Routing
         /// <summary>
         /// Marks the channel as stale.
         /// </summary>
-        internal unsafe override void MarkChannelAsStale()
+        public unsafe override void MarkChannelAsStale()
         {
             lock (m_lock)
             {
@@ -371,6 +417,19 @@ namespace DanteFacade.Routing
         }
 
 #endregion
+
+        /// <summary>The formats the channel takes; host defaults until the channel reports its own.</summary>
+        public override ValueType Formats
+        {
+            get { lock (m_lock) return m_formats; }
+        }
+
+        /// <summary>True once the native channel has been freed.</summary>
+        internal override bool Invalidated
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get { return m_id == IntPtr.Zero; }
+        }
 
         internal unsafe override bool IsStale
         {

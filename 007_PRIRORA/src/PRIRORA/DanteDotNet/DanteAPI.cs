@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net.NetworkInformation;
 using PRIRORA.DanteDotNet.Browsing;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteDotNet.Domains;
+using PRIRORA.DanteDotNet.Routing;
 using PRIRORA.NetworkTypes;
 
 namespace PRIRORA.DanteDotNet
@@ -31,6 +33,13 @@ namespace PRIRORA.DanteDotNet
             {
                 return new Client(config, DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteRuntime);
             }
+        });
+
+        private static readonly Lazy<Devices> devices = new Lazy<Devices>(() =>
+        {
+            var built = new Devices(DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteRuntime);
+            built.Initialise();
+            return built;
         });
 
         static DanteAPI()
@@ -63,6 +72,32 @@ namespace PRIRORA.DanteDotNet
         /// True once the ConMon client has been built.
         /// </summary>
         public static bool ConMonClientExists => conMonClient.IsValueCreated;
+
+        /// <summary>
+        /// The routing devices collection, built on first use on the shared runtime.
+        /// </summary>
+        public static Devices Devices => devices.Value;
+
+        /// <summary>
+        /// The OS indices of the network interfaces routing devices are opened on, one per Dante
+        /// network; null opens them on the default interface.
+        /// </summary>
+        public static int[] NetworkInterfaceIndices { get; set; }
+
+        /// <summary>
+        /// The names of the local network interfaces of the Dante networks, in the order of
+        /// <see cref="NetworkInterfaceIndices"/>; one unnamed (default) interface when none is set.
+        /// </summary>
+        public static string[] NetworkInterfaceNames
+        {
+            get
+            {
+                var indices = NetworkInterfaceIndices;
+                if (indices == null) return new string[1];
+                var nics = NetworkInterface.GetAllNetworkInterfaces();
+                return indices.Select(index => nics.FirstOrDefault(nic => nic.Supports(NetworkInterfaceComponent.IPv4) && nic.GetIPProperties().GetIPv4Properties()?.Index == index)?.Name).ToArray();
+            }
+        }
 
         /// <summary>
         /// True while a network connection is available to reach Dante devices.

@@ -92,6 +92,14 @@ namespace PRIRORA.DanteDotNet
             return new PerNetworkResources<TResource>(newResourcesByNetworkId);
         }
 
+        /// <summary>
+        /// Each network with its resource, in network order, e.g. "Primary: a, Secondary: b".
+        /// </summary>
+        public string FullPerNetworkDescription()
+        {
+            return string.Join(", ", NetworkIds.Where(HasResourceForNetwork).Select(networkId => networkId + ": " + this[networkId]));
+        }
+
         public IEnumerator<KeyValuePair<NetworkId, TResource>> GetEnumerator()
         {
             return this.resourceDictionary.GetEnumerator();

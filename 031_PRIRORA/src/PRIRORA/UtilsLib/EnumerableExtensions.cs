@@ -34,6 +34,15 @@ namespace PRIRORA.UtilsLib
         }
 
         /// <summary>
+        /// Disposes each item of <paramref name="items"/> in order, skipping nulls.
+        /// </summary>
+        public static void DisposeAll<T>(this IEnumerable<T> items) where T : IDisposable
+        {
+            foreach (T item in items)
+                item?.Dispose();
+        }
+
+        /// <summary>
         /// True when <paramref name="predicate"/> holds for every item; true for an empty sequence.
         /// </summary>
         public static bool ForAll<T>(this IEnumerable<T> items, Func<T, bool> predicate)

@@ -37,7 +37,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// <summary>
         /// Returns null when no valid device has this id.
         /// </summary>
-        public static string ResolveIdToName(DeviceId deviceId)
+        public static string ResolveIdToName(this DeviceId deviceId)
         {
             PriroraAssert.Assert(deviceId != null);
             var device = GetDevice(deviceId);

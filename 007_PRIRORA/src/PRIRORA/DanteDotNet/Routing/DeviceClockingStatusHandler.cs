@@ -66,7 +66,7 @@ namespace PRIRORA.DanteDotNet.Routing
             this.TraceSource.TraceEvent(TraceEventType.Information, 0, "Sending request to set clocking status preferred master of {0} to {1}.", this.ParentDevice, preferredMaster);
             // Blocks until the scheduled send completes; Ok means the message was sent, not that
             // the device has applied it yet.
-            if (!this.ParentDevice.ScheduleOperationAndWaitForIt(() => new ClockingStatusControlMessageFactory().BuildPreferredMasterControlMessage(this.ParentDevice.SendSequencer, preferredMaster), "RequestClockingControlSetPreferredMaster"))
+            if (!this.ParentDevice.SendConMonControlMessage(() => new ClockingStatusControlMessageFactory().BuildPreferredMasterControlMessage(this.ParentDevice.SamplingClockDeviceName, preferredMaster), "RequestClockingControlSetPreferredMaster"))
             {
                 return ClockStatusChangeRequestResult.CommsFailed;
             }
@@ -91,7 +91,7 @@ namespace PRIRORA.DanteDotNet.Routing
             }
 
             this.TraceSource.TraceEvent(TraceEventType.Information, 0, "Sending request to set ext sync of {0} to {1}.", this.ParentDevice, syncExternal);
-            if (!this.ParentDevice.ScheduleOperationAndWaitForIt(() => new ClockingStatusControlMessageFactory().BuildSyncExternalControlMessage(this.ParentDevice.SendSequencer, syncExternal), "RequestClockingControlSetSyncExternal"))
+            if (!this.ParentDevice.SendConMonControlMessage(() => new ClockingStatusControlMessageFactory().BuildSyncExternalControlMessage(this.ParentDevice.SamplingClockDeviceName, syncExternal), "RequestClockingControlSetSyncExternal"))
             {
                 return ClockStatusChangeRequestResult.CommsFailed;
             }
@@ -118,7 +118,7 @@ namespace PRIRORA.DanteDotNet.Routing
             {
                 // Runs after LatestStatus is replaced, so StatusChanged listeners see the new
                 // status before the domain is disabled.
-                this.ParentDevice.DisableDomain(oldStatus);
+                this.ParentDevice.HandleClockingStatusChanged(oldStatus);
             }
         }
 
@@ -131,7 +131,7 @@ namespace PRIRORA.DanteDotNet.Routing
         protected override void RequestStatusUpdate()
         {
             // The result of the send is ignored; a failed query just leaves the status unchanged.
-            this.ParentDevice.ScheduleOperationAndWaitForIt(() => new ClockingStatusControlMessageFactory().BuildQueryMessage(this.ParentDevice.SendSequencer), "RequestStatusUpdate");
+            this.ParentDevice.SendConMonControlMessage(() => new ClockingStatusControlMessageFactory().BuildQueryMessage(this.ParentDevice.SamplingClockDeviceName), "RequestStatusUpdate");
         }
 
         // Convenience methods for associating integer 0/1 values with the booleans

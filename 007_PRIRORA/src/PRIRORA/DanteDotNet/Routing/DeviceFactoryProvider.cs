@@ -1,3 +1,4 @@
+using DanteFacade.Routing;
 using PRIRORA.UtilsLib;
 using System;
 namespace PRIRORA.DanteDotNet.Routing {

@@ -42,7 +42,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
         protected override void RequestStatusUpdate()
         {
-            m_parentDevice.SendMessage(BuildMessage, "RequestStatusUpdate");
+            m_parentDevice.SendConMonControlMessage(BuildMessage, "RequestStatusUpdate");
         }
 
         internal void UpdateStatus(DeviceManufacturerVersionsStatus status)
@@ -55,7 +55,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
         private TxMessage BuildMessage()
         {
-            return new ManufacturerVersionsQueryMessageFactory().BuildMessage(m_parentDevice.LocalEndpoint);
+            return new ManufacturerVersionsQueryMessageFactory().BuildMessage(m_parentDevice.SamplingClockDeviceName);
         }
     }
 }

@@ -42,13 +42,14 @@ namespace PRIRORA.DanteDotNet.Routing
 			{
 				switch (m_parentDevice.State)
 				{
-					case DeviceState.Discovered:
-					case DeviceState.DanteDeviceFound:
-					case DeviceState.NetworkInterfacesValid:
-					case DeviceState.Unavailable:
+					case DeviceState.Closed:
+					case DeviceState.DETECTED:
+					case DeviceState.Error:
+					case DeviceState.Untrusted:
+					case DeviceState.Deleting:
 						return null;
-					case DeviceState.DetailsValid:
-					case DeviceState.Available:
+					case DeviceState.Resolved:
+					case DeviceState.Active:
 						var stale =
 							new
 								PerNetworkResources
@@ -66,7 +67,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
 		protected override void RequestStatusUpdate()
 		{
-			m_parentDevice.SendMessage(BuildMessage, "RequestStatusUpdate");
+			m_parentDevice.SendConMonControlMessage(BuildMessage, "RequestStatusUpdate");
 		}
 
 		/// <summary>
@@ -108,7 +109,7 @@ namespace PRIRORA.DanteDotNet.Routing
 					var needingRefresh = UnnecessaryConnections;
 					if (needingRefresh != null)
 					{
-						m_parentDevice.ReconnectConnections(needingRefresh);
+						m_parentDevice.HandleNetworkConnectionsBecomeStale(needingRefresh);
 					}
 				}
 			}
@@ -146,7 +147,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
         private TxMessage BuildMessage()
         {
-            return new InterfaceControlMessageFactory().BuildMessage(m_parentDevice.LocalEndpoint);
+            return new InterfaceControlMessageFactory().BuildMessage(m_parentDevice.SamplingClockDeviceName);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
         protected override void RequestStatusUpdate()
         {
-            m_parentDevice.SendMessage(BuildMessage, "RequestStatusUpdate");
+            m_parentDevice.SendConMonControlMessage(BuildMessage, "RequestStatusUpdate");
         }
 
         internal void UpdateStatus(RoutingReadyStatus status)
@@ -54,7 +54,7 @@ namespace PRIRORA.DanteDotNet.Routing
 
         private TxMessage BuildMessage()
         {
-            return new RoutingReadyQueryMessageFactory().BuildMessage(m_parentDevice.LocalEndpoint);
+            return new RoutingReadyQueryMessageFactory().BuildMessage(m_parentDevice.SamplingClockDeviceName);
         }
     }
 }

@@ -87,7 +87,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 "Sending request to set sample rate of {0} to {1}.",
                 routingDevice, sampleRate);
 
-            if (!routingDevice.FormatNode(() => (new SampleRateControlMessageFactory().BuildControlMessage(routingDevice.UpdateDockingPane, sampleRate)), nameof(RequestSetSampleRate)))
+            if (!routingDevice.SendConMonControlMessage(() => (new SampleRateControlMessageFactory().BuildControlMessage(routingDevice.SamplingClockDeviceName, sampleRate)), nameof(RequestSetSampleRate)))
             {
                 return SampleRateChangeRequestResult.CommsFailed;
             }
@@ -106,14 +106,14 @@ namespace PRIRORA.DanteDotNet.Routing
 
         protected override void RequestStatusUpdate()
         {
-            routingDevice.FormatNode(QueryMessage, nameof(RequestStatusUpdate));
+            routingDevice.SendConMonControlMessage(QueryMessage, nameof(RequestStatusUpdate));
         }
 
         /// <summary>
         /// Called when a DeviceSampleRateStatus arrives from the device.
         /// </summary>
         /// <param name="sampleRateStatus"></param>
-        internal void UnregisterNetwork(DanteFacade.ConMon.DeviceSampleRateStatus sampleRateStatus)
+        internal void UpdateStatus(DanteFacade.ConMon.DeviceSampleRateStatus sampleRateStatus)
         {
             TraceSource.TraceEvent(TraceEventType.Verbose, 0, "DeviceSampleRateHandler.UpdateStatus {0} {1}.", 
                 routingDevice.DebugName,
@@ -127,14 +127,14 @@ namespace PRIRORA.DanteDotNet.Routing
             // the current rate has changed
             if (!(previousStatus is null) && previousStatus.CurrentRate != sampleRateStatus.CurrentRate)
             {
-                routingDevice.DeleteActivator(previousStatus.CurrentRate);
+                routingDevice.HandleSampleRateChanged(previousStatus.CurrentRate);
             }
         }
         
         
         TxMessage QueryMessage()
         {
-            return new SampleRateControlMessageFactory().BuildQueryMessage(routingDevice.UpdateDockingPane);
+            return new SampleRateControlMessageFactory().BuildQueryMessage(routingDevice.SamplingClockDeviceName);
         }
 
     }

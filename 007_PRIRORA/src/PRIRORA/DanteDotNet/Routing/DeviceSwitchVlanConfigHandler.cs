@@ -92,11 +92,11 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             TraceSource.TraceEvent(TraceEventType.Information, 0, "Sending request to change switch/VLAN configuration of {0} to {1}.", parentDevice, switchVlanId);
 
-            // The message is built inside the callback, so it uses parentDevice.UpdateDockingPane
+            // The message is built inside the callback, so it uses parentDevice.SamplingClockDeviceName
             // as it is when FormatNode invokes it.
-            this.parentDevice.FormatNode(() =>
+            this.parentDevice.SendConMonControlMessage(() =>
             {
-                return new SwitchVlanControlMessageFactory().BuildControlMessage(parentDevice.UpdateDockingPane, switchVlanId);
+                return new SwitchVlanControlMessageFactory().BuildControlMessage(parentDevice.SamplingClockDeviceName, switchVlanId);
             });
         }
 
@@ -122,9 +122,9 @@ namespace PRIRORA.DanteDotNet.Routing
         /// </summary>
         protected override void RequestStatusUpdate()
         {
-            this.parentDevice.FormatNode(() =>
+            this.parentDevice.SendConMonControlMessage(() =>
             {
-                return new SwitchVlanControlMessageFactory().BuildQueryMessage(parentDevice.UpdateDockingPane);
+                return new SwitchVlanControlMessageFactory().BuildQueryMessage(parentDevice.SamplingClockDeviceName);
             });
         }
 
@@ -133,7 +133,7 @@ namespace PRIRORA.DanteDotNet.Routing
         /// <summary>
         /// Called by the DevicesStatusUpdateHandler to store the switch/VLAN status from this update
         /// </summary>
-        internal void UnregisterNetwork(SwitchVlanConfig[] supportedConfigs,  SwitchVlanId current, SwitchVlanId onReboot)
+        internal void UpdateStatus(SwitchVlanConfig[] supportedConfigs,  SwitchVlanId current, SwitchVlanId onReboot)
         {
             lock (statusLock)
             {

@@ -35,7 +35,7 @@ namespace PRIRORA.DanteDotNet.Routing
         /// Marks status as received on every message, so a later InvalidateStatus followed by a new
         /// change sets it again.
         /// </summary>
-        internal void UnregisterNetwork()
+        internal void UpdateStatus()
         {
             TraceSource.TraceEvent(TraceEventType.Verbose, 0, string.Format("DeviceTopologyChangeHandler UpdateStatus for {0}", (ParentDevice)));
             HasReceivedStatus = true;

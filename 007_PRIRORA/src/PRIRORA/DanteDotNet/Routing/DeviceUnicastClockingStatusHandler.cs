@@ -57,7 +57,7 @@ namespace PRIRORA.DanteDotNet.Routing
         /// Called by the DevicesStatusUpdateHandler to record the unicast clocking status from this update
         /// </summary>
         /// <param name="unicastClockingStatus"></param>
-        internal void UnregisterNetwork(UnicastClockingStatus unicastClockingStatus)
+        internal void UpdateStatus(UnicastClockingStatus unicastClockingStatus)
         {
             // The check skips building the description when Verbose tracing is off. The
             // description is traced as an empty line if it returns null.

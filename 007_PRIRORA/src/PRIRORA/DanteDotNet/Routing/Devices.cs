@@ -128,7 +128,7 @@ namespace PRIRORA.DanteDotNet.Routing
         /// The WorkIsAvailable delegate is used to communicate with runtime,
         /// which invokes SubmitPendingWork on its continuation cycle.
         /// </remarks>
-        public void EnqueueRequestWork(Action requestWork, IntPtr deviceResourceId = default(IntPtr), bool flushRuntime = false)
+        public void EnqueueRequestWork(Action requestWork, nint deviceResourceId = default(nint), bool flushRuntime = false)
         {
             lock (workLock)
             {
@@ -157,7 +157,7 @@ namespace PRIRORA.DanteDotNet.Routing
         /// An Action that initiates a DanteFacade request.
         /// It should return quickly once the DanteFacade request has been issued.</param>
         /// <param name="deviceResourceId">The device the work belongs to, if any</param>
-        public void ResubmitRequestWork(Action requestWork, IntPtr deviceResourceId = default(IntPtr))
+        public void ResubmitRequestWork(Action requestWork, nint deviceResourceId = default(nint))
         {
             lock (workLock)
             {
@@ -317,7 +317,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 }
                 
                 uint thisDeviceCancellations;
-                bool didTimeRun = device.UpdateControl(out thisDeviceCancellations);
+                bool didTimeRun = device.RefreshTimedOutRequests(out thisDeviceCancellations);
                 
                 totalCancellations += thisDeviceCancellations;
 
@@ -649,7 +649,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 
                 if (routingDevice != null)
                 {
-                    routingDevice.QuotePlugin(Browser.PathSettings.windowID, dapiDevice);
+                    routingDevice.HandleBrowsingEvent(Browser.PathSettings.NodeAdded, dapiDevice);
                 }
             }
         }
@@ -670,7 +670,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 
                 if (routingDevice != null)
                 {
-                    routingDevice.QuotePlugin(Browser.PathSettings.containerHeader, dapiDevice);
+                    routingDevice.HandleBrowsingEvent(Browser.PathSettings.NodeModified, dapiDevice);
                 }
             }
         }
@@ -684,7 +684,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 var routingDevice = FindRoutingDevice(dapiDevice.NetworkNodeId);
                 if (routingDevice != null)
                 {
-                    routingDevice.QuotePlugin(Browser.PathSettings.containerHandle, dapiDevice);
+                    routingDevice.HandleBrowsingEvent(Browser.PathSettings.NodeRemoved, dapiDevice);
                 }
             }
         }
@@ -764,7 +764,7 @@ namespace PRIRORA.DanteDotNet.Routing
             }
             else
             {
-                DanteAPI.DanteRuntime.ExitLine(this);
+                DanteAPI.DanteRuntime.ListTextFile(this);
             }
         }
     

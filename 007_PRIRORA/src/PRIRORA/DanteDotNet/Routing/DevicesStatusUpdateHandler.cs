@@ -57,7 +57,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.NetworkInterfacesHandler.UnregisterNetwork(PerNetworkResources<NetworkInterfaceStatus>.BuildFrom(networkInterfaces));
+                device.NetworkInterfacesHandler.UpdateStatus(PerNetworkResources<NetworkInterfaceStatus>.BuildFrom(networkInterfaces));
             });
         }
 
@@ -65,7 +65,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.SwitchVlanConfigHandler.UnregisterNetwork(configs, current, onReboot);
+                device.SwitchVlanConfigHandler.UpdateStatus(configs, current, onReboot);
             });
         }
 
@@ -73,7 +73,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.AudioInterfaceStatusHandler.UnregisterNetwork(audioInterfaceStatus);
+                device.AudioInterfaceStatusHandler.UpdateStatus(audioInterfaceStatus);
             });
         }
 
@@ -81,7 +81,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.ClockingStatusHandler.UnregisterNetwork(clockingStatus);
+                device.ClockingStatusHandler.UpdateStatus(clockingStatus);
             });
         }
 
@@ -89,7 +89,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.InterfaceStatsHandler.UnregisterNetwork(ifStatsStatus);
+                device.InterfaceStatsHandler.UpdateStatus(ifStatsStatus);
             });
         }
 
@@ -97,7 +97,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.MasterStatusHandler.UnregisterNetwork(masterStatus);
+                device.MasterStatusHandler.UpdateStatus(masterStatus);
             });
         }
 
@@ -105,7 +105,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.RxChannelRxErrorHandler.UnregisterNetwork(rxChannelRxErrorMessage);
+                device.RxChannelRxErrorHandler.UpdateStatus(rxChannelRxErrorMessage);
             });
         }
 
@@ -113,7 +113,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.RxFlowErrorChangeHandler.UnregisterNetwork();
+                device.RxFlowErrorChangeHandler.UpdateStatus();
             });
         }
 
@@ -121,7 +121,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.TopologyChangeHandler.UnregisterNetwork();
+                device.TopologyChangeHandler.UpdateStatus();
             });
         }
 
@@ -129,7 +129,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.UnicastClockingStatusHandler.UnregisterNetwork(unicastClockingStatus);
+                device.UnicastClockingStatusHandler.UpdateStatus(unicastClockingStatus);
             });
         }
 
@@ -171,7 +171,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.RoutingReadyHandler.UnregisterNetwork(routingReadyStatus);
+                device.RoutingReadyHandler.UpdateStatus(routingReadyStatus);
             });
         }
 
@@ -179,7 +179,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.ManufacturerVersionsHandler.UnregisterNetwork(deviceManufacturerVersionsStatus);
+                device.ManufacturerVersionsHandler.UpdateStatus(deviceManufacturerVersionsStatus);
             });
         }
 
@@ -187,7 +187,7 @@ namespace PRIRORA.DanteDotNet.Routing
         {
             AccessRoutingDevice(deviceId, (device) =>
             {
-                device.SampleRateHandler.UnregisterNetwork(deviceSampleRateStatus);
+                device.SampleRateHandler.UpdateStatus(deviceSampleRateStatus);
             });
         }
     }

@@ -1,3 +1,4 @@
+using DanteFacade.Routing;
 using PRIRORA.DanteDotNet.Browsing;
 
 namespace PRIRORA.DanteDotNet.Routing

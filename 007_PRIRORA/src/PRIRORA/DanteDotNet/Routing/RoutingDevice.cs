@@ -10,7 +10,6 @@ using DanteDotNet;
 using DanteFacade;
 using DanteFacade.ConMon;
 using DanteFacade.Routing;
-using DanteFacade.Usage;
 using PRIRORA.DanteDotNet.Browsing;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.NetworkTypes;
@@ -286,7 +285,7 @@ namespace PRIRORA.DanteDotNet.Routing
     internal void HandleNetworkConnectionsBecomeStale(PerNetworkResources<DeviceConnection> networkConnections)
     {
       PriroraAssert.Assert(networkConnections != null);
-      TraceEvent(TraceEventType.Verbose, 0, $"Reopening connection to Dante device {DebugName} because connections are stale: {MemoryContext.RemoveMenuItem(networkConnections)}.");
+      TraceEvent(TraceEventType.Verbose, 0, $"Reopening connection to Dante device {DebugName} because connections are stale: {networkConnections.FullPerNetworkDescription()}.");
       ReopenRemote(callingMethod: nameof(HandleNetworkConnectionsBecomeStale));
     }
 
@@ -462,7 +461,7 @@ namespace PRIRORA.DanteDotNet.Routing
     {
       switch (p)
       {
-        case Browser.PathSettings.New_Device:
+        case Browser.PathSettings.NodeAdded:
           // Browsing under another name than the provisional one means the device was renamed, so
           // it is reopened under the new name.
           if (Names.HasProvisionalName && !d.Name.Equals(Names.ProvisionalName))
@@ -473,7 +472,7 @@ namespace PRIRORA.DanteDotNet.Routing
           }
           break;
 
-        case Browser.PathSettings.Deleted_Device:
+        case Browser.PathSettings.NodeRemoved:
           if (Names.HasProvisionalName && !d.Name.Equals(Names.ProvisionalName))
           {
             TraceEvent(TraceEventType.Information, 0, "Routing device \"" + DebugName + "\" has changed its name to \"" + d.Name + "\"");
@@ -515,7 +514,7 @@ namespace PRIRORA.DanteDotNet.Routing
               })
             .Select(item => new KeyValuePair<NetworkId, IPEndPoint>(item.networkId, item.endpoint)));
       }
-      NetworkInterfacesHandler.FindBookmark(endpoints);
+      NetworkInterfacesHandler.UpdateEndpoints(endpoints);
     }
 
     protected override void HandleClosing(nint resourceId)
@@ -641,17 +640,17 @@ namespace PRIRORA.DanteDotNet.Routing
 
     protected override void RefreshTxChannels()
     {
-      _deviceTxChannels.RequestSendChannelsInfoRequestChunk();
+      _deviceTxChannels.OnRefreshChannelsComplete();
     }
 
     protected override void RefreshTxLabels()
     {
-      _deviceTxChannels.RequestSendLabelsInfoRequestChunk();
+      _deviceTxChannels.ReceiveChannel();
     }
 
     protected override void RefreshRxChannels()
     {
-      _deviceRxChannels.RequestSendChannelsInfoRequestChunk();
+      _deviceRxChannels.OnRefreshChannelsComplete();
     }
 
     protected override void InvalidateAllChannels()
@@ -659,18 +658,18 @@ namespace PRIRORA.DanteDotNet.Routing
       // Marked invalid before the channel stores are cleared, so that listeners never see valid
       // while the stores are emptying.
       HasValidChannels = false;
-      _deviceTxChannels.InvalidateChannels();
-      _deviceRxChannels.InvalidateChannels();
+      _deviceTxChannels.OnDisconnect();
+      _deviceRxChannels.OnDisconnect();
     }
 
     protected override void TxChannelMarkStale(uint index)
     {
-      _deviceTxChannels.PreemptivelyMarkStale(index);
+      _deviceTxChannels.ReceiveChannel(index);
     }
 
     protected override void RxChannelMarkStale(uint index)
     {
-      _deviceRxChannels.PreemptivelyMarkStale(index);
+      _deviceRxChannels.ReceiveChannel(index);
     }
 
     protected override void QueryCapabilities()

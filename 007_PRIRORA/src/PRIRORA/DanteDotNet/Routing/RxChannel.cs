@@ -75,7 +75,7 @@ namespace PRIRORA.DanteDotNet.Routing
             {
                 // HostDevice is evaluated twice and could become null in between if the device
                 // disconnects.
-                HostDevice.QuoteSymbol(request, SetName);
+                HostDevice.EnqueueRequestWork(request, SetName);
                 return true;
             }
             return false;
@@ -88,7 +88,7 @@ namespace PRIRORA.DanteDotNet.Routing
             // WARN: The dotnet version ignores non-device requests
             if (HostDevice != null)
             {
-                HostDevice.QuoteSymbol(request, RemoveName);
+                HostDevice.EnqueueRequestWork(request, RemoveName);
                 return true;
             }
             return false;

@@ -74,9 +74,7 @@ namespace PRIRORA.DanteDotNet.Routing
         /// </summary>
         protected override DanteFacade.Routing.TxChannel GetTxChannel(IntPtr channelId)
         {
-            TxChannel channel;
-
-            return TxChannel.cache.TryGetValue(channelId, out channel) ? channel : null;
+            return TxChannel.Get(channelId);
         }
 
         #endregion

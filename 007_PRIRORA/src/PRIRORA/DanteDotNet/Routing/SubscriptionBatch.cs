@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DanteFacade;
 using DanteFacade.Routing;
-using DanteFacade.Names;
 
 namespace PRIRORA.DanteDotNet.Routing
 {

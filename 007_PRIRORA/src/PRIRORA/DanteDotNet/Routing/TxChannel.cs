@@ -74,7 +74,7 @@ namespace PRIRORA.DanteDotNet.Routing
             // WARN: The dotnet version ignores non-device requests
             if (HostDevice != null)
             {
-                HostDevice.QuoteSymbol(request, SetLabel);
+                HostDevice.EnqueueRequestWork(request, SetLabel);
                 return true;
             }
             return false;
@@ -86,7 +86,7 @@ namespace PRIRORA.DanteDotNet.Routing
             // WARN: The dotnet version ignores non-device requests
             if (HostDevice != null)
             {
-                HostDevice.QuoteSymbol(request, RemoveLabel);
+                HostDevice.EnqueueRequestWork(request, RemoveLabel);
                 return true;
             }
             return false;
