@@ -108,11 +108,11 @@ namespace DanteDotNet.Diagnostics
                         new ColumnDefinition<RoutingDevice>
                             ("error",
                                 device =>
-                                    device.ErrorCausingErrorState),
+                                    device.ErrorCausingErrorStateAsString),
                         new ColumnDefinition<RoutingDevice>
                             ("error action",
                                 device =>
-                                    device.LastActionInErrorState),
+                                    device.ActionDuringErrorAsString),
                         ColumnDefinition<RoutingDevice>.Build<DeviceClockingStatusHandler>
                         (
                             "pref. master",

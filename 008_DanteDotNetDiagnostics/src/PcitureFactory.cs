@@ -42,7 +42,7 @@ namespace DanteDotNet.Diagnostics
         {
             // The comparison is exact and case-sensitive, so a name that differs only in case is
             // reported as unknown.
-            if (!Browser.GetAllValidDevices().Any(browsedDevice => browsedDevice.Name.Equals(deviceName)))
+            if (!Device.GetAllValidDevices().Any(browsedDevice => browsedDevice.Name.Equals(deviceName)))
             {
                 Console.WriteLine("Warning: device \"{0}\" is unknown to the browser.", deviceName);
             }

@@ -82,7 +82,7 @@ namespace DanteDotNet.Diagnostics
 
                     componentStatistics[id] = new ComponentStatistics(componentId.ToString())
                     {
-                        RefreshCount = device.ComponentRefreshCount(compId),
+                        RefreshCount = device.UpdateComponentCount(compId),
                         StillStaleCount = device.ComponentStillStaleCount(compId),
                         MarkedStaleCount = device.MarkedComponentStaleCount(compId),
                         UpdatedCount = device.UpdateComponentCount(compId)
@@ -93,7 +93,7 @@ namespace DanteDotNet.Diagnostics
                     // short.
                     for (uint idx = 0; idx < device.MaxComponentIndex; idx++)
                     {
-                        uint localRefreshCount = device.ComponentIndexRefreshCount(compId, idx);
+                        uint localRefreshCount = device.UpdateComponentIndexCount(compId, idx);
                         uint localStaleCount = device.MarkedComponentIndexStaleCount(compId, idx);
 
                         if ((localRefreshCount > 0) || (localStaleCount > 0))

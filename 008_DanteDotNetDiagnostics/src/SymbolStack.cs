@@ -29,7 +29,7 @@ namespace DanteDotNet.Diagnostics
             // Execute returns.
             PingRequest pingRequest = new PingRequest { 
                 Callback = request => ReportPingResult(device, request) };
-            device.Ping(pingRequest);
+            device.RequestPing(pingRequest);
         }
 
         private static void ReportPingResult(RoutingDevice device, PingRequest request)

@@ -17,6 +17,15 @@ namespace DanteFacade
         /// </summary>
         public class Subscription
         {
+            /// <summary>A subscription to a channel of a device; null names stand for no subscription.</summary>
+            public unsafe Subscription(string deviceName, string channelName)
+            {
+                m_deviceName = deviceName;
+                m_channelName = channelName;
+                if (deviceName != null) m_deviceNameChars = m_marshalContext.marshal_as(deviceName);
+                if (channelName != null) m_channelNameChars = m_marshalContext.marshal_as(channelName);
+            }
+
             /// <summary>
             /// Formats as "channel@device".
             /// </summary>

@@ -14,6 +14,8 @@ public abstract unsafe partial class NativeMethods
     public static uint dr_device_rename(dr_device* device, void* request, sbyte* name) { return NotFound; }
     public static uint dr_device_batch_subscribe(dr_device* device, void* request, dr_batch_subscription* batch, ushort count) { return NotFound; }
     public static uint dr_rxflow_config_commit(dr_rxflow_config* config, void* request) { return NotFound; }
+    public static uint dr_rxchannel_subscribe(dr_rxchannel* channel, void* request, sbyte* deviceName, sbyte* channelName) { return NotFound; }
+    public static uint dr_device_open_local(dr_devices* devices, dr_device** device) { return NotFound; }
     public static uint dr_rxchannel_set_name(dr_rxchannel* channel, void* request, sbyte* name) { return NotFound; }
     public static uint dr_txchannel_add_txlabel(dr_txchannel* channel, void* request, sbyte* name) { return NotFound; }
     public static uint dr_txchannel_remove_txlabel(dr_txchannel* channel, void* request, sbyte* name) { return NotFound; }

@@ -45,7 +45,7 @@ public struct dante_runtime { }
 public struct dante_sdp_descriptor { }
 public struct dante_sockets { public int n; public fd_set read_fds; }
 public struct dante_version { public byte major; public byte minor; public ushort bugfix; }
-public struct dante_version_build { }
+public struct dante_version_build { public uint build; }
 public struct dapi { }
 public struct db_browse { }
 public struct db_browse_config_t { }

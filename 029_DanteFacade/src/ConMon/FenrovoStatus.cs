@@ -33,8 +33,8 @@ namespace DanteFacade.ConMon
 					for (ushort i = 0; i < configs.Length; i++)
 						configs[i] = new SwitchVlanConfig(conmon_fenrovo_switch_vlan_status_config_at_index(body, i), body);
 					ProcessDeviceSwitchVlanStatusUpdate(deviceId, configs,
-						new SwitchVlanId(conmon_fenrovo_switch_vlan_status_get_current_config_id(body)),
-						new SwitchVlanId(conmon_fenrovo_switch_vlan_status_get_reboot_config_id(body)));
+						(SwitchVlanId)conmon_fenrovo_switch_vlan_status_get_current_config_id(body),
+						(SwitchVlanId)conmon_fenrovo_switch_vlan_status_get_reboot_config_id(body));
 					break;
 				case CONMON_FENROVO_MESSAGE_TYPE_AUDIO_INTERFACE_STATUS:
 					ProcessAudioInterfaceStatus(deviceId, new AudioInterfaceStatus(body));
@@ -196,19 +196,46 @@ namespace DanteFacade.ConMon
 		internal DeviceManufacturerVersionsStatus(conmon_message_body_t* body)
 		{
 			ManufacturerName = Text(conmon_fenrovo_manf_versions_status_get_manufacturer_name(body));
+			conmon_vendor_id_t* manufacturer = conmon_fenrovo_manf_versions_status_get_manufacturer(body);
+			ManufacturerId = manufacturer == null ? null : new VendorId((byte*)manufacturer);
 			ModelName = Text(conmon_fenrovo_manf_versions_status_get_model_name(body));
-			ModelVersion = Text(conmon_fenrovo_manf_versions_status_get_model_version_string(body));
+			ModelVersionString = Text(conmon_fenrovo_manf_versions_status_get_model_version_string(body));
+			dante_device_id* serial = conmon_fenrovo_manf_versions_status_get_serial_id(body);
+			SerialId = serial == null ? null : new DeviceId(serial);
+			Capabilities = conmon_fenrovo_manf_versions_status_get_capabilities(body);
+			dante_version version;
+			dante_version_build build;
+			conmon_fenrovo_manf_versions_status_get_software_version_build(body, &version, &build);
+			SoftwareVersion = new Version(version);
+			SoftwareVersionBuild = build.build;
+			conmon_fenrovo_manf_versions_status_get_firmware_version_build(body, &version, &build);
+			FirmwareVersion = new Version(version);
+			FirmwareVersionBuild = build.build;
 		}
 
 		public string ManufacturerName { get; }
 
+		public VendorId ManufacturerId { get; }
+
 		public string ModelName { get; }
 
-		public string ModelVersion { get; }
+		public string ModelVersionString { get; }
+
+		public DeviceId SerialId { get; }
+
+		public uint Capabilities { get; }
+
+		public Version SoftwareVersion { get; }
+
+		public uint SoftwareVersionBuild { get; }
+
+		public Version FirmwareVersion { get; }
+
+		public uint FirmwareVersionBuild { get; }
 
 		public override string Description()
 		{
-			return ManufacturerName + " " + ModelName + " " + ModelVersion;
+			return ManufacturerName + " " + ModelName + " " + ModelVersionString + ", s/w " + SoftwareVersion + " " + SoftwareVersionBuild + ", f/w " + FirmwareVersion + " " + FirmwareVersionBuild;
 		}
 	}
 
@@ -225,12 +252,16 @@ namespace DanteFacade.ConMon
 		internal DeviceSampleRateStatus(conmon_message_body_t* body)
 		{
 			CurrentRate = conmon_fenrovo_srate_get_current(body);
+			NewRate = conmon_fenrovo_srate_get_new(body);
 			Mode = (DeviceSampleRateMode)conmon_fenrovo_srate_get_mode(body);
 			AvailableRates = new uint[conmon_fenrovo_srate_get_available_count(body)];
 			for (uint i = 0; i < AvailableRates.Length; i++) AvailableRates[i] = conmon_fenrovo_srate_get_available(body, i);
 		}
 
 		public uint CurrentRate { get; }
+
+		/// <summary>The rate the device takes on its next start.</summary>
+		public uint NewRate { get; }
 
 		public DeviceSampleRateMode Mode { get; }
 
@@ -385,45 +416,9 @@ namespace DanteFacade.ConMon
 		}
 	}
 
-	/// <summary>The id of a switch/VLAN configuration.</summary>
-	public class SwitchVlanId : IEquatable<SwitchVlanId>
+	/// <summary>The id of a switch/VLAN configuration, as the device numbers its configurations.</summary>
+	public enum SwitchVlanId : ushort
 	{
-		public SwitchVlanId(ushort value)
-		{
-			Value = value;
-		}
-
-		public ushort Value { get; }
-
-		public bool Equals(SwitchVlanId other)
-		{
-			return !ReferenceEquals(other, null) && other.Value == Value;
-		}
-
-		public override bool Equals(object obj)
-		{
-			return Equals(obj as SwitchVlanId);
-		}
-
-		public override int GetHashCode()
-		{
-			return Value;
-		}
-
-		public static bool operator ==(SwitchVlanId a, SwitchVlanId b)
-		{
-			return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
-		}
-
-		public static bool operator !=(SwitchVlanId a, SwitchVlanId b)
-		{
-			return !(a == b);
-		}
-
-		public override string ToString()
-		{
-			return Value.ToString();
-		}
 	}
 
 	/// <summary>One switch/VLAN configuration a device offers.</summary>
@@ -431,9 +426,14 @@ namespace DanteFacade.ConMon
 	{
 		internal SwitchVlanConfig(conmon_fenrovo_switch_vlan_config* config, conmon_message_body_t* body)
 		{
-			Id = new SwitchVlanId(conmon_fenrovo_switch_vlan_config_get_id(config, body));
+			Id = (SwitchVlanId)conmon_fenrovo_switch_vlan_config_get_id(config, body);
 			Name = Text(conmon_fenrovo_switch_vlan_config_get_name(config, body));
+			VlanPortMasks = new uint[conmon_fenrovo_switch_vlan_status_max_vlans(body)];
+			for (ushort i = 0; i < VlanPortMasks.Length; i++) VlanPortMasks[i] = conmon_fenrovo_switch_vlan_config_get_vlan_port_mask(config, i, body);
 		}
+
+		/// <summary>The switch ports of each VLAN of the configuration, one bit per port.</summary>
+		public uint[] VlanPortMasks { get; }
 
 		public SwitchVlanId Id { get; }
 
@@ -543,7 +543,7 @@ namespace DanteFacade.ConMon
 			return FenrovoMessage.Build(deviceName, "switch/VLAN control: " + switchVlanId, body =>
 			{
 				conmon_fenrovo_init_switch_vlan_control(body, MessagePayload.MaxStaticSizeBytes);
-				conmon_fenrovo_switch_vlan_control_set_config_id(body, switchVlanId.Value);
+				conmon_fenrovo_switch_vlan_control_set_config_id(body, (ushort)switchVlanId);
 				return conmon_fenrovo_switch_vlan_control_get_size(body);
 			});
 		}

@@ -96,6 +96,7 @@ namespace DanteFacade.Routing
       {
         return;
       }
+      request.FreeResources();
       request.ProcessResponse(result);
       if (request is QueryCapabilitiesRequest queryCapabilitiesRequest)
       {

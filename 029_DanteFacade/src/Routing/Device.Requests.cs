@@ -47,7 +47,46 @@ namespace DanteFacade.Routing
             m_requests.Remove(request);
           }
           TraceEvent(TraceEventType.Verbose, 0, string.Format("{0} {1}: {2}.", DebugName, request, AudioToString((Result)result)));
+          request.FreeResources();
           request.ProcessResponse(result);
+        }
+      }
+    }
+
+    /// <summary>Opens the Dante device of this host, as <see cref="OpenRemote(OpenRemoteRequest)"/> opens one by name.</summary>
+    /// <returns>False when the host has no Dante device that can be opened.</returns>
+    public unsafe bool OpenLocal()
+    {
+      lock (m_dapiResourceIdLock)
+      {
+        m_openAttemptsCount++;
+        dr_device* handle = null;
+        uint result = dr_device_open_local(m_devices.GetDevicesHandle(), &handle);
+        if (result != 0 || handle == null)
+        {
+          TraceEvent(TraceEventType.Verbose, 0, string.Format("OpenLocal: {0}.", AudioToString((Result)result)));
+          return false;
+        }
+        m_dapiResourceId = new IntPtr(handle);
+        Instances.Register(m_dapiResourceId, this);
+        m_names = new DeviceNameSet(m_dapiResourceId, new string(dr_device_get_name(handle)));
+        m_txProperties = new DeviceTxProperties(m_dapiResourceId);
+        m_rxProperties = new DeviceRxProperties(m_dapiResourceId);
+        RefreshDeviceStateFromDapi();
+        return true;
+      }
+    }
+
+    /// <summary>The version of the routing protocol the device speaks; null while the device is closed.</summary>
+    public unsafe Version ProtocolVersion
+    {
+      get
+      {
+        lock (m_dapiResourceIdLock)
+        {
+          dante_version version;
+          if (m_dapiResourceId == IntPtr.Zero || dr_device_get_protocol_version((dr_device*)m_dapiResourceId, &version) != 0) return null;
+          return new Version(version);
         }
       }
     }
@@ -150,6 +189,22 @@ namespace DanteFacade.Routing
       {
         dr_free_block(batch);
       }
+    }
+
+    /// <summary>Subscribes the receive channels of the request's batch, all of this device, in one request.</summary>
+    public unsafe void BatchSubscribe(BatchSubscriptionRequest request)
+    {
+      const int NameLength = 32, EntrySize = 2 + 2 * NameLength;
+      var entries = request.SubscriptionBatch.Batch.ToArray();
+      byte* batch = (byte*)request.AllocateResources(entries.Length);
+      for (int i = 0; i < entries.Length; i++)
+      {
+        byte* entry = batch + i * EntrySize;
+        *(ushort*)entry = entries[i].Key.DanteId;
+        CopyName(entries[i].Value.DeviceName, entry + 2, NameLength);
+        CopyName(entries[i].Value.ChannelName, entry + 2 + NameLength, NameLength);
+      }
+      SubmitRequest(request, device => dr_device_batch_subscribe((dr_device*)device.ToPointer(), request.Id, (dr_batch_subscription*)batch, (ushort)entries.Length));
     }
 
     static unsafe void CopyName(string name, byte* destination, int length)

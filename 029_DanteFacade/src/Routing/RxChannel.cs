@@ -53,6 +53,13 @@ namespace DanteFacade.Routing
             SubmitOnHostDevice(request, () => NativeMethods.dr_rxchannel_set_name((dr_rxchannel*)m_id.ToPointer(), request.Id, null));
         }
 
+        /// <summary>Asks the host device to subscribe this channel as the request says (a blank subscription unsubscribes it).</summary>
+        protected unsafe void SetSubscription(SubscriptionRequest request)
+        {
+            request.RxChannelId = m_id;
+            SubmitOnHostDevice(request, () => NativeMethods.dr_rxchannel_subscribe((dr_rxchannel*)m_id.ToPointer(), request.Id, request.Subscription.DeviceNameChars, request.Subscription.ChannelNameChars));
+        }
+
         void SubmitOnHostDevice(Request request, Func<uint> submit)
         {
             var device = Device.GetByHandle(GetHostDeviceHandle());

@@ -131,9 +131,32 @@ namespace DanteFacade.Routing
             }
         }
 
-        /// <summary>Transmit channel properties are read live from the device, so there is nothing to refresh.</summary>
-        public override void RefreshProperties()
+        /// <summary>Transmit channel properties are read live from the device; a refresh counts whether the channel is stale.</summary>
+        public override unsafe void RefreshProperties()
         {
+            lock (m_lock)
+            {
+                ++RefreshPropertiesCount;
+                if (Invalidated) return;
+                if (NativeMethods.dr_txchannel_is_stale((dr_txchannel*)m_id.ToPointer()) != 0) ++FoundStaleCount;
+            }
+        }
+
+        /// <summary>How many times the channel was marked stale.</summary>
+        public uint MarkedStaleCount { get; private set; }
+
+        /// <summary>How many times the channel's properties were refreshed.</summary>
+        public uint RefreshPropertiesCount { get; private set; }
+
+        /// <summary>How many refreshes found the channel stale.</summary>
+        public uint FoundStaleCount { get; private set; }
+
+        public void ResetDiagnosticCounts()
+        {
+            lock (m_lock)
+            {
+                MarkedStaleCount = RefreshPropertiesCount = FoundStaleCount = 0;
+            }
         }
 
         internal override bool Invalidated
@@ -172,6 +195,7 @@ namespace DanteFacade.Routing
             lock (m_lock)
             {
                 if (Invalidated) return;
+                ++MarkedStaleCount;
                 NativeMethods.dr_txchannel_mark_stale((dr_txchannel*)m_id.ToPointer());
             }
         }

@@ -602,6 +602,24 @@ namespace PRIRORA.DanteDotNet.Routing
 
         
         /// <summary>
+        /// Creates an internal device for this host's own Dante device and opens it.
+        /// </summary>
+        /// <returns>The open RoutingDevice, or null when the host has no Dante device to open</returns>
+        public RoutingDevice OpenLocalDevice()
+        {
+            TraceSource.TraceEvent(TraceEventType.Verbose, 0, "Opening local routing device");
+
+            RoutingDevice routingDevice = new RoutingDevice(this);
+            if (routingDevice.OpenLocal())
+            {
+                return routingDevice;
+            }
+
+            routingDevice.Dispose();
+            return null;
+        }
+
+        /// <summary>
         /// Callback for the open remote request. On success, applies the device's network status
         /// on a worker thread and raises DeviceCreated.
         /// </summary>

@@ -81,6 +81,19 @@ namespace PRIRORA.DanteDotNet.Routing
             return false;
         }
 
+        // Submit a request to the device service to subscribe this RxChannel as the
+        // request says.
+        public bool RequestSetSubscription(SubscriptionRequest request)
+        {
+            var hostDevice = HostDevice;
+            if (hostDevice != null)
+            {
+                hostDevice.EnqueueRequestWork(request, SetSubscription);
+                return true;
+            }
+            return false;
+        }
+
         // Submit a request to the device service to remove the name for this
         // RxChannel.
         public bool RequestRemoveName(DanteFacade.BlankRequest request)

@@ -9,7 +9,7 @@ namespace PRIRORA.DanteDotNet.Routing
     /// Pending subscriptions keyed by receive channel; a channel is held in at most one of the two
     /// maps. All access goes through stateLock.
     /// </summary>
-    public class SubscriptionBatch
+    public class SubscriptionBatch : IProvidesSubscriptionBatch
     {
         readonly Dictionary<RxChannel, DanteSubscription> danteSubscriptions;
         readonly Dictionary<RxChannel, Aes67Subscription> aes67Subscriptions;
@@ -20,6 +20,26 @@ namespace PRIRORA.DanteDotNet.Routing
             this.danteSubscriptions = new Dictionary<RxChannel, DanteSubscription>();
             this.aes67Subscriptions = new Dictionary<RxChannel, Aes67Subscription>();
         }
+
+        /// <summary>
+        /// A batch of plain subscriptions of channels of one device, to be sent as one
+        /// <see cref="BatchSubscriptionRequest"/>.
+        /// </summary>
+        public SubscriptionBatch(IDictionary<RxChannel, Subscription> subscriptions) : this()
+        {
+            foreach (var pair in subscriptions)
+            {
+                this.subscriptions.Add(pair.Key, pair.Value);
+            }
+        }
+
+        readonly Dictionary<DanteFacade.Routing.RxChannel, Subscription> subscriptions = new Dictionary<DanteFacade.Routing.RxChannel, Subscription>();
+
+        /// <summary>The plain subscriptions of the batch by receive channel.</summary>
+        public Dictionary<DanteFacade.Routing.RxChannel, Subscription> Batch => this.subscriptions;
+
+        /// <summary>How many plain subscriptions the batch holds.</summary>
+        public int Size => this.subscriptions.Count;
 
         public RoutingDevice RxDevice
         {
@@ -38,6 +58,11 @@ namespace PRIRORA.DanteDotNet.Routing
                     if (this.aes67Subscriptions.Count > 0)
                     {
                         return this.aes67Subscriptions.First().Key.HostDevice;
+                    }
+
+                    if (this.subscriptions.Count > 0)
+                    {
+                        return ((RxChannel)this.subscriptions.First().Key).HostDevice;
                     }
                 }
 

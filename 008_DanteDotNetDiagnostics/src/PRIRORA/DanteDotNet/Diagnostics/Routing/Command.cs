@@ -54,12 +54,12 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Routing
                 return null;
             }
 
-            var startTicks = Environment.TickCount;
+            var startTicks = System.Environment.TickCount;
             // Busy-waits up to about 3 seconds for Ready; Environment.TickCount subtraction stays
             // right across a wrap.
-            while (device.State != DeviceState.Ready)
+            while (device.State != DeviceState.Active)
             {
-                if (Environment.TickCount - startTicks > 3000)
+                if (System.Environment.TickCount - startTicks > 3000)
                 {
                     System.Console.WriteLine("Timed-out waiting for \"{0}\" to resolve and become active.", deviceName);
                     return null;
@@ -78,10 +78,10 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Routing
 
         private static void WaitForDeviceToSettle()
         {
-            var startTicks = Environment.TickCount;
+            var startTicks = System.Environment.TickCount;
             // Yields the thread rather than sleeping, so the wait keeps a core busy for the full
             // second.
-            while (Environment.TickCount - startTicks < 1000)
+            while (System.Environment.TickCount - startTicks < 1000)
             {
                 System.Threading.Thread.Yield();
             }

@@ -1,7 +1,6 @@
 using System.Net;
-using DanteFacade.ConMon;
 
-namespace DanteFacade.Routing
+namespace DanteFacade.ConMon
 {
 	/// <summary>
 	/// The link to a remote device on one network: the local adapter it goes through, the endpoint
