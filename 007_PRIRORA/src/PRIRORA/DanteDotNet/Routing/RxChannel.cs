@@ -75,7 +75,20 @@ namespace PRIRORA.DanteDotNet.Routing
             {
                 // HostDevice is evaluated twice and could become null in between if the device
                 // disconnects.
-                HostDevice.QuoteSymbol(request, SetName);
+                HostDevice.EnqueueRequestWork(request, SetName);
+                return true;
+            }
+            return false;
+        }
+
+        // Submit a request to the device service to subscribe this RxChannel as the
+        // request says.
+        public bool RequestSetSubscription(SubscriptionRequest request)
+        {
+            var hostDevice = HostDevice;
+            if (hostDevice != null)
+            {
+                hostDevice.EnqueueRequestWork(request, SetSubscription);
                 return true;
             }
             return false;
@@ -88,7 +101,7 @@ namespace PRIRORA.DanteDotNet.Routing
             // WARN: The dotnet version ignores non-device requests
             if (HostDevice != null)
             {
-                HostDevice.QuoteSymbol(request, RemoveName);
+                HostDevice.EnqueueRequestWork(request, RemoveName);
                 return true;
             }
             return false;
