@@ -75,5 +75,21 @@ namespace NetworkIO.Tests.DanteDotNet
 
             Assert.Contains("State is: Disconnected", output);
         }
+
+        [Fact]
+        public void RoutingPingOfADeviceNotOpenSaysThereIsNoConnection()
+        {
+            var output = Type("DANTE\nRouting\nPING stagebox-1\n..\n..\n");
+
+            Assert.Contains("No existing connection to any device with name \"stagebox-1\".", output);
+        }
+
+        [Fact]
+        public void RoutingOpenLocalFailsOnAHostWithoutADanteDevice()
+        {
+            var output = Type("DANTE\nRouting\nOPENLocal\n..\n..\n");
+
+            Assert.Contains("Failed to open connection to local device.", output);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using DanteFacade.ConMon;
 using DanteFacade.Domains;
 using PRIRORA.DanteDotNet;
+using PRIRORA.DanteDotNet.Routing;
 using Xunit;
 
 namespace NetworkIO.Tests.DanteDotNet
@@ -39,6 +40,18 @@ namespace NetworkIO.Tests.DanteDotNet
             Assert.True(client.WorkIsAvailable());
             // Listed only once the ConMon server has confirmed it; the stand-in has no server.
             Assert.Empty(client.DeviceChannelSubscriber.AllSubscriptions);
+        }
+
+        [Fact]
+        public void ARemoteRoutingDeviceThatIsNotOpenRefusesSampleRateAndClockChangesAsUnestablished()
+        {
+            // The stand-in has no device of this name, so the open never succeeds.
+            var device = DanteAPI.Devices.OpenRemoteDevice("stagebox-1");
+
+            Assert.False(device.IsOpen);
+            Assert.Equal(SampleRateChangeRequestResult.StateUnestablished, device.SampleRateHandler.RequestSetSampleRate(48000));
+            Assert.Equal(ClockStatusChangeRequestResult.StateUnestablished, device.ClockingStatusHandler.RequestClockingControlSetPreferredMaster(true));
+            Assert.Null(device.SwitchVlanConfigHandler.SupportedSwitchVlanConfigs);
         }
     }
 }
