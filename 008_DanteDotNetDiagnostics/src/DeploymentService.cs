@@ -1,5 +1,5 @@
 using PRIRORA.CmdInterp;
-using static PRIRORA.DanteDotNet.DanteAPI;
+using PRIRORA.DanteDotNet.DanteAPI;
 
 namespace DanteDotNet.Diagnostics
 {
