@@ -155,7 +155,7 @@ namespace PRIRORA.UIFramework.Assigner
             {
                 int primaryCount = _singleMeterBars == null ? 0 : _singleMeterBars.Count;
                 int secondaryCount = _secondarySingleMeterBars == null ? 0 : _secondarySingleMeterBars.Count;
-                return PortabilityExtensions.Max(primaryCount, secondaryCount);
+                return System.Math.Max(primaryCount, secondaryCount);
             }
         }
 
@@ -222,7 +222,7 @@ namespace PRIRORA.UIFramework.Assigner
 
             // When the args are the wrong type or the output is invalid, an empty primary list is
             // set, which hides the meter. The secondary bars are left as they were.
-            if (_prepareArgs == null || e.OutputValid != OutputValidity.Valid)
+            if (_prepareArgs == null || e.OutputValid != OutputValidity.OutputValid)
             {
                 IsDawMeter = false;
                 ShowOverload = false;
@@ -238,7 +238,7 @@ namespace PRIRORA.UIFramework.Assigner
             // not a DAW meter.
             IsDawMeter = sourceInfoList.Count > 0 && sourceInfoList[0].MeterEntry.IsDawMeter();
 
-            ShowOverload = (_prepareArgs.MeterOverloadDisplayMode == MeterOverloadDisplayMode.DisplayOverload);
+            ShowOverload = (_prepareArgs.MeterOverloadDisplayMode == MeterOverloadDisplayMode.OverloadDisplay);
 
             // Now provide the view model with parsed set of SingleMeterBars
             BuildRegistry(_prepareArgs);

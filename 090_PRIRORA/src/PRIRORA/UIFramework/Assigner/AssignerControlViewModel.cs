@@ -1,0 +1,111 @@
+using System;
+using PRIRORA.AssignerLib;
+using PRIRORA.NetworkTypes;
+
+namespace PRIRORA.UIFramework.Assigner
+{
+    /// <summary>
+    /// Base of the view models bound to one assigner control: it builds the control in a scope,
+    /// hands the control's prepare and display data to the derived class, and sends the user's
+    /// changes through the control to the function assigned to it.
+    /// </summary>
+    public abstract class AssignerControlViewModel : ViewModel, IBuildsAssignerControl
+    {
+        private InputValidity inputValid = InputValidity.InputValidUnknown;
+        private OutputValidity outputValid = OutputValidity.OutputValidUnknown;
+
+        protected AssignerControlViewModel()
+        {
+        }
+
+        /// <summary>
+        /// The control built by <see cref="BuildAssignerControl"/>; null until then.
+        /// </summary>
+        public EventAssignerControl EventAssignerControl { get; private set; }
+
+        public InputValidity InputValid
+        {
+            get { return inputValid; }
+            private set
+            {
+                if (value == inputValid) return;
+                inputValid = value;
+                InputValidityChanged?.Invoke(this, EventArgs.Empty);
+                OnPropertyChanged(nameof(InputValid));
+            }
+        }
+
+        public OutputValidity OutputValid
+        {
+            get { return outputValid; }
+            private set
+            {
+                if (value == outputValid) return;
+                outputValid = value;
+                OutputValidityChanged?.Invoke(this, EventArgs.Empty);
+                OnPropertyChanged(nameof(OutputValid));
+            }
+        }
+
+        public event EventHandler InputValidityChanged;
+
+        public event EventHandler OutputValidityChanged;
+
+        /// <summary>
+        /// Builds the control named <see cref="AssignerScope.NamePrefix"/> + <paramref name="name"/>
+        /// with the scope's regularity, regular and index.
+        /// </summary>
+        public void BuildAssignerControl(AssignerScope assignerScope, string name)
+        {
+            var control = new EventAssignerControl(assignerScope.NamePrefix + name, assignerScope.Regularity, assignerScope.Regular, assignerScope.Index);
+            control.PrepareChanged += OnControlPrepareChanged;
+            control.DisplayChanged += OnControlDisplayChanged;
+            EventAssignerControl = control;
+            HandleAssignerControlBuilt();
+        }
+
+        public void AssignControlToFunction(NetworkFunctionId functionId)
+        {
+            AssignerLib.Assigner.TheAssigner.AssignById(EventAssignerControl, functionId, functionId.Location);
+        }
+
+        protected virtual void HandleAssignerControlBuilt()
+        {
+        }
+
+        protected virtual void HandlePrepare(PrepareEventArgs e)
+        {
+        }
+
+        protected virtual void HandleDisplay(ValueEventArgs e)
+        {
+        }
+
+        protected void SendTouchOn()
+        {
+            SendTouchArgs(new TouchValueEventArgs(TouchEventType.TouchOn, 0));
+        }
+
+        protected void SendTouchOff()
+        {
+            SendTouchArgs(new TouchValueEventArgs(TouchEventType.TouchOff, 0));
+        }
+
+        protected virtual void SendTouchArgs(TouchValueEventArgs touchArgs)
+        {
+            EventAssignerControl?.Send(touchArgs);
+        }
+
+        private void OnControlPrepareChanged(object sender, PrepareEventArgs e)
+        {
+            InputValid = e.InputValid;
+            OutputValid = e.OutputValid;
+            HandlePrepare(e);
+        }
+
+        private void OnControlDisplayChanged(object sender, ValueEventArgs e)
+        {
+            HandleDisplay(e);
+        }
+    }
+}

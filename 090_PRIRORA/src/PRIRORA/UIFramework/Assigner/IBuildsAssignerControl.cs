@@ -1,0 +1,10 @@
+namespace PRIRORA.UIFramework.Assigner
+{
+    /// <summary>
+    /// A view model that builds one assigner control, named within a scope.
+    /// </summary>
+    public interface IBuildsAssignerControl
+    {
+        void BuildAssignerControl(AssignerScope assignerScope, string name);
+    }
+}
