@@ -13,6 +13,7 @@ namespace PRIRORA.UIFramework.Assigner
     {
         private InputValidity inputValid = InputValidity.InputValidUnknown;
         private OutputValidity outputValid = OutputValidity.OutputValidUnknown;
+        private LedColourType mainColour;
 
         protected AssignerControlViewModel()
         {
@@ -46,6 +47,25 @@ namespace PRIRORA.UIFramework.Assigner
                 OnPropertyChanged(nameof(OutputValid));
             }
         }
+
+        /// <summary>
+        /// The colour the control shows.
+        /// </summary>
+        public LedColourType MainColour
+        {
+            get { return mainColour; }
+            protected set
+            {
+                if (value == mainColour) return;
+                mainColour = value;
+                OnPropertyChanged(nameof(MainColour));
+            }
+        }
+
+        /// <summary>
+        /// The base colour of the function, from its last prepare data.
+        /// </summary>
+        protected LedColourType BaseColour { get; private set; }
 
         public event EventHandler InputValidityChanged;
 
@@ -100,6 +120,7 @@ namespace PRIRORA.UIFramework.Assigner
         {
             InputValid = e.InputValid;
             OutputValid = e.OutputValid;
+            BaseColour = e.BaseColour;
             HandlePrepare(e);
         }
 

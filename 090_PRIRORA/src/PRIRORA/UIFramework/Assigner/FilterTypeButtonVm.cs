@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Input;
 using AttachedCommandBehavior;
-using PRIRORA.UIFramework.Assigner.ModalDialogs;
 namespace PRIRORA.UIFramework.Assigner
 {
     /// <summary>

@@ -20,9 +20,16 @@ namespace PRIRORA.UIFramework.Assigner
             }
         }
 
+        /// <summary>
+        /// The longest label shown; a longer text is cut to this length. Zero shows it whole.
+        /// </summary>
+        public int MaxLabelLength { get; set; }
+
         protected override void HandleDisplay(ValueEventArgs e)
         {
-            if (e is TextValueEventArgs text) Label = text.TxtValue;
+            if (!(e is TextValueEventArgs text)) return;
+            string value = text.TxtValue;
+            Label = MaxLabelLength > 0 && value.Length > MaxLabelLength ? value.Substring(0, MaxLabelLength) : value;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace PRIRORA.UIFramework.Assigner
         /// A single static queue serves every switch. Actions from all instances therefore run in
         /// the order they were sent, off the calling thread.
         /// </summary>
-        private static readonly PcActionQueue s_actionQueue = new PcActionQueue(ActionQueueName, new SeverityTraceSource(ActionQueueName, SourceLevels.Information, !ProcessUtil.IsInDesignMode), ThreadPriority.Normal);
+        private static readonly PcActionQueue s_actionQueue = new PcActionQueue(ActionQueueName, new SeverityTraceSource(ActionQueueName, SourceLevels.Information, !PRIRORA.UtilsLib.Platform.ProcessUtil.IsInDesignMode), ThreadPriority.Normal);
 
         private bool boolLedState;
         private LedStatus currentLedStatus;
@@ -113,11 +113,11 @@ namespace PRIRORA.UIFramework.Assigner
                 {
                     case LedStatus.On:
                     case LedStatus.Off:
-                    case LedStatus.Disabled:
+                    case LedStatus.NotSet:
                         Singleton<FlashThread>.Instance.Event -= OnFlash;
                         break;
-                    case LedStatus.Flashing:
-                    case LedStatus.FastFlashing:
+                    case LedStatus.Flash:
+                    case LedStatus.FastFlash:
                         // The handler is removed before it is added. Moving between Flashing and
                         // FastFlashing then leaves one subscription, not two.
                         Singleton<FlashThread>.Instance.Event -= OnFlash;
@@ -187,7 +187,7 @@ namespace PRIRORA.UIFramework.Assigner
         {
             // Invalid output clears both lamp and display state. Valid output leaves them as they
             // are until the next display value arrives.
-            if (e.OutputValid != OutputValidity.Valid)
+            if (e.OutputValid != OutputValidity.OutputValid)
             {
                 BoolLedState = false;
                 BoolDisplayState = false;
@@ -203,9 +203,9 @@ namespace PRIRORA.UIFramework.Assigner
             MainColour = LedColour.GetDisplayColour(led.MainColour, BaseColour);
             LedStatus = ledStatus;
             // LedStatus was assigned on the line above, so both checks read the same new status.
-            // Disabled and Off show as dark, and so does any status while output is invalid. A
+            // NotSet and Off show as dark, and so does any status while output is invalid. A
             // flashing status starts lit until the first flash tick.
-            BoolLedState = BoolDisplayState = OutputValid == OutputValidity.Valid && ledStatus != LedStatus.Disabled && LedStatus != LedStatus.Off;
+            BoolLedState = BoolDisplayState = OutputValid == OutputValidity.OutputValid && ledStatus != LedStatus.NotSet && LedStatus != LedStatus.Off;
         }
 
         /// <summary>
@@ -216,14 +216,14 @@ namespace PRIRORA.UIFramework.Assigner
         {
             UpdateUI(() =>
             {
-                if (OutputValid != OutputValidity.Valid) return;
+                if (OutputValid != OutputValidity.OutputValid) return;
 
                 switch (LedStatus)
                 {
-                    case LedStatus.Flashing:
+                    case LedStatus.Flash:
                         BoolLedState = e.FlashOn;
                         break;
-                    case LedStatus.FastFlashing:
+                    case LedStatus.FastFlash:
                         BoolLedState = e.FastFlashOn;
                         break;
                 }
