@@ -92,7 +92,7 @@ namespace PRIRORA.UIFramework.Assigner
             {
                 // Both conditions are required. An unlocked state with invalid input still reports
                 // locked.
-                return (InputValid.Equals(NetworkTypes.InputValidity.Valid)
+                return (InputValid.Equals(NetworkTypes.InputValidity.InputValid)
                         && _unlockState == true);
             }
         }
