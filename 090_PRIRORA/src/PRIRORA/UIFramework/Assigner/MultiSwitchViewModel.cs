@@ -64,7 +64,7 @@ namespace PRIRORA.UIFramework.Assigner
         {
             // For example, with four switches of which two are valid, Switches holds those two in
             // their original order.
-            return source.Where(c => c.OutputValid == OutputValidity.Valid).BuildReadOnlyObservableCollection(); 
+            return source.Where(c => c.OutputValid == OutputValidity.OutputValid).BuildReadOnlyObservableCollection(); 
         }
 
         #endregion
