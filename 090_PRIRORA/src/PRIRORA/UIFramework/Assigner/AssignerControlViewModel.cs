@@ -116,6 +116,23 @@ namespace PRIRORA.UIFramework.Assigner
             EventAssignerControl?.Send(touchArgs);
         }
 
+        /// <summary>
+        /// The control is detached from its function and unregistered with the view model.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            EventAssignerControl control = EventAssignerControl;
+            if (disposing && control != null)
+            {
+                EventAssignerControl = null;
+                control.PrepareChanged -= OnControlPrepareChanged;
+                control.DisplayChanged -= OnControlDisplayChanged;
+                control.PrepareForDestroy();
+            }
+
+            base.Dispose(disposing);
+        }
+
         private void OnControlPrepareChanged(object sender, PrepareEventArgs e)
         {
             InputValid = e.InputValid;
