@@ -63,6 +63,20 @@ public class AssignerTests
     }
 
     [Fact]
+    public void AssignCommandAssignsTheNamedFunctionToTheNamedControl()
+    {
+        new ReadonlyStringAssignerFunction("TypedFunction", AssignerRegularity.PerAssigner, 5, 0, "typed");
+        var control = new EventAssignerControl("TypedControl", AssignerRegularity.PerAutomatic, 5, 0);
+        object displayed = null;
+        control.DisplayChanged += (sender, e) => displayed = (e as TextValueEventArgs)?.TxtValue;
+
+        string output = Type("ass assign TypedFunction PerAssigner 5 0 Here TypedControl PerAutomatic 5 0 Here\n");
+
+        Assert.Contains("Function to assign: [TypedFunction PerAssigner 5 0 Here]", output);
+        Assert.Equal("typed", displayed);
+    }
+
+    [Fact]
     public void DisabledFunctionDropsControlInputUntilEnabledAgain()
     {
         var chosen = new System.Collections.Generic.List<AssignerLatencyMode>();
