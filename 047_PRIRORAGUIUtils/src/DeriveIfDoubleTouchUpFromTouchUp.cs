@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using Win32API = PRIRORA.Utils.NativeInterop.Win32.User32;
 using System.Windows;
 using System.Windows.Input;
 using GUIUtils;

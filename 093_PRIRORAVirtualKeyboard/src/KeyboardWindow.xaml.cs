@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using Win32API = PRIRORA.Utils.NativeInterop.Win32.User32;
 using System.Globalization;
 using System.Linq;
 using System.Windows;

@@ -68,6 +68,9 @@ namespace PRIRORA.Options
         // Dynamic automation records and replays moves on a mixing desk, so only the desk families have it.
         public static bool SupportsDynamicAutomation => IsLiveFamily || IsBroadcastFamily;
 
+        // The desks' touch screens hide the mouse pointer while it is not moved.
+        public static bool UsesMouseVanishOnIdle => IsLiveFamily || IsBroadcastFamily;
+
         private static ProductFamily FamilyFromExecutable()
         {
             string name;

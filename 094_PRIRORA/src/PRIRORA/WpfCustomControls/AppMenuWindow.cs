@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Automation.Peers;
 using PRIRORA.GUIUtils;
 using PRIRORA.Severity;
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.WpfCustomControls
 {

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls.Primitives;
 using PRIRORA.GUIUtils;
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.WpfCustomControls
 {

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using PRIRORA.GUIUtils;
 using PRIRORA.GUIUtils.Images;
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 using PRIRORA.NetworkTypes;
 using PRIRORA.GUIUtils.HelperClasses;
 using PRIRORA.WpfCustomControls.Utils;

@@ -6,8 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using PRIRORA.Utils.NativeInterop.Win32;
 using System.Windows.Media;
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 using PRIRORA.NetworkTypes;
+using PRIRORA.GUIUtils;
 
 namespace PRIRORA.WpfCustomControls
 {

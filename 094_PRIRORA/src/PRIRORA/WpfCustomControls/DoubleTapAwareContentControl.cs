@@ -5,8 +5,8 @@ namespace PRIRORA.WpfCustomControls
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
-    using PRIRORA.TempestUtils;
-    using Native = Utils.NativeInterop.Win32.User32;
+    using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
+    using Native = PRIRORA.Utils.NativeInterop.Win32.User32;
 
     /// <summary>
     /// A content control that implements a touch double tap event.  This event does not

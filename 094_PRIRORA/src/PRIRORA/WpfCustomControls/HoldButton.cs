@@ -1,4 +1,4 @@
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 using PRIRORA.UtilsLib;
 using System;
 using System.Diagnostics;

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using PRIRORA.Utils.NativeInterop.Win32;
 using PRIRORA.GUIUtils;
 using PRIRORA.NetworkTypes;
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.WpfCustomControls
 {

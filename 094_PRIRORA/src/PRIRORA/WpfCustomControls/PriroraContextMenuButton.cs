@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.WpfCustomControls
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -49,6 +50,7 @@ namespace PRIRORA.WpfCustomControls
         private int m_horizontalImpulse;
         private bool m_scrollTouch;
         private bool m_scrollTouchMove;
+        private object[] m_selectionAtTouchDown = new object[0];
 
         private readonly DispatcherTimer m_scrollTimer = new DispatcherTimer();
 
@@ -279,6 +281,22 @@ namespace PRIRORA.WpfCustomControls
 
             // Cache the current touch position
             m_touchOrigin = e.GetTouchPoint(this).Position;
+            m_selectionAtTouchDown = SelectedItems.Cast<object>().ToArray();
+        }
+
+        /// <summary>
+        /// Puts back the selection held when the touch went down, after a touch that scrolled.
+        /// </summary>
+        internal void RevertSelectionToMouseDown()
+        {
+            if (SelectionMode == SelectionMode.Single)
+            {
+                SelectedItem = m_selectionAtTouchDown.FirstOrDefault();
+                return;
+            }
+            SelectedItems.Clear();
+            foreach (object item in m_selectionAtTouchDown)
+                SelectedItems.Add(item);
         }
 
         protected override void OnTouchDown(TouchEventArgs e)

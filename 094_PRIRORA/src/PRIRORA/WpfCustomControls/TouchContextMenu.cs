@@ -5,7 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Linq;
 using PRIRORA.NetworkTypes;
-using PRIRORA.TempestUtils;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 using PRIRORA.GUIUtils.HelperClasses;
 
 // ReSharper disable once CheckNamespace

@@ -120,14 +120,14 @@ namespace PRIRORA.WpfCustomControls
 		protected override Size MeasureOverride(Size availableSize)
 		{
 			// The source's size is fixed when its root is set, so remeasuring only picks up a new
-			// root after QuoteActivity.
+			// root after InvokeDelayedRun.
 			if (RegisteredPresentationSource != null)
 				return RegisteredPresentationSource.DesiredSize;
 
 			return base.MeasureOverride(availableSize);
 		}
 
-		internal void QuoteActivity()
+		internal void InvokeDelayedRun()
 		{
 			// Deferred to Loaded priority so the call can come from any thread and coalesces with
 			// layout.

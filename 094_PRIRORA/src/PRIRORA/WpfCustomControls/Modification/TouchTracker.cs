@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Diagnostics;
+using Win32API = PRIRORA.Utils.NativeInterop.Win32.User32;
 using System.Windows.Interop;
 
 namespace PRIRORA.WpfCustomControls.Modification
