@@ -21,14 +21,14 @@ namespace GUIFramework.ModalDialog
             {
                 switch (displayData.Type)
                 {
-                    case DialogType.ConfirmUser:
+                    case DialogType.Progress:
                     case DialogType.UserPrompt:
-                    case DialogType.Processing:
+                    case DialogType.BlockingOperation:
                         // One window class serves these three types; it picks buttons and progress
                         // display from the type.
                         dialog = new ModalDialogWindow(displayData);
                         break;
-                    case DialogType.SecureUser:
+                    case DialogType.PasswordPrompt:
                         dialog = new LoginDialogWindow(displayData);
                         break;
                     case DialogType.SurfaceLock:

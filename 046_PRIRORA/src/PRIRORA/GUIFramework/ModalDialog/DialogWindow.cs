@@ -1,5 +1,5 @@
 using System.Windows;
-using Options;
+using PRIRORA.Options;
 using PRIRORA.WpfCustomControls;
 
 namespace PRIRORA.GUIFramework.ModalDialog

@@ -43,8 +43,8 @@ namespace PRIRORA.GUIFramework.ModalDialog
             try
             {
                 // Hidden, not collapsed, so the layout keeps the bar's space for other types.
-                m_progressBar.Visibility = (displayData.Type == DialogType.ConfirmUser || displayData.Type == DialogType.Processing) ? Visibility.Visible : Visibility.Hidden;
-                m_progressBar.IsIndeterminate = (displayData.Type == DialogType.Processing);
+                m_progressBar.Visibility = (displayData.Type == DialogType.Progress || displayData.Type == DialogType.BlockingOperation) ? Visibility.Visible : Visibility.Hidden;
+                m_progressBar.IsIndeterminate = (displayData.Type == DialogType.BlockingOperation);
 
                 // Only user prompts show buttons; with other types, or an unlisted button type, no
                 // button is visible.
@@ -57,12 +57,12 @@ namespace PRIRORA.GUIFramework.ModalDialog
                                 m_okButton.Visibility = Visibility.Visible;
                                 break;
                             }
-                        case UserPromptButtonType.CancelOnly:
+                        case UserPromptButtonType.Cancel:
                             {
                                 m_cancelButton.Visibility = Visibility.Visible;
                                 break;
                             }
-                        case UserPromptButtonType.OkAndCancel:
+                        case UserPromptButtonType.OkCancel:
                             {
                                 m_okButton.Visibility = Visibility.Visible;
                                 m_cancelButton.Visibility = Visibility.Visible;
