@@ -55,7 +55,7 @@ namespace PRIRORA.UIFramework
                 var requestSetValue = RequestSetValue;
                 // Writes are dropped without notice when there is no delegate or the input is not
                 // read-write.
-                if (requestSetValue != null && InputValidity == InputValidity.Read_Write)
+                if (requestSetValue != null && InputValidity == InputValidity.InputValid)
                     requestSetValue(value);
             }
         }
@@ -113,7 +113,7 @@ namespace PRIRORA.UIFramework
         protected virtual void RefreshProperties()
         {
             // Having a set delegate is what makes the local input read-write.
-            LocalInputValidity = RequestSetValue != null ? InputValidity.Read_Write : InputValidity.Read_Only;
+            LocalInputValidity = RequestSetValue != null ? InputValidity.InputValid : InputValidity.InputInvalid;
 
             // The delegate is copied so the command keeps using the provider that existed at this
             // moment.
@@ -124,7 +124,7 @@ namespace PRIRORA.UIFramework
             {
                 // The command goes through Value, so it obeys the same read-write check as any
                 // other write.
-                SetToDefault = new SimpleCommand {CanExecuteDelegate = arg => (InputValidity == InputValidity.Read_Write),
+                SetToDefault = new SimpleCommand {CanExecuteDelegate = arg => (InputValidity == InputValidity.InputValid),
                                                   ExecuteDelegate = arg => Value = localGetDefaultValue()};
             }
         }

@@ -540,7 +540,7 @@ namespace PRIRORA.UIFramework
         /// </summary>
         public virtual void StartProcessingInput()
         {
-            if (InputValidity != InputValidity.Invalid)
+            if (InputValidity != InputValidity.InputInvalid)
             {
                 deltaPosition = 0;
                 IsProcessingInput = true;

@@ -10,9 +10,9 @@ namespace PRIRORA.UIFramework
     /// </summary>
     public abstract class ServerStateViewModel : ViewModel
     {
-        private InputValidity localInputValidity = InputValidity.Valid;
-        private InputValidity parentInputValidity = InputValidity.Valid;
-        private InputValidity inputValidity = InputValidity.Valid;
+        private InputValidity localInputValidity = InputValidity.InputValid;
+        private InputValidity parentInputValidity = InputValidity.InputValid;
+        private InputValidity inputValidity = InputValidity.InputValid;
 
         protected ServerStateViewModel()
         {
@@ -71,9 +71,9 @@ namespace PRIRORA.UIFramework
 
         private void UpdateInputValidity()
         {
-            InputValidity = LocalInputValidity == InputValidity.Valid && ParentInputValidity == InputValidity.Valid
-                ? InputValidity.Valid
-                : InputValidity.Invalid;
+            InputValidity = LocalInputValidity == InputValidity.InputValid && ParentInputValidity == InputValidity.InputValid
+                ? InputValidity.InputValid
+                : InputValidity.InputInvalid;
         }
 
         /// <summary>

@@ -4,21 +4,6 @@ using System.ComponentModel;
 namespace PRIRORA.UIFramework.Sorter
 {
   /// <summary>
-  /// Specifies the sorting order (just for UI representation for now)
-  /// </summary>
-  public enum SortOrder
-  {
-    [Description("Ascending")]
-    Ascending,
-    [Description("Ascending Case Sensitive")]
-    AscendingCaseSensitive,
-    [Description("Descending")]
-    Descending,
-    [Description("Descending Case Sensitive")]
-    DescendingCaseSensitive
-  }
-
-  /// <summary>
   /// Generic interface for sorting a list of items (could be used by the logviewer if extracted from the
   /// ViewModel and not bound to one).
   /// </summary>
@@ -51,12 +36,4 @@ namespace PRIRORA.UIFramework.Sorter
     bool IsReverseSort { get; }
   }
 
-  /// <summary>
-  /// Keys under which sort parameter and sort order are stored as user settings.
-  /// </summary>
-  public enum SortingUserSettingProperty
-  {
-    SortParameterCfg,
-    SortOrderCfg
-  }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using PRIRORA.Severity;
-using PRIRORA.TalbeVik;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.UIFramework.Sorter
@@ -25,7 +25,7 @@ namespace PRIRORA.UIFramework.Sorter
             // hidden data folder.
             string userSettingsFilename = ProcessUtil.ExecutableName + "UserSettings.cfg";
 
-            m_configFilePath = Path.Combine(SystemFilePaths.ProductPerUserHiddenDataDir, userSettingsFilename);
+            m_configFilePath = Path.Combine(SystemFilePaths.ProductUserDataDir, userSettingsFilename);
         }
 
         public string ConfigFilePath
