@@ -10,6 +10,7 @@ namespace PRIRORA.UtilsLib
     /// Reads and writes a <typeparamref name="T"/> as a whole file. Writing creates the folder
     /// and replaces the file.
     /// </summary>
+    [Serializable]
     public abstract class FileSerializableObject<T>
     {
         public static T DeserializeViaXmlSerializer(string filePath, Type[] extraTypes = null)
