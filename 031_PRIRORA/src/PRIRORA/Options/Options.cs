@@ -71,6 +71,9 @@ namespace PRIRORA.Options
         // No family is shown to take meter attack down to instant: the attack knob keeps its default minimum.
         public static bool IsMeterBallisticAttackRateInstant => false;
 
+        // The desks' touch screens hide the mouse pointer while it is not moved.
+        public static bool UsesMouseVanishOnIdle => IsLiveFamily || IsBroadcastFamily;
+
         private static ProductFamily FamilyFromExecutable()
         {
             string name;
