@@ -22,13 +22,14 @@ namespace NetworkIO.Tests.DanteDotNet
         /// </summary>
         private static readonly Lazy<CompositionContainer> Composed = new Lazy<CompositionContainer>(() =>
         {
-            var container = new CompositionContainer(new AssemblyCatalog(
-                typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand).Assembly));
+            var container = new CompositionContainer(new AggregateCatalog(
+                new AssemblyCatalog(typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand).Assembly),
+                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Diagnostics.Command).Assembly)));
             container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
             return container;
         });
 
-        private static string Type(string input)
+        internal static string Type(string input)
         {
             var unused = Composed.Value;
             var output = new StringWriter();
