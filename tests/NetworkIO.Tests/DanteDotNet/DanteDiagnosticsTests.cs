@@ -24,7 +24,9 @@ namespace NetworkIO.Tests.DanteDotNet
         {
             var container = new CompositionContainer(new AggregateCatalog(
                 new AssemblyCatalog(typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand).Assembly),
-                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Diagnostics.Command).Assembly)));
+                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Diagnostics.Command).Assembly),
+                new AssemblyCatalog(System.Reflection.Assembly.Load("WelveZo.Device.Diagnostics")),
+                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Device.IxsaRio).Assembly)));
             container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
             return container;
         });

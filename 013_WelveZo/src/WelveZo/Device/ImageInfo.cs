@@ -42,7 +42,7 @@ namespace WelveZo.Device
                 // Formats every buffered pair into one operation and empties the buffer under the
                 // same lock, so a state added concurrently lands either in this operation or in
                 // the next one.
-                op = new Arguments(Result.SET_COMPONENT_STATES, WindowContext.FormatOutline(compToOwnershipDomainMultiValuedMap, false));
+                op = new Arguments(Result.Set, ParameterStateExtensions.ToParameterStateCollections(compToOwnershipDomainMultiValuedMap, false));
                 UpdateDockingPane(TraceEventType.Verbose, "Pulling buffered states: {0}.", op);
                 compToOwnershipDomainMultiValuedMap.Clear();
 
@@ -67,8 +67,8 @@ namespace WelveZo.Device
                     compToOwnershipDomainMultiValuedMap.Take(listId).ToList();
                 var remainingComps =
                    compToOwnershipDomainMultiValuedMap.Skip(listId).ToList(); ;
-                op = new Arguments(Result.SET_COMPONENT_STATES,
-                    WindowContext.FormatOutline(partitionOfComps, false));
+                op = new Arguments(Result.Set,
+                    ParameterStateExtensions.ToParameterStateCollections(partitionOfComps, false));
                 UpdateDockingPane(TraceEventType.Verbose, "Pulling buffered states: {0}.", op);
                 compToOwnershipDomainMultiValuedMap.Clear();
                 compToOwnershipDomainMultiValuedMap.AddRange(remainingComps);

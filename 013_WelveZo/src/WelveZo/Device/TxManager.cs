@@ -83,7 +83,7 @@ namespace WelveZo.Device
             txDelegate = transmitDelegate;
 			device = owner;
 
-            device.reasonID += OnDeviceInvalidated;
+            device.tffBufferChanged += OnDeviceInvalidated;
         }
 
         private static void Enqueue(TxManager manager)
@@ -280,7 +280,7 @@ namespace WelveZo.Device
             {
                 // The event is detached only once. Disposed is set even if detaching throws, so
                 // any queued work for this manager is then skipped.
-                if (!disposed && disposing) device.reasonID -= OnDeviceInvalidated;
+                if (!disposed && disposing) device.tffBufferChanged -= OnDeviceInvalidated;
             }
             finally
             {

@@ -154,7 +154,7 @@ namespace WelveZo.Device
             
             // Ids with no composed component give a null key; they are skipped below and their
             // states are not sent.
-            var pairs = WindowContext.GenerateAspect(targetStates).Select(ViewPlugin).ToList();
+            var pairs = ParameterStateExtensions.ToOrderedComponentData(targetStates).Select(ViewPlugin).ToList();
 
             var thread = Thread.CurrentThread.ManagedThreadId;
             //1) we need to make sure all components know that some other operation

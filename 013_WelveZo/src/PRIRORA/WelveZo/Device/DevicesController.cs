@@ -1,5 +1,6 @@
 namespace PRIRORA.WelveZo.Device
 {
+    using Client = PRIRORA.DanteDotNet.ConMon.Client;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -146,7 +147,7 @@ namespace PRIRORA.WelveZo.Device
 
             // The contract travels inside the arguments, so the composed request is built under
             // the agreed or provisional contract.
-            return new Arguments(Result.ContractResponse, ParameterId.BulkStatus)
+            return new Arguments(Result.Get, ParameterId.BulkStatus)
             {
                 CommsContract = contract,
             };

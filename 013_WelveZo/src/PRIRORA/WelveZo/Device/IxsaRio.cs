@@ -26,7 +26,7 @@ namespace PRIRORA.WelveZo.Device
             this.Controller = controller;
             this.Context = args.DeviceContext;
             this.txStateCache = new ImageInfo();
-            this.txManager = new PluginFactory(this.txStateCache, this);
+            this.txManager = new TxManager(this.txStateCache, this);
             // The helpers are built inside the array initializer, which runs left to right. That
             // order matters because each helper takes earlier ones: componentLookup needs the
             // negotiator, state needs the lookup and negotiator, and cachingValidator needs the
@@ -45,7 +45,7 @@ namespace PRIRORA.WelveZo.Device
 
         private readonly ImageInfo txStateCache;
 
-        private readonly PluginFactory txManager;
+        private readonly TxManager txManager;
 
         private readonly TemplateTable cachingValidator;
 
@@ -176,19 +176,19 @@ namespace PRIRORA.WelveZo.Device
             Arguments arguments = request.OperationArguments;
             switch (arguments.Result)
             {
-                case PRIRORA.WelveZo.Implementation.Operations.Result.Write:
-                case PRIRORA.WelveZo.Implementation.Operations.Result.Overwrite:
+                case PRIRORA.WelveZo.Implementation.Operations.Result.Get:
+                case PRIRORA.WelveZo.Implementation.Operations.Result.Set:
                     return;
 
-                case PRIRORA.WelveZo.Implementation.Operations.Result.TemporaryMonitoringError1:
-                case PRIRORA.WelveZo.Implementation.Operations.Result.TemporaryMonitoringError2:
-                case PRIRORA.WelveZo.Implementation.Operations.Result.PermanentMonitoringError1:
-                case PRIRORA.WelveZo.Implementation.Operations.Result.PermanentMonitoringError2:
+                case PRIRORA.WelveZo.Implementation.Operations.Result.BadChecksum:
+                case PRIRORA.WelveZo.Implementation.Operations.Result.DataAssumedCorrupt:
+                case PRIRORA.WelveZo.Implementation.Operations.Result.UnhandledResultCode:
+                case PRIRORA.WelveZo.Implementation.Operations.Result.UndefinedParameter:
                     this.TraceMessage(TraceEventType.Warning, "Encountered error {0}.", arguments.Result);
                     this.LastMonitoringError = arguments.Result;
                     return;
 
-                case PRIRORA.WelveZo.Implementation.Operations.Result.StatusCheck:
+                case PRIRORA.WelveZo.Implementation.Operations.Result.UnsupportedProtocolVersion:
                     this.commsContractNegotiator.UpdateControl();
                     return;
 
@@ -263,7 +263,7 @@ namespace PRIRORA.WelveZo.Device
             PriroraAssert.Assert(ixsaRioComponent != null, "ixsaRioComponent != null");
             PriroraAssert.Assert(state != null, "state != null");
             return ixsaRioComponent.ShouldBypassBuffering
-                ? ((ITxManagerDelegate)this).TransmitArguments(new Arguments(PRIRORA.WelveZo.Implementation.Operations.Result.Overwrite, WindowContext.BatchBuildServer(ixsaRioComponent, state)))
+                ? ((ITxManagerDelegate)this).TransmitArguments(new Arguments(PRIRORA.WelveZo.Implementation.Operations.Result.Set, ParameterStateExtensions.ToParameterStates(ixsaRioComponent, state)))
                 : this.txStateCache.NavigateFunction(ixsaRioComponent, state);
         }
 
@@ -283,7 +283,7 @@ namespace PRIRORA.WelveZo.Device
                 .ToList();
             if (statesByComponentWithoutState.Count > 0)
             {
-                result |= ((ITxManagerDelegate)this).TransmitArguments(new Arguments(PRIRORA.WelveZo.Implementation.Operations.Result.Overwrite, WindowContext.FormatOutline(statesByComponentWithoutState, false)));
+                result |= ((ITxManagerDelegate)this).TransmitArguments(new Arguments(PRIRORA.WelveZo.Implementation.Operations.Result.Set, ParameterStateExtensions.ToParameterStateCollections(statesByComponentWithoutState, false)));
             }
 
             var statesByComponentWithState = statesByComponentList

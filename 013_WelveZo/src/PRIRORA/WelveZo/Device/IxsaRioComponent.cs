@@ -253,7 +253,7 @@ namespace PRIRORA.WelveZo.Device
                 return false;
             }
 
-            if (this.Id.ParameterId == ParameterId.Unimportant)
+            if (this.Id.ParameterId == ParameterId.BulkStatus)
             {
                 return false;
             }
@@ -349,7 +349,7 @@ namespace PRIRORA.WelveZo.Device
             lock (this.lockingObject)
             {
                 this.LastReceivedData = parameterState;
-                if (this.LastReceivedData.ResultCode != ResultCode.NoError)
+                if (this.LastReceivedData.ResultCode != ResultCode.Ok)
                 {
                     IxsaRioComponent.traceSource.TraceEvent(TraceEventType.Verbose, 0, "ProcessReceivedState: ResultCode = {0}", this.LastReceivedData.ResultCode);
                     this.HandleReceivedResultCode(this.LastReceivedData.ResultCode, this.LastReceivedData.State);

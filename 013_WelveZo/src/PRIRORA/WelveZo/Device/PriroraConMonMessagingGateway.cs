@@ -1,5 +1,6 @@
 namespace PRIRORA.WelveZo.Device
 {
+    using Client = PRIRORA.DanteDotNet.ConMon.Client;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -81,12 +82,14 @@ namespace PRIRORA.WelveZo.Device
         protected override void HandleDeviceBuilt(ConMonDevice conMonDevice)
         {
             PriroraAssert.Assert(conMonDevice is IxsaRio);
+            DeviceRegistry.Instance.ResolveGroup((IxsaRio)conMonDevice);
             ((IxsaRio)conMonDevice).State.IsValidChanged += this.OnIsValidChanged;
         }
 
         protected override void HandleDeviceDestroyed(ConMonDevice conMonDevice)
         {
             PriroraAssert.Assert(conMonDevice is IxsaRio);
+            DeviceRegistry.Instance.UnregisterPane((IxsaRio)conMonDevice);
             ((IxsaRio)conMonDevice).State.IsValidChanged -= this.OnIsValidChanged;
         }
 
@@ -121,12 +124,12 @@ namespace PRIRORA.WelveZo.Device
             // monitoring-port channels carry instructions to forward.
             switch (args.ChannelType)
             {
-                case ChannelType.ConMonStatic:
+                case ChannelType.Status:
                     // nothing to do
                     break;
-                case ChannelType.ConMonEthernetPrimary:
-                case ChannelType.ConMonEthernetSecondary:
-                case ChannelType.ConMonMonitoringPort:
+                case ChannelType.Control:
+                case ChannelType.VendorBroadcast:
+                case ChannelType.Monitoring:
                     this.ForwardMonitoringInstruction(args.Instruction);
                     return;
             }

@@ -4,6 +4,7 @@ using System.Linq;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.WelveZo.Device;
+using DeviceRegistry = PRIRORA.WelveZo.Device.DeviceRegistry;
 using PRIRORA.WelveZo.Diagnostics;
 
 namespace WelveZo.Device.Diagnostics

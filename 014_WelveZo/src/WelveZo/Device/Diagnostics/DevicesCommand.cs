@@ -7,6 +7,7 @@ using PRIRORA.DanteDotNet;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.WelveZo;
 using PRIRORA.WelveZo.Device;
+using DeviceRegistry = PRIRORA.WelveZo.Device.DeviceRegistry;
 using PRIRORA.WelveZo.Device.Diagnostics;
 using PRIRORA.WelveZo.Diagnostics;
 using PRIRORA.UtilsLib;

@@ -1,6 +1,7 @@
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.WelveZo.Device;
+using DeviceRegistry = PRIRORA.WelveZo.Device.DeviceRegistry;
 using PRIRORA.WelveZo.Diagnostics;
 using System;
 using System.ComponentModel.Composition;

@@ -48,7 +48,7 @@ namespace PRIRORA.WelveZo.Device.Diagnostics
 			// event description instead of a number.
 			var id = component.Id;
 			var parameterId = id.ParameterId;
-			if (parameterId == ParameterId.SubscriptionParam1)
+			if (parameterId == ParameterId.EventCount)
 			{
 				return ((EventId) id.Channel).ToDescription();
 			}
@@ -145,7 +145,7 @@ namespace PRIRORA.WelveZo.Device.Diagnostics
 
 			var resultCode = data.ResultCode;
 			// A result of None counts as no error and prints blank.
-			if (resultCode == ResultCode.None)
+			if (resultCode == ResultCode.Ok)
 			{
 				return null;
 			}

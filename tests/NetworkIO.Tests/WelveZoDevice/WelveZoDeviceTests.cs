@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Linq;
+using NetworkIO.Tests.DanteDotNet;
+using PRIRORA.DanteDotNet;
+using PRIRORA.WelveZo.Device;
+using Xunit;
+using Version = PRIRORA.WelveZo.Version;
+
+namespace NetworkIO.Tests.WelveZoDevice
+{
+    /// <summary>
+    /// 013's messaging gateway builds a PRIRORA ConMon device and registers it in the device
+    /// registry that 014's DANTE>PRIRORA commands read; BUFFERTX toggles its Tx buffering.
+    /// </summary>
+    [Collection("Console")]
+    public class WelveZoDeviceTests
+    {
+        [Fact]
+        public void AGatewayBuiltDeviceIsListedAndBufferTxStartsAndStopsItsBuffering()
+        {
+            var gateway = new PriroraConMonMessagingGateway();
+            var device = (IxsaRio)gateway.BuildOfflineDevice(new PriroraDeviceConstructionArguments(
+                "stagebox-7", DanteAPI.ConMonClient, new HashSet<Version> { new Version(1, 0) }));
+            try
+            {
+                Assert.Contains(device, DeviceRegistry.Instance.AllDevices);
+
+                var output = DanteDiagnosticsTests.Type("DANTE\nPRIRORA\nDevices\nBUFFERTX stagebox-7 true\n..\n..\n");
+                Assert.Contains("stagebox-7", output);
+                Assert.Contains("set TX buffering state to True for [stagebox-7]", output);
+                Assert.True(device.TxBuffer.IsBuffering);
+
+                // The same command instance owns the buffering, so its stop releases it.
+                output = DanteDiagnosticsTests.Type("DANTE\nPRIRORA\nBUFFERTX stagebox-7 false\nBUFFERTX nobody true\n..\n..\n");
+                Assert.False(device.TxBuffer.IsBuffering);
+                Assert.Contains("Failed to resolve \"nobody\" to a device.", output);
+            }
+            finally
+            {
+                gateway.RemoveDevice(device);
+            }
+
+            Assert.DoesNotContain(device, DeviceRegistry.Instance.AllDevices);
+        }
+    }
+}
