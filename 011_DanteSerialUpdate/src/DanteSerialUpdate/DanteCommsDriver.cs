@@ -49,7 +49,7 @@ namespace DanteSerialUpdate
                 {
                     // Filtering is configured on every build, even when a driver for this device
                     // is reused, and a failure returns null before the cache is consulted.
-                    if (!SerialDataFiltering.Configure(device))
+                    if (!InboundSerialDataFilter.Subscribe(device))
                     {
                         trace.TraceEvent(TraceEventType.Error, 0, "BuildCommsDriver({0}) failed: configuration of serial data filtering failed.", deviceName);
                         return null;

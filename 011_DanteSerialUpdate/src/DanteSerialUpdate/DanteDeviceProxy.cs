@@ -3,6 +3,7 @@ using PRIRORA.SerialUpdate;
 using PRIRORA.TempestSerialProtocol;
 using DanteFacade.Browsing;
 using PRIRORA.SerialFramework;
+using Connection = PRIRORA.TempestSerialProtocol.Connection;
 
 namespace DanteSerialUpdate
 {

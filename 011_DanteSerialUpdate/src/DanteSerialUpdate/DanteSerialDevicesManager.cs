@@ -7,6 +7,7 @@ using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteSerialUpdate;
 using PRIRORA.Severity;
 using PRIRORA.SerialUpdate;
+using IProvidesConMonClient = PRIRORA.DanteSerialUpdate.IProvidesConMonClient;
 
 namespace DanteSerialUpdate
 {
@@ -137,20 +138,20 @@ namespace DanteSerialUpdate
             {
                 // incompatible devices are kept blacklisted for the lifetime of the software.
                 trace.TraceEvent(TraceEventType.Information, 0, "OpenPortToDevice failed: {0} has previously been blacklisted.", device.Name);
-                return PortOpenResult.Incompatible;
+                return PortOpenResult.DeviceIsBlacklisted;
             }
 
             // next, create a DeviceProxy, and a serial port for it
             if (this.conMonClient == null)
             {
                 trace.TraceEvent(TraceEventType.Warning, 0, "OpenPortToDevice failed: ConMon client is not ready.");
-                return PortOpenResult.NetworkUnavailable;
+                return PortOpenResult.NoConMonClient;
             }
             DanteCommsDriver commsDriver = this.commsDriverFactory.BuildCommsDriver(this.conMonClient, device);
             if (commsDriver == null)
             {
                 trace.TraceEvent(TraceEventType.Error, 0, "OpenPortToDevice failed: could not build comms driver for {0}.", device.Name);
-                return PortOpenResult.InternalError;
+                return PortOpenResult.NoDeviceCommsDriver;
             }
 
             // construct proxy
@@ -158,7 +159,7 @@ namespace DanteSerialUpdate
             if (proxy == null)
             {
                 trace.TraceEvent(TraceEventType.Error, 0, "OpenPortToDevice failed: could not build Dante device proxy for {0}: {1}.", device.Name, errorMessage);
-                return PortOpenResult.CommunicationFailed;
+                return PortOpenResult.NoDeviceProxy;
             }
             // A built proxy may still lack a device: SerialPropertiesRead tells an invalid reply
             // apart from no reply within the timeout.
@@ -169,12 +170,12 @@ namespace DanteSerialUpdate
                     trace.TraceEvent(TraceEventType.Error, 0, "OpenPortToDevice failed: {0} reported invalid properties (within timeout), so proxy failed to connect.", device.Name);
                     // DO NOT use this.AddToBlacklist(device) here because it is pingable, and responded to the serial port scanning, 
                     // but the device couldn't be opened - that needs human intervention, and re-scanning, and blacklisting will just delay things
-                    return PortOpenResult.IncompatibleComms;
+                    return PortOpenResult.ProxyFailedToConnect;
                 }
                 else
                 {
                     trace.TraceEvent(TraceEventType.Warning, 0, "OpenPortToDevice failed: proxy timed-out connecting to {0}.", device.Name);
-                    return PortOpenResult.TimedOut;
+                    return PortOpenResult.ProxyTimedOut;
                 }
             }
 
@@ -185,7 +186,7 @@ namespace DanteSerialUpdate
             port = new SerialPort(proxy);
             this.SerialPortsStore.AddPort(port);
             trace.TraceEvent(TraceEventType.Information, 0, "OpenPortToDevice opened new serial port with new proxy for {0}.", device.Name);
-            return PortOpenResult.Success;
+            return PortOpenResult.PortOpenedOk;
         }
 
         /// <summary>
@@ -201,7 +202,7 @@ namespace DanteSerialUpdate
             // its 1500 ms timeout.
             if (null != port)
             {
-                return new Result(port, PortOpenResult.Success);
+                return new Result(port, PortOpenResult.PortOpenedOk);
             }
 
             // ask the serial device proxy if this device is compatible or not, rather than duplicating code
@@ -230,11 +231,11 @@ namespace DanteSerialUpdate
             switch (result)
             {
                 case CompatibilityResult.Unsupported:
-                    return PortOpenResult.IncompatibleUnspported;
+                    return PortOpenResult.Unsupported;
                 case CompatibilityResult.InvalidDeviceCommsContract:
-                    return PortOpenResult.IncompatibleCommsErrors;
+                    return PortOpenResult.InvalidDeviceCommsContract;
                 case CompatibilityResult.InvalidDeviceComponent:
-                    return PortOpenResult.IncompatibleInvalidDeviceComponent;
+                    return PortOpenResult.InvalidDeviceComponent;
             }
             // Any other result, including Compatible, maps to Unknown.
             return PortOpenResult.Unknown;

@@ -13,7 +13,7 @@ namespace DanteSerialUpdate
         /// <summary>
         /// Retrieves the target's comms driver from the specified specification.
         /// </summary>
-        public static ProjectFactory GetDanteCommsDriver(this MemoryBlockProgrammingSpecification targetProgrammingSpecification)
+        public static DanteCommsDriver GetDanteCommsDriver(this MemoryBlockProgrammingSpecification targetProgrammingSpecification)
         {
             var targetSerialPort = targetProgrammingSpecification.SerialPort;
             if (targetSerialPort == null)
@@ -35,8 +35,8 @@ namespace DanteSerialUpdate
                 throw new ArgumentException("Null comms driver exposed by device on specified serial port.", nameof(targetProgrammingSpecification));
             }
 
-            // Any driver type other than ProjectFactory is rejected, even when it is not null.
-            if (!(targetCommsDriver is ProjectFactory danteCommsDriver))
+            // Any driver type other than DanteCommsDriver is rejected, even when it is not null.
+            if (!(targetCommsDriver is DanteCommsDriver danteCommsDriver))
             {
                 throw new ArgumentException("Dante comms driver is required.", nameof(targetProgrammingSpecification));
             }

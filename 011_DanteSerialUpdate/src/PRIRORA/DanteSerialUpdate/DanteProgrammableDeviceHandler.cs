@@ -7,6 +7,7 @@ using PRIRORA.WelveZo;
 using PRIRORA.WelveZo.Implementation;
 using PRIRORA.SerialUpdate;
 using PRIRORA.UtilsLib;
+using Version = PRIRORA.WelveZo.Version;
 
 namespace PRIRORA.DanteSerialUpdate
 {
@@ -28,7 +29,7 @@ namespace PRIRORA.DanteSerialUpdate
         public virtual bool HandlesDevice(Device device)
         {
             PriroraAssert.Assert(device != null, "device != null");
-            var manufacturerId = device.ManufacturerId;
+            var manufacturerId = device.ConMonVendorId;
             // Devices with no manufacturer id or a different vendor are rejected before the model
             // ids are looked at.
             if (manufacturerId == null || !manufacturerId.Equals(Constants.PriroraVendorId))

@@ -8,7 +8,7 @@ namespace PRIRORA.DanteSerialUpdate
 {
     public class DanteProgrammingSession : ProgrammingSession
     {
-        private readonly ProjectFactory commsDriverExposedByProxy;
+        private readonly DanteCommsDriver commsDriverExposedByProxy;
 
         public DanteProgrammingSession(MemoryBlockProgrammingSpecification targetProgrammingSpecification) : base(targetProgrammingSpecification)
         {

@@ -67,17 +67,17 @@ namespace PRIRORA.DanteSerialUpdate
 		/// DeviceVersionState entries happens under that lock.
 		/// </summary>
 		private readonly Dictionary<DeviceId, DeviceVersionState> deviceVersions = new Dictionary<DeviceId, DeviceVersionState>();
-		private readonly ReferenceQueue serialPortProvider;
+		private readonly DanteSerialDevicesManager serialPortProvider;
 		private EventHandler firmwareVersionsChanged;
 		private static readonly SeverityTraceSource trace = new SeverityTraceSource("DeviceFirmwareVersioner", SourceLevels.Information);
 
 		[ImportingConstructor]
-		private DeviceFirmwareVersioner(ReferenceQueue provider)
+		private DeviceFirmwareVersioner(DanteSerialDevicesManager provider)
 		{
 			this.serialPortProvider = provider;
 			// When the provider raises this event, devices still waiting for a first query are
 			// picked up again in OnProviderChanged.
-			this.serialPortProvider.idCache += OnProviderChanged;
+			this.serialPortProvider.IsReadyChanged += OnProviderChanged;
 		}
 
 		/// <summary>
@@ -133,7 +133,7 @@ namespace PRIRORA.DanteSerialUpdate
 
 				// If the provider is not ready, the entry stays Empty with no task;
 				// OnProviderChanged starts the query later.
-				if (serialPortProvider.ReplacePane)
+				if (serialPortProvider.IsReady)
 				{
 					versionData.VersionUpdateTask = Task.Run(() => QueryFirmwareVersion(deviceId), versionData.CancellationTokenSource.Token);
 				}
@@ -222,7 +222,7 @@ namespace PRIRORA.DanteSerialUpdate
 				return;
 			}
 
-			var result = serialPortProvider.SavePackage(device);
+			var result = serialPortProvider.CheckCompatibility(device);
 
 			if (result.SerialPort == null)
 			{

@@ -57,7 +57,7 @@ namespace PRIRORA.DanteSerialUpdate
 					return null;
 				}
 
-				var getDescriptorResult = new DeploymentResolver();
+				var getDescriptorResult = new SerialDataSubscriber();
 				getDescriptorResult.Completing += OnConfigureCompleting;
 
 				getDescriptorResult.RunTask();
@@ -65,7 +65,7 @@ namespace PRIRORA.DanteSerialUpdate
 				// after start.
 				SetTimeoutTime(timeoutMilliseconds);
 
-				if (!SubscribeToDevices(getDescriptorResult.ClearIcon))
+				if (!SubscribeToDevices(getDescriptorResult.OnSubscriptionRequestCompleted))
 				{
 					// The subscribe request was refused, so the started task is aborted and
 					// callers get null rather than a task that would never complete.
@@ -103,13 +103,13 @@ namespace PRIRORA.DanteSerialUpdate
 					return null; // already finished with this.
 				}
 
-				var getDescriptorResult = new ProcessEditor();
+				var getDescriptorResult = new SerialDataUnsubscriber();
 				getDescriptorResult.Completing += OnDeconfigureCompleting;
 
 				getDescriptorResult.RunTask();
 				SetTimeoutTime(timeoutMilliseconds);
 
-				if (!UnsubscribeFromDevices(getDescriptorResult.DisposeMemory))
+				if (!UnsubscribeFromDevices(getDescriptorResult.OnUnsubscriptionRequestCompleted))
 				{
 					getDescriptorResult.AbortTask();
 					return null;
@@ -142,16 +142,16 @@ namespace PRIRORA.DanteSerialUpdate
 			}
 		}
 
-		private bool SubscribeToDevices(Action<SubscriptionRequest> callback)
+		private bool SubscribeToDevices(DanteFacade.RequestCallback<SubscriptionRequest> callback)
 		{
 			var conMonClient = client.DeviceChannelSubscriber;
-			return conMonClient.Subscribe(new SubscriptionRequest(ChannelType.FriendlyName, deviceName) { Callback = callback });
+			return conMonClient.Subscribe(new SubscriptionRequest(ChannelType.Serial, deviceName) { Callback = callback });
 		}
 
-		private bool UnsubscribeFromDevices(Action<SubscriptionRequest> callback)
+		private bool UnsubscribeFromDevices(DanteFacade.RequestCallback<SubscriptionRequest> callback)
 		{
 			var conMonClient = client.DeviceChannelSubscriber;
-			return conMonClient.Unsubscribe(new SubscriptionRequest(ChannelType.FriendlyName, deviceName) { Callback = callback });
+			return conMonClient.Unsubscribe(new SubscriptionRequest(ChannelType.Serial, deviceName) { Callback = callback });
 		}
 
 		/// <summary>
@@ -160,7 +160,7 @@ namespace PRIRORA.DanteSerialUpdate
 		/// </summary>
 		private void OnConfigureCompleting(object sender, EventArgs e)
 		{
-			var result = (DeploymentResolver) sender;
+			var result = (SerialDataSubscriber) sender;
 			result.Completing -= OnConfigureCompleting;
 			// A failed subscription leaves IsConfigured false, so ConfigureAsync may be called
 			// again.
@@ -175,7 +175,7 @@ namespace PRIRORA.DanteSerialUpdate
 
 		private void OnDeconfigureCompleting(object sender, EventArgs e)
 		{
-			var result = (ProcessEditor) sender;
+			var result = (SerialDataUnsubscriber) sender;
 			result.Completing -= OnDeconfigureCompleting;
 			if (result.PendingResult)
 			{

@@ -17,7 +17,7 @@ namespace PRIRORA.DanteSerialUpdate
         /// </summary>
         protected MessageHandler()
         {
-            OutlineService.messageCollection += OnImportMessageHandler;
+            InboundSerialDataFilter.DataReceived += OnImportMessageHandler;
         }
 
         private void OnImportMessageHandler(object sender, SerialDataEventArgs eventArgs)

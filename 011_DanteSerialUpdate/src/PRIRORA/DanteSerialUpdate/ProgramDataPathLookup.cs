@@ -20,7 +20,7 @@ namespace PRIRORA.DanteSerialUpdate
 		///     Provides the serial port of a given device.
 		/// </summary>
 		[Import]
-		private ReferenceQueue serialPortProvider;
+		private DanteSerialDevicesManager serialPortProvider;
 		/// <summary>
 		///     Return the device data directory path associated with a given device.
 		/// </summary>
@@ -33,7 +33,7 @@ namespace PRIRORA.DanteSerialUpdate
 		{
 			// Both a null result and a result without a device proxy mean the device provider
 			// cannot be determined, and give null.
-			var result = serialPortProvider.PublishActivator(device, false);
+			var result = serialPortProvider.GetOrOpenPort(device, false);
 			if (result == null)
 			{
 				return null;

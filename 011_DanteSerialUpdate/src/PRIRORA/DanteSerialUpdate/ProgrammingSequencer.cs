@@ -23,7 +23,7 @@ namespace PRIRORA.DanteSerialUpdate
         /// Blocks are programmed in this order at each target index; only those with a defined file
         /// path are attempted.
         /// </summary>
-        private static readonly MemoryBlockId[] programmableDataTypes = { MemoryBlockId.KlFirmware, MemoryBlockId.GraphApp, MemoryBlockId.CircuitConfig };
+        private static readonly MemoryBlockId[] programmableDataTypes = { MemoryBlockId.Nios, MemoryBlockId.Fpga, MemoryBlockId.LookupTable };
 
         private static readonly TraceSource traceSource = new SeverityTraceSource(nameof(ProgrammingSequencer), SourceLevels.Information);
 

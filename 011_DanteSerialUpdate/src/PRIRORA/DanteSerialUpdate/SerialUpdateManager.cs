@@ -19,7 +19,7 @@ namespace PRIRORA.DanteSerialUpdate
     public sealed class SerialUpdateManager : ServerEarlyBootstrapComponent
     {
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource(nameof(SerialUpdateManager), SourceLevels.Information);
-        private readonly ReferenceQueue _subscriptionService;
+        private readonly DanteSerialDevicesManager _subscriptionService;
         private readonly Programmer _programmer = new Programmer();
         private readonly PriroraConMonMessagingGateway _messagingGateway = new PriroraConMonMessagingGateway();
 
@@ -30,7 +30,7 @@ namespace PRIRORA.DanteSerialUpdate
         public static SerialUpdateManager Instance;
 
         [ImportingConstructor]
-        private SerialUpdateManager(ReferenceQueue serialPortsStore)
+        private SerialUpdateManager(DanteSerialDevicesManager serialPortsStore)
         {
             PriroraAssert.Assert(Instance == null, "Instance == null");
             Instance = this;
@@ -70,7 +70,7 @@ namespace PRIRORA.DanteSerialUpdate
 
                 // Runs even when no active port was found, so inbound data is blocked regardless
                 // of connection state.
-                OutlineService.FormatOptions(device);
+                InboundSerialDataFilter.Unsubscribe(device);
                 traceSource.TraceEvent(TraceEventType.Information, 0, "Blocked inbound serial data from Dante device \"{0}\"", device.Name);
             }
         }
@@ -81,7 +81,7 @@ namespace PRIRORA.DanteSerialUpdate
         /// </summary>
         public ProgrammingSequencer BuildProgrammingSequencer(DanteProgrammingSpecification specification, out string errorString)
         {
-            SerialPort serialPort = _subscriptionService.PublishActivator(specification.Target, true);
+            SerialPort serialPort = _subscriptionService.GetOrOpenPort(specification.Target, true);
             if (serialPort == null)
             {
                 errorString = "Serial port could not be configured";

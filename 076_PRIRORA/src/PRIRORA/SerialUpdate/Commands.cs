@@ -93,6 +93,37 @@ namespace PRIRORA.SerialUpdate
         }
 
         /// <summary>
+        /// The setup commands a Dante programming session sends, each tried up to 1 + retryLimit
+        /// times before the last attempt's error is reported.
+        /// </summary>
+        public static bool SendAndConfirmSendBlockStartAddress(this Connection connection, uint progAddr, ref string errorString, uint retryLimit)
+        {
+            for (uint attempt = 0; ; attempt++)
+            {
+                if (connection.SendAndConfirmSendBlockStartAddress(progAddr, out errorString)) return true;
+                if (attempt >= retryLimit) return false;
+            }
+        }
+
+        public static bool SendAndConfirmSendBlockTypeByte(this Connection connection, byte progFileType, ref string errorString, uint retryLimit)
+        {
+            for (uint attempt = 0; ; attempt++)
+            {
+                if (connection.SendAndConfirmSendBlockTypeByte(progFileType, out errorString)) return true;
+                if (attempt >= retryLimit) return false;
+            }
+        }
+
+        public static bool SendAndConfirmProgramFileLength(this Connection connection, uint blockLength, ref string errorString, uint retryLimit)
+        {
+            for (uint attempt = 0; ; attempt++)
+            {
+                if (connection.SendAndConfirmProgramFileLength(blockLength, out errorString)) return true;
+                if (attempt >= retryLimit) return false;
+            }
+        }
+
+        /// <summary>
         /// Sets the start address and succeeds only when the unit echoes the same address; an echo
         /// mismatch returns false with an empty errorString.
         /// </summary>
