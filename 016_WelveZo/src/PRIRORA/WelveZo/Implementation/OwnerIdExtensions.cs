@@ -8,7 +8,7 @@ namespace PRIRORA.WelveZo.Implementation
 {
     public static class OwnerIdExtensions
     {
-        public static OwnerId ToOwnerId(InstanceId instanceId)
+        public static OwnerId ToOwnerId(this InstanceId instanceId)
         {
             // Device ID bytes are reversed before conversion, so the first byte of the ID becomes
             // the least significant byte on little-endian hosts.
