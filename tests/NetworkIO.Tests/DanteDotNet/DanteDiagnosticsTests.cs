@@ -22,13 +22,16 @@ namespace NetworkIO.Tests.DanteDotNet
         /// </summary>
         private static readonly Lazy<CompositionContainer> Composed = new Lazy<CompositionContainer>(() =>
         {
-            var container = new CompositionContainer(new AssemblyCatalog(
-                typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand).Assembly));
+            var container = new CompositionContainer(new AggregateCatalog(
+                new AssemblyCatalog(typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand).Assembly),
+                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Diagnostics.Command).Assembly),
+                new AssemblyCatalog(System.Reflection.Assembly.Load("WelveZo.Device.Diagnostics")),
+                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Device.IxsaRio).Assembly)));
             container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
             return container;
         });
 
-        private static string Type(string input)
+        internal static string Type(string input)
         {
             var unused = Composed.Value;
             var output = new StringWriter();
