@@ -12,5 +12,13 @@ namespace PRIRORA.NetworkTypes
         {
             return regularity.ToString();
         }
+
+        /// <summary>
+        /// True for the master regularities, the Per...Master members (PerMaster, PerDspMaster, ...).
+        /// </summary>
+        public static bool IsMasterRegularity(this AssignerRegularity regularity)
+        {
+            return regularity.ToString().EndsWith("Master");
+        }
     }
 }

@@ -12,6 +12,8 @@ namespace PRIRORA.GenericFunctionLib {
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public sealed class StorageAttribute : Attribute {
+        public const string None = "None", Console = "Console", Snapshot = "Snapshot";
+
         public StorageAttribute(string storage) {
             Storage = storage;
         }

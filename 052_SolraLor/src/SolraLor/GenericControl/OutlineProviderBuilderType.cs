@@ -1,4 +1,4 @@
-using PRIRORA.UtilsLib.Composition;
+using PRIRORA.UtilsLib.Platform.Composition;
 using PRIRORA.SolraLor.GenericControl.Diagnostics;
 
 namespace SolraLor.GenericControl
@@ -15,6 +15,12 @@ namespace SolraLor.GenericControl
 
 		public OutlineProviderBuilderType()
         {
+            TraceConstruction();
+        }
+
+        public void TraceConstruction()
+        {
+            this.TraceConstructionExtension();
         }
 		
 		#endregion

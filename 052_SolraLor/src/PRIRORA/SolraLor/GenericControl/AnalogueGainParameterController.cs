@@ -9,7 +9,7 @@ namespace PRIRORA.SolraLor.GenericControl
 		/// <summary>Construct.</summary>
 		/// <param name="functionId">The function id.</param>
 		/// <param name="autoSection">The automation section used for snapshot storage.</param>
-		public AnalogueGainParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.None)
+		public AnalogueGainParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.NotSet)
 			: base(new TextFileSerializerDriveConverter(functionId, autoSection))
 		{
 		}

@@ -17,7 +17,7 @@ namespace PRIRORA.SolraLor.GenericControl
 		/// <param name="functionId">The function id.</param>
 		/// <param name="autoSection">The automation section used for snapshot storage.</param>
 		/// <param name="functionLegends">The legends of the function.</param>
-		public FloatAnalogueGainParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.None, string[] functionLegends = null): this(new FloatAnalogueGainParameterControlRealGenericFunction(functionId, autoSection, functionLegends, null))
+		public FloatAnalogueGainParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.NotSet, string[] functionLegends = null): this(new FloatAnalogueGainParameterControlRealGenericFunction(functionId, autoSection, functionLegends, null))
 		{
 		}
 

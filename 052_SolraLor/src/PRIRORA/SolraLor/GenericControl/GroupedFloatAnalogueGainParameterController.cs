@@ -10,7 +10,7 @@ namespace PRIRORA.SolraLor.GenericControl
     /// </summary>
     public class GroupedFloatAnalogueGainParameterController : FloatAnalogueGainParameterController
     {
-        public GroupedFloatAnalogueGainParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.None, string[] legends = null) :
+        public GroupedFloatAnalogueGainParameterController(FunctionId functionId, AutoSection autoSection = AutoSection.NotSet, string[] legends = null) :
             base(new FloatAnalogueGainParameterControlRealGenericFunction(functionId, autoSection, legends, RelativeControl))
         {
         }

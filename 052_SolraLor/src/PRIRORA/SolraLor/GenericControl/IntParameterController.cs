@@ -1,7 +1,7 @@
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.ObjectLifetime;
+using JetBrains.Annotations;
 
 namespace PRIRORA.SolraLor.GenericControl
 {

@@ -219,7 +219,7 @@ namespace PRIRORA.SolraLor.GenericControl
 
         /// <summary>
         /// Returns whether the parameter controller should apply the value of its function to its parameter when attached
-        /// and the grouping policy for the function is <see cref="PropagationPolicy.GroupingProhibited"/>
+        /// and the grouping policy for the function is <see cref="PropagationPolicy.OwnsState"/>
         /// </summary>
         /// <returns>Whether the parameter controller should apply the value of its function upon attachment</returns>
         protected internal sealed override bool IsPrimaryParameterStateRecaller
@@ -242,7 +242,7 @@ namespace PRIRORA.SolraLor.GenericControl
             {
                 lock (syncRoot)
                 {
-                    return Parameter != null && Parameter.PropagationPolicy == PropagationPolicy.GroupingProhibited;
+                    return Parameter != null && Parameter.PropagationPolicy == PropagationPolicy.OwnsState;
                 }
             }
         }
@@ -441,7 +441,7 @@ namespace PRIRORA.SolraLor.GenericControl
 
             // A colour of None leaves the assigner's current base colour unchanged.
             var colour = actualParameter.Colour;
-            if (colour != LedColourType.None)
+            if (colour != LedColourType.NotSet)
             {
                 //ParameterController functions have to be assignable functions, so we know they have an assigner function.
                 GenericFunction.GenericAssignerFunction.SetBaseColour(colour, true);

@@ -57,7 +57,7 @@ namespace PRIRORA.SolraLor.GenericControl {
 				// Until a key is assigned, a default key is built on every read from the family
 				// type name and the assigner function name. It is not cached, so it follows later
 				// changes to that name.
-				return mappingKey ?? new ParameterMappingKey( Families.TypeName, DefaultParameterName );
+				return mappingKey ?? new ParameterMappingKey( FamiliesExtensions.AllFamilies, DefaultParameterName );
 			}
 			set {
 				if( value == null ) throw new ArgumentNullException( nameof( value ) );
@@ -144,9 +144,9 @@ namespace PRIRORA.SolraLor.GenericControl {
 		private void InitializeCapabilities() {
 			// InjectionMerge is always present. Recall-related capabilities are added only when
 			// the function supports recall.
-			ControllerCapabilities capabilities = ControllerCapabilities.InjectionMerge;
-			if( GenericFunction.SupportsRecall() ) {
-				capabilities |= ControllerCapabilities.EnableDisableRecall | ControllerCapabilities.AllowSnapshotPlayout;
+			ControllerCapabilities capabilities = ControllerCapabilities.Observing;
+			if( GenericFunction.HasActualStorage() ) {
+				capabilities |= ControllerCapabilities.Recalling | ControllerCapabilities.Storing;
 			}
 			Capabilities = capabilities;
 		}
@@ -169,13 +169,13 @@ namespace PRIRORA.SolraLor.GenericControl {
 			switch( inputProcessingMode ) {
 				case InputProcessingMode.None:
 					return true;
-				case InputProcessingMode.Learn:
-				case InputProcessingMode.Override:
-					// Learn and Override can be entered only from None, so they cannot be chained
+				case InputProcessingMode.FromParameter:
+				case InputProcessingMode.FromFunction:
+					// FromParameter and FromFunction can be entered only from None, so they cannot be chained
 					// or re-entered. None can always be entered.
 					return InputProcessingMode == InputProcessingMode.None;
 				default:
-					// Any mode value outside None, Learn and Override is rejected.
+					// Any mode value outside None, FromParameter and FromFunction is rejected.
 					throw new ArgumentOutOfRangeException( nameof( inputProcessingMode ) );
 			}
 		}
@@ -297,9 +297,7 @@ namespace PRIRORA.SolraLor.GenericControl {
 			InputEnabled = inputEnabled;
 			GenericAssignerFunction assignerFunction = GenericFunction.GenericAssignerFunction;
 			PriroraAssert.Assert( assignerFunction != null );
-			// Flagged as internally caused so the assigner can tell it apart from a user-driven
-			// change.
-			assignerFunction.SetInputValidity( inputEnabled ? InputValidity.Valid : InputValidity.Disabled, internallyCausedChange: true );
+			assignerFunction.SetInputValidity( inputEnabled ? InputValidity.InputValid : InputValidity.InputInvalid, true );
 		}
 
 		protected void SetOutputEnabled( bool outputEnabled ) {
@@ -308,7 +306,7 @@ namespace PRIRORA.SolraLor.GenericControl {
 			OutputEnabled = outputEnabled;
 			GenericAssignerFunction assignerFunction = GenericFunction.GenericAssignerFunction;
 			PriroraAssert.Assert( assignerFunction != null );
-			assignerFunction.SetOutputValidity( outputEnabled ? OutputValidity.Valid : OutputValidity.Disabled, internallyCausedChange: true );
+			assignerFunction.SetOutputValidity( outputEnabled ? OutputValidity.OutputValid : OutputValidity.OutputInvalid, true );
 		}
 
 		#region Events

@@ -38,7 +38,7 @@ namespace PRIRORA.SolraLor.GenericControl
         /// </summary>
         private GenericStorage CopyOptions(AutoSection autoSection)
         {
-            return autoSection == AutoSection.None ?
+            return autoSection == AutoSection.NotSet ?
             (GenericStorage)new NoGenericStorage(this) : new OffsetRealSnapshotStorageGenericStorage(this, autoSection, false);
         }
 

@@ -17,7 +17,7 @@ namespace PRIRORA.SolraLor.GenericControl
         /// - Null : Uses default for autosection type.
         /// </param>
         /// <returns>Generic Storage</returns>
-        public static GenericStorage BuildStorage(this GenericFunction function, AutoSection autoSection = AutoSection.None, bool? dynamicallyAutomateValue = null)
+        public static GenericStorage BuildStorage(this GenericFunction function, AutoSection autoSection = AutoSection.NotSet, bool? dynamicallyAutomateValue = null)
         {
             // StorageAttribute.None is passed as the fallback, so a function without the attribute
             // gets no storage.
@@ -30,7 +30,7 @@ namespace PRIRORA.SolraLor.GenericControl
                 case StorageAttribute.Snapshot:
                     // Snapshot storage needs a real auto section; None is rejected here rather
                     // than producing storage that cannot persist.
-                    if (autoSection == AutoSection.None)
+                    if (autoSection == AutoSection.NotSet)
                     {
                         throw new ArgumentException("Auto section is invalid for snapshot grouping", nameof(autoSection));
                     }

@@ -43,7 +43,7 @@ namespace PRIRORA.SolraLor.GenericControl.Construction
         /// Build runs before BuildControllerComplete, so any extra functions a subclass adds are
         /// created after the controller.
         /// </summary>
-        internal virtual ParameterController CheckComponent(Parameter parameter, FunctionId functionId)
+        internal virtual ParameterController BuildParameterController(Parameter parameter, FunctionId functionId)
         {
             ParameterController pc = Build(BuildArgs(parameter, functionId));
             BuildControllerComplete(parameter, functionId);

@@ -2,7 +2,6 @@
 
 using System;
 
-using PRIRORA.AssignerLib.Adaptors;
 
 using PRIRORA.SolraLor.GenericControl.GenericFunctions;
 using PRIRORA.SolraLor.Parameters;

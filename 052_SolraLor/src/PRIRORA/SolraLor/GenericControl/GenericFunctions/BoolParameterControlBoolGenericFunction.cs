@@ -4,7 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using PRIRORA.UtilsLib;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
-using PRIRORA.UtilsLib.Extensions;
+using JetBrains.Annotations;
 
 namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 {

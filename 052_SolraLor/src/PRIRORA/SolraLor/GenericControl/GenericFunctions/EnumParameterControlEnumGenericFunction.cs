@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using JetBrains.Annotations;
 
 namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 {

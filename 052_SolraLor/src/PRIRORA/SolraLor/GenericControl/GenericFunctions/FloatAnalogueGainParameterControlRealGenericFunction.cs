@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using JetBrains.Annotations;
 
 namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 {
@@ -18,7 +19,7 @@ namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 		private static readonly string[] displayLegends = { "Gain", "Analogue Gain" };
 
 		public FloatAnalogueGainParameterControlRealGenericFunction( FunctionId functionId,
-		                                                             AutoSection autoSection      = AutoSection.None,
+		                                                             AutoSection autoSection      = AutoSection.NotSet,
 		                                                             [CanBeNull] string[]? functionLegends = null,
 		                                                             [CanBeNull] Func<RealGenericFunction, GenericGrouping>?
 			                                                             groupingFactory = null )
@@ -38,7 +39,7 @@ namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 		/// </summary>
 		private GenericStorage CreateStorage( AutoSection value )
 		{
-			if( value == AutoSection.None )
+			if( value == AutoSection.NotSet )
 				return new NoGenericStorage( this );
 
 			return new OffsetRealSnapshotStorageGenericStorage( this, value, false );

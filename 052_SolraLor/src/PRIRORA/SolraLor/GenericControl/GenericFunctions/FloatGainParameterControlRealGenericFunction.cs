@@ -5,7 +5,7 @@ using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Extensions;
+using JetBrains.Annotations;
 
 namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 {
@@ -121,12 +121,12 @@ namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 		private void UpdateMinMax()
 		{
 			// This cast assumes the attached controller is a FloatGainParameterController. With
-			// none attached, the following CloneStub access fails.
+			// none attached, the following IsApplyingGainRange access fails.
 			var @this = (FloatGainParameterController)( (IParameterControllerFunction)this ).ParameterController;
 
-			// CloneStub is held true while limits are regrouped. The finally block always clears
+			// IsApplyingGainRange is held true while limits are regrouped. The finally block always clears
 			// it, even when the update throws.
-			@this.CloneStub = true;
+			@this.IsApplyingGainRange = true;
 
 			try
 			{
@@ -153,7 +153,7 @@ namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 			}
 			finally
 			{
-				@this.CloneStub = false;
+				@this.IsApplyingGainRange = false;
 			}
 		}
 
