@@ -15,7 +15,7 @@ namespace PRIRORA.VirtualKeyboard
         /// </summary>
         public static readonly DependencyProperty CharacterSetProperty =
             DependencyProperty.RegisterAttached("CharacterSet", typeof(CharacterSet), typeof(Behaviours),
-                                                new PropertyMetadata(CharacterSet.Western));
+                                                new PropertyMetadata(CharacterSet.Common));
 
         /// <summary>
         /// Sets the char set.
@@ -35,7 +35,7 @@ namespace PRIRORA.VirtualKeyboard
         /// <returns></returns>
         public static CharacterSet GetCharacterSet(DependencyObject element)
         {
-            // Elements never given a value return Western.
+            // Elements never given a value return Common.
             return (CharacterSet)element.GetValue(CharacterSetProperty);
         }
 

@@ -10,6 +10,7 @@ using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
 using PRIRORA.WpfCustomControls;
+using ProcessUtil = PRIRORA.UtilsLib.Platform.ProcessUtil;
 
 namespace PRIRORA.VirtualKeyboard
 {
@@ -74,9 +75,9 @@ namespace PRIRORA.VirtualKeyboard
             set { _nextExecuterControl = value; }
         }
 
-        internal PriroraTextBox KeyboardTextBox => NumericKeyboardDisplayUc.reasonID;
+        internal PriroraTextBox KeyboardTextBox => NumericKeyboardDisplayUc.TransparentKeyboardTextBox;
 
-        internal PasswordBox PasswordBox => NumericKeyboardDisplayUc.wrapperCollection;
+        internal PasswordBox PasswordBox => NumericKeyboardDisplayUc.TransparentPasswordBox;
 
         /// <summary>
         /// Gets/sets the <see cref="CapsLockState"/> for this control.
@@ -501,8 +502,8 @@ namespace PRIRORA.VirtualKeyboard
             }
 
             _executerControlsCreated = true;
-            PrevExecuterControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.PreviousScan, 0, 0);
-            NextExecuterControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.PreviousScan, 0, 0);
+            PrevExecuterControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.PerAutomatic, 0, 0);
+            NextExecuterControl = new AutoEventAssignerControl("Automatic", AssignerRegularity.PerAutomatic, 0, 0);
         }
 
         /// <summary>
@@ -720,7 +721,7 @@ namespace PRIRORA.VirtualKeyboard
                 }
 
                 // Selects all of the new field's text so the next keystroke replaces it.
-                NumericKeyboardDisplayUc.reasonID.SelectAll();
+                NumericKeyboardDisplayUc.TransparentKeyboardTextBox.SelectAll();
             }
         }
 
@@ -738,7 +739,7 @@ namespace PRIRORA.VirtualKeyboard
             // Sends a switch press to the assigned control instead of moving focus directly.
             // Whatever function it is wired to decides where focus goes.
             AssignerHelpers.InjectSwitchPressInputToAssignerControl(executerControl);
-            NumericKeyboardDisplayUc.reasonID.SelectAll();
+            NumericKeyboardDisplayUc.TransparentKeyboardTextBox.SelectAll();
         }
 
         internal void CopyFunction(System.Globalization.CultureInfo culture)

@@ -42,13 +42,13 @@ namespace PRIRORA.VirtualKeyboard
         public static readonly NetworkFunctionId
             StandardKeyboardInputLanguageId =
                 new NetworkFunctionId("KeyboardInputLanguage",
-                                      AssignerRegularity.Singleton,
+                                      AssignerRegularity.PerAssigner,
                                       0,
                                       0,
-                                      AssignerFunctionLocation.Both);
+                                      AssignerFunctionLocation.Here);
 
         public static readonly NetworkFunctionId NoKeyboardLanguageFunctionId =
-            new NetworkFunctionId(CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.WidgetIdentifier);
+            new NetworkFunctionId(CommonFunctionIds.NoFunctionId, AssignerFunctionLocation.Here);
 
 
         private static object s_lastClickedObject;
@@ -111,6 +111,7 @@ namespace PRIRORA.VirtualKeyboard
 
             IsVisibleChanged += KeyboardWindow_IsVisibleChanged;
             PreviewTouchDown += OnPreviewTouchDown;
+            Touch.FrameReported += Touch_FrameReported;
 
         }
         #endregion
@@ -321,13 +322,13 @@ namespace PRIRORA.VirtualKeyboard
             // If the on-screen keyboard window is open then cancel it
             if (Instance.IsVisible)
             {
-                Instance.m_commonKeyboard.GeneratePciture();
+                Instance.m_commonKeyboard.OnOkButtonClicked();
             }
         }
 
         protected override void OnParentAppSelectedForView(bool selectionState)
         {
-            if (!selectionState && IsVisible && TempestUtils.ProcessUtil.IsOnAConsole)
+            if (!selectionState && IsVisible && UtilsLib.ProcessUtil.IsOnAConsole)
             {
                 HideKeyboard();
             }
@@ -335,7 +336,7 @@ namespace PRIRORA.VirtualKeyboard
 
         private void RefreshCopyEnabled()
         {
-            CommonKeyboard.PaneSettings handler = CommonKeyboard.RefreshCopyEnabledCallback;
+            CommonKeyboard.EnabledChangedHandler handler = CommonKeyboard.RefreshCopyEnabledCallback;
             if (handler != null)
             {
                 if (Target != null)
@@ -350,7 +351,7 @@ namespace PRIRORA.VirtualKeyboard
 
         private void RefreshPasteEnabled()
         {
-            CommonKeyboard.PaneSettings handler = CommonKeyboard.RefreshPasteEnabledCallback;
+            CommonKeyboard.EnabledChangedHandler handler = CommonKeyboard.RefreshPasteEnabledCallback;
             if (handler != null)
             {
                 handler(ClipboardContainsText);
@@ -565,7 +566,7 @@ namespace PRIRORA.VirtualKeyboard
             if (m_useAdorner && adornerLayer != null)
             {
                 MyAdornerLayer = adornerLayer;
-                RectangleAdorner = new global::VirtualKeyboard.AssemblyLoader(Target);
+                RectangleAdorner = new global::VirtualKeyboard.AnimAdorner(Target);
                 MyAdornerLayer.Add(RectangleAdorner);
             }
 
@@ -597,7 +598,7 @@ namespace PRIRORA.VirtualKeyboard
             //Do We Need to Paragraph Mode
             UpdateParagraphMode();
             m_commonKeyboard.AllocateTemplate(textBox, Context.GetBehaviour(textBox), defaultText);
-            m_numericOnlyKeyboard.AllocateEditor(Behaviours.GetRealValueMode(textBox)); 
+            m_numericOnlyKeyboard.SetLinkingMode(Behaviours.GetRealValueMode(textBox)); 
         }
 
         /// <summary>
@@ -963,7 +964,7 @@ namespace PRIRORA.VirtualKeyboard
         private static void TextBox_TouchUp(object sender, RoutedEventArgs e)
         {
             // Ignore any non-physical touches (i.e. EnableMouseAsTouchDevice is true and someone clicked with their mouse)
-            if (!TempestUtils.ProcessUtil.ShouldHandleTouchEvents)
+            if (!UtilsLib.ProcessUtil.ShouldHandleTouchEvents)
                 return;
 
             // Handle the event as normal
@@ -1229,7 +1230,7 @@ namespace PRIRORA.VirtualKeyboard
         private void DragHandle_TouchDown(object sender, TouchEventArgs e)
         {
             // Ignore any non-physical touches (i.e. EnableMouseAsTouchDevice is true and someone clicked with their mouse)
-            if (!TempestUtils.ProcessUtil.ShouldHandleTouchEvents)
+            if (!UtilsLib.ProcessUtil.ShouldHandleTouchEvents)
                 return;
 
             m_dragPositioner.BeginDrag(e, sender as IInputElement);
@@ -1238,7 +1239,7 @@ namespace PRIRORA.VirtualKeyboard
         private void DragHandle_TouchMove(object sender, TouchEventArgs e)
         {
             // Ignore any non-physical touches (i.e. EnableMouseAsTouchDevice is true and someone clicked with their mouse)
-            if (!TempestUtils.ProcessUtil.ShouldHandleTouchEvents)
+            if (!UtilsLib.ProcessUtil.ShouldHandleTouchEvents)
                 return;
 
             m_dragPositioner.UpdateDrag(e, sender as IInputElement);
@@ -1247,7 +1248,7 @@ namespace PRIRORA.VirtualKeyboard
         private void DragHandle_TouchUp(object sender, TouchEventArgs e)
         {
             // Ignore any non-physical touches (i.e. EnableMouseAsTouchDevice is true and someone clicked with their mouse)
-            if (!TempestUtils.ProcessUtil.ShouldHandleTouchEvents)
+            if (!UtilsLib.ProcessUtil.ShouldHandleTouchEvents)
                 return;
 
             m_dragPositioner.EndDrag(e);

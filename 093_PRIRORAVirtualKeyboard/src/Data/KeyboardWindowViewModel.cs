@@ -11,9 +11,8 @@ namespace PRIRORA.VirtualKeyboard.Data
       {
          AddChildren(keyboardInputLanguageCulture = new StringAssignerControlViewModel());
 
-         // Session regularity keeps the chosen language for the current session only; the property
-         // name identifies the control.
-         KeyboardInputLanguageCulture.BuildAssignerControl(new AssignerScope() { Regularity = AssignerRegularity.Session }, nameof(KeyboardInputLanguageCulture));
+         // One keyboard per program, so one control per assigner; the property name identifies it.
+         KeyboardInputLanguageCulture.BuildAssignerControl(new AssignerScope() { Regularity = AssignerRegularity.PerAssigner }, nameof(KeyboardInputLanguageCulture));
          // Ties the language value to the network function id the caller passes in.
          KeyboardInputLanguageCulture.AssignControlToFunction(keyboardInputLanguageFuncId);
       }

@@ -71,6 +71,9 @@ namespace PRIRORA.Options
         // No family is shown to take meter attack down to instant: the attack knob keeps its default minimum.
         public static bool IsMeterBallisticAttackRateInstant => false;
 
+        // No family is shown to keep the keyboard on the main screen: it centres on the text box's own window.
+        public static bool AlwaysShowKeyboardOnMainScreen => false;
+
         // The desks' touch screens hide the mouse pointer while it is not moved.
         public static bool UsesMouseVanishOnIdle => IsLiveFamily || IsBroadcastFamily;
 

@@ -17,12 +17,12 @@ namespace PRIRORA.UIFramework.Assigner
             {
                 if (value == stringDisplay) return;
                 stringDisplay = value;
-                StringDisplayChanged?.Invoke(this, EventArgs.Empty);
+                StringDisplayChanged?.Invoke(this, new TextValueEventArgs(value));
                 OnPropertyChanged(nameof(StringDisplay));
             }
         }
 
-        public event EventHandler StringDisplayChanged;
+        public event EventHandler<TextValueEventArgs> StringDisplayChanged;
 
         public void Send(string value)
         {
