@@ -1,10 +1,9 @@
 using System.Linq;
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using PRIRORA.DanteDotNet.Diagnostics;
 using DanteFacade.ConMon;
 using Utils;
-using Utils.RuntimeInstrumentation;
 
 namespace DanteDotNet.Diagnostics
 {

@@ -1,5 +1,5 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 
 namespace DanteDotNet.Diagnostics
 {

@@ -1,5 +1,5 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using DanteFacade.ConMon;
 
 namespace DanteDotNet.Diagnostics
@@ -22,7 +22,7 @@ namespace DanteDotNet.Diagnostics
       void SendBroadcast(UserArgumentValues args)
       {
          // Data is optional and is passed through to the payload unchanged.
-         DeleteConnection(ChannelType.kBrowsing, ExtractOptionalData(args));
+         DeleteConnection(ChannelType.Broadcast, ExtractOptionalData(args));
       }
    }
 }

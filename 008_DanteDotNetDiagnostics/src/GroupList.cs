@@ -2,11 +2,11 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
+using DanteFacade;
 using DanteFacade.ConMon;
 using PRIRORA.UtilsLib;
 using Utils;
-using Utils.RuntimeInstrumentation;
 
 namespace DanteDotNet.Diagnostics
 {
@@ -27,15 +27,15 @@ namespace DanteDotNet.Diagnostics
       /// Maps single-letter switches to channel types. Each letter becomes its own switch argument,
       /// so no letter may repeat here or in the receive-status map.
       /// </summary>
-      static readonly EnumSwitchArgumentsHelper<ChannelType> channelSwitches = new EnumSwitchArgumentsHelper<ChannelType>(new Dictionary<char, ChannelType> {{'k', ChannelType.kMessages},
-{'m', ChannelType.kMonitoring},
-{'s', ChannelType.kStatus},
-{'c', ChannelType.kControl},
-{'l', ChannelType.kLogging},
-{'b', ChannelType.kBrowsing},
-{'v', ChannelType.kService},
-{'e', ChannelType.kSupplementary},
-{'a', ChannelType.kAudio}});
+      static readonly EnumSwitchArgumentsHelper<ChannelType> channelSwitches = new EnumSwitchArgumentsHelper<ChannelType>(new Dictionary<char, ChannelType> {{'k', ChannelType.KeepAlive},
+{'m', ChannelType.Monitoring},
+{'s', ChannelType.Status},
+{'c', ChannelType.Control},
+{'l', ChannelType.Local},
+{'b', ChannelType.Broadcast},
+{'v', ChannelType.VendorBroadcast},
+{'e', ChannelType.Metering},
+{'a', ChannelType.Serial}});
       /// <summary>
       /// Maps single-letter switches to receive statuses. The letters must stay distinct from the
       /// channel switch letters because both sets go into one argument list.

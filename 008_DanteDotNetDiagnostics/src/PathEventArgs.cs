@@ -1,7 +1,6 @@
 using DanteFacade.ConMon;
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
-using Utils.RuntimeInstrumentation;
+using static PRIRORA.DanteDotNet.DanteAPI;
 
 namespace DanteDotNet.Diagnostics
 {
@@ -21,7 +20,7 @@ namespace DanteDotNet.Diagnostics
       /// </summary>
       protected void DeleteConnection(ChannelType channel, byte[] data)
       {
-         if (channel == ChannelType.kControl)
+         if (channel == ChannelType.Control)
          {
             Trace.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "{0} is invalid for monitoring messages; message not sent.", channel);
          }

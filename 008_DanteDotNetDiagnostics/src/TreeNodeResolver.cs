@@ -1,8 +1,7 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using PRIRORA.DanteDotNet.Diagnostics;
 using DanteFacade.ConMon;
-using Utils.RuntimeInstrumentation;
 
 namespace DanteDotNet.Diagnostics
 {

@@ -1,6 +1,6 @@
 using System;
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 
 namespace DanteDotNet.Diagnostics
 {

@@ -1,5 +1,5 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using DanteFacade.ConMon;
 
 namespace DanteDotNet.Diagnostics
@@ -21,7 +21,7 @@ namespace DanteDotNet.Diagnostics
 
         void SendStatus(UserArgumentValues args)
         {
-            DeleteConnection(ChannelType.kStatus, ExtractOptionalData(args));
+            DeleteConnection(ChannelType.Status, ExtractOptionalData(args));
         }
     }
 }

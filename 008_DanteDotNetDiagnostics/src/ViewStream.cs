@@ -1,5 +1,5 @@
 using PRIRORA.CmdInterp;
-using PRIRORA.DanteDotNet.DanteAPI;
+using static PRIRORA.DanteDotNet.DanteAPI;
 using PRIRORA.DanteDotNet.Diagnostics;
 using DanteFacade.ConMon;
 
@@ -35,7 +35,7 @@ namespace DanteDotNet.Diagnostics
          var pending = request;
          // Unlike CONTrol, this call omits the second argument and leaves it to its default.
          ConMonClient.RequestSendControlMessage(pending);
-         StandardPrintResult("Request to send identify message to " + deviceName);
+         StandardPrintResult("Request to send identify message to " + deviceName, true);
       }
 
       /// <summary>

@@ -149,5 +149,18 @@ namespace DanteFacade
         RxFail = 19,
         NoTx = 20,
         TxFail = 21,
+
+        // The receive statuses 008's PrintDevice filters ConMon subscriptions by (GroupList); no
+        // native code is known for them, so they only follow the native ones.
+        kRxResultFlagTxEqualsRx,
+        kRxResultFlagSubscribed,
+        kRxResultFlagSpecificFlowsFailed,
+        kRxResultFlagMaxChannelsReached,
+        kSubscribed,
+        kSubscribing,
+        kUnsubscribed,
+        kMaximumChannelsReached,
+        kRxSubscriptionIncompatible,
+        kRxSubscriptionInProgress,
     }
 }

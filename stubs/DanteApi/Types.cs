@@ -18,7 +18,7 @@ public struct conmon_client { }
 public struct conmon_client_config { }
 public struct conmon_client_event { }
 public struct conmon_client_subscription { }
-public struct conmon_endpoint_addresses_t { }
+public unsafe struct conmon_endpoint_addresses_t { public ushort mask; public fixed uint hosts[2]; public fixed ushort ports[2]; }
 public struct conmon_fenrovo_clock_uuid_t { }
 public struct conmon_fenrovo_ifstats { }
 public struct conmon_fenrovo_interface { }

@@ -62,6 +62,16 @@ namespace DanteFacade.ConMon
 			}
 		}
 
+		/// <summary>Where the subscribed device is reached; null while the client holds no subscription.</summary>
+		public MultiNetworkEndpoint Addresses
+		{
+			get
+			{
+				conmon_endpoint_addresses_t* addresses = m_subscription != null ? NativeMethods.conmon_client_subscription_get_addresses(m_subscription) : null;
+				return addresses != null ? new MultiNetworkEndpoint(addresses) : null;
+			}
+		}
+
 		/// <summary>True when this subscription is to the given channel of the given device.</summary>
 		public bool Matches(ChannelType channelType, string deviceName)
 		{

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.Diagnostics;
 using System.IO;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib;
@@ -90,6 +91,27 @@ namespace NetworkIO.Tests.DanteDotNet
             var output = Type("DANTE\nRouting\nOPENLocal\n..\n..\n");
 
             Assert.Contains("Failed to open connection to local device.", output);
+        }
+
+        [Fact]
+        public void ConmonSubscribeOfADeviceNotOnTheNetworkIsRefusedAndNothingIsListed()
+        {
+            var trace = new StringWriter();
+            var listener = new TextWriterTraceListener(trace);
+            PRIRORA.DanteDotNet.Diagnostics.ConMon.Command.Trace.Listeners.Add(listener);
+            try
+            {
+                var output = Type("DANTE\nConmon\nSUBscriptions\nSUBscribe stagebox-1 Status\nPrintDevice\n..\n..\n..\n");
+
+                // The stand-in network has no devices, so the name is not resolved and no request is sent.
+                listener.Flush();
+                Assert.Contains("Unknown device.", trace.ToString());
+                Assert.Contains("No client subscriptions.", output);
+            }
+            finally
+            {
+                PRIRORA.DanteDotNet.Diagnostics.ConMon.Command.Trace.Listeners.Remove(listener);
+            }
         }
     }
 }

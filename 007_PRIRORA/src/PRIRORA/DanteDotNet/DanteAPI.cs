@@ -74,6 +74,14 @@ namespace PRIRORA.DanteDotNet
         public static bool ConMonClientExists => conMonClient.IsValueCreated;
 
         /// <summary>
+        /// A new ConMon manager client of this process on the shared runtime; the caller disposes it.
+        /// </summary>
+        public static ConMonManagerClient CreateConMonManagerClientInstance()
+        {
+            return new ConMonManagerClient(DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteRuntime, Process.GetCurrentProcess().ProcessName);
+        }
+
+        /// <summary>
         /// The routing devices collection, built on first use on the shared runtime.
         /// </summary>
         public static Devices Devices => devices.Value;

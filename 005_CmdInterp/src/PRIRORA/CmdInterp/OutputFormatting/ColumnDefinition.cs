@@ -14,10 +14,10 @@ namespace PRIRORA.CmdInterp.OutputFormatting
         private readonly string header;
         private readonly SelectValue selectValue;
 
-        public ColumnDefinition(string header, SelectValue selectValue)
+        public ColumnDefinition(string header, SelectValue select)
         {
             this.header = header;
-            this.selectValue = selectValue;
+            this.selectValue = select;
         }
 
         /// <summary>The column's heading.</summary>

@@ -39,7 +39,8 @@ namespace PRIRORA.CmdInterp.OutputFormatting
         /// </summary>
         /// <param name="rows">One line per row, in this order.</param>
         /// <param name="verbose">True to add the verbose columns.</param>
-        public string Tabulate(IEnumerable<T> rows, bool verbose = false)
+        /// <param name="withHeaders">False leaves out the heading line and the line under it.</param>
+        public string Tabulate(IEnumerable<T> rows, bool verbose = false, bool withHeaders = true)
         {
             ColumnDefinition<T>[] shown = verbose ? columns.Concat(verboseColumns).ToArray() : columns;
             T[] rowArray = rows.ToArray();
@@ -61,6 +62,10 @@ namespace PRIRORA.CmdInterp.OutputFormatting
                 FormatLine(shown.Select(column => column.Header ?? string.Empty).ToArray(), widths),
                 FormatLine(widths.Select(width => new string('-', width)).ToArray(), widths)
             };
+            if (!withHeaders)
+            {
+                lines.Clear();
+            }
             lines.AddRange(cells.Select(row => FormatLine(row, widths)));
 
             return string.Join(Environment.NewLine, lines);

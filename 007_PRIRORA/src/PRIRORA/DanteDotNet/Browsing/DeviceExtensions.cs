@@ -18,7 +18,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// <summary>
         /// Name match is ordinal and case-sensitive; returns the first valid device found, or null.
         /// </summary>
-        public static Device GetDevice(string deviceName)
+        public static Device GetDevice(this string deviceName)
         {
             PriroraAssert.Assert(deviceName != null);
             return Device.GetAllValidDevices().FirstOrDefault(device => deviceName.Equals(device.Name));

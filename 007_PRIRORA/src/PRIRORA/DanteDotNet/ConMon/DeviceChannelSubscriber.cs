@@ -29,6 +29,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// Uses equality, so a count past the maximum would not be caught here.
         /// </summary>
         private bool  MaxSubscriptionsReached           => Client.NumSubscriptions == Client.MaxSubscriptions;
+        public  ushort MaxSubscriptions                 => Client.MaxSubscriptions;
         /// <summary>
         /// Returns a copy taken under the lock, so callers can iterate it while responses change
         /// the list.

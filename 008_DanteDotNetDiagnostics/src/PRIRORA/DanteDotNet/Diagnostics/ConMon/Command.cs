@@ -112,8 +112,8 @@ namespace PRIRORA.DanteDotNet.Diagnostics.ConMon
 			{
 				Console.WriteLine(@"Invalid channel direction.");
 				global::DanteDotNet.Diagnostics.DirectionsCommand.PrintChannelDirections();
-				// Receive is only a placeholder on failure; the false return is what matters.
-				channelDirection = ChannelDirection.Receive;
+				// Inbound is only a placeholder on failure; the false return is what matters.
+				channelDirection = ChannelDirection.Inbound;
 				return false;
 			}
 		}

@@ -56,8 +56,8 @@ namespace PRIRORA.DanteDotNet.Diagnostics.ConMon
 			{
 				switch (ConfiguredInterfaces.IndexOf(mi))
 				{
-					case 0: return NetworkId.primary;
-					case 1: return NetworkId.secondary;
+					case 0: return NetworkId.Primary;
+					case 1: return NetworkId.Secondary;
 				}
 
 				return null;
