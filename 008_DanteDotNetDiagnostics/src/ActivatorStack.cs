@@ -3,9 +3,12 @@ using System.Linq;
 using System.ComponentModel.Composition;
 using PRIRORA.CmdInterp;
 using PRIRORA.CmdInterp.OutputFormatting;
-using DanteDotNet.ConMon;
+using PRIRORA.DanteDotNet;
+using PRIRORA.DanteDotNet.ConMon;
+using PRIRORA.DanteDotNet.Diagnostics;
 using DanteFacade.ConMon;
 using DanteFacade;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
 
 namespace DanteDotNet.Diagnostics
 {
@@ -61,7 +64,7 @@ namespace DanteDotNet.Diagnostics
 		#endregion
 
 		#region ICommand Interface
-		void ICommand.AddToLevel(CmdInterp.CmdLevel level)
+		void ICommand.AddToLevel(CmdLevel level)
 		{
 			level.AddCmd(new Cmd("KeepAlive",
 				commandDescription,

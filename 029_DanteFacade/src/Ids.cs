@@ -162,5 +162,13 @@ namespace DanteFacade
         kMaximumChannelsReached,
         kRxSubscriptionIncompatible,
         kRxSubscriptionInProgress,
+
+        // The statuses 007's KeepaliveServer maps a keep-alive subscription's status from; no
+        // native code is known for them either.
+        CommsError,
+        InvalidReply,
+        InvalidChannel,
+        Unicast,
+        Multicast,
     }
 }

@@ -94,6 +94,16 @@ namespace NetworkIO.Tests.DanteDotNet
         }
 
         [Fact]
+        public void KeepAliveSaysThereIsNoKeepaliveServerWithoutAClientProvider()
+        {
+            // Only a registered ConMon client provider (the IO device environment) hands over a
+            // client with a keep-alive server; the diagnostics alone have none.
+            var output = Type("DANTE\nKeepAlive\n..\n");
+
+            Assert.Contains("KeepaliveServer is not available in current environment.", output);
+        }
+
+        [Fact]
         public void ConmonSubscribeOfADeviceNotOnTheNetworkIsRefusedAndNothingIsListed()
         {
             var trace = new StringWriter();

@@ -43,6 +43,27 @@ namespace NetworkIO.Tests.DanteDotNet
         }
 
         [Fact]
+        public void AKeepaliveServerMonitorsADeviceOnceUntilStoppedWithNoStatusBeforeTheServerConfirms()
+        {
+            PRIRORA.DanteDotNet.ConMon.Client client;
+            using (var config = new PRIRORA.DanteDotNet.ConMon.ClientConfig("Keepalive", PRIRORA.DanteDotNet.ConMon.VendorMessageHandlerCollection.Instance, null))
+            {
+                client = new PRIRORA.DanteDotNet.ConMon.Client(config, DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteAPI.DanteRuntime)
+                {
+                    KeepaliveEnvironment = new KeepaliveEnvironment(new System.Diagnostics.TraceSource("Keepalive"), update => update())
+                };
+            }
+            var server = client.KeepaliveServer;
+
+            Assert.True(server.StartMonitoringDevice("stagebox-1"));
+            Assert.False(server.StartMonitoringDevice("stagebox-1"));
+            Assert.Equal(new[] { "stagebox-1" }, server.DeviceNames);
+            Assert.Null(server.GetDeviceNetworkStatus("stagebox-1"));
+            Assert.True(server.StopMonitoringDevice("stagebox-1"));
+            Assert.False(server.IsMonitoringDevice("stagebox-1"));
+        }
+
+        [Fact]
         public void ARemoteRoutingDeviceThatIsNotOpenRefusesSampleRateAndClockChangesAsUnestablished()
         {
             // The stand-in has no device of this name, so the open never succeeds.

@@ -1,3 +1,4 @@
+using DanteFacade;
 using DanteFacade.Browsing;
 using DanteFacade.ConMon;
 using PRIRORA.DanteDotNet.Browsing;
@@ -9,6 +10,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
 namespace PRIRORA.DanteDotNet {
     public class KeepaliveEnvironment {
         private readonly TraceSource traceSource;
@@ -70,11 +72,11 @@ namespace PRIRORA.DanteDotNet {
         }
         private static SubscriptionRequest CreateSubscriptionRequest(string deviceName) {
             PriroraAssert.Assert(deviceName != null, "deviceName != null");
-            return new SubscriptionRequest(ChannelType.Keepalive, deviceName);
+            return new SubscriptionRequest(ChannelType.KeepAlive, deviceName);
         }
         private static bool IsKeepaliveSubscription(ClientSubscription subscription) {
             PriroraAssert.Assert(subscription != null, "subscription != null");
-            return subscription.Channel == ChannelType.Keepalive;
+            return subscription.Channel == ChannelType.KeepAlive;
         }
         /// <summary>
         /// Returns null when the device is not being monitored or has no matching keepalive
@@ -93,7 +95,7 @@ namespace PRIRORA.DanteDotNet {
             if (!IsMonitoringDevice(deviceName)) {
                 return null;
             }
-            return conMonClient.ConfiguredChannelSubscriptions.AllSubscriptions.Where(IsKeepaliveSubscription).FirstOrDefault(subscription => string.Equals(subscription.DeviceName, deviceName));
+            return conMonClient.DeviceChannelSubscriber.AllSubscriptions.Where(IsKeepaliveSubscription).FirstOrDefault(subscription => string.Equals(subscription.DeviceName, deviceName));
         }
         private DeviceNetworkStatus ToNetworkStatus(RxStatus rxStatus) {
             switch(rxStatus) {
@@ -138,7 +140,7 @@ namespace PRIRORA.DanteDotNet {
                 if (devices.ContainsKey(deviceName)) {
                     TraceSource.TraceEvent(TraceEventType.Warning, 0, "{0}: Monitoring of \"{1}\" has already been started.", "KeepaliveServer.StartMonitoringDevice", deviceName);
                     return false;
-                } else if (conMonClient.ChannelsSubscriber.Subscribe(CreateSubscriptionRequest(deviceName))) {
+                } else if (conMonClient.DeviceChannelSubscriber.Subscribe(CreateSubscriptionRequest(deviceName))) {
                     e = true;
                     // The device is recorded only after the subscribe succeeds; a failed subscribe
                     // leaves no state behind.
@@ -159,7 +161,7 @@ namespace PRIRORA.DanteDotNet {
                 if (!devices.ContainsKey(deviceName)) {
                     TraceSource.TraceEvent(TraceEventType.Warning, 0, "{0}: Monitoring of \"{1}\" was never started.", "KeepaliveServer.StopMonitoringDevice", deviceName);
                     return false;
-                } else if (conMonClient.ChannelsSubscriber.Unsubscribe(CreateSubscriptionRequest(deviceName))) {
+                } else if (conMonClient.DeviceChannelSubscriber.Unsubscribe(CreateSubscriptionRequest(deviceName))) {
                     e = true;
                     // The timer is cancelled before the entry is removed, because
                     // CancelDeferredOffline finds the timer through the dictionary.
@@ -200,12 +202,12 @@ namespace PRIRORA.DanteDotNet {
             }
         }
         private void SubscribeToSubscriptionStatusChanges() {
-            ConfiguredChannelSubscriptions configuredChannelSubscriptions = conMonClient.ConfiguredChannelSubscriptions;
+            DeviceChannelSubscriber configuredChannelSubscriptions = conMonClient.DeviceChannelSubscriber;
             PriroraAssert.Assert(configuredChannelSubscriptions != null, "configuredChannelSubscriptions != null");
             configuredChannelSubscriptions.SubscriptionStatusChanged += OnSubscriptionStatusChanged;
         }
         private void RequestMonitoringMessages(bool enable) {
-            conMonClient.MessagingConfiguration.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.Keepalive, ChannelDirection.Receive, enable));
+            conMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.KeepAlive, ChannelDirection.Inbound, enable));
         }
         private void ConMonClient_Disconnected(object sender, EventArgs args) {
             lock (syncRoot) {
@@ -305,7 +307,7 @@ namespace PRIRORA.DanteDotNet {
                 if (status == DeviceNetworkStatus.Offline) {
                     (GetDevice(deviceName) as NetworkNode)?.Reconfirm(false);
                 }
-                RaiseDeviceStatusUpdated(new DeviceStatusEventArgs(deviceName, status), callerName);
+                RaiseDeviceStatusUpdated(new DeviceStatusEventArgs(deviceName, (NodeNetworkStatus)status), callerName);
             });
         }
         public event EventHandler<DeviceStatusEventArgs> DeviceStatusUpdated;

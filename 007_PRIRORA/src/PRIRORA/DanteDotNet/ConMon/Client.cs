@@ -54,6 +54,24 @@ namespace PRIRORA.DanteDotNet.ConMon
         public GlobalChannelSubscriber GlobalChannelSubscriber { get { return _globalChannelSubscriber; } }
         public VendorMessageHandlerCollection VendorMessageHandlers { get { return _vendorMessageHandlers; } set { _vendorMessageHandlers = value; } }
 
+        /// <summary>
+        /// The keep-alive server of this client; null until a <see cref="KeepaliveEnvironment"/> is given.
+        /// </summary>
+        public KeepaliveServer KeepaliveServer { get; private set; }
+
+        /// <summary>
+        /// The environment keep-alive runs in; setting it starts this client's keep-alive server.
+        /// </summary>
+        public KeepaliveEnvironment KeepaliveEnvironment
+        {
+            get { return _keepaliveEnvironment; }
+            set
+            {
+                _keepaliveEnvironment = value;
+                KeepaliveServer = new KeepaliveServer(this, value);
+            }
+        }
+
         #endregion
 
         #region Methods
@@ -375,6 +393,7 @@ namespace PRIRORA.DanteDotNet.ConMon
                     {
                         // Invalidation runs only when leaving Connected.
                         ConMonClientDisconnectedOrSubscriptionChanging("ConMon Client disconnected");
+                        Disconnected?.Invoke(this, EventArgs.Empty);
                     }
                 }
             }
@@ -473,6 +492,9 @@ namespace PRIRORA.DanteDotNet.ConMon
             ProcessMessage(message, handler => handler.HandleMonitoringMessage(message, channelType, channelDirection));
         }
 
+        /// <summary>Raised when the client loses its connection to the ConMon server.</summary>
+        public event EventHandler Disconnected;
+
         public event EventHandler<ControlMessageEventArgs> ReceivedControlMessage;
         public event EventHandler<MonitoringMessageEventArgs> ReceivedMonitoringMessage;
         public event EventHandler<MeteringMessageEventArgs> ReceivedMeteringMessage;
@@ -551,6 +573,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         private readonly DeviceChannelSubscriber _deviceChannelSubscriber;
         private readonly GlobalChannelSubscriber _globalChannelSubscriber;
         private VendorMessageHandlerCollection _vendorMessageHandlers;
+        private KeepaliveEnvironment _keepaliveEnvironment;
 
         private bool _hasBeenConnected;
         private DanteFacade.BlankRequest _enableClientAutoConnectRequest;

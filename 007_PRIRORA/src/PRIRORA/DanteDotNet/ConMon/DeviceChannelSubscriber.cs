@@ -102,8 +102,16 @@ namespace PRIRORA.DanteDotNet.ConMon
         internal void ProcessSubscriptionChanges( ClientSubscription[] newSubscriptions)
         {
             foreach( ClientSubscription sub in newSubscriptions)
+            {
                 AddOrReplaceSubscription( sub);
+                SubscriptionStatusChanged?.Invoke( this, new ClientSubscriptionEventArgs( sub));
+            }
         }
+
+        /// <summary>
+        /// Raised for each subscription whose status the client reports changed.
+        /// </summary>
+        public event EventHandler<ClientSubscriptionEventArgs> SubscriptionStatusChanged;
 
         private void ProcessSubscribeResponse( SubscriptionRequest request)
         {
