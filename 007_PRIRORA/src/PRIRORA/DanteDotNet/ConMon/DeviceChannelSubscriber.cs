@@ -29,6 +29,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         /// Uses equality, so a count past the maximum would not be caught here.
         /// </summary>
         private bool  MaxSubscriptionsReached           => Client.NumSubscriptions == Client.MaxSubscriptions;
+        public  ushort MaxSubscriptions                 => Client.MaxSubscriptions;
         /// <summary>
         /// Returns a copy taken under the lock, so callers can iterate it while responses change
         /// the list.
@@ -101,8 +102,16 @@ namespace PRIRORA.DanteDotNet.ConMon
         internal void ProcessSubscriptionChanges( ClientSubscription[] newSubscriptions)
         {
             foreach( ClientSubscription sub in newSubscriptions)
+            {
                 AddOrReplaceSubscription( sub);
+                SubscriptionStatusChanged?.Invoke( this, new ClientSubscriptionEventArgs( sub));
+            }
         }
+
+        /// <summary>
+        /// Raised for each subscription whose status the client reports changed.
+        /// </summary>
+        public event EventHandler<ClientSubscriptionEventArgs> SubscriptionStatusChanged;
 
         private void ProcessSubscribeResponse( SubscriptionRequest request)
         {
