@@ -1,5 +1,4 @@
 using PRIRORA.DisplayUtils;
-using PRIRORA.GUIUtils.AssignerDisplayUtils;
 using PRIRORA.MeterSlotsLib;
 using System.Collections.Generic;
 using System.Windows;
@@ -45,7 +44,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         }
 
         public static readonly DependencyProperty DisplayTypeProperty =
-            DependencyProperty.Register("DisplayType", typeof(MeterDisplayType), typeof(AutoMixMeterBar), new PropertyMetadata(MeterDisplayType.PostfaderLoudnessRange));
+            DependencyProperty.Register("DisplayType", typeof(MeterDisplayType), typeof(AutoMixMeterBar), new PropertyMetadata(MeterDisplayType.PathAutoMix));
 
         public MeterDisplayType DisplayType
         {

@@ -3,11 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
+using ProcessUtil = PRIRORA.UtilsLib.Platform.ProcessUtil;
 using PRIRORA.WpfCustomControls;
 using System.Windows.Media;
 
@@ -36,7 +37,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         public AutoMixMeterBarVisualHostInterface()
         {
-            mMeterDisplayType = MeterDisplayType.audioAutoMixDynamixAmount;
+            mMeterDisplayType = MeterDisplayType.PathAutoMix;
         }
 
         /// <summary>

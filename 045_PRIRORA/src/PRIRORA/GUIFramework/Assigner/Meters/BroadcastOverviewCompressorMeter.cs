@@ -193,7 +193,7 @@ public partial class BroadcastOverviewCompressorMeter : UserControl
         Width = ZoomMode ? CompressorMeterZoomModeWidth : CompressorMeterWidth;
     }
 
-    protected const MeterDisplayType DisplayType = MeterDisplayType.Compressor;
+    protected const MeterDisplayType DisplayType = MeterDisplayType.CompressorSmall;
 
     private const double DefaultDisplayDbVal = 0;
     private const double CompressorMeterHeight = 11;

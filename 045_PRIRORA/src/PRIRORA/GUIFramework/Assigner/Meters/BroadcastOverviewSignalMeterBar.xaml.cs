@@ -152,7 +152,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private MeterSlotsLib.MeterDisplayType FreeSelection()
         {
-            return MeterDisplayType.SingleRun;
+            return MeterDisplayType.SignalOverview;
         }
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)

@@ -7,7 +7,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib.Platform;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.DisplayUtils;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
 {

@@ -5,7 +5,7 @@ using PRIRORA.DisplayUtils;
 using PRIRORA.WpfCustomControls;
 using PRIRORA.MeterSlotsLib;
 using System;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
 {
@@ -164,7 +164,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private static MeterDisplayType GetMeterDisplayType()
         {
-            return MeterDisplayType.BroadcastSignalMeter;
+            return MeterDisplayType.BroadcastSignal;
         }
 
 		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.WpfCustomControls;
 
@@ -53,7 +53,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 			"DisplayType",
 			typeof(MeterDisplayType),
 			typeof(CompressorMeterBar),
-			new PropertyMetadata(MeterDisplayType.CompressorGainReduction,
+			new PropertyMetadata(MeterDisplayType.CompressorSmall,
 				(d, e) => ((CompressorMeterBar) d).OnDisplayTypePropertyChanged()));
 
 		#endregion

@@ -3,10 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
+using ProcessUtil = PRIRORA.UtilsLib.Platform.ProcessUtil;
 using PRIRORA.WpfCustomControls;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters

@@ -1,10 +1,8 @@
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
-using PRIRORA.NetworkTypes.Enumerations;
 using PRIRORA.Severity;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.Utils;
-using PRIRORA.Utils.WPF;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -2,7 +2,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 {
     using System.Windows;
     using System.Windows.Controls;
-    using DisplayUtils.MeterFormatConverter;
+    using static DisplayUtils.MeterFormatConverter;
     using DisplayUtils.Meters;
 
     /// <summary>

@@ -7,7 +7,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
     using System.Windows.Controls;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using DisplayUtils.MeterFormatConverter;
+    using static DisplayUtils.MeterFormatConverter;
     using MeterSlotsLib;
     using UtilsLib.Platform;
 
@@ -50,7 +50,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
             m_signalLevel = new MeteredValue()
             {
-                ConversionMethod = MeteredValue.SlotValueConversionMethod.MeterScaleConversion
+                ConversionMethod = MeteredValue.SlotValueConversionMethod.LinearToDb
             };
 
             Loaded += OnLoaded;

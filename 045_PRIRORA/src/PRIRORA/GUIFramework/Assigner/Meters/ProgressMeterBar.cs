@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
-using PRIRORA.UIFramework.TreeView.ViewResolvers;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
 {
@@ -21,7 +20,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         public static readonly DependencyProperty ProgressPosLeftProperty = DependencyProperty.Register(
             "ProgressPosLeft", typeof (double), typeof (ProgressMeterBar), new PropertyMetadata(0.0));
 
-        protected const MeterDisplayType DisplayType = MeterDisplayType.Progress;
+        protected const MeterDisplayType DisplayType = MeterDisplayType.BlitsProgressBar;
 
         private const double DefaultDisplayMilliseconds = 0;       
         private double m_previousAbsoluteProgress;
@@ -33,7 +32,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         public ProgressMeterBar()
         {
-            MeteredProgress = new MeteredProgressLevel
+            MeteredProgress = new MeteredProgressLevel(DefaultDisplayMilliseconds)
             {
                 DisplayType = DisplayType,
             };

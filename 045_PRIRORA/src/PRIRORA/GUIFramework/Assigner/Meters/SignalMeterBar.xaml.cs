@@ -5,10 +5,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Extensions;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
 {
@@ -90,7 +89,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         public SignalMeterBar()
         {
-            m_meteredSignalLevel.SetMeterDisplayType(MeterDisplayType.Signal);
+            m_meteredSignalLevel.SetMeterDisplayType(MeterDisplayType.SignalSmall);
             InitializeComponent();
         }
 
@@ -227,7 +226,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private void OnLargeScalePropyChanged()
         {
-            m_meteredSignalLevel.SetMeterDisplayType(LargeScale ? MeterDisplayType.SignalLargeScale : MeterDisplayType.Signal);
+            m_meteredSignalLevel.SetMeterDisplayType(LargeScale ? MeterDisplayType.SignalLarge : MeterDisplayType.SignalSmall);
             UpdateBarPos();
         }
 

@@ -1,8 +1,7 @@
 using System;
 using System.Windows.Controls;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.MeterSlotsLib;
-using PRIRORA.NetworkTypes.Devices;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
 {

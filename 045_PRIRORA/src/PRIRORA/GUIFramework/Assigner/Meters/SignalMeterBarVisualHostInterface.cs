@@ -4,6 +4,7 @@ using PRIRORA.DisplayUtils;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
+using ProcessUtil = PRIRORA.UtilsLib.Platform.ProcessUtil;
 using PRIRORA.WpfCustomControls;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters
@@ -69,7 +70,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             PriroraAssert.Assert(signal != null);
 
             // Every bar starts as a peak meter; InternalSetMeterDisplayType can change this later.
-            myMeterUpdater = new SignalMeterBarUpdater(MeterDisplayType.Peak);
+            myMeterUpdater = new SignalMeterBarUpdater(MeterDisplayType.SignalSmall);
             myTopLevelRenderer = new SignalMeterRenderObjectSupplier();
 
             Construct(signal, peak, overload);

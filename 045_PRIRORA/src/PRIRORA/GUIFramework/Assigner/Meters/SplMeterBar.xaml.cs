@@ -35,7 +35,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         private const Double INIT_DISPLAY_FS_DB_VAL = -120;
 
-        private MeterDisplayType m_meterType = MeterDisplayType.LogMtrTaperType;
+        private MeterDisplayType m_meterType = MeterDisplayType.Spl;
 
         private Double m_pauseAtThisReading;
         private Double m_currentMeterReading = INIT_DISPLAY_SPL_DB_VAL;
@@ -177,7 +177,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             SplMeterBar meterBar = (SplMeterBar)source;
 
             meterBar.m_fsMode = meterBar.FsMode;
-            meterBar.m_meterType = meterBar.m_fsMode ? MeterDisplayType.LogDisplayFsType : MeterDisplayType.LogMtrTaperType;
+            meterBar.m_meterType = meterBar.m_fsMode ? MeterDisplayType.SplFs : MeterDisplayType.Spl;
             meterBar.m_pauseAtThisReading = meterBar.m_fsMode ? INIT_DISPLAY_FS_DB_VAL : INIT_DISPLAY_SPL_DB_VAL;
             meterBar.ResolveComponent();
         }

@@ -28,7 +28,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             DependencyProperty.Register("RightLinesVisibility", typeof(Visibility), typeof(TargetedMeterScale), new PropertyMetadata(Visibility.Visible));
 
         public static readonly DependencyProperty ScaleTypeProperty =
-            DependencyProperty.Register("ScaleType", typeof(MeterDisplayType), typeof(TargetedMeterScale), new PropertyMetadata(MeterDisplayType.Input, (o, args) => ((TargetedMeterScale)o).RebuildScale()));
+            DependencyProperty.Register("ScaleType", typeof(MeterDisplayType), typeof(TargetedMeterScale), new PropertyMetadata(MeterDisplayType.SignalSmall, (o, args) => ((TargetedMeterScale)o).RebuildScale()));
 
         public static readonly DependencyProperty TextDisplayOffsetProperty =
             DependencyProperty.Register("TextDisplayOffset", typeof(double), typeof(TargetedMeterScale), new PropertyMetadata(0.0, (o, args) => ((TargetedMeterScale)o).RebuildScale()));

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.GUIFramework.Assigner.Meters.MeterVisuals;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib.Platform;
@@ -66,7 +66,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                         {
                             trafficLightLevel = new MeteredDrawmerGateTrafficLightLevel();
                         }
-                        else if (m_trafficLightStyle.Value == GateTrafficLightMeterStyle.CSer)
+                        else if (m_trafficLightStyle.Value == GateTrafficLightMeterStyle.CSeries)
                         {
                             trafficLightLevel = new MeteredCSeriesGateTrafficLightLevel();
                         }

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using PRIRORA.UtilsLib.Ranges;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.GUIFramework.Assigner.Meters.MeterVisuals;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib.Platform;

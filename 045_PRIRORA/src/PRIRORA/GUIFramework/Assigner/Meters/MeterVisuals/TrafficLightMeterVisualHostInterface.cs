@@ -7,6 +7,7 @@ using PRIRORA.DisplayUtils;
 using PRIRORA.MeterSlotsLib;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform;
+using ProcessUtil = PRIRORA.UtilsLib.Platform.ProcessUtil;
 using PRIRORA.WpfCustomControls;
 
 namespace PRIRORA.GUIFramework.Assigner.Meters.MeterVisuals
