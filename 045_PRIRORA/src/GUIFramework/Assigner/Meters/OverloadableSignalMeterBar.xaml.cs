@@ -4,7 +4,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using PRIRORA.DisplayUtils.MeterFormatConverter;
+using static PRIRORA.DisplayUtils.MeterFormatConverter;
 using PRIRORA.GUIFramework.Assigner.Meters;
 using PRIRORA.GUIUtils;
 using PRIRORA.MeterSlotsLib;
@@ -44,7 +44,7 @@ namespace GUIFramework.Assigner.Meters
         /// </summary>
         private readonly List<SingleMeterBarInfo> meterBars = new();     // Local copy
         // Local scaling values for level meter bar
-        private const MeterDisplayType DisplayType = MeterDisplayType.AudioTrackLevel;
+        private const MeterDisplayType DisplayType = MeterDisplayType.SignalOverloadable;
         /// <summary>
         /// Linear bounds of the level scale, from dB via 10^(dB/20); e.g. a -40 dB minimum gives
         /// 0.01 and +6 dB gives about 2.0.
@@ -202,7 +202,7 @@ namespace GUIFramework.Assigner.Meters
                 // overload if any entry reports it.
                 foreach (MeterEntry meterEntry in MeterInfo.MeterEntries)
                 {
-                    var levels = MeterSlots.GetRawAndPeakMeterValue(meterEntry);   // GUI Thread
+                    var levels = PRIRORA.MeterSlotsLib.MeterSlots.GetRawAndPeakMeterValue(meterEntry);   // GUI Thread
                     // Clamped into the scale before the log; NaN, zero or negative levels map to
                     // the floor, since Log10 of zero is -infinity.
                     var displayDb = double.IsNaN(levels[0]) || levels[0] <= 0
@@ -216,7 +216,7 @@ namespace GUIFramework.Assigner.Meters
                     // Stops querying overload once one entry reports it.
                     if (!isOverloaded)
                     {
-                        isOverloaded = MeterSlots.GetMeterOverload(meterEntry);
+                        isOverloaded = PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(meterEntry);
                     }
                 }
             }
