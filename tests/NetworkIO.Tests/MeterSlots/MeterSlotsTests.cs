@@ -8,6 +8,10 @@ using Xunit;
 /// </summary>
 public class MeterSlotsTests
 {
+    // Each domain registers once per process; the meter bar tests read the same Dsp registration.
+    internal static readonly System.Lazy<MeterValuesCache> Dsp = new System.Lazy<MeterValuesCache>(
+        () => PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dsp, 3, 4)));
+
     [Fact]
     public void RegisteredMeterGivesRawAndPeakBack()
     {
@@ -24,7 +28,7 @@ public class MeterSlotsTests
     [Fact]
     public void OverloadIsDroppedByTheNextQuietLevelUnlessLatched()
     {
-        var plain = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dsp, 1, 1));
+        var plain = Dsp.Value;
         var latching = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dante, 1, 1) { LatchOverloads = true });
 
         foreach (var cache in new[] { plain, latching })

@@ -21,7 +21,7 @@ public class MeterBarTests
     [Fact]
     public void SignalBarUpdaterShowsTheSlotOverloadUnlessOverloadDisplayIsOff()
     {
-        var cache = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dsp, 3, 4));
+        var cache = MeterSlotsTests.Dsp.Value;
         var info = new MeterFormatConverter.SingleMeterBarInfo();
         info.MeterEntries.Add(new MeterEntry(MeterDomain.Dsp, 2, 3));
         var light = new OverloadLight();
