@@ -79,6 +79,7 @@ namespace PRIRORA.NetworkTypes
     [ProtoInclude(201, typeof(FileNavigatorAssignerArgs))]
     [ProtoInclude(202, typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeValueEventArgs))]
     [ProtoInclude(203, typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeSourceValueEventArgs))]
+    [ProtoInclude(204, typeof(PRIRORA.NetworkTypes.IODevice.ClassificationsValueEventArgs))]
     public class ValueEventArgs : AssignerArgs
     {
         // The known-type list that DataContractSerializer reaches through the
@@ -150,7 +151,8 @@ namespace PRIRORA.NetworkTypes
             typeof(DriveSpaceInfoValueEventArgs),
             typeof(FileNavigatorAssignerArgs),
             typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeValueEventArgs),
-            typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeSourceValueEventArgs)
+            typeof(PRIRORA.NetworkTypes.TimecodeLib.TimecodeSourceValueEventArgs),
+            typeof(PRIRORA.NetworkTypes.IODevice.ClassificationsValueEventArgs)
         };
 
         /// <summary>

@@ -11,5 +11,6 @@ namespace PRIRORA.NetworkTypes.IODevice
         Sequential,
         ComponentWise,
         Dynamic,
+        Plural,
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 
@@ -32,6 +33,14 @@ namespace PRIRORA.UtilsLib
 
             value = matches.Count == 1 ? (TEnum) (object) matches[0] : default(TEnum);
             return matches.Count == 1;
+        }
+
+        /// <summary>
+        /// Every member of <typeparamref name="TEnum"/>, in value order.
+        /// </summary>
+        public static IEnumerable<TEnum> GetEnumEntries<TEnum>() where TEnum : struct
+        {
+            return Enum.GetValues(typeof(TEnum)).Cast<TEnum>();
         }
     }
 }

@@ -118,7 +118,7 @@ namespace PRIRORA.IODevice
                 case DeviceCollection.Result.Success:
                     // By this point the old device is already gone, so a failure here leaves the
                     // slot empty and the conflicting device disposed.
-                    if (!this.host.HostedDevices.SelectAction(conflictingDevice, false))
+                    if (!this.host.HostedDevices.Add(conflictingDevice, false))
                     {
                         Trace.TraceEvent(
                             TraceEventType.Error, InstanceId,

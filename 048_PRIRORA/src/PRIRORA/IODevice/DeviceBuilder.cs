@@ -104,7 +104,7 @@ namespace PRIRORA.IODevice
                 if (existingDevice.WasAutoDetected && origin == DeviceOrigin.Forced)
                 {
                     var host = existingDevice.NetHost;
-                    if (host != null && host.NetStatus == NetworkStatus.Up)
+                    if (host != null && host.NetStatus == NetworkStatus.Online)
                     {
                         Trace.TraceEvent(TraceEventType.Warning, 0, "{0} Not forcing device of type \"{1}\" due to conflict with \"{2}\"", this, deviceType, existingDevice);
                         return null;

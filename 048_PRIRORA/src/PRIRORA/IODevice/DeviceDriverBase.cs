@@ -10,7 +10,6 @@ using PRIRORA.SolraLor.Parameters;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.Severity;
-using PRIRORA.Severity.Records;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.IODevice
@@ -42,7 +41,7 @@ namespace PRIRORA.IODevice
         private Host m_netHost;
         private IHostsDevices m_host;
         private bool? m_isOnline;
-        private SignalFlows m_signalFlows = SignalFlows.Both;
+        private SignalFlows m_signalFlows = SignalFlows.Tx | SignalFlows.Rx;
         private bool m_isOnlineAmbiguous = true;
         private bool m_wasAutoDetected;
         private SampleRate m_sampleRate;
@@ -633,7 +632,7 @@ namespace PRIRORA.IODevice
 
             // An unknown local rate adopts the host's rate. Otherwise the device's rate overwrites
             // the host's, so the device wins when both are known.
-            if (AudioSampleRate == SampleRate.Unknown)
+            if (AudioSampleRate == SampleRate.NoSampleRate)
             {
                 AudioSampleRate = netHost.AudioSampleRate;
             }
@@ -910,7 +909,7 @@ namespace PRIRORA.IODevice
                 // including for an uninitialised state.
                 NetworkStatus status = IsOnline
                     ? NetworkStatus.Online
-                    : NetworkStatus.OutOfService;
+                    : NetworkStatus.Offline;
 
                 netHost.NetStatus = status;
 

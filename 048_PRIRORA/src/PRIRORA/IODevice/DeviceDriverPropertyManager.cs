@@ -65,7 +65,7 @@ namespace PRIRORA.IODevice
         public bool HostCanTransmitToDevice
         {
             // This property is true when the flags include ToHost, whatever its name suggests.
-            get { return DeviceSignalFlows.HasFlag(SignalFlows.ToHost); }
+            get { return DeviceSignalFlows.HasFlag(SignalFlows.Tx); }
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace PRIRORA.IODevice
         public bool HostCanReceiveFromDevice
         {
             // This property is true when the flags include FromHost.
-            get { return DeviceSignalFlows.HasFlag(SignalFlows.FromHost); }
+            get { return DeviceSignalFlows.HasFlag(SignalFlows.Rx); }
         }
         
         #endregion

@@ -1,5 +1,4 @@
 using PRIRORA.SolraLor;
-using PRIRORA.NetworkTypes.Categories.Audio;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.IODevice

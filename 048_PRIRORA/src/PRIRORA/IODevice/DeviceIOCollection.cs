@@ -69,7 +69,7 @@ namespace PRIRORA.IODevice
         private static Slot RetrieveOrCreateSlot(SubHost subHost, IoSlotId id)
         {
             // Looks for an existing slot at the nested address equal to the slot id.
-            var address = subHost.Address.CreateNested((ushort)id, IoStyle.Empty);
+            var address = subHost.Address.CreateNested((ushort)id, IoStyle.None);
 
             var slot = subHost.Get(address) as Slot;
             if (slot is null)
@@ -95,9 +95,9 @@ namespace PRIRORA.IODevice
                 ? (ushort)slot.SubDomains.Count()
                 : (ushort?)null;
 
-        private IoFamilyProfile InputProfile => new IoFamilyProfile(InputSlot, IoStyle.Input);
+        private IoFamilyProfile InputProfile => new IoFamilyProfile(InputSlot, IoStyle.Source);
 
-        private IoFamilyProfile OutputProfile => new IoFamilyProfile(OutputSlot, IoStyle.Output);
+        private IoFamilyProfile OutputProfile => new IoFamilyProfile(OutputSlot, IoStyle.Destination);
 
         public string Name => SubHost.Name;
 

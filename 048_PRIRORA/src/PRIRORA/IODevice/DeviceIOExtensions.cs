@@ -4,6 +4,7 @@ using System.Linq;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UtilsLib;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.IODevice
 {
@@ -33,12 +34,12 @@ namespace PRIRORA.IODevice
         {
             switch (ioStyle)
             {
-                case RoutingAssignerArgs.IoStyle.Inputs:
+                case RoutingAssignerArgs.IoStyle.Source:
                     return deviceIOCollection.Inputs;
-                case RoutingAssignerArgs.IoStyle.Outputs:
+                case RoutingAssignerArgs.IoStyle.Destination:
                     return deviceIOCollection.Outputs;
                 default:
-                    // Any style other than Inputs or Outputs is rejected rather than treated as
+                    // Any style other than Source or Destination is rejected rather than treated as
                     // empty.
                     throw new ArgumentException("ioStyle");
             }

@@ -9,6 +9,7 @@ using System.Diagnostics.CodeAnalysis;
 using PRIRORA.Severity;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using Conflict = PRIRORA.NetworkTypes.IODevice.Conflict;
 
 namespace PRIRORA.IODevice
 {
@@ -55,7 +56,7 @@ namespace PRIRORA.IODevice
             get
             {
                 // Offline setup means the process neither runs on a console nor pretends to.
-                return !TempestUtils.ProcessUtil.IsOnAConsole && !TempestUtils.ProcessUtil.PretendOnAConsole;
+                return !UtilsLib.ProcessUtil.IsOnAConsole && !UtilsLib.ProcessUtil.PretendOnAConsole;
             }
         }
 
@@ -198,12 +199,12 @@ namespace PRIRORA.IODevice
             {
                 // Hosted attachment is tried first; only when it fails is the device attached to
                 // the conflicting set, with the second argument set to true.
-                if (_hostedDevices.Attach(newDevice, false))
+                if (_hostedDevices.Add(newDevice, false))
                 {
                     return true;
                 }
 
-                if (_conflictingDevices.Attach(newDevice, true))
+                if (_conflictingDevices.Add(newDevice, true))
                 {
                     _infoTrace.TraceEvent(TraceEventType.Information, 0, "Attached conflicting device \"{0}\"",
                                           newDevice);
@@ -258,12 +259,12 @@ namespace PRIRORA.IODevice
 
             // Conflicting devices are removed before hosted ones, and each device is disposed only
             // after the collection has released it.
-            foreach (var device in ConflictingDevices.Remove(removalPolicy))
+            foreach (var device in ConflictingDevices.RemoveAll(removalPolicy))
             {
                 _infoTrace.TraceEvent(TraceEventType.Information, 0, "Purging conflicting device \"{0}\"", device);
                 device.Dispose();
             }
-            foreach (var device in HostedDevices.Remove(removalPolicy))
+            foreach (var device in HostedDevices.RemoveAll(removalPolicy))
             {
                 _infoTrace.TraceEvent(TraceEventType.Information, 0, "Purging hosted device \"{0}\"", device);
                 device.Dispose();

@@ -8,6 +8,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.IODevice
 {
@@ -51,14 +52,14 @@ namespace PRIRORA.IODevice
                 var number = (UInt16)(index + 1);
                 var name = number.ToString(CultureInfo.InvariantCulture);
                 // Every item produces a single-channel domain.
-                return Tuple.Create(item, new Io(slot, number, ioStyle, name, Signals.Dmx, numChannels));
+                return Tuple.Create(item, new Io(slot, number, ioStyle, name, Signals.Audio, numChannels));
             }
                          ).ToDictionary(tuple => tuple.Item1, tuple => tuple.Item2);
         }
         
         public static IEnumerable<Component> MakeAudioComponent(this IEnumerable<Io> ioDomains)
         {
-            return ioDomains.Select(ioDomain=>new Component(ioDomain,1,"1",Signals.Dmx,1));
+            return ioDomains.Select(ioDomain=>new Component(ioDomain,1,"1",Signals.Audio,1));
         }
 
         public static void ConfigureIODomainConnections<TKey>(this Dictionary<TKey, Io> io, IList<TKey> connectedKeys)

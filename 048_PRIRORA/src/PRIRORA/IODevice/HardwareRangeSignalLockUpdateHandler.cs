@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.NetworkTypes.Redundancy;
 
 namespace PRIRORA.IODevice
 {

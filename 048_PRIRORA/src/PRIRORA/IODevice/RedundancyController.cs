@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.NetworkTypes.Redundancy;
 
 namespace PRIRORA.IODevice
 {

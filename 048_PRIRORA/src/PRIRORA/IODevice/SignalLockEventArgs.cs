@@ -1,4 +1,5 @@
 using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.NetworkTypes.Redundancy;
 
 namespace PRIRORA.IODevice
 {

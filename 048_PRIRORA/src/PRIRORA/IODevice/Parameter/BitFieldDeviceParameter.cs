@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics.Contracts;
 using PRIRORA.Severity;
-using PRIRORA.Utils;
 
 namespace PRIRORA.IODevice.Parameter
 {

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using PRIRORA.SolraLor;
-using PRIRORA.SolraLor.Exceptions;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.TempestUtils;
 using PRIRORA.UtilsLib;
@@ -357,7 +356,7 @@ namespace PRIRORA.IODevice.Parameter
       {
          switch (PropagationPolicy)
          {
-            case PropagationPolicy.StayPut:
+            case PropagationPolicy.OwnsState:
             {
                // Before anything has been set there is no requested value to protect, so the first
                // feedback is always taken even under StayPut.
@@ -365,7 +364,7 @@ namespace PRIRORA.IODevice.Parameter
                {
                   Trace.TraceEvent(TraceEventType.Verbose, 0,
                      "{0} ShouldPropagateReceivedNativeValue({1}): propagating value in spite of policy {2} because no " +
-                     "formatted value has been set.", this, nativeValue, PropagationPolicy.StayPut);
+                     "formatted value has been set.", this, nativeValue, PropagationPolicy.OwnsState);
                   return true;
                }
 
@@ -373,7 +372,7 @@ namespace PRIRORA.IODevice.Parameter
                {
                   Trace.TraceEvent(TraceEventType.Verbose, 0,
                      "{0} ShouldPropagateReceivedNativeValue({1}): propagating value in spite of policy {2} because " +
-                     "previous value set via dependency.", this, nativeValue, PropagationPolicy.StayPut);
+                     "previous value set via dependency.", this, nativeValue, PropagationPolicy.OwnsState);
                   return true;
                }
 
@@ -381,7 +380,7 @@ namespace PRIRORA.IODevice.Parameter
                {
                   Trace.TraceEvent(TraceEventType.Information, 0,
                      "{0} ShouldPropagateReceivedNativeValue({1}): propagating value because policy {2} is suspended " +
-                     "for one update.", this, nativeValue, PropagationPolicy.StayPut);
+                     "for one update.", this, nativeValue, PropagationPolicy.OwnsState);
                   return true;
                }
 
@@ -390,7 +389,7 @@ namespace PRIRORA.IODevice.Parameter
                return false;
             }
             
-            case PropagationPolicy.Allow:
+            case PropagationPolicy.InfluencesState:
                return true;
 
             default:

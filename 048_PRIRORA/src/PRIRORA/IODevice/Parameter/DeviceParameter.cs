@@ -224,9 +224,9 @@ namespace PRIRORA.IODevice.Parameter
 
         public PropagationPolicy PropagationPolicy
         {
-            // While read-only this always reports ReadOnly whatever was set; the stored policy is
+            // While read-only this always reports InfluencesState whatever was set; the stored policy is
             // kept and comes back once the parameter is writable again.
-            get { return IsReadOnly ? PropagationPolicy.ReadOnly : propagationPolicy; }
+            get { return IsReadOnly ? PropagationPolicy.InfluencesState : propagationPolicy; }
             set { propagationPolicy = value; }
         }
 
@@ -321,7 +321,7 @@ namespace PRIRORA.IODevice.Parameter
         /// with appliedDuringReset false gives true for isResetting false and false for isResetting
         /// true.
         /// </summary>
-        public bool IsLocallyReadOnly(bool isResetting)
+        public bool IsLocallyReadOnly(bool isResetting = false)
         {
             lock (readOnlyTokens)
             {

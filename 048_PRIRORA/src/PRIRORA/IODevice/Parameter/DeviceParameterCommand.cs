@@ -181,7 +181,7 @@ namespace PRIRORA.IODevice.Parameter
             int ioIndex;
             if (args.GetInt32ValueForArgument(CommandArgument.IoNumber.NameString(), out ioIndex))
             {
-                var deviceIO = deviceIOHost.RemoveMenuItem(deviceIoName, ioSlotId, ioIndex);
+                var deviceIO = deviceIOHost.GetSlotIO(deviceIoName, ioSlotId, ioIndex);
                 if (deviceIO == null)
                 {
                     Console.WriteLine("Failed to find \"{0}\" {1} {2} in \"{3}\"", deviceIoName, ioSlotId, ioIndex, deviceIOHost);
@@ -190,7 +190,7 @@ namespace PRIRORA.IODevice.Parameter
                 return deviceIO.DeviceParameters.ToArray();
             }
 
-            var target = deviceIOHost.RemoveMenuItem(deviceIoName, ioSlotId);
+            var target = deviceIOHost.GetSlotIO(deviceIoName, ioSlotId);
             if (target == null)
             {
                 Console.WriteLine("Failed to find \"{0}\" {1} in \"{2}\"", deviceIoName, ioSlotId, deviceIOHost);

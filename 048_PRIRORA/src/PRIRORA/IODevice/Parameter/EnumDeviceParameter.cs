@@ -1,4 +1,5 @@
 using System;
+using PRIRORA.UtilsLib;
 
 namespace PRIRORA.IODevice.Parameter
 {

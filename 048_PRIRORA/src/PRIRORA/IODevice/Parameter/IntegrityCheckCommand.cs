@@ -71,7 +71,7 @@ namespace PRIRORA.IODevice.Parameter
                 return;
             }
 
-            var deviceIOs = deviceIOCollection.JoinPane(deviceIoStyle);
+            var deviceIOs = deviceIOCollection.ToSlotArray(deviceIoStyle);
             if (deviceIOs == null)
             {
                 Console.WriteLine("Failed to find \"{0}\" {1} in \"{2}\"", deviceIoName, deviceIoStyle, deviceIOHost);
@@ -85,7 +85,7 @@ namespace PRIRORA.IODevice.Parameter
                 return;
             }
 
-            var deviceIO = deviceIOHost.RemoveMenuItem(deviceIoName, deviceIoStyle, ioNumber);
+            var deviceIO = deviceIOHost.GetSlotIO(deviceIoName, deviceIoStyle, ioNumber);
             if (deviceIO == null)
             {
                 Console.WriteLine("Failed to find \"{0}\" {1} {2} in \"{3}\"", deviceIoName, deviceIoStyle, ioNumber, deviceIOHost);
@@ -125,7 +125,7 @@ namespace PRIRORA.IODevice.Parameter
         {
             // Each parameter's string and its integrity result are read once and reused for
             // alignment and output.
-            var deviceParameterValues = deviceParameters.Select(p => new DeploymentLoader<string, bool>(p.ToString(), p.CheckDataIntegrity())).ToArray();
+            var deviceParameterValues = deviceParameters.Select(p => new GroupScope<string, bool>(p.ToString(), p.CheckDataIntegrity())).ToArray();
 
             if (deviceParameterValues.Length == 0)
                 return;

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.IODevice.Snapshotting
 {

@@ -13,8 +13,8 @@ namespace PRIRORA.IODevice.Snapshotting {
         /// Both snapshotting and applying iterate this array, so adding a style here extends both.
         /// </summary>
         private static readonly IoStyle[] AllIoStyles = {
-            IoStyle.Display1,
-            IoStyle.Display2,
+            IoStyle.Source,
+            IoStyle.Destination,
         };
 
         /// <summary>

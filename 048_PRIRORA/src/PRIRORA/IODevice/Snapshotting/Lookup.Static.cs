@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
 using PRIRORA.UtilsLib.Collections;
-using PRIRORA.UtilsLib.ComponentModel;
 
 
 namespace PRIRORA.IODevice.Snapshotting

@@ -4,7 +4,6 @@ using PRIRORA.UtilsLib;
 using System.Runtime.Serialization;
 using System.Linq;
 using PRIRORA.UtilsLib.Collections;
-using PRIRORA.UtilsLib.ComponentModel;
 
 
 namespace PRIRORA.IODevice.Snapshotting
