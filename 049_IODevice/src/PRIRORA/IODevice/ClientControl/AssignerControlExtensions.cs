@@ -7,7 +7,7 @@ namespace PRIRORA.IODevice.ClientControl
     public static class AssignerControlExtensions
     {
         public static void AssignToNoFunction(this AssignableControl control,
-                                              AssignerFunctionLocation functionLocation = AssignerFunctionLocation.Local)
+                                              AssignerFunctionLocation functionLocation = AssignerFunctionLocation.Here)
         {
             // Binds the control to the shared no-function id, detaching it from any real function
             // at that location.
@@ -15,7 +15,7 @@ namespace PRIRORA.IODevice.ClientControl
         }
 
         public static void AssignToCorrespondingFunction(this AssignableControl control,
-                                                         AssignerFunctionLocation functionLocation = AssignerFunctionLocation.Local)
+                                                         AssignerFunctionLocation functionLocation = AssignerFunctionLocation.Here)
         {
             ControlId id = control.Id;
             // The function id copies every part of the control id, so a control named "X" at index

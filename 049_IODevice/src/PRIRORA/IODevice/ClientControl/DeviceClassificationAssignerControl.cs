@@ -45,7 +45,7 @@ namespace PRIRORA.IODevice.ClientControl
         public override void Prepare(PrepareEventArgs e)
         {
             // Any output validity other than Valid resets the value to None.
-            if(e.OutputValid != OutputValidity.Valid)
+            if(e.OutputValid != OutputValidity.OutputValid)
                 Value = DefaultValue;
         }
 

@@ -35,7 +35,7 @@ namespace PRIRORA.IODevice.ClientControl
 
         protected IndexedDeviceClassificationsMonitor(
             AssignerRegularity deviceRegularity,
-            AssignerFunctionLocation serverLocation = AssignerFunctionLocation.RemoteServer)
+            AssignerFunctionLocation serverLocation)
         {
             this.deviceRegularity = deviceRegularity;
 
@@ -55,7 +55,7 @@ namespace PRIRORA.IODevice.ClientControl
             // finishes.
             ResetAssignments();
 
-            ClassificationHandlerContainer.Instance.DeployDeployment(this);
+            ClassificationHandlerContainer.Instance.AttachMonitor(this);
         }
 
         private void OnIndicesChanaged(object sender, EventArgs e)
