@@ -1,13 +1,12 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace PRIRORA.IODevice
 {
     /// <summary>
-    /// Holds services by type. Disposing the container disposes the services it holds.
+    /// Holds services by type.
     /// </summary>
-    public sealed class Container : IDisposable
+    public sealed class Container
     {
         private readonly List<object> services = new List<object>();
 
@@ -27,16 +26,6 @@ namespace PRIRORA.IODevice
             lock (services)
             {
                 return services.OfType<T>().LastOrDefault();
-            }
-        }
-
-        public void Dispose()
-        {
-            lock (services)
-            {
-                foreach (var service in services.OfType<IDisposable>())
-                    service.Dispose();
-                services.Clear();
             }
         }
     }
