@@ -22,7 +22,7 @@ namespace PRIRORA.GUIFramework.Assigner
                 "InputValid",
                 typeof(InputValidity),
                 typeof(LevelBar),
-                new FrameworkPropertyMetadata(InputValidity.IsValid,
+                new FrameworkPropertyMetadata(InputValidity.InputValid,
                     FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                     OnInputValidPropertyChanged)
         );
@@ -43,7 +43,7 @@ namespace PRIRORA.GUIFramework.Assigner
                 "OutputValid",
                 typeof(OutputValidity),
                 typeof(LevelBar),
-                new FrameworkPropertyMetadata(OutputValidity.IsValid,
+                new FrameworkPropertyMetadata(OutputValidity.OutputValid,
                     FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
                     OnOutputValidPropertyChanged)
         );
@@ -53,7 +53,7 @@ namespace PRIRORA.GUIFramework.Assigner
         {
             LevelBar o = (LevelBar)source;
 
-            if ((OutputValidity)e.NewValue == OutputValidity.IsValid)
+            if ((OutputValidity)e.NewValue == OutputValidity.OutputValid)
             {
                 o.barContainer.Visibility = Visibility.Visible;
                 // The width is not updated while output is invalid, so it is caught up here from
@@ -322,9 +322,9 @@ namespace PRIRORA.GUIFramework.Assigner
         private void UpdateWidthValue(double value)
         {
             // While the output is not valid the bar container is hidden, so the width is left as
-            // it was; when OutputValid becomes IsValid again its change handler recomputes the
+            // it was; when OutputValid becomes OutputValid again its change handler recomputes the
             // width.
-            if ((OutputValidity.IsNone == this.OutputValid) || (OutputValidity.IsInvalid == this.OutputValid))
+            if ((OutputValidity.OutputValidUnknown == this.OutputValid) || (OutputValidity.OutputInvalid == this.OutputValid))
             {
                 return;
             }

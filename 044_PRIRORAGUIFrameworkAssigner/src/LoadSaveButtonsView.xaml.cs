@@ -59,7 +59,7 @@ namespace PRIRORA.GUIFramework.Assigner
 
             // Centred on screen and prefilled with the suggested file name; the last argument is
             // passed as false.
-            KeyboardWindow.ShowKeyboard(SaveAsTextbox, defaultText, KeyboardWindow.VirtualKeyboardPositioningMode.CenterScreen, title, false);
+            KeyboardWindow.ShowKeyboard(SaveAsTextbox, defaultText, KeyboardWindow.VirtualKeyboardPositioningMode.Center, title, false);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace PRIRORA.GUIFramework.Assigner {
 
             // The switch runs only when its input validity is Valid; any other state, or a data
             // context of another type, makes the press do nothing.
-            if (button.DataContext is LedSwitchAssignerControlViewModel { InputValid: InputValidity.Valid } viewModel) {
+            if (button.DataContext is LedSwitchAssignerControlViewModel { InputValid: InputValidity.InputValid } viewModel) {
                 viewModel.ActualPressCommand.Execute(null);
             }
         }

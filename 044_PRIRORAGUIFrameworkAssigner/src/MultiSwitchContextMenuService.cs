@@ -10,7 +10,7 @@ using JetBrains.Annotations;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
 using PRIRORA.WpfCustomControls;
-using ProcessUtil = PRIRORA.TempestUtils.ProcessUtil;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace PRIRORA.GUIFramework.Assigner {
     /// <summary>
