@@ -24,7 +24,7 @@ namespace NetworkIO.Tests.IODevice
     public class DeviceCommandsTests
     {
         /// <summary>A device word of bit fields held in memory.</summary>
-        private sealed class Word : IParameterBitField
+        internal sealed class Word : IParameterBitField
         {
             public ushort[] Values = new ushort[4];
             public SeverityTraceSource Trace { get; } = new SeverityTraceSource("TestWord");
@@ -35,7 +35,7 @@ namespace NetworkIO.Tests.IODevice
         }
 
         [DeviceClassification("Test Box")]
-        private sealed class TestBox : DeviceDriverBase
+        internal sealed class TestBox : DeviceDriverBase
         {
             private static readonly SeverityTraceSource trace = new SeverityTraceSource("TestBox");
             private readonly ushort index;
@@ -80,7 +80,7 @@ namespace NetworkIO.Tests.IODevice
             public Container Services { get; } = new Container();
         }
 
-        private static TestBox BuildIntegratedBox(int index)
+        internal static TestBox BuildIntegratedBox(int index)
         {
             var environment = new Environment();
             environment.Services.Register(SolraLorCommandsTests.Start());

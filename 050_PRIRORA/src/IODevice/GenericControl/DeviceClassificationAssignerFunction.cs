@@ -14,7 +14,7 @@ namespace IODevice.GenericControl
         private DeviceDriverBase deviceDriver;
 
         public DeviceClassificationAssignerFunction(AssignerRegularity regularity, int regular)
-            : base(new FunctionId("DeviceClassification", regularity, regular, 0), DisplayAs.ListField, new ClassificationsValueEventArgs())
+            : base(new FunctionId("DeviceClassification", regularity, regular, 0), DisplayAs.DisplayAsIODeviceClassifications, new ClassificationsValueEventArgs())
         {
         }
 

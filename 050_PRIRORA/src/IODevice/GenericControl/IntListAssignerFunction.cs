@@ -18,7 +18,7 @@ namespace IODevice.GenericControl
         private static readonly IntListValueEventArgs EmptyValue = new IntListValueEventArgs(new List<int>());
 
         public IntListAssignerFunction(AssignerRegularity regularity)
-            : base(CreateFunctionId(regularity), DisplayAs.ReadOnlyList, EmptyValue, InputValidity.Optional, OutputValidity.RequiredWithDefault, DisplayUnits.Percent)
+            : base(CreateFunctionId(regularity), DisplayAs.DisplayAsIntList, EmptyValue, InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown)
         {
         }
 
@@ -26,7 +26,7 @@ namespace IODevice.GenericControl
         {
             // Every instance built with the same regularity gets the same id, with regular and
             // index both 0.
-            return new FunctionId(regularity.ToString(), AssignerRegularity.ProcessDataSet, 0, 0);
+            return new FunctionId(regularity.ToString(), AssignerRegularity.PerRemoteIODevice, 0, 0);
         }
 
         public void SendValues(IEnumerable<int> values)

@@ -16,7 +16,7 @@ namespace PRIRORA.IODevice.ClientControl
         /// <summary>
         /// Server function named after the regularity, fixed at index 0.
         /// </summary>
-        private FunctionId DeviceFunctionId => new FunctionId(deviceRegularity.ToString(), AssignerRegularity.Exactly, 0, 0);
+        private FunctionId DeviceFunctionId => new FunctionId(deviceRegularity.ToString(), AssignerRegularity.PerRemoteIODevice, 0, 0);
         private readonly object indicesLock = new object();
         private int[] allocatedIndices = new int[0];
 
@@ -29,7 +29,7 @@ namespace PRIRORA.IODevice.ClientControl
         private void AssignControl(AssignerFunctionLocation serverLocation)
         {
             // The local control uses the same name as the server function so it binds to it.
-            AutoEventAssignerControl control = new AutoEventAssignerControl(deviceRegularity.ToString(), AssignerRegularity.RelativeConstant, 0, 0);
+            AutoEventAssignerControl control = new AutoEventAssignerControl(deviceRegularity.ToString(), AssignerRegularity.PerRemoteIODevice, 0, 0);
             control.DisplayChanged += OnDisplayChanged;
             control.PrepareChanged += OnPrepareChanged;
             Assigner.TheAssigner.AssignById(control, DeviceFunctionId, serverLocation);

@@ -18,7 +18,7 @@ namespace PRIRORA.IODevice.GenericControl
         private readonly DeviceCollection devices;
 
         public DeviceFirmwareAssignerFunction(AssignerRegularity regularity, int regular, int index, DeviceCollection deviceCollection)
-            : base("DeviceFirmware", regularity, regular, index, DisplayAs.ReadOnlyTable, null)
+            : base("DeviceFirmware", regularity, regular, index, DisplayAs.DisplayAsVersionData, null)
         {
             devices = deviceCollection;
 

@@ -17,12 +17,12 @@ namespace PRIRORA.IODevice.GenericControl
         public DeviceIsOnlineAssignerFunction(AssignerRegularity regularity, int regular)
             : base(
                 new FunctionId("DeviceIsOnline", regularity, regular, 0),
-                DisplayAs.StatusBeacon,
+                DisplayAs.DisplayAsSwitch,
                 LedValueEventArgs.Off)
         {
             // Starts as Island because no driver is attached yet; the setter makes it Valid once
             // one arrives.
-            SetOutputValidity(OutputValidity.Island, true);
+            SetOutputValidity(OutputValidity.OutputInvalid, true);
         }
 
         public DeviceDriverBase DeviceDriver
@@ -48,7 +48,7 @@ namespace PRIRORA.IODevice.GenericControl
 
                 if (deviceDriver != null)
                 {
-                    SetOutputValidity(OutputValidity.Valid, true);
+                    SetOutputValidity(OutputValidity.OutputValid, true);
                     deviceDriver.SettingsChanged += OnDriverSettingsChanged;
                     // Pushes the current online state right away instead of waiting for the next
                     // settings change.
@@ -56,7 +56,7 @@ namespace PRIRORA.IODevice.GenericControl
                 }
                 else
                 {
-                    SetOutputValidity(OutputValidity.Island, true);
+                    SetOutputValidity(OutputValidity.OutputInvalid, true);
                 }
             }
         }

@@ -23,7 +23,7 @@ namespace PRIRORA.IODevice.GenericControl
         private DeviceDriverBase deviceDriver;
 
         public DeviceNameAssignerFunction(FunctionId id)
-            : base(id, DisplayAs.TextField, null, InputValidity.Island, OutputValidity.Island)
+            : base(id, DisplayAs.DisplayAsString, null, InputValidity.InputInvalid, OutputValidity.OutputInvalid)
         {}
 
         public DeviceDriverBase DeviceDriver
@@ -111,13 +111,13 @@ namespace PRIRORA.IODevice.GenericControl
             // A missing driver or a driver with a null name leaves both directions as Island.
             if (DriverName == null)
             {
-                SetInputValidity(InputValidity.Island, false);
-                SetOutputValidity(OutputValidity.Island, false);
+                SetInputValidity(InputValidity.InputInvalid, false);
+                SetOutputValidity(OutputValidity.OutputInvalid, false);
             }
             else
             {
-                SetInputValidity(InputValidity.Valid, false);
-                SetOutputValidity(OutputValidity.Valid, false);
+                SetInputValidity(InputValidity.InputValid, false);
+                SetOutputValidity(OutputValidity.OutputValid, false);
             }
 
             // The validity calls pass false and PrepareAgain follows them.

@@ -1,7 +1,7 @@
 using System;
 using PRIRORA.SolraLor;
 using PRIRORA.NetworkTypes;
-using GroupEventArgs = global::IODevice.GenericControl.GroupEventArgs;
+using IntListAssignerFunction = global::IODevice.GenericControl.IntListAssignerFunction;
 
 namespace PRIRORA.IODevice.GenericControl
 {
@@ -10,7 +10,7 @@ namespace PRIRORA.IODevice.GenericControl
     /// </summary>
     public class DeviceRangeIndicesMonitor
     {
-        private readonly GroupEventArgs availableIndices;
+        private readonly IntListAssignerFunction availableIndices;
         private readonly IReportsAllocatedIndices allocatedIndices;
 
         /// <summary>
@@ -19,7 +19,7 @@ namespace PRIRORA.IODevice.GenericControl
         public DeviceRangeIndicesMonitor(AssignerRegularity deviceRegularity, 
             IReportsAllocatedIndices indexAllocations)
         {
-            this.availableIndices = (new GroupEventArgs(deviceRegularity));
+            this.availableIndices = (new IntListAssignerFunction(deviceRegularity));
             this.allocatedIndices = indexAllocations;
 
             // The subscription is never removed, so the source keeps this monitor alive for as
@@ -29,7 +29,7 @@ namespace PRIRORA.IODevice.GenericControl
 
         private void OnAllocatedIndicesChanged(object sender, EventArgs args)
         {
-            availableIndices.CloneCondition(allocatedIndices.AllocatedIndices);
+            availableIndices.SendValues(allocatedIndices.AllocatedIndices);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace PRIRORA.IODevice.GenericControl
         public SupportedDeviceClassificationsAssignerFunction(
             AssignerRegularity regularity, int regular, int index, IHostsDevices devicesHost)
             : base(
-            "SupportedDeviceClassifications", regularity, regular, index, DisplayAs.SupportedDeviceClassifications,
+            "SupportedDeviceClassifications", regularity, regular, index, DisplayAs.DisplayAsIODeviceClassifications,
             new ClassificationsValueEventArgs(devicesHost.SupportedClassifications.ToArray()))
         {
             devicesHost.SupportedClassificationsChanged += OnSupportedClassificationsChanged;

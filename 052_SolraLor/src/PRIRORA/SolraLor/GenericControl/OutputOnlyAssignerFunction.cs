@@ -10,7 +10,7 @@ namespace PRIRORA.SolraLor.GenericControl
     public abstract class OutputOnlyAssignerFunction : AssignerFunction
     {
         protected OutputOnlyAssignerFunction(FunctionId functionId, DisplayAs displayAs, ValueEventArgs initialValue = null) :
-            base(functionId, displayAs, initialValue, InputValidity.Single, OutputValidity.SendingAllowed)
+            base(functionId, displayAs, initialValue, InputValidity.InputInvalid, OutputValidity.OutputValid)
         {
 
         }
