@@ -8,7 +8,7 @@ namespace PRIRORA.NetworkTypes.IODevice
     /// model are handled through a domain.
     /// </summary>
     [DataContract]
-    public sealed class Classification : IEquatable<Classification>
+    public class Classification : IEquatable<Classification>
     {
         /// <summary>
         /// No known model.

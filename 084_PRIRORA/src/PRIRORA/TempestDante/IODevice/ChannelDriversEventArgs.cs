@@ -1,16 +1,10 @@
 using DanteDotNet;
-using DanteDotNet.Device;
 using PRIRORA.DanteDotNet.Browsing;
 using PRIRORA.IODevice;
-using PRIRORA.IODevice.SystemCalls;
 using PRIRORA.SolraLor;
-using PRIRORA.SolraLor.Addressing;
 using PRIRORA.SolraLor.Domains;
-using PRIRORA.SolraLor.Model;
-using PRIRORA.TempestDante.BuildTime;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.IODevice.Other;
 using PRIRORA.UtilsLib;
 using PRIRORA.Utils;
 using TempestDante.IODevice;

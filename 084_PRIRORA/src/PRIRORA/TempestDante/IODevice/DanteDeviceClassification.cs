@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using PRIRORA.DanteFacade;
+using DanteFacade;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.UtilsLib;
 

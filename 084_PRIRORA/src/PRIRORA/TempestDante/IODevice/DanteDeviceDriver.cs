@@ -18,6 +18,8 @@ using PRIRORA.TempestDante.IODevice.Routing;
 using PRIRORA.TempestDante.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
 using DanteFacade;
+using DanteFacade.ConMon;
+using Snapshot = PRIRORA.IODevice.Snapshotting.Snapshot;
 
 namespace PRIRORA.TempestDante.IODevice
 {

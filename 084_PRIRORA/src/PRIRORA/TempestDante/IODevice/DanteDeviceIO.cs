@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.Severity;
 
-using PRIRORA.DanteFacade.Routing;
+using DanteFacade.Routing;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.Control;

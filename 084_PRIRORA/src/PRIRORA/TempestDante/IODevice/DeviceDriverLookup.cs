@@ -1,4 +1,4 @@
-using PRIRORA.DanteFacade;
+using DanteFacade;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Collections;

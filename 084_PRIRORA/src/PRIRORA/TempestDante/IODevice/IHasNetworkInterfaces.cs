@@ -1,4 +1,5 @@
 using PRIRORA.DanteDotNet;
+using DanteFacade.ConMon;
 using System;
 
 namespace PRIRORA.TempestDante.IODevice
