@@ -27,7 +27,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// Ambiguity is set before IsOnline, so anything reacting to the online change already sees
         /// the matching ambiguity flag.
         /// </summary>
-        internal virtual void UpdateOnlineState(bool isOnline, bool isOnlineAmbiguous)
+        internal virtual void GenerateCondition(bool isOnline, bool isOnlineAmbiguous)
         {
             // The property is read once into a local, so the null check and both writes use the
             // same object.
@@ -57,7 +57,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         public abstract bool DeviceImplementsConMonProtocol { get; }
 
-        internal abstract bool RemoveClient(ConMonMessagingGateway conMonMessagingGateway, Client client);
+        internal abstract bool DeleteActivator(ConMonMessagingGateway conMonMessagingGateway, Client client);
 
         internal abstract void DisableDomain();
 
@@ -84,7 +84,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         /// <param name="query">Query to apply to the ConMon device.</param>
         /// <returns>The query's result, or the default value if there is no ConMon device.</returns>
-        internal TResult QueryConMonDevice<TResult>(Func<ConMonDevice, TResult> query)
+        internal TResult CheckTreeNode<TResult>(Func<ConMonDevice, TResult> query)
         {
             PriroraAssert.Assert(query != null);
 

@@ -35,9 +35,9 @@ namespace PRIRORA.TempestDante.IODevice.Construction
             {
                 case IoStyle.None:
                     throw new ArgumentException();
-                case IoStyle.Recv:
+                case IoStyle.Source:
                     return BuildInputChannels(slot).ToArray();
-                case IoStyle.Send:
+                case IoStyle.Destination:
                     return BuildOutputChannels(slot).ToArray();
                 default:
                     throw new ArgumentOutOfRangeException();
