@@ -17,14 +17,14 @@ namespace TempestDante.Metering
         /// </summary>
         private static readonly MeteringProfile profile = new MeteringProfile(Domain, Channel, SlotCount)
         {
-            SignalFormat = SignalFormat.ranges,
+            SignalFormat = SignalFormat.Logarithmic,
             LatchOverloads = true
         };
 
         /// <summary>
         /// Each instance registers the shared profile again and keeps the cache returned for it.
         /// </summary>
-        internal MeteringRegistration() => Values = MeterSlots.RegisterMetering(profile);
+        internal MeteringRegistration() => Values = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(profile);
 
     }
 }

@@ -48,22 +48,22 @@ namespace PRIRORA.TempestDante.Metering
         private void EnableMeteringMessages()
         {
             // Turns on outbound Tx monitoring messages, which feed HandleReceivedMeteringMessage.
-            DanteAPI.ConMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.Tx, ChannelDirection.Outbound, true));
+            DanteAPI.ConMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.Metering, ChannelDirection.Outbound, true));
         }
 
         private void DisableMeteringMessages()
         {
-            DanteAPI.ConMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.Tx, ChannelDirection.Outbound, false));
+            DanteAPI.ConMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(new MonitoringMessageRequest(ChannelType.Metering, ChannelDirection.Outbound, false));
         }
 
         private void SubscribeDevice(string deviceName)
         {
-            DanteAPI.ConMonClient.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.Tx, deviceName));
+            DanteAPI.ConMonClient.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.Metering, deviceName));
         }
 
         private void UnsubscribeDevice(string deviceName)
         {
-            DanteAPI.ConMonClient.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.Tx, deviceName));
+            DanteAPI.ConMonClient.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.Metering, deviceName));
         }
 
         /// <summary>
@@ -380,6 +380,6 @@ namespace PRIRORA.TempestDante.Metering
 
         private readonly global::TempestDante.Metering.MeteringClientRegistry clientRegistry = new global::TempestDante.Metering.MeteringClientRegistry();
 
-        private static readonly SeverityTraceSource Tracer = global::TempestDante.Metering.SymbolContext.windowID;
+        private static readonly SeverityTraceSource Tracer = global::TempestDante.Metering.SymbolContext.ExceptionData;
     }
 }

@@ -1,4 +1,3 @@
-using DanteDotNet.MatrixMonitoring;
 using DanteFacade.ConMon;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,7 @@ namespace PRIRORA.TempestDante.Metering
 	{
         private const short defaultDeviceID = 0;
 
-		private readonly GroupResolver overloadingMonitorGroupResolver = new GroupResolver();
+		private readonly MeteringRegistration overloadingMonitorGroupResolver = new MeteringRegistration();
 
 		private static readonly Lazy<SlotUpdater> instance = new Lazy<SlotUpdater>(() => new SlotUpdater());
 
@@ -51,7 +50,7 @@ namespace PRIRORA.TempestDante.Metering
 				var (currentLevel, monitorNumber) = valueBeingTracked;
 
 				this.overloadingMonitorGroupResolver
-					.BatchBuildServer.UpdateMeter(defaultDeviceID,
+					.Values.UpdateMeter(defaultDeviceID,
 					monitorNumber, currentLevel.ValueDecibels, currentLevel.OverloadFlag);
 
 				// Handlers run on every reading with the flag set, not only on its first rise.
@@ -89,7 +88,7 @@ namespace PRIRORA.TempestDante.Metering
 			// Returns whatever the resolver reports for the reset; all positions use the fixed
 			// device ID.
 			return this.overloadingMonitorGroupResolver
-				.BatchBuildServer.ResetLatchedOverload(defaultDeviceID, slotNumber);
+				.Values.ResetLatchedOverload(defaultDeviceID, slotNumber);
 		}
 	}
 }
