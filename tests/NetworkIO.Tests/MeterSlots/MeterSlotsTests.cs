@@ -12,10 +12,14 @@ public class MeterSlotsTests
     internal static readonly System.Lazy<MeterValuesCache> Dsp = new System.Lazy<MeterValuesCache>(
         () => PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dsp, 3, 4)));
 
+    // The Dante domain is the one 087's metering server registers, so the latching case uses Daw.
+    private static readonly System.Lazy<MeterValuesCache> Daw = new System.Lazy<MeterValuesCache>(
+        () => PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Daw, 2, 8) { LatchOverloads = true }));
+
     [Fact]
     public void RegisteredMeterGivesRawAndPeakBack()
     {
-        var cache = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Daw, 2, 8));
+        var cache = Daw.Value;
 
         cache.UpdateFullMeter(1, 5, 0.25, 0.75, true);
 
@@ -29,7 +33,7 @@ public class MeterSlotsTests
     public void OverloadIsDroppedByTheNextQuietLevelUnlessLatched()
     {
         var plain = Dsp.Value;
-        var latching = PRIRORA.MeterSlotsLib.MeterSlots.RegisterMetering(new MeteringProfile(MeterDomain.Dante, 1, 1) { LatchOverloads = true });
+        var latching = Daw.Value;
 
         foreach (var cache in new[] { plain, latching })
         {
@@ -38,8 +42,8 @@ public class MeterSlotsTests
         }
 
         Assert.False(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dsp, 0, 0)));
-        Assert.True(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dante, 0, 0)));
+        Assert.True(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Daw, 0, 0)));
         Assert.True(latching.ResetLatchedOverload(0, 0));
-        Assert.False(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dante, 0, 0)));
+        Assert.False(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Daw, 0, 0)));
     }
 }
