@@ -1,10 +1,11 @@
 using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
-using PRIRORA.GenericFunctionLib;
+using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.GenericControl;
+using PRIRORA.SolraLor.GenericControl.Construction;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.SolraLor.Permissions;
 using PRIRORA.UtilsLib.Platform.Composition;
@@ -14,79 +15,103 @@ using Xunit;
 namespace NetworkIO.Tests.GenericControl
 {
     /// <summary>
-    /// The generic control of 052 as a driver joins it: a gain function under a
-    /// GainParameterController attached to a device's GainParameter; and the SOLRALOR GenericControl
-    /// level composed by MEF over 051's SOLRALOR level.
+    /// The generic control of 052 as a driver joins it: the bool controller the Profiler builds for a
+    /// device's BoolParameter (and the momentary form of a SwitchWithMomentaryParameter), keyed
+    /// through the assigner; and the SOLRALOR GenericControl level composed by MEF over 051's
+    /// SOLRALOR level.
     /// </summary>
     [Collection("Console")]
     public class GenericControlTests
     {
         private static readonly object sm_Lock = new object();
         private static bool sm_Composed;
-
-        /// <summary>A gain function as a driver builds one, without storage or grouping.</summary>
-        private sealed class Gain : GainParameterControlRealGenericFunction
-        {
-            public Gain(string name)
-            {
-                SetFunctions(new KnobGenericAssignerFunction(new FunctionId(name, AssignerRegularity.PerConsole, 0, 0), DisplayAs.DisplayAsGain,
-                        new[] { name }, this),
-                    new NoGenericStorage(this), new NoGenericGrouping(this));
-            }
-        }
+        private static bool sm_Registered;
 
         /// <summary>The device end of a parameter: the value the hardware holds.</summary>
-        private sealed class Device : Parameter<double>.ISetsValue
+        private sealed class Device : Parameter<bool>.ISetsValue
         {
-            public double FormattedValue { get; private set; }
+            public bool FormattedValue { get; private set; }
             public bool IsReadOnly => false;
             public PropagationPolicy PropagationPolicy => PropagationPolicy.OwnsState;
             public bool IsActive => true;
             public bool IsEnabled => true;
             public string Name { get; set; }
             public LedColourType Colour => LedColourType.NotSet;
-            public event EventHandler<ParameterValueUpdatedEventArgs<double>> ValueUpdated;
+            public event EventHandler<ParameterValueUpdatedEventArgs<bool>> ValueUpdated;
             public event EventHandler IsReadOnlyChanged { add { } remove { } }
             public event EventHandler IsActiveChanged { add { } remove { } }
             public event EventHandler IsEnabledChanged { add { } remove { } }
             public event EventHandler<NameChangedEventArgs> NameChanged { add { } remove { } }
 
-            public bool RequestSet(double value)
+            public bool RequestSet(bool value)
             {
                 Update(value);
                 return true;
             }
 
-            public void Update(double value)
+            public void Update(bool value)
             {
-                double old = FormattedValue;
+                bool old = FormattedValue;
                 FormattedValue = value;
-                ValueUpdated?.Invoke(this, new ParameterValueUpdatedEventArgs<double>(value, old));
+                ValueUpdated?.Invoke(this, new ParameterValueUpdatedEventArgs<bool>(value, old));
             }
         }
 
-        private static (Gain, Device) Link(string name, double deviceValue)
+        /// <summary>
+        /// A device's bool parameter under the controller the Profiler builds for it (the factories
+        /// registered as 052's DriverComposer does), and a key assigned to <paramref name="keyedFunction"/>.
+        /// </summary>
+        private static (Device, EventAssignerControl) Link(BoolParameter parameter, Device device, string keyedFunction)
         {
             Assert.NotNull(AssignerTests.TheAssigner);
-            var gain = new Gain(name);
+            lock (sm_Lock)
+            {
+                if (!sm_Registered)
+                    Profiler.Instance.RegisterParameterControllerFactories(new BoolParameterControllerFactory(),
+                        new SwitchWithMomentaryParameterControllerFactory());
+                sm_Registered = true;
+            }
+            var controller = Profiler.Instance.BuildController(parameter, new FunctionId(device.Name, AssignerRegularity.PerConsole, 0, 0));
+            Assert.True(parameter.Attach(Assert.IsType<BoolParameterController>(controller), ControlLevel.Controller));
+            var key = new EventAssignerControl(keyedFunction + "Key", AssignerRegularity.PerAutomatic, 0, 0);
+            AssignerTests.TheAssigner.AssignById(key, new FunctionId(keyedFunction, AssignerRegularity.PerConsole, 0, 0), AssignerFunctionLocation.Here);
+            return (device, key);
+        }
+
+        private static (Device, EventAssignerControl) Link(string name)
+        {
             var device = new Device { Name = name };
-            device.Update(deviceValue);
-            var parameter = new GainParameter(name, device, null);
-            Assert.True(parameter.Attach(new GainParameterController(gain), ControlLevel.Controller));
-            return (gain, device);
+            return Link(new BoolParameter(name, device), device, name);
         }
 
         [Fact]
-        public void LinkedParameterFollowsItsFunctionAndBack()
+        public void BoolParameterFollowsItsSwitchAndBack()
         {
-            var (gain, device) = Link("GenCtlGain", -6);
-            Assert.Equal(-6, gain.CurrentRealValue.RealValue);
+            var (device, key) = Link("GenCtlBool");
+            LedStatus led = LedStatus.NotSet;
+            key.DisplayChanged += (sender, e) => led = ((LedValueEventArgs)e).LedStatus;
 
-            device.Update(3);
-            Assert.Equal(3, gain.CurrentRealValue.RealValue);
+            key.Send(SwitchValueEventArgs.Press);
+            key.Send(SwitchValueEventArgs.Release);
+            Assert.True(device.FormattedValue);
 
-            gain.SetValue(new RealValueEventArgs(-12));
-            Assert.Equal(-12, device.FormattedValue);
+            device.Update(false);
+            Assert.Equal(LedStatus.Off, led);
+            key.Send(SwitchValueEventArgs.Press);
+            Assert.True(device.FormattedValue);
+            Assert.Equal(LedStatus.On, led);
+        }
+
+        [Fact]
+        public void MomentaryFormHoldsTheSwitchOnlyWhilePressed()
+        {
+            var device = new Device { Name = "GenCtlMomentary" };
+            (device, var key) = Link(new SwitchWithMomentaryParameter(device.Name, device), device, "GenCtlMomentary.Momentary");
+
+            key.Send(SwitchValueEventArgs.Press);
+            Assert.True(device.FormattedValue);
+            key.Send(SwitchValueEventArgs.Release);
+            Assert.False(device.FormattedValue);
         }
 
         [Fact]
@@ -105,7 +130,7 @@ namespace NetworkIO.Tests.GenericControl
                     sm_Composed = true;
                 }
             }
-            Link("GenCtlListed", 1);
+            Link("GenCtlListed");
 
             string output = CmdInterpTests.Type("SOLRALOR GenericControl ParameterController -n GenCtlListed\n"
                 + "SOLRALOR GenericControl ParameterController -n NoSuchController\n");

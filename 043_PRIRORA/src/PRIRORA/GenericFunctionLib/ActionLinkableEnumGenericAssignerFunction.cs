@@ -19,7 +19,7 @@ public class ActionLinkableEnumGenericAssignerFunction<TEnum> : EnumGenericAssig
     /// <param name="legends">The predefined legends for this function.</param>
     /// <param name="genFunc">The generic function linked to this assigner function.</param>
     /// <param name="displayAs">How to display this function.</param>
-    public ActionLinkableEnumGenericAssignerFunction(FunctionId functionId, string[] legends, EnumGenericFunction<TEnum> genFunc, DisplayAs displayAs = DisplayAs.ComboBox | DisplayAs.TextBox | DisplayAs.Button)
+    public ActionLinkableEnumGenericAssignerFunction(FunctionId functionId, string[] legends, EnumGenericFunction<TEnum> genFunc, DisplayAs displayAs = DisplayAs.DisplayAsEnum)
         : base(functionId, legends, genFunc, displayAs)
     {
     }

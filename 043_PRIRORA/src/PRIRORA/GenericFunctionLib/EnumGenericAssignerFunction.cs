@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using GenericFunction;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 
@@ -10,10 +9,10 @@ namespace PRIRORA.GenericFunctionLib{
 /// range clamping.
 /// </summary>
 public class EnumGenericAssignerFunction<TEnum> : GenericAssignerFunction where TEnum : struct {
-	public EnumGenericAssignerFunction(FunctionId functionId, String[] legends, EnumGenericFunction<TEnum> genFunc, DisplayAs displayAs = DisplayAs.MinImage | DisplayAs.Legend | DisplayAs.MaxImage | DisplayAs.Zero) : base(functionId, displayAs, legends, genFunc, DisplayUnits.NonNumeric) {
+	public EnumGenericAssignerFunction(FunctionId functionId, String[] legends, EnumGenericFunction<TEnum> genFunc, DisplayAs displayAs = DisplayAs.DisplayAsEnum) : base(functionId, displayAs, legends, genFunc, DisplayUnits.DisplayUnitsUnknown) {
 	}
 
-	public EnumGenericAssignerFunction(String name, AssignerRegularity regularity, int regular, int index, String[] legends, EnumGenericFunction<TEnum> genFunc, DisplayAs displayAs = DisplayAs.MinImage | DisplayAs.Legend | DisplayAs.MaxImage | DisplayAs.Zero) : this(new FunctionId(name, regularity, regular, index), legends, genFunc, displayAs) {
+	public EnumGenericAssignerFunction(String name, AssignerRegularity regularity, int regular, int index, String[] legends, EnumGenericFunction<TEnum> genFunc, DisplayAs displayAs = DisplayAs.DisplayAsEnum) : this(new FunctionId(name, regularity, regular, index), legends, genFunc, displayAs) {
 	}
 
 	public override ValueEventArgs AssignerAction(ValueEventArgs currentDisplayValue, ValueEventArgs currentUngroupedValue, ValueEventArgs linkedRawInputVal, out bool ignoreAction) {
@@ -22,8 +21,8 @@ public class EnumGenericAssignerFunction<TEnum> : GenericAssignerFunction where 
 		// Any other argument type is logged with a stack trace and rejected by throwing, so a
 		// mis-linked function fails loudly.
 		if ((enumRawInputVal = linkedRawInputVal as EnumValueEventArgs<TEnum>) == null) {
-			FileAttribute.windowID.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "linkedRawInputVal is not an EnumValueEventArgs, it is {0}, TEnum is {1}", linkedRawInputVal.GetType(), typeof(TEnum));
-			FileAttribute.windowID.TraceEvent(TraceEventType.Error, (int) WindowHandle.NoWindow, "StackTrace:\n{0}", Environment.StackTrace);
+			FileAttribute.traceSource.TraceEvent(TraceEventType.Error, 0, "linkedRawInputVal is not an EnumValueEventArgs, it is {0}, TEnum is {1}", linkedRawInputVal.GetType(), typeof(TEnum));
+			FileAttribute.traceSource.TraceEvent(TraceEventType.Error, 0, "StackTrace:\n{0}", Environment.StackTrace);
 			throw new ArgumentOutOfRangeException(nameof(linkedRawInputVal), "not an EnumValueEventArgs");
 		}
 

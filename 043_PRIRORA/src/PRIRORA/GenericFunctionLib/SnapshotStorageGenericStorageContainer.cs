@@ -10,6 +10,7 @@ namespace PRIRORA.GenericFunctionLib {
 		Unknown,
 		SnapshotRecall,
 		DynamicAutomationPlayback,
+		NonConsoleParameter,
 	}
 	#endregion Enums
 

@@ -15,7 +15,7 @@ namespace PRIRORA.GenericFunctionLib
 	/// RAW INPUTS ARE INTERPRETED AS FOLLOWS:
 	/// SwitchValueEventArgs.Off        off
 	/// SwitchValueEventArgs.On         on
-	/// SwitchValueEventArgs.Toggle     if current off go on,  if current on go off
+	/// SwitchValueEventArgs.Press      if current off go on,  if current on go off
 	/// BoolValueEventArgs.False        off
 	/// BoolValueEventArgs.True         on
 	/// * currentUngroupedVal possibly a BoolValueEiventArgs & linkedRawInputVal a SwitchValueEventArgs
@@ -41,7 +41,7 @@ namespace PRIRORA.GenericFunctionLib
 			private readonly LedColourType m_MainColour;
 			private readonly LedColourType m_AltColour;
 
-			public LedValue(LedStatus ledStatus, LedColourType mainColour = LedColourType.Transparent, LedColourType altColour = LedColourType.Transparent)
+			public LedValue(LedStatus ledStatus, LedColourType mainColour = LedColourType.NotSet, LedColourType altColour = LedColourType.NotSet)
 			{
 				this.m_LedStatus = ledStatus;
 				this.m_MainColour = mainColour;
@@ -95,7 +95,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// Constructor 
 		/// </summary>
 		public SwitchGenericAssignerFunction(FunctionId functionId, string[] legends, GenericFunction genFunc)
-			: base(functionId, DisplayAs.GenericText, legends, genFunc)
+			: base(functionId, DisplayAs.DisplayAsSwitch, legends, genFunc)
 		{
 			this.m_onLedValue = s_defaultOnLedValue;
 			this.m_offLedValue = s_defaultOffLedValue;
@@ -112,7 +112,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// </summary>
 		protected static readonly LedValue s_defaultOnLedValue = new LedValue(LedStatus.On);
 		protected static readonly LedValue s_defaultOffLedValue = new LedValue(LedStatus.Off);
-		protected static readonly LedValue s_defaultOnDueToGroupValue = new LedValue(LedStatus.Unknown);
+		protected static readonly LedValue s_defaultOnDueToGroupValue = new LedValue(LedStatus.NotSet);
 
 		/// <summary>
 		/// The Led value represented when the switch state is ON
@@ -155,8 +155,8 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// Unknown is refused for on and off because ConvertToOutput has no fallback for them;
 			// on-due-to-group may be Unknown to mean "use the on value".
-			PriroraAssert.Assert(onLedValue == null || onLedValue.LedStatus != LedStatus.Unknown, "SwitchGenericAssignerFunction.SetLedStates passed invalid onLedValue");
-			PriroraAssert.Assert(offLedValue == null || offLedValue.LedStatus != LedStatus.Unknown, "SwitchGenericAssignerFunction.SetLedStates passed invalid offLedValue");
+			PriroraAssert.Assert(onLedValue == null || onLedValue.LedStatus != LedStatus.NotSet, "SwitchGenericAssignerFunction.SetLedStates passed invalid onLedValue");
+			PriroraAssert.Assert(offLedValue == null || offLedValue.LedStatus != LedStatus.NotSet, "SwitchGenericAssignerFunction.SetLedStates passed invalid offLedValue");
 
 			if (onLedValue != null)
 			{
@@ -199,7 +199,7 @@ namespace PRIRORA.GenericFunctionLib
 			{
 				SwitchValueEventArgs switchVal = (SwitchValueEventArgs)linkedRawInputVal;
 				//use switch event values
-				if (switchVal.SwitchValue == SwitchEventType.Toggle)
+				if (switchVal.SwitchValue == SwitchEventType.Press)
 				{
 					// Toggle flips the current ungrouped value, not the display value.
 					boolVal = (currentValue.BoolValue == false) ? true : false;
@@ -258,7 +258,7 @@ namespace PRIRORA.GenericFunctionLib
 			else if (false == actualValue)
 			{//display true and un-filtered false so we are either off or on due to CheckGroups
 				// Display on while ungrouped is off means a group holds the switch on.
-				displayValue = ((m_onDueToGroupLedValue.LedStatus != LedStatus.Unknown) ? m_onDueToGroupLedValue : m_onLedValue);
+				displayValue = ((m_onDueToGroupLedValue.LedStatus != LedStatus.NotSet) ? m_onDueToGroupLedValue : m_onLedValue);
 			}
 			else
 			{//display and unfiltered values are true

@@ -14,7 +14,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 	{
 		public InvertSwitch(FunctionId originalFunctionId, string invertSwitchFunctionName,
 			string[] invertSwitchFunctionLegends = null, bool outputAlwaysValid = false,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
 		{
 			Assigner theAssigner = Assigner.TheAssigner;
 			_outputAlwaysValid = outputAlwaysValid;
@@ -40,7 +40,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 			int originalFunctionRegular,
 			int originalFunctionIndex, string invertSwitchFunctionName, string[] invertSwitchFunctionLegends = null,
 			bool outputAlwaysValid = true,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
 			: this(
 				new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular,
 					originalFunctionIndex), invertSwitchFunctionName, invertSwitchFunctionLegends,
@@ -107,7 +107,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 				{
 					// Read once into a local because Prepare can replace the field at any time.
 					var dataItem = _prepareEventArgs;
-					return dataItem != null && dataItem.OutputValid == OutputValidity.Valid;
+					return dataItem != null && dataItem.OutputValid == OutputValidity.OutputValid;
 				}
 			}
 
@@ -133,7 +133,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 
 				// With output always valid, an invalid original output still pushes a solid On to
 				// the displays.
-				if (m_adaptor._outputAlwaysValid && e.OutputValid != OutputValidity.Valid)
+				if (m_adaptor._outputAlwaysValid && e.OutputValid != OutputValidity.OutputValid)
 				{
 					m_adaptor.ControlDisplayValueChanged(null);
 				}
@@ -152,7 +152,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             public InvertSwitchFunction(string functionToCreateName, AssignerRegularity functionToCreateRegularity, int functionToCreateRegular,
 				int functionToCreateIndex, InvertSwitch adaptor, string[] legends)
 				: base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex,
-					DisplayAs.Led, null, InputValidity.Valid, OutputValidity.Valid, DisplayUnits.Toggle, LedColourType.Single, true)
+					DisplayAs.DisplayAsSwitch, null, InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, LedColourType.NotSet, true)
 			{
 				m_adaptor = adaptor;
 				AddLegends(legends);

@@ -14,7 +14,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 		public LatchToMomentarySwitch(string originalFunctionName, AssignerRegularity originalFunctionRegularity, int originalFunctionRegular,
 			int originalFunctionIndex, string momentarySwitchFunctionName, bool pressLatchHoldMomentary = false,
 			string[] momentarySwitchFunctionLegends = null,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
 			: this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex), momentarySwitchFunctionName,
 				pressLatchHoldMomentary, momentarySwitchFunctionLegends, originalFunctionLocation)
 		{
@@ -22,7 +22,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 
 		public LatchToMomentarySwitch(FunctionId originalFunctionId, string momentarySwitchFunctionName,
 			bool pressLatchHoldMomentary = false, string[] momentarySwitchFunctionLegends = null,
-			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
+			AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
 		{
 			Assigner theAssigner = Assigner.TheAssigner;
 			_pressLatchHoldMomentary = pressLatchHoldMomentary;
@@ -77,7 +77,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 				int functionToCreateRegular,
 				int functionToCreateIndex, LatchToMomentarySwitch adaptor, string[] legends)
 				: base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex,
-					DisplayAs.Led, null, InputValidity.Valid, OutputValidity.Valid, DisplayUnits.Toggle, LedColourType.Single, true)
+					DisplayAs.DisplayAsSwitch, null, InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, LedColourType.NotSet, true)
 			{
 				m_adaptor = adaptor;
 				AddLegends(legends);
@@ -211,7 +211,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         public LatchToCancellableMomentarySwitch(string originalFunctionName, AssignerRegularity originalFunctionRegularity, int originalFunctionRegular,
             int originalFunctionIndex, string momentarySwitchFunctionName, MomentaryIntercancelSet momentaryIntercancelSet,
             string[] momentarySwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
             : this(new FunctionId(originalFunctionName, originalFunctionRegularity, originalFunctionRegular, originalFunctionIndex), momentarySwitchFunctionName,
                 momentaryIntercancelSet, momentarySwitchFunctionLegends, originalFunctionLocation)
         {
@@ -219,7 +219,7 @@ namespace PRIRORA.AssignerLib.Adaptors
 
         public LatchToCancellableMomentarySwitch(FunctionId originalFunctionId, string momentarySwitchFunctionName,
             MomentaryIntercancelSet momentaryIntercancelSet, string[] momentarySwitchFunctionLegends = null,
-            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.CommonAreaOnly)
+            AssignerFunctionLocation originalFunctionLocation = AssignerFunctionLocation.Here)
             : base(originalFunctionId, momentarySwitchFunctionName, true, momentarySwitchFunctionLegends, originalFunctionLocation)
         {
             // The base constructor is called with pressLatchHoldMomentary true, which the cancel

@@ -27,7 +27,7 @@ namespace PRIRORA.SolraLor.GenericControl.Construction
         protected override ParameterController Build(Args args)
         {
             // Every build creates a new generic function, so controllers never share one.
-            return new PulseParameterController(new PulseParameterControlBoolGenericFunction(args.FunctionId, args.Legends));
+            return new PulseParameterController(new PulseParameterControlBoolGenericFunction(args.FunctionId, args.Legends, default));
         }
     }
 }

@@ -24,7 +24,7 @@ namespace PRIRORA.SolraLor.GenericControl.Construction
         protected override ParameterController Build(Args args)
         {
             // A new Function is created per controller from the id and legends in args.
-            return new StringParameterController(new StringParameterController.Function(args.FunctionId, args.Legends));
+            return new StringParameterController(new StringParameterController.Function(args.FunctionId, args.Legends, default));
         }
     }
 }

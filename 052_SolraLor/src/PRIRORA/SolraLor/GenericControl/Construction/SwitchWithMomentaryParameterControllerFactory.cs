@@ -27,7 +27,7 @@ namespace PRIRORA.SolraLor.GenericControl.Construction
 
         protected override ParameterController Build(Args args)
         {
-            var controller = new BoolParameterController(new BoolParameterControlBoolGenericFunction(args.FunctionId, args.Legends));
+            var controller = new BoolParameterController(new BoolParameterControlBoolGenericFunction(args.FunctionId, args.Legends, default));
             // The result is not kept; the momentary name is the function id name plus
             // ".Momentary".
             new LatchToMomentarySwitch(args.FunctionId, args.FunctionId.Name + ".Momentary");
