@@ -14,6 +14,15 @@ namespace PRIRORA.NetworkTypes
         }
 
         /// <summary>
+        /// The lowest regular of a regularity: regulars count from 0 (they index arrays sized
+        /// Max + 1, as in PathLabelsMonitor).
+        /// </summary>
+        public static int Min(AssignerRegularity regularity)
+        {
+            return 0;
+        }
+
+        /// <summary>
         /// True for the master regularities, the Per...Master members (PerMaster, PerDspMaster, ...).
         /// </summary>
         public static bool IsMasterRegularity(this AssignerRegularity regularity)

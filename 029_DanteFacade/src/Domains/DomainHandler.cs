@@ -12,6 +12,8 @@ namespace DanteFacade.Domains
         Disconnected = 0,
         Connecting = 1,
         Connected = 2,
+        /// <summary>Connection to the domain manager was lost and is being re-established.</summary>
+        Reconnecting = 3,
     }
 
     /// <summary>A capability a user's write permission is asked for (the native capability id).</summary>

@@ -8,6 +8,7 @@ namespace TempestDante
     using PRIRORA.DanteDotNet;
     using PRIRORA.Severity;
     using PRIRORA.UtilsLib;
+    using Environment = System.Environment;
 
     /// <summary>
     /// Wraps a connection-monitor manager client; every query first connects and waits for both
@@ -110,7 +111,7 @@ namespace TempestDante
             var startTicks = Environment.TickCount;
 
             // Both options and state must be valid before interfaces can be read or set.
-            while (!managerClient.SystemOptionsValid() || !managerClient.SystemStateValid())
+            while (!managerClient.SystemOptionsValid || !managerClient.SystemStateValid)
             {
                 CmmTrace.TraceEvent(
                     TraceEventType.Information,

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading;
+using Environment = System.Environment;
 
 #endregion
 
@@ -175,7 +176,7 @@ namespace TempestDante
         /// </summary>
         private static readonly ViewInfo ddmNameOrIpAddressSetting =
             new ViewInfo(
-                new FunctionId("DanteDomains.DdmNameOrIpAddress", AssignerRegularity.RegularUser, AssignerRegularityHelper.Min(AssignerRegularity.RegularUser), 0),
+                new FunctionId("DanteDomains.DdmNameOrIpAddress", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 string.Empty, "DdmN", "DDM Name/IP Address");
 
         /// <summary>
@@ -184,8 +185,8 @@ namespace TempestDante
         private static readonly ReadonlyStringAssignerFunction ddmPortDisplay =
             new ReadonlyStringAssignerFunction(
                 "DanteDomains.DdmPort",
-                AssignerRegularity.RegularUser,
-                AssignerRegularityHelper.Min(AssignerRegularity.RegularUser),
+                AssignerRegularity.PerAssigner,
+                AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 0,
                 DdmSessionPort.ToString());
 
@@ -195,12 +196,12 @@ namespace TempestDante
         private static readonly ReadonlyLedAssignerFunction domainHandlerStateLed =
             new ReadonlyLedAssignerFunction(
                 "DanteDomains.DomainHandlerState",
-                AssignerRegularity.RegularUser,
-                AssignerRegularityHelper.Min(AssignerRegularity.RegularUser),
+                AssignerRegularity.PerAssigner,
+                AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 0,
                 LedStatus.Off,
                 null,
-                LedColourType.Off);
+                LedColourType.NotSet);
 
         /// <summary>
         /// The domain handler state as an English string
@@ -208,8 +209,8 @@ namespace TempestDante
         private static readonly ReadonlyStringAssignerFunction domainHandlerStateDescription =
             new ReadonlyStringAssignerFunction(
                 "DanteDomains.DomainHandlerStateDescription",
-                AssignerRegularity.RegularUser,
-                AssignerRegularityHelper.Min(AssignerRegularity.RegularUser),
+                AssignerRegularity.PerAssigner,
+                AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 0,
                 "Disconnected");
 
@@ -218,7 +219,7 @@ namespace TempestDante
         /// </summary>
         private static readonly ViewInfo userNameSetting =
             new ViewInfo(
-                new FunctionId("DanteDomains.UserName", AssignerRegularity.RegularUser, AssignerRegularityHelper.Min(AssignerRegularity.RegularUser), 0),
+                new FunctionId("DanteDomains.UserName", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 string.Empty, "UsrN", "User Name");
 
         /// <summary>
@@ -226,7 +227,7 @@ namespace TempestDante
         /// </summary>
         private static readonly MemorySettings userPasswordSetting =
             new MemorySettings(
-                new FunctionId("DanteDomains.UserPassword", AssignerRegularity.RegularUser, AssignerRegularityHelper.Min(AssignerRegularity.RegularUser), 0),
+                new FunctionId("DanteDomains.UserPassword", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 string.Empty, "UsrP", "User Password");
 
         /// <summary>
@@ -240,8 +241,8 @@ namespace TempestDante
         private static readonly ReadonlyStringListAssignerFunction availableDomains =
             new ReadonlyStringListAssignerFunction(
                 "DanteDomains.AvailableDomains",
-                AssignerRegularity.RegularUser,
-                AssignerRegularityHelper.Min(AssignerRegularity.RegularUser),
+                AssignerRegularity.PerAssigner,
+                AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 0,
                 new StringListValueEventArgs(emptyDomainList));
 
@@ -250,7 +251,7 @@ namespace TempestDante
         /// </summary>
         private static readonly ViewInfo selectedDomainSetting =
             new ViewInfo(
-                new FunctionId("DanteDomains.SelectedDomain", AssignerRegularity.RegularUser, AssignerRegularityHelper.Min(AssignerRegularity.RegularUser), 0),
+                new FunctionId("DanteDomains.SelectedDomain", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 AdHocDomainExtensions.PreferredAdHocName, "SelD", "Selected Domain");
 
         /// <summary>
@@ -259,8 +260,8 @@ namespace TempestDante
         private static readonly ReadonlyStringAssignerFunction currentDomain =
             new ReadonlyStringAssignerFunction(
                 "DanteDomains.CurrentDomain",
-                AssignerRegularity.RegularUser,
-                AssignerRegularityHelper.Min(AssignerRegularity.RegularUser),
+                AssignerRegularity.PerAssigner,
+                AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 0,
                 AdHocDomainExtensions.PreferredAdHocName);
 
@@ -270,14 +271,14 @@ namespace TempestDante
         private static readonly LedEventTriggerSwitchAssignerFunction attemptReconnection =
             new LedEventTriggerSwitchAssignerFunction(
                 "DanteDomains.AttemptReconnection",
-                AssignerRegularity.RegularUser,
-                AssignerRegularityHelper.Min(AssignerRegularity.RegularUser),
+                AssignerRegularity.PerAssigner,
+                AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 0,
                 new[] { "Recon", "Reconnect" },
                 RequestReconnection,
                 LedStatus.On,
                 LedStatus.Off,
-                LedColourType.Off);
+                LedColourType.NotSet);
 
         /// <summary>
         /// Whether the DDM name, user name and password have all been supplied
@@ -285,8 +286,8 @@ namespace TempestDante
         private static readonly ReadonlyBoolAssignerFunction haveAllDetailsIndicator =
             new ReadonlyBoolAssignerFunction(
                 "DanteDomains.HaveAllDetails",
-                AssignerRegularity.RegularUser,
-                AssignerRegularityHelper.Min(AssignerRegularity.RegularUser),
+                AssignerRegularity.PerAssigner,
+                AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 0,
                 BoolValueEventArgs.False,
                 "All",
@@ -571,13 +572,13 @@ namespace TempestDante
             switch (state)
             {
                 case DanteFacade.Domains.DomainHandlerState.Reconnecting:
-                    ledValue = LedValueEventArgs.Create(LedStatus.Flash4Hz, LedColourType.BottomGreen, LedColourType.Off);
+                    ledValue = LedValueEventArgs.Create(LedStatus.FastFlash, LedColourType.Green, LedColourType.NotSet);
                     break;
                 case DanteFacade.Domains.DomainHandlerState.Connected:
-                    ledValue = LedValueEventArgs.Create(LedStatus.On, LedColourType.BottomGreen, LedColourType.Off);
+                    ledValue = LedValueEventArgs.Create(LedStatus.On, LedColourType.Green, LedColourType.NotSet);
                     break;
                 default:
-                    ledValue = LedValueEventArgs.Create(LedStatus.On, LedColourType.BottomRed, LedColourType.Off);
+                    ledValue = LedValueEventArgs.Create(LedStatus.On, LedColourType.Red, LedColourType.NotSet);
                     break;
             }
 
@@ -869,7 +870,7 @@ namespace TempestDante
         /// </summary>
         private static void UpdateReconnectionAvailability()
         {
-            var result = (!reconnectAutomatically || reconnectionAttempts == MaxReconnectionAttempts) && DanteAPI.DomainHandler.State != DanteFacade.Domains.DomainHandlerState.Connected && DanteAPI.DomainHandler.State != DanteFacade.Domains.DomainHandlerState.Reconnecting ? InputValidity.Input : InputValidity.Waiting;
+            var result = (!reconnectAutomatically || reconnectionAttempts == MaxReconnectionAttempts) && DanteAPI.DomainHandler.State != DanteFacade.Domains.DomainHandlerState.Connected && DanteAPI.DomainHandler.State != DanteFacade.Domains.DomainHandlerState.Reconnecting ? InputValidity.InputValid : InputValidity.InputInvalid;
 
             attemptReconnection.SetInputValidity(result);
         }

@@ -18,10 +18,10 @@ namespace TempestDante
     {
         [UsedImplicitly]
         public DanteSubscriptionsFunction() : base(
-            "DanteSubscriptionsFunction", AssignerRegularity.PollsRegularly,
-            0, 0, DisplayAs.Inert, null, InputValidity.AnyNumberOfInputFunctions,
-            OutputValidity.AnyNumberOfDisplayFunctions,
-            DisplayUnits.Units, LedColourType.Normal, true)
+            "DanteSubscriptionsFunction", AssignerRegularity.PerAssigner,
+            0, 0, DisplayAs.DisplayAsStringList, null, InputValidity.InputValid,
+            OutputValidity.OutputValid,
+            DisplayUnits.DisplayUnitsUnknown, LedColourType.NotSet, true)
         {
         }
 

@@ -12,8 +12,8 @@ namespace TempestDante
 
 		private string activeId;
 
-		public MemorySettings(FunctionId windowID, string containerHeader, string[] containerHandle) : 
-			base(new TextValueEventArgs(containerHeader), windowID.Name, ProtectionScope.CurrentUser)
+		public MemorySettings(FunctionId windowID, string containerHeader, params string[] containerHandle) : 
+			base(new TextValueEventArgs(containerHeader), windowID.Name, ProtectionScope.PerProductPerUserPerMachine)
 		{
 			// Seeding with the initial header means the first update with that same text raises no
 			// event.
@@ -26,7 +26,7 @@ namespace TempestDante
 
 		public void ConnectCondition()
 		{
-			((GenericStorage as UserStorageGenericStorage)?.FileStorage as FileStorageGenericStorage)?.ForceLoad();
+			(GenericStorage as UserStorageGenericStorage)?.ForceLoad();
 		}
 
 		protected override void UpdateHardware()

@@ -15,7 +15,7 @@ namespace TempestDante
         private string activeId;
 
         [UsedImplicitly]
-        public ViewInfo(FunctionId functionId, string initialId, string[] assignerNames) : base(
+        public ViewInfo(FunctionId functionId, string initialId, params string[] assignerNames) : base(
             new TextValueEventArgs(initialId), false)
         {
             activeId = initialId;

@@ -8,7 +8,7 @@ namespace PRIRORA.AssignerLib
 	/// </summary>
 	public class ReadonlyBoolAssignerFunction : DisableableAssignerFunction
 	{
-		public ReadonlyBoolAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, BoolValueEventArgs initialValue, string[] legends = null) :
+		public ReadonlyBoolAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, BoolValueEventArgs initialValue, params string[] legends) :
 			base (name, regularity, regular, index, DisplayAs.DisplayAsBool, initialValue, InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown)
 		{
 			if (legends != null)

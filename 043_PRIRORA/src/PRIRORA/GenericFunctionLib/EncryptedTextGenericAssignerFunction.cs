@@ -4,7 +4,7 @@ using System;
 using NetworkTypes;
 using Severity;
 using TalbeVik.Cryptography;
-using TalbeVik.Cryptography.Cryptography;
+using static TalbeVik.Cryptography.Cryptography;
 
 /// <summary>
 /// Class for handling the interaction between your <see cref="PRIRORA.AssignerLib.Assigner">Assigner</see>/<see cref="PRIRORA.AssignerLib.Assigner">Panel</see> and <see cref="T:GenericFunction" /> objects.
@@ -17,7 +17,7 @@ public class EncryptedTextGenericAssignerFunction : GenericAssignerFunction
     /// <param name="legends">The predefined legends for this function.</param>
     /// <param name="genFunc">The <see cref="EncryptedTextGenericFunction">EncryptedTextGenericFunction</see> to bind.</param>
     public EncryptedTextGenericAssignerFunction(FunctionId functionId, string[] legends, EncryptedTextGenericFunction genFunc)
-        : base(functionId, DisplayAs.ComboBox | DisplayAs.TextBox | DisplayAs.OnOffButton | DisplayAs.SingleFader | DisplayAs.ControlableMultipleFader, legends, genFunc, DisplayUnits.Unknown)
+        : base(functionId, DisplayAs.DisplayAsString, legends, genFunc, DisplayUnits.DisplayUnitsUnknown)
     {
     }
 
@@ -48,7 +48,7 @@ public class EncryptedTextGenericAssignerFunction : GenericAssignerFunction
         // We are using decrypt as this is actually the inverse function of the encrypt applied to the properties
         if (linkedRawInputVal is TextValueEventArgs text)
         {
-            return new TextValueEventArgs(CryptographyProvider.Decrypt(text.TxtValue, this.GetPassword(), ProtectionScope.LocalMachine));
+            return new TextValueEventArgs(CryptographyProvider.Decrypt(text.TxtValue, this.GetPassword(), ProtectionScope.PerProductPerMachine));
         }
         else
         {

@@ -21,7 +21,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// legends are the displayed values for where the generic function differs because of any parameter
 		/// </summary>
 		public TextGenericAssignerFunction(FunctionId functionId, string[] legends, TextGenericFunction genFunc)
-			: base(functionId, DisplayAs.UserEntryText, legends, genFunc)
+			: base(functionId, DisplayAs.DisplayAsString, legends, genFunc)
 		{ }
 
 		//a constructor that builds the function ID from its parts

@@ -29,11 +29,13 @@ namespace PRIRORA.AssignerLib
         /// initial value.
         /// </summary>
         protected TriggerSwitchAssignerFunction(FunctionId functionId, LedStatus? pressedLedStatus = LedStatus.On,
-                LedStatus? releasedLedStatus = LedStatus.Off, LedStatus? initialLedStatus = null)
-            : base(functionId, DisplayAs.Led,
+                LedStatus? releasedLedStatus = LedStatus.Off, LedStatus? initialLedStatus = null,
+                LedColourType baseColour = LedColourType.NotSet)
+            : base(functionId, DisplayAs.DisplayAsSwitch,
                 initialLedStatus != null
                     ? initialLedStatus.Value.ToLedValueEventArgs()
-                    : releasedLedStatus != null ? releasedLedStatus.Value.ToLedValueEventArgs() : null)
+                    : releasedLedStatus != null ? releasedLedStatus.Value.ToLedValueEventArgs() : null,
+                baseColour: baseColour)
         {
             this.pressedLedStatus = pressedLedStatus;
             this.releasedLedStatus = releasedLedStatus;
@@ -56,18 +58,14 @@ namespace PRIRORA.AssignerLib
             {
                 switch (switchPrepareData.SwitchValue)
                 {
-                    case SwitchEventType.Pressed:
+                    case SwitchEventType.Press:
                         sentButtonPressSwitchIsPressed = true;
                         UpdateLed();
                         // The LED is updated before the trigger, so the feedback is shown even
                         // when the action is slow or throws.
                         TriggerInput();
                         break;
-                    // Ticks repeat the trigger without changing the LED state.
-                    case SwitchEventType.Tick:
-                        TriggerInput();
-                        break;
-                    case SwitchEventType.Released:
+                    case SwitchEventType.Release:
                         sentButtonPressSwitchIsPressed = false;
                         UpdateLed();
                         break;
@@ -95,7 +93,7 @@ namespace PRIRORA.AssignerLib
 
         protected override void OnInputValidityChanged(InputValidity newInputValidity)
         {
-            if (newInputValidity == InputValidity.Invalid)
+            if (newInputValidity == InputValidity.InputInvalid)
             {
                 // You can't know then button is pressed if you are invalid, so switch off
                 sentButtonPressSwitchIsPressed = false;

@@ -20,8 +20,8 @@ namespace PRIRORA.AssignerLib
 
         public EventTriggerSwitchAssignerFunction(FunctionId functionId, string[] legends, Action triggerAction,
                 LedStatus? pressedLedStatus = null, LedStatus? releasedLedStatus = null,
-                LedStatus? initialLedStatus = null)
-            : base(functionId, pressedLedStatus, releasedLedStatus, initialLedStatus)
+                LedStatus? initialLedStatus = null, LedColourType baseColour = LedColourType.NotSet)
+            : base(functionId, pressedLedStatus, releasedLedStatus, initialLedStatus, baseColour)
         {
             // Legends are added after the base constructor has run, so a null array is handled as
             // the AddLegends rules allow.
