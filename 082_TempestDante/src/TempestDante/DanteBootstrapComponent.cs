@@ -32,7 +32,7 @@ namespace TempestDante
             NicsSelectionInitialiser.Instance.ConfigureNetworkInterfaces();
 
             // If the specification is not ready yet, this event gives later chances to start.
-            DanteAPI.ConfiguredInterfacesChanged += OnConfiguredInterfacesChanged;
+            NicsSelectionInitialiser.Instance.ConfiguredInterfacesChanged += OnConfiguredInterfacesChanged;
 
             TryStart();
         }
@@ -61,19 +61,19 @@ namespace TempestDante
                 // step is skipped in that case.
                 StartEnvironment();
 
-                if (NicsSelectionInitialiser.Instance.WillNotConfigure())
+                if (NicsSelectionInitialiser.Instance.DoNotConfigure())
                 {
                     Trace.TraceInformation("NICs will not configure, so not starting browsing.");
                     return;
                 }
 
-                environment.UnregisterNetwork();
+                environment.StartBrowsing();
             }
         }
 
         private void Shutdown()
         {
-            environment.CloseView();
+            environment.StopBrowsing();
             StopEnvironment();
         }
 
@@ -84,10 +84,7 @@ namespace TempestDante
             if (isStarted) { return; }
 
             isStarted = true;
-            environment.SelectAction();
-            environment.UnregisterCommand();
-            environment.SortEditor();
-            environment.FormatLine();
+            environment.Start();
         }
 
         /// <summary>
@@ -95,10 +92,7 @@ namespace TempestDante
         /// </summary>
         private void StopEnvironment()
         {
-            environment.DisableProcess();
-            environment.DisposeEditor();
-            environment.HideDomain();
-            environment.FormatNetwork();
+            environment.Stop();
             isStarted = false;
         }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using DanteFacade;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
+using PRIRORA.SolraLor;
 
 namespace PRIRORA.TempestDante
 {

@@ -1,13 +1,14 @@
 using System;
+using System.Linq;
 
 namespace PRIRORA.TempestDante
 {
     public abstract class
-        RemoteClient
+        TempestDanteEnvironment
     {
         #region Constructor(s).
 
-        protected RemoteClient(IServesMetering meteringServer = null)
+        protected TempestDanteEnvironment(IServesMetering meteringServer = null)
         {
             MeteringServer = meteringServer;
         }
@@ -24,7 +25,7 @@ namespace PRIRORA.TempestDante
         /// Start and cleared in Stop.
         /// </summary>
         public bool
-            IsActive
+            ClientIsAvailable
         { get { return null != ConMonClient; } }
 
         /// <summary>
@@ -51,33 +52,20 @@ namespace PRIRORA.TempestDante
 
         #region Methods
 
-        internal void Start(DanteDotNet.Environment environment)
+        /// <summary>
+        /// Takes the process's ConMon client (DanteAPI.ConMonClient, which the environments hand
+        /// on) and starts the metering server on it.
+        /// </summary>
+        internal void Start()
         {
             lock (m_lock)
             {
-                // The config is disposed once the client has been built from it, so settings must
-                // be applied inside this block.
-                using (var clientConfig = new DanteDotNet.ConMon.ClientConfig(Name)
-                {
-                    RequestLimit = ConMonRequestLimit
-                })
-                {
-                    clientConfig.SetMeteringChannelEnabled(MeteringIsEnabled);
-                    clientConfig.SetVendorBroadcastChannelEnabled(VendorBroadcastIsEnabled);
-                    clientConfig.SetSerialChannelEnabled(SerialIsEnabled);
-
-                    ConMonClient = new DanteDotNet.ConMon.Client(
-                                                                 clientConfig, environment, m_vendorHandlers, s_trace);
-                }
-
-                // Connection to the server is requested only after the client exists and before
-                // the metering server is given it.
-                ConMonClient.AutoConnectToServer();
+                ConMonClient = DanteDotNet.DanteAPI.ConMonClient;
 
                 var server = MeteringServer;
 
-                if (server != null)
-                    server.ConMonClient = ConMonClient;
+                if (server != null && MeteringIsEnabled)
+                    server.Start();
             }
 
             // Raised outside the lock so overrides cannot deadlock against Start or Stop.
@@ -91,12 +79,10 @@ namespace PRIRORA.TempestDante
                 // Stop without a prior Start does nothing and raises no change.
                 if (ConMonClient == null) return;
 
-                // The metering server is disposed here but still referenced, so a later Start
-                // hands the disposed server the new client.
+                // The metering server is stopped but still referenced, so a later Start starts it
+                // again.
                 if (MeteringServer != null)
-                    MeteringServer.Dispose();
-                if (ConMonClient != null)
-                    ConMonClient.Dispose();
+                    MeteringServer.Stop();
                 ConMonClient = null;
             }
 
@@ -105,6 +91,54 @@ namespace PRIRORA.TempestDante
 
         protected virtual void HandleConMonClientChanged()
         {
+        }
+
+        /// <summary>
+        /// Hands the browser's node changes that pass NodeFilters to NetworkActivityHandler.
+        /// </summary>
+        internal void StartBrowsing()
+        {
+            var browser = DanteDotNet.DanteAPI.Browser;
+            browser.NodeAdded += OnNodeAdded;
+            browser.NodeModified += OnNodeModified;
+            browser.NodeRemoved += OnNodeRemoved;
+            browser.NodeNetworkStatusChanged += OnNodeNetworkStatusChanged;
+        }
+
+        internal void StopBrowsing()
+        {
+            var browser = DanteDotNet.DanteAPI.Browser;
+            browser.NodeAdded -= OnNodeAdded;
+            browser.NodeModified -= OnNodeModified;
+            browser.NodeRemoved -= OnNodeRemoved;
+            browser.NodeNetworkStatusChanged -= OnNodeNetworkStatusChanged;
+        }
+
+        private bool Handles(DanteFacade.Browsing.NetworkNode node)
+        {
+            var filters = NodeFilters;
+            return NetworkActivityHandler != null && (filters == null || filters.Filters.Any(filter => filter.Predicate(node)));
+        }
+
+        private void OnNodeAdded(object sender, DanteDotNet.Browsing.NodeEventArgs e)
+        {
+            if (Handles(e.Node)) NetworkActivityHandler.ProcessNodeDetected(e.Node);
+        }
+
+        private void OnNodeModified(object sender, DanteDotNet.Browsing.NodeEventArgs e)
+        {
+            if (Handles(e.Node)) NetworkActivityHandler.ProcessNodeModified(e.Node);
+        }
+
+        private void OnNodeRemoved(object sender, DanteDotNet.Browsing.NodeEventArgs e)
+        {
+            if (Handles(e.Node)) NetworkActivityHandler.ProcessNodeRemoved(e.Node);
+        }
+
+        private void OnNodeNetworkStatusChanged(object sender, DanteDotNet.Browsing.NodeNetworkStatusEventArgs e)
+        {
+            if (e.NetworkNode is DanteFacade.Browsing.Device device && Handles(device))
+                NetworkActivityHandler.ProcessDeviceNetworkStatusChanged(device, (DanteDotNet.Browsing.DeviceNetworkStatus)e.NodeNetworkStatus);
         }
         #endregion Methods
 
@@ -119,28 +153,9 @@ namespace PRIRORA.TempestDante
         private static readonly PRIRORA.Severity.SeverityTraceSource s_trace =
                 new Severity.SeverityTraceSource("TempestDante.ConMonClient",true);
 
-        /// <summary>
-        /// Passed to the connection-monitoring client as its request limit.
-        /// </summary>
-        private const uint ConMonRequestLimit = 40;
-
         #endregion Private Fields
 
-        #region Fields
-
-        #pragma warning disable 649
-
-        /// <summary>
-        /// Filled by composition; only clients created through the container get vendor handlers,
-        /// others pass null.
-        /// </summary>
-        [System.ComponentModel.Composition.Import(RequiredCreationPolicy = System.ComponentModel.Composition.CreationPolicy.Shared)]
-        private DanteDotNet.ConMon.VendorMessageHandlerCollection m_vendorHandlers;
-
-        #pragma warning restore 649
-
-        #endregion Fields
-        #region RemoteClient Members
+        #region TempestDanteEnvironment Members
 
         protected IServesMetering MeteringServer { get { return m_meteringServer; }
              private set { m_meteringServer = value; } }
