@@ -97,7 +97,7 @@ namespace TempestDante.Diagnostics
 
             // Each index/device-id pair becomes one row; the order is the dictionary's enumeration
             // order, not sorted by index.
-            System.Console.WriteLine(allocationsTable.Tabulate(deviceIdsByIndex.Select(IndexAllocation.FromPair), borderedTableStyle: false));
+            System.Console.WriteLine(allocationsTable.Tabulate(deviceIdsByIndex.Select(IndexAllocation.FromPair), false));
         }
     }
 }

@@ -1,7 +1,7 @@
 using System.ComponentModel.Composition;
 
 using PRIRORA.UtilsLib;
-using PRIRORA.UtilsLib.Composition;
+using PRIRORA.UtilsLib.Platform.Composition;
 
 using PRIRORA.CmdInterp;
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.ComponentModel.Composition;
 
 using PRIRORA.CmdInterp;
-using PRIRORA.CmdInterp.CoreCmd;
 using PRIRORA.CmdInterp.OutputFormatting;
 using PRIRORA.TempestDante;
 
@@ -69,7 +68,7 @@ namespace TempestDante.Diagnostics
             System.Console.WriteLine();
             // Unbordered style keeps one row per environment; boolean states render as check marks
             // via the static column definitions.
-            System.Console.WriteLine(environmentsTable.Tabulate(environments, borderedTableStyle: false));
+            System.Console.WriteLine(environmentsTable.Tabulate(environments, false));
         }        
     }
 }

@@ -27,7 +27,8 @@ namespace NetworkIO.Tests.DanteDotNet
                 new AssemblyCatalog(typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand).Assembly),
                 new AssemblyCatalog(typeof(PRIRORA.WelveZo.Diagnostics.Command).Assembly),
                 new AssemblyCatalog(System.Reflection.Assembly.Load("WelveZo.Device.Diagnostics")),
-                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Device.IxsaRio).Assembly)));
+                new AssemblyCatalog(typeof(PRIRORA.WelveZo.Device.IxsaRio).Assembly),
+                new AssemblyCatalog(System.Reflection.Assembly.Load("TempestDante.Diagnostics"))));
             container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
             return container;
         });
