@@ -1,7 +1,12 @@
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.IO;
 using NetworkIO.Tests.DanteDotNet;
+using PRIRORA.AssignerLib;
+using PRIRORA.NetworkTypes;
 using PRIRORA.TempestDante;
+using PRIRORA.UtilsLib.Platform.Composition;
 using Xunit;
 
 namespace NetworkIO.Tests.TempestDante
@@ -13,26 +18,47 @@ namespace NetworkIO.Tests.TempestDante
     [Collection("Console")]
     public class TempestDiagnosticsTests
     {
-        [Fact]
-        public void ServiceDiscoveryBrowseLoopStartsAndStops()
+        private static string Traced(System.Action action)
         {
             var trace = new StringWriter();
             var listener = new TextWriterTraceListener(trace);
             ServiceDiscoveryManager.Trace.Listeners.Add(listener);
             try
             {
-                var output = DanteDiagnosticsTests.Type("DANTE\nTempest\nServiceDiscovery\nSTArt\nSTOp\nSTOp\n..\nENVironments\n..\n..\n");
-
+                action();
                 listener.Flush();
-                Assert.Contains("Service discovery browse loop started.", trace.ToString());
-                Assert.Contains("Service discovery browse loop stopped.", trace.ToString());
-                Assert.Contains("Service discovery browse loop not running.", trace.ToString());
-                Assert.Contains("No TempestDante environments.", output);
+                return trace.ToString();
             }
             finally
             {
                 ServiceDiscoveryManager.Trace.Listeners.Remove(listener);
             }
+        }
+
+        [Fact]
+        public void RefreshDanteDevicesButtonInvokesABrowse()
+        {
+            // 035's early bootstrap component registers the function, as the program's composition does.
+            new CompositionContainer(new AssemblyCatalog(typeof(PRIRORA.TempestDante.GenericControl.Composer).Assembly))
+                .ComposeParts(new InitComponentImporter<IServerEarlyBootstrapComponent>());
+            var button = new EventAssignerControl("RefreshDanteDevicesButton", AssignerRegularity.PerAutomatic, 35, 0);
+            AssignerTests.TheAssigner.AssignByName(button, "RefreshDanteDevices", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
+
+            var trace = Traced(() => button.Send(SwitchValueEventArgs.Press));
+
+            Assert.Contains("Service discovery browse requested.", trace);
+        }
+
+        [Fact]
+        public void ServiceDiscoveryBrowseLoopStartsAndStops()
+        {
+            string output = null;
+            var trace = Traced(() => output = DanteDiagnosticsTests.Type("DANTE\nTempest\nServiceDiscovery\nSTArt\nSTOp\nSTOp\n..\nENVironments\n..\n..\n"));
+
+            Assert.Contains("Service discovery browse loop started.", trace);
+            Assert.Contains("Service discovery browse loop stopped.", trace);
+            Assert.Contains("Service discovery browse loop not running.", trace);
+            Assert.Contains("No TempestDante environments.", output);
         }
     }
 }

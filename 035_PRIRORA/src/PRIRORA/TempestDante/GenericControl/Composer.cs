@@ -1,6 +1,5 @@
 using PRIRORA.UtilsLib.Platform.Composition;
 using System.ComponentModel.Composition;
-using PRIRORA.AssignerLib.Abstract;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 
@@ -25,14 +24,14 @@ namespace PRIRORA.TempestDante.GenericControl
             // itself elsewhere.
             _ = new EventTriggerSwitchAssignerFunction(
                 "RefreshDanteDevices",
-                AssignerRegularity.HighAssigner,
+                AssignerRegularity.PerAssigner,
                 0,
                 0,
                 new string[] { "Rfsh", "Refresh Dante" },
                 FreeAssembly,
                 default,
                 default,
-                LedStatus.AmberSlowBlink
+                LedStatus.Flash
             );
 
 
