@@ -35,12 +35,18 @@ namespace NetworkIO.Tests.TempestDante
             }
         }
 
+        /// <summary>035's early bootstrap component registers the function, as the program's composition does.</summary>
+        private static readonly System.Lazy<bool> RefreshComposed = new System.Lazy<bool>(() =>
+        {
+            new CompositionContainer(new AssemblyCatalog(typeof(PRIRORA.TempestDante.GenericControl.Composer).Assembly))
+                .ComposeParts(new InitComponentImporter<IServerEarlyBootstrapComponent>());
+            return true;
+        });
+
         [Fact]
         public void RefreshDanteDevicesButtonInvokesABrowse()
         {
-            // 035's early bootstrap component registers the function, as the program's composition does.
-            new CompositionContainer(new AssemblyCatalog(typeof(PRIRORA.TempestDante.GenericControl.Composer).Assembly))
-                .ComposeParts(new InitComponentImporter<IServerEarlyBootstrapComponent>());
+            var unused = RefreshComposed.Value;
             var button = new EventAssignerControl("RefreshDanteDevicesButton", AssignerRegularity.PerAutomatic, 35, 0);
             AssignerTests.TheAssigner.AssignByName(button, "RefreshDanteDevices", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
 

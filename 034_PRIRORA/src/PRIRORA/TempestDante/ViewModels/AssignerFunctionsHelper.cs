@@ -10,6 +10,6 @@ namespace PRIRORA.TempestDante.ViewModels
         /// Any location other than SERVER1 maps to SERVER2, so a new or unset location still routes
         /// functions to the secondary server.
         /// </summary>
-        public static AssignerFunctionLocation FunctionsLocation => Assigner.TheAssigner.Location != ServerLocation.SERVER1 ? AssignerFunctionLocation.SERVER2 : AssignerFunctionLocation.SERVER1;
+        public static AssignerFunctionLocation FunctionsLocation => Assigner.TheAssigner.Location != ServerLocation.AudioServer ? AssignerFunctionLocation.PreviewServer : AssignerFunctionLocation.AudioServer;
     }
 }
