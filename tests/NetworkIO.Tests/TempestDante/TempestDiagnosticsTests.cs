@@ -1,12 +1,9 @@
-using System.ComponentModel.Composition;
-using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.IO;
 using NetworkIO.Tests.DanteDotNet;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.TempestDante;
-using PRIRORA.UtilsLib.Platform.Composition;
 using Xunit;
 
 namespace NetworkIO.Tests.TempestDante
@@ -35,18 +32,11 @@ namespace NetworkIO.Tests.TempestDante
             }
         }
 
-        /// <summary>035's early bootstrap component registers the function, as the program's composition does.</summary>
-        private static readonly System.Lazy<bool> RefreshComposed = new System.Lazy<bool>(() =>
-        {
-            new CompositionContainer(new AssemblyCatalog(typeof(PRIRORA.TempestDante.GenericControl.Composer).Assembly))
-                .ComposeParts(new InitComponentImporter<IServerEarlyBootstrapComponent>());
-            return true;
-        });
-
         [Fact]
         public void RefreshDanteDevicesButtonInvokesABrowse()
         {
-            var unused = RefreshComposed.Value;
+            // The program's early composition registers 035's function.
+            Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.EarlyRun.Value);
             var button = new EventAssignerControl("RefreshDanteDevicesButton", AssignerRegularity.PerAutomatic, 35, 0);
             AssignerTests.TheAssigner.AssignByName(button, "RefreshDanteDevices", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
 

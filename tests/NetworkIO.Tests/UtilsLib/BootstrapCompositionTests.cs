@@ -29,15 +29,27 @@ namespace NetworkIO.Tests.UtilsLib
             public RecordingComponent() { ConstructedAt = Interlocked.Increment(ref sm_Order); }
         }
 
-        [Fact]
-        public void RunConstructsTheExportsFoundBesideTheProgram()
+        private static readonly TraceSource Trace = new TraceSource("BootstrapCompositionTests");
+
+        /// <summary>
+        /// The program's early composition, once per process as in the program: its components
+        /// register functions (035's RefreshDanteDevices) on the assigner made before.
+        /// </summary>
+        internal static readonly System.Lazy<bool> EarlyRun = new System.Lazy<bool>(() =>
         {
-            var trace = new TraceSource("BootstrapCompositionTests");
             // The programs initialise the core components before the bootstrap composes the
             // SolraLor commands that import them.
             NetworkIO.Tests.SolraLor.CoreComponentsTests.Start();
+            Assert.NotNull(AssignerTests.TheAssigner);
+            BootstrapComposition.Run<IServerEarlyBootstrapComponent>(Trace);
+            return true;
+        });
 
-            BootstrapComposition.Run<IServerEarlyBootstrapComponent>(trace);
+        [Fact]
+        public void RunConstructsTheExportsFoundBesideTheProgram()
+        {
+            var trace = Trace;
+            Assert.True(EarlyRun.Value);
             Assert.True(RecordingEarlyComponent.ConstructedAt > 0);
             Assert.Equal(0, RecordingComponent.ConstructedAt);
 
