@@ -38,7 +38,7 @@ namespace TempestDante
         {
             return new KeepaliveEnvironment(
                 new SeverityTraceSource("TempestDante.KeepaliveEnvironment", SourceLevels.Information),
-                new KeepaliveUpdateHandler(new PcQueue("TempestDante KeepAlive updates handler queue", trace)
+                new KeepaliveUpdateHandler(new PcActionQueue("TempestDante KeepAlive updates handler queue", trace)
                     .EnqueueTask));
         }
 
@@ -47,10 +47,10 @@ namespace TempestDante
             // The config is disposed when this returns, so the client must not need it afterwards.
             using (ClientConfig config = buildConfig(trace))
             {
-                Client client = new Client(config, DapiEnvironmentAccessor.Instance.DapiEnvironment)
+                // The client's work runs on the shared Dante runtime's event-loop thread, which the
+                // runtime builds in the background and registers with the thread manager.
+                Client client = new Client(config, DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteAPI.DanteRuntime)
                 {
-                    BuildProcessingThread = BuildProcessingThread,
-                    StartedProcessingInLineCallback = () => ThreadManager.Add(),
                     VendorMessageHandlers = VendorMessageHandlerCollection.Instance,
                     FenrovoVendorMessagesHandler =
                         new DevicesStatusUpdateHandler(trace),

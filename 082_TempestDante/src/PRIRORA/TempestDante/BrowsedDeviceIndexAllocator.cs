@@ -13,6 +13,7 @@ namespace PRIRORA.TempestDante
     {
         public event EventHandler AllocatedIndicesChanged;
 
+        [System.ComponentModel.Composition.Export]
         public static BrowsedDeviceIndexAllocator Instance
         {
             get

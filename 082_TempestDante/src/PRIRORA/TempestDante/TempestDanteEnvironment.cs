@@ -62,6 +62,10 @@ namespace PRIRORA.TempestDante
             {
                 ConMonClient = DanteDotNet.DanteAPI.ConMonClient;
 
+                // The keep-alive server of the process's client runs on TempestDante's keep-alive queue.
+                if (ConMonClient.KeepaliveEnvironment == null)
+                    ConMonClient.KeepaliveEnvironment = global::TempestDante.ConMonClientFactory.CreateKeepaliveEnvironment();
+
                 var server = MeteringServer;
 
                 if (server != null && MeteringIsEnabled)
