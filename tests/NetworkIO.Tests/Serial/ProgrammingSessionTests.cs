@@ -17,8 +17,11 @@ namespace NetworkIO.Tests.Serial
     {
         private sealed class FakeDevice : InMemoryCommsDriver
         {
+            public bool IgnoresPages;
+
             protected override byte[] Answer(byte[] frame)
             {
+                if (IgnoresPages && frame[1] == MessageCodes.USB_SEND_BLOCK_CMD) return new byte[0];
                 var code = frame[1] == MessageCodes.USB_SAVE_DOWNLOAD_CMD ? MessageCodes.USB_PROGRAM_DONE : frame[1];
                 var reply = TxMessage.Allocate(code);
                 reply.AddBuffer(frame, 3, frame[2]);
@@ -47,25 +50,31 @@ namespace NetworkIO.Tests.Serial
         private sealed class Status : IProgrammingStatus
         {
             public readonly ManualResetEventSlim Finished = new ManualResetEventSlim();
-            public string StatusString { get; set; }
+            public readonly System.Collections.Generic.List<string> Said = new System.Collections.Generic.List<string>();
+            public string StatusString { get => null; set { lock (Said) Said.Add(value); } }
             public void UpdateProgress(bool inProgress, int percent) { if (!inProgress) Finished.Set(); }
+        }
+
+        private static Programmer Program(FakeDevice device, Status status, string flashFile)
+        {
+            File.WriteAllLines(flashFile, new[] { "S107010001020304ED", "S107010405060708D9", "S9030000FC" });
+            ProgrammableDeviceHandlerRegistry.Instance.Register(new Handler(device));
+            var connection = DeviceProxy.OpenAndInitConnection("fake", device, out _);
+            var port = new SerialPort(new DeviceProxy(connection, new UIntSoftwareVersionExtractor()));
+            var programmer = new Programmer { ProgrammingStatus = status };
+
+            programmer.StoreSpecification(new NiosProgrammingSpecification(port, flashFile, 0) { ConfirmPages = true });
+            Assert.True(programmer.Start());
+            Assert.True(status.Finished.Wait(TimeSpan.FromSeconds(20)));
+            return programmer;
         }
 
         [Fact]
         public void Programmer_sends_the_flash_file_data_in_pages_and_ends_on_program_done()
         {
             var flashFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".flash");
-            File.WriteAllLines(flashFile, new[] { "S107010001020304ED", "S107010405060708D9", "S9030000FC" });
             var device = new FakeDevice();
-            ProgrammableDeviceHandlerRegistry.Instance.Register(new Handler(device));
-            var connection = DeviceProxy.OpenAndInitConnection("fake", device, out _);
-            var port = new SerialPort(new DeviceProxy(connection, new UIntSoftwareVersionExtractor()));
-            var status = new Status();
-            var programmer = new Programmer { ProgrammingStatus = status };
-
-            programmer.StoreSpecification(new NiosProgrammingSpecification(port, flashFile, 0) { ConfirmPages = true });
-            Assert.True(programmer.Start());
-            Assert.True(status.Finished.Wait(TimeSpan.FromSeconds(20)));
+            var programmer = Program(device, new Status(), flashFile);
 
             Assert.False(programmer.LastRunFailed);
             Assert.Equal(0x100u, programmer.CurrentSession.ProgramStartAddress);
@@ -73,6 +82,22 @@ namespace NetworkIO.Tests.Serial
             lock (device.Sent) pages = device.Sent.Where(f => f[1] == MessageCodes.USB_SEND_BLOCK_CMD).ToArray();
             // Page payload: offset, size, then the bytes.
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, pages.SelectMany(p => p.Skip(3 + 8).Take(p[2] - 8)));
+            File.Delete(flashFile);
+            File.Delete(Path.ChangeExtension(flashFile, ".bin"));
+        }
+
+        [Fact]
+        public void Programmer_fails_without_saving_when_the_device_does_not_confirm_a_page_in_time()
+        {
+            var flashFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".flash");
+            var device = new FakeDevice { IgnoresPages = true };
+            var status = new Status();
+            var programmer = Program(device, status, flashFile);
+
+            Assert.True(programmer.LastRunFailed);
+            lock (device.Sent) Assert.Single(device.Sent, f => f[1] == MessageCodes.USB_SEND_BLOCK_CMD);
+            lock (device.Sent) Assert.DoesNotContain(device.Sent, f => f[1] == MessageCodes.USB_SAVE_DOWNLOAD_CMD);
+            lock (status.Said) Assert.Contains(status.Said, s => s.Contains("aborting program data page 1 of "));
             File.Delete(flashFile);
             File.Delete(Path.ChangeExtension(flashFile, ".bin"));
         }

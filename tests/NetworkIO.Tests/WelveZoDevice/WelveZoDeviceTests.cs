@@ -1,8 +1,13 @@
+using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using NetworkIO.Tests.DanteDotNet;
 using PRIRORA.DanteDotNet;
+using PRIRORA.UtilsLib.Platform.Composition;
 using PRIRORA.WelveZo.Device;
+using PRIRORA.WelveZo.Device.TxBuffering;
 using Xunit;
 using Version = PRIRORA.WelveZo.Version;
 
@@ -41,6 +46,43 @@ namespace NetworkIO.Tests.WelveZoDevice
             }
 
             Assert.DoesNotContain(device, DeviceRegistry.Instance.AllDevices);
+        }
+    
+        /// <summary>A requester as the host would hand one in; nothing in the program exports one.</summary>
+        private sealed class Requester : IRequestsGlobalPriroraConMonTxBuffering
+        {
+            public bool RequestedState { get; private set; }
+            public event EventHandler RequestedStateChanged;
+
+            public void Request(bool state)
+            {
+                RequestedState = state;
+                RequestedStateChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        [Fact]
+        public void TheServerBootstrapConstructsTheGlobalTxBufferingActivatorWhichBuffersEveryDeviceOnRequest()
+        {
+            var requester = new Requester();
+            var container = new CompositionContainer(new AssemblyCatalog(typeof(IxsaRio).Assembly));
+            container.ComposeExportedValue<IRequestsGlobalPriroraConMonTxBuffering>(requester);
+            container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
+
+            var gateway = new PriroraConMonMessagingGateway();
+            var device = (IxsaRio)gateway.BuildOfflineDevice(new PriroraDeviceConstructionArguments(
+                "stagebox-8", DanteAPI.ConMonClient, new HashSet<Version> { new Version(1, 0) }));
+            try
+            {
+                requester.Request(true);
+                Assert.True(device.TxBuffer.IsBuffering);
+                requester.Request(false);
+                Assert.False(device.TxBuffer.IsBuffering);
+            }
+            finally
+            {
+                gateway.RemoveDevice(device);
+            }
         }
     }
 }

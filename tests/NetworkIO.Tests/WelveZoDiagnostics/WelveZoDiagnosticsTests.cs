@@ -20,5 +20,15 @@ namespace NetworkIO.Tests.WelveZoDiagnostics
             Assert.Contains("Echo", output);
             Assert.DoesNotContain("Unknown command", output);
         }
+
+        [Fact]
+        public void DevicesUnderDantePrirora_OnTheStandInNetwork_ListsNone()
+        {
+            var output = DanteDiagnosticsTests.Type("DANTE\nPRIRORA\nDevices\n..\n..\n");
+
+            // The table's headings and the line under them, and no device row before the prompt.
+            Assert.Matches(@"name\s+device id\s+valid\r?\n-+\s+-+\s+-+\r?\n\r?\n?[^\n]*>DANTE>PRIRORA>", output);
+            Assert.DoesNotContain("Unknown command", output);
+        }
     }
 }
