@@ -3,7 +3,7 @@ using System.Linq;
 using PRIRORA.MixedFormatStageBox;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.WelveZo.Ownership;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 
 

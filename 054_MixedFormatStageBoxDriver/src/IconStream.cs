@@ -3,7 +3,7 @@ using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UtilsLib;
 using PRIRORA.MixedFormatStageBox;
 using PRIRORA.TempestDante.IODevice;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 
 namespace MixedFormatStageBox.Driver
 {

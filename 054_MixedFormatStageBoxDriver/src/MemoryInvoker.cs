@@ -3,7 +3,7 @@ using PRIRORA.WelveZo.Ownership;
 using PRIRORA.MixedFormatStageBox;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Ownership;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 
 namespace MixedFormatStageBox.Driver

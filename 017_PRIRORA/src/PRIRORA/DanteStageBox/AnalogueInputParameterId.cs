@@ -3,7 +3,7 @@ using PRIRORA.WelveZo;
 using PRIRORA.DanteStageBox.Annotations;
 using PRIRORA.IODevice.Behaviours;
 using PRIRORA.NetworkTypes;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 
 namespace PRIRORA.DanteStageBox
 {

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using PRIRORA.WelveZo;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.DanteStageBox.Annotations;
 
 namespace PRIRORA.DanteStageBox

@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using PRIRORA.WelveZo;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.IODevice.Behaviours;
 using PRIRORA.DanteStageBox.Annotations;
 

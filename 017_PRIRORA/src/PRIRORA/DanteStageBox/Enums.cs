@@ -8,7 +8,7 @@ namespace PRIRORA.DanteStageBox
     /// </summary>
     public enum FanParameterId
     {
-        [ParameterId(ParameterId.FanSpeedRpm)]
+        [ParameterId(ParameterId.FanSpeed)]
         SpeedRpm,
 
         [ParameterId(ParameterId.FanStatus)]
@@ -26,7 +26,7 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Value is read as degrees Celsius.
         /// </summary>
-        [ParameterId(ParameterId.TemperatureSensorValue)]
+        [ParameterId(ParameterId.Temperature)]
         ValueInCelcius
     }
 }

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using PRIRORA.WelveZo;
 using PRIRORA.DanteStageBox.Annotations;
 using PRIRORA.IODevice.Behaviours;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 
 namespace PRIRORA.DanteStageBox
 {

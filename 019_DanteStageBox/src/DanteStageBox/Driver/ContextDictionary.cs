@@ -2,7 +2,7 @@ using System.Linq;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.DanteStageBox;
 using PRIRORA.TempestDante.IODevice;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 
 namespace DanteStageBox.Driver

@@ -1,7 +1,7 @@
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Ownership;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 using System.Linq;
 using DeviceParameterId = PRIRORA.DanteStageBox.DeviceParameterId;

@@ -1,7 +1,7 @@
 using PRIRORA.DanteStageBox;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.TempestDante.IODevice;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 using System.Linq;
 

@@ -14,7 +14,7 @@ using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.TempestDante;
 using PRIRORA.TempestDante.IODevice;
 using System.ComponentModel.Composition;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 
 namespace DanteStageBox.Driver
 {

@@ -1,7 +1,7 @@
 using PRIRORA.SB_16_12;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.WelveZo.Ownership;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 using System.Linq;
 

@@ -1,5 +1,5 @@
 using PRIRORA.SB_16_12;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 using System.Linq;
 

@@ -2,7 +2,7 @@ namespace SB_32_24.Driver
 {
 	using System.Linq;
 
-	using PRIRORA.TempestDante.PriroraVendor.Annotations;
+	using PRIRORA.WelveZo.Annotations;
 	using PRIRORA.UtilsLib;
 
 	using PRIRORA.SB_32_24;

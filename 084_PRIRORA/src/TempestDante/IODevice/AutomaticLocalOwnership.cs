@@ -9,7 +9,7 @@ using PRIRORA.SolraLor.Parameters;
 using PRIRORA.Severity;
 using PRIRORA.TempestDante.IODevice.Ownership;
 using PRIRORA.TempestDante.IODevice.Ownership.Control;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
 
@@ -71,8 +71,8 @@ namespace TempestDante.IODevice
         /// fromStates nothing is ever set. Any inhibitor that objects stops the change before the
         /// context is looked up.
         /// </summary>
-        private void SetOwnershipState(Address address, PRIRORA.TempestDante.PriroraVendor.Ownership.OwnershipState state,
-            params PRIRORA.TempestDante.PriroraVendor.Ownership.OwnershipState[] fromStates)
+        private void SetOwnershipState(Address address, PRIRORA.WelveZo.Ownership.OwnershipState state,
+            params PRIRORA.WelveZo.Ownership.OwnershipState[] fromStates)
         {
             IInhibitsAutomaticLocalOwnership inhibitor =
                 inhibitors.FirstOrDefault(i => i.InhibitsAutomaticOwnership(address, state));

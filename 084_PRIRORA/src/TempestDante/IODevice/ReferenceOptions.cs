@@ -10,7 +10,7 @@ using SolraLor.Parameters;
 using NetworkTypes;
 using TempestDante.IODevice.Ownership;
 using TempestDante.IODevice.Ownership.Control;
-using TempestDante.PriroraVendor.Ownership;
+using WelveZo.Ownership;
 using UtilsLib;
 using UtilsLib.Composition;
 using Severity;

@@ -4,7 +4,7 @@ using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.
                                         DanteStageBox;
 using PRIRORA.TempestDante.IODevice.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using

@@ -5,7 +5,7 @@ using
 using PRIRORA.DanteStageBox;
 using
                                         PRIRORA.TempestDante.IODevice.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using
                                         PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;

@@ -5,7 +5,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     using DanteStageBox;
     using TempestDante.IODevice.ViewModels;
     using TempestDante.IODevice.ViewModels.Interfaces;
-    using TempestDante.PriroraVendor.Ownership;
+    using WelveZo.Ownership;
     using UIFramework.Assigner;
     using UIFramework.Assigner.Annotations;
 

@@ -4,7 +4,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     using Annotations;
     using DanteStageBox;
     using TempestDante.IODevice.ViewModels;
-    using TempestDante.PriroraVendor.Ownership;
+    using WelveZo.Ownership;
     using UIFramework.Assigner;
     using UIFramework.Assigner.Annotations;
 

@@ -28,7 +28,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         // Ownership
         OwnershipName = new LabelDisplayViewModel(),
         LocalOwnershipAction = new LedSwitchAssignerControlViewModel(),
-        LocalOwnershipState = new EnumAssignerControlViewModel<TempestDante.PriroraVendor.Ownership.OwnershipState>(),
+        LocalOwnershipState = new EnumAssignerControlViewModel<WelveZo.Ownership.OwnershipState>(),
         LocalOwnershipActionLabel = new OwnershipActionLabelViewModel(LocalOwnershipState),
         // Gain Compensation Controls
         GainCompRecalibrate = new LedSwitchAssignerControlViewModel(),
@@ -61,7 +61,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 
     public LedSwitchAssignerControlViewModel LocalOwnershipAction { get; private set; }
 
-    public EnumAssignerControlViewModel<TempestDante.PriroraVendor.Ownership.OwnershipState> LocalOwnershipState
+    public EnumAssignerControlViewModel<WelveZo.Ownership.OwnershipState> LocalOwnershipState
     {
       get;
       private set;

@@ -1,6 +1,6 @@
 using MixedFormatStageBox.ViewModels;
 using PRIRORA.TempestDante.IODevice.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.UtilsLib;

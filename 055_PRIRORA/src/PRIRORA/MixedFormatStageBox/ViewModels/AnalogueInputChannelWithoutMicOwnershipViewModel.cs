@@ -2,7 +2,7 @@ using System.Diagnostics;
 using MixedFormatStageBox;
 using MixedFormatStageBox.ViewModels;
 using PRIRORA.TempestDante.IODevice.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;

@@ -1,6 +1,6 @@
 using PRIRORA.MixedFormatStageBox.ViewModels;
 using PRIRORA.MixedFormatStageBox.ViewModels.Annotations;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;

@@ -4,7 +4,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     using UIFramework.Assigner.Annotations;
     using UIFramework;
     using TempestDante.IODevice.ViewModels;
-    using TempestDante.PriroraVendor.Ownership;
+    using WelveZo.Ownership;
     using global::SB_16_12.ViewModels;
 
     /// <summary>

@@ -1,5 +1,5 @@
 using SB_16_12.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;

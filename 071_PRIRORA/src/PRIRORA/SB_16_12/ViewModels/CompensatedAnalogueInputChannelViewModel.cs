@@ -2,7 +2,7 @@ using System.ComponentModel;
 using SB_16_12.ViewModels;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.TempestDante.IODevice.ViewModels.Interfaces;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.NetworkTypes;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;

@@ -1,7 +1,7 @@
 #region
 
 using PRIRORA.TempestDante.IODevice.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using SB_16_12.ViewModels;

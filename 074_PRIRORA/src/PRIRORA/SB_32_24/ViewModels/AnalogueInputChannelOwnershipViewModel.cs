@@ -1,7 +1,7 @@
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using SB_32_24.ViewModels;
 
 namespace PRIRORA.SB_32_24.ViewModels

@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using SB_32_24.ViewModels;
 using PRIRORA.TempestDante.IODevice.ViewModels;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 

@@ -3,7 +3,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     using System.Diagnostics;
     using System.Diagnostics.CodeAnalysis;
     using global::SB_32_24.ViewModels;
-    using PRIRORA.TempestDante.PriroraVendor.Ownership;
+    using PRIRORA.WelveZo.Ownership;
     using PRIRORA.UIFramework;
     using PRIRORA.UIFramework.Assigner;
     using PRIRORA.UIFramework.Assigner.Annotations;

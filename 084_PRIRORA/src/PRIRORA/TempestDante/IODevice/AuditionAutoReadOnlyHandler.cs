@@ -5,8 +5,7 @@ using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.IODevice.Other;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.TempestDante.IODevice
@@ -82,7 +81,7 @@ namespace PRIRORA.TempestDante.IODevice
             {
                 // The audition parameter is passed as the source of the lock, so it can be
                 // released independently of other sources.
-                param.UpdateReadOnly(auditionModeState, inAuditionMode, makeMemberOnlyReadOnlyIfReadWrite: true);
+                param.UpdateReadOnly(auditionModeState, inAuditionMode, appliedDuringReset: true);
 
                 if (!inAuditionMode)
                 {

@@ -4,8 +4,7 @@ using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.IODevice.Other;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.TempestDante.IODevice
@@ -53,7 +52,7 @@ namespace PRIRORA.TempestDante.IODevice
             {
                 // The current switch is named as the lock source. This always runs, even when no
                 // parameters match.
-                param.UpdateReadOnly(this.autoPadParameter, autoPadEngaged, makeMemberOnlyReadOnlyIfReadWrite: true);
+                param.UpdateReadOnly(this.autoPadParameter, autoPadEngaged, appliedDuringReset: true);
             }
         }
 

@@ -3,7 +3,7 @@ using PRIRORA.WelveZo;
 using PRIRORA.IODevice.Snapshotting;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.TempestDante.IODevice.Snapshotting;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.TempestDante.IODevice

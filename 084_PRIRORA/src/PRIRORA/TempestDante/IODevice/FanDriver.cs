@@ -10,7 +10,7 @@ using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.DanteStageBox;
 
 namespace PRIRORA.TempestDante.IODevice
 {

@@ -8,8 +8,8 @@ using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Annotations;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.TempestDante.IODevice
@@ -27,7 +27,7 @@ namespace PRIRORA.TempestDante.IODevice
 
         private static readonly HashSet<TParameterId> parameterIds;
         private static readonly TParameterId gainParameterId;
-        private readonly EnumDeviceParameter<AnalogueInputMode> gainParameter;
+        private readonly Control.EnumDeviceParameter<AnalogueInputMode> gainParameter;
         private readonly DeviceParameter[] parameters;
         #endregion
 
@@ -64,7 +64,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// <param name="parametersProvider">Iterate over the set of parameters the IO provides.</param>
         public MicModeAutoReadOnlyHandler(IHostsAccessibleDeviceParameters<TParameterId> parametersProvider) {
             gainParameter =
-                parametersProvider.GetDeviceParameter<EnumDeviceParameter<AnalogueInputMode>>(gainParameterId);
+                parametersProvider.GetDeviceParameter<Control.EnumDeviceParameter<AnalogueInputMode>>(gainParameterId);
             // Construction fails outright when the input-mode parameter is missing, because every
             // lock decision depends on it.
             if (gainParameter == null) {
@@ -94,8 +94,8 @@ namespace PRIRORA.TempestDante.IODevice
 
         private void UpdateReadOnlyState(AnalogueInputMode mode)
         {
-            // Only Mic10dBpad counts as mic mode. Every other mode locks the mic-only parameters.
-            var locked = mode != AnalogueInputMode.Mic10dBpad;
+            // Only Mic counts as mic mode. Every other mode locks the mic-only parameters.
+            var locked = mode != AnalogueInputMode.Mic;
             foreach (var n in parameters)
             {
                 // The input-mode parameter is passed as the source of the lock.

@@ -11,7 +11,7 @@ using PRIRORA.SolraLor.Parameters;
 using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.TempestDante.IODevice.Construction;
-using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.DanteStageBox;
 
 namespace PRIRORA.TempestDante.IODevice
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.DanteStageBox;
 using PRIRORA.UtilsLib;
 using PRIRORA.IODevice.Parameter;
 

@@ -2,7 +2,7 @@ namespace TempestDante.IODevice.GenericControl;
 
 using PRIRORA.IODevice.GenericControl;
 using PRIRORA.TempestDante.PriroraVendor;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 
 internal static class ConnectionConverter {
 	/// <summary>

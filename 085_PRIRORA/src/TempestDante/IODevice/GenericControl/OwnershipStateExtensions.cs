@@ -1,5 +1,5 @@
 using System;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 
 namespace TempestDante.IODevice.GenericControl
 {

@@ -1,6 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 
 namespace TempestDante.IODevice.GenericControl {
     internal static class ProjectDictionary {

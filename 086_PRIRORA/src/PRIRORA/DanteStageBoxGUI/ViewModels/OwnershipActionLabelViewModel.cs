@@ -1,5 +1,5 @@
 using System;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 

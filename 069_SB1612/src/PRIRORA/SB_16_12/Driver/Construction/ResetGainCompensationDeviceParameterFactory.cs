@@ -2,7 +2,7 @@ using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SB_16_12;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using System;
 using System.Linq;
 

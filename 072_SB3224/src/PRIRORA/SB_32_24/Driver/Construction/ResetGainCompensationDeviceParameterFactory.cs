@@ -4,7 +4,7 @@ using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SB_32_24;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 
 namespace PRIRORA.SB_32_24.Driver.Construction
 {

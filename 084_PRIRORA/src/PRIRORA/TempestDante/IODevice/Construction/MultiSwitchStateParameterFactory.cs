@@ -2,7 +2,7 @@ using System.Linq;
 using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.TempestDante.IODevice.Control;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 
 namespace PRIRORA.TempestDante.IODevice.Construction
 {

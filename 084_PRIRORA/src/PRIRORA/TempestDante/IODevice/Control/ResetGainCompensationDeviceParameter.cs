@@ -3,8 +3,8 @@ using System.Diagnostics;
 using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.Severity;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
-using PRIRORA.TempestDante.PriroraVendor.Implementation;
+using PRIRORA.WelveZo.Annotations;
+using PRIRORA.WelveZo.Implementation;
 using PRIRORA.UtilsLib.Ranges;
 
 namespace PRIRORA.TempestDante.IODevice.Control

@@ -13,7 +13,7 @@ namespace PRIRORA.TempestDante.IODevice.Control
         /// </summary>
         public static bool GetCurrentNativeValue<T>(this ISlavedToRemoteComponent slave, out T result)
         {
-            RemoteComponent component = slave.RemoteComponent;
+            WelveZo.RemoteComponent component = slave.RemoteComponent;
             if (component != null)
             {
                 return component.GetLastReceivedState<T>(out result);
@@ -28,7 +28,7 @@ namespace PRIRORA.TempestDante.IODevice.Control
         /// </summary>
         public static bool SetValueInHost<T>(this ISlavedToRemoteComponent slave, T formattedValue)
 	    {
-            RemoteComponent component = slave.RemoteComponent;
+            WelveZo.RemoteComponent component = slave.RemoteComponent;
             return component != null && component.RequestSetState(formattedValue);
         }
 	}

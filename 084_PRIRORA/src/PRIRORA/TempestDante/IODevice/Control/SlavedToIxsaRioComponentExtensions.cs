@@ -93,9 +93,9 @@ namespace PRIRORA.TempestDante.IODevice.Control
 			IConMonValueManager valueManager = parameterValueForHost.ValueManager;
 			T formattedValue = parameterValueForHost.FormattedValue;
 
-			// Propagation is requested only when the parameter's policy is Propagate. A null
+			// Propagation is requested only when the parameter's policy is InfluencesState. A null
 			// parameter never propagates.
-			return valueManager != null && valueManager.RequestSetState(formattedValue, parameter != null && parameter.PropagationPolicy == SolraLor.PropagationPolicy.Propagate, pushOutState);
+			return valueManager != null && valueManager.RequestSetState(formattedValue, parameter != null && parameter.PropagationPolicy == SolraLor.PropagationPolicy.InfluencesState, pushOutState);
 		}
 
 		/// <summary>

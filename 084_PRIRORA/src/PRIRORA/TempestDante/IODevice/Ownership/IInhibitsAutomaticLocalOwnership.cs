@@ -1,5 +1,5 @@
 using PRIRORA.SolraLor;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 
 namespace PRIRORA.TempestDante.IODevice.Ownership
 {

@@ -6,7 +6,7 @@ using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.TempestDante.IODevice.Ownership.Control;
-using PRIRORA.TempestDante.PriroraVendor.Annotations;
+using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.TempestDante.IODevice.Ownership
@@ -16,9 +16,9 @@ namespace PRIRORA.TempestDante.IODevice.Ownership
     /// </summary>
     /// <remarks>
     ///     This object only handles device parameters that are marked up with
-    ///     <see cref="T:PRIRORA.TempestDante.PriroraVendor.Annotations.SubjectToOwnershipAttribute" />, and
+    ///     <see cref="T:PRIRORA.WelveZo.Annotations.SubjectToOwnershipAttribute" />, and
     ///     the parameter ID enum type must be annotated with the
-    ///     <see cref="T:PRIRORA.TempestDante.PriroraVendor.Annotations.ProvidesLocalOwnershipStateAttribute" />.
+    ///     <see cref="T:PRIRORA.WelveZo.Annotations.ProvidesLocalOwnershipStateAttribute" />.
     /// </remarks>
     /// <typeparam name="TParameterId">
     ///     The enum type that defines the IDs of the various parameters contained in the domain.
@@ -72,7 +72,7 @@ namespace PRIRORA.TempestDante.IODevice.Ownership
 
         /// <summary>Whether the local host is the owner of the domain.</summary>
         /// <value>Whether the local host is the owner of the domain.</value>
-        public bool LocalHostIsOwner => LocalOwnershipStateParameter.FormattedValue == PRIRORA.TempestDante.PriroraVendor.Ownership.OwnershipState.LocalHostIsOwner;
+        public bool LocalHostIsOwner => LocalOwnershipStateParameter.FormattedValue == PRIRORA.WelveZo.Ownership.OwnershipState.OwnedByMe;
 
         /// <summary>The subject domains.</summary>
         /// <value>The subject domains.</value>

@@ -4,7 +4,7 @@ using System.Linq;
 
 using PRIRORA.SolraLor;
 using PRIRORA.TempestDante.IODevice.Construction;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
 

@@ -1,6 +1,6 @@
 using System;
 using PRIRORA.SolraLor.GenericControl;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl {
     /// <summary>

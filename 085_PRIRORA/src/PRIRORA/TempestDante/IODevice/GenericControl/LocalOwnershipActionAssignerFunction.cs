@@ -3,7 +3,7 @@ using System.Linq;
 using PRIRORA.SolraLor.GenericControl;
 using PRIRORA.SolraLor.GenericControl.Grouping;
 using PRIRORA.NetworkTypes;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl {
     /// <summary>

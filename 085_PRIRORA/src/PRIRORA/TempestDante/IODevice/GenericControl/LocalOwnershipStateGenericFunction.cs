@@ -3,7 +3,7 @@ using PRIRORA.GenericFunctionLib;
 using PRIRORA.SolraLor.GenericControl;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.NetworkTypes;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using TempestDante.IODevice.GenericControl;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl {

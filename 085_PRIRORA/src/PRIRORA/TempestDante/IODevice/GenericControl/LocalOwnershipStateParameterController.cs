@@ -1,6 +1,6 @@
 using PRIRORA.IODevice.GenericControl;
 using PRIRORA.SolraLor.GenericControl;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl
 {

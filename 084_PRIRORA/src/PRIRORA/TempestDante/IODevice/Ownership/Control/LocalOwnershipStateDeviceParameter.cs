@@ -6,7 +6,6 @@ using PRIRORA.SolraLor.Parameters;
 using PRIRORA.Severity;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.TempestDante.Ownership;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Collections;
 using System;

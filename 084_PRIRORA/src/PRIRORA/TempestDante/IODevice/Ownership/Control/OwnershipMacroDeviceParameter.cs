@@ -96,7 +96,7 @@ namespace PRIRORA.TempestDante.IODevice.Ownership.Control
             }
         }
 
-        private void OnLocalOwnershipStateUpdated(object sender, ParameterValueEventArgs<PriroraVendor.Ownership.OwnershipState> e)
+        private void OnLocalOwnershipStateUpdated(object sender, ParameterValueEventArgs<WelveZo.Ownership.OwnershipState> e)
         {
             UpdateReadOnlyState();
         }

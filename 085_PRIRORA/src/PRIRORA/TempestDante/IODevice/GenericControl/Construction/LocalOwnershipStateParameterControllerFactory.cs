@@ -4,7 +4,7 @@ using PRIRORA.SolraLor.GenericControl.Construction;
 using PRIRORA.SolraLor.GenericControl.GenericFunctions;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.NetworkTypes;
-using PRIRORA.TempestDante.PriroraVendor.Ownership;
+using PRIRORA.WelveZo.Ownership;
 using Args = PRIRORA.SolraLor.GenericControl.Construction.ParameterControllerFactory.Args;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl.Construction {
