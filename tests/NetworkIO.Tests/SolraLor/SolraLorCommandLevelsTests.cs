@@ -167,8 +167,10 @@ namespace NetworkIO.Tests.SolraLor
         public void SnapshotFileSavesAndLoadsTheModelBack()
         {
             var net = Start();
-            RegisterHost(net, "SnapA");
-            RegisterHost(net, "SnapB");
+            var a = RegisterHost(net, "SnapA");
+            var b = RegisterHost(net, "SnapB");
+            var id = new ConnectionID(new Terminal(a.Address.HostID, 1), new Terminal(b.Address.HostID, 1), SignalFlows.Tx);
+            Assert.Empty(net.Connections.Register(new Connection(id, new PRIRORA.SolraLor.Connections.Classification("Dante"), Signals.Audio)));
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
 
             try
@@ -181,12 +183,14 @@ namespace NetworkIO.Tests.SolraLor
                     "SOLRALOR Tagging DELETE SnapTag\n");
                 Assert.Contains("to " + path, output);
                 Assert.True(net.Domains.Resolve("SnapA").IsFullyMasked);
+                Assert.Null(net.Connections.GetConnection(id));
 
                 output = Type("SOLRALOR SNAPshot FILE l " + path + "\n");
 
                 Assert.Contains("Loaded snapshot from '" + path + "'", output);
                 Assert.False(net.Domains.Resolve("SnapB").IsFullyMasked);
                 Assert.NotNull(net.GlobalTagsRegistry.GetTag("SnapTag"));
+                Assert.NotNull(net.Connections.GetConnection(id));
             }
             finally
             {

@@ -22,6 +22,7 @@ namespace PRIRORA.SolraLor
 	public class NetTable : IHasMutableData
 	{
 		private DomainDatabase      m_domainDatabase  = new DomainDatabase();
+		[DataMember( Order = 2, Name = "Connections" )]
 		private ConnectionDatabase  m_connectionDatabase = new ConnectionDatabase();
 		
 		private DomainRedirector m_domainRedirector;
@@ -51,8 +52,8 @@ namespace PRIRORA.SolraLor
 
 		/// <summary>
 		/// Field initializers and constructors do not run on data-contract deserialization, so the
-		/// lock and the connection database are recreated here; connections are not data members
-		/// and always start empty after loading.
+		/// lock and the connection database are recreated here; a file without connections loads
+		/// with none.
 		/// </summary>
 		[OnDeserializing]
         private void OnDeserializing( StreamingContext context )

@@ -676,12 +676,12 @@ namespace PRIRORA.SolraLor.Connections
         /// <summary>
         /// The host id of the terminal
         /// </summary>
-        private readonly HostID hostId;
+        private HostID hostId;
 
         /// <summary>
         /// The port of the terminal
         /// </summary>
-        private readonly short port;
+        private short port;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="Terminal"/> struct.
@@ -708,6 +708,10 @@ namespace PRIRORA.SolraLor.Connections
             {
                 return this.hostId;
             }
+            private set
+            {
+                this.hostId = value;
+            }
         }
 
         /// <summary>
@@ -722,6 +726,10 @@ namespace PRIRORA.SolraLor.Connections
             get
             {
                 return this.port;
+            }
+            private set
+            {
+                this.port = value;
             }
         }
 
