@@ -128,7 +128,7 @@ namespace NetworkIO.Tests.SolraLor
         }
 
         [Fact]
-        public void LabelIsAddedShownAndRemoved()
+        public void LabelsAndAssociationsAreAddedShownAndRemoved()
         {
             Start();
             PRIRORA.SolraLor.Labelling.LabellingManager.Instance.TryRegisterLabellingSystem(PRIRORA.SolraLor.Labelling.LabellingSystemId.TestSystem);
@@ -138,11 +138,21 @@ namespace NetworkIO.Tests.SolraLor
                 "SOLRALOR LABels ShowAllLabels\n" +
                 "SOLRALOR LABels RemoveLabel TestSystem 7\n" +
                 "SOLRALOR LABels RemoveLabel TestSystem 7\n" +
-                "SOLRALOR LABels RemoveLabel Unknown 7\n");
+                "SOLRALOR LABels RemoveLabel Unknown 7\n" +
+                "SOLRALOR LABels AddLabelAssociation TestSystem 40.1.2 9\n" +
+                "SOLRALOR LABels UpdateLabelAssociation TestSystem 40.1.2 11\n" +
+                "SOLRALOR LABels ShowAllLabelAssociations\n" +
+                "SOLRALOR LABels RemoveLabelAssociation TestSystem 40.1.2\n" +
+                "SOLRALOR LABels RemoveLabelAssociation TestSystem 40.1.2\n" +
+                "SOLRALOR LABels AddTestData TestSystem 2\n" +
+                "SOLRALOR LABels ShowAllLabels\n");
 
             Assert.Contains("Label Id, Name: '7', 'Drums'", output);
             Assert.Contains("Unable to remove label 7, probably does not exist.", output);
             Assert.Contains("Unknown is not a valid LabelsDatabaseSystem.", output);
+            Assert.Contains("Label Id: '11', SolraLor Address: '40.1.2'", output);
+            Assert.Contains("likely doesn't exist.", output);
+            Assert.Contains("Label Id, Name: '2', 'Label 2'", output);
         }
 
         [Fact]
