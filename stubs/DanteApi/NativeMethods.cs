@@ -177,35 +177,22 @@ public abstract unsafe partial class NativeMethods
     public static byte conmon_fenrovo_audio_interface_get_channel_mapping(conmon_message_body_t* p0) { return default; }
     public static conmon_client_subscription* conmon_client_subscription_at_index(conmon_client* p0, ushort p1) { return null; }
     public static uint conmon_client_get_ddm_is_connected(conmon_client* p0) { return default; }
-    public static uint conmon_client_request_limit(conmon_client* p0) { return default; }
     public static conmon_vendor_id_t* conmon_message_head_get_vendor_id(conmon_message_head* p0) { return null; }
     public static sbyte* conmon_client_get_dns_domain_name(conmon_client* p0) { return null; }
-    public static uint conmon_client_is_subscribed_global(conmon_client* p0, ushort p1) { return default; }
-    public static uint conmon_client_delete(conmon_client* p0) { Free(p0); return Success; }
     public static dante_version* conmon_client_get_server_version(conmon_client* p0) { return null; }
     public static uint conmon_metering_message_parse(conmon_message_body_t* p0, byte* p1, ushort* p2, ushort* p3) { return default; }
     public static dante_instance_id* conmon_client_get_instance_id(conmon_client* p0) { return null; }
-    public static uint conmon_client_new_dapi(dapi* p0, conmon_client_config* p1, conmon_client** p2) { *p2 = Alloc<conmon_client>(); return Success; }
     public static conmon_client* conmon_client_event_get_client(conmon_client_event* p0) { return null; }
     /// <summary>Stand-in capacity: the subscriptions a client can hold.</summary>
     public static ushort conmon_client_max_subscriptions(conmon_client* p0) { return 64; }
-    // Requests to the ConMon server: taken (AUD_SUCCESS); with no server here, none is ever answered.
-    public static uint conmon_client_subscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return Success; }
-    public static uint conmon_client_unsubscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return Success; }
-    public static uint conmon_client_subscribe_global(conmon_client* p0, void* request, ushort channel) { return Success; }
-    public static uint conmon_client_unsubscribe_global(conmon_client* p0, void* request, ushort channel) { return Success; }
+    // Messages and registrations: taken (AUD_SUCCESS); the local ConMon server of ConMonServer.cs answers only subscriptions.
     public static uint conmon_client_send_control_message(conmon_client* p0, void* request, sbyte* deviceName, conmon_vendor_id_t* vendorId, byte* body, ushort size) { return Success; }
     public static uint conmon_client_send_monitoring_message(conmon_client* p0, void* request, ushort channel, conmon_vendor_id_t* vendorId, byte* body, ushort size) { return Success; }
     public static uint conmon_client_register_control_messages(conmon_client* p0, void* request, uint enable) { return Success; }
     public static uint conmon_client_register_monitoring_messages(conmon_client* p0, void* request, ushort channel, ushort direction, uint enable) { return Success; }
-    public static conmon_client_state conmon_client_state(conmon_client* p0) { return global::conmon_client_state.CONMON_CLIENT_NO_CONNECTION; }
-    public static uint conmon_client_requests_pending(conmon_client* p0) { return default; }
     public static uint conmon_client_event_get_flags(conmon_client_event* p0) { return default; }
     public static sbyte* conmon_client_get_dante_device_name(conmon_client* p0) { return null; }
     public static uint conmon_client_is_metering_channel_active(conmon_client* p0) { return default; }
-    public static uint conmon_client_set_request_limit(conmon_client* p0, uint p1) { return default; }
-    public static uint conmon_client_auto_connect(conmon_client* p0) { return default; }
-    public static void conmon_client_request_cancel(conmon_client* p0, void* p1) {  }
     public static byte* conmon_metering_message_get_peaks_const(conmon_message_body_t* p0, ushort p1) { return null; }
     public static ulong conmon_client_control_message_max_body_size(conmon_client* p0) { return default; }
     public static ulong conmon_client_monitoring_message_max_body_size(conmon_client* p0) { return default; }
@@ -357,12 +344,10 @@ public abstract unsafe partial class NativeMethods
     public static int select(int p0, fd_set* p1, fd_set* p2, fd_set* p3, timeval* p4) { System.Threading.Thread.Sleep(p4 == null ? 10 : p4->tv_sec * 1000 + p4->tv_usec / 1000); return 0; }
     public static uint SleepEx(uint p0, int p1) { System.Threading.Thread.Sleep((int)p0); return 0; }
     public static uint aud_error_from_system_error(uint p0) { return default; }
-    public static uint dante_runtime_process_with_sockets(dante_runtime* p0, dante_sockets* p1) { return default; }
     public static dante_runtime* dapi_get_runtime(dapi* p0) { return (dante_runtime*)Child(p0, 1); }
     public static uint aud_utime_get(timeval* p0) { return default; }
     public static uint aud_system_error_get_last() { return default; }
     public static uint dante_runtime_sockets_have_changed(dante_runtime* p0) { return default; }
-    public static uint dante_runtime_process(dante_runtime* p0) { return default; }
     public static void dapi_delete(dapi* p0) { Free(p0); }
     public static uint dapi_new(dapi** p0) { *p0 = Alloc<dapi>(); return Success; }
     public static uint dante_domain_handler_set_current_domain_by_uuid(dante_domain_handler* p0, dante_domain_uuid p1) { return default; }

@@ -23,6 +23,8 @@ namespace DanteFacade.ConMon
 			}
 			m_dapiResourceId = new IntPtr(client);
 			Instances.Register(m_dapiResourceId, this);
+			NativeMethods.conmon_client_set_connection_state_changed_callback(client, &Module1.OnConnectionStateChanged);
+			NativeMethods.conmon_client_set_response_callback(client, &Module1.OnClientRequestResponse);
 
 			ConfigureRequestLimit(config);
 			m_activeRequestsLimit = NativeMethods.conmon_client_request_limit(client);

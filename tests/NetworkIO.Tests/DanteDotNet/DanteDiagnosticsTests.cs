@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using PRIRORA.CmdInterp;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
@@ -105,6 +106,21 @@ namespace NetworkIO.Tests.DanteDotNet
             var output = Type("DANTE\nKeepAlive\n..\n");
 
             Assert.Contains("KeepaliveServer is not available in current environment.", output);
+        }
+
+        [Fact]
+        public void ConmonGlobalSubscribeIsListedByPrintGlobalAndGoneAfterGlobalUnsubscribe()
+        {
+            // The program runs the shared runtime (082's CmmQuery starts it); the local ConMon
+            // server connects the client and answers its requests as the runtime processes events.
+            PRIRORA.DanteDotNet.DanteAPI.DanteRuntime.Start();
+            const string subscriptions = "DANTE\nConmon\nSUBscriptions\n";
+
+            Type(subscriptions + "GSUBscribe Metering\n..\n..\n..\n");
+            Assert.True(SpinWait.SpinUntil(() => Type(subscriptions + "PrintGlobal\n..\n..\n..\n").Contains("Channel Metering, Subscribed True"), 10000));
+
+            Type(subscriptions + "GUNSUBscribe Metering\n..\n..\n..\n");
+            Assert.True(SpinWait.SpinUntil(() => !Type(subscriptions + "PrintGlobal\n..\n..\n..\n").Contains("Channel Metering"), 10000));
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using DanteFacade.ConMon;
 using DanteFacade.Domains;
 using PRIRORA.DanteDotNet;
 using PRIRORA.DanteDotNet.Routing;
+using System.Threading;
 using Xunit;
 
 namespace NetworkIO.Tests.DanteDotNet
@@ -29,30 +30,25 @@ namespace NetworkIO.Tests.DanteDotNet
         }
 
         [Fact]
-        public void TheConMonClientTakesADeviceChannelSubscriptionAndItsUnsubscribeAndHoldsThemUntilConnected()
+        public void TheConMonClientConnectsToTheLocalServerWhichAnswersADeviceSubscriptionForADeviceNotOnTheNetworkAsNotFound()
         {
             var client = DanteAPI.ConMonClient;
+            DanteAPI.DanteRuntime.Start();
 
-            Assert.True(DanteAPI.ConMonClientExists);
-            Assert.Equal(ClientState.Disconnected, client.State);
-            Assert.True(client.DeviceChannelSubscriber.Subscribe(new SubscriptionRequest(ChannelType.Status, "stagebox-1")));
-            Assert.True(client.DeviceChannelSubscriber.Unsubscribe(new SubscriptionRequest(ChannelType.Status, "stagebox-1")));
-            Assert.True(client.WorkIsAvailable());
-            // Listed only once the ConMon server has confirmed it; the stand-in has no server.
+            Assert.True(SpinWait.SpinUntil(() => client.State == ClientState.Connected, 10000));
+            var request = new SubscriptionRequest(ChannelType.Status, "stagebox-1");
+            Assert.True(client.DeviceChannelSubscriber.Subscribe(request));
+            // Resubmitted on each failure until the last of its attempts is answered.
+            Assert.True(SpinWait.SpinUntil(() => request.ResponseCount == 10 && request.Result == DanteFacade.Result.NotFound, 10000));
             Assert.Empty(client.DeviceChannelSubscriber.AllSubscriptions);
         }
 
         [Fact]
         public void AKeepaliveServerMonitorsADeviceOnceUntilStoppedWithNoStatusBeforeTheServerConfirms()
         {
-            PRIRORA.DanteDotNet.ConMon.Client client;
-            using (var config = new PRIRORA.DanteDotNet.ConMon.ClientConfig("Keepalive", PRIRORA.DanteDotNet.ConMon.VendorMessageHandlerCollection.Instance, null))
-            {
-                client = new PRIRORA.DanteDotNet.ConMon.Client(config, DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteAPI.DanteRuntime)
-                {
-                    KeepaliveEnvironment = new KeepaliveEnvironment(new System.Diagnostics.TraceSource("Keepalive"), update => update())
-                };
-            }
+            // The process's one ConMon client on the shared runtime (a second would take over its runtime work).
+            var client = DanteAPI.ConMonClient;
+            client.KeepaliveEnvironment = new KeepaliveEnvironment(new System.Diagnostics.TraceSource("Keepalive"), update => update());
             var server = client.KeepaliveServer;
 
             Assert.True(server.StartMonitoringDevice("stagebox-1"));
