@@ -14,6 +14,9 @@ public abstract unsafe partial class NativeMethods
     /// <summary>Stand-in default: the requests a client may have pending at once.</summary>
     const uint DefaultRequestLimit = 32;
 
+    /// <summary>Stand-in capacity of the server: the largest message body it carries (the facade's own default before it connects).</summary>
+    const ulong MaxBodySize = 1448;
+
     /// <summary>What the server and the API hold for one client.</summary>
     sealed class ConMonClientEntry
     {
@@ -121,6 +124,8 @@ public abstract unsafe partial class NativeMethods
         lock (s_conmonClients) return entry == null ? global::conmon_client_state.CONMON_CLIENT_NO_CONNECTION : entry.State;
     }
 
+    public static ulong conmon_client_control_message_max_body_size(conmon_client* p0) { return conmon_client_state(p0) == global::conmon_client_state.CONMON_CLIENT_CONNECTED ? MaxBodySize : 0; }
+    public static ulong conmon_client_monitoring_message_max_body_size(conmon_client* p0) { return conmon_client_state(p0) == global::conmon_client_state.CONMON_CLIENT_CONNECTED ? MaxBodySize : 0; }
     public static uint conmon_client_request_limit(conmon_client* p0) { var entry = Entry(p0); return entry == null ? 0 : entry.RequestLimit; }
     public static uint conmon_client_set_request_limit(conmon_client* p0, uint p1) { var entry = Entry(p0); if (entry == null) return 0; entry.RequestLimit = p1; return p1; }
     public static uint conmon_client_requests_pending(conmon_client* p0) { var entry = Entry(p0); lock (s_conmonClients) return entry == null ? 0 : (uint)entry.Pending.Count; }

@@ -194,8 +194,6 @@ public abstract unsafe partial class NativeMethods
     public static sbyte* conmon_client_get_dante_device_name(conmon_client* p0) { return null; }
     public static uint conmon_client_is_metering_channel_active(conmon_client* p0) { return default; }
     public static byte* conmon_metering_message_get_peaks_const(conmon_message_body_t* p0, ushort p1) { return null; }
-    public static ulong conmon_client_control_message_max_body_size(conmon_client* p0) { return default; }
-    public static ulong conmon_client_monitoring_message_max_body_size(conmon_client* p0) { return default; }
     public static void conmon_client_config_set_vendor_broadcast_channel_enabled(conmon_client_config* p0, uint p1) {  }
     public static void conmon_client_config_delete(conmon_client_config* p0) { Free(p0); }
     public static void conmon_client_config_set_metering_channel_port(conmon_client_config* p0, ushort p1) {  }

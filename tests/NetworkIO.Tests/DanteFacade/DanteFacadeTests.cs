@@ -69,13 +69,14 @@ namespace NetworkIO.Tests.DanteFacadeTests
         }
 
         [Fact]
-        public void ConMonClientStartsWithoutAServerAndFreesItsHandle()
+        public void ConMonClientStartsConnectingToTheLocalServerAndFreesItsHandle()
         {
             using (var env = new DapiEnvironment())
             using (var config = new ClientConfig("test") { RequestLimit = 8 })
             {
                 var client = new TestClient(config, env);
-                Assert.Equal(ClientState.Disconnected, client.State);
+                // Connected once the runtime processes the server's answer; nothing runs it here.
+                Assert.Equal(ClientState.Connecting, client.State);
                 Assert.Equal(DanteFacade.Version.Null, client.ServerVersion);
                 Assert.Null(client.InstanceId);
                 client.Dispose();
