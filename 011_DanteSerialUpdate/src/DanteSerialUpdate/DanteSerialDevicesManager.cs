@@ -8,6 +8,7 @@ using PRIRORA.DanteSerialUpdate;
 using PRIRORA.Severity;
 using PRIRORA.SerialUpdate;
 using IProvidesConMonClient = PRIRORA.DanteSerialUpdate.IProvidesConMonClient;
+using PortOpenResult = DanteSerialUpdate.DeviceStatus;
 
 namespace DanteSerialUpdate
 {
@@ -170,12 +171,12 @@ namespace DanteSerialUpdate
                     trace.TraceEvent(TraceEventType.Error, 0, "OpenPortToDevice failed: {0} reported invalid properties (within timeout), so proxy failed to connect.", device.Name);
                     // DO NOT use this.AddToBlacklist(device) here because it is pingable, and responded to the serial port scanning, 
                     // but the device couldn't be opened - that needs human intervention, and re-scanning, and blacklisting will just delay things
-                    return PortOpenResult.ProxyFailedToConnect;
+                    return PortOpenResult.DeviceProxyFailedToConnect;
                 }
                 else
                 {
                     trace.TraceEvent(TraceEventType.Warning, 0, "OpenPortToDevice failed: proxy timed-out connecting to {0}.", device.Name);
-                    return PortOpenResult.ProxyTimedOut;
+                    return PortOpenResult.DeviceProxyTimedOut;
                 }
             }
 
@@ -186,7 +187,7 @@ namespace DanteSerialUpdate
             port = new SerialPort(proxy);
             this.SerialPortsStore.AddPort(port);
             trace.TraceEvent(TraceEventType.Information, 0, "OpenPortToDevice opened new serial port with new proxy for {0}.", device.Name);
-            return PortOpenResult.PortOpenedOk;
+            return PortOpenResult.DeviceOk;
         }
 
         /// <summary>
@@ -202,7 +203,7 @@ namespace DanteSerialUpdate
             // its 1500 ms timeout.
             if (null != port)
             {
-                return new Result(port, PortOpenResult.PortOpenedOk);
+                return new Result(port, PortOpenResult.DeviceOk);
             }
 
             // ask the serial device proxy if this device is compatible or not, rather than duplicating code
@@ -231,14 +232,14 @@ namespace DanteSerialUpdate
             switch (result)
             {
                 case CompatibilityResult.Unsupported:
-                    return PortOpenResult.Unsupported;
+                    return PortOpenResult.UnsupportedDevice;
                 case CompatibilityResult.InvalidDeviceCommsContract:
                     return PortOpenResult.InvalidDeviceCommsContract;
                 case CompatibilityResult.InvalidDeviceComponent:
                     return PortOpenResult.InvalidDeviceComponent;
             }
             // Any other result, including Compatible, maps to Unknown.
-            return PortOpenResult.Unknown;
+            return PortOpenResult.UnknownError;
         }
 
         private void SetConMonClient(Client conMonClient)
