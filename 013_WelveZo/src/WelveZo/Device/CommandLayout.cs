@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// </summary>
     internal abstract class CommandLayout : IDisposable
     {
-        private OutlineEditor wrapperCollection;
+        private BuilderProvider wrapperCollection;
 
         protected CommandLayout()
         {
@@ -22,7 +22,7 @@ namespace WelveZo.Device
         }
 
    
-        protected internal OutlineEditor TracingContext
+        protected internal BuilderProvider TracingContext
         {
             get { return wrapperCollection; }
             internal set { wrapperCollection = value; }
@@ -41,7 +41,7 @@ namespace WelveZo.Device
                     return "DISPOSED";
 
                 }
-                return cc.ListTextFile;
+                return cc.Name;
             }
         }
 
@@ -55,7 +55,7 @@ namespace WelveZo.Device
             {
                 return;
             }
-            var eventSource = context.DisableProcess;
+            var eventSource = context.TraceSource;
             if (eventSource == null)
             {
                 return;

@@ -364,9 +364,9 @@ namespace WelveZo.Device
 
             this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: received bulk status.");
 
-            // When UnregisterConnection is false, the response is dropped and neither flag is
+            // When IsOnline is false, the response is dropped and neither flag is
             // cleared. Validation then stays in progress and the retry timer keeps running.
-            if (!TracingContext.UnregisterConnection)
+            if (!TracingContext.IsOnline)
             {
                 this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: device offline; ignoring.");
                 return false;
@@ -487,7 +487,7 @@ namespace WelveZo.Device
                 return false;
             }
 
-            if (!context.UnregisterConnection)
+            if (!context.IsOnline)
             {
                 this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: device is offline; aborting bulk status request.");
                 return false;
@@ -553,8 +553,8 @@ namespace WelveZo.Device
                 }
             }
 
-            // ListTextFile is passed as the device name for the outgoing request.
-            controller.RequestBulkStatus(context.ListTextFile, contract);
+            // Name is passed as the device name for the outgoing request.
+            controller.RequestBulkStatus(context.Name, contract);
             // Rescheduling turns this into a retry loop. Until a bulk status response clears the
             // flags, the request repeats every 1.5 to 6 s. It stops once the state is valid and
             // unforced, or when any check above fails.

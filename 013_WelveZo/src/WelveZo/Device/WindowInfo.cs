@@ -15,7 +15,7 @@ namespace WelveZo.Device
     /// <summary> A utility class storing information about a {@linkplain #getDevice() device}'s <it>concrete</it> parameters (a concrete source or channel).</summary>
     internal sealed class WindowInfo : CommandLayout, ILooksUpComponents
     {
-        private ProjectDictionary optionsEnabled;
+        private OutlineOptions optionsEnabled;
         private INegotiatesCommsContract categoryInstance;
         /// <summary>
         /// Also acts as the lock object for every access to the component map.
@@ -23,7 +23,7 @@ namespace WelveZo.Device
         private readonly Dictionary<ComponentId, IxsaRioComponent> activeContainer = new Dictionary<ComponentId, IxsaRioComponent>();
         private PRIRORA.WelveZo.Version? nextVariable;
 
-        public WindowInfo(ProjectDictionary windowID, INegotiatesCommsContract containerHeader)
+        public WindowInfo(OutlineOptions windowID, INegotiatesCommsContract containerHeader)
         {
             PriroraAssert.Assert(windowID != null);
             PriroraAssert.Assert(containerHeader != null);
@@ -89,7 +89,7 @@ namespace WelveZo.Device
                     var component = pair.Value;
 
                     activeContainer[id] = component;
-                    // Every component is handed the shared ProjectDictionary as it is added.
+                    // Every component is handed the shared OutlineOptions as it is added.
                     component.HideMethod(optionsEnabled);
                 }
                 // Validate right away in case agreement was already reached before composition;

@@ -11,12 +11,12 @@ namespace PRIRORA.WelveZo.Device
     using System.Linq;
 
     /// <summary>
-    /// Device-side connection object. It serves as the ProjectDictionary for its components, and as
+    /// Device-side connection object. It serves as the OutlineOptions for its components, and as
     /// the delegate that tells the tx manager when and how to transmit. Requested states flow from
     /// components through this class to the DevicesController. Received results flow back in
     /// through SplitGroup.
     /// </summary>
-    public sealed class IxsaRio : ConMonDevice, ProjectDictionary, OutlineEditor, ITxManagerDelegate
+    public sealed class IxsaRio : ConMonDevice, OutlineOptions, BuilderProvider, ITxManagerDelegate
     {
         internal IxsaRio(PriroraDeviceConstructionArguments args, DevicesController controller)
             : base(args)
@@ -258,7 +258,7 @@ namespace PRIRORA.WelveZo.Device
         /// Components that bypass buffering are sent at once as a single Overwrite. All others are
         /// handed to the tx state cache, which decides when they go out.
         /// </summary>
-        bool ProjectDictionary.DisableQueue(IxsaRioComponent ixsaRioComponent, object state)
+        bool OutlineOptions.IncreaseDevice(IxsaRioComponent ixsaRioComponent, object state)
         {
             PriroraAssert.Assert(ixsaRioComponent != null, "ixsaRioComponent != null");
             PriroraAssert.Assert(state != null, "state != null");
@@ -272,7 +272,7 @@ namespace PRIRORA.WelveZo.Device
         /// without being enumerated twice. The result is true if either group was accepted. An
         /// empty input returns false.
         /// </summary>
-        bool ProjectDictionary.ExitLine(IEnumerable<KeyValuePair<IxsaRioComponent, object>> statesByComponent)
+        bool OutlineOptions.OrderActivator(IEnumerable<KeyValuePair<IxsaRioComponent, object>> statesByComponent)
         {
             PriroraAssert.Assert(statesByComponent != null);
 
@@ -382,18 +382,18 @@ namespace PRIRORA.WelveZo.Device
 
         #endregion
 
-        #region ProjectDictionary Members
+        #region OutlineOptions Members
 
         /// <summary>
-        /// UnregisterConnection exposes IsOnline and FindBookmark exposes IsOnlineAmbiguous. A
+        /// These forward the device's IsOnline and IsOnlineAmbiguous. A
         /// component treats itself as online only when the first is true and the second is false.
         /// </summary>
-        bool ProjectDictionary.UnregisterConnection
+        bool OutlineOptions.IsOnline
         {
             get { return this.IsOnline; }
         }
 
-        bool ProjectDictionary.FindBookmark
+        bool OutlineOptions.IsOnlineAmbiguous
         {
             get { return this.IsOnlineAmbiguous; }
         }
@@ -402,7 +402,7 @@ namespace PRIRORA.WelveZo.Device
         /// Components subscribe here to learn about online changes. Ambiguity changes are not
         /// forwarded through this event.
         /// </summary>
-        event EventHandler ProjectDictionary.wrapperCollection
+        event EventHandler OutlineOptions.IsOnlineChanged
         {
             add { this.IsOnlineChanged += value; }
             remove { this.IsOnlineChanged -= value; }
@@ -410,19 +410,19 @@ namespace PRIRORA.WelveZo.Device
 
         #endregion
 
-        #region OutlineEditor Members
+        #region BuilderProvider Members
 
-        TraceSource OutlineEditor.DisableProcess
+        TraceSource BuilderProvider.TraceSource
         {
             get { return this.TraceSource; }
         }
 
-        string OutlineEditor.ListTextFile
+        string BuilderProvider.Name
         {
             get { return this.Name; }
         }
 
-        bool OutlineEditor.UnregisterConnection
+        bool BuilderProvider.IsOnline
         {
             get { return this.IsOnline; }
         }

@@ -39,7 +39,7 @@ namespace PRIRORA.WelveZo.Device
             get { return this.nextField; }
         }
 
-        private ProjectDictionary nextField;
+        private OutlineOptions nextField;
 
         protected virtual void HandleIntegrated()
         {
@@ -197,7 +197,7 @@ namespace PRIRORA.WelveZo.Device
 
         public bool IsOnline
         {
-            get { return this.ProjectDictionary != null && this.ProjectDictionary.UnregisterConnection && !this.ProjectDictionary.FindBookmark; }
+            get { return this.ProjectDictionary != null && this.ProjectDictionary.IsOnline && !this.ProjectDictionary.IsOnlineAmbiguous; }
         }
 
         public bool AllowsOfflineChanges
@@ -311,17 +311,17 @@ namespace PRIRORA.WelveZo.Device
         /// The handler is removed from the old device before being added to the new one, so it is
         /// never subscribed twice. HandleIntegrated runs even when the new device is null.
         /// </summary>
-        internal void HideMethod(ProjectDictionary newConMonDevice)
+        internal void HideMethod(OutlineOptions newConMonDevice)
         {
             if (this.ProjectDictionary != null)
             {
-                this.ProjectDictionary.wrapperCollection -= this.HandleIsOnlineChanged;
+                this.ProjectDictionary.IsOnlineChanged -= this.HandleIsOnlineChanged;
             }
 
             this.ProjectDictionary = newConMonDevice;
             if (this.ProjectDictionary != null)
             {
-                this.ProjectDictionary.wrapperCollection += this.HandleIsOnlineChanged;
+                this.ProjectDictionary.IsOnlineChanged += this.HandleIsOnlineChanged;
             }
 
             this.HandleIntegrated();
@@ -479,14 +479,14 @@ namespace PRIRORA.WelveZo.Device
             }
 
             // Without a device, the push yields false.
-            var result = this.ProjectDictionary?.DisableQueue(this, this.LastRequestedState) ?? false;
+            var result = this.ProjectDictionary?.IncreaseDevice(this, this.LastRequestedState) ?? false;
             IxsaRioComponent.traceSource.TraceEvent(TraceEventType.Verbose, 0, "PushOutLastRequestedState: SetState ({0})", result);
             return result;
         }
 
         public bool PushOutStates(IEnumerable<KeyValuePair<IxsaRioComponent, object>> statesByComponent)
         {
-            return this.ProjectDictionary.ExitLine(statesByComponent);
+            return this.ProjectDictionary.OrderActivator(statesByComponent);
         }
 
         public bool CanPushOutState(object state)
@@ -552,7 +552,7 @@ namespace PRIRORA.WelveZo.Device
 
         #region IsOnline
 
-        private ProjectDictionary ProjectDictionary
+        private OutlineOptions ProjectDictionary
         {
             get { return this.nextField; }
 
