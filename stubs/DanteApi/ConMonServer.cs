@@ -3,9 +3,14 @@
 // unsubscribe requests are carried out by the server and answered through the callbacks the client
 // registered, when the client's runtime processes its events. The server keeps each client's global
 // subscriptions; device subscriptions need the device on the network, and this stand-in's network
-// has none, so they are answered not-found.
+// has none, so they are answered not-found. A client registers for the monitoring messages of a
+// channel and direction; a monitoring message a client sends goes out from this machine's device, and
+// every client registered for the outbound messages of its channel gets it, with the sender's
+// instance (this machine's device) as its source.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net.NetworkInformation;
 
 public abstract unsafe partial class NativeMethods
 {
@@ -24,9 +29,33 @@ public abstract unsafe partial class NativeMethods
         public global::conmon_client_state State;
         public uint RequestLimit = DefaultRequestLimit;
         /// <summary>The registered callbacks, held as plain pointers (see Msclr.cs on Mono and function-pointer fields).</summary>
-        public IntPtr StateChanged, Response;
+        public IntPtr StateChanged, Response, MonitoringMessage;
         public readonly List<IntPtr> Pending = new List<IntPtr>();
         public readonly HashSet<ushort> GlobalChannels = new HashSet<ushort>();
+        /// <summary>The monitoring messages the client receives: channel and direction, as channel &lt;&lt; 16 | direction.</summary>
+        public readonly HashSet<uint> MonitoringChannels = new HashSet<uint>();
+    }
+
+    /// <summary>conmon_channel_direction CONMON_CHANNEL_DIRECTION_TX: the messages a device sends out.</summary>
+    const ushort DirectionTx = 0;
+
+    /// <summary>
+    /// The instance of this process on this machine's Dante device: the device id is the EUI-64 of the
+    /// first network interface's MAC address (as a Dante device id is made), the process id this process's.
+    /// </summary>
+    static readonly dante_instance_id* s_localInstance = LocalInstance();
+
+    static dante_instance_id* LocalInstance()
+    {
+        var instance = Alloc<dante_instance_id>();
+        byte[] mac = NetworkInterface.GetAllNetworkInterfaces()
+            .Where(nic => nic.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+            .Select(nic => nic.GetPhysicalAddress().GetAddressBytes())
+            .FirstOrDefault(bytes => bytes.Length == 6) ?? new byte[6];
+        byte[] eui64 = { mac[0], mac[1], mac[2], 0xFF, 0xFE, mac[3], mac[4], mac[5] };
+        for (int i = 0; i < 8; i++) instance->device_id.data[i] = eui64[i];
+        instance->process_id = (ushort)System.Diagnostics.Process.GetCurrentProcess().Id;
+        return instance;
     }
 
     static readonly Dictionary<IntPtr, ConMonClientEntry> s_conmonClients = new Dictionary<IntPtr, ConMonClientEntry>();
@@ -96,6 +125,12 @@ public abstract unsafe partial class NativeMethods
         if (entry != null) entry.Response = (IntPtr)callback;
     }
 
+    public static void conmon_client_set_monitoring_message_callback(conmon_client* p0, delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void> callback)
+    {
+        var entry = Entry(p0);
+        if (entry != null) entry.MonitoringMessage = (IntPtr)callback;
+    }
+
     /// <summary>Connecting to the local server: the client is connecting at once and connected when its runtime next processes events.</summary>
     public static uint conmon_client_auto_connect(conmon_client* p0)
     {
@@ -130,6 +165,7 @@ public abstract unsafe partial class NativeMethods
     public static uint conmon_client_set_request_limit(conmon_client* p0, uint p1) { var entry = Entry(p0); if (entry == null) return 0; entry.RequestLimit = p1; return p1; }
     public static uint conmon_client_requests_pending(conmon_client* p0) { var entry = Entry(p0); lock (s_conmonClients) return entry == null ? 0 : (uint)entry.Pending.Count; }
     public static void conmon_client_request_cancel(conmon_client* p0, void* p1) { var entry = Entry(p0); if (entry != null) lock (s_conmonClients) entry.Pending.Remove((IntPtr)p1); }
+    public static dante_instance_id* conmon_client_get_instance_id(conmon_client* p0) { return conmon_client_state(p0) == global::conmon_client_state.CONMON_CLIENT_CONNECTED ? s_localInstance : null; }
     public static uint conmon_client_is_subscribed_global(conmon_client* p0, ushort p1) { var entry = Entry(p0); lock (s_conmonClients) return entry != null && entry.GlobalChannels.Contains(p1) ? 1u : 0u; }
 
     /// <summary>
@@ -163,4 +199,36 @@ public abstract unsafe partial class NativeMethods
     // The server finds the named device on the network; this stand-in's network has no devices.
     public static uint conmon_client_subscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return ServerRequest(p0, request, entry => NotFound); }
     public static uint conmon_client_unsubscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return ServerRequest(p0, request, entry => NotFound); }
+
+    public static uint conmon_client_register_monitoring_messages(conmon_client* p0, void* request, ushort channel, ushort direction, uint enable)
+    {
+        uint key = (uint)channel << 16 | direction;
+        return ServerRequest(p0, request, entry => { if (enable != 0) entry.MonitoringChannels.Add(key); else entry.MonitoringChannels.Remove(key); return Success; });
+    }
+
+    /// <summary>The server sends the message out from this machine's device and hands it to every client receiving the channel's outbound messages.</summary>
+    public static uint conmon_client_send_monitoring_message(conmon_client* p0, void* request, ushort channel, conmon_vendor_id_t* vendorId, byte* body, ushort size)
+    {
+        var vendor = new byte[8];
+        for (int i = 0; i < 8; i++) vendor[i] = ((byte*)vendorId)[i];
+        var bytes = new byte[size];
+        for (int i = 0; i < size; i++) bytes[i] = body[i];
+        return ServerRequest(p0, request, sender =>
+        {
+            foreach (var pair in s_conmonClients)
+            {
+                var receiver = pair.Value;
+                if (receiver.MonitoringMessage == IntPtr.Zero || !receiver.MonitoringChannels.Contains((uint)channel << 16 | DirectionTx)) continue;
+                var client = (conmon_client*)pair.Key;
+                Post(receiver.Runtime, () =>
+                {
+                    var messageHead = new conmon_message_head { source = *s_localInstance, body_size = size };
+                    for (int i = 0; i < 8; i++) messageHead.vendor_id[i] = vendor[i];
+                    fixed (byte* messageBody = bytes)
+                        ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)(client, channel, DirectionTx, &messageHead, (conmon_message_body_t*)messageBody);
+                });
+            }
+            return Success;
+        });
+    }
 }

@@ -92,7 +92,6 @@ public abstract unsafe partial class NativeMethods
     /// <summary>The vendor id Fenrovo's own device status messages carry (CONMON_VENDOR_ID_FENROVO).</summary>
     public static readonly conmon_vendor_id_t* CONMON_VENDOR_ID_FENROVO = (conmon_vendor_id_t*)Alloc<conmon_vendor_id_t>();
     public static uint conmon_vendor_id_equals(conmon_vendor_id_t* p0, conmon_vendor_id_t* p1) { if (p0 == null || p1 == null) return 0; for (int i = 0; i < 8; i++) if (((byte*)p0)[i] != ((byte*)p1)[i]) return 0; return 1; }
-    public static dante_instance_id* conmon_message_head_get_source(conmon_message_head* p0) { return null; }
     public static void* dr_allocate_block(ulong p0) { return AllocateBlock(p0); }
     public static void dr_free_block(void* p0) { FreeBlockSized(p0); }
     public static void* DecodePointer(void* _Ptr) { return _Ptr; }
@@ -169,7 +168,6 @@ public abstract unsafe partial class NativeMethods
     public static ushort conmon_fenrovo_switch_vlan_status_get_current_config_id(conmon_message_body_t* p0) { return default; }
     public static ushort conmon_fenrovo_switch_vlan_status_num_configs(conmon_message_body_t* p0) { return default; }
     public static ushort conmon_fenrovo_id_set_num_elements(conmon_message_body_t* p0) { return default; }
-    public static ushort conmon_message_head_get_body_size(conmon_message_head* p0) { return default; }
     public static ushort conmon_fenrovo_switch_vlan_status_max_vlans(conmon_message_body_t* p0) { return default; }
     public static byte conmon_fenrovo_audio_interface_get_alignment(conmon_message_body_t* p0) { return default; }
     public static byte conmon_fenrovo_audio_interface_get_chans_per_tdm(conmon_message_body_t* p0) { return default; }
@@ -177,23 +175,17 @@ public abstract unsafe partial class NativeMethods
     public static byte conmon_fenrovo_audio_interface_get_channel_mapping(conmon_message_body_t* p0) { return default; }
     public static conmon_client_subscription* conmon_client_subscription_at_index(conmon_client* p0, ushort p1) { return null; }
     public static uint conmon_client_get_ddm_is_connected(conmon_client* p0) { return default; }
-    public static conmon_vendor_id_t* conmon_message_head_get_vendor_id(conmon_message_head* p0) { return null; }
     public static sbyte* conmon_client_get_dns_domain_name(conmon_client* p0) { return null; }
     public static dante_version* conmon_client_get_server_version(conmon_client* p0) { return null; }
-    public static uint conmon_metering_message_parse(conmon_message_body_t* p0, byte* p1, ushort* p2, ushort* p3) { return default; }
-    public static dante_instance_id* conmon_client_get_instance_id(conmon_client* p0) { return null; }
     public static conmon_client* conmon_client_event_get_client(conmon_client_event* p0) { return null; }
     /// <summary>Stand-in capacity: the subscriptions a client can hold.</summary>
     public static ushort conmon_client_max_subscriptions(conmon_client* p0) { return 64; }
     // Messages and registrations: taken (AUD_SUCCESS); the local ConMon server of ConMonServer.cs answers only subscriptions.
     public static uint conmon_client_send_control_message(conmon_client* p0, void* request, sbyte* deviceName, conmon_vendor_id_t* vendorId, byte* body, ushort size) { return Success; }
-    public static uint conmon_client_send_monitoring_message(conmon_client* p0, void* request, ushort channel, conmon_vendor_id_t* vendorId, byte* body, ushort size) { return Success; }
     public static uint conmon_client_register_control_messages(conmon_client* p0, void* request, uint enable) { return Success; }
-    public static uint conmon_client_register_monitoring_messages(conmon_client* p0, void* request, ushort channel, ushort direction, uint enable) { return Success; }
     public static uint conmon_client_event_get_flags(conmon_client_event* p0) { return default; }
     public static sbyte* conmon_client_get_dante_device_name(conmon_client* p0) { return null; }
     public static uint conmon_client_is_metering_channel_active(conmon_client* p0) { return default; }
-    public static byte* conmon_metering_message_get_peaks_const(conmon_message_body_t* p0, ushort p1) { return null; }
     public static void conmon_client_config_set_vendor_broadcast_channel_enabled(conmon_client_config* p0, uint p1) {  }
     public static void conmon_client_config_delete(conmon_client_config* p0) { Free(p0); }
     public static void conmon_client_config_set_metering_channel_port(conmon_client_config* p0, ushort p1) {  }

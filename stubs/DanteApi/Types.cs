@@ -28,7 +28,7 @@ public struct conmon_fenrovo_port_status_ext3 { }
 public struct conmon_fenrovo_switch_vlan_config { }
 public struct conmon_fenrovo_unicast_port_status { }
 public struct conmon_message_body_t { }
-public struct conmon_message_head { }
+public unsafe struct conmon_message_head { public fixed byte vendor_id[8]; public dante_instance_id source; public ushort body_size; }
 public struct conmon_vendor_id_t { }
 public struct dante_clock_grandmaster_uuid_t { }
 public struct dante_clock_subdomain_name_t { }

@@ -25,6 +25,7 @@ namespace DanteFacade.ConMon
 			Instances.Register(m_dapiResourceId, this);
 			NativeMethods.conmon_client_set_connection_state_changed_callback(client, &Module1.OnConnectionStateChanged);
 			NativeMethods.conmon_client_set_response_callback(client, &Module1.OnClientRequestResponse);
+			NativeMethods.conmon_client_set_monitoring_message_callback(client, &Module1.OnMonitoringMessage);
 
 			ConfigureRequestLimit(config);
 			m_activeRequestsLimit = NativeMethods.conmon_client_request_limit(client);

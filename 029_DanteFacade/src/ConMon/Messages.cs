@@ -162,6 +162,18 @@ namespace DanteFacade.ConMon
 		public byte[] TxPeaks { get; }
 
 		public byte[] RxPeaks { get; }
+
+		/// <summary>The levels of the device's transmit channels, in channel order.</summary>
+		public MeterValue[] GetTxMeterValues()
+		{
+			return TxPeaks.Select(MeterValue.FromPeak).ToArray();
+		}
+
+		/// <summary>The levels of the device's receive channels, in channel order.</summary>
+		public MeterValue[] GetRxMeterValues()
+		{
+			return RxPeaks.Select(MeterValue.FromPeak).ToArray();
+		}
 	}
 
 	/// <summary>A request to start or stop receiving the monitoring messages of one channel and direction.</summary>
