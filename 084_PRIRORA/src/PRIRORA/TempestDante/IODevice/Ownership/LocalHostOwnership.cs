@@ -66,7 +66,7 @@ namespace PRIRORA.TempestDante.IODevice.Ownership
                 }
             }
 
-            IProvidesConMonClient clientProvider = global::TempestDante.IODevice.TextFileLayout.ExitLine;
+            IProvidesConMonClient clientProvider = ConMonClientProvider.Instance;
             // Without an available ConMon client no owner ID can be made, so the method returns
             // null.
             if (clientProvider != null && clientProvider.ClientIsAvailable)

@@ -5,7 +5,6 @@ using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor;
 using PRIRORA.Severity;
-using PRIRORA.TempestDante.LocalControlProtocol;
 using PRIRORA.TempestDante.Ownership;
 
 namespace PRIRORA.TempestDante.IODevice.Ownership
@@ -56,10 +55,9 @@ namespace PRIRORA.TempestDante.IODevice.Ownership
 
             bool localHostIsOwner = context.LocalHostIsOwner;
             bool readOnly = !localHostIsOwner;
-            // The owner takes values from hardware; otherwise memory follows the rendered values.
-            // For example, a host that does not own the device gets read-only parameters with the
-            // RenderedToMemory policy.
-            PropagationPolicy policy = localHostIsOwner ? PropagationPolicy.HardwareToMemory : PropagationPolicy.RenderedToMemory;
+            // The owner owns the parameters' state; a host that does not own the device gets
+            // read-only parameters that only influence it.
+            PropagationPolicy policy = localHostIsOwner ? PropagationPolicy.OwnsState : PropagationPolicy.InfluencesState;
             Log.TraceEvent(TraceEventType.Information, 0,
                 "{0} applying read-only status {1} and propagation policy {2}.", this, readOnly, policy);
             foreach (DeviceParameter parameter in context.ParametersSubjectToOwnership)

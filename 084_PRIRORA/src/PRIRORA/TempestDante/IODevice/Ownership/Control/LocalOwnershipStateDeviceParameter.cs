@@ -32,7 +32,7 @@ namespace PRIRORA.TempestDante.IODevice.Ownership.Control
         static LocalOwnershipStateDeviceParameter()
         {
             // Space-separated list of the enum names, which is exactly what SetValue can parse.
-            _AcceptedKeywords = EnumerableExtensions.AsString(Enum.GetNames(typeof(OwnershipState)), false, false, " ");
+            _AcceptedKeywords = PRIRORA.UtilsLib.EnumerableExtensions.AsString(Enum.GetNames(typeof(OwnershipState)), false, false, " ");
 
             Parameter.AddKnownTypes(typeof(EnumParameter<OwnershipState>));
         }
