@@ -23,6 +23,15 @@ namespace PRIRORA.NetworkTypes
         }
 
         /// <summary>
+        /// The highest regular of a regularity. 065 holds no count of regulars per regularity, so
+        /// each is bounded only by the int a <see cref="FunctionId"/> carries its regular in.
+        /// </summary>
+        public static int Max(AssignerRegularity regularity)
+        {
+            return int.MaxValue;
+        }
+
+        /// <summary>
         /// True for the master regularities, the Per...Master members (PerMaster, PerDspMaster, ...).
         /// </summary>
         public static bool IsMasterRegularity(this AssignerRegularity regularity)

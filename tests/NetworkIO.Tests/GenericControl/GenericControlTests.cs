@@ -5,7 +5,6 @@ using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.GenericControl;
-using PRIRORA.SolraLor.GenericControl.Construction;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.SolraLor.Permissions;
 using PRIRORA.UtilsLib.Platform.Composition;
@@ -15,10 +14,10 @@ using Xunit;
 namespace NetworkIO.Tests.GenericControl
 {
     /// <summary>
-    /// The generic control of 052 as a driver joins it: the bool controller the Profiler builds for a
-    /// device's BoolParameter (and the momentary form of a SwitchWithMomentaryParameter), keyed
-    /// through the assigner; and the SOLRALOR GenericControl level composed by MEF over 051's
-    /// SOLRALOR level.
+    /// The generic control of 052 as a driver joins it: the controllers the Profiler builds, from the
+    /// factories 052's DriverComposer registers, for a device's BoolParameter (and the momentary form
+    /// of a SwitchWithMomentaryParameter) and FloatGainParameter, keyed through the assigner; and the
+    /// SOLRALOR GenericControl level composed by MEF over 051's SOLRALOR level.
     /// </summary>
     [Collection("Console")]
     public class GenericControlTests
@@ -28,60 +27,66 @@ namespace NetworkIO.Tests.GenericControl
         private static bool sm_Registered;
 
         /// <summary>The device end of a parameter: the value the hardware holds.</summary>
-        private sealed class Device : Parameter<bool>.ISetsValue
+        private sealed class Device<T> : Parameter<T>.ISetsValue
         {
-            public bool FormattedValue { get; private set; }
+            public T FormattedValue { get; private set; }
             public bool IsReadOnly => false;
             public PropagationPolicy PropagationPolicy => PropagationPolicy.OwnsState;
             public bool IsActive => true;
             public bool IsEnabled => true;
             public string Name { get; set; }
             public LedColourType Colour => LedColourType.NotSet;
-            public event EventHandler<ParameterValueUpdatedEventArgs<bool>> ValueUpdated;
+            public event EventHandler<ParameterValueUpdatedEventArgs<T>> ValueUpdated;
             public event EventHandler IsReadOnlyChanged { add { } remove { } }
             public event EventHandler IsActiveChanged { add { } remove { } }
             public event EventHandler IsEnabledChanged { add { } remove { } }
             public event EventHandler<NameChangedEventArgs> NameChanged { add { } remove { } }
 
-            public bool RequestSet(bool value)
+            public bool RequestSet(T value)
             {
                 Update(value);
                 return true;
             }
 
-            public void Update(bool value)
+            public void Update(T value)
             {
-                bool old = FormattedValue;
+                T old = FormattedValue;
                 FormattedValue = value;
-                ValueUpdated?.Invoke(this, new ParameterValueUpdatedEventArgs<bool>(value, old));
+                ValueUpdated?.Invoke(this, new ParameterValueUpdatedEventArgs<T>(value, old));
             }
         }
 
-        /// <summary>
-        /// A device's bool parameter under the controller the Profiler builds for it (the factories
-        /// registered as 052's DriverComposer does), and a key assigned to <paramref name="keyedFunction"/>.
-        /// </summary>
-        private static (Device, EventAssignerControl) Link(BoolParameter parameter, Device device, string keyedFunction)
+        /// <summary>The factories registered once a process, as the program's driver composition does.</summary>
+        internal static void ComposeDriver()
         {
             Assert.NotNull(AssignerTests.TheAssigner);
             lock (sm_Lock)
             {
                 if (!sm_Registered)
-                    Profiler.Instance.RegisterParameterControllerFactories(new BoolParameterControllerFactory(),
-                        new SwitchWithMomentaryParameterControllerFactory());
+                    DriverComposer.ComposeDriver();
                 sm_Registered = true;
             }
-            var controller = Profiler.Instance.BuildController(parameter, new FunctionId(device.Name, AssignerRegularity.PerConsole, 0, 0));
-            Assert.True(parameter.Attach(Assert.IsType<BoolParameterController>(controller), ControlLevel.Controller));
-            var key = new EventAssignerControl(keyedFunction + "Key", AssignerRegularity.PerAutomatic, 0, 0);
-            AssignerTests.TheAssigner.AssignById(key, new FunctionId(keyedFunction, AssignerRegularity.PerConsole, 0, 0), AssignerFunctionLocation.Here);
-            return (device, key);
         }
 
-        private static (Device, EventAssignerControl) Link(string name)
+        /// <summary>
+        /// A device's parameter under the controller the Profiler builds for it, and a control
+        /// assigned to <paramref name="keyedFunction"/>.
+        /// </summary>
+        private static EventAssignerControl Link<TController>(Parameter parameter, string name, string keyedFunction)
+            where TController : IMapsToParameter
         {
-            var device = new Device { Name = name };
-            return Link(new BoolParameter(name, device), device, name);
+            ComposeDriver();
+            var controller = Profiler.Instance.BuildController(parameter, new FunctionId(name, AssignerRegularity.PerConsole, 0, 0));
+            Assert.True(parameter.Attach(Assert.IsType<TController>(controller), ControlLevel.Controller));
+            var key = new EventAssignerControl(keyedFunction + "Key", AssignerRegularity.PerAutomatic, 0, 0);
+            AssignerTests.TheAssigner.AssignById(key, new FunctionId(keyedFunction, AssignerRegularity.PerConsole, 0, 0), AssignerFunctionLocation.Here);
+            return key;
+        }
+
+        private static (Device<bool>, EventAssignerControl) Link(string name)
+        {
+            var device = new Device<bool> { Name = name };
+            return (device, Link<BoolParameterController>(new BoolParameter(name, device), name, name));
         }
 
         [Fact]
@@ -105,13 +110,32 @@ namespace NetworkIO.Tests.GenericControl
         [Fact]
         public void MomentaryFormHoldsTheSwitchOnlyWhilePressed()
         {
-            var device = new Device { Name = "GenCtlMomentary" };
-            (device, var key) = Link(new SwitchWithMomentaryParameter(device.Name, device), device, "GenCtlMomentary.Momentary");
+            var device = new Device<bool> { Name = "GenCtlMomentary" };
+            var key = Link<BoolParameterController>(new SwitchWithMomentaryParameter(device.Name, device), device.Name, "GenCtlMomentary.Momentary");
 
             key.Send(SwitchValueEventArgs.Press);
             Assert.True(device.FormattedValue);
             key.Send(SwitchValueEventArgs.Release);
             Assert.False(device.FormattedValue);
+        }
+
+        [Fact]
+        public void GainParameterFollowsItsKnobWithinItsRangeAndBack()
+        {
+            var device = new Device<float> { Name = "GenCtlGain" };
+            var range = new DecibelRange();
+            range.SetUpperAndLower(60, -10);
+            var knob = Link<FloatAnalogueGainParameterController>(new FloatGainParameter(device.Name, device, range), device.Name, device.Name);
+            double shown = double.NaN;
+            knob.DisplayChanged += (sender, e) => shown = ((RealValueEventArgs)e).RealValue;
+
+            knob.Send(new RealValueEventArgs(24));
+            Assert.Equal(24f, device.FormattedValue);
+            knob.Send(new RealValueEventArgs(80));
+            Assert.Equal(60f, device.FormattedValue);
+
+            device.Update(-6);
+            Assert.Equal(-6, shown);
         }
 
         [Fact]

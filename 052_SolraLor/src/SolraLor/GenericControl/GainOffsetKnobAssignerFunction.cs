@@ -23,7 +23,7 @@ namespace SolraLor.GenericControl
 		/// <param name="function">The function to manage.</param>
 		/// <param name="initialValue">The initial value.</param>
 		public GainOffsetKnobAssignerFunction(FunctionId functionId, DisplayAs displayAs, string[] legends, RealGenericFunction function, double initialValue)
-			: base(functionId, displayAs, legends, function, false, ScaleType.UserRange, initialValue, DisplayUnits.dB)
+			: base(functionId, displayAs, legends, function, false, ScaleType.Linear, initialValue, DisplayUnits.DisplayUnitsUnknown)
 		{
 		}
 

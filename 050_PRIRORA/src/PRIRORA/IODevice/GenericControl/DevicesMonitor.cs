@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
-using PRIRORA.AssignerLib.GenericFunction;
+using PRIRORA.GenericFunctionLib;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.Severity;
@@ -23,7 +23,7 @@ namespace PRIRORA.IODevice.GenericControl
             AssignerRegularity deviceRegularity)
         {
             PriroraAssert.Assert(devicesHost != null);
-            PriroraAssert.Assert(deviceRegularity != AssignerRegularity.Undefined);
+            PriroraAssert.Assert(deviceRegularity != AssignerRegularity.NotSet);
 
             regularity = deviceRegularity;
             

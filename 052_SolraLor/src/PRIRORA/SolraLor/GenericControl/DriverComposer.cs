@@ -16,10 +16,6 @@ namespace PRIRORA.SolraLor.GenericControl
 				{
 					new BoolParameterControllerFactory(),
 					new FloatAnalogueGainParameterControllerFactory(),
-					new FloatCompensatedAnalogueGainParameterControllerFactory(),
-					new FloatCompensatingTrimAnalogueGainParameterControllerFactory(),
-					new IntParameterControllerFactory(),
-					new MeterSlotParameterControllerFactory(),
 					new PulseParameterControllerFactory(),
 					new StringParameterControllerFactory(),
 					new SwitchWithMomentaryParameterControllerFactory()

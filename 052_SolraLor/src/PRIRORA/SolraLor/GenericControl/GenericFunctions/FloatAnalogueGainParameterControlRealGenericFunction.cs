@@ -25,8 +25,8 @@ namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 			                                                             groupingFactory = null )
 			: base( 0 )
 		{
-			global::SolraLor.GenericControl.GroupContextDriveConverter analogueGain =
-				new global::SolraLor.GenericControl.GroupContextDriveConverter( functionId, DisplayAs.Knob,
+			global::SolraLor.GenericControl.GainOffsetKnobAssignerFunction analogueGain =
+				new global::SolraLor.GenericControl.GainOffsetKnobAssignerFunction( functionId, DisplayAs.DisplayAsGain,
 					functionLegends ?? displayLegends, this, conversion );
 
 			SetFunctions( analogueGain, CreateStorage( autoSection ),
