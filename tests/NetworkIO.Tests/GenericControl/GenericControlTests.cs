@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using PRIRORA.AssignerLib;
@@ -8,14 +9,16 @@ using PRIRORA.SolraLor.GenericControl;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.SolraLor.Permissions;
 using PRIRORA.UtilsLib.Platform.Composition;
+using NetworkIO.Tests.IODevice;
 using NetworkIO.Tests.SolraLor;
+using PRIRORA.UtilsLib;
 using Xunit;
 
 namespace NetworkIO.Tests.GenericControl
 {
     /// <summary>
     /// The generic control of 052 as a driver joins it: the controllers the Profiler builds, from the
-    /// factories 052's DriverComposer registers, for a device's BoolParameter (and the momentary form
+    /// factories 052's Composer registers in the program's early bootstrap, for a device's BoolParameter (and the momentary form
     /// of a SwitchWithMomentaryParameter) and FloatGainParameter, keyed through the assigner; and the
     /// SOLRALOR GenericControl level composed by MEF over 051's SOLRALOR level.
     /// </summary>
@@ -24,7 +27,6 @@ namespace NetworkIO.Tests.GenericControl
     {
         private static readonly object sm_Lock = new object();
         private static bool sm_Composed;
-        private static bool sm_Registered;
 
         /// <summary>The device end of a parameter: the value the hardware holds.</summary>
         private sealed class Device<T> : Parameter<T>.ISetsValue
@@ -56,16 +58,13 @@ namespace NetworkIO.Tests.GenericControl
             }
         }
 
-        /// <summary>The factories registered once a process, as the program's driver composition does.</summary>
+        /// <summary>
+        /// The factories 052's Composer registers when the program's early bootstrap composes it,
+        /// once a process.
+        /// </summary>
         internal static void ComposeDriver()
         {
-            Assert.NotNull(AssignerTests.TheAssigner);
-            lock (sm_Lock)
-            {
-                if (!sm_Registered)
-                    DriverComposer.ComposeDriver();
-                sm_Registered = true;
-            }
+            Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.EarlyRun.Value);
         }
 
         /// <summary>
@@ -136,6 +135,26 @@ namespace NetworkIO.Tests.GenericControl
 
             device.Update(-6);
             Assert.Equal(-6, shown);
+        }
+
+        [Fact]
+        public void RangeControllerLinksAHostedDevicesParametersOnItsDomainToTheirFunctions()
+        {
+            ComposeDriver();
+            var box = DeviceCommandsTests.BuildIntegratedBox(11);
+            var net = NetManager.Instance;
+            // The program's own node controls the device's host, as a Permission ADD gives it.
+            net.Permissions.Register(new Permission(new Address(net.LocalId), box.NetHost.Address, OwnerLevel.Owner, Priority.Overriding, ControlLevel.Controller));
+            new ParameterRangeController(new FunctionIdFactory(AssignerRegularity.PerRemoteIODevice, 12, 0))
+                .ConnectParameters(box.NetHost, new ReadOnlyDistinctCollection<Parameter>(box.Parameters.Select(p => p.NetParameter)));
+            var key = new EventAssignerControl("RangedMuteKey", AssignerRegularity.PerAutomatic, 0, 0);
+            AssignerTests.TheAssigner.AssignById(key, new FunctionId("Mute", AssignerRegularity.PerRemoteIODevice, 12, 0), AssignerFunctionLocation.Here);
+            ushort before = DeviceCommandsTests.TestBox.TheWord.Values[0];
+
+            key.Send(SwitchValueEventArgs.Press);
+            key.Send(SwitchValueEventArgs.Release);
+
+            Assert.Equal(1 - before, DeviceCommandsTests.TestBox.TheWord.Values[0]);
         }
 
         [Fact]
