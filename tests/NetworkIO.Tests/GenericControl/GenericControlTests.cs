@@ -18,9 +18,11 @@ namespace NetworkIO.Tests.GenericControl
 {
     /// <summary>
     /// The generic control of 052 as a driver joins it: the controllers the Profiler builds, from the
-    /// factories 052's Composer registers in the program's early bootstrap, for a device's BoolParameter (and the momentary form
-    /// of a SwitchWithMomentaryParameter) and FloatGainParameter, keyed through the assigner; and the
-    /// SOLRALOR GenericControl level composed by MEF over 051's SOLRALOR level.
+    /// factories 052's Composer registers in the program's early bootstrap, for a device's
+    /// BoolParameter (and the momentary form of a SwitchWithMomentaryParameter) and
+    /// FloatGainParameter, keyed through the assigner; a ParameterRangeController linking a hosted
+    /// device's parameters as 050's DeviceController does; and the SOLRALOR GenericControl level
+    /// composed by MEF over 051's SOLRALOR level.
     /// </summary>
     [Collection("Console")]
     public class GenericControlTests
