@@ -57,12 +57,12 @@ namespace PRIRORA.GUIUtils
 			{
 				if (targetType == typeof(NT.InputValidity))
 				{
-					var validityValue = ((bool)value) ? NT.InputValidity.Valid : NT.InputValidity.Invalid;
+					var validityValue = ((bool)value) ? NT.InputValidity.InputValid : NT.InputValidity.InputInvalid;
 					return validityValue;
 				}
 				else if (targetType == typeof(NT.OutputValidity))
 				{
-					var validityValue = ((bool)value) ? NT.OutputValidity.Valid : NT.OutputValidity.Invalid;
+					var validityValue = ((bool)value) ? NT.OutputValidity.OutputValid : NT.OutputValidity.OutputInvalid;
 					return validityValue;
 				}
 				else
@@ -107,9 +107,9 @@ namespace PRIRORA.GUIUtils
 				switch ((NT.InputValidity)value)
 				{
 					// Untested counts as not valid, the same as Invalid.
-					case NT.InputValidity.Untested: return false;
-					case NT.InputValidity.Invalid:  return false;
-					case NT.InputValidity.Valid:    return true;
+					case NT.InputValidity.InputValidUnknown: return false;
+					case NT.InputValidity.InputInvalid:  return false;
+					case NT.InputValidity.InputValid:    return true;
 
 					// An undefined enum value, such as a cast integer, lands here and is traced
 					// rather than mapped.
@@ -122,9 +122,9 @@ namespace PRIRORA.GUIUtils
 			{
 				switch ((NT.OutputValidity)value)
 				{
-					case NT.OutputValidity.Untested:       return false;
-					case NT.OutputValidity.Invalid:        return false;
-					case NT.OutputValidity.Valid:          return true;
+					case NT.OutputValidity.OutputValidUnknown:       return false;
+					case NT.OutputValidity.OutputInvalid:        return false;
+					case NT.OutputValidity.OutputValid:          return true;
 
 					default:
 						ST.trace.TraceEvent(TraceEventType.Error, 0, "BoolValidityConverter.ConvertBack: value out of range");

@@ -41,8 +41,8 @@ namespace PRIRORA.GUIUtils
 			var validity = (value as NetworkTypes.OutputValidity?);
 			if (validity.HasValue)
 			{
-				// Only Okay is true; every other validity is false.
-				if (validity.HasValue && (validity == NetworkTypes.OutputValidity.Okay))
+				// Only OutputValid is true; every other validity is false.
+				if (validity.HasValue && (validity == NetworkTypes.OutputValidity.OutputValid))
 					return true;
 				return false;
 			}

@@ -10,57 +10,47 @@ namespace PRIRORA.TalbeVik.DisplayNames {
         /// </summary>
         /// <param name="displayAs">The <see cref="DisplayAs">display as</see>.</param>
         /// <param name="displayUnits">The display units to be applied.</param>
-        public static string GetDefaultUnits(this DisplayAs displayAs, DisplayUnits displayUnits = DisplayUnits.Milliseconds) {
+        public static string GetDefaultUnits(this DisplayAs displayAs, DisplayUnits displayUnits = DisplayUnits.DisplayUnitsMilliseconds) {
             switch (displayAs) {
-                case DisplayAs.RelativeDb:
+                case DisplayAs.DisplayAsGain:
                     return "dB";
-                case DisplayAs.AbsoluteDb:
+                case DisplayAs.DisplayAsAnalogueLevel:
                     return "dBu";
-                case DisplayAs.DbSpl:
+                case DisplayAs.DisplayAsSpl:
                     return "dBSPL";
-                case DisplayAs.DbfsAbsolute:
+                case DisplayAs.DisplayAsDbFS:
                     return "dBFS";
-                case DisplayAs.DisplayAsFrequency:
+                case DisplayAs.DisplayAsFreq:
                     return "Hz";
                 case DisplayAs.DisplayAsTime:
                     // The units only apply to time, and any other unit falls back to milliseconds.
                     switch (displayUnits) {
-                        case DisplayUnits.Minutes:
+                        case DisplayUnits.DisplayUnitsMinutes:
                             return "min";
-                        case DisplayUnits.Seconds:
+                        case DisplayUnits.DisplayUnitsSeconds:
                             return "s";
-                        case DisplayUnits.Hz:
+                        case DisplayUnits.DisplayUnitsHz:
                             return "Hz";
-                        case DisplayUnits.Bpm:
+                        case DisplayUnits.DisplayUnitsBpm:
                             return "BPM";
                         default:
                             return "ms";
                     }
-                case DisplayAs.Percentage:
+                case DisplayAs.DisplayAsPercent:
                     return "%";
-                case DisplayAs.MetersPerSecond:
+                case DisplayAs.DisplayAsSpeed:
                     return "m/s";
-                case DisplayAs.HzPower:
-                case DisplayAs.AdcHeadRoom:
-                case DisplayAs.DcFlow:
-                case DisplayAs.LoopGain:
-                    return "%";
-                case DisplayAs.SeparationAndLatencyMonitor:
-                    return "%";
-                case DisplayAs.MvPerP:
+                case DisplayAs.DisplayAsMicSensitivity:
                     return "mV/Pa";
-                case DisplayAs.CatchPercentage:
+                case DisplayAs.DisplayAsSemitonePitchInterval:
                     return "stn";
-                case DisplayAs.Bpm:
+                case DisplayAs.DisplayAsBpm:
                     return "BPM";
-                case DisplayAs.UnitMeter:
+                case DisplayAs.DisplayAsDistance:
                     return "m";
-                case DisplayAs.CentralNellCircle:
-                case DisplayAs.CentralNellSquare:
+                case DisplayAs.DisplayAsAngle:
                     return "°";
-                case DisplayAs.Raw:
-                case DisplayAs.Dynamic:
-                // Raw, Dynamic and any unlisted value show no units.
+                // Any unlisted value shows no units.
                 default:
                     return string.Empty;
             }

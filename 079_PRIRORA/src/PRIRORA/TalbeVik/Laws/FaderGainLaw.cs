@@ -113,7 +113,7 @@ namespace PRIRORA.TalbeVik.Laws
 			RealPrepareEventArgs realPrepareEventArgs = prepareEventArgs as RealPrepareEventArgs;
 			// Applies only to dB-log parameters whose travel is exactly -10000 to the table's top
 			// dB value.
-			return realPrepareEventArgs != null && realPrepareEventArgs.DisplayAs == DisplayAs.DecibelLog && realPrepareEventArgs.TravelMin == travelMin && realPrepareEventArgs.TravelMax == travelMax;
+			return realPrepareEventArgs != null && realPrepareEventArgs.DisplayAs == DisplayAs.DisplayAsGain && realPrepareEventArgs.TravelMin == travelMin && realPrepareEventArgs.TravelMax == travelMax;
 		}
 
 		bool ILaw.UseMe(PrepareEventArgs prepareEventArgs)

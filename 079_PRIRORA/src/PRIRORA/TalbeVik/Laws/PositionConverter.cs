@@ -21,7 +21,7 @@ namespace PRIRORA.TalbeVik.Laws {
         /// Set only when acceleration values are given and the scale is linear; otherwise null, and
         /// both directions fall back to the plain linear or log maps.
         /// </summary>
-        private readonly global::TalbeVik.Editor accelerationLaw;
+        private readonly global::TalbeVik.LinearAccelerator accelerationLaw;
 
         private readonly double travelMin;
 
@@ -84,7 +84,7 @@ namespace PRIRORA.TalbeVik.Laws {
             // and mapped without it.
             if (!double.IsNaN(prepareEventArgs.AccelerateBelow) || !double.IsNaN(prepareEventArgs.AccelerateAbove))
                 if (this.mappingScale == NetworkTypes.ScaleType.Linear) {
-                    this.accelerationLaw = new global::TalbeVik.Editor(
+                    this.accelerationLaw = new global::TalbeVik.LinearAccelerator(
                         this.minControlPosition,
                         this.maxControlPosition,
                         this.scaledMin,
@@ -180,7 +180,7 @@ namespace PRIRORA.TalbeVik.Laws {
                                 this.scaledMin,
                                 this.scaledMax)
                             : this.accelerationLaw != null
-                                ? this.accelerationLaw.CloneProcess(screenPosition)
+                                ? this.accelerationLaw.GetOutputValue(screenPosition)
                                 : LinearMap(
                                     screenPosition,
                                     this.minActivePosition,
@@ -209,7 +209,7 @@ namespace PRIRORA.TalbeVik.Laws {
                 result = LogarithmicMap(functionValue, this.scaledMin, this.scaledMax, this.minActivePosition, this.maxActivePosition);
             }
             else if (this.accelerationLaw != null) {
-                result = this.accelerationLaw.UnregisterPage(functionValue);
+                result = this.accelerationLaw.GetInputValue(functionValue);
             }
             else {
                 result = LinearMap(functionValue, this.scaledMin, this.scaledMax, this.minActivePosition, this.maxActivePosition);

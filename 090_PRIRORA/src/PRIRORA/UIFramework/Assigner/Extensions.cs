@@ -24,5 +24,10 @@ namespace PRIRORA.UIFramework.Assigner
                 viewModel.LoadInScope(assignerScope);
             }
         }
+
+        public static void Load(this AssignerScope assignerScope, params ILoadsInAssignerScope[] viewModels)
+        {
+            Load(assignerScope, (IEnumerable<ILoadsInAssignerScope>)viewModels);
+        }
     }
 }

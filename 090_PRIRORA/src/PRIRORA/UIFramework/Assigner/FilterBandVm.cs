@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using PRIRORA.UIFramework.Assigner.ModalDialogs;
 namespace PRIRORA.UIFramework.Assigner
 {
     /// <summary>

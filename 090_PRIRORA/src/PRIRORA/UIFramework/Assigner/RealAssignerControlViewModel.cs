@@ -229,7 +229,7 @@ namespace PRIRORA.UIFramework.Assigner
         protected override void HandleDisplay(ValueEventArgs e)
         {
             // Values from the server are ignored while output is invalid.
-            if (OutputValid != OutputValidity.Valid) return;
+            if (OutputValid != OutputValidity.OutputValid) return;
             var realValueArgs = e as RealValueEventArgs;
             if (realValueArgs != null) Value.StoreLatestValueFromServer(realValueArgs.RealValue);
         }
@@ -257,7 +257,7 @@ namespace PRIRORA.UIFramework.Assigner
                   // Deltas accumulate onto any pending delta, scaled by 100 and truncated toward
                   // zero. For example, a pending 50 plus 0.3 gives 80, while 0.009 adds 0.
                   args = new DeltaValueEventArgs(
-                    ((_pendingArgs as DeltaValueEventArgs)?.DeltaValue ?? 0) + (int)(functionValue * 100), 300);   
+                    ((_pendingArgs as DeltaValueEventArgs)?.DeltaValue ?? 0) + (int)(functionValue * 100), 300, 1);   
                 }
                 else if (linkingMode.HasValue)
                 {
