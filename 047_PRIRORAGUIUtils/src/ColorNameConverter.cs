@@ -38,7 +38,7 @@ namespace PRIRORA.GUIUtils
 					case LedColourType.LightGreen:	return "Light Green";
 					case LedColourType.Pink:		return "Pink";
 					case LedColourType.LightBlue:	return "Light Blue";
-					case LedColourType.None:		return "None";
+					case LedColourType.NotSet:		return "None";
 					// Enum values outside the listed cases fall through to the error trace.
 					default: break;
 				}

@@ -29,7 +29,7 @@ namespace PRIRORA.GUIUtils
 				switch ((LedColourType)value)
 				{
 					// None and White share the plain "Glow" resource.
-					case LedColourType.None:		result = Application.Current.TryFindResource("Glow"); break;
+					case LedColourType.NotSet:		result = Application.Current.TryFindResource("Glow"); break;
 					case LedColourType.White:		result = Application.Current.TryFindResource("Glow"); break;
 					case LedColourType.Red:			result = Application.Current.TryFindResource("RedGlow"); break;
 					case LedColourType.Green:		result = Application.Current.TryFindResource("GreenGlow"); break;

@@ -47,7 +47,7 @@ namespace PRIRORA.GUIUtils
 				SolidColorBrush brush = (SolidColorBrush)value;
 				if (brush.Color == Brushes.Transparent.Color)
 				{
-					return LedColourType.None;
+					return LedColourType.NotSet;
 				}
 				else if (brush.Color == Brushes.White.Color)
 				{
@@ -100,7 +100,7 @@ namespace PRIRORA.GUIUtils
 
 				// Any other colour maps to None without an error trace; only non-brush values are
 				// traced.
-				return LedColourType.None;
+				return LedColourType.NotSet;
 			}
 
 			ConverterTrace.Source.TraceEvent(TraceEventType.Error, 0, "LabelColorConverter: Cannot convert back value to a LedColourType.");
@@ -120,7 +120,7 @@ namespace PRIRORA.GUIUtils
 			// colour-to-LED lookup.
 			s_brushesByLedColour = new Dictionary<LedColourType,SolidColorBrush>
 			{
-				{ LedColourType.None, new SolidColorBrush(Color.FromRgb(0x30,48,48)) },
+				{ LedColourType.NotSet, new SolidColorBrush(Color.FromRgb(0x30,48,48)) },
 				{ LedColourType.White, new SolidColorBrush(Color.FromRgb(48,48,48)) },
 				{ LedColourType.Red, new SolidColorBrush(Color.FromRgb(254,254,254)) },
 				{ LedColourType.Green, new SolidColorBrush(Color.FromRgb(48,48,48)) },

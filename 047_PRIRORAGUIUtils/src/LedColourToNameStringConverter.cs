@@ -37,7 +37,7 @@ namespace PRIRORA.GUIUtils
                 // and rejected like a non-LedColourType value.
                 switch (status)
                 {
-                    case LedColourType.None:
+                    case LedColourType.NotSet:
                         return "None";
                     case LedColourType.White:
                         return "White";
@@ -57,11 +57,11 @@ namespace PRIRORA.GUIUtils
                         return "Orange";
                     case LedColourType.Purple:
                         return "Purple";
-                    case LedColourType.Green_Light:
+                    case LedColourType.LightGreen:
                         return "Light Green";
                     case LedColourType.Pink:
                         return "Pink";
-                    case LedColourType.Blue_Light:
+                    case LedColourType.LightBlue:
                         return "Light Blue";
                     case LedColourType.Black:
                         return "Black";
