@@ -85,8 +85,8 @@ public class MeteringServerTests
             var message = new TxMessage(new VendorId(new byte[8]), new MessagePayload(body), "metering");
             client.RequestSendMonitoringMessage(new TxMessageRequest(message), ChannelType.Metering);
 
-            Assert.True(SpinWait.SpinUntil(() => listener.Overloads == 1, 10000));
-            Assert.Equal(new[] { 0.0, -12.0, -30.0, -6.0 }, slots.Select(Slot));
+            var expected = new[] { 0.0, -12.0, -30.0, -6.0 };
+            Assert.True(SpinWait.SpinUntil(() => listener.Overloads == 1 && slots.Select(Slot).SequenceEqual(expected), 10000));
             Assert.True(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dante, 0, slots[0])));
             Assert.False(PRIRORA.MeterSlotsLib.MeterSlots.GetMeterOverload(new MeterEntry(MeterDomain.Dante, 0, slots[1])));
         }
