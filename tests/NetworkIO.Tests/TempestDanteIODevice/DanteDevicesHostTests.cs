@@ -8,6 +8,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
     /// Each Dante classification, once made, is supported by the one Dante devices host, however
     /// often it is made.
     /// </summary>
+    [Collection("Console")]
     public class DanteDevicesHostTests
     {
         private sealed class TestBoxClassification : DanteDeviceClassification

@@ -21,7 +21,7 @@ namespace TempestDante.IODevice
         /// 8 selected channels and 6 mapped drivers give 6 pairs, and the leftover channels are
         /// ignored.
         /// </summary>
-        public static List<DanteDeviceIO> CloseToolbar<TRoutingChannel>(
+        public static List<DanteDeviceIO> RemoveDanteChannels<TRoutingChannel>(
             this IProvidesAudioChannelDrivers audioChannelDriversProvider,
             DeviceChannels<TRoutingChannel> routingChannels,
             RangeSpecifier danteChannelRangeSpecifier)
@@ -110,7 +110,7 @@ namespace TempestDante.IODevice
         /// Detaches every routed channel and returns only those that had a channel. Connection
         /// flags and label subscriptions are left untouched.
         /// </summary>
-        public static List<DanteDeviceIO> ProcessContext(this IProvidesAudioChannelDrivers audioChannelDriversProvider)
+        public static List<DanteDeviceIO> DisposeChannels(this IProvidesAudioChannelDrivers audioChannelDriversProvider)
         {
             PriroraAssert.Assert(audioChannelDriversProvider != null, nameof(audioChannelDriversProvider) + " != null");
 

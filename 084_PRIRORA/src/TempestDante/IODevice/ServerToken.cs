@@ -17,7 +17,7 @@ namespace TempestDante.IODevice
         public static Dictionary<Classification, Type> RemoveMenuItem(this IEnumerable<DeviceDriverFactory> deviceDriverFactories)
         {
             PriroraAssert.Assert(deviceDriverFactories != null, "deviceDriverFactories != null");
-            return deviceDriverFactories.ToDictionary(factory => factory.DeviceClassification, factory => factory.DeviceType);
+            return deviceDriverFactories.ToDictionary(factory => (Classification)factory.DeviceClassification, factory => factory.DeviceType);
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.TempestDante.IODevice.Snapshotting;
 using PRIRORA.UtilsLib;
+using Snapshot = PRIRORA.IODevice.Snapshotting.Snapshot;
 using System.Diagnostics.CodeAnalysis;
 
 namespace PRIRORA.TempestDante.IODevice
@@ -76,7 +77,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         bool IHostsDeviceParameters.CanBeWrittenTo => true;
 
-        Families IHostsDeviceParameters.Family => Families.Annet;
+        Families IHostsDeviceParameters.Family => Families.NetIo;
 
         public void PerformActionOnDeviceParameters(Action<DeviceParameter> actionToPerform,
             Func<DeviceParameter, bool> predicate)

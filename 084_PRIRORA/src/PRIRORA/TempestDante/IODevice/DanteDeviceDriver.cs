@@ -20,6 +20,7 @@ using PRIRORA.UtilsLib;
 using DanteFacade;
 using DanteFacade.ConMon;
 using Snapshot = PRIRORA.IODevice.Snapshotting.Snapshot;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
 
 namespace PRIRORA.TempestDante.IODevice
 {
@@ -664,7 +665,7 @@ namespace PRIRORA.TempestDante.IODevice
 			Func<RoutingDevice, bool> refreshRoutingDeviceChannelMapping = rd =>
 			                                                               {
 				                                                               InfoTrace.TraceEvent(TraceEventType.Verbose, 0, "{0} RefreshRoutingDeviceChannelMapping", this);
-				                                                               DanteRoutingDeviceHost.ListOptions(rd);
+				                                                               DanteRoutingDeviceHost.ApplyRoutingChannelAssignments(rd);
 
 				                                                               return true;
 			};

@@ -57,7 +57,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// <summary>
         /// Every Dante channel reports the Multicast family to its parameters.
         /// </summary>
-        Families IHostsDeviceParameters.Family => Families.Multicast;
+        Families IHostsDeviceParameters.Family => Families.NetIo;
 
         SeverityTraceSource IHostsDeviceParameters.Trace => Trace;
 

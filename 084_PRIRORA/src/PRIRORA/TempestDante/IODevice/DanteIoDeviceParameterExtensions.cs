@@ -14,7 +14,7 @@ namespace PRIRORA.TempestDante.IODevice
         {
             foreach (var parameter in parameters)
             {
-                parameter.PropagationPolicy = PropagationPolicy.Active;
+                parameter.PropagationPolicy = PropagationPolicy.OwnsState;
             }
         }
     }

@@ -2,6 +2,7 @@ using PRIRORA.WelveZo;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.UtilsLib;
@@ -22,7 +23,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// <param name="eventId">Event's identifier.</param>
         /// <param name="slot">Containing slot.</param>
         protected DiagnosticEvent(EventId eventId, Slot slot)
-            : base(new DeviceIODomainsBuilder(slot, (int)eventId, 1, RoutingAssignerArgs.IoStyle.Event, Signals.None, 1))
+            : base(new DeviceIODomainsBuilder(slot, (int)eventId, 1, RoutingAssignerArgs.IoStyle.Source, Signals.None, 1))
         {
         }
 

@@ -25,7 +25,7 @@ namespace PRIRORA.TempestDante.IODevice
 		public override SeverityTraceSource Trace => Metrics;
 
         private FanDriver(Slot slot, int number) :
-            base(new DeviceIODomainsBuilder(slot, number, qtyDomains: 1, ioStyle: IoStyle.Single, signalFormat: Signals.Analog, qtyChannels: 1))
+            base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, Signals.None, 1))
         {
         }
 
@@ -41,8 +41,8 @@ namespace PRIRORA.TempestDante.IODevice
             /// </summary>
             private static readonly Dictionary<FanParameterId, Type> Factories = new Dictionary<FanParameterId, Type>()
             {
-                {FanParameterId.FanSpeed, typeof(IntParameterFactory)},
-                {FanParameterId.FanAlarm, typeof(SwitchParameterFactory)}
+                {FanParameterId.SpeedRpm, typeof(IntParameterFactory)},
+                {FanParameterId.Status, typeof(SwitchParameterFactory)}
             };
 
             protected override Dictionary<FanParameterId, Type> ParameterFactories => Factories;

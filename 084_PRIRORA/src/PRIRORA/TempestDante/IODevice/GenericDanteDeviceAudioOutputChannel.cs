@@ -5,6 +5,7 @@ using PRIRORA.DanteDotNet.Routing;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.NetworkTypes;
+using RoutingAssignerArgs = PRIRORA.NetworkTypes.RoutingAssignerArgs;
 using PRIRORA.Severity;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.UtilsLib;
@@ -29,7 +30,7 @@ namespace PRIRORA.TempestDante.IODevice
     /// <param name="number">The slot-unique channel number.</param>
     /// <param name="channel">The optional <see cref="RxChannel"/>.</param>
     private GenericDanteDeviceAudioOutputChannel(Slot slot, int number, RxChannel channel = null)
-      : base(new DeviceIODomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Audio, Signals.Tx, 1u, null, null), channel)
+      : base(new DeviceIODomainsBuilder(slot, number, 1, RoutingAssignerArgs.IoStyle.Destination, Signals.Audio, 1u, null, null), channel)
     {
     }
 

@@ -19,9 +19,9 @@ namespace PRIRORA.TempestDante.IODevice
             // Lookups are registered once, when composition creates this shared bootstrap part.
             ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(new ParameterFactoryLookup[]
             {
-                new FanDriver.DirectoryService(),
-                new PsuDriver.SolutionList(),
-                new TemperatureSensorDriver.PathEventArgs()
+                new FanDriver.FanParameterFactoryLookup(),
+                new PsuDriver.PsuParameterFactoryLookup(),
+                new TemperatureSensorDriver.TemperatureSensorParameterFactoryLookup()
             });
         }
     }

@@ -26,7 +26,7 @@ namespace PRIRORA.TempestDante.IODevice
 		public override SeverityTraceSource Trace => Metrics;
 
         private PsuDriver(Slot slot, int number) :
-            base(new DeviceIODomainsBuilder(slot, number, qtyDomains: 1, ioStyle: IoStyle.Single, signalFormat: Signals.Analog, qtyChannels: 1))
+            base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, Signals.None, 1))
         {
         }
 
@@ -41,7 +41,7 @@ namespace PRIRORA.TempestDante.IODevice
             /// </summary>
             private static readonly Dictionary<PsuParameterId, Type> Factories = new Dictionary<PsuParameterId, Type>()
             {
-                {PsuParameterId.PowerSupplyFaultAlarm, typeof(SwitchParameterFactory) }
+                {PsuParameterId.Status, typeof(SwitchParameterFactory) }
             };
 
             protected override Dictionary<PsuParameterId, Type> ParameterFactories => Factories;

@@ -19,7 +19,7 @@ namespace PRIRORA.TempestDante.IODevice
         {
             // Only signal-style families get device IOs; any other style yields an empty array,
             // never null.
-            if (ioFamilyProfile.IoStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Signals)
+            if (ioFamilyProfile.IoStyle == NetworkTypes.RoutingAssignerArgs.IoStyle.Source)
             {
                 // Numbers run from one to Count inclusive, so a Count of 3 builds items 1, 2, 3; a
                 // Count of zero builds none.

@@ -42,7 +42,7 @@ namespace PRIRORA.TempestDante.IODevice
         {
             var targetParameter =
                 (IntDeviceParameter)
-                temperatureDriver.GetDeviceParameter<IntDeviceParameter>(TemperatureSensorParameterId.Temperature);
+                temperatureDriver.GetDeviceParameter<IntDeviceParameter>(TemperatureSensorParameterId.ValueInCelcius);
 
             // Added before subscribing so an update arriving right away finds its device in the
             // map.

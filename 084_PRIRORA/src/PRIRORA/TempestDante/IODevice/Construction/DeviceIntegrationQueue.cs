@@ -31,7 +31,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
 		}
 		#endregion
 
-		private readonly PcQueue queue = new PcQueue ("TempestDante.IODevice.Construction.DeviceUpdateAndConstructionQueue", traceSource, ThreadPriority.Normal);
+		private readonly PcActionQueue queue = new PcActionQueue ("TempestDante.IODevice.Construction.DeviceUpdateAndConstructionQueue", traceSource, ThreadPriority.Normal);
 
 		/// <summary>
 		/// Enqueues the given action.

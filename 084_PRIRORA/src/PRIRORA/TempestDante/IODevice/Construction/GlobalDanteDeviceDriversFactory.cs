@@ -111,7 +111,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
                     // The id is converted by the factory because each factory may map Dante ids to
                     // driver ids differently.
                     var driverDeviceId = f.ConvertDanteDeviceIdToDriverDeviceId(browsedDeviceProperties.DeviceId);
-                    return !DeviceDriverLookup.Instance.JoinPane(d => d.DeviceId == driverDeviceId).Any();
+                    return !DeviceDriverLookup.Instance.GetDeviceDrivers(d => d.DeviceId == driverDeviceId).Any();
                 }, 
                 false);
         }

@@ -9,7 +9,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
     public class GpiChannelDomainsBuilder : DeviceIODomainsBuilder
     {
         public GpiChannelDomainsBuilder(Slot slot, int channelNumber, NetworkTypes.RoutingAssignerArgs.IoStyle ioStyle)
-            : base(slot, channelNumber, 1, ioStyle, Signals.Gpio)
+            : base(slot, channelNumber, 1, ioStyle, Signals.Gpi)
         {
         }
     }

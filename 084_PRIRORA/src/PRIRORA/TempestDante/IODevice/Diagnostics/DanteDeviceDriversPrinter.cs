@@ -141,7 +141,7 @@ namespace PRIRORA.TempestDante.IODevice.Diagnostics
                 // no feedback.
                 if (io is INamed named)
                 {
-                    named.RequestSetLabel(this.name);
+                    named.RequestSetLabel(this.name, null);
                 }
             }
         }

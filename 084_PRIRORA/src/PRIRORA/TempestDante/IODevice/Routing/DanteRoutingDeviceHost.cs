@@ -414,7 +414,7 @@ namespace PRIRORA.TempestDante.IODevice.Routing
         /// </summary>
         private void RoutingDevice_CanCommunicateChanged(object sender, EventArgs e)
         {
-            this.DeviceDriver?.UpdateStreamingDeviceStatus();
+            this.DeviceDriver?.SignalNetworkConnectionsChanged();
         }
         
         /// <summary>
@@ -422,7 +422,7 @@ namespace PRIRORA.TempestDante.IODevice.Routing
         /// </summary>
         private void RoutingDevice_NetworkInterfacesChanged(object sender, EventArgs e)
         {
-            this.DeviceDriver?.UpdateStreamingDeviceStatus();
+            this.DeviceDriver?.SignalNetworkConnectionsChanged();
         }
 
         /// <summary>
@@ -430,7 +430,7 @@ namespace PRIRORA.TempestDante.IODevice.Routing
         /// </summary>
         private void RoutingDevice_NameChanged(object sender, RenameEventArgs e)
         {
-            this.DeviceDriver?.DoNameConflictResolution(e.OldName, e.NewName);
+            this.DeviceDriver?.ApplyDanteDeviceNameChange(e.OldName, e.NewName);
         }
 
         /// <summary>
@@ -448,7 +448,7 @@ namespace PRIRORA.TempestDante.IODevice.Routing
         /// </summary>
         private void RoutingDevice_SampleRateChanged(object sender, EventArgs e)
         {
-            this.DeviceDriver?.HandleSampleRateChangeFromNetwork(this.RemoteSampleRate);
+            this.DeviceDriver?.ApplyRemoteSampleRate(this.RemoteSampleRate);
         }
 
         #endregion
