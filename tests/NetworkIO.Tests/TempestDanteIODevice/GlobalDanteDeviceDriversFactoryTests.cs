@@ -62,12 +62,15 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         }
 
         /// <summary>
-        /// 084's server bootstrap components composed as the program's bootstrap composes them; the
-        /// IODevice level is added under a level of its own, as the DANTE level adds it.
+        /// DanteComponent and its IODevice level composed as the program's server bootstrap composes
+        /// them (a catalog of those parts only, since the program's other 084 components register
+        /// once per process); the IODevice level is added under a level of its own, as the DANTE
+        /// level adds it.
         /// </summary>
         private static readonly Lazy<CompositionContainer> Composed = new Lazy<CompositionContainer>(() =>
         {
-            var container = new CompositionContainer(new AssemblyCatalog(typeof(DanteDevicesHost).Assembly));
+            var container = new CompositionContainer(new TypeCatalog(typeof(global::TempestDante.IODevice.DanteComponent),
+                typeof(global::TempestDante.IODevice.DanteDevicesTopCmdLevelComponent), typeof(global::TempestDante.IODevice.SupportedClassificationsDeviceCommand)));
             container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
             foreach (var command in container.GetExportedValues<ICommand>())
                 command.AddToLevel(Singleton<Interp>.Instance.FindOrAddLevel("TDIO", "Tempest Dante I/O devices"));
