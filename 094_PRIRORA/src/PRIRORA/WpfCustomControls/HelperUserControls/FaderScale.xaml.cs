@@ -9,7 +9,7 @@ namespace PRIRORA.WpfCustomControls.HelperUserControls
 
 	using GUIUtils;
 
-	using DisplayUtils.Laws;
+	using TalbeVik.Laws;
 
 	/// <summary>
 	/// Control to show dB scale
