@@ -15,7 +15,7 @@ namespace PRIRORA.WpfCustomControls
         {
         }
 
-        public const LedColourType DefaultLedColour = LedColourType.OFF;
+        public const LedColourType DefaultLedColour = LedColourType.NotSet;
 
         public static readonly DependencyProperty TouchGlowDisabledProperty =
             DependencyProperty.Register("TouchGlowDisabled", typeof(bool), typeof(RotaryEncoder), new PropertyMetadata(false));
