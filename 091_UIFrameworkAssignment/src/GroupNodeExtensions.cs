@@ -43,7 +43,7 @@ namespace UIFramework.Assignment
         private static void AddTo(this GroupNode node, ControlGroup controlGroup, FunctionGroup functionGroup)
         {
             // Every nested control group is created as client only, whatever its children hold.
-            var childControlGroup = new ControlGroup(node.ControlGroupId, AssignerControlLocation.ClientOnly);
+            var childControlGroup = new ControlGroup(node.ControlGroupId, AssignerControlLocation.Here);
             FunctionGroup childFunctionGroup = new FunctionGroup(node.FunctionGroupId);
             controlGroup.AddControlGroup(childControlGroup);
             functionGroup.AddFunctionGroup(childFunctionGroup, null);

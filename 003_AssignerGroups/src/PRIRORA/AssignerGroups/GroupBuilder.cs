@@ -17,17 +17,17 @@ namespace PRIRORA.AssignerGroups
     [ExportMember]
     public static readonly NetworkFunctionId NoFunctionId =
       new NetworkFunctionId("No Function",
-        AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Unknown);
+        AssignerRegularity.NotSet, 0, 0, AssignerFunctionLocation.Unknown);
 
     [ExportMember]
     public static readonly NetworkFunctionId LedOnId =
       new NetworkFunctionId("LedOn",
-        AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Unknown);
+        AssignerRegularity.NotSet, 0, 0, AssignerFunctionLocation.Unknown);
 
     [ExportMember]
     public static readonly NetworkFunctionId LedOffId =
       new NetworkFunctionId("LedOff",
-        AssignerRegularity.Any, 0, 0, AssignerFunctionLocation.Unknown);
+        AssignerRegularity.NotSet, 0, 0, AssignerFunctionLocation.Unknown);
 
     private static readonly Dictionary<int, FunctionGroup> noFunctionGroups = new Dictionary<int, FunctionGroup>();
     private static readonly object noFunctionGroupsLock = new object();
@@ -138,7 +138,7 @@ namespace PRIRORA.AssignerGroups
         if (!noFunctionGroups.TryGetValue(numNoFunctions, out retVal))
         {
           retVal = new FunctionGroup(name: "NoFunctionsGroup" + numNoFunctions,
-            regularity: AssignerRegularity.Any,
+            regularity: AssignerRegularity.NotSet,
             regular: 0,
             index: 0);
           // A count of zero or less adds no functions and caches an empty group under that key.
