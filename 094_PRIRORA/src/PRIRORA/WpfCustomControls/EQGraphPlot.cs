@@ -23,7 +23,7 @@ namespace PRIRORA.WpfCustomControls
         /// The default <see cref="EQGraphPlotType"/> for EqGraphPlot objects. This plot type determines
         /// the scaling of the y-axis when plotting.
         /// </summary>
-        public const EQGraphPlotType DefaultPlotType = EQGraphPlotType.DbScale;
+        public const EQGraphPlotType DefaultPlotType = EQGraphPlotType.db;
 
         /// <summary>
         /// Trace source for the EQGraphPlot.
@@ -455,7 +455,7 @@ namespace PRIRORA.WpfCustomControls
             var usableHeight = middle - margin;
 
             // Phase plots use ±180 as the full scale; every other plot type uses MaxDbValue.
-            var max = PlotType == EQGraphPlotType.Phase ? 180 : MaxDbValue;
+            var max = PlotType == EQGraphPlotType.phase ? 180 : MaxDbValue;
 
             // Widens the scale so MaxDbValue lands margin pixels inside the edge. Example: middle
             // 100, margin 10 and max 20 give 100 * 20 / 90 ≈ 22.2, so 20 dB maps to y = 10.
