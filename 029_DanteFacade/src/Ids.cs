@@ -110,6 +110,9 @@ namespace DanteFacade
 
         public ushort ProcessId { get; }
 
+        /// <summary>False when the device id is all zeros: such an id names no device.</summary>
+        public bool IsValid => !DanteDeviceId.IsEmpty;
+
         public bool Equals(InstanceId other)
         {
             return !ReferenceEquals(other, null) && DanteDeviceId == other.DanteDeviceId && ProcessId == other.ProcessId;

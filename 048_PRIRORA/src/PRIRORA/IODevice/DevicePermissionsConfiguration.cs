@@ -49,15 +49,15 @@ namespace PRIRORA.IODevice
             var softwareAddress = GetHostDomain(environment).Address;
 
             if (!HostCanTransmitToDevice)
-                return new Permission(softwareAddress, DeviceAddress, OwnerLevel.Disallow, Priority.Low, ControlLevel.ReadOnly);
+                return new Permission(softwareAddress, DeviceAddress, OwnerLevel.Guest, Priority.Interruptible, ControlLevel.Listener);
 
-            return new Permission(softwareAddress, DeviceAddress, OwnerLevel.Allow, Priority.Normal, ControlLevel.Transmit);
+            return new Permission(softwareAddress, DeviceAddress, OwnerLevel.Owner, Priority.Overriding, ControlLevel.Controller);
         }
 
         private Permission DetermineSelfToDevicePermission()
         {
             // Lets the device transmit to itself, at low priority and without ownership.
-            return new Permission(DeviceAddress, DeviceAddress, OwnerLevel.Disallow, Priority.Low, ControlLevel.Transmit);
+            return new Permission(DeviceAddress, DeviceAddress, OwnerLevel.Guest, Priority.Interruptible, ControlLevel.Controller);
         }
 
         #endregion
@@ -81,7 +81,7 @@ namespace PRIRORA.IODevice
         {
             var pm = GetPermissionsManager(environment);
             var result = pm.Adjust(DeterminePermission(environment));
-            if (result != Result.AdjustSuccess)
+            if (result != Result.Success)
             {
                 Logger.TraceEvent(TraceEventType.Error, 0, "Failed to adjust local host permission: {0}", result);
                 // A failed host adjustment stops the refresh before the self permission is
@@ -90,7 +90,7 @@ namespace PRIRORA.IODevice
             }
 
             result = pm.Adjust(DetermineSelfToDevicePermission());
-            if (result != Result.AdjustSuccess)
+            if (result != Result.Success)
             {
                 // A failed self adjustment is logged only; the refresh still reports success.
                 Logger.TraceEvent(TraceEventType.Error, 0, "Failed to adjust self permission: {0}", result);
@@ -102,22 +102,21 @@ namespace PRIRORA.IODevice
         private bool SetPermission(IEnvironment environment, Permission permission)
         {
             var result = GetPermissionsManager(environment).Register(permission);
-            // Already existing, expanded and added all count as registered; only null inputs and a
-            // failed adjustment report false.
+            // An existing permission and a new one both count as registered; unregistered
+            // domains and an existing owner report false.
             switch (result)
             {
-                case Result.NullPermission:
-                case Result.NullAddress:
+                case Result.AppliesToNotRegistered:
+                case Result.DomainNotRegistered:
                     DeviceDriver.Trace.TraceEvent(TraceEventType.Error, 0, "Failed to register permission for {0}: {1}", DeviceDriver, result);
                     return false;
-                case Result.AlreadyExists:
-                case Result.ExpandSuccess:
-                case Result.AddSuccess:
+                case Result.DuplicatePermission:
                     DeviceDriver.Trace.TraceEvent(TraceEventType.Information, 0, "Permission already registered for {0}: {1}", DeviceDriver, result);
                     return true;
-                case Result.AdjustFailure:
+                case Result.ExistingOwner:
+                case Result.ExistingExclusiveOwner:
                     return false;
-                case Result.AdjustSuccess:
+                case Result.Success:
                     return true;
                 default:
                     // Any result outside the handled set throws instead of returning.
