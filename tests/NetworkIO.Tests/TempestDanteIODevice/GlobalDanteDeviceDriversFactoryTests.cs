@@ -12,6 +12,7 @@ using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.Severity;
+using PRIRORA.SolraLor.Permissions;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 using Xunit;
@@ -109,6 +110,37 @@ namespace NetworkIO.Tests.TempestDanteIODevice
                 string output = CmdInterpTests.Type("TDIO IODevice D" + index + " NAME\n");
 
                 Assert.Contains("Device at " + index + ": \"" + driver.Name + "\"", output);
+            }
+            finally
+            {
+                DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
+            }
+        }
+
+        /// <summary>
+        /// Integrating a driver (the host may transmit to it by default) registers the host's
+        /// permission on the device (owner, overriding, controller) and the device's own (guest,
+        /// interruptible, controller).
+        /// </summary>
+        [Fact]
+        public void IntegratingADriverRegistersTheHostsAndTheDevicesPermissions()
+        {
+            var node = new BrowsedDeviceProperties("box-4", new DeviceId(1, 2, 3, 4, 5, 6, 7, 11), BoxModel, Maker);
+            var driver = Build(node, out ushort index);
+            try
+            {
+                var environment = new Environment();
+                var netManager = NetworkIO.Tests.SolraLor.SolraLorCommandsTests.Start();
+                environment.Services.Register(netManager);
+                Assert.True(driver.IntegrateIntoEnvironment(environment));
+
+                var properties = new DevicePermissionsConfiguration(driver);
+                var onDevice = netManager.Permissions.Permissions.Where(p => p.Target.Equals(properties.DeviceAddress)).ToArray();
+                var host = onDevice.Single(p => !p.AppliesTo.Equals(properties.DeviceAddress));
+                var self = onDevice.Single(p => p.AppliesTo.Equals(properties.DeviceAddress));
+                Assert.True(properties.HostCanTransmitToDevice);
+                Assert.Equal((OwnerLevel.Owner, Priority.Overriding, ControlLevel.Controller), (host.OwnerLevel, host.Priority, host.ControlLevel));
+                Assert.Equal((OwnerLevel.Guest, Priority.Interruptible, ControlLevel.Controller), (self.OwnerLevel, self.Priority, self.ControlLevel));
             }
             finally
             {
