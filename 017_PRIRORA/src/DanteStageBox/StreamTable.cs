@@ -1,6 +1,6 @@
-namespace DanteStageBox
+namespace PRIRORA.DanteStageBox.Annotations
 {
-    class StreamTable : PRIRORA.IODevice.Behaviours.DecibelRangeAttribute
+    public class LineGainRangeAttribute : PRIRORA.IODevice.Behaviours.DecibelRangeAttribute
     {
         /// <summary>
         /// Bounds of this decibel range: 30 dB of span, from -10 up to 20, shared by BuildRange.
@@ -8,7 +8,7 @@ namespace DanteStageBox
         public const float Min = -10;
         public const float Max = 20;
 
-        public StreamTable()
+        public LineGainRangeAttribute()
             : base()
         {
         }

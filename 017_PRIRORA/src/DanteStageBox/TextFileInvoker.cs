@@ -1,8 +1,8 @@
-namespace DanteStageBox
+namespace PRIRORA.DanteStageBox.Annotations
 {
-    class TextFileInvoker : PRIRORA.IODevice.Behaviours.DecibelRangeAttribute
+    public class MicGainRangeAttribute : PRIRORA.IODevice.Behaviours.DecibelRangeAttribute
     {
-        public TextFileInvoker()
+        public MicGainRangeAttribute()
             : base()
         {
         }

@@ -29,18 +29,18 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Ownership-gated and snapshotted, shown with the red muted indicator.
         /// </summary>
-        [ParameterId(ParameterId.Channel_Mute)]
+        [ParameterId(ParameterId.InputMute)]
 
         [SubjectToOwnership]
         [IODevice.Behaviours.Snapshotted]
-        [Colour(LedColourType.MutedOrDisabled_Red)]
+        [Colour(LedColourType.Red)]
         Mute = 5,
 
         /// <summary>
         /// Mode supplies the input mode that MicModeOnly members depend on, and is locked while
         /// auditioning.
         /// </summary>
-        [ParameterId(ParameterId.Channel_Mode)]
+        [ParameterId(ParameterId.AnalogueInputMode)]
         [Snapshotted]
 
         [ProvidesAnalogueInputMode]
@@ -48,30 +48,30 @@ namespace PRIRORA.DanteStageBox
         [SubjectToOwnership]
         Mode = 6,
 
-        [ParameterId(ParameterId.Channel_MicGain)]
+        [ParameterId(ParameterId.MicGain)]
         [Snapshotted]
 
         [ReadOnlyDuringAudition]
-        [Colour(LedColourType.Override_Orange)]
+        [Colour(LedColourType.Orange)]
         [SubjectToOwnership]
         [MicGainRange]
         MicGain = 7,
 
-        [ParameterId(ParameterId.Channel_LineGain)]
+        [ParameterId(ParameterId.LineGain)]
         [Snapshotted]
 
         [SubjectToOwnership]
         [LineGainRange]
         LineGain = 8,
 
-        [ParameterId(ParameterId.Channel_PhantomPower)]
+        [ParameterId(ParameterId.PhantomPowerState)]
         [Snapshotted]
 
         [SubjectToOwnership]
         [MicModeOnly]
         PhantomPower = 9,
 
-        [ParameterId(ParameterId.Channel_Pad)]
+        [ParameterId(ParameterId.PadState)]
         [Snapshotted]
 
         [ReadOnlyDuringAudition]
@@ -90,26 +90,26 @@ namespace PRIRORA.DanteStageBox
 
         AutoPadEnable = 12,
 
-        [ParameterId(ParameterId.Channel_LimiterInput)]
+        [ParameterId(ParameterId.LimiterEnable)]
         [Snapshotted]
 
         [SubjectToOwnership]
         [VersionOneStageBoxFeature]
         LimiterIn = 13,
 
-        [ParameterId(ParameterId.Channel_ActiveLimiter)]
+        [ParameterId(ParameterId.LimiterActive)]
         [ReadOnly(true)]
 
         [VersionOneStageBoxFeature]
         LimiterActive = 14,
 
-        [ParameterId(ParameterId.Channel_Attention)]
-        [Colour(LedColourType.Override_Orange)]
+        [ParameterId(ParameterId.InputAttention)]
+        [Colour(LedColourType.Orange)]
 
         Attention = 15,
 
-        [ParameterId(ParameterId.Channel_Audition)]
-        [Colour(LedColourType.Override_Orange)]
+        [ParameterId(ParameterId.AuditionState)]
+        [Colour(LedColourType.Orange)]
 
         [ProvidesAuditionModeState]
         [MicModeOnly]
@@ -121,13 +121,13 @@ namespace PRIRORA.DanteStageBox
         /// OwnerName and LocalOwnership share the Channel_Owner parameter; only LocalOwnership is
         /// snapshotted and supplies local ownership state.
         /// </summary>
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
 
         [VersionOneStageBoxFeature]
         OwnerName = 17,
 
         [VersionOneStageBoxFeature]
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         [ReadOnlyDuringAudition]
         [Snapshotted]
         [ProvidesLocalOwnershipState]
@@ -136,7 +136,7 @@ namespace PRIRORA.DanteStageBox
         [SubjectToOwnership]
         [MicGainCompensationRange]
         [VersionOneStageBoxFeature]
-        [ParameterId(ParameterId.Channel_MicGainCompensationPoint)]
+        [ParameterId(ParameterId.MicCompensation)]
         [Snapshotted]
         MicGainCompensationPoint = 19,
 
@@ -150,7 +150,7 @@ namespace PRIRORA.DanteStageBox
         [VersionOneStageBoxFeature]
         ResetMicGainCompensation = 20,
 
-        [ParameterId(ParameterId.Channel_MicGainCompensatingTrim)]
+        [ParameterId(ParameterId.MicTrim)]
         [ReadOnly(true)]
         [GainCompensatingTrimRange]
         [GainCompensationNullOffset(10)]
@@ -160,11 +160,11 @@ namespace PRIRORA.DanteStageBox
         [LineGainRange]
         [SubjectToOwnership]
         [VersionOneStageBoxFeature]
-        [ParameterId(ParameterId.Channel_LineGainCompensationPoint)]
+        [ParameterId(ParameterId.LineCompensation)]
         [Snapshotted]
         LineGainCompensationPoint = 22,
 
-        [ParameterId(ParameterId.Channel_LineGainCompensatingTrim)]
+        [ParameterId(ParameterId.LineTrim)]
         [ReadOnly(true)]
         [GainCompensatingTrimRange]
         [VersionOneStageBoxFeature]
@@ -182,11 +182,11 @@ namespace PRIRORA.DanteStageBox
         /// Needs the version 1.1 feature level, later than the version 1 members above.
         /// </summary>
         [VersionOnePointOneStageBoxFeature]
-        [ParameterId(ParameterId.Channel_UncompensatedSignalClipFlag)]
+        [ParameterId(ParameterId.AdcClip)]
         UncompensatedSignalClipFlag = 25,
 
         [VersionOnePointOneStageBoxFeature]
-        [ParameterId(ParameterId.Channel_CompensatedSignalClipFlag)]
+        [ParameterId(ParameterId.CompensatedInputClip)]
         CompensatedSignalClipFlag = 26,
     }
 }

@@ -25,13 +25,13 @@ namespace PRIRORA.DanteStageBox
 
         SignalClipFlag = 4,
 
-        [ParameterId(ParameterId.Output_Attention)]
-        [Colour(LedColourType.Override_Orange)]
+        [ParameterId(ParameterId.OutputAttention)]
+        [Colour(LedColourType.Orange)]
         Attention = 5,
 
-        [ParameterId(ParameterId.Output_Mute)]
+        [ParameterId(ParameterId.OutputMute)]
         [Snapshotted]
-        [Colour(LedColourType.MutedOrDisabled_Red)]
+        [Colour(LedColourType.Red)]
         Mute = 6,
     }
 }

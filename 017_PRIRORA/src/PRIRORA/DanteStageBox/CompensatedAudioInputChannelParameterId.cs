@@ -27,32 +27,32 @@ namespace PRIRORA.DanteStageBox
 
         LevelClipFlag = 4,
 
-        [ParameterId(ParameterId.Channel_Mute)]
+        [ParameterId(ParameterId.InputMute)]
 
         [ReadOnly(true)]
-        [Colour(LedColourType.MutedOrDisabled_Red)]
+        [Colour(LedColourType.Red)]
         Mute = 5,
 
-        [ParameterId(ParameterId.Channel_Mode)]
+        [ParameterId(ParameterId.AnalogueInputMode)]
         [ReadOnly(true)]
         Mode = 6,
 
-        [ParameterId(ParameterId.Channel_MicGain)]
+        [ParameterId(ParameterId.MicGain)]
         [MicGainRange]
         [ReadOnly(true)]
-        [Colour(LedColourType.Override_Orange)]
+        [Colour(LedColourType.Orange)]
         MicGain = 7,
 
         [LineGainRange]
         [ReadOnly(true)]
-        [ParameterId(ParameterId.Channel_LineGain)]
+        [ParameterId(ParameterId.LineGain)]
         LineGain = 8,
 
-        [ParameterId(ParameterId.Channel_PhantomPower)]
+        [ParameterId(ParameterId.PhantomPowerState)]
         [ReadOnly(true)]
         PhantomPower = 9,
 
-        [ParameterId(ParameterId.Channel_Pad)]
+        [ParameterId(ParameterId.PadState)]
         [ReadOnly(true)]
         Pad = 10,
 
@@ -61,43 +61,43 @@ namespace PRIRORA.DanteStageBox
         /// </summary>
         AutoPadEnable = 11,
 
-        [ParameterId(ParameterId.Channel_LimiterInput)]
+        [ParameterId(ParameterId.LimiterEnable)]
         [ReadOnly(true)]
         LimiterIn = 12,
 
-        [ParameterId(ParameterId.Channel_ActiveLimiter)]
+        [ParameterId(ParameterId.LimiterActive)]
         [ReadOnly(true)]
         LimiterActive = 13,
 
-        [ParameterId(ParameterId.Channel_Attention)]
-        [Colour(LedColourType.Override_Orange)]
+        [ParameterId(ParameterId.InputAttention)]
+        [Colour(LedColourType.Orange)]
         [ReadOnly(true)]
         Attention = 14,
 
         [ReadOnly(true)]
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         OwnerName = 15,
 
         [ReadOnly(true)]
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         LocalOwnership = 16,
 
         [ReadOnly(true)]
-        [ParameterId(ParameterId.Channel_MicGainCompensationPoint)]
+        [ParameterId(ParameterId.MicCompensation)]
         [MicGainCompensationRange]
         MicGainCompensationPoint = 17,
 
-        [ParameterId(ParameterId.Channel_MicGainCompensatingTrim)]
+        [ParameterId(ParameterId.MicTrim)]
         [ReadOnly(true)]
         [GainCompensatingTrimRange]
         MicGainCompensatingTrim = 18,
 
         [LineGainRange]
-        [ParameterId(ParameterId.Channel_LineGainCompensationPoint)]
+        [ParameterId(ParameterId.LineCompensation)]
         [ReadOnly(true)]
         LineGainCompensationPoint = 19,
 
-        [ParameterId(ParameterId.Channel_LineGainCompensatingTrim)]
+        [ParameterId(ParameterId.LineTrim)]
         [GainCompensatingTrimRange]
         [ReadOnly(true)]
         LineGainCompensatingTrim = 20,
@@ -106,7 +106,7 @@ namespace PRIRORA.DanteStageBox
         /// The only member here needing version 1.1, and the only one with no ReadOnly attribute
         /// apart from the unmapped ones.
         /// </summary>
-        [ParameterId(ParameterId.Channel_CompensatedSignalClipFlag)]
+        [ParameterId(ParameterId.CompensatedInputClip)]
         [VersionOnePointOneStageBoxFeature]
         CompensatedSignalClipFlag = 21,
     }

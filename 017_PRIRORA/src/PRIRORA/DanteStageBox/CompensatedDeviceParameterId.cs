@@ -12,12 +12,12 @@ namespace PRIRORA.DanteStageBox
     [VersionOneStageBoxFeature]
     public enum CompensatedDeviceParameterId
     {
-        [ParameterId(ParameterId.System_OperatingLevel)]
+        [ParameterId(ParameterId.OperatingLevel)]
         [OperatingLevels]
         [ReadOnly(true)]
         OperatingLevel = 0,
 
-        [ParameterId(ParameterId.System_AutoPad)]
+        [ParameterId(ParameterId.AutoPadEnable)]
         [ReadOnly(true)]
         AutoPadEnable = 1,
 
@@ -28,16 +28,16 @@ namespace PRIRORA.DanteStageBox
         AnyAttentionEngaged = 3,
 
         [ReadOnly(true)]
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         OwnerName = 4,
 
         [ReadOnly(true)]
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         LocalOwnership = 5,
 
         [ReadOnly(true)]
-        [ParameterId(ParameterId.System_DeviceProtect)]
+        [ParameterId(ParameterId.DeviceProtect)]
         DeviceProtect = 6,
     }
 }

@@ -12,13 +12,13 @@ namespace PRIRORA.DanteStageBox
     [OriginalStageBoxFeature]
     public enum DeviceParameterId
     {
-        [ParameterId(ParameterId.System_OperatingLevel)]
+        [ParameterId(ParameterId.OperatingLevel)]
         [OperatingLevels]
         [SubjectToOwnership]
         [Snapshotted]
         OperatingLevel = 0,
 
-        [ParameterId(ParameterId.System_AutoPad)]
+        [ParameterId(ParameterId.AutoPadEnable)]
         [Snapshotted]
 
         [SubjectToOwnership]
@@ -39,11 +39,11 @@ namespace PRIRORA.DanteStageBox
         /// <summary>
         /// Device ownership reuses the per-channel Channel_Owner parameter.
         /// </summary>
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         [VersionOneStageBoxFeature]
         OwnerName = 5,
 
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
 
         [Snapshotted]
@@ -86,7 +86,7 @@ namespace PRIRORA.DanteStageBox
         ReleaseAllOwnedGpos = 14,
 
         [ReadOnly(true)]
-        [ParameterId(ParameterId.System_DeviceProtect)]
+        [ParameterId(ParameterId.DeviceProtect)]
         DeviceProtect = 15,
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace PRIRORA.DanteStageBox
     [VersionTwoPointZeroStageBoxFeature]
     public enum DiagnosticEventParameterId
     {
-        [ParameterId(ParameterId.Diagnostics_Count)]
+        [ParameterId(ParameterId.EventCount)]
         [ReadOnly(true)]
         Count = 0
     }

@@ -11,7 +11,7 @@ namespace PRIRORA.DanteStageBox
     [OriginalStageBoxFeature]
     public enum GpiInputParameterId
     {
-        [ParameterId(ParameterId.Gpi_State)]
+        [ParameterId(ParameterId.GpiState)]
         [ReadOnly(true)]
         State = 0
     }

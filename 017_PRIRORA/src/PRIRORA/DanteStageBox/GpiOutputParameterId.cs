@@ -13,17 +13,17 @@ namespace PRIRORA.DanteStageBox
     [OriginalStageBoxFeature]
     public enum GpiOutputParameterId
     {
-        [ParameterId(ParameterId.Gpo_State)]
+        [ParameterId(ParameterId.GpoState)]
         [SubjectToOwnership]
         [Snapshotted]
         State = 0,
 
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         [VersionOneStageBoxFeature]
         OwnerName = 1,
 
-        [ParameterId(ParameterId.Channel_Owner)]
+        [ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         [VersionOneStageBoxFeature]
         [Snapshotted]

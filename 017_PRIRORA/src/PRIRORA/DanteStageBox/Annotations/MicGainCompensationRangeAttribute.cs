@@ -1,0 +1,12 @@
+using System;
+
+namespace PRIRORA.DanteStageBox.Annotations
+{
+    /// <summary>
+    /// Marks the mic gain compensation point's range. Its limits stand nowhere in this code base, so it builds no DecibelRange.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
+    public sealed class MicGainCompensationRangeAttribute : Attribute
+    {
+    }
+}
