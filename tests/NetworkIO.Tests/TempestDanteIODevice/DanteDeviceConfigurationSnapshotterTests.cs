@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Runtime.Serialization;
+using PRIRORA.DanteDotNet.ConMon;
+using PRIRORA.IODevice;
+using PRIRORA.Severity;
+using PRIRORA.TempestDante.IODevice;
+using PRIRORA.TempestDante.IODevice.Snapshotting;
+using Xunit;
+
+namespace NetworkIO.Tests.TempestDanteIODevice
+{
+    /// <summary>
+    /// The configuration of a Dante device driver that leaves the host, with the snapshotter set up
+    /// as 084's CoreComponentsInitialiser sets it up, is retrieved by the device id, also from the
+    /// snapshotter serialised and read back with the memento types it was given.
+    /// </summary>
+    [Collection("Console")]
+    public class DanteDeviceConfigurationSnapshotterTests
+    {
+        private sealed class SerialBoxDriver : DanteDeviceDriver
+        {
+            private static readonly SeverityTraceSource trace = new SeverityTraceSource("Tests.SerialBoxDriver");
+            public SerialBoxDriver(IHostsDevices host, ushort indexOnHost) : base(host, indexOnHost) { }
+            public override SeverityTraceSource Trace => trace;
+            public override SeverityTraceSource InfoTrace => trace;
+            public override void BuildConMonDeviceHost() { }
+            protected override ConMonMessagingGateway GetConMonMessagingGateway(IEnvironment environment) => null;
+            public override DanteDeviceConfigurationMemento BuildConfigData() => new SerialDanteDeviceConfigurationMemento
+            {
+                DataVersion = SerialDanteDeviceConfigurationMemento.CurrentVersion, ConnectionAddress = "127.0.0.1", ConnectionPort = 4440,
+            };
+        }
+
+        [Fact]
+        public void AConfigurationTakenAsTheDeviceLeavesIsRetrievedByItsDeviceIdAlsoAfterSerialisation()
+        {
+            DanteDeviceConfigurationSnapshotter.AddKnownTypes(new[] {
+                typeof(DanteDeviceConfigurationMemento), typeof(SerialDanteDeviceConfigurationMemento) });
+            DanteDeviceConfigurationSnapshotter.Instance.Initialise();
+
+            Assert.True(DanteDevicesHost.Instance.GenerateHostingIndex(out ushort index));
+            var driver = new SerialBoxDriver(DanteDevicesHost.Instance, index);
+            Assert.True(DanteDevicesHost.Instance.AttachDevice(driver));
+            Assert.False(DanteDeviceConfigurationSnapshotter.Instance.TryRetrieveSnapshotDataLookup(driver.DeviceId, out _));
+            DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
+
+            Assert.True(DanteDeviceConfigurationSnapshotter.Instance.TryRetrieveSnapshotDataLookup(driver.DeviceId, out var taken));
+            Assert.Equal(driver.BuildConfigData(), taken);
+
+            var serializer = new DataContractSerializer(typeof(DanteDeviceConfigurationSnapshotter));
+            using (var stream = new MemoryStream())
+            {
+                serializer.WriteObject(stream, DanteDeviceConfigurationSnapshotter.Instance);
+                stream.Position = 0;
+                var loaded = (DanteDeviceConfigurationSnapshotter)serializer.ReadObject(stream);
+                Assert.True(loaded.TryRetrieveSnapshotDataLookup(driver.DeviceId, out var restored));
+                Assert.IsType<SerialDanteDeviceConfigurationMemento>(restored);
+                Assert.Equal(taken, restored);
+                Assert.False(loaded.TryRetrieveSnapshotDataLookup(Guid.NewGuid().ToString(), out _));
+            }
+        }
+    }
+}
