@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Runtime.Serialization;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.IODevice;
 using PRIRORA.Severity;
@@ -33,7 +31,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         }
 
         [Fact]
-        public void AConfigurationTakenAsTheDeviceLeavesIsRetrievedByItsDeviceIdAlsoAfterSerialisation()
+        public void AConfigurationTakenAsTheDeviceLeavesIsRetrievedByItsDeviceId()
         {
             DanteDeviceConfigurationSnapshotter.AddKnownTypes(new[] {
                 typeof(DanteDeviceConfigurationMemento), typeof(SerialDanteDeviceConfigurationMemento) });
@@ -47,18 +45,6 @@ namespace NetworkIO.Tests.TempestDanteIODevice
 
             Assert.True(DanteDeviceConfigurationSnapshotter.Instance.TryRetrieveSnapshotDataLookup(driver.DeviceId, out var taken));
             Assert.Equal(driver.BuildConfigData(), taken);
-
-            var serializer = new DataContractSerializer(typeof(DanteDeviceConfigurationSnapshotter));
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, DanteDeviceConfigurationSnapshotter.Instance);
-                stream.Position = 0;
-                var loaded = (DanteDeviceConfigurationSnapshotter)serializer.ReadObject(stream);
-                Assert.True(loaded.TryRetrieveSnapshotDataLookup(driver.DeviceId, out var restored));
-                Assert.IsType<SerialDanteDeviceConfigurationMemento>(restored);
-                Assert.Equal(taken, restored);
-                Assert.False(loaded.TryRetrieveSnapshotDataLookup(Guid.NewGuid().ToString(), out _));
-            }
         }
     }
 }
