@@ -28,7 +28,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
     public class GlobalDanteDeviceDriversFactoryTests
     {
         private const string Maker = "Test Maker";
-        private static readonly Id64 BoxModel = new Id64(0, 0, 0, 0, 0xAB, 0x17, 0x01, 0x01);
+        internal static readonly Id64 BoxModel = new Id64(0, 0, 0, 0, 0xAB, 0x17, 0x01, 0x01);
 
         private sealed class TestBoxModelClassification : DanteDeviceClassification
         {
@@ -49,7 +49,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             protected override ConMonMessagingGateway GetConMonMessagingGateway(IEnvironment environment) => null;
         }
 
-        private sealed class TestBoxDriverFactory : DeviceDriverFactory
+        internal sealed class TestBoxDriverFactory : DeviceDriverFactory
         {
             private static readonly DanteDeviceClassification classification = new TestBoxModelClassification();
             public override DanteDeviceClassification DeviceClassification => classification;
@@ -78,7 +78,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             return container;
         });
 
-        private static readonly TestBoxDriverFactory Factory = new TestBoxDriverFactory();
+        internal static readonly TestBoxDriverFactory Factory = new TestBoxDriverFactory();
 
         /// <summary>
         /// The factory registered as a part's DriverComposer.ComposeDriver() registers it; the

@@ -23,14 +23,6 @@ namespace NetworkIO.Tests.TempestDanteIODevice
     [Collection("Console")]
     public class LocalOwnershipStateTests
     {
-        /// <summary>Hands the process's ConMon client on, as the IO device environment does (that environment is not built).</summary>
-        private sealed class ProcessConMonClient : IProvidesConMonClient
-        {
-            public Client Client => DanteAPI.ConMonClient;
-            public event EventHandler ClientAvailable { add { } remove { } }
-            public bool ClientIsAvailable => Client.State == DanteFacade.ConMon.ClientState.Connected;
-        }
-
         private sealed class Host : IHostsDeviceParameters
         {
             public SeverityTraceSource Trace { get; } = new SeverityTraceSource("Tests.OwnershipHost");
@@ -38,18 +30,11 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             public bool CanBeWrittenTo => true;
         }
 
-        private static readonly Lazy<bool> Registered = new Lazy<bool>(() =>
-        {
-            DanteAPI.DanteRuntime.Start();
-            Assert.True(SpinWait.SpinUntil(() => DanteAPI.ConMonClient.State == DanteFacade.ConMon.ClientState.Connected, 10000));
-            ConMonClientProvider.Instance.RegisterProvider(new ProcessConMonClient());
-            return true;
-        });
-
         [Fact]
         public void TheLocalHostOwnsByMachineNameAndOnlyItsOwnerReadsOwnedByMe()
         {
-            Assert.True(Registered.Value);
+            // The I/O device environment hands the process's ConMon client on (it registers as its provider).
+            Assert.NotNull(DanteDeviceIOEnvironmentTests.Composed.Value);
             var parameter = new LocalOwnershipStateDeviceParameter(new ParameterContext { Host = new Host(), Name = "IAmOwner" });
 
             Owner local = LocalHostOwnership.Instance.BuildOwner();

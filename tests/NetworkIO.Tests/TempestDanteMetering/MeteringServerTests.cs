@@ -35,6 +35,12 @@ public class MeteringServerTests
         var client = DanteAPI.ConMonClient;
         DanteAPI.DanteRuntime.Start();
         Assert.True(SpinWait.SpinUntil(() => client.State == DanteFacade.ConMon.ClientState.Connected, 10000));
+        // The I/O device environment starts the server when the program starts it; these tests start it themselves.
+        if (MeteringServer.Instance.IsStarted)
+        {
+            MeteringServer.Instance.Stop();
+            Assert.True(SpinWait.SpinUntil(() => !ReceivesMetering(client), 10000));
+        }
         return client;
     }
 

@@ -16,7 +16,7 @@ namespace TempestDante.IODevice
     [Export(typeof(PRIRORA.TempestDante.TempestDanteEnvironment)), PartCreationPolicy(CreationPolicy.Shared)]
     internal sealed class DanteDeviceIOEnvironment : PRIRORA.TempestDante.TempestDanteEnvironment, IProvidesConMonClient
     {
-        [Import] private ActionService               networkActivityHandler;
+        [Import] private BrowsedDeviceNetworkActivityHandler               networkActivityHandler;
         [ImportMany] private IEnumerable<SymbolStream> components;
 
         private static readonly object InstanceLock = new object();
@@ -26,10 +26,10 @@ namespace TempestDante.IODevice
         /// <summary>
         /// Only nodes whose device reports the audio network as enabled are kept.
         /// </summary>
-        private readonly PRIRORA.TempestDante.NodeFilterSpecification nodeFilters = new PRIRORA.TempestDante.NodeFilterSpecification(new[] { new PRIRORA.TempestDante.NodeFilter(node => node.Device.IsDanteEnabled) });
+        private readonly PRIRORA.TempestDante.NodeFilterSpecification nodeFilters = new PRIRORA.TempestDante.NodeFilterSpecification(new[] { new PRIRORA.TempestDante.NodeFilter(node => node is DanteFacade.Browsing.Device device && device.IsDanteEnabled) });
 
         private DanteDeviceIOEnvironment()
-            : base(MeteringServer.Instance)
+            : base(PRIRORA.TempestDante.Metering.MeteringServer.Instance)
         {
             // Registration happens before the singleton check. If that check throws, this instance
             // has already been handed to the provider.

@@ -99,12 +99,12 @@ namespace TempestDante.IODevice {
 		/// <param name="existingDeviceDrivers"></param>
 		/// <param name="browsedDeviceProperties"></param>
 		void ManageProperties(IEnumerable<DanteDeviceDriver> existingDeviceDrivers, BrowsedDeviceProperties browsedDeviceProperties) {
-			// Falls back to Active when the device id no longer resolves to a Device.
-			DeviceNetworkStatus deviceNetworkStatus = DeviceNetworkStatus.Active;
+			// Stays at the default (Unknown) when the device id no longer resolves to a Device.
+			NodeNetworkStatus deviceNetworkStatus = default(NodeNetworkStatus);
 			Device device = browsedDeviceProperties.DeviceId.GetDevice();
 
 			if (device != null) {
-				deviceNetworkStatus = DanteAPI.Browser.GetDeviceNetworkStatus(device);
+				deviceNetworkStatus = DanteAPI.Browser.GetNetworkNodeNetworkStatus(device);
 			}
 
 			foreach (DanteDeviceDriver existingDeviceDriver in existingDeviceDrivers) {
@@ -119,7 +119,7 @@ namespace TempestDante.IODevice {
 				if (existingDeviceDriver.HasBeenBrowsed) {
 					// A browsed driver is treated as one unique instance, so its DeviceProperties
 					// go through PrintSelection and are never reintegrated.
-					existingDeviceDriver.PrintSelection(browsedDeviceProperties);
+					existingDeviceDriver.UpdateBrowsedProperties(browsedDeviceProperties);
 				}
 				else {
 					DeviceDriverIntegrator.ExtractAssembly(existingDeviceDriver, browsedDeviceProperties);
@@ -144,7 +144,7 @@ namespace TempestDante.IODevice {
 				}
 
 				// Update the deviceNetworkStatus
-				existingDeviceDriver.DeviceNetworkStatus = deviceNetworkStatus;
+				existingDeviceDriver.NodeNetworkStatus = deviceNetworkStatus;
 			}
 		}
 	}
@@ -160,10 +160,10 @@ namespace TempestDante.IODevice {
 			new SeverityTraceSource("TempestDante.IODevice.BrowseHandling.BrowsedDeviceHandler", SourceLevels.Information);
 
 		readonly BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater;
-		readonly AssistantService deviceDriverBuilder;
+		readonly DatabaseContext deviceDriverBuilder;
 
 		[ImportingConstructor]
-		internal BrowsedDeviceHandler(BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater, AssistantService deviceDriverBuilder) {
+		internal BrowsedDeviceHandler(BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater, DatabaseContext deviceDriverBuilder) {
 			this.browsedDeviceDriversUpdater = browsedDeviceDriversUpdater;
 			this.deviceDriverBuilder = deviceDriverBuilder;
 		}
@@ -178,7 +178,7 @@ namespace TempestDante.IODevice {
 			PriroraAssert.Assert(browsedDevice != null, "browsedDevice != null");
 			// Returns null while browsing still lacks required properties; a later detected or
 			// modified event retries.
-			BrowsedDeviceProperties browsedDeviceProperties = BrowsedDeviceProperties.FreeAssembly(browsedDevice);
+			BrowsedDeviceProperties browsedDeviceProperties = BrowsedDeviceProperties.Create(browsedDevice);
 
 			if (browsedDeviceProperties == null) {
 				traceSource.TraceEvent(TraceEventType.Verbose, 0,
@@ -204,7 +204,7 @@ namespace TempestDante.IODevice {
 			foreach (DanteDeviceDriver driver in DeviceDriverLookup.Instance.GetDeviceDrivers(browsedDevice.Name, false)) {
 				traceSource.TraceEvent(TraceEventType.Verbose, 0, "Updating device driver {0} with device network status {1}",
 					new object[] { driver, deviceNetworkStatus });
-				driver.DeviceNetworkStatus = deviceNetworkStatus;
+				driver.NodeNetworkStatus = (NodeNetworkStatus)deviceNetworkStatus;
 			}
 		}
 
@@ -260,7 +260,7 @@ namespace TempestDante.IODevice {
 
 			// The predicate keeps the builder from duplicating a driver type that already exists
 			// for this device.
-			return deviceDriverBuilder.ExtractAssembly(browsedDeviceProperties, IsTypeAfresh);
+			return deviceDriverBuilder.QuoteSolution(browsedDeviceProperties, IsTypeAfresh);
 		}
 	}
 

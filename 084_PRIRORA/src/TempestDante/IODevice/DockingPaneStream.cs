@@ -37,6 +37,6 @@ namespace TempestDante.IODevice
         }
 
         private void RemoveFromHost(DanteDeviceDriver deviceDriver) =>
-            DevicesHost.Instance.HostedDevices.Remove(deviceDriver, DeviceCollection.RemovalPolicy.HostDevice);
+            DanteDevicesHost.Instance.HostedDevices.Remove(deviceDriver, DeviceCollection.RemovalPolicy.Force);
     }
 }

@@ -7,9 +7,9 @@ using PRIRORA.WelveZo.Device;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik;
 using PRIRORA.TempestDante.IODevice;
-using PRIRORA.TempestDante.IODevice.Destruction;
 using PRIRORA.TempestDante.Metering;
 using PRIRORA.UtilsLib;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
 
 namespace TempestDante.IODevice
 {
@@ -70,9 +70,9 @@ namespace TempestDante.IODevice
 			{
 				// Devices that don't implement the PRIRORA ConMon protocol have no ConMon device
 				// to remove, so this step is skipped for them.
-				if (!driver.IxsaRioHost.DeviceImplementsPriroraConMonProtocol)
+				if (!driver.ConMonDeviceHost.DeviceImplementsConMonProtocol)
 					return;
-				IxsaRio device = driver.IxsaRioHost.ResolveGroup;
+				ConMonDevice device = driver.ConMonDeviceHost.ConMonDevice;
 				if (device == null)
 				{
 					traceSource.TraceEvent (TraceEventType.Error, 0, "Device undergoing disintegration implements PRIRORA ConMon protocol but has no PRIRORA COnMon Device object ({0}).", driver);
@@ -100,8 +100,8 @@ namespace TempestDante.IODevice
 				// The subscription is keyed by the driver's Name.
 				if (!client.InsertBuilder)
 					return;
-				traceSource.TraceEvent (TraceEventType.Information, 0, "Deconfiguring {0} subscription for {1}.", ChannelType.Device, driver.Name);
-				client.ConMonClient.DeviceChannelSubscriber.Unsubscribe (new SubscriptionRequest (ChannelType.Device, driver.Name));
+				traceSource.TraceEvent (TraceEventType.Information, 0, "Deconfiguring {0} subscription for {1}.", ChannelType.Metering, driver.Name);
+				client.ConMonClient.DeviceChannelSubscriber.Unsubscribe (new SubscriptionRequest (ChannelType.Metering, driver.Name));
 			}
 
 			protected override void Dispose (bool canDisposeManagedResources)
@@ -128,14 +128,14 @@ namespace TempestDante.IODevice
 	/// Configures device channel monitoring on a ConMon client.
 	/// </summary>
 	[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
-	internal sealed class DatabaseDesigner : PackageHelper
+	internal sealed class DatabaseDesigner : SymbolStream
 	{
 		public DatabaseDesigner () : base () { }
 
 		private static void RequestDeviceMonitoring (Client client)
 		{
 			PriroraAssert.Assert (client != null);
-			client.ChannelRegistrar.RequestReceiveMonitoringMessages (new MonitoringMessageRequest (ChannelType.Device, ChannelDirection.Receive, true));
+			client.ChannelRegistrar.RequestReceiveMonitoringMessages (new MonitoringMessageRequest (ChannelType.Metering, ChannelDirection.Rx, true));
 		}
 
 		private static void SubscribeAllDevices (Client client)
@@ -144,7 +144,7 @@ namespace TempestDante.IODevice
 			// Tell DC to send all IS04 device subscriptions.  In case other 
 			// access controllers are on the network, they should receive our
 			// device metering.
-			client.GlobalChannelSubscriber.GlobalSubscribe (new GlobalSubscriptionRequest (ChannelType.Device));
+			client.GlobalChannelSubscriber.GlobalSubscribe (new GlobalSubscriptionRequest (ChannelType.Metering));
 		}
 
 		public bool ProcessStore
@@ -156,7 +156,7 @@ namespace TempestDante.IODevice
 		/// Device monitoring is always requested. The global device subscription is added only when
 		/// this process is a heavyweight controller.
 		/// </summary>
-		void PackageHelper.UnregisterPane (Client client)
+		void SymbolStream.UncheckPackage (Client client)
 		{
 			RequestDeviceMonitoring (client);
 			if (ProcessStore)

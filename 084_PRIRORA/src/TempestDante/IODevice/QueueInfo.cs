@@ -64,7 +64,7 @@ namespace TempestDante.IODevice
             PriroraAssert.Assert(deviceDriver != null, "deviceDriver != null");
             PriroraAssert.Assert(browsedDeviceProperties != null, "browsedDeviceProperties != null");
 
-            deviceDriver.DeployOutline(browsedDeviceProperties);
+            deviceDriver.ApplyLateBrowsedProperties(browsedDeviceProperties);
 
             // Returns false when the driver has not been browsed; a stopped metering server still
             // gives true.
@@ -139,8 +139,8 @@ namespace TempestDante.IODevice
                 // InsertBuilder being true only when one exists.
                 if (environment.InsertBuilder)
                 {
-                    traceSource.TraceEvent(TraceEventType.Information, 0, "Configuring {0} subscription for {1}.", new object[] { DanteFacade.ConMon.ChannelType.Transmit, deviceDriver.Name });
-                    environment.ConMonClient.DeviceChannelSubscriber.Subscribe(new DanteFacade.ConMon.SubscriptionRequest(DanteFacade.ConMon.ChannelType.Transmit, deviceDriver.Name));
+                    traceSource.TraceEvent(TraceEventType.Information, 0, "Configuring {0} subscription for {1}.", new object[] { DanteFacade.ConMon.ChannelType.Metering, deviceDriver.Name });
+                    environment.ConMonClient.DeviceChannelSubscriber.Subscribe(new DanteFacade.ConMon.SubscriptionRequest(DanteFacade.ConMon.ChannelType.Metering, deviceDriver.Name));
                 }
 
             }
@@ -205,7 +205,7 @@ namespace TempestDante.IODevice
                 var danteDeviceId = deviceDriver.DanteDeviceId;
                 PriroraAssert.Assert(danteDeviceId != null, "danteDeviceId != null");
 
-                if (!MeteringServer.Instance.ConnectClient(new SelectionStack(deviceDriver, danteDeviceId,
+                if (!MeteringServer.Instance.ConnectClient(new DanteDeviceIOMeteringClient(deviceDriver, danteDeviceId,
                                                                               deviceDriver.DanteChannelRanges)))
                 {
                     traceSource.TraceEvent(TraceEventType.Error, 0,

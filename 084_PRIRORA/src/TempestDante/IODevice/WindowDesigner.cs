@@ -12,8 +12,8 @@ namespace TempestDante.IODevice
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    [Export(typeof (PackageHelper))]
-    internal sealed class WindowDesigner : IPartImportsSatisfiedNotification, PackageHelper
+    [Export(typeof (SymbolStream))]
+    internal sealed class WindowDesigner : IPartImportsSatisfiedNotification, SymbolStream
     {
         #region MEF Imports
 
@@ -91,20 +91,20 @@ namespace TempestDante.IODevice
         }
         #endregion // IPartImportsSatisfiedNotification members
 
-        #region PackageHelper members
+        #region SymbolStream members
 
         /// <summary>
         /// Stores the client before forwarding it, so ConMonClient is already current when the
         /// designer and services see it.
         /// </summary>
-        void PackageHelper.UnregisterPane(Client client)
+        void SymbolStream.UncheckPackage(Client client)
         {
             ConMonClient = client;
-            (databaseDesigner as PackageHelper)?.UnregisterPane(ConMonClient);
+            (databaseDesigner as SymbolStream)?.UncheckPackage(ConMonClient);
             ClearDirectory.Services.Register(client);
         }
     
 
-        #endregion // PackageHelper members
+        #endregion // SymbolStream members
     }
 }

@@ -27,7 +27,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// <summary>
         /// Devices without an id never match. Returns null when none matches.
         /// </summary>
-        public static Device GetDevice(DeviceId deviceId)
+        public static Device GetDevice(this DeviceId deviceId)
         {
             PriroraAssert.Assert(deviceId != null);
             return Device.GetAllValidDevices()

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 
 using PRIRORA.IODevice;
-using PRIRORA.NetworkUtils;
 using PRIRORA.Severity;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.UtilsLib;
@@ -19,13 +18,13 @@ namespace PRIRORA.TempestDante.IODevice
     [PartCreationPolicy(CreationPolicy.Shared)]
     sealed class DatabaseContext
     {
-        private const DeviceOrigin DriverOrigin = DeviceOrigin.GeneratedFromBrowsedDevice;
+        private const DeviceOrigin DriverOrigin = DeviceOrigin.Detected;
 
         private static readonly SeverityTraceSource _traceSource =
             new SeverityTraceSource("TempestDante.IODevice.Construction.BrowsedDeviceDriverBuilder",
                 SourceLevels.Warning);
 
-        private readonly ConditionManager _buildProcess;
+        private readonly global::TempestDante.IODevice.QueueInfo _buildProcess;
 
         #region Constructors
         /// <summary>
@@ -33,7 +32,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         /// <param name="buildProcess">The process to use when building device drivers.</param>
         [ImportingConstructor]
-        private DatabaseContext(ConditionManager buildProcess)
+        private DatabaseContext(global::TempestDante.IODevice.QueueInfo buildProcess)
         {
             _buildProcess = buildProcess;
         }
@@ -57,7 +56,7 @@ namespace PRIRORA.TempestDante.IODevice
             // One driver is attempted per compatible type passing the filter; failed builds return
             // null and are dropped, so the set may be empty.
             var report = new HashSet<DanteDeviceDriver>(GlobalDanteDeviceDriversFactory.Instance
-                .PublishXmlFile(context.browsedDeviceProperties)
+                .GetGenericDeviceTypesFor(context.browsedDeviceProperties)
                 .Where(shouldBuildDriverType)
                 .Select(context.AddWindow)
                 .WhereNotNull());
@@ -89,7 +88,7 @@ namespace PRIRORA.TempestDante.IODevice
             // The factory rejects a type it judges unsuitable for this device before a hosting
             // index is taken.
             if (
-                !GlobalDanteDeviceDriversFactory.Instance.PrintEditor(browsedDeviceProperties, deviceDriverType)
+                !GlobalDanteDeviceDriversFactory.Instance.CanCreateDeviceDriversFor(browsedDeviceProperties, deviceDriverType)
                 )
             {
                 _traceSource.TraceEvent(TraceEventType.Warning, 0,
@@ -100,7 +99,7 @@ namespace PRIRORA.TempestDante.IODevice
 
             ushort indexUsed;
             // No free hosting index means no driver can be built; return null without tracing.
-            if (!DevicesHost.Instance.GenerateHostingIndex(out indexUsed))
+            if (!DanteDevicesHost.Instance.GenerateHostingIndex(out indexUsed))
             {
                 return null;
             }
@@ -110,7 +109,7 @@ namespace PRIRORA.TempestDante.IODevice
             try
             {
                 // Build the driver using DeviceBuilder by specifying 'GeneratedFromBrowsedDevice' as the origin.
-                using (var deviceBuilder = new DeviceBuilder(DevicesHost.Instance))
+                using (var deviceBuilder = new DeviceBuilder(DanteDevicesHost.Instance))
                 {
                     // The DeviceBuilder is disposed before integration, whether or not a driver
                     // came back.
@@ -143,10 +142,10 @@ namespace PRIRORA.TempestDante.IODevice
             {
                 // Apply the browsed properties before integration; if that throws, the driver is
                 // never added to the system.
-                danteDeviceDriver.HideGroup(browsedDeviceProperties);
+                danteDeviceDriver.ApplyPreIntegrationBrowsedProperties(browsedDeviceProperties);
 
                 // Only call this after everything that can throw exceptions.
-                if (!_buildProcess.AddWindow(danteDeviceDriver, DriverOrigin))
+                if (!_buildProcess.ReplaceMemory(danteDeviceDriver, DriverOrigin))
                 {
                     _traceSource.TraceEvent(TraceEventType.Error, 0,
                         "BuildDriverForBrowsedDevice({0}, {1}): Failed during integration ({2}).",

@@ -17,12 +17,12 @@ namespace PRIRORA.TempestDante.IODevice
     [PartCreationPolicy(CreationPolicy.Shared)]
     sealed class FileStack : IBuildsDeviceDriversFromSettings
     {
-        private const DeviceOrigin DriverOrigin = DeviceOrigin.BuiltFromBundle;
+        private const DeviceOrigin DriverOrigin = DeviceOrigin.Forced;
 
         private static readonly TraceSource _traceSource =
             new SeverityTraceSource("TempestDante.IODevice.Construction.OfflineDeviceDriversBuilder");
 
-        private readonly ConditionManager _buildProcess;
+        private readonly global::TempestDante.IODevice.QueueInfo _buildProcess;
 
         #region Constructors
         /// <summary>
@@ -30,7 +30,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         /// <param name="buildProcess">The process to use when building device drivers and integrating them in the system.</param>
         [ImportingConstructor]
-        private FileStack(ConditionManager buildProcess)
+        private FileStack(global::TempestDante.IODevice.QueueInfo buildProcess)
         {
             _buildProcess = buildProcess;
         }
@@ -61,13 +61,13 @@ namespace PRIRORA.TempestDante.IODevice
         {
             ushort indexUsed;
             // Without a free hosting index nothing is built and nothing is traced.
-            if (!DevicesHost.Instance.GenerateHostingIndex(out indexUsed))
+            if (!DanteDevicesHost.Instance.GenerateHostingIndex(out indexUsed))
             {
                 return null;
             }
 
             DanteDeviceDriver danteDeviceDriver;
-            using (var deviceBuilder = new DeviceBuilder(DevicesHost.Instance))
+            using (var deviceBuilder = new DeviceBuilder(DanteDevicesHost.Instance))
             {
                 // Build the driver using DeviceBuilder by telling it that it should use BuiltFromBundle as the origin.
                 danteDeviceDriver =
@@ -86,7 +86,7 @@ namespace PRIRORA.TempestDante.IODevice
             danteDeviceDriver.ApplyPreIntegrationSettings(deviceSettings);
 
             // Only call this after everything.
-            if (!_buildProcess.AddWindow(danteDeviceDriver, DriverOrigin))
+            if (!_buildProcess.ReplaceMemory(danteDeviceDriver, DriverOrigin))
             {
                 _traceSource.TraceEvent(TraceEventType.Error, 0,
                     "BuildDeviceDriverFromSettings({0}): Failed during integration.",
