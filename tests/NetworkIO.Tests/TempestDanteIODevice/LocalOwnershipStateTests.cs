@@ -38,7 +38,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             public bool CanBeWrittenTo => true;
         }
 
-        private static readonly Lazy<bool> Registered = new Lazy<bool>(() =>
+        internal static readonly Lazy<bool> Registered = new Lazy<bool>(() =>
         {
             DanteAPI.DanteRuntime.Start();
             Assert.True(SpinWait.SpinUntil(() => DanteAPI.ConMonClient.State == DanteFacade.ConMon.ClientState.Connected, 10000));

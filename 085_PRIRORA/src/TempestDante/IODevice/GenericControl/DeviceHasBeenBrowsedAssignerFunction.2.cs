@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.Composition;
-using DanteFacade.AppInit;
 using DanteFacade.ConMon;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.GenericControl;
@@ -11,7 +10,6 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.GenericControl;
 using PRIRORA.TempestDante.IODevice.GenericControl.Construction;
-using PRIRORA.TempestDante.PriroraVendor.AppInit;
 using PRIRORA.UtilsLib.Platform.Composition;
 using TempestDante.IODevice.GenericControl;
 
@@ -41,7 +39,7 @@ namespace TempestDante.IODevice.GenericControl {
         /// <summary>
         /// Starts with the LED off until a driver reports that it has been browsed.
         /// </summary>
-        public DeviceHasBeenBrowsedAssignerFunction(FunctionId functionId) : base(functionId, DisplayAs.Led, LedValueEventArgs.Off) { }
+        public DeviceHasBeenBrowsedAssignerFunction(FunctionId functionId) : base(functionId, DisplayAs.DisplayAsSwitch, LedValueEventArgs.Off) { }
 
         /// <summary>
         /// Called when the device's browsed state changes

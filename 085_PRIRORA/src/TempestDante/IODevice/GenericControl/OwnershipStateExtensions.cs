@@ -12,7 +12,7 @@ namespace TempestDante.IODevice.GenericControl
         private static readonly string[] takeLegends = {"Take", "Take"};
         private static readonly string[] releaseLegends = {"Rel ", "Release"};
         /// <summary>
-        /// Unknown shows the same legends as Unassigned.
+        /// NotOwnable shows the same legends as NotOwned.
         /// </summary>
         private static readonly string[] unknownLegends = ownLegends;
 
@@ -20,10 +20,10 @@ namespace TempestDante.IODevice.GenericControl
         {
             switch (state)
             {
-                case OwnershipState.Unknown: return unknownLegends;
-                case OwnershipState.Unassigned: return ownLegends;
-                case OwnershipState.Assigned: return takeLegends;
-                case OwnershipState.OwnedDifferingLocal: return releaseLegends;
+                case OwnershipState.NotOwnable: return unknownLegends;
+                case OwnershipState.NotOwned: return ownLegends;
+                case OwnershipState.OwnedBySomeoneElse: return takeLegends;
+                case OwnershipState.OwnedByMe: return releaseLegends;
                 default:
                     // A state with no mapping throws instead of showing a blank legend.
                     throw new ArgumentOutOfRangeException();

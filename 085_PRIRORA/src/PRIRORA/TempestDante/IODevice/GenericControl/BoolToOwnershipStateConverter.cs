@@ -4,8 +4,8 @@ using PRIRORA.WelveZo.Ownership;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl {
     /// <summary>
-    /// Maps ownership to a bool switch. Only OwnedLocal reads as true, and true always maps back to
-    /// OwnedLocal.
+    /// Maps ownership to a bool switch. Only OwnedByMe reads as true, and true always maps back to
+    /// OwnedByMe.
     /// </summary>
     public class BoolToOwnershipStateConverter : IConvertsBoolToEnum<OwnershipState>
     {
@@ -20,13 +20,13 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
       switch (ownershipState)
       {
         case OwnershipState.NotOwned:
-        // Mixed and OwnedRemote both read as off, so writing back false yields NotOwned rather
+        // NotOwnable and OwnedBySomeoneElse both read as off, so writing back false yields NotOwned rather
         // than the original state.
-        case OwnershipState.Mixed:
-        case OwnershipState.OwnedRemote:
+        case OwnershipState.NotOwnable:
+        case OwnershipState.OwnedBySomeoneElse:
           return false;
 
-        case OwnershipState.OwnedLocal:
+        case OwnershipState.OwnedByMe:
           return true;
 
         default:
@@ -37,7 +37,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
 
     public OwnershipState ToEnum(bool status)
     {
-      return status ? OwnershipState.OwnedLocal : OwnershipState.NotOwned;
+      return status ? OwnershipState.OwnedByMe : OwnershipState.NotOwned;
     }
     }
 }

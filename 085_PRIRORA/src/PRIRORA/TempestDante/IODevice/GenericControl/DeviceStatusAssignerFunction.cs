@@ -59,7 +59,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl
         private void UpdateOutputValidity()
         {
             LastOutputValidityAsBool = CanGenerateOutput;
-            var validity = LastOutputValidityAsBool ? OutputValidity.Okay : OutputValidity.NoInputs;
+            var validity = LastOutputValidityAsBool ? OutputValidity.OutputValid : OutputValidity.OutputInvalid;
             SetOutputValidity(validity, true);
         }
     }

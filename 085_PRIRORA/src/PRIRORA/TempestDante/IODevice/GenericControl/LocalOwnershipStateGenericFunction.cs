@@ -38,7 +38,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
 
     public LocalOwnershipStateGenericFunction(FunctionId functionId, AutoSection autoSection, Func<BoolGenericFunction, GenericStorage> buildStorage = null,
       Func<BoolGenericFunction, GenericGrouping> buildGrouping = null)
-      : base(functionId, OwnershipState.NotOwned.DeployDeployment(), autoSection, BoolToOwnershipStateConverter.Instance, OwnershipState.NotOwned, buildStorage, buildGrouping)
+      : base(functionId, OwnershipState.NotOwned.ToLegends(), autoSection, BoolToOwnershipStateConverter.Instance, OwnershipState.NotOwned, buildStorage, buildGrouping)
     {
     }
 
@@ -52,7 +52,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
 
     private void PublishLegends()
     {
-      GenericAssignerFunction.ReplaceLegends(CurrentEnumValue.DeployDeployment(), true);
+      GenericAssignerFunction.ReplaceLegends(CurrentEnumValue.ToLegends(), true);
     }
 
     /// <summary>
