@@ -90,9 +90,9 @@ namespace PRIRORA.IODevice.GenericControl
 
             // These functions are not stored here; they keep themselves alive through their event
             // subscriptions to the host.
-            new SupportedDeviceClassificationsAssignerFunction(AssignerRegularity.Universal, 0, 0, devicesHost);
+            new SupportedDeviceClassificationsAssignerFunction(AssignerRegularity.PerAssigner, 0, 0, devicesHost);
 
-            new DeviceFirmwareAssignerFunction(AssignerRegularity.Universal, 0, 0, devicesHost.HostedDevices);
+            new DeviceFirmwareAssignerFunction(AssignerRegularity.PerAssigner, 0, 0, devicesHost.HostedDevices);
         }
 
         private void ConnectDevice(DeviceDriverBase deviceDriver)
