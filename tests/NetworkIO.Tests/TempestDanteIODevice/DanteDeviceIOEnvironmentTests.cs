@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
@@ -7,9 +8,12 @@ using DanteFacade;
 using PRIRORA.DanteDotNet;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.IODevice;
+using PRIRORA.NetworkTypes.IODevice;
+using PRIRORA.Severity;
 using PRIRORA.TempestDante;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
+using PRIRORA.TempestDante.IODevice.Snapshotting;
 using PRIRORA.TempestDante.Metering;
 using PRIRORA.UtilsLib;
 using PRIRORA.UtilsLib.Platform.Composition;
@@ -85,11 +89,11 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         [Fact]
         public void ABrowsedNodeOfARegisteredModelBuildsItsDriverAsDetected()
         {
-            var builder = Composed.Value.GetExportedValue<DatabaseContext>();
+            var builder = Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(GlobalDanteDeviceDriversFactoryTests.Factory);
             var node = new BrowsedDeviceProperties("box-5", new DeviceId(1, 2, 3, 4, 5, 6, 7, 12), GlobalDanteDeviceDriversFactoryTests.BoxModel, "Test Maker");
 
-            var driver = builder.QuoteSolution(node, type => true).Single();
+            var driver = builder.ExtractAssembly(node, type => true).Single();
             try
             {
                 Assert.True(driver.WasAutoDetected);
@@ -97,11 +101,75 @@ namespace NetworkIO.Tests.TempestDanteIODevice
                 Assert.True(driver.IsIntegrated);
                 Assert.Contains(driver, DanteDevicesHost.Instance.HostedDevices);
                 // A second browse of the same node builds nothing new.
-                Assert.Empty(builder.QuoteSolution(node, type => true));
+                Assert.Empty(builder.ExtractAssembly(node, type => true));
             }
             finally
             {
                 DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
+            }
+        }
+    
+        private static readonly Id64 ConfigBoxModel = new Id64(0, 0, 0, 0, 0xAB, 0x17, 0x01, 0x03);
+
+        private sealed class ConfigBoxModelClassification : DanteDeviceClassification
+        {
+            public ConfigBoxModelClassification() : base("Test Config Box Model") { }
+            public override string ManufacturerId => "Test Maker";
+            public override IEnumerable<Id64> ModelIds { get { yield return ConfigBoxModel; } }
+        }
+
+        /// <summary>A model whose driver has configuration data and records the configuration it is given.</summary>
+        [DeviceClassification("Test Config Box Model")]
+        private sealed class ConfigBoxDriver : DanteDeviceDriver
+        {
+            private static readonly SeverityTraceSource trace = new SeverityTraceSource("Tests.ConfigBoxDriver");
+            public ConfigBoxDriver(IHostsDevices host, ushort indexOnHost) : base(host, indexOnHost) { }
+            public DanteDeviceConfigurationMemento Loaded { get; private set; }
+            public override SeverityTraceSource Trace => trace;
+            public override SeverityTraceSource InfoTrace => trace;
+            public override void BuildConMonDeviceHost() { }
+            protected override ConMonMessagingGateway GetConMonMessagingGateway(IEnvironment environment) => null;
+            public override DanteDeviceConfigurationMemento BuildConfigData() => new SerialDanteDeviceConfigurationMemento
+            {
+                DataVersion = SerialDanteDeviceConfigurationMemento.CurrentVersion, ConnectionAddress = "127.0.0.1", ConnectionPort = 4441,
+            };
+            public override void LoadConfigData(DanteDeviceConfigurationMemento data) => Loaded = data;
+        }
+
+        private sealed class ConfigBoxDriverFactory : DeviceDriverFactory
+        {
+            private static readonly DanteDeviceClassification classification = new ConfigBoxModelClassification();
+            public override DanteDeviceClassification DeviceClassification => classification;
+            public override Type DeviceType => typeof(ConfigBoxDriver);
+            protected internal override DeviceDriverBase CreateDevice(IHostsDevices host, ushort indexOnHost) => new ConfigBoxDriver(host, indexOnHost);
+        }
+
+        /// <summary>
+        /// The configuration of a browsed device's driver that leaves the host (taken by the snapshotter
+        /// as the core components set it up) is loaded into the driver the builder next builds for
+        /// the same device id.
+        /// </summary>
+        [Fact]
+        public void ADriverRebuiltForABrowsedDeviceGetsItsSnapshottedConfigurationBack()
+        {
+            var builder = Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            DanteDeviceConfigurationSnapshotter.Instance.Initialise();
+            GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(new ConfigBoxDriverFactory());
+            var node = new BrowsedDeviceProperties("box-6", new DeviceId(1, 2, 3, 4, 5, 6, 7, 13), ConfigBoxModel, "Test Maker");
+            Assert.True(DanteDevicesHost.Instance.GenerateHostingIndex(out ushort index));
+            var left = new ConfigBoxDriver(DanteDevicesHost.Instance, index);
+            left.ApplyPreIntegrationBrowsedProperties(node);
+            Assert.True(DanteDevicesHost.Instance.AttachDevice(left));
+            DanteDevicesHost.Instance.HostedDevices.Remove(left, DeviceCollection.RemovalPolicy.Force);
+
+            var rebuilt = (ConfigBoxDriver)builder.ExtractAssembly(node, type => true).Single();
+            try
+            {
+                Assert.Equal(left.BuildConfigData(), rebuilt.Loaded);
+            }
+            finally
+            {
+                DanteDevicesHost.Instance.HostedDevices.Remove(rebuilt, DeviceCollection.RemovalPolicy.Force);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace TempestDante.IODevice
 
         #region Instance variables
 
-        private const DeviceOrigin Origin = DeviceOrigin.Browsed;
+        private const DeviceOrigin Origin = DeviceOrigin.Detected;
         private readonly QueueInfo integrator;
 
         #endregion // Instance variables
@@ -72,7 +72,7 @@ namespace TempestDante.IODevice
             // The HashSet drops duplicate driver instances, for example when two types resolve to
             // the same existing device.
             var deviceDrivers
-                = new HashSet<DanteDeviceDriver>(GlobalDanteDeviceDriversFactory.Instance.UnregisterDialog(context.browsedDeviceProperties).Where(shouldBuildDriverType)
+                = new HashSet<DanteDeviceDriver>(GlobalDanteDeviceDriversFactory.Instance.GetGenericDeviceTypesFor(context.browsedDeviceProperties).Where(shouldBuildDriverType)
                                                                                 .Select(context.BuildDriver)
                                                                                 .WhereNotNull());
             if(deviceDrivers.Count == 0)
@@ -91,7 +91,7 @@ namespace TempestDante.IODevice
             PriroraAssert.Assert(browsedDeviceProperties != null, "browsedDeviceProperties != null");
             PriroraAssert.Assert(deviceDriverType != null, "deviceDriverType != null");
 
-            if (!GlobalDanteDeviceDriversFactory.Instance.FreeAssembly(browsedDeviceProperties, deviceDriverType))
+            if (!GlobalDanteDeviceDriversFactory.Instance.CanCreateDeviceDriversFor(browsedDeviceProperties, deviceDriverType))
             {
                 traceSource.TraceEvent(TraceEventType.Warning, 0,
                                            "BuildDriverForBrowsedDevice({0}, {1}): not safe to build a driver of the provided type.",
@@ -102,7 +102,7 @@ namespace TempestDante.IODevice
             ushort hostIndex;
             // No free hosting index means no driver can be hosted, so this fails quietly without
             // tracing.
-            if (DevicesHost.Instance.GenerateHostingIndex(out hostIndex) == false)
+            if (DanteDevicesHost.Instance.GenerateHostingIndex(out hostIndex) == false)
                 return null;
 
             DanteDeviceDriver deviceDriver;
@@ -110,8 +110,8 @@ namespace TempestDante.IODevice
             {
                 // GetOrBuildDevice may return an existing device, and the cast yields null if it
                 // is not a Dante driver.
-                using (var deviceBuilder = new DeviceBuilder(DevicesHost.Instance))
-                 deviceDriver = deviceBuilder.GetOrBuildDevice(hostIndex, GlobalDanteDeviceDriversFactory.Instance, deviceDriverType, DeviceOrigin.Browsed) as DanteDeviceDriver;
+                using (var deviceBuilder = new DeviceBuilder(DanteDevicesHost.Instance))
+                 deviceDriver = deviceBuilder.GetOrBuildDevice(hostIndex, GlobalDanteDeviceDriversFactory.Instance, deviceDriverType, DeviceOrigin.Detected) as DanteDeviceDriver;
 
                 if (deviceDriver == null)
                 {
@@ -133,9 +133,9 @@ namespace TempestDante.IODevice
             {
                 // The browsed properties are applied before integration so the driver is
                 // identified when it joins the environment and its group.
-                deviceDriver.UnregisterActivity(browsedDeviceProperties);
+                deviceDriver.ApplyPreIntegrationBrowsedProperties(browsedDeviceProperties);
 
-                if (integrator.ReplaceMemory(deviceDriver, DeviceOrigin.Browsed) == false)
+                if (integrator.ReplaceMemory(deviceDriver, DeviceOrigin.Detected) == false)
                 {
                     traceSource.TraceEvent(TraceEventType.Error, 0,
                                                "BuildDriverForBrowsedDevice({0}, {1}): Failed during integration ({2}).",
@@ -152,7 +152,7 @@ namespace TempestDante.IODevice
                 var device = browsedDeviceProperties.DeviceId.GetDevice();
                 // Network status is set only when the device is currently known to the browser.
                 if (device != null)
-                    deviceDriver.DeviceNetworkStatus = PRIRORA.DanteDotNet.DanteAPI.Browser.GetDeviceNetworkStatus(device);
+                    deviceDriver.NodeNetworkStatus = PRIRORA.DanteDotNet.DanteAPI.Browser.GetNetworkNodeNetworkStatus(device);
 
             }
             catch (Exception e)

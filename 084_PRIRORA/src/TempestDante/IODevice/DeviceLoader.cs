@@ -160,10 +160,10 @@ namespace TempestDante.IODevice {
 			new SeverityTraceSource("TempestDante.IODevice.BrowseHandling.BrowsedDeviceHandler", SourceLevels.Information);
 
 		readonly BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater;
-		readonly DatabaseContext deviceDriverBuilder;
+		readonly AssistantService deviceDriverBuilder;
 
 		[ImportingConstructor]
-		internal BrowsedDeviceHandler(BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater, DatabaseContext deviceDriverBuilder) {
+		internal BrowsedDeviceHandler(BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater, AssistantService deviceDriverBuilder) {
 			this.browsedDeviceDriversUpdater = browsedDeviceDriversUpdater;
 			this.deviceDriverBuilder = deviceDriverBuilder;
 		}
@@ -260,7 +260,7 @@ namespace TempestDante.IODevice {
 
 			// The predicate keeps the builder from duplicating a driver type that already exists
 			// for this device.
-			return deviceDriverBuilder.QuoteSolution(browsedDeviceProperties, IsTypeAfresh);
+			return deviceDriverBuilder.ExtractAssembly(browsedDeviceProperties, IsTypeAfresh);
 		}
 	}
 

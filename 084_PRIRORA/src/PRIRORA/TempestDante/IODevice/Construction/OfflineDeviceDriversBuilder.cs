@@ -3,7 +3,7 @@ using System.ComponentModel.Composition;
 using System.Diagnostics;
 using System.Linq;
 using PRIRORA.DanteDotNet.Browsing;
-using PRIRORA.DanteDotNet.DanteAPI;
+using PRIRORA.DanteDotNet;
 using PRIRORA.IODevice;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.Severity;
@@ -14,15 +14,16 @@ namespace PRIRORA.TempestDante.IODevice.Construction
 {
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    public sealed class OfflineDeviceDriversBuilder
+    [Export(typeof(IBuildsDeviceDriversFromSettings))]
+    public sealed class OfflineDeviceDriversBuilder : IBuildsDeviceDriversFromSettings
     {
-        private const DeviceOrigin DeviceOrigin = global::PRIRORA.IODevice.DeviceOrigin.Construction;
+        private const DeviceOrigin DeviceOrigin = global::PRIRORA.IODevice.DeviceOrigin.Forced;
 
         private static readonly TraceSource Log = new SeverityTraceSource("TempestDante.IODevice.Construction.OfflineDeviceDriversBuilder");
-        private readonly global::TempestDante.IODevice.AssemblySet assemblyWeaver;
+        private readonly global::TempestDante.IODevice.QueueInfo assemblyWeaver;
 
         [ImportingConstructor]
-        private OfflineDeviceDriversBuilder(global::TempestDante.IODevice.AssemblySet assemblyWeaver)
+        private OfflineDeviceDriversBuilder(global::TempestDante.IODevice.QueueInfo assemblyWeaver)
         {
             this.assemblyWeaver = assemblyWeaver;
         }
@@ -61,7 +62,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
             using (var deviceBuilder = new DeviceBuilder(DanteDevicesHost.Instance))
             {
                 driver = deviceBuilder.GetOrBuildDevice(deviceHostId, GlobalDanteDeviceDriversFactory.Instance,
-                                                        driverType, global::PRIRORA.IODevice.DeviceOrigin.Construction) as DanteDeviceDriver;
+                                                        driverType, global::PRIRORA.IODevice.DeviceOrigin.Forced) as DanteDeviceDriver;
             }
 
             if (driver == null)
@@ -73,7 +74,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
             // them.
             driver.ApplyPreIntegrationSettings(deviceSettings);
 
-            if (!assemblyWeaver.GenerateAspect(driver, global::PRIRORA.IODevice.DeviceOrigin.Construction))
+            if (!assemblyWeaver.ReplaceMemory(driver, global::PRIRORA.IODevice.DeviceOrigin.Forced))
             {
                 Log.TraceEvent(TraceEventType.Error, 0, "BuildDeviceDriverFromSettings({0}): Failed during integration.", driver);
                 return null;
@@ -94,7 +95,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
             var networkNode = driver.Name.GetDevice();
             if (networkNode != null)
             {
-                driver.NodeNetworkStatus = networkNode.GetNetworkNodeNetworkStatus();
+                driver.NodeNetworkStatus = DanteAPI.Browser.GetNetworkNodeNetworkStatus(networkNode);
             }
 
             return driver;
