@@ -13,8 +13,8 @@ namespace NetworkIO.Tests.IODeviceClientControl
 {
     /// <summary>
     /// The server publishes the indices allocated to a device type (050's range monitor) and the
-    /// classification at each (050's device functions, as the Controller's DriverComposer
-    /// registers them); 049's monitor follows both through the shared assigner and its
+    /// classification at each (050's device functions, as its Composer registers them once a
+    /// process); 049's monitor follows both through the shared assigner and its
     /// container hands each device to the handler registered for its classification.
     /// </summary>
     [Collection("Console")]
@@ -49,9 +49,7 @@ namespace NetworkIO.Tests.IODeviceClientControl
             var handler = new BoxHandler();
             var allocations = new Allocations();
             new DeviceRangeIndicesMonitor(DeviceType, allocations);
-            int before = DeviceControlComponentFactoryRegistry.Instance.Factories.Count();
-            DriverComposer.ComposeDriver();
-            var components = DeviceControlComponentFactoryRegistry.Instance.Factories.Skip(before).ToArray()
+            var components = NetworkIO.Tests.IODeviceGenericControl.ComposerTests.Factories.Value
                 .Select(factory => factory.Build(DeviceType, 7)).ToArray();
             new Monitor();
 

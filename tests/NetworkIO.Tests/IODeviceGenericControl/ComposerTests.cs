@@ -18,14 +18,21 @@ namespace NetworkIO.Tests.IODeviceGenericControl
     [Collection("Console")]
     public class ComposerTests
     {
+        /// <summary>
+        /// The factories 050's Composer registers when the program's early bootstrap composes it, once
+        /// a process (every DeviceController builds each registered factory's function).
+        /// </summary>
+        internal static readonly System.Lazy<IBuildsDeviceControlComponent[]> Factories = new System.Lazy<IBuildsDeviceControlComponent[]>(() =>
+        {
+            Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.EarlyRun.Value);
+            return DeviceControlComponentFactoryRegistry.Instance.Factories
+                .Where(factory => factory.GetType().Assembly == typeof(Composer).Assembly).ToArray();
+        });
+
         [Fact]
         public void TheComposedFactoriesPublishTheDeviceFunctionsAndTheNameFunctionShowsAHostedDevice()
         {
-            int before = DeviceControlComponentFactoryRegistry.Instance.Factories.Count();
-            new CompositionContainer(new AssemblyCatalog(typeof(Composer).Assembly))
-                .ComposeParts(new InitComponentImporter<IServerEarlyBootstrapComponent>());
-            var components = DeviceControlComponentFactoryRegistry.Instance.Factories.Skip(before).ToArray()
-                .Select(factory => factory.Build(AssignerRegularity.PerRemoteIODevice, 14)).ToArray();
+            var components = Factories.Value.Select(factory => factory.Build(AssignerRegularity.PerRemoteIODevice, 14)).ToArray();
             var control = new EventAssignerControl("ShownDeviceName", AssignerRegularity.PerAutomatic, 14, 0);
             string shown = null;
             control.DisplayChanged += (sender, e) => shown = (e as TextValueEventArgs)?.TxtValue;

@@ -14,7 +14,7 @@ namespace TempestDante.IODevice.GenericControl
     /// </summary>
     sealed class TempestDanteDevicesMonitor : DevicesMonitor, IReportsAllocatedIndices
     {
-        public const AssignerRegularity DeviceRegularity = AssignerRegularity.TempestDante;
+        public const AssignerRegularity DeviceRegularity = AssignerRegularity.PerRemoteIODevice;
 
         public TempestDanteDevicesMonitor()
             : base(DanteDevicesHost.Instance, DeviceRegularity)

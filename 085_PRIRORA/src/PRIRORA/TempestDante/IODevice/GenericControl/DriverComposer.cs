@@ -3,9 +3,6 @@ using PRIRORA.SolraLor.GenericControl;
 using PRIRORA.SolraLor.GenericControl.Construction;
 using PRIRORA.TempestDante.IODevice.GenericControl.Construction;
 using TempestDante.IODevice.GenericControl;
-using TempestDante.IODevice.GenericControl.DirectoryStream;
-using TempestDante.IODevice.GenericControl.Disk;
-using TempestDante.IODevice.GenericControl.XmlFileType;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl {
     public static class DriverComposer
@@ -19,8 +16,6 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
       // created and passed on first.
       var devicesMonitor = new TempestDanteDevicesMonitor();
 
-      OutlineDictionary.GenerateAspect.SelectSolution(devicesMonitor);
-
       RegisterDevice();
       RegisterControl();
     }
@@ -30,11 +25,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
       // Device-level component builders for the Dante I/O devices.
       DeviceControlComponentFactoryRegistry.Instance.RegisterFactories(new IBuildsDeviceControlComponent[]
       {
-        new OptionsType(),
-        new DeviceIpAddressesAssignerFunction.Factory(),
-        new SymbolList(),
-        new StubResolver(),
-        new DeviceSampleRateAssignerFunction.Factory()
+        new global::TempestDante.IODevice.GenericControl.DeviceHasBeenBrowsedAssignerFunction.Factory()
       });
     }
 
@@ -43,8 +34,6 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
       // Parameter controllers for ownership state, owner name, analogue input mode and LED colour.
       Profiler.Instance.RegisterParameterControllerFactories(new ParameterControllerFactory[]
       {
-        new LocalOwnershipStateParameterControllerFactory(),
-        new OwnerNameParameterFactory(),
         new AnalogueInputModeParameterControllerFactory(),
         new LedColourParameterControllerFactory()
       });

@@ -12,7 +12,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
         IndexedDeviceClassificationsMonitor
     {
         public RemoteDeviceClassificationMonitor() :
-            base(AssignerRegularity.Media, AssignerFunctionsHelper.FunctionsLocation)
+            base(AssignerRegularity.PerRemoteIODevice, AssignerFunctionsHelper.FunctionsLocation)
         {
         }
     }
