@@ -40,7 +40,7 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
         [Fact]
         public void ABrowsedDanteDeviceGetsAControllerItsIndexIsReportedAllocatedAndItsFunctionsShowIt()
         {
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<DatabaseContext>();
+            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
             Assert.True(Composed.Value);
             List<int> allocated = null;
             Show("GcAllocatedIndices", new FunctionId("PerRemoteIODevice", AssignerRegularity.PerRemoteIODevice, 0, 0),
@@ -48,7 +48,7 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(GlobalDanteDeviceDriversFactoryTests.Factory);
             var node = new BrowsedDeviceProperties("gc-composed", new DeviceId(1, 2, 3, 4, 5, 6, 7, 31), GlobalDanteDeviceDriversFactoryTests.BoxModel, "Test Maker");
 
-            var driver = builder.QuoteSolution(node, type => true).Single();
+            var driver = builder.ExtractAssembly(node, type => true).Single();
             try
             {
                 Assert.Equal(new[] { (int)driver.IndexOnHost }, allocated);
