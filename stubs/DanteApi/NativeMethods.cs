@@ -82,7 +82,7 @@ public abstract unsafe partial class NativeMethods
         {
             if (!s_messages.TryGetValue(error, out IntPtr text))
             {
-                text = Marshal.StringToHGlobalAnsi(error == Success ? "success" : error == NotFound ? "not found" : "error " + error);
+                text = Marshal.StringToHGlobalAnsi(error == Success ? "success" : error == NotFound ? "not found" : error == ConnectionFailed ? "connection failed" : "error " + error);
                 s_messages[error] = text;
             }
             return (sbyte*)text;
@@ -342,18 +342,10 @@ public abstract unsafe partial class NativeMethods
     public static uint dapi_new(dapi** p0) { *p0 = Alloc<dapi>(); return Success; }
     public static uint dante_domain_handler_set_current_domain_by_uuid(dante_domain_handler* p0, dante_domain_uuid p1) { return default; }
     public static uint ddh_changes_get_change_flags(ddh_changes* p0) { return default; }
-    public static uint dante_domain_handler_set_manual_ddm(dante_domain_handler* p0, sbyte* p1, ushort p2) { return default; }
-    public static ddh_state dante_domain_handler_get_state(dante_domain_handler* p0) { return default; }
-    public static uint dante_domain_handler_disconnect(dante_domain_handler* p0) { return default; }
-    public static uint dante_domain_handler_get_address(dante_domain_handler* p0, sbyte** p1, ushort* p2) { return default; }
-    public static dante_domain_handler* dapi_get_domain_handler(dapi* p0) { return (dante_domain_handler*)Child(p0, 2); }
     public static dante_domain_info dante_domain_handler_get_current_domain(dante_domain_handler* p0) { return default; }
     public static uint dante_domain_handler_stop_discovery(dante_domain_handler* p0) { return default; }
-    public static uint ddh_changes_get_error_code(ddh_changes* p0) { return default; }
     public static uint dante_domain_handler_has_write_permission(dante_domain_handler* p0, ushort p1, sbyte* p2) { return default; }
-    public static dante_domain_handler* ddh_changes_get_domain_handler(ddh_changes* p0) { return null; }
     public static uint dante_domain_handler_num_available_domains(dante_domain_handler* p0) { return default; }
-    public static uint dante_domain_handler_connect(dante_domain_handler* p0, sbyte* p1, sbyte* p2) { return default; }
     public static uint dante_domain_handler_set_current_domain_by_name(dante_domain_handler* p0, sbyte* p1) { return default; }
     public static dante_domain_info dante_domain_handler_available_domain_at_index(dante_domain_handler* p0, uint p1) { return default; }
     public static uint dante_domain_handler_start_discovery(dante_domain_handler* p0, uint* p1) { return default; }

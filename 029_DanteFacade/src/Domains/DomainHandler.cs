@@ -190,6 +190,7 @@ namespace DanteFacade.Domains
             m_trace = traceSource ?? Trace2.CreateDefaultTrace(Trace2.ID.DomainHandler);
             m_handler = NativeMethods.dapi_get_domain_handler((dapi*)dapiEnvironment.Id.ToPointer());
             Instances.Register(new IntPtr(m_handler), this);
+            NativeMethods.dante_domain_handler_set_changes_callback(m_handler, &Module1.OnDomainHandlerChanged);
             m_lastKnownState = (DomainHandlerState)NativeMethods.dante_domain_handler_get_state(m_handler);
         }
 

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
@@ -84,6 +87,31 @@ namespace NetworkIO.Tests.TempestDante
 
             Assert.Contains("DDM Name or IP Address: 127.0.0.1", output);
             Assert.Contains("Unhandled begin reason.", output);
+        }
+
+        [Fact]
+        public void ReconnectionToADdmThatDoesNotAnswerEndsDisconnected()
+        {
+            // The program's NIC configuration starts the runtime; this test's provider asks for none.
+            PRIRORA.DanteDotNet.DanteAPI.DanteRuntime.Start();
+            var shown = new List<string>();
+            Assign("DanteDomains.DomainHandlerStateDescription", 84, text => { lock (shown) shown.Add(text); });
+            // Nothing answers on this machine at the DDM session port the state machine uses.
+            var listener = new TcpListener(IPAddress.Loopback, 8443);
+            listener.Start();
+            listener.Stop();
+            Func<bool> failed = () => { lock (shown) return shown.Contains("Connecting") && shown.Last() == "Disconnected"; };
+
+            // With no DDM address the credentials' passes stop before connecting; the address's pass connects once.
+            var ddm = Assign("DanteDomains.DdmNameOrIpAddress", 85);
+            ddm.Send(new TextValueEventArgs(string.Empty));
+            CmdInterpTests.Type("DanteDomains SetDdmUserCredentials operator secret\n");
+            ddm.Send(new TextValueEventArgs("127.0.0.1"));
+            Assert.True(SpinWait.SpinUntil(failed, 30000));
+            lock (shown) shown.Clear();
+            Assign("DanteDomains.AttemptReconnection", 86).Send(SwitchValueEventArgs.Press);
+
+            Assert.True(SpinWait.SpinUntil(failed, 30000));
         }
     }
 }
