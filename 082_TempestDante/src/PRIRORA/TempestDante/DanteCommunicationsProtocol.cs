@@ -8,33 +8,33 @@ namespace PRIRORA.TempestDante
     /// Common group of settings for Dante.
     /// </summary>
     public class
-        CommunicationsProtocol
+        DanteCommunicationsProtocol
             : SolraLor.CommunicationsProtocol
     {
         #region Construction and Termination
 
-        private CommunicationsProtocol(string name)
+        private DanteCommunicationsProtocol(string name)
                 : base(name)
         {
         }
 
         /// <summary>
-        /// Dante carries audio, metering, MIDI, control and serial signals; this mask is what
-        /// SupportedSignals reports.
+        /// Dante carries audio, MIDI and (as comms) metering, control and serial signals; this mask is
+        /// what SupportedSignals reports.
         /// </summary>
-        private const Signals m_supportedIOFormats = Signals.SINGLE_CHANNEL_AUDIO | Signals.METER_PROTOCOL | Signals.MIDI | Signals.CONTROL_PROTOCOL | Signals.SERIAL;
+        private const Signals m_supportedIOFormats = Signals.Audio | Signals.Comms | Signals.Midi;
 
         /// <summary>
         /// Single shared instance; the private constructor means Instance is the only way to get
         /// one.
         /// </summary>
-        private static readonly CommunicationsProtocol m_networkProtocol = new CommunicationsProtocol("Dante");
+        private static readonly DanteCommunicationsProtocol m_networkProtocol = new DanteCommunicationsProtocol("Dante");
 
         #endregion Construction and Termination
 
         #region Public Properties
 
-        public static CommunicationsProtocol Instance
+        public static DanteCommunicationsProtocol Instance
         {
             get { return m_networkProtocol; }
         }
@@ -52,7 +52,7 @@ namespace PRIRORA.TempestDante
         public override Connection
             BuildConnection(
                 ConnectionID id,
-                IODevice.RedundancyRank redundancy = IODevice.RedundancyRank.Primary)
+                NetworkTypes.IODevice.RedundancyRank redundancy = NetworkTypes.IODevice.RedundancyRank.Main)
         {
             // Always returns null; callers must handle a null connection for Dante.
             return null;
