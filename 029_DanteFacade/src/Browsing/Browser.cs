@@ -118,6 +118,11 @@ namespace DanteFacade.Browsing
             get { return ToId64(NativeMethods.db_browse_device_get_vendor_id((db_browse_device*)NodeId.ToPointer())); }
         }
 
+        public unsafe Id64 ManufacturerId
+        {
+            get { return ToId64(NativeMethods.db_browse_device_get_manufacturer_id((db_browse_device*)NodeId.ToPointer())); }
+        }
+
         /// <summary>The manufacturer id as text (its bytes as characters, trailing zeros dropped).</summary>
         public unsafe string ManufacturerIdCharsAsString
         {
