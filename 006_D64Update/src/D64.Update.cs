@@ -23,7 +23,7 @@ namespace D64.Update
 				// instance.
 				return new NodeFilter[]
 				{
-					new NodeFilter(new Predicate<NetworkNode>(this.IsSupportedDevice))
+					new NodeFilter(new Func<NetworkNode, bool>(this.IsSupportedDevice))
 				};
 			}
 		}

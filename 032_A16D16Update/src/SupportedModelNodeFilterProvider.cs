@@ -10,7 +10,7 @@ namespace A16_D16.Update
 {
     /// <summary>
     /// Accepts only network nodes that are devices whose model ID matches one of
-    /// SupportedModels.Ids; any other node is rejected.
+    /// ModelIds.All; any other node is rejected.
     /// </summary>
     internal sealed class SupportedModelNodeFilterProvider : IProvidesNodeFilters
     {
@@ -25,7 +25,7 @@ namespace A16_D16.Update
             Id64 modelId = (node as Device)?.ModelId;
 
             return (ByteArrayId) modelId != null
-                && SupportedModels.Ids.Any(id => ((ByteArrayId) id).Equals((ByteArrayId) modelId));
+                && ModelIds.All.Any(id => ((ByteArrayId) id).Equals((ByteArrayId) modelId));
         }
     }
 }

@@ -1,6 +1,7 @@
 using DanteFacade;
 using PRIRORA.DanteSerialUpdate;
 using PRIRORA.WelveZo;
+using Version = PRIRORA.WelveZo.Version;
 using PRIRORA.SerialUpdate;
 using System.Collections.Generic;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using PRIRORA.WelveZo;
+using Version = PRIRORA.WelveZo.Version;
 using PRIRORA.DanteSerialUpdate;
 using PRIRORA.PatchR.Update;
 using PRIRORA.SerialUpdate;

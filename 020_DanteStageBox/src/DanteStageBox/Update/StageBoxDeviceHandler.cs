@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DanteFacade;
 using PRIRORA.WelveZo;
+using Version = PRIRORA.WelveZo.Version;
 using PRIRORA.DanteStageBox.Update;
 
 namespace DanteStageBox.Update

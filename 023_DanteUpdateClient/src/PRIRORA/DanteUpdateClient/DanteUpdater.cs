@@ -14,7 +14,7 @@ namespace PRIRORA.DanteUpdateClient
     /// Comments are kept to behaviour visible in this code, and the device-facing update request is
     /// placed first.
     /// </summary>
-    [ScopeRegularity(AssignerRegularity.UsuallyAssigned)]
+    [ScopeRegularity(AssignerRegularity.PerAssigner)]
     [ScopeNamePrefix("DanteUpdate")]
     public sealed class DanteUpdater : Updater
     {
@@ -67,7 +67,7 @@ namespace PRIRORA.DanteUpdateClient
             // The control is built here rather than in the constructor so it exists before it is
             // assigned by id and before components are loaded against the same location.
             DoUpdateAssignerControl = new DoUpdateAssignerControl("DoUpdate", 0, ProgressHandler);
-            FunctionId localFunctionId = new FunctionId("DanteUpdate", AssignerRegularity.UsuallyAssigned, 0, 0);
+            FunctionId localFunctionId = new FunctionId("DanteUpdate", AssignerRegularity.PerAssigner, 0, 0);
             AssignerFunctionLocation localAssignerFunctionLocation = functionsLocationProvider.GetFunctionsLocation(localFunctionId);
             Assigner.TheAssigner.AssignById(DoUpdateAssignerControl, localFunctionId, localAssignerFunctionLocation);
             using (Loader loader = new Loader(this, localAssignerFunctionLocation))

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using DanteFacade;
 using PRIRORA.DanteSerialUpdate;
 using PRIRORA.WelveZo;
+using Version = PRIRORA.WelveZo.Version;
 using PRIRORA.SerialUpdate;
 
 namespace GPIO32.Update

@@ -21,7 +21,7 @@ namespace GPIO32.Update
             {
                 return new PRIRORA.TempestDante.NodeFilter[]
                 {
-                    new PRIRORA.TempestDante.NodeFilter(new Predicate<NetworkNode>(this.IsSupportedDevice))
+                    new PRIRORA.TempestDante.NodeFilter(new Func<NetworkNode, bool>(this.IsSupportedDevice))
                 };
             }
         }
