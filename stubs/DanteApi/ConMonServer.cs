@@ -1,12 +1,19 @@
 // Stand-in for this machine's local ConMon server (part of the Dante software on the PC) as the
-// native ConMon client of the Dante API reaches it: a client connects to it, its subscribe and
-// unsubscribe requests are carried out by the server and answered through the callbacks the client
-// registered, when the client's runtime processes its events. The server keeps each client's global
-// subscriptions; device subscriptions need the device on the network, and this stand-in's network
-// has none, so they are answered not-found. A client registers for the monitoring messages of a
-// channel and direction; a monitoring message a client sends goes out from this machine's device, and
-// every client registered for the outbound messages of its channel gets it, with the sender's
-// instance (this machine's device) as its source.
+// native ConMon client of the Dante API reaches it: a client connects to it, its requests are carried
+// out by the server and answered through the response callback the client registered, when the
+// client's runtime processes its events. The server keeps each client's global subscriptions and its
+// device subscriptions, which need the named device on the stand-in network (StandInNetwork.cs): a
+// subscription to a device not placed is answered not-found, one to a placed device holds the
+// device's name, channel and instance id, resolved while the device is on the network (no addresses
+// are modelled). A client registers for the monitoring messages of a channel and direction; a
+// monitoring message a client sends goes out from this machine's device, and every client registered
+// for the outbound messages of its channel gets it, with the sender's instance (this machine's device)
+// as its source. A control message to a placed device is handed to the device (StandInDevice.cs): its
+// answers reach the sending client through its control-message callback, and what it sends on one of
+// its channels reaches every client subscribed to that channel of the device (or to the channel
+// globally) and registered for the channel's inbound monitoring messages, with the device's vendor id
+// and instance as vendor and source. A control message to no device in particular goes to every
+// placed device.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +36,9 @@ public abstract unsafe partial class NativeMethods
         public global::conmon_client_state State;
         public uint RequestLimit = DefaultRequestLimit;
         /// <summary>The registered callbacks, held as plain pointers (see Msclr.cs on Mono and function-pointer fields).</summary>
-        public IntPtr StateChanged, Response, MonitoringMessage;
+        public IntPtr StateChanged, Response, MonitoringMessage, ControlMessage;
+        /// <summary>The device subscriptions, by slot (conmon_client_subscription_at_index).</summary>
+        public readonly IntPtr[] Subscriptions = new IntPtr[MaxSubscriptions];
         public readonly List<IntPtr> Pending = new List<IntPtr>();
         public readonly HashSet<ushort> GlobalChannels = new HashSet<ushort>();
         /// <summary>The monitoring messages the client receives: channel and direction, as channel &lt;&lt; 16 | direction.</summary>
@@ -38,6 +47,23 @@ public abstract unsafe partial class NativeMethods
 
     /// <summary>conmon_channel_direction CONMON_CHANNEL_DIRECTION_TX: the messages a device sends out.</summary>
     const ushort DirectionTx = 0;
+    /// <summary>conmon_channel_direction CONMON_CHANNEL_DIRECTION_RX: the messages this machine receives from devices.</summary>
+    const ushort DirectionRx = 1;
+    /// <summary>conmon_channel_type of a device's serial channel.</summary>
+    const ushort SerialChannel = 6;
+    /// <summary>Stand-in capacity: the device subscriptions a client can hold.</summary>
+    const ushort MaxSubscriptions = 64;
+    /// <summary>rxstatus of a subscription: the device is found (resolved) or not (unresolved).</summary>
+    const ushort RxStatusUnresolved = 1, RxStatusResolved = 2;
+
+    /// <summary>A device subscription of a client: the channel and the device, by its native handle.</summary>
+    sealed class SubscriptionEntry
+    {
+        public ushort Channel;
+        public StandInDevice Device;
+    }
+
+    static readonly Dictionary<IntPtr, SubscriptionEntry> s_subscriptions = new Dictionary<IntPtr, SubscriptionEntry>();
 
     /// <summary>
     /// The instance of this process on this machine's Dante device: the device id is the EUI-64 of the
@@ -106,7 +132,12 @@ public abstract unsafe partial class NativeMethods
         lock (s_conmonClients)
         {
             // Its requests go unanswered and it is no longer connected.
-            if (s_conmonClients.TryGetValue((IntPtr)p0, out var entry)) { entry.Pending.Clear(); entry.State = global::conmon_client_state.CONMON_CLIENT_NO_CONNECTION; }
+            if (s_conmonClients.TryGetValue((IntPtr)p0, out var entry))
+            {
+                entry.Pending.Clear();
+                entry.State = global::conmon_client_state.CONMON_CLIENT_NO_CONNECTION;
+                for (int slot = 0; slot < MaxSubscriptions; slot++) if (entry.Subscriptions[slot] != IntPtr.Zero) FreeSubscription(entry, slot);
+            }
             s_conmonClients.Remove((IntPtr)p0);
         }
         Free(p0);
@@ -196,9 +227,142 @@ public abstract unsafe partial class NativeMethods
 
     public static uint conmon_client_subscribe_global(conmon_client* p0, void* request, ushort channel) { return ServerRequest(p0, request, entry => { entry.GlobalChannels.Add(channel); return Success; }); }
     public static uint conmon_client_unsubscribe_global(conmon_client* p0, void* request, ushort channel) { return ServerRequest(p0, request, entry => { entry.GlobalChannels.Remove(channel); return Success; }); }
-    // The server finds the named device on the network; this stand-in's network has no devices.
-    public static uint conmon_client_subscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return ServerRequest(p0, request, entry => NotFound); }
-    public static uint conmon_client_unsubscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName) { return ServerRequest(p0, request, entry => NotFound); }
+    /// <summary>The client's subscription slot of the channel of the named device, or -1.</summary>
+    static int SubscriptionSlot(ConMonClientEntry entry, ushort channel, string deviceName)
+    {
+        for (int slot = 0; slot < MaxSubscriptions; slot++)
+        {
+            if (entry.Subscriptions[slot] != IntPtr.Zero && s_subscriptions.TryGetValue(entry.Subscriptions[slot], out var subscription)
+                && subscription.Channel == channel && subscription.Device.Name == deviceName) return slot;
+        }
+        return -1;
+    }
+
+    /// <summary>The server finds the named device on the stand-in network and keeps the subscription in a free slot.</summary>
+    public static uint conmon_client_subscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName)
+    {
+        string name = deviceName == null ? null : new string(deviceName);
+        return ServerRequest(p0, request, entry =>
+        {
+            var device = name == null ? null : PlacedDevice(name);
+            if (device == null) return NotFound;
+            if (SubscriptionSlot(entry, channel, name) >= 0) return Success;
+            int slot = Array.IndexOf(entry.Subscriptions, IntPtr.Zero);
+            if (slot < 0) return InvalidState;
+            entry.Subscriptions[slot] = (IntPtr)Alloc<conmon_client_subscription>();
+            s_subscriptions[entry.Subscriptions[slot]] = new SubscriptionEntry { Channel = channel, Device = device };
+            return Success;
+        });
+    }
+
+    public static uint conmon_client_unsubscribe(conmon_client* p0, void* request, ushort channel, sbyte* deviceName)
+    {
+        string name = deviceName == null ? null : new string(deviceName);
+        return ServerRequest(p0, request, entry =>
+        {
+            int slot = SubscriptionSlot(entry, channel, name);
+            if (slot < 0) return NotFound;
+            FreeSubscription(entry, slot);
+            return Success;
+        });
+    }
+
+    static void FreeSubscription(ConMonClientEntry entry, int slot)
+    {
+        s_subscriptions.Remove(entry.Subscriptions[slot]);
+        Free((void*)entry.Subscriptions[slot]);
+        entry.Subscriptions[slot] = IntPtr.Zero;
+    }
+
+    static SubscriptionEntry Subscription(conmon_client_subscription* subscription)
+    {
+        lock (s_conmonClients) return subscription != null && s_subscriptions.TryGetValue((IntPtr)subscription, out var found) ? found : null;
+    }
+
+    public static ushort conmon_client_max_subscriptions(conmon_client* p0) { return MaxSubscriptions; }
+    public static conmon_client_subscription* conmon_client_subscription_at_index(conmon_client* p0, ushort p1) { var entry = Entry(p0); lock (s_conmonClients) return entry == null || p1 >= MaxSubscriptions ? null : (conmon_client_subscription*)entry.Subscriptions[p1]; }
+
+    public static conmon_client_subscription* conmon_client_get_subscription(conmon_client* p0, ushort p1, sbyte* p2)
+    {
+        var entry = Entry(p0);
+        if (entry == null || p2 == null) return null;
+        lock (s_conmonClients)
+        {
+            int slot = SubscriptionSlot(entry, p1, new string(p2));
+            return slot < 0 ? null : (conmon_client_subscription*)entry.Subscriptions[slot];
+        }
+    }
+
+    public static sbyte* conmon_client_subscription_get_device_name(conmon_client_subscription* p0) { var subscription = Subscription(p0); return subscription == null ? null : (sbyte*)subscription.Device.NameText; }
+    public static ushort conmon_client_subscription_get_channel_type(conmon_client_subscription* p0) { var subscription = Subscription(p0); return subscription == null ? (ushort)0 : subscription.Channel; }
+    public static ushort conmon_client_subscription_get_rxstatus(conmon_client_subscription* p0) { var subscription = Subscription(p0); return subscription == null ? (ushort)0 : IsPlaced(subscription.Device) ? RxStatusResolved : RxStatusUnresolved; }
+    public static dante_instance_id* conmon_client_subscription_get_instance_id(conmon_client_subscription* p0) { var subscription = Subscription(p0); return subscription != null && IsPlaced(subscription.Device) ? subscription.Device.Instance : null; }
+    public static conmon_endpoint_addresses_t* conmon_client_subscription_get_addresses(conmon_client_subscription* p0) { return null; }
+
+    public static void conmon_client_set_control_message_callback(conmon_client* p0, delegate*<conmon_client*, conmon_message_head*, conmon_message_body_t*, void> callback)
+    {
+        var entry = Entry(p0);
+        if (entry != null) entry.ControlMessage = (IntPtr)callback;
+    }
+
+    /// <summary>Registering for the control messages other hosts send this machine: taken (none are sent here).</summary>
+    public static uint conmon_client_register_control_messages(conmon_client* p0, void* request, uint enable) { return ServerRequest(p0, request, entry => Success); }
+
+    /// <summary>
+    /// The server hands the message to the named device (to every placed device when none is named):
+    /// not-found when the device is not on the network.
+    /// </summary>
+    public static uint conmon_client_send_control_message(conmon_client* p0, void* request, sbyte* deviceName, conmon_vendor_id_t* vendorId, byte* body, ushort size)
+    {
+        string name = deviceName == null ? null : new string(deviceName);
+        var vendor = new byte[8];
+        for (int i = 0; i < 8; i++) vendor[i] = ((byte*)vendorId)[i];
+        var bytes = new byte[size];
+        for (int i = 0; i < size; i++) bytes[i] = body[i];
+        return ServerRequest(p0, request, sender =>
+        {
+            var devices = name == null ? PlacedDevices() : new[] { PlacedDevice(name) };
+            if (devices.Length == 1 && devices[0] == null) return NotFound;
+            foreach (var device in devices)
+                device.HandleControlMessage(vendor, bytes, answer => DeliverDeviceMessage(sender, device, answer, true, 0), message => SendDeviceMessage(device, SerialChannel, message));
+            return Success;
+        });
+    }
+
+    /// <summary>
+    /// When the receiver's runtime processes events: hands it the device's message, through its
+    /// control-message callback (control) or its monitoring-message callback as an inbound message of the channel.
+    /// </summary>
+    static void DeliverDeviceMessage(ConMonClientEntry receiver, StandInDevice device, byte[] message, bool control, ushort channel)
+    {
+        Post(receiver.Runtime, () =>
+        {
+            var head = new conmon_message_head { source = *device.Instance, body_size = (ushort)message.Length };
+            for (int i = 0; i < 8; i++) head.vendor_id[i] = device.VendorId[i];
+            IntPtr client;
+            lock (s_conmonClients) client = s_conmonClients.FirstOrDefault(pair => pair.Value == receiver).Key;
+            if (client == IntPtr.Zero) return;
+            fixed (byte* body = message)
+            {
+                if (control && receiver.ControlMessage != IntPtr.Zero)
+                    ((delegate*<conmon_client*, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.ControlMessage)((conmon_client*)client, &head, (conmon_message_body_t*)body);
+                else if (!control)
+                    ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)((conmon_client*)client, channel, DirectionRx, &head, (conmon_message_body_t*)body);
+            }
+        });
+    }
+
+    /// <summary>A message a device sends on one of its channels: to the clients subscribed to it and registered for its inbound messages.</summary>
+    static void SendDeviceMessage(StandInDevice device, ushort channel, byte[] message)
+    {
+        foreach (var receiver in s_conmonClients.Values)
+        {
+            if (receiver.MonitoringMessage == IntPtr.Zero || !receiver.MonitoringChannels.Contains((uint)channel << 16 | DirectionRx)) continue;
+            if (!receiver.GlobalChannels.Contains(channel) && !receiver.Subscriptions.Any(handle => handle != IntPtr.Zero
+                && s_subscriptions.TryGetValue(handle, out var subscription) && subscription.Channel == channel && subscription.Device == device)) continue;
+            DeliverDeviceMessage(receiver, device, message, false, channel);
+        }
+    }
 
     public static uint conmon_client_register_monitoring_messages(conmon_client* p0, void* request, ushort channel, ushort direction, uint enable)
     {

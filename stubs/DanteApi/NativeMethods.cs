@@ -1,6 +1,8 @@
 // Stand-in for the native Dante API (dapi, db_browse, dr_*, conmon_*, cmm_*, ddh_*, aud_*) that
 // 029_DanteFacade links statically. The real library and a device network can't be had here: this
-// stand-in answers as a network with no Dante devices.
+// stand-in answers as a network holding only the devices a test places (StandInNetwork.cs; none by
+// default), which can be browsed and reached over ConMon (ConMonServer.cs, StandInDevice.cs) but not
+// opened for routing.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -18,7 +20,7 @@ public abstract unsafe partial class NativeMethods
     /// <summary>dr_device status flags (dr_device_get_status_flags) the facade reads: the device is unlicensed,
     /// the device is in lockdown. Stand-in values: no device of this stand-in ever sets them.</summary>
     /// <summary>conmon_fenrovo message types (conmon_fenrovo_message_get_type) the facade reads and queries.
-    /// Stand-in values: no device of this stand-in ever sends a message.</summary>
+    /// Stand-in values: no device of this stand-in ever sends such a message.</summary>
     public const ushort CONMON_FENROVO_MESSAGE_TYPE_INTERFACE_STATUS = 0x0001, CONMON_FENROVO_MESSAGE_TYPE_INTERFACE_CONTROL = 0x0013,
         CONMON_FENROVO_MESSAGE_TYPE_SWITCH_VLAN_STATUS = 0x0002, CONMON_FENROVO_MESSAGE_TYPE_CLOCKING_STATUS = 0x0003,
         CONMON_FENROVO_MESSAGE_TYPE_UNICAST_CLOCKING_STATUS = 0x0004, CONMON_FENROVO_MESSAGE_TYPE_MASTER_STATUS = 0x0005,
@@ -102,35 +104,20 @@ public abstract unsafe partial class NativeMethods
     public static uint aud_interface_get_identifiers(aud_env* p0, aud_interface_identifier_t* p1, uint p2) { return default; }
     public static void* AllocateBlock(ulong p0) { return (void*)Marshal.AllocHGlobal((IntPtr)(long)p0); }
     public static uint db_browse_rediscover(db_browse* p0, uint p1) { return default; }
-    public static uint db_browse_network_get_num_devices(db_browse_network* p0) { return 0; }
     public static void delete(void* p0, ulong p1) {  }
     public static void delete(void* p0) {  }
-    public static db_browse_device* db_browse_network_device_with_name(db_browse_network* p0, sbyte* p1) { return null; }
-    public static uint db_browse_start(db_browse* p0) { return default; }
     public static void __std_exception_copy(__std_exception_data* p0, __std_exception_data* p1) {  }
     public static sbyte* aud_error_message(uint p0, sbyte* p1) { return Message(p0); }
     public static void db_browse_config_init_defaults(db_browse_config_t* p0) {  }
-    public static db_browse_network* db_browse_get_network(db_browse* p0) { return (db_browse_network*)Child(p0, 1); }
-    public static void db_browse_delete(db_browse* p0) { Free(p0); }
-    public static void db_browse_stop(db_browse* p0) {  }
-    public static uint db_browse_new_dapi(dapi* p0, uint p1, db_browse** p2) { *p2 = Alloc<db_browse>(); return Success; }
     public static void FreeBlock(void* p0, ulong p1) { Marshal.FreeHGlobal((IntPtr)p0); }
     public static void FreeBlockSized(void* p0) { Marshal.FreeHGlobal((IntPtr)p0); }
-    public static uint db_browse_start_config(db_browse* p0, db_browse_config_t* p1) { return default; }
     public static void __std_exception_destroy(__std_exception_data* p0) {  }
     public static sbyte* db_browse_device_get_router_info(db_browse_device* p0) { return null; }
-    public static uint db_browse_device_get_browse_types(db_browse_device* p0) { return default; }
-    public static dante_id64* db_browse_device_get_manufacturer_id(db_browse_device* p0) { return null; }
-    public static dante_instance_id* db_browse_device_get_instance_id(db_browse_device* p0) { return null; }
     public static ushort db_browse_device_get_upgrade_mode_version(db_browse_device* p0) { return default; }
     public static uint db_browse_device_reconfirm(db_browse_device* p0, uint p1, uint p2) { return default; }
-    public static dante_id64* db_browse_device_get_vendor_id(db_browse_device* p0) { return null; }
     public static dante_version* db_browse_device_get_arcp_version(db_browse_device* p0) { return null; }
     public static dante_version* db_browse_device_get_router_version(db_browse_device* p0) { return null; }
-    public static sbyte* db_browse_device_get_default_name(db_browse_device* p0) { return null; }
     public static dante_version* db_browse_device_get_arcp_min_version(db_browse_device* p0) { return null; }
-    public static dante_id64* db_browse_device_get_model_id(db_browse_device* p0) { return null; }
-    public static sbyte* db_browse_device_get_name(db_browse_device* p0) { return null; }
     public static ushort db_browse_device_get_safe_mode_version(db_browse_device* p0) { return default; }
     public static sbyte* dante_sdp_get_origin_username(dante_sdp_descriptor* p0) { return null; }
     public static sbyte* dante_sdp_get_session_name(dante_sdp_descriptor* p0) { return null; }
@@ -173,16 +160,10 @@ public abstract unsafe partial class NativeMethods
     public static byte conmon_fenrovo_audio_interface_get_chans_per_tdm(conmon_message_body_t* p0) { return default; }
     public static byte conmon_fenrovo_audio_interface_get_framing(conmon_message_body_t* p0) { return default; }
     public static byte conmon_fenrovo_audio_interface_get_channel_mapping(conmon_message_body_t* p0) { return default; }
-    public static conmon_client_subscription* conmon_client_subscription_at_index(conmon_client* p0, ushort p1) { return null; }
     public static uint conmon_client_get_ddm_is_connected(conmon_client* p0) { return default; }
     public static sbyte* conmon_client_get_dns_domain_name(conmon_client* p0) { return null; }
     public static dante_version* conmon_client_get_server_version(conmon_client* p0) { return null; }
     public static conmon_client* conmon_client_event_get_client(conmon_client_event* p0) { return null; }
-    /// <summary>Stand-in capacity: the subscriptions a client can hold.</summary>
-    public static ushort conmon_client_max_subscriptions(conmon_client* p0) { return 64; }
-    // Messages and registrations: taken (AUD_SUCCESS); the local ConMon server of ConMonServer.cs answers only subscriptions.
-    public static uint conmon_client_send_control_message(conmon_client* p0, void* request, sbyte* deviceName, conmon_vendor_id_t* vendorId, byte* body, ushort size) { return Success; }
-    public static uint conmon_client_register_control_messages(conmon_client* p0, void* request, uint enable) { return Success; }
     public static uint conmon_client_event_get_flags(conmon_client_event* p0) { return default; }
     public static sbyte* conmon_client_get_dante_device_name(conmon_client* p0) { return null; }
     public static uint conmon_client_is_metering_channel_active(conmon_client* p0) { return default; }
@@ -194,12 +175,6 @@ public abstract unsafe partial class NativeMethods
     public static void conmon_client_config_set_serial_channel_enabled(conmon_client_config* p0, uint p1) {  }
     public static void conmon_client_config_allow_metering_channel_init_failure(conmon_client_config* p0, uint p1) {  }
     public static conmon_client_config* conmon_client_config_new(sbyte* p0) { return Alloc<conmon_client_config>(); }
-    public static sbyte* conmon_client_subscription_get_device_name(conmon_client_subscription* p0) { return null; }
-    public static conmon_endpoint_addresses_t* conmon_client_subscription_get_addresses(conmon_client_subscription* p0) { return null; }
-    public static dante_instance_id* conmon_client_subscription_get_instance_id(conmon_client_subscription* p0) { return null; }
-    public static conmon_client_subscription* conmon_client_get_subscription(conmon_client* p0, ushort p1, sbyte* p2) { return null; }
-    public static ushort conmon_client_subscription_get_rxstatus(conmon_client_subscription* p0) { return default; }
-    public static ushort conmon_client_subscription_get_channel_type(conmon_client_subscription* p0) { return default; }
     public static byte conmon_fenrovo_clocking_status_get_clock_stratum(conmon_message_body_t* p0) { return default; }
     public static byte conmon_fenrovo_clocking_status_get_port_flag_user_disabled(conmon_message_body_t* p0, conmon_fenrovo_port_status_ext2* p1) { return default; }
     public static uint conmon_fenrovo_clocking_status_get_unicast_delay_requests(conmon_message_body_t* p0) { return default; }

@@ -9,6 +9,8 @@ using Xunit;
 
 namespace NetworkIO.Tests.DanteFacadeTests
 {
+    // With the other tests that read the stand-in network: devices placed on it are seen by every browse.
+    [Collection("Console")]
     public class DanteFacadeTests
     {
         class TestRuntime : DanteRuntime
@@ -28,6 +30,13 @@ namespace NetworkIO.Tests.DanteFacadeTests
         {
             public TestClient(ClientConfig config, DapiEnvironment env) : base(config, env, new TraceSource("ConMonTest")) { }
             public override string Name => "test";
+            public SubscriptionRequest SubscribeToSerial(string deviceName)
+            {
+                var request = new SubscriptionRequest(ChannelType.Serial, deviceName);
+                Subscribe(request);
+                return request;
+            }
+            public ClientSubscription SerialSubscription(string deviceName) => GetSubscription(ChannelType.Serial, deviceName);
         }
 
         class TestDevices : DanteFacade.Routing.Devices
@@ -161,6 +170,62 @@ namespace NetworkIO.Tests.DanteFacadeTests
                 Assert.False(factory.Start());
                 Assert.True(factory.Stop(true));
                 Assert.False(factory.Stop(true));
+            }
+        }
+
+        [Fact]
+        public void ARunningBrowseCountsAPlacedDeviceUntilItIsRemoved()
+        {
+            using (var env = new DapiEnvironment())
+            using (var browser = new TestBrowser(env))
+            {
+                Assert.True(browser.Start(new[] { 1 }));
+                var device = StandInNetwork.PlaceDevice("standin-browse", PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes, new byte[8], new byte[8]);
+                try
+                {
+                    Assert.Equal(1u, browser.NumDevices);
+                }
+                finally
+                {
+                    StandInNetwork.RemoveDevice(device);
+                }
+                Assert.Equal(0u, browser.NumDevices);
+            }
+        }
+
+        [Fact]
+        public void AConMonSubscriptionToAPlacedDeviceIsHeldAndOneToANameNotOnTheNetworkIsNotFound()
+        {
+            var device = StandInNetwork.PlaceDevice("standin-sub", PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes, new byte[8], new byte[8]);
+            try
+            {
+                using (var env = new DapiEnvironment())
+                using (var config = new ClientConfig("test"))
+                {
+                    var runtime = new TestRuntime(env);
+                    var client = new TestClient(config, env);
+                    int passes = 0;
+                    runtime.DanteEventLoop(() => ++passes <= 1);
+                    Assert.Equal(ClientState.Connected, client.State);
+
+                    var placed = client.SubscribeToSerial("standin-sub");
+                    var absent = client.SubscribeToSerial("no-such-device");
+                    passes = 0;
+                    runtime.DanteEventLoop(() => ++passes <= 1);
+
+                    Assert.Equal(Result.Success, placed.Result);
+                    Assert.Equal(Result.NotFound, absent.Result);
+                    var held = client.SerialSubscription("standin-sub");
+                    Assert.True(held.IsValid);
+                    Assert.Equal(RxStatus.Resolved, held.RxStatus);
+                    Assert.Equal(new DeviceId(device.DeviceId), held.InstanceId.DanteDeviceId);
+                    Assert.False(client.SerialSubscription("no-such-device").IsValid);
+                    client.Dispose();
+                }
+            }
+            finally
+            {
+                StandInNetwork.RemoveDevice(device);
             }
         }
     }
