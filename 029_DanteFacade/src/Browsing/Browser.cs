@@ -363,6 +363,8 @@ namespace DanteFacade.Browsing
             }
             m_id = new IntPtr(browse);
             Instances.Register(m_id, this);
+            NativeMethods.db_browse_set_network_changed_callback(browse, &Module1.OnBrowseNetworkChanged);
+            NativeMethods.db_browse_set_node_changed_callback(browse, &Module1.OnBrowseNodeChanged);
         }
 
         const uint BrowseTypes = 0x1f;

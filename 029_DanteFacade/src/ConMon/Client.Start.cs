@@ -26,6 +26,7 @@ namespace DanteFacade.ConMon
 			NativeMethods.conmon_client_set_connection_state_changed_callback(client, &Module1.OnConnectionStateChanged);
 			NativeMethods.conmon_client_set_response_callback(client, &Module1.OnClientRequestResponse);
 			NativeMethods.conmon_client_set_monitoring_message_callback(client, &Module1.OnMonitoringMessage);
+			NativeMethods.conmon_client_set_control_message_callback(client, &Module1.OnControlMessage);
 
 			ConfigureRequestLimit(config);
 			m_activeRequestsLimit = NativeMethods.conmon_client_request_limit(client);
