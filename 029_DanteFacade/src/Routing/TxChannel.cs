@@ -44,6 +44,9 @@ namespace DanteFacade.Routing
             get { lock (m_labels) return new Dictionary<ushort, string>(m_labels); }
         }
 
+        /// <summary>Raised after <see cref="RefreshLabels"/> has read the channel's labels.</summary>
+        public event EventHandler LabelsChanged;
+
         /// <summary>Reads the channel's labels from the device.</summary>
         public unsafe void RefreshLabels()
         {
@@ -64,6 +67,7 @@ namespace DanteFacade.Routing
                 m_labels.Clear();
                 foreach (var label in labels) m_labels.Add(label.Key, label.Value);
             }
+            LabelsChanged?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>True when the channel carries the name, as its own or as one of its labels.</summary>

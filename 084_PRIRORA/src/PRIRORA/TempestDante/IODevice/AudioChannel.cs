@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
@@ -221,6 +223,22 @@ namespace PRIRORA.TempestDante.IODevice
 		{
 			get { return meterSlotParameter; }
 			private set { meterSlotParameter = value; }
+		}
+
+		/// <summary>
+		/// Every signal overload flag parameter of the channel (a compensated channel has more
+		/// than one).
+		/// </summary>
+		public IEnumerable<SignalOverloadFlagDeviceParameter> SignalOverloadFlagParameters => DeviceParameters.OfType<SignalOverloadFlagDeviceParameter>();
+
+		private readonly List<DeviceParameter> autoSnapshotGroup = new List<DeviceParameter>();
+
+		/// <summary>
+		/// Joins a parameter held elsewhere (a device-wide one) to the group snapshotted with this channel.
+		/// </summary>
+		public void RegisterParameterAutoSnapshotGroup(DeviceParameter parameter)
+		{
+			autoSnapshotGroup.Add(parameter);
 		}
 
 		/// <summary>

@@ -69,7 +69,7 @@ namespace PRIRORA.TempestDante.IODevice
 		{
 			// The device answers later through this callback; a failed answer restores the old
 			// label through actionOnFailure.
-			Action<DanteFacade.Routing.ApplyStringRequest> CallbackRaised = request =>
+			DanteFacade.RequestCallback<DanteFacade.Routing.ApplyStringRequest> CallbackRaised = request =>
 			{
 				if (!request.WasSuccessful)
 				{

@@ -21,6 +21,9 @@ namespace PRIRORA.TempestDante.IODevice
 
         public virtual string ManufacturerId => String.Empty;
 
+        /// <summary>The name a device of this classification is given when it has none; each model overrides it.</summary>
+        public virtual string DefaultName => Name;
+
         public virtual IEnumerable<Id64> ModelIds
         {
             // No model IDs by default, which makes the classification generic.

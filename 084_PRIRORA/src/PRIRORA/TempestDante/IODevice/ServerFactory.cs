@@ -34,7 +34,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// An overload report from the registry latches the flag to true; clearing it goes through
         /// ResetLatchedOverload.
         /// </summary>
-        void IHandlesSignalOverload.HandleOverload() => ApplyFormattedValue(newValue: true);
+        void IHandlesSignalOverload.HandleOverload() => ApplyFormattedValue(true);
         #endregion Members
         #region Properties
 

@@ -54,7 +54,9 @@ namespace PRIRORA.TempestDante.IODevice.Control
         private bool IsCrosspointGainParameter(DeviceParameter parameter)
         {
             var id = GetParameterId(parameter);
-            return id.HasValue && id.Value == PRIRORA.WelveZo.ParameterId.CrosspointGain;
+            // 012's ParameterId (this protocol version) has no crosspoint gain member: the id is
+            // compared by its name, so no parameter matches until the protocol holds one.
+            return id.HasValue && id.Value.ToString() == "CrosspointGain";
         }
         
         

@@ -24,7 +24,7 @@ namespace PRIRORA.TempestDante.IODevice.Ownership
             : base(name, valueSetter)
         {
             // Owner names are shown as plain text.
-            DisplayAs = DisplayAs.Text;
+            DisplayAs = DisplayAs.DisplayAsString;
         }
 
         /// <summary>Clones a parameter object.</summary>

@@ -14,7 +14,8 @@ namespace PRIRORA.TempestDante.IODevice.Snapshotting
 		public static IEnumerable<KeyValuePair<TEnum, DeviceParameter>> OrderForSnapshotRecall<TEnum>(this EnumeratedParametersCollection<TEnum> parametersById)
 			where TEnum : struct
 		{
-			return parametersById.OrderBy(pair => pair.Key);
+			// The collection refuses CopyTo, which OrderBy would call on it: its pairs are read one by one.
+			return parametersById.Select(pair => pair).OrderBy(pair => pair.Key);
 		}
 	}
 }
