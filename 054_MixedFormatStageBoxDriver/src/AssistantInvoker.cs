@@ -10,12 +10,12 @@ namespace MixedFormatStageBox.Driver
     /// Inputs and outputs are each allocated in one call for the whole count, with no per-input
     /// choice as in MemoryInfo.
     /// </summary>
-    internal sealed class AssistantInvoker : AudioDeviceIOBuilder<CommandSerializer, FileConverter>
+    internal sealed class AssistantInvoker : AudioDeviceIOBuilder<DigitalInputChannelDriver, DigitalOutputChannelDriver>
 	{
         public AssistantInvoker() { }
 
-        protected override IEnumerable<CommandSerializer> BuildInputChannels(Slot slot) => CommandSerializer.AllocateDirectory(slot, InputCount);
+        protected override IEnumerable<DigitalInputChannelDriver> BuildInputChannels(Slot slot) => DigitalInputChannelDriver.CreateChannels(slot, InputCount);
 
-        protected override IEnumerable<FileConverter> BuildOutputChannels(Slot slot) => FileConverter.AllocateDirectory(slot, OutputCount);
+        protected override IEnumerable<DigitalOutputChannelDriver> BuildOutputChannels(Slot slot) => DigitalOutputChannelDriver.CreateChannels(slot, OutputCount);
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using PRIRORA.IODevice;
 using PRIRORA.SolraLor;
 using PRIRORA.NetworkTypes;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -46,27 +47,27 @@ namespace MixedFormatStageBox.Driver
 
             switch (ioFamilyProfile.IoStyle) {
 
-                case RoutingAssignerArgs.IoStyle.GpioStage:
+                case IoStyle.None:
                     // GpioStage is rejected, and any style not listed below throws out of range.
                     throw new ArgumentException();
 
-                case RoutingAssignerArgs.IoStyle.GpioPrirora:
+                case IoStyle.Source:
                     // The GPI count comes from InputCount.
                     return Enumerable.Range(1, inputConfig)
-                        .Select(number => new MixedFormatStageBox.Driver.DiskTree(ioFamilyProfile.Slot, number))
+                        .Select(number => new ComponentSet(ioFamilyProfile.Slot, number))
                         .ToArray<DeviceIO>();
 
-                case RoutingAssignerArgs.IoStyle.GpoPrirora:
+                case IoStyle.Destination:
 
                     // Outputs become VectorFactory only when ownership is switched off. Both
                     // branches use OutputCount.
                     if (!OutputsHaveOwnership)
                         return Enumerable.Range(1, outputConfig)
-                            .Select(number => new MixedFormatStageBox.Driver.VectorFactory(ioFamilyProfile.Slot, number))
+                            .Select(number => new PaneTree(ioFamilyProfile.Slot, number))
                             .ToArray<DeviceIO>();
 
                     return Enumerable.Range(1, outputConfig)
-                        .Select(number => new MixedFormatStageBox.Driver.MemoryLayout(ioFamilyProfile.Slot, number))
+                        .Select(number => new ProjectResolver(ioFamilyProfile.Slot, number))
                         .ToArray<DeviceIO>();
 
                 default:

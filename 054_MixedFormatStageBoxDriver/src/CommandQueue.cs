@@ -26,7 +26,7 @@ namespace MixedFormatStageBox.Driver
     private readonly LocalOwnershipEnforcer<AnalogueInputParameterId> ownershipEnforcer;
 
     private CommandQueue(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Input))
+      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // Built after the base constructor so that the enforcer wraps this channel's already created
       // parameters.
@@ -57,7 +57,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Name);
+        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Name1);
       }
     }
 
@@ -65,7 +65,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Label);
+        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Name2);
       }
     }
 
@@ -81,7 +81,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return new DomainId?(DomainId.LinkedServices);
+        return new DomainId?(DomainId.AnalogueInputChannel);
       }
     }
 

@@ -7,12 +7,13 @@ using PRIRORA.MixedFormatStageBox.Driver;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik.IO;
+using AesAudioHelpers = PRIRORA.TalbeVik.IO.AesAudioHelpers;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.TempestDante.IODevice.Ownership;
 using PRIRORA.UtilsLib;
-using static PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -59,7 +60,7 @@ namespace MixedFormatStageBox.Driver
             {
                 // Name and label parameters must be registered for this parameter id set; a
                 // missing one trips the assertion.
-                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.Name);
+                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.Name1);
                 PriroraAssert.Assert(deviceParameter != null);
                 return deviceParameter;
             }
@@ -69,7 +70,7 @@ namespace MixedFormatStageBox.Driver
         {
             get
             {
-                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.Label);
+                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.Name2);
                 PriroraAssert.Assert(deviceParameter != null);
                 return deviceParameter;
             }
@@ -77,7 +78,7 @@ namespace MixedFormatStageBox.Driver
 
         public override SeverityTraceSource Trace => TraceSource;
 
-        public override DomainId? OwnershipDomainId => DomainId.DigitalIn;
+        public override DomainId? OwnershipDomainId => DomainId.DigitalInputChannel;
 
         private sealed class PairFactory
         {
@@ -89,7 +90,7 @@ namespace MixedFormatStageBox.Driver
             /// </summary>
             internal IEnumerable<DigitalInputChannelDriver> CreatePair(int pairNumber) {
                 var factory = new ChannelFactory {
-                    domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, IoStyle.Input, 1)
+                    domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, IoStyle.Source, 1)
                 };
                 return AesAudioHelpers.NumbersInPair.Select(factory.CreateChannel);
             }

@@ -6,11 +6,12 @@ using PRIRORA.MixedFormatStageBox.Driver;
 using PRIRORA.NetworkTypes;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik.IO;
+using AesAudioHelpers = PRIRORA.TalbeVik.IO.AesAudioHelpers;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.UtilsLib;
-using static PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace MixedFormatStageBox.Driver
 {
@@ -51,7 +52,7 @@ namespace MixedFormatStageBox.Driver
             {
                 // Name and label parameters must be registered for the output parameter ids; a
                 // missing one trips the assertion.
-                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.Name);
+                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.Name1);
                 PriroraAssert.Assert(deviceParameter != null);
                 return deviceParameter;
             }
@@ -61,7 +62,7 @@ namespace MixedFormatStageBox.Driver
         {
             get
             {
-                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.Label);
+                var deviceParameter = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.Name2);
                 PriroraAssert.Assert(deviceParameter != null);
                 return deviceParameter;
             }
@@ -75,7 +76,7 @@ namespace MixedFormatStageBox.Driver
 
             internal IEnumerable<DigitalOutputChannelDriver> CreatePair(int pairNumber) {
                 var factory = new ChannelFactory {
-                    domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, IoStyle.Output, 1)
+                    domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, IoStyle.Destination, 1)
                 };
                 return AesAudioHelpers.NumbersInPair.Select(factory.CreateChannel);
             }

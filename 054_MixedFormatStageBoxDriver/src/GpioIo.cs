@@ -48,7 +48,7 @@ namespace MixedFormatStageBox.Driver
 
 		public override SeverityTraceSource Trace => tracer;
 
-		public override DomainId? OwnershipDomainId => DomainId.Routing;
+		public override DomainId? OwnershipDomainId => DomainId.Gpo;
 
 		// HIDDEN...
 		#pragma warning disable 108

@@ -28,15 +28,15 @@ namespace MixedFormatStageBox.Driver
         {
             // The same channel ownership parameters are registered in both the Room and the Stage
             // domain.
-            GenerateAspect(context, DomainId.Room, _channelOwnershipParameterIds);
-            GenerateAspect(context, DomainId.Stage, _channelOwnershipParameterIds);
+            GenerateAspect(context, DomainId.AnalogueInputChannel, _channelOwnershipParameterIds);
+            GenerateAspect(context, DomainId.DigitalInputChannel, _channelOwnershipParameterIds);
         }
 
         public static void DeployDeployment<T>(this T context)
             where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO 
         {
             // GPO ownership parameters are registered only in the Speaker domain.
-            GenerateAspect(context, DomainId.Speaker, _gpoOwnershipParameterIds);
+            GenerateAspect(context, DomainId.Gpo, _gpoOwnershipParameterIds);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace MixedFormatStageBox.Driver
     private readonly LocalOwnershipEnforcer<AnalogueInputWithMicParameterId> ownershipEnforcer;
 
     private StreamTable(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Input))
+      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // Mic gain ranges are applied through MicGain.ConfigureMicGainRange onto the MicGain
       // parameter.
@@ -61,7 +61,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithMicParameterId.Name);
+        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithMicParameterId.Name1);
       }
     }
 
@@ -69,7 +69,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithMicParameterId.Label);
+        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithMicParameterId.Name2);
       }
     }
 
@@ -77,7 +77,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputWithMicParameterId.MicGain);
+        return this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputWithMicParameterId.Gain);
       }
     }
 
@@ -85,7 +85,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputWithMicParameterId.MicPad);
+        return this.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputWithMicParameterId.Pad);
       }
     }
 
@@ -110,7 +110,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return new DomainId?(DomainId.LinkedServices);
+        return new DomainId?(DomainId.AnalogueInputChannel);
       }
     }
 

@@ -23,7 +23,7 @@ namespace MixedFormatStageBox.Driver
     private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("MixedFormatStageBox.Driver.AnalogueOutputChannelDriver");
 
     private SymbolToken(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Output))
+      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Destination))
     {
     }
 
@@ -50,7 +50,7 @@ namespace MixedFormatStageBox.Driver
       {
         // The assert records any parameter id that did not resolve, so a missing Name is reported
         // here rather than later at a caller.
-        StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.Name);
+        StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.Name1);
         PriroraAssert.Assert(parameter != null);
         return parameter;
       }
@@ -60,7 +60,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.Label);
+        StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.Name2);
         PriroraAssert.Assert(parameter != null);
         return parameter;
       }

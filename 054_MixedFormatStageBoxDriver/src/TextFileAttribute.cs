@@ -1,6 +1,7 @@
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.MixedFormatStageBox.Driver;
 using PRIRORA.MixedFormatStageBox.Driver.Construction;
+using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 
 namespace MixedFormatStageBox.Driver

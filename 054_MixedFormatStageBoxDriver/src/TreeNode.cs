@@ -27,7 +27,7 @@ namespace MixedFormatStageBox.Driver
     private readonly LocalOwnershipEnforcer<AnalogueInputWithLineGainParameterId> ownershipEnforcer;
 
     private TreeNode(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Input))
+      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // The handler is given the LineGain parameter and LineGain.ConfigureLineGainRange, so range
       // changes are applied to that parameter.
@@ -58,7 +58,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithLineGainParameterId.Name);
+        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithLineGainParameterId.Name1);
       }
     }
 
@@ -66,7 +66,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithLineGainParameterId.Label);
+        return this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputWithLineGainParameterId.Name2);
       }
     }
 
@@ -74,7 +74,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputWithLineGainParameterId.LineGain);
+        return this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputWithLineGainParameterId.Gain);
       }
     }
 
@@ -99,7 +99,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return new DomainId?(DomainId.LinkedServices);
+        return new DomainId?(DomainId.AnalogueInputChannel);
       }
     }
 

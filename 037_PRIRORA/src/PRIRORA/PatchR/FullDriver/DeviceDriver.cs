@@ -17,18 +17,18 @@ namespace PRIRORA.PatchR.FullDriver
 	/// </summary>
 	[DeviceClassification ("PatchR", false)]
 	[PRIRORA.MixedFormatStageBox.Driver.DeviceSpecification (
-		numberOfAnalogueInputs		: 16,
-		numberOfAnalogueOutputs		: 16,
-		availableDigitalConnectors	: new ushort [] { 9, 10, 11, 12 },
-		supportsDigitalSwitching	: false,
-		numberOfDigitalInputs		: 4,
-		numberOfDigitalOutputs		: 4,
-		providesPower				: false,
-		maximumPatches				: 16,
-		maximumLabels				: 16,
-		numberOfAnalogueEquipmentKnobs		: 1,
-		numberOfAnalogueSettingsSelectors	: 2,
-		numberOfAnalogueLevelingPotentiometers	: 0,
+		audioInputCount		: 16,
+		audioOutputCount		: 16,
+		audioInputsWithMic	: new ushort [] { 9, 10, 11, 12 },
+		lineOnlyInputsHaveGain	: false,
+		gpiInputCount		: 4,
+		gpiOutputCount		: 4,
+		gposHaveOwnership				: false,
+		aesInputCount				: 16,
+		aesOutputCount				: 16,
+		temperatureSensorCount		: 1,
+		psuCount	: 2,
+		fanCount	: 0,
 		ImplementsPriroraConMonProtocol = true)]
 	[DeviceContracts]
 	public class DeviceDriver : PRIRORA.MixedFormatStageBox.Driver.DeviceDriver

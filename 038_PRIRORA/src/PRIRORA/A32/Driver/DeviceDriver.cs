@@ -16,7 +16,7 @@ namespace PRIRORA.A32.Driver
     /// Defines a <c>class</c> representing a <see cref="DeviceDriver"/>.
 	/// </summary>
 	[DeviceClassificationAttribute("A32", false)]
-	[DeviceSpecification(32, 32, new ushort[] { }, false, 0, 0, true, 0, 0, 1, 2, 0, ImplementsPriroraConMonProtocol = true)]
+	[boxTray.DeviceSpecification(32, 32, new ushort[] { }, false, 0, 0, true, 0, 0, 1, 2, 0, ImplementsPriroraConMonProtocol = true)]
 	[DeviceContracts]
 	public sealed class DeviceDriver : boxTray.DeviceDriver
 	{

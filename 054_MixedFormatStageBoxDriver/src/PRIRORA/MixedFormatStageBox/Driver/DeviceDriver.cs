@@ -42,7 +42,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
 
         protected override string NameFromSubHostId(SubHostId subHostId)
         {
-            if (subHostId == AnalogueSubHostId) return "Analogue";
+            if (subHostId == Audio) return "Analogue";
             return base.NameFromSubHostId(subHostId);
         }
 
@@ -73,7 +73,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             return new BuilderSettings { InputCount = inputCount, OutputCount = outputCount, OutputsHaveOwnership = outputsHaveOwnership };
         }
 
-        private LocalOwnershipStateDeviceParameter RegisterAssistant() => GetDeviceParameter<LocalOwnershipStateDeviceParameter>(HostedCcmParameterId);
+        private LocalOwnershipStateDeviceParameter RegisterAssistant() => GetDeviceParameter<LocalOwnershipStateDeviceParameter>(LocalOwnershipState);
 
         public override IProvidesAudioChannelDrivers GetInputAudioChannelDrivers()
         {
@@ -92,7 +92,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         protected override void BuildAndRegisterIO(Host netHost)
         {
             base.BuildAndRegisterIO(netHost);
-            var analogueIO = GetDeviceIOCollection(AnalogueSubHostId);
+            var analogueIO = GetDeviceIOCollection(Audio);
             // A device variant with no analogue sub-host returns null here, so global gain and
             // clip handling are skipped.
             if(analogueIO != null)
@@ -114,7 +114,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             using (var driverConfiguration = new TextFileAttribute { Count = aesInputPairCount })
             {
                 var binder = new OwnershipStateBinder();
-                var assistantIO = BuildAndAttachDeviceIOCollection(AssistantSubHostId, driverConfiguration);
+                var assistantIO = BuildAndAttachDeviceIOCollection(ChannelSwitch, driverConfiguration);
                 // Every pair driver is bound to this single state parameter, so all AES input
                 // pairs share one ownership state.
                 binder.stateParameter = RegisterAssistant();
@@ -138,7 +138,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         protected void AttachGlobalParametersToAnalogueInputs(DeviceIOCollection analogueIO)
         {
             // ReSharper disable once PossibleNullReferenceException
-            var globalLineOnlyGainEnableDParameter = (IntDeviceParameter)ParametersById[LineOnlyGainEnableDParameterId];
+            var globalLineOnlyGainEnableDParameter = (IntDeviceParameter)ParametersById[BufferSize];
             analogueIO.Inputs.OfType<AudioInputChannel<AnalogueInputWithMicParameterId>>().ForEach(c => c.RegisterParameterAutoSnapshotGroup(globalLineOnlyGainEnableDParameter));
             analogueIO.Inputs.OfType<AudioInputChannel<AnalogueInputWithLineGainParameterId>>().ForEach(c => c.RegisterParameterAutoSnapshotGroup(globalLineOnlyGainEnableDParameter));
         }
@@ -154,7 +154,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
 
             // The global flag is looked up as a LogicalOrDeviceParameter; the parameter registered
             // under this id must be of that type.
-            var parameter = GetDeviceParameter<LogicalOrDeviceParameter>(GlobalSignalOverloadFlagParameterId);
+            var parameter = GetDeviceParameter<LogicalOrDeviceParameter>(OwnershipManagement);
             parameter.RegisterSwitchParameters(renderers);
         }
 

@@ -3,7 +3,7 @@ using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Ownership;
 using PRIRORA.TempestDante.IODevice.Ownership.Control;
-using static PRIRORA.NetworkTypes.RoutingAssignerArgs;
+using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 
 namespace PRIRORA.MixedFormatStageBox.Driver
 {
@@ -17,7 +17,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         private LocalOwnershipEnforcer ownershipEnforcer;
 
         public DigitalInputPairDriver(SolraLor.Domains.Slot slot, int number)
-            : base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Input, SolraLor.Signals.Audio)) { }
+            : base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, SolraLor.Signals.Audio)) { }
 
         /// <summary>
         /// Binds this pair to an externally shared ownership state; calling it again replaces the

@@ -35,17 +35,17 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             // single call.
             var factories = new ParameterFactoryLookup[]
             {
-                new EmulatorSite(),
-                new MethodEditor(),
-                new LineProvider(),
-                new ContextStream(),
-                new PackageSettings(),
-                new ViewQueue(),
-                new OutlineService(),
-                new Partition(),
-                new TreeNodeInvoker(),
-                new PathQueue(),
-                new DriveService()
+                new DeviceParameterFactoryLookup(),
+                new AnalogueInputParameterFactoryLookup(),
+                new AnalogueInputWithMicParameterFactoryLookup(),
+                new AnalogueInputWithLineGainParameterFactoryLookup(),
+                new AnalogueOutputParameterFactoryLookup(),
+                new DigitalInputParameterFactoryLookup(),
+                new DigitalOutputParameterFactoryLookup(),
+                new DigitalInputPairParameterFactoryLookup(),
+                new GpioInputParameterFactoryLookup(),
+                new GpioOutputParameterFactoryLookup(),
+                new GpioOutputWithoutOwnershipParameterFactoryLookup()
             };
             ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(factories);
         }

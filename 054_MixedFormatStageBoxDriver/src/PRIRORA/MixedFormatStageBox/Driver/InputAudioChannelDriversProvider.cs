@@ -43,7 +43,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             var signalProcessingDrivers = new List<DanteDeviceIO>();
 
             DeviceIOCollection analogueSignalProcessingChannels =
-                device.GetDeviceIOCollection(SubHostId.AnalogueSignalProcessing);
+                device.GetDeviceIOCollection(SubHostId.Audio);
             if (analogueSignalProcessingChannels != null)
             {
                 // OfType silently drops any input that is not a DanteDeviceIO.
@@ -53,7 +53,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             }
 
             DeviceIOCollection aesSignalProcessingChannels =
-                device.GetDeviceIOCollection(SubHostId.AesSignalProcessing);
+                device.GetDeviceIOCollection(SubHostId.Aes);
             if (aesSignalProcessingChannels != null)
             {
                 IEnumerable<DanteDeviceIO> audioChannels =
@@ -72,14 +72,14 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         {
             var allInputChannels = new List<DanteDeviceIO>();
 
-            DeviceIOCollection analogueIoChannels = device.GetDeviceIOCollection(SubHostId.AnalogueSignalProcessing);
+            DeviceIOCollection analogueIoChannels = device.GetDeviceIOCollection(SubHostId.Audio);
             if (analogueIoChannels != null)
             {
                 IEnumerable<DanteDeviceIO> audioChannels = analogueIoChannels.Inputs.OfType<DanteDeviceIO>();
                 allInputChannels.AddRange(audioChannels);
             }
 
-            DeviceIOCollection aesIoChannels = device.GetDeviceIOCollection(SubHostId.AesSignalProcessing);
+            DeviceIOCollection aesIoChannels = device.GetDeviceIOCollection(SubHostId.Aes);
             if (aesIoChannels != null)
             {
                 IEnumerable<DanteDeviceIO> audioChannels = aesIoChannels.Inputs.OfType<DanteDeviceIO>();

@@ -41,7 +41,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             var signalProcessingDrivers = new List<DanteDeviceIO>();
 
             DeviceIOCollection analogueSignalProcessingChannels =
-                device.GetDeviceIOCollection(SubHostId.AnalogueSignalProcessing);
+                device.GetDeviceIOCollection(SubHostId.Audio);
             if (analogueSignalProcessingChannels != null)
             {
                 IEnumerable<DanteDeviceIO> audioChannels =
@@ -50,7 +50,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             }
 
             DeviceIOCollection aesSignalProcessingChannels =
-                device.GetDeviceIOCollection(SubHostId.AesSignalProcessing);
+                device.GetDeviceIOCollection(SubHostId.Aes);
             if (aesSignalProcessingChannels != null)
             {
                 IEnumerable<DanteDeviceIO> audioChannels =
@@ -68,14 +68,14 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         {
             var allOutputChannels = new List<DanteDeviceIO>();
 
-            DeviceIOCollection analogueIoChannels = device.GetDeviceIOCollection(SubHostId.AnalogueSignalProcessing);
+            DeviceIOCollection analogueIoChannels = device.GetDeviceIOCollection(SubHostId.Audio);
             if (analogueIoChannels != null)
             {
                 IEnumerable<DanteDeviceIO> audioChannels = analogueIoChannels.Outputs.OfType<DanteDeviceIO>();
                 allOutputChannels.AddRange(audioChannels);
             }
 
-            DeviceIOCollection aesIoChannels = device.GetDeviceIOCollection(SubHostId.AesSignalProcessing);
+            DeviceIOCollection aesIoChannels = device.GetDeviceIOCollection(SubHostId.Aes);
             if (aesIoChannels != null)
             {
                 IEnumerable<DanteDeviceIO> audioChannels = aesIoChannels.Outputs.OfType<DanteDeviceIO>();
