@@ -46,6 +46,21 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         internal static bool MeteringStartedWithTheEnvironment;
 
         /// <summary>
+        /// Takes a built device out of the process as 084's purger (out of the build) does: off the
+        /// host, off the ConMon gateway, and its host domain off the net manager.
+        /// </summary>
+        internal static void Purge(DanteDeviceDriver driver)
+        {
+            var address = driver.NetHost.Address;
+            var conMonDevice = driver.ConMonDeviceHost?.ConMonDevice;
+            var gateway = driver.ConMonMessagingGateway;
+            DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
+            if (conMonDevice != null)
+                gateway?.RemoveDevice(conMonDevice);
+            NetworkIO.Tests.SolraLor.SolraLorCommandsTests.Start().Domains.Deregister(address);
+        }
+
+        /// <summary>
         /// Once per process (the environment refuses a second construction and registers itself as
         /// the process's ConMon client provider): 082's bootstrap component and 084's parts other
         /// than its bootstrap components (those the program's server bootstrap registers once).

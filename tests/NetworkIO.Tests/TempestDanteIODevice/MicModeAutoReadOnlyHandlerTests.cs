@@ -41,8 +41,8 @@ namespace NetworkIO.Tests.TempestDanteIODevice
 
         static MicModeAutoReadOnlyHandlerTests()
         {
-            ParameterFactoryRepository.Instance.RegisterParameterFactories(
-                new AnalogueInputModeDeviceParameter.ParameterFactory(), new ColourDeviceParameter.ParameterFactory());
+            // The program's server bootstrap registers 084's parameter factories.
+            Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.ParameterFactories.Value);
         }
 
         [Fact]

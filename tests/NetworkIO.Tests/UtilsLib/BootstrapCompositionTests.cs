@@ -45,16 +45,40 @@ namespace NetworkIO.Tests.UtilsLib
             return true;
         });
 
+        /// <summary>
+        /// 084's parameter factories and lookups, constructed as the program's server bootstrap
+        /// constructs them (once per process: a second registration is refused).
+        /// </summary>
+        internal static readonly System.Lazy<bool> ParameterFactories = new System.Lazy<bool>(() =>
+        {
+            new PRIRORA.TempestDante.IODevice.ParameterFactoryBuilder();
+            new PRIRORA.TempestDante.IODevice.ParameterFactoryLookupBuilder();
+            return true;
+        });
+
+        /// <summary>The program whose whole server bootstrap runs.</summary>
+        public sealed class Program : System.MarshalByRefObject
+        {
+            public int[] RunServerBootstrap()
+            {
+                Assert.True(EarlyRun.Value);
+                Assert.Equal(0, RecordingComponent.ConstructedAt);
+                BootstrapComposition.Run<IServerBootstrapComponent>(Trace);
+                return new[] { RecordingEarlyComponent.ConstructedAt, RecordingComponent.ConstructedAt };
+            }
+        }
+
         [Fact]
         public void RunConstructsTheExportsFoundBesideTheProgram()
         {
-            var trace = Trace;
-            Assert.True(EarlyRun.Value);
-            Assert.True(RecordingEarlyComponent.ConstructedAt > 0);
-            Assert.Equal(0, RecordingComponent.ConstructedAt);
-
-            BootstrapComposition.Run<IServerBootstrapComponent>(trace);
-            Assert.True(RecordingComponent.ConstructedAt > RecordingEarlyComponent.ConstructedAt);
+            // The whole server composition registers what the tests of this process register part
+            // by part, so it runs in a program of its own (an application domain, left to run
+            // with its threads until the process ends).
+            var domain = System.AppDomain.CreateDomain("Program", null, System.AppDomain.CurrentDomain.SetupInformation);
+            var program = (Program)domain.CreateInstanceAndUnwrap(typeof(Program).Assembly.FullName, typeof(Program).FullName);
+            int[] order = program.RunServerBootstrap();
+            Assert.True(order[0] > 0);
+            Assert.True(order[1] > order[0]);
         }
     }
 }

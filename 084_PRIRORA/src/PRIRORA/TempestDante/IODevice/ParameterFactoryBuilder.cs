@@ -34,10 +34,14 @@ namespace PRIRORA.TempestDante.IODevice
                 new StringParameterFactory(),
                 new SwitchParameterFactory(),
                 new SwitchWithMomentaryParameterFactory(),
+#if REDNET_MESSAGE_LAYER
+                // The serial parameters send through 010's message layer (PRIRORA.Message), which
+                // stands nowhere in this code base: no build defines this symbol.
                 new BoolSerialParameterFactory(),
                 new StringSerialParameterFactory(),
                 new IntSerialParameterFactory(),
                 new GainSerialParameterFactory(),
+#endif
                 new EventCountDeviceParameter.Factory(),
                 new LatchingFlagDeviceParameter.Factory(),
                 new LedColourDeviceParameter.Factory(),

@@ -25,8 +25,7 @@ namespace NetworkIO.Tests.MixedFormatStageBox
         {
             // The program's server bootstrap creates 084's parameter factories and the lookups of the fan, PSU and
             // temperature sensor parameters.
-            new ParameterFactoryBuilder();
-            new ParameterFactoryLookupBuilder();
+            Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.ParameterFactories.Value);
             PRIRORA.MixedFormatStageBox.Driver.DriverComposer.ComposeDriver();
             PRIRORA.A16_D16.Driver.DriverComposer.ComposeDriver();
             PRIRORA.PatchR.FullDriver.DriverComposer.ComposeDriver();
@@ -68,7 +67,7 @@ namespace NetworkIO.Tests.MixedFormatStageBox
             }
             finally
             {
-                DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
+                DanteDeviceIOEnvironmentTests.Purge(driver);
             }
         }
     }
