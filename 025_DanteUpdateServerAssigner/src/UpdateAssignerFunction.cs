@@ -29,8 +29,8 @@ namespace DanteUpdateServer.Assigner
 
         [ImportingConstructor]
         private UpdateAssignerFunction( Updater updater )
-            : base( CreateFunctionId(), DisplayAs.ProgressPopup,
-                   null, InputValidity.Valid, OutputValidity.Valid, DisplayUnits.NoUnits, LedColourType.Default, true )
+            : base( CreateFunctionId(), DisplayAs.DisplayAsUpdateProgress,
+                   null, InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, LedColourType.NotSet, true )
         {
             this.updater = updater;
             // The updater replaces its Session over time; each new session must be subscribed to
@@ -41,7 +41,7 @@ namespace DanteUpdateServer.Assigner
 
         static private FunctionId CreateFunctionId()
         {
-            return new FunctionId( "DanteUpdate", AssignerRegularity.Reserved, 0, 0 );
+            return new FunctionId( "DanteUpdate", AssignerRegularity.PerAssigner, 0, 0 );
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace DanteUpdateServer.Assigner
             {
                 // After a programming error the session can no longer be aborted, so the popup
                 // hides the abort option whatever CanAbort says, and shows the error description.
-                case State.ErrorAfterProgramming:
+                case State.Error:
                     statusString = string.Format( "{0} {1}: {2}", session.TargetDeviceName, session.State, GetDescription<Error>( session.Error ) );
                     canBeAborted = false;
                     break;

@@ -21,8 +21,8 @@ namespace DanteUpdateServer.Assigner
     {
         [ImportingConstructor]
         private VersionsAssignerFunction( [Import( RequiredCreationPolicy = CreationPolicy.Shared )] VersionsAggregator aggregator )
-            : base( CreateFunctionId(), DisplayAs.VersionList,
-                   null, InputValidity.Invalid, OutputValidity.Valid, DisplayUnits.NoUnits, LedColourType.Default, true )
+            : base( CreateFunctionId(), DisplayAs.DisplayAsVersionData,
+                   null, InputValidity.InputInvalid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, LedColourType.NotSet, true )
         {
             // Subscribes before sending the current list so a change between the two is not lost.
             aggregator.VersionsChanged +=
@@ -32,7 +32,7 @@ namespace DanteUpdateServer.Assigner
 
         static private FunctionId CreateFunctionId()
         {
-            return new FunctionId( "DanteVersions", AssignerRegularity.Reserved, 0, 0 );
+            return new FunctionId( "DanteVersions", AssignerRegularity.PerAssigner, 0, 0 );
         }
 
         private void OnVersionsChanged( object sender, EventArgs e )

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel.Composition;
 using System.Threading;
 using DanteFacade.Browsing;
@@ -32,13 +33,21 @@ namespace DanteUpdateServer
             get
             {
                 yield return SerialDataStreamComponent.ComponentId;
-                yield return ProtectModeComponent.ComponentId;
+                yield return DeviceProtectModeComponent.Url;
             }
         }
 
         private static bool IsComponentValid(IxsaRioComponent component)
         {
             return component != null && component.IsContractuallyValid;
+        }
+
+        /// <summary>
+        /// Checks that every component used for Serial update is exposed and contractually valid.
+        /// </summary>
+        private bool ReduceLine()
+        {
+            return RequiredComponentIds.All(id => IsComponentValid(device.ComponentLookup.GetComponent(id)));
         }
 
 
@@ -63,13 +72,13 @@ namespace DanteUpdateServer
         {
             if (!IsDeviceReady(agreementWaitMilliseconds))
             {
-                return CompatibilityResult.BusyOrNonResponsive;
+                return CompatibilityResult.InvalidDeviceCommsContract;
             }
 
 
             // ReduceLine is only reached once the device is ready, so a busy device reports
             // BusyOrNonResponsive rather than Incompatible.
-            return ReduceLine() ? CompatibilityResult.Compatible : CompatibilityResult.Incompatible;
+            return ReduceLine() ? CompatibilityResult.Compatible : CompatibilityResult.InvalidDeviceComponent;
         }
 
 
@@ -93,9 +102,9 @@ namespace DanteUpdateServer
             // counts as ready and falls through to return true.
             switch (device.CommsContractNegotiator.AgreementStatus)
             {
-                case AgreementStatus.NotAgreed:
+                case AgreementStatus.Failed:
                     return false;
-                case AgreementStatus.Unknown:
+                case AgreementStatus.Pending:
                     // A zero wait means an unknown agreement is treated as not ready without
                     // blocking the caller.
                     if (agreementWaitMilliseconds == 0)
@@ -150,7 +159,7 @@ namespace DanteUpdateServer
                 PriroraDevice device = SerialUpdateManager.Instance.MessagingGateway.GetDevice(browsingDevice);
                 if (device == null)
                 {
-                    return CompatibilityResult.Unknown;
+                    return CompatibilityResult.Unsupported;
                 }
 
                 // The checker is disposed straight after one check, so it only holds the gateway

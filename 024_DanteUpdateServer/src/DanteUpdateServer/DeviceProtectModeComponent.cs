@@ -14,10 +14,10 @@ namespace DanteUpdateServer
 		/// <summary>
 		/// URL of this component to be exposed.
 		/// </summary>
-		public static readonly ComponentId Url = new ComponentId(ParameterId.DeviceProtectMode);
+		public static readonly ComponentId Url = new ComponentId(ParameterId.DeviceProtect);
 
 		public DeviceProtectModeComponent()
-			: base(Url, new VersionedActionHistory(DeviceParameterId.AutomaticFailoverPrimaryState.GetVersionedActions()))
+			: base(Url, new VersionedActionHistory(DeviceParameterId.DeviceProtect.GetVersionedActions()))
 		{
 		}
 

@@ -11,9 +11,6 @@ namespace DanteUpdateServer
     [Export]
     internal sealed class SerialMessageHandler : MessageHandler
     {
-        [Import]
-        private SerialDataDispatcher serialDataDispatcher;
-
         private Error lastError;
 
         private static readonly SeverityTraceSource Tracer = new SeverityTraceSource(
@@ -40,7 +37,7 @@ namespace DanteUpdateServer
         {
             // A send that succeeds leaves LastError unchanged, so an earlier failure stays visible
             // until a different error replaces it.
-            if (serialDataDispatcher.SendSerialData(deviceName, bytes, length))
+            if (SerialDataDispatcher.SendSerialData(deviceName, bytes, length))
             {
                 return true;
             }
@@ -50,7 +47,7 @@ namespace DanteUpdateServer
                 "SendSerialData({0}): failed upon requesting send serial data.",
                 deviceName);
             // Failures are reported both as a false return and through LastErrorChanged.
-            LastError = Error.AddressableSerialCommunicationError;
+            LastError = Error.RequestRejectedByLocalClient;
             return false;
         }
 

@@ -8,6 +8,7 @@ using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteUpdateServer;
 using PRIRORA.TempestDante;
 using PRIRORA.UtilsLib;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
 
 namespace DanteUpdateServer
 {
@@ -30,6 +31,8 @@ namespace DanteUpdateServer
     internal sealed class UpdateServerEnvironment : TempestDanteEnvironment, IProvidesConMonClient
     {
         readonly IRequiresConMonClient[] clientRequirers;
+
+        public override string Name => "Dante update server";
 
 
 
@@ -97,7 +100,7 @@ namespace DanteUpdateServer
             // Asks for incoming serial channel monitoring messages and subscribes globally to
             // serial channels, so serial data from any device arrives.
             DanteAPI.ConMonClient.ChannelRegistrar.RequestReceiveMonitoringMessages(
-                new MonitoringMessageRequest(ChannelType.Serial, ChannelDirection.In, true));
+                new MonitoringMessageRequest(ChannelType.Serial, ChannelDirection.Inbound, true));
             DanteAPI.ConMonClient.GlobalChannelSubscriber.GlobalSubscribe(
                 new GlobalSubscriptionRequest(ChannelType.Serial));
         }

@@ -3,6 +3,7 @@ using System.ComponentModel.Composition;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteSerialUpdate;
 using PRIRORA.WelveZo;
+using IProvidesConMonClient = PRIRORA.DanteSerialUpdate.IProvidesConMonClient;
 
 namespace PRIRORA.DanteUpdateServer
 {

@@ -15,6 +15,8 @@ using PRIRORA.WelveZo.Device;
 using PRIRORA.SerialUpdate;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
+using Client = PRIRORA.DanteDotNet.ConMon.Client;
+using Version = PRIRORA.WelveZo.Version;
 
 namespace PRIRORA.DanteUpdateServer
 {
@@ -56,11 +58,10 @@ namespace PRIRORA.DanteUpdateServer
 				TRACE_SOURCE.TraceEvent(TraceEventType.Error, 0, "ConfigureDeviceForMessaging({0}) failed to obtain valid ID from device.", browsingDevice);
 				return;
 			}
-			// The arguments are disposed when the block ends, after the device has been built and
-			// composed from them.
-			using (var arguments = new DeviceConstructionArguments(browsingDevice.Name, conMonClient, GetSupportedDeviceContracts(browsingDevice), this))
+			// The gateway builds the device from PriroraDeviceConstructionArguments.
+			var arguments = new PriroraDeviceConstructionArguments(browsingDevice.Name, conMonClient, GetSupportedDeviceContracts(browsingDevice), this);
 			{
-				IxsaRio device = SerialUpdateManager.Instance.MessagingGateway.BuildOnlineDevice(deviceId, arguments);
+				IxsaRio device = SerialUpdateManager.Instance.MessagingGateway.BuildOnlineDevice(deviceId, arguments) as IxsaRio;
 				if (device == null)
 				{
 					TRACE_SOURCE.TraceEvent(TraceEventType.Error, 0, "ConfigureDeviceForMessaging({0}) failed to configure remote device.", browsingDevice);
@@ -79,7 +80,7 @@ namespace PRIRORA.DanteUpdateServer
 				// Online state is set only on first composition, after the components exist.
 				var networkStatus = DanteAPI.Browser.GetNetworkNodeNetworkStatus(browsingDevice);
 				device.IsOnline = (networkStatus == NodeNetworkStatus.Online);
-				device.IsOnlineAmbiguous = (networkStatus == NodeNetworkStatus.OnlineAmbiguous);
+				device.IsOnlineAmbiguous = (networkStatus == NodeNetworkStatus.Unknown);
 			}
 		}
 
@@ -89,7 +90,7 @@ namespace PRIRORA.DanteUpdateServer
 		/// <returns>The provided component instances.</returns>
 		private static IEnumerable<IxsaRioComponent> GetComponents()
 		{
-			yield return new TreeNodeLoader();
+			yield return new global::DanteUpdateServer.DeviceProtectModeComponent();
 			yield return new SerialDataStreamComponent();
 		}
 

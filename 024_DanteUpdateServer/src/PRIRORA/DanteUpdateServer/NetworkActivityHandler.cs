@@ -11,7 +11,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.DanteUpdateServer
 {
-	public sealed class NetworkActivityHandler : Singleton<NetworkActivityHandler>
+	public sealed class NetworkActivityHandler : Singleton<NetworkActivityHandler>, PRIRORA.TempestDante.IHandlesNetworkActivity
 	{
 		EventHandler<BrowsedDeviceEventArgs> deviceAdded;
 		EventHandler<BrowsedDeviceEventArgs> deviceRemoved;
@@ -51,9 +51,9 @@ namespace PRIRORA.DanteUpdateServer
 			if (node is Device device) RemoveDevice(device);
 		}
 
-		public void ProcessDeviceNetworkStatusChanged(Device device, NodeNetworkStatus nodeNetworkStatus)
+		public void ProcessDeviceNetworkStatusChanged(Device device, DeviceNetworkStatus nodeNetworkStatus)
 		{
-			if (nodeNetworkStatus == NodeNetworkStatus.Unreachable) {
+			if (nodeNetworkStatus == DeviceNetworkStatus.Offline) {
 				// technically there is a chance of a race condition here: the device could be back on the
 				// network and we could have already opened a new connection to it, and now we're about to
 				// close that connection. To be safe, should ensure that we have a
@@ -67,8 +67,8 @@ namespace PRIRORA.DanteUpdateServer
 			// Every registry entry with the same name (ordinal match) gets the new online flags,
 			// not only one. Ambiguous leaves IsOnline false.
 			foreach (IxsaRio r in PRIRORA.WelveZo.Device.DeviceRegistry.PublicInstance.AllDevices.Where(q => String.Equals(q.Name, device.Name, System.StringComparison.Ordinal))) {
-				r.IsOnline = (nodeNetworkStatus == NodeNetworkStatus.Reachable);
-				r.IsOnlineAmbiguous = (nodeNetworkStatus == NodeNetworkStatus.Ambiguous);
+				r.IsOnline = (nodeNetworkStatus == DeviceNetworkStatus.Online);
+				r.IsOnlineAmbiguous = (nodeNetworkStatus == DeviceNetworkStatus.Unknown);
 			}
 		}
 		void AddDevice(Device device)

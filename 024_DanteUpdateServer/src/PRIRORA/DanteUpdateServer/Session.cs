@@ -51,7 +51,7 @@ namespace PRIRORA.DanteUpdateServer
 
 		private DanteProgrammingSpecification target;
 
-		private State state = State.Uninitialized;
+		private State state = State.Idle;
 
 		private Error error = Error.None;
 
@@ -307,7 +307,7 @@ namespace PRIRORA.DanteUpdateServer
 				// after an error there is nothing left to cancel.
 				switch (this.State)
 				{
-					case State.Uninitialized:
+					case State.Idle:
 					case State.Finished:
 					case State.Error:
 						return false;
@@ -344,7 +344,7 @@ namespace PRIRORA.DanteUpdateServer
 			try
 			{
 				// If the current state isn't Idle, we can't run the procedure.
-				if (this.State != State.Uninitialized)
+				if (this.State != State.Idle)
 				{
 					TraceSource.TraceEvent(
 						TraceEventType.Warning, this.Id, "Run failed because state is not idle.");
@@ -428,7 +428,7 @@ namespace PRIRORA.DanteUpdateServer
 
 			if (deviceConfigurationTask == null)
 			{
-				this.Error = Error.SetupFailure;
+				this.Error = Error.FailedToEstablishComms;
 				return null;
 			}
 
@@ -453,7 +453,7 @@ namespace PRIRORA.DanteUpdateServer
 				// Did the create device preparation task fail?
 				if (deviceConfigurationTask.Exception != null)
 				{
-					this.Error = Error.SetupFailure;
+					this.Error = Error.FailedToEstablishComms;
 					// Rethrowing makes this task fault. Cleanup then reads Result, which throws in
 					// turn, so protect mode is not released on this path.
 					throw deviceConfigurationTask.Exception;
@@ -470,7 +470,7 @@ namespace PRIRORA.DanteUpdateServer
 				DeviceConfiguration deviceConfiguration = deviceConfigurationTask.Result;
 				if (deviceConfiguration == null)
 				{
-					this.Error = Error.SetupFailure;
+					this.Error = Error.FailedToEstablishComms;
 					return null;
 				}
 
@@ -489,7 +489,7 @@ namespace PRIRORA.DanteUpdateServer
 						"ProgramTarget: failed to sequence serial programming of {0}: {1}",
 						name,
 						failureReason);
-					this.Error = Error.SetupFailure;
+					this.Error = Error.FailedToEstablishComms;
 					// The configuration is returned even when sequencing fails, so cleanup can
 					// still turn protect mode off.
 					return deviceConfiguration;
@@ -579,33 +579,33 @@ namespace PRIRORA.DanteUpdateServer
 			// The checks run in priority order: device mismatch, then write protection, then a
 			// failing erase or commit. While erasing or committing, the BusyTransferring flag is
 			// treated as a failure of that phase.
-			if (state.HasFlag(ProgrammingSession.States.ErrorDeviceMismatch))
+			if (state.HasFlag(ProgrammingSession.States.RemoteError))
 			{
-				this.Error = Error.TargetMismatch;
+				this.Error = Error.TargetProgrammingFailure;
 				return;
 			}
 
-			if (state.HasFlag(ProgrammingSession.States.ErrorDeviceWriteProtected))
+			if (state.HasFlag(ProgrammingSession.States.LocalError))
 			{
-				this.Error = Error.DeviceWriteProtected;
+				this.Error = Error.RequestRejectedByLocalClient;
 				return;
 			}
 
-			if (state.HasFlag(ProgrammingSession.States.Erasing))
+			if (state.HasFlag(ProgrammingSession.States.Sending))
 			{
-				if (state.HasFlag(ProgrammingSession.States.BusyTransferring))
+				if (state.HasFlag(ProgrammingSession.States.TimedOut))
 				{
-					this.Error = Error.ErasureFailure;
+					this.Error = Error.TimedOutSending;
 					return;
 				}
 
 				this.State = State.SendingData;
 			}
-			else if (state.HasFlag(ProgrammingSession.States.Committing))
+			else if (state.HasFlag(ProgrammingSession.States.Saving))
 			{
-				if (state.HasFlag(ProgrammingSession.States.BusyTransferring))
+				if (state.HasFlag(ProgrammingSession.States.TimedOut))
 				{
-					this.Error = Error.CommittingFailure;
+					this.Error = Error.TimedOutCommitting;
 					return;
 				}
 

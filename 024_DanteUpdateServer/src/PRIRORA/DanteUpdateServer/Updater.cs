@@ -40,7 +40,7 @@ namespace PRIRORA.DanteUpdateServer
 
             // A null specification means the parameters could not be resolved; it is returned as
             // false without tracing here.
-            DanteProgrammingSpecification programmingSpecification = @params.FormatOptions(serialProgrammingSpecificationBuilder);
+            DanteProgrammingSpecification programmingSpecification = @params.CreateSpecification(serialProgrammingSpecificationBuilder);
             if (programmingSpecification == null)
                 return false;
             if (!RunNewSession(programmingSpecification))
@@ -107,7 +107,7 @@ namespace PRIRORA.DanteUpdateServer
                     // Subscribers are called while the lock is held, so a handler that blocks on
                     // another thread using this Updater can deadlock.
                     OnSessionChanged();
-                    if (!privateSession.EnableSymbol())
+                    if (!privateSession.Run())
                     {
                         TRACE.TraceEvent(TraceEventType.Error, 0, "Failed to run new session {0}.", privateSession);
                         return false;

@@ -4,6 +4,7 @@ namespace PRIRORA.DanteUpdateServer.Communication
 	using System.Diagnostics;
 	using DanteFacade.Browsing;
 	using global::DanteUpdateServer;
+	using PRIRORA.DanteSerialUpdate;
 	using PRIRORA.WelveZo.Device;
 	using PRIRORA.Severity;
 	using PRIRORA.UtilsLib;
