@@ -576,8 +576,8 @@ namespace PRIRORA.DanteUpdateServer
 
 		private void ApplyProgrammingState(ProgrammingSession.States state)
 		{
-			// The checks run in priority order: device mismatch, then write protection, then a
-			// failing erase or commit. While erasing or committing, the BusyTransferring flag is
+			// The checks run in priority order: an error the target reports, then a local send
+			// error, then a failing send or save. While sending or saving, the TimedOut flag is
 			// treated as a failure of that phase.
 			if (state.HasFlag(ProgrammingSession.States.RemoteError))
 			{

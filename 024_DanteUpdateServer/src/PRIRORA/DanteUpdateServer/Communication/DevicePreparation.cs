@@ -80,7 +80,7 @@ namespace PRIRORA.DanteUpdateServer.Communication
 				TraceEventType.Information, 0, "Preparing Dante device {0} for serial update.", device.Name);
 			var deviceConfiguration = new DeviceConfiguration(device) { StageTimeoutMilliseconds = timeoutMilliseconds };
 			// A failed Configure yields null instead of an exception; ProgramTarget turns this
-			// into SetupFailure.
+			// into FailedToEstablishComms.
 			if (!deviceConfiguration.Configure())
 			{
 				return null;
