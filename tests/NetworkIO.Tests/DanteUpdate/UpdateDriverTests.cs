@@ -2,9 +2,12 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using DanteFacade.Browsing;
+using PRIRORA.DanteUpdateServer;
 using PRIRORA.DanteSerialUpdate;
 using PRIRORA.SerialUpdate;
 using Xunit;
+using Constants = PRIRORA.WelveZo.Implementation.Constants;
 using Version = PRIRORA.WelveZo.Version;
 
 namespace NetworkIO.Tests.DanteUpdate
@@ -32,6 +35,8 @@ namespace NetworkIO.Tests.DanteUpdate
         public static void Compose() => _ = composed.Value;
     }
 
+    // Places devices on the stand-in network, which every running browse sees.
+    [Collection("Console")]
     public class UpdateDriverTests
     {
         // Folder, a contract version the handler offers the device and one it does not.
@@ -86,6 +91,74 @@ namespace NetworkIO.Tests.DanteUpdate
             finally
             {
                 Directory.Delete(firmwareFolder, true);
+            }
+        }
+
+        // Folder and the low bytes of a model id its handler supports (the rest are zeros).
+        public static TheoryData<string, byte[]> Models => new TheoryData<string, byte[]>
+        {
+            { "A16_D16_Firmware", new byte[] { 0xAB, 0x17, 0x99 } },
+            { "A32_Firmware", new byte[] { 0xAB, 0x17, 0x9A } },
+            { "D64_Firmware", new byte[] { 0xAB, 0x17, 0x9B } },
+            { "DanteMezzCardFirmware", new byte[] { 0x06, 0x2D, 0x03, 0x41 } },
+            { "DanteStageBoxFirmware", new byte[] { 0x0B, 0x17, 0x8B } },
+            { "GPIO32_Firmware", new byte[] { 0xAB, 0x17, 0x9C } },
+            { "PatchR_Firmware", new byte[] { 0xAB, 0x17, 0x9E } },
+            { "SB_16_12_Firmware", new byte[] { 0xAB, 0x17, 0x97 } },
+            { "SB_32_24_Firmware", new byte[] { 0xAB, 0x17, 0x98 } },
+        };
+
+        class TestRuntime : DanteFacade.Runtime.DanteRuntime
+        {
+            public TestRuntime(DanteFacade.DapiEnvironment env) : base(env, new System.Diagnostics.TraceSource("UpdateRuntime")) { }
+            protected override bool RuntimeWorkIsAvailable() => true;
+            protected override void RuntimeSubmitExternalRequests(uint remainingMs) { }
+        }
+
+        class TestBrowser : Browser
+        {
+            public TestBrowser(DanteFacade.DapiEnvironment env) : base(env, false, new System.Diagnostics.TraceSource("UpdateBrowser")) { }
+        }
+
+        static byte[] Id(byte[] low) => new byte[8 - low.Length].Concat(low).ToArray();
+
+        [Theory]
+        [MemberData(nameof(Models))]
+        public void ABrowsedDeviceOfTheHandlersModelPassesTheFilterItRegisteredAndItsHandlerAndOneOfAnotherModelIsRefused(string folder, byte[] model)
+        {
+            UpdateDrivers.Compose();
+            var handler = ProgramDataPathProvidersRegistry.Instance.All
+                .First(p => p.DirectoryPath == ProgramDataHelper.HostProcessDirectoryPath + "\\" + folder).DeviceHandler;
+            // As the update server filters browsed nodes: one specification of every registered filter.
+            var filters = NodeFilterProvidersImporter.Instance.BuildFilterSpecification().Filters;
+            var own = filters.Where(f => f.Predicate.Method.DeclaringType.Assembly == handler.GetType().Assembly).ToArray();
+            Assert.NotEmpty(own);
+
+            byte[] vendor = Constants.PriroraVendorId.Bytes;
+            var placedMine = StandInNetwork.PlaceDevice(folder + "-mine", vendor, vendor, Id(model));
+            var placedOther = StandInNetwork.PlaceDevice(folder + "-other", vendor, vendor, Id(new byte[] { 0xAB, 0x17, 0x9D }));
+            try
+            {
+                using (var env = new DanteFacade.DapiEnvironment())
+                using (var browser = new TestBrowser(env))
+                {
+                    Assert.True(browser.Start(new[] { 1 }));
+                    int passes = 0;
+                    new TestRuntime(env).DanteEventLoop(() => ++passes <= 1);
+                    Device mine = browser.Devices.Single(d => d.Name == placedMine.Name);
+                    Device other = browser.Devices.Single(d => d.Name == placedOther.Name);
+
+                    Assert.All(own, f => Assert.True(f.Predicate(mine)));
+                    Assert.True(handler.HandlesDevice(mine));
+                    Assert.All(own, f => Assert.False(f.Predicate(other)));
+                    Assert.False(handler.HandlesDevice(other));
+                    Assert.DoesNotContain(filters, f => f.Predicate(other));
+                }
+            }
+            finally
+            {
+                StandInNetwork.RemoveDevice(placedMine);
+                StandInNetwork.RemoveDevice(placedOther);
             }
         }
     }
