@@ -1,11 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using DanteFacade;
 using DanteFacade.Browsing;
+using PRIRORA.DanteDotNet;
+using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteUpdateServer;
 using PRIRORA.DanteSerialUpdate;
 using PRIRORA.SerialUpdate;
+using PRIRORA.WelveZo;
+using PRIRORA.WelveZo.Device;
+using MessageHandler = PRIRORA.WelveZo.Implementation.Messaging.MessageHandler;
 using Xunit;
 using Constants = PRIRORA.WelveZo.Implementation.Constants;
 using Version = PRIRORA.WelveZo.Version;
@@ -159,6 +166,50 @@ namespace NetworkIO.Tests.DanteUpdate
             {
                 StandInNetwork.RemoveDevice(placedMine);
                 StandInNetwork.RemoveDevice(placedOther);
+            }
+        }
+
+        /// <summary>
+        /// The device side of the update (024's DeviceMessagingPreparation, not yet built) builds
+        /// a browsed device's 013 device with its handler's contract versions, composes it and sets
+        /// it online; the bulk status request that follows (after 013's own random delay of 1.5 to
+        /// 6 s) is answered with the device's contract version, which agrees or fails the contract.
+        /// </summary>
+        [Fact]
+        public void ThePlacedDevicesContractVersionIsAgreedWhenItsHandlerSupportsItAndFailsOtherwise()
+        {
+            UpdateDrivers.Compose();
+            var handler = ProgramDataPathProvidersRegistry.Instance.All
+                .First(p => p.DirectoryPath == ProgramDataHelper.HostProcessDirectoryPath + "\\PatchR_Firmware").DeviceHandler;
+            // As the update's SerialUpdateManager registers it: PRIRORA control answers reach 013's gateways.
+            VendorMessageHandlerCollection.Instance.RegisterVendorMessageHandler(MessageHandler.Instance);
+            DanteAPI.DanteRuntime.Start();
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => DanteAPI.ConMonClient.State == DanteFacade.ConMon.ClientState.Connected, 10000));
+
+            byte[] vendor = Constants.PriroraVendorId.Bytes, model = Id(new byte[] { 0xAB, 0x17, 0x9E });
+            var supported = StandInNetwork.PlaceDevice("patchr-3-0", vendor, vendor, model);
+            var unsupported = StandInNetwork.PlaceDevice("patchr-2-0", vendor, vendor, model);
+            supported.ContractVersion = new System.Version(3, 0);
+            unsupported.ContractVersion = new System.Version(2, 0);
+            var gateway = new PriroraConMonMessagingGateway();
+            var devices = new[] { supported, unsupported }.Select(placed => (IxsaRio)gateway.BuildOnlineDevice(new DeviceId(placed.DeviceId),
+                new PriroraDeviceConstructionArguments(placed.Name, DanteAPI.ConMonClient, new HashSet<Version>(handler.SupportedDeviceContractVersions)))).ToArray();
+            try
+            {
+                foreach (var device in devices)
+                {
+                    device.Compose(new Dictionary<ComponentId, IxsaRioComponent> { { SerialDataStreamComponent.ComponentId, new SerialDataStreamComponent() } });
+                    device.IsOnline = true;
+                }
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => devices.All(d => d.CommsContractNegotiator.AgreementStatus != AgreementStatus.Pending), 10000));
+                Assert.Equal(AgreementStatus.Agreed, devices[0].CommsContractNegotiator.AgreementStatus);
+                Assert.Equal(AgreementStatus.Failed, devices[1].CommsContractNegotiator.AgreementStatus);
+            }
+            finally
+            {
+                foreach (var device in devices) gateway.RemoveDevice(device);
+                StandInNetwork.RemoveDevice(supported);
+                StandInNetwork.RemoveDevice(unsupported);
             }
         }
     }
