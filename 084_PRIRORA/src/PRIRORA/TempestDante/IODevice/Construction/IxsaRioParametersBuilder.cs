@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PRIRORA.WelveZo;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.IODevice.Control;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.UtilsLib;
@@ -35,7 +36,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction {
                 .GroupBy(combinedData => combinedData.priroraConMonParamIdAttribute.ParameterId, combinedData => combinedData.deviceParamIdAndParamDriver);
 
             foreach (var grouping in groupings) {
-                var parameterComponentId = ComponentId.Build(grouping.Key);
+                var parameterComponentId = ComponentId.Build(grouping.Key, 0, DomainId.Device);
                 var deviceParamId = grouping.ToArray();
                 // The history comes from the first entry of the group only; other entries'
                 // histories are ignored, so entries grouped together should share one.
