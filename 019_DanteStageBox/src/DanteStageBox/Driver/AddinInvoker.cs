@@ -18,7 +18,7 @@ namespace DanteStageBox.Driver
         private readonly LocalOwnershipEnforcer<GpiOutputParameterId> ownershipEnforcer;
 
         public AddinInvoker(Slot slot, int channelIndex)
-            : base(new GpiChannelDomainsBuilder(slot, channelIndex, IoStyle.Tx))
+            : base(new GpiChannelDomainsBuilder(slot, channelIndex, IoStyle.Destination))
         {
             // Built in the constructor, so the ownership context is available for the whole
             // lifetime of the channel.
@@ -39,7 +39,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                return DomainId.GpiOutput;
+                return DomainId.Gpo;
             }
         }
 

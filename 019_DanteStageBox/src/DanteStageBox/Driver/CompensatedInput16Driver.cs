@@ -17,7 +17,7 @@ namespace DanteStageBox.Driver
     /// parameters.
     /// </summary>
     [StageBoxDeviceContracts]
-    [StageBoxSpecification(inputCount: 16, customDanteParameters: 0, outputCount: 0, networkedDanteParameters: 0)]
+    [StageBoxSpecification(audioInputCount: 16, audioOutputCount: 0, gpiInputCount: 0, gpiOutputCount: 0)]
     [DeviceClassification("16 In Dante Stage Box (Compensated)", false)]
     internal sealed class CompensatedInput16Driver : ImageQueue
     {

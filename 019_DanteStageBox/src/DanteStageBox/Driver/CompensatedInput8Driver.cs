@@ -17,7 +17,7 @@ namespace DanteStageBox.Driver
     /// parameters.
     /// </summary>
     [StageBoxDeviceContracts]
-    [StageBoxSpecification(inputCount: 8, customDanteParameters: 0, outputCount: 0, networkedDanteParameters: 0)]
+    [StageBoxSpecification(audioInputCount: 8, audioOutputCount: 0, gpiInputCount: 0, gpiOutputCount: 0)]
     [DeviceClassification("8 I/O Dante Stage Box (Compensated)", false)]
     internal sealed class CompensatedInput8Driver :  ImageQueue
     {

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Timers;
+using PRIRORA.DanteStageBox.Driver;
 using PRIRORA.Severity;
 using PRIRORA.UtilsLib;
 
 namespace DanteStageBox.Driver
 {
     /// <summary>
-    /// Sweeps the gain of every StoreDictionary channel on the given devices up from LowGain to
+    /// Sweeps the gain of every UncompensatedInputChannelDriver channel on the given devices up from LowGain to
     /// HighGain and back, one step per timer tick, until stopped or disposed.
     /// </summary>
     sealed class ConditionService : IDisposable
@@ -167,7 +168,7 @@ namespace DanteStageBox.Driver
         {
             // The channels are found again on each tick, so any channel a device adds during the
             // run is also swept.
-            var gcc = mDevices.SelectMany(d => d.DanteDeviceIO).OfType<StoreDictionary>();
+            var gcc = mDevices.SelectMany(d => d.DanteDeviceIO).OfType<UncompensatedInputChannelDriver>();
             foreach (var gc in gcc)
                 gc.NavigateEditor.RequestSet(newGain);
         }

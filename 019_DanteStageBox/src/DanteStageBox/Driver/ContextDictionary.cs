@@ -4,6 +4,8 @@ using PRIRORA.DanteStageBox;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.WelveZo.Annotations;
 using PRIRORA.UtilsLib;
+using PRIRORA.TempestDante.IODevice.Ownership;
+using PRIRORA.TempestDante.IODevice.Ownership.Control;
 
 namespace DanteStageBox.Driver
 {
@@ -21,7 +23,7 @@ namespace DanteStageBox.Driver
         {
             // Channel ownership is claimed in the OnBoard domain, and GPO ownership in the
             // Emulation domain.
-            AddWindow(devices, DomainId.OnBoard, ChannelOwnershipMacroAttributes);
+            AddWindow(devices, DomainId.AnalogueInputChannel, ChannelOwnershipMacroAttributes);
         }
 
         /// <summary>
@@ -40,7 +42,7 @@ namespace DanteStageBox.Driver
         public static void PrintEditor<T>(this T devices)
         where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
-            AddWindow(devices, DomainId.Emulation, GpoOwnershipMacroAttributes);
+            AddWindow(devices, DomainId.Gpo, GpoOwnershipMacroAttributes);
         }
 
         /// <summary>
@@ -51,5 +53,19 @@ namespace DanteStageBox.Driver
                             .Where(kvp => kvp.Value != null)
                             .Select(kvp => kvp.Key)
                             .ToArray();
+
+        /// <summary>
+        /// Registers the ownership contexts of the device's I/O in the domain with each macro parameter.
+        /// </summary>
+        static void AddWindow<T>(T devices, DomainId domainId, DeviceParameterId[] macroParameterIds)
+        where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
+        {
+            var contexts = devices.DanteDeviceIO.Where(io => io.OwnershipDomainId == domainId)
+                                  .OfType<IOwnable>().Select(io => io.OwnershipContext).ToArray();
+            foreach (var parameterId in macroParameterIds)
+            {
+                devices.GetDeviceParameter<OwnershipMacroDeviceParameter>(parameterId).RegisterOwnershipContexts(contexts);
+            }
+        }
     }
 }

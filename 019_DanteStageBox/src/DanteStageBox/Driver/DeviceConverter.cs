@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PRIRORA.DanteStageBox.Driver.Construction;
 using PRIRORA.DanteStageBox.Driver;
 
 namespace DanteStageBox.Driver

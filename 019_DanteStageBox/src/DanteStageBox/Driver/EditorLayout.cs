@@ -14,7 +14,7 @@ namespace DanteStageBox.Driver
     internal sealed class EditorLayout : DanteDeviceIO<GpiInputParameterId>
     {
         public EditorLayout(Slot slot, int channelIndex)
-            : base(new GpiChannelDomainsBuilder(slot, channelIndex, IoStyle.Rx))
+            : base(new GpiChannelDomainsBuilder(slot, channelIndex, IoStyle.Source))
         {
         }
 

@@ -20,13 +20,21 @@ namespace DanteStageBox.Driver
         }
 
         /// <summary>
+        /// An input channel of the box; compensated channels pass true.
+        /// </summary>
+        protected FormSet(Slot slot, int channelIndex, bool compensated)
+            : base(new AudioChannelDomainsBuilder(slot, channelIndex, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source))
+        {
+        }
+
+        /// <summary>
         /// Sealed so every derived input channel reports the remote ownership domain.
         /// </summary>
         public sealed override DomainId? OwnershipDomainId
         {
             get
             {
-                return DomainId.RemoteOwnership;
+                return DomainId.AnalogueInputChannel;
             }
         }
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
+using PRIRORA.DanteStageBox.Driver;
 using PRIRORA.CmdInterp;
 using PRIRORA.DanteStageBox.Driver.Diagnostics;
 using PRIRORA.UtilsLib;
@@ -30,7 +31,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// This is evaluated lazily on each use and reads the devices the host has at that moment.
         /// </summary>
-        IEnumerable<DeviceSite> Devices => PRIRORA.TempestDante.IODevice.DevicesHost.Instance.HostedDevices.OfType<DeviceSite>();
+        IEnumerable<DeviceSite> Devices => PRIRORA.TempestDante.IODevice.DanteDevicesHost.Instance.HostedDevices.OfType<DeviceSite>();
         #endregion
 
         #region Setting up

@@ -23,7 +23,7 @@ namespace DanteStageBox.Driver
 {
     [DeviceClassification("16 In Dante Stage Box", false)]
     [StageBoxSpecification(16, 0, 4, 4)]
-    [StageBoxDeviceContractsAttribute]
+    [StageBoxDeviceContracts]
     sealed class GroupToken : DeviceSite
     {
         #region Constructors

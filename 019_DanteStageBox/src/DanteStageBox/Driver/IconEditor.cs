@@ -16,7 +16,7 @@ namespace DanteStageBox.Driver
     internal sealed class IconEditor : AudioOutputChannel<AnalogueOutputParameterId>
     {
         private IconEditor(Slot slot, int channelIndex)
-            : base(new AudioChannelDomainsBuilder(slot, channelIndex, 1, IoStyle.Tx))
+            : base(new AudioChannelDomainsBuilder(slot, channelIndex, 1, IoStyle.Destination))
         {
         }
 

@@ -13,7 +13,7 @@ namespace DanteStageBox.Driver
     using PRIRORA.TempestDante.IODevice.Control;
     using System.Linq;
 
-    internal abstract class ImageQueue : EditorType<CompensatedDeviceParameterId>, IProvidesAnalogueGainConditioning
+    internal abstract class ImageQueue : StageBoxDeviceDriver<CompensatedDeviceParameterId>, IProvidesAnalogueGainConditioning
     {
         /// <summary>
         /// The suffix makes the driver id differ from the plain converted Dante id, e.g. "X"
@@ -36,17 +36,17 @@ namespace DanteStageBox.Driver
         }
 
         public IntDeviceParameter OperatingLevel =>
-            base.GetDeviceParameter<IntDeviceParameter>(CompensatedDeviceParameterId.OpLevel);
+            base.GetDeviceParameter<IntDeviceParameter>(CompensatedDeviceParameterId.OperatingLevel);
 
         public SwitchDeviceParameter AutoPadEnable =>
-            base.GetDeviceParameter<SwitchDeviceParameter>(CompensatedDeviceParameterId.AutoPad);
+            base.GetDeviceParameter<SwitchDeviceParameter>(CompensatedDeviceParameterId.AutoPadEnable);
 
         protected override void BuildAndRegisterIO(Host netHost)
         {
             // The base call builds and registers the IO first, so the signal collection can be
             // fetched only after it returns.
             base.BuildAndRegisterIO(netHost);
-            DeviceIOCollection signalBank = base.GetDeviceIOCollection(SubHostId.Signal);
+            DeviceIOCollection signalBank = base.GetDeviceIOCollection(SubHostId.Audio);
             // Every signal input must be a DirectoryEditor, or Cast throws while the query is
             // enumerated.
             DeviceConverter.ConnectConfig(from input in signalBank.Inputs.Cast<DirectoryEditor>() select input, this);
@@ -61,7 +61,7 @@ namespace DanteStageBox.Driver
                 .Cast<ResourceProvider>()
                 .SelectMany(input => input.OpenImage)
                 .ToArray<BoolDeviceParameter<bool>>();
-            base.GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.UseLogicalOr)
+            base.GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.AnySignalClipped)
                 .RegisterSwitchParameters(switchParameters);
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using PRIRORA.DanteStageBox.Driver.Construction;
 using PRIRORA.DanteStageBox;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.Severity;
@@ -56,7 +57,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                GainDeviceParameter parameter = GetDeviceParameter<GainDeviceParameter>(CompensatedAudioInputChannelParameterId.ChannelOutputGain);
+                GainDeviceParameter parameter = GetDeviceParameter<GainDeviceParameter>(CompensatedAudioInputChannelParameterId.MicGain);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -66,7 +67,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                CompensatedGainDeviceParameter parameter = GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAudioInputChannelParameterId.MicrophoneNominalLevel);
+                CompensatedGainDeviceParameter parameter = GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAudioInputChannelParameterId.MicGainCompensationPoint);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -95,7 +96,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                SwitchDeviceParameter parameter = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAudioInputChannelParameterId.MicrophoneAutoPad);
+                SwitchDeviceParameter parameter = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAudioInputChannelParameterId.AutoPadEnable);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -105,7 +106,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                SwitchDeviceParameter parameter = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAudioInputChannelParameterId.MicrophonePhantomPower);
+                SwitchDeviceParameter parameter = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAudioInputChannelParameterId.PhantomPower);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -161,7 +162,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                yield return GetDeviceParameter<LatchingFlagDeviceParameter>(CompensatedAudioInputChannelParameterId.ClipIndicator);
+                yield return GetDeviceParameter<LatchingFlagDeviceParameter>(CompensatedAudioInputChannelParameterId.CompensatedSignalClipFlag);
             }
         }
 

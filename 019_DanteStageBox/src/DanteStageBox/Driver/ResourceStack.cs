@@ -30,10 +30,10 @@ namespace DanteStageBox.Driver
         {
             // Only the bool parameters of the analogue inputs are registered; inputs of any other
             // type, and parameters of any other kind, are skipped.
-            component.GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.SwitchState_AnalogueInputs)
+            component.GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.RecalibrateAll)
                      .RegisterSwitchParameters(
                                                component.DanteDeviceIO.OfType<AudioInputChannel<AnalogueInputParameterId>>()
-                                                        .SelectMany(input => input.GetDeviceParameters(GainCompensatingAnalogueInputParamIds).OfType<BoolDeviceParameter<bool>>())
+                                                        .SelectMany(input => GainCompensatingAnalogueInputParamIds.Select(id => input.GetDeviceParameter<DeviceParameter>(id)).OfType<BoolDeviceParameter<bool>>())
                                                         .ToArray()
                                               );
         }

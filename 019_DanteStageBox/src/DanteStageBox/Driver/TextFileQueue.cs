@@ -20,7 +20,7 @@ namespace DanteStageBox.Driver
 {
     [DeviceClassification("8 I/O Dante Stage Box", false)]
     [StageBoxSpecification(8, 8, 4, 4)]
-    [StageBoxDeviceContractsAttribute]
+    [StageBoxDeviceContracts]
     sealed class TextFileQueue : DeviceSite
     {
         #region Constructors

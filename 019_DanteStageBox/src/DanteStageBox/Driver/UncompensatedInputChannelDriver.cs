@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using PRIRORA.DanteStageBox.Driver.Construction;
 using PRIRORA.WelveZo;
 using PRIRORA.DanteStageBox;
 using PRIRORA.IODevice;
@@ -39,7 +40,7 @@ namespace DanteStageBox.Driver
         {
             // Mic gain and mic trim are adjusted together by one handler, which uses
             // MicGain.ConfigureMicGainRange to set the allowed gain range.
-            gainAdjustmentHandler = new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> {MicGainParameter, MicTrimParameter},
+            gainAdjustmentHandler = new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> {NavigateEditor, MicTrimParameter},
                 (a, b, c) => MicGain.ConfigureMicGainRange(a, b, c));
             // Auto mode and clip guard act as modifiers on the channel gain range, with -20 passed
             // as the modifier value.
@@ -73,7 +74,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                var parameter = GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.InputName);
+                var parameter = GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Name);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -83,19 +84,31 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                var parameter = GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.InputLabel);
+                var parameter = GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Label);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
         }
 
-        public GainDeviceParameter MicGainParameter
+        public GainDeviceParameter NavigateEditor
         {
             get
             {
                 var parameter = GetDeviceParameter<GainDeviceParameter>(AnalogueInputParameterId.MicGain);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
+            }
+        }
+
+        /// <summary>
+        /// The uncompensated and the compensated clip flags, which the device ORs into its overload flag.
+        /// </summary>
+        public IEnumerable<LatchingFlagDeviceParameter> OpenImage
+        {
+            get
+            {
+                yield return GetDeviceParameter<LatchingFlagDeviceParameter>(AnalogueInputParameterId.UncompensatedSignalClipFlag);
+                yield return GetDeviceParameter<LatchingFlagDeviceParameter>(AnalogueInputParameterId.CompensatedSignalClipFlag);
             }
         }
 
@@ -123,7 +136,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                var parameter = GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.MicTrim);
+                var parameter = GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.MicGainCompensationPoint);
                 PriroraAssert.Assert(parameter != null);
 
                 return parameter;
@@ -134,7 +147,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                var parameter = GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.AutoMode);
+                var parameter = GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.AutoPadEnable);
                 PriroraAssert.Assert(parameter != null);
 
                 return parameter;
@@ -145,7 +158,7 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                var parameter = GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.ClipGuard);
+                var parameter = GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.PhantomPower);
                 PriroraAssert.Assert(parameter != null);
 
                 return parameter;
@@ -161,14 +174,14 @@ namespace DanteStageBox.Driver
         {
             get
             {
-                var parameter = GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.AnalogueInputMode);
+                var parameter = GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.Mode);
                 // Unlike the other getters, this one does not assert that the mode parameter is
                 // non-null before reading its value.
-                var result= (AnalogueInputMode)parameter.Value == AnalogueInputMode.Micline
+                var result= (AnalogueInputMode)parameter.Value == AnalogueInputMode.Mic
                     ? GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId
-                        .ResetMicLineGainCompensation)
+                        .ResetMicGainCompensation)
                     : GetDeviceParameter<ResetGainCompensationDeviceParameter>(
-                        AnalogueInputParameterId.ResetInstrumentGainCompensation);
+                        AnalogueInputParameterId.ResetLineGainCompensation);
                 PriroraAssert.Assert(result != null);
                 return result;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using DanteStageBox.Driver;
 using PRIRORA.DanteStageBox.Driver.Construction;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
@@ -13,7 +14,7 @@ using PRIRORA.TempestDante.IODevice.Control;
 
 namespace PRIRORA.DanteStageBox.Driver
 {
-	internal abstract class DeviceSite : EditorType<DeviceParameterId>, IProvidesAnalogueGainConditioning
+	internal abstract class DeviceSite : StageBoxDeviceDriver<DeviceParameterId>, IProvidesAnalogueGainConditioning
 	{
 		private DeviceIOCollection signalIO;
 
@@ -26,7 +27,7 @@ namespace PRIRORA.DanteStageBox.Driver
 
 		public IntDeviceParameter OperatingLevel
 		{
-			get { return GetDeviceParameter<IntDeviceParameter>(DeviceParameterId.OperatingLevelSettings); }
+			get { return GetDeviceParameter<IntDeviceParameter>(DeviceParameterId.OperatingLevel); }
 		}
 
 		public SwitchDeviceParameter AutoPadEnable
@@ -53,7 +54,7 @@ namespace PRIRORA.DanteStageBox.Driver
 			base.BuildAndRegisterIO(netHost);
 
 			// The register calls below read this field, so it must be assigned before them.
-			signalIO = GetDeviceIOCollection(SubHostId.Signal);
+			signalIO = GetDeviceIOCollection(SubHostId.Audio);
 
 
 			DeviceConverter.ConnectConfig(signalIO.Inputs.Cast<DirectoryEditor>(), this);
@@ -73,17 +74,17 @@ namespace PRIRORA.DanteStageBox.Driver
 			// Inputs come first, then outputs, and the array is built once so both indicators
 			// below get the same flags.
 			var inputPairFlags =
-				signalIO.Inputs.Cast<StoreDictionary>().Select(
-					input => input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.SignalDetected))
+				signalIO.Inputs.Cast<UncompensatedInputChannelDriver>().Select(
+					input => input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.Attention))
 					.Concat(
 						signalIO.Outputs.Cast<IconEditor>().Select(
-							output => output.GetDeviceParameter<SwitchDeviceParameter>(AnalogueOutputParameterId.SignalDetected)))
+							output => output.GetDeviceParameter<SwitchDeviceParameter>(AnalogueOutputParameterId.Attention)))
 					.ToArray();
 
-			GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.LatchingSignalDetected)
+			GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.AttentionClearAll)
 				.RegisterSwitchParameters(inputPairFlags);
 
-			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.SignalDetectedFlag)
+			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.AnyAttentionEngaged)
 				.RegisterSwitchParameters(inputPairFlags);
 		}
 
@@ -93,7 +94,7 @@ namespace PRIRORA.DanteStageBox.Driver
 			RegisterGainSwitchParameters();
 
 			var fileOptions =
-				signalIO.Inputs.Cast<StoreDictionary>().Select(input => input.GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.InputMode))
+				signalIO.Inputs.Cast<UncompensatedInputChannelDriver>().Select(input => input.GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.Mode))
 					.ToArray();
 
 			foreach (var parameter in fileOptions)
@@ -115,10 +116,10 @@ namespace PRIRORA.DanteStageBox.Driver
 			// ExtractNode is read afresh on each call, so the switches registered follow each
 			// input's current mode.
 			var setTuning =
-				signalIO.Inputs.Cast<StoreDictionary>().Select(input => input.ExtractNode).ToArray();
+				signalIO.Inputs.Cast<UncompensatedInputChannelDriver>().Select(input => input.ResetGainCompensationParameter).ToArray();
 
 
-			var gainSwitches = GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.AnyGainSwitchActive);
+			var gainSwitches = GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.ResetAllGainCompensation);
 
 			// Clearing first makes each call replace the registered set rather than add to it,
 			// since this runs again on every input mode change.
@@ -130,12 +131,12 @@ namespace PRIRORA.DanteStageBox.Driver
 		{
 			// Inputs may contribute several flags each through SelectMany; outputs contribute
 			// exactly one.
-			var fileFlags = deviceIO.Inputs.Cast<StoreDictionary>()
+			var fileFlags = deviceIO.Inputs.Cast<UncompensatedInputChannelDriver>()
 				.SelectMany(channel => channel.OpenImage).Concat<BoolDeviceParameter<bool>>(
 					deviceIO.Outputs.Cast<IconEditor>().Select(channel => channel.SignalOverloadFlagParameter))
 				.ToArray();
 
-			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.SignalOverloadFlag)
+			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.AnySignalClipped)
 				.RegisterSwitchParameters(fileFlags);
 		}
 

@@ -38,8 +38,8 @@ namespace PRIRORA.DanteStageBox.Driver
                 new StubSerializer(),
                 new OutlineSerializer(),
                 new ImageHelper(),
-                new ServerResolver(),
-                new XmlFileInfo(),
+                new GpiInputParameterFactoryLookup(),
+                new GpiOutputParameterFactoryLookup(),
                 new ProjectCollection(),
                 new DialogFactory());
         }
@@ -49,10 +49,10 @@ namespace PRIRORA.DanteStageBox.Driver
             // One driver factory is registered for each of the four box models: eight in and out
             // or sixteen in, each with and without compensation.
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
-                new OutlineSettings.IconHelper(new UncompensatedEightInOutClassification()),
-                new Template.ClientScope(new CompensatedEightInOutClassification()),
-                new AddinDesigner.StubTable(new UncompensatedSixteenInClassification()),
-                new FunctionLoader.ConditionScope(new CompensatedSixteenInClassification()));
+                new TextFileQueue.NodeSettings(new UncompensatedEightInOutClassification()),
+                new CompensatedInput8Driver.Provider(new CompensatedEightInOutClassification()),
+                new GroupToken.ToolbarTree(new UncompensatedSixteenInClassification()),
+                new CompensatedInput16Driver.Provider(new CompensatedSixteenInClassification()));
         }
     }
 }

@@ -20,7 +20,7 @@ namespace PRIRORA.DanteStageBox.Driver
         {
             { GpiOutputParameterId.State, typeof(SwitchParameterFactory) },
             { GpiOutputParameterId.OwnerName, typeof(OwnerNameDeviceParameter.Factory) },
-            { GpiOutputParameterId.LocalOwnershipState, typeof(LocalOwnershipStateDeviceParameter.Factory) },
+            { GpiOutputParameterId.LocalOwnership, typeof(LocalOwnershipStateDeviceParameter.Factory) },
         };
     }
 }

@@ -1,3 +1,4 @@
+using DanteStageBox.Driver;
 using PRIRORA.DanteStageBox.Driver.Construction;
 using PRIRORA.IODevice;
 using PRIRORA.SolraLor;
@@ -10,7 +11,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
     /// Builds one input list and one output list per slot from the generic builder, with no extra
     /// state.
     /// </summary>
-    internal sealed class AspectConverter : AudioDeviceIOBuilder<StoreDictionary, IconEditor>
+    internal sealed class AspectConverter : AudioDeviceIOBuilder<UncompensatedInputChannelDriver, IconEditor>
     {
         public AspectConverter()
         {}
@@ -19,9 +20,9 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
         /// InputCount decides how many input channels the slot gets; a count of zero gives an empty
         /// sequence.
         /// </summary>
-        protected override System.Collections.Generic.IEnumerable<StoreDictionary> BuildInputChannels(Slot slot)
+        protected override System.Collections.Generic.IEnumerable<UncompensatedInputChannelDriver> BuildInputChannels(Slot slot)
         {
-            return StoreDictionary.PublishImage(slot, InputCount);
+            return UncompensatedInputChannelDriver.CreateChannels(slot, InputCount);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using PRIRORA.NetworkTypes;
+using DanteStageBox.Driver;
 using PRIRORA.IODevice;
 using PRIRORA.SolraLor;
 using PRIRORA.TempestDante.IODevice.Construction;
@@ -31,17 +31,17 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
             var slot = ioFamilyProfile.Slot;
             switch(ioFamilyProfile.IoStyle)
             {
-                case RoutingAssignerArgs.IoStyle.None:
+                case NetworkTypes.RoutingAssignerArgs.IoStyle.None:
                     {
                         throw new ArgumentException();
                     }
-                case RoutingAssignerArgs.IoStyle.Input:
+                case NetworkTypes.RoutingAssignerArgs.IoStyle.Source:
                     {
                         // The channel ranges decide which of the InputCount inputs are created for
                         // this slot.
                         return ResourceProvider.PublishImage(slot, InputCount, childCategory).ToArray();
                     }
-                case RoutingAssignerArgs.IoStyle.Output:
+                case NetworkTypes.RoutingAssignerArgs.IoStyle.Destination:
                     {
                         // Outputs always return an empty array, never null, so callers can iterate
                         // without checking.

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using DanteStageBox.Driver;
 using PRIRORA.IODevice;
 using PRIRORA.SolraLor;
 using PRIRORA.NetworkTypes;
@@ -44,11 +45,11 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
         {
             switch(ioFamilyProfile.IoStyle)
             {
-                case RoutingAssignerArgs.IoStyle.None:
+                case NetworkTypes.RoutingAssignerArgs.IoStyle.None:
                     {
                         throw new ArgumentException();
                     }
-                case RoutingAssignerArgs.IoStyle.Input:
+                case NetworkTypes.RoutingAssignerArgs.IoStyle.Source:
                     {
                         // Channels are numbered from 1. For example, InputCount 8 yields channels
                         // 1 to 8.
@@ -57,7 +58,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
                                     .ToArray();
                         
                     }
-                case RoutingAssignerArgs.IoStyle.Output:
+                case NetworkTypes.RoutingAssignerArgs.IoStyle.Destination:
                     {
                         // Outputs are also numbered from 1 up to OutputCount.
                         return Enumerable.Range(1, OutputCount)
