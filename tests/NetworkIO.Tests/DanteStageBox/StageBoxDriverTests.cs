@@ -25,8 +25,91 @@ namespace NetworkIO.Tests.DanteStageBox
     /// with the global Dante driver factory), and its STAGEbox level under the Dante devices' level.
     /// </summary>
     [Collection("Console")]
-    public class StageBoxDriverTests
+    public class StageBoxDriverTests : IClassFixture<StageBoxDriverTests.ComposedDrivers>
     {
+        /// <summary>
+        /// The parameter factories and lookups the drivers build their parameters with, registered as 084's
+        /// ParameterFactoryBuilder and ParameterFactoryLookupBuilder register them at the program's bootstrap
+        /// (what another test registered first stays), then the composer, once per process. The repository's
+        /// tables are put back afterwards: the bootstrap test registers 084's lookups once for the process.
+        /// </summary>
+        public sealed class ComposedDrivers : IDisposable
+        {
+            private readonly IDictionary[] tables = new[] { "parameterFactoriesByType", "parameterFactoryLookupsByType" }
+                .Select(name => (IDictionary)typeof(ParameterFactoryRepository).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ParameterFactoryRepository.Instance))
+                .ToArray();
+            private readonly object[][] before;
+
+            public ComposedDrivers()
+            {
+                RuntimeHelpers.RunClassConstructor(typeof(NetworkIO.Tests.TempestDanteIODevice.MicModeAutoReadOnlyHandlerTests).TypeHandle);
+                before = tables.Select(table => table.Keys.Cast<object>().ToArray()).ToArray();
+                var factories = typeof(DanteDeviceDriver).Assembly.GetTypes().Concat(typeof(ParameterFactory).Assembly.GetTypes())
+                    .Where(t => typeof(ParameterFactory).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                    .Select(t => (ParameterFactory)Activator.CreateInstance(t, true))
+                    .Concat(new[] { new OwnerNameDeviceParameter.Factory(new OwnershipResolver()) });
+                foreach (var factory in factories)
+                    try { ParameterFactoryRepository.Instance.RegisterParameterFactory(factory); } catch (ArgumentException) { }
+                try { new ParameterFactoryLookupBuilder(); } catch (ArgumentException) { }
+                DriverComposer.ComposeDriver();
+            }
+
+            public void Dispose()
+            {
+                for (int i = 0; i < tables.Length; i++)
+                    foreach (var key in tables[i].Keys.Cast<object>().Except(before[i]).ToArray())
+                        tables[i].Remove(key);
+            }
+        }
+
+        private static int Count(DanteDeviceDriver driver, string baseTypeName) =>
+            driver.DanteDeviceIO.Count(io =>
+            {
+                for (var type = io.GetType(); type != null; type = type.BaseType)
+                    if (type.Name == baseTypeName)
+                        return true;
+                return false;
+            });
+
+        /// <summary>
+        /// A browsed node of the 8 I/O or the 16 In model builds (through the browse handler) the driver
+        /// of each of its two registered kinds, with its channels and the device's gain conditioning.
+        /// </summary>
+        [Theory]
+        [InlineData(0x8B, "TextFileQueue", 1, 8, 8, 4, 4)]
+        [InlineData(0x8B, "CompensatedInput8Driver", 2, 8, 0, 0, 0)]
+        [InlineData(0x8C, "GroupToken", 3, 16, 0, 4, 4)]
+        [InlineData(0x8C, "CompensatedInput16Driver", 4, 16, 0, 0, 0)]
+        public void EachModelsDriverIsChosenForABrowsedNodeOfItsModelAndBuildsItsDevice(
+            byte model, string driverName, byte node, int audioInputs, int audioOutputs, int gpis, int gpos)
+        {
+            var properties = new BrowsedDeviceProperties("stagebox-" + node, new DeviceId(1, 2, 3, 4, 5, 6, 19, node),
+                new Id64(0, 0, 0, 0, 0, 0x0B, 0x17, model), "PRIRORA");
+
+            var composed = NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Composed.Value;
+            var builder = composed.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+
+            var driver = builder.ExtractAssembly(properties, type => type.Name == driverName).Single();
+            try
+            {
+                Assert.True(driver.IsIntegrated);
+                Assert.Equal(audioInputs, Count(driver, "AudioInputChannel`1"));
+                Assert.Equal(audioOutputs, Count(driver, "AudioOutputChannel`1"));
+                Assert.Equal(gpis, driver.DanteDeviceIO.OfType<DanteDeviceIO<GpiInputParameterId>>().Count());
+                Assert.Equal(gpos, driver.DanteDeviceIO.OfType<DanteDeviceIO<GpiOutputParameterId>>().Count());
+                var conditioning = (IProvidesAnalogueGainConditioning)driver;
+                Assert.NotNull(conditioning.OperatingLevel);
+                Assert.NotNull(conditioning.AutoPadEnable);
+            }
+            finally
+            {
+                // As when the box leaves the network: its ConMon device goes too.
+                DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
+                composed.GetExportedValue<IEnvironment>().Services.Get<PriroraConMonMessagingGateway>().RemoveDevice(properties.DeviceId);
+                driver.Dispose();
+            }
+        }
+
         /// <summary>
         /// The STAGEbox level joins the Dante devices' IODevice level (084's DanteDevicesTopCmdLevelComponent
         /// imports it as a device command) and lists its commands.
@@ -36,13 +119,14 @@ namespace NetworkIO.Tests.DanteStageBox
         {
             var container = new CompositionContainer(new AggregateCatalog(
                 new TypeCatalog(typeof(global::TempestDante.IODevice.DanteDevicesTopCmdLevelComponent)),
-                new AssemblyCatalog(typeof(PRIRORA.DanteStageBox.Driver.Diagnostics.ICommand).Assembly)));
+                new AssemblyCatalog(typeof(DriverComposer).Assembly)));
             foreach (var command in container.GetExportedValues<ICommand>())
                 command.AddToLevel(Singleton<Interp>.Instance.FindOrAddLevel("SBIO", "Stage box devices"));
 
             string output = CmdInterpTests.Type("SBIO IODevice STAGEbox ?\n");
 
             Assert.Contains("SHOWdevices", output);
+            Assert.Contains("AUTOGAIN", output);
         }
     }
 }
