@@ -28,38 +28,19 @@ namespace NetworkIO.Tests.DanteStageBox
     public class StageBoxDriverTests : IClassFixture<StageBoxDriverTests.ComposedDrivers>
     {
         /// <summary>
-        /// The parameter factories and lookups the drivers build their parameters with, registered as 084's
-        /// ParameterFactoryBuilder and ParameterFactoryLookupBuilder register them at the program's bootstrap
-        /// (what another test registered first stays), then the composer, once per process. The repository's
-        /// tables are put back afterwards: the bootstrap test registers 084's lookups once for the process.
+        /// 084's parameter factories and lookups, as the program's server bootstrap registers them,
+        /// then the composer, once per process.
         /// </summary>
-        public sealed class ComposedDrivers : IDisposable
+        public sealed class ComposedDrivers
         {
-            private readonly IDictionary[] tables = new[] { "parameterFactoriesByType", "parameterFactoryLookupsByType" }
-                .Select(name => (IDictionary)typeof(ParameterFactoryRepository).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(ParameterFactoryRepository.Instance))
-                .ToArray();
-            private readonly object[][] before;
-
-            public ComposedDrivers()
+            private static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
             {
-                RuntimeHelpers.RunClassConstructor(typeof(NetworkIO.Tests.TempestDanteIODevice.MicModeAutoReadOnlyHandlerTests).TypeHandle);
-                before = tables.Select(table => table.Keys.Cast<object>().ToArray()).ToArray();
-                var factories = typeof(DanteDeviceDriver).Assembly.GetTypes().Concat(typeof(ParameterFactory).Assembly.GetTypes())
-                    .Where(t => typeof(ParameterFactory).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                    .Select(t => (ParameterFactory)Activator.CreateInstance(t, true))
-                    .Concat(new[] { new OwnerNameDeviceParameter.Factory(new OwnershipResolver()) });
-                foreach (var factory in factories)
-                    try { ParameterFactoryRepository.Instance.RegisterParameterFactory(factory); } catch (ArgumentException) { }
-                try { new ParameterFactoryLookupBuilder(); } catch (ArgumentException) { }
+                Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.ParameterFactories.Value);
                 DriverComposer.ComposeDriver();
-            }
+                return true;
+            });
 
-            public void Dispose()
-            {
-                for (int i = 0; i < tables.Length; i++)
-                    foreach (var key in tables[i].Keys.Cast<object>().Except(before[i]).ToArray())
-                        tables[i].Remove(key);
-            }
+            public ComposedDrivers() => Assert.True(Composed.Value);
         }
 
         private static int Count(DanteDeviceDriver driver, string baseTypeName) =>
@@ -103,9 +84,7 @@ namespace NetworkIO.Tests.DanteStageBox
             }
             finally
             {
-                // As when the box leaves the network: its ConMon device goes too.
-                DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
-                composed.GetExportedValue<IEnvironment>().Services.Get<PriroraConMonMessagingGateway>().RemoveDevice(properties.DeviceId);
+                NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Purge((DanteDeviceDriver)driver);
                 driver.Dispose();
             }
         }

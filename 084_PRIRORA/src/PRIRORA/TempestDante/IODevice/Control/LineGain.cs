@@ -14,7 +14,9 @@ namespace PRIRORA.TempestDante.IODevice.Control
         /// </summary>
         public static void ConfigureLineGainRange(DecibelRange range, bool autoPadEnabled, float rangeShift)
         {
-            range.CumulativeShift = rangeShift;
+            // A gain built without a range attribute has no range to move.
+            if (range != null)
+                range.CumulativeShift = rangeShift;
         }
     }
 }
