@@ -2,20 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.WelveZo.Ownership;
-using PRIRORA.Device;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.SB_16_12;
 using PRIRORA.Severity;
-using PRIRORA.TalbeVik.ConMon;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.TempestDante.IODevice.Ownership;
 using PRIRORA.UtilsLib;
-using WelveZo = PRIRORA.WelveZo;
 
 namespace SB_16_12.Driver
 {
@@ -31,7 +28,7 @@ namespace SB_16_12.Driver
         private readonly GainAdjustmentHandler lineGainHandler;
         private readonly LocalOwnershipEnforcer<AnalogueInputParameterId> ownershipEnforcer;
 
-        private AnalogueInputChannelDriver(PRIRORA.SolraLor.Domains.Slot slot, int number) : base(new AudioChannelDomainsBuilder(slot, number, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Rx))
+        private AnalogueInputChannelDriver(PRIRORA.SolraLor.Domains.Slot slot, int number) : base(new AudioChannelDomainsBuilder(slot, number, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source))
         {
             // The mic gain handler keeps the device-level and channel-level mic gain parameters in
             // step and takes its range from MicGain.ConfigureMicGainRange.
@@ -77,7 +74,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Name);
+                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.NameAttribute);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -87,7 +84,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Label);
+                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.LocalNameAttribute);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -97,7 +94,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                GainDeviceParameter parameter = this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputParameterId.GainMicDevice);
+                GainDeviceParameter parameter = this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputParameterId.Gain);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -107,7 +104,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                CompensatedGainDeviceParameter parameter = this.GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.GainMicChannel);
+                CompensatedGainDeviceParameter parameter = this.GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.TrimGain);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -117,7 +114,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                SwitchDeviceParameter parameter = this.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.PreAtten);
+                SwitchDeviceParameter parameter = this.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.InvertPhase);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -127,7 +124,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                GainDeviceParameter parameter = this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputParameterId.GainDevice);
+                GainDeviceParameter parameter = this.GetDeviceParameter<GainDeviceParameter>(AnalogueInputParameterId.CompensatedGain);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -137,7 +134,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                CompensatedGainDeviceParameter parameter = this.GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.GainChannel);
+                CompensatedGainDeviceParameter parameter = this.GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.CompensatedPhantomPower);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -150,9 +147,22 @@ namespace SB_16_12.Driver
                 // Picks which reset to expose from the current input mode: Mic resets to mic
                 // sensitivity, any other mode resets to nominal. The choice is made again on every
                 // read.
-                ResetGainCompensationDeviceParameter parameter = (WelveZo.AnalogueInputMode) this.GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.InputMode).Value == WelveZo.AnalogueInputMode.Mic ? this.GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.ResetToMicSensitivity) : this.GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.ResetToNominal);
+                ResetGainCompensationDeviceParameter parameter = (PRIRORA.WelveZo.AnalogueInputMode) this.GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.Src).Value == PRIRORA.WelveZo.AnalogueInputMode.Mic ? this.GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.ResetGainCompensation) : this.GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.CompensatedResetGainCompensation);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
+            }
+        }
+
+        /// <summary>
+        /// The channel's latching clip flags (uncompensated and compensated), which the device's
+        /// attention summary collects as the compensated channel's OpenImage is collected.
+        /// </summary>
+        public IEnumerable<LatchingFlagDeviceParameter> OpenImage
+        {
+            get
+            {
+                yield return this.GetDeviceParameter<LatchingFlagDeviceParameter>(AnalogueInputParameterId.IsMicOpen);
+                yield return this.GetDeviceParameter<LatchingFlagDeviceParameter>(AnalogueInputParameterId.IsCut);
             }
         }
 
@@ -181,7 +191,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                return new DomainId?(DomainId.AudioInput);
+                return new DomainId?(DomainId.AnalogueInputChannel);
             }
         }
 

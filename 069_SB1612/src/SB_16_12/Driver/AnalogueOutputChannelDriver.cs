@@ -4,7 +4,6 @@ using PRIRORA.IODevice;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SB_16_12;
 using PRIRORA.Severity;
-using PRIRORA.TalbeVik.ConMon;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
@@ -23,7 +22,7 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Uses the Tx routing style with a width of 1, while the input channels use Rx.
         /// </summary>
-        private AnalogueOutputChannelDriver(PRIRORA.SolraLor.Domains.Slot slot, int number) : base(new AudioChannelDomainsBuilder(slot, number, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Tx))
+        private AnalogueOutputChannelDriver(PRIRORA.SolraLor.Domains.Slot slot, int number) : base(new AudioChannelDomainsBuilder(slot, number, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Destination))
         {
         }
 
@@ -42,7 +41,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.Name);
+                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.NameAttribute);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -52,7 +51,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.Label);
+                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.LocalNameAttribute);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }

@@ -5,10 +5,10 @@ using System.Collections.Generic;
 namespace SB_16_12.Driver
 {
     /// <summary>
-    /// Same as SelectionSite, except that input channels are TemplateContext rather than
-    /// DomainContext.
+    /// Same as SelectionSite, except that input channels are AnalogueInputChannelDriver rather than
+    /// SymbolTable.
     /// </summary>
-    internal sealed class ContextInvoker : AudioDeviceIOBuilder<TemplateContext, WindowCollection>
+    internal sealed class ContextInvoker : AudioDeviceIOBuilder<AnalogueInputChannelDriver, AnalogueOutputChannelDriver>
     {
         public ContextInvoker()
         {
@@ -17,14 +17,14 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Allocates InputCount input channels for the slot; zero allocates none.
         /// </summary>
-        protected override IEnumerable<TemplateContext> BuildInputChannels(Slot slot)
+        protected override IEnumerable<AnalogueInputChannelDriver> BuildInputChannels(Slot slot)
         {
-            return TemplateContext.AllocateDirectory(slot, InputCount);
+            return AnalogueInputChannelDriver.CreateChannels(slot, InputCount);
         }
 
-        protected override IEnumerable<WindowCollection> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
-            return WindowCollection.AllocateDirectory(slot, OutputCount);
+            return AnalogueOutputChannelDriver.CreateChannels(slot, OutputCount);
         }
     }
 }

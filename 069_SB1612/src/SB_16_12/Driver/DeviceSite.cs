@@ -1,6 +1,7 @@
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SB_16_12.Driver;
 using PRIRORA.TempestDante.IODevice.Construction;
+using PRIRORA.TempestDante.IODevice;
 
 namespace SB_16_12.Driver
 {

@@ -1,14 +1,13 @@
 using System;
 using System.Linq;
 using PRIRORA.WelveZo.Ownership;
-using PRIRORA.Device;
 using PRIRORA.IODevice;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SB_16_12;
 using PRIRORA.Severity;
-using PRIRORA.TalbeVik.ConMon;
 using PRIRORA.TalbeVik.IO;
 using PRIRORA.TempestDante.IODevice;
+using AesAudioHelpers = PRIRORA.TalbeVik.IO.AesAudioHelpers;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.TempestDante.IODevice.Ownership;
@@ -53,7 +52,7 @@ namespace SB_16_12.Driver
             {
                 // Pairs are numbered from 1, and every channel in a pair takes its domains from
                 // this one provider.
-                AesAudioChannelDomainsProvider pairProvider = new AesAudioChannelDomainsProvider(slot, (uint) pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Rx, 1);
+                AesAudioChannelDomainsProvider pairProvider = new AesAudioChannelDomainsProvider(slot, (uint) pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source, 1);
                 // Yields one channel for each entry in NumbersInPair, in that order, within the
                 // pair.
                 return AesAudioHelpers.NumbersInPair.Select(numberInPair => new DigitalInputChannelDriver(pairProvider.GetDomainsProvider(numberInPair)));
@@ -75,7 +74,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.Name);
+                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.NameAttribute);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -85,7 +84,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.Label);
+                StringDeviceParameter parameter = this.GetDeviceParameter<StringDeviceParameter>(DigitalInputParameterId.LocalNameAttribute);
                 PriroraAssert.Assert(parameter != null);
                 return parameter;
             }
@@ -105,7 +104,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                return new DomainId?(DomainId.DigitalInput);
+                return new DomainId?(DomainId.DigitalInputChannel);
             }
         }
     }

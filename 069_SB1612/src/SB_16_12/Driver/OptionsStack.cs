@@ -9,6 +9,7 @@ using PRIRORA.SB_16_12;
 using PRIRORA.Severity;
 using PRIRORA.TalbeVik.IO;
 using PRIRORA.TempestDante.IODevice;
+using AesAudioHelpers = PRIRORA.TalbeVik.IO.AesAudioHelpers;
 using PRIRORA.UtilsLib;
 
 namespace SB_16_12.Driver
@@ -56,7 +57,7 @@ namespace SB_16_12.Driver
                 {
                     // Pair numbers start at 1, and one domains provider is shared by both channels
                     // of a pair, each taking its own domains by position in the pair.
-                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, RoutingAssignerArgs.IoStyle.Send, 1u);
+                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Destination, 1u);
                     return AesAudioHelpers.NumbersInPair.Select(numberInPair => new OptionsStack(domainsProvider.GetDomainsProvider(numberInPair)));
                 })
                 .ToArray();
@@ -85,7 +86,7 @@ namespace SB_16_12.Driver
             {
                 // The name parameter is looked up on every read rather than cached, and it must
                 // have been registered for this channel.
-                var returnValue = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.Name);
+                var returnValue = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.BrandLabel);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -99,7 +100,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.Label);
+                var returnValue = GetDeviceParameter<StringDeviceParameter>(DigitalOutputParameterId.TailLabel);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }

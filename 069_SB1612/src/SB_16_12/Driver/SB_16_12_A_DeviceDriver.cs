@@ -58,7 +58,7 @@ namespace SB_16_12.Driver
 
         public override DeviceParameter GetClearAllAttentionDeviceParameter()
         {
-            return GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.ClearAllAttention);
+            return GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.PowerSupplyState);
         }
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
@@ -107,7 +107,7 @@ namespace SB_16_12.Driver
         {
             base.BuildAndRegisterIO(netHost);
 
-            _analogueInputIo = GetDeviceIOCollection(SubHostId.Analogue);
+            _analogueInputIo = GetDeviceIOCollection(SubHostId.Audio);
 
             ConfigureGainSettings(_analogueInputIo);
             ConfigureAttentionSwitches(_analogueInputIo);
@@ -117,12 +117,12 @@ namespace SB_16_12.Driver
             ConfigureAttentionRequired(_analogueInputIo);
 
             // Joining the domains is the last step, so both panes see fully configured parameters.
-            StreamFactory.JoinPane<SB_16_12_A_DeviceDriver>(this, DomainId.Input);
-            StreamFactory.JoinPane<SB_16_12_A_DeviceDriver>(this, DomainId.Src);
+            StreamFactory.JoinPane<SB_16_12_A_DeviceDriver>(this, DomainId.AnalogueInputChannel);
+            StreamFactory.JoinPane<SB_16_12_A_DeviceDriver>(this, DomainId.DigitalInputChannel);
         }
         protected override LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter()
         {
-            return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(DeviceParameterId.LocalClaimState);
+            return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(DeviceParameterId.LocalOwnershipAttribute);
         }
 
         /// <summary>
@@ -133,11 +133,11 @@ namespace SB_16_12.Driver
         {
             PriroraAssert.Assert(deviceIOCollection != null);
 
-            var gainSetting = ParametersById[DeviceParameterId.GainSetting] as IntDeviceParameter;
+            var gainSetting = ParametersById[DeviceParameterId.DeviceIdAttribute] as IntDeviceParameter;
 
-            foreach (var input in deviceIOCollection.Inputs.Cast<TemplateContext>())
+            foreach (var input in deviceIOCollection.Inputs.Cast<AnalogueInputChannelDriver>())
             {
-                input.SortPciture(gainSetting);
+                input.ConfigureDeviceGainRangeModifiers(gainSetting);
             }
         }
         /// <summary>
@@ -149,14 +149,14 @@ namespace SB_16_12.Driver
             PriroraAssert.Assert(deviceIOCollection != null);
 
             var attentionSwitches = Enumerables.Flatten<BoolDeviceParameter<bool>>(
-                deviceIOCollection.Inputs.Cast<TemplateContext>().Select(input
-                    => input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.AttentionRequired))
+                deviceIOCollection.Inputs.Cast<AnalogueInputChannelDriver>().Select(input
+                    => input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.MuteAttribute))
             ).ToArray();
 
-            GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.ClearAllAttention).
+            GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.PowerSupplyState).
                 RegisterSwitchParameters(attentionSwitches);
 
-            GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.RenderRequired).
+            GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.FanFailFlagAttribute).
                 RegisterSwitchParameters(attentionSwitches);
         }
         /// <summary>
@@ -169,8 +169,8 @@ namespace SB_16_12.Driver
             RegisterGainCompensationSwitches();
 
             foreach (var inputMode in Enumerables.Flatten(
-                _analogueInputIo.Inputs.Cast<TemplateContext>().Select(input
-                    => input.GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.GainHi))).
+                _analogueInputIo.Inputs.Cast<AnalogueInputChannelDriver>().Select(input
+                    => input.GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.Src))).
                 ToArray())
             {
                 // Any change to a GainHi mode rebuilds the compensation switch set, because the
@@ -190,9 +190,9 @@ namespace SB_16_12.Driver
         private void RegisterGainCompensationSwitches()
         {
             var gainCompensationResets = Enumerables.Flatten(
-                _analogueInputIo.Inputs.Cast<TemplateContext>().Select(input => input.ShowFunction)).
+                _analogueInputIo.Inputs.Cast<AnalogueInputChannelDriver>().Select(input => input.ResetGainCompensationParameter)).
                 ToArray();
-            var switchState = GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.WatchSetting);
+            var switchState = GetDeviceParameter<MultiSwitchStateDeviceParameter>(DeviceParameterId.SecondaryPowerSupplyState);
             switchState.DeregisterAllSwitchParameters();
             switchState.RegisterSwitchParameters(gainCompensationResets);
         }
@@ -204,11 +204,11 @@ namespace SB_16_12.Driver
         public void ConfigureAttentionRequired(DeviceIOCollection deviceIOCollection)
         {
             var attentionSwitches = Enumerables.Flatten<BoolDeviceParameter<bool>>(
-                deviceIOCollection.Inputs.Cast<TemplateContext>().SelectMany(input => input.RemoveServer),
-                deviceIOCollection.Outputs.Cast<WindowCollection>().Select(output => output.SignalOverloadFlagParameter)
+                deviceIOCollection.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(input => input.OpenImage),
+                deviceIOCollection.Outputs.Cast<AnalogueOutputChannelDriver>().Select(output => output.SignalOverloadFlagParameter)
             ).ToArray();
 
-            GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.AttentionRequired).RegisterSwitchParameters(attentionSwitches);
+            GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.OverheatFlagAttribute).RegisterSwitchParameters(attentionSwitches);
         }
         /// <summary>
         /// Only the sample-rate subscription is released here. The base dispose runs even if that

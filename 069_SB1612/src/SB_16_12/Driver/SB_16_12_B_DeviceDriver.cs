@@ -67,7 +67,7 @@ namespace SB_16_12.Driver
         {
             base.BuildAndRegisterIO(netHost);
 
-            var deviceIOCollection = GetDeviceIOCollection(SubHostId.Analogue);
+            var deviceIOCollection = GetDeviceIOCollection(SubHostId.Audio);
 
             ConfigureGainSettings(deviceIOCollection);
             ConfigureAttentionRequired(deviceIOCollection);
@@ -75,7 +75,7 @@ namespace SB_16_12.Driver
 
         protected override LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter()
         {
-            return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(CompensatedDeviceParameterId.LocalClaimState);
+            return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(CompensatedDeviceParameterId.LocalOwnershipAttribute);
         }
 
         /// <summary>
@@ -86,11 +86,11 @@ namespace SB_16_12.Driver
         {
             PriroraAssert.Assert(deviceIOCollection != null);
 
-            var gainSetting = ParametersById[CompensatedDeviceParameterId.GainSetting] as IntDeviceParameter;
+            var gainSetting = ParametersById[CompensatedDeviceParameterId.DeviceIdAttribute] as IntDeviceParameter;
 
-            foreach (var input in deviceIOCollection.Inputs.Cast<DomainContext>())
+            foreach (var input in deviceIOCollection.Inputs.Cast<SymbolTable>())
             {
-                input.SortPciture(gainSetting);
+                input.ExitStub(gainSetting);
             }
         }
 
@@ -102,10 +102,10 @@ namespace SB_16_12.Driver
         {
             PriroraAssert.Assert(deviceIOCollection != null);
 
-            var attentionSwitches = deviceIOCollection.Inputs.Cast<DomainContext>().
-                SelectMany(input => input.RemoveServer).ToArray();
+            var attentionSwitches = deviceIOCollection.Inputs.Cast<SymbolTable>().
+                SelectMany(input => input.OpenImage).ToArray();
 
-            GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.AttentionRequired).RegisterSwitchParameters(attentionSwitches);
+            GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.OverheatFlagAttribute).RegisterSwitchParameters(attentionSwitches);
         }
 
         #endregion

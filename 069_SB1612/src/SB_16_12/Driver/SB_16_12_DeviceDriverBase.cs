@@ -56,7 +56,7 @@ namespace SB_16_12.Driver
 
         protected override string NameFromSubHostId(SubHostId subHostId)
         {
-            if (subHostId == SubHostId.Analogue)
+            if (subHostId == SubHostId.Audio)
             {
                 return "Analogue";
             }
@@ -123,7 +123,7 @@ namespace SB_16_12.Driver
             {
                 using (var builder = new DeviceSite { Count = count })
                 {
-                    var deviceIOCollection = BuildAndAttachDeviceIOCollection(SubHostId.Aes, builder);
+                    var deviceIOCollection = BuildAndAttachDeviceIOCollection(SubHostId.ChannelSwitch, builder);
                     var ownershipState = GetLocalOwnershipStateParameter();
                     deviceIOCollection.Inputs.Cast<ChannelSwitchInput>().
                         ForEach(input => input.BuildLocalOwnershipEnforcer(ownershipState));

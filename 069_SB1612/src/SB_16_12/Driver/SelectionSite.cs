@@ -8,7 +8,7 @@ namespace SB_16_12.Driver
     /// Builds the analogue audio channels for one slot, with input and output counts supplied by
     /// the base builder.
     /// </summary>
-    internal sealed class SelectionSite : AudioDeviceIOBuilder<DomainContext, WindowCollection>
+    internal sealed class SelectionSite : AudioDeviceIOBuilder<SymbolTable, AnalogueOutputChannelDriver>
     {
         public SelectionSite()
         {
@@ -17,14 +17,14 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Allocates InputCount input channels for the slot; zero allocates none.
         /// </summary>
-        protected override IEnumerable<DomainContext> BuildInputChannels(Slot slot)
+        protected override IEnumerable<SymbolTable> BuildInputChannels(Slot slot)
         {
-            return DomainContext.AllocateDirectory(slot, InputCount);
+            return SymbolTable.PublishImage(slot, InputCount);
         }
 
-        protected override IEnumerable<WindowCollection> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
-            return WindowCollection.AllocateDirectory(slot, OutputCount);
+            return AnalogueOutputChannelDriver.CreateChannels(slot, OutputCount);
         }
     }
 }

@@ -5,10 +5,10 @@ using System.Collections.Generic;
 namespace SB_16_12.Driver
 {
     /// <summary>
-    /// Builds the digital channel pair for a slot, with MenuItemHelper inputs and ResourceService
+    /// Builds the digital channel pair for a slot, with DigitalInputChannelDriver inputs and OptionsStack
     /// outputs.
     /// </summary>
-    internal sealed class SelectionToken : AudioDeviceIOBuilder<MenuItemHelper, ResourceService>
+    internal sealed class SelectionToken : AudioDeviceIOBuilder<DigitalInputChannelDriver, OptionsStack>
     {
         public SelectionToken()
         {
@@ -17,14 +17,14 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Allocates InputCount input channels for the slot; zero allocates none.
         /// </summary>
-        protected override IEnumerable<MenuItemHelper> BuildInputChannels(Slot slot)
+        protected override IEnumerable<DigitalInputChannelDriver> BuildInputChannels(Slot slot)
         {
-            return MenuItemHelper.AllocateDirectory(slot, InputCount);
+            return DigitalInputChannelDriver.CreateChannels(slot, InputCount);
         }
 
-        protected override IEnumerable<ResourceService> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<OptionsStack> BuildOutputChannels(Slot slot)
         {
-            return ResourceService.AllocateDirectory(slot, OutputCount);
+            return OptionsStack.DetachDatabase(slot, OutputCount);
         }
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRIRORA.WelveZo.Ownership;
-using PRIRORA.SolraLor.Annotations;
+using JetBrains.Annotations;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.SB_16_12;
@@ -29,13 +29,13 @@ namespace SB_16_12.Driver
         /// that plain inputs lack.
         /// </summary>
         private SymbolTable([NotNull] [ItemCanBeNull] Slot slot, int channelNumber)
-            : base(new CompensatedAudioChannelDomainsBuilder(slot, channelNumber, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Rx))
+            : base(new CompensatedAudioChannelDomainsBuilder(slot, channelNumber, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source))
         {
             micGainAdjustmentHandler =
                 new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { NavigateEditor, CompensatedMicGainParameter },
                     MicGain.ConfigureMicGainRange);
             // With the pad on, the mic gain range shifts by -30, as for plain analogue inputs.
-            micGainAdjustmentHandler.ConfigureChannelGainRangeModifiers(PadParameter, -30);
+            micGainAdjustmentHandler.ConfigureChannelGainRangeModifiers(PadParameter, -30, null);
 
             lineGainAdjustmentHandler =
                 new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { SaveFunction, CompensatedLineGainParameter },
@@ -83,7 +83,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<StringDeviceParameter>(CompensatedAnalogueInputParameterId.Name);
+                var returnValue = GetDeviceParameter<StringDeviceParameter>(CompensatedAnalogueInputParameterId.NameAttribute);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -93,7 +93,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<StringDeviceParameter>(CompensatedAnalogueInputParameterId.Label);
+                var returnValue = GetDeviceParameter<StringDeviceParameter>(CompensatedAnalogueInputParameterId.LocalNameAttribute);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -104,7 +104,7 @@ namespace SB_16_12.Driver
             get
             {
                 var returnValue =
-                    GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.MicGain);
+                    GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.Gain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -115,7 +115,7 @@ namespace SB_16_12.Driver
             get
             {
                 var returnValue =
-                    GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAnalogueInputParameterId.CompensatedMicGain);
+                    GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAnalogueInputParameterId.CompensatedGain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -125,7 +125,7 @@ namespace SB_16_12.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAnalogueInputParameterId.Pad);
+                var returnValue = GetDeviceParameter<SwitchDeviceParameter>(CompensatedAnalogueInputParameterId.InvertPhase);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -136,7 +136,7 @@ namespace SB_16_12.Driver
             get
             {
                 var returnValue =
-                    GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.LineGain);
+                    GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.TrimGain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -148,7 +148,7 @@ namespace SB_16_12.Driver
             {
                 var returnValue =
                     GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAnalogueInputParameterId.
-                        CompensatedLineGain);
+                        CompensatedTrimGain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -167,7 +167,7 @@ namespace SB_16_12.Driver
 
         public override DomainId? OwnershipDomainId
         {
-            get { return DomainId.HardwareControlSurface; }
+            get { return DomainId.AnalogueInputChannel; }
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace SB_16_12.Driver
             get
             {
                 yield return GetDeviceParameter<LatchingFlagDeviceParameter>(CompensatedAnalogueInputParameterId.
-                    ResetGainCompensation);
+                    IsCompensatedMicOpen);
             }
         }
 
