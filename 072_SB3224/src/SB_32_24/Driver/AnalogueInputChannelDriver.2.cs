@@ -1,6 +1,5 @@
 using PRIRORA.WelveZo;
 using PRIRORA.WelveZo.Ownership;
-using PRIRORA.IODevice.Device.Engine;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SolraLor.Parameters;
@@ -41,7 +40,7 @@ namespace SB_32_24.Driver
         /// first channel, then 2, and so on, up to the count it was given.
         /// </summary>
         private AnalogueInputChannelDriver(Slot slot, int count)
-            : base(new AudioChannelDomainsBuilder(slot, count))
+            : base(new AudioChannelDomainsBuilder(slot, count, 1, IoStyle.Source))
         {
             // Gain conversions for the Mic ADC.
             _gainAdjustmentHandler =
@@ -127,7 +126,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.Label);
+                var returnValue = GetDeviceParameter<StringDeviceParameter>(AnalogueInputParameterId.LocalLabel);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -169,7 +168,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.Phantom);
+                var returnValue = GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.PhantomPower);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -183,7 +182,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<GainDeviceParameter>(AnalogueInputParameterId.LineGain);
+                var returnValue = GetDeviceParameter<GainDeviceParameter>(AnalogueInputParameterId.FixedGain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -197,7 +196,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.CompensatedLineGain);
+                var returnValue = GetDeviceParameter<CompensatedGainDeviceParameter>(AnalogueInputParameterId.CompensatedPreamp);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -215,8 +214,8 @@ namespace SB_32_24.Driver
                 // so callers should not cache the result across a mode change.
                 var handle =
                     (AnalogueInputMode)GetDeviceParameter<AnalogueInputModeDeviceParameter>(AnalogueInputParameterId.Mode).Value == AnalogueInputMode.Line
-                        ? GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.CompensatedLineGainAdvertisementMirror)
-                        : GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.CompensatedMicGainAdvertisementMirror);
+                        ? GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.ResetPreampCompensation)
+                        : GetDeviceParameter<ResetGainCompensationDeviceParameter>(AnalogueInputParameterId.ResetGainCompensation);
                 PriroraAssert.Assert(handle != null);
                 return handle;
             }
@@ -250,7 +249,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                return DomainId.Audio;
+                return DomainId.AnalogueInputChannel;
             }
         }
 

@@ -1,5 +1,4 @@
 using PRIRORA.WelveZo.Ownership;
-using PRIRORA.IODevice.Device.Engine;
 using PRIRORA.IODevice.Parameter;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SB_32_24;
@@ -29,7 +28,7 @@ namespace SB_32_24.Driver
         /// IoStyle.Output are passed as fixed values for every output channel.
         /// </summary>
         private AnalogueOutputChannelDriver(Slot slot, int count)
-            : base(new AudioChannelDomainsBuilder(slot, count, 1, IoStyle.Output))
+            : base(new AudioChannelDomainsBuilder(slot, count, 1, IoStyle.Destination))
         {
         }
 
@@ -69,7 +68,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.Label);
+                var returnValue = GetDeviceParameter<StringDeviceParameter>(AnalogueOutputParameterId.LocalLabel);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }

@@ -1,5 +1,6 @@
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.SB_32_24.Driver;
+using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 
 namespace SB_32_24.Driver

@@ -62,7 +62,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = base.GetDeviceParameter<StringDeviceParameter>((PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId)CompensatedAnalogueInputParameterId.Label);
+                var returnValue = base.GetDeviceParameter<StringDeviceParameter>((PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId)CompensatedAnalogueInputParameterId.LocalLabel);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -75,7 +75,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = base.GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.DriverGainParameters_InputGain);
+                var returnValue = base.GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.Gain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -88,7 +88,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = base.GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAnalogueInputParameterId.DriverGainParameters_TrimGain);
+                var returnValue = base.GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAnalogueInputParameterId.CompensatedGain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -101,7 +101,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = base.GetDeviceParameter<SwitchDeviceParameter>(CompensatedAnalogueInputParameterId.DriverGainParameters_Adat);
+                var returnValue = base.GetDeviceParameter<SwitchDeviceParameter>(CompensatedAnalogueInputParameterId.PhantomPower);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -114,7 +114,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = base.GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.DriverGainParameters_LineGain);
+                var returnValue = base.GetDeviceParameter<GainDeviceParameter>(CompensatedAnalogueInputParameterId.FixedGain);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -127,7 +127,7 @@ namespace SB_32_24.Driver
         {
             get
             {
-                var returnValue = base.GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAnalogueInputParameterId.DriverGainParameters_CompensatedLoopGain);
+                var returnValue = base.GetDeviceParameter<CompensatedGainDeviceParameter>(CompensatedAnalogueInputParameterId.CompensatedPreamp);
                 PriroraAssert.Assert(returnValue != null);
                 return returnValue;
             }
@@ -166,7 +166,7 @@ namespace SB_32_24.Driver
         private CompensatedInputChannelDriver(Slot slot, int channelNumber)
             : base(
             new CompensatedAudioChannelDomainsBuilder(
-            slot, channelNumber, 1, IoStyle.Rx))
+            slot, channelNumber, 1, IoStyle.Source))
         {
             // Mic gain pairs input and trim gain, with ADAT applying a -30 dB range modifier, in
             // the same way as the plain analogue input driver.
@@ -177,7 +177,7 @@ namespace SB_32_24.Driver
                         this.TrimGainParameter
                     },
                     MicGain.ConfigureMicGainRange);
-            this.micGainHandler.ConfigureChannelGainRangeModifiers(this.AdatParameter, -30f);
+            this.micGainHandler.ConfigureChannelGainRangeModifiers(this.AdatParameter, -30f, null);
             this.lineGainHandler = new GainAdjustmentHandler(
                 new List<DecibelValueDeviceParameter>(2)
                     {
@@ -190,7 +190,7 @@ namespace SB_32_24.Driver
             this.RefreshName();
         }
 
-        public override DomainId? OwnershipDomainId => DomainId.Title;
+        public override DomainId? OwnershipDomainId => DomainId.AnalogueInputChannel;
 
         /// <summary>
         /// Exposes the channel's trace source.
@@ -207,7 +207,7 @@ namespace SB_32_24.Driver
             get
             {
                 yield return this.GetDeviceParameter<LatchingFlagDeviceParameter>(
-                    CompensatedAnalogueInputParameterId.DriverGainParameters_ApplyResetGainCompensation);
+                    CompensatedAnalogueInputParameterId.NoiseCompletedFlagState);
             }
         }
     }

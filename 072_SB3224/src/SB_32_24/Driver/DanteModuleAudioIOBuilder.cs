@@ -7,18 +7,18 @@ namespace SB_32_24.Driver
     /// <summary>
     /// Dante Module IO builder.
     /// </summary>
-    sealed class DanteModuleAudioIOBuilder : AudioDeviceIOBuilder<ContextSite, ConnectionStream>
+    sealed class DanteModuleAudioIOBuilder : AudioDeviceIOBuilder<AnalogueInputChannelDriver, AnalogueOutputChannelDriver>
     {
         /// <summary>
         /// Constructs the inputs.
         /// </summary>
         /// <param name="slot">The slot.</param>
         /// <returns>The inputs.</returns>
-        protected override IEnumerable<ContextSite> BuildInputChannels(Slot slot)
+        protected override IEnumerable<AnalogueInputChannelDriver> BuildInputChannels(Slot slot)
         {
             // Allocates exactly InputCount input channels for the slot, as set on the base
             // builder.
-            return ContextSite.AllocateDirectory(slot, InputCount);
+            return AnalogueInputChannelDriver.Build(slot, InputCount);
         }
 
         /// <summary>
@@ -26,11 +26,11 @@ namespace SB_32_24.Driver
         /// </summary>
         /// <param name="slot">The slot.</param>
         /// <returns>The outputs.</returns>
-        protected override IEnumerable<ConnectionStream> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
             // Allocates exactly OutputCount output channels for the slot; the output count is
             // independent of the input count.
-            return ConnectionStream.AllocateDirectory(slot, OutputCount);
+            return AnalogueOutputChannelDriver.Build(slot, OutputCount);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace SB_32_24.Driver
         {
             // The mono number comes from the IO index and the first component's index; this needs
             // at least one component, or First throws.
-            this.number = AesAudioHelpers.GetMonoChannelNumber(this.NetIO.Index, this.NetComponents.First().Index);
+            this.number = PRIRORA.TalbeVik.IO.AesAudioHelpers.GetMonoChannelNumber(this.NetIO.Index, this.NetComponents.First().Index);
 
             // The enforcer is built before RefreshName runs, as that runs in the constructor and
             // the ownership context must already exist.
@@ -78,9 +78,9 @@ namespace SB_32_24.Driver
                 .SelectMany(pairNumber =>
                 {
                     // The trailing 1u is passed the same way in the output allocator.
-                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, RoutingAssignerArgs.IoStyle.Input, 1u);
+                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source, 1u);
 
-                    return AesAudioHelpers.NumbersInPair
+                    return PRIRORA.TalbeVik.IO.AesAudioHelpers.NumbersInPair
                         .Select(channelNumber => new DomainScope(domainsProvider.GetDomainsProvider(channelNumber)));
                 })
                 .ToArray();
@@ -128,7 +128,7 @@ namespace SB_32_24.Driver
         /// <summary>
         /// Ties ownership of these channels to the DigitalInputs domain.
         /// </summary>
-        public override DomainId? OwnershipDomainId => DomainId.DigitalInputs;
+        public override DomainId? OwnershipDomainId => DomainId.DigitalInputChannel;
 
         #endregion Public
         #endregion Properties
@@ -147,7 +147,7 @@ namespace SB_32_24.Driver
             : base(domainsProvider)
         {
             // Uses the first component's index, so the channel needs at least one component.
-            this.number = AesAudioHelpers.GetMonoChannelNumber(this.NetIO.Index, this.NetComponents.First().Index);
+            this.number = PRIRORA.TalbeVik.IO.AesAudioHelpers.GetMonoChannelNumber(this.NetIO.Index, this.NetComponents.First().Index);
         }
 
         #endregion Public
@@ -175,9 +175,9 @@ namespace SB_32_24.Driver
             ComponentEditor[] returnValue = Enumerable.Range(1, count / 2)
                 .SelectMany(pairNumber =>
                 {
-                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, RoutingAssignerArgs.IoStyle.Output, 1u);
+                    var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Destination, 1u);
 
-                    return AesAudioHelpers.NumbersInPair
+                    return PRIRORA.TalbeVik.IO.AesAudioHelpers.NumbersInPair
                         .Select(channelNumber => new ComponentEditor(domainsProvider.GetDomainsProvider(channelNumber)));
                 })
                 .ToArray();

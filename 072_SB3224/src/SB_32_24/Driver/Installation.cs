@@ -12,8 +12,8 @@ using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.TempestDante.IODevice.Ownership;
 using PRIRORA.TempestDante.IODevice.Ownership.Control;
-using PRIRORA.TempestDante.PriroraVendor;
 using PRIRORA.WelveZo.Annotations;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.SolraLor.Domains;
 using PRIRORA.UtilsLib;
 
@@ -30,7 +30,7 @@ namespace SB_32_24.Driver
         {
             // The driver must not be null. It is dereferenced straight after this assert.
             PriroraAssert.Assert(driver != null);
-            var deviceIOCollection = driver.GetDeviceIOCollection(SubHostId.Logical2);
+            var deviceIOCollection = driver.GetDeviceIOCollection(SubHostId.Audio);
             var value = driver.GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.OverloadOr);
             // IO in Logical2 that is not IMeterable is skipped and does not take part in the OR.
             value.RegisterSwitchParameters(Enumerables.Flatten<DeviceIO>(deviceIOCollection.Inputs,
@@ -50,6 +50,19 @@ namespace SB_32_24.Driver
             .Where(entry => entry.Value != null)
             .Select(entry => entry.Key)
             .ToArray();
+
+        /// <summary>
+        /// Registers the ownership contexts of the driver's channels owned in the given domain with
+        /// each of the driver's channel ownership macros.
+        /// </summary>
+        public static void JoinPane<T>(T driver, DomainId domainId)
+            where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
+        {
+            var contexts = driver.DanteDeviceIO.Where(io => io.OwnershipDomainId == domainId)
+                .OfType<IOwnable>().Select(ownable => ownable.OwnershipContext).ToArray();
+            foreach (var parameterId in ownershipMacroParameterIds)
+                driver.GetDeviceParameter<OwnershipMacroDeviceParameter>(parameterId).RegisterOwnershipContexts(contexts);
+        }
     }
     
     /// <summary>
@@ -190,17 +203,17 @@ namespace SB_32_24.Driver
             };
     }
 
-    internal sealed class AssistantService : AudioDeviceIOBuilder<RegistryService, ConnectionStream>
+    internal sealed class AssistantService : AudioDeviceIOBuilder<CompensatedInputChannelDriver, AnalogueOutputChannelDriver>
     {
         /// <summary>
         /// One channel set is allocated per slot, sized by InputCount. Outputs below are sized by
         /// OutputCount.
         /// </summary>
-        protected override System.Collections.Generic.IEnumerable<RegistryService> BuildInputChannels(PRIRORA.SolraLor.Domains.Slot slot) => 
-            RegistryService.AllocateDirectory(slot, InputCount);
+        protected override System.Collections.Generic.IEnumerable<CompensatedInputChannelDriver> BuildInputChannels(PRIRORA.SolraLor.Domains.Slot slot) => 
+            CompensatedInputChannelDriver.Create(slot, InputCount);
 
-        protected override System.Collections.Generic.IEnumerable<ConnectionStream> BuildOutputChannels(PRIRORA.SolraLor.Domains.Slot slot) => 
-            ConnectionStream.AllocateDirectory(slot, OutputCount);
+        protected override System.Collections.Generic.IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(PRIRORA.SolraLor.Domains.Slot slot) => 
+            AnalogueOutputChannelDriver.Build(slot, OutputCount);
     }
 
     internal class ControlLayout : ParameterFactoryLookup<CompensatedDeviceParameterId>

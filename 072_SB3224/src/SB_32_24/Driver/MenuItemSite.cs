@@ -67,7 +67,7 @@ namespace SB_32_24.Driver
         {
             base.BuildAndRegisterIO(netHost);
 
-            var container = GetDeviceIOCollection(SubHostId.AudioIn);
+            var container = GetDeviceIOCollection(SubHostId.Audio);
 
             ExitDialog(container);
             CloseDevice(container);
@@ -76,7 +76,7 @@ namespace SB_32_24.Driver
         protected override LocalOwnershipStateDeviceParameter RegisterAssistant()
         {
             return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(
-                CompensatedDeviceParameterId.AudioInLocalOwnershipState);
+                CompensatedDeviceParameterId.OwnershipState);
         }
 
         #endregion
@@ -85,16 +85,16 @@ namespace SB_32_24.Driver
 
         /// <summary>
         /// Same gain attachment as the primary driver, but it reads the compensated parameter id
-        /// and uses the RegistryService input type.
+        /// and uses the CompensatedInputChannelDriver input type.
         /// </summary>
         public void ExitDialog(DeviceIOCollection container)
         {
             PriroraAssert.Assert(container != null);
 
-            var offsetParameter = ParametersById[CompensatedDeviceParameterId.InputGain] as IntDeviceParameter;
-            foreach (RegistryService parameter in container.Inputs.Cast<RegistryService>())
+            var offsetParameter = ParametersById[CompensatedDeviceParameterId.ClockSelect] as IntDeviceParameter;
+            foreach (CompensatedInputChannelDriver parameter in container.Inputs.Cast<CompensatedInputChannelDriver>())
             {
-                parameter.SortPciture(offsetParameter);
+                parameter.ConfigureDeviceGainRangeModifiers(offsetParameter);
             }
         }
 
@@ -107,11 +107,11 @@ namespace SB_32_24.Driver
             PriroraAssert.Assert(container != null);
 
             var clippingFlagParameters =
-                container.Inputs.Cast<RegistryService>().SelectMany(x =>
-                    x.RemoveServer).ToArray();
+                container.Inputs.Cast<CompensatedInputChannelDriver>().SelectMany(x =>
+                    x.ResetGainCompensationParameters).ToArray();
 
             GetDeviceParameter<LogicalOrDeviceParameter>(
-                CompensatedDeviceParameterId.AnyCompensationClippingFlag).RegisterSwitchParameters(
+                CompensatedDeviceParameterId.LatchedOr).RegisterSwitchParameters(
                     clippingFlagParameters);
         }
 
@@ -121,7 +121,7 @@ namespace SB_32_24.Driver
         /// Factory that creates a MenuItemSite driver for devices of the compensated
         /// classification.
         /// </summary>
-        internal sealed class AssemblyCollection : OutlineFactory<MenuItemSite>
+        internal sealed class AssemblyCollection : ClassifiedDeviceDriverFactory<MenuItemSite>
         {
             internal AssemblyCollection(SB_32_24_B_DeviceClassification container)
                 : base(container)

@@ -7,7 +7,7 @@ using PRIRORA.TempestDante.IODevice.Ownership;
 using PRIRORA.TempestDante.IODevice.Ownership.Control;
 using PRIRORA.UtilsLib;
 using PRIRORA.IODevice;
-using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.WelveZo;
 
 namespace SB_32_24.Driver
 {
@@ -37,7 +37,7 @@ namespace SB_32_24.Driver
 
         IOwnershipContext IOwnable.OwnershipContext => ownershipEnforcer.OwnershipContext;
 
-        protected override AudioDeviceIOBuilder GetAesChannelsBuilder() => new MemoryLoader();
+        protected override AudioDeviceIOBuilder GetAesChannelsBuilder() => new DeviceAudioIOBuilder();
 
         protected override DeviceIOBuilder GetDiagnosticEventsBuilder() => new ActivityAttribute();
 
@@ -47,9 +47,9 @@ namespace SB_32_24.Driver
             // attribute, GetValue returns default(ushort), so the count is 0 and nothing is built.
             var count = SB_32_24_SpecificationAttribute.GetValue(this, spec => spec.ChannelSwitchCount);
             if (count != 0)
-                using (var builder = new XmlFileScope { Count = count })
+                using (var builder = new ChannelSwitchInputIOBuilder { Count = count })
                 {
-                    var collection = BuildAndAttachDeviceIOCollection(SubHostId.Physical3Ext, builder);
+                    var collection = BuildAndAttachDeviceIOCollection(SubHostId.ChannelSwitch, builder);
                     // Every channel switch shares the one ownership state from RegisterAssistant,
                     // so they take and release ownership together with it.
                     var binder = new ChannelSwitchOwnershipBinder();
@@ -66,9 +66,9 @@ namespace SB_32_24.Driver
             // the modules and the ownership binding entirely.
             var count = SB_32_24_SpecificationAttribute.GetValue(this, spec => spec.DanteModuleCount);
             if (count != 0)
-                using (var builder = new DiskSet { Count = count })
+                using (var builder = new DanteModuleIOBuilder { Count = count })
                 {
-                    var collection = BuildAndAttachDeviceIOCollection(SubHostId.Logical1, builder);
+                    var collection = BuildAndAttachDeviceIOCollection(SubHostId.DanteModule, builder);
                     var binder = new DanteModuleOwnershipBinder();
                     binder.ownershipState = RegisterAssistant();
                     // Modules are split by OfType into two passes, each bound with its own
@@ -87,7 +87,7 @@ namespace SB_32_24.Driver
         }
         
         protected override string NameFromSubHostId(SubHostId subHostId) =>
-            subHostId == SubHostId.Logical2 ? "Analogue" : base.NameFromSubHostId(subHostId);
+            subHostId == SubHostId.Audio ? "Analogue" : base.NameFromSubHostId(subHostId);
 
         public override IProvidesAudioChannelDrivers GetInputAudioChannelDrivers() =>
             new InputAudioChannelDriversProvider(this);

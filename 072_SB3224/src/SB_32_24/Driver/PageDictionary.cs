@@ -75,7 +75,7 @@ namespace SB_32_24.Driver
 
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
-            return new ToolbarLayout();
+            return new DanteModuleAudioIOBuilder();
         }
 
         protected override void HandleRoutingDeviceChanged()
@@ -134,7 +134,7 @@ namespace SB_32_24.Driver
         private void UpdateTxChannelCount()
         {
             var parameter = GetDeviceParameter<ComparisonDeviceParameter>(
-                DeviceParameterId.LowTxChannelCount);
+                DeviceParameterId.SamplingRate);
             // A missing parameter is skipped, but DanteRoutingDeviceHost is dereferenced without a
             // check, so this must only run while a host is present.
             parameter?.SetObjectOne(DanteRoutingDeviceHost.RoutingDevice.DeviceTxChannels.AllChannels.Count());
@@ -148,7 +148,7 @@ namespace SB_32_24.Driver
         {
             base.BuildAndRegisterIO(netHost);
 
-            inputs = GetDeviceIOCollection(SubHostId.AudioIn);
+            inputs = GetDeviceIOCollection(SubHostId.Audio);
 
             ExitDialog(inputs);
 
@@ -160,7 +160,7 @@ namespace SB_32_24.Driver
 
             CloseDevice(inputs);
 
-            AspectConverter.JoinPane(this, DomainId.AudioIn);
+            AspectConverter.JoinPane(this, DomainId.AnalogueInputChannel);
             AspectConverter.JoinPane(this, DomainId.Control);
 
             // This sets the threshold side of the comparison. The channel-count side is filled in
@@ -175,7 +175,7 @@ namespace SB_32_24.Driver
         protected override LocalOwnershipStateDeviceParameter RegisterAssistant()
         {
             return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(
-                DeviceParameterId.AudioInLocalOwnershipState);
+                DeviceParameterId.OwnerState);
         }
 
         #endregion
@@ -190,10 +190,10 @@ namespace SB_32_24.Driver
         {
             PriroraAssert.Assert(container != null);
 
-            var inputGain = ParametersById[DeviceParameterId.InputGain] as IntDeviceParameter;
-            foreach (var input in container.Inputs.Cast<ContextSite>())
+            var inputGain = ParametersById[DeviceParameterId.DigitalInputCount] as IntDeviceParameter;
+            foreach (var input in container.Inputs.Cast<AnalogueInputChannelDriver>())
             {
-                input.SortPciture(inputGain);
+                input.BindNativeRangeIndicator(inputGain);
             }
         }
 
@@ -202,7 +202,7 @@ namespace SB_32_24.Driver
             PriroraAssert.Assert(container != null);
 
             var attentionFlagParameters = Enumerables.Flatten<BoolDeviceParameter<bool>>(
-                container.Inputs.Cast<ContextSite>().Select(x =>
+                container.Inputs.Cast<AnalogueInputChannelDriver>().Select(x =>
                     x.GetDeviceParameter<SwitchDeviceParameter>(
                         AnalogueInputParameterId.Attention))).ToArray();
 
@@ -225,9 +225,9 @@ namespace SB_32_24.Driver
             RegisterGainCompensationControls();
 
             var parameters = Enumerables.Flatten(
-                    inputs.Inputs.Cast<ContextSite>().Select(x =>
+                    inputs.Inputs.Cast<AnalogueInputChannelDriver>().Select(x =>
                         x.GetDeviceParameter<AnalogueInputModeDeviceParameter>(
-                            AnalogueInputParameterId.InputMode)))
+                            AnalogueInputParameterId.Mode)))
                 .ToArray();
 
             foreach (var parameter in parameters)
@@ -250,8 +250,8 @@ namespace SB_32_24.Driver
         private void RegisterGainCompensationControls()
         {
             var gainCompensationParameters = Enumerables.Flatten(
-                inputs.Inputs.Cast<ContextSite>().Select(x =>
-                    x.ShowFunction)).ToArray();
+                inputs.Inputs.Cast<AnalogueInputChannelDriver>().Select(x =>
+                    x.GainCompensationAdvertisementMirrorParameter)).ToArray();
 
             var multiSwitchStateDeviceParameter =
                 GetDeviceParameter<MultiSwitchStateDeviceParameter>(
@@ -271,7 +271,7 @@ namespace SB_32_24.Driver
         {
             var lowValueParameter =
                 GetDeviceParameter<ComparisonDeviceParameter>(
-                    DeviceParameterId.LowTxChannelCount);
+                    DeviceParameterId.SamplingRate);
             lowValueParameter.SetComparisonFunction((first, second) =>
                 first is int firstValue && second is int secondValue && firstValue < secondValue);
             ushort audioInputs =
@@ -292,8 +292,8 @@ namespace SB_32_24.Driver
         public void CloseDevice(DeviceIOCollection container)
         {
             var overloadFlagParameters = Enumerables.Flatten<BoolDeviceParameter<bool>>(
-                container.Inputs.Cast<ContextSite>().SelectMany(x => x.RemoveServer),
-                container.Outputs.Cast<ConnectionStream>().Select(x =>
+                container.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(x => x.RemoveServer),
+                container.Outputs.Cast<AnalogueOutputChannelDriver>().Select(x =>
                     x.SignalOverloadFlagParameter)).ToArray();
 
             GetDeviceParameter<LogicalOrDeviceParameter>(
@@ -344,7 +344,7 @@ namespace SB_32_24.Driver
         /// </summary>
         private void RegisterChannelSwitchMonitoring()
         {
-            var channelSwitches = GetDeviceIOCollection(SubHostId.Rs422);
+            var channelSwitches = GetDeviceIOCollection(SubHostId.ChannelSwitch);
             if (channelSwitches == null)
             {
                 return;
@@ -353,7 +353,7 @@ namespace SB_32_24.Driver
             var switchParameters = Enumerables.Flatten<BoolDeviceParameter<bool>>(
                 channelSwitches.Inputs.Cast<ChannelSwitchInput>().Select(
                     x => x.GetDeviceParameter<SwitchDeviceParameter>(
-                        ChannelSwitchInputParameterId.State)));
+                        ChannelSwitchInputParameterId.SourceSelect)));
 
             switchParameters.ForEach(x =>
                 x.ValueUpdated += OnChannelSwitchValueUpdated);
@@ -371,13 +371,13 @@ namespace SB_32_24.Driver
         /// </summary>
         private void UnsubscribeEventHandlers()
         {
-            var channelSwitches = GetDeviceIOCollection(SubHostId.Rs422);
+            var channelSwitches = GetDeviceIOCollection(SubHostId.ChannelSwitch);
             if (channelSwitches != null)
             {
                 var switchParameters = Enumerables.Flatten<BoolDeviceParameter<bool>>(
                     channelSwitches.Inputs.Cast<ChannelSwitchInput>().Select(
                         x => x.GetDeviceParameter<SwitchDeviceParameter>(
-                            ChannelSwitchInputParameterId.State)));
+                            ChannelSwitchInputParameterId.SourceSelect)));
 
                 switchParameters.ForEach(x =>
                     x.ValueUpdated -= OnChannelSwitchValueUpdated);
@@ -389,7 +389,7 @@ namespace SB_32_24.Driver
         /// <summary>
         /// Factory that creates a PageDictionary driver for each device instance found on a host.
         /// </summary>
-        internal sealed class FileEditor : OutlineFactory<PageDictionary>
+        internal sealed class FileEditor : ClassifiedDeviceDriverFactory<PageDictionary>
         {
             internal FileEditor(SB_32_24_A_DeviceClassification container)
                 : base(container)

@@ -28,7 +28,7 @@ namespace PRIRORA.SB_32_24.Driver
         /// <param name="slot">Slot through which the <see cref="DanteModuleWithSrc"/> will access the device.</param>
         /// <param name="number">Number of the module implemented by this instance.</param>
         public DanteModuleWithSrc(Slot slot, int number)
-            : base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.ReceiveOnly, PRIRORA.SolraLor.Signals.BiDirectional, 1))
+            : base(new DeviceIODomainsBuilder(slot, number, 1, IoStyle.Source, PRIRORA.SolraLor.Signals.None, 1))
         { }
 
         #endregion

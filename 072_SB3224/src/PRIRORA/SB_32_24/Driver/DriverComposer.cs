@@ -42,12 +42,12 @@ namespace PRIRORA.SB_32_24.Driver
 				new global::SB_32_24.Driver.ConditionSerializer(),
 				new global::SB_32_24.Driver.WindowStack(),
 				new global::SB_32_24.Driver.ControlLayout(),
-				new global::SB_32_24.Driver.FileProvider(),
+				new global::SB_32_24.Driver.DeviceParameterFactoryLookup(),
 				new global::SB_32_24.Driver.OptionsProvider(),
-				new global::SB_32_24.Driver.FormEventArgs(),
+				new global::SB_32_24.Driver.DigitalInputParameterFactoryLookup(),
 				new global::SB_32_24.Driver.DirectoryDesigner(),
-				new global::SB_32_24.Driver.FunctionSet(),
-				new global::SB_32_24.Driver.FunctionHelper());
+				new global::SB_32_24.Driver.DigitalOutputParameterFactoryLookup(),
+				new global::SB_32_24.Driver.DanteModuleParameterFactoryLookup());
         }
 
         private static void RegisterDeviceDriverFactories()

@@ -38,12 +38,12 @@ namespace PRIRORA.SB_32_24.Driver
         {
             var returnValue = new List<DanteDeviceIO>();
 
-            DeviceIOCollection analogCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Analog);
+            DeviceIOCollection analogCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
 
             if (analogCollection != null)
                 returnValue.AddRange(analogCollection.Inputs.OfType<DanteDeviceIO>());
 
-            DeviceIOCollection digitalCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Digital);
+            DeviceIOCollection digitalCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
 
             if (digitalCollection != null)
                 returnValue.AddRange(digitalCollection.Inputs.OfType<DanteDeviceIO>());
@@ -77,20 +77,20 @@ namespace PRIRORA.SB_32_24.Driver
             if (routingDevice != null && routingDevice.DeviceTxChannels.AllChannels.Count() < count + aesCount)
             {
                 // With no analogue collection this falls through and returns allChannels.
-                var aesInputs = deviceDriver.GetDeviceIOCollection(SubHostId.Analog)?.Inputs.OfType<DanteDeviceIO>().ToArray();
+                var aesInputs = deviceDriver.GetDeviceIOCollection(SubHostId.Audio)?.Inputs.OfType<DanteDeviceIO>().ToArray();
 
                 if (aesInputs != null)
                 {
-                    var aes67Inputs = deviceDriver.GetDeviceIOCollection(SubHostId.Digital)?.Inputs.OfType<DanteDeviceIO>().ToArray();
+                    var aes67Inputs = deviceDriver.GetDeviceIOCollection(SubHostId.Aes)?.Inputs.OfType<DanteDeviceIO>().ToArray();
 
                     // Only switches whose Enabled parameter is a BoolDeviceParameter are kept, so
                     // the pair index i counts those switches alone.
                     var switches =
                         deviceDriver
-                        .GetDeviceIOCollection(SubHostId.AES67Svc)?
+                        .GetDeviceIOCollection(SubHostId.ChannelSwitch)?
                         .Inputs
                         .OfType<ChannelSwitchInput>()
-                        .Select(x => x.GetDeviceParameter<SwitchDeviceParameter>(ChannelSwitchInputParameterId.Enabled))
+                        .Select(x => x.GetDeviceParameter<SwitchDeviceParameter>(ChannelSwitchInputParameterId.SourceSelect))
                         .OfType<BoolDeviceParameter>()
                         .ToArray();
 

@@ -24,12 +24,12 @@ namespace PRIRORA.SB_32_24.Driver
         private DanteDeviceIO[] GetAllChannels(DanteDeviceDriver deviceDriver)
         {
             var returnValue = new List<DanteDeviceIO>();
-            DeviceIOCollection analogCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Analog);
+            DeviceIOCollection analogCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Audio);
 
             if (analogCollection != null)
                 returnValue.AddRange(analogCollection.Outputs.OfType<DanteDeviceIO>());
 
-            DeviceIOCollection digitalCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Digital);
+            DeviceIOCollection digitalCollection = deviceDriver.GetDeviceIOCollection(SubHostId.Aes);
 
             if (digitalCollection != null)
                 returnValue.AddRange(digitalCollection.Outputs.OfType<DanteDeviceIO>());
