@@ -36,8 +36,8 @@ namespace PRIRORA.SB_32_24
 
         ValueState,
 
-        [ParameterId(ParameterId.LimiterEnable)]
-        LimiterTrimState,
+        [ParameterId(ParameterId.InputAttention)]
+        Attention,
 
         [ParameterId(ParameterId.Owner)]
         OwnerName,

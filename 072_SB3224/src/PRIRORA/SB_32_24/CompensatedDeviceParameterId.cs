@@ -1,3 +1,4 @@
+using PRIRORA.WelveZo;
 using PRIRORA.WelveZo.Annotations;
 
 namespace PRIRORA.SB_32_24
@@ -7,12 +8,15 @@ namespace PRIRORA.SB_32_24
     /// </summary>
     public enum CompensatedDeviceParameterId
     {
+        [ParameterId(ParameterId.OperatingLevel)]
         ClockSelect,
         OverloadOr,
         LatchedOr,
 
+        [ParameterId(ParameterId.Owner)]
         OwnerName,
 
+        [ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         OwnershipState,
 

@@ -1,3 +1,4 @@
+using PRIRORA.WelveZo;
 using PRIRORA.WelveZo.Annotations;
 
 namespace PRIRORA.SB_32_24
@@ -8,14 +9,23 @@ namespace PRIRORA.SB_32_24
     /// </summary>
     public enum DeviceParameterId
     {
+        [ParameterId(ParameterId.OperatingLevel)]
         DigitalInputCount,
-        IsAttached,
-        UserParameterChanged,
-        ActiveDefaultGain,
-        ChannelLedMode,
 
+        AnySignalOverload,
+
+        [SwitchMacro(false)]
+        ClearAllAttention,
+
+        AnyAttention,
+
+        [SwitchMacro(true)]
+        GainCompensationDirectionSelect,
+
+        [ParameterId(ParameterId.Owner)]
         OwnerName,
 
+        [ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         OwnerState,
 

@@ -17,10 +17,10 @@ namespace SB_32_24.Driver
             new Dictionary<DeviceParameterId, Type>
             {
                 {DeviceParameterId.DigitalInputCount, typeof (IntParameterFactory)},
-                {DeviceParameterId.IsAttached, typeof (LogicalOrParameterFactory)},
-                {DeviceParameterId.UserParameterChanged, typeof (MultiSwitchStateParameterFactory)},
-                {DeviceParameterId.ActiveDefaultGain, typeof (LogicalOrParameterFactory)},
-                {DeviceParameterId.ChannelLedMode, typeof (MultiSwitchStateParameterFactory)},
+                {DeviceParameterId.AnySignalOverload, typeof (LogicalOrParameterFactory)},
+                {DeviceParameterId.ClearAllAttention, typeof (MultiSwitchStateParameterFactory)},
+                {DeviceParameterId.AnyAttention, typeof (LogicalOrParameterFactory)},
+                {DeviceParameterId.GainCompensationDirectionSelect, typeof (MultiSwitchStateParameterFactory)},
                 {DeviceParameterId.OwnerName, typeof (OwnerNameDeviceParameter.Factory)},
                 {DeviceParameterId.OwnerState, typeof (LocalOwnershipStateDeviceParameter.Factory)},
                 {DeviceParameterId.OwnAllUnownedDomains, typeof (OwnAllUnownedDomainsDeviceParameter.Factory)},
@@ -35,9 +35,9 @@ namespace SB_32_24.Driver
         /// <summary>
         /// The table is static, so every lookup instance shares one map and nothing here copies or
         /// changes it. Each key appears once, since a duplicate key in the initializer throws when
-        /// the type first loads. An id that is not listed has no factory in this map. IsAttached
-        /// and ActiveDefaultGain both use the logical-OR factory, and UserParameterChanged and
-        /// ChannelLedMode share the multi-switch factory.
+        /// the type first loads. An id that is not listed has no factory in this map. AnySignalOverload
+        /// and AnyAttention both use the logical-OR factory, and ClearAllAttention and
+        /// GainCompensationDirectionSelect share the multi-switch factory.
         /// </summary>
         protected override Dictionary<DeviceParameterId, Type> ParameterFactories
         {

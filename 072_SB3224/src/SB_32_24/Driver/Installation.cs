@@ -31,7 +31,7 @@ namespace SB_32_24.Driver
             // The driver must not be null. It is dereferenced straight after this assert.
             PriroraAssert.Assert(driver != null);
             var deviceIOCollection = driver.GetDeviceIOCollection(SubHostId.Audio);
-            var value = driver.GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.OverloadOr);
+            var value = driver.GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.AnySignalOverload);
             // IO in Logical2 that is not IMeterable is skipped and does not take part in the OR.
             value.RegisterSwitchParameters(Enumerables.Flatten<DeviceIO>(deviceIOCollection.Inputs,
                 deviceIOCollection.Outputs).OfType<IMeterable>().Select(meterable => meterable.SignalOverloadFlagParameter)
@@ -122,7 +122,7 @@ namespace SB_32_24.Driver
                 { AnalogueInputParameterId.PhantomPower, typeof(SwitchParameterFactory) },
                 { AnalogueInputParameterId.PadState, typeof(SwitchParameterFactory) },
                 { AnalogueInputParameterId.ValueState, typeof(IntParameterFactory) },
-                { AnalogueInputParameterId.LimiterTrimState, typeof(SwitchParameterFactory) },
+                { AnalogueInputParameterId.Attention, typeof(SwitchParameterFactory) },
                 { AnalogueInputParameterId.OwnerName, typeof(OwnerNameDeviceParameter.Factory) },
                 { AnalogueInputParameterId.OwnershipState, typeof(LocalOwnershipStateDeviceParameter.Factory) },
                 { AnalogueInputParameterId.CompensatedGain, typeof(CompensatedGainParameterFactory) },

@@ -161,7 +161,7 @@ namespace SB_32_24.Driver
             CloseDevice(inputs);
 
             AspectConverter.JoinPane(this, DomainId.AnalogueInputChannel);
-            AspectConverter.JoinPane(this, DomainId.Control);
+            AspectConverter.JoinPane(this, DomainId.DigitalInputChannel);
 
             // This sets the threshold side of the comparison. The channel-count side is filled in
             // by UpdateTxChannelCount.
@@ -292,7 +292,7 @@ namespace SB_32_24.Driver
         public void CloseDevice(DeviceIOCollection container)
         {
             var overloadFlagParameters = Enumerables.Flatten<BoolDeviceParameter<bool>>(
-                container.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(x => x.RemoveServer),
+                container.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(x => x.SignalOverloadFlagParameters),
                 container.Outputs.Cast<AnalogueOutputChannelDriver>().Select(x =>
                     x.SignalOverloadFlagParameter)).ToArray();
 
