@@ -9,11 +9,9 @@
 // monitoring message a client sends goes out from this machine's device, and every client registered
 // for the outbound messages of its channel gets it, with the sender's instance (this machine's device)
 // as its source. A control message to a placed device is handed to the device (StandInDevice.cs): its
-// answers reach the sending client through its control-message callback, and what it sends on one of
-// its channels reaches every client subscribed to that channel of the device (or to the channel
-// globally) and registered for the channel's inbound monitoring messages, with the device's vendor id
+// answers reach the sending client through its control-message callback, with the device's vendor id
 // and instance as vendor and source. A control message to no device in particular goes to every
-// placed device.
+// placed device. Devices send nothing on their own channels (not modelled).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,10 +45,6 @@ public abstract unsafe partial class NativeMethods
 
     /// <summary>conmon_channel_direction CONMON_CHANNEL_DIRECTION_TX: the messages a device sends out.</summary>
     const ushort DirectionTx = 0;
-    /// <summary>conmon_channel_direction CONMON_CHANNEL_DIRECTION_RX: the messages this machine receives from devices.</summary>
-    const ushort DirectionRx = 1;
-    /// <summary>conmon_channel_type of a device's serial channel.</summary>
-    const ushort SerialChannel = 6;
     /// <summary>Stand-in capacity: the device subscriptions a client can hold.</summary>
     const ushort MaxSubscriptions = 64;
     /// <summary>rxstatus of a subscription: the device is found (resolved) or not (unresolved).</summary>
@@ -324,16 +318,13 @@ public abstract unsafe partial class NativeMethods
             var devices = name == null ? PlacedDevices() : new[] { PlacedDevice(name) };
             if (devices.Length == 1 && devices[0] == null) return NotFound;
             foreach (var device in devices)
-                device.HandleControlMessage(vendor, bytes, answer => DeliverDeviceMessage(sender, device, answer, true, 0), message => SendDeviceMessage(device, SerialChannel, message));
+                device.HandleControlMessage(vendor, bytes, answer => DeliverDeviceMessage(sender, device, answer));
             return Success;
         });
     }
 
-    /// <summary>
-    /// When the receiver's runtime processes events: hands it the device's message, through its
-    /// control-message callback (control) or its monitoring-message callback as an inbound message of the channel.
-    /// </summary>
-    static void DeliverDeviceMessage(ConMonClientEntry receiver, StandInDevice device, byte[] message, bool control, ushort channel)
+    /// <summary>When the receiver's runtime processes events: hands it the device's message through its control-message callback.</summary>
+    static void DeliverDeviceMessage(ConMonClientEntry receiver, StandInDevice device, byte[] message)
     {
         Post(receiver.Runtime, () =>
         {
@@ -341,27 +332,10 @@ public abstract unsafe partial class NativeMethods
             for (int i = 0; i < 8; i++) head.vendor_id[i] = device.VendorId[i];
             IntPtr client;
             lock (s_conmonClients) client = s_conmonClients.FirstOrDefault(pair => pair.Value == receiver).Key;
-            if (client == IntPtr.Zero) return;
+            if (client == IntPtr.Zero || receiver.ControlMessage == IntPtr.Zero) return;
             fixed (byte* body = message)
-            {
-                if (control && receiver.ControlMessage != IntPtr.Zero)
-                    ((delegate*<conmon_client*, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.ControlMessage)((conmon_client*)client, &head, (conmon_message_body_t*)body);
-                else if (!control)
-                    ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)((conmon_client*)client, channel, DirectionRx, &head, (conmon_message_body_t*)body);
-            }
+                ((delegate*<conmon_client*, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.ControlMessage)((conmon_client*)client, &head, (conmon_message_body_t*)body);
         });
-    }
-
-    /// <summary>A message a device sends on one of its channels: to the clients subscribed to it and registered for its inbound messages.</summary>
-    static void SendDeviceMessage(StandInDevice device, ushort channel, byte[] message)
-    {
-        foreach (var receiver in s_conmonClients.Values)
-        {
-            if (receiver.MonitoringMessage == IntPtr.Zero || !receiver.MonitoringChannels.Contains((uint)channel << 16 | DirectionRx)) continue;
-            if (!receiver.GlobalChannels.Contains(channel) && !receiver.Subscriptions.Any(handle => handle != IntPtr.Zero
-                && s_subscriptions.TryGetValue(handle, out var subscription) && subscription.Channel == channel && subscription.Device == device)) continue;
-            DeliverDeviceMessage(receiver, device, message, false, channel);
-        }
     }
 
     public static uint conmon_client_register_monitoring_messages(conmon_client* p0, void* request, ushort channel, ushort direction, uint enable)

@@ -15,10 +15,11 @@
 //    stream (32) and every parameter a test sets; other parameters are left alone;
 //  - serial data (parameter 32, one byte a word) goes to its serial port: frames of start byte 0xFF,
 //    code, payload length, payload and a checksum (the byte sum of code, length and payload). It
-//    answers a frame with a frame of the same code and no payload, except the save command (12),
-//    answered with programming done (14); it counts the pages (code 11) since the start command (10).
-//    Its serial answers go out as updates of parameter 32 on its ConMon serial channel. A test can make
-//    it stop answering serial data.
+//    answers a frame with a frame of the same code echoing its payload (the setup commands' values are
+//    checked that way), except the save command (12), answered with programming done (14) and no
+//    payload; it counts the pages (code 11) since the start command (10). Its serial answers go to the
+//    sender as updates of parameter 32, like its other answers. A test can make it stop answering
+//    serial data.
 // Not modelled: multi-part requests, ownership domains, the vendor protocol's error results, a
 // device's own parameter changes, firmware being written.
 using System;
@@ -138,10 +139,10 @@ public sealed unsafe class StandInDevice
     }
 
     /// <summary>
-    /// Takes a control message sent to the device; answers go to the sender (reply) and, for serial
-    /// data, out on the device's serial channel (serial). Messages of another vendor are ignored.
+    /// Takes a control message sent to the device; answers, serial ones too, go to the sender (reply).
+    /// Messages of another vendor are ignored.
     /// </summary>
-    internal void HandleControlMessage(byte[] vendorId, byte[] body, Action<byte[]> reply, Action<byte[]> serial)
+    internal void HandleControlMessage(byte[] vendorId, byte[] body, Action<byte[]> reply)
     {
         if (!vendorId.SequenceEqual(VendorId) || body.Length < 20) return;
         uint[] words = Enumerable.Range(0, body.Length / 4).Select(i => (uint)(body[4 * i] << 24 | body[4 * i + 1] << 16 | body[4 * i + 2] << 8 | body[4 * i + 3])).ToArray();
@@ -165,7 +166,7 @@ public sealed unsafe class StandInDevice
                 index += (int)size;
                 if (Checksum(block) != checksum) continue;
                 if (opCode == OpGet) requested.Add(parameterId);
-                else if (opCode == OpSet && parameterId == SerialData) ReceiveSerial(block, serial);
+                else if (opCode == OpSet && parameterId == SerialData) ReceiveSerial(block, reply);
                 else if (opCode == OpSet && Set(parameterId, block)) echoed.Add(parameterId);
             }
             if (requested.Contains(BulkStatus)) reply(Update(new uint[0], true));
@@ -232,7 +233,7 @@ public sealed unsafe class StandInDevice
     }
 
     /// <summary>Takes serial bytes into the serial port and answers each whole frame.</summary>
-    void ReceiveSerial(uint[] block, Action<byte[]> serial)
+    void ReceiveSerial(uint[] block, Action<byte[]> reply)
     {
         m_serialInput.AddRange(block.Select(word => (byte)word));
         while (true)
@@ -244,21 +245,25 @@ public sealed unsafe class StandInDevice
             byte code = m_serialInput[1], length = m_serialInput[2];
             byte sum = (byte)m_serialInput.Skip(1).Take(2 + length).Sum(b => b);
             bool whole = sum == m_serialInput[3 + length];
+            byte[] payload = m_serialInput.Skip(3).Take(length).ToArray();
             m_serialInput.RemoveRange(0, 4 + length);
-            if (whole) Answer(code, serial);
+            if (whole) Answer(code, payload, reply);
         }
     }
 
-    void Answer(byte code, Action<byte[]> serial)
+    void Answer(byte code, byte[] payload, Action<byte[]> reply)
     {
         byte answer = code;
         if (code == StartDownload) { PagesReceived = 0; ProgrammingDone = false; }
         else if (code == SendBlock) PagesReceived++;
-        else if (code == SaveDownload) { ProgrammingDone = true; answer = ProgramDone; }
+        else if (code == SaveDownload) { ProgrammingDone = true; answer = ProgramDone; payload = new byte[0]; }
         if (!AnswersSerialData) return;
-        var frame = new uint[] { StartCode, answer, 0, answer, 0u };
+        var frame = new List<uint> { StartCode, answer, (uint)payload.Length };
+        frame.AddRange(payload.Select(b => (uint)b));
+        frame.Add((byte)(answer + payload.Length + payload.Sum(b => b)));
+        frame.Add(0u);
         var words = new List<uint> { ProtocolWord, (uint)ContractVersion.Major << 16 | (uint)ContractVersion.Minor, 0, 0, 0, OpUpdate };
-        words.AddRange(Block(SerialData, frame));
-        serial(Bytes(words));
+        words.AddRange(Block(SerialData, frame.ToArray()));
+        reply(Bytes(words));
     }
 }
