@@ -66,7 +66,8 @@ namespace NetworkIO.Tests.DanteUpdateServer
                     SpinWait.SpinUntil(() =>
                     {
                         if (device.PagesReceived >= stopAfterPages) device.AnswersSerialData = false;
-                        return session.State == State.Finished || session.State == State.Error;
+                        // An error ends the session before its cleanup has set device protect off.
+                        return (session.State == State.Finished || session.State == State.Error) && !device.IsProtected;
                     }, 30000);
                     return $"{session.State} {session.Error} pages {device.PagesReceived} done {device.ProgrammingDone} protected {device.IsProtected}";
                 }
