@@ -21,7 +21,7 @@ namespace NetworkIO.Tests.MixedFormatStageBox
     public class MixedFormatStageBoxDriverTests
     {
         /// <summary>Registration is process-wide: once per process.</summary>
-        private static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
+        internal static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
         {
             // The program's server bootstrap creates 084's parameter factories and the lookups of the fan, PSU and
             // temperature sensor parameters.
