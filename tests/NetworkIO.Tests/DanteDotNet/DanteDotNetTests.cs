@@ -7,6 +7,7 @@ using Xunit;
 
 namespace NetworkIO.Tests.DanteDotNet
 {
+    [Collection("Console")]
     public class DanteDotNetTests
     {
         [Fact]
@@ -20,13 +21,13 @@ namespace NetworkIO.Tests.DanteDotNet
         }
 
         [Fact]
-        public void TheBrowserDanteAPIStartsFindsAnEmptyNetworkAndStops()
+        public void TheBrowserDanteAPIStartsAndFindsAnEmptyNetwork()
         {
+            // The process's browser stays started: the environment's tests browse through it.
             var browser = DanteAPI.Browser;
 
             Assert.Empty(browser.Devices);
             Assert.Equal(0u, browser.NumDevices);
-            Assert.True(browser.Stop());
         }
 
         [Fact]
