@@ -27,6 +27,12 @@ namespace PRIRORA.DanteStageBox
         /// Value is read as degrees Celsius.
         /// </summary>
         [ParameterId(ParameterId.Temperature)]
-        ValueInCelcius
+        ValueInCelcius,
+
+        /// <summary>
+        /// The temperature at which the sensor reports over heat; shown by the view model, no
+        /// device parameter is registered for it.
+        /// </summary>
+        OverHeatThreshold
     }
 }

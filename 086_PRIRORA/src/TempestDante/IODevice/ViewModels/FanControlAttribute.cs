@@ -1,4 +1,4 @@
-using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.DanteStageBox;
 using PRIRORA.UIFramework.Assigner.Annotations;
 
 namespace TempestDante.IODevice.ViewModels

@@ -121,16 +121,22 @@ namespace PRIRORA.UIFramework.Assigner
         /// </summary>
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+                UnloadAssignerControl();
+
+            base.Dispose(disposing);
+        }
+
+        internal void UnloadAssignerControl()
+        {
             EventAssignerControl control = EventAssignerControl;
-            if (disposing && control != null)
+            if (control != null)
             {
                 EventAssignerControl = null;
                 control.PrepareChanged -= OnControlPrepareChanged;
                 control.DisplayChanged -= OnControlDisplayChanged;
                 control.PrepareForDestroy();
             }
-
-            base.Dispose(disposing);
         }
 
         private void OnControlPrepareChanged(object sender, PrepareEventArgs e)

@@ -19,5 +19,20 @@ namespace PRIRORA.UIFramework.Assigner
         {
             assignerScope.Load(Children.OfType<ILoadsInAssignerScope>().ToArray());
         }
+
+        /// <summary>
+        /// Detaches every assigner control of this view model and of its child containers from its
+        /// function, e.g. when the device it shows is removed.
+        /// </summary>
+        public void UnloadAllAssignerChildren()
+        {
+            foreach (ViewModel child in Children.ToArray())
+            {
+                if (child is AssignerControlViewModel control)
+                    control.UnloadAssignerControl();
+                else if (child is ContainerViewModel container)
+                    container.UnloadAllAssignerChildren();
+            }
+        }
     }
 }

@@ -14,19 +14,18 @@ namespace PRIRORA.UIFramework.Assigner
         public List<string> StringListDisplayList
         {
             get { return stringListDisplayList; }
-            private set
-            {
-                stringListDisplayList = value;
-                StringListDisplayListChanged?.Invoke(this, EventArgs.Empty);
-                OnPropertyChanged(nameof(StringListDisplayList));
-            }
         }
 
-        public event EventHandler StringListDisplayListChanged;
+        public event EventHandler<StringListValueEventArgs> StringListDisplayListChanged;
 
         protected override void HandleDisplay(ValueEventArgs e)
         {
-            if (e is StringListValueEventArgs list) StringListDisplayList = list.StringListValue;
+            if (e is StringListValueEventArgs list)
+            {
+                stringListDisplayList = list.StringListValue;
+                StringListDisplayListChanged?.Invoke(this, list);
+                OnPropertyChanged(nameof(StringListDisplayList));
+            }
         }
     }
 }

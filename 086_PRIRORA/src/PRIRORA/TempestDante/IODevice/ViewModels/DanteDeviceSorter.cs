@@ -174,8 +174,8 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
             {
                 // Names the thread only for the time of the write; finally always clears it.
                 ThreadManager.AddAndSetDebugName($"{nameof(DanteDeviceSorter)}.StoreSortingParameters");
-                UserSettingsUtils.SetSortingUserProperty(SortingUserSettingProperty.SortParameter, cfgProfile, (int)SortParam);
-                UserSettingsUtils.SetSortingUserProperty(SortingUserSettingProperty.SortOrder, cfgProfile, (int)SortOrder);
+                UserSettingsUtils.SetSortingUserProperty(SortingUserSettingProperty.SortParameterCfg, cfgProfile, (int)SortParam);
+                UserSettingsUtils.SetSortingUserProperty(SortingUserSettingProperty.SortOrderCfg, cfgProfile, (int)SortOrder);
                 UserSettingsUtils.WriteDanteDeviceUserSettingsToConfigurationFile();
             }
             catch (Exception exception)

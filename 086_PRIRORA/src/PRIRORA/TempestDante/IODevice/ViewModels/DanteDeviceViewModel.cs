@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using JetBrains.Annotations;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.TempestDante.IODevice.ViewModels.Interfaces.Device;
@@ -21,7 +22,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
         /// <summary>
         /// Default set of regularities used by all DanteDeviceViewModels.
         /// </summary>
-        protected const AssignerRegularity Regularity = AssignerRegularity.Always | AssignerRegularity.Meter | AssignerRegularity.ComponentConstruction | AssignerRegularity.DataRefresh | AssignerRegularity.SettingChange;
+        protected const AssignerRegularity Regularity = AssignerRegularity.PerRemoteIODevice;
         private bool _isValid;
         /// <summary>Index used by the client to manipulate the device through it's native backend code. It's analagous to a pointer to the device.</summary>
         private int _index;

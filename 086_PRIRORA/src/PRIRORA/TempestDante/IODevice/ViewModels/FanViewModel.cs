@@ -1,7 +1,7 @@
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.DanteStageBox;
 using TempestDante.IODevice.ViewModels;
 
 
@@ -43,7 +43,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
         /// <summary>
         /// Backend wrapper for the fan status (On/Off).
         /// </summary>
-        [MemoryOptions("Status", FanParameterId.Status)]
+        [FanControl("Status", FanParameterId.Status)]
         public LedAssignerControlViewModel Status
         {
             get { return _status; }
@@ -52,7 +52,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
         /// <summary>
         /// Backend wrapper for the fan speed.
         /// </summary>
-        [MemoryOptions("Speed", FanParameterId.Speed)]
+        [FanControl("Speed", FanParameterId.SpeedRpm)]
         public RealAsIntAssignerControlViewModel Speed
         {
             get { return _speed; }

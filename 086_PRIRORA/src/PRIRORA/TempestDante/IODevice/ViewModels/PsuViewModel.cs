@@ -1,4 +1,4 @@
-using PRIRORA.TempestDante.PriroraVendor;
+using PRIRORA.DanteStageBox;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using TempestDante.IODevice.ViewModels;
@@ -22,7 +22,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
         [ScopeIndexSpecifierProperty()]
         public int Number { get; set; }
 
-		[ToolbarHelper("Status", PsuParameterId.Temperature)]
+		[PsuControl("Status", PsuParameterId.Status)]
         public LedAssignerControlViewModel Status { get; private set; }
 
     }

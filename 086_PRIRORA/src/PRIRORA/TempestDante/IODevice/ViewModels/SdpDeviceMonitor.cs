@@ -43,7 +43,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
         {
             AutoEventAssignerControl assignerControl = new AutoEventAssignerControl("SdpDeviceListMonitor");
             assignerControl.DisplayChanged += SetSdpDevices;
-            Assigner.TheAssigner.AssignById(assignerControl, new FunctionId("SdpDeviceList", AssignerRegularity.High, AssignerRegularityHelper.Min(AssignerRegularity.High), 0), AssignerFunctionLocation.ClientSystem);
+            Assigner.TheAssigner.AssignById(assignerControl, new FunctionId("SdpDeviceList", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0), AssignerFunctionLocation.Here);
         }
 
         /// <summary>

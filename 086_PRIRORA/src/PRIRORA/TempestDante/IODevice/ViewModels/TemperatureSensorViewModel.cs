@@ -1,7 +1,7 @@
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 
-using global::PRIRORA.TempestDante.PriroraVendor;
+using global::PRIRORA.DanteStageBox;
 
 using global::TempestDante.IODevice.ViewModels;
 
@@ -43,7 +43,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
         /// Control names "Value" and "OverHeatThreshold" must match the parameter ids they are
         /// paired with.
         /// </summary>
-        [TemperatureSensorControl("Value", TemperatureSensorParameterId.Value)]
+        [TemperatureSensorControl("Value", TemperatureSensorParameterId.ValueInCelcius)]
         public RealAsIntAssignerControlViewModel ValueInCelsius
         {
             get => valueContainer;

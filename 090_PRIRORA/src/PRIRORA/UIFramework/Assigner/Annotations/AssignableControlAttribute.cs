@@ -29,10 +29,10 @@ namespace PRIRORA.UIFramework.Assigner.Annotations
         {
         }
 
-        public AssignableControlAttribute(string name, object parameterId, string suffix)
+        public AssignableControlAttribute(string name, object actionDelegate, string suffix)
         {
             Name = name;
-            ParameterId = (Enum)parameterId;
+            ParameterId = (Enum)actionDelegate;
             Suffix = suffix;
         }
 

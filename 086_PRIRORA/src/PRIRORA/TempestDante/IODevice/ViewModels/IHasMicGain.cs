@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels
+{
+    /// <summary>
+    /// Implemented by channels that have a mic gain.
+    /// </summary>
+    public interface IHasMicGain
+    {
+    }
+}

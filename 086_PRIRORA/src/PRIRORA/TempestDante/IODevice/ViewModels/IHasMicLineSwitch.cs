@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels
+{
+    /// <summary>
+    /// Implemented by channels that switch between mic and line.
+    /// </summary>
+    public interface IHasMicLineSwitch
+    {
+    }
+}

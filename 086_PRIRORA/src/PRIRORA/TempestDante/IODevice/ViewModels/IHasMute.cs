@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels
+{
+    /// <summary>
+    /// Implemented by channels that can be muted.
+    /// </summary>
+    public interface IHasMute
+    {
+    }
+}

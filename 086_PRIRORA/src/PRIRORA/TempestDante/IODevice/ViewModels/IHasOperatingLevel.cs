@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels
+{
+    /// <summary>
+    /// Implemented by devices that have an operating level.
+    /// </summary>
+    public interface IHasOperatingLevel
+    {
+    }
+}

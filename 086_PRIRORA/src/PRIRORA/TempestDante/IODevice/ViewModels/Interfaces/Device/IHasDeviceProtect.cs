@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels.Interfaces.Device
+{
+    /// <summary>
+    /// Implemented by devices that have device protect.
+    /// </summary>
+    public interface IHasDeviceProtect
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels.Interfaces.Device
+{
+    /// <summary>
+    /// Implemented by devices that can recalibrate the gain compensation of all channels.
+    /// </summary>
+    public interface IHasRecalibrateAll
+    {
+    }
+}

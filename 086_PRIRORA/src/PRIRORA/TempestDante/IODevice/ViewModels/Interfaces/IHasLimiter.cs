@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels.Interfaces
+{
+    /// <summary>
+    /// Implemented by channels that have a limiter.
+    /// </summary>
+    public interface IHasLimiter
+    {
+    }
+}

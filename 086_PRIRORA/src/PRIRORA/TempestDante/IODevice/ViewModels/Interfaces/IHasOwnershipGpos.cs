@@ -1,0 +1,9 @@
+namespace PRIRORA.TempestDante.IODevice.ViewModels.Interfaces
+{
+    /// <summary>
+    /// Device ownership that also covers the general purpose outputs.
+    /// </summary>
+    public interface IHasOwnershipGpos
+    {
+    }
+}
