@@ -31,7 +31,7 @@ namespace NetworkIO.Tests.GenericControl
         private static bool sm_Composed;
 
         /// <summary>The device end of a parameter: the value the hardware holds.</summary>
-        private sealed class Device<T> : Parameter<T>.ISetsValue
+        internal sealed class Device<T> : Parameter<T>.ISetsValue
         {
             public T FormattedValue { get; private set; }
             public bool IsReadOnly => false;
