@@ -77,8 +77,8 @@ public sealed unsafe class StandInDevice
     /// <summary>The device contract version the device reports (major.minor); 1.0 unless a test sets another.</summary>
     public Version ContractVersion { get; set; } = new Version(1, 0);
 
-    /// <summary>False makes the device take serial data without answering it.</summary>
-    public bool AnswersSerialData { get; set; } = true;
+    /// <summary>The pages the device answers after a start command; it takes later serial data without answering it.</summary>
+    public int AnsweredPages { get; set; } = int.MaxValue;
 
     /// <summary>True once device protect has been set on.</summary>
     public bool IsProtected { get { lock (this) return m_values[DeviceProtect] != 0; } }
@@ -257,7 +257,7 @@ public sealed unsafe class StandInDevice
         if (code == StartDownload) { PagesReceived = 0; ProgrammingDone = false; }
         else if (code == SendBlock) PagesReceived++;
         else if (code == SaveDownload) { ProgrammingDone = true; answer = ProgramDone; payload = new byte[0]; }
-        if (!AnswersSerialData) return;
+        if (PagesReceived > AnsweredPages) return;
         var frame = new List<uint> { StartCode, answer, (uint)payload.Length };
         frame.AddRange(payload.Select(b => (uint)b));
         frame.Add((byte)(answer + payload.Length + payload.Sum(b => b)));

@@ -2,10 +2,14 @@ using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Xml;
 using PRIRORA.DanteSerialUpdate;
+using PRIRORA.AssignerLib;
 using PRIRORA.DanteUpdateServer;
+using PRIRORA.NetworkTypes;
 using PRIRORA.SerialUpdate;
 using PRIRORA.TempestDante;
 using PRIRORA.UtilsLib.Platform.Composition;
@@ -31,14 +35,18 @@ namespace NetworkIO.Tests.DanteUpdateServer
         /// </summary>
         public sealed class Program : MarshalByRefObject
         {
-            /// <summary>The Updater's compositions: the early one, then 082's bootstrap with 024's environment.</summary>
+            /// <summary>
+            /// The Updater's compositions: the early one, then 082's bootstrap with 024's environment, whose
+            /// bootstrapper composes 025's assigner functions with this domain's own assigner.
+            /// </summary>
             private readonly Lazy<CompositionContainer> server = new Lazy<CompositionContainer>(() =>
             {
+                Assert.NotNull(AssignerTests.TheAssigner);
                 NetworkIO.Tests.DanteUpdate.UpdateDrivers.Compose();
                 PRIRORA.DanteDotNet.DanteAPI.DanteRuntime.Start();
                 var bootstrap = typeof(TempestDanteEnvironment).Assembly.GetType("TempestDante.DanteBootstrapComponent");
                 var container = new CompositionContainer(new AggregateCatalog(new TypeCatalog(bootstrap),
-                    new AssemblyCatalog(typeof(Updater).Assembly), new AssemblyCatalog(typeof(SerialUpdateManager).Assembly)));
+                    new AssemblyCatalog(typeof(Updater).Assembly), new AssemblyCatalog(typeof(SerialUpdateManager).Assembly), new AssemblyCatalog(Assembly.Load("DanteUpdateServer.Assigner"))));
                 container.ComposeParts(new InitComponentImporter<IServerEarlyBootstrapComponent>());
                 container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
                 return container;
@@ -54,6 +62,7 @@ namespace NetworkIO.Tests.DanteUpdateServer
                 var updater = server.Value.GetExportedValue<Updater>();
                 var vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes;
                 var device = StandInNetwork.PlaceDevice(name, vendor, vendor, StageBoxModel);
+                device.AnsweredPages = stopAfterPages;
                 try
                 {
                     if (!SpinWait.SpinUntil(() => SerialUpdateManager.Instance.MessagingGateway.GetDevice(NetworkActivityHandler.Instance.Devices.Find(d => d.Name == name))?.State.IsValid == true, 10000)) return "not valid";
@@ -63,17 +72,44 @@ namespace NetworkIO.Tests.DanteUpdateServer
                     if (!SpinWait.SpinUntil(() => server.Value.GetExportedValue<ProgramDataPathLookup>().GetProgramDataDirectory(browsed) != null, 10000)) return "no port";
                     if (!updater.RunUpdate(new RunUpdateParams(name, null, null, true))) return "not run";
                     var session = updater.Session;
-                    SpinWait.SpinUntil(() =>
-                    {
-                        if (device.PagesReceived >= stopAfterPages) device.AnswersSerialData = false;
-                        // An error ends the session before its cleanup has set device protect off.
-                        return (session.State == State.Finished || session.State == State.Error) && !device.IsProtected;
-                    }, 30000);
+                    // An error ends the session before its cleanup has set device protect off.
+                    SpinWait.SpinUntil(() => (session.State == State.Finished || session.State == State.Error) && !device.IsProtected, 30000);
                     return $"{session.State} {session.Error} pages {device.PagesReceived} done {device.ProgrammingDone} protected {device.IsProtected}";
                 }
                 finally
                 {
                     StandInNetwork.RemoveDevice(device);
+                }
+            }
+
+            /// <summary>
+            /// As the Updater screen does through the assigner: a control assigned to DanteVersions shows the
+            /// placed device's row, and that row sent to DanteUpdate (as 023's DoUpdateAssignerControl sends
+            /// it) updates the device. Tells the row and what the device received.
+            /// </summary>
+            public string UpdateFromTheVersionList(string name)
+            {
+                server.Value.GetExportedValue<Updater>();
+                var vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes;
+                var device = StandInNetwork.PlaceDevice(name, vendor, vendor, StageBoxModel);
+                try
+                {
+                    VersionData row = null;
+                    var list = new EventAssignerControl("VersionsList", AssignerRegularity.PerAutomatic, 24, 0);
+                    list.DisplayChanged += (sender, e) => row = (e as VersionListValueEventArgs)?.Versions.FirstOrDefault(v => v.Name == name && v.CurrentVersion != "") ?? row;
+                    AssignerTests.TheAssigner.AssignByName(list, "DanteVersions", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
+                    if (!SpinWait.SpinUntil(() => row != null, 15000)) return "no row";
+                    var button = new EventAssignerControl("UpdateButton", AssignerRegularity.PerAutomatic, 25, 0);
+                    AssignerTests.TheAssigner.AssignByName(button, "DanteUpdate", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
+                    button.Send(new VersionListValueEventArgs(row));
+                    SpinWait.SpinUntil(() => device.ProgrammingDone && !device.IsProtected, 30000);
+                    return $"{row.Name} {row.CurrentVersion} -> {row.RequiredVersion} pages {device.PagesReceived} done {device.ProgrammingDone}";
+                }
+                finally
+                {
+                    StandInNetwork.RemoveDevice(device);
+                    // The aggregator stops handing devices to the versioner, as when the Updater ends.
+                    ((IDisposable)server.Value.GetExportedValue<object>("DanteUpdateServer.Assigner.VersionsAggregator")).Dispose();
                 }
             }
         }
@@ -111,6 +147,9 @@ namespace NetworkIO.Tests.DanteUpdateServer
                 // the programmer's timed-out report (posted by its BackgroundWorker) comes after the session's
                 // cleanup has let the sequencer go: the original code's race, left as it is.
                 Assert.Matches("^(Error TimedOutSending|Finished None) pages 4 done False protected False$", program.Update("stagebox-silent", 1));
+                // The list shows the version the device answers (the stand-in echoes the version request's code, 3) and the Config.xml's 7.
+                Assert.Equal("stagebox-list 3 -> 7 pages 5 done True", program.UpdateFromTheVersionList("stagebox-list"));
+                AppDomain.Unload(domain);
             }
             finally
             {
