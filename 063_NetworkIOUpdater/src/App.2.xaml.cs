@@ -82,7 +82,7 @@ namespace NetworkIOUpdater
                 ThreadManager.Add((string)null);
                 Thread.CurrentThread.Name = "Main?";
 
-                LifetimeManagement.InformBeginInit();
+                PRIRORA.UtilsLib.LifetimeManagement.InformBeginInit();
 
                 // Starts the command console on port 2450 and sets up severity logging. Every
                 // Trace call from here on depends on this step.
@@ -154,7 +154,7 @@ namespace NetworkIOUpdater
                 MainWindow = new BitmapInfo { DataContext = form };
                 MainWindow.Show();
 
-                LifetimeManagement.InformEndInit();
+                PRIRORA.UtilsLib.LifetimeManagement.InformEndInit();
 
                 Trace.StatupComplete(startTime);
             }
@@ -179,7 +179,7 @@ namespace NetworkIOUpdater
         {
             // Components are told about shutdown before WPF's exit handling. The trace is ended
             // last, so shutdown messages are still logged.
-            LifetimeManagement.InformShuttingDown(ShutdownSource.Standard);
+            PRIRORA.UtilsLib.LifetimeManagement.InformShuttingDown(ShutdownSource.Standard);
 
             base.OnExit(e);
 

@@ -55,8 +55,8 @@ namespace NetworkIOUpdater
 			// used below, or built controls and assigned functions will not line up.
 			using (AssignerScope scope = new AssignerScope
 			{
-				Regularity = AssignerRegularity.Text,
-				Regular = AssignerRegularity.Text.Min(),
+				Regularity = AssignerRegularity.PerAssigner,
+				Regular = AssignerRegularity.PerAssigner.Min(),
 				Index = 0,
 				NamePrefix = "DanteDomains."
 			})
@@ -92,15 +92,15 @@ namespace NetworkIOUpdater
 					{ AttemptReconnection, "DanteDomains.AttemptReconnection" }
 				})
 			{
-				// Every control is bound at index 0 with the Transmit location, as one set of
+				// Every control is bound at index 0 with the Here location, as one set of
 				// connection settings.
 				assignerControl.Key.AssignControlToFunction(
 						new NetworkFunctionId(
 							assignerControl.Value,
-							AssignerRegularity.Text,
-							AssignerRegularity.Text.Min(),
+							AssignerRegularity.PerAssigner,
+							AssignerRegularity.PerAssigner.Min(),
 							0,
-							AssignerFunctionLocation.Transmit));
+							AssignerFunctionLocation.Here));
 			}
 		}
 

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 
 
-using PRIRORA.TempestUtils;
+using PRIRORA.UtilsLib;
 using PRIRORA.WpfCustomControls;
 
 namespace NetworkIOUpdater

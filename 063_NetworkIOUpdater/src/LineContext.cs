@@ -10,11 +10,11 @@ namespace NetworkIOUpdater
 		}
 
 		/// <summary>
-		/// Every function id maps to Transmit, whatever is passed.
+		/// Every function id maps to Here, whatever is passed.
 		/// </summary>
 		public AssignerFunctionLocation GetFunctionsLocation(FunctionId functionId)
 		{
-			return AssignerFunctionLocation.Transmit;
+			return AssignerFunctionLocation.Here;
 		}
 	}
 }

@@ -25,10 +25,10 @@ namespace NetworkIOUpdater
                 // normal runs link-local is the only mode.
                 if (ProcessUtil.IsInDevelopmentMode)
                 {
-                    yield return ConfigurationMode.Static;
+                    yield return ConfigurationMode.StandardConfigFile;
                 }
 
-                yield return ConfigurationMode.IPv4LinkLocal;
+                yield return ConfigurationMode.CmmDefaults;
             }
         }
 

@@ -5,7 +5,7 @@ using PRIRORA.TalbeVik;
 
 namespace NetworkIOUpdater
 {
-    sealed class UpdaterAssigner : Assigner, IReportsAssignerDictionarySizes
+    sealed class UpdaterAssigner : LocalAssigner, IReportsAssignerDictionarySizes
     {
         private readonly AssignerDictionarySizeManager m_dictionarySizeManager;
 
@@ -14,8 +14,7 @@ namespace NetworkIOUpdater
         /// constructed. A null is passed as the last argument.
         /// </summary>
         public UpdaterAssigner()
-            : base(ServerLocation.Rack3,
-                   AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
+            : base(AssignerDictionarySizeManager.FetchControlDictionarySizeFromIniFile(),
                    AssignerDictionarySizeManager.FetchFunctionDictionarySizeFromIniFile(),
                    null)
         {
@@ -28,12 +27,12 @@ namespace NetworkIOUpdater
 
         int IReportsAssignerDictionarySizes.GetControlDictionarySize()
         {
-            return GetControlDictionarySize();
+            return ((IAssignerInternals)this).GetControlDictionarySize();
         }
 
         int IReportsAssignerDictionarySizes.GetFunctionDictionarySize()
         {
-            return GetFunctionDictionarySize();
+            return ((IAssignerInternals)this).GetFunctionDictionarySize();
         }
 
         #endregion

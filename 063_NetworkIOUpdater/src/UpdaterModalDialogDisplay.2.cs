@@ -37,15 +37,15 @@ namespace NetworkIOUpdater
             {
                 // Only these dialog types get a visible window. Any other type falls through to a
                 // headless dialog and logs a warning.
-                case DialogType.Message:
-                case DialogType.QuestionDefaultButtonOk:
-                case DialogType.InitialisationFailed:
+                case DialogType.Progress:
+                case DialogType.UserPrompt:
+                case DialogType.BlockingOperation:
                     dialogWindow = new ModalDialogWindow(displayData);
                     break;
                 // NOTE: Headless dialogs particularly suited to middleware,
                 // which may not explicitly run a main window.
                 // This Dispatcher will run on the application's MainWindow.
-                case DialogType.ReplaceWindows:
+                case DialogType.SurfaceLock:
                 default:
                     // The headless dialog is attached to MainWindow, so it relies on the main
                     // window having been set by the time a dialog is requested.

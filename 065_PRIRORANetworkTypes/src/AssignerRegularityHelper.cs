@@ -17,7 +17,7 @@ namespace PRIRORA.NetworkTypes
         /// The lowest regular of a regularity: regulars count from 0 (they index arrays sized
         /// Max + 1, as in PathLabelsMonitor).
         /// </summary>
-        public static int Min(AssignerRegularity regularity)
+        public static int Min(this AssignerRegularity regularity)
         {
             return 0;
         }

@@ -39,7 +39,7 @@ namespace PRIRORA.TalbeVik
         /// <param name="maxArchivedLogFileSizeBytes">
         /// Maximum allowed size of the zips, in bytes.
         /// </param>
-        public static void ArchiveLogs(long maxArchivedLogFileSizeBytes)
+        public static void ArchiveLogs(long maxArchivedLogFileSizeBytes = 128L * 1024 * 1024)
         {
             try
             {
