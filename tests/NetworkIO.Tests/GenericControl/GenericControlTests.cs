@@ -147,8 +147,11 @@ namespace NetworkIO.Tests.GenericControl
             var net = NetManager.Instance;
             // The program's own node controls the device's host, as a Permission ADD gives it.
             net.Permissions.Register(new Permission(new Address(net.LocalId), box.NetHost.Address, OwnerLevel.Owner, Priority.Overriding, ControlLevel.Controller));
-            new ParameterRangeController(new FunctionIdFactory(AssignerRegularity.PerRemoteIODevice, 12, 0))
-                .ConnectParameters(box.NetHost, new ReadOnlyDistinctCollection<Parameter>(box.Parameters.Select(p => p.NetParameter)));
+            // With a parameter no factory controls (052 registers none for int).
+            var parameters = new ReadOnlyDistinctCollection<Parameter>(box.Parameters.Select(p => p.NetParameter)
+                .Concat(new Parameter[] { new IntParameter("RangedCount", new Device<int>()) }));
+            var range = new ParameterRangeController(new FunctionIdFactory(AssignerRegularity.PerRemoteIODevice, 12, 0));
+            range.ConnectParameters(box.NetHost, parameters);
             var key = new EventAssignerControl("RangedMuteKey", AssignerRegularity.PerAutomatic, 0, 0);
             AssignerTests.TheAssigner.AssignById(key, new FunctionId("Mute", AssignerRegularity.PerRemoteIODevice, 12, 0), AssignerFunctionLocation.Here);
             ushort before = DeviceCommandsTests.TestBox.TheWord.Values[0];
@@ -156,6 +159,12 @@ namespace NetworkIO.Tests.GenericControl
             key.Send(SwitchValueEventArgs.Press);
             key.Send(SwitchValueEventArgs.Release);
 
+            Assert.Equal(1 - before, DeviceCommandsTests.TestBox.TheWord.Values[0]);
+
+            // As a device leaving its host is let go: the key no longer reaches it.
+            range.DisconnectParameters(parameters);
+            key.Send(SwitchValueEventArgs.Press);
+            key.Send(SwitchValueEventArgs.Release);
             Assert.Equal(1 - before, DeviceCommandsTests.TestBox.TheWord.Values[0]);
         }
 

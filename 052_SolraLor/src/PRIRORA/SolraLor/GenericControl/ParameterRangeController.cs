@@ -110,12 +110,14 @@ namespace PRIRORA.SolraLor.GenericControl
                     continue;
                 }
 
-                // Disconnect assumes a non-null controller; a parameter connected with no
-                // controller reaches here with null.
-                parameter.Detach((IMapsToParameter)paramController);
-                // Returns the controller to the pool; Dictionary.Add throws if one is already
-                // pooled for the same function id.
-                ConnectParameterInstance(paramController);
+                // A parameter connected with no controller has nothing to detach or pool.
+                if (paramController != null)
+                {
+                    parameter.Detach((IMapsToParameter)paramController);
+                    // Returns the controller to the pool; Dictionary.Add throws if one is already
+                    // pooled for the same function id.
+                    ConnectParameterInstance(paramController);
+                }
                 parameterLinks.Remove(parameter);
             }
         }
