@@ -130,6 +130,10 @@ namespace PRIRORA.SB_16_12
 
         [ParameterId(ParameterId.CompensatedInputClip)]
         IsCut,
+
+        // Gain labels the 071 view models show; no driver parameter stands behind them.
+        MicGainLabel,
+        LineGainLabel,
     }
 
     public enum CompensatedAnalogueInputParameterId
@@ -182,6 +186,10 @@ namespace PRIRORA.SB_16_12
 
         [ParameterId(ParameterId.CompensatedInputClip)]
         IsCompensatedMicOpen,
+
+        // Gain labels the 071 view models show; no driver parameter stands behind them.
+        normGainLabel,
+        normMicGainLabel,
     }
 
     public enum AnalogueOutputParameterId

@@ -24,7 +24,7 @@ namespace PRIRORA.SB_16_12.ViewModels
                 (Gain = new LineGainValueViewModel(signalClipFlags)) as LineGainValueViewModel);
         }
 
-        [PathToken("GainLabel", AnalogueInputParameterId.LineGainLabel)]
+        [AnalogueInputControl("GainLabel", AnalogueInputParameterId.LineGainLabel)]
         public ValueDisplayStringViewModel GainLabel { get; private set; }
 
         [AssignableComponent("Gain")]

@@ -25,10 +25,10 @@ namespace PRIRORA.SB_16_12.ViewModels
         [AssignableComponent("Gain")]
         public ISelectableRealValue Gain { get; private set; }
 
-        [PathToken("GainLabel", AnalogueInputParameterId.MicGainLabel)]
+        [AnalogueInputControl("GainLabel", AnalogueInputParameterId.MicGainLabel)]
         public ValueDisplayStringViewModel GainLabel { get; private set; }
 
-        [PathToken("PhantomPower", AnalogueInputParameterId.PhantomPower)]
+        [AnalogueInputControl("PhantomPower", AnalogueInputParameterId.Phase)]
         public LedSwitchAssignerControlViewModel PhantomPower { get; private set; }
     }
 }

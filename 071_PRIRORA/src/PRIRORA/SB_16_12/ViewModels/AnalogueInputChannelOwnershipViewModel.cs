@@ -23,17 +23,17 @@ namespace PRIRORA.SB_16_12.ViewModels
                 LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
         }
 
-        [PathToken("OwnerName", AnalogueInputParameterId.OwnerName)]
+        [AnalogueInputControl("OwnerName", AnalogueInputParameterId.OwnerAttribute)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [PathToken("LocalOwnership", AnalogueInputParameterId.LocalOwnership)]
+        [AnalogueInputControl("LocalOwnership", AnalogueInputParameterId.LocalOwnershipAttribute)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         /// <summary>
         /// Shares the LocalOwnership parameter id with the enum above; the ".Switch" suffix gives
         /// the same value a second, switch-style control.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", AnalogueInputParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", AnalogueInputParameterId.LocalOwnershipAttribute, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
     }
 }

@@ -15,7 +15,7 @@ using global::SB_16_12.ViewModels;
     public class AnalogueInputChannelViewModel : ContainerViewModel, 
         IOwnable, 
         INotifyPropertyChanged, 
-        IInputChannelVm,
+        IInputChannelVm, IChannelVm,
         IHasCompensationSignalClipFlags
     {
         public AnalogueInputChannelViewModel()
@@ -56,40 +56,40 @@ using global::SB_16_12.ViewModels;
         [ScopeIndexSpecifierProperty]
         public int ChannelNumber { get; set; }
 
-        [PathToken("Name", AnalogueInputParameterId.Name)]
+        [AnalogueInputControl("Name", AnalogueInputParameterId.NameAttribute)]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [PathToken("Label", AnalogueInputParameterId.Label)]
+        [AnalogueInputControl("Label", AnalogueInputParameterId.LocalNameAttribute)]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [PathToken("ResetLabel", AnalogueInputParameterId.ResetLabel)]
+        [AnalogueInputControl("ResetLabel", AnalogueInputParameterId.LocalNameReset)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         [AssignableComponent("Ownership")]
         public IOwnership Ownership { get; private set; }
 
-        [PathToken("Attention", AnalogueInputParameterId.Attention)]
+        [AnalogueInputControl("Attention", AnalogueInputParameterId.MuteAttribute)]
         public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-        [PathToken("Pad", AnalogueInputParameterId.Pad)]
+        [AnalogueInputControl("Pad", AnalogueInputParameterId.InvertPhase)]
         public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
-        [PathToken("Mode", AnalogueInputParameterId.Mode)]
+        [AnalogueInputControl("Mode", AnalogueInputParameterId.Src)]
         public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
-        [PathToken("Mute", AnalogueInputParameterId.Mute)]
+        [AnalogueInputControl("Mute", AnalogueInputParameterId.LockGainControlFontAttribute)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [PathToken("SignalLevel", AnalogueInputParameterId.SignalLevel)]
+        [AnalogueInputControl("SignalLevel", AnalogueInputParameterId.ProtocolMeterSlotId)]
         public MeterViewModel SignalLevel { get; private set; }
 
-        [PathToken("SignalLevelClipFlag", AnalogueInputParameterId.SignalLevelClipFlag)]
+        [AnalogueInputControl("SignalLevelClipFlag", AnalogueInputParameterId.OverloadFlagAttribute)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
-        [PathToken("UncompensatedSignalClipFlag", AnalogueInputParameterId.UncompensatedSignalClipFlag)]
+        [AnalogueInputControl("UncompensatedSignalClipFlag", AnalogueInputParameterId.IsMicOpen)]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
-        [PathToken("CompensatedSignalClipFlag", AnalogueInputParameterId.CompensatedSignalClipFlag)]
+        [AnalogueInputControl("CompensatedSignalClipFlag", AnalogueInputParameterId.IsCut)]
         public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
 
         [AssignableComponent("Mic")]

@@ -13,7 +13,7 @@ using global::SB_16_12.ViewModels;
     /// </summary>
     [ScopeNamePrefix("AnalogueOutput.")]
     public class AnalogueOutputChannelViewModel : ContainerViewModel, 
-        IOutputChannelVm
+        IOutputChannelVm, IChannelVm
     {
         public AnalogueOutputChannelViewModel()
         {
@@ -33,22 +33,22 @@ using global::SB_16_12.ViewModels;
         /// Output properties are annotated with MenuItemInfo rather than PathToken, unlike the
         /// input channel.
         /// </summary>
-        [MenuItemInfo("Name", AnalogueOutputParameterId.Name)]
+        [AnalogueOutputControl("Name", AnalogueOutputParameterId.NameAttribute)]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [MenuItemInfo("Label", AnalogueOutputParameterId.Label)]
+        [AnalogueOutputControl("Label", AnalogueOutputParameterId.LocalNameAttribute)]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [MenuItemInfo("ResetLabel", AnalogueOutputParameterId.ResetLabel)]
+        [AnalogueOutputControl("ResetLabel", AnalogueOutputParameterId.LocalNameReset)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
-        [MenuItemInfo("SignalLevel", AnalogueOutputParameterId.Level)]
+        [AnalogueOutputControl("SignalLevel", AnalogueOutputParameterId.ProtocolMeterSlotId)]
         public MeterViewModel SignalLevel { get; private set; }
 
-        [MenuItemInfo("SignalLevelClipFlag", AnalogueOutputParameterId.LevelClipFlag)]
+        [AnalogueOutputControl("SignalLevelClipFlag", AnalogueOutputParameterId.OverloadFlagAttribute)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
-        [MenuItemInfo("Mute", AnalogueOutputParameterId.Mute)]
+        [AnalogueOutputControl("Mute", AnalogueOutputParameterId.MuteAttribute)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
     }
 }

@@ -64,7 +64,7 @@ namespace PRIRORA.SB_16_12.ViewModels
 
         #region IChannelVm Properties
 
-        [ComponentSerializer(nameof(AnySignalClipped), DeviceParameterId.SignalClipAnyClipped)]
+        [DeviceControl(nameof(AnySignalClipped), DeviceParameterId.OverheatFlagAttribute)]
         public LedAssignerControlViewModel AnySignalClipped
         {
             get { return _anySignalClipped; }
@@ -75,14 +75,14 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// The serializer name differs from the property name, so renaming the property does not
         /// change this key.
         /// </summary>
-        [ComponentSerializer("ClearAllAttentions", DeviceParameterId.AttentionClear)]
+        [DeviceControl("ClearAllAttentions", DeviceParameterId.PowerSupplyState)]
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions
         {
             get { return _clearAllAttentions; }
             private set { _clearAllAttentions = value; }
         }
 
-        [ComponentSerializer(nameof(AnyAttentionEngaged), DeviceParameterId.AttentionAnyEngaged)]
+        [DeviceControl(nameof(AnyAttentionEngaged), DeviceParameterId.FanFailFlagAttribute)]
         public LedAssignerControlViewModel AnyAttentionEngaged
         {
             get { return _anyAttentionEngaged; }

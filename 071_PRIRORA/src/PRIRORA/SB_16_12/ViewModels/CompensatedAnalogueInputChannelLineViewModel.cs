@@ -36,7 +36,7 @@ namespace PRIRORA.SB_16_12.ViewModels
 
         #region Components
 
-        [ToolbarToken(nameof(GainLabel), CompensatedAnalogueInputParameterId.normGainLabel)]
+        [CompensatedAnalogueInputControl(nameof(GainLabel), CompensatedAnalogueInputParameterId.normGainLabel)]
         public ValueDisplayStringViewModel GainLabel
         {
             get { return _gainLabel; }

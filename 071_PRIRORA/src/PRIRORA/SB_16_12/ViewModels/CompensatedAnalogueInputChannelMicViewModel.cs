@@ -43,14 +43,14 @@ namespace PRIRORA.SB_16_12.ViewModels
             private set { _gain = value; }
         }
 
-        [ToolbarToken(nameof(GainLabel), CompensatedAnalogueInputParameterId.normMicGainLabel)]
+        [CompensatedAnalogueInputControl(nameof(GainLabel), CompensatedAnalogueInputParameterId.normMicGainLabel)]
         public ValueDisplayStringViewModel GainLabel
         {
             get { return _gainLabel; }
             private set { _gainLabel = value; }
         }
 
-        [ToolbarToken(nameof(PhantomPower), CompensatedAnalogueInputParameterId.PhantomPower)]
+        [CompensatedAnalogueInputControl(nameof(PhantomPower), CompensatedAnalogueInputParameterId.Phase)]
         public LedSwitchAssignerControlViewModel PhantomPower
         {
             get { return _phantomPower; }

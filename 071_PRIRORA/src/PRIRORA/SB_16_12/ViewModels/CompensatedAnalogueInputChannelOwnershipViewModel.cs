@@ -34,14 +34,14 @@ namespace PRIRORA.SB_16_12.ViewModels
 
         #region Components
 
-        [ToolbarToken(nameof(OwnerName), CompensatedAnalogueInputParameterId.normOwnershipOwnerName)]
+        [CompensatedAnalogueInputControl(nameof(OwnerName), CompensatedAnalogueInputParameterId.OwnerAttribute)]
         public LabelDisplayViewModel OwnerName
         {
             get { return _ownerChannelName; }
             private set { _ownerChannelName = value; }
         }
 
-        [ToolbarToken(nameof(LocalOwnership), CompensatedAnalogueInputParameterId.normOwnershipStatus)]
+        [CompensatedAnalogueInputControl(nameof(LocalOwnership), CompensatedAnalogueInputParameterId.LocalOwnershipAttribute)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             get { return _localOwnership; }
@@ -52,7 +52,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// Bound to the same parameter as LocalOwnership, with the ".Switch" suffix, so the status
         /// can also be shown as a switch.
         /// </summary>
-        [AssignableControl(nameof(LocalOwnershipSwitch), CompensatedAnalogueInputParameterId.normOwnershipStatus, ".Switch")]
+        [AssignableControl(nameof(LocalOwnershipSwitch), CompensatedAnalogueInputParameterId.LocalOwnershipAttribute, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             get { return _localOwnwershipCancel; }

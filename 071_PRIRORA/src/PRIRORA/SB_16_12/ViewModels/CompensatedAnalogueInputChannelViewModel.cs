@@ -15,7 +15,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// times, and MicLineSelect decides which one CurrentVm exposes.
     /// </summary>
     [ScopeNamePrefix("Input.")]
-    public class CompensatedAnalogueInputChannelViewModel : ContainerViewModel, IOwnable, IInputChannelVm, IHasCompensationSignalClipFlags
+    public class CompensatedAnalogueInputChannelViewModel : ContainerViewModel, IOwnable, IInputChannelVm, IChannelVm, IHasCompensationSignalClipFlags
     {
         #region Fields
 
@@ -89,21 +89,21 @@ namespace PRIRORA.SB_16_12.ViewModels
             set { _channelNumber = value; }
         }
 
-        [ToolbarToken(nameof(Name), CompensatedAnalogueInputParameterId.normName)]
+        [CompensatedAnalogueInputControl(nameof(Name), CompensatedAnalogueInputParameterId.NameAttribute)]
         public LabelDisplayViewModel Name
         {
             get { return _name; }
             private set { _name = value; }
         }
 
-        [ToolbarToken(nameof(Label), CompensatedAnalogueInputParameterId.normLabel)]
+        [CompensatedAnalogueInputControl(nameof(Label), CompensatedAnalogueInputParameterId.LocalNameAttribute)]
         public ValueDisplayStringViewModel Label
         {
             get { return _label; }
             private set { _label = value; }
         }
 
-        [ToolbarToken(nameof(ResetLabel), CompensatedAnalogueInputParameterId.normResetLabel)]
+        [CompensatedAnalogueInputControl(nameof(ResetLabel), CompensatedAnalogueInputParameterId.LocalNameReset)]
         public LedSwitchAssignerControlViewModel ResetLabel
         {
             get { return _resetLabel; }
@@ -120,42 +120,42 @@ namespace PRIRORA.SB_16_12.ViewModels
             private set { _ownership = value; }
         }
 
-        [ToolbarToken(nameof(Attention), CompensatedAnalogueInputParameterId.normAttentionState)]
+        [CompensatedAnalogueInputControl(nameof(Attention), CompensatedAnalogueInputParameterId.MuteAttribute)]
         public LedSwitchAssignerControlViewModel Attention
         {
             get { return _attention; }
             private set { _attention = value; }
         }
 
-        [ToolbarToken("Pad", CompensatedAnalogueInputParameterId.normPadState)]
+        [CompensatedAnalogueInputControl("Pad", CompensatedAnalogueInputParameterId.InvertPhase)]
         public LedSwitchAssignerControlViewModel PadEnable
         {
             get { return _padEnable; }
             private set { _padEnable = value; }
         }
 
-        [ToolbarToken("Mode", CompensatedAnalogueInputParameterId.normMode)]
+        [CompensatedAnalogueInputControl("Mode", CompensatedAnalogueInputParameterId.Src)]
         public EnumValueNameAssignerControlViewModel MicLineSelect
         {
             get { return _micLineSelect; }
             private set { _micLineSelect = value; }
         }
 
-        [ToolbarToken(nameof(Mute), CompensatedAnalogueInputParameterId.normMuteState)]
+        [CompensatedAnalogueInputControl(nameof(Mute), CompensatedAnalogueInputParameterId.LockGainControlFontAttribute)]
         public LedSwitchAssignerControlViewModel Mute
         {
             get { return _mute; }
             private set { _mute = value; }
         }
 
-        [ToolbarToken(nameof(SignalLevel), CompensatedAnalogueInputParameterId.normSignalLevel)]
+        [CompensatedAnalogueInputControl(nameof(SignalLevel), CompensatedAnalogueInputParameterId.ProtocolMeterSlotId)]
         public MeterViewModel SignalLevel
         {
             get { return _signalLevel; }
             private set { _signalLevel = value; }
         }
 
-        [ToolbarToken(nameof(SignalLevelClipFlag), CompensatedAnalogueInputParameterId.normSignalClipped)]
+        [CompensatedAnalogueInputControl(nameof(SignalLevelClipFlag), CompensatedAnalogueInputParameterId.OverloadFlagAttribute)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag
         {
             get { return _signalLevelClipFlag; }
@@ -167,7 +167,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// </summary>
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag => null;
 
-        [ToolbarToken(nameof(CompensatedSignalClipFlag), CompensatedAnalogueInputParameterId.CompensatedSignalClipFlag)]
+        [CompensatedAnalogueInputControl(nameof(CompensatedSignalClipFlag), CompensatedAnalogueInputParameterId.IsCompensatedMicOpen)]
         public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag
         {
             get { return _compensatedSignalClipFlag; }

@@ -40,7 +40,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// Laid out under the ClearAnySignalClipped id, so the surface clear action and this
         /// indicator share one parameter.
         /// </summary>
-        [GroupLayout("AnySignalClipped", CompensatedDeviceParameterId.ClearAnySignalClipped)]
+        [CompensatedDeviceControl("AnySignalClipped", CompensatedDeviceParameterId.OverheatFlagAttribute)]
         public LedAssignerControlViewModel AnySignalClipped
         {
             get { return _anySignalClipped; }
@@ -48,7 +48,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         }
 
 
-        [GroupLayout("AnyAttentionEngaged", CompensatedDeviceParameterId.ClearAnyAttentionEngaged)]
+        [CompensatedDeviceControl("AnyAttentionEngaged", CompensatedDeviceParameterId.FanFailFlagAttribute)]
         public LedAssignerControlViewModel AnyAttentionEngaged
         {
             get { return _anyAttentionEngaged; }

@@ -21,14 +21,14 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Name of the device that owns a sub-set of channels in the parent device
         /// </summary>
-        [GroupLayout("OwnerName", CompensatedDeviceParameterId.OwnerName)]
+        [CompensatedDeviceControl("OwnerName", CompensatedDeviceParameterId.OwnerAttribute)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
         /// <summary>
         /// Requests change of channel ownership. Setting true/false may result in some or
         /// all subset of this devices channels being taken/freed or refused.
         /// </summary>
-        [GroupLayout("LocalOwnership", CompensatedDeviceParameterId.LocalOwnership)]
+        [CompensatedDeviceControl("LocalOwnership", CompensatedDeviceParameterId.LocalOwnershipAttribute)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         # endregion
@@ -38,7 +38,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// Requests change of channel ownership.
         /// Reads a pair of state IDs on the Assigner
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", CompensatedDeviceParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", CompensatedDeviceParameterId.LocalOwnershipAttribute, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
 

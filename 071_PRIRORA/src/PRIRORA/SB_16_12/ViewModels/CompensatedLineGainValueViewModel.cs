@@ -36,7 +36,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             get { return CompensationGainPoint; }
         }
 
-        [ToolbarToken("Value", CompensatedAnalogueInputParameterId.LineGainValue)]
+        [CompensatedAnalogueInputControl("Value", CompensatedAnalogueInputParameterId.TrimGain)]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         #endregion
@@ -52,14 +52,14 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// the Line compensation gain point
         /// </summary>
-        [ToolbarToken("LineGainCompensationPoint", CompensatedAnalogueInputParameterId.LineGainCompensationPoint)]
+        [CompensatedAnalogueInputControl("LineGainCompensationPoint", CompensatedAnalogueInputParameterId.CompensatedTrimGain)]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
         /// <summary>
         /// the Line group gain plus the compensation leveling, which is 0 unless
         /// the focused channel is the selected group
         /// </summary>
-        [ToolbarToken("LineGainCompensatingTrim", CompensatedAnalogueInputParameterId.LineGainCompensatingTrim)]
+        [CompensatedAnalogueInputControl("LineGainCompensatingTrim", CompensatedAnalogueInputParameterId.CompensatingPhantomPower)]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         #endregion

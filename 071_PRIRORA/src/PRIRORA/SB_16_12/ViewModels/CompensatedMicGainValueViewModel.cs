@@ -36,7 +36,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             get { return CompensationGainPoint; }
         }
 
-        [ToolbarToken("Value", CompensatedAnalogueInputParameterId.MicGainValue)]
+        [CompensatedAnalogueInputControl("Value", CompensatedAnalogueInputParameterId.Gain)]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         #endregion
@@ -52,14 +52,14 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// the Mic compensation gain point
         /// </summary>
-        [ToolbarToken("MicGainCompensationPoint", CompensatedAnalogueInputParameterId.MicGainCompensationPoint)]
+        [CompensatedAnalogueInputControl("MicGainCompensationPoint", CompensatedAnalogueInputParameterId.CompensatedGain)]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
         /// <summary>
         /// Mic group gain plus the compensation leveling, which is 0 unless
         /// the focused channel is the selected group.
         /// </summary>
-        [ToolbarToken("MicGainCompensatingTrim", CompensatedAnalogueInputParameterId.MicGainCompensatingTrim)]
+        [CompensatedAnalogueInputControl("MicGainCompensatingTrim", CompensatedAnalogueInputParameterId.CompensatingTrimGain)]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         #endregion

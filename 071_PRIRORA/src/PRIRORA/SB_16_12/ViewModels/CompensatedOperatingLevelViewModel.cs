@@ -25,9 +25,9 @@ namespace PRIRORA.SB_16_12.ViewModels
         }
 
         /// <summary>
-        /// OperatingLevel VM. Serializable. ID = CompensatedDeviceParameterId.OperatingLevelValue
+        /// OperatingLevel VM. Serializable. ID = CompensatedDeviceParameterId.DeviceIdAttribute
         /// </summary>
-        [GroupLayout("OperatingLevelValue", CompensatedDeviceParameterId.OperatingLevelValue)]
+        [CompensatedDeviceControl("OperatingLevelValue", CompensatedDeviceParameterId.DeviceIdAttribute)]
         public RealAsIntAssignerControlViewModel Value { get; private set; }
 
         #endregion

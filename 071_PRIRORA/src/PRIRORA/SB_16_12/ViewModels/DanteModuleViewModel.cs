@@ -32,7 +32,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         private LedAssignerControlViewModel _isFitted;
 
         // Options
-        [AspectType("IsFitted", DanteModuleParameterId.IsOptionFitted)]
+        [DanteModuleControl("IsFitted", DanteModuleParameterId.AvailabilityAttribute)]
         public LedAssignerControlViewModel IsFitted
         {
             get { return _isFitted; }

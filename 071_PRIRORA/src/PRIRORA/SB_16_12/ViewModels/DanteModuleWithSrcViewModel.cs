@@ -35,7 +35,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         private LedAssignerControlViewModel _isFitted;
 
         // Options
-        [OptionsToken("IsFitted", DanteModuleWithSrcParameterId.IsOptionFitted)]
+        [DanteModuleWithSrcControl("IsFitted", DanteModuleWithSrcParameterId.AvailabilityAttribute)]
         public LedAssignerControlViewModel IsFitted
         {
             get { return _isFitted; }
@@ -47,7 +47,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Unlike IsFitted, which is display only, this is a switch the surface can change.
         /// </summary>
-        [OptionsToken("SrcEnabled", DanteModuleWithSrcParameterId.SrcEnabled)]
+        [DanteModuleWithSrcControl("SrcEnabled", DanteModuleWithSrcParameterId.Src)]
         public LedSwitchAssignerControlViewModel SrcEnabled
         {
             get { return _srcEnabled; }

@@ -24,14 +24,14 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Name of the device that owns a sub-set of channels in the parent device
         /// </summary>
-        [ComponentSerializer("OwnerName", DeviceParameterId.OwnerName)]
+        [DeviceControl("OwnerName", DeviceParameterId.OwnerAttribute)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
         /// <summary>
         /// Requests change of channel ownership. Setting true/false may result in some or
         /// all subset of this devices channels being taken/freed or refused.
         /// </summary>
-        [ComponentSerializer("LocalOwnership", DeviceParameterId.LocalOwnership)]
+        [DeviceControl("LocalOwnership", DeviceParameterId.LocalOwnershipAttribute)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         # endregion
@@ -40,7 +40,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// Requests change of channel ownership.
         /// Reads a pair of state IDs on the Assigner
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnershipAttribute, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
 
@@ -49,20 +49,20 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// changes OwnershipState for all Unowned channels by setting Boolean { true -> Take, false -> Free }
         /// </summary>
-        [ComponentSerializer("OwnAllUnownedChannels", DeviceParameterId.OwnAllUnownedChannels)]
+        [DeviceControl("OwnAllUnownedChannels", DeviceParameterId.OwnAllUnownedDomains)]
         public LedSwitchAssignerControlViewModel OwnAllUnownedChannels { get; private set; }
 
         /// <summary>
         /// if any channels are unowned, all channels are taken; otherwise they are all freed.
         /// This is not a mechanical switch (see UI implementation) but it is mapped as though it were.
         /// </summary>
-        [ComponentSerializer("OwnOrTakeAllChannels", DeviceParameterId.OwnOrTakeAllChannels)]
+        [DeviceControl("OwnOrTakeAllChannels", DeviceParameterId.OwnOrTakeAllDomains)]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels { get; private set; }
 
         /// <summary>
         /// releases all the current user's channels.
         /// </summary>
-        [ComponentSerializer("ReleaseAllOwnedChannels", DeviceParameterId.ReleaseAllOwnedChannels)]
+        [DeviceControl("ReleaseAllOwnedChannels", DeviceParameterId.ReleaseAllOwnedDomains)]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels { get; private set; }
 
         #endregion

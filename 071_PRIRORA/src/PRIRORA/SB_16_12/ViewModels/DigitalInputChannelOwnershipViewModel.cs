@@ -27,7 +27,7 @@ namespace PRIRORA.SB_16_12.ViewModels
                 this.LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
         }
 
-        [MenuItemStack(nameof(OwnerName), DigitalInputParameterId.OwnershipOwnerName)]
+        [DigitalInputControl(nameof(OwnerName), DigitalInputParameterId.OwnerAttribute)]
         public LabelDisplayViewModel OwnerName
         {
             get
@@ -44,7 +44,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// This control and LocalOwnershipSwitch are bound to the same parameter id, so both
         /// present one ownership state, the switch through its ".Switch" suffix.
         /// </summary>
-        [MenuItemStack(nameof(LocalOwnership), DigitalInputParameterId.OwnershipOwnerState)]
+        [DigitalInputControl(nameof(LocalOwnership), DigitalInputParameterId.LocalOwnershipAttribute)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             get
@@ -57,7 +57,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [AssignableControl("LocalOwnershipSwitch", DigitalInputParameterId.OwnershipOwnerState, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DigitalInputParameterId.LocalOwnershipAttribute, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             get

@@ -16,7 +16,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// CreateInputPair sets from 1 upward.
     /// </summary>
     [ScopeNamePrefix("DigitalInputPair.")]
-    public class DigitalInputChannelPairViewModel : ContainerViewModel, IInputChannelPairVm
+    public class DigitalInputChannelPairViewModel : ContainerViewModel, IInputChannelPairVm, IChannelPairVm
     {
         #region Attributes
         private LedSwitchAssignerControlViewModel srcInput;
@@ -32,7 +32,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         [ScopeIndexSpecifierProperty]
         public int Index { get; set; }
 
-        [LineDictionary("SrcInput", ChannelSwitchInputParameterId.SrcInput)]
+        [ChannelSwitchInputControl("SrcInput", ChannelSwitchInputParameterId.LocalOwnership)]
         public LedSwitchAssignerControlViewModel SrcInput
         {
             get

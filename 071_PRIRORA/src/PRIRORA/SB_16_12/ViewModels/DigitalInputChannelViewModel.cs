@@ -9,7 +9,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// One digital input channel, addressed by the "DigitalInput." prefix and ChannelNumber.
     /// </summary>
     [ScopeNamePrefix("DigitalInput.")]
-    public class DigitalInputChannelViewModel : ContainerViewModel, IInputChannelVm 
+    public class DigitalInputChannelViewModel : ContainerViewModel, IInputChannelVm, IChannelVm
     {
         private int channelNumber;
 
@@ -58,7 +58,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// Name binds to the SrcLabel parameter while Label below binds to SrcName; the pairing is
         /// crossed in the binding, not in the property names.
         /// </summary>
-        [MenuItemStack(nameof(Name), DigitalInputParameterId.SrcLabel)]
+        [DigitalInputControl(nameof(Name), DigitalInputParameterId.NameAttribute)]
         public LabelDisplayViewModel Name
         {
             get
@@ -71,7 +71,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MenuItemStack(nameof(Label), DigitalInputParameterId.SrcName)]
+        [DigitalInputControl(nameof(Label), DigitalInputParameterId.LocalNameAttribute)]
         public ValueDisplayStringViewModel Label
         {
             get
@@ -84,7 +84,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MenuItemStack(nameof(ResetLabel), DigitalInputParameterId.SrcResetLabel)]
+        [DigitalInputControl(nameof(ResetLabel), DigitalInputParameterId.LocalNameReset)]
         public LedSwitchAssignerControlViewModel ResetLabel
         {
             get
@@ -114,7 +114,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MenuItemStack(nameof(Mute), DigitalInputParameterId.SrcMute)]
+        [DigitalInputControl(nameof(Mute), DigitalInputParameterId.MuteAttribute)]
         public LedSwitchAssignerControlViewModel Mute
         {
             get
@@ -127,7 +127,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MenuItemStack(nameof(SignalLevel), DigitalInputParameterId.SrcVuMeter)]
+        [DigitalInputControl(nameof(SignalLevel), DigitalInputParameterId.ProtocolMeterSlotId)]
         public MeterViewModel SignalLevel
         {
             get
@@ -140,7 +140,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MenuItemStack(nameof(SignalLevelClipFlag), DigitalInputParameterId.SrcClip)]
+        [DigitalInputControl(nameof(SignalLevelClipFlag), DigitalInputParameterId.OverloadFlagAttribute)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag
         {
             get

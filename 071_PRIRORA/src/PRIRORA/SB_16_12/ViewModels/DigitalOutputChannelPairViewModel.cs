@@ -12,7 +12,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// Output pair with no controls of its own; it only references two channels owned by the parent
     /// view model.
     /// </summary>
-    public class DigitalOutputChannelPairViewModel : ContainerViewModel, IOutputChannelPairVm
+    public class DigitalOutputChannelPairViewModel : ContainerViewModel, IOutputChannelPairVm, IChannelPairVm
     {
         #region Attributes
         private IChannelVm first;

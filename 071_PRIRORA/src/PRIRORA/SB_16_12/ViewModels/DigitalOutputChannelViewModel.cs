@@ -16,7 +16,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// Unlike inputs it has no ownership block.
     /// </summary>
     [ScopeNamePrefix("DigitalOutput.")]
-    public class DigitalOutputChannelViewModel : ContainerViewModel, IOutputChannelVm
+    public class DigitalOutputChannelViewModel : ContainerViewModel, IOutputChannelVm, IChannelVm
     {
         #region Attributes
         private int channelNumber;
@@ -66,7 +66,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// Outputs bind through MemoryConverter rather than MenuItemStack as inputs do. As with
         /// inputs, Name binds to DstLabel and Label to DstName.
         /// </summary>
-        [MemoryConverter(nameof(Name), DigitalOutputParameterId.DstLabel)]
+        [DigitalOutputControl(nameof(Name), DigitalOutputParameterId.BrandLabel)]
         public LabelDisplayViewModel Name
         {
             get
@@ -79,7 +79,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MemoryConverter(nameof(Label), DigitalOutputParameterId.DstName)]
+        [DigitalOutputControl(nameof(Label), DigitalOutputParameterId.TailLabel)]
         public ValueDisplayStringViewModel Label
         {
             get
@@ -92,7 +92,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MemoryConverter(nameof(ResetLabel), DigitalOutputParameterId.DstResetLabel)]
+        [DigitalOutputControl(nameof(ResetLabel), DigitalOutputParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel
         {
             get
@@ -105,7 +105,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MemoryConverter(nameof(Mute), DigitalOutputParameterId.DstMute)]
+        [DigitalOutputControl(nameof(Mute), DigitalOutputParameterId.Polarity)]
         public LedSwitchAssignerControlViewModel Mute
         {
             get
@@ -118,7 +118,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MemoryConverter(nameof(SignalLevel), DigitalOutputParameterId.DstVuMeter)]
+        [DigitalOutputControl(nameof(SignalLevel), DigitalOutputParameterId.MeterSlot)]
         public MeterViewModel SignalLevel
         {
             get
@@ -131,7 +131,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             }
         }
 
-        [MemoryConverter(nameof(SignalLevelClipFlag), DigitalOutputParameterId.DstClip)]
+        [DigitalOutputControl(nameof(SignalLevelClipFlag), DigitalOutputParameterId.Overload)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag
         {
             get

@@ -4,6 +4,7 @@ using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.UtilsLib;
+using SB_16_12.ViewModels;
 
 namespace PRIRORA.SB_16_12.ViewModels
 {
@@ -26,7 +27,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Real-world value for the primary control, the line-stage gain.
         /// </summary>
-        [PathToken("Value", AnalogueInputParameterId.LINE_GAIN)]
+        [AnalogueInputControl("Value", AnalogueInputParameterId.CompensatedGain)]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         /// <summary>
@@ -37,37 +38,37 @@ namespace PRIRORA.SB_16_12.ViewModels
         /// <summary>
         /// Assignable nudge decrement control for fine adjustment.
         /// </summary>
-        [AssignableControl("NudgeDecrement", AnalogueInputParameterId.LINE_GAIN_COMPENSATION_POINT, ".NudgeDecrement")]
+        [AssignableControl("NudgeDecrement", AnalogueInputParameterId.CompensatedPhantomPower, ".NudgeDecrement")]
         public LedSwitchAssignerControlViewModel NudgeDecrement { get; private set; }
 
         /// <summary>
         /// Assignable nudge increment control for fine adjustment.
         /// </summary>
-        [AssignableControl("NudgeIncrement", AnalogueInputParameterId.LINE_GAIN_COMPENSATION_POINT, ".NudgeIncrement")]
+        [AssignableControl("NudgeIncrement", AnalogueInputParameterId.CompensatedPhantomPower, ".NudgeIncrement")]
         public LedSwitchAssignerControlViewModel NudgeIncrement { get; private set; }
 
         /// <summary>
         /// Assignable LED that shows the current trim status.
         /// </summary>
-        [AssignableControl("TrimLedStatus", AnalogueInputParameterId.TRIM, ".LedStatus")]
+        [AssignableControl("TrimLedStatus", AnalogueInputParameterId.CompensatedCompensatingTrimGain, ".LedStatus")]
         public LedAssignerControlViewModel TrimLedStatus { get; private set; }
 
         /// <summary>
         /// Assignable control that shows the compensation gain point.
         /// </summary>
-        [PathToken("LineGainCompensationPoint", AnalogueInputParameterId.LINE_GAIN_COMPENSATION_POINT)]
+        [AnalogueInputControl("LineGainCompensationPoint", AnalogueInputParameterId.CompensatedPhantomPower)]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
         /// <summary>
         /// Assignable controls that shows the compensation recalibration status.
         /// </summary>
-        [PathToken("ResetLineGainCompensation", AnalogueInputParameterId.CALIBRATE_LINE_GAIN_COMPENSATION)]
+        [AnalogueInputControl("ResetLineGainCompensation", AnalogueInputParameterId.CompensatedResetGainCompensation)]
         public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
         /// <summary>
         /// Assignable control for showing the user-facing trim.
         /// </summary>
-        [PathToken("LineGainCompensatingTrim", AnalogueInputParameterId.TRIM)]
+        [AnalogueInputControl("LineGainCompensatingTrim", AnalogueInputParameterId.CompensatedCompensatingTrimGain)]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         /// <summary>
@@ -85,7 +86,7 @@ namespace PRIRORA.SB_16_12.ViewModels
             // left out of this array is never attached to the container and so takes no part in
             // the tree the base class manages.
             AddChildren(
-                new[]
+                new ViewModel[]
                 {
                     SelectViewModel = new LedSwitchAssignerControlViewModel(),
                     RealValueViewModel = new RealAssignerControlViewModel(),

@@ -3,6 +3,7 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
+using SB_16_12.ViewModels;
 
 namespace PRIRORA.SB_16_12.ViewModels
 {
@@ -22,7 +23,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         public ReadOnlyObservableCollection<int> SupportedValues => m_observableIntValues;
 
         /// <inheritdoc />
-        [ComponentSerializer("OperatingLevelValue", DeviceParameterId.ADC_OPERATE_LEVEL)]
+        [DeviceControl("OperatingLevelValue", DeviceParameterId.DeviceIdAttribute)]
         public RealAsIntAssignerControlViewModel Value { get; private set; }
 
         /// <summary>

@@ -7,6 +7,7 @@ using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.UtilsLib;
+using SB_16_12.ViewModels;
 
 namespace PRIRORA.SB_16_12.ViewModels
 {
@@ -36,10 +37,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// Container view model for the SB 16.12 rev A.
     /// </summary>
     [ScopeNamePrefix("NetIoSB1612A.")]
-    [ScopeRegularity(AssignerRegularity.FirstDante |
-                     AssignerRegularity.FirstRegular |
-                     AssignerRegularity.NetIo |
-                     AssignerRegularity.SecondDante)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     [DeviceClassification("SB 16.12")]
     public class SB_16_12_A_ViewModel : SB_16_12_ViewModel,
         IOwnable, IHasChannels, IHasAesChannels, IHasOperatingLevel, IHasDanteModules, IHasSrcOnSecondDanteModule,
@@ -70,13 +68,13 @@ namespace PRIRORA.SB_16_12.ViewModels
         public IDanteModulesVm DanteModules { get; private set; }
 
         /// <inheritdoc />
-        [ComponentSerializer(nameof(RecalibrateAll), (DeviceParameterId)SB_16_12.DeviceParameterId.RECALIBRATE_ALL)]
+        [DeviceControl(nameof(RecalibrateAll), (DeviceParameterId)SB_16_12.DeviceParameterId.SecondaryPowerSupplyState)]
         public LedSwitchAssignerControlViewModel RecalibrateAll { get; private set; }
 
         /// <inheritdoc />
         [AssignableControl(
                 "DeviceReset",
-                SB_16_12.DeviceParameterId.RESET,
+                SB_16_12.DeviceParameterId.ResetDevice,
                 null)]
         public LedSwitchAssignerControlViewModel Reset { get; private set; }
 

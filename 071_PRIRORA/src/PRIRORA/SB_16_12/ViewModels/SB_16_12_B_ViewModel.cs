@@ -13,10 +13,7 @@ namespace PRIRORA.SB_16_12.ViewModels
     /// Container view model for the SB 16.12 with the compensation board
     /// </summary>
     [ScopeNamePrefix("NetIoSB1612B.")]
-    [ScopeRegularity(AssignerRegularity.FirstDante |
-                     AssignerRegularity.FirstRegular |
-                     AssignerRegularity.NetIo |
-                     AssignerRegularity.SecondDante)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     [DeviceClassification("SB 16.12 B")]
     public class SB_16_12_B_ViewModel : SB_16_12_ViewModel, IOwnable, IHasChannels, IHasOperatingLevel
     {
@@ -38,6 +35,13 @@ namespace PRIRORA.SB_16_12.ViewModels
 
         /// <inheritdoc />
         protected override string UserFriendlyClassification => "SB 16.12 (Comp)";
+
+        // The counts of 069's SB 16.12 B driver ([SB_16_12_Specification]): 16 analogue inputs; one
+        // fan, two power supplies and one temperature sensor per unit.
+        private const int NUM_DA_OUTPUTS = 16;
+        private const int NUM_ASSIGNABLE_ENCODER_SWITCH_EVENTS = 1;
+        private const int NUM_ASSIGNABLE_LEDS = 2;
+        private const int NUM_LATCHED_SWITCHES = 1;
 
         /// <inheritdoc />
         public SB_16_12_B_ViewModel() : this(NUM_DA_OUTPUTS)
