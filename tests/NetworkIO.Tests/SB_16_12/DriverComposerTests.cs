@@ -26,7 +26,7 @@ namespace NetworkIO.Tests.SB_16_12
         /// Once per process: 084's parameter factories and lookups as the program's server
         /// bootstrap registers them, then the composer.
         /// </summary>
-        private static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
+        internal static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
         {
             Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.ParameterFactories.Value);
             DriverComposer.ComposeDriver();
