@@ -10,7 +10,6 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 
 	using global::DanteStageBoxGUI.ViewModels;
 
-	using DanteStageBox.Subscriptions;
 	using AnalogueInputParameterId = DanteStageBox.AnalogueInputParameterId;
 	using AnalogueOutputParameterId = DanteStageBox.AnalogueOutputParameterId;
 
@@ -26,42 +25,42 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 		[ScopeIndexSpecifierProperty]
 		public int ChannelNumber { get; set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.Name), AnalogueInputParameterId.Name)]
+		[AssignableAnalogueInputControl(nameof(Name), AnalogueInputParameterId.Name)]
 		public LabelDisplayViewModel Name { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.Label), AnalogueInputParameterId.Label)]
+		[AssignableAnalogueInputControl(nameof(Label), AnalogueInputParameterId.Label)]
 		public ValueDisplayStringViewModel Label { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.ResetLabel), AnalogueInputParameterId.ResetLabel)]
+		[AssignableAnalogueInputControl(nameof(ResetLabel), AnalogueInputParameterId.ResetLabel)]
 		public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
 		[AssignableComponent(nameof(Ownership))]
 		public IOwnership Ownership { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.Attention), AnalogueInputParameterId.Attention)]
+		[AssignableAnalogueInputControl(nameof(Attention), AnalogueInputParameterId.Attention)]
 		public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.Pad), AnalogueInputParameterId.PadEnable)]
+		[AssignableAnalogueInputControl("Pad", AnalogueInputParameterId.Pad)]
 		public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.Mode), AnalogueInputParameterId.Mode)]
+		[AssignableAnalogueInputControl("Mode", AnalogueInputParameterId.Mode)]
 		public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.Mute), AnalogueInputParameterId.Mute)]
+		[AssignableAnalogueInputControl(nameof(Mute), AnalogueInputParameterId.Mute)]
 		public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.SignalLevel), AnalogueInputParameterId.SignalLevel)]
+		[AssignableAnalogueInputControl(nameof(SignalLevel), AnalogueInputParameterId.Level)]
 		public MeterViewModel SignalLevel { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.LevelClipFlag), AnalogueInputParameterId.LevelClipFlag)]
+		[AssignableAnalogueInputControl("LevelClipFlag", AnalogueInputParameterId.LevelClipFlag)]
 		public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.UncompensatedSignalClipFlag), AnalogueInputParameterId.UncompensatedSignalClipFlag)]
+		[AssignableAnalogueInputControl(nameof(UncompensatedSignalClipFlag), AnalogueInputParameterId.UncompensatedSignalClipFlag)]
 		public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
-		[AddinManager(nameof(AnalogueInputModuleAddinSubscription.CompensatedSignalClipFlag), AnalogueInputParameterId.CompensatedSignalClipFlag)]
+		[AssignableAnalogueInputControl(nameof(CompensatedSignalClipFlag), AnalogueInputParameterId.CompensatedSignalClipFlag)]
 		public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
 
 
@@ -144,7 +143,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 	}
 
 	/// <summary>
-	/// Output channel view model. Most children bind through DomainLayout to
+	/// Output channel view model. Most children bind through AssignableAnalogueOutputControl to
 	/// AnalogueOutputParameterId. Gain and GainLabel are instead assignable controls and carry no
 	/// parameter id.
 	/// </summary>
@@ -154,13 +153,13 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 		[ScopeIndexSpecifierProperty]
 		public int ChannelNumber { get; set; }
 
-		[DomainLayout(nameof(AnalogueOutputModuleAddinSubscription.Name), AnalogueOutputParameterId.Name)]
+		[AssignableAnalogueOutputControl(nameof(Name), AnalogueOutputParameterId.Name)]
 		public LabelDisplayViewModel Name { get; private set; }
 
-		[DomainLayout(nameof(AnalogueOutputModuleAddinSubscription.Label), AnalogueOutputParameterId.Label)]
+		[AssignableAnalogueOutputControl(nameof(Label), AnalogueOutputParameterId.Label)]
 		public ValueDisplayStringViewModel Label { get; private set; }
 
-		[DomainLayout(nameof(AnalogueOutputModuleAddinSubscription.ResetLabel), AnalogueOutputParameterId.ResetLabel)]
+		[AssignableAnalogueOutputControl(nameof(ResetLabel), AnalogueOutputParameterId.ResetLabel)]
 		public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
 
@@ -171,17 +170,17 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 		public LabelDisplayViewModel GainLabel { get; private set; }
 
 
-		[DomainLayout(nameof(AnalogueOutputModuleAddinSubscription.SignalLevel), AnalogueOutputParameterId.SignalLevel)]
+		[AssignableAnalogueOutputControl(nameof(SignalLevel), AnalogueOutputParameterId.Level)]
 		public MeterViewModel SignalLevel { get; private set; }
 
-		[DomainLayout(nameof(AnalogueOutputModuleAddinSubscription.SignalLevelClipFlag), AnalogueOutputParameterId.SignalLevelClipFlag)]
+		[AssignableAnalogueOutputControl(nameof(SignalLevelClipFlag), AnalogueOutputParameterId.SignalClipFlag)]
 		public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
 
-		[DomainLayout(nameof(AnalogueOutputModuleAddinSubscription.Attention), AnalogueOutputParameterId.Attention)]
+		[AssignableAnalogueOutputControl(nameof(Attention), AnalogueOutputParameterId.Attention)]
 		public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-		[DomainLayout(nameof(AnalogueOutputModuleAddinSubscription.Mute), AnalogueOutputParameterId.Mute)]
+		[AssignableAnalogueOutputControl(nameof(Mute), AnalogueOutputParameterId.Mute)]
 		public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
 		/// <summary>

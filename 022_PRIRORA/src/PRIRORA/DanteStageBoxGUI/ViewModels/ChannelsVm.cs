@@ -34,13 +34,13 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             AddChildren(Outputs.Cast<OutputChannelVm>());
         }
 
-        [DeviceParameter("AnySignalClipped", DeviceParameterId.AnyChannelsClipped)]
+        [AssignableDeviceControl("AnySignalClipped", DeviceParameterId.AnySignalClipped)]
         public LedAssignerControlViewModel AnySignalClipped { get; private set; }
 
-        [DeviceParameter("ClearAllAttentions", DeviceParameterId.ClearAllChannelAttentions)]
+        [AssignableDeviceControl("ClearAllAttentions", DeviceParameterId.AttentionClearAll)]
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions { get; private set; }
 
-        [DeviceParameter("AnyAttentionEngaged", DeviceParameterId.AnyChannelAttentionsEngaged)]
+        [AssignableDeviceControl("AnyAttentionEngaged", DeviceParameterId.AnyAttentionEngaged)]
         public LedAssignerControlViewModel AnyAttentionEngaged { get; private set; }
 
         public IChannelVm SelectedInputChannel

@@ -40,12 +40,12 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             AddChildren(Inputs.Cast<CompensatedInputChannelVm>());
         }
 
-        [PartitionInfo(nameof(AnySignalClipped), CompensatedDeviceParameterId.AnySignalClipped)]
+        [AssignableCompensatedDeviceControl(nameof(AnySignalClipped), CompensatedDeviceParameterId.AnySignalClipped)]
         public LedAssignerControlViewModel AnySignalClipped { get; private set; }
 
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions => null;
 
-        [PartitionInfo(nameof(AnyAttentionEngaged), CompensatedDeviceParameterId.AnyAttentionEngaged)]
+        [AssignableCompensatedDeviceControl(nameof(AnyAttentionEngaged), CompensatedDeviceParameterId.AnyAttentionEngaged)]
         public LedAssignerControlViewModel AnyAttentionEngaged { get; private set; }
 
         [AssignableComponent("Inputs")]

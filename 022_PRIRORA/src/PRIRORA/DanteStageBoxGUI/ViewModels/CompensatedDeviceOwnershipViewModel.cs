@@ -27,10 +27,10 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
                     LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
             }
 
-            [PartitionInfo(nameof(OwnerName), CompensatedDeviceParameterId.OwnerName)]
+            [AssignableCompensatedDeviceControl(nameof(OwnerName), CompensatedDeviceParameterId.OwnerName)]
             public LabelDisplayViewModel OwnerName { get; private set; }
 
-            [PartitionInfo(nameof(LocalOwnership), CompensatedDeviceParameterId.LocalOwnership)]
+            [AssignableCompensatedDeviceControl(nameof(LocalOwnership), CompensatedDeviceParameterId.LocalOwnership)]
             public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
             /// <summary>

@@ -11,7 +11,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// system, so changing either string changes how existing assignments and devices are matched.
     /// </summary>
     [ScopeNamePrefix("NetIoStageBoxCompEightInOut.")]
-    [ScopeRegularity(AssignerRegularity.HasGroupControl | AssignerRegularity.HasMonitor | AssignerRegularity.HasNetworkDiagnostic | AssignerRegularity.IsWrapped | AssignerRegularity.PreviouslyWrapped)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     [DeviceClassification("8 I/O Dante Stage Box (Compensated)", false)]
     public sealed class CompensatedEightInOutStageBoxViewModel : CompensatedStageBoxVm
     {

@@ -28,8 +28,8 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
                                                         CompensatedLineGainValueViewModel);
         }
 
-        [OptionsResolver("GainLabel", PRIRORA.DanteStageBox.
-                                        CompensatedAudioInputChannelParameterId.LineInputGain)]
+        [AssignableCompensatedAudioInputChannelControl("GainLabel", PRIRORA.DanteStageBox.
+                                        CompensatedAudioInputChannelParameterId.LineGain)]
         public ValueDisplayStringViewModel GainLabel { get; private set; }
 
         [AssignableComponent("Gain")]

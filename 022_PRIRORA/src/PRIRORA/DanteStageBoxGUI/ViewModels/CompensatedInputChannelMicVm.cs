@@ -35,11 +35,11 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         [AssignableComponent("Gain")]
         public ISelectableRealValue Gain { get; private set; }
 
-        [OptionsResolver("GainLabel", PRIRORA.DanteStageBox.
-                                        CompensatedAudioInputChannelParameterId.MicInputGain)]
+        [AssignableCompensatedAudioInputChannelControl("GainLabel", PRIRORA.DanteStageBox.
+                                        CompensatedAudioInputChannelParameterId.MicGain)]
         public ValueDisplayStringViewModel GainLabel { get; private set; }
 
-        [OptionsResolver("LimiterIn", PRIRORA.DanteStageBox.
+        [AssignableCompensatedAudioInputChannelControl("LimiterIn", PRIRORA.DanteStageBox.
                                         CompensatedAudioInputChannelParameterId.LimiterIn)]
         public LedSwitchAssignerControlViewModel LimiterIn { get; private set; }
 
@@ -47,11 +47,11 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// LimiterActive is an indicator LED while LimiterIn is a switch, so only the enable can be
         /// operated.
         /// </summary>
-        [OptionsResolver("LimiterActive", PRIRORA.DanteStageBox.
+        [AssignableCompensatedAudioInputChannelControl("LimiterActive", PRIRORA.DanteStageBox.
                                         CompensatedAudioInputChannelParameterId.LimiterActive)]
         public LedAssignerControlViewModel LimiterActive { get; private set; }
 
-        [OptionsResolver("PhantomPower", PRIRORA.DanteStageBox.
+        [AssignableCompensatedAudioInputChannelControl("PhantomPower", PRIRORA.DanteStageBox.
                                         CompensatedAudioInputChannelParameterId.PhantomPower)]
         public LedSwitchAssignerControlViewModel PhantomPower { get; private set; }
     }

@@ -30,10 +30,10 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
                 LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
         }
 
-        [OptionsResolver("OwnerName", PRIRORA.DanteStageBox.CompensatedAudioInputChannelParameterId.OwnerName)]
+        [AssignableCompensatedAudioInputChannelControl("OwnerName", PRIRORA.DanteStageBox.CompensatedAudioInputChannelParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [OptionsResolver("LocalOwnership", PRIRORA.DanteStageBox.CompensatedAudioInputChannelParameterId.LocalOwnership)]
+        [AssignableCompensatedAudioInputChannelControl("LocalOwnership", PRIRORA.DanteStageBox.CompensatedAudioInputChannelParameterId.LocalOwnership)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         /// <summary>

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using DanteStageBoxGUI.ViewModels;
 using PRIRORA.DanteStageBox;
 using PRIRORA.NetworkTypes;
-using PRIRORA.PriroraVendor;
+using PRIRORA.WelveZo.Ownership;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.TempestDante.IODevice.ViewModels.Interfaces;
 using PRIRORA.UIFramework;
@@ -70,25 +70,25 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             set => _channelNumber = value;
         }
 
-        [InputChannelParameter("Name", CompensatedAudioInputChannelParameterId.ChannelNameDisplay)] public LabelDisplayViewModel Name { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Name", CompensatedAudioInputChannelParameterId.Name)] public LabelDisplayViewModel Name { get; private set; }
 
-        [InputChannelParameter("Label", CompensatedAudioInputChannelParameterId.ChannelLabelString)] public ValueDisplayStringViewModel Label { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Label", CompensatedAudioInputChannelParameterId.Label)] public ValueDisplayStringViewModel Label { get; private set; }
 
-        [InputChannelParameter("ResetLabel", CompensatedAudioInputChannelParameterId.ChannelLabelStringReset)] public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("ResetLabel", CompensatedAudioInputChannelParameterId.ResetLabel)] public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         [AssignableComponent("Ownership")] public IOwnership Ownership { get; private set; }
 
-        [InputChannelParameter("Attention", CompensatedAudioInputChannelParameterId.AttentionEnable)] public LedSwitchAssignerControlViewModel Attention { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Attention", CompensatedAudioInputChannelParameterId.Attention)] public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-        [InputChannelParameter("Pad", CompensatedAudioInputChannelParameterId.PadEnable)] public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Pad", CompensatedAudioInputChannelParameterId.Pad)] public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
-        [InputChannelParameter("Mode",CompensatedAudioInputChannelParameterId.MicLineSelect)] public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Mode",CompensatedAudioInputChannelParameterId.Mode)] public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
-        [InputChannelParameter("Mute",CompensatedAudioInputChannelParameterId.Mute)] public LedSwitchAssignerControlViewModel Mute { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Mute",CompensatedAudioInputChannelParameterId.Mute)] public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [InputChannelParameter("SignalLevel",CompensatedAudioInputChannelParameterId.SignalLevel)] public MeterViewModel SignalLevel { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("SignalLevel",CompensatedAudioInputChannelParameterId.Level)] public MeterViewModel SignalLevel { get; private set; }
 
-        [InputChannelParameter("SignalLevelClipFlag",CompensatedAudioInputChannelParameterId.ClippedIndication)] public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("SignalLevelClipFlag",CompensatedAudioInputChannelParameterId.LevelClipFlag)] public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         /// <summary>
         /// This channel reports only the post-compensation clip flag, so the uncompensated flag is
@@ -96,7 +96,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// </summary>
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get { return null; } }
 
-        [InputChannelParameter("CompensatedSignalClipFlag",CompensatedAudioInputChannelParameterId.ClippedIndicationPostCompensation)] public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("CompensatedSignalClipFlag",CompensatedAudioInputChannelParameterId.CompensatedSignalClipFlag)] public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
 
         [AssignableComponent("Mic")] public IChannelGainVm MicViewModel { get; private set; }
 

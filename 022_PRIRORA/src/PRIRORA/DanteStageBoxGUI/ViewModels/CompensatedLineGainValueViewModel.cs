@@ -32,7 +32,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
 
-        [InputChannelParameter("Value",CompensatedAudioInputChannelParameterId.LineGain)] public RealAssignerControlViewModel RealValueViewModel { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Value",CompensatedAudioInputChannelParameterId.LineGain)] public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         /// <summary>
         /// Points back to the owning channel so clip indicators can be reached from the gain; it is
@@ -40,9 +40,9 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// </summary>
         public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
 
-        [InputChannelParameter("LineGainCompensationPoint", CompensatedAudioInputChannelParameterId.LineGainCompensationPoint)] public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("LineGainCompensationPoint", CompensatedAudioInputChannelParameterId.LineGainCompensationPoint)] public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [InputChannelParameter("LineGainCompensatingTrim",CompensatedAudioInputChannelParameterId.LineGainCompensatingTrim)] public LabelDisplayViewModel CompensatingTrim { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("LineGainCompensatingTrim",CompensatedAudioInputChannelParameterId.LineGainCompensatingTrim)] public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         protected override void Dispose(bool disposing)
         {

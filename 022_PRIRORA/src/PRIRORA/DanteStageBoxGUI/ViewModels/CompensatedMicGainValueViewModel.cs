@@ -31,13 +31,13 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
 
-        [InputChannelParameter("Value",CompensatedAudioInputChannelParameterId.MicGain)] public RealAssignerControlViewModel RealValueViewModel { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("Value",CompensatedAudioInputChannelParameterId.MicGain)] public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
 
-        [InputChannelParameter("MicGainCompensationPoint", CompensatedAudioInputChannelParameterId.MicGainCompensationPoint)] public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("MicGainCompensationPoint", CompensatedAudioInputChannelParameterId.MicGainCompensationPoint)] public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [InputChannelParameter("MicGainCompensatingTrim",CompensatedAudioInputChannelParameterId.MicGainCompensatingTrim)] public LabelDisplayViewModel CompensatingTrim { get; private set; }
+        [AssignableCompensatedAudioInputChannelControl("MicGainCompensatingTrim",CompensatedAudioInputChannelParameterId.MicGainCompensatingTrim)] public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         protected override void Dispose(bool disposing)
         {

@@ -31,6 +31,6 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// The device holds the operating level as a real value; this control presents it as an integer
     /// that should match one of SupportedValues.
     /// </summary>
-    [DeviceParameter("OperatingLevelValue", CompensatedDeviceParameterId.OperatingLevelValue)] public RealAsIntAssignerControlViewModel Value { get; private set; }
+    [AssignableCompensatedDeviceControl("OperatingLevelValue", CompensatedDeviceParameterId.OperatingLevel)] public RealAsIntAssignerControlViewModel Value { get; private set; }
   }
 }

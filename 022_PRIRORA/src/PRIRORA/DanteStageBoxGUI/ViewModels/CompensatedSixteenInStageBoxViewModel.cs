@@ -11,7 +11,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// </summary>
     [ScopeNamePrefix("NetIoStageBoxCompSixteenIn.")]
     [DeviceClassification("16 In Dante Stage Box (Compensated)")]
-    [ScopeRegularity(AssignerRegularity.At0 | AssignerRegularity.BaseForArray | AssignerRegularity.Path)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     public sealed class CompensatedSixteenInStageBoxViewModel
         : CompensatedStageBoxVm
         {

@@ -7,6 +7,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     using TempestDante.IODevice.ViewModels;
     using UIFramework.Assigner;
     using UIFramework.Assigner.Annotations;
+    using global::DanteStageBoxGUI.ViewModels;
 
     /// <summary>
     /// The Dante StageBox view model base.

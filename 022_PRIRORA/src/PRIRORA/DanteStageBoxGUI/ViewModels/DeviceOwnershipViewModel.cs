@@ -8,6 +8,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     using WelveZo.Ownership;
     using UIFramework.Assigner;
     using UIFramework.Assigner.Annotations;
+    using global::DanteStageBoxGUI.ViewModels;
 
     /// <summary>
     /// The device ownership view model.
@@ -19,7 +20,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 
         /// <summary>
         /// LocalOwnership and LocalOwnershipSwitch are bound to the same parameter,
-        /// OwnershipLocalOwnership. The switch is told apart only by the ".Switch" suffix on its
+        /// LocalOwnership. The switch is told apart only by the ".Switch" suffix on its
         /// AssignableControl attribute.
         /// </summary>
         [SuppressMessage("ReSharper", "InconsistentNaming", Justification = "Wrapped in backticks")]
@@ -82,7 +83,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the owner name.
         /// </summary>
-        [AssignableDeviceControl(nameof(OwnerName), DeviceParameterId.OwnershipOwnerName)]
+        [AssignableDeviceControl(nameof(OwnerName), DeviceParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName
         {
             get => this.ownerName;
@@ -92,7 +93,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the local ownership.
         /// </summary>
-        [AssignableDeviceControl(nameof(LocalOwnership), DeviceParameterId.OwnershipLocalOwnership)]
+        [AssignableDeviceControl(nameof(LocalOwnership), DeviceParameterId.LocalOwnership)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             // The enum view model exposes the ownership state itself. The switch below presents
@@ -104,7 +105,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the local ownership switch.
         /// </summary>
-        [AssignableControl(nameof(LocalOwnershipSwitch), DeviceParameterId.OwnershipLocalOwnership, ".Switch")]
+        [AssignableControl(nameof(LocalOwnershipSwitch), DeviceParameterId.LocalOwnership, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             // The same parameter id as LocalOwnership with the ".Switch" suffix keeps the two

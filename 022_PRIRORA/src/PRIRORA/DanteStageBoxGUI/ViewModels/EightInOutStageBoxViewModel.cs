@@ -9,7 +9,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// </summary>
     [ScopeNamePrefix("NetIoStageBoxEightInOut.")]
     [DeviceClassification("8 I/O Dante Stage Box", false)]
-    [ScopeRegularity(AssignerRegularity.SlotBasedStageBox)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     public sealed class EightInOutStageBoxViewModel : StageBoxVm
     {
         /// <summary>

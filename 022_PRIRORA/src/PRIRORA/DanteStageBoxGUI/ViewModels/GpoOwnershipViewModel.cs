@@ -51,7 +51,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the owner name.
         /// </summary>
-        [AssignableGpiOutputControl(nameof(OwnerName), GpiOutputParameterId.OwnershipOwnerName)]
+        [AssignableGpiOutputControl(nameof(OwnerName), GpiOutputParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName
         {
             get => this.ownerName;
@@ -61,11 +61,11 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the local ownership.
         /// </summary>
-        [AssignableGpiOutputControl(nameof(LocalOwnership), GpiOutputParameterId.OwnershipLocalOwnership)]
+        [AssignableGpiOutputControl(nameof(LocalOwnership), GpiOutputParameterId.LocalOwnership)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             // Both LocalOwnership and LocalOwnershipSwitch bind
-            // GpiOutputParameterId.OwnershipLocalOwnership. The switch differs only by the
+            // GpiOutputParameterId.LocalOwnership. The switch differs only by the
             // ".Switch" suffix.
             get => this.localOwnership;
             private set => this.localOwnership = value;
@@ -74,7 +74,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the local ownership switch.
         /// </summary>
-        [AssignableControl(nameof(LocalOwnershipSwitch), GpiOutputParameterId.OwnershipLocalOwnership, ".Switch")]
+        [AssignableControl(nameof(LocalOwnershipSwitch), GpiOutputParameterId.LocalOwnership, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             // Changing this parameter id apart from the one on LocalOwnership would split one

@@ -16,7 +16,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
             AddChildren(GainLabel = new ValueDisplayStringViewModel(), (Gain = new LineGainValueViewModel(signalClipFlags)) as LineGainValueViewModel);
         }
 
-        [AnalogueInputParameter("GainLabel", AnalogueInputParameterId.LineInputGainForDisplay)]
+        [AssignableAnalogueInputControl("GainLabel", AnalogueInputParameterId.LineGain)]
         public ValueDisplayStringViewModel GainLabel { get; private set; }
         [AssignableComponent("Gain")]
         public ISelectableRealValue Gain { get; private set; }
@@ -38,24 +38,24 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         [AssignableComponent("Gain")]
         public ISelectableRealValue Gain { get; private set; }
 
-        [AnalogueInputParameter("GainLabel", AnalogueInputParameterId.OptionalMicPreampGainForDisplay)]
+        [AssignableAnalogueInputControl("GainLabel", AnalogueInputParameterId.MicGain)]
         public ValueDisplayStringViewModel GainLabel { get; private set; }
 
         
-        [AnalogueInputParameter("LimiterIn", AnalogueInputParameterId.LimiterIn)]
+        [AssignableAnalogueInputControl("LimiterIn", AnalogueInputParameterId.LimiterIn)]
         public LedSwitchAssignerControlViewModel LimiterIn { get; private set; }
 
-        [AnalogueInputParameter("LimiterActive", AnalogueInputParameterId.LimiterActive)]
+        [AssignableAnalogueInputControl("LimiterActive", AnalogueInputParameterId.LimiterActive)]
         public LedAssignerControlViewModel LimiterActive { get; private set; }
 
-        [AnalogueInputParameter("PhantomPower", AnalogueInputParameterId.PhantomPower)]
+        [AssignableAnalogueInputControl("PhantomPower", AnalogueInputParameterId.PhantomPower)]
         public LedSwitchAssignerControlViewModel PhantomPower { get; private set; }
 
         /// <summary>
         /// Audition is bound as an assignable control with the ".Momentary" suffix, unlike the
         /// other switches, which are plain analogue input parameters.
         /// </summary>
-        [AssignableControl("Audition", AnalogueInputParameterId.AuditionState, ".Momentary")]
+        [AssignableControl("Audition", AnalogueInputParameterId.Audition, ".Momentary")]
         public LedSwitchAssignerControlViewModel Audition { get; private set; }
     }
 }

@@ -6,6 +6,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     using WelveZo.Ownership;
     using UIFramework.Assigner;
     using UIFramework.Assigner.Annotations;
+    using global::DanteStageBoxGUI.ViewModels;
 
     /// <summary>
     /// The input channel ownership vm.
@@ -38,7 +39,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the owner name.
         /// </summary>
-        [AssignableAnalogueInputControl(nameof(OwnerName), AnalogueInputParameterId.OwnershipOwnerName)]
+        [AssignableAnalogueInputControl(nameof(OwnerName), AnalogueInputParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName
         {
             get => this.ownerName;
@@ -48,11 +49,11 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the local ownership.
         /// </summary>
-        [AssignableAnalogueInputControl(nameof(LocalOwnership), AnalogueInputParameterId.OwnershipLocalOwnership)]
+        [AssignableAnalogueInputControl(nameof(LocalOwnership), AnalogueInputParameterId.LocalOwnership)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             // Both this control and LocalOwnershipSwitch bind
-            // AnalogueInputParameterId.OwnershipLocalOwnership. The ".Switch" suffix is what tells
+            // AnalogueInputParameterId.LocalOwnership. The ".Switch" suffix is what tells
             // the switch binding apart.
             get => this.localOwnership;
             private set => this.localOwnership = value;
@@ -61,7 +62,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         /// <summary>
         /// Gets the local ownership switch.
         /// </summary>
-        [AssignableControl(nameof(LocalOwnershipSwitch), AnalogueInputParameterId.OwnershipLocalOwnership, ".Switch")]
+        [AssignableControl(nameof(LocalOwnershipSwitch), AnalogueInputParameterId.LocalOwnership, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             // The switch offers a toggle view of the same per-channel ownership value that

@@ -49,7 +49,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// </summary>
     public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
 
-    [AddinManager("Value", AnalogueInputParameterId.LineGain)]
+    [AssignableAnalogueInputControl("Value", AnalogueInputParameterId.LineGain)]
     public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
     public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
@@ -92,13 +92,13 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 
     #region Addin Controls
 
-    [AddinManager("LineGainCompensationPoint", AnalogueInputParameterId.LineGainCompensationPoint)]
+    [AssignableAnalogueInputControl("LineGainCompensationPoint", AnalogueInputParameterId.LineGainCompensationPoint)]
     public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-    [AddinManager("ResetLineGainCompensation", AnalogueInputParameterId.ResetLineGainCompensation)]
+    [AssignableAnalogueInputControl("ResetLineGainCompensation", AnalogueInputParameterId.ResetLineGainCompensation)]
     public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
-    [AddinManager("LineGainCompensatingTrim", AnalogueInputParameterId.LineGainCompensatingTrim)]
+    [AssignableAnalogueInputControl("LineGainCompensatingTrim", AnalogueInputParameterId.LineGainCompensatingTrim)]
     public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
     #endregion

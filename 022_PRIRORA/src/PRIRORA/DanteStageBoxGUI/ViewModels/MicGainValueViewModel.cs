@@ -49,7 +49,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     /// </summary>
     public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
 
-    [AddinManager("Value", AnalogueInputParameterId.MicGain)]
+    [AssignableAnalogueInputControl("Value", AnalogueInputParameterId.MicGain)]
     public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
     public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
@@ -92,13 +92,13 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 
     #region Addin Controls
 
-    [AddinManager("ResetMicGainCompensation", AnalogueInputParameterId.ResetMicGainCompensation)]
+    [AssignableAnalogueInputControl("ResetMicGainCompensation", AnalogueInputParameterId.ResetMicGainCompensation)]
     public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
-    [AddinManager("MicGainCompensationPoint", AnalogueInputParameterId.MicGainCompensationPoint)]
+    [AssignableAnalogueInputControl("MicGainCompensationPoint", AnalogueInputParameterId.MicGainCompensationPoint)]
     public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-    [AddinManager("MicGainCompensatingTrim", AnalogueInputParameterId.MicGainCompensatingTrim)]
+    [AssignableAnalogueInputControl("MicGainCompensatingTrim", AnalogueInputParameterId.MicGainCompensatingTrim)]
     public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
     #endregion

@@ -23,7 +23,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 
     public ReadOnlyObservableCollection<int> SupportedValues => _supportedValues;
 
-    [OutlineType("OperatingLevelValue", DeviceParameterId.OperatingLevel)]
+    [AssignableDeviceControl("OperatingLevelValue", DeviceParameterId.OperatingLevel)]
     public RealAsIntAssignerControlViewModel Value { get; private set; }
   }
 }

@@ -4,7 +4,7 @@ using PRIRORA.UIFramework.Assigner.Annotations;
 
 namespace PRIRORA.DanteStageBoxGUI.ViewModels
 {
-    [ScopeRegularity(AssignerRegularity.SendableLocalDevice | AssignerRegularity.SendableRemoteDevice | AssignerRegularity.Privileged | AssignerRegularity.Sender)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     [ScopeNamePrefix("NetIoStageBoxSixteenIn.")]
     [DeviceClassification("16 In Dante Stage Box",false)]
     public sealed class SixteenInStageBoxViewModel : StageBoxVm
