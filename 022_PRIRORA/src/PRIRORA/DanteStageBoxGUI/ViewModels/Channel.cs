@@ -2,6 +2,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 {
 	using NetworkTypes;
 	using TempestDante.IODevice.ViewModels;
+	using TempestDante.IODevice.ViewModels.Interfaces;
 	using Utils;
 
 	using UIFramework;
@@ -20,7 +21,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 	/// through its attribute to a subscription name and an AnalogueInputParameterId.
 	/// </summary>
 	[ScopeNamePrefix("Input.")]
-	public class InputChannelVm : ContainerViewModel, IOwnable, IInputChannelVm
+	public class InputChannelVm : ContainerViewModel, IOwnable, IInputChannelVm, IChannelVm, IHasCompensationSignalClipFlags
 	{
 		[ScopeIndexSpecifierProperty]
 		public int ChannelNumber { get; set; }
@@ -148,7 +149,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 	/// parameter id.
 	/// </summary>
 	[ScopeNamePrefix("Output.")]
-	public class OutputChannelVm : ContainerViewModel, IOutputChannelVm
+	public class OutputChannelVm : ContainerViewModel, IOutputChannelVm, IChannelVm
 	{
 		[ScopeIndexSpecifierProperty]
 		public int ChannelNumber { get; set; }

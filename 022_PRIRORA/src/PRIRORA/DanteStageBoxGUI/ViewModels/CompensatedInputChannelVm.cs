@@ -21,7 +21,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
     public class CompensatedInputChannelVm
         : ContainerViewModel,
             IOwnable,
-            IInputChannelVm,
+            IInputChannelVm, IChannelVm,
             IHasCompensationSignalClipFlags
         {
             public CompensatedInputChannelVm()

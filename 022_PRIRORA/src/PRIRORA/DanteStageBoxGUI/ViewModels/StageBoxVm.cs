@@ -39,7 +39,7 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
 
         #region Constructors
 
-        protected StageBoxVm(int numInputs, int numOutputs)
+        protected StageBoxVm(int numInputs, int numOutputs = 0)
         {
             // Two fans, two supplies and seven temperature sensors are fixed here; the counts do
             // not depend on the constructor arguments.
