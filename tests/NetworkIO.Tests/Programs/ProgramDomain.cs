@@ -4,8 +4,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Reflection;
 using System.Threading;
-using PRIRORA.UtilsLib;
 
 namespace NetworkIO.Tests.Programs
 {
@@ -27,7 +27,13 @@ namespace NetworkIO.Tests.Programs
             string bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string folder = Path.GetFullPath(Path.Combine(bin, "..", "..", "..", "..", partFolder, "bin", Path.GetFileName(bin)));
             var domain = AppDomain.CreateDomain(name, null, new AppDomainSetup { ApplicationBase = folder });
-            return (T)domain.CreateInstanceFromAndUnwrap(typeof(T).Assembly.Location, typeof(T).FullName);
+            // Mono shares an assembly loaded from one file between domains, together with every
+            // assembly it has bound there (the tests' copies of the parts): the runner's assembly is
+            // loaded in the program's domain from a file of its own, outside the program's folder.
+            string runner = Path.Combine(Path.GetTempPath(), $"{name}.{System.Diagnostics.Process.GetCurrentProcess().Id}", Path.GetFileName(typeof(T).Assembly.Location));
+            Directory.CreateDirectory(Path.GetDirectoryName(runner));
+            File.Copy(typeof(T).Assembly.Location, runner, true);
+            return (T)domain.CreateInstanceFromAndUnwrap(runner, typeof(T).FullName);
         }
 
         /// <summary>Connects to a program's telnet console on this machine, trying until it listens.</summary>
@@ -82,11 +88,14 @@ namespace NetworkIO.Tests.Programs
     }
 
     /// <summary>
-    /// Runs a program's start inside its domain. Derived runners live in the test assembly and use no
-    /// xunit types; they reach the program's internal classes by reflection.
+    /// Runs a program's start inside its domain. Derived runners live in the test assembly, use no
+    /// xunit types and reach the program's classes (its parts included) by name, through the helpers
+    /// below, so that each binds to the program's own copy of a part.
     /// </summary>
     public abstract class ProgramRunner : MarshalByRefObject
     {
+        private const BindingFlags Static = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+
         private readonly StringWriter output = new StringWriter();
         private Thread interpreter;
 
@@ -95,8 +104,8 @@ namespace NetworkIO.Tests.Programs
 
         /// <summary>
         /// Runs the start on a new thread (a start names its thread "Main?", and a name is set once),
-        /// with the console's output kept here, then takes the "Command Interpreter" thread (ended
-        /// threads leave ThreadManager's list). Returns the start's failure, or null.
+        /// with the console's output kept here, then takes the "Command Interpreter" thread from
+        /// ThreadManager (ended threads leave its list). Returns the start's failure, or null.
         /// </summary>
         public string Start()
         {
@@ -109,7 +118,9 @@ namespace NetworkIO.Tests.Programs
             });
             main.Start();
             if (!main.Join(30000)) return "the start did not end";
-            interpreter = ThreadManager.Threads.Select(t => t.ManagedThread).FirstOrDefault(t => t.Name == "Command Interpreter");
+            interpreter = ((Array)Get("UtilsLib", "PRIRORA.UtilsLib.ThreadManager", "Threads")).Cast<object>()
+                .Select(info => (Thread)info.GetType().GetProperty("ManagedThread").GetValue(info))
+                .FirstOrDefault(thread => thread.Name == "Command Interpreter");
             return failure?.ToString() ?? (interpreter == null ? "no Command Interpreter thread" : null);
         }
 
@@ -119,10 +130,23 @@ namespace NetworkIO.Tests.Programs
         /// <summary>What the program wrote to its console (traces of a failed start).</summary>
         public string Output => output.ToString();
 
-        /// <summary>Runs a static method of an internal class of the program's assembly.</summary>
+        /// <summary>A class of an assembly of the program's folder.</summary>
+        protected static Type TypeOf(string assembly, string type) => Assembly.Load(assembly).GetType(type, true);
+
+        /// <summary>Runs a static method (even internal, or generic with the type arguments given).</summary>
         protected static object Call(string assembly, string type, string method, params object[] arguments) =>
-            System.Reflection.Assembly.Load(assembly).GetType(type, true)
-                .GetMethod(method, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
-                .Invoke(null, arguments);
+            TypeOf(assembly, type).InvokeMember(method, Static | BindingFlags.InvokeMethod, null, null, arguments);
+
+        /// <summary>Runs a generic static method with one type argument.</summary>
+        protected static object Call(Type typeArgument, string assembly, string type, string method, params object[] arguments) =>
+            TypeOf(assembly, type).GetMethod(method, Static).MakeGenericMethod(typeArgument).Invoke(null, arguments);
+
+        /// <summary>Reads a static property.</summary>
+        protected static object Get(string assembly, string type, string property) =>
+            TypeOf(assembly, type).InvokeMember(property, Static | BindingFlags.GetProperty, null, null, null);
+
+        /// <summary>Creates an object.</summary>
+        protected static object New(string assembly, string type, params object[] arguments) =>
+            Activator.CreateInstance(TypeOf(assembly, type), arguments);
     }
 }
