@@ -1,6 +1,6 @@
-using SolraLor;
-using SolraLor.Domains;
-using SolraLor.Groups;
+using PRIRORA.SolraLor;
+using PRIRORA.SolraLor.Domains;
+using PRIRORA.SolraLor.Groups;
 
 namespace NetworkIOController
 {
@@ -14,7 +14,7 @@ namespace NetworkIOController
             _hostGrpId = new GroupingID();
             // The local host has a fixed name and a placeholder device ID, "None", so the
             // controller is never mistaken for a real I/O device.
-            _host = new Host(Program.ApplicationName, new DeviceID("None"),new NetworkTypes.IODevice.Classification("Network I/O Controller", false));
+            _host = new Host(Program.ApplicationName, new DeviceID("None"),new PRIRORA.NetworkTypes.IODevice.Classification("Network I/O Controller", false));
         }
 
         public Host LocalHost { get { return _host; } }

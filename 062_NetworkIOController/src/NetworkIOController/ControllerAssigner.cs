@@ -1,5 +1,5 @@
-using AssignerLib;
-using TalbeVik;
+using PRIRORA.AssignerLib;
+using PRIRORA.TalbeVik;
 
 namespace NetworkIOController
 {

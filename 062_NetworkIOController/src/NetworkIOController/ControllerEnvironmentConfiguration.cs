@@ -1,4 +1,4 @@
-using TempestDante.IODevice;
+using PRIRORA.TempestDante.IODevice;
 
 namespace NetworkIOController
 {

@@ -1,4 +1,4 @@
-using TempestDante.NetworkConfig;
+using PRIRORA.TempestDante.NetworkConfig;
 using System.Collections.Generic;
 
 namespace NetworkIOController
@@ -11,12 +11,12 @@ namespace NetworkIOController
             {
                 // In development mode DHCP is tried before static configuration. Otherwise only
                 // static configuration is offered.
-                if (UtilsLib.ProcessUtil.IsInDevelopmentMode)
+                if (PRIRORA.UtilsLib.ProcessUtil.IsInDevelopmentMode)
                 {
-                    yield return ConfigurationMode.ForceDhcpConfiguration;
+                    yield return ConfigurationMode.CmmDefaults;
                 }
 
-                yield return ConfigurationMode.ForceStaticConfiguration;
+                yield return ConfigurationMode.StandardConfigFile;
             }
         }
 

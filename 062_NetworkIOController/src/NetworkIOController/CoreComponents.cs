@@ -1,5 +1,5 @@
-using SolraLor;
-using UtilsLib;
+using PRIRORA.SolraLor;
+using PRIRORA.UtilsLib;
 
 namespace NetworkIOController
 {
@@ -15,17 +15,17 @@ namespace NetworkIOController
 
             CoreComponentsImporter.Initialise();
 
-            TempestDante.Construction.CoreComponentsInitialiser.Init(new TempestDante.Construction.CoreComponentsInitialiserFactories(
+            PRIRORA.TempestDante.Construction.CoreComponentsInitialiser.Init(new PRIRORA.TempestDante.Construction.CoreComponentsInitialiserFactories(
                 () => new ControllerNicsSpecification()
                 ));
 
-            TempestDante.IODevice.Construction.CoreComponentsInitialiser.Init(new TempestDante.IODevice.Construction.CoreComponentsInitialiserFactories(
+            PRIRORA.TempestDante.IODevice.Construction.CoreComponentsInitialiser.Init(new PRIRORA.TempestDante.IODevice.Construction.CoreComponentsInitialiserFactories(
                 () => new ControllerEnvironmentConfiguration(),
                 () => null,
                 () => null
                 ));
 
-            PathLoader.JoinPane();
+            ControllerDriverComposer.ComposeDrivers();
         }
     }
 }

@@ -22,9 +22,9 @@ namespace NetworkIOController
             // through to the headless dialog.
             switch (displayData.Type)
             {
-                case DialogType.ModalPopup:
-                case DialogType.ModelessPopup:
-                case DialogType.MessageBox:
+                case DialogType.BlockingOperation:
+                case DialogType.Progress:
+                case DialogType.UserPrompt:
                     wrapper = new ModalDialogWindow(displayData);
                     break;
                 default:

@@ -1,18 +1,18 @@
-using Diagnostics.Platform;
-using Severity;
-using TalbeVik;
+using PRIRORA.Diagnostics.Platform;
+using PRIRORA.Severity;
+using PRIRORA.TalbeVik;
 using System;
-using UtilsLib;
-using ListThreads = Diagnostics.Platform.ListThreads;
-using StatusBar = StatusBarLib.StatusBar;
-using ProfilingInit = Diagnostics.ProfilingInit;
+using PRIRORA.UtilsLib;
+using ListThreads = PRIRORA.Diagnostics.Platform.ListThreads;
+using StatusBar = PRIRORA.StatusBarLib.StatusBar;
+using ProfilingInit = PRIRORA.Diagnostics.ProfilingInit;
 using System.Threading;
 using System.Globalization;
-using Telnet;
-using NetworkUtils.Platform;
-using TermMan;
+using PRIRORA.Telnet;
+using PRIRORA.NetworkUtils.Platform;
+using PRIRORA.TermMan;
 using PRIRORA.CmdInterp;
-using NetworkTypes;
+using PRIRORA.NetworkTypes;
 
 namespace NetworkIOController
 {
@@ -32,7 +32,7 @@ namespace NetworkIOController
                 // The calls between BeginInit and EndInit run in dependency order. Console and
                 // logging come first so later failures get traced, and the assigner is created
                 // before the status bar, which takes an AssignerRegularity.
-                UtilsLib.LifetimeManagement.InformBeginInit();
+                PRIRORA.UtilsLib.LifetimeManagement.InformBeginInit();
 
                 InitConsoleAndLogging();
 
@@ -44,7 +44,7 @@ namespace NetworkIOController
                 InitStatusBar();
                 ProfilingInit.AddCommands();
 
-                UtilsLib.LifetimeManagement.InformEndInit();
+                PRIRORA.UtilsLib.LifetimeManagement.InformEndInit();
 
                 // The ini files are saved after init, so sizes read with defaults during startup,
                 // such as the assigner dictionary sizes, are kept on disk.
@@ -78,7 +78,7 @@ namespace NetworkIOController
 
             // The Telnet console on port 2451 and the replaced Console.In exist only in
             // development mode.
-            if (UtilsLib.ProcessUtil.IsInDevelopmentMode)
+            if (PRIRORA.UtilsLib.ProcessUtil.IsInDevelopmentMode)
             {
                 new TelnetListener(2451);
 
@@ -118,7 +118,7 @@ namespace NetworkIOController
 
         private static void InitStatusBar()
         {
-            Singleton<StatusBar>.Instance.Initialise("Controller Status Bar", AssignerRegularity.High, 0);
+            Singleton<StatusBar>.Instance.Initialise("Controller Status Bar", AssignerRegularity.PerAssigner, 0);
         }
 
         private static void StartCommandInterpreterThread()

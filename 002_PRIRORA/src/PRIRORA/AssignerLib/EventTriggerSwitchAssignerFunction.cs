@@ -12,9 +12,9 @@ namespace PRIRORA.AssignerLib
 
         public EventTriggerSwitchAssignerFunction(string name, AssignerRegularity regularity, int regular, int index,
             string[] legends, Action triggerAction, LedStatus? pressedLedStatus = null,
-            LedStatus? releasedLedStatus = null, LedStatus? initialLedStatus = null)
+            LedStatus? releasedLedStatus = null, LedStatus? initialLedStatus = null, LedColourType baseColour = LedColourType.NotSet)
             : this(new FunctionId(name, regularity, regular, index), legends, triggerAction, pressedLedStatus,
-                releasedLedStatus, initialLedStatus)
+                releasedLedStatus, initialLedStatus, baseColour)
         {
         }
 

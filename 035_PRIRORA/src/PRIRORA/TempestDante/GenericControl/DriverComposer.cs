@@ -2,7 +2,6 @@ using System.Xml.Serialization;
 using PRIRORA.AssignerLib;
 using PRIRORA.NetworkTypes;
 using TempestDante;
-using PRIRORA.NetworkTypes.Network.XmlInit;
 
 namespace PRIRORA.TempestDante.GenericControl
 {
@@ -17,8 +16,8 @@ namespace PRIRORA.TempestDante.GenericControl
         {
             // Registers a control with the short label "Rfsh" and long label "Refresh Dante", its
             // indicator light set On; pressing it calls JoinPane.
-            new EventTriggerSwitchAssignerFunction("RefreshDanteDevices", AssignerRegularity.RegularControl, 0, 0,
-                new[] { "Rfsh", "Refresh Dante" }, JoinPane, null, null, LedStatus.On, LedColourType.Default);
+            new EventTriggerSwitchAssignerFunction("RefreshDanteDevices", AssignerRegularity.PerAssigner, 0, 0,
+                new[] { "Rfsh", "Refresh Dante" }, JoinPane, null, null, LedStatus.On, LedColourType.NotSet);
         }
 
         private static void JoinPane()

@@ -40,7 +40,10 @@ namespace PRIRORA.TempestDante.IODevice.Construction
             Snapshotting.DanteDeviceConfigurationSnapshotter.Instance.Initialise();
 
             DanteDotNet.ConMon.VendorMessageHandlerCollection.Instance.RegisterVendorMessageHandler(WelveZo.Implementation.Messaging.MessageHandler.Instance);
+#if REDNET_MESSAGE_LAYER
+            // 010's RedNet message layer stands nowhere in this code base: no build defines this symbol.
             DanteDotNet.ConMon.VendorMessageHandlerCollection.Instance.RegisterVendorMessageHandler(DanteRedNetVendor.Implementation.Messaging.MessageHandler.Instance);
+#endif
 
             // Each factory delegate is called once here; the registries receive the produced
             // instances, not the factories.
