@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Reflection;
 using System.Threading;
+using Xunit;
 
 namespace NetworkIO.Tests.Programs
 {
@@ -85,6 +86,15 @@ namespace NetworkIO.Tests.Programs
             var typed = Encoding.ASCII.GetBytes(line + "\r\n");
             client.GetStream().Write(typed, 0, typed.Length);
         }
+    }
+
+    /// <summary>
+    /// A program's start loads and composes every part of its folder: its tests run on their own,
+    /// after the others, so that they do not take the time of tests that wait on timeouts.
+    /// </summary>
+    [CollectionDefinition("Programs", DisableParallelization = true)]
+    public class ProgramsCollection
+    {
     }
 
     /// <summary>
