@@ -22,7 +22,7 @@ namespace NetworkIO.Tests.SB_32_24
     public class DriverComposerTests
     {
         /// <summary>Once per process: the program's parameter factories and lookups, then the composer.</summary>
-        private static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
+        internal static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
         {
             Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.ParameterFactories.Value);
             DriverComposer.ComposeDriver();

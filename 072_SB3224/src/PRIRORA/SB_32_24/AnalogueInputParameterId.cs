@@ -66,6 +66,10 @@ namespace PRIRORA.SB_32_24
         NoiseCompletedFlagState,
 
         [ParameterId(ParameterId.CompensatedInputClip)]
-        ClippedCompletedFlagState
+        ClippedCompletedFlagState,
+
+        // Gain labels read by the view models (074); no device parameter stands behind them.
+        CompensatedLineInGainLabel,
+        CompensatedMicInGainLabel
     }
 }

@@ -55,6 +55,10 @@ namespace PRIRORA.SB_32_24
         CompensatedFixedPreamp,
 
         [ParameterId(ParameterId.CompensatedInputClip)]
-        NoiseCompletedFlagState
+        NoiseCompletedFlagState,
+
+        // Gain labels read by the view models (074); no device parameter stands behind them.
+        LineGainLabel,
+        MicGainLabel
     }
 }

@@ -34,7 +34,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// The label is bound to the line-input gain label, not the mic one.
         /// </summary>
-        [DockingPaneService("GainLabel", AnalogueInputParameterId.CompensatedLineInGainLabel)]
+        [AnalogueInputControl("GainLabel", AnalogueInputParameterId.CompensatedLineInGainLabel)]
         public ValueDisplayStringViewModel GainLabel { get => gainLabel; private set => gainLabel = value; }
         [AssignableComponent("Gain")]
         public ISelectableRealValue Gain { get => gain; private set => gain = value; }

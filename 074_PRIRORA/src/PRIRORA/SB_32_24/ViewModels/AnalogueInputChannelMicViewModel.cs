@@ -34,12 +34,12 @@ namespace PRIRORA.SB_32_24.ViewModels
 
         [AssignableComponent("Gain")]
         public ISelectableRealValue Gain { get => gain; private set => gain = value; }
-        [DockingPaneService("GainLabel", AnalogueInputParameterId.CompensatedMicInGainLabel)]
+        [AnalogueInputControl("GainLabel", AnalogueInputParameterId.CompensatedMicInGainLabel)]
         public ValueDisplayStringViewModel GainLabel { get => gainLabel; private set => gainLabel = value; }
         /// <summary>
         /// Phantom power is a switch so it can be turned on and off from the UI.
         /// </summary>
-        [DockingPaneService("PhantomPower", AnalogueInputParameterId.CompensatedMicInPhantomPower)]
+        [AnalogueInputControl("PhantomPower", AnalogueInputParameterId.PhantomPower)]
         public LedSwitchAssignerControlViewModel PhantomPower { get => phantomPower; private set => phantomPower = value; }
     }
 }

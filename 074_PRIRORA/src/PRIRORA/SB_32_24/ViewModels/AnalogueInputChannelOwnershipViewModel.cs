@@ -29,15 +29,15 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// These ids come from the analogue input parameter set, so each channel reports its own
         /// owner.
         /// </summary>
-        [DockingPaneService("OwnerName", AnalogueInputParameterId.OwnershipOwnerNameUtf8)]
+        [AnalogueInputControl("OwnerName", AnalogueInputParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get => ownerName; private set => ownerName = value; }
-        [DockingPaneService("LocalOwnership", AnalogueInputParameterId.OwnershipLocalOwnership)]
+        [AnalogueInputControl("LocalOwnership", AnalogueInputParameterId.OwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get => localOwnership; private set => localOwnership = value; }
         /// <summary>
         /// The switch reuses the local ownership parameter, told apart from LocalOwnership by the
         /// ".Switch" suffix.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", AnalogueInputParameterId.OwnershipLocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", AnalogueInputParameterId.OwnershipState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get => localOwnershipSwitch; private set => localOwnershipSwitch = value; }
     }
 }

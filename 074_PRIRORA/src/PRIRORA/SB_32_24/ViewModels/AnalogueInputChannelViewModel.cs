@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using SB_32_24.ViewModels;
-using SB_32_24.ViewModels.Context;
-using SB_32_24.ViewModels.Service;
 using PRIRORA.NetworkTypes;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.TempestDante.IODevice.ViewModels.Interfaces;
@@ -17,7 +15,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// choice is shown through RealValVm, CurrentGain and CurrentGainLabel.
     /// </summary>
     [ScopeNamePrefix("AnalogueInput.")]
-    public class AnalogueInputChannelViewModel : ContainerViewModel, IOwnable, IInputChannelVm, IHasAttention, IHasMute, IHasPad, IHasMicLineSwitch, IHasMicGain, IHasLineGain, IHasSignalLevel, IHasCompensationSignalClipFlags
+    public class AnalogueInputChannelViewModel : ContainerViewModel, IOwnable, IInputChannelVm, IChannelVm, IHasAttention, IHasMute, IHasPad, IHasMicLineSwitch, IHasMicGain, IHasLineGain, IHasSignalLevel, IHasCompensationSignalClipFlags
     {
         public AnalogueInputChannelViewModel()
         {
@@ -61,40 +59,40 @@ namespace PRIRORA.SB_32_24.ViewModels
         [ScopeIndexSpecifierProperty]
         public int ChannelNumber { get; set; }
 
-        [DockingPaneService(nameof(Name), AnalogueInputParameterId.Name)]
+        [AnalogueInputControl(nameof(Name), AnalogueInputParameterId.Name)]
         public LabelDisplayViewModel Name { get; private set; }
         
-        [DockingPaneService(nameof(Label), AnalogueInputParameterId.Label)]
+        [AnalogueInputControl(nameof(Label), AnalogueInputParameterId.LocalLabel)]
         public ValueDisplayStringViewModel Label { get; private set; }
         
-        [DockingPaneService(nameof(ResetLabel), AnalogueInputParameterId.ResetLabelId)]
+        [AnalogueInputControl(nameof(ResetLabel), AnalogueInputParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         [AssignableComponent(nameof(Ownership))]
         public IOwnership Ownership { get; private set; }
         
-        [DockingPaneService(nameof(Attention), AnalogueInputParameterId.AttentionSwitchId)]
+        [AnalogueInputControl(nameof(Attention), AnalogueInputParameterId.Attention)]
         public LedSwitchAssignerControlViewModel Attention { get; private set; }
 
-        [DockingPaneService("Pad", AnalogueInputParameterId.PadId)]
+        [AnalogueInputControl("Pad", AnalogueInputParameterId.PadState)]
         public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
-        [DockingPaneService("Mode", AnalogueInputParameterId.ModeId)]
+        [AnalogueInputControl("Mode", AnalogueInputParameterId.Mode)]
         public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
-        [DockingPaneService(nameof(Mute), AnalogueInputParameterId.MuteId)]
+        [AnalogueInputControl(nameof(Mute), AnalogueInputParameterId.Mute)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
         
-        [DockingPaneService(nameof(SignalLevel), AnalogueInputParameterId.SignalLevelId)]
+        [AnalogueInputControl(nameof(SignalLevel), AnalogueInputParameterId.MeterState)]
         public MeterViewModel SignalLevel { get; private set; }
         
-        [DockingPaneService(nameof(SignalLevelClipFlag), AnalogueInputParameterId.SignalClipFlagId)]
+        [AnalogueInputControl(nameof(SignalLevelClipFlag), AnalogueInputParameterId.SignalPresent)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
         
-        [DockingPaneService(nameof(UncompensatedSignalClipFlag), AnalogueInputParameterId.UncompSignalClipFlagId)]
+        [AnalogueInputControl(nameof(UncompensatedSignalClipFlag), AnalogueInputParameterId.NoiseCompletedFlagState)]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
         
-        [DockingPaneService(nameof(CompensatedSignalClipFlag), AnalogueInputParameterId.CompSignalClipFlagId)]
+        [AnalogueInputControl(nameof(CompensatedSignalClipFlag), AnalogueInputParameterId.ClippedCompletedFlagState)]
         public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag { get; private set; }
         
         [AssignableComponent("Mic")]
@@ -109,7 +107,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         private IChannelGainVm GetSelectedGainVm()
         {
-            if (MicLineSelect.ValueName.Equals(AnalogueInputMode.Microphone.ToString()))
+            if (MicLineSelect.ValueName.Equals(AnalogueInputMode.Mic.ToString()))
             {
                 return MicViewModel;
             }

@@ -62,7 +62,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             set => _index = value;
         }
 
-        [ImageSerializer("Enabled", ChannelSwitchInputParameterId.Enabled)]
+        [ChannelSwitchInputControl("Enabled", ChannelSwitchInputParameterId.SourceSelect)]
         public LedSwitchAssignerControlViewModel Enabled
         {
             get => _enabled;

@@ -51,21 +51,21 @@ namespace PRIRORA.SB_32_24.ViewModels
             AddChildren(analogueOutputChannels.Cast<AnalogueOutputChannelViewModel>());
         }
 
-        [BookmarkLayout("AnySignalClipped", DeviceParameterId.Clip)]
+        [DeviceControl("AnySignalClipped", DeviceParameterId.AnySignalOverload)]
         public LedAssignerControlViewModel AnySignalClipped
         {
             get => _anySignalClipped;
             private set => _anySignalClipped = value;
         }
 
-        [BookmarkLayout("ClearAllAttentions", DeviceParameterId.ClearAllAttention)]
+        [DeviceControl("ClearAllAttentions", DeviceParameterId.ClearAllAttention)]
         public LedSwitchAssignerControlViewModel ClearAllChannelAttentions
         {
             get => _clearAllChannelAttentions;
             private set => _clearAllChannelAttentions = value;
         }
 
-        [BookmarkLayout("AnyAttentionEngaged", DeviceParameterId.AnyAttentionEngaged)]
+        [DeviceControl("AnyAttentionEngaged", DeviceParameterId.AnyAttention)]
         public LedAssignerControlViewModel AnyAttentionEngaged
         {
             get => _anyAttentionEngaged;

@@ -25,7 +25,7 @@ namespace PRIRORA.SB_32_24.ViewModels
 				);
 		    }
 
-			[ImageEventArgs("GainLabel", CompensatedAnalogueInputParameterId.LineGainLabel)]
+			[CompensatedAnalogueInputControl("GainLabel", CompensatedAnalogueInputParameterId.LineGainLabel)]
 			public ValueDisplayStringViewModel GainLabel
 			{
 				get => _gainLabel;

@@ -36,14 +36,14 @@ namespace PRIRORA.SB_32_24.ViewModels
 			private set => _gain = value;
 		}
 
-		[ImageEventArgs("GainLabel", CompensatedAnalogueInputParameterId.MicGainLabel)]
+		[CompensatedAnalogueInputControl("GainLabel", CompensatedAnalogueInputParameterId.MicGainLabel)]
 		public ValueDisplayStringViewModel GainLabel
 		{
 			get => _gainLabel;
 			private set => _gainLabel = value;
 		}
 
-		[ImageEventArgs("PhantomPower", CompensatedAnalogueInputParameterId.PhantomPower)]
+		[CompensatedAnalogueInputControl("PhantomPower", CompensatedAnalogueInputParameterId.PhantomPower)]
 		public LedSwitchAssignerControlViewModel PhantomPower
 		{
 			get => _phantomPower;

@@ -26,7 +26,7 @@ namespace PRIRORA.SB_32_24.ViewModels
 			);
 		}
 
-		[ImageEventArgs("OwnerName", CompensatedAnalogueInputParameterId.OwnerName)]
+		[CompensatedAnalogueInputControl("OwnerName", CompensatedAnalogueInputParameterId.OwnerName)]
 		public LabelDisplayViewModel OwnerName
 		{
 			get => _ownerName;
@@ -38,14 +38,14 @@ namespace PRIRORA.SB_32_24.ViewModels
 		/// switch is told apart only by its ".Switch" suffix, so both must be updated together if
 		/// the id changes.
 		/// </summary>
-		[ImageEventArgs("LocalOwnership", CompensatedAnalogueInputParameterId.LocalOwnership)]
+		[CompensatedAnalogueInputControl("LocalOwnership", CompensatedAnalogueInputParameterId.OwnershipState)]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
 		{
 			get => _localOwnership;
 			private set => _localOwnership = value;
 		}
 
-		[AssignableControl("LocalOwnershipSwitch", CompensatedAnalogueInputParameterId.LocalOwnership, ".Switch")]
+		[AssignableControl("LocalOwnershipSwitch", CompensatedAnalogueInputParameterId.OwnershipState, ".Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
 		{
 			get => _localOwnershipSwitch;

@@ -17,7 +17,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// The channel passes itself to its mic and line gain models as their clip-flag source.
     /// </summary>
     [ScopeNamePrefix("Input.")]
-    public class CompensatedAnalogueInputChannelViewModel: ContainerViewModel, Controls.IOwnable, Controls.IInputChannelVm, ControlsInterfaces.IHasCompensationSignalClipFlags
+    public class CompensatedAnalogueInputChannelViewModel: ContainerViewModel, Controls.IOwnable, Controls.IInputChannelVm, Controls.IChannelVm, ControlsInterfaces.IHasCompensationSignalClipFlags
     {
         /// <summary>
         /// Set once after construction by the object initializer in CompensatedChannelsViewModel.
@@ -70,7 +70,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         private void OnMicLineSelectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName.Equals(nameof(ValueDisplayViewModel.ValueName)))
+            if (e.PropertyName.Equals(nameof(EnumValueNameAssignerControlViewModel.ValueName)))
             {
                 // All three derived properties come from GetSelectedGainChannel, so all of them
                 // are raised together.
@@ -90,21 +90,21 @@ namespace PRIRORA.SB_32_24.ViewModels
             set => this.channelNumber = value;
         }
 
-        [ImageEventArgs("Name", CompensatedAnalogueInputParameterId.Name)]
+        [CompensatedAnalogueInputControl("Name", CompensatedAnalogueInputParameterId.Name)]
         public LabelDisplayViewModel Name
         {
             get => this.name;
             private set => this.name = value;
         }
 
-        [ImageEventArgs("Label", CompensatedAnalogueInputParameterId.Label)]
+        [CompensatedAnalogueInputControl("Label", CompensatedAnalogueInputParameterId.LocalLabel)]
         public ValueDisplayStringViewModel Label
         {
             get => this.label;
             private set => this.label = value;
         }
 
-        [ImageEventArgs("ResetLabel", CompensatedAnalogueInputParameterId.ResetLabel)]
+        [CompensatedAnalogueInputControl("ResetLabel", CompensatedAnalogueInputParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel
         {
             get => this.resetLabel;
@@ -122,42 +122,42 @@ namespace PRIRORA.SB_32_24.ViewModels
             private set => this.ownership = value;
         }
 
-        [ImageEventArgs("Attention", CompensatedAnalogueInputParameterId.Attention)]
+        [CompensatedAnalogueInputControl("Attention", CompensatedAnalogueInputParameterId.LimiterTrimState)]
         public LedSwitchAssignerControlViewModel Attention
         {
             get => this.attention;
             private set => this.attention = value;
         }
 
-        [ImageEventArgs("Pad", CompensatedAnalogueInputParameterId.Pad)]
+        [CompensatedAnalogueInputControl("Pad", CompensatedAnalogueInputParameterId.PadState)]
         public LedSwitchAssignerControlViewModel PadEnable
         {
             get => this.padEnable;
             private set => this.padEnable = value;
         }
 
-        [ImageEventArgs("Mode", CompensatedAnalogueInputParameterId.Mode)]
+        [CompensatedAnalogueInputControl("Mode", CompensatedAnalogueInputParameterId.Mode)]
         public EnumValueNameAssignerControlViewModel MicLineSelect
         {
             get => this.micLineSelect;
             private set => this.micLineSelect = value;
         }
 
-        [ImageEventArgs("Mute", CompensatedAnalogueInputParameterId.Mute)]
+        [CompensatedAnalogueInputControl("Mute", CompensatedAnalogueInputParameterId.Mute)]
         public LedSwitchAssignerControlViewModel Mute
         {
             get => this.mute;
             private set => this.mute = value;
         }
 
-        [ImageEventArgs("SignalLevel", CompensatedAnalogueInputParameterId.SignalLevel)]
+        [CompensatedAnalogueInputControl("SignalLevel", CompensatedAnalogueInputParameterId.MeterState)]
         public MeterViewModel SignalLevel
         {
             get => this.signalLevel;
             private set => this.signalLevel = value;
         }
 
-        [ImageEventArgs("SignalLevelClipFlag", CompensatedAnalogueInputParameterId.SignalLevelClipFlag)]
+        [CompensatedAnalogueInputControl("SignalLevelClipFlag", CompensatedAnalogueInputParameterId.SignalPresent)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag
         {
             get => this.signalLevelClipFlag;
@@ -167,7 +167,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         [SuppressMessage("CPPSTYLECOP.VCCSHARPSTYLECOPWRAPPER.STYLECOP.DOCUMENTATION.RULES", "SA1618:GenericTypeParametersMustBeDocumented", Justification = "Reviewed.")]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; }
 
-        [ImageEventArgs("CompensatedSignalClipFlag", CompensatedAnalogueInputParameterId.CompensatedSignalClipFlag)]
+        [CompensatedAnalogueInputControl("CompensatedSignalClipFlag", CompensatedAnalogueInputParameterId.NoiseCompletedFlagState)]
         public LedSwitchAssignerControlViewModel CompensatedSignalClipFlag
         {
             get => this.compensatedSignalClipFlag;
@@ -290,14 +290,14 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Device-wide indicator that is shown on the outline.
         /// </summary>
-        [OutlineSite("AnySignalClipped", CompensatedDeviceParameterId.AnySignalClipped)]
+        [CompensatedDeviceControl("AnySignalClipped", CompensatedDeviceParameterId.OverloadOr)]
         public LedAssignerControlViewModel AnySignalClipped
         {
             get => this.anySignalClipped;
             private set => this.anySignalClipped = value;
         }
 
-        [OutlineSite("AnyAttentionEngaged", CompensatedDeviceParameterId.AnyAttentionEngaged)]
+        [CompensatedDeviceControl("AnyAttentionEngaged", CompensatedDeviceParameterId.LatchedOr)]
         public LedAssignerControlViewModel AnyAttentionEngaged
         {
             get => this.anyAttentionEngaged;

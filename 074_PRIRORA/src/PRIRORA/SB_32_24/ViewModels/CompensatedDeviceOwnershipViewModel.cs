@@ -31,14 +31,14 @@ namespace PRIRORA.SB_32_24.ViewModels
                 this.LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
         }
 
-        [OutlineSite("OwnerName", CompensatedDeviceParameterId.OwnerName)]
+        [CompensatedDeviceControl("OwnerName", CompensatedDeviceParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName
         {
             get => this.ownerName;
             private set => this.ownerName = value;
         }
 
-        [OutlineSite("LocalOwnership", CompensatedDeviceParameterId.LocalOwnership)]
+        [CompensatedDeviceControl("LocalOwnership", CompensatedDeviceParameterId.OwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
             get => this.localOwnership;
@@ -49,7 +49,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// This binds to the same parameter as LocalOwnership, with the ".Switch" suffix, so it is
         /// a switch view of that one value.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", CompensatedDeviceParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", CompensatedDeviceParameterId.OwnershipState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
             get => this.localOwnershipSwitch;

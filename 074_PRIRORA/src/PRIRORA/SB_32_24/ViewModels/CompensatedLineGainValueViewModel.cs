@@ -13,7 +13,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// Line gain of one input channel, together with its compensation point and compensating trim.
     /// It mirrors CompensatedMicGainValueViewModel but uses the line parameter IDs.
     /// </summary>
-    public class CompensatedLineGainValueViewModel : ContainerViewModel, ISelectableRealValue, Controls.IHasGainCompensation
+    public class CompensatedLineGainValueViewModel : ContainerViewModel, ISelectableRealValue, ControlsInterfaces.IHasGainCompensation
     {
         private LedSwitchAssignerControlViewModel selectViewModel;
 
@@ -53,7 +53,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => this.CompensationGainPoint;
 
-        [ImageEventArgs("Value", CompensatedAnalogueInputParameterId.LineGain)]
+        [CompensatedAnalogueInputControl("Value", CompensatedAnalogueInputParameterId.FixedGain)]
         public RealAssignerControlViewModel RealValueViewModel
         {
             get => this.value_;
@@ -69,7 +69,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             private set => this.signalClipFlags = value;
         }
 
-        [ImageEventArgs("LineGainCompensationPoint", CompensatedAnalogueInputParameterId.LineGainCompensationPoint)]
+        [CompensatedAnalogueInputControl("LineGainCompensationPoint", CompensatedAnalogueInputParameterId.CompensatedPreamp)]
         public RealAssignerControlViewModel CompensationGainPoint
         {
             get => this.compensationGainPoint;
@@ -77,7 +77,7 @@ namespace PRIRORA.SB_32_24.ViewModels
             private set => this.compensationGainPoint = value;
         }
 
-        [ImageEventArgs("LineGainCompensatingTrim", CompensatedAnalogueInputParameterId.LineGainCompensationTrim)]
+        [CompensatedAnalogueInputControl("LineGainCompensatingTrim", CompensatedAnalogueInputParameterId.CompensatedFixedPreamp)]
         public LabelDisplayViewModel CompensatingTrim
         {
             get => this.compensatingTrim;

@@ -13,7 +13,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// Mic gain of one input channel, together with its compensation point and compensating trim.
     /// It mirrors CompensatedLineGainValueViewModel but uses the mic parameter IDs.
     /// </summary>
-    public class CompensatedMicGainValueViewModel : ContainerViewModel, ISelectableRealValue, Controls.IHasGainCompensation
+    public class CompensatedMicGainValueViewModel : ContainerViewModel, ISelectableRealValue, ControlsInterfaces.IHasGainCompensation
     {
         private LedSwitchAssignerControlViewModel selectViewModel;
 
@@ -53,7 +53,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => this.CompensationGainPoint;
 
-        [ImageEventArgs("Value", CompensatedAnalogueInputParameterId.MicGain)]
+        [CompensatedAnalogueInputControl("Value", CompensatedAnalogueInputParameterId.Gain)]
         public RealAssignerControlViewModel RealValueViewModel
         {
             get => this.value_;
@@ -67,13 +67,13 @@ namespace PRIRORA.SB_32_24.ViewModels
             private set => this.signalClipFlags = value;
         }
 
-        [ImageEventArgs("MicGainCompensationPoint", CompensatedAnalogueInputParameterId.MicGainCompensationPoint)]
+        [CompensatedAnalogueInputControl("MicGainCompensationPoint", CompensatedAnalogueInputParameterId.CompensatedGain)]
         public RealAssignerControlViewModel CompensationGainPoint { get => this.compensationGainPoint;
 
             private set => this.compensationGainPoint = value;
         }
 
-        [ImageEventArgs("MicGainCompensatingTrim", CompensatedAnalogueInputParameterId.MicGainCompensationTrim)]
+        [CompensatedAnalogueInputControl("MicGainCompensatingTrim", CompensatedAnalogueInputParameterId.CompensatedFixedGain)]
         public LabelDisplayViewModel CompensatingTrim { get => this.compensatingTrim;
 
             private set => this.compensatingTrim = value;

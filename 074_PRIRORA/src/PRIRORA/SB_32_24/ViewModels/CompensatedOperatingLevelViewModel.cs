@@ -38,7 +38,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// The outline site binds this control to the compensated operating level parameter of the
         /// device.
         /// </summary>
-        [OutlineSite("OperatingLevelValue", CompensatedDeviceParameterId.OperatingLevel)]
+        [CompensatedDeviceControl("OperatingLevelValue", CompensatedDeviceParameterId.ClockSelect)]
         public RealAsIntAssignerControlViewModel Value { get => value; private set => this.value = value; }
     }
 }

@@ -31,7 +31,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// IsFitted is the only control on a plain module and reports whether that module is
         /// present.
         /// </summary>
-        [TreeNodeScope("IsFitted", DanteModuleParameterId.IsFitted)]
+        [DanteModuleControl("IsFitted", DanteModuleParameterId.Switch)]
         public LedAssignerControlViewModel IsFitted { get => isFitted; private set => isFitted = value; }
     }
 
@@ -61,12 +61,12 @@ namespace PRIRORA.SB_32_24.ViewModels
         [ScopeIndexSpecifierProperty]
         public int Number { get => number; set => number = value; }
 
-        [DirectoryInfo("IsFitted", DanteModuleWithSrcParameterId.IsFitted)]
+        [DanteModuleWithSrcControl("IsFitted", DanteModuleWithSrcParameterId.SourceName)]
         public LedAssignerControlViewModel IsFitted { get => isFitted; private set => isFitted = value; }
         /// <summary>
         /// SrcEnabled is a switch rather than a plain LED, so it can be changed as well as shown.
         /// </summary>
-        [DirectoryInfo("SrcEnabled", DanteModuleWithSrcParameterId.SrcEnabled)]
+        [DanteModuleWithSrcControl("SrcEnabled", DanteModuleWithSrcParameterId.BacklightBrightness)]
         public LedSwitchAssignerControlViewModel SrcEnabled { get => srcEnabled; private set => srcEnabled = value; }
     }
 }

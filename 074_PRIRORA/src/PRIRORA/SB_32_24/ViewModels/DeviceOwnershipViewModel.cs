@@ -31,28 +31,28 @@ namespace PRIRORA.SB_32_24.ViewModels
                 ReleaseAllOwnedChannels = new LedSwitchAssignerControlViewModel());
         }
 
-        [BookmarkLayout("OwnerName", DeviceParameterId.OwnershipOwnerNameUtf8)]
+        [DeviceControl("OwnerName", DeviceParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get => ownerName; private set => ownerName = value; }
-        [BookmarkLayout("LocalOwnership", DeviceParameterId.OwnershipLocalOwnership)]
+        [DeviceControl("LocalOwnership", DeviceParameterId.OwnerState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get => localOwnership; private set => localOwnership = value; }
         /// <summary>
         /// This switch and LocalOwnership share the same parameter id; the ".Switch" suffix keeps
         /// their assignments apart.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.OwnershipLocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.OwnerState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get => localOwnershipSwitch; private set => localOwnershipSwitch = value; }
         /// <summary>
         /// The three bulk actions below act across all channels of the device rather than on one
         /// channel.
         /// </summary>
-        [BookmarkLayout("OwnAllUnownedChannels", DeviceParameterId.OwnershipOwnAllUnownedChannels)]
+        [DeviceControl("OwnAllUnownedChannels", DeviceParameterId.OwnAllUnownedDomains)]
         public LedSwitchAssignerControlViewModel OwnAllUnownedChannels { get => ownAllUnownedChannels; private set => ownAllUnownedChannels = value; }
         /// <summary>
         /// Unlike OwnAllUnownedChannels, this action also covers channels that are already owned.
         /// </summary>
-        [BookmarkLayout("OwnOrTakeAllChannels", DeviceParameterId.OwnershipOwnOrTakeAllChannels)]
+        [DeviceControl("OwnOrTakeAllChannels", DeviceParameterId.OwnOrTakeAllDomains)]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels { get => ownOrTakeAllChannels; private set => ownOrTakeAllChannels = value; }
-        [BookmarkLayout("ReleaseAllOwnedChannels", DeviceParameterId.OwnershipReleaseAllOwnedChannels)]
+        [DeviceControl("ReleaseAllOwnedChannels", DeviceParameterId.ReleaseAllOwnedDomains)]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels { get => releaseAllOwnedChannels; private set => releaseAllOwnedChannels = value; }
     }
 }

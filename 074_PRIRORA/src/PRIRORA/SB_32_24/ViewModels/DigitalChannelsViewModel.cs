@@ -2,10 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using SB_32_24.ViewModels;
-using SB_32_24.ViewModels.Context;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
+using PRIRORA.UIFramework.Assigner.Annotations;
 
 namespace PRIRORA.SB_32_24.ViewModels
 {

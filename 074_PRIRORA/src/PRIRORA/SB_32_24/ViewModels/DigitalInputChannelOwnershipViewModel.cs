@@ -21,10 +21,10 @@ namespace PRIRORA.SB_32_24.ViewModels
             );
         }
 
-        [NodeTree(nameof(OwnerName), DigitalInputParameterId.OwnerName)]
+        [DigitalInputControl(nameof(OwnerName), DigitalInputParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [NodeTree(nameof(LocalOwnership), DigitalInputParameterId.LocalOwnership)]
+        [DigitalInputControl(nameof(LocalOwnership), DigitalInputParameterId.OwnerState)]
         public EnumAssignerControlViewModel<OwnershipState>
             LocalOwnership
         {
@@ -36,7 +36,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// This switch uses the same parameter id as LocalOwnership and is told apart by the
         /// ".Switch" suffix. Changing that id means changing both attributes.
         /// </summary>
-        [AssignableControl(nameof(LocalOwnershipSwitch), DigitalInputParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl(nameof(LocalOwnershipSwitch), DigitalInputParameterId.OwnerState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
     }
 }

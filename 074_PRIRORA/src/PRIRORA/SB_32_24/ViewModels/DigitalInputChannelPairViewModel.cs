@@ -10,7 +10,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// is its only child, the two channels are held, not added.
     /// </summary>
     [ScopeNamePrefix("DigitalInputPair.")]
-    public class DigitalInputChannelPairViewModel : ContainerViewModel, IInputChannelPairVm
+    public class DigitalInputChannelPairViewModel : ContainerViewModel, IInputChannelPairVm, IChannelPairVm
     {
         public DigitalInputChannelPairViewModel(IChannelVm first,
                                                 IChannelVm second,
@@ -45,7 +45,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Binds this switch to the mixer line source input parameter under the name "SrcInput".
         /// </summary>
-        [ChannelSwitchInputParameter("SrcInput", ChannelSwitchInputParameterId.MixerLineSourceInput)]
+        [ChannelSwitchInputControl("SrcInput", ChannelSwitchInputParameterId.Auto)]
         public LedSwitchAssignerControlViewModel SrcInput { get; private set; }
 
         public IChannelVm First { get; private set; }

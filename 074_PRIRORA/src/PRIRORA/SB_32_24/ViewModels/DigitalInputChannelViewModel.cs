@@ -10,7 +10,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// by its attribute.
     /// </summary>
     [ScopeNamePrefix("DigitalInput.")]
-    public class DigitalInputChannelViewModel : ContainerViewModel, IInputChannelVm
+    public class DigitalInputChannelViewModel : ContainerViewModel, IInputChannelVm, IChannelVm
     {
         public DigitalInputChannelViewModel()
         {
@@ -33,13 +33,13 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// The attribute name must stay equal to the property name, which nameof keeps in step on
         /// renames.
         /// </summary>
-        [DigitalInputParameter(nameof(Name), DigitalInputParameterId.Name)]
+        [DigitalInputControl(nameof(Name), DigitalInputParameterId.Name)]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [DigitalInputParameter(nameof(Label), DigitalInputParameterId.Label)]
+        [DigitalInputControl(nameof(Label), DigitalInputParameterId.Label)]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [DigitalInputParameter(nameof(ResetLabel), DigitalInputParameterId.ResetLabel)]
+        [DigitalInputControl(nameof(ResetLabel), DigitalInputParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         /// <summary>
@@ -49,16 +49,16 @@ namespace PRIRORA.SB_32_24.ViewModels
         [AssignableComponent(nameof(Ownership))]
         public IOwnership Ownership { get; private set; }
 
-        [DigitalInputParameter(nameof(Mute), DigitalInputParameterId.Mute)]
+        [DigitalInputControl(nameof(Mute), DigitalInputParameterId.Switch)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [DigitalInputParameter(nameof(SignalLevel), DigitalInputParameterId.SignalLevel)]
+        [DigitalInputControl(nameof(SignalLevel), DigitalInputParameterId.MeterSlot)]
         public MeterViewModel SignalLevel { get; private set; }
 
         /// <summary>
         /// The clip flag is a switch control, so it can be shown and also acted on like the mute.
         /// </summary>
-        [DigitalInputParameter(nameof(SignalLevelClipFlag), DigitalInputParameterId.SignalLevelClipFlag)]
+        [DigitalInputControl(nameof(SignalLevelClipFlag), DigitalInputParameterId.OverloadFlag)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
     }
 }

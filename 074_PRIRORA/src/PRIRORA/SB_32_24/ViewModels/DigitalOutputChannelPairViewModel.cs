@@ -7,7 +7,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// Groups two output channels for pair views; it adds no children, so the channels are not
     /// owned here.
     /// </summary>
-    public class DigitalOutputChannelPairViewModel : ContainerViewModel, IOutputChannelPairVm
+    public class DigitalOutputChannelPairViewModel : ContainerViewModel, IOutputChannelPairVm, IChannelPairVm
     {
         /// <summary>
         /// Neither channel is checked for null, and nothing is derived from them.

@@ -10,7 +10,7 @@ namespace PRIRORA.SB_32_24.ViewModels
     /// the same way.
     /// </summary>
     [ScopeNamePrefix("DigitalOutput.")]
-    public class DigitalOutputChannelViewModel : ContainerViewModel, IOutputChannelVm
+    public class DigitalOutputChannelViewModel : ContainerViewModel, IOutputChannelVm, IChannelVm
     {
         public DigitalOutputChannelViewModel()
         {
@@ -31,25 +31,25 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Output parameters use their own id set, so these must not be swapped with the input ids.
         /// </summary>
-        [DigitalOutputParameter(nameof(Name), DigitalOutputParameterId.Name)]
+        [DigitalOutputControl(nameof(Name), DigitalOutputParameterId.Name)]
         public LabelDisplayViewModel Name { get; private set; }
 
-        [DigitalOutputParameter(nameof(Label), DigitalOutputParameterId.Label)]
+        [DigitalOutputControl(nameof(Label), DigitalOutputParameterId.Label)]
         public ValueDisplayStringViewModel Label { get; private set; }
 
-        [DigitalOutputParameter(nameof(ResetLabel), DigitalOutputParameterId.ResetLabel)]
+        [DigitalOutputControl(nameof(ResetLabel), DigitalOutputParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
-        [DigitalOutputParameter(nameof(Mute), DigitalOutputParameterId.Mute)]
+        [DigitalOutputControl(nameof(Mute), DigitalOutputParameterId.Switch)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-        [DigitalOutputParameter(nameof(SignalLevel), DigitalOutputParameterId.SignalLevel)]
+        [DigitalOutputControl(nameof(SignalLevel), DigitalOutputParameterId.MeterSlot)]
         public MeterViewModel SignalLevel { get; private set; }
 
         /// <summary>
         /// The clip flag is a switch control, matching the input channel layout.
         /// </summary>
-        [DigitalOutputParameter(nameof(SignalLevelClipFlag), DigitalOutputParameterId.SignalLevelClipFlag)]
+        [DigitalOutputControl(nameof(SignalLevelClipFlag), DigitalOutputParameterId.OverloadFlag)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
     }
 }

@@ -2,7 +2,6 @@ namespace PRIRORA.SB_32_24.ViewModels
 {
     using System.ComponentModel;
     using global::SB_32_24.ViewModels;
-    using SB_32_24.Projects;
     using UIFramework.Assigner;
     using UIFramework.Assigner.Annotations;
     using TempestDante.IODevice.ViewModels;
@@ -49,7 +48,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// </summary>
         public RealAssignerControlViewModel SecondaryRealValueViewModel => CompensationGainPoint;
 
-        [AnalogueInputParameter("Value", AnalogueInputParameterId.Gain)]
+        [AnalogueInputControl("Value", AnalogueInputParameterId.FixedGain)]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
@@ -58,29 +57,29 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// Both nudge buttons bind one nudge parameter and differ only by the suffix, which picks
         /// the direction.
         /// </summary>
-        [AssignableControl(nameof(NudgeDecrement), AnalogueInputParameterId.GainCompNudge, ".NudgeDecrement")]
+        [AssignableControl(nameof(NudgeDecrement), AnalogueInputParameterId.CompensatedPreamp, ".NudgeDecrement")]
         public LedSwitchAssignerControlViewModel NudgeDecrement { get; private set; }
 
-        [AssignableControl(nameof(NudgeIncrement), AnalogueInputParameterId.GainCompNudge, ".NudgeIncrement")]
+        [AssignableControl(nameof(NudgeIncrement), AnalogueInputParameterId.CompensatedPreamp, ".NudgeIncrement")]
         public LedSwitchAssignerControlViewModel NudgeIncrement { get; private set; }
 
-        [AssignableControl(nameof(TrimLedStatus), AnalogueInputParameterId.GainCompTrim, ".LedStatus")]
+        [AssignableControl(nameof(TrimLedStatus), AnalogueInputParameterId.CompensatingTrimPreamp, ".LedStatus")]
         public LedAssignerControlViewModel TrimLedStatus { get; private set; }
 
         /// <summary>
         /// The compensation point reads and writes the same nudge parameter as the nudge buttons.
         /// </summary>
-        [AnalogueInputParameter("LineGainCompensationPoint", AnalogueInputParameterId.GainCompNudge)]
+        [AnalogueInputControl("LineGainCompensationPoint", AnalogueInputParameterId.CompensatedPreamp)]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [AnalogueInputParameter("ResetLineGainCompensation", AnalogueInputParameterId.ResetGainCompensation)]
+        [AnalogueInputControl("ResetLineGainCompensation", AnalogueInputParameterId.ResetPreampCompensation)]
         public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
         /// <summary>
         /// The compensating trim is shown as a label and shares its trim parameter with the trim
         /// LED.
         /// </summary>
-        [AnalogueInputParameter("LineGainCompensatingTrim", AnalogueInputParameterId.GainCompTrim)]
+        [AnalogueInputControl("LineGainCompensatingTrim", AnalogueInputParameterId.CompensatingTrimPreamp)]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         //-------------------------------------------------------------------//

@@ -2,7 +2,6 @@ namespace PRIRORA.SB_32_24.ViewModels
 {
     using System.ComponentModel;
     using global::SB_32_24.ViewModels;
-    using SB_32_24.Projects;
     using UIFramework.Assigner;
     using UIFramework.Assigner.Annotations;
     using TempestDante.IODevice.ViewModels;
@@ -52,7 +51,7 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// The mic value binds the trim gain parameter, not the plain gain parameter used for line.
         /// </summary>
-        [AnalogueInputParameter("Value", AnalogueInputParameterId.TrimGain)]
+        [AnalogueInputControl("Value", AnalogueInputParameterId.Gain)]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         public IHasCompensationSignalClipFlags SignalClipFlags { get; private set; }
@@ -61,25 +60,25 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// Both nudge buttons bind one nudge parameter and differ only by the suffix, which picks
         /// the direction.
         /// </summary>
-        [AssignableControl(nameof(NudgeDecrement), AnalogueInputParameterId.TrimGainCompNudge, ".NudgeDecrement")]
+        [AssignableControl(nameof(NudgeDecrement), AnalogueInputParameterId.CompensatedGain, ".NudgeDecrement")]
         public LedSwitchAssignerControlViewModel NudgeDecrement { get; private set; }
 
-        [AssignableControl(nameof(NudgeIncrement), AnalogueInputParameterId.TrimGainCompNudge, ".NudgeIncrement")]
+        [AssignableControl(nameof(NudgeIncrement), AnalogueInputParameterId.CompensatedGain, ".NudgeIncrement")]
         public LedSwitchAssignerControlViewModel NudgeIncrement { get; private set; }
 
-        [AssignableControl(nameof(TrimLedStatus), AnalogueInputParameterId.TrimGainCompTrim, ".LedStatus")]
+        [AssignableControl(nameof(TrimLedStatus), AnalogueInputParameterId.CompensatingTrimGain, ".LedStatus")]
         public LedAssignerControlViewModel TrimLedStatus { get; private set; }
 
-        [AnalogueInputParameter("ResetMicGainCompensation", AnalogueInputParameterId.TrimGainResetCompensation)]
+        [AnalogueInputControl("ResetMicGainCompensation", AnalogueInputParameterId.ResetGainCompensation)]
         public LedSwitchAssignerControlViewModel CompensationGainReCal { get; private set; }
 
         /// <summary>
         /// The compensation point reads and writes the same nudge parameter as the nudge buttons.
         /// </summary>
-        [AnalogueInputParameter("MicGainCompensationPoint", AnalogueInputParameterId.TrimGainCompNudge)]
+        [AnalogueInputControl("MicGainCompensationPoint", AnalogueInputParameterId.CompensatedGain)]
         public RealAssignerControlViewModel CompensationGainPoint { get; private set; }
 
-        [AnalogueInputParameter("MicGainCompensatingTrim", AnalogueInputParameterId.TrimGainCompTrim)]
+        [AnalogueInputControl("MicGainCompensatingTrim", AnalogueInputParameterId.CompensatingTrimGain)]
         public LabelDisplayViewModel CompensatingTrim { get; private set; }
 
         //-------------------------------------------------------------------//

@@ -9,7 +9,7 @@ namespace PRIRORA.SB_32_24.ViewModels
    [ScopeNamePrefix("AnalogueOutput.")]
    public class AnalogueOutputChannelViewModel : 
    global::PRIRORA.UIFramework.Assigner.
-                      ContainerViewModel, global::PRIRORA.TempestDante.IODevice.ViewModels.IOutputChannelVm {
+                      ContainerViewModel, global::PRIRORA.TempestDante.IODevice.ViewModels.IOutputChannelVm, global::PRIRORA.TempestDante.IODevice.ViewModels.IChannelVm {
       /// <summary>
       /// Each property is assigned inside the array initializer, so every control exists and is
       /// registered as a child before the constructor returns.
@@ -31,13 +31,13 @@ namespace PRIRORA.SB_32_24.ViewModels
       public int ChannelNumber { get; set; }
       [global::SB_32_24.ViewModels.AnalogueOutputControl("Name", AnalogueOutputParameterId.Name)]
       public global::PRIRORA.UIFramework.Assigner.LabelDisplayViewModel Name { get; private set; }
-      [global::SB_32_24.ViewModels.AnalogueOutputControl("Label", AnalogueOutputParameterId.Label)]
+      [global::SB_32_24.ViewModels.AnalogueOutputControl("Label", AnalogueOutputParameterId.LocalLabel)]
       public global::PRIRORA.UIFramework.Assigner.ValueDisplayStringViewModel Label { get; private set; }
       [global::SB_32_24.ViewModels.AnalogueOutputControl("ResetLabel", AnalogueOutputParameterId.ResetLabel)]
       public global::PRIRORA.UIFramework.Assigner.LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
-      [global::SB_32_24.ViewModels.AnalogueOutputControl("SignalLevel", AnalogueOutputParameterId.SignalLevel)]
+      [global::SB_32_24.ViewModels.AnalogueOutputControl("SignalLevel", AnalogueOutputParameterId.MeterState)]
       public global::PRIRORA.UIFramework.Assigner.MeterViewModel SignalLevel { get; private set; }
-      [global::SB_32_24.ViewModels.AnalogueOutputControl("SignalLevelClipFlag", AnalogueOutputParameterId.SignalLevelClipFlag)]
+      [global::SB_32_24.ViewModels.AnalogueOutputControl("SignalLevelClipFlag", AnalogueOutputParameterId.SignalPresent)]
       public global::PRIRORA.UIFramework.Assigner.LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
       [global::SB_32_24.ViewModels.AnalogueOutputControl("Mute", AnalogueOutputParameterId.Mute)]
       public global::PRIRORA.UIFramework.Assigner.LedSwitchAssignerControlViewModel Mute { get; private set; }
@@ -46,6 +46,8 @@ namespace PRIRORA.SB_32_24.ViewModels
 
 namespace PRIRORA.SB_32_24.ViewModels
 {
+   using TempestDante.IODevice.ViewModels;
+
    /// <summary>
    /// Operating level for the standard model. It pairs a single assignable value with the fixed
    /// list of levels the unit accepts.
@@ -66,7 +68,7 @@ namespace PRIRORA.SB_32_24.ViewModels
       public System.Collections.ObjectModel.ReadOnlyObservableCollection<int> SupportedValues {
          get { return supportedValues; }
       }
-      [global::SB_32_24.ViewModels.DeviceControl("OperatingLevelValue", DeviceParameterId.OperatingLevelValue)]
+      [global::SB_32_24.ViewModels.DeviceControl("OperatingLevelValue", DeviceParameterId.DigitalInputCount)]
       public global::PRIRORA.UIFramework.Assigner.RealAsIntAssignerControlViewModel Value { get; private set; }
    }
 }
@@ -102,7 +104,7 @@ namespace PRIRORA.SB_32_24.ViewModels
    /// </summary>
    [ScopeNamePrefix("NetIoSB3224A.")]
    [DeviceClassification("SB 32.24", false)]
-   [ScopeRegularity(NetworkTypes.AssignerRegularity.NetworkIo02)]
+   [ScopeRegularity(NetworkTypes.AssignerRegularity.PerRemoteIODevice)]
    public class SB_32_24_A_ViewModel : 
    SB_32_24_ViewModel, 
                  global::PRIRORA.TempestDante.IODevice.ViewModels.IOwnable, global::System.ComponentModel.INotifyPropertyChanged, global::PRIRORA.TempestDante.IODevice.ViewModels.IHasChannels, global::PRIRORA.TempestDante.IODevice.ViewModels.IHasAesChannels, global::PRIRORA.TempestDante.IODevice.ViewModels.IHasChannelSwitches, global::PRIRORA.TempestDante.IODevice.ViewModels.IHasOperatingLevel, global::PRIRORA.TempestDante.IODevice.ViewModels.IHasDanteModules, global::PRIRORA.TempestDante.IODevice.ViewModels.Interfaces.Device.IHasSrcOnSecondDanteModule, global::PRIRORA.TempestDante.IODevice.ViewModels.Interfaces.Device.IHasRecalibrateAll, global::PRIRORA.TempestDante.IODevice.ViewModels.IResettable {
@@ -146,19 +148,19 @@ namespace PRIRORA.SB_32_24.ViewModels
       public global::PRIRORA.TempestDante.IODevice.ViewModels.IAesChannelsVm AesChannels { get; private set; }
       [AssignableComponent("ChannelSwitches")]
       public global::PRIRORA.TempestDante.IODevice.ViewModels.IChannelSwitchesVm ChannelSwitches { get; private set; }
-      [global::SB_32_24.ViewModels.DeviceControl("ChannelSwitchesEnabled", DeviceParameterId.ChannelSwitches_Enabled)]
+      [global::SB_32_24.ViewModels.DeviceControl("ChannelSwitchesEnabled", DeviceParameterId.SamplingRate)]
       public global::PRIRORA.UIFramework.Assigner.LedAssignerControlViewModel ChannelSwitchesEnabled { get; 
                                                                                             private set; }
       [AssignableComponent("DanteModules")]
       public global::PRIRORA.TempestDante.IODevice.ViewModels.IDanteModulesVm DanteModules { get; private set; }
-      [global::SB_32_24.ViewModels.DeviceControl("RecalibrateAll", DeviceParameterId.RecalibrateAll)]
+      [global::SB_32_24.ViewModels.DeviceControl("RecalibrateAll", DeviceParameterId.GainCompensationDirectionSelect)]
       public global::PRIRORA.UIFramework.Assigner.LedSwitchAssignerControlViewModel RecalibrateAll { get; 
                                                                                                   private set; }
       /// <summary>
       /// Unlike the other device controls, this one uses AssignableControl directly with the name
       /// "DeviceReset".
       /// </summary>
-      [AssignableControl("DeviceReset", DeviceParameterId.DeviceReset, null)]
+      [AssignableControl("DeviceReset", DeviceParameterId.ResetAllLabels, null)]
       public global::PRIRORA.UIFramework.Assigner.LedSwitchAssignerControlViewModel Reset {
          get; 
          private set; }
@@ -209,7 +211,7 @@ namespace PRIRORA.SB_32_24.ViewModels
    /// </summary>
    [DeviceClassification("SB 32.24 B", false)]
    [ScopeNamePrefix("NetIoSB3224B.")]
-   [ScopeRegularity(NetworkTypes.AssignerRegularity.NetworkIo02)]
+   [ScopeRegularity(NetworkTypes.AssignerRegularity.PerRemoteIODevice)]
    public class SB_32_24_B_ViewModel : 
    SB_32_24_ViewModel, 
                  global::PRIRORA.TempestDante.IODevice.ViewModels.IOwnable, global::System.ComponentModel.INotifyPropertyChanged, global::PRIRORA.TempestDante.IODevice.ViewModels.IHasChannels, global::PRIRORA.TempestDante.IODevice.ViewModels.IHasOperatingLevel {
