@@ -4,16 +4,19 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
-using DanteFacade;
-using NetworkIO.Tests.TempestDanteIODevice;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.ClientControl;
+using PRIRORA.IODevice.Control;
+using PRIRORA.IODevice.Parameter;
+using PRIRORA.Severity;
+using PRIRORA.SolraLor.GenericControl;
+using PRIRORA.SolraLor.Parameters;
+using PRIRORA.SolraLor.Permissions;
 using PRIRORA.NetworkTypes;
 using PRIRORA.NetworkTypes.IODevice;
 using PRIRORA.SB_32_24;
 using PRIRORA.SB_32_24.Driver;
 using PRIRORA.SB_32_24.ViewModels;
-using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Control;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner;
@@ -25,8 +28,8 @@ namespace NetworkIO.Tests.SB_32_24ViewModels
 {
     /// <summary>
     /// 074's view models as the Controller joins them: its two handlers registered as PackageSite
-    /// registers them, and each control named by its attribute after a parameter of 072's driver.
-    /// The view models themselves need WPF's dispatcher and are not built here.
+    /// registers them, and each control named by its attribute after a parameter of 072's driver,
+    /// whose value it then shows. The view models' constructors need WPF's dispatcher and do not run here.
     /// </summary>
     [Collection("Console")]
     public class ViewModelsTests
@@ -43,43 +46,39 @@ namespace NetworkIO.Tests.SB_32_24ViewModels
             Assert.Equal(new Classification[] { new SB_32_24_B_DeviceClassification() }, b.HandledClassifications);
         }
 
-        /// <summary>
-        /// Each model browsed once a process and left hosted: taking a device off runs 052's
-        /// DisconnectParameters, which fails on the parameters no controller factory serves.
-        /// </summary>
-        private static DanteDeviceDriver Browse(Id64 model, byte last)
+        private sealed class Host : IHostsDeviceParameters
         {
-            Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.EarlyRun.Value);
-            Assert.True(NetworkIO.Tests.TempestDanteGenericControl.DriverComposerTests.Composed.Value);
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
-            Assert.True(NetworkIO.Tests.SB_32_24.DriverComposerTests.Composed.Value);
-            var node = new BrowsedDeviceProperties("sb3224-vm", new DeviceId(1, 2, 3, 4, 5, 6, 0x74, last), model, "PRIRORA");
-            return builder.ExtractAssembly(node, type => true).Cast<DanteDeviceDriver>().Single();
+            public SeverityTraceSource Trace { get; } = new SeverityTraceSource("SB3224VmHost");
+            public Families Family => default(Families);
+            public bool CanBeWrittenTo => true;
         }
 
-        private static readonly Lazy<DanteDeviceDriver> A = new Lazy<DanteDeviceDriver>(() => Browse(new SB_32_24_A_DeviceClassification().ModelIds.Single(), 1));
-        private static readonly Lazy<DanteDeviceDriver> B = new Lazy<DanteDeviceDriver>(() => Browse(new SB_32_24_B_DeviceClassification().ModelIds.Single(), 2));
-
-        private static IEnumerable<string> ParameterNames(DanteDeviceDriver driver)
+        /// <summary>A parameter set as 072's drivers build it from its lookup (composed once a process).</summary>
+        private static EnumeratedParametersCollection<TId> Build<TId>() where TId : struct
         {
-            var device = driver is IHostsAccessibleDeviceParameters<DeviceParameterId> a
-                ? a.ParametersById.Values
-                : ((IHostsAccessibleDeviceParameters<CompensatedDeviceParameterId>)driver).ParametersById.Values;
-            return device.Concat(driver.SelectAllIO().SelectMany(io => io.DeviceParameters))
+            Assert.True(NetworkIO.Tests.SB_32_24.DriverComposerTests.Composed.Value);
+            return ParameterRangeBuilder.Instance.BuildParameters<TId>(new Host());
+        }
+
+        private static IEnumerable<string> Registered(Type parameterIds)
+        {
+            var built = typeof(ViewModelsTests).GetMethod(nameof(Build), BindingFlags.NonPublic | BindingFlags.Static)
+                .MakeGenericMethod(parameterIds).Invoke(null, null);
+            return ((IEnumerable<DeviceParameter>)built.GetType().GetProperty("Values").GetValue(built))
                 .Where(parameter => parameter != null).Select(parameter => parameter.Name);
         }
 
         [Fact]
         public void EveryControlIsNamedAfterAParameterTheDriversBuild()
         {
-            var built = new HashSet<string>(ParameterNames(A.Value).Concat(ParameterNames(B.Value)));
             // 091's ComponentAssigner names a control's function "<enum type>.<member><suffix>".
-            var named = typeof(SB_32_24_A_ViewModel).Assembly.GetTypes()
+            var ids = typeof(SB_32_24_A_ViewModel).Assembly.GetTypes()
                 .SelectMany(type => type.GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 .Select(property => (AssignableControlAttribute)Attribute.GetCustomAttribute(property, typeof(AssignableControlAttribute)))
                 .Where(control => control?.ParameterId != null)
-                .Select(control => control.ParameterId.GetType() + "." + control.ParameterId)
-                .Distinct().ToArray();
+                .Select(control => control.ParameterId).ToArray();
+            var built = new HashSet<string>(ids.Select(id => id.GetType()).Distinct().SelectMany(Registered));
+            var named = ids.Select(id => id.GetType() + "." + id).Distinct().ToArray();
 
             // The gain labels read by the view models have no device parameter behind them.
             Assert.Equal(new[]
@@ -106,21 +105,28 @@ namespace NetworkIO.Tests.SB_32_24ViewModels
         [Fact]
         public void AChannelSwitchControlFollowsTheDevicesSwitchAtItsIndex()
         {
-            var driver = A.Value;
+            // Channel switch 2 of the device at index 4: its source select parameter under the
+            // controller and function id 050's DeviceController gives it (regular index + 1).
+            Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.EarlyRun.Value);
+            var parameter = Build<ChannelSwitchInputParameterId>()[ChannelSwitchInputParameterId.SourceSelect];
+            parameter.BuildNetParameter();
+            Assert.NotNull(AssignerTests.TheAssigner);
+            var controller = Profiler.Instance.BuildController(parameter.NetParameter,
+                new FunctionIdFactory(AssignerRegularity.PerRemoteIODevice, 5, 2).BuildFunctionId(parameter.NetParameter));
+            Assert.True(parameter.NetParameter.Attach((IMapsToParameter)controller, ControlLevel.Controller));
             var enabled = Make<LedSwitchAssignerControlViewModel>();
             var input = With(Make<ChannelSwitchInputViewModel>(), "Enabled", enabled);
             input.Index = 2;
             var switches = With(Make<ChannelSwitchesViewModel>(), "Inputs",
                 new ReadOnlyObservableCollection<IChannelSwitchVm>(new ObservableCollection<IChannelSwitchVm> { input }));
-            var device = With(With(Make<SB_32_24_A_ViewModel>(), "Index", (int)driver.IndexOnHost), "ChannelSwitches", switches);
+            var device = With(With(Make<SB_32_24_A_ViewModel>(), "Index", 4), "ChannelSwitches", switches);
 
             using (var loader = new Loader(device, AssignerFunctionLocation.Here))
             using (var assigner = new ComponentAssigner(loader, false))
                 assigner.AssignComponents();
             Assert.Equal(LedStatus.Off, enabled.LedStatus);
 
-            driver.GetDeviceIOCollection(SubHostId.ChannelSwitch).Inputs.ElementAt(1).DeviceParameters
-                .OfType<SwitchDeviceParameter>().First().ProcessNativeValue(true);
+            ((SwitchDeviceParameter)parameter).ProcessNativeValue(true);
             Assert.Equal(LedStatus.On, enabled.LedStatus);
         }
     }
