@@ -80,13 +80,15 @@ namespace NetworkIO.Tests.SB_32_24ViewModels
             var built = new HashSet<string>(ids.Select(id => id.GetType()).Distinct().SelectMany(Registered));
             var named = ids.Select(id => id.GetType() + "." + id).Distinct().ToArray();
 
-            // The gain labels read by the view models have no device parameter behind them.
+            // The gain labels and the compensated model's attention summary have no device
+            // parameter behind them.
             Assert.Equal(new[]
                 {
                     "PRIRORA.SB_32_24.AnalogueInputParameterId.CompensatedLineInGainLabel",
                     "PRIRORA.SB_32_24.AnalogueInputParameterId.CompensatedMicInGainLabel",
                     "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.LineGainLabel",
                     "PRIRORA.SB_32_24.CompensatedAnalogueInputParameterId.MicGainLabel",
+                    "PRIRORA.SB_32_24.CompensatedDeviceParameterId.AnyAttentionEngaged",
                 },
                 named.Where(name => !built.Contains(name)).OrderBy(name => name));
             Assert.True(named.Length > 50);

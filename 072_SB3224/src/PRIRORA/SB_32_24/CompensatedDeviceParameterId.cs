@@ -20,6 +20,9 @@ namespace PRIRORA.SB_32_24
         [ProvidesLocalOwnershipState]
         OwnershipState,
 
-        SoftwareResetRequest
+        SoftwareResetRequest,
+
+        // Read by the compensated view model (074); no device parameter stands behind it.
+        AnyAttentionEngaged
     }
 }

@@ -290,14 +290,14 @@ namespace PRIRORA.SB_32_24.ViewModels
         /// <summary>
         /// Device-wide indicator that is shown on the outline.
         /// </summary>
-        [CompensatedDeviceControl("AnySignalClipped", CompensatedDeviceParameterId.OverloadOr)]
+        [CompensatedDeviceControl("AnySignalClipped", CompensatedDeviceParameterId.LatchedOr)]
         public LedAssignerControlViewModel AnySignalClipped
         {
             get => this.anySignalClipped;
             private set => this.anySignalClipped = value;
         }
 
-        [CompensatedDeviceControl("AnyAttentionEngaged", CompensatedDeviceParameterId.LatchedOr)]
+        [CompensatedDeviceControl("AnyAttentionEngaged", CompensatedDeviceParameterId.AnyAttentionEngaged)]
         public LedAssignerControlViewModel AnyAttentionEngaged
         {
             get => this.anyAttentionEngaged;
