@@ -51,7 +51,10 @@ namespace NetworkIO.Tests.DeviceProtocol
                 var input = driver.GetDeviceIOCollection(SubHostId.Audio).Inputs.OfType<DanteDeviceIO<AnalogueInputParameterId>>().First();
                 var channel = (uint)input.PriroraConMonComponentsChannelNumber;
                 // As a control does: the channel is owned before it is changed.
-                Assert.True(input.GetDeviceParameter<LocalOwnershipStateDeviceParameter>(AnalogueInputParameterId.LocalOwnershipState).RequestSet(OwnershipState.OwnedByMe));
+                var ownership = input.GetDeviceParameter<LocalOwnershipStateDeviceParameter>(AnalogueInputParameterId.LocalOwnershipState);
+                Assert.True(ownership.RequestSet(OwnershipState.OwnedByMe));
+                // The channel is owned once the device has answered: only then does it take changes.
+                Assert.True(SpinWait.SpinUntil(() => ownership.FormattedValue == OwnershipState.OwnedByMe, 5000));
                 Assert.True(input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.Ownership).RequestSet(true));
                 Assert.True(SpinWait.SpinUntil(() => placed.GetParameter(mute, channel) == 1, 5000));
             }
