@@ -52,8 +52,9 @@ namespace NetworkIO.Tests.DeviceProtocol
                 var channel = (uint)input.PriroraConMonComponentsChannelNumber;
                 // As a control does: the channel is owned before it is changed.
                 var ownership = input.GetDeviceParameter<LocalOwnershipStateDeviceParameter>(AnalogueInputParameterId.LocalOwnershipState);
-                Assert.True(ownership.RequestSet(OwnershipState.OwnedByMe));
-                // The channel is owned once the device has answered: only then does it take changes.
+                // The request is taken once the device's status has reached the parameter, and the channel is
+                // owned once the device has answered: only then does it take changes.
+                Assert.True(SpinWait.SpinUntil(() => ownership.RequestSet(OwnershipState.OwnedByMe), 5000));
                 Assert.True(SpinWait.SpinUntil(() => ownership.FormattedValue == OwnershipState.OwnedByMe, 5000));
                 Assert.True(input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.Ownership).RequestSet(true));
                 Assert.True(SpinWait.SpinUntil(() => placed.GetParameter(mute, channel) == 1, 5000));
