@@ -39,5 +39,10 @@ namespace PRIRORA.MixedFormatStageBox
 
         [ParameterId(ParameterId.InputAttention)]
         LedFlash = 8,
+
+        /// <summary>
+        /// The control read by 055's AnalogueInputChannelWithoutMicViewModel; the device registers no parameter for it.
+        /// </summary>
+        UncompensatedClipFlag = 9,
     }
 }

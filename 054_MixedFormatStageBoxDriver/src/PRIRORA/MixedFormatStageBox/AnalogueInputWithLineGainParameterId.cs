@@ -44,5 +44,10 @@ namespace PRIRORA.MixedFormatStageBox
 
         [ParameterId(ParameterId.InputAttention)]
         LedFlash = 9,
+
+        /// <summary>
+        /// The control read by 055's AnalogueInputChannelWithLineGainViewModel; the device registers no parameter for it.
+        /// </summary>
+        UncompensatedSignalClipFlag = 10,
     }
 }

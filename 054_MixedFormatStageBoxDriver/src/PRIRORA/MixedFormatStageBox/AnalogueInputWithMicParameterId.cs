@@ -64,5 +64,10 @@ namespace PRIRORA.MixedFormatStageBox
 
         [ParameterId(ParameterId.InputAttention)]
         LedFlash = 13,
+
+        /// <summary>
+        /// The control read by 055's AnalogueInputChannelWithMicViewModel; the device registers no parameter for it.
+        /// </summary>
+        UncompensatedClipFlag = 14,
     }
 }

@@ -53,5 +53,10 @@ namespace PRIRORA.MixedFormatStageBox
 
         [SubjectToOwnership]
         ResetDevice = 11,
+
+        /// <summary>
+        /// The control read by 055's OperatingLevelViewModel; the device registers no parameter for it.
+        /// </summary>
+        OperatingLevelValue = 12,
     }
 }

@@ -14,15 +14,7 @@ namespace PRIRORA.A16_D16.ViewModels
     /// </summary>
     [DeviceClassification("A16.D16", false)]
     [ScopeNamePrefix("NetIoA16D16.")]
-    [ScopeRegularity(
-        AssignerRegularity.Name |
-        AssignerRegularity.ScenePointAction |
-        AssignerRegularity.ScenePointLinkOperatingLevel |
-        AssignerRegularity.ScenePointLogicalInputMetering |
-        AssignerRegularity.ScenePointSerial |
-        AssignerRegularity.SerialAction |
-        AssignerRegularity.SerialLinkOperatingLevel
-        )]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     public class A16_D16_ViewModel : MixedFormatStageBoxViewModel, IHasPsus, IHasOperatingLevel, IHasChannels, IHasAesChannels, IHasGpio
     {
         public A16_D16_ViewModel()

@@ -15,7 +15,7 @@ namespace PRIRORA.D64.ViewModels
     /// The viewmodel for the D64.  This class expresses the generic properties and collections that are pertinent to the control of the
     /// device, but doesn't expose any network-specific details.
     /// </summary>
-    [ScopeRegularity(AssignerRegularity.Channels | AssignerRegularity.Monitors)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     [ScopeNamePrefix("NetIoD64.")]
     [DeviceClassification(nameof(PRIRORA.D64), false)]
     public class D64_ViewModel : MixedFormatStageBoxViewModel, IOwnable, INotifyPropertyChanged, IHasPsus, IHasAesChannels
@@ -107,14 +107,14 @@ namespace PRIRORA.D64.ViewModels
                 // At 88.2/96 kHz a pair stays enabled only while its Index is at most Count / 2;
                 // with 32 pairs, indices up to 16 stay on and higher ones are disabled.
                 if (channel is DigitalInputChannelPairViewModel dicpvm)
-                    dicpvm.Enabled = SampleRate.Value != NetworkTypes.SampleRate.SR88_96k || !(dicpvm.Index > AesChannels.AesInputPairs.Count / 2 /*Big assumption that the dictionary and collection orders haven't changed!*/);
+                    dicpvm.Enabled = SampleRate.Value != NetworkTypes.SampleRate.Rate96000 || !(dicpvm.Index > AesChannels.AesInputPairs.Count / 2 /*Big assumption that the dictionary and collection orders haven't changed!*/);
             }
 
             foreach (var channel in AesChannels.AesOutputPairs)
             {
                 // Outputs follow the same rule, using the output pair count.
                 if (channel is DigitalOutputChannelPairViewModel docpvm)
-                    docpvm.Enabled = SampleRate.Value != NetworkTypes.SampleRate.SR88_96k || !(docpvm.Index > AesChannels.AesOutputPairs.Count / 2 /*Big assumption that the dictionary and collection orders haven't changed!*/);
+                    docpvm.Enabled = SampleRate.Value != NetworkTypes.SampleRate.Rate96000 || !(docpvm.Index > AesChannels.AesOutputPairs.Count / 2 /*Big assumption that the dictionary and collection orders haven't changed!*/);
             }
         }
 

@@ -26,7 +26,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// The lamp is bound to the device's AnySignalClipped parameter rather than to any
         /// per-channel clip flag here.
         /// </summary>
-        [ServerLoader("AnySignalClipped", DeviceParameterId.AnySignalClipped)]
+        [AssignableDeviceControl("AnySignalClipped", DeviceParameterId.OwnershipManagement)]
         public LedAssignerControlViewModel AnySignalClipped => _optionsEnabled;
 
         [AssignableComponent(nameof(Inputs))]

@@ -1,9 +1,7 @@
 using MixedFormatStageBox;
 using MixedFormatStageBox.ViewModels;
-using PRIRORA.MixedFormatStageBox.DeviceCommon.Protocol;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using UIFramework.Assigner.Remote;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
@@ -27,7 +25,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         [AssignableControl("Select", (string)null)]
         public LedSwitchAssignerControlViewModel SelectViewModel { get; private set; }
         public RealAssignerControlViewModel SecondaryRealValueViewModel { get { return null; } }
-        [BitmapOptions("Value", AnalogueInputWithLineGainParameterId.Value)]
+        [AssignableAnalogueInputWithLineGainControl("Value", AnalogueInputWithLineGainParameterId.Gain)]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
     }
 }

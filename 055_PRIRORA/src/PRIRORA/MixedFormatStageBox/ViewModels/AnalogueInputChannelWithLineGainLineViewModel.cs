@@ -20,7 +20,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 				(Gain = new AnalogueInputChannelWithLineGainLineGainViewModel()) as AnalogueInputChannelWithLineGainLineGainViewModel);
 		}
 
-		[BitmapOptions(nameof(GainLabel), AnalogueInputWithLineGainParameterId.GainLabel)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(GainLabel), AnalogueInputWithLineGainParameterId.Gain)]
 		public ValueDisplayStringViewModel GainLabel { get; private set; }
 		
 		[AssignableComponent(nameof(Gain))]

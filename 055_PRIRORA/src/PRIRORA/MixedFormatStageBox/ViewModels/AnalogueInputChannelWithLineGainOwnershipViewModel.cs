@@ -19,16 +19,16 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 				LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
 		}
 
-		[BitmapOptions(nameof(OwnerName), AnalogueInputWithLineGainParameterId.OwnerName)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(OwnerName), AnalogueInputWithLineGainParameterId.OwnerName)]
 		public LabelDisplayViewModel OwnerName { get; private set; }
-		[BitmapOptions(nameof(LocalOwnership), AnalogueInputWithLineGainParameterId.LocalOwnership)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(LocalOwnership), AnalogueInputWithLineGainParameterId.LocalOwnershipState)]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 		/// <summary>
 		/// The switch binds to the same LocalOwnership parameter as the enum view, distinguished by
 		/// the ".Switch" suffix.
 		/// </summary>
 		[AssignableControl(nameof(LocalOwnershipSwitch),
-			AnalogueInputWithLineGainParameterId.LocalOwnership,
+			AnalogueInputWithLineGainParameterId.LocalOwnershipState,
 			".Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 	}

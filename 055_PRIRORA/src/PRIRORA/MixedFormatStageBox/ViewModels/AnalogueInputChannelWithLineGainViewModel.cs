@@ -18,28 +18,28 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		[ScopeIndexSpecifierProperty]
 		public int ChannelNumber { get; set; }
 
-		[BitmapOptions(nameof(Name), AnalogueInputWithLineGainParameterId.Name)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(Name), AnalogueInputWithLineGainParameterId.Name1)]
 		public LabelDisplayViewModel Name { get; private set; }
-		[BitmapOptions(nameof(Label), AnalogueInputWithLineGainParameterId.Label)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(Label), AnalogueInputWithLineGainParameterId.Name2)]
 		public ValueDisplayStringViewModel Label { get; private set; }
-		[BitmapOptions(nameof(ResetLabel), AnalogueInputWithLineGainParameterId.ResetLabel)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(ResetLabel), AnalogueInputWithLineGainParameterId.ResetLabel)]
 		public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
 		[AssignableComponent(nameof(Ownership))]
 		public IOwnership Ownership { get; private set; }
 
-		[BitmapOptions(nameof(Mute), AnalogueInputWithLineGainParameterId.Mute)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(Mute), AnalogueInputWithLineGainParameterId.Ownership)]
 		public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
-		[BitmapOptions(nameof(SignalLevel), AnalogueInputWithLineGainParameterId.SignalLevel)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(SignalLevel), AnalogueInputWithLineGainParameterId.MeterSlot)]
 		public MeterViewModel SignalLevel { get; private set; }
-		[BitmapOptions(nameof(SignalLevelClipFlag), AnalogueInputWithLineGainParameterId.SignalLevelClipFlag)]
+		[AssignableAnalogueInputWithLineGainControl(nameof(SignalLevelClipFlag), AnalogueInputWithLineGainParameterId.SignalOverload)]
 		public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 		/// <summary>
 		/// The binding name "SignalClipFlag" differs from the property name, so renaming the
 		/// property does not change the binding.
 		/// </summary>
-		[BitmapOptions("SignalClipFlag", AnalogueInputWithLineGainParameterId.UncompensatedSignalClipFlag)]
+		[AssignableAnalogueInputWithLineGainControl("SignalClipFlag", AnalogueInputWithLineGainParameterId.UncompensatedSignalClipFlag)]
 		public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
 		[AssignableComponent("Line")]

@@ -23,7 +23,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		/// <summary>
 		/// The gain value shares the Gain parameter id with the mic section's GainLabel.
 		/// </summary>
-		[BitmapSet("Value", AnalogueInputWithMicParameterId.Gain)]
+		[AssignableAnalogueInputWithMicControl("Value", AnalogueInputWithMicParameterId.Gain)]
         public RealAssignerControlViewModel RealValueViewModel { get; private set; }
 
         public AnalogueInputChannelWithMicMicGainViewModel()

@@ -15,10 +15,10 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		[AssignableComponent(nameof(Gain))]
 		public ISelectableRealValue Gain { get; private set; }
 
-		[BitmapSet(nameof(GainLabel), AnalogueInputWithMicParameterId.Gain)]
+		[AssignableAnalogueInputWithMicControl(nameof(GainLabel), AnalogueInputWithMicParameterId.Gain)]
 		public ValueDisplayStringViewModel GainLabel { get; private set; }
 
-		[BitmapSet(nameof(PhantomPower), AnalogueInputWithMicParameterId.PhantomPower)]
+		[AssignableAnalogueInputWithMicControl(nameof(PhantomPower), AnalogueInputWithMicParameterId.Phantom)]
 		public LedSwitchAssignerControlViewModel PhantomPower { get; private set; }
 
 		public AnalogueInputChannelWithMicMicViewModel()

@@ -19,17 +19,17 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 				LocalOwnershipSwitch = new LedSwitchAssignerControlViewModel());
 		}
 
-		[BitmapSet(nameof(OwnerName), AnalogueInputWithMicParameterId.OwnerName)]
+		[AssignableAnalogueInputWithMicControl(nameof(OwnerName), AnalogueInputWithMicParameterId.OwnerName)]
 		public LabelDisplayViewModel OwnerName { get; private set; }
 
-		[BitmapSet(nameof(LocalOwnership), AnalogueInputWithMicParameterId.LocalOwnership)]
+		[AssignableAnalogueInputWithMicControl(nameof(LocalOwnership), AnalogueInputWithMicParameterId.LocalOwnershipState)]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
 		/// <summary>
 		/// The switch shares the LocalOwnership parameter with the enum view, told apart by the
 		/// ".Switch" suffix.
 		/// </summary>
-		[AssignableControl(nameof(LocalOwnershipSwitch), AnalogueInputWithMicParameterId.LocalOwnership,
+		[AssignableControl(nameof(LocalOwnershipSwitch), AnalogueInputWithMicParameterId.LocalOwnershipState,
 			".Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 	}

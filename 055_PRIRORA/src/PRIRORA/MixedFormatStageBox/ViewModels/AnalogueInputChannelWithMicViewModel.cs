@@ -3,14 +3,10 @@ using System.ComponentModel;
 using MixedFormatStageBox;
 using MixedFormatStageBox.ViewModels;
 using PRIRORA.NetworkTypes;
-using PRIRORA.MixedFormatStageBox.DeviceCommon.Protocol;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Assigner.State;
-using PRIRORA.UIFramework.DevExpress;
-using UIFramework.Assigner.Remote;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
@@ -75,19 +71,19 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <summary>
         /// Gets or sets the <see cref="LabelDisplayViewModel"/> which displays the channels name.
         /// </summary>
-        [BitmapSet("Name", AnalogueInputWithMicParameterId.Name)]
+        [AssignableAnalogueInputWithMicControl("Name", AnalogueInputWithMicParameterId.Name1)]
         public LabelDisplayViewModel Name { get; private set; }
 
         /// <summary>
         /// Gets or sets the <see cref="ValueDisplayStringViewModel"/> representing the reset label.
         /// </summary>
-        [BitmapSet("Label", AnalogueInputWithMicParameterId.Label)]
+        [AssignableAnalogueInputWithMicControl("Label", AnalogueInputWithMicParameterId.Name2)]
         public ValueDisplayStringViewModel Label { get; private set; }
 
         /// <summary>
         /// Gets or sets the <see cref="LedSwitchAssignerControlViewModel"/> representing the reset icon.
         /// </summary>
-        [BitmapSet("ResetLabel", AnalogueInputWithMicParameterId.ResetLabel)]
+        [AssignableAnalogueInputWithMicControl("ResetLabel", AnalogueInputWithMicParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         /// <summary>
@@ -102,7 +98,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The pad control.
         /// </value>
-        [BitmapSet("Pad", AnalogueInputWithMicParameterId.Pad)]
+        [AssignableAnalogueInputWithMicControl("Pad", AnalogueInputWithMicParameterId.Pad)]
         public LedSwitchAssignerControlViewModel PadEnable { get; private set; }
 
         /// <summary>
@@ -111,7 +107,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The mic line.
         /// </value>
-        [BitmapSet("Mode", AnalogueInputWithMicParameterId.Mic)]
+        [AssignableAnalogueInputWithMicControl("Mode", AnalogueInputWithMicParameterId.InputMode)]
         public EnumValueNameAssignerControlViewModel MicLineSelect { get; private set; }
 
         /// <summary>
@@ -120,7 +116,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The mute control.
         /// </value>
-        [BitmapSet("Mute", AnalogueInputWithMicParameterId.Mute)]
+        [AssignableAnalogueInputWithMicControl("Mute", AnalogueInputWithMicParameterId.Ownership)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
         /// <summary>
@@ -129,7 +125,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The signal level.
         /// </value>
-        [BitmapSet("SignalLevel", AnalogueInputWithMicParameterId.Level)]
+        [AssignableAnalogueInputWithMicControl("SignalLevel", AnalogueInputWithMicParameterId.MeterSlot)]
         public MeterViewModel SignalLevel { get; private set; }
 
         /// <summary>
@@ -138,7 +134,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The signal level clip flag.
         /// </value>
-        [BitmapSet("SignalLevelClipFlag", AnalogueInputWithMicParameterId.LevelClipFlag)]
+        [AssignableAnalogueInputWithMicControl("SignalLevelClipFlag", AnalogueInputWithMicParameterId.SignalOverload)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         /// <summary>
@@ -147,7 +143,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The uncompensated signal clip flag.
         /// </value>
-        [BitmapSet("SignalClipFlag", AnalogueInputWithMicParameterId.UncompensatedClipFlag)]
+        [AssignableAnalogueInputWithMicControl("SignalClipFlag", AnalogueInputWithMicParameterId.UncompensatedClipFlag)]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
         /// <summary>
@@ -169,11 +165,11 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// </summary>
         private IChannelGainVm GetCurrentChannel()
         {
-                if (MicLineSelect.ValueName.Equals(AnalogueInputMode.MIC.ToString()))
+                if (MicLineSelect.ValueName.Equals(AnalogueInputMode.Mic.ToString()))
                 {
                     return MicViewModel;
                 }
-                else if (MicLineSelect.ValueName.Equals(AnalogueInputMode.LINE.ToString()))
+                else if (MicLineSelect.ValueName.Equals(AnalogueInputMode.Line.ToString()))
                 {
                     return LineViewModel;
                 }

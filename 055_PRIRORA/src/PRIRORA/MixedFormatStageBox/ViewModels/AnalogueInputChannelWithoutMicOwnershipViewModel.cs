@@ -6,11 +6,7 @@ using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Assigner.State;
-using PRIRORA.UIFramework.DevExpress;
-using UIFramework.Assigner.Remote;
 using PRIRORA.UtilsLib;
-using UIFramework.Assigner.ViewModels;
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {
     /// <summary>
@@ -33,20 +29,20 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <summary>
         ///     Gets or sets the owner name <see cref="LabelDisplayViewModel" />.
         /// </summary>
-        [ActivatorLoader("OwnerName", AnalogueInputParameterId.OwnerNameLabel)]
+        [AssignableAnalogueInputControl("OwnerName", AnalogueInputParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
         /// <summary>
         ///     Gets or sets the <see cref="EnumAssignerControlViewModel{T}" /> representing the local ownership.
         /// </summary>
-        [ActivatorLoader("LocalOwnership", AnalogueInputParameterId.LocalOwnership)]
+        [AssignableAnalogueInputControl("LocalOwnership", AnalogueInputParameterId.LocalOwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         /// <summary>
         ///     Gets or sets the <see cref="LedSwitchAssignerControlViewModel" /> representing the take ownership local switch.
         /// </summary>
         [AssignableControl("LocalOwnershipSwitch",
-            actionDelegate: AnalogueInputParameterId.LocalOwnership, suffix: ".Switch")]
+            actionDelegate: AnalogueInputParameterId.LocalOwnershipState, suffix: ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }           
     }
 }

@@ -1,14 +1,10 @@
 using MixedFormatStageBox;
 using MixedFormatStageBox.ViewModels;
 using PRIRORA.NetworkTypes;
-using PRIRORA.MixedFormatStageBox.DeviceCommon.Protocol;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.Assigner.State;
-using PRIRORA.UIFramework.DevExpress;
-using UIFramework.Assigner.Remote;
 using PRIRORA.UtilsLib;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
@@ -46,19 +42,19 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <summary>
         /// Gets or sets the <see cref="LabelDisplayViewModel"/> which displays the channels name.
         /// </summary>
-        [ActivatorLoader("Name", AnalogueInputParameterId.Name)]
+        [AssignableAnalogueInputControl("Name", AnalogueInputParameterId.Name1)]
         public LabelDisplayViewModel Name { get; private set; }
 
         /// <summary>
         /// Gets or sets the <see cref="ValueDisplayStringViewModel"/> representing the reset label.
         /// </summary>
-        [ActivatorLoader("Label", AnalogueInputParameterId.Label)]
+        [AssignableAnalogueInputControl("Label", AnalogueInputParameterId.Name2)]
         public ValueDisplayStringViewModel Label { get; private set; }
 
         /// <summary>
         /// Gets or sets the <see cref="LedSwitchAssignerControlViewModel"/> representing the reset icon.
         /// </summary>
-        [ActivatorLoader("ResetLabel", AnalogueInputParameterId.ResetLabel)]
+        [AssignableAnalogueInputControl("ResetLabel", AnalogueInputParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         /// <summary>
@@ -73,7 +69,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The mute control.
         /// </value>
-        [ActivatorLoader("Mute", AnalogueInputParameterId.Mute)]
+        [AssignableAnalogueInputControl("Mute", AnalogueInputParameterId.Ownership)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
         /// <summary>
@@ -82,7 +78,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The signal level.
         /// </value>
-        [ActivatorLoader("SignalLevel", AnalogueInputParameterId.Level)]
+        [AssignableAnalogueInputControl("SignalLevel", AnalogueInputParameterId.MeterSlot)]
         public MeterViewModel SignalLevel { get; private set; }
 
         /// <summary>
@@ -91,7 +87,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The signal level clip flag.
         /// </value>
-        [ActivatorLoader("SignalLevelClipFlag", AnalogueInputParameterId.LevelClipFlag)]
+        [AssignableAnalogueInputControl("SignalLevelClipFlag", AnalogueInputParameterId.SignalOverload)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         /// <summary>
@@ -100,7 +96,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <value>
         /// The uncompensated signal clip flag.
         /// </value>
-        [ActivatorLoader("SignalClipFlag", AnalogueInputParameterId.UncompensatedClipFlag)]
+        [AssignableAnalogueInputControl("SignalClipFlag", AnalogueInputParameterId.UncompensatedClipFlag)]
         public LedSwitchAssignerControlViewModel UncompensatedSignalClipFlag { get; private set; }
 
         /// <summary>

@@ -4,7 +4,6 @@ using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
-using PRIRORA.UIFramework.DevExpress;
 
 namespace PRIRORA.MixedFormatStageBox.ViewModels
 {
@@ -39,37 +38,37 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// <summary>
         /// Gets the <see cref="LabelDisplayViewModel" /> representing the output channel name.
         /// </summary>
-        [TemplateLayout("Name", AnalogueOutputParameterId.Name)]
+        [AssignableAnalogueOutputControl("Name", AnalogueOutputParameterId.Name1)]
         public LabelDisplayViewModel Name { get; private set; }
 
         /// <summary>
         /// Gets the <see cref="ValueDisplayStringViewModel" /> representing the output channel label.
         /// </summary>
-        [TemplateLayout("Label", AnalogueOutputParameterId.Label)]
+        [AssignableAnalogueOutputControl("Label", AnalogueOutputParameterId.Name2)]
         public ValueDisplayStringViewModel Label { get; private set; }
 
         /// <summary>
         /// Gets the <see cref="LedSwitchAssignerControlViewModel" /> representing the output channel reset label.
         /// </summary>
-        [TemplateLayout("ResetLabel", AnalogueOutputParameterId.ResetLabel)]
+        [AssignableAnalogueOutputControl("ResetLabel", AnalogueOutputParameterId.ResetLabel)]
         public LedSwitchAssignerControlViewModel ResetLabel { get; private set; }
 
         /// <summary>
         /// Gets the <see cref="MeterViewModel" /> representing the analogue output signal level.
         /// </summary>
-        [TemplateLayout("SignalLevel", AnalogueOutputParameterId.Level)]
+        [AssignableAnalogueOutputControl("SignalLevel", AnalogueOutputParameterId.MeterSlot)]
         public MeterViewModel SignalLevel { get; private set; }
 
         /// <summary>
         /// Gets the <see cref="LedSwitchAssignerControlViewModel" /> representing the analogue output signal level clip flag.
         /// </summary>
-        [TemplateLayout("SignalLevelClipFlag", AnalogueOutputParameterId.LevelClipFlag)]
+        [AssignableAnalogueOutputControl("SignalLevelClipFlag", AnalogueOutputParameterId.SignalOverload)]
         public LedSwitchAssignerControlViewModel SignalLevelClipFlag { get; private set; }
 
         /// <summary>
         /// Gets the <see cref="LedSwitchAssignerControlViewModel" /> representing the analogue output channel mute.
         /// </summary>
-        [TemplateLayout("Mute", AnalogueOutputParameterId.Mute)]
+        [AssignableAnalogueOutputControl("Mute", AnalogueOutputParameterId.Mute)]
         public LedSwitchAssignerControlViewModel Mute { get; private set; }
 
     }

@@ -1,7 +1,4 @@
-using Common.UIFramework.Assigner.Misc;
-using MixedFormatStageBox.Communication;
 using MixedFormatStageBox.ViewModels;
-using MixedFormatStageBox.ViewModels.Owner;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
@@ -15,17 +12,17 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
     /// </summary>
     public sealed class DeviceOwnershipViewModel : ContainerViewModel, IOwnership
     {
-        [DeviceParameterControl("OwnerName", DeviceParameterId.OwnerName)]
+        [AssignableDeviceControl("OwnerName", DeviceParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [DeviceParameterControl("LocalOwnership", DeviceParameterId.LocalOwnership)]
+        [AssignableDeviceControl("LocalOwnership", DeviceParameterId.LocalOwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         /// <summary>
         /// The switch is bound to the same parameter as LocalOwnership, so toggling it and changing
         /// the enum act on one device value.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnershipState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
         public DeviceOwnershipViewModel()

@@ -1,7 +1,4 @@
-using Common.UIFramework.Assigner.Misc;
-using MixedFormatStageBox.Communication;
 using MixedFormatStageBox.ViewModels;
-using MixedFormatStageBox.ViewModels.Owner;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
@@ -16,47 +13,47 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
     /// </summary>
     public sealed class DeviceOwnershipWithChannelsAndGposViewModel : ContainerViewModel, IOwnership, IHasOwnershipChannels, IHasOwnershipGpos
     {
-        [DeviceParameterControl("OwnerName", DeviceParameterId.OwnerName)]
+        [AssignableDeviceControl("OwnerName", DeviceParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [DeviceParameterControl("LocalOwnership", DeviceParameterId.LocalOwnership)]
+        [AssignableDeviceControl("LocalOwnership", DeviceParameterId.LocalOwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
         /// <summary>
         /// Shares the LocalOwnership parameter; the ".Switch" suffix gives it a separate assignable
         /// control over the same value.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnershipState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
         /// <summary>
         /// Bound to the conditional claim parameter: the name says it owns all channels only if all
         /// are unowned, unlike OwnOrTakeAllChannels.
         /// </summary>
-        [DeviceParameterControl("OwnAllUnownedChannels", DeviceParameterId.OwnAllChannelsIfAllUnowned)]
+        [AssignableDeviceControl("OwnAllUnownedChannels", DeviceParameterId.OwnAllUnownedChannels)]
         public LedSwitchAssignerControlViewModel OwnAllUnownedChannels { get; private set; }
 
         /// <summary>
         /// Bound to the unconditional claim parameter, so it applies whoever currently owns the
         /// channels.
         /// </summary>
-        [DeviceParameterControl("OwnOrTakeAllChannels", DeviceParameterId.OwnAllChannelsUnconditionally)]
+        [AssignableDeviceControl("OwnOrTakeAllChannels", DeviceParameterId.OwnOrTakeAllChannels)]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels { get; private set; }
 
-        [DeviceParameterControl("ReleaseAllOwnedChannels", DeviceParameterId.ReleaseAllOwnedChannels)]
+        [AssignableDeviceControl("ReleaseAllOwnedChannels", DeviceParameterId.ReleaseAllOwnedDomains)]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels { get; private set; }
 
         /// <summary>
         /// The three output controls mirror the channel controls one for one, each bound to its own
         /// output parameter.
         /// </summary>
-        [DeviceParameterControl("OwnAllUnownedGpos", DeviceParameterId.OwnAllGposIfAllUnowned)]
+        [AssignableDeviceControl("OwnAllUnownedGpos", DeviceParameterId.OwnAllUnownedControls)]
         public LedSwitchAssignerControlViewModel OwnAllUnownedGpos { get; private set; }
 
-        [DeviceParameterControl("OwnOrTakeAllGpos", DeviceParameterId.OwnAllGposUnconditionally)]
+        [AssignableDeviceControl("OwnOrTakeAllGpos", DeviceParameterId.OwnOrTakeAllControls)]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllGpos { get; private set; }
 
-        [DeviceParameterControl("ReleaseAllOwnedGpos", DeviceParameterId.ReleaseAllOwnedGpos)]
+        [AssignableDeviceControl("ReleaseAllOwnedGpos", DeviceParameterId.ReleaseAllOwnedControls)]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedGpos { get; private set; }
 
         public DeviceOwnershipWithChannelsAndGposViewModel()

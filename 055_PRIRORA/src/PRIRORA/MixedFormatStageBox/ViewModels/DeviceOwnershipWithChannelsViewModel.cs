@@ -1,7 +1,4 @@
-using Common.UIFramework.Assigner.Misc;
-using MixedFormatStageBox.Communication;
 using MixedFormatStageBox.ViewModels;
-using MixedFormatStageBox.ViewModels.Owner;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
@@ -15,26 +12,26 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
     /// </summary>
     public sealed class DeviceOwnershipWithChannelsViewModel : ContainerViewModel, IOwnership, IHasOwnershipChannels
     {
-        [DeviceParameterControl("OwnerName", DeviceParameterId.OwnerName)]
+        [AssignableDeviceControl("OwnerName", DeviceParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [DeviceParameterControl("LocalOwnership", DeviceParameterId.LocalOwnership)]
+        [AssignableDeviceControl("LocalOwnership", DeviceParameterId.LocalOwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
-        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnershipState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
         /// <summary>
         /// Claims all channels only when every one is unowned, going by the parameter name, whereas
         /// OwnOrTakeAllChannels uses the unconditional parameter.
         /// </summary>
-        [DeviceParameterControl("OwnAllUnownedChannels", DeviceParameterId.OwnAllChannelsIfAllUnowned)]
+        [AssignableDeviceControl("OwnAllUnownedChannels", DeviceParameterId.OwnAllUnownedChannels)]
         public LedSwitchAssignerControlViewModel OwnAllUnownedChannels { get; private set; }
 
-        [DeviceParameterControl("OwnOrTakeAllChannels", DeviceParameterId.OwnAllChannelsUnconditionally)]
+        [AssignableDeviceControl("OwnOrTakeAllChannels", DeviceParameterId.OwnOrTakeAllChannels)]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllChannels { get; private set; }
 
-        [DeviceParameterControl("ReleaseAllOwnedChannels", DeviceParameterId.ReleaseAllOwnedChannels)]
+        [AssignableDeviceControl("ReleaseAllOwnedChannels", DeviceParameterId.ReleaseAllOwnedDomains)]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedChannels { get; private set; }
 
         public DeviceOwnershipWithChannelsViewModel()

@@ -1,7 +1,4 @@
-using Common.UIFramework.Assigner.Misc;
-using MixedFormatStageBox.Communication;
 using MixedFormatStageBox.ViewModels;
-using MixedFormatStageBox.ViewModels.Owner;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
@@ -16,26 +13,26 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
     /// </summary>
     public sealed class DeviceOwnershipWithGposViewModel : ContainerViewModel, IOwnership, IHasOwnershipGpos
     {
-        [DeviceParameterControl("OwnerName", DeviceParameterId.OwnerName)]
+        [AssignableDeviceControl("OwnerName", DeviceParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName { get; private set; }
 
-        [DeviceParameterControl("LocalOwnership", DeviceParameterId.LocalOwnership)]
+        [AssignableDeviceControl("LocalOwnership", DeviceParameterId.LocalOwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership { get; private set; }
 
-        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnership, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DeviceParameterId.LocalOwnershipState, ".Switch")]
         public LedSwitchAssignerControlViewModel LocalOwnershipSwitch { get; private set; }
 
         /// <summary>
         /// Bound to the conditional claim parameter; OwnOrTakeAllGpos below uses the unconditional
         /// one.
         /// </summary>
-        [DeviceParameterControl("OwnAllUnownedGpos", DeviceParameterId.OwnAllGposIfAllUnowned)]
+        [AssignableDeviceControl("OwnAllUnownedGpos", DeviceParameterId.OwnAllUnownedControls)]
         public LedSwitchAssignerControlViewModel OwnAllUnownedGpos { get; private set; }
 
-        [DeviceParameterControl("OwnOrTakeAllGpos", DeviceParameterId.OwnAllGposUnconditionally)]
+        [AssignableDeviceControl("OwnOrTakeAllGpos", DeviceParameterId.OwnOrTakeAllControls)]
         public LedSwitchAssignerControlViewModel OwnOrTakeAllGpos { get; private set; }
 
-        [DeviceParameterControl("ReleaseAllOwnedGpos", DeviceParameterId.ReleaseAllOwnedGpos)]
+        [AssignableDeviceControl("ReleaseAllOwnedGpos", DeviceParameterId.ReleaseAllOwnedControls)]
         public LedSwitchAssignerControlViewModel ReleaseAllOwnedGpos { get; private set; }
 
         public DeviceOwnershipWithGposViewModel()

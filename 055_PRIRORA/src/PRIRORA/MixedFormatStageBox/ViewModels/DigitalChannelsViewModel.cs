@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using MixedFormatStageBox.ViewModels.Owner;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;

@@ -1,3 +1,4 @@
+using MixedFormatStageBox.ViewModels;
 using PRIRORA.MixedFormatStageBox.ViewModels.Annotations;
 using PRIRORA.WelveZo.Ownership;
 using PRIRORA.UIFramework;
@@ -34,7 +35,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         #endregion
         
         #region OwnerName
-        [AssignableDigitalInputControl("OwnerName", DigitalInputParameterId.OwnershipName)]
+        [AssignableDigitalInputControl("OwnerName", DigitalInputParameterId.OwnerName)]
         public LabelDisplayViewModel OwnerName
         {
 			get
@@ -49,7 +50,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         #endregion
 
         #region LocalOwnership
-        [AssignableDigitalInputControl("LocalOwnership", DigitalInputParameterId.OwnershipState)]
+        [AssignableDigitalInputControl("LocalOwnership", DigitalInputParameterId.LocalOwnershipState)]
         public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
 			get
@@ -69,7 +70,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// This switch binds the same OwnershipState parameter as LocalOwnership, told apart by the
         /// ".Switch" suffix, so both controls reflect one value.
         /// </summary>
-        [AssignableControl("LocalOwnershipSwitch", DigitalInputParameterId.OwnershipState, ".Switch")]
+        [AssignableControl("LocalOwnershipSwitch", DigitalInputParameterId.LocalOwnershipState, ".Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
 			get

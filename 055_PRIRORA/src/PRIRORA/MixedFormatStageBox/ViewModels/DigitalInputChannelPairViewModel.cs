@@ -1,3 +1,4 @@
+using MixedFormatStageBox.ViewModels;
 using PRIRORA.MixedFormatStageBox.ViewModels.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
@@ -61,7 +62,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 		
 		#region SrcInput
-		[AssignableDigitalInputPairControl("SrcInput", DigitalInputPairParameterId.SrcInput)]
+		[AssignableDigitalInputPairControl("SrcInput", DigitalInputPairParameterId.Value)]
 		public LedSwitchAssignerControlViewModel SrcInput
         {
 			get

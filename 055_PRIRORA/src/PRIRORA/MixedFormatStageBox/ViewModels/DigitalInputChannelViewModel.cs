@@ -1,3 +1,4 @@
+using MixedFormatStageBox.ViewModels;
 using PRIRORA.MixedFormatStageBox.ViewModels.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
@@ -65,7 +66,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region Name
-		[AssignableDigitalInputControl("Name", DigitalInputParameterId.Name)]
+		[AssignableDigitalInputControl("Name", DigitalInputParameterId.Name1)]
 		public LabelDisplayViewModel Name
         {
 			get
@@ -80,7 +81,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region Label
-		[AssignableDigitalInputControl("Label", DigitalInputParameterId.Label)]
+		[AssignableDigitalInputControl("Label", DigitalInputParameterId.Name2)]
         public ValueDisplayStringViewModel Label
         {
 			get
@@ -132,7 +133,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region Mute
-		[AssignableDigitalInputControl("Mute", DigitalInputParameterId.Mute)]
+		[AssignableDigitalInputControl("Mute", DigitalInputParameterId.Value)]
 		public LedSwitchAssignerControlViewModel Mute
         {
 			get
@@ -147,7 +148,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region SignalLevel
-		[AssignableDigitalInputControl("SignalLevel", DigitalInputParameterId.SignalLevel)]
+		[AssignableDigitalInputControl("SignalLevel", DigitalInputParameterId.MeterSlot)]
 		public MeterViewModel SignalLevel
         {
 			get
@@ -166,7 +167,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		/// The clip flag is a switch control separate from the meter, bound to its own parameter
 		/// id.
 		/// </summary>
-		[AssignableDigitalInputControl("SignalLevelClipFlag", DigitalInputParameterId.SignalLevelClipFlag)]
+		[AssignableDigitalInputControl("SignalLevelClipFlag", DigitalInputParameterId.SignalOverload)]
 		public LedSwitchAssignerControlViewModel SignalLevelClipFlag
         {
 			get

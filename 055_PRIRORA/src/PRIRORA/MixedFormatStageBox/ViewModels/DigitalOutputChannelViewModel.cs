@@ -1,3 +1,4 @@
+using MixedFormatStageBox.ViewModels;
 using PRIRORA.MixedFormatStageBox.ViewModels.Annotations;
 using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework;
@@ -65,7 +66,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region Name
-		[AssignableDigitalOutputControl("Name", DigitalOutputParameterId.Name)]
+		[AssignableDigitalOutputControl("Name", DigitalOutputParameterId.Name1)]
 		public LabelDisplayViewModel Name
         {
 			get
@@ -80,7 +81,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region Label
-		[AssignableDigitalOutputControl("Label", DigitalOutputParameterId.Label)]
+		[AssignableDigitalOutputControl("Label", DigitalOutputParameterId.Name2)]
 		public ValueDisplayStringViewModel Label
         {
 			get
@@ -128,7 +129,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region SignalLevel
-		[AssignableDigitalOutputControl("SignalLevel", DigitalOutputParameterId.SignalLevel)]
+		[AssignableDigitalOutputControl("SignalLevel", DigitalOutputParameterId.MeterSlot)]
 		public MeterViewModel SignalLevel
         {
 			get
@@ -146,7 +147,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		/// <summary>
 		/// The clip flag is a switch separate from the meter, with its own parameter id.
 		/// </summary>
-		[AssignableDigitalOutputControl("SignalLevelClipFlag", DigitalOutputParameterId.SignalLevelClipFlag)]
+		[AssignableDigitalOutputControl("SignalLevelClipFlag", DigitalOutputParameterId.SignalOverload)]
 		public LedSwitchAssignerControlViewModel SignalLevelClipFlag
         {
 			get

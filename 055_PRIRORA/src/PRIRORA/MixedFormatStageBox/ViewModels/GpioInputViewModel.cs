@@ -60,7 +60,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 
 		#region GpInput
 
-		[AssignableGpioInputControl("State", GpioInputParameterId.State)]
+		[AssignableGpioInputControl("State", GpioInputParameterId.Value)]
 		public LedSwitchAssignerControlViewModel GpInput
         {
 			get

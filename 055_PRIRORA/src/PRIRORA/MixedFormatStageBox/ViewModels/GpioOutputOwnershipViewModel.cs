@@ -38,7 +38,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		#endregion
 
 		#region OwnerName
-		[AssignableGpioOutputControl("OwnerName", GpioOutputParameterId.OwnershipName)]
+		[AssignableGpioOutputControl("OwnerName", GpioOutputParameterId.OwnerName)]
 		public LabelDisplayViewModel OwnerName
         {
 			get
@@ -52,7 +52,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		}
 		#endregion
 		#region LocalOwnership
-		[AssignableGpioOutputControl("LocalOwnership", GpioOutputParameterId.OwnershipState)]
+		[AssignableGpioOutputControl("LocalOwnership", GpioOutputParameterId.LocalOwnershipState)]
 		public EnumAssignerControlViewModel<OwnershipState> LocalOwnership
         {
 			get
@@ -70,7 +70,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		/// Shares the OwnershipState parameter with LocalOwnership; the ".Switch" suffix keeps the
 		/// two controls distinct.
 		/// </summary>
-		[AssignableControl("LocalOwnershipSwitch", GpioOutputParameterId.OwnershipState, ".Switch")]
+		[AssignableControl("LocalOwnershipSwitch", GpioOutputParameterId.LocalOwnershipState, ".Switch")]
 		public LedSwitchAssignerControlViewModel LocalOwnershipSwitch
         {
 			get

@@ -63,7 +63,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 
 		#region GpOutput
 
-		[AssignableGpioOutputControl("State", GpioOutputParameterId.State)]
+		[AssignableGpioOutputControl("State", GpioOutputParameterId.Value)]
 		public LedSwitchAssignerControlViewModel GpOutput
         {
 			get

@@ -61,7 +61,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
 		/// <summary>
 		/// Uses its own attribute and parameter id set, not the owned output's ids.
 		/// </summary>
-		[AssignableGpioOutputWithoutOwnershipControl("State", GpioOutputWithoutOwnershipParameterId.State)]
+		[AssignableGpioOutputWithoutOwnershipControl("State", GpioOutputWithoutOwnershipParameterId.Value)]
 		public LedSwitchAssignerControlViewModel GpOutput
         {
 			get

@@ -15,7 +15,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels {
             );
         }
 
-        [AssignableControl("DeviceReset", DeviceParameterId.DeviceReset)]
+        [AssignableControl("DeviceReset", DeviceParameterId.ResetDevice)]
         public LedSwitchAssignerControlViewModel Reset {
             get => _reset;
             private set => _reset = value;

@@ -11,7 +11,7 @@ namespace PRIRORA.PatchR.ViewModels
     /// The PatchR view model.
     /// </summary>
     [DeviceClassification("PatchR", false)]
-    [ScopeRegularity(AssignerRegularity.Global | AssignerRegularity.Instance | AssignerRegularity.Io)]
+    [ScopeRegularity(AssignerRegularity.PerRemoteIODevice)]
     [ScopeNamePrefix("PatchR.")]
     public class PatchR_ViewModel :
         MixedFormatStageBoxViewModel, IHasPsus, IHasOperatingLevel, IHasGpio
