@@ -199,7 +199,9 @@ namespace DanteFacade.ConMon
 		{
 			m_trace.TraceEvent(System.Diagnostics.TraceEventType.Verbose, 0, "RECV: Connection State Changed.");
 
-			// Handle state change.
+			// Handle state change: the constructor's call and the runtime's callback each handle a change once.
+			lock (m_connectionStateLock)
+			{
 			var connectionState = (ClientState)NativeMethods.conmon_client_state((conmon_client*)m_dapiResourceId.ToPointer());
 			if (connectionState != m_connectionState)
 			{
@@ -209,6 +211,7 @@ namespace DanteFacade.ConMon
 				m_connectionState = connectionState;
 				m_trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Connection state changed to {0}.", connectionState);
 				HandleStateChanged(oldState);
+			}
 			}
 		}
 
@@ -885,6 +888,7 @@ namespace DanteFacade.ConMon
 		/// Lock request collection.
 		/// </summary>
 		private object m_requestLock = new object();
+		private readonly object m_connectionStateLock = new object();
 
 		/// <summary>
 		/// Active request collection.
