@@ -8,6 +8,7 @@ using PRIRORA.TalbeVik;
 using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Assigner;
 using PRIRORA.UtilsLib;
+using ProcessUtil = PRIRORA.UtilsLib.ProcessUtil;
 
 namespace NetworkIOController
 {
@@ -55,8 +56,8 @@ namespace NetworkIOController
                 //Diagnostic message if no removable drives are available.
                 if (removableDrive == null)
                 {
-                    Singleton<ModalDialog>.Instance.DialogManager.ShowDialog(new RequestData(DialogType.MessageBox,
-                        "Licence Texts Export", "No removable drives found", NetworkDisplayScope.None,
+                    Singleton<ModalDialog>.Instance.DialogManager.ShowDialog(new RequestData(DialogType.UserPrompt,
+                        "Licence Texts Export", "No removable drives found", NetworkDisplayScope.LocalMachine,
                         RequestData.SetupMenuAppComponents()));
                     trace.TraceEvent(TraceEventType.Error, 0, "No removable drives found.");
                     return;
@@ -84,16 +85,16 @@ namespace NetworkIOController
 
                 File.Copy(sourcePath, fullDestinationPath);
                 
-                Singleton<ModalDialog>.Instance.DialogManager.ShowDialog(new RequestData(DialogType.MessageBox,
-                    "Licence Texts Export", "License texts export finished.", NetworkDisplayScope.None,
+                Singleton<ModalDialog>.Instance.DialogManager.ShowDialog(new RequestData(DialogType.UserPrompt,
+                    "Licence Texts Export", "License texts export finished.", NetworkDisplayScope.LocalMachine,
                     RequestData.SetupMenuAppComponents()));
             }
             catch (Exception ex)
             {
                 // Every exception reports "device not ready", even a missing source zip; the
                 // logged exception holds the real cause.
-                Singleton<ModalDialog>.Instance.DialogManager.ShowDialog(new RequestData(DialogType.MessageBox,
-                    "Licence Texts Export", "License texts export failed: device not ready.", NetworkDisplayScope.None,
+                Singleton<ModalDialog>.Instance.DialogManager.ShowDialog(new RequestData(DialogType.UserPrompt,
+                    "Licence Texts Export", "License texts export failed: device not ready.", NetworkDisplayScope.LocalMachine,
                     RequestData.SetupMenuAppComponents()));
                 trace.TraceEvent(TraceEventType.Error, 0, "Failed to export licence texts information with {0}",
                     ex);

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using PRIRORA.TempestUtils;
+using PRIRORA.UtilsLib;
 using PRIRORA.WpfCustomControls;
 
 namespace NetworkIOController

@@ -102,8 +102,8 @@ namespace NetworkIOController
             // below.
             using (var scope = new AssignerScope()
             {
-                Regularity = AssignerRegularity.Host,
-                Regular = AssignerRegularityHelper.Min(AssignerRegularity.Host),
+                Regularity = AssignerRegularity.PerAssigner,
+                Regular = AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner),
                 Index = 0,
                 NamePrefix = "DanteDomains."
             })
@@ -140,10 +140,10 @@ namespace NetworkIOController
                 {AttemptReconnection, "DanteDomains.AttemptReconnection"}
             })
             {
-                // Each function is bound to host regularity, the minimum host index, slot 0, at
-                // the remote location.
-                kvp.Key.AssignControlToFunction(new NetworkFunctionId(kvp.Value, AssignerRegularity.Host,
-                    AssignerRegularityHelper.Min(AssignerRegularity.Host), 0, AssignerFunctionLocation.Remote));
+                // Each function is bound to PerAssigner regularity, its minimum index, slot 0, at
+                // this host (Here), where 082 registers the DanteDomains functions.
+                kvp.Key.AssignControlToFunction(new NetworkFunctionId(kvp.Value, AssignerRegularity.PerAssigner,
+                    AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0, AssignerFunctionLocation.Here));
             }
         }
 

@@ -15,12 +15,12 @@ namespace NetworkIOController
 
     private void ExportLicenceButton_OnHoldReleased(object sender, RoutedEventArgs e)
     {
-      // Only an OutlineList data context triggers the export; any other or null context makes the
+      // Only a ControllerSettingsViewModel data context triggers the export; any other or null context makes the
       // release do nothing.
-      if (this.DataContext is OutlineList context)
+      if (this.DataContext is ControllerSettingsViewModel context)
       {
         // Runs after the hold completes.
-        context.BatchBuildDisk();
+        context.ExportLicenceTexts();
       }
     }
   }

@@ -1,19 +1,19 @@
-using Severity;
-using TalbeVik;
-using TalbeVik.Cryptography;
-using TalbeVik.Platform.Cryptography;
-using TempestDante.IODevice.ViewModels;
+using PRIRORA.Severity;
+using PRIRORA.TalbeVik;
+using PRIRORA.TalbeVik.Cryptography;
+using PRIRORA.TalbeVik.Platform.Cryptography;
+using PRIRORA.TempestDante.IODevice.ViewModels;
 using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Windows;
-using GenericFunctionLib;
-using IODevice.ClientControl;
-using ModalDialogLib;
-using UtilsLib;
-using UtilsLib.Platform.Composition;
-using VirtualKeyboard;
+using PRIRORA.GenericFunctionLib;
+using PRIRORA.IODevice.ClientControl;
+using PRIRORA.ModalDialogLib;
+using PRIRORA.UtilsLib;
+using PRIRORA.UtilsLib.Platform.Composition;
+using PRIRORA.VirtualKeyboard;
 
 namespace NetworkIOController
 {
@@ -38,7 +38,7 @@ namespace NetworkIOController
         /// </summary>
         static PackageSite()
         {
-            if (UtilsLib.Platform.ProcessUtil.IsInDesignMode)
+            if (PRIRORA.UtilsLib.Platform.ProcessUtil.IsInDesignMode)
             {
                 return;
             }
@@ -50,7 +50,7 @@ namespace NetworkIOController
             Program.Init();
 
             s_trace = new SeverityTraceSource("App");
-            s_trace.Begin(TempestUtils.ProcessUtil.GetSystemInformationString());
+            s_trace.Begin(PRIRORA.TempestUtils.ProcessUtil.GetSystemInformationString());
             // The trace level is forced to All because the settings where the trace writers
             // originate would otherwise override it.
             s_trace.Switch.Level = SourceLevels.All;    // Force general trace enable: trace writer settings where they originate otherwise over-ride
@@ -62,7 +62,7 @@ namespace NetworkIOController
         /// <param name="e"></param>
         protected override void OnStartup(StartupEventArgs e)
         {
-            if (UtilsLib.Platform.ProcessUtil.IsInDesignMode)
+            if (PRIRORA.UtilsLib.Platform.ProcessUtil.IsInDesignMode)
             {
                 return;
             }
@@ -120,13 +120,13 @@ namespace NetworkIOController
             RegisterClassificationHandlers();
 
             //Modal Dialog stuff
-            Singleton<ModalDialog>.Instance.InitStandAloneClient(new ConditionAttribute());
+            Singleton<ModalDialog>.Instance.InitStandAloneClient(new ControllerModalDialogDisplay());
 
             KeyboardWindow.Init(KeyboardWindow.NoKeyboardLanguageFunctionId);
 
 
             // The DataContext is set before Load, so bindings see the tree as it fills.
-            var deviceTreeViewModel = new PartitionTree();
+            var deviceTreeViewModel = new ControllerMainViewModel();
             var emulatorTable = new EmulatorTable();
             emulatorTable.DataContext = deviceTreeViewModel;
             deviceTreeViewModel.Load();
@@ -183,18 +183,18 @@ namespace NetworkIOController
             ClassificationHandlerContainer.Instance.RegisterClassificationsHandlers(
                 new ClassificationsHandler[]
                 {
-                    new DanteStageBoxGUI.ViewModels.SixteenInStageBoxClassificationHandler(),
-                    new DanteStageBoxGUI.ViewModels.CompensatedSixteenInStageBoxViewModel.ClassificationHandler(),
-                    new DanteStageBoxGUI.ViewModels.EightInOutStageBoxClassificationHandler(),
-                    new DanteStageBoxGUI.ViewModels.CompensatedEightInOutStageBoxViewModel.ClassificationHandler(),
-                    new SB_16_12.ViewModels.SB_16_12_A_ClassificationHandler(),
-                    new SB_16_12.ViewModels.SB_16_12_B_ClassificationHandler(),
-                    new SB_32_24.ViewModels.SB_32_24_A_ClassificationHandler(),
-                    new SB_32_24.ViewModels.SB_32_24_B_ClassificationHandler(),
-                    new A16_D16.ViewModels.A16_D16_ClassificationHandler(),
-                    new A32.ViewModels.A32_ClassificationHandler(),
-                    new D64.ViewModels.D64_ClassificationHandler(),
-                    new PatchR.ViewModels.PatchR_FullClassificationHandler()
+                    new PRIRORA.DanteStageBoxGUI.ViewModels.SixteenInStageBoxClassificationHandler(),
+                    new PRIRORA.DanteStageBoxGUI.ViewModels.CompensatedSixteenInStageBoxViewModel.ClassificationHandler(),
+                    new PRIRORA.DanteStageBoxGUI.ViewModels.EightInOutStageBoxClassificationHandler(),
+                    new PRIRORA.DanteStageBoxGUI.ViewModels.CompensatedEightInOutStageBoxViewModel.ClassificationHandler(),
+                    new PRIRORA.SB_16_12.ViewModels.SB_16_12_A_ClassificationHandler(),
+                    new PRIRORA.SB_16_12.ViewModels.SB_16_12_B_ClassificationHandler(),
+                    new PRIRORA.SB_32_24.ViewModels.SB_32_24_A_ClassificationHandler(),
+                    new PRIRORA.SB_32_24.ViewModels.SB_32_24_B_ClassificationHandler(),
+                    new PRIRORA.A16_D16.ViewModels.A16_D16_ClassificationHandler(),
+                    new PRIRORA.A32.ViewModels.A32_ClassificationHandler(),
+                    new PRIRORA.D64.ViewModels.D64_ClassificationHandler(),
+                    new PRIRORA.PatchR.ViewModels.PatchR_FullClassificationHandler()
                 }
             );
 
@@ -212,7 +212,7 @@ namespace NetworkIOController
 
             //Save current user settings to ConfigurationFile when closing the application.
             s_userSettingsUtils.WriteDanteDeviceUserSettingsToConfigurationFile(null, null);
-            UtilsLib.LifetimeManagement.InformShuttingDown(ShutdownSource.UserGesture);
+            PRIRORA.UtilsLib.LifetimeManagement.InformShuttingDown(ShutdownSource.UserGesture);
 
             base.OnExit(e);
 
