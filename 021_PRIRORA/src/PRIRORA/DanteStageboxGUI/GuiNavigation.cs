@@ -9,7 +9,7 @@ namespace PRIRORA.DanteStageboxGUI
         /// Depth-first search returning the first T found, optionally matching Name; an empty or
         /// null childName matches any T. Null parent returns null.
         /// </summary>
-        public static T FindChild<T>(DependencyObject parent, string childName) where T : DependencyObject
+        public static T FindChild<T>(DependencyObject parent, string childName = null) where T : DependencyObject
         {
             if (parent == null) return null;
 
