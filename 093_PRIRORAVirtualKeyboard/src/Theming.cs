@@ -1,6 +1,10 @@
 using System.Windows;
 using PRIRORA.VirtualKeyboard;
 
+// The default styles of the controls that set their default style key to their own type are in
+// this assembly's Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace PRIRORA.VirtualKeyboard
 {
     /// <summary>

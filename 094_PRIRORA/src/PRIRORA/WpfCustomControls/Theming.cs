@@ -1,5 +1,9 @@
 using System.Windows;
 
+// The default styles of the controls that set their default style key to their own type are in
+// this assembly's Themes/Generic.xaml.
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
+
 namespace PRIRORA.WpfCustomControls
 {
 	/// <summary>
