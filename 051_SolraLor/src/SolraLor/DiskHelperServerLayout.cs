@@ -61,9 +61,9 @@ namespace SolraLor
                 if (args.GetValueForArgument(idArg, out arg) && arg.Length > 0)
                 {
                     var hostID = netManager.Table.Resolve(arg, PRIRORA.SolraLor.Address.FullyMasked).HostID;
-                    // The default HostID means the name did not resolve; the command stops rather
-                    // than printing an unfiltered list.
-                    if (hostID.Equals(PRIRORA.SolraLor.HostID.Default))
+                    // The fully masked address's HostID means the name did not resolve; the command
+                    // stops rather than printing an unfiltered list.
+                    if (hostID.Equals(PRIRORA.SolraLor.Address.FullyMasked.HostID))
                     {
                         System.Console.WriteLine("Failed to resolve host {0}.", arg);
                         return;

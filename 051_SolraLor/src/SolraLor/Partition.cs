@@ -48,7 +48,7 @@ namespace SolraLor
                 if (activePath.GetValueForArgument("A", out string nodeA))
                 {
                     restrainedHost = this.activePath.Domains.Resolve(nodeA).HostID;
-                    if (restrainedHost.Equals(HostID.Default))
+                    if (restrainedHost.Equals(Address.FullyMasked.HostID))
                     {
                         Console.WriteLine("Could not resolve Host '{0}'", nodeA);
                         return;
@@ -63,7 +63,7 @@ namespace SolraLor
                     var connectionsOnA = this.activePath.Domains.Resolve(nodeB).HostID;
                     // If B resolves to the same host as A, no second filter is added, since A
                     // already limits the list to that host.
-                    if (!connectionsOnA.Equals(HostID.Default) && !connectionsOnA.Equals(restrainedHost))
+                    if (!connectionsOnA.Equals(Address.FullyMasked.HostID) && !connectionsOnA.Equals(restrainedHost))
                         connections = connections.Where(_ => _.NetID.TerminatesAtHost(connectionsOnA));
                 }
 

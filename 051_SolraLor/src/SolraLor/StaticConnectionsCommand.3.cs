@@ -72,7 +72,7 @@ namespace SolraLor
                filter.fromHost = this.netManager.Table.Resolve(hostArgument, Address.FullyMasked).HostID;
                // An unresolvable from host aborts the whole command rather than silently showing
                // unfiltered connections.
-               if (filter.fromHost.Equals(HostID.Default))
+               if (filter.fromHost.Equals(Address.FullyMasked.HostID))
                {
                   Console.WriteLine("Could not resolve Host '{0}'", hostArgument);
                   return;
@@ -91,7 +91,7 @@ namespace SolraLor
                // An unresolvable to host is ignored without a message, unlike the from host, and
                // leaves the result unfiltered by destination. When it equals the from host, the
                // from-host filter already covers it.
-               if ((!toHostFilter.toHost.Equals(HostID.Default)) && (!toHostFilter.toHost.Equals(filter.fromHost)))
+               if ((!toHostFilter.toHost.Equals(Address.FullyMasked.HostID)) && (!toHostFilter.toHost.Equals(filter.fromHost)))
                {
                   result = result.Where(toHostFilter.Matches);
                }

@@ -26,15 +26,6 @@ namespace NetworkIO.Tests.SolraLor
     [Collection("Console")]
     public class SolraLorCommandLevelsTests
     {
-        /// <summary>The host's tag UID generator: nothing in the built code gives the registry one.</summary>
-        private sealed class NextFreeUid : PRIRORA.SolraLor.Tagging.IGeneratesGlobalTagUids
-        {
-            public int GenerateNext(System.Collections.Generic.HashSet<int> excludedResults)
-            {
-                return Enumerable.Range(1, int.MaxValue - 1).First(uid => !excludedResults.Contains(uid));
-            }
-        }
-
         /// <summary>A domain validator that fails one named host.</summary>
         private sealed class RejectsHost : PRIRORA.SolraLor.Validation.ISnapshotDomainValidator
         {
@@ -54,7 +45,6 @@ namespace NetworkIO.Tests.SolraLor
                 if (sm_Net == null)
                 {
                     var net = SolraLorCommandsTests.Start();
-                    net.GlobalTagsRegistry.Initialise(new NextFreeUid());
                     Singleton<Interp>.Instance.FindOrAddLevel("SOLRALOR", "Commands related to SolraLor.")
                         .AddCmd(new LabellingCommands().Cmd);
                     sm_Net = net;
@@ -75,16 +65,42 @@ namespace NetworkIO.Tests.SolraLor
             return host;
         }
 
+        /// <summary>
+        /// A logical device built from two channel domains of a browsed device, named as Domain -r
+        /// lists them. The device is the 8 I/O stage box's, built by 082's browse handler from a
+        /// browsed node as StageBoxDriverTests builds it.
+        /// </summary>
         [Fact]
-        public void LogicalDeviceIsBuiltListedAndDestroyed()
+        public void LogicalDeviceIsBuiltFromABrowsedDevicesChannelsListedAndDestroyed()
         {
             Start();
+            Assert.NotNull(new NetworkIO.Tests.DanteStageBox.StageBoxDriverTests.ComposedDrivers());
+            var builder = NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var node = new PRIRORA.TempestDante.IODevice.BrowsedDeviceProperties("logibox", new DanteFacade.DeviceId(1, 2, 3, 4, 5, 6, 25, 1),
+                new DanteFacade.Id64(0, 0, 0, 0, 0, 0x0B, 0x17, 0x8B), "PRIRORA");
+            var driver = (PRIRORA.TempestDante.IODevice.DanteDeviceDriver)builder.ExtractAssembly(node, type => type.Name == "TextFileQueue").Single();
+            try
+            {
+                string output = Type("SOLRALOR Logicals LIST\nSOLRALOR Domain logibox -r 2\nSOLRALOR Domain logibox.Audio.Input.2\n" +
+                    "SOLRALOR Logicals BUILD Mix NoSuchDomain\nSOLRALOR Logicals BUILD Mix logibox.Audio.Input.1,logibox.Audio.Input.2\n");
+                Assert.Contains("No logical devices found.", output);
+                Assert.Contains("logibox.Audio.Input.2", output);
+                Assert.DoesNotContain("Unable to resolve", output);
+                Assert.Contains("No suitable domains resolved from NoSuchDomain.", output);
+                Assert.Contains("Registered new logical device Mix.", output);
 
-            string output = Type("SOLRALOR Logicals LIST\nSOLRALOR Logicals BUILD Mix NoSuchDomain\nSOLRALOR Logicals DESTROY Mix\n");
+                Assert.Contains("Mix", Type("SOLRALOR Logicals LIST\n"));
 
-            Assert.Contains("No logical devices found.", output);
-            Assert.Contains("No suitable domains resolved from NoSuchDomain.", output);
-            Assert.Contains("Failed to find logical device with name Mix.", output);
+                output = Type("SOLRALOR Logicals DESTROY Mix\nSOLRALOR Logicals DESTROY Mix\nSOLRALOR Logicals LIST\n");
+                Assert.Contains("Destroyed logical device Mix.", output);
+                Assert.Contains("Failed to find logical device with name Mix.", output);
+                Assert.Contains("No logical devices found.", output);
+            }
+            finally
+            {
+                NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Purge(driver);
+                driver.Dispose();
+            }
         }
 
         [Fact]
@@ -122,6 +138,7 @@ namespace NetworkIO.Tests.SolraLor
                 "SOLRALOR Tagging TAG Stage TagBox\n" +
                 "SOLRALOR Tagging DELETE Stage\n");
 
+            Assert.Matches(@"Global tag \[-?\d+\]Stage", output);
             Assert.Contains("No known global tags specified in Nonesuch.", output);
             Assert.Contains("Added tags to TagBox", output);
             Assert.Null(net.GlobalTagsRegistry.GetTag("Stage"));
@@ -201,6 +218,9 @@ namespace NetworkIO.Tests.SolraLor
                 Assert.False(net.Domains.Resolve("SnapB").IsFullyMasked);
                 Assert.NotNull(net.GlobalTagsRegistry.GetTag("SnapTag"));
                 Assert.NotNull(net.Connections.GetConnection(id));
+
+                output = Type("SOLRALOR SNAPshot FILE l " + path + ".missing\n");
+                Assert.Contains("Failed to load snapshot from '" + path + ".missing'", output);
             }
             finally
             {

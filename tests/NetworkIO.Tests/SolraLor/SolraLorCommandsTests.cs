@@ -79,9 +79,13 @@ namespace NetworkIO.Tests.SolraLor
             var net = Start();
             RegisterHost(net, "GroupBox");
 
-            string output = Type("SOLRALOR GROUP Stage 2 GroupBox\nSOLRALOR GROUP\nSOLRALOR Parameter 12345\nSOLRALOR PAIRaffinity\nSOLRALOR REDirection\n");
+            RegisterHost(net, "GroupBoxB");
+
+            string output = Type("SOLRALOR GROUP Stage 2 GroupBox\nSOLRALOR GROUP Stage 0 GroupBoxB\nSOLRALOR GROUP\nSOLRALOR Parameter 12345\nSOLRALOR PAIRaffinity\nSOLRALOR REDirection\n");
 
             Assert.Contains("Assigned host to group 'Stage' index: 2", output);
+            // Index 0 asks for the lowest free one, which is the one printed.
+            Assert.Contains("Assigned host to group 'Stage' index: 1", output);
             Assert.Contains(">Stage\n", output.Replace("\r", ""));
             Assert.Contains("No parameter associated with UID 12345.", output);
             Assert.Contains("Usage: PAIRaffinity <address>", output);
@@ -97,10 +101,15 @@ namespace NetworkIO.Tests.SolraLor
             var id = new ConnectionID(new Terminal(a.Address.HostID, 1), new Terminal(b.Address.HostID, 1), SignalFlows.Tx);
             Assert.Empty(net.Connections.Register(new Connection(id, new PRIRORA.SolraLor.Connections.Classification("Dante"), Signals.Audio)));
 
-            string output = Type("SOLRALOR CONNections STATic ConnBoxA\nSOLRALOR CONNections CONNection ConnBoxB\nSOLRALOR CONNections DYN\n");
+            string output = Type("SOLRALOR CONNections STATic ConnBoxA\nSOLRALOR CONNections CONNection ConnBoxB\nSOLRALOR CONNections DYN\n"
+                + "SOLRALOR CONNections DYN nosuch\nSOLRALOR CONNections CONNection nosuch\n");
 
             Assert.Contains("Dante  ConnBoxA[1]  ConnBoxB[1]", output);
             Assert.Contains(id.ToDecoratedString(DecoratedStringFlags.None), output);
+            Assert.Contains("Failed to resolve host nosuch.", output);
+            Assert.Contains("Could not resolve Host 'nosuch'", output);
+            // An unresolved B is ignored: A's connections are listed.
+            Assert.Contains(id.ToDecoratedString(DecoratedStringFlags.None), Type("SOLRALOR CONNections CONNection ConnBoxA nosuch\n"));
         }
     }
 }

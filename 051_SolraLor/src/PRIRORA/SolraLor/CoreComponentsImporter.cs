@@ -96,6 +96,8 @@ namespace PRIRORA.SolraLor {
             // The remaining services take no arguments here, so their relative order is not
             // constrained by this method.
             GlobalTagsRegistry = new GlobalTagsRegistry();
+            // No tag UID generator is given: the registry's lookup falls back to a RandomIntUidGenerator.
+            GlobalTagsRegistry.Initialise(null);
             DomainsManager = new DomainsManager();
             ConnectionsManager = new ConnectionsManager();
             PermissionsManager = new PermissionsManager();

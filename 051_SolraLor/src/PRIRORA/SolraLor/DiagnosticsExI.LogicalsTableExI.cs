@@ -45,9 +45,9 @@ namespace PRIRORA.SolraLor
             }
             else
             {
-                // Attempt to resolve the literal as a name.  Using IoStyle.None returns a best-effort resolution, 
+                // Attempt to resolve the literal as a name.  Using IoStyle.Both returns a best-effort resolution, 
                 // searching all Domains where a match is found.
-                address = netManager.Domains.Resolve(new DomainName(literal), IoStyle.None);
+                address = netManager.Domains.Resolve(new DomainName(literal), IoStyle.Both);
                 // A fully masked address is the marker for a failed name resolution.
                 if (address.IsFullyMasked)
                 {

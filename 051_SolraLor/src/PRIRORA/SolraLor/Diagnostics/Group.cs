@@ -58,7 +58,8 @@ namespace PRIRORA.SolraLor.Diagnostics
 
                             if (all.Domains.AssignToGroup(ip, new GroupingID(groupName, groupID)))
                             {
-                                Console.WriteLine("Assigned host to group '{0}' index: {1}", groupName, groupIndex);
+                                // Index 0 asks for the lowest free index: the one the host was given is printed.
+                                Console.WriteLine("Assigned host to group '{0}' index: {1}", groupName, ((IGroupable)all.Domains.GetDomain(ip)).GroupingID.Index);
                             }
                             else
                             {

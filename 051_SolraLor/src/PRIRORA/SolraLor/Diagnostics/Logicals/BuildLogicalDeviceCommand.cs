@@ -61,11 +61,12 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
                 if (!args.GetValueForArgument(DomainNamesArgument, out domainNames)) return;
 
                 // Domains are resolved in the order written, and that order later becomes each
-                // domain's index within its signal group.
+                // domain's index within its signal group. Channel domains are sources or
+                // destinations: Both resolves a name of either.
                 var found = Extensions.ResolveDomains(
                             domainNames,
                             this.domainsManager,
-                            IoStyle.None);
+                            IoStyle.Both);
 
                 // Domains that carry no signals are dropped here, so a list made only of them
                 // yields no slots.
