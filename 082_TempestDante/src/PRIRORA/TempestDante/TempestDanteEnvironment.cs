@@ -53,13 +53,15 @@ namespace PRIRORA.TempestDante
         #region Methods
 
         /// <summary>
-        /// Takes the process's ConMon client (DanteAPI.ConMonClient, which the environments hand
-        /// on) and starts the metering server on it.
+        /// Starts the Dante runtime's event loop (a second start does nothing), takes the process's
+        /// ConMon client (DanteAPI.ConMonClient, which the environments hand on) and starts the
+        /// metering server on it.
         /// </summary>
         internal void Start()
         {
             lock (m_lock)
             {
+                DanteDotNet.DanteAPI.DanteRuntime.Start();
                 ConMonClient = DanteDotNet.DanteAPI.ConMonClient;
 
                 // The keep-alive server of the process's client runs on TempestDante's keep-alive queue.

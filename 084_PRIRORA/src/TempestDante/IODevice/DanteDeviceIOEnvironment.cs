@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
+using System.Linq;
 using System.Threading;
 
 using PRIRORA.UtilsLib;
@@ -24,9 +25,11 @@ namespace TempestDante.IODevice
 
         private EventHandler                              clientAvailableHandler;
         /// <summary>
-        /// Only nodes whose device reports the audio network as enabled are kept.
+        /// Only nodes whose device reports the audio network as enabled are kept, and a device gone
+        /// from the network whose name no longer browses (its Offline status reaches the drivers).
         /// </summary>
-        private readonly PRIRORA.TempestDante.NodeFilterSpecification nodeFilters = new PRIRORA.TempestDante.NodeFilterSpecification(new[] { new PRIRORA.TempestDante.NodeFilter(node => node is DanteFacade.Browsing.Device device && device.IsDanteEnabled) });
+        private readonly PRIRORA.TempestDante.NodeFilterSpecification nodeFilters = new PRIRORA.TempestDante.NodeFilterSpecification(new[] { new PRIRORA.TempestDante.NodeFilter(node => node is DanteFacade.Browsing.Device device
+            && (device.IsDanteEnabled || device.IsInvalidated && !DanteFacade.Browsing.Device.GetAllValidDevices().Any(browsed => browsed.Name == device.Name))) });
 
         private DanteDeviceIOEnvironment()
             : base(PRIRORA.TempestDante.Metering.MeteringServer.Instance)

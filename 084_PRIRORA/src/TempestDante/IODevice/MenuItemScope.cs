@@ -30,7 +30,7 @@ namespace TempestDante.IODevice
 		[SuppressMessage ("Microsoft.Design", "CA1062:Validate arguments of public methods")]
 		private void PrintDevices (UserArgumentValues arguments)
 		{
-			var drivers = DevicesHost.Instance.HostedDevices.OfType<DanteDeviceDriver> ();
+			var drivers = DanteDevicesHost.Instance.HostedDevices.OfType<DanteDeviceDriver> ();
 			string nameFilter;
 			if (arguments.GetValueForArgument (nameArgument, out nameFilter))
 			{

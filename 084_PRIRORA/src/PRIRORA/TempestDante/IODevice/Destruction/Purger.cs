@@ -14,13 +14,13 @@ namespace PRIRORA.TempestDante.IODevice.Destruction
     public sealed class Purger
     {
         [ImportingConstructor]
-        private Purger(global::TempestDante.IODevice.ComponentManager deviceDriverDestroyer)
+        private Purger(global::TempestDante.IODevice.DockingPaneStream deviceDriverDestroyer)
         {
             this.deviceDriverDestroyer = deviceDriverDestroyer;
             // Destroy the driver for a device when it disappears from the Dante device list.
             NetManager.Instance.Domains.DomainUnregistered += OnDomainUnregistered;
         }
-        private readonly global::TempestDante.IODevice.ComponentManager deviceDriverDestroyer;
+        private readonly global::TempestDante.IODevice.DockingPaneStream deviceDriverDestroyer;
 
         private static readonly SeverityTraceSource traceSource = new("TempestDante.IODevice.Destruction.Purger", System.Diagnostics.SourceLevels.Information);
 
@@ -74,7 +74,7 @@ namespace PRIRORA.TempestDante.IODevice.Destruction
         {
             traceSource.TraceEvent(TraceEventType.Information, 0, "Removing {0}.", Describe(deviceDriver));
 
-            deviceDriverDestroyer.GenerateAspect(deviceDriver);
+            deviceDriverDestroyer.ReplaceMemory(deviceDriver);
             return true;
         }
         private void PurgeDeviceOnHost(HostID hostID)
