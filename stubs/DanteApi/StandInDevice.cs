@@ -5,7 +5,7 @@
 // multi-part id, total and index and the op code (set 1, get 2, update 3), then one block per
 // parameter: id, a legacy word in protocol 0.1, size in words, checksum, and the size words (a
 // channel word first for a parameter addressed per channel, then the value). The device answers in
-// protocol 1.4 with the contract version a test sets, by a control message to the client that sent
+// protocol 1.4 with the contract version a test sets (none, 0.0, unless it sets one), by a control message to the client that sent
 // the request:
 //  - get of bulk status (parameter 0): an update with the bulk status marker, then the state of every
 //    parameter it holds (after the marker a block head is id and size only); a get of other
@@ -74,8 +74,8 @@ public sealed unsafe class StandInDevice
     /// <summary>The Dante device id of the device's instance id (process id 0).</summary>
     public byte[] DeviceId { get; }
 
-    /// <summary>The device contract version the device reports (major.minor); 1.0 unless a test sets another.</summary>
-    public Version ContractVersion { get; set; } = new Version(1, 0);
+    /// <summary>The device contract version the device reports (major.minor); none (0.0) unless a test sets one.</summary>
+    public Version ContractVersion { get; set; } = new Version(0, 0);
 
     /// <summary>The pages the device answers after a start command; it takes later serial data without answering it.</summary>
     public int AnsweredPages { get; set; } = int.MaxValue;

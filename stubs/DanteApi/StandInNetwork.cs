@@ -25,6 +25,12 @@ public static class StandInNetwork
         return device;
     }
 
+    /// <summary>Places a removed device on the network again (it comes back).</summary>
+    public static void PlaceDevice(StandInDevice device)
+    {
+        NativeMethods.Place(device);
+    }
+
     /// <summary>Takes the device off the network.</summary>
     public static void RemoveDevice(StandInDevice device)
     {

@@ -1,5 +1,10 @@
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Primitives;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
 using NetworkIO.Tests.Programs;
 using Xunit;
 
@@ -14,12 +19,42 @@ namespace NetworkIO.Tests.NetworkIOController
     {
         /// <summary>
         /// PackageSite's static constructor and OnStartup up to the classification handlers, in their
-        /// order (PackageSite derives from WPF's Application, which Mono cannot load).
+        /// order (PackageSite derives from WPF's Application, which Mono cannot load), with an A16.D16
+        /// and an SB 32.24 on the stand-in network before it.
         /// </summary>
         public sealed class Controller : ProgramRunner
         {
+            /// <summary>The vendor protocol's input mute (PRIRORA.WelveZo.ParameterId.InputMute).</summary>
+            public const uint InputMute = 24;
+
+            private readonly System.Collections.Generic.Dictionary<string, StandInDevice> placed = new System.Collections.Generic.Dictionary<string, StandInDevice>();
+
+            /// <summary>
+            /// Places a device as the maker's devices browse: manufacturer text PRIRORA (what 084's
+            /// PriroraDeviceClassification reads), no contract version; it holds its 16 inputs' mutes, off.
+            /// </summary>
+            private void Place(string name, byte model)
+            {
+                byte[] vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes;
+                var device = StandInNetwork.PlaceDevice(name, vendor, System.Text.Encoding.ASCII.GetBytes("PRIRORA\0"), new byte[] { 0, 0, 0, 0, 0, 0xAB, 0x17, model });
+                for (uint channel = 1; channel <= 16; channel++) device.SetParameter(InputMute, 0, channel);
+                placed[name] = device;
+            }
+
+            /// <summary>The input mute the placed device holds for a channel.</summary>
+            public uint? Mute(string name, uint channel) => placed[name].GetParameter(InputMute, channel);
+
+            /// <summary>Takes the device off the network; with comeBack it is placed again at once.</summary>
+            public void Remove(string name, bool comeBack = false)
+            {
+                StandInNetwork.RemoveDevice(placed[name]);
+                if (comeBack) StandInNetwork.PlaceDevice(placed[name]);
+            }
+
             protected override void Run()
             {
+                Place("a16d16-one", 0x99);
+                Place("sb3224-two", 0x98);
                 var cryptographyTrace = New("Severity", "PRIRORA.Severity.SeverityTraceSource", "PcCryptography", SourceLevels.Information, true, true);
                 Call("TalbeVik", "PRIRORA.TalbeVik.Cryptography.Cryptography", "SetCryptographyProvider",
                     New("TalbeVik.Platform", "PRIRORA.TalbeVik.Platform.Cryptography.PcCryptography", cryptographyTrace));
@@ -29,13 +64,29 @@ namespace NetworkIO.Tests.NetworkIOController
                 Call("GenericFunction", "PRIRORA.GenericFunctionLib.ConsoleStorageGenericStorage", "LoadValuesFromFile");
                 Call("GenericFunction", "PRIRORA.GenericFunctionLib.UserStorageGenericStorage", "LoadValuesFromFile");
                 Call("NetworkIOController", "NetworkIOController.CoreComponents", "Initialise");
+                // The bootstrap's catalog, the program folder's *.dll and *.exe, as Windows finds it: Mono's MEF skips
+                // the exe (it holds WPF types), so its one export, AspectCollection (IEnvironment, which 084's browse
+                // chain imports), is added to the catalog by its type.
+                string folder = (string)Get("UtilsLib", "PRIRORA.UtilsLib.ProcessUtil", "ExecutableDirectory");
+                var directoryCatalog = TypeOf("UtilsLib.Platform", "PRIRORA.UtilsLib.Platform.Composition.SafeDirectoryCatalog");
+                TypeOf("UtilsLib.Platform", "PRIRORA.UtilsLib.Platform.Composition.BootstrapComposition").GetField("sm_Container", BindingFlags.Static | BindingFlags.NonPublic)
+                    .SetValue(null, new CompositionContainer(new AggregateCatalog(
+                        (ComposablePartCatalog)System.Activator.CreateInstance(directoryCatalog, folder, "*.dll", trace),
+                        (ComposablePartCatalog)System.Activator.CreateInstance(directoryCatalog, folder, "*.exe", trace),
+                        new TypeCatalog(TypeOf("NetworkIOController", "NetworkIOController.AspectCollection")))));
                 Call(TypeOf("UtilsLib.Platform", "PRIRORA.UtilsLib.Platform.Composition.IServerBootstrapComponent"),
                     "UtilsLib.Platform", "PRIRORA.UtilsLib.Platform.Composition.BootstrapComposition", "Run", trace);
             }
         }
 
+        /// <summary>
+        /// From the Controller's own start: its levels answer, the placed devices are browsed and their drivers
+        /// built; the first is owned and an input's mute set through its PARAM command reaches the device; a
+        /// device that leaves goes Offline and is purged, one that comes back at once stays Online; EXIT ends
+        /// the interpreter.
+        /// </summary>
         [Fact]
-        public void TheComposedLevelsAnswerAtTheControllerPromptAndExitEndsTheInterpreter()
+        public void TheControllerFindsThePlacedDevicesControlsThemAndPurgesOneThatLeaves()
         {
             var controller = ProgramDomain.Create<Controller>("NetworkIOController", "062_NetworkIOController");
             string failure = controller.Start();
@@ -53,6 +104,37 @@ namespace NetworkIO.Tests.NetworkIOController
                 Assert.Contains("ID: RefreshDanteDevices PerAssigner 0 0", functions);
                 Assert.Contains("ID: SupportedDeviceClassifications PerAssigner 0 0", functions);
                 Assert.Contains("ID: Controller Status Bar PerAssigner 0 0", functions);
+
+                string browsed = ProgramDomain.Type(client, "dante browsing devices", "sb3224-two");
+                Assert.Contains("a16d16-one", browsed);
+                Assert.Contains("sb3224-two", browsed);
+                string drivers = ProgramDomain.Type(client, "dante iodevice stagebox showdevices", "SB 32.24 [\"sb3224-two\"]");
+                Assert.Contains("A16.D16 [\"a16d16-one\"]", drivers);
+                Assert.Contains("SB 32.24 [\"sb3224-two\"]", drivers);
+                Assert.Contains("Device at 0: \"a16d16-one\"", ProgramDomain.Type(client, "dante iodevice d0 name", "Device at 0"));
+
+                // Ownership is taken once the device's status has reached the driver, after its contract is agreed
+                // (1.5 to 6 s after the start): the line is typed again until its channels take it.
+                const string owned = "Set \"PRIRORA.MixedFormatStageBox.AnalogueInputParameterId.LocalOwnershipState\" to \"OwnedByMe\"";
+                Assert.Contains(owned, ProgramDomain.Type(client, "dante iodevice d0 param -p LocalOwnershipState -v OwnedByMe", owned, 15));
+                Assert.Matches("DeviceParameterId.LocalOwnershipState +OwnedByMe", ProgramDomain.Type(client, "dante iodevice d0 param -p DeviceParameterId.LocalOwnershipState", "Controller>"));
+                Assert.Matches("AnalogueInputParameterId.LocalOwnershipState +OwnedByMe", ProgramDomain.Type(client, "dante iodevice d0 param -d Analogue -s Input -n 1 -p LocalOwnershipState", "OwnedByMe"));
+                // The first analogue input's mute, AnalogueInputParameterId.Ownership ([ParameterId(ParameterId.InputMute)]).
+                const string muted = "Set \"PRIRORA.MixedFormatStageBox.AnalogueInputParameterId.Ownership\" to \"True\"";
+                Assert.Contains(muted, ProgramDomain.Type(client, "dante iodevice d0 param -d Analogue -s Input -n 1 -p InputParameterId.Ownership -v True", muted));
+                Assert.True(SpinWait.SpinUntil(() => controller.Mute("a16d16-one", 1) == 1, 5000));
+
+                // 007 reports a removed device Offline after its 15 s grace period; the one back at once stays Online
+                // (its old node's Offline comes a second before the other's).
+                controller.Remove("sb3224-two", comeBack: true);
+                Thread.Sleep(1000);
+                controller.Remove("a16d16-one");
+                string devices = null;
+                Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Offline"), 30000), devices);
+                Assert.Matches("sb3224-two +SB 32.24 +Online", devices);
+                Assert.Contains("Purged a16d16-one.", ProgramDomain.Type(client, "dante iodevice purge a16d16-one", "Purged"));
+                Assert.DoesNotContain("a16d16-one", ProgramDomain.Type(client, "dante iodevice devices", "sb3224-two"));
+
                 ProgramDomain.Send(client, "exit");
                 Assert.True(controller.InterpreterEnds(5000));
             }

@@ -57,15 +57,15 @@ namespace NetworkIO.Tests.Programs
         }
 
         /// <summary>
-        /// Types a line and reads what the console sends back until it holds expected, or 5 s have
+        /// Types a line and reads what the console sends back until it holds expected, or the seconds have
         /// passed. The listener registers a client on its own thread, so the line is typed again each
         /// second until the answer comes. Returns all text received.
         /// </summary>
-        public static string Type(TcpClient client, string line, string expected)
+        public static string Type(TcpClient client, string line, string expected, int seconds = 5)
         {
             var received = new StringBuilder();
             var buffer = new byte[4096];
-            for (int attempt = 0; attempt < 50 && !received.ToString().Contains(expected); attempt++)
+            for (int attempt = 0; attempt < seconds * 10 && !received.ToString().Contains(expected); attempt++)
             {
                 if (attempt % 10 == 0)
                 {
