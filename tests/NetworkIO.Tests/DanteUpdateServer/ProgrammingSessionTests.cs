@@ -120,9 +120,9 @@ namespace NetworkIO.Tests.DanteUpdateServer
         /// the Config.xml path as a relative URI (the folder), and File reads the firmware path
         /// as one file name in the working directory, so the firmware is written there under that name too.
         /// </summary>
-        private static string[] PlaceFirmware()
+        internal static string[] PlaceFirmware(string pluginFolder = "DanteStageBoxFirmware")
         {
-            string directory = ProgramDataHelper.HostProcessDirectoryPath + "\\DanteStageBoxFirmware";
+            string directory = ProgramDataHelper.HostProcessDirectoryPath + "\\" + pluginFolder;
             ProgramDataHelper.PrepareDirectoryPath(ref directory);
             string folder = Path.GetDirectoryName(new XmlUrlResolver().ResolveUri(null, directory + ProgramDataHelper.ConfigFileName).LocalPath);
             Directory.CreateDirectory(folder);

@@ -44,12 +44,11 @@ namespace NetworkIO.Tests.NetworkIOController
             /// <summary>The input mute the placed device holds for a channel.</summary>
             public uint? Mute(string name, uint channel) => placed[name].GetParameter(InputMute, channel);
 
-            /// <summary>Takes the device off the network; with comeBack it is placed again at once.</summary>
-            public void Remove(string name, bool comeBack = false)
-            {
-                StandInNetwork.RemoveDevice(placed[name]);
-                if (comeBack) StandInNetwork.PlaceDevice(placed[name]);
-            }
+            /// <summary>Takes the device off the network.</summary>
+            public void Remove(string name) => StandInNetwork.RemoveDevice(placed[name]);
+
+            /// <summary>Places the removed device on the network again.</summary>
+            public void PlaceAgain(string name) => StandInNetwork.PlaceDevice(placed[name]);
 
             protected override void Run()
             {
@@ -126,7 +125,8 @@ namespace NetworkIO.Tests.NetworkIOController
 
                 // 007 reports a removed device Offline after its 15 s grace period; the one back at once stays Online
                 // (its old node's Offline comes a second before the other's).
-                controller.Remove("sb3224-two", comeBack: true);
+                controller.Remove("sb3224-two");
+                controller.PlaceAgain("sb3224-two");
                 Thread.Sleep(1000);
                 controller.Remove("a16d16-one");
                 string devices = null;
@@ -134,6 +134,9 @@ namespace NetworkIO.Tests.NetworkIOController
                 Assert.Matches("sb3224-two +SB 32.24 +Online", devices);
                 Assert.Contains("Purged a16d16-one.", ProgramDomain.Type(client, "dante iodevice purge a16d16-one", "Purged"));
                 Assert.DoesNotContain("a16d16-one", ProgramDomain.Type(client, "dante iodevice devices", "sb3224-two"));
+                // Back on the network, the purged device gets a driver again.
+                controller.PlaceAgain("a16d16-one");
+                Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Online"), 10000), devices + controller.Output);
 
                 ProgramDomain.Send(client, "exit");
                 Assert.True(controller.InterpreterEnds(5000));
