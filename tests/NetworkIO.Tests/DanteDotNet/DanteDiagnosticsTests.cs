@@ -111,7 +111,7 @@ namespace NetworkIO.Tests.DanteDotNet
         [Fact]
         public void ConmonGlobalSubscribeIsListedByPrintGlobalAndGoneAfterGlobalUnsubscribe()
         {
-            // The program runs the shared runtime (082's CmmQuery starts it); the local ConMon
+            // The program runs the shared runtime (its Dante environment starts it); the local ConMon
             // server connects the client and answers its requests as the runtime processes events.
             PRIRORA.DanteDotNet.DanteAPI.DanteRuntime.Start();
             const string subscriptions = "DANTE\nConmon\nSUBscriptions\n";

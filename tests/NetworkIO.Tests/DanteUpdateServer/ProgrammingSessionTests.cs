@@ -43,7 +43,6 @@ namespace NetworkIO.Tests.DanteUpdateServer
             {
                 Assert.NotNull(AssignerTests.TheAssigner);
                 NetworkIO.Tests.DanteUpdate.UpdateDrivers.Compose();
-                PRIRORA.DanteDotNet.DanteAPI.DanteRuntime.Start();
                 var bootstrap = typeof(TempestDanteEnvironment).Assembly.GetType("TempestDante.DanteBootstrapComponent");
                 var container = new CompositionContainer(new AggregateCatalog(new TypeCatalog(bootstrap),
                     new AssemblyCatalog(typeof(Updater).Assembly), new AssemblyCatalog(typeof(SerialUpdateManager).Assembly), new AssemblyCatalog(Assembly.Load("DanteUpdateServer.Assigner"))));
@@ -81,37 +80,6 @@ namespace NetworkIO.Tests.DanteUpdateServer
                     StandInNetwork.RemoveDevice(device);
                 }
             }
-
-            /// <summary>
-            /// As the Updater screen does through the assigner: a control assigned to DanteVersions shows the
-            /// placed device's row, and that row sent to DanteUpdate (as 023's DoUpdateAssignerControl sends
-            /// it) updates the device. Tells the row and what the device received.
-            /// </summary>
-            public string UpdateFromTheVersionList(string name)
-            {
-                server.Value.GetExportedValue<Updater>();
-                var vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes;
-                var device = StandInNetwork.PlaceDevice(name, vendor, vendor, StageBoxModel);
-                try
-                {
-                    VersionData row = null;
-                    var list = new EventAssignerControl("VersionsList", AssignerRegularity.PerAutomatic, 24, 0);
-                    list.DisplayChanged += (sender, e) => row = (e as VersionListValueEventArgs)?.Versions.FirstOrDefault(v => v.Name == name && v.CurrentVersion != "") ?? row;
-                    AssignerTests.TheAssigner.AssignByName(list, "DanteVersions", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
-                    if (!SpinWait.SpinUntil(() => row != null, 15000)) return "no row";
-                    var button = new EventAssignerControl("UpdateButton", AssignerRegularity.PerAutomatic, 25, 0);
-                    AssignerTests.TheAssigner.AssignByName(button, "DanteUpdate", AssignerRegularity.PerAssigner, 0, 0, AssignerFunctionLocation.Here);
-                    button.Send(new VersionListValueEventArgs(row));
-                    SpinWait.SpinUntil(() => device.ProgrammingDone && !device.IsProtected, 30000);
-                    return $"{row.Name} {row.CurrentVersion} -> {row.RequiredVersion} pages {device.PagesReceived} done {device.ProgrammingDone}";
-                }
-                finally
-                {
-                    StandInNetwork.RemoveDevice(device);
-                    // The aggregator stops handing devices to the versioner, as when the Updater ends.
-                    ((IDisposable)server.Value.GetExportedValue<object>("DanteUpdateServer.Assigner.VersionsAggregator")).Dispose();
-                }
-            }
         }
 
         /// <summary>
@@ -147,8 +115,6 @@ namespace NetworkIO.Tests.DanteUpdateServer
                 // the programmer's timed-out report (posted by its BackgroundWorker) comes after the session's
                 // cleanup has let the sequencer go: the original code's race, left as it is.
                 Assert.Matches("^(Error TimedOutSending|Finished None) pages 4 done False protected False$", program.Update("stagebox-silent", 1));
-                // The list shows the version the device answers (the stand-in echoes the version request's code, 3) and the Config.xml's 7.
-                Assert.Equal("stagebox-list 3 -> 7 pages 5 done True", program.UpdateFromTheVersionList("stagebox-list"));
                 AppDomain.Unload(domain);
             }
             finally

@@ -20,32 +20,31 @@ namespace NetworkIO.Tests.DeviceProtocol
     public class ParameterMessageTests
     {
         /// <summary>
-        /// A browsed A16.D16 builds its driver, whose WelveZo device agrees its contract with the placed
-        /// device; an input mute set through the driver's parameter reaches the device as the vendor
-        /// protocol's input mute of that channel.
+        /// A browsed A16.D16 gets its driver from the environment's browse, whose WelveZo device agrees its
+        /// contract with the placed device; an input mute set through the driver's parameter reaches the
+        /// device as the vendor protocol's input mute of that channel.
         /// </summary>
         [Fact]
         public void AnInputMuteSetOnTheDriverReachesTheDeviceAsItsWelveZoParameter()
         {
             Assert.True(NetworkIO.Tests.MixedFormatStageBox.MixedFormatStageBoxDriverTests.Composed.Value);
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            Assert.NotNull(DanteDeviceIOEnvironmentTests.Composed.Value);
             // As 084's CoreComponentsInitialiser registers it: the devices' control answers reach 013's gateway.
             VendorMessageHandlerCollection.Instance.RegisterVendorMessageHandler(MessageHandler.Instance);
             // The driver's input mute: AnalogueInputParameterId.Ownership, [ParameterId(ParameterId.InputMute)].
             const uint mute = (uint)ParameterId.InputMute;
             byte[] vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes, model = { 0, 0, 0, 0, 0, 0xAB, 0x17, 0x99 };
-            var placed = StandInNetwork.PlaceDevice("a16d16-message", vendor, vendor, model);
-            // The driver names no contract versions (no Versions attribute): it agrees a device that reports none.
-            placed.ContractVersion = new System.Version(0, 0);
+            // The maker's devices browse with the manufacturer text 084's PriroraDeviceClassification reads; the driver
+            // names no contract versions (no Versions attribute) and agrees a device that reports none.
+            var placed = StandInNetwork.PlaceDevice("a16d16-message", vendor, System.Text.Encoding.ASCII.GetBytes("PRIRORA\0"), model);
             // The device holds the mute of each of its 16 inputs (unmuted), which its bulk status reports.
             for (uint c = 1; c <= 16; c++) placed.SetParameter(mute, 0, c);
             DanteDeviceDriver driver = null;
             try
             {
-                var node = new BrowsedDeviceProperties(placed.Name, new DeviceId(placed.DeviceId), new Id64(model), "PRIRORA");
-                driver = (DanteDeviceDriver)builder.ExtractAssembly(node, type => true).Single();
-                var device = (IxsaRio)driver.ConMonDeviceHost.ConMonDevice;
-                Assert.True(SpinWait.SpinUntil(() => device.CommsContractNegotiator.AgreementStatus != AgreementStatus.Pending, 10000));
+                driver = DanteDeviceIOEnvironmentTests.BrowsedDriver(placed.Name);
+                IxsaRio device = null;
+                Assert.True(SpinWait.SpinUntil(() => (device = (IxsaRio)driver.ConMonDeviceHost?.ConMonDevice) != null && device.CommsContractNegotiator.AgreementStatus != AgreementStatus.Pending, 10000));
                 Assert.Equal(AgreementStatus.Agreed, device.CommsContractNegotiator.AgreementStatus);
 
                 var input = driver.GetDeviceIOCollection(SubHostId.Audio).Inputs.OfType<DanteDeviceIO<AnalogueInputParameterId>>().First();

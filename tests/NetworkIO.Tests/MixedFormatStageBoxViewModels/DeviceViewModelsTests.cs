@@ -127,7 +127,7 @@ namespace NetworkIO.Tests.MixedFormatStageBoxViewModels
         }
 
         /// <summary>
-        /// A PatchR on the stand-in network: a GPO of its view model (PatchR's GPOs have no ownership),
+        /// A PatchR on the stand-in network, its driver built by the environment's browse: a GPO of its view model (PatchR's GPOs have no ownership),
         /// assigned by the ComponentAssigner as the PatchR handler's LoadDevice does, shows the
         /// device's GPO state, and a press of it reaches the device. The GPO's parameters are connected
         /// as 050's DeviceController connects a channel: a ParameterRangeController whose
@@ -139,12 +139,12 @@ namespace NetworkIO.Tests.MixedFormatStageBoxViewModels
         {
             NetworkIO.Tests.GenericControl.GenericControlTests.ComposeDriver();
             Assert.True(NetworkIO.Tests.MixedFormatStageBox.MixedFormatStageBoxDriverTests.Composed.Value);
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            Assert.NotNull(DanteDeviceIOEnvironmentTests.Composed.Value);
             VendorMessageHandlerCollection.Instance.RegisterVendorMessageHandler(MessageHandler.Instance);
             const uint gpo = (uint)PRIRORA.WelveZo.ParameterId.GpoState;
             byte[] vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes, model = { 0, 0, 0, 0, 0, 0xAB, 0x17, 0x9e };
-            var placed = StandInNetwork.PlaceDevice("patchr-viewmodel", vendor, vendor, model);
-            placed.ContractVersion = new System.Version(0, 0);
+            // PatchR's classification names no manufacturer; the device reports no contract version.
+            var placed = StandInNetwork.PlaceDevice("patchr-viewmodel", vendor, null, model);
             // Every GPO of the device is on.
             for (uint c = 1; c <= 4; c++) placed.SetParameter(gpo, 1, c);
             DanteDeviceDriver driver = null;
@@ -152,15 +152,16 @@ namespace NetworkIO.Tests.MixedFormatStageBoxViewModels
             ReadOnlyDistinctCollection<Parameter> parameters = null;
             try
             {
-                var node = new BrowsedDeviceProperties(placed.Name, new DeviceId(placed.DeviceId), new Id64(model), "");
-                driver = (DanteDeviceDriver)builder.ExtractAssembly(node, type => true).Single();
+                driver = DanteDeviceIOEnvironmentTests.BrowsedDriver(placed.Name);
+                // The driver builds its I/O once it has joined the host.
+                Assert.True(SpinWait.SpinUntil(() => driver.GetDeviceIOCollection(SubHostId.Gpi) != null, 5000));
                 var output = driver.GetDeviceIOCollection(SubHostId.Gpi).Outputs.OfType<DanteDeviceIO<GpioOutputWithoutOwnershipParameterId>>().First();
                 channelControl = new ParameterRangeController(new FunctionIdFactory(AssignerRegularity.PerRemoteIODevice, driver.IndexOnHost + 1, output.Number));
                 parameters = new ReadOnlyDistinctCollection<Parameter>(new[] { output.GetDeviceParameter<DeviceParameter>(GpioOutputWithoutOwnershipParameterId.Value).NetParameter });
                 channelControl.ConnectParameters(output.ParameterisedNetDomain, parameters);
                 // Connected as the device joins the host, before it reports its state (the controller starts Off).
-                var device = (IxsaRio)driver.ConMonDeviceHost.ConMonDevice;
-                Assert.True(SpinWait.SpinUntil(() => device.CommsContractNegotiator.AgreementStatus == AgreementStatus.Agreed, 10000));
+                IxsaRio device = null;
+                Assert.True(SpinWait.SpinUntil(() => (device = (IxsaRio)driver.ConMonDeviceHost?.ConMonDevice) != null && device.CommsContractNegotiator.AgreementStatus == AgreementStatus.Agreed, 10000));
 
                 var viewModel = Make<PRIRORA.PatchR.ViewModels.PatchR_FullViewModel>();
                 Set(viewModel, nameof(DanteDeviceViewModel.Index), (int)driver.IndexOnHost);

@@ -88,6 +88,7 @@ namespace NetworkIO.Tests.NetworkIOController
         public void TheControllerFindsThePlacedDevicesControlsThemAndPurgesOneThatLeaves()
         {
             var controller = ProgramDomain.Create<Controller>("NetworkIOController", "062_NetworkIOController");
+            controller.ForgetStoredUserValues();
             string failure = controller.Start();
             Assert.True(failure == null, failure + controller.Output);
             using (var client = ProgramDomain.Connect(2451))

@@ -86,13 +86,6 @@ namespace NetworkIO.Tests.NetworkIOUpdater
                 BootstrapComposition.Run<IServerBootstrapComponent>(trace);
             }
 
-            /// <summary>
-            /// Removes the user values stored under the Updater's family: DanteDomainsTests stores a DDM
-            /// address there, and with one the start waits its 20 s for that DDM.
-            /// </summary>
-            public void ForgetStoredUserValues() =>
-                System.IO.File.Delete(System.IO.Path.Combine(SystemFilePaths.ProductUserDataDir, PRIRORA.UtilsLib.ProcessUtil.ExecutableName + "UserStorage.cfg"));
-
             /// <summary>OnExit's first step: pending stored values are written now, and no later.</summary>
             public void Exit() => PRIRORA.UtilsLib.LifetimeManagement.InformShuttingDown(ShutdownSource.Standard);
 

@@ -134,6 +134,14 @@ namespace NetworkIO.Tests.Programs
             return failure?.ToString() ?? (interpreter == null ? "no Command Interpreter thread" : null);
         }
 
+        /// <summary>
+        /// Removes the user values stored under the program's family: DanteDomainsTests stores a DDM
+        /// address there, and with one the start waits its 20 s for that DDM.
+        /// </summary>
+        public void ForgetStoredUserValues() =>
+            File.Delete(Path.Combine((string)Get("UtilsLib", "PRIRORA.UtilsLib.SystemFilePaths", "ProductUserDataDir"),
+                (string)Get("UtilsLib", "PRIRORA.UtilsLib.ProcessUtil", "ExecutableName") + "UserStorage.cfg"));
+
         /// <summary>Whether the interpreter thread ends within the time.</summary>
         public bool InterpreterEnds(int milliseconds) => interpreter.Join(milliseconds);
 

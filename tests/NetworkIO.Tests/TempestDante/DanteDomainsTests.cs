@@ -92,7 +92,7 @@ namespace NetworkIO.Tests.TempestDante
         [Fact]
         public void ReconnectionToADdmThatDoesNotAnswerEndsDisconnected()
         {
-            // The program's NIC configuration starts the runtime; this test's provider asks for none.
+            // The program's Dante environment starts the runtime; this test of the domains below it starts it.
             PRIRORA.DanteDotNet.DanteAPI.DanteRuntime.Start();
             var shown = new List<string>();
             Assign("DanteDomains.DomainHandlerStateDescription", 84, text => { lock (shown) shown.Add(text); });

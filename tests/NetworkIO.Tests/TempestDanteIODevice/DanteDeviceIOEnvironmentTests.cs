@@ -45,19 +45,16 @@ namespace NetworkIO.Tests.TempestDanteIODevice
 
         internal static bool MeteringStartedWithTheEnvironment;
 
-        /// <summary>
-        /// Takes a built device out of the process as 084's purger (out of the build) does: off the
-        /// host, off the ConMon gateway, and its host domain off the net manager.
-        /// </summary>
-        internal static void Purge(DanteDeviceDriver driver)
+        /// <summary>Takes a built device out of the process through 084's purger, as DANTE IODevice Purge does.</summary>
+        internal static void Purge(DanteDeviceDriver driver) =>
+            Composed.Value.GetExportedValue<PRIRORA.TempestDante.IODevice.Destruction.Purger>().PurgeDevice(driver);
+
+        /// <summary>The driver the environment's browse builds for a device placed on the network, once integrated.</summary>
+        internal static DanteDeviceDriver BrowsedDriver(string name)
         {
-            var address = driver.NetHost.Address;
-            var conMonDevice = driver.ConMonDeviceHost?.ConMonDevice;
-            var gateway = driver.ConMonMessagingGateway;
-            DanteDevicesHost.Instance.HostedDevices.Remove(driver, DeviceCollection.RemovalPolicy.Force);
-            if (conMonDevice != null)
-                gateway?.RemoveDevice(conMonDevice);
-            NetworkIO.Tests.SolraLor.SolraLorCommandsTests.Start().Domains.Deregister(address);
+            DanteDeviceDriver driver = null;
+            Assert.True(SpinWait.SpinUntil(() => (driver = DeviceDriverLookup.Instance.GetDeviceDrivers(name, false).FirstOrDefault())?.IsIntegrated == true, 10000), name + " browsed");
+            return driver;
         }
 
         /// <summary>
@@ -67,8 +64,6 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         /// </summary>
         internal static readonly Lazy<CompositionContainer> Composed = new Lazy<CompositionContainer>(() =>
         {
-            DanteAPI.DanteRuntime.Start();
-            Assert.True(SpinWait.SpinUntil(() => DanteAPI.ConMonClient.State == DanteFacade.ConMon.ClientState.Connected, 10000));
             EnvironmentConfigurationSpecifier.Instance.RegisterSpecifier(new ControllerConfiguration());
             var environment = new DeviceEnvironment();
             environment.Services.Register(NetworkIO.Tests.SolraLor.SolraLorCommandsTests.Start());
@@ -79,6 +74,8 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             var container = new CompositionContainer(new AggregateCatalog(new TypeCatalog(bootstrap), ioDevice));
             container.ComposeExportedValue<IEnvironment>(environment);
             container.ComposeParts(new InitComponentImporter<IServerBootstrapComponent>());
+            // The environment has started the Dante runtime, on which the process's ConMon client connects.
+            Assert.True(SpinWait.SpinUntil(() => DanteAPI.ConMonClient.State == DanteFacade.ConMon.ClientState.Connected, 10000));
             // Read here (registered for metering messages): the metering tests stop the server to drive it themselves.
             MeteringStartedWithTheEnvironment = MeteringServer.Instance.IsStarted && SpinWait.SpinUntil(
                 () => DanteAPI.ConMonClient.ChannelRegistrar.OutboundMonitoringChannels.Contains(DanteFacade.ConMon.ChannelType.Metering), 10000);
