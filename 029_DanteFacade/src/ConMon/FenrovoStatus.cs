@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using DanteFacade.Routing;
 using static NativeMethods;
 
@@ -307,6 +308,11 @@ namespace DanteFacade.ConMon
 			ushort flags = conmon_fenrovo_interface_get_flags(nic, body);
 			IsUp = (flags & CONMON_FENROVO_INTERFACE_FLAG_UP) != 0;
 			IsStatic = (flags & CONMON_FENROVO_INTERFACE_FLAG_STATIC) != 0;
+			// Six bytes, or none when the device reports no MAC address for the interface.
+			byte* mac = conmon_fenrovo_interface_get_mac_address(nic, body);
+			var macAddress = new byte[mac == null ? 0 : 6];
+			for (int i = 0; i < macAddress.Length; i++) macAddress[i] = mac[i];
+			MacAddress = macAddress.Length == 0 ? PhysicalAddress.None : new PhysicalAddress(macAddress);
 		}
 
 		public IPAddress IpAddress { get; }
@@ -320,6 +326,8 @@ namespace DanteFacade.ConMon
 		public bool IsUp { get; }
 
 		public bool IsStatic { get; }
+
+		public PhysicalAddress MacAddress { get; }
 
 		public override string Description()
 		{

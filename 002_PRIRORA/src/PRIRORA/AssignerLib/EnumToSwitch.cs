@@ -5,8 +5,6 @@ namespace PRIRORA.AssignerLib
     using System.Linq;
     using System.Runtime.CompilerServices;
 
-    using Assigner;
-
     using PRIRORA.NetworkTypes;
 
     /// <summary>
@@ -94,7 +92,7 @@ namespace PRIRORA.AssignerLib
             string switchFunctionName,
             string[] switchFunctionLegends,
             TEnum enumValue,
-            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Contrologix,
+            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Here,
             LedColourType? switchFunctionBaseColour = null,
             TEnum? switchOffValue = null,
             bool allowSwitchOnOff = true,
@@ -103,9 +101,11 @@ namespace PRIRORA.AssignerLib
                 new FunctionId(enumFunctionName, enumFunctionRegularity, enumFunctionRegular, enumFunctionIndex),
                 switchFunctionName,
                 switchFunctionLegends,
-                enumValue,
+                GetHistory(enumValue),
+                GetLedValues(enumValue),
                 enumFunctionLocation,
                 switchFunctionBaseColour,
+                null,
                 switchOffValue,
                 allowSwitchOnOff,
                 displayOnly)
@@ -138,7 +138,7 @@ namespace PRIRORA.AssignerLib
             string[] switchFunctionLegends = null,
             List<TEnum> enumValues = null,
             Dictionary<TEnum, LedValueEventArgs> switchLedValues = null,
-            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Contrologix,
+            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Here,
             LedColourType? switchFunctionBaseColour = null,
             TEnum? switchOnValue = null,
             TEnum? switchOffValue = null,
@@ -179,7 +179,7 @@ namespace PRIRORA.AssignerLib
             string[] switchFunctionLegends = null,
             List<TEnum> enumValues = null,
             Dictionary<TEnum, LedValueEventArgs> switchLedValues = null,
-            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Contrologix,
+            AssignerFunctionLocation enumFunctionLocation = AssignerFunctionLocation.Here,
             LedColourType? switchFunctionBaseColour = null,
             TEnum? switchOnValue = null,
             TEnum? switchOffValue = null,
@@ -236,7 +236,7 @@ namespace PRIRORA.AssignerLib
             this.enumSwitchFunction = new EnumSwitchFunction<TEnum>(switchFunctionName, enumFunctionId.Regularity, enumFunctionId.Regular, enumFunctionId.Index, ledMode, this, switchFunctionLegends, switchFunctionBaseColour ?? default(LedColourType));
             // Assignment happens last, after both the control and the switch function exist, since
             // prepare and display callbacks reach into them.
-            TheAssigner.AssignById(this.enumControl, enumFunctionId, enumFunctionLocation);
+            Assigner.TheAssigner.AssignById(this.enumControl, enumFunctionId, enumFunctionLocation);
         }
 
         /// <summary>Gets the switch function for this enum switcher</summary>
@@ -567,7 +567,7 @@ namespace PRIRORA.AssignerLib
             /// <param name="legends">An array of exactly four legends on the OLED display</param>
             /// <param name="baseColour">The base colour of the LED</param>
             public EnumSwitchFunction(string functionToCreateName, AssignerRegularity functionToCreateRegularity, int functionToCreateRegular, int functionToCreateIndex, LedMode ledMode, EnumToSwitch<TFuncEnum> adaptor, string[] legends, LedColourType baseColour)
-                : base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex, DisplayAs.OledLine, LedValueEventArgs.Off, InputValidity.ValidWhenSurfaceInControl, OutputValidity.ValidWhenSurfaceInControl, DisplayUnits.NoUnit, baseColour, true)
+                : base(functionToCreateName, functionToCreateRegularity, functionToCreateRegular, functionToCreateIndex, DisplayAs.DisplayAsSwitch, LedValueEventArgs.Off, InputValidity.InputValid, OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, baseColour, true)
             {
                 this.enumToSwitch = adaptor;
                 this.ledMode = ledMode;
@@ -595,7 +595,7 @@ namespace PRIRORA.AssignerLib
 
                 switch (switchValueEventArgs.SwitchValue)
                 {
-                    case SwitchEventType.ExactlyOn:
+                    case SwitchEventType.Press:
                         // Exactly On steps to the next value; in press mode the LED lights
                         // regardless of the value selected.
                         this.enumToSwitch.SelectNextEnumEntry(originatingSurfaceID);
@@ -606,7 +606,7 @@ namespace PRIRORA.AssignerLib
 
                         break;
 
-                    case SwitchEventType.ExactlyOff:
+                    case SwitchEventType.Release:
                         if (this.ledMode == LedMode.LedFollowsPress)
                         {
                             // Exactly Off selects nothing and only clears the LED in press mode.

@@ -29,9 +29,9 @@ namespace PRIRORA.IODevice.GenericControl
 
         private GlobalClearAllAttentionLedsFunction()
             : base(
-                "ClearAllAttentionLeds", AssignerRegularity.Universal, 0,
-                0, DisplayAs.StatusBeacon, DefaultValue, InputValidity.Valid,
-                OutputValidity.Valid, DisplayUnits.Default, LedColourType.Default, true)
+                "ClearAllAttentionLeds", AssignerRegularity.PerAssigner, 0,
+                0, DisplayAs.DisplayAsSwitch, DefaultValue, InputValidity.InputValid,
+                OutputValidity.OutputValid, DisplayUnits.DisplayUnitsUnknown, LedColourType.NotSet, true)
         {
             AddLegends(Legends);
         }
@@ -75,8 +75,8 @@ namespace PRIRORA.IODevice.GenericControl
 
             SwitchEventType value = eventArgs.SwitchValue;
 
-            // Only Short and Toggle presses clear; other switch events do nothing.
-            if (value == SwitchEventType.Short || value == SwitchEventType.Toggle)
+            // Only presses and switching on clear; other switch events do nothing.
+            if (value == SwitchEventType.Press || value == SwitchEventType.On)
             {
                 ClearAllAttentionLeds();
             }

@@ -2,13 +2,10 @@ using System;
 
 using DanteFacade.ConMon;
 
-using PRIRORA.Assigner.GenericControl;
 using PRIRORA.DanteDotNet.Routing;
-using PRIRORA.GenericFunction;
 using PRIRORA.NetworkTypes;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.GenericControl;
-using PRIRORA.Utils.Platform;
 
 namespace TempestDante.IODevice.GenericControl
 {

@@ -1,5 +1,4 @@
 using System.ComponentModel.Composition;
-using DanteFacade.AppInit;
 using DanteFacade.ConMon;
 using PRIRORA.IODevice;
 using PRIRORA.IODevice.GenericControl;
@@ -10,7 +9,6 @@ using PRIRORA.NetworkTypes;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.GenericControl;
 using PRIRORA.TempestDante.IODevice.GenericControl.Construction;
-using PRIRORA.TempestDante.PriroraVendor.AppInit;
 using PRIRORA.UtilsLib.Platform.Composition;
 using TempestDante.IODevice.GenericControl;
 
@@ -36,7 +34,7 @@ namespace TempestDante.IODevice.GenericControl {
         /// <summary>
         /// Displays start with empty text until a model name is known.
         /// </summary>
-        public DeviceModelAssignerFunction(FunctionId functionId) : base(functionId, DisplayAs.AutoFill, childId) { }
+        public DeviceModelAssignerFunction(FunctionId functionId) : base(functionId, DisplayAs.DisplayAsString, childId) { }
 
         /// <summary>
         /// Gets the model name

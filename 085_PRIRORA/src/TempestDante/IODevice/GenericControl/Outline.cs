@@ -18,7 +18,7 @@ namespace TempestDante.IODevice.GenericControl
         /// Null until Initialise runs; the integration handler looks up controllers through it, so
         /// devices integrated before then are never registered.
         /// </summary>
-        private ReferenceQueue deviceControllers;
+        private DevicesMonitor deviceControllers;
 
         /// <summary>
         ///     Prevent direct instantiation.
@@ -42,7 +42,7 @@ namespace TempestDante.IODevice.GenericControl
         ///     Sets this "semi singleton" up with the given device controllers.
         /// </summary>
         /// <param name="deviceControllers"> The device controllers we are using.</param>
-        internal void Initialise(ReferenceQueue deviceControllers)
+        internal void Initialise(DevicesMonitor deviceControllers)
         {
             // Initialise may run only once; a second call would also subscribe the handler a
             // second time and register each clear function twice.

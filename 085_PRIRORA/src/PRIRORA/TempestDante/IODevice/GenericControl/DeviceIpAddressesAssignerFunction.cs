@@ -19,7 +19,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl
         ///     Construct base object.
         /// </summary>
         public DeviceIpAddressesAssignerFunction(FunctionId functionId)
-            : base(functionId, DisplayAs.StringList, null, InputValidity.HardWired, GetOutputValidity(null), DisplayUnits.None, LedColourType.Green, true)
+            : base(functionId, DisplayAs.DisplayAsStringList, null, InputValidity.InputInvalid, GetOutputValidity(null), DisplayUnits.DisplayUnitsUnknown, LedColourType.Green, true)
         {
         }
 
@@ -29,7 +29,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl
         /// </summary>
         private static OutputValidity GetOutputValidity(DanteDeviceDriver danteDeviceDriver)
         {
-            return danteDeviceDriver == null ? OutputValidity.Invalid : OutputValidity.Valid;
+            return danteDeviceDriver == null ? OutputValidity.OutputInvalid : OutputValidity.OutputValid;
         }
 
         /// <summary>

@@ -5,14 +5,14 @@ using PRIRORA.NetworkTypes;
 namespace PRIRORA.TempestDante.IODevice.GenericControl
 {
     /// <summary>
-    /// Shows the current device's audio sample rate on a scribble strip, starting at Unspecified
+    /// Shows the current device's audio sample rate on a scribble strip, starting at NoSampleRate
     /// until a device is set.
     /// </summary>
     public class DeviceSampleRateAssignerFunction : DeviceStatusAssignerFunction
     {
-        private static readonly EnumValueEventArgs<SampleRate> defaultValue = new EnumValueEventArgs<SampleRate>(SampleRate.Unspecified);
+        private static readonly EnumValueEventArgs<SampleRate> defaultValue = new EnumValueEventArgs<SampleRate>(SampleRate.NoSampleRate);
 
-        public DeviceSampleRateAssignerFunction(FunctionId functionId) : base(functionId, DisplayAs.ScribbleStrip, defaultValue)
+        public DeviceSampleRateAssignerFunction(FunctionId functionId) : base(functionId, DisplayAs.DisplayAsEnum, defaultValue)
         {
         }
 
@@ -66,7 +66,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl
             /// </summary>
             IDeviceControlComponent IBuildsDeviceControlComponent.Build(AssignerRegularity regularity, int index)
             {
-                return new DeviceSampleRateAssignerFunction(new FunctionId("DeviceSampleRate", regularity, index));
+                return new DeviceSampleRateAssignerFunction(new FunctionId("DeviceSampleRate", regularity, index, 0));
             }
         }
     }

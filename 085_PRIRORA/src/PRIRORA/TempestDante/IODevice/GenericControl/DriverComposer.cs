@@ -16,6 +16,8 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
       // created and passed on first.
       var devicesMonitor = new TempestDanteDevicesMonitor();
 
+      ClearAllAttentionLedsRegistrar.Instance.Initialise(devicesMonitor);
+
       RegisterDevice();
       RegisterControl();
     }
@@ -25,7 +27,11 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
       // Device-level component builders for the Dante I/O devices.
       DeviceControlComponentFactoryRegistry.Instance.RegisterFactories(new IBuildsDeviceControlComponent[]
       {
-        new global::TempestDante.IODevice.GenericControl.DeviceHasBeenBrowsedAssignerFunction.Factory()
+        new global::TempestDante.IODevice.GenericControl.DeviceHasBeenBrowsedAssignerFunction.Factory(),
+        new DeviceIpAddressesAssignerFunction.Factory(),
+        new global::TempestDante.IODevice.GenericControl.DeviceManufacturerAssignerFunction.Factory(),
+        new global::TempestDante.IODevice.GenericControl.DeviceModelAssignerFunction.Factory(),
+        new DeviceSampleRateAssignerFunction.Factory()
       });
     }
 
@@ -34,6 +40,8 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
       // Parameter controllers for ownership state, owner name, analogue input mode and LED colour.
       Profiler.Instance.RegisterParameterControllerFactories(new ParameterControllerFactory[]
       {
+        new LocalOwnershipStateParameterControllerFactory(),
+        new OwnerNameParameterFactory(),
         new AnalogueInputModeParameterControllerFactory(),
         new LedColourParameterControllerFactory()
       });

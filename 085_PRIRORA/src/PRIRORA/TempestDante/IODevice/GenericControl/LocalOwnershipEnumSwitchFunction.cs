@@ -7,23 +7,23 @@ using TempestDante.IODevice.GenericControl;
 namespace PRIRORA.TempestDante.IODevice.GenericControl
 {
     /// <summary>
-    /// Maps the ownership enum to a panel switch; the LED is on only for OwnedDifferingLocal.
+    /// Maps the ownership enum to a panel switch; the LED is on only for OwnedByMe.
     /// </summary>
     public class LocalOwnershipEnumSwitchFunction : EnumToSwitch<OwnershipState>
     {
         /// <summary>
-        /// OwnedDifferingLocal and Unknown are the listed states for this switch.
+        /// OwnedByMe and NotOwnable are the listed states for this switch.
         /// </summary>
         public LocalOwnershipEnumSwitchFunction(FunctionId enumFunctionId, string switchFunctionName) : base(enumFunctionId, switchFunctionName,
             new[] { "OwnS", "Ownership Switch" }, new List<OwnershipState>
             {
-                OwnershipState.OwnedDifferingLocal,
-                OwnershipState.Unknown
+                OwnershipState.OwnedByMe,
+                OwnershipState.NotOwnable
             },
             new Dictionary<OwnershipState,LedValueEventArgs>
                 {
-                    {OwnershipState.OwnedDifferingLocal, LedValueEventArgs.On} 
-                }, AssignerFunctionLocation.Panel, default(LedColourType?), default(OwnershipState?), default(OwnershipState?), true, false)
+                    {OwnershipState.OwnedByMe, LedValueEventArgs.On} 
+                }, AssignerFunctionLocation.Here, default(LedColourType?), default(OwnershipState?), default(OwnershipState?), true, false)
         {
         }
 

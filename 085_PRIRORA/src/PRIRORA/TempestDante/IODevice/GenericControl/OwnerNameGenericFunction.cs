@@ -27,7 +27,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
     {
       SetFunctions(new TextGenericAssignerFunction(functionId, Legends, this), new NoGenericStorage(this), genericGroupingFactory != null ? genericGroupingFactory(this) : new NoGenericGrouping(this));
       // Accepted from every input source.
-      GenericAssignerFunction.SetInputValidity(InputValidity.ValidByAll);
+      GenericAssignerFunction.SetInputValidity(InputValidity.InputValid);
     }
 
     public GenericFunction GenericFunction { get { return this; } }

@@ -15,7 +15,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
 
     protected override bool MayEnterInputProcessingMode(InputProcessingMode inputProcessingMode)
     {
-      if (inputProcessingMode == InputProcessingMode.MasterShadow)
+      if (inputProcessingMode == InputProcessingMode.FromFunction)
         return false;
       return base.MayEnterInputProcessingMode(inputProcessingMode);
     }

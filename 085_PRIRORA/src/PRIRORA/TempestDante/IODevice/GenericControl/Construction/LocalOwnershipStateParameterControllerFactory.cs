@@ -5,7 +5,6 @@ using PRIRORA.SolraLor.GenericControl.GenericFunctions;
 using PRIRORA.SolraLor.Parameters;
 using PRIRORA.NetworkTypes;
 using PRIRORA.WelveZo.Ownership;
-using Args = PRIRORA.SolraLor.GenericControl.Construction.ParameterControllerFactory.Args;
 
 namespace PRIRORA.TempestDante.IODevice.GenericControl.Construction {
     /// <summary>
@@ -24,7 +23,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl.Construction {
       var enumParameterControlFunction = new EnumParameterControlEnumGenericFunction<OwnershipState>(args.FunctionId, new[]
                                        {
                                          "Own ", "Ownership"
-                                       }, AutoSection.Menu, new EnumValueEventArgs<OwnershipState>(OwnershipState.NotOwned));
+                                       }, AutoSection.NotSet, new EnumValueEventArgs<OwnershipState>(OwnershipState.NotOwned));
       // A switch function named "<function name>.Switch" is created here; the controller itself
       // holds no reference to it.
       new LocalOwnershipEnumSwitchFunction(args.FunctionId, args.FunctionId.Name + ".Switch");
