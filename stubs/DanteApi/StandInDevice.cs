@@ -13,6 +13,9 @@
 //  - set: each parameter of its component list stored and echoed as an update (each value followed by
 //    its result code, 0 = ok); the list holds device protect (18), set false at first, the serial data
 //    stream (32) and every parameter a test sets; other parameters are left alone;
+//  - the owner (27) of each ownership domain: a set of a domain's owner (the domain's three words, id,
+//    index and tier, then the owner's eleven: id upper and lower word, 32 name bytes four a word, and
+//    level) is stored and echoed like the others, and the owners held are part of its bulk status;
 //  - serial data (parameter 32, one byte a word) goes to its serial port: frames of start byte 0xFF,
 //    code, payload length, payload and a checksum (the byte sum of code, length and payload). It
 //    answers a frame with a frame of the same code echoing its payload (the setup commands' values are
@@ -20,8 +23,8 @@
 //    payload; it counts the pages (code 11) since the start command (10). Its serial answers go to the
 //    sender as updates of parameter 32, like its other answers. A test can make it stop answering
 //    serial data.
-// Not modelled: multi-part requests, ownership domains, the vendor protocol's error results, a
-// device's own parameter changes, firmware being written.
+// Not modelled: multi-part requests, ownership rules (any owner may be set), the vendor protocol's
+// error results, a device's own parameter changes, firmware being written.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,7 +34,7 @@ using System.Runtime.InteropServices;
 public sealed unsafe class StandInDevice
 {
     const uint OpSet = 1, OpGet = 2, OpUpdate = 3;
-    const uint BulkStatus = 0, DeviceProtect = 18, SerialData = 32;
+    const uint BulkStatus = 0, DeviceProtect = 18, OwnerParameter = 27, SerialData = 32;
     /// <summary>The protocol version the device speaks: 1.4.</summary>
     const uint ProtocolWord = 1u << 16 | 4;
     const byte StartCode = 0xFF, StartDownload = 10, SendBlock = 11, SaveDownload = 12, ProgramDone = 14;
@@ -41,6 +44,8 @@ public sealed unsafe class StandInDevice
     /// <summary>Parameter values by (id, channel); channel null for a parameter not addressed per channel.</summary>
     readonly Dictionary<uint, SortedDictionary<uint, uint>> m_channelValues = new Dictionary<uint, SortedDictionary<uint, uint>>();
     readonly Dictionary<uint, uint> m_values = new Dictionary<uint, uint>();
+    /// <summary>The owner words of each ownership domain, by the domain's words (id, index, tier).</summary>
+    readonly Dictionary<Tuple<uint, uint, uint>, uint[]> m_owners = new Dictionary<Tuple<uint, uint, uint>, uint[]>();
     readonly List<byte> m_serialInput = new List<byte>();
 
     internal StandInDevice(string name, string defaultName, byte[] vendorId, byte[] manufacturerId, byte[] modelId)
@@ -103,6 +108,26 @@ public sealed unsafe class StandInDevice
             if (channel == null) return m_values.TryGetValue(parameterId, out var value) ? value : (uint?)null;
             return m_channelValues.TryGetValue(parameterId, out var values) && values.TryGetValue(channel.Value, out var channelValue) ? channelValue : (uint?)null;
         }
+    }
+
+    /// <summary>Makes the device report an owner (id, name of up to 32 ASCII bytes, level) of an ownership domain.</summary>
+    public void SetOwner(uint domain, uint index, uint tier, ulong ownerId, string ownerName, uint level = 0)
+    {
+        var name = new byte[32];
+        System.Text.Encoding.ASCII.GetBytes(ownerName, 0, Math.Min(32, ownerName.Length), name, 0);
+        var words = new List<uint> { (uint)(ownerId >> 32), (uint)ownerId };
+        for (int i = 0; i < 32; i += 4) words.Add((uint)(name[i] << 24 | name[i + 1] << 16 | name[i + 2] << 8 | name[i + 3]));
+        words.Add(level);
+        lock (this) m_owners[Tuple.Create(domain, index, tier)] = words.ToArray();
+    }
+
+    /// <summary>The name of the owner the device holds for an ownership domain, or null when it holds none.</summary>
+    public string GetOwnerName(uint domain, uint index, uint tier)
+    {
+        uint[] words;
+        lock (this) if (!m_owners.TryGetValue(Tuple.Create(domain, index, tier), out words)) return null;
+        var name = words.Skip(2).Take(8).SelectMany(word => new[] { (byte)(word >> 24), (byte)(word >> 16), (byte)(word >> 8), (byte)word });
+        return System.Text.Encoding.ASCII.GetString(name.TakeWhile(b => b != 0).ToArray());
     }
 
     internal IntPtr Handle { get; }
@@ -178,6 +203,11 @@ public sealed unsafe class StandInDevice
     /// <summary>Stores the values of a set block of a parameter in the component list.</summary>
     bool Set(uint parameterId, uint[] block)
     {
+        if (parameterId == OwnerParameter)
+        {
+            for (int i = 0; i + 14 <= block.Length; i += 14) m_owners[Tuple.Create(block[i], block[i + 1], block[i + 2])] = block.Skip(i + 3).Take(11).ToArray();
+            return true;
+        }
         if (m_channelValues.ContainsKey(parameterId))
         {
             for (int i = 0; i + 1 < block.Length; i += 2) Store(parameterId, block[i], block[i + 1]);
@@ -191,6 +221,7 @@ public sealed unsafe class StandInDevice
     /// <summary>The words of a parameter's values, each followed by its result code (ok).</summary>
     IEnumerable<uint> ValueWords(uint parameterId)
     {
+        if (parameterId == OwnerParameter) return m_owners.SelectMany(pair => new[] { pair.Key.Item1, pair.Key.Item2, pair.Key.Item3 }.Concat(pair.Value).Concat(new[] { 0u }));
         if (m_channelValues.TryGetValue(parameterId, out var values)) return values.SelectMany(pair => new[] { pair.Key, pair.Value, 0u });
         return m_values.TryGetValue(parameterId, out var value) ? new[] { value, 0u } : new uint[0];
     }
@@ -202,7 +233,7 @@ public sealed unsafe class StandInDevice
         if (bulkStatus)
         {
             words.AddRange(new uint[] { BulkStatus, 0, 0, 0 });
-            foreach (uint parameterId in m_values.Keys.Concat(m_channelValues.Keys).ToArray())
+            foreach (uint parameterId in m_values.Keys.Concat(m_channelValues.Keys).Concat(m_owners.Count > 0 ? new[] { OwnerParameter } : new uint[0]).ToArray())
             {
                 var values = ValueWords(parameterId).ToArray();
                 words.Add(parameterId);

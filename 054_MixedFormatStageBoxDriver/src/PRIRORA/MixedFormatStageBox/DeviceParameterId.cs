@@ -22,9 +22,11 @@ namespace PRIRORA.MixedFormatStageBox
         [ReadOnly(true)]
         OwnershipManagement = 1,
 
+        [ParameterId(ParameterId.Owner)]
         [ReadOnly(true)]
         OwnerName = 2,
 
+        [ParameterId(ParameterId.Owner)]
         [ProvidesLocalOwnershipState]
         [Snapshotted]
         LocalOwnershipState = 3,
