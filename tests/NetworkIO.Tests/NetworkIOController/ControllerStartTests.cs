@@ -132,7 +132,7 @@ namespace NetworkIO.Tests.NetworkIOController
                 controller.Remove("a16d16-one");
                 string devices = null;
                 Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Offline"), 30000), devices);
-                Assert.Matches("sb3224-two +SB 32.24 +Online", devices);
+                Assert.True(Regex.IsMatch(devices, "sb3224-two +SB 32.24 +Online"), devices);
                 Assert.Contains("Purged a16d16-one.", ProgramDomain.Type(client, "dante iodevice purge a16d16-one", "Purged"));
                 Assert.DoesNotMatch("a16d16-one +A16.D16", ProgramDomain.Type(client, "dante iodevice devices", "sb3224-two"));
                 // Back on the network, the purged device gets a driver again.

@@ -67,25 +67,28 @@ namespace NetworkIO.Tests.SolraLor
 
         /// <summary>
         /// A logical device built from two channel domains of a browsed device, named as Domain -r
-        /// lists them. The device is the 8 I/O stage box's, built by 082's browse handler from a
-        /// browsed node as StageBoxDriverTests builds it.
+        /// lists them. The device is an A16.D16 placed on the stand-in network, which the
+        /// environment browses and builds.
         /// </summary>
         [Fact]
         public void LogicalDeviceIsBuiltFromABrowsedDevicesChannelsListedAndDestroyed()
         {
             Start();
-            Assert.NotNull(new NetworkIO.Tests.DanteStageBox.StageBoxDriverTests.ComposedDrivers());
-            var builder = NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
-            var node = new PRIRORA.TempestDante.IODevice.BrowsedDeviceProperties("logibox", new DanteFacade.DeviceId(1, 2, 3, 4, 5, 6, 25, 1),
-                new DanteFacade.Id64(0, 0, 0, 0, 0, 0x0B, 0x17, 0x8B), "PRIRORA");
-            var driver = (PRIRORA.TempestDante.IODevice.DanteDeviceDriver)builder.ExtractAssembly(node, type => type.Name == "TextFileQueue").Single();
+            Assert.True(NetworkIO.Tests.MixedFormatStageBox.MixedFormatStageBoxDriverTests.Composed.Value);
+            Assert.NotNull(NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Composed.Value);
+            // An A16.D16 placed on the network, browsed and built by the environment.
+            var placed = StandInNetwork.PlaceDevice("logibox", PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes,
+                System.Text.Encoding.ASCII.GetBytes("PRIRORA\0"), new byte[] { 0, 0, 0, 0, 0, 0xAB, 0x17, 0x99 });
+            var driver = NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.BrowsedDriver("logibox");
+            // Integrated a little before its channels are built.
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => driver.DanteDeviceIO.Any(), 5000));
             try
             {
-                string output = Type("SOLRALOR Logicals LIST\nSOLRALOR Domain logibox -r 2\nSOLRALOR Domain logibox.Audio.Input.2\n" +
-                    "SOLRALOR Logicals BUILD Mix NoSuchDomain\nSOLRALOR Logicals BUILD Mix logibox.Audio.Input.1,logibox.Audio.Input.2\n");
+                string output = Type("SOLRALOR Logicals LIST\nSOLRALOR Domain logibox -r 2\nSOLRALOR Domain logibox.Analogue.Input.2\n" +
+                    "SOLRALOR Logicals BUILD Mix NoSuchDomain\nSOLRALOR Logicals BUILD Mix logibox.Analogue.Input.1,logibox.Analogue.Input.2\n");
                 Assert.Contains("No logical devices found.", output);
-                Assert.Contains("logibox.Audio.Input.2", output);
-                Assert.DoesNotContain("Unable to resolve", output);
+                Assert.Contains("logibox.Analogue.Input.2", output);
+                Assert.False(output.Contains("Unable to resolve"), output);
                 Assert.Contains("No suitable domains resolved from NoSuchDomain.", output);
                 Assert.Contains("Registered new logical device Mix.", output);
 
@@ -98,8 +101,8 @@ namespace NetworkIO.Tests.SolraLor
             }
             finally
             {
+                StandInNetwork.RemoveDevice(placed);
                 NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Purge(driver);
-                driver.Dispose();
             }
         }
 

@@ -6,6 +6,7 @@ using System.Threading;
 using NetworkIO.Tests.TempestDanteIODevice;
 using DanteFacade;
 using PRIRORA.AssignerLib;
+using PRIRORA.DanteDotNet.Browsing;
 using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.IODevice;
 using PRIRORA.MixedFormatStageBox.ViewModels;
@@ -31,8 +32,23 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
     /// network gets the device functions and ownership controllers this composer registers.
     /// </summary>
     [Collection("Console")]
-    public class DriverComposerTests
+    public class DriverComposerTests : IClassFixture<DriverComposerTests.LeftDevices>
     {
+        /// <summary>
+        /// The D64s the tests took off the network, purged once they have gone offline (the program
+        /// purges no online driver; going offline takes 15 s, waited for once for all of them).
+        /// </summary>
+        public sealed class LeftDevices : IDisposable
+        {
+            internal static readonly List<DanteDeviceDriver> Drivers = new List<DanteDeviceDriver>();
+
+            public void Dispose()
+            {
+                Assert.True(SpinWait.SpinUntil(() => Drivers.All(d => d.NodeNetworkStatus != NodeNetworkStatus.Online), 30000), "the left devices offline");
+                Drivers.ForEach(DanteDeviceIOEnvironmentTests.Purge);
+            }
+        }
+
         /// <summary>Once per process: the composer registers one-per-process factories.</summary>
         internal static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
         {
@@ -63,7 +79,8 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
             var driver = builder.ExtractAssembly(node, type => true).Single();
             try
             {
-                Assert.Equal(new[] { (int)driver.IndexOnHost }, allocated);
+                // Every hosted device's index (devices this class's other tests browsed stay hosted until offline).
+                Assert.Equal(DanteDevicesHost.Instance.HostedDevices.Select(d => (int)d.IndexOnHost).OrderBy(i => i), allocated.OrderBy(i => i));
                 // The controller's components take the regular, one past the hosting index.
                 LedStatus browsed = LedStatus.NotSet;
                 Show("GcComposedBrowsed", new FunctionId("DeviceHasBeenBrowsed", AssignerRegularity.PerRemoteIODevice, driver.IndexOnHost + 1, 0),
@@ -81,7 +98,7 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
 
         /// <summary>
         /// A D64 placed on the stand-in network (reporting <paramref name="owner"/> as the owner of its
-        /// own domain, if given) and browsed by the environment's builder, with the drivers composed as
+        /// own domain, if given) and browsed by the environment, with the drivers composed as
         /// the Controller's composers register them (054's and the mixed-format boxes', 050's and
         /// 052's factories, this composer); returned once its WelveZo device has agreed its contract.
         /// </summary>
@@ -90,27 +107,26 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
             Assert.True(NetworkIO.Tests.MixedFormatStageBox.MixedFormatStageBoxDriverTests.Composed.Value);
             NetworkIO.Tests.GenericControl.GenericControlTests.ComposeDriver();
             Assert.True(Composed.Value);
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            Assert.NotNull(DanteDeviceIOEnvironmentTests.Composed.Value);
             VendorMessageHandlerCollection.Instance.RegisterVendorMessageHandler(MessageHandler.Instance);
             byte[] vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes, model = { 0, 0, 0, 0, 0, 0xAB, 0x17, 0x9b };
-            var placed = StandInNetwork.PlaceDevice(name, vendor, vendor, model);
-            placed.ContractVersion = new System.Version(0, 0);
+            var placed = StandInNetwork.PlaceDevice(name, vendor, System.Text.Encoding.ASCII.GetBytes("PRIRORA\0"), model);
+            // Held before the device's status is asked for, which follows its browse and contract.
             if (owner != null) placed.SetOwner(DeviceDomain, NoIndex, DeviceTier, 0x5EA7, owner);
-            var node = new BrowsedDeviceProperties(placed.Name, new DeviceId(placed.DeviceId), new Id64(model), "PRIRORA");
-            var driver = (DanteDeviceDriver)builder.ExtractAssembly(node, type => true).Single();
+            var driver = DanteDeviceIOEnvironmentTests.BrowsedDriver(name);
             var device = (IxsaRio)driver.ConMonDeviceHost.ConMonDevice;
             Assert.True(SpinWait.SpinUntil(() => device.CommsContractNegotiator.AgreementStatus == AgreementStatus.Agreed, 10000));
             return (placed, driver);
         }
 
+        /// <summary>The device leaves the network; its driver is purged once offline (LeftDevices).</summary>
         private static void Remove(StandInDevice placed, DanteDeviceDriver driver, DeviceOwnershipViewModel ownership = null)
         {
-            // The next device takes the same index, and so the same control names.
+            LeftDevices.Drivers.Add(driver);
             ownership?.OwnerName.EventAssignerControl?.PrepareForDestroy();
             ownership?.LocalOwnership.EventAssignerControl?.PrepareForDestroy();
             ownership?.LocalOwnershipSwitch.EventAssignerControl?.PrepareForDestroy();
             StandInNetwork.RemoveDevice(placed);
-            DanteDeviceIOEnvironmentTests.Purge(driver);
         }
 
         private static T Make<T>() where T : class => (T)FormatterServices.GetUninitializedObject(typeof(T));
@@ -188,7 +204,7 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
             try
             {
                 ownership = AssignOwnership(driver);
-                Assert.True(SpinWait.SpinUntil(() => ownership.OwnerName.Label == "other-desk", 5000), "the reported owner shown");
+                Assert.True(SpinWait.SpinUntil(() => ownership.OwnerName.Label == "other-desk", 10000), "the reported owner shown, not " + ownership.OwnerName.Label);
             }
             finally
             {

@@ -49,11 +49,15 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         internal static void Purge(DanteDeviceDriver driver) =>
             Composed.Value.GetExportedValue<PRIRORA.TempestDante.IODevice.Destruction.Purger>().PurgeDevice(driver);
 
-        /// <summary>The driver the environment's browse builds for a device placed on the network, once integrated.</summary>
+        /// <summary>
+        /// The driver the environment's browse builds for a device placed on the network, once
+        /// integrated and its ConMon device hosted (a little after).
+        /// </summary>
         internal static DanteDeviceDriver BrowsedDriver(string name)
         {
             DanteDeviceDriver driver = null;
-            Assert.True(SpinWait.SpinUntil(() => (driver = DeviceDriverLookup.Instance.GetDeviceDrivers(name, false).FirstOrDefault())?.IsIntegrated == true, 10000), name + " browsed");
+            Assert.True(SpinWait.SpinUntil(() => (driver = DeviceDriverLookup.Instance.GetDeviceDrivers(name, false).FirstOrDefault())?.IsIntegrated == true
+                && driver.ConMonDeviceHost?.ConMonDevice != null, 10000), name + " browsed");
             return driver;
         }
 
