@@ -31,7 +31,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 
 /// <summary>A device on the stand-in network (the stand-in's own test-facing type).</summary>
-public sealed unsafe class StandInDevice
+public sealed unsafe partial class StandInDevice
 {
     const uint OpSet = 1, OpGet = 2, OpUpdate = 3;
     const uint BulkStatus = 0, DeviceProtect = 18, OwnerParameter = 27, SerialData = 32;
