@@ -20,7 +20,7 @@ namespace NetworkIO.Tests.NetworkIOController
         /// <summary>
         /// PackageSite's static constructor and OnStartup up to the classification handlers, in their
         /// order (PackageSite derives from WPF's Application, which Mono cannot load), with an A16.D16
-        /// and an SB 32.24 on the stand-in network before it.
+        /// an SB 32.24 and a D64 on the stand-in network before it.
         /// </summary>
         public sealed class Controller : ProgramRunner
         {
@@ -54,6 +54,7 @@ namespace NetworkIO.Tests.NetworkIOController
             {
                 Place("a16d16-one", 0x99);
                 Place("sb3224-two", 0x98);
+                Place("d64-three", 0x9B);
                 var cryptographyTrace = New("Severity", "PRIRORA.Severity.SeverityTraceSource", "PcCryptography", SourceLevels.Information, true, true);
                 Call("TalbeVik", "PRIRORA.TalbeVik.Cryptography.Cryptography", "SetCryptographyProvider",
                     New("TalbeVik.Platform", "PRIRORA.TalbeVik.Platform.Cryptography.PcCryptography", cryptographyTrace));
@@ -81,8 +82,8 @@ namespace NetworkIO.Tests.NetworkIOController
         /// <summary>
         /// From the Controller's own start: its levels answer, the placed devices are browsed and their drivers
         /// built; the first is owned and an input's mute set through its PARAM command reaches the device; a
-        /// device that leaves goes Offline and is purged, one that comes back at once stays Online; EXIT ends
-        /// the interpreter.
+        /// device that leaves goes Offline and is purged, one that comes back at once stays Online; SNAPshot
+        /// ClearPhysicalDevices purges every online driver; EXIT ends the interpreter.
         /// </summary>
         [Fact]
         public void TheControllerFindsThePlacedDevicesControlsThemAndPurgesOneThatLeaves()
@@ -138,6 +139,10 @@ namespace NetworkIO.Tests.NetworkIOController
                 // Back on the network, the purged device gets a driver again.
                 controller.PlaceAgain("a16d16-one");
                 Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Online"), 10000), devices + controller.Output);
+                // ClearPhysicalDevices purges every driver, online ones too (the D64's refreshes routing as it goes offline).
+                Assert.Matches("d64-three +D64 +Online", devices);
+                Assert.DoesNotContain("failed", ProgramDomain.Type(client, "solralor snapshot clearphysicaldevices -a", "Controller>"));
+                Assert.Contains("No devices found.", ProgramDomain.Type(client, "dante iodevice devices", "Controller>"));
 
                 ProgramDomain.Send(client, "exit");
                 Assert.True(controller.InterpreterEnds(5000));

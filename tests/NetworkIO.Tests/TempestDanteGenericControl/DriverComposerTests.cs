@@ -32,23 +32,8 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
     /// network gets the device functions and ownership controllers this composer registers.
     /// </summary>
     [Collection("Console")]
-    public class DriverComposerTests : IClassFixture<DriverComposerTests.LeftDevices>
+    public class DriverComposerTests
     {
-        /// <summary>
-        /// The D64s the tests took off the network, purged once they have gone offline (the program
-        /// purges no online driver; going offline takes 15 s, waited for once for all of them).
-        /// </summary>
-        public sealed class LeftDevices : IDisposable
-        {
-            internal static readonly List<DanteDeviceDriver> Drivers = new List<DanteDeviceDriver>();
-
-            public void Dispose()
-            {
-                Assert.True(SpinWait.SpinUntil(() => Drivers.All(d => d.NodeNetworkStatus != NodeNetworkStatus.Online), 30000), "the left devices offline");
-                Drivers.ForEach(DanteDeviceIOEnvironmentTests.Purge);
-            }
-        }
-
         /// <summary>Once per process: the composer registers one-per-process factories.</summary>
         internal static readonly Lazy<bool> Composed = new Lazy<bool>(() =>
         {
@@ -119,14 +104,14 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
             return (placed, driver);
         }
 
-        /// <summary>The device leaves the network; its driver is purged once offline (LeftDevices).</summary>
+        /// <summary>The device leaves the network and its driver, still online, is purged.</summary>
         private static void Remove(StandInDevice placed, DanteDeviceDriver driver, DeviceOwnershipViewModel ownership = null)
         {
-            LeftDevices.Drivers.Add(driver);
             ownership?.OwnerName.EventAssignerControl?.PrepareForDestroy();
             ownership?.LocalOwnership.EventAssignerControl?.PrepareForDestroy();
             ownership?.LocalOwnershipSwitch.EventAssignerControl?.PrepareForDestroy();
             StandInNetwork.RemoveDevice(placed);
+            DanteDeviceIOEnvironmentTests.Purge(driver);
         }
 
         private static T Make<T>() where T : class => (T)FormatterServices.GetUninitializedObject(typeof(T));

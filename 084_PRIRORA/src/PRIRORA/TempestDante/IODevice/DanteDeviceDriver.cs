@@ -670,7 +670,8 @@ namespace PRIRORA.TempestDante.IODevice
 				                                                               return true;
 			};
 
-			return DanteRoutingDeviceHost.SafeAccessRoutingDevice(refreshRoutingDeviceChannelMapping, false);
+			// Disposal nulls the host before the base's Host = null raises the online change that calls this.
+			return DanteRoutingDeviceHost?.SafeAccessRoutingDevice(refreshRoutingDeviceChannelMapping, false) ?? false;
 		}
 
 		public virtual IProvidesAudioChannelDrivers GetInputAudioChannelDrivers()
