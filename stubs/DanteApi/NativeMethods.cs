@@ -1,8 +1,8 @@
 // Stand-in for the native Dante API (dapi, db_browse, dr_*, conmon_*, cmm_*, ddh_*, aud_*) that
 // 029_DanteFacade links statically. The real library and a device network can't be had here: this
 // stand-in answers as a network holding only the devices a test places (StandInNetwork.cs; none by
-// default), which can be browsed and reached over ConMon (ConMonServer.cs, StandInDevice.cs) but not
-// opened for routing.
+// default), which can be browsed, reached over ConMon (ConMonServer.cs, StandInDevice.cs) and opened
+// for routing (RoutingDevices.cs, RoutingRequests.cs, StandInDeviceRouting.cs).
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -332,36 +332,23 @@ public abstract unsafe partial class NativeMethods
     public static ushort dante_formats_get_preferred_encoding(dante_formats* p0, dante_formats* p1) { return default; }
     public static ushort dante_formats_num_non_pcm_encodings(dante_formats* p0) { return default; }
     public static uint dr_rxflow_config_set_aes67_params_from_sap(dr_rxflow_config* p0, dante_sdp_descriptor* p1) { return default; }
-    public static ushort dr_device_num_txchannels(dr_device* p0) { return default; }
     public static sbyte* dr_device_get_clock_subdomain_name(dr_device* p0) { return null; }
     public static uint dr_rxflow_get_flow_class(dr_handle* p0, ushort* p1) { return default; }
-    public static uint dr_device_open_with_config(dr_devices* p0, dr_device_open* p1, dr_device** p2) { *p2 = null; return NotFound; }
     public static ushort dr_device_num_rxflows(dr_device* p0) { return default; }
-    public static uint dr_device_is_request_active(dr_device* p0, void* p1) { return default; }
-    public static dr_device_open* dr_device_open_config_new(sbyte* p0) { return Alloc<dr_device_open>(); }
-    public static void dr_device_open_config_free(dr_device_open* p0) { Free(p0); }
-    public static void dr_device_mark_component_stale(dr_device* p0, dr_device_component_t p1) {  }
     public static uint dr_device_get_status_flags(dr_device* p0, uint* p1) { return default; }
-    public static uint dr_device_get_addresses(dr_device* p0, uint* p1, dante_ipv4_address* p2) { return default; }
-    public static dr_device_state_t dr_device_get_state(dr_device* p0) { return default; }
     public static uint dr_rxflow_config_discard(dr_rxflow_config* p0) { return default; }
     public static uint dr_rxflow_release(dr_handle** p0) { return default; }
     public static uint dr_rxflow_config_new_aes67_multicast(dr_device* p0, ushort p1, ushort p2, dr_rxflow_config** p3) { return default; }
     public static uint dr_device_rxflow_at_index(dr_device* p0, ushort p1, dr_handle** p2) { return default; }
-    public static uint dr_device_cancel_request(dr_device* p0, void* p1) { return default; }
     public static uint dr_rxflow_get_aes67_sdp_session_id(dr_handle* p0, ulong* p1) { return default; }
     public static uint dante_name_copy(sbyte* p0, sbyte* p1) { return default; }
     public static uint dr_rxflow_get_id(dr_handle* p0, ushort* p1) { return default; }
-    public static ushort dr_device_num_rxchannels(dr_device* p0) { return default; }
-    public static uint dr_device_is_component_stale(dr_device* p0, dr_device_component_t p1) { return default; }
-    public static void dr_device_close(dr_device* p0) {  }
     public static void dr_device_open_config_enable_interface_by_index(dr_device_open* p0, uint p1, uint p2) {  }
     public static sbyte* dr_device_get_error_state_action(dr_device* p0) { return null; }
     public static uint dr_device_get_rxchannels(dr_device* p0, ushort* p1, dr_rxchannel*** p2) { return default; }
     public static uint dr_device_has_network_loopback(dr_device* p0) { return default; }
     public static uint dr_device_get_network_loopback(dr_device* p0) { return default; }
     public static uint dr_device_is_rtp_enabled(dr_device* p0) { return default; }
-    public static ushort dr_device_num_interfaces(dr_device* p0) { return default; }
     public static uint dr_device_is_rtp_supported(dr_device* p0) { return default; }
     public static uint dr_device_close_rename(dr_device* p0, sbyte* p1) { return default; }
     public static uint dr_device_get_txchannels(dr_device* p0, ushort* p1, dr_txchannel*** p2) { return default; }
@@ -369,16 +356,11 @@ public abstract unsafe partial class NativeMethods
     public static uint dr_device_get_error_state_error(dr_device* p0) { return default; }
     public static uint dr_rxflow_config_add_aes67_channel(dr_rxflow_config* p0, dr_rxchannel* p1, ushort p2) { return default; }
     public static dr_devices_event_type dr_devices_event_get_type(dr_devices_event* p0) { return default; }
-    public static uint dr_devices_delete(dr_devices* p0) { Free(p0); return Success; }
-    public static uint dr_devices_new_dapi(dapi* p0, dr_devices** p1) { *p1 = Alloc<dr_devices>(); return Success; }
     public static uint dr_devices_set_num_handles(dr_devices* p0, uint p1) { return default; }
-    public static uint dr_devices_num_requests_pending(dr_devices* p0) { return default; }
     public static uint dr_devices_set_request_limit(dr_devices* p0, uint p1) { return default; }
     public static uint dr_devices_get_request_limit(dr_devices* p0) { return default; }
     public static dr_devices* dr_devices_event_get_devices(dr_devices_event* p0) { return null; }
     public static uint dr_device_can_rename(dr_device* p0, uint* p1) { return default; }
-    public static sbyte* dr_device_get_name(dr_device* p0) { return null; }
-    public static sbyte* dr_device_get_actual_name(dr_device* p0) { return null; }
     public static sbyte* dr_device_get_connect_name(dr_device* p0) { return null; }
     public static sbyte* dr_device_get_advertised_name(dr_device* p0) { return null; }
     public static uint dr_device_get_rx_latency_network_us(dr_device* p0) { return default; }

@@ -71,7 +71,7 @@ public sealed unsafe partial class StandInDevice
         m_values[DeviceProtect] = 0;
     }
 
-    public string Name { get; }
+    public string Name { get; private set; }
     public string DefaultName { get; }
     public byte[] VendorId { get; }
     public byte[] ManufacturerId { get; }
@@ -131,7 +131,7 @@ public sealed unsafe partial class StandInDevice
     }
 
     internal IntPtr Handle { get; }
-    internal IntPtr NameText { get; }
+    internal IntPtr NameText { get; private set; }
     internal IntPtr DefaultNameText { get; }
     internal IntPtr VendorIdBlock { get; }
     internal IntPtr ManufacturerIdBlock { get; }

@@ -64,6 +64,7 @@ public abstract unsafe partial class NativeMethods
             s_deviceHandles[device.Handle] = device;
             foreach (var pair in s_browses) if (pair.Value.Started) NodeChanged(pair.Key, pair.Value, device, db_node_change_t.DB_NODE_CHANGE_ADDED);
         }
+        RoutingDevicePlaced(device, true);
     }
 
     internal static void Remove(StandInDevice device)
@@ -73,6 +74,7 @@ public abstract unsafe partial class NativeMethods
             if (!s_placedDevices.Remove(device)) return;
             foreach (var pair in s_browses) if (pair.Value.Started) NodeChanged(pair.Key, pair.Value, device, db_node_change_t.DB_NODE_CHANGE_REMOVED);
         }
+        RoutingDevicePlaced(device, false);
     }
 
     /// <summary>The placed device of that name, or null.</summary>

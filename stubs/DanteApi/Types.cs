@@ -1,8 +1,8 @@
 // Stand-in for the native Dante API (dapi, db_browse, dr_*, conmon_*, cmm_*, ddh_*, aud_*) that
 // 029_DanteFacade links statically. The real library and a device network can't be had here: this
 // stand-in answers as a network holding only the devices a test places (StandInNetwork.cs; none by
-// default), which can be browsed and reached over ConMon (ConMonServer.cs, StandInDevice.cs) but not
-// opened for routing.
+// default), which can be browsed, reached over ConMon (ConMonServer.cs, StandInDevice.cs) and opened
+// for routing (RoutingDevices.cs, RoutingRequests.cs, StandInDeviceRouting.cs).
 
 #pragma warning disable IDE1006
 public struct _EXCEPTION_POINTERS { }

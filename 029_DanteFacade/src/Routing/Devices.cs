@@ -38,6 +38,8 @@ namespace DanteFacade.Routing
             NativeMethods.dr_devices_set_request_limit(pDevices, requestLimit);
             m_handle = new IntPtr(pDevices);
             Instances.Register(m_handle, this);
+            NativeMethods.dr_devices_set_device_changed_callback(pDevices, &Module1.OnRoutingDeviceChanged);
+            NativeMethods.dr_devices_set_device_response_callback(pDevices, &Module1.OnRoutingDeviceResponse);
             DapiEnvironment = dapiEnvironment;
         }
 
