@@ -372,33 +372,16 @@ public abstract unsafe partial class NativeMethods
     public static ushort dr_device_get_tx_fpp(dr_device* p0) { return default; }
     public static uint dr_device_get_tx_latency_us(dr_device* p0) { return default; }
     public static uint dr_device_get_tx_latency_min_us(dr_device* p0) { return default; }
-    public static dr_device* dr_rxchannel_get_device(dr_rxchannel* p0) { return null; }
     public static uint dr_device_rxflow_with_channel(dr_device* p0, dr_rxchannel* p1, dr_handle** p2) { return default; }
     public static ushort dr_rxchannel_get_flow_slot_id(dr_rxchannel* p0) { return default; }
     public static dante_formats* dr_rxchannel_get_formats(dr_rxchannel* p0) { return null; }
-    public static ushort dr_rxchannel_get_id(dr_rxchannel* p0) { return default; }
     public static uint dr_rxchannel_is_muted(dr_rxchannel* p0) { return default; }
-    public static sbyte* dr_rxchannel_get_subscription_channel(dr_rxchannel* p0) { return null; }
-    public static sbyte* dr_rxchannel_get_name(dr_rxchannel* p0) { return null; }
-    public static void dr_rxchannel_mark_stale(dr_rxchannel* p0) {  }
     public static uint dr_rxchannel_get_subscription_latency_us(dr_rxchannel* p0) { return default; }
     public static uint dr_rxchannel_can_subscribe_to_self(dr_rxchannel* p0) { return default; }
     public static byte dr_rxchannel_get_connections_active(dr_rxchannel* p0) { return default; }
-    public static uint dr_rxchannel_is_stale(dr_rxchannel* p0) { return default; }
-    public static sbyte* dr_rxchannel_get_subscription(dr_rxchannel* p0) { return null; }
-    public static sbyte* dr_rxchannel_get_subscription_device(dr_rxchannel* p0) { return null; }
-    public static byte dr_rxchannel_get_status(dr_rxchannel* p0) { return default; }
     public static byte dr_rxchannel_get_connections_available(dr_rxchannel* p0) { return default; }
-    public static dr_device* dr_txchannel_get_device(dr_txchannel* p0) { return null; }
-    public static uint dr_txchannel_is_stale(dr_txchannel* p0) { return default; }
-    public static uint dr_txchannel_is_enabled(dr_txchannel* p0) { return default; }
     public static dante_formats* dr_txchannel_get_formats(dr_txchannel* p0) { return null; }
     public static uint dr_txchannel_is_muted(dr_txchannel* p0) { return default; }
-    public static ushort dr_txchannel_get_id(dr_txchannel* p0) { return default; }
-    public static void dr_txchannel_mark_stale(dr_txchannel* p0) {  }
-    public static uint dr_txchannel_get_txlabels(dr_txchannel* p0, ushort* p1, dr_txlabel_t* p2) { return default; }
-    public static uint dr_txchannel_has_name(dr_txchannel* p0, sbyte* p1, uint p2) { return default; }
-    public static sbyte* dr_txchannel_get_canonical_name(dr_txchannel* p0) { return null; }
     public static void* _getFiberPtrId() { return null; }
     public static void _cexit() {  }
     public static void Sleep(uint p0) { System.Threading.Thread.Sleep((int)p0); }

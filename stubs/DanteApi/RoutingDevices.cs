@@ -286,4 +286,82 @@ public abstract unsafe partial class NativeMethods
     public static void dr_device_mark_component_stale(dr_device* p0, dr_device_component_t p1) { lock (s_routing) { var open = OpenEntry(p0); if (open != null) open.StaleComponents[(int)p1] = true; } }
     public static uint dr_device_is_request_active(dr_device* p0, void* p1) { lock (s_routing) return OpenEntry(p0)?.Pending.Contains((IntPtr)p1) == true ? 1u : 0u; }
     public static uint dr_device_cancel_request(dr_device* p0, void* p1) { lock (s_routing) return OpenEntry(p0)?.Pending.Remove((IntPtr)p1) == true ? Success : NotFound; }
+    public static dr_device* dr_txchannel_get_device(dr_txchannel* p0) { lock (s_routing) return (dr_device*)(ChannelOf(p0)?.Owner.Handle ?? IntPtr.Zero); }
+    public static dr_device* dr_rxchannel_get_device(dr_rxchannel* p0) { lock (s_routing) return (dr_device*)(ChannelOf(p0)?.Owner.Handle ?? IntPtr.Zero); }
+    public static ushort dr_txchannel_get_id(dr_txchannel* p0) { lock (s_routing) return ChannelOf(p0)?.Channel.Id ?? 0; }
+    public static ushort dr_rxchannel_get_id(dr_rxchannel* p0) { lock (s_routing) return ChannelOf(p0)?.Channel.Id ?? 0; }
+    public static sbyte* dr_txchannel_get_canonical_name(dr_txchannel* p0) { lock (s_routing) return Text(ChannelOf(p0)?.Channel.Name); }
+    public static sbyte* dr_rxchannel_get_name(dr_rxchannel* p0) { lock (s_routing) return Text(ChannelOf(p0)?.Channel.Name); }
+    public static uint dr_txchannel_is_enabled(dr_txchannel* p0) { lock (s_routing) return ChannelOf(p0) == null ? 0u : 1u; }
+    public static uint dr_txchannel_is_stale(dr_txchannel* p0) { lock (s_routing) return ChannelOf(p0)?.Stale == true ? 1u : 0u; }
+    public static uint dr_rxchannel_is_stale(dr_rxchannel* p0) { lock (s_routing) return ChannelOf(p0)?.Stale == true ? 1u : 0u; }
+    public static void dr_txchannel_mark_stale(dr_txchannel* p0) { MarkStale(p0); }
+    public static void dr_rxchannel_mark_stale(dr_rxchannel* p0) { MarkStale(p0); }
+
+    /// <summary>A stale channel makes its component stale.</summary>
+    static void MarkStale(void* channel)
+    {
+        lock (s_routing)
+        {
+            var entry = ChannelOf(channel);
+            if (entry == null) return;
+            entry.Stale = true;
+            entry.Owner.StaleComponents[(int)(entry.Tx ? dr_device_component_t.DR_DEVICE_COMPONENT_TXCHANNELS : dr_device_component_t.DR_DEVICE_COMPONENT_RXCHANNELS)] = true;
+        }
+    }
+
+    /// <summary>The transmit channel's labels: up to the count asked for are copied, the count set to how many it has.</summary>
+    public static uint dr_txchannel_get_txlabels(dr_txchannel* p0, ushort* p1, dr_txlabel_t* p2)
+    {
+        lock (s_routing)
+        {
+            var entry = ChannelOf(p0);
+            if (entry == null) return NotFound;
+            var labels = entry.Channel.Labels.ToArray();
+            for (int i = 0; i < Math.Min(labels.Length, *p1); i++)
+            {
+                p2[i].id = labels[i].Key;
+                byte[] name = System.Text.Encoding.ASCII.GetBytes(labels[i].Value);
+                for (int j = 0; j < 32; j++) p2[i].name[j] = j < Math.Min(name.Length, 31) ? (sbyte)name[j] : (sbyte)0;
+            }
+            *p1 = (ushort)labels.Length;
+        }
+        return Success;
+    }
+
+    /// <summary>Whether the transmit channel carries the name as its own, or (when asked) as one of its labels.</summary>
+    public static uint dr_txchannel_has_name(dr_txchannel* p0, sbyte* p1, uint p2)
+    {
+        string name = p1 == null ? null : new string(p1);
+        lock (s_routing)
+        {
+            var channel = ChannelOf(p0)?.Channel;
+            return channel != null && (channel.Name == name || p2 != 0 && channel.Labels.ContainsValue(name)) ? 1u : 0u;
+        }
+    }
+
+    /// <summary>The receive channel's subscription as channel@device; null when it has none.</summary>
+    public static sbyte* dr_rxchannel_get_subscription(dr_rxchannel* p0)
+    {
+        lock (s_routing)
+        {
+            var channel = ChannelOf(p0)?.Channel;
+            return channel?.SubscribedDevice == null ? null : Text(channel.SubscribedChannel + "@" + channel.SubscribedDevice);
+        }
+    }
+
+    public static sbyte* dr_rxchannel_get_subscription_device(dr_rxchannel* p0) { lock (s_routing) return Text(ChannelOf(p0)?.Channel.SubscribedDevice); }
+    public static sbyte* dr_rxchannel_get_subscription_channel(dr_rxchannel* p0) { lock (s_routing) return Text(ChannelOf(p0)?.Channel.SubscribedChannel); }
+
+    /// <summary>None without a subscription; resolved when a device of the name (this machine's included) carries such a transmit channel.</summary>
+    public static byte dr_rxchannel_get_status(dr_rxchannel* p0)
+    {
+        lock (s_routing)
+        {
+            var channel = ChannelOf(p0)?.Channel;
+            if (channel?.SubscribedDevice == null) return RxNone;
+            var device = channel.SubscribedDevice == s_localDevice?.Name ? s_localDevice : PlacedDevice(channel.SubscribedDevice);
+            return device?.TxChannelNamed(channel.SubscribedChannel) != null ? RxResolved : RxUnresolved;
+        }
+    }
 }

@@ -66,13 +66,26 @@ public abstract unsafe partial class NativeMethods
         {
             bool stale = open.StaleComponents[(int)component];
             open.StaleComponents[(int)component] = false;
+            if (component == dr_device_component_t.DR_DEVICE_COMPONENT_TXCHANNELS || component == dr_device_component_t.DR_DEVICE_COMPONENT_RXCHANNELS)
+                foreach (var channel in component == dr_device_component_t.DR_DEVICE_COMPONENT_TXCHANNELS ? open.TxChannels : open.RxChannels) s_channels[channel].Stale = false;
             if (stale) s_afterRequest.Add(() => Changed(open, s_componentChanges[(int)component]));
             return Success;
         });
     }
 
-    public static uint dr_device_txchannel_at_index(dr_device* device, ushort index, dr_txchannel** channel) { return NotFound; }
-    public static uint dr_device_rxchannel_at_index(dr_device* device, ushort index, dr_rxchannel** channel) { return NotFound; }
+    public static uint dr_device_txchannel_at_index(dr_device* device, ushort index, dr_txchannel** channel) { return ChannelAt(device, true, index, (void**)channel); }
+    public static uint dr_device_rxchannel_at_index(dr_device* device, ushort index, dr_rxchannel** channel) { return ChannelAt(device, false, index, (void**)channel); }
+
+    static uint ChannelAt(dr_device* device, bool tx, ushort index, void** channel)
+    {
+        lock (s_routing)
+        {
+            var channels = tx ? OpenEntry(device)?.TxChannels : OpenEntry(device)?.RxChannels;
+            *channel = channels != null && index < channels.Length ? (void*)channels[index] : null;
+            return *channel == null ? NotFound : Success;
+        }
+    }
+
     public static uint dr_device_rename(dr_device* device, void* request, sbyte* name) { return NotFound; }
     public static uint dr_device_batch_subscribe(dr_device* device, void* request, dr_batch_subscription* batch, ushort count) { return NotFound; }
     public static uint dr_rxflow_config_commit(dr_rxflow_config* config, void* request) { return NotFound; }
