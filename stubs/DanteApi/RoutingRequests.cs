@@ -5,9 +5,15 @@
 // response callback of the handle's collection, after the changes it made have been told through
 // the changed callback. A device off the network answers not-found. Ping and the capabilities query
 // are answered; updating a component makes it (and its channels) fresh, with its change told when it
-// was stale. Rxflow configs (AES67) are not modelled: a commit answers not-found.
+// was stale. A rename gives the device its new name (an empty one is refused): its handles are told,
+// and each running browse finds the device's node again under the new name (reported added). A
+// receive channel's subscription is set by subscribe or by batch subscribe (per entry the channel id,
+// then the device and channel names) and cleared by an empty one; a receive channel is named (no name
+// gives back its default); a transmit channel's labels are added and taken off. Rxflow configs
+// (AES67) are not modelled: a commit answers not-found.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 /// <summary>The routing request calls of the Dante API, as the facade submits them.</summary>
 public abstract unsafe partial class NativeMethods
@@ -86,11 +92,102 @@ public abstract unsafe partial class NativeMethods
         }
     }
 
-    public static uint dr_device_rename(dr_device* device, void* request, sbyte* name) { return NotFound; }
-    public static uint dr_device_batch_subscribe(dr_device* device, void* request, dr_batch_subscription* batch, ushort count) { return NotFound; }
+    /// <summary>Renames the device: its handles are told of the new name, and each running browse finds the device (its node) under it.</summary>
+    public static uint dr_device_rename(dr_device* device, void* request, sbyte* name)
+    {
+        string newName = name == null ? null : new string(name);
+        return DeviceRequest(device, request, open =>
+        {
+            if (string.IsNullOrEmpty(newName)) return InvalidState;
+            open.Device.Rename(newName);
+            Tell(open.Device, ChangeName);
+            s_afterRequest.Add(() =>
+            {
+                lock (s_browses) foreach (var pair in s_browses) if (pair.Value.Started) NodeChanged(pair.Key, pair.Value, open.Device, db_node_change_t.DB_NODE_CHANGE_ADDED);
+            });
+            return Success;
+        });
+    }
+
+    /// <summary>Sets the subscriptions of a batch of receive channels: per entry the channel id and the device and channel names, 32 bytes each (empty for none).</summary>
+    public static uint dr_device_batch_subscribe(dr_device* device, void* request, dr_batch_subscription* batch, ushort count)
+    {
+        const int NameLength = 32, EntrySize = 2 + 2 * NameLength;
+        var entries = new List<Tuple<ushort, string, string>>();
+        for (int i = 0; i < count; i++)
+        {
+            byte* entry = (byte*)batch + i * EntrySize;
+            entries.Add(Tuple.Create(*(ushort*)entry, new string((sbyte*)entry + 2), new string((sbyte*)entry + 2 + NameLength)));
+        }
+        return DeviceRequest(device, request, open =>
+        {
+            uint result = Success;
+            foreach (var entry in entries)
+            {
+                if (entry.Item1 < 1 || entry.Item1 > open.RxChannels.Length) result = NotFound;
+                else Subscribe(open.Device.Channel(false, entry.Item1 - 1), entry.Item2, entry.Item3);
+            }
+            Tell(open.Device, ChangeRxChannels);
+            return result;
+        });
+    }
+
+    static void Subscribe(StandInDevice.RoutingChannel channel, string deviceName, string channelName)
+    {
+        bool none = string.IsNullOrEmpty(deviceName) || string.IsNullOrEmpty(channelName);
+        channel.SubscribedDevice = none ? null : deviceName;
+        channel.SubscribedChannel = none ? null : channelName;
+    }
+
+    /// <summary>Submits a request on a channel's handle, carried out on the channel of the device.</summary>
+    static uint ChannelRequest(void* channel, void* request, uint change, Action<StandInDevice.RoutingChannel> carryOut)
+    {
+        IntPtr owner;
+        lock (s_routing)
+        {
+            var entry = ChannelOf(channel);
+            if (entry == null) return NotFound;
+            owner = entry.Owner.Handle;
+        }
+        return DeviceRequest((dr_device*)owner, request, open =>
+        {
+            var entry = ChannelOf(channel);
+            if (entry == null) return NotFound;
+            carryOut(entry.Channel);
+            Tell(open.Device, change);
+            return Success;
+        });
+    }
+
+    /// <summary>Subscribes the receive channel to a transmit channel of a device; no names clear its subscription.</summary>
+    public static uint dr_rxchannel_subscribe(dr_rxchannel* channel, void* request, sbyte* deviceName, sbyte* channelName)
+    {
+        string device = deviceName == null ? null : new string(deviceName), name = channelName == null ? null : new string(channelName);
+        return ChannelRequest(channel, request, ChangeRxChannels, rx => Subscribe(rx, device, name));
+    }
+
+    /// <summary>Names the receive channel; no name gives it back its default name.</summary>
+    public static uint dr_rxchannel_set_name(dr_rxchannel* channel, void* request, sbyte* name)
+    {
+        string newName = name == null ? null : new string(name);
+        return ChannelRequest(channel, request, ChangeRxChannels, rx => rx.Name = newName ?? rx.DefaultName);
+    }
+
+    public static uint dr_txchannel_add_txlabel(dr_txchannel* channel, void* request, sbyte* name)
+    {
+        string label = name == null ? null : new string(name);
+        return ChannelRequest(channel, request, ChangeTxLabels, tx => { if (label != null && !tx.Labels.ContainsValue(label)) tx.Labels.Add((ushort)(tx.Labels.Count == 0 ? 1 : tx.Labels.Keys.Max() + 1), label); });
+    }
+
+    /// <summary>Takes the label off the transmit channel; no name takes all its labels off.</summary>
+    public static uint dr_txchannel_remove_txlabel(dr_txchannel* channel, void* request, sbyte* name)
+    {
+        string label = name == null ? null : new string(name);
+        return ChannelRequest(channel, request, ChangeTxLabels, tx =>
+        {
+            foreach (var id in tx.Labels.Where(pair => label == null || pair.Value == label).Select(pair => pair.Key).ToArray()) tx.Labels.Remove(id);
+        });
+    }
+
     public static uint dr_rxflow_config_commit(dr_rxflow_config* config, void* request) { return NotFound; }
-    public static uint dr_rxchannel_subscribe(dr_rxchannel* channel, void* request, sbyte* deviceName, sbyte* channelName) { return NotFound; }
-    public static uint dr_rxchannel_set_name(dr_rxchannel* channel, void* request, sbyte* name) { return NotFound; }
-    public static uint dr_txchannel_add_txlabel(dr_txchannel* channel, void* request, sbyte* name) { return NotFound; }
-    public static uint dr_txchannel_remove_txlabel(dr_txchannel* channel, void* request, sbyte* name) { return NotFound; }
 }

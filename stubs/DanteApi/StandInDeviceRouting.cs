@@ -26,7 +26,6 @@ public sealed unsafe partial class StandInDevice
 
     readonly Dictionary<int, RoutingChannel> m_txChannels = new Dictionary<int, RoutingChannel>();
     readonly Dictionary<int, RoutingChannel> m_rxChannels = new Dictionary<int, RoutingChannel>();
-    ushort m_lastLabelId;
 
     /// <summary>The transmit channels the device has when it is opened for routing (16 unless set).</summary>
     public int TxChannelCount { get; set; } = 16;
@@ -61,11 +60,6 @@ public sealed unsafe partial class StandInDevice
             if (channel.Name == name || channel.Labels.ContainsValue(name)) return channel;
         }
         return null;
-    }
-
-    internal ushort NextLabelId()
-    {
-        return ++m_lastLabelId;
     }
 
     /// <summary>Gives the device a new name (what the browse then shows).</summary>
