@@ -31,12 +31,15 @@ namespace NetworkIO.Tests.NetworkIOController
 
             /// <summary>
             /// Places a device as the maker's devices browse: manufacturer text PRIRORA (what 084's
-            /// PriroraDeviceClassification reads), no contract version; it holds its 16 inputs' mutes, off.
+            /// PriroraDeviceClassification reads), no contract version, its Dante transmit and receive
+            /// channels; it holds its 16 inputs' mutes, off.
             /// </summary>
-            private void Place(string name, byte model)
+            private void Place(string name, byte model, int txChannels, int rxChannels)
             {
                 byte[] vendor = PRIRORA.WelveZo.Implementation.Constants.PriroraVendorId.Bytes;
                 var device = StandInNetwork.PlaceDevice(name, vendor, System.Text.Encoding.ASCII.GetBytes("PRIRORA\0"), new byte[] { 0, 0, 0, 0, 0, 0xAB, 0x17, model });
+                device.TxChannelCount = txChannels;
+                device.RxChannelCount = rxChannels;
                 for (uint channel = 1; channel <= 16; channel++) device.SetParameter(InputMute, 0, channel);
                 placed[name] = device;
             }
@@ -50,10 +53,17 @@ namespace NetworkIO.Tests.NetworkIOController
             /// <summary>Places the removed device on the network again.</summary>
             public void PlaceAgain(string name) => StandInNetwork.PlaceDevice(placed[name]);
 
+            /// <summary>Stops the telnet console (its listener and clients), so that a later start in this process can listen on its port.</summary>
+            public void StopConsole()
+            {
+                Call("CmdInterp", "PRIRORA.Telnet.TelnetListener", "StopServer");
+                Call("CmdInterp", "PRIRORA.Telnet.TelnetListener", "RemoveAllClients");
+            }
+
             protected override void Run()
             {
-                Place("a16d16-one", 0x99);
-                Place("sb3224-two", 0x98);
+                Place("a16d16-one", 0x99, 16, 16);
+                Place("sb3224-two", 0x98, 32, 24);
                 var cryptographyTrace = New("Severity", "PRIRORA.Severity.SeverityTraceSource", "PcCryptography", SourceLevels.Information, true, true);
                 Call("TalbeVik", "PRIRORA.TalbeVik.Cryptography.Cryptography", "SetCryptographyProvider",
                     New("TalbeVik.Platform", "PRIRORA.TalbeVik.Platform.Cryptography.PcCryptography", cryptographyTrace));
@@ -141,6 +151,7 @@ namespace NetworkIO.Tests.NetworkIOController
 
                 ProgramDomain.Send(client, "exit");
                 Assert.True(controller.InterpreterEnds(5000));
+                controller.StopConsole();
             }
         }
     }
