@@ -6,7 +6,8 @@
 // A device carries its name, default name, ConMon vendor id, manufacturer id, model id and a Dante
 // instance id the stand-in makes for it; it has no router info, versions or SDP descriptors. A removed
 // device keeps its data for the handles already handed out, and no browse type finds it any more.
-// What a placed device answers over ConMon is StandInDevice.cs.
+// What a placed device answers over ConMon is StandInDevice.cs; its routing, opened by name
+// (closed while it is off the network, renamed with the browse told), RoutingDevices.cs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
