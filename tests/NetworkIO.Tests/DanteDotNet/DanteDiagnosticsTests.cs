@@ -91,11 +91,11 @@ namespace NetworkIO.Tests.DanteDotNet
         }
 
         [Fact]
-        public void RoutingOpenLocalFailsOnAHostWithoutADanteDevice()
+        public void RoutingOpenLocalOpensThisMachinesDevice()
         {
             var output = Type("DANTE\nRouting\nOPENLocal\n..\n..\n");
 
-            Assert.Contains("Failed to open connection to local device.", output);
+            Assert.Contains("Successfully opened connection to local device.", output);
         }
 
         [Fact]
