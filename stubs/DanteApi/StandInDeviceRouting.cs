@@ -6,7 +6,6 @@
 // default name that number in two digits ("01"). A transmit channel carries the labels added to it;
 // a receive channel its name and its subscription (a transmit device and channel name, none when
 // cleared). Audio, flows, latencies and formats are not modelled.
-using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Runtime.InteropServices;
