@@ -11,7 +11,9 @@
 // as its source. A control message to a placed device is handed to the device (StandInDevice.cs): its
 // answers reach the sending client through its control-message callback, with the device's vendor id
 // and instance as vendor and source. A control message to no device in particular goes to every
-// placed device. Devices send nothing on their own channels (not modelled).
+// placed device. A monitoring message a placed device sends (its metering, StandInDeviceMetering.cs)
+// reaches every client registered for the outbound messages of its channel that holds a subscription
+// to that channel of the device, with the device's instance as its source.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -351,22 +353,36 @@ public abstract unsafe partial class NativeMethods
         for (int i = 0; i < 8; i++) vendor[i] = ((byte*)vendorId)[i];
         var bytes = new byte[size];
         for (int i = 0; i < size; i++) bytes[i] = body[i];
-        return ServerRequest(p0, request, sender =>
+        return ServerRequest(p0, request, sender => { DeliverMonitoringMessage(*s_localInstance, null, channel, vendor, bytes); return Success; });
+    }
+
+    /// <summary>A placed device sends a monitoring message (Fenrovo's vendor id) on one of its channels.</summary>
+    internal static void SendDeviceMonitoringMessage(StandInDevice device, ushort channel, byte[] bytes)
+    {
+        var vendor = new byte[8];
+        for (int i = 0; i < 8; i++) vendor[i] = ((byte*)CONMON_VENDOR_ID_FENROVO)[i];
+        if (IsPlaced(device)) lock (s_conmonClients) DeliverMonitoringMessage(*device.Instance, device, channel, vendor, bytes);
+    }
+
+    /// <summary>
+    /// Hands a message sent out from a device (this machine's; a placed one's reaches only the clients
+    /// subscribed to that channel of it) to every client receiving the channel's outbound messages.
+    /// </summary>
+    static void DeliverMonitoringMessage(dante_instance_id source, StandInDevice device, ushort channel, byte[] vendor, byte[] bytes)
+    {
+        foreach (var pair in s_conmonClients)
         {
-            foreach (var pair in s_conmonClients)
+            var receiver = pair.Value;
+            if (receiver.MonitoringMessage == IntPtr.Zero || !receiver.MonitoringChannels.Contains((uint)channel << 16 | DirectionTx)) continue;
+            if (device != null && SubscriptionSlot(receiver, channel, device.Name) < 0) continue;
+            var client = (conmon_client*)pair.Key;
+            Post(receiver.Runtime, () =>
             {
-                var receiver = pair.Value;
-                if (receiver.MonitoringMessage == IntPtr.Zero || !receiver.MonitoringChannels.Contains((uint)channel << 16 | DirectionTx)) continue;
-                var client = (conmon_client*)pair.Key;
-                Post(receiver.Runtime, () =>
-                {
-                    var messageHead = new conmon_message_head { source = *s_localInstance, body_size = size };
-                    for (int i = 0; i < 8; i++) messageHead.vendor_id[i] = vendor[i];
-                    fixed (byte* messageBody = bytes)
-                        ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)(client, channel, DirectionTx, &messageHead, (conmon_message_body_t*)messageBody);
-                });
-            }
-            return Success;
-        });
+                var messageHead = new conmon_message_head { source = source, body_size = (ushort)bytes.Length };
+                for (int i = 0; i < 8; i++) messageHead.vendor_id[i] = vendor[i];
+                fixed (byte* messageBody = bytes)
+                    ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)(client, channel, DirectionTx, &messageHead, (conmon_message_body_t*)messageBody);
+            });
+        }
     }
 }

@@ -50,6 +50,13 @@ namespace NetworkIO.Tests.NetworkIOController
             /// <summary>Places the removed device on the network again.</summary>
             public void PlaceAgain(string name) => StandInNetwork.PlaceDevice(placed[name]);
 
+            /// <summary>Makes the placed device send a metering message of its channels' peaks (dB below full scale, 0 a clip).</summary>
+            public void SendMetering(string name, byte[] txPeaks, byte[] rxPeaks) => placed[name].SendMetering(txPeaks, rxPeaks);
+
+            /// <summary>The level a Dante meter slot holds (PRIRORA.MeterSlotsLib.MeterSlots).</summary>
+            public double MeterLevel(int slot) => (double)Call("MeterSlots", "PRIRORA.MeterSlotsLib.MeterSlots", "GetRawMeterValue",
+                New("NetworkTypes", "PRIRORA.NetworkTypes.MeterEntry", System.Enum.Parse(TypeOf("NetworkTypes", "PRIRORA.NetworkTypes.MeterDomain"), "Dante"), (short)0, slot));
+
             protected override void Run()
             {
                 Place("a16d16-one", 0x99);
