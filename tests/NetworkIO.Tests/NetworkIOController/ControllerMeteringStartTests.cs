@@ -35,6 +35,7 @@ namespace NetworkIO.Tests.NetworkIOController
                 Assert.Matches("SignalOverload +True", ProgramDomain.Type(client, line + "SignalOverload", "True"));
                 ProgramDomain.Send(client, "exit");
                 Assert.True(controller.InterpreterEnds(5000));
+                controller.StopConsole();
             }
         }
     }

@@ -44,18 +44,25 @@ namespace NetworkIO.Tests.NetworkIOController
             /// <summary>The input mute the placed device holds for a channel.</summary>
             public uint? Mute(string name, uint channel) => placed[name].GetParameter(InputMute, channel);
 
-            /// <summary>Takes the device off the network.</summary>
-            public void Remove(string name) => StandInNetwork.RemoveDevice(placed[name]);
-
-            /// <summary>Places the removed device on the network again.</summary>
-            public void PlaceAgain(string name) => StandInNetwork.PlaceDevice(placed[name]);
-
             /// <summary>Makes the placed device send a metering message of its channels' peaks (dB below full scale, 0 a clip).</summary>
             public void SendMetering(string name, byte[] txPeaks, byte[] rxPeaks) => placed[name].SendMetering(txPeaks, rxPeaks);
 
             /// <summary>The level a Dante meter slot holds (PRIRORA.MeterSlotsLib.MeterSlots).</summary>
             public double MeterLevel(int slot) => (double)Call("MeterSlots", "PRIRORA.MeterSlotsLib.MeterSlots", "GetRawMeterValue",
                 New("NetworkTypes", "PRIRORA.NetworkTypes.MeterEntry", System.Enum.Parse(TypeOf("NetworkTypes", "PRIRORA.NetworkTypes.MeterDomain"), "Dante"), (short)0, slot));
+
+            /// <summary>Takes the device off the network.</summary>
+            public void Remove(string name) => StandInNetwork.RemoveDevice(placed[name]);
+
+            /// <summary>Places the removed device on the network again.</summary>
+            public void PlaceAgain(string name) => StandInNetwork.PlaceDevice(placed[name]);
+
+            /// <summary>Stops the telnet console (its listener and clients), so that a later start in this process can listen on its port.</summary>
+            public void StopConsole()
+            {
+                Call("CmdInterp", "PRIRORA.Telnet.TelnetListener", "StopServer");
+                Call("CmdInterp", "PRIRORA.Telnet.TelnetListener", "RemoveAllClients");
+            }
 
             protected override void Run()
             {
@@ -148,6 +155,7 @@ namespace NetworkIO.Tests.NetworkIOController
 
                 ProgramDomain.Send(client, "exit");
                 Assert.True(controller.InterpreterEnds(5000));
+                controller.StopConsole();
             }
         }
     }

@@ -34,12 +34,8 @@ namespace NetworkIO.Tests.Programs
             string runner = Path.Combine(Path.GetTempPath(), $"{name}.{System.Diagnostics.Process.GetCurrentProcess().Id}", Path.GetFileName(typeof(T).Assembly.Location));
             Directory.CreateDirectory(Path.GetDirectoryName(runner));
             File.Copy(typeof(T).Assembly.Location, runner, true);
-            // The program's earlier start in this process ends its telnet console, as its process's end would.
-            if (Started.TryGetValue(name, out var earlier)) earlier.EndConsole();
-            return (T)(Started[name] = (T)domain.CreateInstanceFromAndUnwrap(runner, typeof(T).FullName));
+            return (T)domain.CreateInstanceFromAndUnwrap(runner, typeof(T).FullName);
         }
-
-        private static readonly System.Collections.Generic.Dictionary<string, ProgramRunner> Started = new System.Collections.Generic.Dictionary<string, ProgramRunner>();
 
         /// <summary>Connects to a program's telnet console on this machine, trying until it listens.</summary>
         public static TcpClient Connect(int port)
@@ -145,13 +141,6 @@ namespace NetworkIO.Tests.Programs
         public void ForgetStoredUserValues() =>
             File.Delete(Path.Combine((string)Get("UtilsLib", "PRIRORA.UtilsLib.SystemFilePaths", "ProductUserDataDir"),
                 (string)Get("UtilsLib", "PRIRORA.UtilsLib.ProcessUtil", "ExecutableName") + "UserStorage.cfg"));
-
-        /// <summary>Stops the telnet console's server and drops its clients: its port is free for another start.</summary>
-        public void EndConsole()
-        {
-            Call("CmdInterp", "PRIRORA.Telnet.TelnetListener", "StopServer");
-            Call("CmdInterp", "PRIRORA.Telnet.TelnetListener", "RemoveAllClients");
-        }
 
         /// <summary>Whether the interpreter thread ends within the time.</summary>
         public bool InterpreterEnds(int milliseconds) => interpreter.Join(milliseconds);
