@@ -11,7 +11,8 @@
 // as its source. A control message to a placed device is handed to the device (StandInDevice.cs): its
 // answers reach the sending client through its control-message callback, with the device's vendor id
 // and instance as vendor and source. A control message to no device in particular goes to every
-// placed device. Devices send nothing on their own channels (not modelled).
+// placed device. A control message with the Fenrovo vendor id is a status request: the device's status
+// goes out on its status channel (ConMonStatus.cs); devices send nothing else on their own channels.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -318,7 +319,10 @@ public abstract unsafe partial class NativeMethods
             var devices = name == null ? PlacedDevices() : new[] { PlacedDevice(name) };
             if (devices.Length == 1 && devices[0] == null) return NotFound;
             foreach (var device in devices)
+            {
                 device.HandleControlMessage(vendor, bytes, answer => DeliverDeviceMessage(sender, device, answer));
+                AnswerStatusRequest(sender, device, vendor, bytes);
+            }
             return Success;
         });
     }

@@ -20,7 +20,7 @@ public abstract unsafe partial class NativeMethods
     /// <summary>dr_device status flags (dr_device_get_status_flags) the facade reads: the device is unlicensed,
     /// the device is in lockdown. Stand-in values: no device of this stand-in ever sets them.</summary>
     /// <summary>conmon_fenrovo message types (conmon_fenrovo_message_get_type) the facade reads and queries.
-    /// Stand-in values: no device of this stand-in ever sends such a message.</summary>
+    /// Stand-in values: a placed device sends the interface, manufacturer versions, srate and clocking statuses (ConMonStatus.cs), no others.</summary>
     public const ushort CONMON_FENROVO_MESSAGE_TYPE_INTERFACE_STATUS = 0x0001, CONMON_FENROVO_MESSAGE_TYPE_INTERFACE_CONTROL = 0x0013,
         CONMON_FENROVO_MESSAGE_TYPE_SWITCH_VLAN_STATUS = 0x0002, CONMON_FENROVO_MESSAGE_TYPE_CLOCKING_STATUS = 0x0003,
         CONMON_FENROVO_MESSAGE_TYPE_UNICAST_CLOCKING_STATUS = 0x0004, CONMON_FENROVO_MESSAGE_TYPE_MASTER_STATUS = 0x0005,
@@ -144,11 +144,9 @@ public abstract unsafe partial class NativeMethods
     public static void conmon_fenrovo_clocking_control_set_preferred(conmon_message_body_t* p0, byte p1) {  }
     public static ushort conmon_fenrovo_clocking_control_get_size(conmon_message_body_t* p0) { return default; }
     public static void conmon_fenrovo_clocking_control_set_source(conmon_message_body_t* p0, ushort p1) {  }
-    public static ushort conmon_fenrovo_message_get_type(conmon_message_body_t* p0) { return default; }
     public static uint conmon_fenrovo_routing_ready_status_is_ready(conmon_message_body_t* p0) { return default; }
     public static ushort conmon_fenrovo_routing_ready_status_num_txchannels(conmon_message_body_t* p0) { return default; }
     public static ushort conmon_fenrovo_routing_ready_status_num_rxchannels(conmon_message_body_t* p0) { return default; }
-    public static ushort conmon_fenrovo_interface_status_num_interfaces(conmon_message_body_t* p0) { return default; }
     public static ushort conmon_fenrovo_switch_vlan_status_get_reboot_config_id(conmon_message_body_t* p0) { return default; }
     public static byte conmon_fenrovo_id_set_element_at_index(conmon_message_body_t* p0, ushort p1) { return default; }
     public static byte conmon_fenrovo_routing_ready_status_link(conmon_message_body_t* p0) { return default; }
@@ -189,12 +187,9 @@ public abstract unsafe partial class NativeMethods
     public static byte conmon_fenrovo_clocking_status_get_port_flag_link_down(conmon_message_body_t* p0, conmon_fenrovo_port_status_ext2* p1) { return default; }
     public static ushort conmon_fenrovo_clocking_status_get_port_network_index(conmon_message_body_t* p0, conmon_fenrovo_port_status_ext3* p1) { return default; }
     public static ushort conmon_fenrovo_clocking_status_get_subdomain_index(conmon_message_body_t* p0) { return default; }
-    public static uint conmon_fenrovo_clocking_status_is_clock_preferred(conmon_message_body_t* p0) { return default; }
     public static uint conmon_fenrovo_clocking_status_get_port_interface_index(conmon_message_body_t* p0, conmon_fenrovo_port_status_ext2* p1) { return default; }
     public static conmon_fenrovo_clock_uuid_t* conmon_fenrovo_clocking_status_get_master_uuid(conmon_message_body_t* p0) { return null; }
-    public static sbyte* conmon_fenrovo_clock_source_string(ushort p0) { return null; }
     public static ushort conmon_fenrovo_clocking_status_total_num_ports(conmon_message_body_t* p0) { return default; }
-    public static ushort conmon_fenrovo_clocking_status_get_clock_source(conmon_message_body_t* p0) { return default; }
     public static int conmon_fenrovo_clocking_status_get_drift(conmon_message_body_t* p0) { return default; }
     public static conmon_fenrovo_port_status_ext3* conmon_fenrovo_port_status_ext3_get_port_at_index(conmon_message_body_t* p0, ushort p1) { return null; }
     public static ushort conmon_fenrovo_clocking_status_num_ports(conmon_message_body_t* p0) { return default; }
@@ -214,21 +209,12 @@ public abstract unsafe partial class NativeMethods
     public static conmon_fenrovo_clock_uuid_t* conmon_fenrovo_clocking_status_get_uuid(conmon_message_body_t* p0) { return null; }
     public static ushort conmon_fenrovo_clocking_status_get_port_state(conmon_message_body_t* p0, conmon_fenrovo_port_status_ext2* p1) { return default; }
     public static sbyte* conmon_fenrovo_manf_versions_status_get_model_version_string(conmon_message_body_t* p0) { return null; }
-    public static sbyte* conmon_fenrovo_manf_versions_status_get_model_name(conmon_message_body_t* p0) { return null; }
     public static void conmon_fenrovo_manf_versions_status_get_software_version_build(conmon_message_body_t* p0, dante_version* p1, dante_version_build* p2) {  }
     public static conmon_vendor_id_t* conmon_fenrovo_manf_versions_status_get_manufacturer(conmon_message_body_t* p0) { return null; }
     public static uint conmon_fenrovo_manf_versions_status_get_model_version(conmon_message_body_t* p0) { return default; }
     public static dante_device_id* conmon_fenrovo_manf_versions_status_get_serial_id(conmon_message_body_t* p0) { return null; }
     public static void conmon_fenrovo_manf_versions_status_get_firmware_version_build(conmon_message_body_t* p0, dante_version* p1, dante_version_build* p2) {  }
     public static uint conmon_fenrovo_manf_versions_status_get_capabilities(conmon_message_body_t* p0) { return default; }
-    public static sbyte* conmon_fenrovo_manf_versions_status_get_manufacturer_name(conmon_message_body_t* p0) { return null; }
-    public static uint conmon_fenrovo_srate_get_available(conmon_message_body_t* p0, uint p1) { return default; }
-    public static uint conmon_fenrovo_srate_get_current(conmon_message_body_t* p0) { return default; }
-    public static ushort conmon_fenrovo_srate_get_mode(conmon_message_body_t* p0) { return default; }
-    public static uint conmon_fenrovo_srate_get_new(conmon_message_body_t* p0) { return default; }
-    public static uint conmon_fenrovo_srate_get_available_count(conmon_message_body_t* p0) { return default; }
-    public static ushort conmon_fenrovo_query_message_get_size(conmon_message_body_t* p0) { return default; }
-    public static void conmon_fenrovo_init_query_message(conmon_message_body_t* p0, ushort p1, uint p2) {  }
     public static uint conmon_fenrovo_ifstats_get_tx_util(conmon_fenrovo_ifstats* p0, conmon_message_body_t* p1) { return default; }
     public static conmon_fenrovo_ifstats* conmon_fenrovo_ifstats_status_interface_port_at_index(conmon_message_body_t* p0, ushort p1, ushort p2) { return null; }
     public static byte conmon_fenrovo_ifstats_get_port_type_index(conmon_fenrovo_ifstats* p0, conmon_message_body_t* p1) { return default; }
@@ -241,8 +227,6 @@ public abstract unsafe partial class NativeMethods
     public static uint conmon_fenrovo_ifstats_get_rx_util(conmon_fenrovo_ifstats* p0, conmon_message_body_t* p1) { return default; }
     public static uint conmon_fenrovo_ifstats_get_rx_errors(conmon_fenrovo_ifstats* p0, conmon_message_body_t* p1) { return default; }
     public static ushort conmon_fenrovo_ifstats_status_num_interface_ports(conmon_message_body_t* p0, ushort p1) { return default; }
-    public static ushort conmon_fenrovo_interface_control_get_size(conmon_message_body_t* p0) { return default; }
-    public static void conmon_fenrovo_init_interface_control(conmon_message_body_t* p0, uint p1) {  }
     public static void cmm_info_get_version(cmm_info* p0, dante_version* p1) {  }
     public static cmm_config* cmm_client_get_temp_config(cmm_client* p0) { return null; }
     public static uint cmm_client_set_system_config(cmm_client* p0, cmm_system_config_t* p1) { return default; }
@@ -279,16 +263,9 @@ public abstract unsafe partial class NativeMethods
     public static ushort conmon_message_head_get_seqnum(conmon_message_head* p0) { return default; }
     public static dante_device_id* conmon_message_head_get_source_id(conmon_message_head* p0) { return null; }
     public static uint conmon_fenrovo_interface_get_dns_server(conmon_fenrovo_interface* p0, conmon_message_body_t* p1) { return default; }
-    public static conmon_fenrovo_interface* conmon_fenrovo_interface_status_interface_at_index(conmon_message_body_t* p0, ushort p1) { return null; }
     public static uint conmon_fenrovo_interface_get_netmask(conmon_fenrovo_interface* p0, conmon_message_body_t* p1) { return default; }
-    public static uint conmon_fenrovo_interface_get_ip_address(conmon_fenrovo_interface* p0, conmon_message_body_t* p1) { return default; }
     public static uint conmon_fenrovo_interface_get_link_speed(conmon_fenrovo_interface* p0, conmon_message_body_t* p1) { return default; }
     public static uint conmon_fenrovo_interface_get_gateway(conmon_fenrovo_interface* p0, conmon_message_body_t* p1) { return default; }
-    public static byte* conmon_fenrovo_interface_get_mac_address(conmon_fenrovo_interface* p0, conmon_message_body_t* p1) { return null; }
-    public static ushort conmon_fenrovo_interface_get_flags(conmon_fenrovo_interface* p0, conmon_message_body_t* p1) { return default; }
-    public static ushort conmon_fenrovo_srate_control_get_size(conmon_message_body_t* p0) { return default; }
-    public static void conmon_fenrovo_srate_control_set_rate(conmon_message_body_t* p0, uint p1) {  }
-    public static void conmon_fenrovo_init_srate_control(conmon_message_body_t* p0, uint p1) {  }
     public static conmon_fenrovo_switch_vlan_config* conmon_fenrovo_switch_vlan_status_config_at_index(conmon_message_body_t* p0, ushort p1) { return null; }
     public static uint conmon_fenrovo_switch_vlan_config_get_vlan_port_mask(conmon_fenrovo_switch_vlan_config* p0, ushort p1, conmon_message_body_t* p2) { return default; }
     public static sbyte* conmon_fenrovo_switch_vlan_config_get_name(conmon_fenrovo_switch_vlan_config* p0, conmon_message_body_t* p1) { return null; }

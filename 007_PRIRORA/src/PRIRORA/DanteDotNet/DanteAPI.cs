@@ -29,7 +29,7 @@ namespace PRIRORA.DanteDotNet
 
         private static readonly Lazy<Client> conMonClient = new Lazy<Client>(() =>
         {
-            using (var config = new ClientConfig("DanteDotNet", VendorMessageHandlerCollection.Instance, null))
+            using (var config = new ClientConfig("DanteDotNet", VendorMessageHandlerCollection.Instance, new DevicesStatusUpdateHandler(new TraceSource("DevicesStatusUpdateHandler"))))
             {
                 return new Client(config, DapiEnvironmentAccessor.Instance.DapiEnvironment, DanteRuntime);
             }
