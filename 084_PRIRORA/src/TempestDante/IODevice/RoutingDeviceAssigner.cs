@@ -8,6 +8,7 @@ using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
 using PRIRORA.UtilsLib;
 using Device = PRIRORA.DanteDotNet.Routing.RoutingDevice;
+using Devices = PRIRORA.DanteDotNet.Routing.Devices;
 
 namespace TempestDante.IODevice
 {
