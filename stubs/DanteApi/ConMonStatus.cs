@@ -96,7 +96,7 @@ public abstract unsafe partial class NativeMethods
                     add(1, 2);
                     add(CONMON_FENROVO_INTERFACE_FLAG_UP, 2);
                     status.AddRange(device.MacAddress.GetAddressBytes());
-                    status.AddRange(device.IpAddress.GetAddressBytes());
+                    status.AddRange(device.Address.GetAddressBytes());
                     break;
                 case CONMON_FENROVO_MESSAGE_TYPE_MANF_VERSIONS_STATUS:
                     foreach (string name in new[] { device.ManufacturerName, device.ModelName })

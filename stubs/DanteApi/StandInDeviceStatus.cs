@@ -1,16 +1,15 @@
 // Stand-in for the Dante status a PRIRORA Dante device reports over ConMon (the Dante firmware's own,
 // Fenrovo vendor id), as plain values the placing code may set: its manufacturer and model names, its
-// one network interface (address, MAC, up), its sample rate and the rates it takes, and its clock
+// one network interface's MAC address (its IPv4 address is the one the stand-in gives it, Address in
+// StandInDeviceRouting.cs; the interface is up), its sample rate and the rates it takes, and its clock
 // (source, preferred master). How it answers status requests and sets its rate is ConMonStatus.cs.
 using System;
 using System.Linq;
-using System.Net;
 using System.Net.NetworkInformation;
 
 public sealed partial class StandInDevice
 {
     string m_manufacturerName, m_modelName;
-    IPAddress m_ipAddress;
     PhysicalAddress m_macAddress;
 
     /// <summary>The manufacturer name it reports: by default the text of its manufacturer id (up to its first zero byte).</summary>
@@ -25,16 +24,6 @@ public sealed partial class StandInDevice
     {
         get { return m_modelName ?? BitConverter.ToString(ModelId).Replace("-", "").TrimStart('0'); }
         set { m_modelName = value; }
-    }
-
-    /// <summary>
-    /// Its interface's IPv4 address, the one the stand-in gives it unless set: link-local, 169.254 and
-    /// the device's number (the last two bytes of its device id).
-    /// </summary>
-    public IPAddress IpAddress
-    {
-        get { return m_ipAddress ?? new IPAddress(new byte[] { 169, 254, DeviceId[6], DeviceId[7] }); }
-        set { m_ipAddress = value; }
     }
 
     /// <summary>Its interface's MAC address: unless set, the one its device id (an EUI-64) is made from.</summary>
