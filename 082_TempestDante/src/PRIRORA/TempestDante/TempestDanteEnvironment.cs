@@ -100,10 +100,12 @@ namespace PRIRORA.TempestDante
         }
 
         /// <summary>
-        /// Hands the browser's node changes that pass NodeFilters to NetworkActivityHandler.
+        /// Has a routing device opened for each Dante device browsed (DanteAPI.Devices), and hands the
+        /// browser's node changes that pass NodeFilters to NetworkActivityHandler.
         /// </summary>
         internal void StartBrowsing()
         {
+            _ = DanteDotNet.DanteAPI.Devices;
             var browser = DanteDotNet.DanteAPI.Browser;
             browser.NodeAdded += OnNodeAdded;
             browser.NodeModified += OnNodeModified;

@@ -47,8 +47,9 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl
         /// <param name="connection"> The device connection that this IP address string corresponds to.</param>
         private static string GetIpAddressString(DeviceConnection connection)
         {
-            // A missing connection keeps its slot as an empty string rather than being removed.
-            if (connection == null)
+            // A missing connection, or one whose interface status has not come yet, keeps its slot
+            // as an empty string rather than being removed.
+            if (connection?.RemoteInterfaceStatus == null)
             {
                 return string.Empty;
             }
