@@ -44,6 +44,12 @@ namespace NetworkIO.Tests.NetworkIOController
             /// <summary>The input mute the placed device holds for a channel.</summary>
             public uint? Mute(string name, uint channel) => placed[name].GetParameter(InputMute, channel);
 
+            /// <summary>The sample rate the placed device holds.</summary>
+            public uint SampleRate(string name) => placed[name].SampleRate;
+
+            /// <summary>What the placed device reports over ConMon status: its address, manufacturer name and model name.</summary>
+            public string[] Status(string name) => new[] { placed[name].Address.ToString(), placed[name].ManufacturerName, placed[name].ModelName };
+
             /// <summary>Takes the device off the network.</summary>
             public void Remove(string name) => StandInNetwork.RemoveDevice(placed[name]);
 
