@@ -52,6 +52,7 @@ namespace NetworkIO.Tests.NetworkIOController
 
                 ProgramDomain.Send(client, "exit");
                 Assert.True(controller.InterpreterEnds(5000));
+                controller.StopConsole();
             }
         }
     }
