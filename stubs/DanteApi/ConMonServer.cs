@@ -11,9 +11,10 @@
 // as its source. A control message to a placed device is handed to the device (StandInDevice.cs): its
 // answers reach the sending client through its control-message callback, with the device's vendor id
 // and instance as vendor and source. A control message to no device in particular goes to every
-// placed device. A monitoring message a placed device sends (its metering, StandInDeviceMetering.cs)
-// reaches every client registered for the outbound messages of its channel that holds a subscription
-// to that channel of the device, with the device's instance as its source.
+// placed device. A control message with the Fenrovo vendor id is a status request: the device's status
+// goes out on its status channel (ConMonStatus.cs). A monitoring message a placed device sends (its
+// metering, StandInDeviceMetering.cs) reaches every client registered for the outbound messages of its
+// channel that holds a subscription to that channel of the device, with the device's instance as its source.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -320,7 +321,10 @@ public abstract unsafe partial class NativeMethods
             var devices = name == null ? PlacedDevices() : new[] { PlacedDevice(name) };
             if (devices.Length == 1 && devices[0] == null) return NotFound;
             foreach (var device in devices)
+            {
                 device.HandleControlMessage(vendor, bytes, answer => DeliverDeviceMessage(sender, device, answer));
+                AnswerStatusRequest(sender, device, vendor, bytes);
+            }
             return Success;
         });
     }

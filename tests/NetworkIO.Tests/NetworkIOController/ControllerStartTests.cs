@@ -54,6 +54,12 @@ namespace NetworkIO.Tests.NetworkIOController
             public double MeterLevel(int slot) => (double)Call("MeterSlots", "PRIRORA.MeterSlotsLib.MeterSlots", "GetRawMeterValue",
                 New("NetworkTypes", "PRIRORA.NetworkTypes.MeterEntry", System.Enum.Parse(TypeOf("NetworkTypes", "PRIRORA.NetworkTypes.MeterDomain"), "Dante"), (short)0, slot));
 
+            /// <summary>The sample rate the placed device holds.</summary>
+            public uint SampleRate(string name) => placed[name].SampleRate;
+
+            /// <summary>What the placed device reports over ConMon status: its address, manufacturer name and model name.</summary>
+            public string[] Status(string name) => new[] { placed[name].Address.ToString(), placed[name].ManufacturerName, placed[name].ModelName };
+
             /// <summary>Takes the device off the network.</summary>
             public void Remove(string name) => StandInNetwork.RemoveDevice(placed[name]);
 
