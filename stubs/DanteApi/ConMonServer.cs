@@ -379,14 +379,20 @@ public abstract unsafe partial class NativeMethods
             var receiver = pair.Value;
             if (receiver.MonitoringMessage == IntPtr.Zero || !receiver.MonitoringChannels.Contains((uint)channel << 16 | DirectionTx)) continue;
             if (device != null && SubscriptionSlot(receiver, channel, device.Name) < 0) continue;
-            var client = (conmon_client*)pair.Key;
-            Post(receiver.Runtime, () =>
-            {
-                var messageHead = new conmon_message_head { source = source, body_size = (ushort)bytes.Length };
-                for (int i = 0; i < 8; i++) messageHead.vendor_id[i] = vendor[i];
-                fixed (byte* messageBody = bytes)
-                    ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)(client, channel, DirectionTx, &messageHead, (conmon_message_body_t*)messageBody);
-            });
+            PostMonitoringMessage(receiver, (conmon_client*)pair.Key, source, channel, vendor, bytes);
         }
+    }
+
+    /// <summary>When the receiver's runtime processes events: hands it the message through its monitoring-message callback.</summary>
+    static void PostMonitoringMessage(ConMonClientEntry receiver, conmon_client* client, dante_instance_id source, ushort channel, byte[] vendor, byte[] bytes)
+    {
+        Post(receiver.Runtime, () =>
+        {
+            if (receiver.MonitoringMessage == IntPtr.Zero) return;
+            var messageHead = new conmon_message_head { source = source, body_size = (ushort)bytes.Length };
+            for (int i = 0; i < 8; i++) messageHead.vendor_id[i] = vendor[i];
+            fixed (byte* messageBody = bytes)
+                ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)(client, channel, DirectionTx, &messageHead, (conmon_message_body_t*)messageBody);
+        });
     }
 }

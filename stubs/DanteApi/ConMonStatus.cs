@@ -132,16 +132,8 @@ public abstract unsafe partial class NativeMethods
         foreach (var pair in s_conmonClients)
         {
             var receiver = pair.Value;
-            var client = (conmon_client*)pair.Key;
             if (receiver != sender && !receiver.GlobalChannels.Contains(StatusChannel) && SubscriptionSlot(receiver, StatusChannel, device.Name) < 0) continue;
-            Post(receiver.Runtime, () =>
-            {
-                if (receiver.MonitoringMessage == IntPtr.Zero) return;
-                var head = new conmon_message_head { source = *device.Instance, body_size = (ushort)status.Length };
-                for (int i = 0; i < 8; i++) head.vendor_id[i] = ((byte*)CONMON_VENDOR_ID_FENROVO)[i];
-                fixed (byte* body = status)
-                    ((delegate*<conmon_client*, ushort, ushort, conmon_message_head*, conmon_message_body_t*, void>)(void*)receiver.MonitoringMessage)(client, StatusChannel, DirectionTx, &head, (conmon_message_body_t*)body);
-            });
+            PostMonitoringMessage(receiver, (conmon_client*)pair.Key, *device.Instance, StatusChannel, vendorId, status);
         }
     }
 }
