@@ -21,20 +21,27 @@ namespace NetworkIO.Tests.NetworkIOController
             controller.ForgetStoredUserValues();
             string failure = controller.Start();
             Assert.True(failure == null, failure + controller.Output);
-            using (var client = ProgramDomain.Connect(2451))
+            // The console is stopped however the test ends, so that the next start in this process can listen on its port.
+            try
             {
-                const string line = "dante iodevice d0 param -d Analogue -s Input -n 1 -p ";
-                string meterSlot = null;
-                Match slot = null;
-                Assert.True(SpinWait.SpinUntil(() => (slot = Regex.Match(meterSlot = ProgramDomain.Type(client, line + "MeterSlot", "Controller>"), @"MeterSlot +([1-9]\d*)")).Success, 20000), meterSlot + controller.Output);
+                using (var client = ProgramDomain.Connect(2451))
+                {
+                    const string line = "dante iodevice d0 param -d Analogue -s Input -n 1 -p ";
+                    string meterSlot = null;
+                    Match slot = null;
+                    Assert.True(SpinWait.SpinUntil(() => (slot = Regex.Match(meterSlot = ProgramDomain.Type(client, line + "MeterSlot", "Controller>"), @"MeterSlot +([1-9]\d*)")).Success, 20000), meterSlot + controller.Output);
 
-                var txPeaks = Enumerable.Repeat((byte)40, 16).ToArray();
-                txPeaks[0] = 0;
-                controller.SendMetering("a16d16-one", txPeaks, Enumerable.Repeat((byte)40, 16).ToArray());
-                Assert.True(SpinWait.SpinUntil(() => controller.MeterLevel(int.Parse(slot.Groups[1].Value)) == 0, 5000));
-                Assert.Matches("SignalOverload +True", ProgramDomain.Type(client, line + "SignalOverload", "True"));
-                ProgramDomain.Send(client, "exit");
-                Assert.True(controller.InterpreterEnds(5000));
+                    var txPeaks = Enumerable.Repeat((byte)40, 16).ToArray();
+                    txPeaks[0] = 0;
+                    controller.SendMetering("a16d16-one", txPeaks, Enumerable.Repeat((byte)40, 16).ToArray());
+                    Assert.True(SpinWait.SpinUntil(() => controller.MeterLevel(int.Parse(slot.Groups[1].Value)) == 0, 5000));
+                    Assert.Matches("SignalOverload +True", ProgramDomain.Type(client, line + "SignalOverload", "True"));
+                    ProgramDomain.Send(client, "exit");
+                    Assert.True(controller.InterpreterEnds(5000));
+                }
+            }
+            finally
+            {
                 controller.StopConsole();
             }
         }

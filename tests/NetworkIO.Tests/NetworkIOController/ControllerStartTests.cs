@@ -115,60 +115,67 @@ namespace NetworkIO.Tests.NetworkIOController
             controller.ForgetStoredUserValues();
             string failure = controller.Start();
             Assert.True(failure == null, failure + controller.Output);
-            using (var client = ProgramDomain.Connect(2451))
+            // The console is stopped however the test ends, so that the next start in this process can listen on its port.
+            try
             {
-                string listing = ProgramDomain.Type(client, "?", "Controller>");
-                Assert.Contains("Controller>", listing);
-                foreach (var level in new[] { "ASSigner", "StatusBar", "PROFiling", "THReads", "Network", "DanteDomains", "SOLRALOR", "DANTE" })
+                using (var client = ProgramDomain.Connect(2451))
                 {
-                    Assert.Contains(level, listing);
+                    string listing = ProgramDomain.Type(client, "?", "Controller>");
+                    Assert.Contains("Controller>", listing);
+                    foreach (var level in new[] { "ASSigner", "StatusBar", "PROFiling", "THReads", "Network", "DanteDomains", "SOLRALOR", "DANTE" })
+                    {
+                        Assert.Contains(level, listing);
+                    }
+                    // The drivers composed by CoreComponents (035's, 085's) and Program.Init's status bar registered their functions.
+                    string functions = ProgramDomain.Type(client, "assigner lfuncs", "Controller>");
+                    Assert.Contains("ID: RefreshDanteDevices PerAssigner 0 0", functions);
+                    Assert.Contains("ID: SupportedDeviceClassifications PerAssigner 0 0", functions);
+                    Assert.Contains("ID: Controller Status Bar PerAssigner 0 0", functions);
+
+                    string browsed = ProgramDomain.Type(client, "dante browsing devices", "sb3224-two");
+                    Assert.Contains("a16d16-one", browsed);
+                    Assert.Contains("sb3224-two", browsed);
+                    string drivers = ProgramDomain.Type(client, "dante iodevice stagebox showdevices", "SB 32.24 [\"sb3224-two\"]");
+                    Assert.Contains("A16.D16 [\"a16d16-one\"]", drivers);
+                    Assert.Contains("SB 32.24 [\"sb3224-two\"]", drivers);
+                    Assert.Contains("Device at 0: \"a16d16-one\"", ProgramDomain.Type(client, "dante iodevice d0 name", "Device at 0"));
+
+                    // Ownership is taken once the device's status has reached the driver, after its contract is agreed
+                    // (1.5 to 6 s after the start): the line is typed again until its channels take it.
+                    const string owned = "Set \"PRIRORA.MixedFormatStageBox.AnalogueInputParameterId.LocalOwnershipState\" to \"OwnedByMe\"";
+                    Assert.Contains(owned, ProgramDomain.Type(client, "dante iodevice d0 param -p LocalOwnershipState -v OwnedByMe", owned, 15));
+                    Assert.Matches("DeviceParameterId.LocalOwnershipState +OwnedByMe", ProgramDomain.Type(client, "dante iodevice d0 param -p DeviceParameterId.LocalOwnershipState", "Controller>"));
+                    Assert.Matches("AnalogueInputParameterId.LocalOwnershipState +OwnedByMe", ProgramDomain.Type(client, "dante iodevice d0 param -d Analogue -s Input -n 1 -p LocalOwnershipState", "OwnedByMe"));
+                    // The first analogue input's mute, AnalogueInputParameterId.Ownership ([ParameterId(ParameterId.InputMute)]).
+                    const string muted = "Set \"PRIRORA.MixedFormatStageBox.AnalogueInputParameterId.Ownership\" to \"True\"";
+                    Assert.Contains(muted, ProgramDomain.Type(client, "dante iodevice d0 param -d Analogue -s Input -n 1 -p InputParameterId.Ownership -v True", muted));
+                    Assert.True(SpinWait.SpinUntil(() => controller.Mute("a16d16-one", 1) == 1, 5000));
+
+                    // 007 reports a removed device Offline after its 15 s grace period; the one back at once stays Online
+                    // (its old node's Offline comes a second before the other's).
+                    controller.Remove("sb3224-two");
+                    controller.PlaceAgain("sb3224-two");
+                    Thread.Sleep(1000);
+                    controller.Remove("a16d16-one");
+                    string devices = null;
+                    Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Offline"), 30000), devices);
+                    Assert.True(Regex.IsMatch(devices, "sb3224-two +SB 32.24 +Online"), devices);
+                    Assert.Contains("Purged a16d16-one.", ProgramDomain.Type(client, "dante iodevice purge a16d16-one", "Purged"));
+                    Assert.DoesNotMatch("a16d16-one +A16.D16", ProgramDomain.Type(client, "dante iodevice devices", "sb3224-two"));
+                    // Back on the network, the purged device gets a driver again.
+                    controller.PlaceAgain("a16d16-one");
+                    Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Online"), 10000), devices + controller.Output);
+                    // ClearPhysicalDevices purges every driver, online ones too (the D64's refreshes routing as it goes offline).
+                    Assert.Matches("d64-three +D64 +Online", devices);
+                    Assert.DoesNotContain("failed", ProgramDomain.Type(client, "solralor snapshot clearphysicaldevices -a", "Controller>"));
+                    Assert.Contains("No devices found.", ProgramDomain.Type(client, "dante iodevice devices", "Controller>"));
+
+                    ProgramDomain.Send(client, "exit");
+                    Assert.True(controller.InterpreterEnds(5000));
                 }
-                // The drivers composed by CoreComponents (035's, 085's) and Program.Init's status bar registered their functions.
-                string functions = ProgramDomain.Type(client, "assigner lfuncs", "Controller>");
-                Assert.Contains("ID: RefreshDanteDevices PerAssigner 0 0", functions);
-                Assert.Contains("ID: SupportedDeviceClassifications PerAssigner 0 0", functions);
-                Assert.Contains("ID: Controller Status Bar PerAssigner 0 0", functions);
-
-                string browsed = ProgramDomain.Type(client, "dante browsing devices", "sb3224-two");
-                Assert.Contains("a16d16-one", browsed);
-                Assert.Contains("sb3224-two", browsed);
-                string drivers = ProgramDomain.Type(client, "dante iodevice stagebox showdevices", "SB 32.24 [\"sb3224-two\"]");
-                Assert.Contains("A16.D16 [\"a16d16-one\"]", drivers);
-                Assert.Contains("SB 32.24 [\"sb3224-two\"]", drivers);
-                Assert.Contains("Device at 0: \"a16d16-one\"", ProgramDomain.Type(client, "dante iodevice d0 name", "Device at 0"));
-
-                // Ownership is taken once the device's status has reached the driver, after its contract is agreed
-                // (1.5 to 6 s after the start): the line is typed again until its channels take it.
-                const string owned = "Set \"PRIRORA.MixedFormatStageBox.AnalogueInputParameterId.LocalOwnershipState\" to \"OwnedByMe\"";
-                Assert.Contains(owned, ProgramDomain.Type(client, "dante iodevice d0 param -p LocalOwnershipState -v OwnedByMe", owned, 15));
-                Assert.Matches("DeviceParameterId.LocalOwnershipState +OwnedByMe", ProgramDomain.Type(client, "dante iodevice d0 param -p DeviceParameterId.LocalOwnershipState", "Controller>"));
-                Assert.Matches("AnalogueInputParameterId.LocalOwnershipState +OwnedByMe", ProgramDomain.Type(client, "dante iodevice d0 param -d Analogue -s Input -n 1 -p LocalOwnershipState", "OwnedByMe"));
-                // The first analogue input's mute, AnalogueInputParameterId.Ownership ([ParameterId(ParameterId.InputMute)]).
-                const string muted = "Set \"PRIRORA.MixedFormatStageBox.AnalogueInputParameterId.Ownership\" to \"True\"";
-                Assert.Contains(muted, ProgramDomain.Type(client, "dante iodevice d0 param -d Analogue -s Input -n 1 -p InputParameterId.Ownership -v True", muted));
-                Assert.True(SpinWait.SpinUntil(() => controller.Mute("a16d16-one", 1) == 1, 5000));
-
-                // 007 reports a removed device Offline after its 15 s grace period; the one back at once stays Online
-                // (its old node's Offline comes a second before the other's).
-                controller.Remove("sb3224-two");
-                controller.PlaceAgain("sb3224-two");
-                Thread.Sleep(1000);
-                controller.Remove("a16d16-one");
-                string devices = null;
-                Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Offline"), 30000), devices);
-                Assert.True(Regex.IsMatch(devices, "sb3224-two +SB 32.24 +Online"), devices);
-                Assert.Contains("Purged a16d16-one.", ProgramDomain.Type(client, "dante iodevice purge a16d16-one", "Purged"));
-                Assert.DoesNotMatch("a16d16-one +A16.D16", ProgramDomain.Type(client, "dante iodevice devices", "sb3224-two"));
-                // Back on the network, the purged device gets a driver again.
-                controller.PlaceAgain("a16d16-one");
-                Assert.True(SpinWait.SpinUntil(() => Regex.IsMatch(devices = ProgramDomain.Type(client, "dante iodevice devices", "Controller>"), "a16d16-one +A16.D16 +Online"), 10000), devices + controller.Output);
-                // ClearPhysicalDevices purges every driver, online ones too (the D64's refreshes routing as it goes offline).
-                Assert.Matches("d64-three +D64 +Online", devices);
-                Assert.DoesNotContain("failed", ProgramDomain.Type(client, "solralor snapshot clearphysicaldevices -a", "Controller>"));
-                Assert.Contains("No devices found.", ProgramDomain.Type(client, "dante iodevice devices", "Controller>"));
-
-                ProgramDomain.Send(client, "exit");
-                Assert.True(controller.InterpreterEnds(5000));
+            }
+            finally
+            {
                 controller.StopConsole();
             }
         }

@@ -36,22 +36,29 @@ namespace NetworkIO.Tests.NetworkIOController
             controller.ForgetStoredUserValues();
             string failure = controller.Start();
             Assert.True(failure == null, failure + controller.Output);
-            using (var client = ProgramDomain.Connect(2451))
+            // The console is stopped however the test ends, so that the next start in this process can listen on its port.
+            try
             {
-                // The first driver (regular 1, one past its hosting index) is the A16.D16's.
-                Assert.Contains("Device at 0: \"a16d16-one\"", ProgramDomain.Type(client, "dante iodevice d0 name", "Device at 0", 30));
-                string[] status = controller.Status("a16d16-one");
-                Assert.Equal("[" + status[0] + "]", Shown(client, 1, "DeviceIpAddresses", "[" + status[0] + "]"));
-                Assert.Equal("Rate48000", Shown(client, 1, "DeviceSampleRate", "Rate48000"));
-                Assert.Equal(status[1], Shown(client, 1, "DeviceManufacturer", status[1]));
-                Assert.Equal(status[2], Shown(client, 1, "DeviceModel", status[2]));
+                using (var client = ProgramDomain.Connect(2451))
+                {
+                    // The first driver (regular 1, one past its hosting index) is the A16.D16's.
+                    Assert.Contains("Device at 0: \"a16d16-one\"", ProgramDomain.Type(client, "dante iodevice d0 name", "Device at 0", 30));
+                    string[] status = controller.Status("a16d16-one");
+                    Assert.Equal("[" + status[0] + "]", Shown(client, 1, "DeviceIpAddresses", "[" + status[0] + "]"));
+                    Assert.Equal("Rate48000", Shown(client, 1, "DeviceSampleRate", "Rate48000"));
+                    Assert.Equal(status[1], Shown(client, 1, "DeviceManufacturer", status[1]));
+                    Assert.Equal(status[2], Shown(client, 1, "DeviceModel", status[2]));
 
-                Assert.Contains("Success: Sample rate change request accepted", ProgramDomain.Type(client, "dante routing setsamplerate a16d16-one 96000", "Success"));
-                Assert.True(SpinWait.SpinUntil(() => controller.SampleRate("a16d16-one") == 96000, 5000));
-                Assert.Equal("Rate96000", Shown(client, 1, "DeviceSampleRate", "Rate96000"));
+                    Assert.Contains("Success: Sample rate change request accepted", ProgramDomain.Type(client, "dante routing setsamplerate a16d16-one 96000", "Success"));
+                    Assert.True(SpinWait.SpinUntil(() => controller.SampleRate("a16d16-one") == 96000, 5000));
+                    Assert.Equal("Rate96000", Shown(client, 1, "DeviceSampleRate", "Rate96000"));
 
-                ProgramDomain.Send(client, "exit");
-                Assert.True(controller.InterpreterEnds(5000));
+                    ProgramDomain.Send(client, "exit");
+                    Assert.True(controller.InterpreterEnds(5000));
+                }
+            }
+            finally
+            {
                 controller.StopConsole();
             }
         }
