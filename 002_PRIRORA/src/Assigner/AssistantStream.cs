@@ -42,28 +42,34 @@ namespace Assigner
         /// <param name="values"> The values provided by the user for the individual switches. </param>
         private static void SplitClient(UserArgumentValues values)
         {
-            // The returned success flags are ignored. The arguments are mandatory, so the
+            // The returned success flags are combined and checked. The arguments are mandatory, so the
             // interpreter is expected to supply them all before this handler runs.
-            values.GetValueForArgument("function name", out string functionName);
+            bool parsed = values.GetValueForArgument("function name", out string functionName);
 
             // Regularity and location are parsed as enums, so an unknown name fails at parsing.
-            values.GetEnumValueForArgument("function regularity", out AssignerRegularity functionRegularity);
+            parsed &= values.GetEnumValueForArgument("function regularity", out AssignerRegularity functionRegularity);
 
-            values.GetInt32ValueForArgument("function regular", out int functionRegular);
+            parsed &= values.GetInt32ValueForArgument("function regular", out int functionRegular);
 
-            values.GetInt32ValueForArgument("function index", out int functionIndex);
+            parsed &= values.GetInt32ValueForArgument("function index", out int functionIndex);
 
-            values.GetEnumValueForArgument("function location", out AssignerFunctionLocation functionLocation);
+            parsed &= values.GetEnumValueForArgument("function location", out AssignerFunctionLocation functionLocation);
 
-            values.GetValueForArgument("control name", out string controlName);
+            parsed &= values.GetValueForArgument("control name", out string controlName);
 
-            values.GetEnumValueForArgument("control regularity", out AssignerRegularity controlRegularity);
+            parsed &= values.GetEnumValueForArgument("control regularity", out AssignerRegularity controlRegularity);
 
-            values.GetInt32ValueForArgument("control regular", out int controlRegular);
+            parsed &= values.GetInt32ValueForArgument("control regular", out int controlRegular);
 
-            values.GetInt32ValueForArgument("control index", out int controlIndex);
+            parsed &= values.GetInt32ValueForArgument("control index", out int controlIndex);
 
-            values.GetEnumValueForArgument("control location", out AssignerControlLocation controlLocation);
+            parsed &= values.GetEnumValueForArgument("control location", out AssignerControlLocation controlLocation);
+
+            if (!parsed)
+            {
+                Console.WriteLine(@"One or more argument values could not be parsed.");
+                return;
+            }
 
             // Both parts are echoed before the call, so the user sees what was parsed even if the
             // assignment fails.

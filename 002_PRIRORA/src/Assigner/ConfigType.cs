@@ -52,37 +52,43 @@ namespace PRIRORA.AssignerLib
         /// </summary>
         static void Assign(PRIRORA.CmdInterp.UserArgumentValues args)
         {
-            args.GetValueForArgument("function name",
+            bool parsed = args.GetValueForArgument("function name",
                                                 out string functionValue);
 
             // Regularity and location arrive as text and are parsed into their enum types; regular
             // and index are parsed as 32-bit integers.
-            args.GetEnumValueForArgument("function regularity",
+            parsed &= args.GetEnumValueForArgument("function regularity",
                                                     out AssignerRegularity functionRegularity);
 
-            args.GetInt32ValueForArgument("function regular",
+            parsed &= args.GetInt32ValueForArgument("function regular",
                                                      out int functionRegular);
 
-            args.GetInt32ValueForArgument("function index",
+            parsed &= args.GetInt32ValueForArgument("function index",
                                                      out int functionIndex);
 
-            args.GetEnumValueForArgument("function location",
+            parsed &= args.GetEnumValueForArgument("function location",
                                                     out AssignerFunctionLocation functionLocation);
 
-            args.GetValueForArgument("control name",
+            parsed &= args.GetValueForArgument("control name",
                                                 out string controlName);
 
-            args.GetEnumValueForArgument("control regularity",
+            parsed &= args.GetEnumValueForArgument("control regularity",
                                                     out AssignerRegularity controlRegularity);
 
-            args.GetInt32ValueForArgument("control regular",
+            parsed &= args.GetInt32ValueForArgument("control regular",
                                                      out int controlRegular);
 
-            args.GetInt32ValueForArgument("control index",
+            parsed &= args.GetInt32ValueForArgument("control index",
                                                      out int controlIndex);
 
-            args.GetEnumValueForArgument("control location",
+            parsed &= args.GetEnumValueForArgument("control location",
                                                     out AssignerControlLocation controlLocation);
+
+            if (!parsed)
+            {
+                Console.WriteLine("One or more argument values could not be parsed.");
+                return;
+            }
 
             // Both descriptions are printed before the assignment call, so they still appear if
             // AssignByName fails.

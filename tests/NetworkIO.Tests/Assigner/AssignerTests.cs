@@ -77,6 +77,20 @@ public class AssignerTests
     }
 
     [Fact]
+    public void AssignCommandWithAValueThatDoesNotParseAssignsNothing()
+    {
+        new ReadonlyStringAssignerFunction("MistypedFunction", AssignerRegularity.PerAssigner, 0, 0, "regular 0");
+        var control = new EventAssignerControl("MistypedControl", AssignerRegularity.PerAutomatic, 6, 0);
+        object displayed = null;
+        control.DisplayChanged += (sender, e) => displayed = (e as TextValueEventArgs)?.TxtValue;
+
+        string output = Type("ass assign MistypedFunction PerAssigner six 0 Here MistypedControl PerAutomatic 6 0 Here\n");
+
+        Assert.Contains("One or more argument values could not be parsed.", output);
+        Assert.Null(displayed);
+    }
+
+    [Fact]
     public void DisabledFunctionDropsControlInputUntilEnabledAgain()
     {
         var chosen = new System.Collections.Generic.List<AssignerLatencyMode>();
