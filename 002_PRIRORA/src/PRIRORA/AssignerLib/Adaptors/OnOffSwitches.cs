@@ -230,7 +230,7 @@ namespace PRIRORA.AssignerLib.Adaptors
             // function; given legends are never replaced here.
             if (CreateOnSwitchLegends)
             {
-                // For example, legends {"Mute","Ch1"} become {"Mute","Mute On","Ch1 On"}.
+                // For example, legends {"Mute","Ch1"} become {"Mute","Ch1 On"}.
                 OnSwitchFunction.ReplaceLegends(AppendActionToLegends(prepareEventArgs.Legends, "On"), everySurface);
             }
 
@@ -252,7 +252,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         /// <returns>Returns legArray with .Action appended to each element.</returns>
         private string[] AppendActionToLegends(string[] legArray, string action)
         {
-            // The result is always one element longer than a non-empty input, or a single element
+            // The result is always the same length as a non-empty input, or a single element
             // for a null or empty input.
             string[] onOffLegends;
 
@@ -266,21 +266,21 @@ namespace PRIRORA.AssignerLib.Adaptors
             }
             else
             {
-                // One extra slot holds the untouched head element in front of the suffixed copies.
-                onOffLegends = new string[legArray.Length + 1];
+                // Same length as the input; the head element stays untouched in front of the suffixed copies.
+                onOffLegends = new string[legArray.Length];
 
                 // Leave head as is
                 onOffLegends[0] = legArray[0];
 
                 // Format others
                 var actionString = " " + action;
-                // Every input element, including the head, gets a suffixed copy shifted up by one.
-                // For example, {"A"} with "Off" gives {"A","A Off"}.
-                for (var index = 0; index < legArray.Length; index++)
+                // Every input element after the head gets a suffixed copy at the same index.
+                // For example, {"A","B"} with "Off" gives {"A","B Off"}.
+                for (var index = 1; index < legArray.Length; index++)
                 {
                     // The space is added before the action, so "Ch1" becomes "Ch1 On" rather than
                     // "Ch1On".
-                    onOffLegends[index + 1] = legArray[index] + actionString;
+                    onOffLegends[index] = legArray[index] + actionString;
                 }
             }
 
