@@ -326,7 +326,7 @@ namespace PRIRORA.AssignerLib
           return;
         }
 
-        // Only three switch event types do anything; every other type is ignored and sends
+        // Only four switch event types do anything; every other type is ignored and sends
         // nothing.
         bool switchActionRequested;
         switch (switchEventData.SwitchValue)
@@ -337,6 +337,7 @@ namespace PRIRORA.AssignerLib
             switchActionRequested = true;
             break;
           // Release only extinguishes the LED; no action is sent on release.
+          case SwitchEventType.MomentarySwitchedOff:
           case SwitchEventType.IntermittentSwitchedOff:
             SendToDisplays(LedValueEventArgs.Off);
             switchActionRequested = false;
