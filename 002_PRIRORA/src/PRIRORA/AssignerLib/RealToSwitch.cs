@@ -164,11 +164,11 @@ namespace PRIRORA.AssignerLib
       // because the comparison below is strict.
       this.ledTolerance = ledTolerance;
 
-      // The control takes its name and regularity from the switch id, not the real id, yet it is
-      // assigned to the real function below.
+      // The control takes its name from the switch id, and its regularity and index from the real
+      // id, since it is assigned to the real function below.
       string realControlName = switchFunctionId.Name + "RealToSwitchControl";
       realControl = new RealControl(realControlName,
-        switchFunctionId.Regularity, switchFunctionId.Regular, switchFunctionId.Index, this);
+        realFunctionId.Regularity, realFunctionId.Regular, realFunctionId.Index, this);
 
       // A null base colour means White, the same colour the other switch classes use.
       switchFunction = new RealSwitchFunction(switchFunctionId, switchFunctionLegends, this, 
