@@ -82,6 +82,8 @@ namespace AssignerGroups
         /// <summary>The object protecting the separation of inner and outer (waitforsignal) thread operations.
         /// </summary>
         private readonly object parentCategory = new object();
+        private bool disposed;
+        private bool serverStopped;
 
         /// <summary>Constructor.  Spawns background activity thread.
         /// </summary>
@@ -154,6 +156,11 @@ namespace AssignerGroups
                 Dictionary<NetworkControlId, BitmapFactory> queued;
                 lock (this.parentCategory)
                 {
+                    if (this.disposed)
+                    {
+                        break;
+                    }
+
                     // Take the whole batch and leave null behind, so assignments run without
                     // holding the lock and new requests start a fresh dictionary.
                     queued = this.optionsList;
@@ -190,15 +197,35 @@ namespace AssignerGroups
                     }
                 }
             }
+
+            lock (this.parentCategory)
+            {
+                this.serverStopped = true;
+                if (this.disposed)
+                {
+                    this.categoryMap.Dispose();
+                }
+            }
         }
 
         /// <summary> Dispose the wake-up event.
         /// </summary>
         public void Dispose()
         {
-            // Only the event is released; the service thread is not stopped and may still be
-            // waiting on it.
-            this.categoryMap?.Dispose();
+            // The service thread is told to stop; it releases the event itself once it has left
+            // its loop, unless it has already stopped.
+            lock (this.parentCategory)
+            {
+                this.disposed = true;
+                if (this.serverStopped)
+                {
+                    this.categoryMap.Dispose();
+                }
+                else
+                {
+                    this.categoryMap.Set();
+                }
+            }
         }
     }
 }

@@ -14,6 +14,8 @@ namespace AssignerGroups {
         private static readonly SeverityTraceSource severityTraceSource = new SeverityTraceSource("GroupContentAssigner");
         private readonly object syncRoot = new object();
         private readonly AutoResetEvent assignmentsQueued = new AutoResetEvent(false);
+        private bool disposed;
+        private bool workerStopped;
         /// <summary>
         /// Null while nothing is pending; the worker takes the whole dictionary and leaves null so
         /// callers start a fresh one.
@@ -35,6 +37,8 @@ namespace AssignerGroups {
                     // Swapping the reference under the lock lets the assigner run outside it, so
                     // new requests can queue during a slow assignment.
                     lock (syncRoot) {
+                        if (disposed)
+                            break;
                         assignmentArray = pendingAssignments;
                         pendingAssignments = null;
                     }
@@ -54,6 +58,11 @@ namespace AssignerGroups {
                             }
                         }
                     }
+                }
+                lock (syncRoot) {
+                    workerStopped = true;
+                    if (disposed)
+                        assignmentsQueued.Dispose();
                 }
             }) { IsBackground = true, Name = "Grouping Make Assignment", Priority = ThreadPriority.Normal };
             ThreadManager.Add(thread);
@@ -85,10 +94,14 @@ namespace AssignerGroups {
         /// Dispose it by releasing resources.
         /// </summary>
         public void Dispose() {
-            // The worker thread is not stopped here; it keeps waiting on the event after it is
-            // disposed.
-            if (assignmentsQueued != null) {
-                assignmentsQueued.Dispose();
+            // The worker thread is told to stop; it releases the event itself once it has left
+            // its loop, unless it has already stopped.
+            lock (syncRoot) {
+                disposed = true;
+                if (workerStopped)
+                    assignmentsQueued.Dispose();
+                else
+                    assignmentsQueued.Set();
             }
         }
         /// <summary>
