@@ -182,10 +182,10 @@ namespace PRIRORA.AssignerGroups
                      Singleton<GroupManager>.Instance.GroupContentAssigner.DeployDeployment(controlId, noFunctionId);
 
                // Resolving here fixes the nested-group list for good. An entry that could not be
-               // found is null and would throw in the loop below.
+               // found is null and is skipped in the loop below.
                EnsureContainedGroupsResolved();
                foreach (var group in containedGroups)
-                  group.SaveBuilder();
+                  group?.SaveBuilder();
                applyingNoFunction = true;
             }
          }
@@ -205,7 +205,7 @@ namespace PRIRORA.AssignerGroups
 
             EnsureContainedGroupsResolved();
             foreach (var group in containedGroups)
-               group.SetDisconnectFromControls(disconnect);
+               group?.SetDisconnectFromControls(disconnect);
          }
       }
 
