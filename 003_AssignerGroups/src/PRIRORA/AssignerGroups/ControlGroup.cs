@@ -55,7 +55,7 @@ namespace PRIRORA.AssignerGroups
             return Enumerable.Empty<ControlGroupId>();
 
          if (containedGroups != null)
-            return containedGroups.Select(group => group.Id);
+            return containedGroups.Select(group => group?.Id);
          return pendingGroups.Select(pending => pending.Group != null ? pending.Group.Id : pending.GroupId);
       }
 

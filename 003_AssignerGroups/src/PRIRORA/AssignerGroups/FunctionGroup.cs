@@ -74,7 +74,7 @@ namespace PRIRORA.AssignerGroups
 
             if (containedGroups != null)
             {
-                return containedGroups.Select(group => group.Id);
+                return containedGroups.Select(group => group?.Id);
             }
 
             // A pending entry holds either a direct group or only an id. When only an id is held,
