@@ -38,6 +38,8 @@ namespace PRIRORA.AssignerGroups
             lock (this.m_operationContextLock)
             {
                 m_operationContext = OperationContext.Current;
+                m_operationContext.Channel.Closed += (s, a) => Unsubscribe();
+                m_operationContext.Channel.Faulted += (s, a) => Unsubscribe();
                 global::AssignerGroups.PluginSettings.Instance.childHandler += GroupDebuggerStatusUpdated;
                 global::AssignerGroups.PluginSettings.Instance.dataList += GroupDebuggerNodeDataUpdated;
             }
