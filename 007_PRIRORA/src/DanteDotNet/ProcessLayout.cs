@@ -104,7 +104,7 @@ namespace DanteDotNet
 
                 // With no change the old map and its objects stay in place and the rebuilt map is
                 // discarded.
-                if (!flowsChanged)
+                if (!flowsChanged && newFlows.Count == m_flows.Count)
                 {
                     return false;
                 }
