@@ -69,13 +69,14 @@ namespace DanteDotNet
                     {
                         flow = flows[i];
                         // Same handle keeps the cached object and just refreshes it; a different
-                        // handle gets a new object, which alone does not mark a change.
+                        // handle gets a new object and marks a change.
                         if (flow.GetId() == handle)
                         {
                             changed |= flow.RefreshProperties();
                         }
                         else
                         {
+                            changed = true;
                             flow = flowFactory(handle);
                         }
                     }
@@ -88,7 +89,7 @@ namespace DanteDotNet
                 }
 
                 // Nothing changed, so the old cache and its objects stay in place.
-                if (!changed)
+                if (!changed && flows.Count == updatedFlows.Count)
                 {
                     return false;
                 }
