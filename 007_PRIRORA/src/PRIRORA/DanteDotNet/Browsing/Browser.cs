@@ -61,7 +61,7 @@ namespace PRIRORA.DanteDotNet.Browsing
             new BlockingCollection<ProjectEventArgs>(
                 new ConcurrentQueue<ProjectEventArgs>());
 
-        private readonly CancellationTokenSource browserActivityThreadCancellation = new CancellationTokenSource();
+        private CancellationTokenSource browserActivityThreadCancellation = new CancellationTokenSource();
 
         private readonly DanteRuntime DanteRuntime;
 
@@ -234,6 +234,11 @@ namespace PRIRORA.DanteDotNet.Browsing
                     return false;
                 }
 
+                if (browserActivityThreadCancellation.IsCancellationRequested)
+                {
+                    browserActivityThreadCancellation = new CancellationTokenSource();
+                }
+
                 // The flag is set before the thread starts, because PerformBrowserActivity loops
                 // only while hasStarted is true.
                 hasStarted = true;
@@ -363,7 +368,8 @@ namespace PRIRORA.DanteDotNet.Browsing
                     // NodeNetworkStatus and NodeNetworkStatusRaised are both set to Offline. An
                     // event is queued only for nodes whose last reported status was not already
                     // Offline, so no duplicates are raised.
-                    if (nodeStatus.NodeNetworkStatus != NodeNetworkStatus.Offline)
+                    if (nodeStatus.NodeNetworkStatus != NodeNetworkStatus.Offline ||
+                        nodeStatus.NodeNetworkStatusRaised != NodeNetworkStatus.Offline)
                     {
                         nodeStatus.NodeNetworkStatus = NodeNetworkStatus.Offline;
 
@@ -451,6 +457,7 @@ namespace PRIRORA.DanteDotNet.Browsing
                     if (disposing)
                     {
                         // Clear event handlers.
+                        DanteAPI.DanteNetworkConnectionAvailableChanged -= OnDanteNetworkConnectionAvailableChanged;
                         NetworkChanged = null;
                         NodeAdded = null;
                         NodeModified = null;
@@ -561,6 +568,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         private void PerformBrowserActivity()
         {
             ThreadManager.Add((string)null);
+            var token = browserActivityThreadCancellation.Token;
             try
             {
                 // The outer loop restarts consumption after a caught exception, as long as
@@ -571,12 +579,16 @@ namespace PRIRORA.DanteDotNet.Browsing
                     {
                         // This blocks until items arrive. Stop cancels the token, which makes the
                         // enumeration throw OperationCanceledException; that is caught below and
-                        // the loop then ends because hasStarted is false.
+                        // the loop then ends.
                         foreach (var obj in BrowserActivityQueue.GetConsumingEnumerable(
-                            browserActivityThreadCancellation.Token))
+                            token))
                         {
                             RaiseEvents(obj);
                         }
+                    }
+                    catch (OperationCanceledException) when (token.IsCancellationRequested)
+                    {
+                        break;
                     }
                     catch (Exception ex)
                     {
