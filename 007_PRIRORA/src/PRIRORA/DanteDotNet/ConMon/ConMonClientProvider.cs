@@ -46,10 +46,9 @@ namespace PRIRORA.DanteDotNet.ConMon
 			PriroraAssert.Assert(this.provider == null, "Provider already set." );
 			this.provider = provider;
 
-			// This passes the handlers attached so far, not the event itself; handlers added to
-			// ClientAvailable after this call are not forwarded from the provider, and their
-			// sender is the provider, not this singleton.
-			this.provider.ClientAvailable += this.clientAvailable;
+			// Forwarding through OnClientAvailable reaches handlers added to ClientAvailable at any
+			// time, and their sender is this singleton.
+			this.provider.ClientAvailable += ( sender, e ) => this.OnClientAvailable();
 
 			// If the client is already up, the event would never fire again, so listeners are told
 			// now.
