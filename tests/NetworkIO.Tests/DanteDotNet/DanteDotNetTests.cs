@@ -1,6 +1,8 @@
+using DanteFacade;
 using DanteFacade.ConMon;
 using DanteFacade.Domains;
 using PRIRORA.DanteDotNet;
+using PRIRORA.DanteDotNet.ConMon;
 using PRIRORA.DanteDotNet.Routing;
 using System.Threading;
 using Xunit;
@@ -70,6 +72,38 @@ namespace NetworkIO.Tests.DanteDotNet
             Assert.Equal(SampleRateChangeRequestResult.StateUnestablished, device.SampleRateHandler.RequestSetSampleRate(48000));
             Assert.Equal(ClockStatusChangeRequestResult.StateUnestablished, device.ClockingStatusHandler.RequestClockingControlSetPreferredMaster(true));
             Assert.Null(device.SwitchVlanConfigHandler.SupportedSwitchVlanConfigs);
+        }
+
+        [Fact]
+        public void ARegisteredDeviceWhoseIdChangesIsListedUnderItsNewIdOnly()
+        {
+            var device = new RegistryDevice();
+            var oldId = new DeviceId(9, 9, 9, 9, 9, 9, 9, 1);
+            var newId = new DeviceId(9, 9, 9, 9, 9, 9, 9, 2);
+            device.ApplyDeviceId(oldId);
+            Assert.True(DeviceRegistry.Instance.RegisterDevice(device));
+            try
+            {
+                device.ApplyDeviceId(newId);
+
+                Assert.Null(DeviceRegistry.Instance.GetDevices(oldId));
+                Assert.Equal(new ConMonDevice[] { device }, DeviceRegistry.Instance.GetDevices(newId));
+            }
+            finally
+            {
+                DeviceRegistry.Instance.DeregisterDevice(device);
+            }
+        }
+
+        private sealed class RegistryDevice : ConMonDevice
+        {
+            public RegistryDevice() : base(new DeviceConstructionArguments("registry-device", DanteAPI.ConMonClient))
+            {
+            }
+
+            public override bool IsBuffering => false;
+            public override bool StartBuffering(object token) => false;
+            public override bool StopBuffering(object token) => false;
         }
     }
 }

@@ -142,7 +142,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             PriroraAssert.Assert(device != null);
 
             // Read before taking the lock. If the id changed since registration, the lookup misses
-            // the old key and returns false.
+            // the old key and the set holding the device is searched for instead.
             var deviceId = device.DeviceId;
 
             using (this.registryLock.Write())
@@ -155,14 +155,15 @@ namespace PRIRORA.DanteDotNet.ConMon
                     return true;
                 }
 
-                if (deviceId == null)
+                if (deviceId == null || !this.onlineDevices.TryGetValue(deviceId, out var devices) || !devices.Contains(device))
                 {
-                    return false;
-                }
+                    deviceId = this.onlineDevices.FirstOrDefault(pair => pair.Value.Contains(device)).Key;
+                    if (deviceId == null)
+                    {
+                        return false;
+                    }
 
-                if (!this.onlineDevices.TryGetValue(deviceId, out var devices))
-                {
-                    return false;
+                    devices = this.onlineDevices[deviceId];
                 }
 
                 device.DeviceIdChanged -= this.HandleDeviceIdChanged;
