@@ -54,9 +54,12 @@ namespace PRIRORA.DanteDotNet.Routing
         public static RxFlow GetOrBuild(IntPtr handle)
         {
             RxFlow flow;
-            // The lookup is not locked and the check and build are separate, so two threads may
-            // both build a wrapper, the later one replacing the earlier in the cache.
-            return cache.TryGetValue(handle, out flow) ? flow : new RxFlow(handle);
+            // The lookup and the build run under the cache lock, so only one wrapper is built per
+            // handle.
+            lock (cache)
+            {
+                return cache.TryGetValue(handle, out flow) ? flow : new RxFlow(handle);
+            }
         }
 
         #endregion
@@ -112,7 +115,10 @@ namespace PRIRORA.DanteDotNet.Routing
         public static TxFlow GetOrBuild(IntPtr handle)
         {
             TxFlow flow;
-            return cache.TryGetValue(handle, out flow) ? flow : new TxFlow(handle);
+            lock (cache)
+            {
+                return cache.TryGetValue(handle, out flow) ? flow : new TxFlow(handle);
+            }
         }
 
 
