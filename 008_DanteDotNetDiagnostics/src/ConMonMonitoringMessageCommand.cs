@@ -29,6 +29,7 @@ namespace DanteDotNet.Diagnostics
                                  0,
                                  "{0} is invalid for monitoring messages; message not sent.",
                                  channel);
+                return;
             }
 
             // The label "Diagnostics.MonitoringCommand" tags the message for tracing responses.
