@@ -38,8 +38,8 @@ namespace DanteDotNet.Diagnostics
 			SetActiveInterfacesArg, VerboseArg);
 
 		/// <summary>
-		/// With no SetActiveInterfaces argument the method returns without output despite the
-		/// "status" wording in the help text.
+		/// With no SetActiveInterfaces argument the method prints the manager status, as the
+		/// help text describes.
 		/// </summary>
 		private void ExecuteManager(UserArgumentValues args)
 		{
@@ -55,6 +55,10 @@ namespace DanteDotNet.Diagnostics
 			{
 				if (!args.GetValueForArgument(SetActiveInterfacesArg.Name, out string argValue))
 				{
+					using (PRIRORA.DanteDotNet.ConMon.ConMonManagerClient statusClient = DanteAPI.CreateConMonManagerClientInstance())
+					{
+						ManagerPrinter.PrintManager(statusClient);
+					}
 					return;
 				}
 
