@@ -23,6 +23,7 @@ namespace DanteDotNet.Diagnostics
                     0,
                     "{0} is invalid for monitoring messages; message not sent.",
                     channel);
+                return;
             }
 
             // No destination device is given, unlike control messages, so the message goes out on
