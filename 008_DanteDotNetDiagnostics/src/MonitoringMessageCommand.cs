@@ -21,6 +21,7 @@ namespace DanteDotNet.Diagnostics
             {
                 Trace.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0,
                     "{0} is invalid for monitoring messages; message not sent.", channel);
+                return;
             }
 
             // Unlike a control message, this TxMessage has no destination device name.
