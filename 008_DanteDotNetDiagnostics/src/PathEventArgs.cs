@@ -23,6 +23,7 @@ namespace DanteDotNet.Diagnostics
          if (channel == ChannelType.Control)
          {
             Trace.TraceEvent(System.Diagnostics.TraceEventType.Warning, 0, "{0} is invalid for monitoring messages; message not sent.", channel);
+            return;
          }
 
          var request = new TxMessageRequest(new TxMessage(PriroraVendorId,
