@@ -47,6 +47,12 @@ namespace DanteDotNet.Diagnostics
 			if ( ! TestDomain ( currentKeywords , out RoutingDevice
 				                    activeUserData , out RxChannel categoryInstance ) ) return ;
 
+			// A TX channel index that is given but is no number fails the command, rather than
+			// subscribing to channel 0.
+			if ( currentKeywords.ArgumentIsPresent ( syncObjectPosition.Name ) &&
+			     ! currentKeywords.GetInt32ValueForArgument ( syncObjectPosition.Name , out _ ) )
+			{ System.Console.WriteLine ( "Invalid TX channel index" ) ; return ; }
+
 			Subscription subscription;
 			// When the TX side does not resolve, the shared empty subscription is sent, which
 			// clears the RX channel. childView and syncObject may then be null.
@@ -101,7 +107,8 @@ namespace DanteDotNet.Diagnostics
 			activeUserData = GetOrOpenConnectionToDevice ( syncObject ) ;
 			if (activeUserData == null) { categoryInstance = null; return false; }
 
-			currentKeywords.GetInt32ValueForArgument(queryInitialized.Name, out int propStore);
+			if ( ! currentKeywords.GetInt32ValueForArgument ( queryInitialized.Name , out int propStore ) )
+			{ System.Console.WriteLine ( "Invalid RX channel index for {0}" , activeUserData ) ; categoryInstance = null ; return false ; }
 			categoryInstance = activeUserData.DeviceRxChannels.GetChannelByIndex((uint)propStore);
 			if ( categoryInstance == null ) { System.Console.WriteLine ( "Failed to recover RX channel of index {0} from {1}",
 				propStore , activeUserData ) ; return false ; }

@@ -28,7 +28,11 @@ namespace DanteDotNet.Diagnostics {
 
          // The index is cast to uint, so a negative value becomes a very large index and the
          // lookup yields null.
-         args.GetInt32ValueForArgument( rxChannelArg.Name, out int channelIndex );
+         if ( !args.GetInt32ValueForArgument( rxChannelArg.Name, out int channelIndex ) ) {
+            Console.WriteLine( "Invalid RX channel index for {0}", device );
+            channel = null;
+            return false;
+         }
          channel = device.DeviceRxChannels.GetChannelByIndex( ( uint ) channelIndex );
          if ( channel == null ) {
             Console.WriteLine( "Failed to recover RX channel of index {0} from {1}", channelIndex, device );
@@ -48,7 +52,11 @@ namespace DanteDotNet.Diagnostics {
             return false;
          }
 
-         args.GetInt32ValueForArgument( txChannelArg.Name, out int channelIndex );
+         if ( !args.GetInt32ValueForArgument( txChannelArg.Name, out int channelIndex ) ) {
+            Console.WriteLine( "Invalid TX channel index for {0}", device );
+            channel = null;
+            return false;
+         }
          channel = device.DeviceTxChannels.GetChannelByIndex( ( uint ) channelIndex );
          if ( channel == null ) {
             Console.WriteLine( "Failed to recover TX channel of index {0} from {1}", channelIndex, device );
