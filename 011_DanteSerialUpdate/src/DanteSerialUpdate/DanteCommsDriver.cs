@@ -81,6 +81,7 @@ namespace DanteSerialUpdate
                     else
                     {
                         trace.TraceEvent(TraceEventType.Error, 0, "BuildCommsDriver({0}) failed: could not open a new driver.", deviceName);
+                        this.serialDataFiltering.SerialDataReceived -= result.OnSerialDataReceived;
                         return null;
                     }
 

@@ -92,6 +92,7 @@ namespace DanteSerialUpdate
                     else
                     {
                         s_log.TraceEvent(TraceEventType.Error, 0, "BuildCommsDriver({0}) failed: could not open a new driver.", deviceName);
+                        m_dataHandler.SerialDataReceived -= dataDriver.OnSerialDataReceived;
                         return null;
                     }
 
