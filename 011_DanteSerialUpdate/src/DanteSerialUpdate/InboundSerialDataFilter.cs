@@ -109,10 +109,10 @@ namespace DanteSerialUpdate
 				return false;
 			}
 
-			// If the component is not a SerialDataStreamComponent, this yields null yet still
-			// returns true, and Subscribe then fails when it uses the component.
+			// If the component is not a SerialDataStreamComponent, this yields null and false is
+			// returned.
 			component = scdc as SerialDataStreamComponent;
-			return true;
+			return component != null;
 		}
 
 		/// <summary>

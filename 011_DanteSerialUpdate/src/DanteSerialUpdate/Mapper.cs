@@ -631,9 +631,8 @@ namespace DanteSerialUpdate
 
             serialDataStreamComponent = component as SerialDataStreamComponent;
             // A component found under the serial-stream id but of a different type leaves the out
-            // value null while still returning true. JoinComponent would then use that null as a
-            // dictionary key.
-            return true;
+            // value null, and then false is returned.
+            return serialDataStreamComponent != null;
         }
 
         private void OnComponentSerialDataReceived([NotNull] object sender, EventArgs e)

@@ -84,7 +84,7 @@ namespace DanteSerialUpdate
     /// </summary>
     /// <param name="dante">Device holding serial data component.</param>
     /// <param name="dsdsc">Explicit serial data component to acquire, or null on failure.</param>
-    /// <returns>True, if a specific serial data component - possibly only of a superclass - was acquired, otherwise false.</returns>
+    /// <returns>True, if a specific serial data component was acquired, otherwise false.</returns>
     private static bool ComponentLookup(Device dante, out SerialDataStreamComponent dsdsc)
     {
       dsdsc = null;
@@ -95,10 +95,10 @@ namespace DanteSerialUpdate
       var danteComponent = danteProxy.ComponentLookup.GetComponent(SerialDataStreamComponent.ComponentId);
       if (danteComponent == null) { return false; }
 
-      // The result can be null here if the component is not a SerialDataStreamComponent, even
-      // though true is returned.
+      // The result is null here if the component is not a SerialDataStreamComponent, and then
+      // false is returned.
       dsdsc = danteComponent as SerialDataStreamComponent;
-      return true;
+      return dsdsc != null;
     }
 
     #endregion
