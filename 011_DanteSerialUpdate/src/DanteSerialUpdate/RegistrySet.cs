@@ -251,6 +251,7 @@ namespace DanteSerialUpdate
           else
           {
             m_trace.TraceEvent(TraceEventType.Error, 0, "BuildCommsDriver({0}) failed: could not open a new driver.", driverKey);
+            m_dante.SerialDataReceived -= driver.PublishInboundSerialData;
             return null;
           }
           // Only drivers that opened successfully are cached, so a failed attempt is retried from
