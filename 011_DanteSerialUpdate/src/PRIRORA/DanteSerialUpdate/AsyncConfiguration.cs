@@ -97,10 +97,10 @@ namespace PRIRORA.DanteSerialUpdate
         /// <returns>Whether the configuration was undertaken successfully.</returns>
         public bool ConfigureAndWaitForCompletionOrTimeout(int timeoutMilliseconds = AsyncConfiguration.NoTimeout)
         {
-            // The returned task is not awaited; completion is detected by polling IsConfigured,
-            // which the derived class must set when the work finishes.
-            this.ConfigureAsync(timeoutMilliseconds);
-            return WaitForCompletionOrTimeout(isConfiguring: true);
+            // The returned task is not awaited; completion is detected by polling it and
+            // IsConfigured, which the derived class must set when the work finishes.
+            var task = this.ConfigureAsync(timeoutMilliseconds);
+            return WaitForCompletionOrTimeout(isConfiguring: true, task: task);
         }
 
         /// <summary>
@@ -117,20 +117,21 @@ namespace PRIRORA.DanteSerialUpdate
         /// <returns>Whether the deconfiguration was undertaken successfully.</returns>
         public bool DeconfigureAndWaitForCompletionOrTimeout(int timeoutMilliseconds = AsyncConfiguration.NoTimeout)
         {
-            this.DeconfigureAsync(timeoutMilliseconds);
-            return WaitForCompletionOrTimeout(isConfiguring: false);
+            var task = this.DeconfigureAsync(timeoutMilliseconds);
+            return WaitForCompletionOrTimeout(isConfiguring: false, task: task);
         }
 
         /// <summary>
         /// Wait till the configuration action is completed, or the configuration has timed out.  
         /// </summary>
         /// <param name="isConfiguring">Whether the blocking action is configure.  Otherwise (false) it is deconfigure intended.  </param>
+        /// <param name="task">The task the asynchronous call returned, or null.</param>
         /// <returns>Whether the configuration action was completed successfully.</returns>
-        private bool WaitForCompletionOrTimeout(bool isConfiguring)
+        private bool WaitForCompletionOrTimeout(bool isConfiguring, Task<bool> task)
         {
-            // With no timeout set the loop exits at once, so the result only reflects whatever
-            // state the asynchronous call reached by then.
-            while (HasTimeout && !IsTimedOut && IsConfigured != isConfiguring)
+            // A set timeout is cleared when the call completes; with no timeout set the loop
+            // waits until the returned task completes.
+            while ((HasTimeout || task?.IsCompleted == false) && !IsTimedOut && IsConfigured != isConfiguring)
             {
                 Thread.Sleep(10);
             }
