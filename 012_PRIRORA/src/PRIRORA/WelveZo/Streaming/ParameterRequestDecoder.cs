@@ -55,12 +55,17 @@ namespace PRIRORA.WelveZo.Streaming
         private IEnumerable<ParameterChannelData> DecodeChannelDatas(IEnumerator<uint> words)
         {
             // The counter only grows when a channel number is read, so for a parameter that is not
-            // per-channel and has a non-zero payload length this loop never ends.
+            // per-channel a single entry is produced and the loop stops.
             for (uint wordCounter = 0; wordCounter < payloadLength; )
             {
+                uint previousCounter = wordCounter;
                 uint? channel = TryDecodeOneChannelNumber(words, ref wordCounter);
                 // Requests carry no state, so each entry has a null state and ResultCode.Ok.
                 yield return new ParameterChannelData(channel, null, ResultCode.Ok);
+                if (wordCounter == previousCounter)
+                {
+                    yield break;
+                }
             }
         }
 
