@@ -81,7 +81,7 @@ namespace PRIRORA.WelveZo
 			var typeHistories = typeof(TEnum).GetVersionedActions().ToArray();
 
 			// Step 2. Pull all enum entries
-			var enumEntries = Enum.GetValues(typeof(TEnum)).Cast<TEnum>();
+			var enumEntries = Enum.GetValues(typeof(TEnum)).Cast<TEnum>().Distinct();
 
 			// Step 3. Correlate the two together into a single history
 			return enumEntries.ToDictionary(
