@@ -24,7 +24,7 @@ namespace WelveZo
             var groupedEntries = perChannelParameterIds.GroupBy(entry => entry.Value).OrderBy(group => group.Key).SelectMany(group => group);
             var parameterIds = groupedEntries.Select(entry => entry.Key);
 
-            foreach (var parameterId in parameterIds) AddWithDependencies(parameterId, visiting);
+            foreach (var parameterId in parameterIds.Where(IsNotYetAdded)) AddWithDependencies(parameterId, visiting);
         }
 
         /// <summary>
