@@ -54,7 +54,7 @@ namespace WelveZo
             // Ordering by the boolean key puts parameters not dereferenced by channel (false)
             // before those that are (true), keeping Defined order within each group.
             foreach (var parameterId in ParameterIdHelpers.Defined.GroupBy(parameter => parameter.IsDereferencedByChannel())
-                .OrderBy(group => group.Key).SelectMany(group => group.AsEnumerable()))
+                .OrderBy(group => group.Key).SelectMany(group => group.AsEnumerable()).Where(IsNotYetOrdered))
             {
                 Visit(parameterId, visiting);
             }
