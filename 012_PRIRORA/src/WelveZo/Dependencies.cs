@@ -51,7 +51,10 @@ namespace WelveZo
                                                                   .OrderBy(group => group.Key)
                                                                   .SelectMany(group => group.AsEnumerable()))
             {
-                Visit(parameterId, visiting);
+                if (IsNotOrdered(parameterId))
+                {
+                    Visit(parameterId, visiting);
+                }
             }
         }
         
@@ -79,9 +82,8 @@ namespace WelveZo
                 // a cycle.
                 visiting.Remove(parameterId);
             }
-            // Added after its dependencies, so it lands behind all of them. Build visits every
-            // defined parameter, including ones already placed as a dependency, so those can
-            // appear more than once.
+            // Added after its dependencies, so it lands behind all of them. Build skips any
+            // defined parameter already placed as a dependency, so each appears only once.
             ordered.Add(parameterId);
         }
         

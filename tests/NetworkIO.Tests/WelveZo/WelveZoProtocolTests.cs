@@ -146,6 +146,15 @@ namespace NetworkIO.Tests.WelveZoProtocol
         }
 
         [Fact]
+        public void TheDependencyOrderHoldsEachParameterOnceAfterItsDependencies()
+        {
+            var order = ParameterIdHelpers.DependencyOrdered.ToList();
+
+            Assert.Equal(order.Distinct().Count(), order.Count);
+            Assert.All(order, id => Assert.All(ParameterIdHelpers.GetDependencies(id), dependency => Assert.True(order.IndexOf(dependency) < order.IndexOf(id))));
+        }
+
+        [Fact]
         public void AnOperationTheContainerDoesNotHoldCannotBeComposed()
         {
             Assert.Throws<NotSupportedException>(() => Compose<UnlistedOperation>(Args(Result.Get, ProtocolVersions.VersionOneDotFour,
