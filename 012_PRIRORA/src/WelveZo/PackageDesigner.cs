@@ -13,9 +13,9 @@ namespace WelveZo
     {
         public override IEnumerable<uint> Encode(object obj)
         {
-            // The unboxing cast requires a boxed int; a boxed uint throws InvalidCastException.
+            // Accepts a boxed uint or a boxed int.
             // Negative ints keep their bit pattern, so -1 becomes 0xFFFFFFFF.
-            yield return (uint) (int) obj;
+            yield return obj is uint ? (uint) obj : (uint) (int) obj;
         }
 
         public override uint Decode(IEnumerator<uint> words, uint maxWords, out object output)
