@@ -41,7 +41,7 @@ namespace WelveZo
 			// of those that are.
 			foreach (ParameterId i in ParameterIdHelpers.Defined
 				.GroupBy(id => id.IsDereferencedByChannel()).OrderBy(group => group.Key).SelectMany(group => group.AsEnumerable()))
-			{ SortRecursive(i, visiting); }
+			{ if (IsNotSorted(i)) { SortRecursive(i, visiting); } }
 		}
 
 		private void SortRecursive(ParameterId id, ICollection<ParameterId> visiting)
