@@ -36,7 +36,7 @@ namespace WelveZo
 			// dereferenced by channel are visited first.
 			foreach( var id in
 				ParameterIdHelpers.Defined.GroupBy( ParameterIdHelpers.IsDereferencedByChannel ).OrderBy( group => group.Key )
-					.SelectMany( group => group.AsEnumerable() ) )
+					.SelectMany( group => group.AsEnumerable() ).Where( IsNotYetOrdered ) )
 			{
 				Visit( id, visiting );
 			}
