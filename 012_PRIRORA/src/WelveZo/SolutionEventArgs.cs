@@ -53,7 +53,7 @@ namespace WelveZo
                 .OrderBy(x => x.Key)
                 .SelectMany(x => x.AsEnumerable());
 
-            foreach (var id in pending)
+            foreach (var id in pending.Where(IsNotOrdered))
             {
                 Resolve(id, visiting);
             }
