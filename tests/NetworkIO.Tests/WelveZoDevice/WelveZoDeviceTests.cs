@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
+using DanteFacade;
 using NetworkIO.Tests.DanteDotNet;
 using PRIRORA.DanteDotNet;
 using PRIRORA.UtilsLib.Platform.Composition;
@@ -46,6 +47,28 @@ namespace NetworkIO.Tests.WelveZoDevice
             }
 
             Assert.DoesNotContain(device, DeviceRegistry.Instance.AllDevices);
+        }
+
+        [Fact]
+        public void ADeviceWhoseIdentityChangesIsListedUnderItsNewIdentityOnly()
+        {
+            var gateway = new PriroraConMonMessagingGateway();
+            var device = (IxsaRio)gateway.BuildOfflineDevice(new PriroraDeviceConstructionArguments(
+                "stagebox-9", DanteAPI.ConMonClient, new HashSet<Version> { new Version(1, 0) }));
+            var first = new DeviceId(9, 9, 9, 9, 9, 9, 9, 1);
+            var second = new DeviceId(9, 9, 9, 9, 9, 9, 9, 2);
+            try
+            {
+                device.ApplyDeviceId(first);
+                device.ApplyDeviceId(second);
+
+                Assert.Null(DeviceRegistry.Instance.GetDevices(first));
+                Assert.Equal(new[] { device }, DeviceRegistry.Instance.GetDevices(second));
+            }
+            finally
+            {
+                gateway.RemoveDevice(device);
+            }
         }
     
         /// <summary>A requester as the host would hand one in; nothing in the program exports one.</summary>

@@ -175,12 +175,21 @@ namespace PRIRORA.WelveZo.Device
                     return true;
                 }
 
-                if (deviceId == null)
-                {
-                    return false;
-                }
+                HashSet<IxsaRio> devices = deviceId != null ? this.onlineDevices.TryGetValueOrDefault(deviceId) : null;
 
-                var devices = this.onlineDevices.TryGetValueOrDefault(deviceId);
+                if (devices == null || !devices.Contains(device))
+                {
+                    // The identity may already have changed, so look for the set that holds the device.
+                    foreach (var pair in this.onlineDevices)
+                    {
+                        if (pair.Value.Contains(device))
+                        {
+                            deviceId = pair.Key;
+                            devices = pair.Value;
+                            break;
+                        }
+                    }
+                }
 
                 if (devices == null)
                 {
