@@ -524,6 +524,11 @@ namespace PRIRORA.WelveZo.Device
                     this.LastRequestedState = null;
                 }
 
+                if (this.ProjectDictionary != null)
+                {
+                    this.ProjectDictionary.IsOnlineChanged -= this.HandleIsOnlineChanged;
+                }
+
                 this.ProjectDictionary = null;
             }
         }
