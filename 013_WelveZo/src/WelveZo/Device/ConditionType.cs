@@ -88,13 +88,20 @@ namespace WelveZo.Device
             try
             {
                 // The outer loop restarts consumption if the enumerable ever completes. An
-                // exception from any manager ends the thread for every instance.
+                // exception from one manager is logged and consumption continues.
                 while (true)
                 {
                     foreach (ConditionType manager in Queue.GetConsumingEnumerable())
                     {
                         PriroraAssert.Assert(manager != null);
-                        manager.ProcessBatch();
+                        try
+                        {
+                            manager.ProcessBatch();
+                        }
+                        catch (System.Exception ex)
+                        {
+                            Trace.TraceEvent(TraceEventType.Error, 0, "TxManager.ProcessQueue manager processing failed: {0}", ex);
+                        }
                     }
                 }
             }
