@@ -203,8 +203,7 @@ namespace WelveZo.Device
             }
 
             // Setting IsAborted makes Validate and the bulk status check refuse further work, and
-            // the timer chain ends because validationInProgress is cleared here and Invalidate
-            // runs next.
+            // the timer chain ends because the timer callback sends nothing once aborted.
             validationInProgress = false;
             IsAborted = true;
             Invalidate();
@@ -314,6 +313,11 @@ namespace WelveZo.Device
         
         private bool SendBulkStatusRequestIfRequired()
         {
+            if (IsAborted)
+            {
+                QuoteStream(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
+                return false;
+            }
             ActivatorQueue connection = TracingContext;
             if (connection == null)
             {
