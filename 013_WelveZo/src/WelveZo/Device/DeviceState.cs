@@ -284,6 +284,12 @@ namespace WelveZo.Device
 
         private bool SendBulkStatusRequestIfRequired()
         {
+            if (IsAborted)
+            {
+                Trace(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
+                return false;
+            }
+
             if (Router == null)
             {
                 return false;
