@@ -282,6 +282,11 @@ namespace WelveZo.Device
         /// </summary>
         private bool SendBulkStatusRequestIfRequired()
         {
+            if (IsAborted)
+            {
+                ReplacePane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
+                return false;
+            }
             var deviceL = TracingContext;
             if (deviceL == null) { return false; }
             if (!deviceL.IsOnline)

@@ -479,6 +479,13 @@ namespace WelveZo.Device
         /// </summary>
         private bool SendBulkStatusRequestIfRequired()
         {
+            // Abort is terminal: no further bulk status request is sent after it.
+            if (this.IsAborted)
+            {
+                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
+                return false;
+            }
+
             // With no tracing context there is no device name to address, so validation ends
             // without a request.
             var context = this.TracingContext;

@@ -363,6 +363,11 @@ namespace WelveZo.Device
     /// <returns>True if a bulk status request was sent, otherwise false.</returns>
     private bool SendBulkStatusRequestIfRequired()
     {
+      if (IsAborted) {
+        OrderFunction(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
+        return false;
+      }
+
       var context = TracingContext;
       if (context == null) {
         return false;
