@@ -268,6 +268,7 @@ namespace WelveZo.Device
                 if (!this.disposed & disposing)
                 {
                     this.batcher.messageCollection -= this.OnBatcherChanged;
+                    this.StopAutoValidateTimer();
                 }
             }
             finally

@@ -263,6 +263,7 @@ namespace WelveZo.Device
 				if (!handlerMap && currentKeywords)
 				{
 					currentSyncObject.filterHeader -= SaveActivator;
+					ProcessTextFile();
 				}
 			}
 			finally

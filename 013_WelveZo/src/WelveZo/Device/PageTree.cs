@@ -92,13 +92,20 @@ namespace WelveZo.Device
             try
             {
                 // The outer loop only restarts if the consuming enumerable ever completes. An
-                // exception ends the thread for good after it is traced.
+                // exception from one manager is traced and the loop goes on with the next.
                 while (true)
                 {
                     foreach (var txManager in ThreadQueue.GetConsumingEnumerable())
                     {
                         PriroraAssert.Assert(txManager != null);
-                        txManager.ProcessQueue();
+                        try
+                        {
+                            txManager.ProcessQueue();
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.TraceEvent(TraceEventType.Critical, 0, "TxManager.ProcessQueue encountered unhandled exception: {0}", ex);
+                        }
                     }
                 }
             }
@@ -315,6 +322,7 @@ namespace WelveZo.Device
                 if (!this.disposed && disposing)
                 {
                     this.device.valuesID -= this.OnDeviceEvent;
+                    this.CancelTimeout();
                 }
             }
             finally

@@ -281,6 +281,7 @@ namespace WelveZo.Device
                 if (!disposed & disposing)
                 {
                     options.rootFilter -= OnOptionsChanged;
+                    StopAutoValidateTimer();
                 }
             }
             finally

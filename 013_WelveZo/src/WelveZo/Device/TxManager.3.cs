@@ -216,6 +216,7 @@ namespace WelveZo.Device {
         private void Dispose(bool disposing) {
             try {
                 this.batcher.dataList -= this.OnBatcherChanged;
+                this.CancelAutoValidate();
             } finally {
                 // Set in finally so Transmit stops even if unsubscribing throws; queued entries
                 // still reach Transmit and return early.

@@ -280,7 +280,11 @@ namespace WelveZo.Device
             {
                 // The event is detached only once. Disposed is set even if detaching throws, so
                 // any queued work for this manager is then skipped.
-                if (!disposed && disposing) device.tffBufferChanged -= OnDeviceInvalidated;
+                if (!disposed && disposing)
+                {
+                    device.tffBufferChanged -= OnDeviceInvalidated;
+                    StopAutoValidateTimer();
+                }
             }
             finally
             {
