@@ -86,7 +86,11 @@ namespace WelveZo.Device
       PriroraAssert.Assert(minDelayMilliseconds >= 1, "minDelayMilliseconds >= 1");
       PriroraAssert.Assert(minDelayMilliseconds < maxDelayMilliseconds, "minDelayMilliseconds < maxDelayMilliseconds");
 
-      var returnValue = MethodContext.random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+      int returnValue;
+      lock (MethodContext.random)
+      {
+        returnValue = MethodContext.random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+      }
 
       PriroraAssert.Assert(returnValue >= 1, "returnValue >= 1");
       return returnValue;

@@ -46,7 +46,11 @@ namespace WelveZo.Device
             PriroraAssert.Assert(minDelayMilliseconds < maxDelayMilliseconds, "minDelayMilliseconds < maxDelayMilliseconds");
 
             // The upper bound is exclusive: with 10 and 20 the result is from 10 to 19.
-            int returnValue = random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            int returnValue;
+            lock (random)
+            {
+                returnValue = random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            }
 
             PriroraAssert.Assert(returnValue >= 1, "returnValue >= 1");
             return returnValue;

@@ -45,7 +45,11 @@ namespace WelveZo.Device
             // Random.Next has an exclusive upper bound, so the result falls in [min, max - 1]. For
             // 1500 and 6000 the delay is 1500 to 5999 ms. Spreading the delays out keeps many
             // devices from sending requests at the same moment.
-            int returnValue = RandomGenerator.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            int returnValue;
+            lock (RandomGenerator)
+            {
+                returnValue = RandomGenerator.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            }
             
             PriroraAssert.Assert(returnValue >= 1, "returnValue >= 1");
             return returnValue;

@@ -56,7 +56,10 @@ namespace WelveZo.Device
             PriroraAssert.Assert(minDelayMilliseconds < maxDelayMilliseconds, "minDelayMilliseconds < maxDelayMilliseconds");
 
             // return a random num between given.
-            var result = Random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            int result;
+            lock (Random) {
+                result = Random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            }
 
             // Holds whenever the min assertion holds, since Next never returns below its lower
             // bound.

@@ -81,7 +81,11 @@ namespace PRIRORA.WelveZo.Device
 
             // The upper bound of Random.Next is exclusive. For example, 1500 and 6000 give a whole
             // number from 1500 to 5999 milliseconds.
-            int returnValue = random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            int returnValue;
+            lock (random)
+            {
+                returnValue = random.Next(minDelayMilliseconds, maxDelayMilliseconds);
+            }
             PriroraAssert.Assert(returnValue >= 1, "returnValue >= 1");
 
             // The int widens to double for use as a timer interval, so the value is always whole

@@ -47,8 +47,11 @@ namespace PRIRORA.WelveZo.Device
             int returnValue;
 
             // Random.Next excludes maximum, so (1, 5) yields 1 to 4. The Random instance is shared
-            // and static, and it is not thread-safe.
-            returnValue = random.Next(minimum, maximum);
+            // and static, so it is only used under its own lock.
+            lock (random)
+            {
+                returnValue = random.Next(minimum, maximum);
+            }
             RalvoBex.Assert(returnValue >= 1, "returnValue >= 1");
 
             return returnValue;
