@@ -315,6 +315,11 @@ namespace WelveZo.Device
                 this.LoadSelection(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
                 return false;
             }
+            if (this.IsAborted)
+            {
+                this.LoadSelection(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
+                return false;
+            }
             if (!this.forceRequest && this.IsValid)
             {
                 this.LoadSelection(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: state already validated.");
