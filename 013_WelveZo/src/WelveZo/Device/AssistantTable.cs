@@ -294,7 +294,7 @@ namespace WelveZo.Device
                 ReplacePane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: device is offline; aborting bulk status request.");
                 return false;
             }
-            if (!deviceComposition.IsComposed)
+            if (deviceComposition?.IsComposed != true)
             {
                 ReplacePane(TraceEventType.Warning,
                     "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");

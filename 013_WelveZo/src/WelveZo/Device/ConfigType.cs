@@ -329,7 +329,7 @@ namespace WelveZo.Device
                 QuoteStream(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: device is offline; aborting bulk status request.");
                 return false;
             }
-            if (!componentContainer.IsComposed)
+            if (componentContainer?.IsComposed != true)
             {
                 QuoteStream(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
                 return false;

@@ -300,7 +300,7 @@ namespace WelveZo.Device
                 Trace(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: device is offline; aborting bulk status request.");
                 return false;
             }
-            else if (!_dddevice.IsComposed)
+            else if (_dddevice?.IsComposed != true)
             {
                 Trace(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
                 // We may be able to proceed, but e.g. if the device is offline that would fail anyway.

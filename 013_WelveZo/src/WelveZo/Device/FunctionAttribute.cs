@@ -500,7 +500,7 @@ namespace WelveZo.Device
                 return false;
             }
 
-            if (!device.IsComposed)
+            if (device?.IsComposed != true)
             {
                 this.UpdateDockingPane(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
                 return false;

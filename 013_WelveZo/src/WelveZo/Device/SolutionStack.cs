@@ -310,7 +310,7 @@ namespace WelveZo.Device
                 this.LoadSelection(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: device is offline; aborting bulk status request.");
                 return false;
             }
-            if (!this.composition.IsComposed)
+            if (this.composition?.IsComposed != true)
             {
                 this.LoadSelection(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
                 return false;

@@ -380,7 +380,7 @@ namespace WelveZo.Device
         return false;
       }
 
-      if (!device.IsComposed) {
+      if (device?.IsComposed != true) {
         OrderFunction(
           TraceEventType.Warning,
           "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
