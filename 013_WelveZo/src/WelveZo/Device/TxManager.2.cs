@@ -81,7 +81,7 @@ namespace WelveZo.Device
         }
 
         /// <summary>
-        /// Processes the queued TxManagers until an unhandled exception occurs.
+        /// Processes the queued TxManagers; an exception from one is logged and the next is processed.
         /// </summary>
         static void ProcessQueue()
         {
@@ -90,14 +90,21 @@ namespace WelveZo.Device
             try
             {
                 // GetConsumingEnumerable blocks while the queue is empty. An exception thrown by
-                // any Process call is logged and ends this thread, after which no manager is
-                // processed again.
+                // any Process call is logged and the thread moves on to the next manager.
                 while (true)
                 {
                     foreach (var txManager in queue.GetConsumingEnumerable())
                     {
                         PriroraAssert.Assert(txManager != null);
-                        txManager.Process();
+                        try
+                        {
+                            txManager.Process();
+                        }
+                        catch (Exception ex)
+                        {
+                            trace.TraceEvent(TraceEventType.Error, 0,
+                                "TxManager.Process encountered unhandled exception: {0}", ex);
+                        }
                     }
                 }
             }
