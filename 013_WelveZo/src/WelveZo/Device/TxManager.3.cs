@@ -76,7 +76,11 @@ namespace WelveZo.Device {
                     // delays all devices.
                     foreach (TxManager manager in queue.GetConsumingEnumerable()) {
                         PriroraAssert.Assert(manager != null);
-                        manager.Transmit();
+                        try {
+                            manager.Transmit();
+                        } catch (Exception e) {
+                            traceSource.TraceEvent(TraceEventType.Error, 0, "TxManager.Transmit encountered unhandled exception: {0}", e);
+                        }
                     }
                 }
             } catch (Exception e) {
