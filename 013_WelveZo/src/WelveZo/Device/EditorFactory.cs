@@ -86,13 +86,20 @@ namespace WelveZo.Device
 			try
 			{
 				// The outer loop restarts enumeration if GetConsumingEnumerable ever completes; an
-				// exception still ends the thread for good.
+				// exception from one manager is traced and the loop goes on with the next.
 				while (true)
 				{
 					foreach (EditorFactory batcher in categoryInstance.GetConsumingEnumerable())
 					{
 						PriroraAssert.Assert(batcher != null);
-						batcher.CloseDomain();
+						try
+						{
+							batcher.CloseDomain();
+						}
+						catch (Exception e)
+						{
+							currentKeywords.TraceEvent(TraceEventType.Critical, 0, "TxManager.ProcessQueue encountered unhandled exception: {0}", e);
+						}
 					}
 				}
 			}

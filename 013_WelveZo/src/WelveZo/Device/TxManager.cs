@@ -104,9 +104,8 @@ namespace WelveZo.Device
         /// </summary>
         private static void ProcessQueue()
         {
-            // The exception handler sits outside the loop. Any exception thrown by one manager
-            // logs a critical event and ends the single shared thread, and after that no manager
-            // transmits again.
+            // An exception thrown by one manager logs a critical event, and the shared thread
+            // carries on with the next manager in the queue.
             ThreadManager.Add((string)null);
 
             try
@@ -116,7 +115,14 @@ namespace WelveZo.Device
                     foreach (var manager in queue.GetConsumingEnumerable())
                     {
                     	PriroraAssert.Assert(manager != null);
-                        manager.ProcessTransmit();
+                        try
+                        {
+                            manager.ProcessTransmit();
+                        }
+                        catch (Exception ex)
+                        {
+                            traceSource.TraceEvent(TraceEventType.Critical, 0, "TxManager.ProcessQueue encountered unhandled exception: {0}", ex);
+                        }
                     }
                 }
             }
