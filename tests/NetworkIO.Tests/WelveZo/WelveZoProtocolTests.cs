@@ -87,6 +87,17 @@ namespace NetworkIO.Tests.WelveZoProtocol
         }
 
         [Fact]
+        public void ASetTooLargeForOneMessageIsSplitIntoPayloadsThatEachFitTheDevice()
+        {
+            var states = Enumerable.Range(1, 200).Select(channel => (ParameterData)new ParameterChannelData((uint)channel, true)).ToArray();
+            var messages = Compose<SetParameterOperation>(Args(Result.Set, ProtocolVersions.VersionOneDotFour,
+                new ParameterStateCollection(ParameterId.PhantomPowerState, states)));
+
+            Assert.Equal(2, messages.Length);
+            Assert.All(messages, message => Assert.InRange((uint)message.Payload.Data.Length, 1u, MessagePayload.MaxControlSizeBytes));
+        }
+
+        [Fact]
         public void ARequestNamesItsParameterWithoutValuesAndAnUnknownParameterIsSkipped()
         {
             var messages = Compose<RequestParameterOperation>(Args(Result.Get, ProtocolVersions.VersionOneDotFour,

@@ -154,8 +154,8 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                continue;
             }
 
-            /// Begin with the maximumMessageSize allowed and then subtract how much is needed for the message header
-            uint messageBodySpace = maximumMessageSize - stubSet.DeleteIcon;
+            /// Begin with the maximumMessageSize allowed and then subtract how much is needed for the message header and the code block header, both counted in integers
+            uint messageBodySpace = maximumMessageSize - (stubSet.DeleteIcon + (uint)new DiskDesigner(parameterStateCollection.ParameterId, 0, 0, stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning()).FormatOutline.Count()) * sizeof(uint);
 
             var workingIntegers = new List<uint>();
             for (int stateIndex = 0; stateIndex <= parameterStateCollection.States.Count(); stateIndex++)
@@ -170,7 +170,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                   : null;
 
                /// If we have reached beyond the count provided or we have exceeded we need to encode all captured integers to be referenced in a code block
-               var withinParameterIdDistance = integers == null || workingIntegers.Count + integers.Length <= messageBodySpace;
+               var withinParameterIdDistance = integers == null || (workingIntegers.Count + integers.Length) * sizeof(uint) <= messageBodySpace;
                if (iteratingOverExcess || !withinParameterIdDistance)
                {
                   DiskDesigner rowLoader = new DiskDesigner(
