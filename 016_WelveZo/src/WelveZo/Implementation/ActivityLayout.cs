@@ -10,8 +10,8 @@ namespace WelveZo.Implementation
     {
         public override IEnumerable<uint> Encode(object obj)
         {
-            // The boxed value must be an int; unboxing a uint directly would throw.
-            yield return (uint)(int)obj;
+            // The boxed value may be a uint or an int; each is unboxed as its own type.
+            yield return obj is uint u ? u : (uint)(int)obj;
         }
 
         public override uint Decode(IEnumerator<uint> words, uint maxWords, out object output)
