@@ -10,9 +10,9 @@ namespace WelveZo.Implementation
     {
         public override IEnumerable<uint> Encode(object obj)
         {
-            // Encoding unboxes as int, so the object must be a boxed int; a boxed uint would throw
+            // Encoding accepts a boxed uint or a boxed int; any other type would throw
             // InvalidCastException.
-            yield return (uint) (int) obj;
+            yield return obj is uint ? (uint) obj : (uint) (int) obj;
         }
 
         public override uint Decode(IEnumerator<uint> words, uint maxWords, out object output)
