@@ -67,8 +67,11 @@ namespace WelveZo.Implementation
 						yield return bytes;
 					}
 				}
-                // The working payload is always yielded last, even when empty.
-                yield return workingPayload;
+                // The working payload is yielded last, only when it holds data.
+                if (workingPayload.Count > 0)
+                {
+                    yield return workingPayload;
+                }
 			}
 		}
 

@@ -106,8 +106,11 @@ namespace WelveZo.Implementation
 					}
 				}
 
-				// The working buffer is always yielded, even when empty.
-				yield return messagePayloadData;
+				// The working buffer is yielded only when it holds data.
+				if (messagePayloadData.Count > 0)
+				{
+					yield return messagePayloadData;
+				}
 			}
 		}
 

@@ -240,7 +240,7 @@ namespace WelveZo.Implementation
                     foreach ( var payload in completedPayloads ) { yield return payload; }
                 }
 
-                yield return workingPayload;
+                if ( workingPayload.Count > 0 ) { yield return workingPayload; }
             }
         }
 
