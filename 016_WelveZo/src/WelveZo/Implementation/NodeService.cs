@@ -66,9 +66,9 @@ namespace WelveZo.Implementation
                 var segment = segments[position];
                 var segmentBytes = segment.Length * BytesPerValue;
                 var newTotal = (uint) (totalBytes + segmentBytes);
-                // The test is >=, so a payload never reaches maxBytes exactly; with maxBytes 40
-                // and 20 base bytes, a 20-byte segment does not fit.
-                if (newTotal >= maxBytes)
+                // The test is >, so a payload may reach maxBytes exactly; with maxBytes 40
+                // and 20 base bytes, a 20-byte segment fits.
+                if (newTotal > maxBytes)
                 {
                     break;
                 }
