@@ -13,16 +13,16 @@ namespace WelveZo.Implementation
 
         public override IEnumerable<uint> Encode(object obj)
         {
-            // An empty value still writes one zero word, yet Decode consumes none, so encoding and
-            // decoding are not length-symmetric.
+            // An empty value still writes one zero word, which Decode consumes.
             yield return 0;
         }
 
         public override uint Decode(IEnumerator<uint> words, uint maxWords, out object output)
         {
-            // Reports zero words consumed and reads nothing from the stream.
+            // Consumes the one zero word that Encode writes.
+            if (!words.MoveNext()) throw new System.InvalidOperationException();
             output = 0;
-            return 0;
+            return 1;
         }
     }
 }
