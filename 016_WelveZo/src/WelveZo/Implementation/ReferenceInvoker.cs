@@ -6,8 +6,8 @@ namespace WelveZo.Implementation
     using System.Collections.Generic;
 
     /// <summary>
-    /// Although registered for uint, Encode unboxes through int, so the object passed must be a
-    /// boxed int.
+    /// Registered for uint; Encode accepts a boxed uint, and also a boxed int, which it unboxes
+    /// through int.
     /// </summary>
     [TypeAttribute(typeof(uint))]
     internal sealed class ReferenceInvoker : TypeCodec
@@ -18,9 +18,9 @@ namespace WelveZo.Implementation
 
         public override IEnumerable<uint> Encode(object obj)
         {
-            // Casting a boxed uint straight to int throws InvalidCastException; negative ints
+            // A boxed uint is taken as is; for a boxed int, negative values
             // wrap, e.g. -1 becomes 0xFFFFFFFF.
-            yield return (uint) (int) obj;
+            yield return obj is uint value ? value : (uint) (int) obj;
         }
 
         public override uint Decode(IEnumerator<uint> words, uint maxWords, out object output)
