@@ -8,8 +8,7 @@ namespace WelveZo.Implementation
     internal sealed class DomainManager : TypeCodec
     {
         /// <summary>
-        /// Writes a single zero word, yet Decode consumes none, so the encoded and decoded word
-        /// counts differ.
+        /// Writes a single zero word, which Decode consumes.
         /// </summary>
         public override IEnumerable<uint> Encode(object obj)
         {
@@ -18,9 +17,10 @@ namespace WelveZo.Implementation
 
         public override uint Decode(IEnumerator<uint> words, uint maxWords, out object output)
         {
+            if (!words.MoveNext()) throw new System.InvalidOperationException();
             // Output is a boxed int zero.
             output = 0;
-            return 0;
+            return 1;
         }
     }
 }

@@ -29,12 +29,13 @@ namespace WelveZo.Implementation
         }
 
         /// <summary>
-        /// Decode an instance of void type - i.e. decode nothing and return a dummy placeholder object.
+        /// Decode an instance of void type - i.e. read the zero word and return a dummy placeholder object.
         /// </summary>
         public override object Decode(BinaryReader reader, uint maxWords)
         {
-            // Nothing is read from the reader and maxWords is ignored; the returned 0 is only a
-            // placeholder so callers get a non-null result.
+            // The one zero word Encode writes is read and maxWords is ignored; the returned 0 is
+            // only a placeholder so callers get a non-null result.
+            reader.ReadUInt32();
             return 0;
         }
     }

@@ -20,11 +20,11 @@ namespace WelveZo.Implementation
 		}
 
 		/// <summary>
-		/// Reads nothing from the stream and ignores maxWords, so the reader position is left
-		/// unchanged.
+		/// Reads the one zero word Encode writes and ignores maxWords.
 		/// </summary>
 		public override object Decode(BinaryReader reader, uint maxWords)
 		{
+			reader.ReadUInt32();
 			return 0;
 		}
     }

@@ -14,12 +14,13 @@ namespace WelveZo.Implementation
         }
 
         /// <summary>
-        /// Consumes no words on decode, so only the result code follows.
+        /// Consumes the one zero word that Encode writes.
         /// </summary>
         public override uint Decode(IEnumerator<uint> words, uint maxWords, out object output)
         {
+            if (!words.MoveNext()) throw new System.InvalidOperationException();
             output = 0;
-            return 0;
+            return 1;
         }
     }
 }

@@ -29,8 +29,9 @@ namespace WelveZo.Implementation
         /// <returns>Returns 0.</returns>
         public override object Decode(BinaryReader reader, uint maxWords)
         {
-            // No word is read here, so Decode consumes nothing even though Encode writes one word;
+            // One word is read here to match the single word Encode writes;
             // the result is a boxed int 0 rather than null.
+            reader.ReadUInt32();
             return 0;
         }
     }
