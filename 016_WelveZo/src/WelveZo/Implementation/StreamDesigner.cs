@@ -59,9 +59,9 @@ namespace WelveZo.Implementation
                 int blockBytes = block.Length * BytesPerWord;
                 uint newSize = (uint)(size + blockBytes);
 
-                // The limit is exclusive: a packet whose size would equal maxBytes is not built. A
+                // The limit is inclusive: a packet may fill maxBytes exactly but never exceed it. A
                 // block is never split, so it waits for the next call.
-                if (newSize >= maxBytes)
+                if (newSize > maxBytes)
                 {
                     break;
                 }

@@ -149,7 +149,7 @@ namespace PRIRORA.WelveZo.Implementation
             #region Public
 
             /// <summary>
-            /// Builds the next packet of whole arrays that fits below the given number of bytes.
+            /// Builds the next packet of whole arrays that fits within the given number of bytes.
             /// </summary>
             public Byte[] LoadMemory(UInt32 maxBytes)
             {
@@ -171,7 +171,7 @@ namespace PRIRORA.WelveZo.Implementation
                     UInt32 newSize = size + Convert.ToUInt32(arraySize);
                     // The array that does not fit stays as the next one to read, so a later call
                     // with a larger limit can still send it.
-                    if (newSize >= maxBytes)
+                    if (newSize > maxBytes)
                     {
                         break;
                     }
