@@ -47,6 +47,7 @@ namespace WelveZo.Implementation
             if (ProtocolVersioning.VersionHasDeviceContractVersioning(ProtocolVersion))
             {
                 deviceContractVersion = DialogLayout.AttachCondition(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
+                hasLegacyParameterVersion = true;
             }
             else
             {

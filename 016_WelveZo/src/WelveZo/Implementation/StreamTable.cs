@@ -50,6 +50,7 @@ namespace WelveZo.Implementation
 
             this.internalVersion = ComponentResolver.SplitClient(reader.ReadUInt32BigEndian());
             bool includesDeviceContractVersion = ProtocolVersioning.VersionHasDeviceContractVersioning(this.ProtocolVersion);
+            this.deprecatedParameterVersion = includesDeviceContractVersion;
             this.deviceContractVersion = Version.None;
             if (includesDeviceContractVersion)
             {

@@ -42,6 +42,7 @@ namespace WelveZo.Implementation
          ProtocolVersion = VersionWords.FromWord(BinaryReaderHelpers.ReadUInt32BigEndian(reader));
 
          bool hasDcv = ProtocolVersioning.VersionHasDeviceContractVersioning(ProtocolVersion);
+         HasLegacyParameterVersion = hasDcv;
          DeviceContractVersion = Version.None;
          if (hasDcv)
          {
