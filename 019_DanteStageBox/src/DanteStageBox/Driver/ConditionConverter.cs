@@ -54,8 +54,7 @@ namespace DanteStageBox.Driver
             }
 
             this.lineCache = value;
-            // Changing the step count later does not update the interval; only setting the
-            // duration does.
+            // Setting either the step count or the duration updates the interval.
             this.nodeID.Interval = this.ReplacePage;
          }
       }
@@ -73,6 +72,8 @@ namespace DanteStageBox.Driver
          set
          {
             this.lineID = value;
+            this.nodeID.Interval = this.ReplacePage;
+            this.DisableCommand();
          }
       }
 
