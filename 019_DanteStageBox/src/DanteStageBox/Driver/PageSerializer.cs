@@ -78,10 +78,13 @@ namespace DanteStageBox.Driver
 			if (switchParameter != null)
 			{
 				// While buddy gain is on, the pad switch is made read-only, and its range shift is
-				// suspended on the next line.
+				// suspended below.
 				switchParameter.UpdateReadOnly(this, useBuddyGain);
 			}
-			rangeShiftAccumulator.SwitchedRangeShiftingIsSuspended = useBuddyGain;
+			if (rangeShiftAccumulator != null)
+			{
+				rangeShiftAccumulator.SwitchedRangeShiftingIsSuspended = useBuddyGain;
+			}
 			UpdateGainRange();
 		}
 
