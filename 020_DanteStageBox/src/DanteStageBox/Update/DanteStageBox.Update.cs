@@ -14,7 +14,7 @@ using Version = PRIRORA.WelveZo.Version;
 
 namespace DanteStageBox.Update
 {
-	[SuppressMessage("ReSharper","UnusedMember.Global","RedundantExportAttribute")]
+	[SuppressMessage("ReSharper","UnusedMember.Global"), SuppressMessage("ReSharper","RedundantExportAttribute")]
 	[Export(typeof(IProvidesNodeFilters))]
 	internal sealed class StageBoxNodeFilterProvider : IProvidesNodeFilters
 	{
