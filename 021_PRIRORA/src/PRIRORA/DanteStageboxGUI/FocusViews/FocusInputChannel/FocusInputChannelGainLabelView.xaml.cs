@@ -34,7 +34,7 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews.FocusInputChannel
             var valid = 0.0;
             var textBox = e.OriginalSource as PriroraTextBox;
             if (textBox != null)
-                if (Double.TryParse(textBox.Text, out valid))
+                if (Double.TryParse(textBox.Text.Remove(textBox.SelectionStart, textBox.SelectionLength).Insert(textBox.SelectionStart, e.Text), out valid))
                 {
                     var gain = DataContext as IHasGain;
                     if (gain != null)
