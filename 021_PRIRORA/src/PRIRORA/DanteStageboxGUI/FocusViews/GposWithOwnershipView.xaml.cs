@@ -44,11 +44,10 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews
         private void SelectionContentControl_OnIsSelectedChanged(object sender, RoutedEventArgs e)
         {
             // Skipping an output whose number matches the current one avoids resetting the same
-            // selection, but an output numbered 0 is also ignored until another is chosen, since
-            // the field starts at 0.
+            // selection; the first selection is always taken, whatever its number.
             if (e.OriginalSource is SelectionContentControl ctl 
                 && ctl.DataContext is IGpoVm vm 
-                && vm.GpoNumber!= CurrentGpo)
+                && (CurrentGpoVm == null || vm.GpoNumber!= CurrentGpo))
             {
                 CurrentGpoVm = vm;
                 CurrentGpo = vm.GpoNumber;
