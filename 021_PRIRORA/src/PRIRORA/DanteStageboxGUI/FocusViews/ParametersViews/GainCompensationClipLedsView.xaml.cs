@@ -41,6 +41,18 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews.ParametersViews
             //the parameter.
             DataContextChanged += GainCompensationView_DataContextChanged;
             Unloaded += OnUnloaded;
+            Loaded += OnLoaded;
+        }
+
+        /// <summary>
+        /// Subscribes again when the view returns to the tree and refreshes the ownership state
+        /// from the current data context.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            DataContextChanged -= GainCompensationView_DataContextChanged;
+            DataContextChanged += GainCompensationView_DataContextChanged;
+            GainCompensationView_DataContextChanged(this, new DependencyPropertyChangedEventArgs(DataContextProperty, null, DataContext));
         }
         /// <summary>
         /// Removes the ownership handler so the clip flags do not keep this view alive after it
@@ -52,8 +64,7 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews.ParametersViews
             {
                 _currentOwnable.Ownership.LocalOwnershipSwitch.BoolLedStateChanged -= Owned_PropertyChanged;
             }
-            // The constructor does not subscribe again, so a view unloaded and then loaded once
-            // more no longer follows data context changes.
+            // OnLoaded subscribes again when the view is loaded once more.
             DataContextChanged -= GainCompensationView_DataContextChanged;
         }
 
