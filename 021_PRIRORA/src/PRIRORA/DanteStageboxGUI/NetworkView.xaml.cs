@@ -235,7 +235,7 @@ namespace PRIRORA.DanteStageboxGUI
                 {
                     // Keeps the last item in view when the viewport resizes and the selection is
                     // at the end.
-                    if (_listBox.Items.Count-1 == _listBox.SelectedIndex)
+                    if (_listBox != null && _listBox.Items.Count-1 == _listBox.SelectedIndex)
                     {
                         _listBox.ScrollIntoView(_listBox.SelectedItem);    
                     }
