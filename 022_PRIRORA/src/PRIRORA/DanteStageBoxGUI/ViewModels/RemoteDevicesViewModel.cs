@@ -53,13 +53,17 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         internal bool RemoveStageBox(int index)
         {
             StageBoxVm result;
-            // The lookup is locked, but the removal later runs unlocked inside UpdateUI.
+            // The lookup is locked, and the removal later runs locked inside UpdateUI.
             lock (m_stageBoxes)
                 result = m_stageBoxes.FirstOrDefault(c => c.Index == index);
             if (result == null)
                 return false;
 
-            UpdateUI(() => m_stageBoxes.Remove(result));
+            UpdateUI(() =>
+            {
+                lock (m_stageBoxes)
+                    m_stageBoxes.Remove(result);
+            });
             return true;
         }
     }
