@@ -118,7 +118,7 @@ namespace DanteUpdateServer
 			if (timeoutMilliseconds == -1)
 			{
 				this.IsConfigured = deviceProtectModeValue;
-				return null;
+				return Task.FromResult(true);
 			}
 
 			var awaitTask =
