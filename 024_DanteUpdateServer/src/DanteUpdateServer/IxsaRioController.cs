@@ -127,8 +127,8 @@ namespace DanteUpdateServer
 
         /// <summary>
         /// protect is true to configure and false to deconfigure. Returns null when the component
-        /// has been released by Dispose, when the device refuses the request, or when
-        /// timeoutMilliseconds is exactly -1.
+        /// has been released by Dispose, and a false result when the device refuses the request.
+        /// With timeoutMilliseconds exactly -1 the requested state is taken as applied at once.
         /// </summary>
         private Task<bool> ConfigureInternalAsync(bool protect, int timeoutMilliseconds)
         {
@@ -141,7 +141,7 @@ namespace DanteUpdateServer
             // Make a request
             if (!_deviceProtectComponent.RequestSetState(protect, false, true))
             {
-                return null;
+                return Task.FromResult(false);
             }
 
             // No timeout requested: take the requested state as applied and return.
@@ -150,7 +150,7 @@ namespace DanteUpdateServer
                 // Only -1 takes this path; any other negative value goes on to run the task with
                 // that value passed to SetTimeoutTime.
                 IsConfigured = protect;
-                return null;
+                return Task.FromResult(true);
             }
 
             // Setup TaskRunner
