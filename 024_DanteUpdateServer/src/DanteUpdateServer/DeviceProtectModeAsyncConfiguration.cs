@@ -104,14 +104,13 @@ namespace DanteUpdateServer
 		{
 			if (this.component == null)
 			{
-				// Null means the request could not be sent; callers must handle a null task as
-				// well as a false result.
-				return null;
+				// A completed false task means the request could not be sent.
+				return Task.FromResult(false);
 			}
 
 			if (!this.component.RequestSetState(deviceProtectModeValue, false, true))
 			{
-				return null;
+				return Task.FromResult(false);
 			}
 
 			// If we are not waiting for the device protect mode to change, we conclude the operation right away.

@@ -126,8 +126,8 @@ namespace DanteUpdateServer
         #endregion
 
         /// <summary>
-        /// protect is true to configure and false to deconfigure. Returns null when the component
-        /// has been released by Dispose, and a false result when the device refuses the request.
+        /// protect is true to configure and false to deconfigure. Returns a false result when the
+        /// component has been released by Dispose or when the device refuses the request.
         /// With timeoutMilliseconds exactly -1 the requested state is taken as applied at once.
         /// </summary>
         private Task<bool> ConfigureInternalAsync(bool protect, int timeoutMilliseconds)
@@ -135,7 +135,7 @@ namespace DanteUpdateServer
             // Is the the Device Protect component null?
             if (_deviceProtectComponent == null)
             {
-                return null;
+                return Task.FromResult(false);
             }
 
             // Make a request

@@ -127,14 +127,14 @@ namespace DanteUpdateServer
         {
             if (m_stateRandomizer == null)
             {
-                // Callers receive a null task rather than a completed false task when the
+                // Callers receive a completed false task when the
                 // component is gone or the request is refused.
-                return null;
+                return Task.FromResult(false);
             }
 
             if (!m_stateRandomizer.RequestSetState(configure, false, true))
             {
-                return null;
+                return Task.FromResult(false);
             }
 
             // With -1 the state is taken as changed as soon as the request is accepted, without
@@ -143,7 +143,7 @@ namespace DanteUpdateServer
             {
                 // configure instantly
                 IsConfigured = configure;
-                return null;
+                return Task.FromResult(true);
             }
 
             AddinConverter task = new AddinConverter(m_stateRandomizer, configure);
