@@ -76,9 +76,12 @@ namespace DanteUpdateServer
         {
             base.HandleConMonClientChanged();
 
-            // RequestSerialMonitoring uses DanteAPI.ConMonClient directly, so it runs even when
-            // the client has just been cleared and comes before the null check below.
-            RequestSerialMonitoring();
+            // RequestSerialMonitoring uses DanteAPI.ConMonClient directly, so it runs only when
+            // a client exists.
+            if (DanteAPI.ConMonClient != null)
+            {
+                RequestSerialMonitoring();
+            }
 
             // Every requirer is given the client, even a null one, so they drop a stale client;
             // ClientAvailable is raised only when a client exists.
