@@ -37,9 +37,8 @@ namespace DanteUpdateServer
 		protected override void HandleConMonClientChanged()
 		{
 			base.HandleConMonClientChanged();
-			// Assumes DanteAPI.ConMonClient is non-null here, while the lines below allow it to be
-			// null.
-			SubscribeToSerialChannels();
+			// Subscribes only when a client exists; the lines below also allow it to be null.
+			if (DanteAPI.ConMonClient != null) SubscribeToSerialChannels();
 
 			// Consumers are always told, even when the client became null, so they can drop the
 			// old one.
