@@ -44,7 +44,10 @@ namespace DanteUpdateServer
 
             // Monitoring subscriptions are renewed each time the client changes, before consumers
             // are told.
-            this.SubscribeToAudioMonitoring();
+            if (DanteAPI.ConMonClient != null)
+            {
+                this.SubscribeToAudioMonitoring();
+            }
 
             foreach (IRequiresConMonClient component in this.clientConsumers)
             {
