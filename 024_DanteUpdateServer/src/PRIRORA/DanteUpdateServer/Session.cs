@@ -454,8 +454,8 @@ namespace PRIRORA.DanteUpdateServer
 				if (deviceConfigurationTask.Exception != null)
 				{
 					this.Error = Error.FailedToEstablishComms;
-					// Rethrowing makes this task fault. Cleanup then reads Result, which throws in
-					// turn, so protect mode is not released on this path.
+					// Rethrowing makes this task fault. Cleanup then returns false without reading
+					// Result, so protect mode is not released on this path.
 					throw deviceConfigurationTask.Exception;
 				}
 

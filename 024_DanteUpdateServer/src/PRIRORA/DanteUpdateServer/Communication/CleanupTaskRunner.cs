@@ -47,6 +47,12 @@ namespace PRIRORA.DanteUpdateServer.Communication
 					0,
 					"Task preceding cleanup encountered an exception: {0}",
 					this.continuation.Exception);
+				return false;
+			}
+
+			if (this.continuation.IsCanceled)
+			{
+				return false;
 			}
 
 			// If it isn't canceled, it should have a result.
