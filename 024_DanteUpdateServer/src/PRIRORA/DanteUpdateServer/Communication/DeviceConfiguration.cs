@@ -154,8 +154,7 @@ namespace PRIRORA.DanteUpdateServer.Communication
 				}
 
 				// Deconfigure device protect mode.
-				this.DeconfigureDeviceProtectMode();
-				return true;
+				return this.DeconfigureDeviceProtectMode();
 			}
 			finally
 			{
