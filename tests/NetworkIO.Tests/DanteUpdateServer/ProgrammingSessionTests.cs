@@ -111,10 +111,10 @@ namespace NetworkIO.Tests.DanteUpdateServer
 
                 Assert.Equal("Finished None pages 5 done True protected False", program.Update("stagebox-update", int.MaxValue));
                 // The device stops answering after its first page: the second is sent three times, unconfirmed,
-                // and the programming stops before the save. The session ends in the send timeout, or Finished when
-                // the programmer's timed-out report (posted by its BackgroundWorker) comes after the session's
-                // cleanup has let the sequencer go: the original code's race, left as it is.
-                Assert.Matches("^(Error TimedOutSending|Finished None) pages 4 done False protected False$", program.Update("stagebox-silent", 1));
+                // and the programming stops before the save. The session ends in error: in the send timeout, or with
+                // no error code when the programmer's timed-out report (posted by its BackgroundWorker) comes after
+                // the failed programming has put the session in error.
+                Assert.Matches("^(Error TimedOutSending|Error None) pages 4 done False protected False$", program.Update("stagebox-silent", 1));
                 AppDomain.Unload(domain);
             }
             finally

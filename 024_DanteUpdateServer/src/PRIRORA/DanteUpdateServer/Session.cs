@@ -504,6 +504,7 @@ namespace PRIRORA.DanteUpdateServer
 					if (!this.programmingSequencer.PerformProgrammingSteps(true, this.target.ReloadTargetOnSuccess))
 					{
 						TraceSource.TraceEvent(TraceEventType.Error, 0, "ProgramTarget: failed programming {0}.", name);
+						this.State = State.Error;
 
 						// At this point the update has proved to be unsuccessful, but we still return the device
 						// configuration as the cleanup task depends on it.
