@@ -79,10 +79,10 @@ namespace Diagnostics
             set
             {
                 if (resetTime == value) return;
-                resetTime = value;
                 // Changing Interval on a running System.Timers.Timer restarts its count, so the
                 // next reset comes one full new interval from now.
-                timer.Interval = resetTime.TotalMilliseconds;
+                timer.Interval = value.TotalMilliseconds;
+                resetTime = value;
             }
         }
 

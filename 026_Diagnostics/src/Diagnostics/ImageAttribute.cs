@@ -74,10 +74,10 @@ namespace Diagnostics
             set
             {
                 if (_resetInterval == value) return;
-                _resetInterval = value;
                 // System.Timers.Timer takes the interval in milliseconds; for example, 30 seconds
                 // becomes 30000.
-                _timer.Interval = _resetInterval.TotalMilliseconds;
+                _timer.Interval = value.TotalMilliseconds;
+                _resetInterval = value;
             }
         }
 

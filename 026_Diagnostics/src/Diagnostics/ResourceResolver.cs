@@ -69,10 +69,10 @@ namespace Diagnostics
 		    {
 			    if (this.Interval == value)
 				    return;
-			    this.Interval = value;
 			    // Changing the interval on a running timer restarts its countdown, but resetTime
 			    // is left as is, so the remaining time may not match the next tick.
-			    this.timer.Interval = this.Interval.TotalMilliseconds;
+			    this.timer.Interval = value.TotalMilliseconds;
+			    this.Interval = value;
 		    }
 	    }
 
