@@ -144,7 +144,8 @@ namespace Diagnostics {
 
 			// Two snapshots with the same timestamp would make ToDictionary throw on the duplicate
 			// key.
-			return m_Logs.ToDictionary(NavigateFile, entry => entry.MethodCalls.CloseDevice(s_Path));
+			lock (m_Logs)
+				return m_Logs.ToDictionary(NavigateFile, entry => entry.MethodCalls.CloseDevice(s_Path));
 		}
 
 
@@ -161,7 +162,8 @@ namespace Diagnostics {
 			}
 
 			var s_Entry = new PluginDictionary(DateTime.Now, s_Buffer);
-			m_Logs.Add(s_Entry);
+			lock (m_Logs)
+				m_Logs.Add(s_Entry);
 		}
 
 
