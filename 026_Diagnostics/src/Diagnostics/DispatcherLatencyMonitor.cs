@@ -102,11 +102,11 @@ namespace Diagnostics
             public override string ToString()
             {
                 long lifetimeAverage = sampleCount == 0 ? 0L : totalLatency / sampleCount;
-                // The rolling sum is always divided by 100, even when fewer gaps have been
-                // recorded. For example, 10 gaps of 20 ms each give 2 ms, not 20. Before the first
-                // gap, Min and Max show long.MaxValue and long.MinValue.
+                // The rolling sum is divided by the number of gaps held, up to 100. For example,
+                // 10 gaps of 20 ms each give 20 ms. Before the first gap, Min and Max show
+                // long.MaxValue and long.MinValue.
                 return
-                    $"Min:{minLatency.TimestampTicksToMilliseconds()}  Max:{maxLatency.TimestampTicksToMilliseconds()}  Lifetime average:{lifetimeAverage.TimestampTicksToMilliseconds()}  Rolling average:{(recentLatencies.Sum() / RollingWindowSize).TimestampTicksToMilliseconds()}";
+                    $"Min:{minLatency.TimestampTicksToMilliseconds()}  Max:{maxLatency.TimestampTicksToMilliseconds()}  Lifetime average:{lifetimeAverage.TimestampTicksToMilliseconds()}  Rolling average:{(recentLatencies.Count == 0 ? 0 : recentLatencies.Sum() / recentLatencies.Count).TimestampTicksToMilliseconds()}";
             }
             #endregion
         }

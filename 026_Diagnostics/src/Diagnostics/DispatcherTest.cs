@@ -139,13 +139,13 @@ namespace Diagnostics
 
             public override string ToString()
             {
-                // The rolling sum is always divided by 100, even when fewer intervals are stored.
-                // Example: 10 intervals of 10 ms show a rolling average of 1 ms. Before any tick,
+                // The rolling sum is divided by the number of intervals stored, up to 100.
+                // Example: 10 intervals of 10 ms show a rolling average of 10 ms. Before any tick,
                 // Min and Max print their extreme sentinel values.
                 return "Min:" + minTicks.TimestampTicksToMilliseconds() + "  " +
                        "Max:" + maxTicks.TimestampTicksToMilliseconds() + "  " +
                        "Lifetime average:" + (tickCount == 0 ? 0 : totalTicks/tickCount).TimestampTicksToMilliseconds() + "  " +
-                       "Rolling average:" + (recentIntervals.Sum()/RollingWindowSize).TimestampTicksToMilliseconds();
+                       "Rolling average:" + (recentIntervals.Count == 0 ? 0 : recentIntervals.Sum()/recentIntervals.Count).TimestampTicksToMilliseconds();
             }
         }
 

@@ -91,7 +91,7 @@ namespace Diagnostics
                 // Before any interval is recorded, Min and Max print the converted Int64.MaxValue
                 // and Int64.MinValue sentinels; the lifetime average guards against dividing by
                 // zero.
-                return $"Min:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_minTicks)}  Max:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_maxTicks)}  Lifetime average:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_sampleCount == 0 ? 0 : _totalTicks / _sampleCount)}  Rolling average:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_recentTicks.Sum() / RollingWindowSize)}";
+                return $"Min:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_minTicks)}  Max:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_maxTicks)}  Lifetime average:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_sampleCount == 0 ? 0 : _totalTicks / _sampleCount)}  Rolling average:{StopwatchHelperFunctions.TimestampTicksToMilliseconds(_recentTicks.Count == 0 ? 0 : _recentTicks.Sum() / _recentTicks.Count)}";
             }
         }
 

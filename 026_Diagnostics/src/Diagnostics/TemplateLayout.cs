@@ -170,7 +170,7 @@ namespace Diagnostics
                 return "Min:" + StopwatchHelperFunctions.TimestampTicksToMilliseconds(minLatency) + "  Max:" + StopwatchHelperFunctions.TimestampTicksToMilliseconds(maxLatency)
                     + "  Lifetime average:" + StopwatchHelperFunctions.TimestampTicksToMilliseconds(count == 0 ? 0 : totalLatency / count)
                     + "  Rolling average:"
-                    + StopwatchHelperFunctions.TimestampTicksToMilliseconds(recentLatencies.Sum() / RollingWindowSize);
+                    + StopwatchHelperFunctions.TimestampTicksToMilliseconds(recentLatencies.Count == 0 ? 0 : recentLatencies.Sum() / recentLatencies.Count);
             }
         }
     }
