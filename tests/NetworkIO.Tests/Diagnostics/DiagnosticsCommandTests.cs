@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using PRIRORA.CmdInterp;
 using PRIRORA.Diagnostics;
+using PRIRORA.Diagnostics.Csv;
 using PRIRORA.Diagnostics.Environmental;
 using PRIRORA.Diagnostics.Platform;
 using PRIRORA.UtilsLib;
@@ -132,6 +133,22 @@ public class DiagnosticsCommandTests
             query.AddFilter(items => items.Take(2));
 
             Assert.Equal(new[] { 2, 4 }, query.Run());
+        }
+    }
+
+    [Fact]
+    public void CsvExportPutsEachValueUnderItsOwnHeading()
+    {
+        using (var csv = new CsvExport())
+        {
+            csv.AddRow();
+            csv["Name"] = "a";
+            csv["Depth"] = 1;
+            csv.AddRow();
+            csv["Depth"] = 2;
+
+            string nl = Environment.NewLine;
+            Assert.EndsWith("Name,Depth" + nl + "a,1" + nl + ",2" + nl, csv.Export());
         }
     }
 }

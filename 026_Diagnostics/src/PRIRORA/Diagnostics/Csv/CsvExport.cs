@@ -176,8 +176,7 @@ namespace PRIRORA.Diagnostics.Csv
         private object[] ToCsv(Dictionary<string, object> currentRow)
         {
             return this.fields
-                .Where(currentRow.ContainsKey)
-                .Select(f => DictionaryHelperFunctions.TryGetValueOrDefault(currentRow, f, null))
+                .Select(f => DictionaryHelperFunctions.TryGetValueOrDefault(currentRow, f, string.Empty))
                 .ToArray();
         }
 
