@@ -562,7 +562,7 @@ namespace PRIRORA.Diagnostics
                                              physicalMemoryUsed.GetSizeReadable(),
                                              upperMemoryUse2.GetSizeReadable());
                             lastCheckWasHigh = true;
-                            memoryUsageHighLimitCounter = Environment.TickCount;
+                            memoryUsageHighLimitCounter = Stopwatch.GetTimestamp() / (Stopwatch.Frequency / 1000);
                             FireMemoryHigh();
                         }
                     }
@@ -573,7 +573,7 @@ namespace PRIRORA.Diagnostics
                         // the maximum limit should sit above the high limit; if high was never
                         // crossed the counter is zero and the check passes at once. The fault
                         // fires at most once for the lifetime of the instance.
-                        if(!memoryUsageTooBigFaultEventIssued && Environment.TickCount > memoryUsageHighLimitCounter + maximumMemoryUseGracePeriod)
+                        if(!memoryUsageTooBigFaultEventIssued && Stopwatch.GetTimestamp() / (Stopwatch.Frequency / 1000) > memoryUsageHighLimitCounter + maximumMemoryUseGracePeriod)
                         {
                             // Use a very high level. Ignore this first part, we're
                             // off like a rocket and this means that we'll run out of
