@@ -52,9 +52,9 @@ namespace PRIRORA.Diagnostics
         /// </summary>
         private static void PrintQueues(List<QueueManager.QueueInfo> queues, int? limit = null, bool depthOrder = false)
         {
-            // Finds the longest thread name to size the name column; an empty queue list makes
-            // Aggregate throw, and a null Queue in the compared item throws too.
-            var longest = queues.Aggregate((x, y) => x.Queue?.ThreadName.Length > y.Queue.ThreadName.Length ? x : y).Queue.ThreadName.Length;
+            // Finds the longest thread name to size the name column; an empty queue list gives
+            // zero, and a null Queue in the compared item throws.
+            var longest = queues.Count == 0 ? 0 : queues.Aggregate((x, y) => x.Queue?.ThreadName.Length > y.Queue.ThreadName.Length ? x : y).Queue.ThreadName.Length;
 
             if(limit != null)
                 longest = longest > limit ? (int)limit : longest;
