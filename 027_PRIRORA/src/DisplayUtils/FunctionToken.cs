@@ -80,11 +80,11 @@ namespace DisplayUtils
                         displayValue = 1E12;
                 }
 
-                if (double.IsNegativeInfinity(args.TravelMin)
-                    || frequencyCollectionCheck && args.TravelMin < -100E9)
+                if (displayValue == null
+                    && (double.IsNegativeInfinity(args.TravelMin)
+                        || frequencyCollectionCheck && args.TravelMin < -100E9))
                 {
-                    // This runs after the positive check, so for a frequency range open at both
-                    // ends its result replaces the one from the positive check.
+                    // This runs after the positive check, and only when that check found no match.
                     displayValue = ParseInfinity(double.NegativeInfinity, text);
                     if (frequencyCollectionCheck && displayValue != null)
                         displayValue = -1E12;
@@ -93,13 +93,15 @@ namespace DisplayUtils
 
             if (displayValue == null)
             {
-                // Strips everything except digits, '.' and '-', so units and suffixes such as "dB"
-                // or "k" do not make the parse fail.
+                // Maps the culture's decimal separator to '.', then strips everything except digits,
+                // '.' and '-', so units and suffixes such as "dB" or "k" do not make the parse fail.
                 string refined = System.Text.RegularExpressions.Regex
-                                       .Replace(text, @"[^.0-9-]", "");
+                                       .Replace(text.Replace(System.Globalization.CultureInfo.CurrentCulture
+                                                                 .NumberFormat.NumberDecimalSeparator, "."),
+                                                @"[^.0-9-]", "");
                 try
                 {
-                    displayValue = double.Parse(refined, System.Globalization.CultureInfo.CurrentCulture)
+                    displayValue = double.Parse(refined, System.Globalization.CultureInfo.InvariantCulture)
                                 * multiplier;
                 }
                 catch (System.FormatException)
