@@ -64,7 +64,7 @@ namespace DisplayUtils {
                     if (isSeconds && displayValue != null)
                         displayValue = 1000000000000.0;
                 }
-                if (double.IsNegativeInfinity(args.TravelMin) || (isSeconds && args.TravelMin < -100000000000.0)) {
+                if (displayValue == null && (double.IsNegativeInfinity(args.TravelMin) || (isSeconds && args.TravelMin < -100000000000.0))) {
                     displayValue = MatchInfinity(double.NegativeInfinity, text);
                     if (isSeconds && displayValue != null)
                         displayValue = -1000000000000.0;
@@ -72,7 +72,7 @@ namespace DisplayUtils {
             }
 
             if (displayValue == null) {
-                string digits = System.Text.RegularExpressions.Regex.Replace(text, @"[^.0-9-]", "");
+                string digits = System.Text.RegularExpressions.Regex.Replace(text, "[^" + System.Text.RegularExpressions.Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + "0-9-]", "");
                 try {
                     displayValue = double.Parse(digits, System.Globalization.CultureInfo.CurrentCulture) * multiplier;
                 } catch (FormatException) {
