@@ -104,7 +104,8 @@ namespace DisplayUtils
             if (value == null)
             {
                 //Remove all unwanted characters
-                var digits = System.Text.RegularExpressions.Regex.Replace(text, "[^.0-9-]", "");
+                var separator = System.Text.RegularExpressions.Regex.Escape(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
+                var digits = System.Text.RegularExpressions.Regex.Replace(text, "[^" + separator + "0-9-]", "");
                 // The multiplier is 1 unless ParseTime saw a 'k'.
                 try { value = double.Parse(digits, CultureInfo.CurrentCulture) * multiplier; }
                 catch (FormatException) { return false; }
