@@ -98,10 +98,10 @@ namespace DisplayUtils
                     }
                 }
 
-                if (double.IsNegativeInfinity(prepareEventArgs.TravelMin) ||
-                    (isHybridDBuV && (prepareEventArgs.TravelMin < -100000000000)))
+                if (value == null && (double.IsNegativeInfinity(prepareEventArgs.TravelMin) ||
+                    (isHybridDBuV && (prepareEventArgs.TravelMin < -100000000000))))
                 {
-                    // A match here overwrites any positive match made above.
+                    // Tried only when no positive match was made above.
                     value = MatchesInfinity(double.NegativeInfinity, valueString);
                     if (isHybridDBuV && (value != null))
                     {
@@ -115,9 +115,9 @@ namespace DisplayUtils
             {
                 try
                 {
-                    // Keeps digits, dot and minus, so "12.5 ms" parses as 12.5; "1-2" becomes an
-                    // invalid number and is rejected.
-                    string onlyNumericCharacters = Regex.Replace(valueString, "[^.0-9-]", "");
+                    // Keeps digits, the culture's decimal separator and minus, so "12.5 ms" parses
+                    // as 12.5; "1-2" becomes an invalid number and is rejected.
+                    string onlyNumericCharacters = Regex.Replace(valueString, "[^" + Regex.Escape(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator) + "0-9-]", "");
                     // Scale is 1000 when ParseFrequency saw a "k", so "2k" gives 2000.
                     value = double.Parse(onlyNumericCharacters) * scale;
                 }
