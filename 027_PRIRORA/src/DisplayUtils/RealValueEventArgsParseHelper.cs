@@ -83,9 +83,8 @@ namespace DisplayUtils
 						desiredValue = 1000000000000.0;
 				}
 
-				// This runs after the positive check and can overwrite its result with null when
-				// both ends are infinite.
-				if (double.IsNegativeInfinity(prepareEventArgs.TravelMin) || (isDeployment && prepareEventArgs.TravelMin < -100000000000.0))
+				// This runs after the positive check and only when that check found no infinity.
+				if (desiredValue is null && (double.IsNegativeInfinity(prepareEventArgs.TravelMin) || (isDeployment && prepareEventArgs.TravelMin < -100000000000.0)))
 				{
 					desiredValue = ParseInfinity(double.NegativeInfinity, valueString);
 					if (isDeployment && desiredValue is not null)
@@ -94,13 +93,13 @@ namespace DisplayUtils
 			}
 			if (desiredValue is null)
 			{
-				// Everything except digits, '.' and '-' is stripped, so "2.5 kHz" becomes "2.5",
-				// with the 1000 multiplier from ParseFrequency. A comma decimal separator is
-				// stripped too.
-				var s = Regex.Replace(valueString, "[^.0-9-]", "");
+				// Everything except digits, '.', the culture's decimal separator and '-' is stripped,
+				// so "2.5 kHz" becomes "2.5", with the 1000 multiplier from ParseFrequency. Group
+				// separators are not accepted.
+				var s = Regex.Replace(valueString, "[^.0-9" + Regex.Escape(NumberFormatInfo.CurrentInfo.NumberDecimalSeparator) + "-]", "");
 				try
 				{
-					desiredValue = double.Parse(s, CultureInfo.CurrentCulture) * multiplier;
+					desiredValue = double.Parse(s, NumberStyles.Float, CultureInfo.CurrentCulture) * multiplier;
 				}
 				catch (FormatException)
 				{
