@@ -82,9 +82,8 @@ namespace DisplayUtils
           }
         }
 
-        // When both limits are infinite this second check overwrites the first result, so
-        // "Infinity" text becomes null here unless it also matches "-Infinity".
-        if (double.IsNegativeInfinity(position.TravelMin) || (pseudoInfinite && position.TravelMin < -1e11))
+        // The lower limit is only tried when the upper limit did not already match.
+        if (!bits.HasValue && (double.IsNegativeInfinity(position.TravelMin) || (pseudoInfinite && position.TravelMin < -1e11)))
         {
           bits = ParseInfinity(double.NegativeInfinity, travelPath);
           if (pseudoInfinite && bits.HasValue)
@@ -96,10 +95,10 @@ namespace DisplayUtils
 
       if (!bits.HasValue)
       {
-        // Keeps digits, dots and minus signs only, so "-3.5 dB" becomes "-3.5"; an empty or badly
-        // formed remainder throws FormatException.
+        // Keeps digits, the culture's decimal separator and minus signs only, so "-3.5 dB" becomes
+        // "-3.5"; an empty or badly formed remainder throws FormatException.
         string userDataScalar = Regex.Replace(travelPath,     // strip out anything that is not part of a number
-                                              "[^.0-9-]",
+                                              "[^" + Regex.Escape(System.Globalization.NumberFormatInfo.CurrentInfo.NumberDecimalSeparator) + "0-9-]",
                                               string.Empty);
         try
         {
