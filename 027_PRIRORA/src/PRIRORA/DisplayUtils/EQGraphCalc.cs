@@ -384,7 +384,8 @@ namespace PRIRORA.DisplayUtils
 
                 // A negative frequency means the stage has no peak to refine, so only the sampled
                 // curve is kept.
-                if (biquad.Frequency < 0)
+                // A stage outside the plotted range has no peak on the graph to refine either.
+                if (biquad.Frequency < 0 || biquad.Frequency < _minFreq || biquad.Frequency > _maxFreq)
                 {
                     return;
                 }
