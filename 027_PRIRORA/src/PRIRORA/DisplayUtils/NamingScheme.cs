@@ -71,7 +71,7 @@ namespace PRIRORA.DisplayUtils
 		private bool any;
 		public NamingSchemeCollection() { }
 
-		public NamingSchemeCollection(IEnumerable<NamingScheme> collection) : base(collection) { }
+		public NamingSchemeCollection(IEnumerable<NamingScheme> collection) : base(collection) { any = Count != 0; }
 
 		public bool Any
 		{
