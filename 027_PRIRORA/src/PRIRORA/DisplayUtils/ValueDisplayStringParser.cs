@@ -69,6 +69,10 @@ namespace PRIRORA.DisplayUtils
                 {
                     // Couldn't convert what was typed into an int
                 }
+                catch (OverflowException)
+                {
+                    // Too many digits to fit in an int
+                }
             }
             else if (prepareEventArgs.DisplayAs == DisplayAs.PRIRORAName)
             {

@@ -50,6 +50,9 @@ namespace PRIRORA.DisplayUtils.DisplayStrings
 				catch (FormatException)
 				{
 				}
+				catch (OverflowException)
+				{
+				}
 			}
 			else if (prepareEventArgs.DisplayAs == DisplayAs.ShortName)
 			{
