@@ -92,7 +92,8 @@ namespace PRIRORA.EmbeddedUtils {
 					Console.WriteLine ("Windows Resumed...");
 
 					// Only the instance that locked drives unlocks them and signals the others.
-					if (driveLocksList != null) {
+					bool lockedDrives = driveLocksList != null;
+					if (lockedDrives) {
 						foreach (SafeFileHandle hFileHandle in driveLocksList) {
 							if (!WindowsEmbedded.UnlockDrive (hFileHandle))
 								Console.WriteLine ("Error: Cannot unlock drive.");
@@ -105,9 +106,9 @@ namespace PRIRORA.EmbeddedUtils {
 					suspendResumeEvent.WaitOne();
 					Console.WriteLine ("Drives where unlocked.");
 					int cResumed = PersistentFile.Resume ();
-					// Gives back the count taken or released during suspend so the next suspend
+					// Gives back the count taken during suspend so the next suspend
 					// decides the locking instance the same way.
-					suspendResumeSyncSem.Release ();
+					if (!lockedDrives) suspendResumeSyncSem.Release ();
 					Console.WriteLine ("{0} files resumed.", cResumed);
 				}
 			}
