@@ -40,10 +40,15 @@ namespace DanteFacade.Routing
 		{
 			// The worker is stopped and waited on before the native devices handle is deregistered
 			// and deleted.
+			if (m_id.Value == null)
+			{
+				return;
+			}
 			Stop(true);
 			m_thread = null;
 			Instances.Deregister(m_id);
 			Module1.dr_devices_delete(m_id.Value);
+			m_id = new Id(null);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
@@ -90,8 +95,8 @@ namespace DanteFacade.Routing
 			}
 			if (blockUntilComplete)
 			{
-				// Waits until the worker thread leaves the Running state.
-				while (m_thread.ThreadState == System.Threading.ThreadState.Running)
+				// Waits until the worker thread has finished.
+				while (m_thread.IsAlive)
 				{
 				}
 			}
