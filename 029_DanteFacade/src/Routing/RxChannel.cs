@@ -100,7 +100,7 @@ namespace DanteFacade.Routing
                 lock (m_lock)
                 {
                     // Will throw an exception if channel has been invalidated
-                    var _dummy = this.Invalidated;
+                    if (this.Invalidated) throw new ObjectDisposedException("RxChannel has been disposed, so name can not be obtained");
 
                     return new String(NativeMethods.dr_rxchannel_get_name((dr_rxchannel*)m_id.ToPointer()));
                 }
