@@ -17,7 +17,8 @@ namespace A16_D16.Update
         /// The handler passed in is kept and exposed as DeviceHandler; nothing here checks it for
         /// null.
         /// </summary>
-        internal ProgramDataPathProvider(UpdateDeviceHandler handler)
+        [ImportingConstructor]
+        internal ProgramDataPathProvider([Import(typeof(IProvidesDanteProgrammableDeviceHandlers))] UpdateDeviceHandler handler)
         {
             this.deviceHandler = handler;
         }
