@@ -19,13 +19,13 @@ namespace NetworkIO.Tests.GenericFunction
     {
         private sealed class Level : RealGenericFunction
         {
-            public Level(string name, Func<Level, GenericStorage> storage)
+            public Level(string name, Func<Level, GenericStorage> storage, Func<Level, GenericGrouping> grouping = null)
                 : base(new RealValueEventArgs(0.5), 0, 1)
             {
                 SetFunctions(new KnobGenericAssignerFunction(name, AssignerRegularity.PerConsole, 0, 0, DisplayAs.DisplayAsReal,
                         new[] { name }, this),
                     storage(this),
-                    new NoGenericGrouping(this));
+                    grouping == null ? new NoGenericGrouping(this) : grouping(this));
             }
 
             protected override void UpdateHardware()
@@ -100,6 +100,21 @@ namespace NetworkIO.Tests.GenericFunction
             string file = Path.Combine(SystemFilePaths.ProductUserDataDir, ProcessUtil.ExecutableName + "UserStorage.cfg");
 
             Assert.Equal(0.25, SaveChangeLoad("USGS", file, f => new UserStorageGenericStorage(f), UserStorageGenericStorage.LoadValuesFromFile, out _));
+        }
+
+        [Fact]
+        public void AFactorGroupedSlaveMovedWhileItsMasterIsDownKeepsTheValueItWasGiven()
+        {
+            Assert.NotNull(AssignerTests.TheAssigner);
+            var master = new Level("FactorMasterTestLevel", f => new NoGenericStorage(f), f => new FactorRelativeMasterSlaveGenericGrouping(f));
+            var slave = new Level("FactorSlaveTestLevel", f => new NoGenericStorage(f), f => new FactorRelativeMasterSlaveGenericGrouping(f));
+            ((MasterSlaveGenericGrouping)slave.GenericGrouping).AddMaster(master, true);
+
+            master.SetValue(new RealValueEventArgs(0));
+            slave.SetValue(new RealValueEventArgs(0.3));
+            master.SetValue(new RealValueEventArgs(0.5));
+
+            Assert.Equal(0.3, slave.CurrentRealValue.RealValue, 9);
         }
     }
 }

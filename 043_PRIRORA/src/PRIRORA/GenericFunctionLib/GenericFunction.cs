@@ -555,7 +555,9 @@ namespace PRIRORA.GenericFunctionLib
         {
             // Slave scales by the master's change since grouping; for example master 0.5 when
             // grouped, now 1.0, makes factor 2 and slave 0.3 becomes 0.6. A master at grouping of
-            // 0 gives an infinite or NaN factor.
+            // 0 leaves the slave unscaled.
+            if (masterWhenGrouped == 0d)
+                return ungroupedSlave;
             double factor = currentMaster / masterWhenGrouped;
             return ungroupedSlave * factor;
         }
@@ -565,7 +567,9 @@ namespace PRIRORA.GenericFunctionLib
                                                             double masterWhenGrouped)
         {
             // Inverse of ApplyRelativeGrouping with the same factor: 0.6 with factor 2 gives back
-            // 0.3. A current master of 0 makes this divide by zero.
+            // 0.3. A master of 0, now or at grouping, leaves the slave unscaled.
+            if (masterWhenGrouped == 0d || currentMaster == 0d)
+                return groupedSlave;
             double factor = currentMaster / masterWhenGrouped;
             return groupedSlave / factor;
         }
