@@ -148,7 +148,7 @@ namespace PRIRORA.GUIFramework.Assigner.Converters
             // An invalid position falls back to the midpoint of the position's range.
             var rawPos = posVm.OutputValid == NetworkTypes.OutputValidity.Valid ?
                 posVm.Value.InputValue / posVm.Value.Maximum :
-                (posVm.Value.Minimum + posVm.Value.Maximum) / 2.0;
+                (posVm.Value.Minimum + posVm.Value.Maximum) / 2.0 / posVm.Value.Maximum;
 
             // When spread reduces position to minimum, the offset runs from the start edge.
             // Otherwise the graph is centred and the position moves it by half the free travel.
