@@ -187,12 +187,12 @@ namespace PRIRORA.GUIFramework.Assigner
                 // A non-centred fader measures the distance from the middle of the range. Example:
                 // range 0..10, value 8, width 235 gives |8 - 5| * 100 / 5 = 60.
                 repeaterWidth = Math.Abs(actualSlider.Value - (actualSlider.Maximum + actualSlider.Minimum) / 2);
-                repeaterWidth *= (((ActualWidth / 2) - 17.5) / ((actualSlider.Maximum + actualSlider.Minimum) / 2));
+                repeaterWidth *= (((ActualWidth / 2) - 17.5) / ((actualSlider.Maximum - actualSlider.Minimum) / 2));
                 rightThumbMargin = Math.Abs(actualSlider.Value) * (ActualWidth - 35.0) /
                                    (actualSlider.Maximum - actualSlider.Minimum);
             }
             // Abs keeps the width non-negative for ordinary ranges; this clamp still guards a
-            // negative scale factor, such as a midpoint below zero.
+            // negative scale factor, such as a control narrower than its thumbs.
             if (repeaterWidth < 0)
                 repeaterWidth = 0;
             SetValue(RepeaterWidthProperty, repeaterWidth);
@@ -367,7 +367,7 @@ namespace PRIRORA.GUIFramework.Assigner
                     // For a non-centred fader that started above half the range, spreading is
                     // inverted so the gesture still opens the pair outward from the middle.
                     if (!IsCenteredFader && m_mouseWhenBeginManipulationTracking >
-                        (actualSlider.Maximum - actualSlider.Minimum) / 2.0)
+                        (actualSlider.Maximum + actualSlider.Minimum) / 2.0)
                     {
                         difference *= -1;
                     }
