@@ -34,7 +34,7 @@ namespace PRIRORA.GUIFramework.Assigner
             nameof(FaderStyle),
             typeof(Style),
             typeof(FaderView),
-            new PropertyMetadata(Application.Current.TryFindResource(typeof(PRIRORA.WpfCustomControls.Fader))));
+            new PropertyMetadata(Application.Current?.TryFindResource(typeof(PRIRORA.WpfCustomControls.Fader))));
 
         public Style FaderStyle
         {

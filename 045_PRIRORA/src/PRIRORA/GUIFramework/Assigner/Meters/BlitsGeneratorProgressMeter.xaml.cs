@@ -9,13 +9,13 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
     public partial class BlitsGeneratorProgressMeter : Control
     {
         /// <summary>
-        /// The default style is looked up once, when the type is first used, so Application.Current
-        /// must exist by then; if no resource is found, the default is null.
+        /// The default style is looked up once, when the type is first used; if no application or
+        /// resource exists then, the default is null.
         /// </summary>
         public static readonly DependencyProperty MeterBarStyleProperty =
             DependencyProperty.Register(nameof(MeterBarStyle), typeof(Style),
             typeof(BlitsGeneratorProgressMeter),
-            new PropertyMetadata(Application.Current.TryFindResource(typeof(BlitsGeneratorProgressMeterBar))));
+            new PropertyMetadata(Application.Current?.TryFindResource(typeof(BlitsGeneratorProgressMeterBar))));
 
         public BlitsGeneratorProgressMeter()
         {

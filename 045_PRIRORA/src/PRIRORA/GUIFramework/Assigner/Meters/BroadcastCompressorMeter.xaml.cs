@@ -26,7 +26,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             nameof(MeterBarStyle),
             typeof(Style),
             typeof(BroadcastCompressorMeter),
-            new PropertyMetadata(Application.Current.TryFindResource(typeof(BroadcastCompressorMeterBar))));
+            new PropertyMetadata(Application.Current?.TryFindResource(typeof(BroadcastCompressorMeterBar))));
 
         #endregion
 
