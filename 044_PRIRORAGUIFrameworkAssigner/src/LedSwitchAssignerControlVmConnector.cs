@@ -42,9 +42,15 @@ namespace PRIRORA.GUIFramework.Assigner
 
             if (_ledSwitchAssignerControlViewModel != null)
             {
-                // Only sets up future updates; the button keeps its state until the model raises a
-                // change.
+                // Shows the model's current state now and sets up future updates.
                 AttachEvents();
+                OnLedStateChanged(this, EventArgs.Empty);
+                OnOutputValidityChanged(this, EventArgs.Empty);
+            }
+            else
+            {
+                _bitmapButton.Checked = false;
+                _bitmapButton.IsEnabled = false;
             }
         }
 
