@@ -88,6 +88,7 @@ namespace PRIRORA.GUIFramework.Assigner
             LevelBar o = (LevelBar)source;
             // Changing either bound rescales the bar for the current Value.
             o.UpdateWidthValue(o.Value);
+            o.UpdateZeroMarker();
         }
 
         public double MinValue
@@ -112,6 +113,7 @@ namespace PRIRORA.GUIFramework.Assigner
         {
             LevelBar o = (LevelBar)source;
             o.UpdateWidthValue(o.Value);
+            o.UpdateZeroMarker();
         }
 
         public double MaxValue

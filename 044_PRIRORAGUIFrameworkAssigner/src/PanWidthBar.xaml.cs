@@ -98,6 +98,7 @@ namespace PRIRORA.GUIFramework.Assigner
             var ctrl = (PanWidthBar)source;
             ctrl.UpdateBarWidth(ctrl.WidthValue);
             ctrl.UpdatePanPosition(ctrl.PanValue);
+            ctrl.UpdateZeroPosition();
         }
 
         public Double PanMinValue
@@ -122,6 +123,7 @@ namespace PRIRORA.GUIFramework.Assigner
             var ctrl = (PanWidthBar)source;
             ctrl.UpdateBarWidth(ctrl.WidthValue);
             ctrl.UpdatePanPosition(ctrl.PanValue);
+            ctrl.UpdateZeroPosition();
         }
 
         public Double PanMaxValue
