@@ -505,9 +505,8 @@ namespace PRIRORA.GUIFramework.Assigner
                 // The left margin centres the token on the pan position, using the bar width
                 // already set.
                 namesToken.Margin = new Thickness(position - BarWidthValue / 2, 0, 0, 0);
-                // The absolute value is passed here but the offset value in the else branch; the
-                // two agree only when PanMinValue is 0.
-                UpdateCentreIndicator(value, range);
+                // The value is passed as an offset from PanMinValue, as in the else branch.
+                UpdateCentreIndicator(value - PanMinValue, range);
             }
             else
             {
