@@ -184,10 +184,14 @@ namespace PRIRORA.GUIFramework.Assigner
 
         private void OnParamsCalculatorChanged(DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is Converters.PannerGraphParamsCalculator)
+            {
+                ((Converters.PannerGraphParamsCalculator)e.OldValue).DisplayParamsChanged -= PanDisplayParamsChanged;
+            }
             if (e.NewValue is Converters.PannerGraphParamsCalculator)
             {
-                // The handler is added on every assignment and is never removed from the previous
-                // calculator. A replaced calculator can therefore still resize this thumb.
+                // The handler is added on every assignment and is removed from the previous
+                // calculator, so only the current calculator resizes this thumb.
                 ParamsCalculator.DisplayParamsChanged += PanDisplayParamsChanged;
             }
         }

@@ -122,10 +122,14 @@ namespace PRIRORA.GUIFramework.Assigner
                     new PropertyMetadata(false));
         
         /// <summary>
-        /// Only attaches to the new calculator; a previous one keeps this handler.
+        /// Detaches from the previous calculator and attaches to the new one.
         /// </summary>
         private void OnParamsCalculatorChanged(DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is UpMixerGraphParamsCalculator oldCalculator)
+            {
+                oldCalculator.DisplayParamsChanged -= this.PanDisplayParamsChanged;
+            }
             if (e.NewValue is UpMixerGraphParamsCalculator)
             {
                 this.ParamsCalculator.DisplayParamsChanged += this.PanDisplayParamsChanged;
