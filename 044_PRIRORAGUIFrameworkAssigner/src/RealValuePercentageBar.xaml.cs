@@ -59,12 +59,12 @@ namespace PRIRORA.GUIFramework.Assigner
         private static void InputValueChangedHandler(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs args)
         {
             var realValuePercentageBar = (RealValuePercentageBar)dependencyObject;
-            // The span is Max minus Min, but InputValue is not shifted by MinValue, so the
-            // percentage is relative to zero. Example: Min 0, Max 200, input 50 gives 25.
+            // The span is Max minus Min, and InputValue is shifted by MinValue, so the
+            // percentage is relative to the minimum. Example: Min 0, Max 200, input 50 gives 25.
             var sum = realValuePercentageBar.MaxValue - realValuePercentageBar.MinValue;
             // When Max equals Min the span is zero and the double division yields infinity or NaN
             // rather than throwing.
-            realValuePercentageBar.PercentageValue = (realValuePercentageBar.InputValue / sum)*100;
+            realValuePercentageBar.PercentageValue = ((realValuePercentageBar.InputValue - realValuePercentageBar.MinValue) / sum)*100;
             // Uses the rendered size, which is zero before layout, so a value set before the first
             // layout gives a zero-length bar.
             var length = realValuePercentageBar.Orientation == Orientation.Horizontal ? realValuePercentageBar.ActualWidth : realValuePercentageBar.ActualHeight;
