@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using PRIRORA.GUIUtils;
 using PRIRORA.UIFramework.Assigner;
@@ -29,26 +30,39 @@ namespace PRIRORA.GUIFramework.Assigner
             o?.OnDataContextChanged();
         }
 
+        private LedSwitchAssignerControlViewModel _subscribedContext;
+
         protected virtual void OnDataContextChanged()
         {
+            if (_subscribedContext != null)
+            {
+                _subscribedContext.MainColourChanged -= OnMainColourChanged;
+                _subscribedContext.BoolLedStateChanged -= OnBoolLedStateChanged;
+            }
+
+            _subscribedContext = AcvmDataContext;
+
             if (AcvmDataContext != null)
             {
-                // The handlers are never detached. A previous view model keeps updating this
-                // button after it has been replaced, and setting the same one again adds the
-                // handlers a second time.
-                AcvmDataContext.MainColourChanged += (sender, args) =>
-                {
-                    // The checked background is rebuilt from the current colour whenever the
-                    // colour changes. Until the first change it keeps whatever value it already
-                    // had.
-                    CheckedBackgroundBrush = LedColourToFillBrushConverter.ConvertToGradientFillBrush(AcvmDataContext.MainColour);
-                };
+                // The handlers are detached from the previous view model when it is replaced.
+                AcvmDataContext.MainColourChanged += OnMainColourChanged;
+                AcvmDataContext.BoolLedStateChanged += OnBoolLedStateChanged;
 
-                AcvmDataContext.BoolLedStateChanged += (sender, args) =>
-                {
-                    SetCheckState(AcvmDataContext.BoolLedState);
-                };
+                // The checked background is rebuilt from the current colour now and whenever
+                // the colour changes.
+                CheckedBackgroundBrush = LedColourToFillBrushConverter.ConvertToGradientFillBrush(AcvmDataContext.MainColour);
+                SetCheckState(AcvmDataContext.BoolLedState);
             }
+        }
+
+        private void OnMainColourChanged(object sender, EventArgs args)
+        {
+            CheckedBackgroundBrush = LedColourToFillBrushConverter.ConvertToGradientFillBrush(AcvmDataContext.MainColour);
+        }
+
+        private void OnBoolLedStateChanged(object sender, EventArgs args)
+        {
+            SetCheckState(AcvmDataContext.BoolLedState);
         }
 
         /// <summary>
