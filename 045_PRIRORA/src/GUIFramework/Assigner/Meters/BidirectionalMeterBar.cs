@@ -99,6 +99,12 @@ namespace GUIFramework.Assigner.Meters
 		{
 			BidirectionalMeterBar thisbar = (BidirectionalMeterBar)source;
 			thisbar.barIndex = thisbar.BarNo;			
+			if (thisbar.MeterInfo != null)
+			{
+				thisbar.displayDbVal = INIT_DISPLAY_DB_VAL;
+				thisbar.UpdateMeterMask();
+				thisbar.Visibility = System.Windows.Visibility.Visible;
+			}
 		}
 
 		/// <summary>

@@ -73,6 +73,7 @@ namespace GUIFramework.Assigner.Meters
         {
             DomainDesigner c = (DomainDesigner)source;
             c.m_barNo = c.BarNo;
+            OnSingleMeterBarsPropertyChanged(source, e);
         }
 
         public int BarNo
@@ -100,7 +101,7 @@ namespace GUIFramework.Assigner.Meters
 
             // copy list
             c.m_BarInfo.AddRange(c.SingleMeterBars.ToArray());
-            // BarNo must already be set and index into the new list, or the bar stays collapsed.
+            // BarNo must index into the new list, or the bar stays collapsed.
             if (c.m_barNo < 0 || c.m_barNo >= c.m_BarInfo.Count)
             {
                 c.Visibility = Visibility.Collapsed;

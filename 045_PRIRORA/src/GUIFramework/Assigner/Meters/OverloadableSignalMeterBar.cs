@@ -102,6 +102,7 @@ namespace GUIFramework.Assigner.Meters
 		{
 			OverloadableSignalMeterBar thisbar = (OverloadableSignalMeterBar)source;
 			thisbar.barIndex = thisbar.BarNo;
+			OnSingleMeterBarsPropertyChanged(source, e);
 		}
 
 		/// <summary>

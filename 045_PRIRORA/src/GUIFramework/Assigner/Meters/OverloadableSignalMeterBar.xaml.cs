@@ -90,13 +90,13 @@ namespace GUIFramework.Assigner.Meters
         private Thickness peakHoldMargin = new(2, 0, 2, 0);
 
         /// <summary>
-        /// BarNo alone does not refresh the display or visibility; that happens when
-        /// SingleMeterBars is next set.
+        /// A new BarNo refreshes the display and visibility as a new SingleMeterBars does.
         /// </summary>
         private static void OnBarNoPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
             var ctrl = (OverloadableSignalMeterBar)source;
             ctrl.barIndex = ctrl.BarNo;
+            OnSingleMeterBarsPropertyChanged(source, e);
         }
         public int BarNo
         {
@@ -116,8 +116,7 @@ namespace GUIFramework.Assigner.Meters
 
             // Copies the elements so the snapshot is not the bound list itself.
             ctrl.meterBars.AddRange(ctrl.SingleMeterBars.ToArray());
-            // Checked against the new snapshot, so BarNo must be set before SingleMeterBars for
-            // the bar to show.
+            // Checked against the new snapshot; a BarNo set later runs this check again.
             if (ctrl.barIndex is < 0 || ctrl.barIndex >= ctrl.meterBars.Count)
             {
                 ctrl.Visibility = Visibility.Collapsed;

@@ -66,6 +66,7 @@ namespace GUIFramework.Assigner.Meters
         {
             PackageLayout thisBar = (PackageLayout)source;
             thisBar.barIndex = thisBar.BarNo;
+            OnSingleMeterBarsPropertyChanged(source, e);
         }
 
         public int BarNo

@@ -80,6 +80,7 @@ namespace GUIFramework.Assigner.Meters
         {
             PluginTable c = (PluginTable)source;
             c.m_barNo = c.BarNo;
+            OnSingleMeterBarsPropertyChanged(source, e);
         }
 
         public int BarNo

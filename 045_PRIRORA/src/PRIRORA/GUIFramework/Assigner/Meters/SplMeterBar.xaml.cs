@@ -77,6 +77,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             SplMeterBar meterBar = (SplMeterBar)source;
 
             meterBar.m_prevBarNo = meterBar.BarNo;
+            OnSingleMeterBarsPropertyChanged(source, e);
         }
 
         public int BarNo
