@@ -183,7 +183,10 @@ namespace PRIRORA.GUIFramework.Assigner
                 measuredMeterFillLevel = DefaultDisplayDbVal;
                 UpdatePlotMask();
                 if (s_refreshTimer != null)
+                {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
+                }
             }
         }
 
@@ -200,7 +203,10 @@ namespace PRIRORA.GUIFramework.Assigner
                 measuredMeterFillLevel = DefaultDisplayDbVal;
                 UpdatePlotMask();
                 if (s_refreshTimer != null)
+                {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
+                }
             }
             else
             {

@@ -285,7 +285,10 @@ namespace GUIFramework.Assigner.Meters
                 // Handlers are created anew each time, but removal still works because delegate
                 // equality compares target and method.
                 if(s_refreshTimer!=null)
+                {
+                    s_refreshTimer.Tick -=new EventHandler(s_refreshTimer_Tick);
                     s_refreshTimer.Tick +=new EventHandler(s_refreshTimer_Tick);
+                }
 			}
 		}
 
@@ -303,7 +306,10 @@ namespace GUIFramework.Assigner.Meters
                 displayDbVal = INIT_DISPLAY_DB_VAL;
                 UpdateMeterMask();
                 if (s_refreshTimer != null)
+                {
+                    s_refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
                     s_refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
+                }
 			}
 			else
             {

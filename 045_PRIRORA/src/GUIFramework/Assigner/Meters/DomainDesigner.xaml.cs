@@ -227,6 +227,7 @@ namespace GUIFramework.Assigner.Meters
                 UpdateMeter();
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
@@ -252,6 +253,7 @@ namespace GUIFramework.Assigner.Meters
                 UpdateMeter();
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }

@@ -475,7 +475,10 @@ namespace GUIFramework.Assigner.Meters
                 UpdateMeterMask();
 
                 if (s_refreshTimer != null)
+                {
+                    s_refreshTimer.Tick -=new EventHandler(s_refreshTimer_Tick);
                     s_refreshTimer.Tick +=new EventHandler(s_refreshTimer_Tick);
+                }
 			}
 		}
 
@@ -494,7 +497,10 @@ namespace GUIFramework.Assigner.Meters
 				s_refreshTimer_Tick(sender, null);
 
                 if (s_refreshTimer != null)
+                {
+                    s_refreshTimer.Tick -= new EventHandler(s_refreshTimer_Tick);
                     s_refreshTimer.Tick += new EventHandler(s_refreshTimer_Tick);
+                }
 			}
 			else
             {

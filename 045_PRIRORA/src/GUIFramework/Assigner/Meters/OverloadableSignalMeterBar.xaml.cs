@@ -407,6 +407,7 @@ namespace GUIFramework.Assigner.Meters
             UpdateDisplay();
             if (s_refreshTimer is not null)
             {
+                s_refreshTimer.Tick -= s_refreshTimer_Tick;
                 s_refreshTimer.Tick += s_refreshTimer_Tick;
             }
         }
@@ -428,6 +429,7 @@ namespace GUIFramework.Assigner.Meters
                 s_refreshTimer_Tick(sender, null);   // Process data now even if we are not even attached yet
                 if (s_refreshTimer is not null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }

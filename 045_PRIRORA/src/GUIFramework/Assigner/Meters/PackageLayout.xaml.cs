@@ -216,8 +216,9 @@ namespace GUIFramework.Assigner.Meters
                 UpdateBar();
                 if (s_refreshTimer != null)
                 {
-                    // Subscribing on Loaded and again on becoming visible can add the handler
-                    // twice; Unloaded and hiding remove one subscription each time.
+                    // Subscribing on Loaded and again on becoming visible would add the handler
+                    // twice, so any earlier subscription is removed first.
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
@@ -239,6 +240,7 @@ namespace GUIFramework.Assigner.Meters
                 UpdateBar();
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }

@@ -354,6 +354,7 @@ namespace GUIFramework.Assigner.Meters
                 UpdateMeter();
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
@@ -376,6 +377,7 @@ namespace GUIFramework.Assigner.Meters
                 s_refreshTimer_Tick(sender, null);
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }

@@ -246,6 +246,7 @@ public partial class BroadcastOverviewCompressorMeter : UserControl
             UpdateMeterFill();
             if (s_refreshTimer != null)
             {
+                s_refreshTimer.Tick -= S_refreshTimer_Tick;
                 s_refreshTimer.Tick += S_refreshTimer_Tick;
             }
         }
@@ -356,6 +357,7 @@ public partial class BroadcastOverviewCompressorMeter : UserControl
             UpdateMeterFill();
             if (s_refreshTimer != null)
             {
+                s_refreshTimer.Tick -= S_refreshTimer_Tick;
                 s_refreshTimer.Tick += S_refreshTimer_Tick;
             }
         }

@@ -160,6 +160,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
@@ -175,7 +176,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         /// <summary>
         /// Becoming visible attaches the handler and hiding detaches it. This can run alongside
-        /// OnLoad, so both paths may add the same handler twice.
+        /// OnLoad, so both paths remove the handler before adding it, keeping one subscription.
         /// </summary>
         private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -186,6 +187,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }

@@ -323,6 +323,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
@@ -345,6 +346,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 s_refreshTimer_Tick(sender, null);
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }

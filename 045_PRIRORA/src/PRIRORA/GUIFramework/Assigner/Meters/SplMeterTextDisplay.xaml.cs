@@ -301,6 +301,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
@@ -323,6 +324,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 FormatNetwork();
                 if (s_refreshTimer != null)
                 {
+                    s_refreshTimer.Tick -= s_refreshTimer_Tick;
                     s_refreshTimer.Tick += s_refreshTimer_Tick;
                 }
             }
