@@ -122,6 +122,7 @@ public partial class BroadcastOverviewCompressorMeter : UserControl
         }
 
         OffColour = solidColour.Color;
+        m_prevDisplayValue = double.NaN;
         UpdateMeterFill();
     }
 
@@ -151,7 +152,11 @@ public partial class BroadcastOverviewCompressorMeter : UserControl
         set { SetValue(DeEsserModeProperty, value); }
     }
 
-    private void OnDeEsserModeChanged() => UpdateMeterFill();
+    private void OnDeEsserModeChanged()
+    {
+        m_prevDisplayValue = double.NaN;
+        UpdateMeterFill();
+    }
 
     public Brush DeEsserModeBrush
     {
@@ -172,6 +177,7 @@ public partial class BroadcastOverviewCompressorMeter : UserControl
         // A repaint is needed only when the de-esser colour is actually on show.
         if (DeEsserMode)
         {
+            m_prevDisplayValue = double.NaN;
             UpdateMeterFill();
         }
     }
@@ -209,7 +215,7 @@ public partial class BroadcastOverviewCompressorMeter : UserControl
     /// stopped. Each visible meter adds its own Tick handler.
     /// </summary>
     private static System.Windows.Threading.DispatcherTimer s_refreshTimer;
-    private double m_prevDisplayValue;
+    private double m_prevDisplayValue = double.NaN;
 
     public BroadcastOverviewCompressorMeter()
     {
