@@ -245,6 +245,12 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             base.UpdateDisplay();
 
+            if (MeteredValue == null)
+            {
+                ValRelToTarg = null;
+                return;
+            }
+
             var value = MeteredValue.Value;
             var targ = TargetRange;
             // The null value is excluded before comparing. Otherwise a value such as -140 would be
