@@ -476,7 +476,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             }
             else if (margin.Bottom >= maxBottom - LevelLineHeight)
             {
-                element.Height = LevelLineHeight - (maxBottom - margin.Bottom);
+                element.Height = maxBottom - margin.Bottom;
                 isBeyondBound = true;
             }
             else if (!element.Height.Equals(LevelLineHeight))
@@ -517,8 +517,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 if (margin.Bottom >= maxBottom - PeakLevelLineHeight)
                 {
                     // For example, on a 200 px row with a peak line height of 1 and a peak at 200
-                    // px, Bottom is 199 and the height becomes 0, which counts as an overload.
-                    element.Height = PeakLevelLineHeight - (maxBottom - margin.Bottom);
+                    // px, Bottom is 199 and the height stays 1, which counts as an overload.
+                    element.Height = maxBottom - margin.Bottom;
                     isBeyondBound = true;
                 }
                 else if (!element.Height.Equals(PeakLevelLineHeight))

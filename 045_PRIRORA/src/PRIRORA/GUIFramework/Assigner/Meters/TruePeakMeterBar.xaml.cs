@@ -451,7 +451,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             }
             else if (m_peakHoldBarMargin.Bottom >= clipRectHeight - PeakHoldLineHeight)
             {
-                m_peakHoldBar.Height = PeakHoldLineHeight - (clipRectHeight - m_peakHoldBarMargin.Bottom);
+                m_peakHoldBar.Height = clipRectHeight - m_peakHoldBarMargin.Bottom;
             }
             else
             {
