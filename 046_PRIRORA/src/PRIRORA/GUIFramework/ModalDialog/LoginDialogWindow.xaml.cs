@@ -69,6 +69,13 @@ namespace PRIRORA.GUIFramework.ModalDialog
 			{
 			    s_trace.TraceEvent(TraceEventType.Error, 0, "ModalDialogLoginWindow.ShowWindow threw: {0}", ex);
 			}
+			finally
+			{
+				if (Owner != null)
+				{
+					Owner.IsHitTestVisible = true;
+				}
+			}
 
 			return ret;
         }
