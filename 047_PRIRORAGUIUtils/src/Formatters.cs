@@ -223,7 +223,7 @@ namespace PRIRORA.GUIUtils {
             }
             // This is reached when there is no parameter, when the pattern is blank, or when a
             // non-channel value is neither double nor int. Such values are shown unformatted.
-            return value.ToString ();
+            return value?.ToString () ?? "";
         }
 
         [SuppressMessage ("Microsoft.Globalization", "CA1303:DoNotPassLiteralsAsLocalizedParameters", MessageId = "System.Diagnostics.TraceSource.TraceEvent(System.Diagnostics.TraceEventType,System.Int32,System.String)")]
