@@ -288,14 +288,17 @@ namespace PRIRORA.GUIUtils.Images
                     {
                         BitmapImage bitmapImage = new BitmapImage();
 
-                        // The stream is given to StreamSource and never disposed here, so the file
-                        // handle stays open after loading.
-                        FileStream stream = new FileStream(uri, FileMode.Open, FileAccess.Read);
-                        bitmapImage.BeginInit();
-                        // Colour profiles embedded in the file are ignored when decoding.
-                        bitmapImage.CreateOptions |= BitmapCreateOptions.IgnoreColorProfile;
-                        bitmapImage.StreamSource = stream;
-                        bitmapImage.EndInit();
+                        // The stream is given to StreamSource and disposed once the image has
+                        // been fully decoded at EndInit, so the file handle is released.
+                        using (FileStream stream = new FileStream(uri, FileMode.Open, FileAccess.Read))
+                        {
+                            bitmapImage.BeginInit();
+                            // Colour profiles embedded in the file are ignored when decoding.
+                            bitmapImage.CreateOptions |= BitmapCreateOptions.IgnoreColorProfile;
+                            bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
+                            bitmapImage.StreamSource = stream;
+                            bitmapImage.EndInit();
+                        }
 
                         // Freezing makes the bitmap read-only so it can be shared across threads
                         // and bindings. It must come after EndInit.
