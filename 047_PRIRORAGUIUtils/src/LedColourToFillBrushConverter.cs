@@ -380,7 +380,7 @@ namespace PRIRORA.GUIUtils
 		public static Brush ConvertToGradientFillBrush(NT.LedColourType ledColour)
 		{
 			// No table matches "Gradient", so this always goes through the unconvertible path.
-			return (Brush)LedColourToFillBrushConverter.Instance.Convert(ledColour, typeof(object), "Gradient", CultureInfo.CurrentCulture);
+			return LedColourToFillBrushConverter.Instance.Convert(ledColour, typeof(object), "Gradient", CultureInfo.CurrentCulture) as Brush;
 		}
 
 		private static bool EqualsIgnoreCase(string value, string other)
