@@ -40,9 +40,9 @@ namespace PRIRORA.GUIUtils
 		/// </returns>
 		public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			// A null entry throws NullReferenceException here, and nothing catches it; UnsetValue
+			// A null entry, UnsetValue
 			// or non-boolean values give false.
-			return values.All(value => value.Equals(true));
+			return values.All(value => true.Equals(value));
 		}
 
 		/// <summary>
