@@ -55,9 +55,9 @@ namespace PRIRORA.GUIUtils
             {
                 double p;
                 var operation = param[0];
-                // The parse uses the current culture, so the decimal separator in the parameter
-                // depends on the machine's settings.
-                if (!double.TryParse(param.Substring(1, param.Length - 1), out p))
+                // The parse uses the invariant culture, so the parameter always uses a dot
+                // as its decimal separator.
+                if (!double.TryParse(param.Substring(1, param.Length - 1), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out p))
                     return DependencyProperty.UnsetValue;
 
                 try

@@ -107,7 +107,8 @@ namespace PRIRORA.GUIUtils.Operator
       double valueToUse;
       double.TryParse(value.ToString(), out valueToUse);
       double compareToValue;
-      double.TryParse(parameter.ToString(), out compareToValue);
+      // The parameter is parsed with the invariant culture, the way XAML literals are written.
+      double.TryParse(System.Convert.ToString(parameter, CultureInfo.InvariantCulture), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out compareToValue);
       // The comparison is strict; equal values give false.
       return valueToUse > compareToValue;
     }
