@@ -50,7 +50,7 @@ namespace PRIRORA.GUIUtils
 				{ MsgDisplayType.Info, Brushes.CornflowerBlue },
 				{ MsgDisplayType.Verbose, Brushes.ForestGreen },
 				{ MsgDisplayType.Detail, Brushes.BlueViolet },
-				{ MsgDisplayType.Highlight, Brushes.Transparent },
+				{ MsgDisplayType.Highlight, this.defaultBrush },
 				{ MsgDisplayType.Normal, this.defaultBrush }
 			};
 		}
