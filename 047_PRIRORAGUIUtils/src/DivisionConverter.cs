@@ -71,9 +71,10 @@ namespace PRIRORA.GUIUtils
             }
 
             double denominator;
-            // The divisor is parsed with the current thread culture rather than the culture
-            // argument, so "0.5" can fail or misparse where the decimal separator is a comma.
-            if (!double.TryParse(parameter.ToString(), out denominator))
+            // The divisor is parsed with the invariant culture, the way XAML literals are written.
+            if (!double.TryParse(System.Convert.ToString(parameter, System.Globalization.CultureInfo.InvariantCulture),
+                System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                System.Globalization.CultureInfo.InvariantCulture, out denominator))
             {
                 Logging._severityTraceData.TraceEvent(TraceEventType.Error, 0, "DivisionConverter: parameter must specify a divisor - the number by which the value will be divided - that can be parsed to double");
                 return System.Windows.DependencyProperty.UnsetValue;                

@@ -73,8 +73,10 @@ namespace PRIRORA.GUIUtils
             }
 
             double result;
-            // The factor is parsed with the current thread culture, not the culture argument.
-            if (parameter != null && double.TryParse(parameter.ToString(), out result))
+            // The factor is parsed with the invariant culture, the way XAML literals are written.
+            if (parameter != null && double.TryParse(System.Convert.ToString(parameter, System.Globalization.CultureInfo.InvariantCulture),
+                System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands,
+                System.Globalization.CultureInfo.InvariantCulture, out result))
             {
                 // In int mode the factor is truncated before multiplying, so 7 with "1.5" gives 7,
                 // and 7 with "2.9" gives 14.
