@@ -42,7 +42,7 @@ namespace PRIRORA.GUIUtils.Operator
     /// <returns>Converted value</returns>
     object IMultiValueConverter.Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
     {
-      if (values == null)
+      if (values == null || values.Length < 2 || values[0] == null || values[1] == null)
       {
         if (GuiUtilsCentralRegistry.GuiUtilsTrace != null)
         {
@@ -58,8 +58,7 @@ namespace PRIRORA.GUIUtils.Operator
       double.TryParse(values[0].ToString(), out value);
       double compareTo;
       double.TryParse(values[1].ToString(), out compareTo);
-      // Values beyond the first two are ignored; a null first or second element throws on
-      // ToString.
+      // Values beyond the first two are ignored.
       return value > compareTo;
     }
 
@@ -92,7 +91,7 @@ namespace PRIRORA.GUIUtils.Operator
     /// <returns>Converted value</returns>
     object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
     {
-      // Unlike the multi-value form, a missing value or parameter fails the binding and does not
+      // As in the multi-value form, a missing value or parameter fails the binding and does not
       // compare against zero.
       if (value == null || parameter == null)
       {
