@@ -60,7 +60,12 @@ namespace PRIRORA.GUIUtils.Operator
         return DependencyProperty.UnsetValue;
       }
 
-      // A null value throws here because ToString is called before any check.
+      // A null value has nothing to convert, so it is checked before ToString is called.
+      if (value == null)
+      {
+        return DependencyProperty.UnsetValue;
+      }
+
       return EnumConverterUtils.StringToEnum(value.ToString(), typeToUse);
     }
 
