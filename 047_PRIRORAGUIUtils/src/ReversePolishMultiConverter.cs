@@ -88,24 +88,24 @@ namespace PRIRORA.GUIUtils
 								// turns into UnsetValue.
 								double d1 = double.Parse(stack.Pop());
 								double d0 = double.Parse(stack.Pop());
-								stack.Push((d0 + d1).ToString(culture));
+								stack.Push((d0 + d1).ToString());
 								break;
 							case '-':
 								d1 = double.Parse(stack.Pop());
 								d0 = double.Parse(stack.Pop());
-								stack.Push((d0 - d1).ToString(culture));
+								stack.Push((d0 - d1).ToString());
 								break;
 							case '*':
 								d1 = double.Parse(stack.Pop());
 								d0 = double.Parse(stack.Pop());
-								stack.Push((d0 * d1).ToString(culture));
+								stack.Push((d0 * d1).ToString());
 								break;
 							// Division by zero does not throw for doubles; it gives infinity or
 							// NaN, which the final parse can still read.
 							case '/':
 								d1 = double.Parse(stack.Pop());
 								d0 = double.Parse(stack.Pop());
-								stack.Push((d0 / d1).ToString(culture));
+								stack.Push((d0 / d1).ToString());
 								break;
 							case '[':
 								// The token must look like "[n]": the brackets are cut off and n
@@ -125,8 +125,8 @@ namespace PRIRORA.GUIUtils
 							case '9':
 							case '0':
 								// Literals go on the stack unchanged and are later parsed with the
-								// current thread culture, while results are written with the
-								// binding culture.
+								// current thread culture, the same culture the results are
+								// written with.
 								stack.Push(command);
 								break;
 							default:
