@@ -145,7 +145,7 @@ namespace PRIRORA.GUIUtils
 		/// <summary>
 		/// The loop measures the text and, while it is too wide, first tries word abbreviation and
 		/// then vowel removal. It stops when the text fits, when it is one character or less, or
-		/// when vowel removal leaves nothing.
+		/// when vowel removal leaves nothing or changes nothing.
 		/// </summary>
 		private static string CompactString(Visual visual, string compactChars, int maxWidth, int fontSize, FontWeight fontWeight)
         {
@@ -179,6 +179,10 @@ namespace PRIRORA.GUIUtils
                     // Vowel removal that leaves nothing returns that empty result, not the last
                     // string that was tried.
                     return contractedChars;
+                }
+                if (contractedChars == compactChars)
+                {
+                    return compactChars;
                 }
                 compactChars = contractedChars;
             }
