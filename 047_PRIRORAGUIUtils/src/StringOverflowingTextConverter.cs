@@ -112,9 +112,9 @@ namespace PRIRORA.GUIUtils
 
                 //else remove all vowels
                 abbrev = text.RemoveVowels();
-                // If removing vowels leaves nothing, the last text tried is returned even though
+                // If removing vowels leaves nothing or changes nothing, the last text tried is returned even though
                 // it does not fit.
-                if(String.IsNullOrEmpty(abbrev))
+                if(String.IsNullOrEmpty(abbrev) || abbrev == text)
                     break;
                 // The loop ends once removing vowels or abbreviating gets the text to fit, or once
                 // nothing more can be removed.
