@@ -61,9 +61,9 @@ namespace PRIRORA.GUIUtils
 				return DependencyProperty.UnsetValue;
 			}
 
-			// Enums are replaced by name. Any other non-string value throws an
-			// InvalidCastException on this cast.
-			string s = value.GetType().IsEnum ? value.ToString() : (string) value;
+			// Enums are replaced by name. Any other non-string value is converted
+			// to its string form using the given culture.
+			string s = value.GetType().IsEnum ? value.ToString() : (value as string ?? System.Convert.ToString(value, culture));
 
 			return s.Replace(p[0], p[1]);
 		}
