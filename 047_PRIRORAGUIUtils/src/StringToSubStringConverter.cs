@@ -35,9 +35,9 @@ namespace PRIRORA.GUIUtils
         {
             if (value is string text)
             {
-                // When the start marker is missing, IndexOf gives -1, so the cut begins at
-                // Length-1 and not at 0.
-                var startSplitStringInt = text.IndexOf(StartSplitString) + StartSplitString.Length;
+                // When the start marker is missing, IndexOf gives -1, so the cut begins at 0.
+                var startIndex = text.IndexOf(StartSplitString);
+                var startSplitStringInt = startIndex < 0 ? 0 : startIndex + StartSplitString.Length;
                 var endSplitStringInt = text.IndexOf(EndSplitString);
                 // If the end marker comes first or is missing (-1), the whole text is returned.
                 // For "a[b]c" with "[" and "]" the result is "b".
