@@ -86,14 +86,16 @@ namespace PRIRORA.GUIUtils
                 for (int direction_id = 0; direction_id < directions.Length; direction_id++)
                 {
                     // The ith word maps to the ith value, so there must be at least as many values
-                    // as words and each must be a boxed double, otherwise the cast or index
-                    // throws.
+                    // as words, otherwise the index throws; an unset or null value gives no result,
+                    // and any other value is converted to a double.
+                    if (value[direction_id] == DependencyProperty.UnsetValue || value[direction_id] == null)
+                        return DependencyProperty.UnsetValue;
                     switch (directions[direction_id])
                     {
-                        case "left": thickness.Left = (double)value[direction_id]; break;
-                        case "right": thickness.Right = (double)value[direction_id]; ; break;
-                        case "top": thickness.Top = (double)value[direction_id]; break;
-                        case "bottom": thickness.Bottom = (double)value[direction_id]; break;
+                        case "left": thickness.Left = System.Convert.ToDouble(value[direction_id], culture); break;
+                        case "right": thickness.Right = System.Convert.ToDouble(value[direction_id], culture); ; break;
+                        case "top": thickness.Top = System.Convert.ToDouble(value[direction_id], culture); break;
+                        case "bottom": thickness.Bottom = System.Convert.ToDouble(value[direction_id], culture); break;
                         // One unknown word discards the whole result, even if earlier sides were
                         // already set.
                         default: return DependencyProperty.UnsetValue;
