@@ -7,7 +7,7 @@ namespace PRIRORA.IODevice.Control
 	/// Exported as ParameterFactory so BookmarkProvider receives derived types in its ImportMany
 	/// list.
 	/// </summary>
-	[Export(typeof(ParameterFactory))]
+	[InheritedExport(typeof(ParameterFactory))]
 	/// <summary>
 	/// Create a <see cref="CustomParameterFactory"/> to allow additional <see cref="ParameterFactory"/> types to be
 	/// discoverable via MEF.
