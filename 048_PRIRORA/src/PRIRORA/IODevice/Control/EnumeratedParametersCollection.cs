@@ -76,12 +76,11 @@ namespace PRIRORA.IODevice.Control
         }
 
         /// <summary>
-        /// Always returns true for any key, so TryGetValue or the indexer is needed to tell whether
-        /// an entry is actually stored.
+        /// Returns whether an entry is actually stored for the key.
         /// </summary>
         bool IDictionary<TEnum, DeviceParameter>.ContainsKey(TEnum key)
         {
-            return true;
+            return parametersByEnumEntry.ContainsKey(key);
         }
 
         bool IDictionary<TEnum, DeviceParameter>.TryGetValue(TEnum key, out DeviceParameter value)
@@ -108,7 +107,7 @@ namespace PRIRORA.IODevice.Control
 
         void ICollection<KeyValuePair<TEnum, DeviceParameter>>.CopyTo(KeyValuePair<TEnum, DeviceParameter>[] array, int arrayIndex)
         {
-            throw new System.NotSupportedException();
+            ((ICollection<KeyValuePair<TEnum, DeviceParameter>>)parametersByEnumEntry).CopyTo(array, arrayIndex);
         }
 
         void IDictionary<TEnum, DeviceParameter>.Add(TEnum key, DeviceParameter value)
