@@ -67,7 +67,7 @@ namespace PRIRORA.IODevice.Parameter
             DeviceIOCollection.IoSlotId deviceIoStyle;
             if (!args.GetEnumValueForArgument(CommandArgument.IoStyle.NameString(), out deviceIoStyle))
             {
-                Display(new[] { deviceIOCollection.Inputs, deviceIOCollection.Outputs }.SelectMany(ios => ios.SelectMany(io => io.DeviceParameters)).ToArray());
+                Display(new[] { deviceIOCollection.Inputs, deviceIOCollection.Outputs }.Where(ios => ios != null).SelectMany(ios => ios.SelectMany(io => io.DeviceParameters)).ToArray());
                 return;
             }
 
