@@ -51,14 +51,17 @@ namespace PRIRORA.IODevice
 
             // If SetIsRedundancyEnabled was called before the client
             // had a chance to set the HardwareRedundancyApplier, do it now.
-            if (pendingIsRedundancyEnabled.HasValue)
+            lock (stateLock)
             {
-                // The pending value is applied outside stateLock, so a SetIsRedundancyEnabled call
-                // running at the same time may race with it.
-                ApplyState(pendingIsRedundancyEnabled.Value, HardwareRedundancyApplier);
-                // Cleared so the remembered state is applied only once, even if the applier is set
-                // again.
-                pendingIsRedundancyEnabled = null;
+                if (pendingIsRedundancyEnabled.HasValue)
+                {
+                    // The pending value is applied under stateLock, so a SetIsRedundancyEnabled call
+                    // running at the same time cannot race with it.
+                    ApplyState(pendingIsRedundancyEnabled.Value, HardwareRedundancyApplier);
+                    // Cleared so the remembered state is applied only once, even if the applier is set
+                    // again.
+                    pendingIsRedundancyEnabled = null;
+                }
             }
         }
 
