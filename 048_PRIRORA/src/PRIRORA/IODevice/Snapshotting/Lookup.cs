@@ -46,7 +46,7 @@ namespace PRIRORA.IODevice.Snapshotting
         public void Update(TKey key, Action<TValue> valueAction)
         {
             if (!m_valueByKey.TryGetValue(key, out TValue newValue))
-                m_valueByKey[key] = newValue = m_newValue();
+                m_valueByKey[key] = newValue = m_newValue != null ? m_newValue() : Activator.CreateInstance<TValue>();
             valueAction(newValue);
         }
 
