@@ -505,7 +505,7 @@ namespace PRIRORA.SolraLor
                                         superFilter >= DomainField.Slot ?
                                                                         Slot :
                                                                         other.Slot,
-                                        IsIO ?
+                                        superFilter >= DomainField.Index ?
                                             IOStyle :
                                             other.IOStyle,
                                         superFilter >= DomainField.Index ?
@@ -521,7 +521,7 @@ namespace PRIRORA.SolraLor
                                         superFilter >= DomainField.Slot ?
                                                                         Slot :
                                                                         other.Slot,
-                                        IsIO ?
+                                        superFilter >= DomainField.Index ?
                                             IOStyle :
                                             other.IOStyle,
                                         superFilter >= DomainField.Index ?
