@@ -67,6 +67,8 @@ namespace PRIRORA.SolraLor
             // Marking the host before gathering candidates keeps both candidate queries from
             // leading back into any host on the current path, which prevents cycles.
             this.visitedHosts.Add(host);
+            try
+            {
             IEnumerable<ConnectionID>[] candidates = new IEnumerable<ConnectionID>[2];
             candidates[0] = this.GetStaticConnections(host);
             candidates[1] = this.GetDynamicConnections(host);
@@ -92,9 +94,13 @@ namespace PRIRORA.SolraLor
                 // whether or not this one reached the destination.
                 route.Pop();
             }
-            // Unmarking on the way out lets other branches pass through this host, so distinct
-            // routes may share intermediate hosts.
-            this.visitedHosts.Remove(host);
+            }
+            finally
+            {
+                // Unmarking on the way out lets other branches pass through this host, so distinct
+                // routes may share intermediate hosts.
+                this.visitedHosts.Remove(host);
+            }
         }
         private IEnumerable<ConnectionID> GetDynamicConnections(HostID host)
         {
