@@ -49,6 +49,8 @@ namespace PRIRORA.SolraLor
             // Added before expanding and removed after all branches, so siblings may reuse a host
             // that another branch visited.
             _hostsOnPath.Add(current);
+            try
+            {
             IEnumerable<ConnectionID>[] enumerables = new IEnumerable<ConnectionID>[2];
             enumerables[0] = GetOutputConnectionsFor(current);
             enumerables[1] = GetInputConnectionsFor(current);
@@ -74,7 +76,11 @@ namespace PRIRORA.SolraLor
                 // Popping after each branch keeps the stack equal to the path to the current host.
                 stack.Pop();
             }
+            }
+            finally
+            {
             _hostsOnPath.Remove(current);
+            }
         }
 
         private IEnumerable<ConnectionID> GetInputConnectionsFor(HostID hostId)

@@ -81,7 +81,8 @@ namespace PRIRORA.SolraLor
             // path, which prevents cycles; it is removed again on the way out so other branches
             // may pass through it.
             this.visitedHosts.Add(current);
-
+            try
+            {
             //Get all of the possible paths out.
             foreach (ConnectionID connectionId in Enumerables.Flatten(GetStaticConnectionIDs(current), GetDynamicConnectionIDs(current)))
             {
@@ -121,9 +122,13 @@ namespace PRIRORA.SolraLor
 
             }
 
-            // Reached only when the enumeration runs to completion; stopping early leaves hosts
+            }
+            finally
+            {
+            // Runs when the enumeration completes or is stopped early, so no host stays
             // marked as visited.
             this.visitedHosts.Remove(current);
+            }
         }
 
 

@@ -103,6 +103,8 @@ namespace PRIRORA.SolraLor
             // Marks the host as on the current path so the candidate filters skip it and the
             // search cannot loop back through it.
             visitedHosts.Add(host);
+            try
+            {
             IEnumerable<ConnectionID>[] candidates =
             {
                 StaticConnectionsFrom(host), DynamicConnectionsFrom(host)
@@ -136,8 +138,12 @@ namespace PRIRORA.SolraLor
                 // starts from the same path.
                 path.Pop();
             }
+            }
+            finally
+            {
             // Unmarks the host so other branches may route through it.
             visitedHosts.Remove(host);
+            }
         }
 
         private IEnumerable<ConnectionID> DynamicConnectionsFrom(HostID host)

@@ -71,6 +71,8 @@ namespace PRIRORA.SolraLor
          // This marks the host before its neighbours are listed, so Local and Remote leave out
          // edges that lead back onto the current branch.
          visitedHosts.Add( root );
+         try
+         {
 
          var local = Local( root );
          var remote = Remote( root );
@@ -101,8 +103,12 @@ namespace PRIRORA.SolraLor
             traversedPath.Pop();
          }
 
+         }
+         finally
+         {
          // Removing the host lets other branches route through it again.
          visitedHosts.Remove( root );
+         }
       }
 
       /// <summary>

@@ -55,6 +55,8 @@ namespace PRIRORA.SolraLor
             // Marking the host before expanding it stops connections from leading back into the
             // current path, which keeps routes free of cycles.
             visitedHosts.Add(host);
+            try
+            {
             foreach (ConnectionID connectionId in Enumerables.Flatten(new[] { GetExistingConnections(host), GetDynamicConnections(host) }))
             {
                 route.Push(connectionId);
@@ -82,8 +84,12 @@ namespace PRIRORA.SolraLor
                 // Undo this hop so the shared stack is back to its state before the loop step.
                 route.Pop();
             }
+            }
+            finally
+            {
             // Unmarking on the way back lets other branches pass through this host again.
             visitedHosts.Remove(host);
+            }
             yield break;
         }
 

@@ -63,6 +63,8 @@ namespace PRIRORA.SolraLor
       // link back to it or to any host already on the current path; this is what keeps every route
       // loop-free.
       this.visitedHosts.Add(host);
+      try
+      {
       IEnumerable<Connections.ConnectionID>[] candidates = new IEnumerable<Connections.ConnectionID>[2];
       candidates[0] = this.GetDirectRoutes(host);
       candidates[1] = this.GetDynamicRoutes(host);
@@ -104,9 +106,13 @@ namespace PRIRORA.SolraLor
         // only the path to the current host when the next candidate is tried.
         route.Pop();
       }
+      }
+      finally
+      {
       // Removing the host again lets other branches pass through it; a route may visit a host only
       // once, but different routes may share hosts.
       this.visitedHosts.Remove(host);
+      }
     }
     /// <summary>
     /// Return all single-hop routes from the given host through dynamic ports.
