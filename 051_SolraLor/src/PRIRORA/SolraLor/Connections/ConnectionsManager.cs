@@ -173,11 +173,20 @@ namespace PRIRORA.SolraLor.Connections
         /// </param>
         private void OnHostIDDeallocated(object sender, HostIdAllocationEventArgs e)
         {
-            // The host is looked up here, and DeregisterAllConnectionsForHost asserts it is not
-            // null, so a host that is no longer registered as a domain fails that assert.
+            // The host is looked up here; when it is no longer registered as a domain, the
+            // connections are matched by the deallocated host id instead.
             var host = GetHostFromHostId(e.HostId);
 
-            DeregisterAllConnectionsForHost(host);
+            if (host != null)
+            {
+                DeregisterAllConnectionsForHost(host);
+                return;
+            }
+
+            foreach (Connection connection in this.NetTable.Connections.Where(c => c.TerminatesAtHost(e.HostId)).ToArray())
+            {
+                this.DeregisterConnection(connection);
+            }
         }
 
         /// <summary>
