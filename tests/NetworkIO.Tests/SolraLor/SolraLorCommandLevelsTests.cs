@@ -148,6 +148,19 @@ namespace NetworkIO.Tests.SolraLor
         }
 
         [Fact]
+        public void ATagCreatedWithASpaceInItsNameIsDeleted()
+        {
+            var net = Start();
+
+            string output = Type(
+                "SOLRALOR Tagging CREATE \"Front Stage\"\n" +
+                "SOLRALOR Tagging DELETE \"Front Stage\"\n");
+
+            Assert.Contains("Removed Front Stage.", output);
+            Assert.Null(net.GlobalTagsRegistry.GetTag("Front Stage"));
+        }
+
+        [Fact]
         public void LabelsAndAssociationsAreAddedShownAndRemoved()
         {
             Start();

@@ -30,9 +30,9 @@ namespace PRIRORA.SolraLor
             if (!args.GetValueForArgument(NameArgument, out a))
                 return;
 
-            // Only letters and digits are accepted here; whitespace is rejected even though CREATE
-            // allows it.
-            if (!a.All(char.IsLetterOrDigit))
+            // Only letters, digits and whitespace are accepted here, matching what CREATE
+            // allows.
+            if (!a.All(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c)))
             {
                 Console.WriteLine("{0} is not a valid tag name.", a);
                 return;

@@ -40,9 +40,8 @@ namespace PRIRORA.SolraLor.Diagnostics.Tagging
                 return;
             }
 
-            // Whitespace is rejected here, so a tag created with a space in its name cannot be
-            // deleted through this command.
-            if (!tagName.All(char.IsLetterOrDigit))
+            // Letters, digits and whitespace are accepted, matching what CREATE allows.
+            if (!tagName.All(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c)))
             {
                 Console.WriteLine("{0} is not a valid tag name.", tagName);
                 return;
