@@ -78,10 +78,10 @@ namespace SolraLor
         private Address[] GetAddressesToClear(bool includeOnline)
         {
             Func<Host, bool> filter;
-            // By default every host not reported as Online is cleared, and this filter does not
-            // exclude the local or logicals host.
+            // By default every remote host not reported as Online is cleared; the local and
+            // logicals hosts are never cleared.
             if (!includeOnline)
-                filter = h => h.NetStatus != NetworkStatus.Online;
+                filter = h => IsRemoteDevice(h) && h.NetStatus != NetworkStatus.Online;
             else
                 filter = IsRemoteDevice;
 

@@ -44,10 +44,10 @@ namespace PRIRORA.SolraLor
 
         private Address[] GetHostsFromSnapshot(bool clearAll)
         {
-            // Without the switch, only hosts not Online are kept, which can include the local and
-            // logicals hosts if they are not Online. With the switch, every host except those two
+            // Without the switch, only remote hosts not Online are kept, never the local and
+            // logicals hosts. With the switch, every host except those two
             // is kept, whatever its status.
-            Func<Host, bool> keepFilter = clearAll ? (Func<Host, bool>) IsRemoteHost : h => h.NetStatus != NetworkStatus.Online;
+            Func<Host, bool> keepFilter = clearAll ? (Func<Host, bool>) IsRemoteHost : h => IsRemoteHost(h) && h.NetStatus != NetworkStatus.Online;
             ulong sequenceNumber;
             // The sequence number is required by the call's signature but is not used here.
             var snapshot = _snapshotter.GetCurrentSnapshot(out sequenceNumber);
