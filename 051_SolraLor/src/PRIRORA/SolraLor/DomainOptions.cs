@@ -58,7 +58,7 @@ namespace PRIRORA.SolraLor {
         private IEnumerable<ConnectionID[]> FormatMenu(HostID hostID, Stack<ConnectionID> currentPath) {
 
             _HostsInPath.Add(hostID);
-            {
+            try {
                 // Direct links are listed before dynamic port connections, and both are filtered
                 // against _HostsInPath at the time each is enumerated.
                 var newConnections = Enumerables.Flatten(ViewDomain(hostID), ConnectAssistant(hostID));
@@ -95,13 +95,14 @@ namespace PRIRORA.SolraLor {
                         }
                     }
                     // Pop after each branch so the stack again holds only the path up to this
-                    // host; if enumeration stops early, this and the Remove below do not run.
+                    // host; if enumeration stops early, this does not run, but the Remove below does.
                     currentPath.Pop();
                 }
+            } finally {
+                // Removing on the way back lets the same host appear on a different route; it only
+                // stops revisits within one path, so the search stays free of cycles.
+                _HostsInPath.Remove(hostID);
             }
-            // Removing on the way back lets the same host appear on a different route; it only
-            // stops revisits within one path, so the search stays free of cycles.
-            _HostsInPath.Remove(hostID);
         }
         /// <summary>
         /// Finds connections to other hosts that are available via the dynamic ports
