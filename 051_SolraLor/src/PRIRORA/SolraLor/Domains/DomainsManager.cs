@@ -442,6 +442,11 @@ namespace PRIRORA.SolraLor.Domains
                 traceSource.TraceEvent(TraceEventType.Warning, 0, "Domain '{0}' is not groupable: can not assign to index {1}", domain, indexInGroup);
                 return false;
             }
+            if (groupable.GroupingID == null)
+            {
+                traceSource.TraceEvent(TraceEventType.Warning, 0, "Domain '{0}' has no group: can not assign to index {1}", domain, indexInGroup);
+                return false;
+            }
             // The domain keeps its group name and only the index changes; uniqueness of the new
             // index within the group is not checked here.
             GroupingID newGroupingId = new GroupingID(groupable.GroupingID.GroupName, indexInGroup);
