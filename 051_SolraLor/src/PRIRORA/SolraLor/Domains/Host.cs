@@ -208,9 +208,9 @@ namespace PRIRORA.SolraLor.Domains
             {
                 using (m_rwLockForSubHosts.Read())
                 {
-                    // The values are handed out after the read lock is released, so enumeration is
-                    // not protected by it.
-                    return m_subHosts.Values;
+                    // A copy of the values is taken under the read lock, so enumeration never
+                    // touches the live table.
+                    return m_subHosts.Values.ToArray();
                 }
             }
         }
