@@ -127,9 +127,9 @@ namespace PRIRORA.SolraLor.Domains {
 				if (component == null) {
 					throw new ArgumentException("Expected a Component", "subDomain");
 				}
-				// Add locks the component instance, not the dictionary that Get, Remove and
-				// AssignAddress lock, so this write is not serialized against them.
-				lock (component) {
+				// Add locks the same dictionary that Get, Remove and AssignAddress lock, so this
+				// write is serialized against them.
+				lock (components) {
 					// A second component with the same number replaces the first rather than
 					// throwing.
 					components[componentAddress.Component] = component;
