@@ -131,9 +131,9 @@ namespace PRIRORA.SolraLor
                 // Out-of-range positions, including negatives, return null instead of throwing.
                 if (parentUri < 0 || parentUri >= tagOrder.Count) return null;
                 var uid = tagOrder[parentUri];
-                // The lock was created with NoRecursion, so this nested Read on the same thread
-                // relies on that wrapper allowing it.
-                return GetByUid(uid);
+                // The lock was created with NoRecursion, so the lookup is done directly under
+                // the read lock already held.
+                return tagsByUid.TryGetValueOrDefault(uid);
             }
         }
         

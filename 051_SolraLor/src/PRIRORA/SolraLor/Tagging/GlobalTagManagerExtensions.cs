@@ -171,8 +171,9 @@ namespace PRIRORA.SolraLor.Tagging
                 if (locationIndex >= 0 && locationIndex < m_GlobalDisplayOrder.Count)
                 {
                     int uid = m_GlobalDisplayOrder[locationIndex];
-                    // This re-enters the read lock on the same thread.
-                    return GetByUid(uid);
+                    // The lock allows no recursion, so the lookup is done directly under the read
+                    // lock already held.
+                    return m_GlobalTags.TryGetValueOrDefault(uid, null);
                 }
                 return null;
             } //End lock
