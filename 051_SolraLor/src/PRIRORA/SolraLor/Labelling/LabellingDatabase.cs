@@ -8,7 +8,7 @@ using System.Linq;
 namespace PRIRORA.SolraLor.Labelling
 {
     /// <summary>
-    /// Holds labelling systems by id and sets DataChanged on most edits so callers can tell when to
+    /// Holds labelling systems by id and sets DataChanged on every edit so callers can tell when to
     /// persist.
     /// </summary>
     public class LabellingDatabase : IHasMutableData
@@ -44,8 +44,9 @@ namespace PRIRORA.SolraLor.Labelling
                 return false;
             }
 
-            // This path does not set DataChanged.
+            // Updating a label sets DataChanged.
             labellingSystem.UpdateLabel(label);
+            DataChanged = true;
             return true;
         }
 
@@ -57,8 +58,12 @@ namespace PRIRORA.SolraLor.Labelling
                 return false;
             }
 
-            // Removing a label does not set DataChanged here.
-            return labellingSystem.TryDeregisterLabel(labelId);
+            // Removing a label sets DataChanged when it succeeds.
+            if (labellingSystem.TryDeregisterLabel(labelId))
+            {
+                return DataChanged = true;
+            }
+            return false;
         }
 
         public bool TryRegisterLabelAssociation(LabellingSystemId systemId, LabelAssociation labelAssociation)
