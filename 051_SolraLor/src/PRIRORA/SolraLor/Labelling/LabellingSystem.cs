@@ -19,7 +19,7 @@ namespace PRIRORA.SolraLor.Labelling
     /// </summary>
     private Dictionary<Address, ushort> _dictLabelToAssociation = new Dictionary<Address, ushort>();
     /// <summary>
-    /// Labels by id; unlike the association map, access here takes no lock.
+    /// Labels by id; access here takes the same lock as the association map.
     /// </summary>
     private Dictionary<ushort, Label> _dictLabels = new Dictionary<ushort, Label>();
     private LabellingSystemId _labelingSystemId;
@@ -77,12 +77,18 @@ namespace PRIRORA.SolraLor.Labelling
 
     public void UpdateLabel(Label label)
     {
-      _dictLabels[label.Id] = label;
+      lock (_syncObject)
+      {
+        _dictLabels[label.Id] = label;
+      }
     }
 
     public bool TryDeregisterLabel(ushort labelId)
     {
-      return _dictLabels.Remove(labelId);
+      lock (_syncObject)
+      {
+        return _dictLabels.Remove(labelId);
+      }
     }
 
     public bool TryGetLabelAssociationByAddress(Address associatedAddress, out LabelAssociation labelAssociation)
@@ -115,7 +121,10 @@ namespace PRIRORA.SolraLor.Labelling
 
     public bool TryGetLabel(ushort labelId, out Label label)
     {
-      return _dictLabels.TryGetValue(labelId, out label);
+      lock (_syncObject)
+      {
+        return _dictLabels.TryGetValue(labelId, out label);
+      }
     }
 
     public void ClearLabelAssociations()
@@ -178,7 +187,10 @@ namespace PRIRORA.SolraLor.Labelling
       {
         // Returns copies made from id and name, so callers cannot change stored labels through the
         // array.
-        return _dictLabels.Select(kvp => new Label(kvp.Key, kvp.Value.Name)).ToArray();
+        lock (_syncObject)
+        {
+          return _dictLabels.Select(kvp => new Label(kvp.Key, kvp.Value.Name)).ToArray();
+        }
       }
     }
   }
