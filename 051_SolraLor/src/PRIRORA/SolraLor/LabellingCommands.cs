@@ -59,8 +59,8 @@ namespace PRIRORA.SolraLor
                     return;
                 }
 
-                // None parses as a valid enum value, so it is rejected here explicitly.
-                if (labellingSystemId == LabellingSystemId.None)
+                // Unknown parses as a valid enum value, so it is rejected here explicitly.
+                if (labellingSystemId == LabellingSystemId.Unknown)
                 {
                     Console.WriteLine(labellingSystemId + " is not a valid LabelsDatabaseSystem.");
                     return;
@@ -153,7 +153,7 @@ namespace PRIRORA.SolraLor
                     return;
                 }
 
-                if (labellingSystemId == LabellingSystemId.None)
+                if (labellingSystemId == LabellingSystemId.Unknown)
                 {
                     Console.WriteLine(labellingSystemId + " is not a valid LabelsDatabaseSystem.");
                     return;
@@ -236,7 +236,7 @@ namespace PRIRORA.SolraLor
                     return;
                 }
 
-                if (labellingSystemId == LabellingSystemId.None)
+                if (labellingSystemId == LabellingSystemId.Unknown)
                 {
                     Console.WriteLine(labellingSystemId + " is not a valid LabelsDatabaseSystem.");
                     return;
