@@ -70,6 +70,11 @@ namespace PRIRORA.SolraLor
 			PriroraAssert.Assert( m_connectionDatabase != null, "m_connectionDatabase != null" );
 			PriroraAssert.Assert( m_domainRedirector   != null, "m_domainRedirector != null" );
 			PriroraAssert.Assert( m_affinityRegistry   != null, "m_affinityRegistry != null" );
+
+			foreach ( var p in m_domainDatabase.GetNestedDomains() )
+				p.SerializedDataChanged += this.OnEntityDataChanged;
+			foreach ( var c in m_connectionDatabase )
+				c.SerializedDataChanged += this.OnEntityDataChanged;
 		}
 
 
