@@ -30,8 +30,10 @@ namespace NetworkIO.Tests.NetworkIOController
             {
                 using (var client = ProgramDomain.Connect(2451))
                 {
-                    Assert.Contains("Connection to \"a16d16-one\" is now in state: Active.", ProgramDomain.Type(client, "dante routing openremote a16d16-one", "is now in state"));
-                    Assert.Contains("Connection to \"sb3224-two\" is now in state: Active.", ProgramDomain.Type(client, "dante routing openremote sb3224-two", "is now in state"));
+                    // The browse opens each device from the start, and OPENRemote then prints that connection's state as it
+                    // stands, so it is typed again until the connection has become active.
+                    Assert.Contains("Connection to \"a16d16-one\" is now in state: Active.", ProgramDomain.Type(client, "dante routing openremote a16d16-one", "is now in state: Active", 15));
+                    Assert.Contains("Connection to \"sb3224-two\" is now in state: Active.", ProgramDomain.Type(client, "dante routing openremote sb3224-two", "is now in state: Active", 15));
                     string devices = ProgramDomain.Type(client, "dante routing devices", "sb3224-two");
                     Assert.Matches("a16d16-one +Active .*16 +16", devices);
                     Assert.Matches("sb3224-two +Active .*32 +24", devices);
