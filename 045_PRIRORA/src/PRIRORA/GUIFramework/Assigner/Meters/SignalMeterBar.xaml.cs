@@ -221,21 +221,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private void OnBarNoPropertyChanged()
         {
-            ResolveMeterBarInfo();
-            SingleMeterBarInfo meterBar = m_meteredSignalLevel.MeterInfo;
-
-            if (meterBar == null)
-            {
-                Visibility = Visibility.Collapsed;
-                return;
-            }
-
-            m_lastSignalDisplayUpdateTime = 0;
-            tb_Label.Text = meterBar.Label;
-            m_meteredSignalLevel.Reset();
-            UpdateBarPos();
-
-            Visibility = Visibility.Visible;
+            OnSingleMeterInfoChange();
         }
 
         private void OnLargeScalePropyChanged()
