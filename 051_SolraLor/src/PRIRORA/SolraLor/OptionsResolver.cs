@@ -75,6 +75,10 @@ namespace PRIRORA.SolraLor {
                 if(o == activeUserData) {
                     return false;
                 }
+                // A negative index or one at or past the count is refused before the removal.
+                if(activeUserData < 0 || activeUserData >= namesCache.Count) {
+                    return false;
+                }
                 if(o == -1 || !namesCache.Remove(currentKeywords.Uid)) {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");
                 }
@@ -104,9 +108,9 @@ namespace PRIRORA.SolraLor {
                 // Out-of-range indexes, including negative ones, yield null rather than throwing.
                 if(currentKeywords >= 0 && currentKeywords < namesCache.Count) {
                     var o = namesCache[currentKeywords];
-                    // The read lock is not recursive, but GetByUid takes it again, so this call
-                    // can throw a lock recursion exception.
-                    return GetByUid(o);
+                    // The read lock is not recursive, so the map is read directly rather than
+                    // through GetByUid.
+                    return reasonHandle.TryGetValueOrDefault(o, null);
                 }
                 return null;
             }
