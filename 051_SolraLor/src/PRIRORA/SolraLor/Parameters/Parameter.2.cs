@@ -488,9 +488,9 @@ namespace PRIRORA.SolraLor.Parameters
                             Detach(mapped);
 
                         m_mapped.Clear();
-                        // The field is cleared directly, so the source's event subscriptions are
-                        // left in place.
-                        m_valueSetter = null;
+                        // Cleared through the property, so the source's event subscriptions are
+                        // removed as well.
+                        ValueSetter = null;
                         m_valueUpdated = null;
                     }
             }
