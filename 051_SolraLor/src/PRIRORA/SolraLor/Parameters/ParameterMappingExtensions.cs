@@ -18,9 +18,8 @@ namespace PRIRORA.SolraLor.Parameters
                 ControlLevel controlLevel
             )
         {
-            // Keyed on the short name, so two parameters with the same last name segment make
-            // ToDictionary throw.
-            var activeParams = parameters.ToDictionary(p => p.GetNameForMapping(), p => p);
+            // Keyed on the short name; several parameters may share the same last name segment.
+            var activeParams = parameters.Select(p => new KeyValuePair<string, Parameter>(p.GetNameForMapping(), p)).ToList();
 
             foreach (var mappingObject in mappingObjects.Where(o => o.Parameter == null))
             {
