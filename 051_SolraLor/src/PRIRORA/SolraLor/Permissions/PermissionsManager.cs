@@ -117,7 +117,7 @@ namespace PRIRORA.SolraLor.Permissions
 
 				var currentPermission = currentPermissions[0];
 				if(
-					currentPermission.ControlLevel == permission.ControlLevel
+					currentPermission.OwnerLevel == permission.OwnerLevel
 					&& currentPermission.Priority == permission.Priority
 					&& currentPermission.ControlLevel == permission.ControlLevel)
 				{
