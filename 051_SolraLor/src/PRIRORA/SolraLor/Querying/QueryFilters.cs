@@ -61,9 +61,8 @@ namespace PRIRORA.SolraLor.Querying
         public bool FilterByLayer(NetEntity netEntity)
         {
             PriroraAssert.Assert(netEntity != null, "netEntity is null");
-            // With LayerFilter left at its default of zero, HasAnyFlag decides whether anything
-            // matches.
-            return netEntity.Layers.HasAnyFlag(LayerFilter);
+            // A LayerFilter left at its default of zero lets everything through.
+            return LayerFilter == default(Layers) || netEntity.Layers.HasAnyFlag(LayerFilter);
         }
 
         public bool FilterByTags(NetEntity netEntity)
