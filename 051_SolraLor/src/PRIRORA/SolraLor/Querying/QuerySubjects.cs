@@ -23,7 +23,11 @@ namespace PRIRORA.SolraLor.Querying
 
             // NOTE: We don't want to register the domain under the subject address.
             var redirectedDomain = dm.Redirector.GetRedirectedDomain(subjectDomain.Address);
-            // If the redirector returns null for this address, reading its address throws.
+            // If the redirector returns null for this address, there is no query subject.
+            if (redirectedDomain == null)
+            {
+                return null;
+            }
             return new QuerySubjects(new[] { redirectedDomain }, redirectedDomain.Address.IOStyle)
                 {
                     AudioSampleRate = NetManager.Instance.GetGoverningAudioSampleRate(redirectedDomain)
