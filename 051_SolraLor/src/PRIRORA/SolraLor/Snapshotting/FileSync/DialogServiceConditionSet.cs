@@ -167,9 +167,8 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
             // saves never replace an unreadable snapshot with the fresh state.
             StartTimer();
 
-            // Returns false even on success; callers learn of a load through
-            // HasLoadedInitialSnapshot.
-            return false;
+            // Returns true both after loading and when there were no files to read.
+            return true;
         }
 
         /// <summary>
@@ -325,7 +324,13 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
             {
                 // Re-arms the one-shot timer in finally so a failed save still schedules the next
                 // attempt.
-                timer?.Change(period, Timeout.InfiniteTimeSpan);
+                try
+                {
+                    timer?.Change(period, Timeout.InfiniteTimeSpan);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
                 ThreadManager.ClearDebugName();
             }
         }
