@@ -243,5 +243,34 @@ namespace NetworkIO.Tests.SolraLor
                 File.Delete(path);
             }
         }
+
+        /// <summary>
+        /// Two saved hosts of one class, found again neither by device ID nor by name, with one host
+        /// of that class registered when the snapshot is loaded: only one of them takes that host.
+        /// </summary>
+        [Fact]
+        public void SnapshotLoadGivesOneRegisteredHostToOneSavedHostOfItsClass()
+        {
+            var net = Start();
+            var twinClass = new Classification("Twin 8.8", false);
+            Assert.True(net.Domains.RegisterDomain(new Host("TwinA", new DeviceID("TwinA"), twinClass)));
+            Assert.True(net.Domains.RegisterDomain(new Host("TwinB", new DeviceID("TwinB"), twinClass)));
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
+
+            try
+            {
+                Type("SOLRALOR SNAPshot FILE s " + path + "\nSOLRALOR SNAPshot ClearPhysicalDevices -a\n");
+                Assert.True(net.Domains.RegisterDomain(new Host("TwinNew", new DeviceID("TwinNew"), twinClass)));
+
+                string output = Type("SOLRALOR SNAPshot FILE l " + path + "\nSOLRALOR Domain TwinA\nSOLRALOR Domain TwinB\n");
+
+                Assert.False(output.Contains("Unable to resolve"), output);
+                Assert.NotEqual(net.Domains.Resolve("TwinA"), net.Domains.Resolve("TwinB"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

@@ -167,8 +167,8 @@ namespace PRIRORA.SolraLor.Snapshotting
 				snapshottedHosts.Where(
 					snapshottedHost => !snapshottedHost.IsResolved))
 			{
-				// Devices claimed here are not added to the exclusion set, so two unresolved hosts
-				// of one class can both be given the same registered host.
+				// Devices claimed here are added to the exclusion set, so two unresolved hosts
+				// of one class cannot both be given the same registered host.
 				if (!TrySubstitute(snapshottedHostToSubstitute, excludedDeviceIds,
 						FindSubstitutesByClassification))
 				{
@@ -177,6 +177,10 @@ namespace PRIRORA.SolraLor.Snapshotting
 						0,
 						"No alias for \"{0}\"",
 						snapshottedHostToSubstitute.Host);
+				}
+				else
+				{
+					excludedDeviceIds.Add(snapshottedHostToSubstitute.RegisteredDeviceId);
 				}
 			}
 		}
