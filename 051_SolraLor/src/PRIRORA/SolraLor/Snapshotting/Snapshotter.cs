@@ -53,9 +53,9 @@ namespace PRIRORA.SolraLor.Snapshotting {
 
             using (snapshotLock.Write()) {
                 if (!dataLoader.Load(snapshot)) return false;
-                // Resets the id to 1 rather than incrementing, so an id read before the load may
-                // come up again later.
-                SnapshotId = 1;
+                // Increments the id rather than resetting it, so an id read before the load is
+                // never seen again.
+                SnapshotId++;
             }
             // Raised outside the lock so handlers can call back into this class without
             // deadlocking.
