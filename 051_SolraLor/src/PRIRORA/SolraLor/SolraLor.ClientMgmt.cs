@@ -114,12 +114,16 @@ namespace PRIRORA.SolraLor {
 				// A move to the current position returns false and leaves the order untouched.
 				if (insertIdx == targetIdx)
 					return false;
+				// The index applies after the tag has been removed, so a negative target or one at
+				// or past the current count is rejected.
+				if (targetIdx < 0 || targetIdx >= _globTagsUidList.Count)
+					return false;
 
 				// Move client.
 				if ( insertIdx == -1 || !_globTagsUidList.Remove(gTag.Uid) )
 					PriroraAssert.Assert(false,"Global tag database corrupt (UIds)");
 				// The index applies after the tag has been removed, so with three tags the largest
-				// valid target is 2; a larger target throws.
+				// valid target is 2.
 				_globTagsUidList.Insert(targetIdx, gTag.Uid);
 			}
 			// Rebuilding groups top-level tags first again, so a move across that boundary is
@@ -152,9 +156,9 @@ namespace PRIRORA.SolraLor {
 			using (_rootLocker.Read()) {
 				if ( globTagIdx >= 0 && globTagIdx < _globTagsUidList.Count ) {
 					var globTagUid = _globTagsUidList[globTagIdx];
-					// This nested read only works if the lock helper allows recursive reads; the
-					// lock itself is created without recursion.
-					return GetByUid(globTagUid);
+					// Looks up the dictionary directly, as the read lock is already held and the
+					// lock is created without recursion.
+					return _globTagsUidDict.TryGetValueOrDefault(globTagUid);
 				}
 				else
 					return null;
