@@ -43,6 +43,8 @@ namespace PRIRORA.SolraLor
       // A host stays in the visited list only while it is on the current path, so routes never
       // loop but different routes may share hosts.
       namesInitialized.Add(currentKeywords);
+      try
+      {
       foreach (var cid in Enumerables.Flatten(AddServer(currentKeywords), SearchVector(currentKeywords)))
       {
         activeUserData.Push(cid);
@@ -61,8 +63,11 @@ namespace PRIRORA.SolraLor
         // Pop after each candidate so sibling links start from the same prefix.
         activeUserData.Pop();
       }
-
-      namesInitialized.Remove(currentKeywords);
+      }
+      finally
+      {
+        namesInitialized.Remove(currentKeywords);
+      }
     }
 
 
