@@ -78,10 +78,9 @@ namespace PRIRORA.SolraLor.Tagging
     /// <returns>A hashcode for this object.</returns>
     public override int GetHashCode()
     {
-      // Mixes the base name/value hash with the UID, so equal UIDs with different names hash
-      // differently even though Equals treats them as equal; in a hash set such tags may fail to
-      // match.
-      return (base.GetHashCode() * 397) ^ Uid;
+      // Uses only the UID, matching Equals, so tags with equal UIDs hash alike whatever their
+      // names or values.
+      return Uid;
     }
 
     /// <summary>
