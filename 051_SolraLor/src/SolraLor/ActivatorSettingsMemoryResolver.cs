@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Globalization;
 using PRIRORA.UtilsLib.FileRotate;
 
 namespace SolraLor
@@ -68,18 +69,18 @@ namespace SolraLor
         }
 
         /// <summary>
-        /// The first run of digits anywhere in the name is parsed, not only digits after the
-        /// underscore. "snap_12b3" gives 12, and a base name that itself has digits gives those
-        /// digits. With no digits, the empty string fails to parse and the file is skipped.
+        /// Only the text after the base name and its underscore is parsed, and it must be digits
+        /// only. "snap_12b3" is skipped, and digits inside the base name are ignored. With no
+        /// digits, the empty string fails to parse and the file is skipped.
         /// </summary>
         private bool TryParseSequenceNumber(string fileName, ref UInt64 sequenceNumber)
         {
             // Ensure core given file's name starts with current's known name..
-            if (!fileName.StartsWith(this.baseFileName)) return false;
+            if (!fileName.StartsWith(this.baseFileName + "_")) return false;
 
             // Make sure the sequence number exists and it's a valid unsigned 64-bits-long integer format string..
-            return UInt64.TryParse(new string(fileName.SkipWhile(character => !Char.IsDigit(character))
-                .TakeWhile(Char.IsDigit).ToArray()), out sequenceNumber);
+            return UInt64.TryParse(fileName.Substring(this.baseFileName.Length + 1),
+                NumberStyles.None, CultureInfo.InvariantCulture, out sequenceNumber);
         }
 
         /// <summary>
