@@ -150,7 +150,7 @@ namespace SolraLor
 
 
             this.StartSyncTimer();
-            return false;
+            return true;
 
         }
 
@@ -295,7 +295,14 @@ namespace SolraLor
                 // Re-arms even after an exception, so one failed save does not stop later syncs.
                 if (this.syncTimer != null)
                 {
-                    this.syncTimer.Change(period, Timeout.InfiniteTimeSpan);
+                    try
+                    {
+                        this.syncTimer.Change(period, Timeout.InfiniteTimeSpan);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // PublishContext has disposed the timer; syncing has stopped.
+                    }
                 }
 
                 ThreadManager.ClearDebugName();
