@@ -100,8 +100,16 @@ namespace SolraLor
 
         public Dictionary<Address, Address> GetRegisteredPairs()
         {
-            // Unlike the other lookups, this copy is made without taking the read lock.
-            return mappings.GetPairs();
+            // Like the other lookups, this copy is made under the read lock.
+            syncLock.EnterReadLock();
+            try
+            {
+                return mappings.GetPairs();
+            }
+            finally
+            {
+                syncLock.ExitReadLock();
+            }
         }
 
         public event EventHandler<MappingEventArgs> RegisteredAffinity;
