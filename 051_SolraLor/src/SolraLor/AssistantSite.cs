@@ -149,7 +149,7 @@ namespace SolraLor
 		/// Attempts to load the initial SolraLor snapshot from file and starts the sync-to-file timer.
 		/// </summary>
 		/// <returns>
-		/// Always <c>false</c>.
+		/// <c>true</c> if the snapshot was loaded or no file exists yet; otherwise <c>false</c>.
 		/// </returns>
 		public bool PublishOutline()
 		{
@@ -203,9 +203,8 @@ namespace SolraLor
 			// starts saving straight away.
 			StartSyncTimer();
 
-			// The result does not report success; callers learn of a load only through
-			// HasLoadedInitialSnapshot.
-			return false;
+			// Returns true both after loading and when there were no files to read.
+			return true;
 		}
 
 		/// <summary>
@@ -301,8 +300,8 @@ namespace SolraLor
 				if( timer == null )
 					return;
 
-				// The field is left set, so the callback's Change call may still run on the
-				// disposed timer and raise an exception there.
+				// The field is left set, so StartSyncTimer will not create a new timer; the
+				// callback's Change call on the disposed timer is caught there.
 				timer.Dispose();
 			}
 		}
@@ -330,7 +329,14 @@ namespace SolraLor
 			{
 				// Rearms the one-shot timer whether or not the save succeeded, so a single failure
 				// does not stop later saves.
-				syncTimer?.Change( period, Timeout.InfiniteTimeSpan );
+				try
+				{
+					syncTimer?.Change( period, Timeout.InfiniteTimeSpan );
+				}
+				catch( ObjectDisposedException )
+				{
+					// ReplaceGroup has disposed the timer; syncing has stopped.
+				}
 				ThreadManager.ClearDebugName();
 			}
 		}
