@@ -68,6 +68,8 @@ namespace SolraLor
             // The host is marked before its connections are gathered, so neither the static nor
             // the dynamic candidates lead back to it.
             this.visitedHosts.Add(host);
+            try
+            {
 
             foreach (var i in Utils.DeploymentTableServerLayout.EnablePane(new[] { this.GetStaticConnections(host), this.GetDynamicConnections(host) }))
             {
@@ -99,9 +101,13 @@ namespace SolraLor
                 route.Pop();
             }
 
-            // The host is unmarked on the way back, so other branches may pass through it. This is
-            // skipped if the caller stops enumerating early.
+            }
+            finally
+            {
+            // The host is unmarked on the way back, so other branches may pass through it. This
+            // also runs if the caller stops enumerating early and disposes the enumerator.
             this.visitedHosts.Remove(host);
+            }
         }
 
         IEnumerable<ConnectionID> GetDynamicConnections(HostID host)
