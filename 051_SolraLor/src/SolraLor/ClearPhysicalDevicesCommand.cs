@@ -62,9 +62,9 @@ namespace SolraLor
 			}
 			else
 			{
-				// Without the switch the local and logicals hosts are not excluded, so they are
-				// cleared too whenever they are not online.
-				filter = host => host.NetStatus != NetworkStatus.Online;
+				// Without the switch the local and logicals hosts are excluded, and remote hosts
+				// are cleared only when they are not online.
+				filter = host => IsRemoteHost(host) && host.NetStatus != NetworkStatus.Online;
 			}
 
 			ulong idOfLoadedSnapshot;
