@@ -109,9 +109,8 @@ namespace SolraLor
                 return;
             }
 
-            // Only letters and digits pass here, with no whitespace, so a name containing spaces
-            // is rejected before the registry is asked.
-            if (!name.All(char.IsLetterOrDigit))
+            // Letters, digits and whitespace pass here, matching the names that CREATE accepts.
+            if (!name.All(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c)))
             {
                 Console.WriteLine(name + " is not a valid tag name.");
                 return;
