@@ -424,8 +424,8 @@ namespace SolraLor
 					return;
 				}
 
-				// The field keeps its reference, so the callback's Change call may still reach the
-				// disposed timer.
+				// The field keeps its reference, so StartSyncTimer will not create a new timer; the
+				// callback's Change call on the disposed timer is caught there.
 				timer.Dispose();
 			}
 		}
@@ -457,7 +457,14 @@ namespace SolraLor
 			{
 				// Re-arms in finally so the next save is scheduled whether this one succeeded, was
 				// skipped or threw.
-				this.syncTimer?.Change(this.syncPeriod, Timeout.InfiniteTimeSpan);
+				try
+				{
+					this.syncTimer?.Change(this.syncPeriod, Timeout.InfiniteTimeSpan);
+				}
+				catch (ObjectDisposedException)
+				{
+					// HideDomain has disposed the timer; syncing has stopped.
+				}
 				ThreadManager.ClearDebugName();
 			}
 		}
