@@ -145,9 +145,9 @@ namespace SolraLor
         {
             string tagName;
             if (!input.GetValueForArgument(tagNameCmdArgKey, out tagName)) return;
-            // Deletion accepts only letters and digits, with no whitespace. An empty name passes,
+            // Deletion accepts letters, digits and whitespace, as creation does. An empty name passes,
             // because All is true for an empty sequence.
-            if (!tagName.All(char.IsLetterOrDigit)) {
+            if (!tagName.All(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c))) {
                 Console.WriteLine("{0} is not a valid tag name.", tagName);
                 return; }
             // False means the registry removed nothing under this name.
