@@ -145,9 +145,8 @@ namespace SolraLor
             }
             StartTimer();
             
-            // Returns false even after a successful start; callers should read
-            // HasLoadedInitialSnapshot instead.
-            return false;
+            // Returns true both after loading and when there were no files to read.
+            return true;
         }
 
         private void StartTimer()
@@ -230,8 +229,8 @@ namespace SolraLor
         {
             lock (_timerLock)
             {
-                // Disposed but not cleared; the pending re-arm in the callback then fails on a
-                // disposed timer.
+                // Disposed but not cleared, so StartTimer will not create a new timer; the pending
+                // re-arm in the callback catches the disposed timer.
                 _syncToFileTimer?.Dispose();
             }
         }
@@ -254,7 +253,14 @@ namespace SolraLor
             finally
             {
                 // Re-armed in finally so an exception in one save does not stop later saves.
-                _syncToFileTimer?.Change(_timerDueTime, Timeout.InfiniteTimeSpan);
+                try
+                {
+                    _syncToFileTimer?.Change(_timerDueTime, Timeout.InfiniteTimeSpan);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // InsertSymbol has disposed the timer; syncing has stopped.
+                }
                 ToolbarEventArgsServerLayout.ExitActivator();
             }
         }
