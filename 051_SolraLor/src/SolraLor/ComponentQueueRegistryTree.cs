@@ -139,7 +139,7 @@ namespace SolraLor
 			}
 			
 			this.StartSyncTimer();
-			return false;
+			return true;
 		}
 
 		private void StartSyncTimer()
@@ -228,8 +228,15 @@ namespace SolraLor
 			{
 				// The timer is re-armed even after a failure, so one bad save does not stop
 				// syncing.
-				if (this.syncTimer != null)
-					this.syncTimer.Change(this.syncPeriod, Timeout.InfiniteTimeSpan);
+				try
+				{
+					if (this.syncTimer != null)
+						this.syncTimer.Change(this.syncPeriod, Timeout.InfiniteTimeSpan);
+				}
+				catch (ObjectDisposedException)
+				{
+					// CheckMenuItem has disposed the timer; syncing has stopped.
+				}
 				StoreEventArgsStubLoader.DisconnectDialog();
 			}
 		}
