@@ -293,9 +293,10 @@ namespace SolraLor
 			PriroraAssert.Assert(host != null);
 			PriroraAssert.Assert(newName != null);
 
-			// The assignment expression yields the value the Name setter read back, which can
-			// differ from the request; that difference is what is reported as failure.
-			var actualName = host.Name = newName;
+			// The name is read back after the Name setter runs, since it can differ from the
+			// request; that difference is what is reported as failure.
+			host.Name = newName;
+			var actualName = host.Name;
 
 			Console.WriteLine(actualName == newName ? "Set domain '{0}' name to {1}"     : "Failed to set domain '{0}' name to {1}", host, actualName);
 		}
