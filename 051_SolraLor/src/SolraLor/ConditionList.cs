@@ -183,12 +183,17 @@ namespace SolraLor
                     return false;
                 }
 
+                // Position indexes the list after removal, so with 3 tags the valid range is 0 to
+                // 2; anything outside is refused before the order changes.
+                if (position < 0 || position >= tagOrder.Count)
+                {
+                    return false;
+                }
+
                 if (oldPosition == -1 || !tagOrder.Remove(tag.Uid))
                 {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");
                 }
-                // Position indexes the list after removal, so with 3 tags the valid range is 0 to
-                // 2; anything outside makes Insert throw ArgumentOutOfRangeException.
                 tagOrder.Insert(position, tag.Uid);
             }
 
