@@ -61,8 +61,10 @@ namespace SolraLor
         private IEnumerable<ConnectionID[]> FindRoutes(HostID host, Stack<ConnectionID> route)
         {
             // Added before the neighbours are fetched, so that links back to this host are
-            // filtered out; it is removed once all of them have been tried.
+            // filtered out; it is removed when the search leaves this host.
             visitedHosts.Add(host);
+            try
+            {
             foreach (ConnectionID connection in Enumerables.Flatten(new[] { GetStaticConnections(host),
                                                                            GetDynamicConnections(host) }))
             {
@@ -85,7 +87,11 @@ namespace SolraLor
                 // the next connection is tried.
                 route.Pop();
             }
-            visitedHosts.Remove(host);
+            }
+            finally
+            {
+                visitedHosts.Remove(host);
+            }
         }
 
         private IEnumerable<ConnectionID> GetDynamicConnections(HostID host)
