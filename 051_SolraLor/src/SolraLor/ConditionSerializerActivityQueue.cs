@@ -115,6 +115,8 @@ namespace SolraLor
                 int oldIndex = tagUidsOrder.IndexOf(tag.Uid);
                 if (oldIndex == newIndex)
                     return false;
+                if (newIndex < 0 || newIndex >= tagUidsOrder.Count)
+                    return false;
                 if (oldIndex == -1 || !tagUidsOrder.Remove(tag.Uid))
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");
 
