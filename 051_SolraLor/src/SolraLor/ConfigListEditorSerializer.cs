@@ -16,8 +16,8 @@ namespace SolraLor
         private NetTable netTable;
 
         /// <summary>
-        /// Domains linked during UnregisterIPCDomain; ArrangeUnIPCDomains skips these. Never
-        /// cleared between passes, only on dispose.
+        /// Domains linked during UnregisterIPCDomain; ArrangeUnIPCDomains skips these. Cleared
+        /// at the start of each pass and on dispose.
         /// </summary>
         private HashSet<Domain> unIPCList = new HashSet<Domain>();
         private PluginDictionaryEditorSerializer ipResolver;
@@ -40,6 +40,7 @@ namespace SolraLor
         /// </summary>
         public void UpdateIPCAliasing()
         {
+            unIPCList.Clear();
             foreach (Domain domain in netTable.AllDomains)
             {
                 UnregisterIPCDomain(domain);

@@ -6,9 +6,8 @@ using PRIRORA.SolraLor.Domains;
 
 namespace PRIRORA.SolraLor {
     /// <summary>
-    /// Clears alias links that cannot be resolved or were never confirmed during a pass. One
-    /// instance keeps the set of domains it reached, so reuse across passes would carry that set
-    /// over.
+    /// Clears alias links that cannot be resolved or were never confirmed during a pass. The set
+    /// of domains reached is cleared at the start of each pass, so an instance may be reused.
     /// </summary>
     internal sealed class ClientResolver : DisposableObject {
         private HashSet<Domain> visitedDomains = new HashSet<Domain>();
@@ -29,6 +28,7 @@ namespace PRIRORA.SolraLor {
         /// back-links are cleared.
         /// </summary>
         public void ResolveAliases() {
+            this.visitedDomains.Clear();
             foreach (Domain domain in this.netTable.AllDomains) {
                 VisitDomain(domain);
             }
