@@ -416,7 +416,14 @@ namespace SolraLor
             {
                 // Re-arms for one more period only after the work has finished. This keeps the
                 // period measured from the end of one save to the start of the next.
-                m_timer?.Change(m_syncPeriod, Timeout.InfiniteTimeSpan);
+                try
+                {
+                    m_timer?.Change(m_syncPeriod, Timeout.InfiniteTimeSpan);
+                }
+                catch (ObjectDisposedException)
+                {
+                    // Sync has been stopped; the timer stays disposed.
+                }
 
                 ThreadManager.ClearDebugName();
             }
