@@ -129,9 +129,17 @@ namespace SolraLor
         /// </summary>
         public System.Collections.Generic.Dictionary<Address, Address> GetRegisteredPairs()
         {
-            // Takes no lock, so this call can overlap with a Register or Deregister running on
-            // another thread.
-            return _baseLookup.CloneView();
+            // Takes the read lock, so this call cannot overlap with a Register or Deregister running
+            // on another thread.
+            _lockSlim.EnterReadLock();
+            try
+            {
+                return _baseLookup.CloneView();
+            }
+            finally
+            {
+                _lockSlim.ExitReadLock();
+            }
         }
 
         /// <summary>
