@@ -67,6 +67,8 @@ sealed class ContextTreeDatabaseEditor
  // Marking the host before expanding it stops both connection sources from leading back into the
  // current path.
  visitedHosts.Add(host);
+ try
+ {
  foreach(ConnectionID newConnectionID in GetWiredConnections(host).Concat(GetDynamicConnections(host)))
 
  {
@@ -88,8 +90,12 @@ sealed class ContextTreeDatabaseEditor
  // Every push is matched by a pop, so the shared stack is back to its old depth for the next link.
  path.Pop(); // no need to clone
  }
+ }
+ finally
+ {
  // Unmarking on the way back lets other branches pass through this host again.
  visitedHosts.Remove(host);
+ }
  }
 
  IEnumerable<ConnectionID> GetDynamicConnections(PRIRORA.SolraLor.HostID host)
