@@ -122,9 +122,8 @@ namespace SolraLor
 
 		    // The timer also starts when no files exist, so a fresh install begins saving.
 		    StartTimer();
-            // This returns false even after a successful load; callers must read
-            // HasLoadedInitialSnapshot instead.
-            return false;
+            // Returns true both after loading and when there were no files to read.
+            return true;
 		}
 
 		/// <summary>
@@ -209,6 +208,7 @@ namespace SolraLor
 				if (snapshot == null)
 				{
 					traceSource.TraceEvent(TraceEventType.Warning, 0, "SolraLor snapshot is locked-down; sync-to-file can not be undertaken.");
+					return;
 				}
 
 			    // Skips the write when this sequence number has already been saved, so an
@@ -269,7 +269,14 @@ namespace SolraLor
 				if (t != null)
 				{
 					// Re-arms for one more period; this is the only place the timer recurs.
-					t.Change(savePeriod, Timeout.InfiniteTimeSpan);
+					try
+					{
+						t.Change(savePeriod, Timeout.InfiniteTimeSpan);
+					}
+					catch (ObjectDisposedException)
+					{
+						// FindPage has disposed the timer; the cycle ends here.
+					}
 				}
 				ThreadManager.ClearDebugName();
 			}
