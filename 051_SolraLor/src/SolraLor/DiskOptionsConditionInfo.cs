@@ -56,7 +56,8 @@ namespace SolraLor
 			// Marked before expanding so neighbours never route back through this host; removed on
 			// exit so other branches may reuse it.
 			visitedHosts.Add(host);
-
+			try
+			{
 			foreach (var connection in PRIRORA.UtilsLib.Enumerables.Flatten(GetStaticConnections(host),
 				GetDynamicConnections(host)))
 			{
@@ -79,8 +80,11 @@ namespace SolraLor
 				// Pop after each branch so the shared stack matches the current depth.
 				path.Pop();
 			}
-
-			visitedHosts.Remove(host);
+			}
+			finally
+			{
+				visitedHosts.Remove(host);
+			}
 		}
 
 		private IEnumerable<ConnectionID> GetDynamicConnections(HostID host)
