@@ -460,12 +460,20 @@ namespace SolraLor
             if (args.GetValueForArgument("target", out string targetString))
             {
 
-                // Target resolution is expected to signal failure with an ArgumentException here,
-                // which differs from the masked-address check used for the client.
+                // Target resolution signals failure with a fully masked address, as for the client,
+                // and an ArgumentException is also reported as a failure.
                 try
                 {
 
                     Address target = domains.Resolve(new DomainName(targetString), default(IoStyle));
+
+                    if (target.IsFullyMasked)
+                    {
+
+                        Console.WriteLine(" Unable to resolve domain '" + targetString + "'");
+
+                        return;
+                    }
 
                     list = list.TargetingDomainsWithin(target);
 

@@ -118,12 +118,14 @@ namespace NetworkIO.Tests.SolraLor
                 "SOLRALOR Permission ADD PermClient PermTarget sideways owner\n" +
                 "SOLRALOR Permission ADD NoSuchClient PermTarget overriding owner\n" +
                 "SOLRALOR Permission SHOW -a PermClient\n" +
+                "SOLRALOR Permission SHOW -t NoSuchTarget\n" +
                 "SOLRALOR Permission REMove PermClient PermTarget\n");
 
             Assert.Contains("Registered permission OK", output);
             Assert.Contains("Invalid priority", output);
             Assert.Contains("Unable to resolve domain 'NoSuchClient'", output);
             Assert.Contains("'PermClient' is overriding controller owner of 'PermTarget'", output);
+            Assert.Contains("Unable to resolve domain 'NoSuchTarget'", output);
             Assert.Contains("Removed permission OK", output);
             Assert.Empty(net.Permissions.Permissions.ApplyingTo(net.Domains.Resolve("PermClient")));
         }

@@ -65,9 +65,14 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             {
                 try
                 {
-                    // A target that cannot be resolved is expected to raise ArgumentException
-                    // here. This differs from the masked check used for the host.
+                    // A target that cannot be resolved gives a fully masked address, as for the
+                    // host, and an ArgumentException is also reported as a failure.
                     var to = netManager.Domains.Resolve(new DomainName(toPiece));
+                    if (to.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '{0}'", toPiece);
+                        return;
+                    }
                     // Keeps permissions whose target lies within the resolved domain, not only
                     // exact matches.
                     permissions = permissions.TargetingDomainsWithin(to);
