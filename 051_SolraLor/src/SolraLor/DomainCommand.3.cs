@@ -264,9 +264,10 @@ namespace SolraLor
          PriroraAssert.Assert(domain != null);
          PriroraAssert.Assert(name != null);
 
-         // The value read back is the assignment expression's result, which in C# is always the
-         // right-hand value, so newName always equals name here.
-         string newName = domain.Name = name;
+         // The value read back from the Name property decides whether success or failure is
+         // reported, as the setter can reject the name.
+         domain.Name = name;
+         string newName = domain.Name;
          Console.WriteLine(newName == name ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, newName);
       }
 

@@ -263,7 +263,8 @@ namespace SolraLor
 
             // The value read back from the Name property decides whether success or failure is
             // reported.
-            var setName = domain.Name = newName;
+            domain.Name = newName;
+            var setName = domain.Name;
             Console.WriteLine(
                 setName == newName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}",
                 domain, setName);

@@ -62,10 +62,12 @@ namespace NetworkIO.Tests.SolraLor
             var net = Start();
             var host = RegisterHost(net, "CmdBoxA");
 
-            string output = Type("SOLRALOR Domain CmdBoxA\nSOLRALOR Domain CmdBoxA -n CmdBoxB\nSOLRALOR Domain NoSuchBox\n"
+            string output = Type("SOLRALOR Domain CmdBoxA\nSOLRALOR Domain CmdBoxA -n LOCALHOST\nSOLRALOR Domain CmdBoxA -n CmdBoxB\nSOLRALOR Domain NoSuchBox\n"
                 + "SOLRALOR RemoveDomain " + host.Address + "\nSOLRALOR Domain CmdBoxB\n");
 
             Assert.Contains("CmdBoxA", output);
+            // The reserved name is refused by the Name setter, and that is reported.
+            Assert.Contains("Failed to set domain", output);
             Assert.Contains("name to CmdBoxB", output);
             Assert.Contains("Unable to resolve 'NoSuchBox'.", output);
             Assert.Contains("was de-registered", output);
