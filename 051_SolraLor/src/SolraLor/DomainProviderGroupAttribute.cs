@@ -47,8 +47,8 @@ namespace SolraLor
             private set { this.hasPreconfiguredFromSnapshot = value; }
         }
         /// <summary>
-        /// Returns false on every path. Success shows only through HasLoadedInitialSnapshot and the
-        /// started sync timer.
+        /// Returns true after loading the snapshot or when no files exist, and then starts the
+        /// sync timer; false otherwise.
         /// </summary>
         public bool ShowAssembly()
         {
@@ -103,7 +103,7 @@ namespace SolraLor
 			// Reached both after a successful load and when no files exist, so a fresh install
 			// still begins saving.
 			this.StartSyncTimer();
-			return false;
+			return true;
         }
         /// <summary>
         /// Same read as ShowAssembly, but applies the snapshot as pre-configuration and never
@@ -232,8 +232,9 @@ namespace SolraLor
 			}
         }
         /// <summary>
-        /// Disposes the timer under the sync lock but leaves the field set. A callback already
-        /// running may still call Change on the disposed timer in its finally block.
+        /// Disposes the timer under the sync lock but leaves the field set, so StartSyncTimer will
+        /// not create a new timer. A callback already running catches the disposed timer in its
+        /// finally block.
         /// </summary>
         public void UpdateBitmap()
         {
@@ -248,7 +249,7 @@ namespace SolraLor
         }
         /// <summary>
         /// Catches every exception so a failed save never escapes the thread-pool callback. The
-        /// finally block always re-arms the timer for the next period.
+        /// finally block re-arms the timer for the next period unless it has been disposed.
         /// </summary>
         private void OnSyncTimer(object state)
         {
@@ -269,7 +270,13 @@ namespace SolraLor
 				Timer timer = this.syncTimer;
 				if (timer != null)
 				{
-					timer.Change(this.syncPeriod, Timeout.InfiniteTimeSpan);
+					try
+					{
+						timer.Change(this.syncPeriod, Timeout.InfiniteTimeSpan);
+					}
+					catch (ObjectDisposedException)
+					{
+					}
 				}
 				ThreadManager.ClearDebugName();
 			}
