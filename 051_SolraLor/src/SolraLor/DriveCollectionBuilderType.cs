@@ -230,11 +230,12 @@ namespace SolraLor
 	    public void PublishQueue()
         {
 			// Disposes under the same lock as saving, so a save in progress finishes first; the
-			// field is left non-null.
+			// field is then cleared.
 			lock (syncRoot)
 			{
 				if (timer != null)
 					timer.Dispose();
+				timer = null;
 			}
         }
 
@@ -288,9 +289,12 @@ namespace SolraLor
 			}
 			finally
 			{
-				// The timer is re-armed even after failures; a disposed timer here is not checked.
-				if (timer != null)
-					timer.Change(period, Timeout.InfiniteTimeSpan);
+				// The timer is re-armed even after failures, unless the service has been stopped.
+				lock (syncRoot)
+				{
+					if (timer != null)
+						timer.Change(period, Timeout.InfiniteTimeSpan);
+				}
 				ThreadManager.ClearDebugName();
 			}
 		}
