@@ -36,12 +36,13 @@ namespace SolraLor
         {
             get
             {
-                if (!Directory.Exists(directory))
+                string searchDirectory = directory == "" ? "." : directory;
+                if (!Directory.Exists(searchDirectory))
                     return Enumerable.Empty<ulong>();
 
                 try
                 {
-                    return Directory.EnumerateFiles(directory)
+                    return Directory.EnumerateFiles(searchDirectory)
                         .Select(GetFileNameWithoutExtension)
                         .Where(HasBaseName)
                         .Select(ParseFileName)

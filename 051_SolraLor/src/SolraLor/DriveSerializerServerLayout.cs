@@ -37,7 +37,8 @@ namespace SolraLor
         {
             get
             {
-                if( !Directory.Exists(directory))
+                string searchDirectory = directory == "" ? "." : directory;
+                if( !Directory.Exists(searchDirectory))
                 {
                     // A missing directory means no snapshots, not an error.
                     return Enumerable.Empty<INT>();
@@ -45,7 +46,7 @@ namespace SolraLor
 
                 try
                 {
-                    return Directory.EnumerateFiles(directory)
+                    return Directory.EnumerateFiles(searchDirectory)
                                     .Select(Path.GetFileNameWithoutExtension)
                                     .Where( HasBaseName)
                                     .Select( ParseFileName)
@@ -70,9 +71,9 @@ namespace SolraLor
                 return false;
             }
 
-            // Takes the first run of digits anywhere in the name. For "state_12" this is 12; in a
-            // base name that holds digits, those digits are read instead.
-            char[] digits = fileName.SkipWhile(x => !Char.IsDigit(x))
+            // Takes the first run of digits after the base name. For "state_12" this is 12; digits
+            // inside the base name are not read.
+            char[] digits = fileName.Substring(baseName.Length).SkipWhile(x => !Char.IsDigit(x))
                                               .TakeWhile(Char.IsDigit)
                                               .ToArray();
 

@@ -32,13 +32,14 @@ namespace SolraLor {
       /// </summary>
       public IEnumerable<ulong> InitialSequenceNumbers {
          get {
-            if (!Directory.Exists(directory)) {
+            string searchDirectory = directory == "" ? "." : directory;
+            if (!Directory.Exists(searchDirectory)) {
                return Enumerable.Empty<ulong>();
             }
 
             try {
                var query =
-                  Directory.EnumerateFiles(directory)
+                  Directory.EnumerateFiles(searchDirectory)
                      .Select(Path.GetFileNameWithoutExtension)
                      .Where(HasBaseName)
                      .Select(ParseFileName)

@@ -26,14 +26,15 @@ namespace SolraLor
 			get
 			{
                 // A missing directory yields an empty sequence instead of throwing.
-                if (!Directory.Exists(directoryPath)) { return Enumerable.Empty<ulong>(); }
+                string searchDirectory = directoryPath == "" ? "." : directoryPath;
+                if (!Directory.Exists(searchDirectory)) { return Enumerable.Empty<ulong>(); }
 
 				try
 				{
 					// Lazy: the files are listed and parsed only when the caller enumerates the
 					// result, not when this getter runs.
 					return
-                        (from file in Directory.EnumerateFiles(directoryPath)
+                        (from file in Directory.EnumerateFiles(searchDirectory)
                          select Path.GetFileNameWithoutExtension(file))
                         .Where(HasFileNamePrefix)
                         .Select(ParseFileName)

@@ -26,12 +26,13 @@ namespace PRIRORA.SolraLor.Snapshotting
       get
       {
         // A missing directory means there are no earlier files, so it is not an error.
-        if (!Directory.Exists(directoryPath))
+        string searchDirectory = directoryPath == "" ? "." : directoryPath;
+        if (!Directory.Exists(searchDirectory))
           return Enumerable.Empty<ulong>();
         try
         {
           // Lazy: files are enumerated only when the caller iterates.
-          return from file in Directory.EnumerateFiles(directoryPath).Select(Path.GetFileNameWithoutExtension)
+          return from file in Directory.EnumerateFiles(searchDirectory).Select(Path.GetFileNameWithoutExtension)
            where file.StartsWith(fileNamePrefix)
            select ParseFileName(file)
            into result where result.isValid select result.sequenceNumber;

@@ -48,8 +48,11 @@ namespace PRIRORA.SolraLor.Snapshotting
         {
             get
             {
+                // A bare file name has an empty directory part, which means the working folder.
+                string searchDirectory = directoryPath == "" ? "." : directoryPath;
+
                 // A missing directory just means no snapshots yet, not an error.
-                if (!Directory.Exists(directoryPath))
+                if (!Directory.Exists(searchDirectory))
                 {
                     return Enumerable.Empty<ulong>();
                 }
@@ -59,7 +62,7 @@ namespace PRIRORA.SolraLor.Snapshotting
                 try
                 {
                     return
-                        from filePath in Directory.EnumerateFiles(directoryPath)
+                        from filePath in Directory.EnumerateFiles(searchDirectory)
 
                         let tuple = ToSequenceEntry(filePath)
 
