@@ -84,6 +84,8 @@ namespace SolraLor
             // Marks the host as on the current path; neighbour queries skip visited hosts, which
             // prevents cycles.
             this.visitedHosts.Add(host);
+            try
+            {
             foreach (ConnectionID connection in Enumerables.Flatten(new[] { this.GetStaticConnections(host), this.GetDynamicConnections(host) }))
             {
                 path.Push(connection);
@@ -106,10 +108,13 @@ namespace SolraLor
                 // host.
                 path.Pop();
             }
-
+            }
+            finally
+            {
             // Unmark on the way back so other branches may pass through this host; paths differ
             // only by route, not by host set.
             this.visitedHosts.Remove(host);
+            }
         }
 
         private IEnumerable<ConnectionID> GetDynamicConnections(HostID host)

@@ -50,6 +50,8 @@ namespace SolraLor
             // Marking the host as visited before gathering candidates keeps both candidate queries
             // from offering a connection back into the current route.
             visitedHosts.Add(host);
+            try
+            {
             IEnumerable<ConnectionID>[] candidates = new IEnumerable<ConnectionID>[]
                                                      {
                                                          GetStaticConnections(host),
@@ -74,9 +76,13 @@ namespace SolraLor
                 // shared stack to its earlier state for the next sibling.
                 path.Pop();
             }
+            }
+            finally
+            {
             // Unmarking the host on the way back out lets other branches pass through it, so only
             // the current route avoids repeating a host.
             visitedHosts.Remove(host);
+            }
         }
 
         private IEnumerable<ConnectionID> GetDynamicConnections(HostID host)

@@ -42,6 +42,8 @@ namespace SolraLor {
             // static nor dynamic links can lead back into the current route; it is unmarked after
             // its links are exhausted so other routes may pass through it.
             accessedHosts.Add(hostID);
+            try
+            {
             foreach (ConnectionID connectionID in Enumerables.Flatten<ConnectionID>(new[] { FindPossibleStaticConnections(hostID), FindPossibleDynamicConnections(hostID) }))
             {
                 currentPath.Push(connectionID);
@@ -65,11 +67,15 @@ namespace SolraLor {
                     }
                 }
                 // The link is popped only after the lazy recursion has been fully enumerated, so
-                // callers that stop iterating early leave the stack and visited list partly
-                // filled.
+                // callers that stop iterating early leave the stack partly filled; the visited
+                // list is cleared when the enumeration is disposed.
                 currentPath.Pop();
             }
-            accessedHosts.Remove(hostID);
+            }
+            finally
+            {
+                accessedHosts.Remove(hostID);
+            }
         }
 
         private IEnumerable<ConnectionID> FindPossibleDynamicConnections(HostID hostID)

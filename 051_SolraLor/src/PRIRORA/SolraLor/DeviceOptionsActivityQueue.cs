@@ -114,6 +114,8 @@ namespace PRIRORA.SolraLor
             // The current host is marked visited so no route passes through it twice; it is
             // unmarked on exit so sibling branches may use it.
             this.visitedHosts.Add(host);
+            try
+            {
 
             // Direct connections are tried before routed ones, so routes starting with a direct
             // connection are yielded first.
@@ -144,9 +146,13 @@ namespace PRIRORA.SolraLor
                 // Undoes the push so the next candidate connection starts from the same prefix.
                 path.Pop();
             }
-            // Runs only when enumeration finishes; a consumer that stops early leaves hosts marked
+            }
+            finally
+            {
+            // Runs when enumeration finishes or is stopped early, so no host stays marked
             // visited.
             this.visitedHosts.Remove(host);
+            }
         }
 
         /// <summary>

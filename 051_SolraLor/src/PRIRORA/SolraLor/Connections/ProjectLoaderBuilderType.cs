@@ -79,6 +79,8 @@ namespace PRIRORA.SolraLor.Connections
             // Added before links are generated so that the filters exclude the current host as a
             // next hop.
             visitedHosts.Add(currentHostID);
+            try
+            {
 
             // Static links are tried before dynamic ones, so paths using fixed links come out
             // first for each host.
@@ -107,9 +109,13 @@ namespace PRIRORA.SolraLor.Connections
                 prefix.Pop();
             }
 
+            }
+            finally
+            {
             // Removing the host on the way back lets other branches pass through it, so every
             // simple path is found, not just the first.
             visitedHosts.Remove(currentHostID);
+            }
         }
 
         /// <summary>
