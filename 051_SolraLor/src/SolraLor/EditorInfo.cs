@@ -51,6 +51,7 @@ namespace SolraLor
                        }
                        where connectionData.FromHost == activePath
                              && !lineID.Contains(connectionData.ToHost)
+                             && connectionData.ToHost != this.optionsPosition
                              && connection.Redundancy.Equals(default(RedundancyRank))
                              && connection.CarriesSignalTypes(lineCache)
                        select connectionData;
@@ -71,11 +72,16 @@ namespace SolraLor
 
                 lineID.Add(item.ToHost);
 
-                foreach (var node in CloseDevice(item.ToHost, treeNode))
-                    yield return node;
-
-                // Backtracking takes the host off the path, so other branches may visit it again.
-                lineID.Remove(item.ToHost);
+                try
+                {
+                    foreach (var node in CloseDevice(item.ToHost, treeNode))
+                        yield return node;
+                }
+                finally
+                {
+                    // Backtracking takes the host off the path, so other branches may visit it again.
+                    lineID.Remove(item.ToHost);
+                }
             }
         }
     }

@@ -119,6 +119,8 @@ namespace SolraLor
             // visited check runs as each candidate is reached. That stops deeper recursion from
             // returning to this host.
             this.containerInstance.Add(childHandler);
+            try
+            {
 
             foreach (var firstOptions in firstVersion)
             {
@@ -141,10 +143,13 @@ namespace SolraLor
                 }
             }
 
-            // Unmarking on the way back lets other chains pass through this host again. It only
-            // runs if enumeration finishes; a caller that stops early leaves hosts marked in this
-            // instance's visited list.
+            }
+            finally
+            {
+            // Unmarking on the way back lets other chains pass through this host again, also when
+            // a caller stops enumerating early.
             this.containerInstance.Remove(childHandler);
+            }
         }
     }
 }
