@@ -333,7 +333,8 @@ namespace SolraLor
 		public void OrderWindow()
 		{
 			// Disposing the timer stops future cycles. The field is not set to null, so the
-			// finally block in OnSyncTimer may still call Change on the disposed timer.
+			// finally block in OnSyncTimer may still call Change on the disposed timer, which it
+			// catches.
 			lock(syncLock)
 			{
 				if (syncTimer != null)
@@ -366,7 +367,16 @@ namespace SolraLor
 				// Re-arming here in the finally block keeps the periodic save going even after a
 				// failed or skipped cycle.
 				if (syncTimer != null)
-					syncTimer.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+				{
+					try
+					{
+						syncTimer.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+					}
+					catch(ObjectDisposedException)
+					{
+						// Timer was stopped by OrderWindow; no further cycle is scheduled.
+					}
+				}
 
 				ThreadManager.ClearDebugName();
 			}
