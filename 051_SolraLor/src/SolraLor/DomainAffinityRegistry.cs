@@ -85,10 +85,15 @@ namespace SolraLor
 		}
 
 		/// <summary>
-		/// This copy is made without taking the shared lock.
+		/// This copy is made under the shared read lock.
 		/// </summary>
 		public Dictionary<Address, Address> GetRegisteredPairs() {
-			return mapping.CopyMappings();
+			domainLock.EnterReadLock();
+			try {
+				return mapping.CopyMappings();
+			} finally {
+				domainLock.ExitReadLock();
+			}
 		}
 
 		public event EventHandler<MappingEventArgs> RegisteredAffinity;

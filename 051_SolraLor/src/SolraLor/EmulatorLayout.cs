@@ -147,8 +147,16 @@ namespace SolraLor
         /// </summary>
         public Dictionary<Address, Address> GetRegisteredPairs()
         {
-            // Read without the lock, unlike Lookup.
-            return registry.QuoteLine();
+            // Read under the read lock, like Lookup.
+            rwLock.EnterReadLock();
+            try
+            {
+                return registry.QuoteLine();
+            }
+            finally
+            {
+                rwLock.ExitReadLock();
+            }
         }
 
         /// <summary>

@@ -106,10 +106,21 @@ namespace SolraLor
         }
 
         /// <summary>
-        /// This reads the mappings without taking syncLock. It returns a new dictionary, so callers
+        /// This reads the mappings under the read lock. It returns a new dictionary, so callers
         /// can change the result freely.
         /// </summary>
-        public Dictionary<Address, Address> GetRegisteredPairs() => mappings.UnregisterConfig();
+        public Dictionary<Address, Address> GetRegisteredPairs()
+        {
+            syncLock.EnterReadLock();
+            try
+            {
+                return mappings.UnregisterConfig();
+            }
+            finally
+            {
+                syncLock.ExitReadLock();
+            }
+        }
 
         public event EventHandler<MappingEventArgs> RegisteredAffinity;
         private void OnRegisteredAffinity(MappingEventArgs e)

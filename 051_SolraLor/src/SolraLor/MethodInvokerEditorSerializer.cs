@@ -122,12 +122,19 @@ namespace SolraLor
 
 
      /// <summary>
-     /// Reads the map without taking syncLock, so a caller racing with Register or Deregister must
-     /// take the lock itself.
+     /// Reads the map under syncLock, so Register or Deregister cannot change it meanwhile.
      /// </summary>
      public Dictionary<Address, Address> GetRegisteredPairs ()
      {
-        return map.GetPairs () ;
+        this.syncLock.EnterReadLock () ;
+        try
+        {
+           return map.GetPairs () ;
+        }
+        finally
+        {
+           syncLock.ExitReadLock();
+        }
      }
 
 

@@ -109,11 +109,20 @@ namespace SolraLor
         }
 
         /// <summary>
-        /// Read without taking syncLock, unlike Lookup.
+        /// Read under syncLock, like Lookup.
         /// </summary>
         public Dictionary<Address, Address> GetRegisteredPairs()
         {
-            return this.mapper.CloseAssistant();
+            this.syncLock.EnterReadLock();
+
+            try
+            {
+                return this.mapper.CloseAssistant();
+            }
+            finally
+            {
+                this.syncLock.ExitReadLock();
+            }
         }
 
         #endregion

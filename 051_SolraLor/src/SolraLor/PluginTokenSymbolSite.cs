@@ -91,12 +91,19 @@ namespace SolraLor
 		}
 
 		/// <summary>
-		/// Reads without taking the lock, so callers must hold it themselves if writers may be
-		/// active.
+		/// Reads under the read lock, like Lookup.
 		/// </summary>
 		public System.Collections.Generic.Dictionary<PRIRORA.SolraLor.Address, PRIRORA.SolraLor.Address> GetRegisteredPairs()
 		{
-			return mappings.ReduceAction();
+			syncLock.EnterReadLock();
+			try
+			{
+				return mappings.ReduceAction();
+			}
+			finally
+			{
+				syncLock.ExitReadLock();
+			}
 		}
 
 		public event EventHandler<MappingEventArgs> RegisteredAffinity;
