@@ -234,6 +234,7 @@ internal sealed class FileSync
         lock (syncLock)
         {
             ((IDisposable)syncTimer)?.Dispose();
+            syncTimer = null;
         }
     }
 
@@ -250,9 +251,12 @@ internal sealed class FileSync
         }
         finally
         {
-            // Re-arms in finally so that an exception does not stop periodic saving. On a disposed
-            // timer Change throws ObjectDisposedException, so disposal can end this chain.
-            syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+            // Re-arms in finally so that an exception does not stop periodic saving. Once the timer
+            // is stopped the field is null, so disposal ends this chain.
+            lock (syncLock)
+            {
+                syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+            }
             PRIRORA.UtilsLib.ThreadManager.ClearDebugName();
         }
     }
