@@ -204,6 +204,7 @@ namespace SolraLor
             lock (gate)
             {
                 timer?.Dispose();
+                timer = null;
             }
         }
         #endregion
@@ -220,7 +221,10 @@ namespace SolraLor
             finally
             {
                 // Runs even after an exception so periodic saving continues.
-                timer?.Change(dueTime: period, period: Timeout.InfiniteTimeSpan);
+                lock (gate)
+                {
+                    timer?.Change(dueTime: period, period: Timeout.InfiniteTimeSpan);
+                }
                 ThreadManager.ClearDebugName();
             }
         }
