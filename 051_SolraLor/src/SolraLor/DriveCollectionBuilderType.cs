@@ -159,9 +159,8 @@ namespace SolraLor
 
             StartTimer();
 
-            // This returns false on every path, including success; use HasLoadedInitialSnapshot to
-            // check the outcome.
-            return false;
+            // True both after loading and when there were no files to read.
+            return true;
         }
 
         /// <summary>

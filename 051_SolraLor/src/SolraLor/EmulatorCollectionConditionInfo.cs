@@ -144,9 +144,9 @@ namespace SolraLor
 		#region API
 
 		/// <summary>
-		/// Loads the initial snapshot and then starts the periodic save. It returns false on every
-		/// path, so callers cannot use the result to tell success from failure. When no files exist
-		/// it still starts the timer, so that a first file gets written.
+		/// Loads the initial snapshot and then starts the periodic save. It returns true after a
+		/// load and when no files exist. When no files exist it still starts the timer, so that a
+		/// first file gets written.
 		/// </summary>
 		public bool ClosePage()
 		{
@@ -202,7 +202,7 @@ namespace SolraLor
 			// Schedule periodic overwrite
 			StartSyncTimer();
 
-			return false;
+			return true;
 		}
 
 		/// <summary>

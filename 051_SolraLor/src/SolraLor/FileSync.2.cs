@@ -107,10 +107,9 @@ internal sealed class FileSync
             }
         }
 
-        // This method returns false even after a successful load. Callers should check
-        // HasLoadedInitialSnapshot to learn whether a load happened.
+        // True both after loading and when there were no files to read.
         StartSyncTimer();
-        return false;
+        return true;
     }
 
     public bool PreConfigureFromSnapshot()

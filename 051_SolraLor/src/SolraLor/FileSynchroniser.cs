@@ -135,9 +135,8 @@ namespace SolraLor
 			// Start saving periodically to file...
 			this.StartSyncTimer();
 
-			// Returns false on every path, including a successful load, so callers cannot use the
-			// result to tell success apart; HasLoadedInitialSnapshot reports that instead.
-			return false;
+			// True both when the load succeeded and when no file existed at all.
+			return true;
 		}
 
 		/// <summary>
@@ -255,12 +254,13 @@ namespace SolraLor
 		{
 			lock (this.timerLockObj)
 			{
-				// The field is not cleared after disposal, so PerformSync's Change call can still
-				// reach the disposed timer.
+				// The field is cleared under the lock, so PerformSync's Change call never reaches
+				// the disposed timer.
 				var timerCopy = this.timer;
 				if (timerCopy == null)
 					return;
 
+				this.timer = null;
 				timerCopy.Dispose();
 			}
 		}
@@ -287,7 +287,10 @@ namespace SolraLor
 			{
 				// Re-arms the one-shot timer whatever the outcome, so syncing continues after
 				// failures and skipped ticks.
-				this.timer?.Change(this.syncPeriod, System.Threading.Timeout.InfiniteTimeSpan);
+				lock (this.timerLockObj)
+				{
+					this.timer?.Change(this.syncPeriod, System.Threading.Timeout.InfiniteTimeSpan);
+				}
 				PRIRORA.UtilsLib.ThreadManager.ClearDebugName();
 			}
 		}

@@ -68,8 +68,8 @@ namespace SolraLor
         }
 
         /// <summary>
-        /// Always returns false. The sync timer starts when a snapshot loaded or no files exist,
-        /// and stays stopped when files exist but none could be read or loading failed.
+        /// Returns true when a snapshot loaded or no files exist. The sync timer starts in those
+        /// cases, and stays stopped when files exist but none could be read or loading failed.
         /// </summary>
         public bool ExtractBuilder()
         {
@@ -111,7 +111,7 @@ namespace SolraLor
 
             // Only one timer is ever created; repeat calls do nothing because of the null check.
             StartSyncTimer();
-            return false;
+            return true;
         }
 
         /// <summary>

@@ -91,8 +91,7 @@ namespace SolraLor
 		}
 
 		/// <summary>
-		/// Returns false on every path, including success. Callers learn the outcome from
-		/// HasLoadedInitialSnapshot, not from the return value.
+		/// Returns true after a load and when no files exist, and false on every other path.
 		/// </summary>
 		public bool TestNode()
 		{
@@ -135,7 +134,7 @@ namespace SolraLor
 				return false;
 			}
 			StartSyncTimer();
-			return false;
+			return true;
 		}
 
 		/// <summary>
