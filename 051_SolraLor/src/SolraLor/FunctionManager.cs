@@ -51,8 +51,8 @@ namespace SolraLor {
 
     /// <summary>
     /// Each enumeration starts a fresh depth-first search from the source host with an empty path,
-    /// and routes are produced lazily as the caller iterates. Nothing is ever added to the visited
-    /// list, so only the path-following loop below limits cycles.
+    /// and routes are produced lazily as the caller iterates. Hosts on the current path are held in
+    /// the visited list, so no route visits a host twice.
     /// </summary>
     public IEnumerable<List<ConnectionID>> SearchComponent { get { return FindRoutes(_sourceHost, new List<ConnectionID>()); } }
 
@@ -89,6 +89,8 @@ namespace SolraLor {
         .Select(ToNodeStream);
 
       // For each neighbour *that isn't 'uninteresting'*:
+      _visitedHosts.Add(currentHost);
+      try {
       foreach (var child in currentChildren) {
         // Generate an updated Queue that considers the adjacent node to be visited.
         var newPath = new List<ConnectionID>(path) { child.Connection };
@@ -100,6 +102,9 @@ namespace SolraLor {
         // Build on the previously successful path and continue to seek out a path to the designated host.
         foreach (var possibleSuccessfulPath in FindRoutes(child.ToHost, newPath))
           yield return possibleSuccessfulPath;
+      }
+      } finally {
+        _visitedHosts.Remove(currentHost);
       }
 
       // END (FindSpanningTrees)
