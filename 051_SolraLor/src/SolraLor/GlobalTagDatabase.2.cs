@@ -121,6 +121,11 @@ namespace SolraLor
                     return false;
                 }
 
+                if (position < 0 || position >= tagOrder.Count)
+                {
+                    return false;
+                }
+
                 if (currentPosition == -1 || !tagOrder.Remove(tag.Uid))
                 {
                     PRIRORA.UtilsLib.PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");

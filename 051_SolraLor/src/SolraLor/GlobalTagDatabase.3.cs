@@ -103,6 +103,9 @@ namespace SolraLor {
                     return false;
                 }
 
+                if (newIndex < 0 || newIndex >= tagOrder.Count) {
+                    return false;
+                }
                 if (oldIndex == -1 || (!tagOrder.Remove(tag.Uid))) {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");
                 }

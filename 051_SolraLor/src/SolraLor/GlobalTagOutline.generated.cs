@@ -126,6 +126,11 @@ namespace SolraLor
                     return false;
                 }
 
+                if (newIndex < 0 || newIndex >= tagOrder.Count)
+                {
+                    return false;
+                }
+
                 if (idx == -1
                     || !tagOrder.Remove(tag.Uid))
                 {

@@ -134,6 +134,11 @@ namespace SolraLor
                     return false;
                 }
 
+                if (newIndex < 0 || newIndex >= _displayOrder.Count)
+                {
+                    return false;
+                }
+
                 if (currentIndex == -1 || !_displayOrder.Remove(tag.Uid))
                 {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");

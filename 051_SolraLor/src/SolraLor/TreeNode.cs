@@ -109,6 +109,11 @@ namespace SolraLor
                     return false;
                 }
 
+                if (index < 0 || index >= sortedUids.Count)
+                {
+                    return false;
+                }
+
                 if (oldIndex == -1 || !sortedUids.Remove(tag.Uid))
                 {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");

@@ -93,11 +93,12 @@ namespace PRIRORA.SolraLor
                 var index = tagOrder.IndexOf(parentUri.Uid);
                 // Moving to the current index is a no-op and reports no change.
                 if (index == cancelAvailable) return false;
+                if (cancelAvailable < 0 || cancelAvailable >= tagOrder.Count) return false;
                 if (index == -1 || !tagOrder.Remove(parentUri.Uid)) {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");
                 }
-                // The index is not range-checked; after the removal valid values are 0 to Count-1,
-                // and anything else throws from Insert.
+                // The index was range-checked above; after the removal valid values are 0 to
+                // Count-1.
                 tagOrder.Insert(cancelAvailable, parentUri.Uid);
             }
             // Resort may move the tag again so top-level tags stay ahead of the rest, so the final
