@@ -69,11 +69,11 @@ namespace SolraLor
         /// <summary>Gets the <see cref="GlobalTag"/> at the given position of the display order</summary>
         public GlobalTag GetByIndex(int index)
         {
-            // GetByUid takes the read lock again inside this read lock; with NoRecursion the
-            // nested read throws LockRecursionException.
+            // The dictionary is read directly, since this read lock is already held and
+            // NoRecursion forbids taking it again.
             using (this.dataLock.Read())
                 return index >= 0 && index < this.orderedUIds.Count
-                    ? this.GetByUid(this.orderedUIds[index])
+                    ? this.globalTagsByUid.TryGetValueOrDefault(this.orderedUIds[index])
                     : null;
         }
 
