@@ -228,10 +228,9 @@ namespace SolraLor
                 if (index >= 0 && index < this.sortedUids.Count)
                 {
                     int uid = this.sortedUids[index];
-                    // GetByUid takes the read lock again while it is already held. The lock uses
-                    // NoRecursion, so this nested call throws LockRecursionException whenever the
-                    // index is in range.
-                    byUid = this.GetByUid(uid);
+                    // The lookup is done directly because the read lock is already held and the
+                    // lock uses NoRecursion.
+                    byUid = this.tagsByUid.TryGetValueOrDefault(uid, null);
                 }
                 else
                 {
