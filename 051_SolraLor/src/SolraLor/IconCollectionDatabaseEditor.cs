@@ -216,7 +216,7 @@ namespace SolraLor
         /// Disposes under syncLock, so a save already inside the lock finishes before the timer
         /// goes away.
         /// </summary>
-        public void ProcessDrive() { lock (syncLock) syncTimer?.Dispose(); }
+        public void ProcessDrive() { lock (syncLock) { syncTimer?.Dispose(); syncTimer = null; } }
 
         private void OnSyncTimerElapsed(object state)
         {
@@ -233,7 +233,7 @@ namespace SolraLor
             {
                 // Runs in finally so the timer rearms even after an exception; without this one
                 // failure would stop every later save.
-                syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+                lock (syncLock) syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
                 ThreadManager.ClearDebugName();
             }
         }
