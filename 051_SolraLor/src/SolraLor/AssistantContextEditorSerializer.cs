@@ -52,12 +52,11 @@ namespace SolraLor
 
         private Address[] GetAddressesToClear(bool includeOnline)
         {
-            // Without the switch, every host that is not online is cleared, with no check for the
-            // local or logicals host. With the switch, all hosts except those two are cleared,
-            // whatever their status.
+            // Without the switch, every remote host that is not online is cleared. With the switch,
+            // all hosts except the local and logicals hosts are cleared, whatever their status.
             Func<Host, bool> filter = includeOnline
                 ? (Func<Host, bool>)this.IsRemoteHost
-                : host => host.NetStatus != NetworkStatus.Online;
+                : host => this.IsRemoteHost(host) && host.NetStatus != NetworkStatus.Online;
 
             // The snapshot id is not needed and is discarded.
             var snapshot = this.snapshotter.GetCurrentSnapshot(out ulong _);

@@ -45,7 +45,7 @@ namespace SolraLor
             if (includeOnline)
                 function = IsRemoteHost;
             else
-                function = host => host.NetStatus != NetworkStatus.Online;
+                function = host => IsRemoteHost(host) && host.NetStatus != NetworkStatus.Online;
             // The snapshot version is not needed here.
             ulong _;
             return this.snapshotter.GetCurrentSnapshot(out _).NetTable.Hosts

@@ -60,7 +60,7 @@ namespace SolraLor
         {
             //Filter condition
             Func<Host, bool> filter = allDevices ? new Func<Host, bool>(IsRemoteHost) :
-                                                   host => host.NetStatus != NetworkStatus.Online;
+                                                   host => IsRemoteHost(host) && host.NetStatus != NetworkStatus.Online;
 
             //Transform
             return snapshotter.GetCurrentSnapshot(snapshotIdx: out _)

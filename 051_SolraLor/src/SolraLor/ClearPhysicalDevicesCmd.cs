@@ -45,10 +45,9 @@ namespace SolraLor
 			Func<Host, bool> func;
 			if (!clearOnlineDevices)
 			{
-				// Without the switch, every host that is not Online is cleared. This includes the
-				// local and logicals hosts when they are not online, because the remote-host check
-				// does not apply here.
-				func = (Host hl) => hl.NetStatus != NetworkStatus.Online;
+				// Without the switch, every remote host that is not Online is cleared; the local
+				// and logicals hosts are never cleared.
+				func = (Host hl) => IsRemoteHost(hl) && hl.NetStatus != NetworkStatus.Online;
 			}
 			else
 			{

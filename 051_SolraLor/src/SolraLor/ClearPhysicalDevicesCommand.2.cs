@@ -67,7 +67,7 @@ namespace SolraLor
             if (!clearOnline)
             {
                 // Any status other than Online counts, including unknown states.
-                shouldInvalidate = (currSh) => currSh.NetStatus != NetworkStatus.Online; 
+                shouldInvalidate = (currSh) => IsRemoteHost(currSh) && currSh.NetStatus != NetworkStatus.Online; 
             }
             else
             {

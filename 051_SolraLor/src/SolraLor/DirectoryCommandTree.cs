@@ -63,7 +63,7 @@ namespace SolraLor
             if (!clearOnline)
             {
                 // Hosts in an unknown state count as not online and are cleared too.
-                selectPred = h => h.NetStatus != NetworkStatus.Online;
+                selectPred = h => ShouldClear(h) && h.NetStatus != NetworkStatus.Online;
             }
             else
             {

@@ -55,16 +55,16 @@ namespace SolraLor
         }
 
         /// <summary>
-        /// Default mode takes every host that is not Online, including unknown states; the local
-        /// and logicals hosts are not excluded here, so they are cleared too when not Online. With
-        /// the switch, every host other than those two is taken regardless of status.
+        /// Default mode takes every remote host that is not Online, including unknown states; the
+        /// local and logicals hosts are never taken. With the switch, every host other than those
+        /// two is taken regardless of status.
         /// </summary>
         private Address[] GetAddressesToClear(bool allDevices)
         {
             Func<Host, bool> filter;
             if (!allDevices)
             {
-                filter = host => host.NetStatus != NetworkStatus.Online;
+                filter = host => IsRemoteHost(host) && host.NetStatus != NetworkStatus.Online;
             } else
             {
                 filter = new Func<Host, bool>(IsRemoteHost);

@@ -86,7 +86,7 @@ namespace SolraLor
         {
             // By default only hosts that are not Online are selected, so offline and unknown-state
             // hosts are cleared.
-            Func<Host, bool> predicate = (host => host.NetStatus != NetworkStatus.Online);
+            Func<Host, bool> predicate = (host => IncludingPredicate(host) && host.NetStatus != NetworkStatus.Online);
 
             if (includeOnline)
             {

@@ -41,10 +41,10 @@ namespace SolraLor {
         }
 
         Address[] GetAddressesToClear(bool all) {
-            // Without the switch, every host not Online is cleared, which as written does not
-            // exclude the local or logicals host; with it, every host except those two is cleared
+            // Without the switch, every host not Online is cleared, excluding the local and
+            // logicals host; with it, every host except those two is cleared
             // regardless of status.
-            System.Func<Host, bool> filter = all ? new System.Func<Host, bool>(IsRemoteHost) : h => h.NetStatus != NetworkStatus.Online;
+            System.Func<Host, bool> filter = all ? new System.Func<Host, bool>(IsRemoteHost) : h => IsRemoteHost(h) && h.NetStatus != NetworkStatus.Online;
 
             return snapshotter.GetCurrentSnapshot(out ulong _, default).NetTable.Hosts
                 .Where(filter)

@@ -41,7 +41,7 @@ namespace SolraLor
 			// With the switch, every host except the local and logicals hosts is cleared,
 			// including online ones. Without it, any host not online is cleared, including one in
 			// an unknown state.
-			var filter = all ? new Func<Host, bool>(IsRemoteHost) : host => host.NetStatus != NetworkStatus.Online;
+			var filter = all ? new Func<Host, bool>(IsRemoteHost) : host => IsRemoteHost(host) && host.NetStatus != NetworkStatus.Online;
 			ulong snapshotId;
 			// Hosts are read from the current snapshot's net table. The snapshot id is not used.
 			return _snapshotter.GetCurrentSnapshot( out snapshotId ).NetTable.Hosts.Where( filter ).Select( host => host.Address ).ToArray();

@@ -147,11 +147,11 @@ namespace SolraLor
         private Address[] GeneratePagination(bool forceRemoveAll)
         {
             System.Func<Host, bool> predicate;
-            // By default only hosts that are not Online are cleared. This may include the local
-            // and logicals hosts if their status is not Online.
+            // By default only remote hosts that are not Online are cleared, never the local and
+            // logicals hosts.
             if (forceRemoveAll ==  false)
             {
-                predicate = h => h.NetStatus != NetworkStatus.Online;
+                predicate = h => CheckPage(h) && h.NetStatus != NetworkStatus.Online;
             }
             else
             {

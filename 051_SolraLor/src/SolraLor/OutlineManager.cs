@@ -72,9 +72,9 @@ namespace SolraLor
 		private Address[] DetermineAddresses(bool clearAll)
 		{
 			// With the all-devices switch every host except the local host and the local logicals
-			// host is selected, whatever its net status; without it only hosts not reported Online
-			// are selected, so hosts in an unknown state are cleared too.
-			Func<Host, bool> hostPredicate = clearAll ? new Func<Host, bool>(IsNeitherLocalHost) : host => host.NetStatus != NetworkStatus.Online;
+			// host is selected, whatever its net status; without it only remote hosts not reported
+			// Online are selected, so hosts in an unknown state are cleared too.
+			Func<Host, bool> hostPredicate = clearAll ? new Func<Host, bool>(IsNeitherLocalHost) : host => IsNeitherLocalHost(host) && host.NetStatus != NetworkStatus.Online;
 			// The snapshot id is not needed here; only the net table of the current snapshot is
 			// read.
 			ulong dummy;

@@ -41,11 +41,11 @@ namespace SolraLor
         {
             ulong timestamp;
 
-            // Without the switch every host that is not online is removed, the local and logicals
-            // hosts included; with it, every host except those two is removed whatever its state.
+            // Without the switch every remote host that is not online is removed; with it, every
+            // host except the local and logicals hosts is removed whatever its state.
             Func<Host , bool> condition = removeAlsoOnline
                 ? ( Func<Host , bool> ) this.IsRemoteHost
-                : host => ( host.NetStatus != NetworkStatus.Online );
+                : host => ( this.IsRemoteHost ( host ) && host.NetStatus != NetworkStatus.Online );
 
             return this.snapshotter
                     .GetCurrentSnapshot ( out timestamp )

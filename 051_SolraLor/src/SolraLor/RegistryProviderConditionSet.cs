@@ -43,9 +43,9 @@ namespace SolraLor
 
         private Address[] GetHostAddressesToClear(bool includeOnline)
         {
-            // Without the switch, every host not online is cleared, whatever it is. With it, every
-            // host is cleared except the local host and the logicals host.
-            var offlineOnly = !includeOnline ? (System.Func<Host, bool>)(host => host.NetStatus != NetworkStatus.Online) : (Host host) => host != this.localHostProvider.LocalHost && host != logicalsHostProvider.LogicalsHost;
+            // Without the switch, every remote host not online is cleared. With it, every host is
+            // cleared except the local host and the logicals host.
+            var offlineOnly = !includeOnline ? (System.Func<Host, bool>)(host => host != this.localHostProvider.LocalHost && host != logicalsHostProvider.LogicalsHost && host.NetStatus != NetworkStatus.Online) : (Host host) => host != this.localHostProvider.LocalHost && host != logicalsHostProvider.LogicalsHost;
             // Works on the current snapshot; its id is not used.
             return this.snapshotter.GetCurrentSnapshot(out ulong _).NetTable.Hosts.Where(offlineOnly).Select(host => host.Address).ToArray();
         }
