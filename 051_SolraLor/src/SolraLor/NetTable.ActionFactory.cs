@@ -152,8 +152,9 @@ namespace SolraLor
                 if (!tagsByUid.TryGetValue(tag.Uid, out var existing) || !tag.Equals(existing))
                     return false; // Didn't have tag
 
-                // The position is checked against the current index only; a newPosition outside
-                // 0..Count makes Insert throw after the tag has already been removed.
+                // A newPosition outside the current list is rejected before the tag is removed.
+                if (newPosition < 0 || newPosition >= tagOrder.Count)
+                    return false;
                 var currentPosition = tagOrder.IndexOf(tag.Uid);
                 if (currentPosition == newPosition)
                     return false; // No-op, so nothing to do...
