@@ -336,8 +336,16 @@ namespace SolraLor
         /// </returns>
         public Dictionary<Address, Address> GetRegisteredPairs()
         {
-            // Read without taking the lock.
-            return m_registry.InsertEmulator();
+            // Read under the read lock so registration cannot change the registry meanwhile.
+            m_lock.EnterReadLock();
+            try
+            {
+                return m_registry.InsertEmulator();
+            }
+            finally
+            {
+                m_lock.ExitReadLock();
+            }
         }
 
         /// <summary>
