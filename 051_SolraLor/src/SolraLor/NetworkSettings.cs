@@ -60,6 +60,8 @@ namespace SolraLor
 			// Marks the host as on the current path so neither helper offers a link back into it,
 			// which keeps every route free of cycles.
 			visitedHosts.Add(host);
+			try
+			{
 			var currentConnections = GetStaticConnections(host);
 			var dataConnections = GetDynamicConnections(host);
 
@@ -85,10 +87,13 @@ namespace SolraLor
 				// the path of the caller again.
 				path.Pop();
 			}
-
-			// Frees the host so other branches may route through it; this state is shared, so
-			// enumerations must not overlap.
-			visitedHosts.Remove(host);
+			}
+			finally
+			{
+				// Frees the host so other branches may route through it; this state is shared, so
+				// enumerations must not overlap.
+				visitedHosts.Remove(host);
+			}
 		}
 		private readonly System.Collections.Generic.List<HostID> visitedHosts = new System.Collections.Generic.List<HostID>();
 
