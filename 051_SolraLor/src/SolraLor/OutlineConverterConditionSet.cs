@@ -170,7 +170,7 @@ namespace SolraLor
 				if (index >= 0 && index < sortedUids.Count)
 				{
 					int uid = sortedUids[index];
-					return GetByUid(uid);
+					return tagsByUid.TryGetValueOrDefault(uid, null);
 				}
 				return null;
 			}
