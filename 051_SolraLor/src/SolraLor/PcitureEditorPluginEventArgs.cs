@@ -234,6 +234,7 @@ namespace SolraLor
 			lock (syncLock)
 			{
 				syncTimer?.Dispose();
+				syncTimer = null;
 			}
 		}
 
@@ -254,7 +255,10 @@ namespace SolraLor
 			finally
 			{
 				// Runs on every path, including after an exception, to schedule the next tick.
-				syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+				lock (syncLock)
+				{
+					syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+				}
 				PRIRORA.UtilsLib.ThreadManager.ClearDebugName();
 			}
 		}
