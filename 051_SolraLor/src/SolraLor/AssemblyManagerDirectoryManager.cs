@@ -65,6 +65,11 @@ namespace SolraLor
                 try
                 {
                     var target = domainsManager.Resolve(new DomainName(targetString), IoStyle.ByName);
+                    if (target.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '" + targetString + "'");
+                        return;
+                    }
                     // The filter matches domains within the target, so a parent domain also
                     // selects permissions on its subdomains.
                     permissions = permissions.TargetingDomainsWithin(target);

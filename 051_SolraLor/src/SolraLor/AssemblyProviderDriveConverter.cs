@@ -59,11 +59,16 @@ namespace SolraLor
             string target;
             if (arguments.GetValueForArgument("target", out target))
             {
-                // An unresolvable target is expected to raise ArgumentException here rather than
-                // return a masked address.
+                // An unresolvable target raises ArgumentException here or returns a masked
+                // address.
                 try
                 {
                     var targetAddress = _domainsManager.Resolve(new DomainName(target));
+                    if (targetAddress.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '" + target + "'");
+                        return;
+                    }
                     allPermissions = allPermissions.TargetingDomainsWithin(targetAddress);
                 }
                 catch (ArgumentException)

@@ -276,6 +276,11 @@ namespace SolraLor
                 try
                 {
                     Address targetAddress = domainsManager.Resolve(new DomainName(target));
+                    if (targetAddress.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '" + target + "'");
+                        return;
+                    }
                     // This filter matches every permission whose target lies within the resolved
                     // domain, not only the domain itself.
                     selectedPermissions = selectedPermissions.TargetingDomainsWithin(targetAddress);

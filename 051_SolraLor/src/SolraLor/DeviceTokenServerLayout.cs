@@ -60,10 +60,15 @@ namespace SolraLor
             {
                 try
                 {
-                    // Here resolution failure is expected as an ArgumentException rather than a
-                    // masked address.
+                    // Here resolution failure comes as an ArgumentException or as a masked
+                    // address.
                     var targetAddress =
                         this.net.Domains.Resolve(new DomainName(value));
+                    if (targetAddress.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '{0}'", value);
+                        return;
+                    }
                     // Matches permissions whose target lies within the resolved domain, not only
                     // exact matches.
                     rules = rules.TargetingDomainsWithin(targetAddress);

@@ -75,6 +75,11 @@ namespace SolraLor
                 try
                 {
                     var resolvedTarget = this.domainManager.Resolve(new DomainName(targetDomain), IoStyle.Invariant);
+                    if (resolvedTarget.IsFullyMasked)
+                    {
+                        Console.WriteLine(string.Format(" Unable to resolve domain '{0}'", targetDomain));
+                        return;
+                    }
                     // Matches permissions whose target lies within the resolved domain, not only
                     // the exact domain.
                     permissions = permissions.TargetingDomainsWithin(resolvedTarget);

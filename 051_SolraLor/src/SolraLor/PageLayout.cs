@@ -67,6 +67,11 @@ namespace SolraLor
 				try
 				{
 					Address resource = domainsManager.Resolve(new DomainName(target));
+					if (resource.IsFullyMasked)
+					{
+						Console.WriteLine(" Unable to resolve domain '" + target + "'");
+						return;
+					}
 					permissions = permissions.TargetingDomainsWithin(resource);
 				}
 				catch (ArgumentException)

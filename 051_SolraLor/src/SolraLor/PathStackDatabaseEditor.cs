@@ -73,6 +73,11 @@ namespace SolraLor
 				try
 				{
 					Address targetAddress = _domainsManager.Resolve(new DomainName(targetName), IoStyle.Null);
+					if (targetAddress.IsFullyMasked)
+					{
+						Console.WriteLine(" Unable to resolve domain '" + targetName + "'");
+						return;
+					}
 					// This keeps permissions whose target lies within the given domain, not only
 					// exact matches.
 					query = query.TargetingDomainsWithin(targetAddress);

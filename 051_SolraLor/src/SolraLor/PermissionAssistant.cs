@@ -221,11 +221,16 @@ namespace SolraLor
             string targetStr;
             if (args.GetValueForArgument("target", out targetStr))
             {
-                // Here a target that cannot be resolved is detected by an ArgumentException rather
-                // than a masked address check.
+                // Here a target that cannot be resolved is detected by an ArgumentException or by
+                // a masked address check.
                 try
                 {
                     Address target = m_netManager.Domains.Resolve(new DomainName(targetStr));
+                    if (target.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '{0}'", targetStr);
+                        return;
+                    }
                     permissions = permissions.TargetingDomainsWithin(target);
                 }
                 catch (ArgumentException)

@@ -167,10 +167,15 @@ namespace SolraLor
             {
                 try
                 {
-                    // Here failure is signalled by ArgumentException, not by a masked address.
+                    // Here failure is signalled by ArgumentException or by a masked address.
                     // Only that exception type is caught, and any other exception escapes the
                     // command.
                     var address = _domains.Resolve(new DomainName(target), IoStyle.Routing);
+                    if (address.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '" + target + "'");
+                        return;
+                    }
                     perms = perms.TargetingDomainsWithin(address);
                 }
                 catch (ArgumentException)

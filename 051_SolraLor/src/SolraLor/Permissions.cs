@@ -249,6 +249,11 @@ namespace SolraLor
         try
         {
           var targetAddress = m_domains.Resolve(new DomainName(target));
+          if (targetAddress.IsFullyMasked)
+          {
+            Console.WriteLine(" Unable to resolve domain '" + target + "'");
+            return;
+          }
           // This keeps permissions whose target lies within the given domain, not only exact
           // matches.
           eligibles = eligibles.TargetingDomainsWithin(targetAddress);

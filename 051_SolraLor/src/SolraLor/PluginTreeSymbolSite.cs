@@ -90,6 +90,11 @@ namespace SolraLor
                 try
                 {
                     var targetAddress = _domains.Resolve(new DomainName(target), new RoutingAssignerArgs.IoStyle());
+                    if (targetAddress.IsFullyMasked)
+                    {
+                        Console.WriteLine($" Unable to resolve domain '{target}'");
+                        return;
+                    }
 
                     permissions = permissions.TargetingDomainsWithin(targetAddress);
                 }

@@ -275,6 +275,11 @@ namespace SolraLor
 				try
 				{
 					var targetAddress = this._domainsManager.Resolve(new DomainName(target), IoStyle.Responder);
+					if (targetAddress.IsFullyMasked)
+					{
+						Console.WriteLine(" Unable to resolve domain '" + target + "'");
+						return;
+					}
 					eligible = eligible.TargetingDomainsWithin(targetAddress);
 				}
 				catch (ArgumentException)

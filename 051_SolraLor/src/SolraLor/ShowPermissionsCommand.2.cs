@@ -78,6 +78,11 @@ namespace SolraLor
                 try
                 {
                     var target = domainsManager.Resolve(new DomainName(targetString));
+                    if (target.IsFullyMasked)
+                    {
+                        System.Console.WriteLine(" Unable to resolve domain '" + targetString + "'");
+                        return;
+                    }
                     // Matches targets within the resolved domain, not only exact matches.
                     permissions = permissions.TargetingDomainsWithin(target);
                 }

@@ -79,6 +79,11 @@ namespace SolraLor
                 {
                     Address target = net.Domains.Resolve(new DomainName(argumentValue),
                                                        IoStyle.DefaultCommandLike);
+                    if (target.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '{0}'", argumentValue);
+                        return;
+                    }
                     permissions = permissions.TargetingDomainsWithin(target);
                 }
                 catch (ArgumentException)

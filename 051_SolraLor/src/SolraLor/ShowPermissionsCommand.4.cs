@@ -78,6 +78,11 @@ namespace SolraLor
                 try
                 {
                     var targetAddress = netManager.Domains.Resolve(new DomainName(target), IoStyle.EnGarde);
+                    if (targetAddress.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '{0}'", target);
+                        return;
+                    }
                     // This filter keeps permissions whose target lies within the resolved domain,
                     // not only exact matches. An ArgumentException from resolution is reported as
                     // an unresolvable domain.

@@ -58,10 +58,15 @@ namespace SolraLor
             if (arguments.GetValueForArgument("target", out string target_name))
             {
                 // The target is resolved differently: a name that cannot be resolved is reported
-                // through ArgumentException.
+                // through ArgumentException or a masked address.
                 try
                 {
                     Address addressArg = domainsManager.Resolve(new DomainName(target_name));
+                    if (addressArg.IsFullyMasked)
+                    {
+                        WriteLine(" Unable to resolve domain '" + target_name + "'");
+                        return;
+                    }
                     // Matches permissions whose target lies within the given address, not only
                     // exact matches.
                     permissions = permissions.TargetingDomainsWithin(addressArg);

@@ -59,8 +59,12 @@ namespace SolraLor
 			if (arguments.GetValueForArgument ("target" , out target)) {
 				try {
 					Address targetAddress = this.domainsManager.Resolve (new DomainName (target) , default(IoStyle)) ;
-					// A target that cannot be resolved is detected only by an ArgumentException. A
-					// fully masked result here is not rejected.
+					if (targetAddress.IsFullyMasked) {
+						Console.WriteLine (" Unable to resolve domain '" + target + "'") ;
+						return;
+					}
+					// A target that cannot be resolved is detected by an ArgumentException or a
+					// fully masked result.
 					permissions = permissions.TargetingDomainsWithin (targetAddress) ;
 				}
 				catch (ArgumentException) {

@@ -71,6 +71,11 @@ namespace SolraLor
                 try
                 {
                     var targetDomain = m_domainsManager.Resolve(new DomainName(targetStr));
+                    if (targetDomain.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '" + targetStr + "'");
+                        return;
+                    }
                     // The target filter keeps permissions whose target lies within this domain,
                     // not only exact matches.
                     permissions = permissions.TargetingDomainsWithin(targetDomain);

@@ -658,11 +658,16 @@ namespace SolraLor
             string targetName;
             if (arguments.GetValueForArgument("target", out targetName))
             {
-                // Here an unresolvable target is detected by catching ArgumentException, not by
+                // Here an unresolvable target is detected by catching ArgumentException and by
                 // checking for a masked address.
                 try
                 {
                     PRIRORA.SolraLor.Address target = domainsManager.Resolve(new PRIRORA.SolraLor.DomainName(targetName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.NONE);
+                    if (target.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '" + targetName + "'");
+                        return;
+                    }
                     // Targets match any domain within the resolved address, not only exact
                     // matches.
                     permissions = permissions.TargetingDomainsWithin(target);

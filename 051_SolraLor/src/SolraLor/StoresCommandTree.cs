@@ -75,6 +75,11 @@ namespace SolraLor
                 {
                     var domain
                         = domainManager.Resolve(new DomainName(domainStr), RoutingAssignerArgs.IoStyle.Default);
+                    if (domain.IsFullyMasked)
+                    {
+                        Console.WriteLine(string.Format(" Unable to resolve domain '{0}'", domainStr));
+                        return;
+                    }
                     permissions = permissions.TargetingDomainsWithin(domain);
                 }
                 catch (ArgumentException)

@@ -62,9 +62,14 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
             {
                 try
                 {
-                    // Target resolution reports failure by throwing ArgumentException here, unlike
-                    // the masked check used for the client.
+                    // Target resolution reports failure by throwing ArgumentException or by a
+                    // masked address, as for the client.
                     Address target = this.netManager.Domains.Resolve(new DomainName(targetName), PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.LastMatching);
+                    if (target.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '{0}'", targetName);
+                        return;
+                    }
                     // Matches permissions whose target lies within the resolved domain, not just
                     // exact matches.
                     permissions = permissions.TargetingDomainsWithin(target);
