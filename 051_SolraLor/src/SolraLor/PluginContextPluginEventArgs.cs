@@ -185,9 +185,8 @@ namespace SolraLor
                 if (index >= 0 && index < valueOrder.Count)
                 {
                     var uid = valueOrder[index];
-                    // Re-enters the read lock; this relies on the lock allowing recursive reads on
-                    // the same thread.
-                    return GetByUid(uid);
+                    // Looked up directly, as the read lock is already held here.
+                    return keyedValues.TryGetValueOrDefault(uid);
                 }
                 return null;
             }
