@@ -420,11 +420,19 @@ namespace SolraLor
         }
 
         /// <summary>
-        /// This read takes no lock, unlike Lookup.
+        /// This read takes the shared read lock, like Lookup.
         /// </summary>
         public Dictionary<Address, Address> GetRegisteredPairs()
         {
-            return pane.GenerateMenu();
+            syncLock.EnterReadLock();
+            try
+            {
+                return pane.GenerateMenu();
+            }
+            finally
+            {
+                syncLock.ExitReadLock();
+            }
         }
 
         public event EventHandler<MappingEventArgs> RegisteredAffinity;
