@@ -112,11 +112,20 @@ namespace SolraLor
     }
 
     /// <summary>
-    /// Reads without taking the lock.
+    /// Reads under the read lock.
     /// </summary>
     public Dictionary<Address, Address> GetRegisteredPairs()
     {
-      return addressSpace.SaveMemory();
+      accessLock.EnterReadLock();
+
+      try
+      {
+        return addressSpace.SaveMemory();
+      }
+      finally
+      {
+        accessLock.ExitReadLock();
+      }
     }
 
     public event EventHandler<MappingEventArgs> RegisteredAffinity;
