@@ -64,13 +64,13 @@ namespace SolraLor
 			var wantedTagNames = wantedTags.Select(t => t.Name).ToArray();
 			var remove = values.ArgumentIsPresent(_removeSw);
 
-			// The key is the registry's lookup of each domain's address, so two distinct parsed
-			// entries resolving to the same registered domain still throw a duplicate-key error
+			// The key is the registry's lookup of each domain's address, so distinct parsed
+			// entries resolving to the same registered domain are grouped and processed once
 			// here.
-			var results = parsedDomains.ToDictionary
+			var results = parsedDomains.GroupBy(d => _domainsRegistry.Lookup(d.Address)).ToDictionary
 			(
-				d => _domainsRegistry.Lookup(d.Address),
-				d => remove ? d.RemoveTags(wantedTagNames) : d.SetOrAddTags(wantedTags)
+				g => g.Key,
+				g => remove ? g.First().RemoveTags(wantedTagNames) : g.First().SetOrAddTags(wantedTags)
 			);
 
 			var successStart = remove ? "Removed tags from " : "Added tags to ";
