@@ -22,9 +22,9 @@ namespace SolraLor
         /// <param name="initialFileName">The initial snapshot file name, file-rotates will add a suffix with and index</param>
         public ProjectProviderActivityService(string initialFileName)
         {
-            // Directory may be empty for a bare file name; Directory.Exists then returns false and
-            // no files are listed.
-            this.directory = Path.GetDirectoryName(initialFileName);
+            // Directory may be empty for a bare file name; the working directory is then used.
+            var initialDirectory = Path.GetDirectoryName(initialFileName);
+            this.directory = string.IsNullOrEmpty(initialDirectory) ? "." : initialDirectory;
             baseFileName = Path.GetFileNameWithoutExtension(initialFileName);
             extension = Path.GetExtension(initialFileName);
         }
@@ -80,7 +80,7 @@ namespace SolraLor
                 return false;
 
             return
-                ulong.TryParse(new string(fileName.SkipWhile(x => !char.IsDigit(x)).TakeWhile(char.IsDigit).ToArray()),
+                ulong.TryParse(new string(fileName.Substring(this.baseFileName.Length).SkipWhile(x => !char.IsDigit(x)).TakeWhile(char.IsDigit).ToArray()),
                     out sequenceNumber);
         }
 
