@@ -29,6 +29,7 @@ namespace SolraLor
         private readonly FileRotateLib.FileRotator fileRotator;
 
         private Timer syncTimer;
+        private bool isSyncStopped;
 
         private ulong? lastSavedSequenceNumber;
         private bool hasLoadedInitialSnapshot;
@@ -262,6 +263,7 @@ namespace SolraLor
                 if (localSyncTimer == null)
                     return;
 
+                this.isSyncStopped = true;
                 localSyncTimer.Dispose();
             }
         }
@@ -284,7 +286,11 @@ namespace SolraLor
             finally
             {
                 // The timer is re-armed in finally so that saving continues even after a failure.
-                this.syncTimer?.Change(this.period, Timeout.InfiniteTimeSpan);
+                lock (this.syncLock)
+                {
+                    if (!this.isSyncStopped)
+                        this.syncTimer?.Change(this.period, Timeout.InfiniteTimeSpan);
+                }
                 UtilsLib.ThreadManager.ClearDebugName();
             }
         }
