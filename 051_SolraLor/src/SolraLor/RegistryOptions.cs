@@ -35,6 +35,7 @@ namespace SolraLor
         private readonly FileRotator fileRotator;
         private bool hasLoadedInitialSnapshot;
         private bool hasPreconfiguredFromSnapshot;
+        private bool isSyncStopped;
 
         #endregion
 
@@ -326,6 +327,7 @@ namespace SolraLor
         {
             lock (syncLock)
             {
+                isSyncStopped = true;
                 syncTimer?.Dispose();
             }
         }
@@ -352,7 +354,11 @@ namespace SolraLor
             finally
             {
                 // Re-arms the one-shot timer after every attempt, whether it succeeded or failed.
-                syncTimer?.Change(period, Timeout.InfiniteTimeSpan);
+                lock (syncLock)
+                {
+                    if (!isSyncStopped)
+                        syncTimer?.Change(period, Timeout.InfiniteTimeSpan);
+                }
                 ThreadManager.ClearDebugName();
             }
         }
