@@ -292,9 +292,12 @@ namespace SolraLor {
                                                              "Failed to save SolraLor snapshot to file because {0}",
                                                              ex);
       } finally {
-        // Re-arms the one-shot timer for another period. Change on a disposed timer throws
-        // ObjectDisposedException.
-        logCollection?.Change(previousLine, Timeout.InfiniteTimeSpan);
+        // Re-arms the one-shot timer for another period. Once CloneOutline has disposed the timer,
+        // Change throws ObjectDisposedException and the timer stays stopped.
+        try {
+          logCollection?.Change(previousLine, Timeout.InfiniteTimeSpan);
+        } catch (ObjectDisposedException) {
+        }
         ThreadManager.ClearDebugName();
       }
     }
