@@ -63,6 +63,8 @@ namespace SolraLor
             // Marking the host before expanding stops a route from revisiting it, which prevents
             // cycles.
             visitedHosts.Add(host);
+            try
+            {
             foreach (ConnectionID current in Enumerables.Flatten(new[] { GetStaticConnections(host), GetDynamicConnections(host) }))
             {
                 route.Push(current);
@@ -85,7 +87,11 @@ namespace SolraLor
                 // as they were before it.
                 route.Pop();
             }
-            visitedHosts.Remove(host);
+            }
+            finally
+            {
+                visitedHosts.Remove(host);
+            }
         }
 
         private IEnumerable<ConnectionID> GetDynamicConnections(HostID host)
