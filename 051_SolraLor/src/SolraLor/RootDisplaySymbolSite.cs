@@ -67,8 +67,8 @@ namespace SolraLor
         }
 
         /// <summary>
-        /// Without the switch, any host not Online counts, including the local and logicals hosts
-        /// if they aren't Online. With the switch, every host except those two is taken regardless
+        /// Without the switch, any host not Online counts, except the local and logicals hosts.
+        /// With the switch, every host except those two is taken regardless
         /// of status.
         /// </summary>
         private Address[] GetOffendingDevices(bool clearAllDevices)
@@ -76,7 +76,7 @@ namespace SolraLor
             Func<Host, bool> offendingDevicesChecker;
 
             if(!clearAllDevices)
-                offendingDevicesChecker = h => h.NetStatus != NetworkStatus.Online;
+                offendingDevicesChecker = h => h.NetStatus != NetworkStatus.Online && IsRemoteHost(h);
             else
                 offendingDevicesChecker = IsRemoteHost;
 
