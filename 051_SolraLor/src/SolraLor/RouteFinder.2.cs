@@ -55,36 +55,41 @@ namespace SolraLor
             // from leading back into the current path, so no route visits a host twice.
             _visitedHosts.Add(hostID);
 
-            // Fixed cable connections are tried before dynamic port connections, so fixed routes
-            // are yielded first for each host.
-            foreach (ConnectionID connectionID in Enumerables.Flatten(new[] { GetStaticConnections(hostID), GetDynamicConnections(hostID) }))
+            try
             {
-                path.Push(connectionID);
-
-                HostID toHostID = connectionID.To.HostID;
-
-                //  reached the target, no need to go any further
-                if (toHostID == _targetHostID)
+                // Fixed cable connections are tried before dynamic port connections, so fixed routes
+                // are yielded first for each host.
+                foreach (ConnectionID connectionID in Enumerables.Flatten(new[] { GetStaticConnections(hostID), GetDynamicConnections(hostID) }))
                 {
-                    // The stack holds the newest hop on top; reversing gives the route in
-                    // source-to-target order.
-                    yield return path.Reverse().ToArray();
-                }
-                //  go on only while we're allowed to
-                else if (path.Count < MaxHops)
-                {
-                    // The same stack is shared through the recursion, so every push must be
-                    // matched by the pop below.
-                    foreach (ConnectionID[] route in FindRoutes(toHostID, path))
-                        yield return route;
-                }
+                    path.Push(connectionID);
 
-                path.Pop();
+                    HostID toHostID = connectionID.To.HostID;
+
+                    //  reached the target, no need to go any further
+                    if (toHostID == _targetHostID)
+                    {
+                        // The stack holds the newest hop on top; reversing gives the route in
+                        // source-to-target order.
+                        yield return path.Reverse().ToArray();
+                    }
+                    //  go on only while we're allowed to
+                    else if (path.Count < MaxHops)
+                    {
+                        // The same stack is shared through the recursion, so every push must be
+                        // matched by the pop below.
+                        foreach (ConnectionID[] route in FindRoutes(toHostID, path))
+                            yield return route;
+                    }
+
+                    path.Pop();
+                }
             }
-
-            // Unmarking on the way back lets other branches pass through this host, so distinct
-            // routes may share hosts.
-            _visitedHosts.Remove(hostID);
+            finally
+            {
+                // Unmarking on the way back lets other branches pass through this host, so distinct
+                // routes may share hosts.
+                _visitedHosts.Remove(hostID);
+            }
         }
 
         /// <summary>
