@@ -135,7 +135,7 @@ namespace SolraLor
         /// Attempts to load initial snapshot from file and, where appropriate, starts syncing to file.
         /// </summary>
         /// <returns>
-        /// Always <c>false</c>.
+        /// <c>true</c> after loading or when there were no files to read; otherwise <c>false</c>.
         /// </returns>
         public bool CheckAddin()
         {
@@ -192,9 +192,8 @@ namespace SolraLor
 
             StartSyncToFile();
 
-            // The result is false on every path, including success; callers cannot use it to
-            // detect a load.
-            return false;
+            // True both after loading and when there were no files to read.
+            return true;
         }
 
 
@@ -347,9 +346,10 @@ namespace SolraLor
             // Make sure that I am not disposing of timer in use by sync thread to file.
             lock (syncRoot)
             {
-                // The lock waits for any save still in progress. The timer field itself is not
-                // cleared, and OnTimer's finally calls Change on it afterwards.
+                // The lock waits for any save still in progress. The timer field is cleared so
+                // OnTimer's finally does not call Change on it afterwards.
                 timer?.Dispose();
+                timer = null;
             }
         }
 
@@ -380,7 +380,10 @@ namespace SolraLor
             {
                 // Re-arms for a single further run after every attempt, whether it succeeded or
                 // failed.
-                timer?.Change(period, Timeout.InfiniteTimeSpan);
+                lock (syncRoot)
+                {
+                    timer?.Change(period, Timeout.InfiniteTimeSpan);
+                }
                 ThreadManager.ClearDebugName();
             }
         }
