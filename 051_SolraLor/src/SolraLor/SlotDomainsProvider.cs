@@ -116,7 +116,7 @@ namespace SolraLor
         private IEnumerable<Domain> GetSubDomains(SubHost subHost)
         {
             // Signals.None is passed, the same as in GetFreeSubDomainIndex.
-            return DomainsManager.GetSubDomains(subHost.Address, RoutingAssignerArgs.IoStyle.Source, Signals.None);
+            return DomainsManager.GetSubDomains(subHost.Address, RoutingAssignerArgs.IoStyle.Undetermined, Signals.None);
         }
     }
 }
