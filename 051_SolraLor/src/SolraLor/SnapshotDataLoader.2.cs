@@ -14,6 +14,7 @@ namespace SolraLor {
                 PreConfigure(snapshot);
             }
             preConfigurator!.OpenIcon();
+            preConfigurator = null;
             return true;
         }
         /// <summary>

@@ -29,6 +29,7 @@ namespace SolraLor
             }
 
             this.configurer.FormatPciture();
+            this.configurer = null;
             return true;
         }
 
