@@ -354,6 +354,7 @@ namespace SolraLor
           return;
 
         this.syncTimer.Dispose ();
+        this.syncTimer = null;
       }
     }
 
@@ -375,10 +376,13 @@ namespace SolraLor
       }
       finally
       {
-        // Re-arms the one-shot timer even after a failure; once StopSyncTimer has disposed it,
-        // this can no longer schedule anything.
-        this.syncTimer?.Change (this.syncPeriod,
-                               Timeout.InfiniteTimeSpan);
+        // Re-arms the one-shot timer even after a failure; once StopSyncTimer has disposed and
+        // cleared it, this can no longer schedule anything.
+        lock (this.syncLock)
+        {
+          this.syncTimer?.Change (this.syncPeriod,
+                                 Timeout.InfiniteTimeSpan);
+        }
 
         ThreadManager.ClearDebugName ();
       }
