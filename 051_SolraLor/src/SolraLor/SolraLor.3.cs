@@ -162,9 +162,8 @@ namespace SolraLor
                 return;
             }
 
-            // Only letters and digits pass here, so whitespace is rejected even though CREATE
-            // accepts it. An empty name passes.
-            if (!name.All(char.IsLetterOrDigit))
+            // Letters, digits and whitespace pass here, as in CREATE. An empty name passes.
+            if (!name.All(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c)))
             {
                 Console.WriteLine("{0} is not a valid tag name.", name);
                 return;
