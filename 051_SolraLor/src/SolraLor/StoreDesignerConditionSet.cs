@@ -62,6 +62,8 @@ namespace SolraLor
             // Marks this host as on the current path so neither connection query offers it again
             // as a next hop; this is what keeps a route from revisiting a host.
             m_ValidatedHosts.Add(hostId);
+            try
+            {
 
             var hostConnections = GetDynamicPortConnections(hostId);
             var connectionToHost = GetNetConnections(hostId);
@@ -96,9 +98,13 @@ namespace SolraLor
                 currentPropStore.Pop(); // As we go back up the tree, we remove each node we visited as it is not longer part of the current path.
             }
 
-            // Unmarks the host on the way back up, so other routes that branch elsewhere may still
-            // pass through it.
-            m_ValidatedHosts.Remove(hostId);
+            }
+            finally
+            {
+                // Unmarks the host on the way back up, so other routes that branch elsewhere may still
+                // pass through it.
+                m_ValidatedHosts.Remove(hostId);
+            }
         }
 
         IEnumerable<ConnectionID> GetDynamicPortConnections(HostID hostId)
