@@ -41,12 +41,13 @@ namespace SolraLor
         {
             get
             {
-                if (!Directory.Exists(activeManager))
+                string searchDirectory = activeManager == "" ? "." : activeManager;
+                if (!Directory.Exists(searchDirectory))
                     return Enumerable.Empty<ulong>();
 
                 try
                 {
-                    return Directory.EnumerateFiles(activeManager)
+                    return Directory.EnumerateFiles(searchDirectory)
                         .Select(Path.GetFileNameWithoutExtension)
                         .Where(NavigateLine)
                         .Select(CheckSelection)
@@ -80,9 +81,9 @@ namespace SolraLor
             }
 
             // Skips to the first digit and parses that run. "snap_12.x" gives 12, and "snap2_5"
-            // gives 2 because digits in the base name count. No digits, or a run too long for
+            // gives 5 because the base name is skipped first. No digits, or a run too long for
             // ulong, fails.
-            return ulong.TryParse(new string(activeManager
+            return ulong.TryParse(new string(activeManager.Substring(this.wrapperSet.Length)
                 .SkipWhile(this.NavigateLine)
                 .TakeWhile(Char.IsDigit)
                 .ToArray()),
