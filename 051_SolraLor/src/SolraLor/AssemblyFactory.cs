@@ -299,7 +299,8 @@ namespace SolraLor
 
             // The result is read back from the property after assignment, so if the setter refuses
             // or changes the value, the message reports a failure.
-            string newName = domain.Name = name;
+            domain.Name = name;
+            string newName = domain.Name;
             Console.WriteLine(
                 newName != name
                     ? "Failed to set domain '{0}' name to {1}"

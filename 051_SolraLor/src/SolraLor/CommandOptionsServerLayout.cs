@@ -202,17 +202,18 @@ namespace SolraLor
 
         private static void SetName(Domain domain, string name)
         {
-            // The assignment expression yields the value assigned, not a re-read of the property.
-            // As written, nameValue therefore always equals name.
-            string nameValue = domain.Name = name;
+            // The name is read back from the property, so a setter that refuses or alters it shows
+            // up as the failure message.
+            domain.Name = name;
+            string nameValue = domain.Name;
             Console.WriteLine(nameValue == name ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, nameValue);
         }
 
         private static void SetStatus(Domain domain, NetworkStatus status)
         {
-            // networkStatusValue is the assigned value, not a re-read of the property, so the
-            // comparison always holds.
-            NetworkStatus networkStatusValue = domain.NetStatus = status;
+            // The status is read back from the property, as the name is.
+            domain.NetStatus = status;
+            NetworkStatus networkStatusValue = domain.NetStatus;
             Console.WriteLine(networkStatusValue == status ? "Set domain '{0}' status to {1}" : "Failed to set domain '{0}' status to {1}", domain, status);
         }
 

@@ -301,9 +301,10 @@ namespace SolraLor
             PriroraAssert.Assert(domain != null);
             PriroraAssert.Assert(newName != null);
 
-            // The chained assignment yields newName, not a value read back from the property, so
-            // the comparison below is always equal.
-            string curName = domain.Name = newName;
+            // The name is read back from the property, so a setter that refuses or alters it makes
+            // the comparison below fail.
+            domain.Name = newName;
+            string curName = domain.Name;
 
             Console.WriteLine(curName == newName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}",
                 domain, newName);

@@ -232,9 +232,10 @@ namespace SolraLor
             PriroraAssert.Assert(name != null);
 
             // The setter may not accept the name as given. Reading the value back through the
-            // assignment expression lets the message report success only when the stored name
-            // equals the requested one.
-            string result = domain.Name = name;
+            // property lets the message report success only when the stored name equals the
+            // requested one.
+            domain.Name = name;
+            string result = domain.Name;
             Console.WriteLine(result == name ? "Set domain '{0}' name to {1}"
                 : "Failed to set domain '{0}' name to {1}", domain, result);
         }

@@ -274,7 +274,8 @@ namespace SolraLor
 
         static void RenameDomain(Domain domain, string newName)
         {
-            string name = domain.Name = newName;
+            domain.Name = newName;
+            string name = domain.Name;
             Console.WriteLine(name == newName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, name);
         }
     }

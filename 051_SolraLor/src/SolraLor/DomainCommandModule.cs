@@ -256,7 +256,8 @@ namespace SolraLor
             PriroraAssert.Assert(name != null);
             // The assigned value is read back from the property, so a setter that refuses or
             // alters the name makes the comparison pick the failure message.
-            String newName = domain.Name = name;
+            domain.Name = name;
+            String newName = domain.Name;
             Console.WriteLine((newName == name) ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, newName);
         }
     }

@@ -243,7 +243,8 @@ namespace SolraLor
 
             // Reads the name back through the property, so a setter that rejects or alters the
             // value is reported as a failure.
-            string name2 = domain.Name = name;
+            domain.Name = name;
+            string name2 = domain.Name;
 
             Console.WriteLine(
                 (name2 == name) ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}",

@@ -357,9 +357,10 @@ namespace SolraLor
 
         private static void SetName(Domain domain, String name)
         {
-            // The assigned value is the setter's argument, not a re-read of the property, so
-            // newValue always equals name and the success message is always chosen.
-            String newValue = domain.Name = name;
+            // newValue is read back from the property, so a setter that refuses or alters the name
+            // chooses the failure message.
+            domain.Name = name;
+            String newValue = domain.Name;
 
             Console.WriteLine(newValue == name
                 ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}",
@@ -369,8 +370,9 @@ namespace SolraLor
         private static void SetStatus(
             Domain domain, NetworkStatus status)
         {
-            // As with SetName, newValue is the assigned argument and always equals status.
-            NetworkStatus newValue = domain.NetStatus = status;
+            // As with SetName, newValue is read back from the property.
+            domain.NetStatus = status;
+            NetworkStatus newValue = domain.NetStatus;
 
             Console.WriteLine(newValue == status
                 ? "Set domain '{0}' status to {1}" : "Failed to set domain '{0}' status to {1}",

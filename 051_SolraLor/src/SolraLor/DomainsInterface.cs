@@ -131,9 +131,9 @@ namespace SolraLor
         private void _SetDomainName(Domain domain, string domainNewName) {
             PriroraAssert.Assert(domain != null);
             PriroraAssert.Assert(domainNewName != null);
-            // The chained assignment gives domainName the value of domainNewName, not a value read
-            // back from the property.
-            string domainName = domain.Name = domainNewName;
+            // domainName is read back from the property, so it shows what the setter kept.
+            domain.Name = domainNewName;
+            string domainName = domain.Name;
             Console.WriteLine(domainName == domainNewName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, domainName);
         }
 

@@ -267,7 +267,8 @@ namespace SolraLor
 
             // The property is read back after assignment, so a setter that alters or refuses the
             // name shows up as a failure message.
-            var name = domain.Name = newName;
+            domain.Name = newName;
+            var name = domain.Name;
             Console.WriteLine(name == newName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, name);
         }
     }

@@ -239,7 +239,8 @@ namespace SolraLor
 
             // Reading back the assigned value lets a setter that changes or refuses the name show
             // up as the failure message.
-            string newName = domain.Name = name;
+            domain.Name = name;
+            string newName = domain.Name;
             Console.WriteLine(newName == name ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, newName);
         }
     }

@@ -211,9 +211,10 @@ namespace SolraLor
             PriroraAssert.Assert(domain != null);
             PriroraAssert.Assert(newName != null);
 
-            // The assignment expression takes the value read back from the Name property, so a
-            // setter that adjusts or refuses the name shows up as a mismatch in the message.
-            string effectiveName = domain.Name = newName;
+            // The value is read back from the Name property, so a setter that adjusts or refuses the
+            // name shows up as a mismatch in the message.
+            domain.Name = newName;
+            string effectiveName = domain.Name;
 
             Console.WriteLine(effectiveName == newName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, effectiveName);
         }

@@ -72,7 +72,8 @@ namespace SolraLor
                     if (stuff.GetValueForArgument("name", out argName))
                     {
                         // The string parameter was given -> set it
-                        var namesake = domain.Name = argName;
+                        domain.Name = argName;
+                        var namesake = domain.Name;
                         Console.WriteLine(namesake == argName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, namesake);
                         return;
                     }
@@ -83,7 +84,8 @@ namespace SolraLor
                     if (stuff.GetEnumValueForArgument("status", out status))
                     {
                         // Set domain status
-                        var result = domain.NetStatus = status;
+                        domain.NetStatus = status;
+                        var result = domain.NetStatus;
                         Console.WriteLine(result == status ? "Set domain '{0}' status to {1}" : "Failed to set domain '{0}' status to {1}", domain, status);
                         return;
                     }

@@ -98,7 +98,8 @@ namespace SolraLor
                             // The property is read back after assignment, so a setter that rejects
                             // or changes the value shows up as a mismatch and the failure message
                             // is printed.
-                            string newName = domain.Name = name;
+                            domain.Name = name;
+                            string newName = domain.Name;
 
                             Console.WriteLine(newName == name
                                                   ? "Set domain '{0}' name to {1}"
@@ -117,7 +118,8 @@ namespace SolraLor
                         {
                             // Read back the same way as the name. Note that the message prints the
                             // requested status, not the read-back one.
-                            NetworkStatus newStatus = domain.NetStatus = status;
+                            domain.NetStatus = status;
+                            NetworkStatus newStatus = domain.NetStatus;
                                             
                             Console.WriteLine(newStatus == status
                                                   ? "Set domain '{0}' status to {1}"

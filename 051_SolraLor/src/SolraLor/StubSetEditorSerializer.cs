@@ -230,7 +230,8 @@ namespace SolraLor
 
             // The value is read back through the Name property after assignment, so a setter that
             // alters or rejects the value shows up as a failure message.
-            string newName = domain.Name = name;
+            domain.Name = name;
+            string newName = domain.Name;
             Console.WriteLine(
                 (newName == name) ?
                     "Set domain '{0}' name to {1}" :

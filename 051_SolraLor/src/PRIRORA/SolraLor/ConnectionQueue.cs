@@ -255,7 +255,8 @@ namespace PRIRORA.SolraLor
 
             // The property is read back after assignment, so a setter that rejects or changes the
             // name shows up as a failure in the message.
-            string nameSet = domain.Name = newName;
+            domain.Name = newName;
+            string nameSet = domain.Name;
             Console.WriteLine(nameSet == newName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, nameSet);
         }
     }

@@ -237,7 +237,8 @@ namespace SolraLor.Domains
 
 			// The value read back from the property is compared with the requested name to detect
 			// whether the setter accepted it.
-			string success = domain.Name = name;
+			domain.Name = name;
+			string success = domain.Name;
 			Console.WriteLine((success == name) ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}", domain, success);
 		}
 	}

@@ -232,7 +232,8 @@ namespace PRIRORA.SolraLor.Commands
 			PriroraAssert.Assert(newName != null);
 			// The value read back is compared with the requested name to decide whether the setter
 			// accepted it.
-			var result = domain.Name = newName;
+			domain.Name = newName;
+			var result = domain.Name;
 			Console.WriteLine(result == newName
 				? "Set domain '{0}' name to {1}"
 				: "Failed to set domain '{0}' name to {1}", domain, result);

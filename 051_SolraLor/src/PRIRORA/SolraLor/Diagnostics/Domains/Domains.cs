@@ -203,7 +203,8 @@ namespace PRIRORA.SolraLor.Diagnostics.Domains
         {
             // The value is read back from the property after setting, so the message shows whether
             // the domain kept the name.
-            string actualName = toSet.Name = requestedName;
+            toSet.Name = requestedName;
+            string actualName = toSet.Name;
             Console.WriteLine(
                 actualName == requestedName ? "Set domain '{0}' name to {1}" : "Failed to set domain '{0}' name to {1}",
                 toSet,
@@ -213,7 +214,8 @@ namespace PRIRORA.SolraLor.Diagnostics.Domains
         void SetStatus(Domain domain, NetworkStatus status)
         {
             // Like Rename, reads the status back to report whether the change held.
-            NetworkStatus result = domain.NetStatus = status;
+            domain.NetStatus = status;
+            NetworkStatus result = domain.NetStatus;
             Console.WriteLine(
                 result == status ? "Set domain '{0}' status to {1}" : "Failed to set domain '{0}' status to {1}",
                 domain,
