@@ -270,6 +270,7 @@ namespace SolraLor
             lock (syncLock)
             {
                 syncTimer?.Dispose();
+                syncTimer = null;
             }
         }
         private void OnSyncTimerElapsed(object state)
@@ -288,10 +289,12 @@ namespace SolraLor
             }
             finally
             {
-                // Runs in finally so the timer is re-armed even after an exception; after
-                // QuoteTreeNode has disposed the timer, Change on it throws
-                // ObjectDisposedException.
-                syncTimer?.Change(period, System.Threading.Timeout.InfiniteTimeSpan);
+                // Runs in finally so the timer is re-armed even after an exception; once
+                // QuoteTreeNode has disposed and cleared the timer, it is not re-armed.
+                lock (syncLock)
+                {
+                    syncTimer?.Change(period, System.Threading.Timeout.InfiniteTimeSpan);
+                }
                 PRIRORA.UtilsLib.ThreadManager.ClearDebugName();
             }
         }
