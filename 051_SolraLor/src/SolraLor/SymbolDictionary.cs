@@ -181,9 +181,9 @@ namespace SolraLor
         {
             using (tagsLock.Read())
             {
-                // Index 0 is excluded by the strict lower bound, so the first tag in the order is
-                // never returned here.
-                if (0 < index && index < tagOrder.Count)
+                // Index 0 is included by the inclusive lower bound, so the first tag in the order
+                // can be returned here.
+                if (0 <= index && index < tagOrder.Count)
                 {
                     var idx = tagOrder[index];
                     return tagsByUid.TryGetValueOrDefault(idx);
