@@ -272,7 +272,14 @@ namespace SolraLor
 			{
 				// Re-arms the one-shot timer even after an exception, so a single failed save does
 				// not stop later syncs.
-				syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+				// The timer may already have been disposed by AttachToolbox.
+				try
+				{
+					syncTimer?.Change(syncPeriod, Timeout.InfiniteTimeSpan);
+				}
+				catch (ObjectDisposedException)
+				{
+				}
 
 				ThreadManager.ClearDebugName();
 			}
