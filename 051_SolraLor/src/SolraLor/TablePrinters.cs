@@ -381,9 +381,10 @@ namespace SolraLor
             PriroraAssert.Assert(domain != null);
             PriroraAssert.Assert(newName != null);
 
-            // The chained assignment yields the getter's value read back after the set, so
+            // The getter's value is read back after the set, so
             // comparing it with newName detects a setter that refused or altered the name.
-            String assignedName = domain.Name = newName;
+            domain.Name = newName;
+            String assignedName = domain.Name;
             if (assignedName == newName)
             {
                 Console.WriteLine("Set domain '{0}' name to {1}", domain, assignedName);
