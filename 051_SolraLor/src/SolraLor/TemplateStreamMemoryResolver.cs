@@ -141,6 +141,8 @@ namespace SolraLor
             // yields a connection back into it; this is what keeps a route from visiting the same
             // host twice and stops the recursion from cycling.
             this.affectedHosts.Add(host);
+            try
+            {
 
             // Both sources are lazy queries over affectedHosts, so they are evaluated against the
             // marks as they stand while this loop runs.
@@ -169,10 +171,13 @@ namespace SolraLor
                 path.Pop();
             }
 
+            }
+            finally
+            {
             // Unmarking on the way back lets other branches pass through this host again. Because
-            // this runs only after the loop finishes, a caller that stops enumerating early leaves
-            // the host marked.
+            // this runs in a finally block, it also runs when a caller stops enumerating early.
             this.affectedHosts.Remove(host);
+            }
         }
     }
 }
