@@ -61,9 +61,9 @@ namespace SolraLor
             Func<Host, bool> clearCondition;
             if (!fullClear)
             {
-                // Non-online here covers offline and any unknown status, and this branch does not
-                // exclude the local or logicals host.
-                clearCondition = h => h.NetStatus != NetworkStatus.Online;
+                // Non-online here covers offline and any unknown status, and this branch also
+                // keeps the local and logicals host.
+                clearCondition = h => h.NetStatus != NetworkStatus.Online && IsRemoteHost(h);
             }
             else
             {
