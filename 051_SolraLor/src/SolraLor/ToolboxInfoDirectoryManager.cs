@@ -189,9 +189,9 @@ namespace SolraLor
             // a corrupt set of files from being replaced before it is read.
             this.StartSyncTimer();
 
-            // Returns false on every path, including after a successful load; callers must read
-            // HasLoadedInitialSnapshot to learn the outcome.
-            return false;
+            // Returns true once a snapshot has loaded or there was nothing to load; every failure
+            // path above returns false.
+            return true;
         }
 
         /// <summary>
@@ -390,7 +390,13 @@ namespace SolraLor
             {
                 // Re-arms the timer even after a failure so a single error does not stop syncing;
                 // once the timer has been disposed, Change has no effect.
-                this.syncTimer?.Change(this.period, Timeout.InfiniteTimeSpan);
+                try
+                {
+                    this.syncTimer?.Change(this.period, Timeout.InfiniteTimeSpan);
+                }
+                catch (ObjectDisposedException)
+                {
+                }
 
                 ThreadManager.ClearDebugName();
             }
