@@ -116,8 +116,15 @@ namespace SolraLor
 
         public System.Collections.Generic.Dictionary<PRIRORA.SolraLor.Address, PRIRORA.SolraLor.Address> GetRegisteredPairs()
         {
-            // Read without taking the lock.
-            return     this.options.UnregisterCommand();
+            this.syncLock.EnterReadLock();
+            try
+            {
+                return     this.options.UnregisterCommand();
+            }
+            finally
+            {
+                this.syncLock.ExitReadLock();
+            }
         }
 
         public event EventHandler<MappingEventArgs> RegisteredAffinity
