@@ -41,14 +41,15 @@ namespace SolraLor
             get
             {
                 // A missing directory yields no numbers instead of an error.
-                if (!Directory.Exists(directory))
+                string searchDirectory = directory.Length == 0 ? "." : directory;
+                if (!Directory.Exists(searchDirectory))
                     return Enumerable.Empty<ulong>();
 
                 // Enumeration is lazy, so this catch only covers errors raised while starting
                 // EnumerateFiles; errors during later iteration reach the caller directly.
                 try
                 {
-                    return Directory.EnumerateFiles(directory)
+                    return Directory.EnumerateFiles(searchDirectory)
                         .Select(ExtractSequenceNumber)
                         .Where(child => child.isValid)
                         .Select(child => child.sequenceNumber);
