@@ -56,9 +56,14 @@ namespace SolraLor
             {
                 try
                 {
-                    // Here a failed target resolution is only caught when it surfaces as an
-                    // ArgumentException.
+                    // A failed target resolution surfaces either as an ArgumentException or as a
+                    // fully masked address.
                     var target = domainsManager.Resolve(new DomainName(targetDomainAddress));
+                    if (target.IsFullyMasked)
+                    {
+                        Console.WriteLine(" Unable to resolve domain '" + targetDomainAddress + "'");
+                        return;
+                    }
                     filteredPermissions = filteredPermissions.TargetingDomainsWithin(target);
                 }
                 catch (ArgumentException)
