@@ -215,6 +215,11 @@ namespace SolraLor
                     return false;
                 }
 
+                if (index < 0 || index >= orderedUids.Count)
+                {
+                    return false;
+                }
+
                 if (currentIndex == -1 || !orderedUids.Remove(tag.Uid))
                 {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");
