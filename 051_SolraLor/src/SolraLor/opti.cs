@@ -283,9 +283,9 @@ namespace SolraLor
                                        return;
                                    }
 
-                                   // This check accepts only letters and digits, unlike the check
-                                   // in CREATE, which also allows whitespace.
-                                   if (!name.All(char.IsLetterOrDigit))
+                                   // This check accepts letters, digits and whitespace, like the
+                                   // check in CREATE.
+                                   if (!name.All(c => char.IsLetterOrDigit(c) || char.IsWhiteSpace(c)))
                                    {
                                        Console.WriteLine(string.Format("{0} is not a valid tag name.", name));
                                        return;
