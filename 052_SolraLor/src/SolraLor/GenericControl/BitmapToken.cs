@@ -56,7 +56,8 @@ namespace SolraLor.GenericControl
                 if (proxiesByParameter.TryGetValue(u, out proxy))
                 {
                     // Releasing a null entry would throw on proxy.Exit.
-                    ReleaseProxy(proxy);
+                    if (proxy != null)
+                        ReleaseProxy(proxy);
                     proxiesByParameter.Remove(u);
                 }
             }
