@@ -71,7 +71,10 @@ namespace SolraLor.GenericControl
                 {
                     // Store throws on a duplicate FunctionId, because Dictionary.Add rejects
                     // repeated keys.
-                    StoreDetachedWrapper(wrapper);
+                    if (wrapper != null)
+                    {
+                        StoreDetachedWrapper(wrapper);
+                    }
                     attachedWrappers.Remove(parameter);
                 }
             }
