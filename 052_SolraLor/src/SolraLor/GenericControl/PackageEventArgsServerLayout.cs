@@ -19,7 +19,7 @@ namespace SolraLor.GenericControl
         /// <param name="syncObjectCache"></param>
         /// <param name="activeManager"></param>
         protected PackageEventArgsServerLayout(FunctionId nextPropStore, DisplayAs syncObjectCache, ValueEventArgs activeManager = null)
-            : base(nextPropStore, syncObjectCache, activeManager, InputValidity.SingleAndDouble, OutputValidity.Double, DisplayUnits.Normalised, LedColourType.Output, true)
+            : base(nextPropStore, syncObjectCache, activeManager, InputValidity.None, OutputValidity.Double, DisplayUnits.Normalised, LedColourType.Output, true)
         {
         }
 
