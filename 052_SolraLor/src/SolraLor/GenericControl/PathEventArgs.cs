@@ -75,7 +75,8 @@ namespace SolraLor.GenericControl
                 ClientConverter device;
                 if (!routerNameMap.TryGetValue(parameter, out device))
                     continue;
-                AttachContext(device);
+                if (device != null)
+                    AttachContext(device);
                 routerNameMap.Remove(parameter);
             }
         }
