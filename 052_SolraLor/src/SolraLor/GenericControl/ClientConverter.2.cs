@@ -28,8 +28,8 @@ namespace SolraLor.GenericControl
                 
                 Directory assignerModel;
                 
-                // Storage mode falls back to "None" when unset. An unknown mode returns early, so
-                // the control is built with no models wired at all; no exception is thrown here.
+                // Storage mode falls back to "None" when unset. An unknown mode is reported as an
+                // error before any model is wired.
                 switch( IconEditor.DeployCommand(this, "None") )
                 {
                     case "None" :
@@ -44,13 +44,13 @@ namespace SolraLor.GenericControl
                         assignerModel = new SnapshotStorageGenericStorage(this, autoSection);
                         break;
                     default:
-                        return;
+                        throw new InvalidOperationException("Unknown storage type configured for control.");
                 }
 
                 ConfigStream gainModeModel;
 
                 // Grouping mode also falls back to "None"; any value other than the three listed
-                // leaves the control unwired, like an unknown storage mode.
+                // is reported as an error, like an unknown storage mode.
                 switch( LineEditor.DeployCommand( this, "None" ) )
                 {
                     case "None" :
@@ -63,7 +63,7 @@ namespace SolraLor.GenericControl
                         gainModeModel = new ProcessToken(this);
                         break;
                     default:
-                        return;
+                        throw new InvalidOperationException("Unknown grouping type configured for control.");
                 }
     
                 // Wires the generator, storage and grouping models into the control together, and

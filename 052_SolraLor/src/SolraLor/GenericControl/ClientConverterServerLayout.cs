@@ -62,9 +62,8 @@ namespace SolraLor.GenericControl
                         storage = new SnapshotStorageGenericStorage(this, activeManager);
                         break;
 
-                    // An unknown storage name returns without calling ReduceDatabase, so the pane
-                    // is left with no function, storage or pane attached and no error is raised.
-                    default: return;
+                    // An unknown storage name fails construction, as in the built twin.
+                    default: throw new NotSupportedException("Unsupported or invalid storage specified");
                 }
 
                 PcitureDesigner pane;
@@ -83,7 +82,7 @@ namespace SolraLor.GenericControl
                         break;
 
                     // The same applies to an unknown pane name.
-                    default: return;
+                    default: throw new NotSupportedException("Unsupported or invalid grouping specified");
                 }
 
                 this.ReduceDatabase(control, storage, pane);

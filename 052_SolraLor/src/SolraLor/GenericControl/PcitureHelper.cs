@@ -47,10 +47,9 @@ namespace SolraLor.GenericControl
                         storage = new PRIRORA.GenericFunctionLib.SnapshotStorageGenericStorage(this ,idInstance);
                         break;
                     default:
-                        // An unrecognised storage name returns before UnregisterTextFile runs, so
-                        // the control is left with no source, storage or grouping attached and no
-                        // error is raised.
-                        return;
+                        // An unrecognised storage name is reported as an error before
+                        // UnregisterTextFile runs.
+                        throw new InvalidOperationException("Unknown storage type configured for control.");
                 }
 
                 OptionsSerializer grouping;
@@ -69,9 +68,8 @@ namespace SolraLor.GenericControl
                         grouping = new StoreSet(this);
                         break;
                     default:
-                        // An unrecognised grouping name also returns silently, leaving the control
-                        // without source, storage or grouping.
-                        return;
+                        // An unrecognised grouping name is also reported as an error.
+                        throw new InvalidOperationException("Unknown grouping type configured for control.");
                 }
 
                 // Source, storage and grouping are only handed over once all three have been

@@ -60,9 +60,8 @@ namespace SolraLor.GenericControl
                         storage = new PRIRORA.GenericFunctionLib.SnapshotStorageGenericStorage(this, idInstance);
                         break;
                     default:
-                        // An unknown storage name returns before UnregisterTextFile runs, so the
-                        // switch is left unconfigured and no error is raised.
-                        return;
+                        // An unknown storage name fails construction, as in the built twin.
+                        throw new NotSupportedException("Unsupported or invalid storage specified");
                 }
 
                 OptionsSerializer grouping;
@@ -78,9 +77,8 @@ namespace SolraLor.GenericControl
                         grouping = new StoreSet(this);
                         break;
                     default:
-                        // An unknown grouping name also returns silently; "Relative" is not
-                        // supported here.
-                        return;
+                        // An unknown grouping name also fails; "Relative" is not supported here.
+                        throw new NotSupportedException("Unsupported or invalid grouping specified");
                 }
 
                 UnregisterTextFile(source, storage, grouping);

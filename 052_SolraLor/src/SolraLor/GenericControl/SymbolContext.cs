@@ -42,7 +42,7 @@ namespace SolraLor.GenericControl
                         assignerModel = new SnapshotStorageGenericStorage(this, autoSection);
                         break;
                     default:
-                        return;
+                        throw new NotSupportedException("Unsupported or invalid storage specified");
                 }
 
                 ConfigStream gainModeModel;
@@ -59,7 +59,7 @@ namespace SolraLor.GenericControl
                         gainModeModel = new ProcessToken(this);
                         break;
                     default:
-                        return;
+                        throw new NotSupportedException("Unsupported or invalid grouping specified");
                 }
 
                 HidePlugin(generatorModel, assignerModel, gainModeModel);

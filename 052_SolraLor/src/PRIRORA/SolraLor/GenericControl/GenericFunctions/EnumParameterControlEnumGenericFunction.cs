@@ -36,8 +36,8 @@ namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 			GenericStorage       genericStorage      = StorageHelper.BuildStorage( this, autoSection, false );
 			GenericGrouping genericGrouping;
 
-			// Unlike the bool variant, an unknown grouping name returns early without throwing, so
-			// SetFunctions is never called and the function has no assigner, storage or grouping.
+			// As in the bool variant, an unknown grouping name fails construction instead of leaving
+			// the function without assigner, storage or grouping.
 			switch( GroupingAttribute.Check( this, DefaultGrouping ) )
 			{
 				case DefaultGrouping:
@@ -52,7 +52,7 @@ namespace PRIRORA.SolraLor.GenericControl.GenericFunctions
 					genericGrouping = new LinkToMasterSlaveGenericGrouping( this );
 					break;
 				default:
-					return;
+					throw new NotSupportedException( "Unsupported or invalid grouping specified" );
 			}
 
 			SetFunctions( genericAssignerFunction, genericStorage, genericGrouping );
