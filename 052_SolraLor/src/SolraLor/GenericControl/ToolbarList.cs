@@ -582,7 +582,7 @@ namespace SolraLor.GenericControl
 			}
 
 			// Don't attemp update if it already has value
-			if ( currentValue.Equals( value ) )
+			if ( object.Equals( currentValue, value ) )
 			{
 				// Returns true even when activeOptions skipped the set; false means only that no
 				// delegate, parameter or readable value was available.
