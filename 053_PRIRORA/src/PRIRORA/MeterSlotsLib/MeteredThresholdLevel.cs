@@ -84,7 +84,7 @@ namespace PRIRORA.MeterSlotsLib
 
                     if (double.IsNaN(meterLevel))
                     {
-                        meterLevel = c_kDef;
+                        continue;
                     }
 
                     var meterType = MeterSlots.GetSignalFormat(meterEntry);
