@@ -30,7 +30,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         public override SeverityTraceSource Trace => TraceSource;
 
         /// <summary>
-        /// If the enforcer was never built, disposing hits a null field; the finally block still
+        /// If the enforcer was never built, there is nothing to dispose; the finally block still
         /// disposes the base.
         /// </summary>
         protected override void Dispose(bool disposing)
@@ -39,7 +39,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             {
                 if(disposing)
                 {
-                    ownershipEnforcer.Dispose();
+                    ownershipEnforcer?.Dispose();
                 }
             }
             finally
