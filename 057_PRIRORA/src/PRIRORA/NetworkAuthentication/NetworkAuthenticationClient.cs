@@ -662,7 +662,10 @@ namespace PRIRORA.NetworkAuthentication
                         {   // Version 7 onwards we can remove connection indexes.
                             AuthenticatingClientInformation authenticatingClientInformation;    // Dummy
 
-                            if (m_dClientInformation.TryGetValue(ipAddress + networkComponentType, out authenticatingClientInformation))
+                            bool gotInformation;    // True if client information was found.
+                            lock (m_dClientInformation)
+                                gotInformation = m_dClientInformation.TryGetValue(ipAddress + networkComponentType, out authenticatingClientInformation);
+                            if (gotInformation)
                             {
                                 // Only remotes at version 7 or above understand Unsubscribe, and
                                 // calling it on a broken channel would only fail.
@@ -1226,19 +1229,19 @@ namespace PRIRORA.NetworkAuthentication
             Console.WriteLine("Client information:");
             Console.WriteLine();
 
-            // Held for the whole listing. GetClientStatus takes the m_dClients lock inside it, the
-            // reverse of the order used elsewhere.
+            // The entries are copied under the lock and listed after it is released, because
+            // GetClientStatus takes the m_dClients lock.
+            List<KeyValuePair<string, AuthenticatingClientInformation>> entries;
             lock (m_dClientInformation)
+                entries = m_dClientInformation.ToList();
+            foreach (KeyValuePair<string, AuthenticatingClientInformation> kvp in entries)
             {
-                foreach (KeyValuePair<string, AuthenticatingClientInformation> kvp in m_dClientInformation)
-                {
-                    Console.WriteLine("  Client information key [{0}] ", kvp.Key);
-                    // The status comes from m_dClients, so an information entry can show "No
-                    // Client." once its connection has gone.
-                    Console.WriteLine("  Current client status: {0}", GetClientStatus(kvp.Key));
-                    kvp.Value.Show("    ");
-                    Console.WriteLine();
-                }
+                Console.WriteLine("  Client information key [{0}] ", kvp.Key);
+                // The status comes from m_dClients, so an information entry can show "No
+                // Client." once its connection has gone.
+                Console.WriteLine("  Current client status: {0}", GetClientStatus(kvp.Key));
+                kvp.Value.Show("    ");
+                Console.WriteLine();
             }
         }
 
