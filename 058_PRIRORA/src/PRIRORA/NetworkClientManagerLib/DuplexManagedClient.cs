@@ -151,12 +151,13 @@ namespace PRIRORA.NetworkClientManagerLib
 
         /// <summary>
         /// True while a keep-alive arrived within the last 30000 ms: with m_lastKeepAlive 1000 the
-        /// check holds until TickCount reaches 31000. TickCount wraps about every 24.9 days, and
-        /// the sum can overflow near int.MaxValue.
+        /// check holds until TickCount reaches 31000. TickCount wraps about every 24.9 days, so
+        /// the elapsed time is taken as a wrapping difference.
         /// </summary>
         protected override bool UseOneWayKeepAlive()
         {
-            return m_lastKeepAlive + m_defaultKeepAliveTimeoutMilliseconds > Environment.TickCount;
+            int elapsed = unchecked(Environment.TickCount - m_lastKeepAlive);
+            return m_lastKeepAlive != 0 && elapsed >= 0 && elapsed < m_defaultKeepAliveTimeoutMilliseconds;
         }
         /// <summary>
         /// The trace source is made on first use and then reused, with the map locked because
