@@ -1138,8 +1138,9 @@ namespace PRIRORA.NetworkAuthentication
                         this.m_dClients.Add(ipAddress + componentType, existingClient); // Update dictionary of currently executing clients.
                         return existingClient;
                     }
-                    // A client that failed to connect is dropped without being added or closed,
+                    // A client that failed to connect is closed and dropped without being added,
                     // and no update is raised even if an older client was removed.
+                    existingClient.Close();
                     return null;
                 }
             }

@@ -340,30 +340,38 @@ namespace PRIRORA.NetworkConnectedClientManagerLib
                         // should execute on. Client creation needs it to be correct, then it can and should be cleared, but since the callback methods are not
                         // called on this constructing thread this is not a problem.
                         SynchronizationContext restoreContext = null;
+                        bool contextSwapped = false;
 
                         // The context is swapped only around creation so that callbacks bind to
                         // the requested context; the caller's context is restored after.
                         if (SynchronizationContextForClient != null)
                         {
                             restoreContext = SynchronizationContext.Current;
+                            contextSwapped = true;
                             SynchronizationContext.SetSynchronizationContext(SynchronizationContextForClient);
                         }
 
-                        m_managedClient = CreateClient(currentUri, bindingList.ToArray());
+                        try
+                        {
+                            m_managedClient = CreateClient(currentUri, bindingList.ToArray());
 
-                        // A client that failed to connect is dropped without being closed.
-                        if (m_managedClient.ConnectedOk)
-                        {
-                            m_managedClient.HasFaultedOrClosed += OnHasFaultedOrClosed;
+                            // A client that failed to connect is closed and dropped.
+                            if (m_managedClient.ConnectedOk)
+                            {
+                                m_managedClient.HasFaultedOrClosed += OnHasFaultedOrClosed;
+                            }
+                            else
+                            {
+                                m_managedClient.Close();
+                                m_managedClient = null;
+                            }
                         }
-                        else
+                        finally
                         {
-                            m_managedClient = null;
-                        }
-
-                        if (restoreContext != null)
-                        {
-                            SynchronizationContext.SetSynchronizationContext(restoreContext);
+                            if (contextSwapped)
+                            {
+                                SynchronizationContext.SetSynchronizationContext(restoreContext);
+                            }
                         }
                     }
                 }

@@ -453,6 +453,8 @@ namespace PRIRORA.NetworkConnectionManagerLib
                         this.m_clients.Add(componentType, duplexManagedClient);
                         return duplexManagedClient;
                     }
+                    // A client that failed to connect is closed and dropped.
+                    duplexManagedClient.Close();
                 }
             }
             return null;
