@@ -8,8 +8,8 @@ namespace PRIRORA.NetworkDatabaseLib
 	#region MachineInformation class
 	/// <summary>
 	/// Record of one computer on the control network, holding its software components keyed by
-	/// component type. Only the lookup, add, copy and contains calls take the lock on the component
-	/// dictionary; the other methods read it without locking.
+	/// component type. Every read and write of the component dictionary takes its lock; the
+	/// enumerating methods work on a copy taken under it.
 	/// </summary>
 	public class MachineInformation
 	{
@@ -116,7 +116,7 @@ namespace PRIRORA.NetworkDatabaseLib
 
 		public bool AnyOnlineComponents()
 		{
-			foreach (KeyValuePair<string, ComponentInformation> kvp in m_componentList)
+			foreach (KeyValuePair<string, ComponentInformation> kvp in ComponentSnapshot())
 			{
 				if (kvp.Value.Online) return true;
 			}
@@ -126,7 +126,7 @@ namespace PRIRORA.NetworkDatabaseLib
 
 		public bool AnyOfflineComponents()
 		{
-			foreach (KeyValuePair<string, ComponentInformation> kvp in m_componentList)
+			foreach (KeyValuePair<string, ComponentInformation> kvp in ComponentSnapshot())
 			{
 				if (!kvp.Value.Online) return true;
 			}
@@ -142,7 +142,7 @@ namespace PRIRORA.NetworkDatabaseLib
 		{
 			List<ServiceInformation> rv = null;
 
-			foreach (KeyValuePair<string, ComponentInformation> kvp in m_componentList)
+			foreach (KeyValuePair<string, ComponentInformation> kvp in ComponentSnapshot())
 			{
 				ComponentInformation comp = kvp.Value;
 				if (comp.Online)
@@ -165,8 +165,10 @@ namespace PRIRORA.NetworkDatabaseLib
 		public ServiceInformation GetServiceOfTypeForComponent(string serviceType, string componentType)
 		{
 			ComponentInformation comp;
+			bool found;
+			lock (m_componentList) found = m_componentList.TryGetValue(componentType, out comp);
 
-			if (m_componentList.TryGetValue(componentType, out comp)
+			if (found
 				&& comp.Online)
 			{
 				return comp.GetServiceInformationForServiceType(serviceType);
@@ -182,7 +184,10 @@ namespace PRIRORA.NetworkDatabaseLib
 		{
 			ComponentInformation comp;
 
-			if (m_componentList.TryGetValue(componentType, out comp))
+			bool found;
+			lock (m_componentList) found = m_componentList.TryGetValue(componentType, out comp);
+
+			if (found)
 			{
 				comp.SetOffline(reason);
 			}
@@ -195,7 +200,7 @@ namespace PRIRORA.NetworkDatabaseLib
 			                  String.Format("{0} MachineRank: {1} PartOfMainCtrlSurface: {2}", NetworkIndex, MachineRank, PartOfMainControlSurface));
 			Console.WriteLine(String.Format("{0}  Components:", preamble));
 
-			foreach (KeyValuePair<string, ComponentInformation> kvp in m_componentList)
+			foreach (KeyValuePair<string, ComponentInformation> kvp in ComponentSnapshot())
 			{
 				// Each component is printed at most once: online ones when showOnline is set,
 				// offline ones when showOffline is set.
@@ -213,8 +218,10 @@ namespace PRIRORA.NetworkDatabaseLib
 		public bool? DoTheyKnowAboutUs(string componentType)
 		{
 			ComponentInformation comp;
+			bool found;
+			lock (m_componentList) found = m_componentList.TryGetValue(componentType, out comp);
 
-			if (m_componentList.TryGetValue(componentType, out comp))
+			if (found)
 			{
 				return comp.KnowsAboutUs;
 			}
@@ -234,6 +241,14 @@ namespace PRIRORA.NetworkDatabaseLib
 		MachineRank m_machineRank;
 
 		readonly Dictionary<string, ComponentInformation> m_componentList = new Dictionary<string, ComponentInformation>();
+
+		private List<KeyValuePair<string, ComponentInformation>> ComponentSnapshot()
+		{
+			lock (m_componentList)
+			{
+				return m_componentList.ToList();
+			}
+		}
 
 		#endregion
 	}
