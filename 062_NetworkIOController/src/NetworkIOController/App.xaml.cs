@@ -56,7 +56,8 @@ namespace NetworkIOController
             // them runs at a time.
             s_controllerMutex = new Mutex(false, "Solid State Logic Tempest Software");
             // Waits up to 3 seconds so a copy that is just exiting can release the mutex.
-            if (!s_controllerMutex.WaitOne(TimeSpan.FromSeconds(3), false))
+            s_ownsControllerMutex = s_controllerMutex.WaitOne(TimeSpan.FromSeconds(3), false);
+            if (!s_ownsControllerMutex)
             {
                 s_trace.TraceEvent(TraceEventType.Critical, 0, "Another instance of related software is running.");
                 MessageBox.Show("Another instance of related software is running.", "Northwind Audio");
@@ -138,6 +139,8 @@ namespace NetworkIOController
             s_trace.TraceEvent(TraceEventType.Critical, 0, "Exit.");
             LifetimeManagement.InformShuttingDown(ShutdownSource.InitiatedByProcess);
             base.OnExit(e);
+            if (s_ownsControllerMutex)
+                s_controllerMutex.ReleaseMutex();
             s_controllerMutex.Dispose();
             s_trace.End();
         }
@@ -148,6 +151,7 @@ namespace NetworkIOController
 
         private static readonly SeverityTraceSource s_trace;
         private static Mutex s_controllerMutex;
+        private static bool s_ownsControllerMutex;
 
         #endregion //Fields
 

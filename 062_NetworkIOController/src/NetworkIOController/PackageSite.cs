@@ -32,6 +32,11 @@ namespace NetworkIOController
         private static Mutex s_controllerMutex;
 
         /// <summary>
+        /// True once this instance has acquired s_controllerMutex.
+        /// </summary>
+        private static bool s_ownsControllerMutex;
+
+        /// <summary>
         /// Runs once before any other member of this class is used, so the crypto provider,
         /// Program.Init and the trace source all exist before OnStartup runs. The design-time early
         /// return leaves s_trace null.
@@ -84,6 +89,8 @@ namespace NetworkIOController
                 Current.Shutdown();
                 return;
             }
+
+            s_ownsControllerMutex = true;
 
             // A failure here is logged and startup goes on, so the storage loads below may find no
             // directory.
@@ -216,8 +223,13 @@ namespace NetworkIOController
 
             base.OnExit(e);
 
-            // The mutex is disposed without ReleaseMutex. Ownership passes when the process ends
-            // as an abandoned mutex.
+            // The mutex is released, when this instance owns it, before it is disposed, so a
+            // waiting instance acquires it normally.
+            if (s_ownsControllerMutex)
+            {
+                s_controllerMutex.ReleaseMutex();
+                s_ownsControllerMutex = false;
+            }
             s_controllerMutex.Dispose();
             s_trace.End();
         }
