@@ -25,6 +25,7 @@ namespace PRIRORA.Controller
         /// </summary>
         private static readonly SeverityTraceSource s_trace;
         private static Mutex s_controllerMutex;
+        private static bool s_ownsControllerMutex;
 
         static App()
         {
@@ -71,6 +72,8 @@ namespace PRIRORA.Controller
                 Application.Current.Shutdown();
                 return;
             }
+
+            s_ownsControllerMutex = true;
 
             // Connect to TermMan.
             NetworkIOController.NetworkHelper.ConnectConfig();
@@ -135,6 +138,8 @@ namespace PRIRORA.Controller
             base.OnExit(e);
             // Disposed only after base.OnExit, so the single-instance mutex is held until the
             // application's own exit handling has run.
+            if (s_ownsControllerMutex)
+                s_controllerMutex.ReleaseMutex();
             s_controllerMutex.Dispose();
             s_trace.End();
         }
