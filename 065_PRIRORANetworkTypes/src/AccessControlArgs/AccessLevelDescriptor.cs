@@ -107,7 +107,7 @@ namespace PRIRORA.NetworkTypes.AccessControlArgs
         {
             string idString    = "Id: "   + Id + Environment.NewLine;
             string nameString  = "Name: " + Name + Environment.NewLine;
-            string pwdString   = "Pswd:" + Password + Environment.NewLine;
+            string pwdString   = "Pswd:" + ( string.IsNullOrEmpty( Password ) ? "" : "****" ) + Environment.NewLine;
 
             string canDeleteString = "CanBeDeleted: " + CanBeDeleted + Environment.NewLine;
             string canRenameString = "CanBeRenamed: " + CanBeRenamed + Environment.NewLine;
