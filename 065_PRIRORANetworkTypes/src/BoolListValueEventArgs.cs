@@ -59,7 +59,7 @@ namespace PRIRORA.NetworkTypes
 
         public override int GetHashCode()
         {
-            return m_boolListValue == null ? 0 : m_boolListValue.GetHashCode();
+            return m_boolListValue == null ? 0 : unchecked(m_boolListValue.Aggregate(17, (h, b) => h * 31 + b.GetHashCode()));
         }
     }
 }
