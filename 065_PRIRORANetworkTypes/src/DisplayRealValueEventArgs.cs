@@ -55,7 +55,7 @@ namespace PRIRORA.NetworkTypes
 
         public override int GetHashCode()
         {
-            return System.Convert.ToInt32(EffectiveValue) ^ base.GetHashCode();
+            return EffectiveValue.GetHashCode() ^ base.GetHashCode();
         }
     }
 }
