@@ -54,7 +54,7 @@ namespace PRIRORA.NetworkTypes
 
         public override int GetHashCode()
         {
-            return DoubleListValue == null ? 0 : DoubleListValue.GetHashCode();
+            return DoubleListValue == null ? 0 : DoubleListValue.Aggregate(17, (h, d) => unchecked(h * 31 + d.GetHashCode()));
         }
 
         public override string ToString()
