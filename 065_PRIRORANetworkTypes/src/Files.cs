@@ -250,9 +250,12 @@ namespace PRIRORA.NetworkTypes
             m_systemName = d.Name;
             // VolumeLabel and the free-space reads come from DriveInfo and throw on a drive that
             // is not ready.
-            m_volumeName = d.VolumeLabel;
-            m_availableFreeSpace = d.AvailableFreeSpace;
-            m_totalFreeSpace = d.TotalFreeSpace;
+            if (m_isReady)
+            {
+                m_volumeName = d.VolumeLabel;
+                m_availableFreeSpace = d.AvailableFreeSpace;
+                m_totalFreeSpace = d.TotalFreeSpace;
+            }
             // This is hard coded accessing the first character of the drive name
             m_userName = m_systemName[0].ToString(CultureInfo.InvariantCulture);
             // in linux will look like "/home/", otherwise "C:\" is what we expect
