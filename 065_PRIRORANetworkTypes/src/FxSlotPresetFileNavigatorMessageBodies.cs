@@ -24,7 +24,7 @@ namespace PRIRORA.NetworkTypes
         public CsvDataArray(List<string[]> rowData)
         {
             // Do this calculation first, to get the 2nd dimension of the data array.
-            NumColumns = rowData.Select(d => d.Length).Max();
+            NumColumns = rowData.Select(d => d.Length).DefaultIfEmpty(0).Max();
 
             int count = 1;
 
