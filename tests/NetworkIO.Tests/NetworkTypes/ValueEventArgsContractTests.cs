@@ -40,6 +40,25 @@ public class ValueEventArgsContractTests
     }
 
     [Fact]
+    public void GenericValueSentWithoutAValueComesBackWithoutOne()
+    {
+        // A null value is sent as an empty payload.
+        var model = RegisteredModel();
+
+        ValueEventArgs received;
+        using (var stream = new MemoryStream())
+        {
+            model.Serialize(stream, new GenericValueEventArgs(null));
+            stream.Position = 0;
+            received = (ValueEventArgs) model.Deserialize(stream, null, typeof(ValueEventArgs));
+        }
+
+        var genericArgs = Assert.IsType<GenericValueEventArgs>(received);
+        Assert.Null(genericArgs.Value);
+        Assert.Equal("NULL", genericArgs.ToDisplayString());
+    }
+
+    [Fact]
     public void FunctionIdHashMatchesHashOfItsPartsAndTellsRegularFromIndex()
     {
         // The assigner files functions under HashU64 and finds them by hashing the parts.
