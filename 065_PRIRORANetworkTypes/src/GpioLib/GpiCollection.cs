@@ -126,7 +126,7 @@ namespace PRIRORA.NetworkTypes.GpioLib
 
 			foreach (var gpi in GpiList)
 			{
-				hashCode = hashCode ^ gpi.GetHashCode();
+				hashCode = hashCode ^ gpi.Number.GetHashCode();
 			}
 
 			return hashCode;
