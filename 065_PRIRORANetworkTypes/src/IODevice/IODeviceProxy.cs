@@ -11,39 +11,39 @@ namespace PRIRORA.NetworkTypes.IODevice
 	{
 		[DataMember]
 		[ProtoMember(1)]
-		public string Name { get; } = string.Empty;
+		public string Name { get; private set; } = string.Empty;
 
 		[ProtoMember(2)]
 		[DataMember]
-		public string SessionInformation { get; } = string.Empty;
+		public string SessionInformation { get; private set; } = string.Empty;
 
 		[DataMember]
 		[ProtoMember(3)]
-		public string SessionAddress { get; } = string.Empty;
+		public string SessionAddress { get; private set; } = string.Empty;
 
 		[ProtoMember(4)]
 		[DataMember]
-		public string SessionId { get; } = string.Empty;
+		public string SessionId { get; private set; } = string.Empty;
 
 		[DataMember]
 		[ProtoMember(5)]
-		public ushort SessionNumChannels { get; }
+		public ushort SessionNumChannels { get; private set; }
 
 		[ProtoMember(6)]
 		[DataMember]
-		public uint SessionSampleRate { get; }
+		public uint SessionSampleRate { get; private set; }
 
 		[DataMember]
 		[ProtoMember(7)]
-		public string SessionClockDomain { get; } = string.Empty;
+		public string SessionClockDomain { get; private set; } = string.Empty;
 
 		[ProtoMember(8)]
 		[DataMember]
-		public string PrimaryDestinationAddress { get; } = string.Empty;
+		public string PrimaryDestinationAddress { get; private set; } = string.Empty;
 
 		[DataMember]
 		[ProtoMember(9)]
-		public string SecondaryDestinationAddress { get; } = string.Empty;
+		public string SecondaryDestinationAddress { get; private set; } = string.Empty;
 
 		/// <summary>
 		/// Fills every field; the name-only overload leaves the string fields empty and the numeric
@@ -72,8 +72,8 @@ namespace PRIRORA.NetworkTypes.IODevice
 		}
 
 		/// <summary>
-		/// Parameterless constructor for the serializers, which fill the get-only properties
-		/// themselves.
+		/// Parameterless constructor for the serializers, which fill the properties through
+		/// their private setters.
 		/// </summary>
 		private SdpDeviceInformation() { }
 	}
@@ -104,6 +104,6 @@ namespace PRIRORA.NetworkTypes.IODevice
 
 		[DataMember]
 		[ProtoMember(1)]
-		public List<Tuple<int, SdpDeviceInformation>> SdpDeviceInformationValue { get; }
+		public List<Tuple<int, SdpDeviceInformation>> SdpDeviceInformationValue { get; private set; }
 	}
 }
