@@ -76,9 +76,16 @@ namespace PRIRORA.NetworkTypes
 
         public override int GetHashCode()
         {
-            // This hashes the list instance, not its contents, so two equal-valued messages can
-            // hash differently.
-            return m_IntListValue == null ? 0 : m_IntListValue.GetHashCode();
+            // Hashes the list contents in order, so equal-valued messages hash the same.
+            var hash = 17;
+            if (m_IntListValue != null)
+            {
+                foreach (int value in m_IntListValue)
+                {
+                    hash = unchecked(hash * 31 + value);
+                }
+            }
+            return hash;
         }
     }
 }
