@@ -46,8 +46,8 @@ namespace PRIRORA.NetworkTypes
 
         public override int GetHashCode()
         {
-            // Throws when LayerName is null, which the parameterless constructor leaves it as.
-            return LayerName.GetHashCode() ^ LayerIndex;
+            // A null LayerName, which the parameterless constructor leaves it as, hashes as zero.
+            return (LayerName == null ? 0 : LayerName.GetHashCode()) ^ LayerIndex;
         }
     }
 }
