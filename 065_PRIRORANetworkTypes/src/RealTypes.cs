@@ -150,9 +150,9 @@ namespace PRIRORA.NetworkTypes
 
         public override int GetHashCode()
         {
-            // Values that round to the same int share a hash, which is allowed; infinity throws
-            // here too.
-            return Convert.ToInt32(RealValue);
+            // Uses the double's own hash, which agrees with Equals for every value, infinity
+            // included.
+            return RealValue.GetHashCode();
         }
     }
 }
