@@ -16,7 +16,7 @@ namespace PRIRORA.NetworkTypes
         {
             // Depends on the enum being ordered by size, so that the range covers every length
             // between the two limits.
-            return (fftLen >= TfAnalyserFftLength.TFA_FFT_2_X_128 && fftLen <= TfAnalyserFftLength.TFA_FFT_32_X_128);
+            return (fftLen >= TfAnalyserFftLength.Fft256 && fftLen <= TfAnalyserFftLength.Fft4K);
         }
 
         /// <summary>
