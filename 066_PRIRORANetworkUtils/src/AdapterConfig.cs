@@ -607,14 +607,8 @@ namespace PRIRORA.NetworkUtils
                     //Get the current hardware settings
                     var hwSettings = wmiAdapterHelper.GetHwSettings(adapterManagementObject);
 
-                    //Keep the identifying hardware details
-                    currentHwSettings = new HwSettings
-                    {
-                        NetConnectionId = hwSettings.NetConnectionId,
-                        Description = hwSettings.Description,
-                        PnpDeviceId = hwSettings.PnpDeviceId,
-                        MacAddress = hwSettings.MacAddress
-                    };
+                    //Store the current hardware settings
+                    TriggerHardwareSettingsChangedEvent(new HwSettings(hwSettings));
 
                     Trace.TraceEvent(TraceEventType.Verbose,
                         0,

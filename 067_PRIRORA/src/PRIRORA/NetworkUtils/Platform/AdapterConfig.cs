@@ -195,11 +195,8 @@ namespace PRIRORA.NetworkUtils.Platform
                 {
                     RefreshAdapterManagementObject();
                     HwSettings hwSett = wmiConfig.GetHwSettings(hwManagementObject);
-                    // Replaces the cached hwSettings with a copy that holds only the identity
-                    // fields, without taking hwSettingsLock. Status fields such as Enabled and
-                    // media state read as defaults until UpdateHwSettings stores the full set.
-                    hwSettings = new HwSettings
-                        { NetConnectionId = hwSett.NetConnectionId, Description = hwSett.Description, PnpDeviceId = hwSett.PnpDeviceId, MacAddress = hwSett.MacAddress}; // copy settings that do not change
+                    // Stores a copy of the full settings under hwSettingsLock, as notifications do.
+                    UpdateHwSettings(new HwSettings(hwSett));
                     trace.TraceEvent(TraceEventType.Verbose, 0, "CheckAvailabilityStatus got device info: {0}", hwSett);
                     if (State != InitState.InitialisedOk)
                     {
