@@ -26,9 +26,9 @@ namespace PRIRORA.NetworkUtils
 				// initial values.
 				ipSettings.UnvalidatedIpAddress = GetFirstIpv4Address(mob);
 				ipSettings.IpAddr = ipSettings.UnvalidatedIpAddress;
-				// GetIPSubnet returns null when it fails, and FirstOrDefault on null would throw,
-				// so that failure is not caught here.
-				var x = GetIPSubnet(mob).FirstOrDefault() ?? "0.0.0.0";
+				// GetIPSubnet returns null when it fails; that case falls back to 0.0.0.0 here.
+				var subnets = GetIPSubnet(mob);
+				var x = (subnets != null ? subnets.FirstOrDefault() : null) ?? "0.0.0.0";
 				// A subnet string that is not a valid IPv4 address is replaced with 0.0.0.0.
 				ipSettings.NetMask = (IpAddressUtils.ValidIpv4String(x) ? x : "0.0.0.0");
 				ipSettings.DnsAddrs = GetDnsServersAsString(mob);

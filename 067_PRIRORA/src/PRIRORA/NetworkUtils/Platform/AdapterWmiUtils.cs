@@ -38,7 +38,7 @@ namespace PRIRORA.NetworkUtils.Platform
         result.UnvalidatedIpAddress = GetFirstIpv4Address(mob);
         result.IpAddr = result.UnvalidatedIpAddress;
 
-        var ipSubnet = GetIPSubnet(mob).FirstOrDefault() ?? "0.0.0.0";
+        var ipSubnet = GetIPSubnet(mob)?.FirstOrDefault() ?? "0.0.0.0";
         result.NetMask = IpAddressUtils.ValidIpv4String(ipSubnet) ? ipSubnet : "0.0.0.0";
 
         result.DnsAddrs = GetDnsServersAsString(mob);
