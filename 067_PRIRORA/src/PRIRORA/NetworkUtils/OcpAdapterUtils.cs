@@ -29,9 +29,10 @@ namespace PRIRORA.NetworkUtils
             try
             {
                 List<AdapterBindingOrder.Info> bindingInfo = AdapterBindingOrder.GetAdaptersBindingInfo();
-                // The index is computed once from the snapshot taken before any move, so checks
-                // made after a move compare against the old order.
+                // The index is computed once from the snapshot taken before any move, so once the
+                // secondary has been moved the primary is moved after it whatever its old place.
                 Int32 endIndex = bindingInfo.Count - 1;
+                bool secondaryMoved = false;
                 //Check OCP Secondary
                 if ((sec != null) && (sec.HardwareDetected))
                 {
@@ -40,12 +41,13 @@ namespace PRIRORA.NetworkUtils
                     {
                         m_tsTrace.TraceEvent(TraceEventType.Warning, 0, "Moving OCP secondary adapter to 2nd lowest in OS binding order");
                         AdapterBindingOrder.MoveAdapterBindingToBottom(sec.ConnectionName);
+                        secondaryMoved = true;
                     }
                 }
                 if ((pri != null) && (pri.HardwareDetected))
                 {
                     var primaryInfo = bindingInfo.FirstOrDefault((x) => (x.GuidStr.Equals(pri.GuidStr)));
-                    if ((primaryInfo != null) && (primaryInfo.BindingOrder != endIndex))
+                    if ((primaryInfo != null) && (secondaryMoved || primaryInfo.BindingOrder != endIndex))
                     {
                         m_tsTrace.TraceEvent(TraceEventType.Warning, 0, "Moving OCP primary adapter to lowest in OS binding order");
                         AdapterBindingOrder.MoveAdapterBindingToBottom(pri.ConnectionName);
