@@ -178,6 +178,11 @@ namespace PRIRORA.NetworkUtils
         private bool sendEnabled = false;
 
         /// <summary>
+        /// Set once this client has been disposed, so the receive thread ends.
+        /// </summary>
+        private volatile bool disposed = false;
+
+        /// <summary>
         /// Queue of data to be sent.
         /// </summary>
         private readonly Queue<PendingPacket> transmitQueue = new Queue<PendingPacket>();
@@ -470,8 +475,8 @@ namespace PRIRORA.NetworkUtils
             // stands.
             ThreadManager.Add((string)null);
 
-            // This thread should run forever
-            while (!LifetimeManagement.ApplicationHasBegunShuttingDown)
+            // This thread runs until shutdown or until this client is disposed
+            while (!LifetimeManagement.ApplicationHasBegunShuttingDown && !this.disposed)
             {
                 // Sleeps until a ReceiveEnabled or SendEnabled setter signals; while both flags
                 // are false, nothing else wakes this thread.
@@ -672,13 +677,17 @@ namespace PRIRORA.NetworkUtils
         #region IDisposable
 
         /// <summary>
-        /// The threads are not stopped here; they still hold references to the events being
-        /// disposed.
+        /// Receiving and sending are turned off and the socket closed, so the receive thread ends;
+        /// the send thread is not stopped here and still holds a reference to its event.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
-            if (disposing)
+            // A second Dispose finds the events already disposed and does nothing.
+            if (disposing && !this.disposed)
             {
+                this.disposed = true;
+                this.ReceiveEnabled = false;
+                this.SendEnabled = false;
                 // dispose managed state (managed objects).
                 this.receiveNotificationEvent?.Dispose();
                 this.sendNotificationEvent?.Dispose();
