@@ -118,12 +118,14 @@ namespace PRIRORA.SolraLor.Tagging
                 // An equal index returns false, the same result as a failed move.
                 if (currentIndex == newIndex)
                     return false; // Move not required
+                // The index is taken after the removal, so it counts positions without the tag; a
+                // negative index or one at or past the current count is refused before the removal.
+                if (newIndex < 0 || newIndex >= m_GlobalDisplayOrder.Count)
+                    return false;
                 if (currentIndex == -1 || !m_GlobalDisplayOrder.Remove(tag.Uid))
                 {
                     PriroraAssert.Assert(false, "Global tag database corrupt (UIds)");  // Programming error?  This should not happen.
                 }
-                // The index is taken after the removal, so it counts positions without the tag. An
-                // index above that count makes Insert throw.
                 m_GlobalDisplayOrder.Insert(newIndex, tag.Uid);
             } //End lock
             // Re-sorting runs after the write lock is released, because CheckOptions takes its own
