@@ -138,13 +138,18 @@ namespace PRIRORA.NetworkUtils
 
     private int GetNextSubTypeIndex(MetaType metaType)
     {
-      // Starting at 1 makes the first free number at least 2. For example, existing subtypes 3 and
-      // 7 give 8, and none gives 2.
+      // Starting at 1 makes the first free number at least 2. For example, existing subtype or member
+      // numbers 3 and 7 give 8, and none gives 2.
       int highest = 1;
       foreach (SubType subType in metaType.GetSubtypes())
       {
         if (subType.FieldNumber > highest)
           highest = subType.FieldNumber;
+      }
+      foreach (ValueMember member in metaType.GetFields())
+      {
+        if (member.FieldNumber > highest)
+          highest = member.FieldNumber;
       }
       return highest + 1;
     }

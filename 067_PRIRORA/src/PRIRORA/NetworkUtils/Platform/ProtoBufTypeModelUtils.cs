@@ -94,6 +94,11 @@ namespace PRIRORA.NetworkUtils.Platform
                 if (subType.FieldNumber > endPoint)
                     endPoint = subType.FieldNumber;
             }
+            foreach (var member in metaType.GetFields())
+            {
+                if (member.FieldNumber > endPoint)
+                    endPoint = member.FieldNumber;
+            }
             return endPoint + 1;
         }
         private MetaType GetMetaType(Type type)
