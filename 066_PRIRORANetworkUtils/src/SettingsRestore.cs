@@ -175,7 +175,7 @@ namespace PRIRORA.NetworkUtils
         void CheckForGatewayChange(SettingsRestoreUtils.Memento memento)
         {
             // check for a gateway change
-            if (!memento.GatewayAddress.Equals(currentSettings.Gateway) &&
+            if (!Equals(memento.GatewayAddress, currentSettings.Gateway) &&
                 !string.IsNullOrWhiteSpace(memento.GatewayAddress))
             {
                 trace.TraceEvent(TraceEventType.Warning, 0, "CheckForGatewayChange setting {0} GW {1}",
@@ -191,7 +191,7 @@ namespace PRIRORA.NetworkUtils
         void CheckForDnsChange(SettingsRestoreUtils.Memento memento)
         {
             // check for a DNS change
-            if (!memento.DnsAddresses.Equals(currentSettings.DnsAddrs) && !string.IsNullOrWhiteSpace(memento.DnsAddresses))
+            if (!Equals(memento.DnsAddresses, currentSettings.DnsAddrs) && !string.IsNullOrWhiteSpace(memento.DnsAddresses))
             {
                 trace.TraceEvent(TraceEventType.Warning, 0, "CheckForDnsChange setting {0} DNS {1}",
                                  adapterConfig.Id, memento.DnsAddresses.AsString(false, true, " "));
