@@ -18,6 +18,7 @@ namespace PRIRORA.NetworkUtils
         private readonly OcpAdapterUtils m_ocpAdapters = new OcpAdapterUtils(Trace);
         private readonly EmbeddedDetectionQuery m_queryHandler = new EmbeddedDetectionQuery();
         private readonly List<DetectionManager> m_detectionManagers = new List<DetectionManager>();
+        private readonly HashSet<NetAdapterId> m_polledAdapterIds = new HashSet<NetAdapterId>();
 
         public EmbeddedHardware(ProductHardwarePlatform platform, IEnumerable<NetAdapterId> restorableAdapterIds)
             : base(platform, restorableAdapterIds)
@@ -44,19 +45,22 @@ namespace PRIRORA.NetworkUtils
         {
             AdapterDetectionScope = scope;
 
+            var newManagers = new List<DetectionManager>();
             foreach (AdapterConfig config in AdaptersToDetect)
             {
-                m_detectionManagers.Add(CreateDetectionManager(config));
+                if (m_polledAdapterIds.Add(config.Id))
+                    newManagers.Add(CreateDetectionManager(config));
             }
+            m_detectionManagers.AddRange(newManagers);
 
             // With LanOnly, one synchronous pass runs first so the LAN adapter can be usable
             // before the threads start.
             if (AdapterDetectionScope == DetectionScope.LanOnly)
             {
-                m_detectionManagers.ForEach(manager => manager.DetectCheckAndRestore());
+                newManagers.ForEach(manager => manager.DetectCheckAndRestore());
             }
 
-            m_detectionManagers.ForEach(manager => manager.StartDetectionThread());
+            newManagers.ForEach(manager => manager.StartDetectionThread());
         }
 
         private DetectionManager CreateDetectionManager(AdapterConfig config)

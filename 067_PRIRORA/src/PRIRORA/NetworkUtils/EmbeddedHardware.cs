@@ -25,6 +25,8 @@ namespace PRIRORA.NetworkUtils
         private readonly OcpAdapterUtils _ocpAdapterUtils = new OcpAdapterUtils(Trace);
         private readonly EmbeddedDetectionQuery _detectionQuery = new EmbeddedDetectionQuery();
         private readonly List<DetectionManager> _detectionManagers = new List<DetectionManager>();
+        private readonly HashSet<NetAdapterId> _polledAdapterIds = new HashSet<NetAdapterId>();
+        private bool _detectionStarted;
 
         public EmbeddedHardware(IEnumerable<NetAdapterId> restorableAdapterIds, bool tryFixAdapterErrorStatus)
             : base(restorableAdapterIds)
@@ -42,24 +44,34 @@ namespace PRIRORA.NetworkUtils
             {
                 lock (m_lock)
                 {
-                    // Before DetectAdapters adds any manager, 0 == 0 makes this report finished.
-                    return _pollEndCount + _pollErrorCount == _detectionManagers.Count;
+                    // Detection is not finished before DetectAdapters has added its managers.
+                    return _detectionStarted && _pollEndCount + _pollErrorCount == _detectionManagers.Count;
                 }
             }
         }
 
         /// <summary>
-        /// Managers are appended on every call and never cleared, so a second call adds managers on
-        /// top of those already counted.
+        /// Managers are appended on every call and never cleared; a second call adds and starts
+        /// managers only for adapters not already polled.
         /// </summary>
         public override void DetectAdapters(DetectionScope scope)
         {
             AdapterDetectionScope = scope;
 
             // Create detection managers for each network adapter
+            var newManagers = new List<DetectionManager>();
             foreach (var netAdapterConfig in DetectableAdapters)
             {
-                _detectionManagers.Add(CreateDetectionManager(netAdapterConfig));
+                if (_polledAdapterIds.Add(netAdapterConfig.Id))
+                    newManagers.Add(CreateDetectionManager(netAdapterConfig));
+            }
+            _detectionManagers.AddRange(newManagers);
+
+            lock (m_lock)
+            {
+                _detectionStarted = true;
+                if (_detectionManagers.Count == 0)
+                    SetAllAdaptersDetectionFinished();
             }
 
             // For the initial detection we call DetectCheckAndRestore() prior to starting the polling threads
@@ -67,11 +79,11 @@ namespace PRIRORA.NetworkUtils
             {
                 // Runs synchronously on the caller's thread, so the first detection completes
                 // before any polling thread starts.
-                _detectionManagers.ForEach(manager => manager.DetectCheckAndRestore());
+                newManagers.ForEach(manager => manager.DetectCheckAndRestore());
             }
 
             // Start all polling threads
-            _detectionManagers.ForEach(manager => manager.StartDetectionThread());
+            newManagers.ForEach(manager => manager.StartDetectionThread());
         }
 
         private DetectionManager CreateDetectionManager(AdapterConfig config)
