@@ -61,8 +61,7 @@ namespace SB_16_12.Driver
         #region DeviceIOCollections
 
         /// <summary>
-        /// Only identify is linked here. SelectPath is never called in this class, so the overload
-        /// flag stays unregistered unless something else calls it.
+        /// Links identify and the overload flag of the analogue inputs topology.
         /// </summary>
         protected override void BuildAndRegisterIO(Host host)
         {
@@ -70,6 +69,7 @@ namespace SB_16_12.Driver
 
             var topology = GetDeviceIOCollection(SubHostId.AnalogueInputsTopology);
             DisposeVector(topology);
+            SelectPath(topology);
         }
 
         protected override LocalOwnershipStateDeviceParameter ConnectActivity() => GetDeviceParameter<LocalOwnershipStateDeviceParameter>(CompensatedDeviceParameterId.AnalogueOutputOwnershipStatus);
