@@ -70,7 +70,7 @@ namespace PRIRORA.SB_32_24.Driver
 			if (DanteRoutingDeviceHost != null)
 			{
 				_routingDevice = DanteRoutingDeviceHost.RoutingDevice;
-				_statusHandler = DanteRoutingDeviceHost.RoutingDevice.SampleRateHandler;
+				_statusHandler = DanteRoutingDeviceHost.RoutingDevice?.SampleRateHandler;
 			}
 
 			if (_routingDevice != null)
@@ -102,7 +102,7 @@ namespace PRIRORA.SB_32_24.Driver
 		private void UpdateChannelCount()
 		{
 			ComparisonDeviceParameter parameter = GetDeviceParameter<ComparisonDeviceParameter>(OutputChannelCount);
-			if (parameter != null)
+			if (parameter != null && DanteRoutingDeviceHost?.RoutingDevice != null)
 			{
 				// This records how many Dante transmit channels the routing device currently
 				// reports. The comparison set in InitialiseOutputChannelCount checks it against
