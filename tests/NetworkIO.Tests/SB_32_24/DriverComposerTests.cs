@@ -67,6 +67,27 @@ namespace NetworkIO.Tests.SB_32_24
         }
 
         [Fact]
+        public void TheAModelLetsItsRoutingDeviceGoWhenTheDeviceIsDeassigned()
+        {
+            var driver = Browse("sb3224-a-routing", 3, new SB_32_24_A_DeviceClassification().ModelIds.Single());
+            var routingDevice = PRIRORA.DanteDotNet.DanteAPI.Devices.OpenRemoteDevice("sb3224-a-routing");
+            try
+            {
+                // As 084's RoutingDeviceAssigner assigns a driver its routing device and clears it
+                // when the routing device is destroyed.
+                driver.DanteRoutingDeviceHost.RoutingDevice = routingDevice;
+
+                Assert.Null(Record.Exception(() => driver.DanteRoutingDeviceHost.RoutingDevice = null));
+                Assert.Null(driver.DanteRoutingDeviceHost.RoutingDevice);
+            }
+            finally
+            {
+                routingDevice.Dispose();
+                DanteDeviceIOEnvironmentTests.Purge(driver);
+            }
+        }
+
+        [Fact]
         public void TheBModelBuildsCompensatedInputsOnly()
         {
             var driver = Browse("sb3224-b", 2, new SB_32_24_B_DeviceClassification().ModelIds.Single());

@@ -86,7 +86,7 @@ namespace SB_16_12.Driver
             if (DanteRoutingDeviceHost != null)
             {
                 _routingDevice = DanteRoutingDeviceHost.RoutingDevice;
-                _analogueInputSampleRateCommand = DanteRoutingDeviceHost.RoutingDevice.SampleRateHandler;
+                _analogueInputSampleRateCommand = DanteRoutingDeviceHost.RoutingDevice?.SampleRateHandler;
             }
 
             if (_analogueInputSampleRateCommand != null)

@@ -84,7 +84,7 @@ namespace SB_16_12.Driver
             if (DanteRoutingDeviceHost != null)
             {
                 _routingDevice = DanteRoutingDeviceHost.RoutingDevice;
-                _deviceSampleRateHandler = DanteRoutingDeviceHost.RoutingDevice.SampleRateHandler;
+                _deviceSampleRateHandler = DanteRoutingDeviceHost.RoutingDevice?.SampleRateHandler;
             }
 
             if (_deviceSampleRateHandler != null)

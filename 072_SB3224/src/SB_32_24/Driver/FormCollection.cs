@@ -80,7 +80,7 @@ namespace SB_32_24.Driver
 			if (base.DanteRoutingDeviceHost != null)
 			{
 				routingDevice = base.DanteRoutingDeviceHost.RoutingDevice;
-				sampleRateHandler = base.DanteRoutingDeviceHost.RoutingDevice.SampleRateHandler;
+				sampleRateHandler = base.DanteRoutingDeviceHost.RoutingDevice?.SampleRateHandler;
 			}
 			if (routingDevice != null)
 			{
@@ -92,8 +92,7 @@ namespace SB_32_24.Driver
 				statusHandler.StatusChanged += OnSampleRateStatusChanged;
 			}
 			// Runs after the handlers are swapped so the comparison reflects the current routing
-			// device; it reads DanteRoutingDeviceHost without a null check, so a null host here
-			// throws.
+			// device.
 			UpdateTxChannelCount();
 			base.HandleRoutingDeviceChanged();
 		}
@@ -110,7 +109,7 @@ namespace SB_32_24.Driver
 		private void UpdateTxChannelCount()
 		{
 			ComparisonDeviceParameter deviceParameter = base.GetDeviceParameter<ComparisonDeviceParameter>(DeviceParameterId.DeviceTxChannelComparison);
-			if (deviceParameter != null)
+			if (deviceParameter != null && base.DanteRoutingDeviceHost?.RoutingDevice != null)
 			{
 				// Object one is the actual transmit channel count; object two, set at build time,
 				// is the expected count it is compared with.

@@ -95,7 +95,7 @@ namespace SB_32_24.Driver
             if (DanteRoutingDeviceHost != null)
             {
                 routingDevice = DanteRoutingDeviceHost.RoutingDevice;
-                deviceStatusHandler = DanteRoutingDeviceHost.RoutingDevice.SampleRateHandler;
+                deviceStatusHandler = DanteRoutingDeviceHost.RoutingDevice?.SampleRateHandler;
             }
 
             // Subscribe changes to new device
@@ -135,8 +135,12 @@ namespace SB_32_24.Driver
         {
             var parameter = GetDeviceParameter<ComparisonDeviceParameter>(
                 DeviceParameterId.SamplingRate);
-            // A missing parameter is skipped, but DanteRoutingDeviceHost is dereferenced without a
-            // check, so this must only run while a host is present.
+            // A missing parameter, host or routing device is skipped.
+            if (DanteRoutingDeviceHost?.RoutingDevice == null)
+            {
+                return;
+            }
+
             parameter?.SetObjectOne(DanteRoutingDeviceHost.RoutingDevice.DeviceTxChannels.AllChannels.Count());
         }
 
