@@ -179,6 +179,7 @@ namespace PRIRORA.SerialUpdate
                     // On an exception the partial .bin is deleted before the exception propagates.
                     if (!succeeded)
                     {
+                        bw.Close();
                         File.Delete(binFilePath);
                         binFilePath = null;
                     }
