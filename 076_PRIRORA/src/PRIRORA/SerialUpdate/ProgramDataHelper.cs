@@ -34,9 +34,14 @@ namespace PRIRORA.SerialUpdate
         public static void ConvertFlashFilesInDirectory(string directoryPath)
         {
             PrepareDirectoryPath(ref directoryPath);
-            // GetFilePaths returns null when the config cannot be loaded, so .Values would throw
-            // here.
-            var fileNamesByConfig = GetFilePaths(directoryPath).Values;
+            // GetFilePaths returns null when the config cannot be loaded; there is then nothing
+            // to convert.
+            var filePaths = GetFilePaths(directoryPath);
+            if (filePaths == null)
+            {
+                return;
+            }
+            var fileNamesByConfig = filePaths.Values;
             foreach (var filePath in fileNamesByConfig)
             {
                 // The filter accepts every entry.
