@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using PRIRORA.TempestSerialProtocol;
 
 namespace PRIRORA.SerialUpdate
@@ -15,8 +16,8 @@ namespace PRIRORA.SerialUpdate
             try
             {
                 // The version string is read as a decimal number scaled by 1000, so "1.25" gives
-                // 1250. Parsing follows the current culture.
-                return (uint)(Convert.ToDouble(asciiSoftwareVersion)*1000.0);
+                // 1250. Parsing uses the invariant culture.
+                return (uint)(Convert.ToDouble(asciiSoftwareVersion, CultureInfo.InvariantCulture)*1000.0);
             }
             catch (FormatException)
             {
