@@ -52,6 +52,8 @@ namespace SerialUpdate
                 // The queue is unbounded, so the producer never waits for the consumer.
                 messages.Add(message);
             }
+
+            messages.CompleteAdding();
         }
 
         private TxMessage CreateMessage(ref uint address, ref uint remaining)
