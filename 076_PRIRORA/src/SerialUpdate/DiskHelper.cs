@@ -47,6 +47,7 @@ namespace SerialUpdate
                 }
                 messagesPipe.Add(txMessage);
             }
+            messagesPipe.CompleteAdding();
         }
 
         private TxMessage CreatePageMessage(ref uint offset, ref uint remaining)

@@ -55,9 +55,9 @@ namespace NetworkIO.Tests.Serial
             public void UpdateProgress(bool inProgress, int percent) { if (!inProgress) Finished.Set(); }
         }
 
-        private static Programmer Program(FakeDevice device, Status status, string flashFile)
+        private static Programmer Program(FakeDevice device, Status status, string flashFile, string[] lines = null)
         {
-            File.WriteAllLines(flashFile, new[] { "S107010001020304ED", "S107010405060708D9", "S9030000FC" });
+            File.WriteAllLines(flashFile, lines ?? new[] { "S107010001020304ED", "S107010405060708D9", "S9030000FC" });
             ProgrammableDeviceHandlerRegistry.Instance.Register(new Handler(device));
             var connection = DeviceProxy.OpenAndInitConnection("fake", device, out _);
             var port = new SerialPort(new DeviceProxy(connection, new UIntSoftwareVersionExtractor()));
@@ -82,6 +82,19 @@ namespace NetworkIO.Tests.Serial
             lock (device.Sent) pages = device.Sent.Where(f => f[1] == MessageCodes.USB_SEND_BLOCK_CMD).ToArray();
             // Page payload: offset, size, then the bytes.
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, pages.SelectMany(p => p.Skip(3 + 8).Take(p[2] - 8)));
+            File.Delete(flashFile);
+            File.Delete(Path.ChangeExtension(flashFile, ".bin"));
+        }
+
+        [Fact]
+        public void Programmer_ends_on_program_done_for_a_flash_file_without_data()
+        {
+            var flashFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".flash");
+            var device = new FakeDevice();
+            var programmer = Program(device, new Status(), flashFile, new[] { "S9030000FC" });
+
+            Assert.False(programmer.LastRunFailed);
+            lock (device.Sent) Assert.DoesNotContain(device.Sent, f => f[1] == MessageCodes.USB_SEND_BLOCK_CMD);
             File.Delete(flashFile);
             File.Delete(Path.ChangeExtension(flashFile, ".bin"));
         }
