@@ -49,6 +49,8 @@ namespace SerialUpdate
 
                 messageQueue.Add(message);
             }
+
+            messageQueue.CompleteAdding();
         }
 
         TxMessage CreatePageMessage(ref uint address, ref uint remaining)
