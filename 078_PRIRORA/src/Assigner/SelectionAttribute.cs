@@ -173,7 +173,8 @@ namespace PRIRORA.Assigner
                 // Setting reconnecting first keeps the timer from starting a new expiry thread.
                 // The loop then waits for any thread already running, so the lists are not changed
                 // under it.
-                reconnecting = true;
+                lock (expireThreadLock)
+                    reconnecting = true;
                 while (expireThread != null)
                     Thread.Sleep(100);
                 // Purging squeezes the list, so it has to run while no expiry thread holds handles
@@ -272,7 +273,8 @@ namespace PRIRORA.Assigner
             var succeeded = true;
             try
             {
-                reconnecting = true;
+                lock (expireThreadLock)
+                    reconnecting = true;
                 while (expireThread != null)
                     Thread.Sleep(100);
                 trace.TraceEvent(TraceEventType.Information, 0,
@@ -437,7 +439,9 @@ namespace PRIRORA.Assigner
                 {
                     lock (expireThreadLock)
                     {
-                        if (expireThread == null)
+                        if (reconnecting)
+                            expireTimer.Change(10*1000, Timeout.Infinite);
+                        else if (expireThread == null)
                         {
                             expireThread = new Thread(CheckExpiry)
                             {
