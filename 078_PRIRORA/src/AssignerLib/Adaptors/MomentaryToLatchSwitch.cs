@@ -74,12 +74,12 @@ namespace PRIRORA.AssignerLib.Adaptors
 
         /// <summary>
         /// Short-circuit order matters: the last display value is read only when the output is
-        /// Valid, but a Valid output with no display value yet still throws here.
+        /// Valid, and a Valid output with no display value yet counts as unlit.
         /// </summary>
         private bool IsValidAndUnlit
         {
             get { return this.ControlLastOutputValidity == OutputValidity.Valid &&
-                         this.ControlLastDisplayValue.LedStatus != LedStatus.On;
+                         (this.ControlLastDisplayValue == null || this.ControlLastDisplayValue.LedStatus != LedStatus.On);
             } 
         }
 

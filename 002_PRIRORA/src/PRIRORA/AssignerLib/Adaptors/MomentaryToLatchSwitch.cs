@@ -52,7 +52,7 @@ namespace PRIRORA.AssignerLib.Adaptors
         /// </summary>
         private bool ControlIsOn =>
             ControlLastOutputValidity == OutputValidity.Assigned &&
-                ControlLastDisplayValue.LedStatus != LedStatus.Off;
+                ControlLastDisplayValue != null && ControlLastDisplayValue.LedStatus != LedStatus.Off;
 
 
         /// <summary>
