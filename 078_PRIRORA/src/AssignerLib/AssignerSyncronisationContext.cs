@@ -206,9 +206,15 @@ namespace PRIRORA.AssignerLib
 
         if (kind == WorkItemKind.Send)
         {
-          // If the callback throws, completed is never set and the Send caller waits forever.
-          callback(state);
-          completed.Set();
+          // completed is set even if the callback throws, so the Send caller is always released.
+          try
+          {
+            callback(state);
+          }
+          finally
+          {
+            completed.Set();
+          }
         }
         else
         {
