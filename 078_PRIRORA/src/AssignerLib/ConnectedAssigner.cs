@@ -124,7 +124,7 @@ namespace PRIRORA.AssignerLib
         {
             var start = Environment.TickCount;
 
-            var clientList = new List<AssignerClient>(clients.Values);
+            var clientList = new List<AssignerClient>(clients.Values.Where(x => x != null));
 
             if (ignoreList != null)
             {
@@ -170,7 +170,10 @@ namespace PRIRORA.AssignerLib
                 }
             }
 
-            return (from client in clientList select client.ServerLocationFromClient).ToList();
+            return (from client in clientList select client.ServerLocationFromClient)
+              .Concat(from pair in clients
+                      where pair.Value == null && (ignoreList == null || !ignoreList.Contains(pair.Key))
+                      select pair.Key).ToList();
         }
 
         public bool WaitForClientsFunctionsToConnect(ServerLocation location, int timeout)
