@@ -130,14 +130,11 @@ namespace PRIRORA.TalbeVik.FileSystem
 
             try
             {
-                using (var fileStream = new FileStream(zipFilePath, FileMode.Open, System.Security.AccessControl.FileSystemRights.Modify, FileShare.None, BufferSize, FileOptions.None))
-                using (var z = ZipFile.Read(fileStream))
+                using (var z = ZipFile.Read(zipFilePath))
                 {
                     z.Comment = comment;
-                    // Saves by path while the stream opened above is still open with
-                    // FileShare.None, so this save depends on the library's handling of that open
-                    // file.
-                    z.Save(zipFilePath);
+                    // Save rewrites the archive in place at the path it was read from.
+                    z.Save();
                 }
             }
             catch (Exception e)
