@@ -54,7 +54,7 @@ namespace PRIRORA.TalbeVik.FileSystem
 
         private string QuoteSolution(string inputString)
         {
-            if (!string.IsNullOrWhiteSpace(inputString))
+            if (!string.IsNullOrEmpty(inputString))
             {
                 foreach (char character in _charactersThatMustBeReplaced)
                 {

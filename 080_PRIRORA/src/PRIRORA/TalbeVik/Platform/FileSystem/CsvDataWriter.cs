@@ -49,8 +49,8 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
 
         private string Sanitise(string field)
         {
-            // Fields that are only whitespace are never quoted, even if they hold CR or LF.
-            if (!string.IsNullOrWhiteSpace(field) &&
+            // Fields that hold CR or LF are quoted even when they are otherwise only whitespace.
+            if (!string.IsNullOrEmpty(field) &&
                 field.Any(MustQuote))
             {
                 // Embedded quotes are doubled, so a"b becomes "a""b".
