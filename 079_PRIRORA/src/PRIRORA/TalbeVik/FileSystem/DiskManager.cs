@@ -150,6 +150,11 @@ namespace PRIRORA.TalbeVik.FileSystem
         {
           this.volumeWatcher.Dispose();
         }
+
+        if (this.checkTimer != null)
+        {
+          this.checkTimer.Dispose();
+        }
       }
 
       // Call the appropriate methods to clean up
