@@ -141,6 +141,12 @@ namespace PRIRORA.TalbeVik.FileSystem
             {
                 if (Serializer == SerializerType.Binary)
                 {
+                    if (BinSerializerBinder == null)
+                    {
+                        trcS.TraceEvent(TraceEventType.Error, 0, "Deserialize: no binder set for {0}", ObjectType);
+                        TheObject = null;
+                        return false;
+                    }
                     System.Runtime.Serialization.Formatters.Binary.BinaryFormatter bf = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                     {
                         bf.Binder = BinSerializerBinder;
