@@ -247,6 +247,12 @@ namespace PRIRORA.TalbeVik.FileSystem
         {
             lock (this.m_lock)
             {
+                if (!this.m_browserUiEnabled)
+                {
+                    this.DisplayHandler.SendBrowseData(new FileNavigatorAssignerArgs { BrowserIsEnabled = this.m_browserUiEnabled });
+                    return;
+                }
+
                 try
                 {
                     this.UpdateLeftPane();

@@ -241,6 +241,12 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
         {
             lock (m_lock)
             {
+                if (!m_browserUiEnabled)
+                {
+                    DisplayHandler.SendBrowseData(new FileNavigatorAssignerArgs { BrowserIsEnabled = m_browserUiEnabled });
+                    return;
+                }
+
                 try
                 {
                     // Update LHS
