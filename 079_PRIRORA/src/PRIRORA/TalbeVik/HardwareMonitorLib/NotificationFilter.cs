@@ -45,12 +45,14 @@ namespace PRIRORA.TalbeVik.HardwareMonitorLib
 				if (m_frame.Any(o => o.SensorType != sensorType))
 				{
 					s_trace.TraceEvent(TraceEventType.Error, 0, "Invalid frame: inconsistent SensorTypes");
+					m_frame.Clear();
 					return null;
 				}
 				NotificationLevels notificationLevels = m_frame.First().NotificationLevels;
 				if (m_frame.Any(o => o.NotificationLevels != notificationLevels))
 				{
 					s_trace.TraceEvent(TraceEventType.Error, 0, "Invalid frame: inconsistent NotificationLevels");
+					m_frame.Clear();
 					return null;
 				}
 
