@@ -190,15 +190,17 @@ namespace PRIRORA.TalbeVik
         {
             lock (_namedValues)
             {
+                IFormattable formattable = value as IFormattable;
+                string text = formattable != null ? formattable.ToString(null, CultureInfo.InvariantCulture) : value.ToString();
                 if (_namedValues.ContainsKey(key))
                 {
-                    // Stored through ToString of the current culture while reads use the invariant
-                    // culture, so culture-sensitive types may not round-trip. A null value throws.
-                    _namedValues[key] = value.ToString();
+                    // Formattable values are stored with the invariant culture, matching reads.
+                    // A null value throws.
+                    _namedValues[key] = text;
                 }
                 else
                 {
-                    _namedValues.Add(key, value.ToString());
+                    _namedValues.Add(key, text);
                 }
             }
         }
