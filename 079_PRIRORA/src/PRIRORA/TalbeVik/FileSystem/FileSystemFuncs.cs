@@ -977,9 +977,8 @@ namespace PRIRORA.TalbeVik.FileSystem
             CheckDeleteItem(paths, doNotDeleteList);
             foreach (string path in paths)
             {
-                // DeletePath uses its default here, so non-empty folders are refused rather than
-                // deleted recursively.
-                DeletePath(path);
+                // Folders are deleted together with their contents.
+                DeletePath(path, true);
             }
         }
 

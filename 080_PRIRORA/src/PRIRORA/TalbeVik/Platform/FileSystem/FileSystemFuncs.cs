@@ -1191,7 +1191,7 @@ namespace PRIRORA.TalbeVik.Platform.FileSystem
             PathExceptionsCannotBeModified(paths, doNotDeleteList);
 
             // delete path
-            DeleteFiles(paths, false);
+            DeleteFiles(paths, true);
         }
 
         /// <summary>
