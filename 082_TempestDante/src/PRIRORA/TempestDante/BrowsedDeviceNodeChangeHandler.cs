@@ -107,8 +107,12 @@ namespace PRIRORA.TempestDante
         public void HandleNodeRemoved(NodeSpecification node)
         {
             // Removals bypass the batcher and notify at once. A removed node with no channel
-            // raises nothing, so device removals do not raise DeviceChanged here.
-            if (null == node.Channel) return;
+            // describes a device, so it raises DeviceChanged.
+            if (null == node.Channel)
+            {
+                OnDevicesChanged();
+                return;
+            }
             // If the node is/was a device or an ethernet port of the specified channel, it
             // has been removed and the channel now has fewer connections.
             // If not a device then it is a device channel and has not just been removed.
