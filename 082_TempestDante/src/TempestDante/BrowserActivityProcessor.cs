@@ -98,8 +98,8 @@ namespace TempestDante
                     // running and the application is not shutting down.
                     while (this.isRunning && !LifetimeManagement.ApplicationIsShuttingDown)
                     {
-                        // Cancellation makes this throw OperationCanceledException, which the
-                        // outer catch logs as critical and may rethrow.
+                        // Cancellation makes this throw OperationCanceledException, which ends
+                        // the loop quietly as a normal stop.
                         foreach (var activityInfo in this.networkActivityQueue.GetConsumingEnumerable(CancellationTokenSource.Token))
                         {
                             // Each queued change goes only to environments whose filters accept
@@ -110,6 +110,10 @@ namespace TempestDante
                             }
                         }
                     }
+                }
+                catch (OperationCanceledException) when (CancellationTokenSource.IsCancellationRequested)
+                {
+                    // Requested stop; nothing to report.
                 }
                 finally
                 {
