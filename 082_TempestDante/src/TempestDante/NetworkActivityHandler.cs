@@ -127,8 +127,8 @@ namespace TempestDante
 
             try
             {
-                // Cancellation of the token surfaces as an OperationCanceledException that leaves
-                // this loop through the finally block.
+                // Cancellation of the token surfaces as an OperationCanceledException, caught below
+                // as a normal end; the finally block still runs.
                 while (m_alive && !ProcessUtil.ApplicationIsShuttingDown)
                 {
                     // Blocks until an activity is queued; activities are handled strictly in
@@ -147,6 +147,10 @@ namespace TempestDante
                         }
                     }
                 }
+            }
+            catch (OperationCanceledException)
+            {
+                // Cancellation by Deactivate ends the worker normally.
             }
             finally
             {
