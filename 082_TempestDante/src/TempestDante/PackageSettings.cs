@@ -103,8 +103,9 @@ namespace TempestDante
             if (networkIndices == null)
                 return;
 
-            // Each successful activation replaces the previous monitor, and only the latest one is
-            // opened on shutdown.
+            // Each successful activation opens (shuts down) the previous monitor before replacing it;
+            // the latest one is opened on shutdown.
+            _browsingMonitor?.OpenWindow();
             _browsingMonitor = new CommandAttribute(PackageToken.QuoteSolution, _activators, networkIndices);
             _browsingMonitor.AllocateDevice();
 
