@@ -57,8 +57,8 @@ namespace PRIRORA.TempestDante.IODevice.Control
 		protected override bool SetValue(string paramValue)
 		{
 			bool newValue;
-			// RequestSet runs only when conversion succeeds. Conversion always returns true,
-			// though, so any input reaches RequestSet.
+			// RequestSet runs only when conversion succeeds. Conversion fails for text matching
+			// neither string, so such input never reaches RequestSet.
 			return ConvertNativeValueToFormattedValue(paramValue, out newValue)
 				&& RequestSet(newValue);
 		}
@@ -102,11 +102,11 @@ namespace PRIRORA.TempestDante.IODevice.Control
 		/// <returns>true if conversion was successful; otherwise, false.</returns>
 		public sealed override bool ConvertNativeValueToFormattedValue(String nativeValue, out bool formattedValue)
 		{
-			// Anything other than the true string, including the false string and unrelated text,
-			// maps to false. For example, "on" gives false when the true string is "TRUE". A null
+			// The true string maps to true and the false string maps to false; any other text
+			// fails conversion. For example, "on" fails when the strings are "TRUE" and "FALSE". A null
 			// native value throws.
 			formattedValue = nativeValue.ToUpper().Equals(trueString);
-			return true;
+			return formattedValue || nativeValue.ToUpper().Equals(falseString);
 		}
 	}
 }
