@@ -140,7 +140,8 @@ namespace PRIRORA.TempestDante.IODevice.Control
             BoolDeviceParameter autopadDeviceParameter)
         {
             // The auto-pad device parameter is stored even when no pad is given;
-            // ConfigureDeviceGainRangeModifiers and OnAutoPadChanged rely on it being set.
+            // ConfigureDeviceGainRangeModifiers and OnAutoPadChanged mirror the auto-pad switch
+            // into it when it is set.
             this.autoPadParameter = autopadDeviceParameter;
             if (padDeviceParameter != null)
             {
@@ -176,10 +177,12 @@ namespace PRIRORA.TempestDante.IODevice.Control
                 this.autoPadNetParameter = autoPadEnable.NetParameter as BoolParameter;
                 if (this.autoPadNetParameter != null)
                 {
-                    // Mirrors the switch's current value into the follower at once. This
-                    // dereferences autoPadParameter without a check, so
-                    // ConfigureChannelGainRangeModifiers must have run first.
-                    this.autoPadParameter.RequestSetValue(this.autoPadNetParameter.ValueAsObject);
+                    // Mirrors the switch's current value into the follower at once, when a
+                    // follower has been configured.
+                    if (this.autoPadParameter != null)
+                    {
+                        this.autoPadParameter.RequestSetValue(this.autoPadNetParameter.ValueAsObject);
+                    }
                     this.autoPadNetParameter.ValueUpdated += this.OnAutoPadValueUpdated;
                 }
             }
