@@ -177,7 +177,7 @@ namespace PRIRORA.TempestDante.IODevice.Control
 
 		/// <summary>
 		/// The offset amount is only added to the shift while the switch reports true. Attaching
-		/// alone never raises AccumulatedRangeShiftChanged, even when the switch is already on.
+		/// a switch that is already on applies its amount to the shift at once.
 		/// </summary>
 		public void AttachSwitchedRangeShifter([NotNull] Parameter<bool> switchedOffsetParameter, float offsetAmount)
 		{
@@ -202,6 +202,7 @@ namespace PRIRORA.TempestDante.IODevice.Control
 					{
 						m_ActiveGainOffsetSources.Add(switchedOffsetParameter);
 					}
+					UpdateActiveGainOffset();
 				}
 			}
 		}
@@ -239,7 +240,10 @@ namespace PRIRORA.TempestDante.IODevice.Control
 		/// </summary>
 		public void ForceSwitchedRangeShiftParameterState(Parameter<bool> switchedOffsetParameter, bool forcedValue)
 		{
-			ApplySwitchedRangeShifterFromNetwork(switchedOffsetParameter, forcedValue);
+			lock (m_ContextLock)
+			{
+				ApplySwitchedRangeShifterFromNetwork(switchedOffsetParameter, forcedValue);
+			}
 		}
 
 		private void ApplySwitchedRangeShifterFromNetwork([NotNull] Parameter<bool> switchedOffsetParameter, bool? forcedValue = null)
