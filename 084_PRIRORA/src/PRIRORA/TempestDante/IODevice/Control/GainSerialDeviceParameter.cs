@@ -89,9 +89,8 @@ namespace PRIRORA.TempestDante.IODevice.Control
         /// <inheritdoc/>
         public override bool ConvertNativeValueToFormattedValue(string nativeValue, out float formattedValue)
         {
-            // Parsing uses the current culture, unlike the invariant formatting above, so a
-            // comma-decimal culture may misread values such as "1.5".
-            return float.TryParse(nativeValue, out formattedValue);
+            // Parsing uses the invariant culture, matching the invariant formatting above.
+            return float.TryParse(nativeValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out formattedValue);
         }
     }
 }
