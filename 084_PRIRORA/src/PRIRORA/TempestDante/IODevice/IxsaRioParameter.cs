@@ -136,15 +136,11 @@ namespace PRIRORA.TempestDante.IODevice
 
     private void ShowDeployment()
     {
-      bool oldShow = m_show;
-
       // Showing needs a composition context, an online device and a valid contract; the
-      // configuration is redisplayed only when this result flips.
+      // configuration is redisplayed on every change of these conditions, since the enabled
+      // state also depends on them.
       m_show = CompositionContext != null && IsOnline && IsContractuallyValid;
-      if (oldShow != m_show)
-      {
-        DisplayConfiguration();
-      }
+      DisplayConfiguration();
     }
 
     protected override void HandleIsContractuallyValidChanged()
