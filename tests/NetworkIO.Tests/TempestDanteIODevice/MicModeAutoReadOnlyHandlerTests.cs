@@ -59,5 +59,17 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             mode.RequestSet(AnalogueInputMode.Mic);
             Assert.False(micColour.IsReadOnly);
         }
+
+        [Fact]
+        public void MicOnlyParametersAreReadOnlyWhenTheInputIsInLineModeBeforeTheHandlerIsMade()
+        {
+            var channel = new TestChannel();
+            var mode = channel.GetDeviceParameter<AnalogueInputModeDeviceParameter>(TestInputParameterId.Mode);
+            var micColour = channel.ParametersById[TestInputParameterId.MicColour];
+            mode.RequestSet(AnalogueInputMode.Line);
+
+            new MicModeAutoReadOnlyHandler<TestInputParameterId>(channel);
+            Assert.True(micColour.IsReadOnly);
+        }
     }
 }

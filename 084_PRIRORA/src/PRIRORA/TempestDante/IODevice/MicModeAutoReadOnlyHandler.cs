@@ -79,6 +79,7 @@ namespace PRIRORA.TempestDante.IODevice
             // Subscribing to the preview value updates the locks as soon as a new mode is
             // previewed.
             gainParameter.PreviewValueUpdated += OnGainParameterPreviewValueUpdated;
+            UpdateReadOnlyState(gainParameter.FormattedValue);
         }
 
         private static DeviceParameter[] SelectMicModeOnlyParameters(IHostsAccessibleDeviceParameters<TParameterId> parametersProvider)
