@@ -72,10 +72,17 @@ namespace TempestDante.IODevice
                 }
 
                 // A missing gateway makes the comparison false, so no warning is logged; only an
-                // explicit failure from RemoveDevice is reported.
-                if (deviceDriver.ConMonMessagingGateway?.RemoveDevice(conMonDevice) == false )
+                // explicit failure or a throw from RemoveDevice is reported, and teardown continues.
+                try
                 {
-                    traceSource.TraceEvent(TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device.", deviceDriver);
+                    if (deviceDriver.ConMonMessagingGateway?.RemoveDevice(conMonDevice) == false )
+                    {
+                        traceSource.TraceEvent(TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device.", deviceDriver);
+                    }
+                }
+                catch (System.Exception e)
+                {
+                    traceSource.TraceEvent(TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device: {1}", deviceDriver, e);
                 }
             }
             private void RemoveFromMeteringServer()

@@ -80,8 +80,15 @@ namespace TempestDante.IODevice
 				}
 				// A failed removal is only traced, so the metering and subscription steps still
 				// run.
-				if (!client.DisableAddin.RemoveDevice (device))
-					traceSource.TraceEvent (TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device.", driver);
+				try
+				{
+					if (!client.DisableAddin.RemoveDevice (device))
+						traceSource.TraceEvent (TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device.", driver);
+				}
+				catch (System.Exception e)
+				{
+					traceSource.TraceEvent (TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device: {1}", driver, e);
+				}
 			}
 
 			[SuppressMessage ("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Device removal errors must be reported, not propagated.")]

@@ -70,12 +70,20 @@ namespace TempestDante.IODevice
                     return;
                 }
                 
-                // A false return is logged as a warning only; teardown continues.
-                if (!this.context.GenerateConnection.RemoveDevice(ixsaRio))
+                // A false return or a throw is logged as a warning only; teardown continues.
+                try
+                {
+                    if (!this.context.GenerateConnection.RemoveDevice(ixsaRio))
+                    {
+                        s_traceSource.TraceEvent(TraceEventType.Warning, 0,
+                            "DisintegrateDevice({0}): Failed to disintegrate device.", 
+                            this.danteDeviceDriver);
+                    }
+                }
+                catch (System.Exception e)
                 {
                     s_traceSource.TraceEvent(TraceEventType.Warning, 0,
-                        "DisintegrateDevice({0}): Failed to disintegrate device.", 
-                        this.danteDeviceDriver);
+                        "DisintegrateDevice({0}): Failed to disintegrate device: {1}", this.danteDeviceDriver, e);
                 }
             }
 
