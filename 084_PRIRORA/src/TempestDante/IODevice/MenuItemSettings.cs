@@ -89,14 +89,18 @@ namespace TempestDante.IODevice
 
 		private void OnHostedDeviceIntegrated (object sender, DeviceEventArgs e)
 		{
-			// A driver that isn't a DanteDeviceDriver arrives here as null, and the methods below
-			// assert against that.
-			ChangeResource (e.DeviceDriver as DanteDeviceDriver);
+			// A driver that isn't a DanteDeviceDriver arrives here as null and is skipped, since
+			// the methods below assert against that.
+			DanteDeviceDriver driver = e.DeviceDriver as DanteDeviceDriver;
+			if (driver != null)
+				ChangeResource (driver);
 		}
 
 		private void OnRemovedDevice (object sender, DeviceEventArgs e)
 		{
-			ClearStream (e.DeviceDriver as DanteDeviceDriver);
+			DanteDeviceDriver driver = e.DeviceDriver as DanteDeviceDriver;
+			if (driver != null)
+				ClearStream (driver);
 		}
 
 		/// <summary>

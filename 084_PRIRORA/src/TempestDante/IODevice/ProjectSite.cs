@@ -208,9 +208,12 @@ namespace TempestDante.IODevice
         /// <param name="e">The event args that identify the device.</param>
         private void HandleDeviceAdded(object sender, DeviceEventArgs e)
         {
-            // A driver that is not a DanteDeviceDriver becomes null here and reaches the non-null
-            // assertion in CreateDiagnostics.
-            CreateDiagnostics(e.DeviceDriver as DanteDeviceDriver);
+            // A driver that is not a DanteDeviceDriver is skipped, since CreateDiagnostics asserts
+            // against a null driver.
+            if (e.DeviceDriver is DanteDeviceDriver deviceDriver)
+            {
+                CreateDiagnostics(deviceDriver);
+            }
         }
 
         /// <summary>
@@ -220,7 +223,10 @@ namespace TempestDante.IODevice
         /// <param name="e">The event args that identify the device.</param>
         private void HandleDeviceRemoved(object sender, DeviceEventArgs e)
         {
-            DestroyDiagnostics(e.DeviceDriver as DanteDeviceDriver);
+            if (e.DeviceDriver is DanteDeviceDriver deviceDriver)
+            {
+                DestroyDiagnostics(deviceDriver);
+            }
         }
 
         /// <summary>

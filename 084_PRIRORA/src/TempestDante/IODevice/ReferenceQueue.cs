@@ -72,14 +72,16 @@ namespace TempestDante.IODevice
 
         private void OnHostedDeviceIntegrated(object sender, DeviceEventArgs args)
         {
-            // A driver that is not a DanteDeviceDriver gives null here and fails the assert in
-            // ExitStub.
-            ExitStub(args.DeviceDriver as DanteDeviceDriver);
+            // A driver that is not a DanteDeviceDriver is skipped, since ExitStub asserts against a
+            // null driver.
+            if (args.DeviceDriver is DanteDeviceDriver deviceDriver)
+                ExitStub(deviceDriver);
         }
 
         private void OnRemovedDevice(object sender, DeviceEventArgs args)
         {
-            ExtractLine(args.DeviceDriver as DanteDeviceDriver);
+            if (args.DeviceDriver is DanteDeviceDriver deviceDriver)
+                ExtractLine(deviceDriver);
         }
 
         /// <summary>
