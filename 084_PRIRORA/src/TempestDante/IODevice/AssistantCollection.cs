@@ -183,8 +183,8 @@ namespace TempestDante.IODevice
         }
 
         /// <summary>
-        /// Closes the connection. Only if something was open does it raise the state event and then
-        /// either retry the last endpoint or stop retrying.
+        /// Closes the connection and, without retry, stops retrying. Only if something was open does
+        /// it raise the state event and then either retry the last endpoint or stop retrying.
         /// </summary>
         internal void FindBookmark(bool retry = false)
         {
@@ -194,6 +194,11 @@ namespace TempestDante.IODevice
             {
                 wasOpen = Client != null || Stream != null;
                 CloseConnection();
+            }
+
+            if (!retry)
+            {
+                StopRetrying();
             }
 
             if (wasOpen)

@@ -223,6 +223,9 @@ namespace TempestDante.IODevice
         CloseConnection();
       }
 
+      if (!reconnect)
+        StopRetrying();
+
       if (wasOpen)
       {
         OnConnectionChanged();
@@ -401,9 +404,14 @@ namespace TempestDante.IODevice
       }
       try
       {
-        // A zero-byte read means the peer closed; the builder is left as is and another read is
-        // posted.
+        // A zero-byte read means the peer closed; the connection is dropped and reconnection
+        // starts.
         Int32 bytesRead = serialStream.EndRead(ar);
+        if (bytesRead == 0)
+        {
+          Disconnect(true);
+          return;
+        }
         if (bytesRead > 0)
         {
           // Received at least some bytes, convert them to a string and add to the string builder we're using to store the response.
