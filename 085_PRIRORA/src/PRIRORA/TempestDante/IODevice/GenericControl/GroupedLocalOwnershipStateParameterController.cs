@@ -99,7 +99,7 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl
                 }
                 else
                 {
-                    foreach (var function in EnabledSlaveFunctions.Where(slave => !slave.CurrentBoolValue.BoolValue))
+                    foreach (var function in EnabledSlaveFunctions.Where(slave => slave.CurrentBoolValue?.BoolValue != true))
                         function.SetValue(BoolValueEventArgs.True, false);
                 }
             }
