@@ -153,7 +153,10 @@ namespace PRIRORA.TempestDante.IODevice.GenericControl {
     {
       if (!IsSlave)
         return;
-      UpdateOutputValidity(((LocalOwnershipStateParameterController) sender).OutputEnabled);
+      var controller = (LocalOwnershipStateParameterController) sender;
+      UpdateOutputValidity(controller.OutputEnabled);
+      if (controller.OutputEnabled)
+        DisplayState(((LocalOwnershipStateGenericFunction) controller.GenericFunction).CurrentEnumValue);
     }
 
     private void OnValueChanged(object sender, EventArgs e)
