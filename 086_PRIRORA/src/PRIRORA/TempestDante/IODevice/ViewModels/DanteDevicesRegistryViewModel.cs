@@ -335,10 +335,13 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
 
         private void FilterDevices(DeviceType deviceType,bool all =false)
         {
-            // Nothing is filtered while the registry is empty, so the displayed lists keep their
-            // previous contents.
+            // Nothing is filtered while the registry is empty, and the displayed lists are
+            // emptied.
             if (_backingUnsortedDevices == null || _backingUnsortedDevices.Count < 1)
+            {
+                ShowCurrentDevices(new List<DanteDeviceViewModel>());
                 return;
+            }
             List<DanteDeviceViewModel> devices = _backingUnsortedDevices.ToList();
             if (all)
             {
