@@ -20,6 +20,8 @@ public class MeteringServerTests
     {
         public Client(DeviceId deviceId) : base(deviceId, new DanteChannelRanges(new RangeSpecifier(2, 0), new RangeSpecifier(2, 0))) { }
         public override SlotRange SlotRange { get; } = new SlotRange(4);
+        public int Drops;
+        protected override void HandleDroppedFromServer() => Drops++;
     }
 
     private sealed class Listener : IHandlesSignalOverload
@@ -122,5 +124,20 @@ public class MeteringServerTests
             CmdInterpTests.Type("DanteMeteringServer\nFAKE\n..\n");
             server.DisconnectClient(meteringClient);
         }
+    }
+
+    [Fact]
+    public void RemovingADeviceWhoseNameCannotBeResolvedDropsItsClientsAndFreesTheirSlots()
+    {
+        var server = MeteringServer.Instance;
+        // No device on the network carries this id, so its name cannot be resolved.
+        var meteringClient = new Client(new DeviceId(0, 0x1d, 0xc1, 0xff, 0xfe, 4, 5, 6));
+        Assert.True(server.ConnectClient(meteringClient));
+        Assert.DoesNotContain(0, meteringClient.SlotRange.Numbers);
+
+        server.RemoveDevice(meteringClient.DeviceId);
+        Assert.Equal(1, meteringClient.Drops);
+        // A released range holds no slot: its numbers read 0.
+        Assert.All(meteringClient.SlotRange.Numbers, number => Assert.Equal(0, number));
     }
 }

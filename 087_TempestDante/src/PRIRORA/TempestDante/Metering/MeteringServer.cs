@@ -220,14 +220,13 @@ namespace PRIRORA.TempestDante.Metering
 
             clientsChanged = true;
             var deviceName = ResolveDeviceName(deviceId);
-            // If the name cannot be resolved, the method returns early, so the removed clients
-            // keep their slots and are never notified.
-            if (deviceName == null)
+            // If the name cannot be resolved, no unsubscription is made, but the removed clients
+            // still release their slots and are notified.
+            if (deviceName != null)
             {
-                return;
+                UnsubscribeDevice(deviceName);
             }
 
-            UnsubscribeDevice(deviceName);
             foreach (var client in clients)
             {
                 slotAllocator.Release(client.SlotRange);
