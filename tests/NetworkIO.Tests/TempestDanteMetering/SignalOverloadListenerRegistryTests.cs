@@ -32,4 +32,17 @@ public class SignalOverloadListenerRegistryTests
         Assert.Null(registry.GetHandlers(8101));
         Assert.Throws<ArgumentException>(() => registry.RegisterHandler(new Listener { MeterSlotNumber = -1 }));
     }
+
+    [Fact]
+    public void DeregisteringAListenerThatIsNotListedKeepsTheSlotsOtherListener()
+    {
+        var registry = SignalOverloadListenerRegistry.Instance;
+        var listed = new Listener { MeterSlotNumber = 8102 };
+        registry.RegisterHandler(listed);
+
+        registry.DeregisterHandler(new Listener { MeterSlotNumber = 8102 });
+        Assert.Equal(new IHandlesSignalOverload[] { listed }, registry.GetHandlers(8102));
+        registry.DeregisterHandler(listed);
+        Assert.Null(registry.GetHandlers(8102));
+    }
 }

@@ -78,9 +78,9 @@ namespace PRIRORA.TempestDante.Metering
                     return;
                 }
 
-                // When only one handler is left, the slot entry is removed whether or not that
-                // handler is the one passed in.
-                if (signalOverloadHandlers.Length == 1)
+                // When only one handler is left and it is the one passed in, the slot entry is
+                // removed.
+                if (signalOverloadHandlers.Length == 1 && Equals(signalOverloadHandlers[0], handler))
                 {
                     handlersBySlot.Remove(meterSlot);
                 }
