@@ -63,8 +63,9 @@ namespace TempestDante.Metering
                         // Check if we ran out of space for a node number
                         if (nodeNumber.IsValidNodeNumber() == false)
                         {
-                            // Any numbers already written into rangesByNumber for this range stay
-                            // there after this return, and the range's Numbers is not set.
+                            // Numbers already written into rangesByNumber for this range are
+                            // removed again, and the range's Numbers is not set.
+                            for (Int32 assigned = 0; assigned < offset; assigned++) this.rangesByNumber.Remove(nodeNumbers[assigned]);
                             return false;
                         }
                     }

@@ -36,9 +36,13 @@ namespace TempestDante.Metering
                     while (this._byIndex.ContainsKey(index))
                     {
                         index++;
-                        // Running past 0x1FFF returns false, but numbers already assigned to this
-                        // range stay in _byIndex and are not recorded in _byRange.
-                        if (!index.IsValidSlotNumber()) return false;
+                        // Running past 0x1FFF returns false, after numbers already assigned to this
+                        // range are removed from _byIndex again.
+                        if (!index.IsValidSlotNumber())
+                        {
+                            for (var assigned = 0; assigned < item; assigned++) this._byIndex.Remove(indices[assigned]);
+                            return false;
+                        }
                     }
 
                     indices[item] = index;
