@@ -388,12 +388,16 @@ namespace PRIRORA.UIFramework.FileBrowser
             var selectedItem = LeftFileBrowser.CurrentCheckedItems.FirstOrDefault();
             if (selectedItem != null)
             {
-                // Adds or removes the ReadOnly flag (value 1) by arithmetic, using only the first
-                // item's attributes, and applies that same value to every checked path; e.g.
-                // Archive|ReadOnly (33) becomes Archive (32).
-                var fileAttrs = (System.IO.FileAttributes)((int)selectedItem.Attributes + (selectedItem.IsReadOnly ? -1 : +1));
+                // The first item decides whether ReadOnly is added or removed; each checked path
+                // keeps its own other flags, e.g. Archive|ReadOnly (33) becomes Archive (32).
+                var makeReadOnly = !selectedItem.IsReadOnly;
+                foreach (var item in LeftFileBrowser.CurrentCheckedItems.ToList())
+                {
+                    var itemAttrs = (System.IO.FileAttributes)(int)item.Attributes;
+                    var fileAttrs = makeReadOnly ? (itemAttrs | System.IO.FileAttributes.ReadOnly) : (itemAttrs & ~System.IO.FileAttributes.ReadOnly);
 
-                _fileSystemCommandHandler.SetAttributes(BrowserPaneType.LhsBrowser, LeftFileBrowser.CurrentCheckedItems.Select(i => i.Path).ToList(), fileAttrs);
+                    _fileSystemCommandHandler.SetAttributes(BrowserPaneType.LhsBrowser, new List<string> { item.Path }, fileAttrs);
+                }
             }
         }
 
