@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
+using PRIRORA.UIFramework;
 using PRIRORA.UIFramework.Sorter;
 using PRIRORA.UIFramework.Sorter.FileBrowser;
 using PRIRORA.UtilsLib;
@@ -24,6 +27,21 @@ namespace NetworkIO.Tests.UIFramework
             var manager = FileBrowserUserSettingsFileManager.Instance;
             Assert.Equal(Path.Combine(SystemFilePaths.ProductUserDataDir, ProcessUtil.ExecutableName + "UserSettings.cfg"), manager.ConfigFilePath);
             Assert.Equal((int)SortOrder.DescendingCaseSensitive, manager.ReadFromConfigFile().BaseSorterUserSettings.SortOrdersCfg["Presets"]);
+        }
+
+        // A list filled in one go (as the device lists are) tells views bound to its Count and
+        // indexer that they changed, as well as resetting the items.
+        [Fact]
+        public void RangeFillTellsBoundCountAndIndexerOfTheChange()
+        {
+            var list = new RangeEnabledObservableCollection<string>();
+            var changed = new List<string>();
+            ((INotifyPropertyChanged)list).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
+
+            list.AddRange(new[] { "a", "b" });
+            list.ClearAndAddRange(new[] { "c" });
+
+            Assert.Equal(new[] { "Count", "Item[]", "Count", "Item[]" }, changed);
         }
     }
 }
