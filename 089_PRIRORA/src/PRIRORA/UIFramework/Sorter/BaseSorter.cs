@@ -155,7 +155,7 @@ namespace PRIRORA.UIFramework.Sorter
         /// <summary>
         /// Contains the information whether sorting is set to ascending or descending.
         /// </summary>
-        public bool IsReverseSort => NaturalSortComparer == NaturalSortComparer.Descending;
+        public bool IsReverseSort => NaturalSortComparer == NaturalSortComparer.Descending || NaturalSortComparer == NaturalSortComparer.DescendingCaseSensitive;
 
         #region Public Properties
         /// <summary>

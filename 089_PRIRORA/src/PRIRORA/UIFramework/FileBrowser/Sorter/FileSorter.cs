@@ -106,8 +106,8 @@ namespace PRIRORA.UIFramework.FileBrowser.Sorter
         /// </value>
         public bool IsReverseSort
         {
-            // True only for case-insensitive Descending; DescendingCaseSensitive reports false.
-            get => this.comparer == NaturalSortComparer.Descending;
+            // True for both descending orders, case-insensitive and case-sensitive.
+            get => this.comparer == NaturalSortComparer.Descending || this.comparer == NaturalSortComparer.DescendingCaseSensitive;
         }
 
         /// <summary>
