@@ -133,6 +133,8 @@ namespace UIFramework
 
            lock (currentStateMap)
             {
+                if (applTarget == null)
+                    return true;
                 // If this is not an override (usually a GUI call to a testing back door) and
                 // the dispatcher is on the Application object's(state applier's) thread, then we skip the whole lazy 
                 // dispatcher logic and just call the method directly with the parameters.  You cannot call BeginInvoke on 
@@ -140,10 +142,11 @@ namespace UIFramework
                 if (!alwaysBeginInvoke && Dispatcher.CheckAccess())
                 {
                     // we are already on app thread -- just directly call the CurrentState setter
+                    currentStateMap.Remove(key);
                     applTarget(key, stateId, state);
-                    // On the dispatcher thread the target is called directly without touching the
-                    // map, so a pending queued state of the same type can still be applied
-                    // afterwards.
+                    // On the dispatcher thread the target is called directly after the map entry
+                    // for this type is removed, so a pending queued state of the same type finds
+                    // no entry and is not applied afterwards.
                     return true; // we changed the state.
                 }
                 

@@ -42,6 +42,7 @@ namespace UIFramework
                 // On the UI thread the callback runs at once, while the lock is held.
                 if (!forceAsync && ToggleToolbox.CheckAccess())
                 {
+                    pendingStates.Remove(stateType);
                     resolver(stateType, state);
                     return true;
                 }

@@ -72,7 +72,8 @@ namespace UIFramework
 
             lock(_pendingStates)
             {   if (!forceQueue && Dispatcher.CheckAccess())
-                {   _callback.Invoke ( key, id, state );
+                {   _pendingStates.Remove ( key );
+                    _callback.Invoke ( key, id, state );
                     return true;
                 }
 
