@@ -139,9 +139,13 @@ namespace UIFramework
 
             lock (m_pendingStates)
             {
+                if (m_executableAction == null)
+                    return false;
+
                 // Perform synchronous drive if required
                 if (forceDeferred == false && m_blockDispatcher.CheckAccess())
                 {
+                    m_pendingStates.Remove(type);
                     m_executableAction(type, id, state);
                     return true;
                 }
