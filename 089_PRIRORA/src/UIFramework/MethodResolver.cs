@@ -47,10 +47,14 @@ namespace UIFramework
 
             lock ( this.recentState )
             {
+                if ( this.applyState == null )
+                    return false;
+
                 // On the dispatcher thread the state is applied at once and nothing is stored,
                 // unless noApplyOnProps forces the queued path.
                 if ( !noApplyOnProps && this.ResolveGroup.CheckAccess() )
                 {
+                    this.recentState.Remove( argType );
                     this.applyState( argType, id, value );
                     return true;
                 }
