@@ -63,10 +63,13 @@ namespace UIFramework
             var dataType = typeof(TYPE);
             lock (optionsMap)
             {
-                // Running inline skips the queue, but any pending state of this type stays in the
-                // map and may be applied afterwards by its queued callback.
+                if (managerID == null)
+                    return true;
+                // Running inline skips the queue and drops any pending state of this type, so its
+                // queued callback finds no entry and does not apply it afterwards.
                 if (!retention && dispatcher.CheckAccess())
                 {
+                    optionsMap.Remove(dataType);
                     managerID(dataType, keywords, name);
                     return true;
                 }
