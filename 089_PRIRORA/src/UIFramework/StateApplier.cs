@@ -80,11 +80,15 @@ namespace UIFramework
             Type stateType = typeof(T);
             lock ( this.pendingStates )
             {
+                if ( this.disposed )
+                    return false;
+
                 // Runs synchronously when already on the target dispatcher thread, unless
-                // forceAsync asks for a queued delivery. This path never touches the pending
-                // table, so a queued older state of the same type can still arrive later.
+                // forceAsync asks for a queued delivery. This path drops any pending state of
+                // the same type, so a queued older state cannot arrive later.
                 if ( !forceAsync && TargetDispatcher.CheckAccess() )
                 {
+                    this.pendingStates.Remove( stateType );
                     stateReady(stateType, id, state);
                     return true;
                 }
@@ -170,8 +174,8 @@ namespace UIFramework
                     this.dispatcherCallback = null;
                     this.stateReady = null;
                     this.pendingStates.Clear();
+                    this.disposed = true;
                 }
-                this.disposed = true;
             }
         }
 

@@ -71,7 +71,9 @@ namespace UIFramework
         {   Type key = typeof ( TState );
 
             lock(_pendingStates)
-            {   if (!forceQueue && Dispatcher.CheckAccess())
+            {   if (_callback == null) return false;
+
+                if (!forceQueue && Dispatcher.CheckAccess())
                 {   _pendingStates.Remove ( key );
                     _callback.Invoke ( key, id, state );
                     return true;
