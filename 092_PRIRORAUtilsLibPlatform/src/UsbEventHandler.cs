@@ -41,10 +41,10 @@ namespace PRIRORA.UtilsLib.Platform
          if (m_HandlerToEvents.ContainsKey(handle))
          {
             var diskAttribute = m_HandlerToEvents[handle];
-            // Stop on a null watcher, left by a failed create, would throw before the entry is
+            // A null watcher, left by a failed create, is skipped so the entry is still
             // removed.
-            diskAttribute.AttEventWatcher.Stop();
-            diskAttribute.DetEventWatcher.Stop();
+            diskAttribute.AttEventWatcher?.Stop();
+            diskAttribute.DetEventWatcher?.Stop();
             m_HandlerToEvents.Remove(handle);
          }
       }

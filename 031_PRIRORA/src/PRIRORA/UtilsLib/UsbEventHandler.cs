@@ -54,8 +54,8 @@ namespace PRIRORA.UtilsLib
             if (_usbHandlerToEventWatcher.ContainsKey(handle))
             {
                 EventWatcherPair eventWatchers = _usbHandlerToEventWatcher[handle];
-                eventWatchers.AttEventWatcher.Stop();
-                eventWatchers.DetEventWatcher.Stop();
+                eventWatchers.AttEventWatcher?.Stop();
+                eventWatchers.DetEventWatcher?.Stop();
                 _usbHandlerToEventWatcher.Remove(handle);
             }
         }
