@@ -38,6 +38,10 @@ namespace PRIRORA.VirtualKeyboard
         /// also toggle the state.
         /// </summary>
         private int _lastCapsLockToggleTick;
+        /// <summary>
+        /// True once a double tap or double click toggle has set _lastCapsLockToggleTick.
+        /// </summary>
+        private bool _hasCapsLockToggleTick;
         #endregion Private Values
 
         #region Fields and Properties
@@ -258,6 +262,7 @@ namespace PRIRORA.VirtualKeyboard
         private void ProcessCapsLockDoubleTouch(object sender, TouchEventArgs e)
         {
             _lastCapsLockToggleTick = Environment.TickCount;
+            _hasCapsLockToggleTick = true;
             CancelShift();
             KeyboardWindow.Instance.CapsLockStatus = KeyboardWindow.Instance.CapsLockStatus == CapsLockState.UppercaseLock
                 ? CapsLockState.Lowercase
@@ -327,6 +332,7 @@ namespace PRIRORA.VirtualKeyboard
             // Records the toggle time so the click wait that may already be running cannot toggle
             // the state again straight after.
             _lastCapsLockToggleTick = Environment.TickCount;
+            _hasCapsLockToggleTick = true;
             CancelShift();
             KeyboardWindow.Instance.CapsLockStatus = KeyboardWindow.Instance.CapsLockStatus == CapsLockState.UppercaseLock
                  ? CapsLockState.Lowercase
@@ -796,7 +802,7 @@ namespace PRIRORA.VirtualKeyboard
         {
             // A delayed single click is skipped within 1000 ms of a double toggle. The subtraction
             // still works after TickCount wraps around.
-            if ((Environment.TickCount - _lastCapsLockToggleTick) > 1000)
+            if (!_hasCapsLockToggleTick || (Environment.TickCount - _lastCapsLockToggleTick) > 1000)
             {
                 ToggleCapsLockState();
             }
