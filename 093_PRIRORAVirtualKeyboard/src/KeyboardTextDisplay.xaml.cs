@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -277,7 +278,8 @@ namespace PRIRORA.VirtualKeyboard
                 // If this function is called with an empty string, we simply add the minus sign to it.
                 TransparentKeyboardTextBox.Text = _MINUS_SIGN;
             }
-            else if (double.TryParse(str, out double numberValue))
+            else if (double.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands,
+                         InputLanguageManager.GetInputLanguage(TransparentKeyboardTextBox), out double numberValue))
             {
                 // Values near zero, for example 0 or 0.00001, become just "-" because negating
                 // zero would not show a sign.
@@ -288,9 +290,8 @@ namespace PRIRORA.VirtualKeyboard
                 else
                 {
                     numberValue *= -1;
-                    // The number is formatted in the culture of the current input language, but it
-                    // was parsed in the current thread culture. When these two differ, the decimal
-                    // separator can change.
+                    // The number is parsed and formatted in the culture of the current input
+                    // language, so the decimal separator stays the same.
                     TransparentKeyboardTextBox.Text = numberValue.ToString(InputLanguageManager.GetInputLanguage(TransparentKeyboardTextBox));
                 }
             }
@@ -316,8 +317,9 @@ namespace PRIRORA.VirtualKeyboard
         public void PasteFromClipboard()
         {
             TransparentKeyboardTextBox.Paste();
-            // Pasting goes to both boxes. The hidden one gets the same clipboard text.
-            TransparentPasswordBox.Paste();
+            // Pasting goes to the password box as well when it is the one showing.
+            if (TransparentPasswordBox.IsVisible)
+                TransparentPasswordBox.Paste();
         }
 
         public PriroraTextBox GetKeyboardTextBox
