@@ -98,9 +98,9 @@ namespace PRIRORA.VirtualKeyboard
                 text = GetKeyText(key);
             }
 
-            // Whitespace-only text is dropped, so Space and the navigation keys raise key events
-            // only.
-            if (string.IsNullOrEmpty(text.Trim()))
+            // Whitespace-only text other than a single space is dropped, so the navigation keys
+            // raise key events only.
+            if (string.IsNullOrEmpty(text.Trim()) && text != " ")
             {
                 return;
             }
@@ -118,10 +118,11 @@ namespace PRIRORA.VirtualKeyboard
         {
             switch (key)
             {
+                case Key.Space:
+                    return " ";
                 case Key.Return:
                 case Key.Escape:
                 case Key.Tab:
-                case Key.Space:
                 case Key.PageUp:
                 case Key.PageDown:
                 case Key.End:
