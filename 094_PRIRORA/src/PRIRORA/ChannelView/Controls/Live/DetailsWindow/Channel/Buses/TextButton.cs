@@ -54,8 +54,8 @@ namespace PRIRORA.ChannelView.Controls.Live.DetailsWindow.Channel.Buses
         {
             NameTextContentMargin = new Thickness(0,0,0,0);
 
-            // The formatted text is built once here from the Text and TextFontSize values current
-            // at construction, in the dark brush; later changes to Text do not rebuild it.
+            // The formatted text is built here from the Text and TextFontSize values current
+            // at construction, in the dark brush; each redraw rebuilds it from the current values.
             m_formattedText = FormattedTextUtils.MakeFormattedTextWithDefaults(this,                                                                              Text
                                                                              , s_darkTextBrush                                                                              , TextFontSize);
         }
@@ -76,8 +76,8 @@ namespace PRIRORA.ChannelView.Controls.Live.DetailsWindow.Channel.Buses
         }
 
         /// <summary>
-        /// Each Text change redraws the cache, drawing with the formatted text built in the
-        /// constructor.
+        /// Each Text change redraws the cache, drawing with formatted text rebuilt from the
+        /// current Text.
         /// </summary>
         private static void TextPropertyChangedCallback(DependencyObject o, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
@@ -122,6 +122,7 @@ namespace PRIRORA.ChannelView.Controls.Live.DetailsWindow.Channel.Buses
         /// </summary>
         private void JoinToolbar()
         {
+            m_formattedText = FormattedTextUtils.MakeFormattedTextWithDefaults(this, Text, s_darkTextBrush, TextFontSize);
             using (DrawingContext d = m_colorCache.RenderOpen())
             {
                 if (!string.IsNullOrWhiteSpace(m_formattedText.Text))
