@@ -95,6 +95,7 @@ namespace PRIRORA.WpfCustomControls
       protected override void OnClosed(EventArgs e)
       {
          CurrentCreatedWindows.Remove(this);
+         base.OnClosed(e);
       }
 
       protected override AutomationPeer OnCreateAutomationPeer()
