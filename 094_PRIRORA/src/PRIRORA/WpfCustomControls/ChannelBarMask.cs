@@ -143,6 +143,7 @@ namespace PRIRORA.WpfCustomControls
 
                 // Regenerate our cached visuals.
                 this.RegenerateCachedVisuals();
+                this.RevisualizeAll();
             }
         }
 
