@@ -130,9 +130,9 @@ namespace PRIRORA.WpfCustomControls
         private void AddGroup(GroupedAxisEntry axisEntry)
         {
             object key = axisEntry.Key;
-            // Header is compared by reference, so only entries sharing the same key object end up
-            // under one group column.
-            GroupingGridViewColumn groupingGridViewColumn = this.Columns.FirstOrDefault(column => column.Header == key) as GroupingGridViewColumn;
+            // Header is compared by value, so entries with equal keys end up under one group
+            // column.
+            GroupingGridViewColumn groupingGridViewColumn = this.Columns.FirstOrDefault(column => Equals(column.Header, key)) as GroupingGridViewColumn;
 
             if (groupingGridViewColumn == null)
             {
