@@ -173,6 +173,8 @@ namespace PRIRORA.WpfCustomControls
             double yMax = this.ActualHeight - element.ActualHeight;
             double y = RangeLimitHelper.RangeLimit(position.Y, 0, yMax);
             Canvas.SetTop(element, y);
+
+            RaiseLocationChanged(element);
         }
 
         /// <summary>
