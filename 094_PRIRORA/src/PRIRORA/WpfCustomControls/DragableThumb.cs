@@ -62,6 +62,7 @@ namespace PRIRORA.WpfCustomControls
                 // The start is measured in scroll viewer coordinates so later moves are compared
                 // in the same frame.
                 _originalHorizontalTouchPosition = e.GetTouchPoint(scrollViewer).Position.X;
+                CaptureTouch(e.TouchDevice);
             }
         }
 
