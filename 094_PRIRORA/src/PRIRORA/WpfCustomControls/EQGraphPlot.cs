@@ -328,18 +328,16 @@ namespace PRIRORA.WpfCustomControls
         /// <param name="e"></param>
         private void MultiGraphCalc_GraphChanged(object sender, GraphUpdateEventArgs e)
         {
-            // Subclasses use this filter to ignore updates for curves they do not plot.
-            if (!ShouldProcessGraphUpdate(e))
-            {
-                return;
-            }
-
             // Redraws only when the values actually moved; the refresh returns false when every
             // value is within 0.1 of the cached one.
-            if (RefreshValuesCacheFromGraphCalc())
+            InvokeOnDispatcher(() =>
             {
-                RedrawLine();
-            }
+                // Subclasses use this filter to ignore updates for curves they do not plot.
+                if (ShouldProcessGraphUpdate(e) && RefreshValuesCacheFromGraphCalc())
+                {
+                    RedrawLine();
+                }
+            });
         }
 
         /// <summary>

@@ -435,6 +435,12 @@ namespace PRIRORA.WpfCustomControls
         /// <param name="e">The <see cref="GraphUpdateEventArgs" /> instance containing the event data.</param>
         private void MultiGraphCalc_GraphChanged(object sender, GraphUpdateEventArgs e)
         {
+            // Raised off the UI thread, the dependency properties below cannot be read there.
+            if (!Dispatcher.CheckAccess())
+            {
+                SynchronisedDispatcherInvoke(() => MultiGraphCalc_GraphChanged(sender, e));
+                return;
+            }
             // pass parameters only when the changed item of multi calc is the same as the calc represented by the control
             int changedItemIndex;
             // The master plot redraws for every change; other plots redraw only when the event
