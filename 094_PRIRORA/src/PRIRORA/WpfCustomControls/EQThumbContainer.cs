@@ -308,6 +308,16 @@ namespace PRIRORA.WpfCustomControls
             ((EQThumbContainer) source).CleanAspect((Brush) e.NewValue);
         }
 
+        /// <summary>
+        /// Redraws the canvas whenever one of its own display properties changes.
+        /// </summary>
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            if (e.Property.OwnerType == typeof(EQThumbContainer))
+                InvalidateVisual();
+        }
+
         public Brush GridColor
         {
             get { return (Brush)GetValue(GridColorProperty); }
