@@ -94,8 +94,11 @@ namespace PRIRORA.WpfCustomControls
             RemoveAdorner();
             _glowBrush = newBrush;
             // Building the glow needs an adorner layer. If none was found when the decorator was
-            // created, it is built here with a null layer and fails when it is added.
-            BuildGlow();
+            // created, no glow is built.
+            if (_adornerLayer != null)
+            {
+                BuildGlow();
+            }
         }
 
         /// <summary>
