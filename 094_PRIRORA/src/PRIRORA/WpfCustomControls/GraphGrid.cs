@@ -15,8 +15,8 @@ namespace PRIRORA.WpfCustomControls
     public class GraphGrid : FrameworkElement
     {
         /// <summary>
-        /// Only created by UpdateGridPen. Until GridBrush or GridDashes changes, it is null and
-        /// OnRender draws nothing.
+        /// Only created by UpdateGridPen, which the constructor calls and GridBrush or GridDashes
+        /// changes call again.
         /// </summary>
         private Pen _gridPen;
 
@@ -27,6 +27,7 @@ namespace PRIRORA.WpfCustomControls
         /// </summary>
         public GraphGrid()
         {
+            UpdateGridPen();
         }
 
         #endregion //Construction and Destruction
