@@ -116,7 +116,7 @@ namespace PRIRORA.WpfCustomControls
         private void UpdateGrayState()
         {
             // Graying applies only to a BitmapImage loaded from a URI or a stream; any other
-            // non-null source leaves the current display as it was.
+            // image type is shown as it is, ungrayed.
             if( IsGrayed )
             {
                 if( _source != null && _source is System.Windows.Media.Imaging.BitmapImage )
@@ -139,9 +139,9 @@ namespace PRIRORA.WpfCustomControls
                 }
                 else
                 {
-                    // With no source, clear both so that no stale gray image or mask stays
-                    // visible.
-                    base.Source = null;
+                    // Shown ungrayed, or with no source cleared, so that no stale gray image or
+                    // mask stays visible.
+                    base.Source = _source;
                     OpacityMask = null;
                 }
             }
