@@ -69,11 +69,15 @@ namespace PRIRORA.WpfCustomControls.HelperUserControls
 					}
 
 					associatedFader = value;
+					associatedLaw = null;
 
 					if (associatedFader != null)
 					{
 						associatedFader.ControlLawChanged += this.AssociatedFaderOnControlLawChanged;
+						this.AssociatedFaderOnControlLawChanged(this, EventArgs.Empty);
 					}
+
+					this.InvalidateVisual();
 				}
 			}
 		}
