@@ -451,6 +451,12 @@ namespace PRIRORA.WpfCustomControls {
 
         private void configureAndRaiseTouchContextMenu() {
 
+            if ( m_cachedTouchContextMenu == null ) {
+
+                setupCachedTouchContextMenu();
+
+            }
+
             if ( m_cachedTouchContextMenu.IsOpen ) {
 
                 m_cachedTouchContextMenu.IsOpen = false;
