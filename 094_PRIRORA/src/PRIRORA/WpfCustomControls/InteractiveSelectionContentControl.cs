@@ -27,7 +27,10 @@ namespace PRIRORA.WpfCustomControls {
         protected override void OnPreviewMouseDown(
             MouseButtonEventArgs e ) {
 
-            doPreviewPress();
+            // A press promoted from touch was already handled by the touch down.
+            if (e.StylusDevice?.TabletDevice?.Type != TabletDeviceType.Touch) {
+                doPreviewPress();
+            }
 
             base.OnPreviewMouseDown(e);
         }
