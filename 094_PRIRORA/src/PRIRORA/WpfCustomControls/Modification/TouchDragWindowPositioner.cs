@@ -78,8 +78,8 @@ namespace PRIRORA.WpfCustomControls.Modification
             Vector Position = touchPoint - LastTouchPoint;
             MoveTarget(Position);
             // The last point is updated after the move, so each event applies only its own
-            // increment.
-            LastTouchPoint = touchPoint;
+            // increment; relative to the moved window the grab point stays where it was.
+            LastTouchPoint = ShouldConvertToScreenCoordinates ? touchPoint : touchPoint - Position;
             return true;
         }
 
