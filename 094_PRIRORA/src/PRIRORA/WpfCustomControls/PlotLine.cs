@@ -72,8 +72,8 @@ namespace PRIRORA.WpfCustomControls
 
         private void ComputePen()
         {
-            // A new pen is built on every change, because the previous one is frozen and cannot be
-            // edited.
+            // A new pen is built on every change, because the previous one may be frozen and cannot
+            // be edited.
             strokePen = new Pen(stroke, strokeThickness)
             {
                 EndLineCap = PenLineCap.Round,
@@ -83,9 +83,12 @@ namespace PRIRORA.WpfCustomControls
             {
                 strokePen.DashStyle = dashStyle;
             }
-            // Freezing lets WPF share the pen across renders without change tracking; any setting
-            // made after this line would throw.
-            strokePen.Freeze();
+            // Freezing lets WPF share the pen across renders without change tracking; once frozen,
+            // any setting made after this line would throw.
+            if (strokePen.CanFreeze)
+            {
+                strokePen.Freeze();
+            }
         }
 
         /// <summary>
