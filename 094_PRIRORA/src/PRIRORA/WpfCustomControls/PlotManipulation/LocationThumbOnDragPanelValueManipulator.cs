@@ -25,8 +25,8 @@ namespace PRIRORA.WpfCustomControls.PlotManipulation
       private const double InvalidValue = double.NaN;
       private double _currentValueWhenDragStarted = InvalidValue;
       /// <summary>
-      /// Holds the last mouse position seen on the panel, so each move gives the delta since the
-      /// previous move, not since the press.
+      /// Holds the mouse position the value last followed, so each move gives the delta since
+      /// then, not since the press.
       /// </summary>
       private Point _lastPosition; // for mouse movement.
 
@@ -224,21 +224,26 @@ namespace PRIRORA.WpfCustomControls.PlotManipulation
       private void DragPanel_PreviewMouseMove( object sender, MouseEventArgs args )
       {
          var mousePosition = args.GetPosition( DragPanel );
-         // The delta is taken from the previous event's position, whether or not a button was down
+         // The delta is taken from the last stored position, whether or not a button was down
          // then.
          var positionDelta = mousePosition - _lastPosition; // v2 - v1 -> v1 to v2 vector
-         // Updated before the capture check so that the first captured move measures only from the
-         // last position and does not jump.
-         _lastPosition = mousePosition;
+         // Updated on every uncaptured move so that the first captured move measures only from the
+         // last position and does not jump; while captured it advances only when the value changes.
          _currentValueWhenDragStarted = Value;
 
          // Moves without capture only track position and never change the value.
          if ( !DragPanel.IsMouseCaptured )
          {
+            _lastPosition = mousePosition;
             return;
          }
 
+         var valueBeforeMove = Value;
          SafeProcessDelta( positionDelta );
+         if ( !valueBeforeMove.Equals( Value ) )
+         {
+            _lastPosition = mousePosition;
+         }
       }
 
       private void DragPanel_PreviewMouseUp( object sender, MouseButtonEventArgs args )
