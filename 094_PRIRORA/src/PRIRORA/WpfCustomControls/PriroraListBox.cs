@@ -376,10 +376,10 @@ namespace PRIRORA.WpfCustomControls
                         
             // Drag up at the bottom, or drag down at the top (offset below 0.05), is passed
             // outward.
-            if ((m_verticalDelta < 0 && ScrollViewer.VerticalOffset >= ScrollViewer.ExtentHeight) ||
+            if ((m_verticalDelta < 0 && ScrollViewer.VerticalOffset >= ScrollViewer.ScrollableHeight) ||
                 (m_verticalDelta > 0 && ScrollViewer.VerticalOffset < 0.05))
             {
-                if (m_verticalDelta < 0 && ScrollViewer.VerticalOffset >= ScrollViewer.ExtentHeight)
+                if (m_verticalDelta < 0 && ScrollViewer.VerticalOffset >= ScrollViewer.ScrollableHeight)
                 {
                     s_isLastScrollDown = true;
                 }
@@ -396,9 +396,9 @@ namespace PRIRORA.WpfCustomControls
             {
                 ScrollVertically(m_verticalDelta);
                 a_args.Handled = true;
-                // Resets the origin after each scroll, so the delta is incremental and not
+                // Resets the origin's Y after each scroll, so the delta is incremental and not
                 // measured from the first touch.
-                m_touchOrigin = a_args.GetTouchPoint(this).Position;
+                m_touchOrigin.Y = a_args.GetTouchPoint(this).Position.Y;
             }
         }
 
@@ -419,10 +419,10 @@ namespace PRIRORA.WpfCustomControls
 
             AlertChildOfMove = TouchPositionMoved = true;
 
-            if ((m_horizontalDelta < 0 && ScrollViewer.HorizontalOffset >= ScrollViewer.ExtentWidth) ||
+            if ((m_horizontalDelta < 0 && ScrollViewer.HorizontalOffset >= ScrollViewer.ScrollableWidth) ||
                 (m_horizontalDelta > 0 && ScrollViewer.HorizontalOffset < 0.05))
             {
-                if (m_horizontalDelta < 0 && ScrollViewer.HorizontalOffset >= ScrollViewer.ExtentWidth)
+                if (m_horizontalDelta < 0 && ScrollViewer.HorizontalOffset >= ScrollViewer.ScrollableWidth)
                 {
                     s_isLastScrollRight = true;
                 }
@@ -473,6 +473,7 @@ namespace PRIRORA.WpfCustomControls
                 Source = this
             };
 
+            s_scrollOriginSource = null;
             parent.RaiseEvent(args);
         }
 
