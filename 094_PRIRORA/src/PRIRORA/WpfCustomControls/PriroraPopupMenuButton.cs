@@ -197,12 +197,16 @@ namespace PRIRORA.WpfCustomControls
         }
 
         /// <summary>
-        /// Checked drives IsOpen. PopupMenu must be set before Checked changes.
+        /// Checked drives IsOpen. Without a PopupMenu only the checked state changes.
         /// </summary>
         protected override void OnCheckedChanged(DependencyPropertyChangedEventArgs args)
         {
             base.OnCheckedChanged(args);
-            PopupMenu.IsOpen = Checked;
+            var menu = PopupMenu;
+            if (menu != null)
+            {
+                menu.IsOpen = Checked;
+            }
         }
 
         /// <summary> Uncheck the button when the popup is closed </summary>
