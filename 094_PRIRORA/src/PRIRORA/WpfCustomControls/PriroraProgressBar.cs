@@ -34,7 +34,7 @@ namespace PRIRORA.WpfCustomControls
 
         /// <summary> Offsets the start of the progress bar </summary>
         public static readonly DependencyProperty CentreOffsetProperty =
-            DependencyProperty.Register("CentreOffset", typeof(double), typeof(PriroraProgressBar), new PropertyMetadata(0.0, (d, e) => ((PriroraProgressBar)d).OnCentreOffsetChanged()));
+            DependencyProperty.Register("CentreOffset", typeof(double), typeof(PriroraProgressBar), new PropertyMetadata(DefaultCentreOffset, (d, e) => ((PriroraProgressBar)d).OnCentreOffsetChanged()));
 
         /// <summary> Actual value in MinToMax mode</summary>
         public double BarValue
@@ -119,7 +119,7 @@ namespace PRIRORA.WpfCustomControls
         {
             // Centre value in the Minimum to Maximum range. Example: Min 0, Max 100, offset 0.3
             // gives 30.
-            var middle = (Maximum + Minimum) * CentreOffset;
+            var middle = Minimum + (Maximum - Minimum) * CentreOffset;
             // The "at centre" band is 1% of Maximum on each side. It is 0 wide when Maximum is 0.
             var tolerance = Maximum * 0.01;
 
