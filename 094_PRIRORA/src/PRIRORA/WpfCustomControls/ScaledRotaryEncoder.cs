@@ -10,6 +10,21 @@ namespace PRIRORA.WpfCustomControls
     {
         public ScaledRotaryEncoder()
         {
+            UpdateAngle();
+        }
+
+        protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+        {
+            base.OnPropertyChanged(e);
+            switch (e.Property.Name)
+            {
+                case "Minimum":
+                case "Maximum":
+                case "AngleMin":
+                case "AngleMax":
+                    UpdateAngle();
+                    break;
+            }
         }
 
         /// <summary>
@@ -45,8 +60,8 @@ namespace PRIRORA.WpfCustomControls
         }
 
         /// <summary>
-        /// Only a change of ScaleZeroPosition recomputes ScaleZeroAngle; changes to Minimum,
-        /// Maximum or the angle limits leave it stale.
+        /// A change of ScaleZeroPosition recomputes ScaleZeroAngle; changes to Minimum,
+        /// Maximum or the angle limits are handled in OnPropertyChanged.
         /// </summary>
         private static void ZeroPositionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
