@@ -200,9 +200,9 @@ namespace PRIRORA.WpfCustomControls
                 }
             }
 
-            // Brushes from the Brushes class come frozen already; freezing the rest lets the
-            // render pass hold them without change tracking.
-            if (!localBackgroundColor.IsFrozen)
+            // Brushes from the Brushes class come frozen already; freezing our own freezable copy
+            // lets the render pass hold it without change tracking.
+            if (!localBackgroundColor.IsFrozen && localBackgroundColor.CanFreeze && !ReferenceEquals(localBackgroundColor, BackgroundBrush))
             {
                 localBackgroundColor.Freeze();
             }
