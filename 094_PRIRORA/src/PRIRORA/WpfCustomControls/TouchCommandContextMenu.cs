@@ -48,9 +48,10 @@ namespace PRIRORA.WpfCustomControls
 			protected override void OnTouchUp(TouchEventArgs e)
 			{
 				base.OnTouchUp(e);
-				// Runs the command on touch release as well as through normal MenuItem click
-				// handling.
-				ExecuteCommand();
+				// Runs the command on touch release; a handled release is not promoted to a
+				// mouse click.
+				if (ExecuteCommand())
+					e.Handled = true;
 			}
 		}
 	}
