@@ -54,6 +54,7 @@ namespace WpfCustomControls
             _offSetGridName_.Height=0;
             (dragHandle.Parent as System.Windows.Controls.ContentControl).Content=null;
             _offSetGridName_.Children.Add(dragHandle);
+            AddVisualChild(_offSetGridName_);
             // The size comes from the handle's ActualWidth and ActualHeight, so the handle must
             // already have been laid out. Otherwise both are zero and JoinVector centers on the
             // pointer's exact point.

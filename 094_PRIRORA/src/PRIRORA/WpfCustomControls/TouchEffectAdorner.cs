@@ -49,6 +49,8 @@ namespace PRIRORA.WpfCustomControls
 			grid.Children.Add(adornElement);
 			grid.Width = adornElement.ActualWidth;
 			grid.Height = adornElement.ActualHeight;
+
+			AddVisualChild(grid);
 		}
 
 		private static readonly SeverityTraceSource Trace =
