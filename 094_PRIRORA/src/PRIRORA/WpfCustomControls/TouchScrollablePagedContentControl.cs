@@ -278,7 +278,7 @@ namespace PRIRORA.WpfCustomControls
             {
                 // Wheel Delta is positive when rolling away from the user, so it pages left or up;
                 // it is passed for both axes and only the one matching Orientation is used.
-                ScrollToPageByTouch(e.Delta, e.Delta);
+                ScrollToPageByTouch(-e.Delta, -e.Delta);
             }
             base.OnPreviewMouseWheel(e);
         }
@@ -352,11 +352,11 @@ namespace PRIRORA.WpfCustomControls
             if (CanScrollRight && (delta > 0))
             {
                 m_offsetTarget = m_scrollViewer.HorizontalOffset + viewportWidth;
-                // The target is capped at the extent; ScrollViewer itself clamps to extent minus
-                // viewport, so the final tick lands at the end of the content.
-                if (m_offsetTarget > m_scrollViewer.ExtentWidth)
+                // The target is capped at extent minus viewport, the largest offset ScrollViewer
+                // allows, so the final tick lands at the end of the content.
+                if (m_offsetTarget > m_scrollViewer.ExtentWidth - viewportWidth)
                 {
-                    m_offsetTarget = m_scrollViewer.ExtentWidth;
+                    m_offsetTarget = m_scrollViewer.ExtentWidth - viewportWidth;
                 }
                 m_scrollingTimer.Start();
             }
@@ -385,9 +385,9 @@ namespace PRIRORA.WpfCustomControls
             if (CanScrollDown && (delta > 0))
             {
                 m_offsetTarget = m_scrollViewer.VerticalOffset + viewportHeight;
-                if (m_offsetTarget > m_scrollViewer.ExtentHeight)
+                if (m_offsetTarget > m_scrollViewer.ExtentHeight - viewportHeight)
                 {
-                    m_offsetTarget = m_scrollViewer.ExtentHeight;
+                    m_offsetTarget = m_scrollViewer.ExtentHeight - viewportHeight;
                 }
                 m_scrollingTimer.Start();
             }
