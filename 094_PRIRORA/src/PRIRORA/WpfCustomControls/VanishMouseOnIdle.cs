@@ -54,7 +54,11 @@ namespace PRIRORA.WpfCustomControls
 				// Only restart when the pointer is already inside; otherwise MouseEnter starts it.
 				if (mWindow.IsMouseOver) mTimer.Start();
 			}
-			else mTimer.Stop();
+			else
+			{
+				mTimer.Stop();
+				if (mMice.OverrideCursor == Cursors.None) mMice.OverrideCursor = null;
+			}
 		}
 
 
@@ -106,6 +110,7 @@ namespace PRIRORA.WpfCustomControls
 				{
 					mTimer.Stop();
 					mTimer.Tick -= Idle;
+					if (mMice.OverrideCursor == Cursors.None) mMice.OverrideCursor = null;
 				}
 
 				if (mWindow != null)
