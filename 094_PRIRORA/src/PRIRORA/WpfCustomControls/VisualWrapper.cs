@@ -153,7 +153,7 @@ namespace PRIRORA.WpfCustomControls
 		/// </summary>
 		void DisposeStream()
 		{
-			RegisteredPresentationSource.Dispose();
+			RegisteredPresentationSource?.Dispose();
 			RegisteredPresentationSource = null;
 		}
 
