@@ -36,11 +36,13 @@ namespace WpfCustomControls
             m_containerGrid.Opacity = opacity;
             m_containerGrid.Width = 0;
             m_containerGrid.Height = 0;
+            AddVisualChild(m_containerGrid);
 
             ContentControl content = sourceElement.Parent as ContentControl;
             // The element must be detached from its old parent before it can be added to the grid,
             // since a WPF element may only have one logical parent.
-            content.Content = null;
+            if (content != null) content.Content = null;
+            else if (sourceElement.Parent is Panel panel) panel.Children.Remove(sourceElement);
             m_containerGrid.Children.Add(sourceElement);
             // The size is taken after detaching, so ActualWidth and ActualHeight still hold the
             // last laid-out size; an element that was never laid out gives a 0 by 0 grid.
