@@ -34,9 +34,11 @@ namespace WpfCustomControls
             _control.Width   = 0;
             _control.Height  = 0;
 
-            (adorningElement.Parent as ContentControl).Content = null;
+            if (adorningElement.Parent is ContentControl host) host.Content = null;
+            else if (adorningElement.Parent is Panel panel) panel.Children.Remove(adorningElement);
 
             _control.Children.Add(adorningElement);
+            AddVisualChild(_control);
 
             // ActualWidth and ActualHeight are taken from the earlier layout and are used to
             // center the adorner.
