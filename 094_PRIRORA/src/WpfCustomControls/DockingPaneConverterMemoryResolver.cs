@@ -52,7 +52,7 @@ namespace WpfCustomControls
             _offSetGridName_.Opacity=opacity;
             _offSetGridName_.Width=0;
             _offSetGridName_.Height=0;
-            (dragHandle.Parent as System.Windows.Controls.ContentControl).Content=null;
+            if (dragHandle.Parent is System.Windows.Controls.ContentControl host) host.Content=null;
             _offSetGridName_.Children.Add(dragHandle);
             AddVisualChild(_offSetGridName_);
             // The size comes from the handle's ActualWidth and ActualHeight, so the handle must

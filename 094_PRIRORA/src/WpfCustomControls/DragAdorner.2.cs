@@ -45,10 +45,18 @@ internal class DragAdorner : Adorner
         // The visual (previously) belonged to a control. Remove it from it's parent to make it available
         // for our drag visual
         var parent = dragVisual.Parent as ContentControl;
-        // Assumes the visual's parent is a ContentControl; any other parent type makes this throw.
-        parent.Content = null;
+        // Detaches the visual from a ContentControl or Panel parent, if it has one.
+        if (parent != null)
+        {
+            parent.Content = null;
+        }
+        else if (dragVisual.Parent is Panel panel)
+        {
+            panel.Children.Remove(dragVisual);
+        }
 
         this.container.Children.Add(dragVisual);
+        this.AddVisualChild(this.container);
 
         // Size is taken from the visual's last layout, so it should already have been measured and
         // arranged before this.
