@@ -31,9 +31,11 @@ namespace WpfCustomControls
             _child.Width = 0;
             _child.Height = 0;
 
-            (dragElement.Parent as ContentControl).Content = null;
+            if (dragElement.Parent is ContentControl host) host.Content = null;
+            else if (dragElement.Parent is Panel panel) panel.Children.Remove(dragElement);
 
             _child.Children.Add(dragElement);
+            AddVisualChild(_child);
 
             // ActualWidth and ActualHeight still hold the size from the element's last layout,
             // which lets the copy match the original.
