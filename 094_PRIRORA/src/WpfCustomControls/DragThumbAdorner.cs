@@ -27,6 +27,7 @@ namespace WpfCustomControls {
             this.adornedElement = adornedElement;
             this.adornerLayer = adornerLayer;
             this.container = new Grid();
+            this.AddVisualChild(this.container);
             
             this.container.Opacity = opacity;
             // Zero size until the thumb is in place so the empty grid never measures at a stale
