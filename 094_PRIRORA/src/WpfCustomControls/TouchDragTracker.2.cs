@@ -90,6 +90,7 @@ namespace WpfCustomControls {
             // horizontal deltas one or two times.  We ignore those unless
             // there is noticeable vertical movement as well.
             if (!(Math.Abs(delta.X) < MaxDelta) && !(Math.Abs(delta.Y) > MaxDelta)) {
+                LastTouchPoint = touch;
                 return false;
             }
             LastTouchPoint = touch;
