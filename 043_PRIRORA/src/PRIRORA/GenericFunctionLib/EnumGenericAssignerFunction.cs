@@ -21,8 +21,8 @@ public class EnumGenericAssignerFunction<TEnum> : GenericAssignerFunction where 
 		// Any other argument type is logged with a stack trace and rejected by throwing, so a
 		// mis-linked function fails loudly.
 		if ((enumRawInputVal = linkedRawInputVal as EnumValueEventArgs<TEnum>) == null) {
-			FileAttribute.traceSource.TraceEvent(TraceEventType.Error, 0, "linkedRawInputVal is not an EnumValueEventArgs, it is {0}, TEnum is {1}", linkedRawInputVal.GetType(), typeof(TEnum));
-			FileAttribute.traceSource.TraceEvent(TraceEventType.Error, 0, "StackTrace:\n{0}", Environment.StackTrace);
+			EnumGenericAssignerFunctionTrace.traceSource.TraceEvent(TraceEventType.Error, 0, "linkedRawInputVal is not an EnumValueEventArgs, it is {0}, TEnum is {1}", linkedRawInputVal.GetType(), typeof(TEnum));
+			EnumGenericAssignerFunctionTrace.traceSource.TraceEvent(TraceEventType.Error, 0, "StackTrace:\n{0}", Environment.StackTrace);
 			throw new ArgumentOutOfRangeException(nameof(linkedRawInputVal), "not an EnumValueEventArgs");
 		}
 

@@ -2,7 +2,7 @@ namespace PRIRORA.GenericFunctionLib
 {
     using PRIRORA.Severity;
 
-    internal static class FileAttribute
+    internal static class EnumGenericAssignerFunctionTrace
     {
         public static SeverityTraceSource traceSource = new SeverityTraceSource("EnumGenericAssignerFunction");
     }
