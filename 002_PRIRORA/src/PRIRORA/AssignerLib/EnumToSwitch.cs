@@ -503,7 +503,7 @@ namespace PRIRORA.AssignerLib
                 // LED unchanged.
                 if (!(e is EnumValueEventArgs<TConEnum> enumValueEventArgs))
                 {
-                    ConfigManager.Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "EnumToSwitch.Control Display() called but ValueEventArgs ({0}) isn't correct type ({1})", e.GetType(), typeof(EnumValueEventArgs<TConEnum>));
+                    EnumToSwitchTrace.Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "EnumToSwitch.Control Display() called but ValueEventArgs ({0}) isn't correct type ({1})", e.GetType(), typeof(EnumValueEventArgs<TConEnum>));
                     return;
                 }
 
@@ -587,7 +587,7 @@ namespace PRIRORA.AssignerLib
                 // Non-switch input is traced and dropped.
                 if (!(e is SwitchValueEventArgs switchValueEventArgs))
                 {
-                    ConfigManager.Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "EnumToSwich.Function.Input() called, but value isn't SwitchValueEventArgs");
+                    EnumToSwitchTrace.Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "EnumToSwich.Function.Input() called, but value isn't SwitchValueEventArgs");
                     return;
                 }
 

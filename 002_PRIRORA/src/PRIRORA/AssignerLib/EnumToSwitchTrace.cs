@@ -5,7 +5,7 @@ namespace PRIRORA.AssignerLib
     /// <summary>
     /// Provides the trace source used for tracing.
     /// </summary>
-    internal static class ConfigManager
+    internal static class EnumToSwitchTrace
     {
         /// <summary>
         /// The default severity config object.
