@@ -9,11 +9,11 @@ namespace SolraLor.GenericControl
     /// </summary>
     [System.ComponentModel.Composition.Export(typeof(IServerBootstrapComponent))]
     [System.ComponentModel.Composition.PartCreationPolicy(System.ComponentModel.Composition.CreationPolicy.Shared)]
-    internal sealed class OutlineProviderBuilderType : InitComponentImporter<ICommand>, IServerBootstrapComponent
+    internal sealed class GenericControlCommandImporter : InitComponentImporter<ICommand>, IServerBootstrapComponent
     {
 		#region  Constructors
 
-		public OutlineProviderBuilderType()
+		public GenericControlCommandImporter()
         {
             TraceConstruction();
         }
