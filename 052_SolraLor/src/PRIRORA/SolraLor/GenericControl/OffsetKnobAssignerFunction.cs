@@ -12,23 +12,23 @@ namespace PRIRORA.SolraLor.GenericControl
 	/// subtracted and outputs have it added, so with offset 6 a raw input of 10 is handled as 4 and
 	/// shown as 10 again.
 	/// </summary>
-	internal sealed class ActivatorTokenDirectoryManager : ActionLinkableKnobGenericAssignerFunction
+	internal sealed class OffsetKnobAssignerFunction : ActionLinkableKnobGenericAssignerFunction
 #pragma warning restore 1591
 	{
-		public ActivatorTokenDirectoryManager(
-			FunctionId captionID,
-			DisplayAs firstAddress,
-			string[] rootLog,
-			RealGenericFunction namesMap,
-			double lastTimer)
+		public OffsetKnobAssignerFunction(
+			FunctionId functionId,
+			DisplayAs displayAs,
+			string[] legends,
+			RealGenericFunction genFunc,
+			double travelMultiplier)
 			: base(
-				captionID,
-				firstAddress,
-				rootLog,
-				namesMap,
+				functionId,
+				displayAs,
+				legends,
+				genFunc,
 				false,
 				ScaleType.Linear,
-				lastTimer)
+				travelMultiplier)
 		{
 		}
 
@@ -37,30 +37,30 @@ namespace PRIRORA.SolraLor.GenericControl
 		/// <summary>
 		/// Only subscribes; Offset stays at zero until the first OffsetChanged event arrives.
 		/// </summary>
-		public void CleanPackage(IOffsetsValue<double> captionID)
+		public void AttachOffsetSource(IOffsetsValue<double> offsetSource)
 		{
-			captionID.OffsetChanged += TestDrive;
+			offsetSource.OffsetChanged += OnOffsetChanged;
 		}
 
 		/// <summary>
 		/// Called from another thread when the offset changes; the sender must be the
 		/// IOffsetsValue, otherwise the assert fails.
 		/// </summary>
-		private void TestDrive(object captionID, EventArgs firstAddress)
+		private void OnOffsetChanged(object sender, EventArgs e)
 		{
-			var servers = captionID as IOffsetsValue<double>;
-			PriroraAssert.Assert(servers != null);
-			lock (colorDisposedAndfirstAddress)
+			var offsetSource = sender as IOffsetsValue<double>;
+			PriroraAssert.Assert(offsetSource != null);
+			lock (syncRoot)
 			{
-				Offset = servers.Offset;
+				Offset = offsetSource.Offset;
 				PrepareAgainNoDisplay();
 				GenericFunction.RefreshOutputs();
 			}
 		}
 
 		// This object is used for locking the Offset, which is accessed from different threads.
-		// Lock colorDisposedAndfirstAddress BEFORE updating or using the Offset.
-		private readonly object colorDisposedAndfirstAddress = new object();
+		// Lock syncRoot BEFORE updating or using the Offset.
+		private readonly object syncRoot = new object();
 
 		/// <inheritdoc/>
 		protected override void CollatePrepareData()
@@ -75,7 +75,7 @@ namespace PRIRORA.SolraLor.GenericControl
 				return;
 			}
 
-			lock (colorDisposedAndfirstAddress)
+			lock (syncRoot)
 			{
 				digitalPrepare.ScaledMax += Offset;
 				digitalPrepare.ScaledMin += Offset;
@@ -91,14 +91,14 @@ namespace PRIRORA.SolraLor.GenericControl
 			ValueEventArgs linkedRawInputVal,
 			out bool ignoreAction)
 		{
-			lock (colorDisposedAndfirstAddress)
+			lock (syncRoot)
 			{
 				// Removes the offset before the base sees the input, the reverse of
 				// ConvertToOutput.
-				var posAndSeparateString = new RealValueEventArgs(
+				var inputWithoutOffset = new RealValueEventArgs(
 					 ((RealValueEventArgs)  linkedRawInputVal
 						).RealValue - Offset);
-				return base.AssignerAction(currentDisplayValue, currentUngroupedValue, posAndSeparateString, out ignoreAction);
+				return base.AssignerAction(currentDisplayValue, currentUngroupedValue, inputWithoutOffset, out ignoreAction);
 			}
 		}
 
@@ -106,11 +106,11 @@ namespace PRIRORA.SolraLor.GenericControl
 		public override ValueEventArgs ConvertToOutput(
 			ValueEventArgs currentDisplayVal, ValueEventArgs currentUngroupedVal, ValueEventArgs currentVal)
 		{
-			lock (colorDisposedAndfirstAddress)
+			lock (syncRoot)
 			{
-				var posAndSeparateString = new RealValueEventArgs(((RealValueEventArgs)currentDisplayVal).RealValue + Offset);
-				var colorAndcontainerDisposed = new RealValueEventArgs(((RealValueEventArgs)currentVal).RealValue + Offset);
-				return base.ConvertToOutput(posAndSeparateString, currentUngroupedVal, colorAndcontainerDisposed);
+				var displayValueWithOffset = new RealValueEventArgs(((RealValueEventArgs)currentDisplayVal).RealValue + Offset);
+				var valueWithOffset = new RealValueEventArgs(((RealValueEventArgs)currentVal).RealValue + Offset);
+				return base.ConvertToOutput(displayValueWithOffset, currentUngroupedVal, valueWithOffset);
 			}
 		}
 
