@@ -6,7 +6,7 @@ namespace PRIRORA.SolraLor.GenericControl
 	/// Code that can be placed into an MEF export to gain access to command line
 	/// commands.
 	/// </summary>
-	internal abstract class OutlineHelperDirectoryManager : Diagnostics.ICommand
+	internal abstract class DiagnosticCommand : Diagnostics.ICommand
 	{
 		/// <inheritdoc/>
 		CmdBase Diagnostics.ICommand.Cmd => throw new System.NotSupportedException();
