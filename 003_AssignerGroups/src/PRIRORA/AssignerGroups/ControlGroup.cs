@@ -179,7 +179,7 @@ namespace PRIRORA.AssignerGroups
                // because it stands for no real control.
                foreach (var controlId in controls)
                   if (!FormatNetwork(controlId))
-                     Singleton<GroupManager>.Instance.GroupContentAssigner.DeployDeployment(controlId, noFunctionId);
+                     Singleton<GroupManager>.Instance.GroupContentAssigner.QueueAssignment(controlId, noFunctionId);
 
                // Resolving here fixes the nested-group list for good. An entry that could not be
                // found is null and is skipped in the loop below.

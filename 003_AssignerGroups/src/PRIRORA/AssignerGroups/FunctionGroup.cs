@@ -291,7 +291,7 @@ namespace PRIRORA.AssignerGroups
                         continue;
                     }
 
-                    Singleton<GroupManager>.Instance.GroupContentAssigner.DeployDeployment(controlId, addToAll ? noFunctionId : groupContentMethodologyLocalControl[i]);
+                    Singleton<GroupManager>.Instance.GroupContentAssigner.QueueAssignment(controlId, addToAll ? noFunctionId : groupContentMethodologyLocalControl[i]);
                 }
             }
         }

@@ -24,13 +24,13 @@ namespace PRIRORA.AssignerGroups
 
         private readonly Dictionary<ControlGroupId, ControlGroup> controlGroups = new Dictionary<ControlGroupId, ControlGroup>();
         private readonly Dictionary<FunctionGroupId, FunctionGroup> functionGroups = new Dictionary<FunctionGroupId, FunctionGroup>();
-        private readonly ConditionDictionary groupContentAssigner = new ConditionDictionary();
+        private readonly GroupContentAssigner groupContentAssigner = new GroupContentAssigner();
         private CmdLevel groupCmdLevel;
 
         /// <summary>
         /// Queues the control to function assignments made by the groups.
         /// </summary>
-        internal ConditionDictionary GroupContentAssigner => groupContentAssigner;
+        internal GroupContentAssigner GroupContentAssigner => groupContentAssigner;
 
         /// <summary>
         /// The command level the group diagnostics are added to.

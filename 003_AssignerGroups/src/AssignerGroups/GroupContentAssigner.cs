@@ -13,31 +13,31 @@ namespace AssignerGroups
     /// <remarks>
     /// Only the latest request per control is kept.  The thread is pulsed on enqueue.
     /// </remarks>
-    internal sealed class ConditionDictionary : System.IDisposable
+    internal sealed class GroupContentAssigner : System.IDisposable
     {
         /// <summary>Small utility class to allow us to queue a closure (effectively), to be serviced by a thread.
         /// </summary>
-        private class BitmapFactory
+        private class PendingAssignment
         {
             /// <summary>The control.
             /// </summary>
-            private readonly NetworkControlId parentTimer;
+            private readonly NetworkControlId controlId;
             /// <summary>The function to assign to the control.
             /// </summary>
-            private readonly NetworkFunctionId categoryMap;
+            private readonly NetworkFunctionId functionId;
 
             /// <summary>Constructor
             /// </summary>
-            /// <param name="parentTimer">The control.
+            /// <param name="controlId">The control.
             /// </param>
-            /// <param name="categoryMap">The function to assign.
+            /// <param name="functionId">The function to assign.
             /// </param>
-            public BitmapFactory(NetworkControlId parentTimer, NetworkFunctionId categoryMap)
+            public PendingAssignment(NetworkControlId controlId, NetworkFunctionId functionId)
             {
                 // One queued request; replacing it in the dictionary is how an earlier request for
                 // the same control is dropped.
-                this.parentTimer = parentTimer;
-                this.categoryMap = categoryMap;
+                this.controlId = controlId;
+                this.functionId = functionId;
             }
 
             /// <summary>Get the control id.
@@ -48,7 +48,7 @@ namespace AssignerGroups
             {
                 get
                 {
-                    return this.parentTimer;
+                    return this.controlId;
                 }
             }
 
@@ -60,14 +60,14 @@ namespace AssignerGroups
             {
                 get
                 {
-                    return this.categoryMap;
+                    return this.functionId;
                 }
             }
         }
 
         /// <summary>Tracing switch.
         /// </summary>
-        private static readonly SeverityTraceSource parentTimer
+        private static readonly SeverityTraceSource trace
             = new SeverityTraceSource("GroupContentAssigner");
 
         /// <summary>The queued list.  MUST WAIT TO LOCK BEFORE ACCESSING (ENQUEUEING OR DEQUEUEING).
@@ -75,22 +75,22 @@ namespace AssignerGroups
         /// <remarks>
         /// The list object is null while nothing is queued.
         /// </remarks>
-        private Dictionary<NetworkControlId, BitmapFactory> optionsList;
+        private Dictionary<NetworkControlId, PendingAssignment> pendingAssignments;
         /// <summary>The gate to hold the thread until at least one item is queued.
         /// </summary>
-        private readonly AutoResetEvent categoryMap = new AutoResetEvent(false);
+        private readonly AutoResetEvent assignmentsQueued = new AutoResetEvent(false);
         /// <summary>The object protecting the separation of inner and outer (waitforsignal) thread operations.
         /// </summary>
-        private readonly object parentCategory = new object();
+        private readonly object syncRoot = new object();
         private bool disposed;
         private bool serverStopped;
 
         /// <summary>Constructor.  Spawns background activity thread.
         /// </summary>
-        public ConditionDictionary()
+        public GroupContentAssigner()
         {
             // spawn the service thread.
-            var thread = new Thread(this.ClearServer);
+            var thread = new Thread(this.ProcessAssignments);
             // A background thread does not keep the process alive at exit, so a pending batch may
             // be abandoned.
             thread.IsBackground = true;
@@ -103,40 +103,40 @@ namespace AssignerGroups
 
         /// <summary>Enqueue an assignment.
         /// </summary>
-        /// <param name="parentTimer">The control to assign.
+        /// <param name="controlId">The control to assign.
         /// </param>
-        /// <param name="categoryMap">The function to assign to the control.
+        /// <param name="functionId">The function to assign to the control.
         /// </param>
-        public void DeployDeployment(NetworkControlId parentTimer, NetworkFunctionId categoryMap)
+        public void QueueAssignment(NetworkControlId controlId, NetworkFunctionId functionId)
         {
-            var parentCategory = new BitmapFactory(parentTimer, categoryMap);
+            var assignment = new PendingAssignment(controlId, functionId);
             // Producers and the service thread swap the dictionary under this lock; touching it
             // outside the lock races with the swap in the service loop.
-            lock (this.parentCategory)
+            lock (this.syncRoot)
             {
                 // A newer request for a control already waiting overwrites the older one, so only
                 // the latest function per control is applied.
-                if (this.optionsList is object
-                    && this.optionsList.ContainsKey(parentTimer))
+                if (this.pendingAssignments is object
+                    && this.pendingAssignments.ContainsKey(controlId))
                 {   // if the control is already queued, replace its assignment.  Otherwise, start a new one.
-                    this.optionsList[parentTimer] = parentCategory;
+                    this.pendingAssignments[controlId] = assignment;
                 }
                 else
                 {
                     // The dictionary is recreated lazily because the service thread nulls it each
                     // time it takes a batch.
-                    if (this.optionsList is null
+                    if (this.pendingAssignments is null
                      )
                     {
-                        this.optionsList = new Dictionary<NetworkControlId, BitmapFactory>();
+                        this.pendingAssignments = new Dictionary<NetworkControlId, PendingAssignment>();
                     }
 
-                    this.optionsList.Add(parentTimer, parentCategory);
+                    this.pendingAssignments.Add(controlId, assignment);
                 }
             }
             // Signalled after releasing the lock. Several calls before the thread wakes collapse
             // into one wake-up, which is enough because the whole dictionary is taken at once.
-            this.categoryMap.Set();
+            this.assignmentsQueued.Set();
         }
 
         /// <summary>The thread method to process requests.
@@ -144,17 +144,17 @@ namespace AssignerGroups
         /// <remarks>
         /// This is intended to spend its time sleeping on the event while nothing is queued.
         /// </remarks>
-        private void ClearServer()
+        private void ProcessAssignments()
         {
             ThreadManager.Add((string)null);
             while (!LifetimeManagement.ApplicationHasBegunShuttingDown)
             {
                 // Blocks until at least one enqueue has signalled; the shutdown flag is checked
                 // only after a wake-up.
-                this.categoryMap.WaitOne();
+                this.assignmentsQueued.WaitOne();
 
-                Dictionary<NetworkControlId, BitmapFactory> queued;
-                lock (this.parentCategory)
+                Dictionary<NetworkControlId, PendingAssignment> queued;
+                lock (this.syncRoot)
                 {
                     if (this.disposed)
                     {
@@ -163,8 +163,8 @@ namespace AssignerGroups
 
                     // Take the whole batch and leave null behind, so assignments run without
                     // holding the lock and new requests start a fresh dictionary.
-                    queued = this.optionsList;
-                    this.optionsList = null;
+                    queued = this.pendingAssignments;
+                    this.pendingAssignments = null;
                 }
 
                 // Can be null if the event was set after a previous wake-up already drained the
@@ -172,22 +172,22 @@ namespace AssignerGroups
                 if (queued is object
                     )
                 {
-                    foreach (var parentControl in queued)
+                    foreach (var pending in queued)
                     {
                         try
                         {
-                            NetworkControlId parentTimer = parentControl.Value.ControlId;
-                            NetworkFunctionId categoryMap = parentControl.Value.FunctionId;
+                            NetworkControlId controlId = pending.Value.ControlId;
+                            NetworkFunctionId functionId = pending.Value.FunctionId;
                             // The ids are cast to the assigner's id types and passed with their
                             // locations. Each entry is applied on its own, so one failure does not
                             // stop the rest.
-                            Assigner.TheAssigner.AssignById((ControlId)parentTimer, parentTimer.Location
-                                , (FunctionId)categoryMap, categoryMap.Location
+                            Assigner.TheAssigner.AssignById((ControlId)controlId, controlId.Location
+                                , (FunctionId)functionId, functionId.Location
                                 );
                         }
                         catch(System.Exception x)
                         {
-                            ConditionDictionary.parentTimer.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Assignment failed with {0}", x);
+                            GroupContentAssigner.trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Assignment failed with {0}", x);
                             // When unhandled exceptions terminate the process, rethrowing ends
                             // this thread and the remaining entries of the batch are lost.
                             if (ProcessUtil.UnhandledExceptionsTerminateProcess
@@ -198,12 +198,12 @@ namespace AssignerGroups
                 }
             }
 
-            lock (this.parentCategory)
+            lock (this.syncRoot)
             {
                 this.serverStopped = true;
                 if (this.disposed)
                 {
-                    this.categoryMap.Dispose();
+                    this.assignmentsQueued.Dispose();
                 }
             }
         }
@@ -214,16 +214,16 @@ namespace AssignerGroups
         {
             // The service thread is told to stop; it releases the event itself once it has left
             // its loop, unless it has already stopped.
-            lock (this.parentCategory)
+            lock (this.syncRoot)
             {
                 this.disposed = true;
                 if (this.serverStopped)
                 {
-                    this.categoryMap.Dispose();
+                    this.assignmentsQueued.Dispose();
                 }
                 else
                 {
-                    this.categoryMap.Set();
+                    this.assignmentsQueued.Set();
                 }
             }
         }
