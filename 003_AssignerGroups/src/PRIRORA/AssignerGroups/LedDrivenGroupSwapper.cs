@@ -118,7 +118,7 @@ namespace PRIRORA.AssignerGroups
         /// One converter per detail that has a function id; HandleLedSwitchOff checks all of them,
         /// so a switch-off only swaps the container back when no LED in this set is still on.
         /// </summary>
-        private readonly List<ConditionConverter> ledConverters = new List<ConditionConverter>();
+        private readonly List<LedConverter> ledConverters = new List<LedConverter>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="LedDrivenGroupSwapper"/> class, with the specified
@@ -157,7 +157,7 @@ namespace PRIRORA.AssignerGroups
                     // The converter's name is the function name followed by the suffix; it is
                     // given this swapper as owner so that an LED turning off can call back into
                     // HandleLedSwitchOff.
-                    var converter = new ConditionConverter($"{functionId.Name}{controlNameSuffix}", functionId.Regularity, functionId.Regular,
+                    var converter = new LedConverter($"{functionId.Name}{controlNameSuffix}", functionId.Regularity, functionId.Regular,
                         functionId.Index, this);
                     ledConverters.Add(converter);
                     // Registers the converter against the function at its location, so later
@@ -227,7 +227,7 @@ namespace PRIRORA.AssignerGroups
             // first function group into its main group. But if this group requires that activity
             // at swap, then get it to do its swap out now.
             if (containerSwapper != null &&
-                !ledConverters.Any(wi => wi.UpdateControl))
+                !ledConverters.Any(wi => wi.IsLedOn))
                 containerSwapper.Swap();
         }
     }

@@ -10,7 +10,7 @@ namespace AssignerGroups
     /// condition norm.
     /// </summary>
 
-    class ConditionConverter : AssignerControl
+    class LedConverter : AssignerControl
     {
         /// <summary>
         /// Null until the first state arrives, so that first state always triggers a swap or a
@@ -21,7 +21,7 @@ namespace AssignerGroups
         private readonly LedDrivenGroupSwapper owner;
         private PrepareEventArgs prepareArgs;
 
-        public ConditionConverter(string name, AssignerRegularity regularity, int regular, int index,
+        public LedConverter(string name, AssignerRegularity regularity, int regular, int index,
             LedDrivenGroupSwapper owner) :
                 base(name, regularity, regular, index)
         {
@@ -34,7 +34,7 @@ namespace AssignerGroups
         /// True only while the LED is known to be on; this is what the owner checks before swapping
         /// the container back.
         /// </summary>
-        public bool UpdateControl => ledOn == true;
+        public bool IsLedOn => ledOn == true;
 
         public FunctionGroupSwapper FunctionGroupSwapper => functionGroupSwapper;
 
