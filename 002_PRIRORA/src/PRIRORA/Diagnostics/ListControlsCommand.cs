@@ -90,10 +90,10 @@ namespace PRIRORA.Diagnostics {
             if (controls.TryExportToCsvFile(values)) return;
 
             // The results are printed in blocks of 100 controls.
-            ResultOutput.PrintInBlocks(controls.ToArray(), FindOptions, 100);
+            ResultOutput.PrintInBlocks(controls.ToArray(), PrintControl, 100);
         }
 
-        protected static void FindOptions(AssignableControl control) {
+        protected static void PrintControl(AssignableControl control) {
             Console.WriteLine("{0}", control);
             Console.WriteLine("{0}", control.DetachTreeNode());
         }

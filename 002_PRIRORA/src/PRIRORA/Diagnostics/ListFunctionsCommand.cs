@@ -51,32 +51,32 @@ namespace PRIRORA.Diagnostics
 
         /// <summary>
         /// Adds one filter per option the user supplied; options left out add no filter, so an
-        /// unfiltered query returns every function. Filters read fields of one ConfigList instance
+        /// unfiltered query returns every function. Filters read fields of one FilterSet instance
         /// captured by the delegates.
         /// </summary>
         protected virtual Query<AssignableFunction> AddFiltersToQuery(UserArgumentValues args, Query<AssignableFunction> result)
         {
-            var functionArgs = new ConfigList();
+            var functionArgs = new FilterSet();
             // The name filter is a substring match, so "-n Gain" also matches "Gain 2"; matching
             // is case-sensitive.
             if (args.GetValueForArgument(ListFunctionsCommand.NameOption, out functionArgs.name))
             {
-                result.AddFilter(functionArgs.AllocateDevice);
+                result.AddFilter(functionArgs.FilterByName);
             }
 
             if (args.GetEnumValueForArgument(ListFunctionsCommand.RegularityOption, out functionArgs.regularity))
             {
-                result.AddFilter(functionArgs.JoinGroup);
+                result.AddFilter(functionArgs.FilterByRegularity);
             }
 
             if (args.GetInt32ValueForArgument(ListFunctionsCommand.RegularOption, out functionArgs.regular))
             {
-                result.AddFilter(functionArgs.UncheckPackage);
+                result.AddFilter(functionArgs.FilterByRegular);
             }
 
             if (args.GetInt32ValueForArgument(ListFunctionsCommand.IndexOption, out functionArgs.index))
             {
-                result.AddFilter(functionArgs.FindPage);
+                result.AddFilter(functionArgs.FilterByIndex);
             }
 
             return result;
@@ -101,20 +101,20 @@ namespace PRIRORA.Diagnostics
             {
                 // Filtered results are printed compactly; an unfiltered listing prints each
                 // function with its indented detail.
-                var printFunction = q.NumFilters > 0 ? ReduceBitmap : (Action<AssignableFunction>) DisposeMemory;
+                var printFunction = q.NumFilters > 0 ? ShowFunction : (Action<AssignableFunction>) PrintFunction;
                 // Output is paged in blocks of 100 items.
                 q.Run()
                     .PrintInBlocks(printFunction, 100);
             }
         }
 
-        protected static void ReduceBitmap(AssignableFunction ctrl)
+        protected static void ShowFunction(AssignableFunction ctrl)
         {
             ctrl.Show("  ");
             Console.WriteLine();
         }
 
-        protected static void DisposeMemory(AssignableFunction function_)
+        protected static void PrintFunction(AssignableFunction function_)
         {
             Console.WriteLine("{0}", function_);
             Console.WriteLine("{0}", function_.BatchBuildVector("    "));
@@ -124,49 +124,49 @@ namespace PRIRORA.Diagnostics
         /// Holds the parsed option values; each filter delegate reads one field, so a field is
         /// meaningful only when its filter was added.
         /// </summary>
-        private sealed class ConfigList
+        private sealed class FilterSet
         {
             public string name;
             public AssignerRegularity regularity;
             public int regular;
             public int index;
 
-            public IEnumerable<AssignableFunction> AllocateDevice(IEnumerable<AssignableFunction> functions)
+            public IEnumerable<AssignableFunction> FilterByName(IEnumerable<AssignableFunction> functions)
             {
-                return functions.Where(OpenWindow);
+                return functions.Where(NameMatches);
             }
 
-            public bool OpenWindow(AssignableFunction function_)
+            public bool NameMatches(AssignableFunction function_)
             {
                 return function_.Id.Name.Contains(this.name);
             }
 
-            public IEnumerable<AssignableFunction> JoinGroup(IEnumerable<AssignableFunction> functions)
+            public IEnumerable<AssignableFunction> FilterByRegularity(IEnumerable<AssignableFunction> functions)
             {
-                return functions.Where(EditFile);
+                return functions.Where(RegularityMatches);
             }
 
-            public bool EditFile(AssignableFunction function_)
+            public bool RegularityMatches(AssignableFunction function_)
             {
                 return function_.Id.Regularity == this.regularity;
             }
 
-            public IEnumerable<AssignableFunction> UncheckPackage(IEnumerable<AssignableFunction> functions)
+            public IEnumerable<AssignableFunction> FilterByRegular(IEnumerable<AssignableFunction> functions)
             {
-                return functions.Where(UnregisterMenu);
+                return functions.Where(RegularMatches);
             }
 
-            public bool UnregisterMenu(AssignableFunction function_)
+            public bool RegularMatches(AssignableFunction function_)
             {
                 return function_.Id.Regular == this.regular;
             }
 
-            public IEnumerable<AssignableFunction> FindPage(IEnumerable<AssignableFunction> functions)
+            public IEnumerable<AssignableFunction> FilterByIndex(IEnumerable<AssignableFunction> functions)
             {
-                return functions.Where(ResolveActivity);
+                return functions.Where(IndexMatches);
             }
 
-            public bool ResolveActivity(AssignableFunction function_)
+            public bool IndexMatches(AssignableFunction function_)
             {
                 return function_.Id.Index == this.index;
             }
