@@ -208,7 +208,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// be the start of writing automation... this is particularly used by
 		/// shadow fade handling of console faders.
 		/// </summary>
-		private EventHandler namesCache;
+		private EventHandler userInput;
 
 		#endregion DynamicAutomation
 
@@ -221,14 +221,14 @@ namespace PRIRORA.GenericFunctionLib
 
 		#region Upgrade/Downgrade
 
-		private static readonly List<ISnapshotStorageGenericStorageUpgrader> nextSession = new List<ISnapshotStorageGenericStorageUpgrader>();
-		private static readonly List<ISnapshotStorageGenericStorageDowngrader> firstKeywords = new List<ISnapshotStorageGenericStorageDowngrader>();
+		private static readonly List<ISnapshotStorageGenericStorageUpgrader> upgraders = new List<ISnapshotStorageGenericStorageUpgrader>();
+		private static readonly List<ISnapshotStorageGenericStorageDowngrader> downgraders = new List<ISnapshotStorageGenericStorageDowngrader>();
 		/// <summary>
 		/// One name-keyed table per regularity, indexed by the enum value cast to int, so enum
 		/// values must run from 0 without gaps; each table is created on first registration.
 		/// </summary>
-		private static readonly Dictionary<string, ISnapshotStorageGenericStorageUpgrader>[] lastColor = new Dictionary<string, ISnapshotStorageGenericStorageUpgrader>[Enum.GetNames(typeof(AssignerRegularity)).Length];
-		private static readonly Dictionary<string, ISnapshotStorageGenericStorageDowngrader>[] keywordsID = new Dictionary<string, ISnapshotStorageGenericStorageDowngrader>[Enum.GetNames(typeof(AssignerRegularity)).Length];
+		private static readonly Dictionary<string, ISnapshotStorageGenericStorageUpgrader>[] upgradersByRegularity = new Dictionary<string, ISnapshotStorageGenericStorageUpgrader>[Enum.GetNames(typeof(AssignerRegularity)).Length];
+		private static readonly Dictionary<string, ISnapshotStorageGenericStorageDowngrader>[] downgradersByRegularity = new Dictionary<string, ISnapshotStorageGenericStorageDowngrader>[Enum.GetNames(typeof(AssignerRegularity)).Length];
 
 		#endregion Upgrade/Downgrade
 
@@ -340,7 +340,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// <summary>
 		/// Describes the function (name, regularity, regular and index) for diagnostic output.
 		/// </summary>
-		private string PublishMenuItem()
+		private string DescribeFunction()
 		{
 			StringBuilder sb = new StringBuilder();
 
@@ -354,7 +354,7 @@ namespace PRIRORA.GenericFunctionLib
 
 		public override string ToString()
 		{
-			return base.ToString() + "{" + PublishMenuItem() + "}";
+			return base.ToString() + "{" + DescribeFunction() + "}";
 		}
 		
 		protected void DebugMe(string mess)
@@ -365,7 +365,7 @@ namespace PRIRORA.GenericFunctionLib
 				if (((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular == s_regular || s_regular == -1)
 					if (((AssignableFunction)GenericFunction.GenericAssignerFunction).Index == s_index || s_index == -1)
 						if (string.Equals(((AssignableFunction)GenericFunction.GenericAssignerFunction).Name, s_debugName, StringComparison.Ordinal))
-							s_trace.TraceEvent(TraceEventType.Verbose, 0, "{0} (suspend {1}): \"{2}\"", PublishMenuItem(), SuspendStorage, mess);
+							s_trace.TraceEvent(TraceEventType.Verbose, 0, "{0} (suspend {1}): \"{2}\"", DescribeFunction(), SuspendStorage, mess);
 		}
 		
 		#endregion Diagnostic assistance
@@ -406,14 +406,14 @@ namespace PRIRORA.GenericFunctionLib
 				// Automation playback still raises UserInput so listeners such as shadow faders
 				// follow the value, but m_somethingToFire is left alone.
 				case FunctionNewValueOrigin.DynamicAutomationPlayback:
-					SelectResource(this, ungroupedVal);
+					RaiseUserInput(this, ungroupedVal);
 					break;
 
 				// A user change cancels any pending fire, so a later Fire does not overwrite what
 				// the user has just set.
 				default:
 					m_somethingToFire = false;
-					SelectResource(this, ungroupedVal);
+					RaiseUserInput(this, ungroupedVal);
 					break;
 			}
 
@@ -488,12 +488,12 @@ namespace PRIRORA.GenericFunctionLib
 					// so the automation record is written directly instead; otherwise a recall to
 					// an unchanged value would leave no automation event.
 					if (valueOrigin == FunctionNewValueOrigin.SnapshotRecall)
-						SearchForm(ungroupedVal);
+						WriteRecalledValueToAutomation(ungroupedVal);
 				}
 			}
 		}
 
-		private void SearchForm(ValueEventArgs ungroupedVal)
+		private void WriteRecalledValueToAutomation(ValueEventArgs ungroupedVal)
 		{
 			// Only applies when recall is configured to always write automation and this storage
 			// owns an automation entity.
@@ -583,34 +583,34 @@ namespace PRIRORA.GenericFunctionLib
 			{
 				// Lock-free add: retry until no other thread replaced the handler between the read
 				// and the CompareExchange.
-				EventHandler priorHandler = namesCache;
+				EventHandler priorHandler = userInput;
 				EventHandler newHandler;
 				do
 				{
 					newHandler = priorHandler;
 					EventHandler updatedHandler = (EventHandler)Delegate.Combine(newHandler, value);
-					priorHandler = Interlocked.CompareExchange(ref namesCache, updatedHandler, newHandler);
+					priorHandler = Interlocked.CompareExchange(ref userInput, updatedHandler, newHandler);
 				} while (priorHandler != newHandler);
 			}
 			remove
 			{
 				// Lock-free remove using the same compare-and-retry loop as add.
-				EventHandler priorHandler = namesCache;
+				EventHandler priorHandler = userInput;
 				EventHandler newHandler;
 				do
 				{
 					newHandler = priorHandler;
 					EventHandler updatedHandler = (EventHandler)Delegate.Remove(newHandler, value);
-					priorHandler = Interlocked.CompareExchange(ref namesCache, updatedHandler, newHandler);
+					priorHandler = Interlocked.CompareExchange(ref userInput, updatedHandler, newHandler);
 				} while (priorHandler != newHandler);
 			}
 		}
 
-		private void SelectResource(object windowID, EventArgs containerHeader)
+		private void RaiseUserInput(object sender, EventArgs e)
 		{
 			// The handler is read once, so a concurrent removal cannot null it between check and
 			// call.
-			namesCache?.Invoke(windowID, containerHeader);
+			userInput?.Invoke(sender, e);
 		}
 
 		#endregion Storage/Dynamic Automation "User Event" notifications
@@ -1002,7 +1002,7 @@ namespace PRIRORA.GenericFunctionLib
 				bool crossfadeThisContent = !GenericFunction.CurrentUngroupedValue.Equals(val);
 				// A function already at the target is kept out of the crossfade, so it does not
 				// jump when crossing a snapshot boundary; its automation write is handled by
-				// SearchForm instead.
+				// WriteRecalledValueToAutomation instead.
 				if (crossfadeThisContent)
 				{
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
@@ -1012,7 +1012,7 @@ namespace PRIRORA.GenericFunctionLib
 				}
 				else
 				{
-					SearchForm(val);
+					WriteRecalledValueToAutomation(val);
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 						DebugMe(String.Format("FireToCrossfade: Not adding to the crossfade collection as already at value... {0}", val));
 				}
@@ -1060,13 +1060,13 @@ namespace PRIRORA.GenericFunctionLib
 
 		public static void UpgradeStarts(ISnapshot snapshot, int automationVersion, List<UpgradeDowngradeMetadata> upgradeDowngradeMetadata)
 		{
-			foreach (ISnapshotStorageGenericStorageUpgrader upgrader in nextSession)
+			foreach (ISnapshotStorageGenericStorageUpgrader upgrader in upgraders)
 				upgrader.UpgradeStarts(snapshot);
 		}
 
 		public static void UpgradeEnds(ISnapshot snapshot, int automationVersion, List<UpgradeDowngradeMetadata> upgradeDowngradeMetadata)
 		{
-			foreach (ISnapshotStorageGenericStorageUpgrader upgrader in nextSession)
+			foreach (ISnapshotStorageGenericStorageUpgrader upgrader in upgraders)
 				upgrader.UpgradeEnds(snapshot, automationVersion, upgradeDowngradeMetadata);
 		}
 
@@ -1078,7 +1078,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// <param name="snapshot">Pointer to the snapshot our downgraders are going to be messing around with</param>
 		public static void DowngradeStarts(ISnapshot snapshot, int automationVersion, List<UpgradeDowngradeMetadata> upgradeDowngradeMetadata)
 		{
-			foreach (ISnapshotStorageGenericStorageDowngrader downgrader in firstKeywords)
+			foreach (ISnapshotStorageGenericStorageDowngrader downgrader in downgraders)
 				downgrader.DowngradeStarts(snapshot);
 		}
 
@@ -1090,51 +1090,51 @@ namespace PRIRORA.GenericFunctionLib
 		/// <param name="upgradeDowngradeMetadata"></param>
 		public static void DowngradeEnds(ISnapshot snapshot, int automationVersion, List<UpgradeDowngradeMetadata> upgradeDowngradeMetadata)
 		{
-			foreach (ISnapshotStorageGenericStorageDowngrader downgrader in firstKeywords)
+			foreach (ISnapshotStorageGenericStorageDowngrader downgrader in downgraders)
 				downgrader.DowngradeEnds(snapshot, automationVersion, upgradeDowngradeMetadata);
 		}
 
-		private static void FormatNode(ISnapshot windowID, int containerHeader, UpgradeDowngrade containerHandle, SnapshotGenericStorageMemento namesToken)
+		private static void UpgradeOrDowngradeMemento(ISnapshot snapshot, int automationVersion, UpgradeDowngrade upgradeDowngrade, SnapshotGenericStorageMemento memento)
 		{
 			// Lookup is by the memento's regularity, then its name; with no table for that
 			// regularity nothing is run.
-			if (containerHandle == UpgradeDowngrade.Upgrade)
+			if (upgradeDowngrade == UpgradeDowngrade.Upgrade)
 			{
-				lock (lastColor)
+				lock (upgradersByRegularity)
 				{
-					if (lastColor[(int)namesToken.Regularity] == null)
+					if (upgradersByRegularity[(int)memento.Regularity] == null)
 						return;
 
 					ISnapshotStorageGenericStorageUpgrader upgrader;
-					if (lastColor[(int)namesToken.Regularity].TryGetValue(namesToken.Name, out upgrader))
-						upgrader.UpgradeMemento(windowID, containerHeader, namesToken);
+					if (upgradersByRegularity[(int)memento.Regularity].TryGetValue(memento.Name, out upgrader))
+						upgrader.UpgradeMemento(snapshot, automationVersion, memento);
 				}
 			}
-			else if (containerHandle == UpgradeDowngrade.Downgrade)
+			else if (upgradeDowngrade == UpgradeDowngrade.Downgrade)
 			{
-				lock (keywordsID)
+				lock (downgradersByRegularity)
 				{
-					if (keywordsID[(int)namesToken.Regularity] == null)
+					if (downgradersByRegularity[(int)memento.Regularity] == null)
 						return;
 
 					ISnapshotStorageGenericStorageDowngrader downgrader;
-					if (keywordsID[(int)namesToken.Regularity].TryGetValue(namesToken.Name, out downgrader))
-						downgrader.DowngradeMemento(windowID, containerHeader, namesToken);
+					if (downgradersByRegularity[(int)memento.Regularity].TryGetValue(memento.Name, out downgrader))
+						downgrader.DowngradeMemento(snapshot, automationVersion, memento);
 				}
 			}
 
 			return;
 		}
 
-		private static void QuotePlugin(ISnapshotStorageGenericStorageUpgrader windowID, string containerHeader, AssignerRegularity containerHandle)
+		private static void AddUpgrader(ISnapshotStorageGenericStorageUpgrader upgrader, string name, AssignerRegularity regularity)
 		{
-			lock (lastColor)
+			lock (upgradersByRegularity)
 			{
-				if (lastColor[(int)containerHandle] == null)
-					lastColor[(int)containerHandle] = new Dictionary<string, ISnapshotStorageGenericStorageUpgrader>();
+				if (upgradersByRegularity[(int)regularity] == null)
+					upgradersByRegularity[(int)regularity] = new Dictionary<string, ISnapshotStorageGenericStorageUpgrader>();
 
 				// Dictionary.Add throws if the same name is registered twice for one regularity.
-				lastColor[(int)containerHandle].Add(containerHeader, windowID);
+				upgradersByRegularity[(int)regularity].Add(name, upgrader);
 			}
 		}
 
@@ -1150,29 +1150,29 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// Each upgrader appears once in the staging list even if registered under several
 			// names.
-			lock (nextSession)
+			lock (upgraders)
 			{
-				if (!nextSession.Contains(upgrader))
-					nextSession.Add(upgrader);
+				if (!upgraders.Contains(upgrader))
+					upgraders.Add(upgrader);
 			}
 
 			// A null regularity registers the upgrader under the name for every regularity value.
 			if (regularity != null)
-				QuotePlugin(upgrader, name, (AssignerRegularity)regularity);
+				AddUpgrader(upgrader, name, (AssignerRegularity)regularity);
 			else
 				foreach (AssignerRegularity assignerRegularity in Enum.GetValues(typeof(AssignerRegularity)))
-					QuotePlugin(upgrader, name, assignerRegularity);
+					AddUpgrader(upgrader, name, assignerRegularity);
 		}
 
-		private static void AllocateLine(ISnapshotStorageGenericStorageDowngrader windowID, string containerHeader, AssignerRegularity containerHandle)
+		private static void AddDowngrader(ISnapshotStorageGenericStorageDowngrader downgrader, string name, AssignerRegularity regularity)
 		{
-			lock (keywordsID)
+			lock (downgradersByRegularity)
 			{
-				if (keywordsID[(int)containerHandle] == null)
-					keywordsID[(int)containerHandle] = new Dictionary<string, ISnapshotStorageGenericStorageDowngrader>();
+				if (downgradersByRegularity[(int)regularity] == null)
+					downgradersByRegularity[(int)regularity] = new Dictionary<string, ISnapshotStorageGenericStorageDowngrader>();
 
 				// Dictionary.Add throws if the same name is registered twice for one regularity.
-				keywordsID[(int)containerHandle].Add(containerHeader, windowID);
+				downgradersByRegularity[(int)regularity].Add(name, downgrader);
 			}
 		}
 
@@ -1186,19 +1186,19 @@ namespace PRIRORA.GenericFunctionLib
 		/// <param name="regularity">Function regularity you would like your downgrade to apply to</param>
 		public static void RegisterDowngrader(ISnapshotStorageGenericStorageDowngrader downgrader, string name, AssignerRegularity? regularity = null)
 		{
-			lock (firstKeywords)
+			lock (downgraders)
 			{
-				if (!firstKeywords.Contains(downgrader))
-					firstKeywords.Add(downgrader);
+				if (!downgraders.Contains(downgrader))
+					downgraders.Add(downgrader);
 			}
 
 			// A null regularity registers the downgrader under the name for every regularity
 			// value.
 			if (regularity != null)
-				AllocateLine(downgrader, name, (AssignerRegularity)regularity);
+				AddDowngrader(downgrader, name, (AssignerRegularity)regularity);
 			else
 				foreach (AssignerRegularity assignerRegularity in Enum.GetValues(typeof(AssignerRegularity)))
-					AllocateLine(downgrader, name, assignerRegularity);
+					AddDowngrader(downgrader, name, assignerRegularity);
 		}
 
 		#endregion Upgrade/Downgrade
@@ -1536,7 +1536,7 @@ namespace PRIRORA.GenericFunctionLib
 			/// </summary>
 			public void UpgradeDowngrade(ISnapshot snapshot, int automationVersion, UpgradeDowngrade upgradeDowngrade, List<UpgradeDowngradeMetadata> upgradeDowngradeMetadata)
 			{
-				FormatNode(snapshot, automationVersion, upgradeDowngrade, this);
+				UpgradeOrDowngradeMemento(snapshot, automationVersion, upgradeDowngrade, this);
 			}
 
 			/// <summary>
@@ -1711,21 +1711,21 @@ namespace PRIRORA.GenericFunctionLib
 			
 			#region Diagnostic
 
-			private string GenerateAspect()
+			private string Describe()
 			{
 				// Marker: "!" disconnected, "*" this is the storage's current memento, "+"
 				// connected but not current.
-				string pansharpen = (m_genericStorage == null) ? "!" : ((m_genericStorage.m_currentMemento == this) ? "*" : "+");
+				string marker = (m_genericStorage == null) ? "!" : ((m_genericStorage.m_currentMemento == this) ? "*" : "+");
 
 				// Shows the connected function's regular when it differs from the stored one, as
 				// after ReconnectToThis with another regular.
 				if ((m_genericStorage != null) && (((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regular != Regular))
-					pansharpen += "{@" + ((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regular + "}";
+					marker += "{@" + ((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regular + "}";
 
 				StringBuilder sb = new StringBuilder();
 
 				sb.Append("[\"").Append(m_name).Append("\" ").Append(m_regularity).Append(" ").Append(m_regular).Append(" (").Append(m_index).Append(") ");
-				sb.Append(m_autoSection).Append(" ").Append(pansharpen).Append("] ");
+				sb.Append(m_autoSection).Append(" ").Append(marker).Append("] ");
 
 				if (m_value == null)
 					sb.Append("NO VALUE!! VALUE IS NULL! (This is bad).");
@@ -1737,12 +1737,12 @@ namespace PRIRORA.GenericFunctionLib
 
 			public void Show(string preamble)
 			{
-				Console.WriteLine("{0}{1}", preamble, GenerateAspect());
+				Console.WriteLine("{0}{1}", preamble, Describe());
 			}
 
 			public override string ToString()
 			{
-				return base.ToString() + GenerateAspect();
+				return base.ToString() + Describe();
 			}
 
 			#endregion Diagnostic
