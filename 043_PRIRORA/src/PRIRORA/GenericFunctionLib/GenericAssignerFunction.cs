@@ -289,7 +289,7 @@ public abstract class GenericAssignerFunction : DisableableAssignerFunction
                 {
                     foreach (var g in this.linkGroups)
                     {
-                        if (g.UnregisterPage(this, out var empty) && empty)
+                        if (g.BlocksActions(this, out var empty) && empty)
                         {
                             respond = false;
                             break;

@@ -53,12 +53,12 @@ namespace PRIRORA.GenericFunctionLib {
 		/// others off first. Turning off is refused for the default function, or when switching off
 		/// is not allowed.
 		/// </summary>
-		internal void DeployDeployment(IntercancellingBoolGenericFunction function, bool newValue, out bool deploy) {
+		internal void ApproveChange(IntercancellingBoolGenericFunction function, bool newValue, out bool approved) {
 			if (_switchingFunctions) {
 				if (newValue) {
-					deploy = false;
+					approved = false;
 				} else {
-					deploy = true;
+					approved = true;
 				}
 			} else {
 				_switchingFunctions = true;
@@ -72,7 +72,7 @@ namespace PRIRORA.GenericFunctionLib {
 						}
 					}
 
-					deploy = true;
+					approved = true;
 					_switchingFunctions = false;
 				} else {
 					if (_allowSwitchOff && (function != _defaultFunction)) {
@@ -85,9 +85,9 @@ namespace PRIRORA.GenericFunctionLib {
 							_defaultFunction.SetValue(BoolValueEventArgs.True, true);
 						}
 
-						deploy = true;
+						approved = true;
 					} else {
-						deploy = false;
+						approved = false;
 						_switchingFunctions = false;
 					}
 				}

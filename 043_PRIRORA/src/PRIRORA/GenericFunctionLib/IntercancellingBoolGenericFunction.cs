@@ -41,7 +41,7 @@ namespace PRIRORA.GenericFunctionLib {
 				if (genericGrouping != null && genericGrouping.GetMasterFunctions().Count > 0 && !genericGrouping.SuspendAsSlave) {
 					ok = true;
 				} else {
-					_intercancelSet.DeployDeployment(this, newVal.BoolValue, out ok);
+					_intercancelSet.ApproveChange(this, newVal.BoolValue, out ok);
 				}
 			}
 

@@ -75,7 +75,7 @@ namespace PRIRORA.GenericFunctionLib {
         }
 
         /// <summary>
-        /// A function counts as suspended only if its control is touched and UnregisterPage blocks
+        /// A function counts as suspended only if its control is touched and BlocksActions blocks
         /// it.
         /// </summary>
         private bool IsSuspended(GenericAssignerFunction linkedFunction) {
@@ -83,7 +83,7 @@ namespace PRIRORA.GenericFunctionLib {
 
             if (linkedFunction.GenericFunction.AssignedControlTouched) {
                 bool manualTouch;
-                suspended = UnregisterPage(linkedFunction, out manualTouch);
+                suspended = BlocksActions(linkedFunction, out manualTouch);
             }
 
             return suspended;
@@ -94,7 +94,7 @@ namespace PRIRORA.GenericFunctionLib {
         /// and the function itself is touched. The first-touched function is never blocked.
         /// manualTouch reports whether any first-touched function is recorded.
         /// </summary>
-        internal bool UnregisterPage(GenericAssignerFunction linkedFunction, out bool manualTouch) {
+        internal bool BlocksActions(GenericAssignerFunction linkedFunction, out bool manualTouch) {
             bool blockActions = false;
 
             lock (_linkGroupLockToken)

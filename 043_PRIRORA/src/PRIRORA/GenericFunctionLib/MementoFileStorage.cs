@@ -107,7 +107,7 @@ namespace PRIRORA.GenericFunctionLib
                     needToFire = true;
                 }
             }
-            if (needToFire) CloneProcess();
+            if (needToFire) FireNeedToSave();
         }
 
         /// <summary>
@@ -263,7 +263,7 @@ namespace PRIRORA.GenericFunctionLib
         /// <remarks>It is OK to fire this regardless.</remarks>
         /// <remarks>Copy the event handler to a temp. in case the last subscriber
         /// leaves in the middle of the "if".</remarks>
-        private void CloneProcess()
+        private void FireNeedToSave()
         {
             EventHandler handler = this.m_needToSaveHandler;
             if (handler != null) handler(this, EventArgs.Empty);
