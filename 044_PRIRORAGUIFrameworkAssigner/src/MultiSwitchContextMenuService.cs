@@ -33,8 +33,8 @@ namespace PRIRORA.GUIFramework.Assigner {
         /// generator reports its containers are ready.
         /// </summary>
         private MultiSwitchContextMenuService() {
-            contextMenu.ItemContainerGenerator.StatusChanged += UnregisterPage;
-            RegisterIconHookUp();
+            contextMenu.ItemContainerGenerator.StatusChanged += OnItemContainerGeneratorStatusChanged;
+            HookUpMenuItemHandlers();
         }
 
         public static ComponentResourceKey ContextMenuStyleKey = new ComponentResourceKey(typeof(MultiSwitchContextMenuService), "ContextMenuStyle");
@@ -43,7 +43,7 @@ namespace PRIRORA.GUIFramework.Assigner {
 
         public static readonly DependencyProperty SwitchesProviderProperty =
             DependencyProperty.RegisterAttached(
-                "SwitchesProvider", typeof(IHasLedSwitchViewModels), typeof(MultiSwitchContextMenuService), new PropertyMetadata(null, GenerateAspect));
+                "SwitchesProvider", typeof(IHasLedSwitchViewModels), typeof(MultiSwitchContextMenuService), new PropertyMetadata(null, OnSwitchesProviderChanged));
 
         public static readonly DependencyProperty ContextMenuStyleProperty =
             DependencyProperty.RegisterAttached(
@@ -60,7 +60,7 @@ namespace PRIRORA.GUIFramework.Assigner {
         /// TouchContextMenu it keeps it, so later provider changes reach the menu only through the
         /// DataContext binding, not a new service.
         /// </summary>
-        private static void GenerateAspect(DependencyObject target, DependencyPropertyChangedEventArgs args) {
+        private static void OnSwitchesProviderChanged(DependencyObject target, DependencyPropertyChangedEventArgs args) {
             if (ContextMenuService.GetContextMenu(target) is TouchContextMenu)
                 return; // Already set
             if (GetSwitchesProvider(target) != null)
@@ -120,7 +120,7 @@ namespace PRIRORA.GUIFramework.Assigner {
         /// Removing before adding keeps each handler attached once, since this runs again every
         /// time containers are regenerated.
         /// </summary>
-        private void RegisterIconHookUp() {
+        private void HookUpMenuItemHandlers() {
             foreach (var menuItem in MenuItems) {
                 menuItem.Click -= HandleMenuClick;
                 menuItem.Click += HandleMenuClick;
@@ -149,9 +149,9 @@ namespace PRIRORA.GUIFramework.Assigner {
                 contextMenu.IsOpen = false;
         }
 
-        private void UnregisterPage(object sender, EventArgs e) {
+        private void OnItemContainerGeneratorStatusChanged(object sender, EventArgs e) {
             if (contextMenu.ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated) {
-                RegisterIconHookUp();
+                HookUpMenuItemHandlers();
             }
         }
 
