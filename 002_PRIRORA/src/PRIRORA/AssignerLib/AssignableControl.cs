@@ -7,8 +7,8 @@ using PRIRORA.NetworkTypes;
 namespace PRIRORA.AssignerLib
 {
     /// <summary>
-    /// Base for anything that can be bound to at most one AssignableFunction; cHandle guards
-    /// containerHeader.
+    /// Base for anything that can be bound to at most one AssignableFunction; lockFunction guards
+    /// function.
     /// </summary>
     public abstract class AssignableControl
     {
@@ -19,36 +19,36 @@ namespace PRIRORA.AssignerLib
         public AssignerRegularity Regularity { get { return Id.Regularity; } }
         public int Regular { get { return Id.Regular; } }
         public int Index { get { return Id.Index;} }
-        internal string DetachTreeNode()
+        internal string DisplayNameAndFunction()
         {
-            lock (cHandle)
-                return containerHeader != null ? "    " + containerHeader + "\r\n" : "    No function assigned\n";
+            lock (lockFunction)
+                return function != null ? "    " + function + "\r\n" : "    No function assigned\n";
         }
         /// <summary>
-        /// Binds this control to win. Rebinding to the same function is a no-op, so menu reloads
+        /// Binds this control to newFunction. Rebinding to the same function is a no-op, so menu reloads
         /// skip the detach and attach work.
         /// </summary>
-        internal void PublishMenuItem(AssignableFunction win)
+        internal void SetFunction(AssignableFunction newFunction)
         {
             AssignableFunction w;
-            lock (cHandle)
-                w = containerHeader;
+            lock (lockFunction)
+                w = function;
 
             // To speed things up we only want to worry about changing the attachments if we are actually changing the function.
             // On loading and re-loading menus we don't want to take the time to do the function swap.
-            if (w != win)
+            if (w != newFunction)
             {
-                // Detaching first also sets namesToken, which is cleared again just below so the
+                // Detaching first also sets isCallbackDisabled, which is cleared again just below so the
                 // new function's next update is shown.
                 DeassignFunction();
-                namesToken = false;
+                isCallbackDisabled = false;
 
-                lock (cHandle)
+                lock (lockFunction)
                 {
-                    containerHeader = win;
+                    function = newFunction;
                     // Done inside the lock so no reader sees the new function before it has been
                     // told about this control.
-                    containerHeader.OrderBitmap(this);
+                    function.OrderBitmap(this);
                 }
             }
         }
@@ -56,10 +56,10 @@ namespace PRIRORA.AssignerLib
 
         //------------------------------------------------------------------------------------------------------------------------------------------
         // Member Variables and Accessors:
-        private readonly Object cHandle = new Object();
+        private readonly Object lockFunction = new Object();
         private readonly ControlId controlId;
-        private AssignableFunction containerHeader;
-        private bool namesToken = true;
+        private AssignableFunction function;
+        private bool isCallbackDisabled = true;
 
         protected AssignableControl(string name, AssignerRegularity regularity, int regular, int index) : this(new ControlId(name, regularity, regular, index)) { }
         protected AssignableControl(ControlId controlId)
@@ -96,11 +96,11 @@ namespace PRIRORA.AssignerLib
         public virtual void Send(ValueEventArgs e)
         {
             (Assigner.TheAssigner).UpdateDockingPane();
-            // Copy under the lock, then call outside it, so CopyFunction never runs while cHandle
+            // Copy under the lock, then call outside it, so CopyFunction never runs while lockFunction
             // is held.
             AssignableFunction ass;
-            lock (cHandle)
-                ass = containerHeader;
+            lock (lockFunction)
+                ass = function;
             if (ass == null)
                 TraceSource.TraceEvent(TraceEventType.Error, 0, "No function assigned to control {0}", this); 
             else
@@ -110,18 +110,18 @@ namespace PRIRORA.AssignerLib
         /// <summary>
         /// Entry point for a new update.
         /// </summary>
-        internal void SelectResource(ValueEventArgs e)
+        internal void TimedDisplay(ValueEventArgs e)
         {
-            // While namesToken is set, every timed update is dropped, not just one; it stays set
+            // While isCallbackDisabled is set, every timed update is dropped, not just one; it stays set
             // until a new function is bound.
-            if (namesToken) //Ignore first value following token stipulation.
+            if (isCallbackDisabled) //Ignore first value following token stipulation.
                  TraceSource.TraceEvent(TraceEventType.Verbose, 0, "TimedDisplay: {0} ignored a stale update.", this);
             else // If we have not already, do an actual update.
                 DoTimedDisplay(e);
         }
-        internal void FormatNode(PrepareEventArgs e)
+        internal void TimedPrepare(PrepareEventArgs e)
         {
-            if (namesToken) //Ignore first value following token stipulation.
+            if (isCallbackDisabled) //Ignore first value following token stipulation.
                 TraceSource.TraceEvent(TraceEventType.Verbose, 0, "TimedPrepare: {0} ignored a stale update.", this);
             else // If we have not already, do an actual update.
                 DoTimedPrepare(e);
@@ -135,13 +135,13 @@ namespace PRIRORA.AssignerLib
             // Replays the function's last value through the same stale-update filter as a live
             // update.
             ValueEventArgs e = null;
-            lock (cHandle)
+            lock (lockFunction)
             {
-                if (containerHeader != null)
-                    e = containerHeader.LastDisplayedValue;
+                if (function != null)
+                    e = function.LastDisplayedValue;
             }
             if (e != null)
-                SelectResource(e);
+                TimedDisplay(e);
         }
 
         /// <summary>
@@ -151,17 +151,17 @@ namespace PRIRORA.AssignerLib
         protected void DeassignFunction()
         {
             // Throw away any and all other intermediate updates to this control or to the function.
-            if (containerHeader != null) 
+            if (function != null) 
                 ProcessDisconnection();
-            namesToken = true; // Throw away next timed update.
+            isCallbackDisabled = true; // Throw away next timed update.
             AssignableFunction w = null;
-            lock (cHandle)
+            lock (lockFunction)
             {
-                if (containerHeader != null)
+                if (function != null)
                 {
-                    w = containerHeader;
-                    containerHeader.AllocateEditor(this);
-                    containerHeader = null;
+                    w = function;
+                    function.AllocateEditor(this);
+                    function = null;
                 }
             }
             w?.Order(); // Make sure function knows it's orphaned
@@ -171,7 +171,7 @@ namespace PRIRORA.AssignerLib
         /// <summary>
         /// Unlocked read, so the answer may already be out of date when used.
         /// </summary>
-        public bool FunctionAssigned { get { return containerHeader != null; } }
+        public bool FunctionAssigned { get { return function != null; } }
 
         public void ShowIdAndType(string preamble)
         {
@@ -182,12 +182,12 @@ namespace PRIRORA.AssignerLib
         public virtual void Show(string preamble)
         {
             ShowIdAndType(preamble);
-            if (containerHeader == null)
+            if (function == null)
                 Console.WriteLine("{0}No function assigned.", preamble);
             else
             {
                 Console.WriteLine("{0}Function:", preamble);
-                containerHeader.Show(preamble + "  ");
+                function.Show(preamble + "  ");
             }
 
         }

@@ -388,7 +388,7 @@ namespace PRIRORA.AssignerLib
         internal void OrderBitmap(AssignableControl control)
         {
             // Only asserted; a null control would otherwise be added to the list before failing at
-            // FormatNode.
+            // TimedPrepare.
             PriroraAssert.Assert(control != null);
 
             // check the control became assigned
@@ -411,14 +411,14 @@ namespace PRIRORA.AssignerLib
                 if (PrepareData != null)
                 {
                     // process each control
-                    control.FormatNode((PrepareEventArgs)PrepareData.Clone());
+                    control.TimedPrepare((PrepareEventArgs)PrepareData.Clone());
 
                     // if we have a last shown value, force the control to show it immediately
                     if (LastDisplayedValue != null)
                     {
                         // A control added after values were sent picks up the current value
                         // straight away instead of waiting for the next change.
-                        control.SelectResource(LastDisplayedValue);
+                        control.TimedDisplay(LastDisplayedValue);
                     }
                 }
                 else
@@ -573,18 +573,18 @@ namespace PRIRORA.AssignerLib
                     // process each control in what can only be described as... the most inefficient way...
                     foreach (AssignableControl control in workingControls)
                     {
-                        // we use the exception catching here (instead of calling FormatNode first) because the PrepareData can't be null for a control to
+                        // we use the exception catching here (instead of calling TimedPrepare first) because the PrepareData can't be null for a control to
                         // be connected (even if it's just blank, and we still need the clone anyway)
                         try
                         {
                             // Each control receives its own clone so one control changing its copy
                             // does not affect the others or the cached data.
-                            control.FormatNode((PrepareEventArgs)PrepareData.Clone());
+                            control.TimedPrepare((PrepareEventArgs)PrepareData.Clone());
 
                             // tell the control to display again in case the prepare changed stuff
                             if ((displayAction == PrepareDisplayAction.CallDisplay) && (LastDisplayedValue != null))
                             {
-                                control.SelectResource(LastDisplayedValue);
+                                control.TimedDisplay(LastDisplayedValue);
                             }
                         }
                         catch (Exception e)
@@ -690,7 +690,7 @@ namespace PRIRORA.AssignerLib
                         {
                             // A throwing control is logged and the loop continues to the remaining
                             // controls.
-                            control.SelectResource(LastDisplayedValue);
+                            control.TimedDisplay(LastDisplayedValue);
                         }
                         catch (Exception e)
                         {

@@ -422,7 +422,7 @@ namespace PRIRORA.AssignerLib
         /// <param name="function">An object of type AssignableFunction.</param>
         public void Assign(AssignableControl control, AssignableFunction function)
         {
-            control.PublishMenuItem(function);
+            control.SetFunction(function);
         }
 
         /// <summary>

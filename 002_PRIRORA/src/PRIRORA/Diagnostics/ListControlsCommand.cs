@@ -95,7 +95,7 @@ namespace PRIRORA.Diagnostics {
 
         protected static void PrintControl(AssignableControl control) {
             Console.WriteLine("{0}", control);
-            Console.WriteLine("{0}", control.DetachTreeNode());
+            Console.WriteLine("{0}", control.DisplayNameAndFunction());
         }
     }
 }
