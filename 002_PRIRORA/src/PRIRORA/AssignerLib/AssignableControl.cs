@@ -48,7 +48,7 @@ namespace PRIRORA.AssignerLib
                     function = newFunction;
                     // Done inside the lock so no reader sees the new function before it has been
                     // told about this control.
-                    function.OrderBitmap(this);
+                    function.AttachControl(this);
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace PRIRORA.AssignerLib
         /// </summary>
         public virtual void Send(ValueEventArgs e)
         {
-            (Assigner.TheAssigner).UpdateDockingPane();
+            (Assigner.TheAssigner).LowLatency();
             // Copy under the lock, then call outside it, so CopyFunction never runs while lockFunction
             // is held.
             AssignableFunction ass;
@@ -146,7 +146,7 @@ namespace PRIRORA.AssignerLib
 
         /// <summary>
         /// Order matters: subscribers are told of the disconnection, later updates are blocked, the
-        /// function releases this control, and only then is Order called, outside the lock.
+        /// function releases this control, and only then is WaitForPendingUpdates called, outside the lock.
         /// </summary>
         protected void DeassignFunction()
         {
@@ -160,11 +160,11 @@ namespace PRIRORA.AssignerLib
                 if (function != null)
                 {
                     w = function;
-                    function.AllocateEditor(this);
+                    function.DetachControl(this);
                     function = null;
                 }
             }
-            w?.Order(); // Make sure function knows it's orphaned
+            w?.WaitForPendingUpdates(); // Make sure function knows it's orphaned
         }
         protected virtual void ProcessDisconnection() { }
 

@@ -217,7 +217,7 @@ namespace PRIRORA.AssignerLib
             // Empty string when no controls are attached, so callers never receive null.
             string result = String.Empty;
             // A successful acquire raises pendingUpdates, so every non-null result must reach
-            // ReleaseControls or Order will wait its full timeout.
+            // ReleaseControls or WaitForPendingUpdates will wait its full timeout.
             IEnumerable<AssignableControl> workingControls = AcquireControls();
 
             if (workingControls != null)
@@ -260,10 +260,10 @@ namespace PRIRORA.AssignerLib
             // display connected controls
             if (controls?.Count > 0)
             {
-                // Reads the control count without the lock; BatchBuildVector then takes the lock
+                // Reads the control count without the lock; DescribeControlConnections then takes the lock
                 // itself and returns empty if the list was cleared in between.
                 Console.WriteLine("{0}Connected controls:", preamble);
-                Console.Write("{0}", BatchBuildVector(preamble + "  "));
+                Console.Write("{0}", DescribeControlConnections(preamble + "  "));
             }
             else
             {
@@ -278,7 +278,7 @@ namespace PRIRORA.AssignerLib
             }
             else
             {
-                // Prepare data is only built on the first OrderBitmap once the function reports
+                // Prepare data is only built on the first AttachControl once the function reports
                 // ready, so null here means no control has been prepared yet.
                 Console.WriteLine("{0}No prepare data - never prepared?", preamble);
             }
@@ -385,7 +385,7 @@ namespace PRIRORA.AssignerLib
         /**********************************************************************************
          Asks the function to prepare the given control for assignment.
         */
-        internal void OrderBitmap(AssignableControl control)
+        internal void AttachControl(AssignableControl control)
         {
             // Only asserted; a null control would otherwise be added to the list before failing at
             // TimedPrepare.
@@ -432,7 +432,7 @@ namespace PRIRORA.AssignerLib
         /**********************************************************************************
          Remove the given control from the list's we are assigned to.
         */
-        internal void AllocateEditor(AssignableControl control)
+        internal void DetachControl(AssignableControl control)
         {
             // the no function doesn't need to get updates
             if (this != Assigner.TheAssigner.NoFunction)
@@ -469,7 +469,7 @@ namespace PRIRORA.AssignerLib
         /**********************************************************************************
          Wait for any pending updates to complete before returning.
         */
-        internal void Order()
+        internal void WaitForPendingUpdates()
         {
             // Upper bound on how long removal callers are held back by in-flight sends.
             const int waitMs = 1000;
@@ -527,7 +527,7 @@ namespace PRIRORA.AssignerLib
          Returns a string describing connections of controls. Highlights connection from
          preamble to LastControl.
         */
-        internal string BatchBuildVector(string preamble)
+        internal string DescribeControlConnections(string preamble)
         {
             lock (syncLock)
             {
@@ -563,7 +563,7 @@ namespace PRIRORA.AssignerLib
         protected void PrepareAllControls(PrepareDisplayAction displayAction = PrepareDisplayAction.CallDisplay)
         {
             // The snapshot means a control attached during this loop is not re-prepared here; it
-            // gets data through its own OrderBitmap.
+            // gets data through its own AttachControl.
             IEnumerable<AssignableControl> workingControls = AcquireControls();
 
             if (workingControls != null)
@@ -767,7 +767,7 @@ namespace PRIRORA.AssignerLib
             }
 
             // refresh our docking pane
-            Assigner.TheAssigner.UpdateDockingPane();
+            Assigner.TheAssigner.LowLatency();
 
             // remember last control - for later message sending
             LastControl = control;
@@ -792,7 +792,7 @@ namespace PRIRORA.AssignerLib
          for this class. The original behaviour was to allow reentrancy, which actually resulted
          in wasteful blocking as the functions had to be written thread safe anyway.
         */
-        internal static void ReduceDomain()
+        internal static void EnableSingleThreading()
         {
             // Creating a second queue is refused; in release builds a repeat call is silently
             // ignored.

@@ -120,7 +120,7 @@ namespace PRIRORA.AssignerLib
             // to avoid lock contention.
             if (singleThreadInput)
             {
-                AssignableFunction.ReduceDomain();
+                AssignableFunction.EnableSingleThreading();
             }
 
             this.latencyManager = latencyManager;
@@ -280,7 +280,7 @@ namespace PRIRORA.AssignerLib
         /// Errors if the control has not been added.
         /// </summary>
         /// <param name="control">Control to remove.</param>
-        internal void UnregisterConnection(AssignerControl control)
+        internal void RemoveControl(AssignerControl control)
         {
             // The key is the 64-bit hash of the id. Two different ids with the same hash count as
             // the same control.
@@ -1084,7 +1084,7 @@ namespace PRIRORA.AssignerLib
         /// <summary>
         /// Call this when the assigner has been idle; delegates to the latency manager.
         /// </summary>
-        internal void UpdateDockingPane()
+        internal void LowLatency()
         {
             // With no latency manager installed this does nothing.
             this.latencyManager?.LowLatency();

@@ -65,7 +65,7 @@ namespace PRIRORA.AssignerLib
         public void PrepareForDestroy()
         {
             DeassignFunction();
-            Assigner.TheAssigner.UnregisterConnection(this);
+            Assigner.TheAssigner.RemoveControl(this);
         }
 
         public override void DisplayMessage(MsgEventArgs m)

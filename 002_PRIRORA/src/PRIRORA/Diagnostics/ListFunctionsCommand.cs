@@ -117,7 +117,7 @@ namespace PRIRORA.Diagnostics
         protected static void PrintFunction(AssignableFunction function_)
         {
             Console.WriteLine("{0}", function_);
-            Console.WriteLine("{0}", function_.BatchBuildVector("    "));
+            Console.WriteLine("{0}", function_.DescribeControlConnections("    "));
         }
 
         /// <summary>
