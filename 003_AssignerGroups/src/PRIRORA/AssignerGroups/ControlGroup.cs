@@ -61,7 +61,7 @@ namespace PRIRORA.AssignerGroups
 
       public IEnumerable<NetworkControlId> GetControlIds()
       {
-         return DisableProcess();
+         return GetControlIdList();
       }
 
       public FunctionGroup GetAssignedFunctionGroup()
@@ -73,7 +73,7 @@ namespace PRIRORA.AssignerGroups
       /// Matches by reference, so only the shared dummy instance counts, not an equal id built
       /// elsewhere.
       /// </summary>
-      internal static bool FormatNetwork(NetworkControlId controlId)
+      internal static bool IsDummyControl(NetworkControlId controlId)
       {
          return ReferenceEquals(controlId, dummyControlId);
       }
@@ -139,7 +139,7 @@ namespace PRIRORA.AssignerGroups
          }
       }
 
-      internal void HideDomain(FunctionGroup functionGroup)
+      internal void AssignFunctionGroup(FunctionGroup functionGroup)
       {
          lock (GroupManager.GroupContentLock)
          {
@@ -150,7 +150,7 @@ namespace PRIRORA.AssignerGroups
                applyingNoFunction = false;
                Unassign();
                assignedFunctionGroup = functionGroup;
-               assignedFunctionGroup.CloseView(this);
+               assignedFunctionGroup.AttachControlGroup(this);
             }
          }
       }
@@ -160,12 +160,12 @@ namespace PRIRORA.AssignerGroups
          lock (GroupManager.GroupContentLock)
             if (assignedFunctionGroup != null)
             {
-               assignedFunctionGroup.FormatLine(this);
+               assignedFunctionGroup.DetachControlGroup(this);
                assignedFunctionGroup = null;
             }
       }
 
-      internal void SaveBuilder()
+      internal void ApplyNoFunction()
       {
          lock (GroupManager.GroupContentLock)
          {
@@ -178,14 +178,14 @@ namespace PRIRORA.AssignerGroups
                // Each real control is queued against "No Function"; the dummy control is skipped
                // because it stands for no real control.
                foreach (var controlId in controls)
-                  if (!FormatNetwork(controlId))
+                  if (!IsDummyControl(controlId))
                      Singleton<GroupManager>.Instance.GroupContentAssigner.QueueAssignment(controlId, noFunctionId);
 
                // Resolving here fixes the nested-group list for good. An entry that could not be
                // found is null and is skipped in the loop below.
                EnsureContainedGroupsResolved();
                foreach (var group in containedGroups)
-                  group?.SaveBuilder();
+                  group?.ApplyNoFunction();
                applyingNoFunction = true;
             }
          }
@@ -201,7 +201,7 @@ namespace PRIRORA.AssignerGroups
             // Only the change from disconnected back to connected asks the assigned function group
             // to act on this group again.
             if (currentFlag && !disconnect && assignedFunctionGroup != null)
-               assignedFunctionGroup.DisableProcess(this);
+               assignedFunctionGroup.ApplyFunctionsToControlGroup(this);
 
             EnsureContainedGroupsResolved();
             foreach (var group in containedGroups)
@@ -247,7 +247,7 @@ namespace PRIRORA.AssignerGroups
             ResolveContainedGroups();
       }
 
-      internal void CloseView()
+      internal void ShowAssignment()
       {
          lock (GroupManager.GroupContentLock)
          {
@@ -263,7 +263,7 @@ namespace PRIRORA.AssignerGroups
          }
       }
 
-      internal void FormatLine()
+      internal void ShowContents()
       {
          lock (GroupManager.GroupContentLock)
          {
@@ -286,13 +286,13 @@ namespace PRIRORA.AssignerGroups
          }
       }
 
-      internal IReadOnlyList<NetworkControlId> DisableProcess()
+      internal IReadOnlyList<NetworkControlId> GetControlIdList()
       {
          // Returns the live list, not a copy, so callers see later additions.
          return controls;
       }
 
-      internal IReadOnlyList<ControlGroup> ListTextFile()
+      internal IReadOnlyList<ControlGroup> GetContainedGroups()
       {
          EnsureContainedGroupsResolved();
          return containedGroups;

@@ -244,7 +244,7 @@ namespace PRIRORA.AssignerGroups
             return IsBlank(this);
         }
 
-        internal void CloseView(ControlGroup controlGroup)
+        internal void AttachControlGroup(ControlGroup controlGroup)
         {
             lock (GroupManager.GroupContentLock)
             {
@@ -256,7 +256,7 @@ namespace PRIRORA.AssignerGroups
         }
 
 
-        internal void FormatLine(ControlGroup controlGroup)
+        internal void DetachControlGroup(ControlGroup controlGroup)
         {
             lock (GroupManager.GroupContentLock)
             {
@@ -265,7 +265,7 @@ namespace PRIRORA.AssignerGroups
         }
 
 
-        internal void DisableProcess(ControlGroup controlGroup)
+        internal void ApplyFunctionsToControlGroup(ControlGroup controlGroup)
         {
             // The blank group matches any number of controls. Each control gets noFunctionId
             // instead of a mapped function.
@@ -279,14 +279,14 @@ namespace PRIRORA.AssignerGroups
             }
             else if (!controlGroup.DisconnectedFromControls)
             {
-                var controlIds = controlGroup.DisableProcess();
+                var controlIds = controlGroup.GetControlIdList();
                 var groupContentMethodologyLocalControl = !addToAll ? GetMappedFunctionIds().ToArray() : null;
                 for (int i = 0; i < controlIds.Count; i++)
                 {
                     var controlId = controlIds[i];
-                    // Controls for which FormatNetwork returns true are skipped. Their index still
+                    // Controls for which IsDummyControl returns true are skipped. Their index still
                     // advances, so pairing with functions is not shifted.
-                    if (ControlGroup.FormatNetwork(controlId))
+                    if (ControlGroup.IsDummyControl(controlId))
                     {
                         continue;
                     }
@@ -310,7 +310,7 @@ namespace PRIRORA.AssignerGroups
             }
             else
             {
-                var controlCategoryPicture = controlGroup.ListTextFile();
+                var controlCategoryPicture = controlGroup.GetContainedGroups();
                 if (addToAll)
                 {
                     foreach (ControlGroup containedControlGroup in controlCategoryPicture)
@@ -360,7 +360,7 @@ namespace PRIRORA.AssignerGroups
         private void ApplyToControlGroup(ControlGroup controlGroup)
         {
             // Direct functions are deployed before contained groups are assigned recursively.
-            DisableProcess(controlGroup);
+            ApplyFunctionsToControlGroup(controlGroup);
             AssignContainedGroups(controlGroup);
         }
 
@@ -376,7 +376,7 @@ namespace PRIRORA.AssignerGroups
         {
             foreach (ControlGroup controlGroup in controlGroups)
             {
-                DisableProcess(controlGroup);
+                ApplyFunctionsToControlGroup(controlGroup);
             }
         }
 
@@ -487,7 +487,7 @@ namespace PRIRORA.AssignerGroups
         }
 
 
-        internal void RebuildNode()
+        internal void ShowAssignment()
         {
             lock (GroupManager.GroupContentLock)
             {
@@ -507,7 +507,7 @@ namespace PRIRORA.AssignerGroups
             }
         }
 
-        internal void HideMethod()
+        internal void ShowContents()
         {
             lock (GroupManager.GroupContentLock)
             {
@@ -562,7 +562,7 @@ namespace PRIRORA.AssignerGroups
             }
         }
 
-        internal void FormatDirectory()
+        internal void ShowSwapPoints()
         {
             lock (GroupManager.GroupContentLock)
             {

@@ -107,7 +107,7 @@ namespace PRIRORA.AssignerGroups
         public void Assign(ControlGroup controlGroup, FunctionGroup functionGroup)
         {
             lock (GroupContentLock)
-                controlGroup.HideDomain(functionGroup);
+                controlGroup.AssignFunctionGroup(functionGroup);
         }
     }
 }
