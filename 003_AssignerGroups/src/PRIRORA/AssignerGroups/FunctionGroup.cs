@@ -280,7 +280,7 @@ namespace PRIRORA.AssignerGroups
             else if (!controlGroup.DisconnectedFromControls)
             {
                 var controlIds = controlGroup.GetControlIdList();
-                var groupContentMethodologyLocalControl = !addToAll ? GetMappedFunctionIds().ToArray() : null;
+                var mappedFunctionIds = !addToAll ? GetMappedFunctionIds().ToArray() : null;
                 for (int i = 0; i < controlIds.Count; i++)
                 {
                     var controlId = controlIds[i];
@@ -291,7 +291,7 @@ namespace PRIRORA.AssignerGroups
                         continue;
                     }
 
-                    Singleton<GroupManager>.Instance.GroupContentAssigner.QueueAssignment(controlId, addToAll ? noFunctionId : groupContentMethodologyLocalControl[i]);
+                    Singleton<GroupManager>.Instance.GroupContentAssigner.QueueAssignment(controlId, addToAll ? noFunctionId : mappedFunctionIds[i]);
                 }
             }
         }
@@ -310,10 +310,10 @@ namespace PRIRORA.AssignerGroups
             }
             else
             {
-                var controlCategoryPicture = controlGroup.GetContainedGroups();
+                var containedControlGroups = controlGroup.GetContainedGroups();
                 if (addToAll)
                 {
-                    foreach (ControlGroup containedControlGroup in controlCategoryPicture)
+                    foreach (ControlGroup containedControlGroup in containedControlGroups)
                     {
                         // A blank parent assigns the blank group to every contained control group,
                         // whatever their number.
@@ -325,24 +325,24 @@ namespace PRIRORA.AssignerGroups
                     // Zip stops at the shorter sequence, but the count check above makes both
                     // lengths equal. Null entries on either side are counted as missing and that
                     // pair is skipped.
-                    var groupingDesigner = controlCategoryPicture.Zip(containedGroups, (containedControlGroup, containedFunctionGroup) => new { containedControlGroup, containedFunctionGroup });
+                    var groupPairs = containedControlGroups.Zip(containedGroups, (containedControlGroup, containedFunctionGroup) => new { containedControlGroup, containedFunctionGroup });
                     bool missingControlGroup = false;
                     bool missingFunctionGroup = false;
-                    foreach (var groupings in groupingDesigner)
+                    foreach (var groupPair in groupPairs)
                     {
-                        if (groupings.containedControlGroup == null)
+                        if (groupPair.containedControlGroup == null)
                         {
                             missingControlGroup = true;
                             continue;
                         }
 
-                        if (groupings.containedFunctionGroup == null)
+                        if (groupPair.containedFunctionGroup == null)
                         {
                             missingFunctionGroup = true;
                             continue;
                         }
 
-                        Singleton<GroupManager>.Instance.Assign(groupings.containedControlGroup, groupings.containedFunctionGroup);
+                        Singleton<GroupManager>.Instance.Assign(groupPair.containedControlGroup, groupPair.containedFunctionGroup);
                     }
 
                     if (missingControlGroup | missingFunctionGroup)
