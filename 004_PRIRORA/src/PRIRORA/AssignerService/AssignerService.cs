@@ -31,7 +31,7 @@ namespace PRIRORA.AssignerService
     {
         #region Fields
 
-        private class DockingPaneOptions
+        private class ServerData
         {
             #region Properties
 
@@ -42,12 +42,12 @@ namespace PRIRORA.AssignerService
 
             #endregion Properties
 
-            public void PrintEditor(string captionList)
+            public void Show(string preamble)
             {
-                Console.WriteLine("{0}Server MAC Address {1}", captionList, ServerMacAddress);
-                Console.WriteLine("{0}Server MAC Address Valid {1}", captionList, ServerMacAddressValid);
-                Console.WriteLine("{0}Server Machine Name {1}", captionList, ServerMachineName);
-                Console.WriteLine("{0}Server Instance ID {1}", captionList, ServerInstanceId);
+                Console.WriteLine("{0}Server MAC Address {1}", preamble, ServerMacAddress);
+                Console.WriteLine("{0}Server MAC Address Valid {1}", preamble, ServerMacAddressValid);
+                Console.WriteLine("{0}Server Machine Name {1}", preamble, ServerMachineName);
+                Console.WriteLine("{0}Server Instance ID {1}", preamble, ServerInstanceId);
             }
         }
 
@@ -56,75 +56,75 @@ namespace PRIRORA.AssignerService
         /// above are emitted by default, so Verbose and Information traces here are off unless the
         /// level is raised.
         /// </summary>
-        private static readonly SeverityTraceSource sessionID = new SeverityTraceSource("AssignerService", SourceLevels.Warning);
+        private static readonly SeverityTraceSource trace = new SeverityTraceSource("AssignerService", SourceLevels.Warning);
         /// <summary>
-        /// Gap between keep-alive rounds after the first one. The timer is re-armed in CloseStore
+        /// Gap between keep-alive rounds after the first one. The timer is re-armed in SendKeepAlive
         /// with an infinite period, so a slow round never overlaps the next.
         /// </summary>
-        private readonly TimeSpan childHandler = TimeSpan.FromSeconds(2.0);
-        private Timer captionList;
+        private readonly TimeSpan keepAliveInterval = TimeSpan.FromSeconds(2.0);
+        private Timer keepAliveTimer;
         /// <summary>
-        /// Client connections keyed by instance ID. This is guarded by categoryInstance, except in
-        /// CloseIcon, which locks the dictionary object itself.
+        /// Client connections keyed by instance ID. This is guarded by connectionsLock, except in
+        /// GetClientData, which locks the dictionary object itself.
         /// </summary>
-        private readonly Dictionary<int, ClientConnectionData> dataList = new Dictionary<int, ClientConnectionData>();
-        private readonly DockingPaneOptions filterInitialized;
-        private readonly object firstQuery = new object();
+        private readonly Dictionary<int, ClientConnectionData> clientConnections = new Dictionary<int, ClientConnectionData>();
+        private readonly ServerData serverData;
+        private readonly object keepAliveTimerLock = new object();
         /// <summary>
         /// Every proxy, batch and subscriber add or remove is handed on to this object.
         /// </summary>
-        private readonly IAssignerLibSpecific messageLength;
+        private readonly IAssignerLibSpecific assignerLib;
         /// <summary>
         /// Callbacks to one subscriber are queued here so that a slow or faulted client channel
         /// does not block the WCF call that raised them.
         /// </summary>
-        private readonly PcActionQueue currentFilter = new PcActionQueue("Assigner Service Reply Queue", sessionID);
+        private readonly PcActionQueue replyQueue = new PcActionQueue("Assigner Service Reply Queue", trace);
         /// <summary>
         /// Connection-change events are raised from this queue. They leave the service lock and the
         /// calling thread, and keep their order.
         /// </summary>
-        private readonly PcActionQueue rootWrapper = new PcActionQueue("Assigner Service Connection Change Queue", sessionID);
+        private readonly PcActionQueue connectionChangeQueue = new PcActionQueue("Assigner Service Connection Change Queue", trace);
         /// <summary>
         /// Delay before the first keep-alive round once the service is built.
         /// </summary>
-        private readonly TimeSpan optionsHandle = TimeSpan.FromSeconds(10.0);
+        private readonly TimeSpan keepAliveStartDelay = TimeSpan.FromSeconds(10.0);
         /// <summary>
         /// Subscriber info keyed by client instance ID. It is guarded by locking the dictionary
-        /// itself, and sometimes while categoryInstance is already held. Keep that order,
-        /// categoryInstance before parentNames, to avoid deadlock.
+        /// itself, and sometimes while connectionsLock is already held. Keep that order,
+        /// connectionsLock before subscribers, to avoid deadlock.
         /// </summary>
-        private readonly Dictionary<int, AssignerServiceSubscriberInfo> parentNames = new Dictionary<int, AssignerServiceSubscriberInfo>();
+        private readonly Dictionary<int, AssignerServiceSubscriberInfo> subscribers = new Dictionary<int, AssignerServiceSubscriberInfo>();
         /// <summary>
-        /// Guards dataList and whole connect, disconnect and prune sequences.
+        /// Guards clientConnections and whole connect, disconnect and prune sequences.
         /// </summary>
-        private readonly object categoryInstance = new object();
+        private readonly object connectionsLock = new object();
 
         /// <summary>
         /// Client idle timeout in milliseconds, set from the console. Zero means the 2-minute
-        /// default in firstSyncObject is used; see AllocateTreeNode.
+        /// default in DefaultClientTimeoutMs is used; see ClientTimeoutMs.
         /// </summary>
-        private int generatorEnabled;
+        private int clientTimeoutMs;
 
         /// <summary>
         /// Value returned by AssignerServiceVersion.
         /// </summary>
-        private const int addressSet = 5;
+        private const int ServiceVersion = 5;
         /// <summary>
         /// Sleep between passes of the client checker thread.
         /// </summary>
-        private const int pathLength = 3000; /* milliseconds */
-        private const int dataHandle = 30000; /* Warn about operations that take longer than 30s */
-        private const int parentUrl = 20; /* Warn about operations that take longer than 20ms */
-        private const int dataEnabled = 100; /* Warn about operations that take longer than 100ms */
-        private const int firstSyncObject = 120000; /* 2 mins */
+        private const int ClientCheckerSleepMs = 3000; /* milliseconds */
+        private const int VerySlowOperationMs = 30000; /* Warn about operations that take longer than 30s */
+        private const int FastOperationMs = 20; /* Warn about operations that take longer than 20ms */
+        private const int SlowOperationMs = 100; /* Warn about operations that take longer than 100ms */
+        private const int DefaultClientTimeoutMs = 120000; /* 2 mins */
         public const string ConnectedOkMsg = "Now connected to server";
         public const string DisconnectingMsg = "Disconnecting from server";
         public const string ErrorMsg = "Error during update from server";
-        private EventHandler<ConnectionEventArgs> sessionSet;
+        private EventHandler<ConnectionEventArgs> connectionChanged;
         /// <summary>
         /// Gate for sending display callbacks to clients. The "Allow" console command toggles it.
         /// </summary>
-        private bool uriInitialized = true;
+        private bool allowDisplay = true;
 
         #endregion Fields
 
@@ -145,10 +145,10 @@ namespace PRIRORA.AssignerService
         /// </param>
         public AssignerService(IAssignerLibSpecific assigner, ComponentType type)
         {
-            messageLength = assigner;
+            assignerLib = assigner;
             // The MAC address starts as a placeholder with Valid false. It is replaced only when
             // the adapter raises HwSettingsChanged.
-            filterInitialized = new DockingPaneOptions
+            serverData = new ServerData
                                 {
                                     ServerMachineName = ProcessUtil.MachineName,
                                     ServerInstanceId = NextInstanceId(),
@@ -157,10 +157,10 @@ namespace PRIRORA.AssignerService
             // Order matters. The adapter subscription and the checker thread start before the
             // console commands are registered, and the keep-alive timer starts last, after all
             // fields are set.
-            ProcessProcess(type);
-            ResolveView();
-            OrderProject();
-            FindPath();
+            SubscribeToLanAdapterSettings(type);
+            StartClientChecker();
+            RegisterCommands();
+            StartKeepAlive();
         }
 
         #endregion Constructors
@@ -194,19 +194,19 @@ namespace PRIRORA.AssignerService
             {
                 // Known clients also get their last-contact time refreshed, which keeps them from
                 // being pruned. Unknown IDs get -1 and are not forwarded.
-                if (PrintActivator(instanceID))
+                if (CheckSubscriberExistsAndUpdateTicks(instanceID))
                 {
-                    return messageLength.CreateProxyControl(instanceID, subscriberForwardingMessageHandle, functionId);
+                    return assignerLib.CreateProxyControl(instanceID, subscriberForwardingMessageHandle, functionId);
                 }
 
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "CreateProxyControl: Cannot find subscriber info for client {0}", instanceID);
                 return -1;
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "CreateProxyControl: failed with {0}", e);
                 return -1;
@@ -214,7 +214,7 @@ namespace PRIRORA.AssignerService
             finally
             {
                 // Only warns in development mode, and only when the call took more than 20 ms.
-                AllocateAssembly("CreateProxyControl", startTicks, parentUrl);
+                CheckOperationTime("CreateProxyControl", startTicks, FastOperationMs);
             }
         }
 
@@ -231,26 +231,26 @@ namespace PRIRORA.AssignerService
             {
                 // Unknown clients are logged and the batch is dropped. The caller gets no error
                 // back.
-                if (PrintActivator(instanceID))
+                if (CheckSubscriberExistsAndUpdateTicks(instanceID))
                 {
-                    messageLength.HandleBatchInput(instanceID, assignerBatchSend);
+                    assignerLib.HandleBatchInput(instanceID, assignerBatchSend);
                 }
                 else
                 {
-                    sessionID.TraceEvent(TraceEventType.Error,
+                    trace.TraceEvent(TraceEventType.Error,
                                     0,
                                     "BatchInput: Cannot find subscriber info for client {0}", instanceID);
                 }
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "BatchInput: failed with {0}", e);
             }
             finally
             {
-                AllocateAssembly("BatchInput", startTicks, parentUrl);
+                CheckOperationTime("BatchInput", startTicks, FastOperationMs);
             }
         }
 
@@ -271,19 +271,19 @@ namespace PRIRORA.AssignerService
 
             try
             {
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "SendMessage: AssignerService gets message \"{0}\"", msg);
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "SendMessage: failed with {0}", e);
             }
             finally
             {
-                AllocateAssembly("SendMessage", startTicks, parentUrl);
+                CheckOperationTime("SendMessage", startTicks, FastOperationMs);
             }
         }
 
@@ -301,7 +301,7 @@ namespace PRIRORA.AssignerService
 
             try
             {
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "UpdateSubscription: '{0}'", callArgs);
 
@@ -309,40 +309,40 @@ namespace PRIRORA.AssignerService
                 // command was sent.
                 var subReply = new ServerSubscriptionReplyArgs
                                {
-                                   ServerMacAddress = filterInitialized.ServerMacAddress,
-                                   ServerMachineName = filterInitialized.ServerMachineName
+                                   ServerMacAddress = serverData.ServerMacAddress,
+                                   ServerMachineName = serverData.ServerMachineName
                                };
                 try
                 {
-                    // The whole command runs under categoryInstance, so it cannot interleave with
-                    // the checker thread pruning dataList.
-                    lock (categoryInstance)
+                    // The whole command runs under connectionsLock, so it cannot interleave with
+                    // the checker thread pruning clientConnections.
+                    lock (connectionsLock)
                     {
                         switch (callArgs.Command)
                         {
                             case ServerConnectionCommand.Connect:
                                 // The server picks a fresh random ID. Any ID the client already
                                 // holds is not reused here.
-                                var client = UnregisterSymbol(callArgs);
+                                var client = ConnectClient(callArgs);
                                 subReply.ServerStatus = ServerConnectionStatus.ConnectedSuccessfully;
                                 subReply.ServerMessage = ConnectedOkMsg;
                                 subReply.ClientId = client.InstanceId;
                                 break;
                             case ServerConnectionCommand.Disconnect:
                                 // The client is dropped from the subscribers and marked
-                                // disconnecting. Its channel is closed and its dataList entry
+                                // disconnecting. Its channel is closed and its clientConnections entry
                                 // removed later, by the checker thread.
-                                ChangeDockingPane(callArgs.ClientDetails.InstanceId,
+                                DisconnectClient(callArgs.ClientDetails.InstanceId,
                                     "Asked to disconnect by client");
                                 subReply.ServerStatus = ServerConnectionStatus.Disconnected;
                                 subReply.ServerMessage = DisconnectingMsg;
                                 subReply.ClientId = -1;
                                 break;
                             case ServerConnectionCommand.UpdateSurfaceId:
-                                var subscriber = UnregisterBookmark(callArgs.ClientDetails.InstanceId);
+                                var subscriber = GetSubscriber(callArgs.ClientDetails.InstanceId);
                                 if (subscriber == null)
                                 {
-                                    sessionID.TraceEvent(TraceEventType.Error,
+                                    trace.TraceEvent(TraceEventType.Error,
                                                     0,
                                                     "UpdateSubscription: Could not find subscriber to update Surface ID.");
                                     subReply.ServerStatus = ServerConnectionStatus.InvalidOrError;
@@ -365,14 +365,14 @@ namespace PRIRORA.AssignerService
                                     }
                                     else
                                     {
-                                        sessionID.TraceEvent(TraceEventType.Error,
+                                        trace.TraceEvent(TraceEventType.Error,
                                                         0,
                                                         "UpdateSubscription: Could not update Surface ID as Index was null.");
                                     }
                                 }
                                 break;
                             default:
-                                sessionID.TraceEvent(TraceEventType.Error,
+                                trace.TraceEvent(TraceEventType.Error,
                                                 0,
                                                 "UpdateSubscription: Invalid command {0}", callArgs.Command);
                                 subReply.ServerStatus = ServerConnectionStatus.InvalidOrError;
@@ -387,7 +387,7 @@ namespace PRIRORA.AssignerService
                 }
                 catch (Exception e)
                 {
-                    sessionID.TraceEvent(TraceEventType.Error,
+                    trace.TraceEvent(TraceEventType.Error,
                                     0,
                                     "Exception during UpdateSubscription '{0}'", e);
                     subReply.ServerStatus = ServerConnectionStatus.InvalidOrError;
@@ -397,13 +397,13 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "UpdateSubscription: {0}", e);
             }
             finally
             {
-                AllocateAssembly("UpdateSubscription", startTicks, dataEnabled);
+                CheckOperationTime("UpdateSubscription", startTicks, SlowOperationMs);
             }
             // Reached only if the outer try throws, so the caller then gets null rather than a
             // reply.
@@ -428,13 +428,13 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "GetServerTicks: Exception: {0}", e);
             }
             finally
             {
-                AllocateAssembly("GetServerTicks", startTicks, parentUrl);
+                CheckOperationTime("GetServerTicks", startTicks, FastOperationMs);
             }
             return 0;
         }
@@ -446,28 +446,28 @@ namespace PRIRORA.AssignerService
 
             try
             {
-                if (PrintActivator(instanceID))
+                if (CheckSubscriberExistsAndUpdateTicks(instanceID))
                 {
                     // After a successful refresh, this only logs a warning when the stored session
                     // differs from the calling one. Nothing is removed.
-                    ProcessDisk(instanceID);
+                    CheckSessionId(instanceID);
                 }
                 else
                 {
-                    sessionID.TraceEvent(TraceEventType.Error,
+                    trace.TraceEvent(TraceEventType.Error,
                                     0,
                                     "TellSeverWereAlive: Cannot find subscriber info for client {0}", instanceID);
                 }
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "TellSeverWereAlive: Exception: {0}", e);
             }
             finally
             {
-                AllocateAssembly("TellSeverWereAlive", startTicks, parentUrl);
+                CheckOperationTime("TellSeverWereAlive", startTicks, FastOperationMs);
             }
         }
 
@@ -482,7 +482,7 @@ namespace PRIRORA.AssignerService
         {
             add
             {
-                EventHandler<ConnectionEventArgs> handler = sessionSet;
+                EventHandler<ConnectionEventArgs> handler = connectionChanged;
                 EventHandler<ConnectionEventArgs> assumed;
 
                 // Lock-free add. The handler list is rebuilt and swapped in only if no other
@@ -492,12 +492,12 @@ namespace PRIRORA.AssignerService
                 {
                     assumed = handler;
                     EventHandler<ConnectionEventArgs> combined = (EventHandler<ConnectionEventArgs>)Delegate.Combine(assumed, value);
-                    handler = Interlocked.CompareExchange(ref sessionSet, combined, assumed);
+                    handler = Interlocked.CompareExchange(ref connectionChanged, combined, assumed);
                 } while (handler != assumed);
             }
             remove
             {
-                EventHandler<ConnectionEventArgs> handler = sessionSet;
+                EventHandler<ConnectionEventArgs> handler = connectionChanged;
                 EventHandler<ConnectionEventArgs> assumed;
 
                 // Same compare-and-swap loop as add, for removal.
@@ -505,7 +505,7 @@ namespace PRIRORA.AssignerService
                 {
                     assumed = handler;
                     EventHandler<ConnectionEventArgs> removed = (EventHandler<ConnectionEventArgs>)Delegate.Remove(assumed, value);
-                    handler = Interlocked.CompareExchange(ref sessionSet, removed, assumed);
+                    handler = Interlocked.CompareExchange(ref connectionChanged, removed, assumed);
                 } while (handler != assumed);
             }
         }
@@ -518,34 +518,34 @@ namespace PRIRORA.AssignerService
         /// Cryptographic random source shared by the ID generator. RandomNumberGenerator.Create
         /// gives an instance that is safe to use from several threads.
         /// </summary>
-        private static readonly RandomNumberGenerator versionCache = RandomNumberGenerator.Create();
+        private static readonly RandomNumberGenerator instanceIdGenerator = RandomNumberGenerator.Create();
 
         private static int NextInstanceId()
         {
             var bytes = new byte[4];
-            versionCache.GetBytes(bytes);
+            instanceIdGenerator.GetBytes(bytes);
             // The sign bit is masked off, so IDs range from 0 to int.MaxValue. For example, bytes
             // giving -5 (0xFFFFFFFB) become 0x7FFFFFFB, which is 2147483643. IDs are not checked
-            // for uniqueness here; UnregisterSymbol removes any existing client holding the same
+            // for uniqueness here; ConnectClient removes any existing client holding the same
             // ID.
             return BitConverter.ToInt32(bytes, 0) & int.MaxValue;
         }
 
         public int ServerInstanceId
         {
-            get { return filterInitialized.ServerInstanceId; }
+            get { return serverData.ServerInstanceId; }
         }
 
-        private void FindPath()
+        private void StartKeepAlive()
         {
-            sessionID.TraceEvent(TraceEventType.Information,
+            trace.TraceEvent(TraceEventType.Information,
                             0,
                             "StartKeepAlive: Starting keep alive timer for AssignerService.");
-            lock (firstQuery)
+            lock (keepAliveTimerLock)
             {
-                // Fires once. CloseStore re-arms it after each round, so at most one keep-alive
+                // Fires once. SendKeepAlive re-arms it after each round, so at most one keep-alive
                 // round is running at a time.
-                this.captionList = new Timer(CloseStore, null, optionsHandle, Timeout.InfiniteTimeSpan);
+                this.keepAliveTimer = new Timer(SendKeepAlive, null, keepAliveStartDelay, Timeout.InfiniteTimeSpan);
             }
         }
 
@@ -555,21 +555,20 @@ namespace PRIRORA.AssignerService
         /// <returns>
         /// a dictionary with the connections
         /// </returns>
-        private Dictionary<int, ClientConnectionData> RegisterConfig()
+        private Dictionary<int, ClientConnectionData> GetClients()
         {
-            lock (categoryInstance)
+            lock (connectionsLock)
             {
-                // Returns a copy so the caller can loop over it without holding categoryInstance
+                // Returns a copy so the caller can loop over it without holding connectionsLock
                 // while making slow network calls.
-                return new Dictionary<int, ClientConnectionData>(dataList);
+                return new Dictionary<int, ClientConnectionData>(clientConnections);
             }
         }
 
         /// <summary>
-        /// The parameter is the timer state, which is always null. It hides the timer field, so the
-        /// code below uses this.captionList.
+        /// The parameter is the timer state, which is always null.
         /// </summary>
-        private void CloseStore(object captionList)
+        private void SendKeepAlive(object state)
         {
             /* This will be the last keep alive sent by this class. */
             if (LifetimeManagement.ApplicationHasBegunShuttingDown)
@@ -580,12 +579,12 @@ namespace PRIRORA.AssignerService
             {
                 ThreadManager.AddAndSetDebugName("AssignerService.SendKeepAlive");
 
-                var clients = RegisterConfig();
+                var clients = GetClients();
                 foreach (var clientPair in clients)
                 {
                     try
                     {
-                        sessionID.TraceEvent(TraceEventType.Verbose,
+                        trace.TraceEvent(TraceEventType.Verbose,
                                         0,
                                         "AssignerService: SendKeepAlive: Sending keep alive.");
                         var channel1 = clientPair.Value.ExecutionContext.GetCallbackChannel<IAssignerServiceCallback>();
@@ -600,7 +599,7 @@ namespace PRIRORA.AssignerService
                     }
                     catch (Exception exc)
                     {
-                        sessionID.TraceEvent(TraceEventType.Error,
+                        trace.TraceEvent(TraceEventType.Error,
                                         0,
                                         string.Format(
                                             "[AssignerService: SendKeepAlive: Sending keep alive failed with: {0}",
@@ -610,7 +609,7 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception exc)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                     0,
                                     string.Format(
                                         "[AssignerService: SendKeepAlive: Unexpected exception: {0}", exc));
@@ -622,17 +621,17 @@ namespace PRIRORA.AssignerService
                     // No re-arm once shutdown has begun, so the timer stops for good.
                     if (!LifetimeManagement.ApplicationHasBegunShuttingDown)
                     {
-                        lock (firstQuery)
+                        lock (keepAliveTimerLock)
                         {
-                            // Locked against FindPath creating the timer. The null check covers a
+                            // Locked against StartKeepAlive creating the timer. The null check covers a
                             // callback running before the field is set.
-                            this.captionList?.Change(this.childHandler, Timeout.InfiniteTimeSpan);
+                            this.keepAliveTimer?.Change(this.keepAliveInterval, Timeout.InfiniteTimeSpan);
                         }
                     }
                 }
                 catch (Exception exc)
                 {
-                    sessionID.TraceEvent(TraceEventType.Error,
+                    trace.TraceEvent(TraceEventType.Error,
                                         0,
                                         string.Format(
                                             "[AssignerService: SendKeepAlive: Exception resetting timer {0}", exc));
@@ -651,14 +650,14 @@ namespace PRIRORA.AssignerService
         /// <returns>
         /// Subscriber info for given client
         /// </returns>
-        private AssignerServiceSubscriberInfo UnregisterBookmark(int instanceID)
+        private AssignerServiceSubscriberInfo GetSubscriber(int instanceID)
         {
             AssignerServiceSubscriberInfo subscriber;
-            // May be called with categoryInstance already held; see the lock order note on
-            // parentNames.
-            lock (parentNames)
+            // May be called with connectionsLock already held; see the lock order note on
+            // subscribers.
+            lock (subscribers)
             {
-                parentNames.TryGetValue(instanceID, out subscriber);
+                subscribers.TryGetValue(instanceID, out subscriber);
             }
             return subscriber;
         }
@@ -669,50 +668,50 @@ namespace PRIRORA.AssignerService
         /// <returns>
         /// list of informartion about the subscribers
         /// </returns>
-        private IEnumerable<AssignerServiceSubscriberInfo> IncreaseDomain()
+        private IEnumerable<AssignerServiceSubscriberInfo> GetSubscribers()
         {
             AssignerServiceSubscriberInfo[] subscriberInfo;
-            lock (parentNames)
+            lock (subscribers)
             {
                 // The values are copied under the lock, so callers can enumerate without holding
                 // it while sending callbacks that may block.
-                subscriberInfo = new AssignerServiceSubscriberInfo[parentNames.Values.Count];
-                parentNames.Values.CopyTo(subscriberInfo, 0);
+                subscriberInfo = new AssignerServiceSubscriberInfo[subscribers.Values.Count];
+                subscribers.Values.CopyTo(subscriberInfo, 0);
             }
             return subscriberInfo;
         }
 
-        private void ReplacePane(ClientConnectionData newClientInstanceID, ServerLocation location, string caller)
+        private void AddServiceAndAssignerSubscriber(ClientConnectionData newClientInstanceID, ServerLocation location, string caller)
         {
-            sessionID.TraceEvent(TraceEventType.Verbose,
+            trace.TraceEvent(TraceEventType.Verbose,
                             0,
                             string.Format("AddServiceAndAssignerSubscriber: called because: \"{0}\" with ", caller) +
                             string.Format("{0} channel session ID {1}", newClientInstanceID, OperationContext.Current.Channel.SessionId));
             // Must run inside a WCF call, because it captures OperationContext.Current for the
             // callback channel.
-            ToggleEmulator(newClientInstanceID);
+            UpdateClientChannel(newClientInstanceID);
             try
             {
                 var subscriberInfo = new AssignerServiceSubscriberInfo(OperationContext.Current,
                         newClientInstanceID,
                         location,
                         this);
-                lock (parentNames)
+                lock (subscribers)
                 {
                     // The library is told before the map is updated. A duplicate ID replaces the
                     // old entry after preparing the old one for removal, rather than failing on
                     // Add.
-                    messageLength.AddSubscriberInstance(subscriberInfo);
-                    if (parentNames.ContainsKey(subscriberInfo.ClientInstanceId))
+                    assignerLib.AddSubscriberInstance(subscriberInfo);
+                    if (subscribers.ContainsKey(subscriberInfo.ClientInstanceId))
                     {
-                        parentNames[subscriberInfo.ClientInstanceId].PrepareSubscriberForRemoval();
-                        parentNames[subscriberInfo.ClientInstanceId] = subscriberInfo;
+                        subscribers[subscriberInfo.ClientInstanceId].PrepareSubscriberForRemoval();
+                        subscribers[subscriberInfo.ClientInstanceId] = subscriberInfo;
                     }
                     else
                     {
-                        parentNames.Add(subscriberInfo.ClientInstanceId, subscriberInfo);
+                        subscribers.Add(subscriberInfo.ClientInstanceId, subscriberInfo);
                     }
-                    sessionID.TraceEvent(TraceEventType.Information,
+                    trace.TraceEvent(TraceEventType.Information,
                                     0,
                                     "AddSubscriber: adding {0}-{1}", subscriberInfo.ConnectionData.EndpointType,
                                     subscriberInfo.ConnectionData.InstanceId);
@@ -720,27 +719,27 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception exc)
             {
-                sessionID.TraceEvent(TraceEventType.Error, 0, "AddSubscriber: exception {0}", exc);
+                trace.TraceEvent(TraceEventType.Error, 0, "AddSubscriber: exception {0}", exc);
                 // On failure the client is marked disconnected, so the checker thread drops it on
                 // its next pass.
                 newClientInstanceID.ClientStatus = ClientConnectionStatus.Disconnected;
             }
         }
 
-        private AssignerServiceSubscriberInfo ResolveConfig(IContextChannel channel)
+        private AssignerServiceSubscriberInfo GetServiceSubscriberWithChannel(IContextChannel channel)
         {
-            sessionID.TraceEvent(TraceEventType.Verbose,
+            trace.TraceEvent(TraceEventType.Verbose,
                             0,
                             "GetServiceSubscriberWithChannel called with channel {0}", channel.SessionId);
             AssignerServiceSubscriberInfo rc = null;
-            lock (parentNames)
+            lock (subscribers)
             {
                 // Linear scan matching by channel reference. At most one match is returned.
-                foreach (AssignerServiceSubscriberInfo sub in parentNames.Values)
+                foreach (AssignerServiceSubscriberInfo sub in subscribers.Values)
                 {
                     if (sub != null && sub.Context.Channel == channel)
                     {
-                        sessionID.TraceEvent(TraceEventType.Verbose,
+                        trace.TraceEvent(TraceEventType.Verbose,
                                         0,
                                         "GetServiceSubscriberWithChannel got: {0}", sub);
                         rc = sub;
@@ -760,33 +759,33 @@ namespace PRIRORA.AssignerService
         /// <param name="caller">
         /// who called this method
         /// </param>
-        private void RegisterOutline(ClientConnectionData clientInstanceID, string caller)
+        private void RemoveServiceAndAssignerSubscriberInfo(ClientConnectionData clientInstanceID, string caller)
         {
             try
             {
-                sessionID.TraceEvent(TraceEventType.Warning,
+                trace.TraceEvent(TraceEventType.Warning,
                                 0,
                                 "RemoveServiceAndAssignerSubscriberInfo called because \"{0}\"" + " connection" +
                                 " data {1}", caller,
                                 clientInstanceID.DiagName());
                 // The library is told first, so it stops using the subscriber before the entry is
                 // gone.
-                messageLength.RemoveSubscriberInstance(clientInstanceID.InstanceId);
-                lock (parentNames)
+                assignerLib.RemoveSubscriberInstance(clientInstanceID.InstanceId);
+                lock (subscribers)
                 {
-                    if (parentNames.ContainsKey(clientInstanceID.InstanceId))
+                    if (subscribers.ContainsKey(clientInstanceID.InstanceId))
                     {
-                        parentNames[clientInstanceID.InstanceId].PrepareSubscriberForRemoval();
+                        subscribers[clientInstanceID.InstanceId].PrepareSubscriberForRemoval();
                         // Keeps the last contact time on the connection data, so the idle check
                         // can still measure this client after its subscriber entry is removed.
-                        clientInstanceID.ContactTickCount = parentNames[clientInstanceID.InstanceId].LastUpdateTicks;
-                        parentNames.Remove(clientInstanceID.InstanceId);
+                        clientInstanceID.ContactTickCount = subscribers[clientInstanceID.InstanceId].LastUpdateTicks;
+                        subscribers.Remove(clientInstanceID.InstanceId);
                     }
                 }
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "RemoveClientSubscriberInfo exception: {0}", e.Message);
             }
@@ -798,34 +797,34 @@ namespace PRIRORA.AssignerService
         /// <param name="instanceID">
         /// Client connection to remove.
         /// </param>
-        private void IncreaseTemplate(ClientConnectionData instanceID)
+        private void RemoveConnection(ClientConnectionData instanceID)
         {
-            sessionID.TraceEvent(TraceEventType.Verbose,
+            trace.TraceEvent(TraceEventType.Verbose,
                             0,
                             "RemoveConnnection called for {0}", instanceID.DiagName());
 
-            lock (categoryInstance)
+            lock (connectionsLock)
             {
                 // A missing entry is only logged, so removing the same client twice is harmless.
-                if (dataList.ContainsKey(instanceID.InstanceId))
+                if (clientConnections.ContainsKey(instanceID.InstanceId))
                 {
-                    dataList.Remove(instanceID.InstanceId);
+                    clientConnections.Remove(instanceID.InstanceId);
                 }
                 else
                 {
-                    sessionID.TraceEvent(TraceEventType.Error, 0,
+                    trace.TraceEvent(TraceEventType.Error, 0,
                                     "RemoveConnnection: cannot find connection for client {0}", instanceID.DiagName());
                 }
             }
         }
 
-        private void JoinServer(ClientConnectionData instanceId)
+        private void AddConnection(ClientConnectionData instanceId)
         {
-            lock (categoryInstance)
+            lock (connectionsLock)
             {
-                // Dictionary.Add throws on a duplicate ID. UnregisterSymbol removes any client
+                // Dictionary.Add throws on a duplicate ID. ConnectClient removes any client
                 // holding the same ID before calling this.
-                dataList.Add(instanceId.InstanceId, instanceId);
+                clientConnections.Add(instanceId.InstanceId, instanceId);
             }
         }
 
@@ -835,38 +834,38 @@ namespace PRIRORA.AssignerService
         /// <param name="channel">
         /// Channel object.
         /// </param>
-        private void ResolveIcon(IContextChannel channel)
+        private void HandleChannelFaultOrClose(IContextChannel channel)
         {
-            // Runs on a pool thread after a channel fault or close. Holding categoryInstance keeps
-            // the subscriber removal, the channel cleanup and the dataList removal together as one
+            // Runs on a pool thread after a channel fault or close. Holding connectionsLock keeps
+            // the subscriber removal, the channel cleanup and the clientConnections removal together as one
             // step.
-            lock (categoryInstance)
+            lock (connectionsLock)
             {
-                var subInfo = ResolveConfig(channel);
+                var subInfo = GetServiceSubscriberWithChannel(channel);
                 if (subInfo != null)
                 {
-                    RegisterOutline(subInfo.ConnectionData, "SubscriberError");
+                    RemoveServiceAndAssignerSubscriberInfo(subInfo.ConnectionData, "SubscriberError");
                 }
 
                 // Remove the client
-                ClientConnectionData clientData = AddPlugin(channel);
+                ClientConnectionData clientData = GetClientDataForChannel(channel);
                 // Clients with no stored channel are skipped, so a second event for the same
                 // channel does nothing.
                 if (clientData != null)
                 {
                     clientData.ClientStatus = ClientConnectionStatus.Disconnected;
-                    SaveStub(clientData);
-                    IncreaseTemplate(clientData);
-                    ConnectPath(clientData);
+                    CloseChannel(clientData);
+                    RemoveConnection(clientData);
+                    CallClientConnectionChange(clientData);
                 }
             }
         }
 
-        private ClientConnectionData AddPlugin(IContextChannel channel)
+        private ClientConnectionData GetClientDataForChannel(IContextChannel channel)
         {
-            // Must be called with categoryInstance held, since it reads dataList.
-            var matchingClients = (from client in dataList.Values where client.Channel == channel select client).ToList();
-            sessionID.TraceEvent(TraceEventType.Verbose,
+            // Must be called with connectionsLock held, since it reads clientConnections.
+            var matchingClients = (from client in clientConnections.Values where client.Channel == channel select client).ToList();
+            trace.TraceEvent(TraceEventType.Verbose,
                             0,
                             "GetClientDataForChannel : got {0} clientConnection(s)",
                             matchingClients.Count);
@@ -882,11 +881,11 @@ namespace PRIRORA.AssignerService
         /// <param name="e">
         /// Standard .NET events argument.
         /// </param>
-        private void OrderMethod(object sender, EventArgs e)
+        private void ChannelFaulted(object sender, EventArgs e)
         {
             /* Move the work off the WCF callback thread */
             var channel = (IContextChannel)sender;
-            sessionID.TraceEvent(TraceEventType.Error,
+            trace.TraceEvent(TraceEventType.Error,
                             0,
                             "ChannelFaulted event fired for sessionId {0}", channel.SessionId);
             // Each fault runs on its own pool task. Exceptions are rethrown only when the process
@@ -897,11 +896,11 @@ namespace PRIRORA.AssignerService
                     try
                     {
                         ThreadManager.AddAndSetDebugName("AssignerService.ChannelFaulted");
-                        this.ResolveIcon(channel);
+                        this.HandleChannelFaultOrClose(channel);
                     }
                     catch (Exception ex)
                     {
-                        sessionID.TraceEvent(TraceEventType.Error,
+                        trace.TraceEvent(TraceEventType.Error,
                                         0,
                                         "ChannelFaulted: Got exception: {0}", ex);
                         if (ProcessUtil.UnhandledExceptionsTerminateProcess)
@@ -925,26 +924,26 @@ namespace PRIRORA.AssignerService
         /// <param name="e">
         /// Standard .NET events argument.
         /// </param>
-        private void RegisterDatabase(object sender, EventArgs e)
+        private void ChannelClosed(object sender, EventArgs e)
         {
             /* Move the work off the WCF callback thread */
             var channel = (IContextChannel)sender;
-            sessionID.TraceEvent(TraceEventType.Error,
+            trace.TraceEvent(TraceEventType.Error,
                             0,
                             "ChannelClosed event fired for sessionId {0}", channel.SessionId);
             // Same handling as the Faulted event. A channel that faults and then closes can run
-            // ResolveIcon twice, and the second run finds nothing to remove.
+            // HandleChannelFaultOrClose twice, and the second run finds nothing to remove.
             Task.Run(
                 () =>
                 {
                     try
                     {
                         ThreadManager.AddAndSetDebugName("AssignerService.ChannelClosed");
-                        this.ResolveIcon(channel);
+                        this.HandleChannelFaultOrClose(channel);
                     }
                     catch (Exception ex)
                     {
-                        sessionID.TraceEvent(TraceEventType.Error,
+                        trace.TraceEvent(TraceEventType.Error,
                                         0,
                                         "ChannelClosed: Got exception: {0}", ex);
                         if (ProcessUtil.UnhandledExceptionsTerminateProcess)
@@ -965,9 +964,9 @@ namespace PRIRORA.AssignerService
         /// <param name="clientData">
         /// Client's connection data, whose OCC is checked.
         /// </param>
-        private void SaveStub(ClientConnectionData clientData)
+        private void CloseChannel(ClientConnectionData clientData)
         {
-            sessionID.TraceEvent(TraceEventType.Verbose,
+            trace.TraceEvent(TraceEventType.Verbose,
                             0,
                             "CloseChannel called with connection: {0}", clientData.DiagName());
             if (clientData.Channel == null)
@@ -977,9 +976,9 @@ namespace PRIRORA.AssignerService
             try
             {
                 // The handlers are detached first, so closing this channel does not fire
-                // RegisterDatabase again for a client that is already being removed.
-                clientData.Channel.Faulted -= OrderMethod;
-                clientData.Channel.Closed -= RegisterDatabase;
+                // ChannelClosed again for a client that is already being removed.
+                clientData.Channel.Faulted -= ChannelFaulted;
+                clientData.Channel.Closed -= ChannelClosed;
                 if (clientData.Channel.State == CommunicationState.Faulted)
                 {
                     // A faulted channel cannot be closed gracefully, only aborted.
@@ -1008,43 +1007,43 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "CloseChannel exception {0}", e);
                 clientData.Channel.Abort();
             }
         }
 
-        private ClientConnectionData CloseIcon(int instanceID)
+        private ClientConnectionData GetClientData(int instanceID)
         {
             ClientConnectionData clientData;
-            // This locks the dictionary object itself, not categoryInstance, so it does not block
-            // the other users of dataList.
-            lock (dataList)
+            // This locks the dictionary object itself, not connectionsLock, so it does not block
+            // the other users of clientConnections.
+            lock (clientConnections)
             {
-                dataList.TryGetValue(instanceID, out clientData);
+                clientConnections.TryGetValue(instanceID, out clientData);
             }
             return clientData;
         }
 
-        private ClientConnectionData QuoteBitmap(EndpointConnectionData clientData, int instanceID)
+        private ClientConnectionData AddNewClient(EndpointConnectionData clientData, int instanceID)
         {
             // Copies the client's endpoint details and stamps the server-chosen ID before storing.
             var data = new ClientConnectionData(clientData) { InstanceId = instanceID };
-            JoinServer(data);
-            sessionID.TraceEvent(TraceEventType.Verbose, 0,
+            AddConnection(data);
+            trace.TraceEvent(TraceEventType.Verbose, 0,
                             "AddNewClient: Added new client connection '{0}'", clientData);
             return data;
         }
 
-        private void ProcessDisk(int instanceId)
+        private void CheckSessionId(int instanceId)
         {
-            var clientData = CloseIcon(instanceId);
+            var clientData = GetClientData(instanceId);
             if (clientData != null)
             {
                 if (clientData.ExecutionContext == null)
                 {
-                    sessionID.TraceEvent(TraceEventType.Warning,
+                    trace.TraceEvent(TraceEventType.Warning,
                                     0,
                                     "CheckSessionId: Stored OperationContext is null for clinet with InstanceID {0}",
                                     instanceId);
@@ -1054,7 +1053,7 @@ namespace PRIRORA.AssignerService
                 // does not remove the client.
                 if (clientData.ExecutionContext.Channel.SessionId != OperationContext.Current.Channel.SessionId)
                 {
-                    sessionID.TraceEvent(TraceEventType.Warning,
+                    trace.TraceEvent(TraceEventType.Warning,
                                     0,
                                     "CheckSessionId: Session ID has changed for client with Instance ID {0}. " +
                                     "Session was {1} now {2}",
@@ -1066,30 +1065,30 @@ namespace PRIRORA.AssignerService
             }
             else
             {
-                sessionID.TraceEvent(TraceEventType.Warning,
+                trace.TraceEvent(TraceEventType.Warning,
                                 0,
                                 "CheckSessionId: Could not find data for client with InstanceID {0}",
                                 instanceId);
             }
         }
 
-        private void ToggleEmulator(ClientConnectionData clientData)
+        private void UpdateClientChannel(ClientConnectionData clientData)
         {
             // Binds the context and the fault and close handlers only once per connection data, so
             // repeated calls do not attach duplicate handlers.
             if (clientData.ExecutionContext == null)
             {
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "UpdateClientChannel client {0}-{1} status={2}", clientData.InstanceId,
                                 clientData.EndpointType, clientData.ClientStatus);
                 clientData.ExecutionContext = OperationContext.Current;
-                clientData.Channel.Faulted += OrderMethod;
-                clientData.Channel.Closed += RegisterDatabase;
+                clientData.Channel.Faulted += ChannelFaulted;
+                clientData.Channel.Closed += ChannelClosed;
             }
         }
 
-        private void UpdateReference()
+        private void CheckConnectedClients()
         {
             ThreadManager.Add();
 
@@ -1097,19 +1096,19 @@ namespace PRIRORA.AssignerService
             {
                 // The loop sleeps first, so each pass starts 3 s after the last one ends. A
                 // shutdown is only seen after the sleep.
-                Thread.Sleep(pathLength);
+                Thread.Sleep(ClientCheckerSleepMs);
                 try
                 {
-                    lock (categoryInstance)
+                    lock (connectionsLock)
                     {
-                        // Loops over a copy, because entries are removed from dataList inside the
+                        // Loops over a copy, because entries are removed from clientConnections inside the
                         // loop.
-                        foreach (var dataPair in dataList.Values.ToList())
+                        foreach (var dataPair in clientConnections.Values.ToList())
                         {
-                            sessionID.TraceEvent(TraceEventType.Verbose,
+                            trace.TraceEvent(TraceEventType.Verbose,
                                             0,
                                             "Checking client {0}", dataPair);
-                            var subInfo = UnregisterBookmark(dataPair.InstanceId);
+                            var subInfo = GetSubscriber(dataPair.InstanceId);
                             // Falls back to the stored contact time when there is no subscriber
                             // entry. For example, with the default 120000 ms timeout, a client
                             // last seen 130000 ms ago is marked disconnected on this pass. The
@@ -1117,11 +1116,11 @@ namespace PRIRORA.AssignerService
                             int idleMs = subInfo != null
                                              ? Environment.TickCount - subInfo.LastUpdateTicks
                                              : Environment.TickCount - dataPair.ContactTickCount;
-                            if (idleMs > AllocateTreeNode)
+                            if (idleMs > ClientTimeoutMs)
                             {
                                 // This client hasn't made contact for too long. Remove it from the list of client connections.
                                 dataPair.ClientStatus = ClientConnectionStatus.Disconnected;
-                                sessionID.TraceEvent(TraceEventType.Warning,
+                                trace.TraceEvent(TraceEventType.Warning,
                                                 0,
                                                 "client {0} has not made contact for {1} ticks, removing from connections.",
                                                 dataPair.DiagName(), idleMs);
@@ -1130,21 +1129,21 @@ namespace PRIRORA.AssignerService
                                 dataPair.ClientStatus == ClientConnectionStatus.Disconnected)
                             {
                                 bool removed = false;
-                                // Nested lock. categoryInstance is already held, so the order is
-                                // categoryInstance then parentNames.
-                                lock (parentNames)
+                                // Nested lock. connectionsLock is already held, so the order is
+                                // connectionsLock then subscribers.
+                                lock (subscribers)
                                 {
-                                    if (parentNames.ContainsKey(dataPair.InstanceId))
+                                    if (subscribers.ContainsKey(dataPair.InstanceId))
                                     {
-                                        RegisterOutline(dataPair, "CheckConnectedClients");
+                                        RemoveServiceAndAssignerSubscriberInfo(dataPair, "CheckConnectedClients");
                                         removed = true;
                                     }
                                 }
                                 // The channel is closed and the entry removed even when there was
                                 // no subscriber entry, so clients that disconnect themselves are
                                 // cleaned up here.
-                                SaveStub(dataPair);
-                                IncreaseTemplate(dataPair);
+                                CloseChannel(dataPair);
+                                RemoveConnection(dataPair);
                                 // We only send notifications if the service subscriber has been removed
                                 if (removed)
                                 {
@@ -1152,11 +1151,11 @@ namespace PRIRORA.AssignerService
                                     // Every removed client raises a connection-change event.
                                     if (dataPair.EndpointType == ComponentType.ControlSurface)
                                     {
-                                        messageLength.SendStatusMessage(new WarningMsgEventArgs(
+                                        assignerLib.SendStatusMessage(new WarningMsgEventArgs(
                                                  $"Disconnecting {dataPair.EndpointMachineName} client",
                                                  MsgAssignerArgs.StatusMessageDuration.Long));
                                     }
-                                    ConnectPath(dataPair);
+                                    CallClientConnectionChange(dataPair);
                                 }
                             }
                         }
@@ -1164,40 +1163,40 @@ namespace PRIRORA.AssignerService
                 }
                 catch (Exception e)
                 {
-                    sessionID.TraceEvent(TraceEventType.Error,
+                    trace.TraceEvent(TraceEventType.Error,
                                     0,
                                     "CheckConnectedClients: Encountered exception: {0}", e);
                 }
             }
         }
 
-        private void ConnectPath(ClientConnectionData clientData)
+        private void CallClientConnectionChange(ClientConnectionData clientData)
         {
             try
             {
                 // The event gets a copy, so later changes to the live connection data do not reach
                 // queued handlers.
                 var localData = new ClientConnectionData(clientData);
-                rootWrapper.EnqueueTask(
-                    () => this.ViewActivator(new ConnectionEventArgs(localData)));
+                connectionChangeQueue.EnqueueTask(
+                    () => this.ConnectionChangedAction(new ConnectionEventArgs(localData)));
             }
             catch (Exception exc)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "CallClientConnectionChange encountered exception: {0}", exc);
             }
         }
 
-        private void ViewActivator(ConnectionEventArgs e)
+        private void ConnectionChangedAction(ConnectionEventArgs e)
         {
-            sessionID.TraceEvent(TraceEventType.Information,
+            trace.TraceEvent(TraceEventType.Information,
                             0,
                             "ConnectionChangedAction with {0}:{1}", e.Connection.DiagName(),
                             e.Connection is ClientConnectionData ? ((ClientConnectionData)e.Connection).ClientStatus.ToString() : "Not client connection data!");
             // Reads the field once through ?. so a handler removed at the same moment cannot cause
             // a null call.
-            sessionSet?.Invoke(this, e);
+            connectionChanged?.Invoke(this, e);
         }
 
         /// <summary>
@@ -1206,29 +1205,29 @@ namespace PRIRORA.AssignerService
         /// <value> The timeout (in milliseconds) used by the the timer task which prunes
         /// clients that have not made contact for services to send messages to them.
         /// </value>
-        private int AllocateTreeNode => generatorEnabled == default(int) ? firstSyncObject : generatorEnabled;
+        private int ClientTimeoutMs => clientTimeoutMs == default(int) ? DefaultClientTimeoutMs : clientTimeoutMs;
 
-        private void ProcessProcess(ComponentType componentType)
+        private void SubscribeToLanAdapterSettings(ComponentType componentType)
         {
             AdapterConfig adapterConfig = Singleton<NetworkAdapters>.Instance.GetAdapterConfig(NetAdapterId.Lan);
             if (adapterConfig != null)
             {
                 // The MAC address stays the placeholder until the adapter reports settings. If no
                 // adapter config is found it never changes.
-                adapterConfig.HwSettingsChanged += NavigateDevice;
+                adapterConfig.HwSettingsChanged += LanAdapterHwSettingsChanged;
             }
             else
             {
-                sessionID.TraceEvent(TraceEventType.Error, 0, "No LAN adapter data found for server {0}", componentType);
+                trace.TraceEvent(TraceEventType.Error, 0, "No LAN adapter data found for server {0}", componentType);
             }
         }
 
-        private void NavigateDevice(object sender, HwSettingsChangeEventArgs newHwSettings)
+        private void LanAdapterHwSettingsChanged(object sender, HwSettingsChangeEventArgs newHwSettings)
         {
             string macAddr = newHwSettings.NewHwSettings.MacAddress;
             // An empty or null MAC falls back to the placeholder and marks it invalid.
-            filterInitialized.ServerMacAddressValid = !string.IsNullOrEmpty(macAddr);
-            filterInitialized.ServerMacAddress = filterInitialized.ServerMacAddressValid
+            serverData.ServerMacAddressValid = !string.IsNullOrEmpty(macAddr);
+            serverData.ServerMacAddress = serverData.ServerMacAddressValid
                                                ? macAddr
                                                : "00bad0add000";
         }
@@ -1245,7 +1244,7 @@ namespace PRIRORA.AssignerService
             {
                 // A client whose callback throws has its channel aborted. The others still get the
                 // message.
-                foreach (var subscriberInfo in IncreaseDomain())
+                foreach (var subscriberInfo in GetSubscribers())
                 {
                     try
                     {
@@ -1253,10 +1252,10 @@ namespace PRIRORA.AssignerService
                     }
                     catch (Exception e)
                     {
-                        sessionID.TraceEvent(TraceEventType.Error,
+                        trace.TraceEvent(TraceEventType.Error,
                                         0,
                                         "AllReturnMessage failed when calling {0}.", subscriberInfo);
-                        sessionID.TraceEvent(TraceEventType.Verbose,
+                        trace.TraceEvent(TraceEventType.Verbose,
                                         0,
                                         "Error {0}", e);
                         subscriberInfo.AbortChannel();
@@ -1265,10 +1264,10 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "Failed to return message to all subscribers.");
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "Error {0}", e);
             }
@@ -1284,17 +1283,17 @@ namespace PRIRORA.AssignerService
         {
             try
             {
-                foreach (AssignerServiceSubscriberInfo sub in IncreaseDomain())
+                foreach (AssignerServiceSubscriberInfo sub in GetSubscribers())
                 {
                     sub.ReturnNewFunctionAdded(functionId);
                 }
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "Failed to send information about a newly added function to all subscribers.");
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "Error {0}", e);
             }
@@ -1304,25 +1303,25 @@ namespace PRIRORA.AssignerService
         {
             // With display sending turned off, or with no subscriber, the request is logged as an
             // error and not forwarded.
-            if (uriInitialized && subscriber != null)
+            if (allowDisplay && subscriber != null)
             {
                 subscriber.BatchSpecificReturnProxyDisplay(functionHandle, ref e);
             }
             else
             {
-                sessionID.TraceEvent(TraceEventType.Error, 0, "BatchSpecificReturnProxyDisplay: Failed to find subscriber...");
+                trace.TraceEvent(TraceEventType.Error, 0, "BatchSpecificReturnProxyDisplay: Failed to find subscriber...");
             }
         }
 
         public void BatchSpecificReturnProxyPrepareAndControlHandle(AssignerServiceSubscriberInfo subscriber, int functionHandle, int controlHandle, ref PrepareEventArgs e)
         {
-            if (uriInitialized && subscriber != null)
+            if (allowDisplay && subscriber != null)
             {
                 subscriber.BatchSpecificReturnProxyPrepareAndControlHandle(functionHandle, controlHandle, ref e);
             }
             else
             {
-                sessionID.TraceEvent(TraceEventType.Error, 0, "BatchSpecificReturnProxyPrepareAndControlHandle: Failed to find subscriber...");
+                trace.TraceEvent(TraceEventType.Error, 0, "BatchSpecificReturnProxyPrepareAndControlHandle: Failed to find subscriber...");
             }
         }
 
@@ -1338,17 +1337,17 @@ namespace PRIRORA.AssignerService
         /// <param name="m">
         /// The parameter for the callback.
         /// </param>
-        private void SelectNode(AssignerServiceSubscriberInfo subscriber, int functionHandle, MsgEventArgs m)
+        private void SpecificReturnProxyDisplayMessage(AssignerServiceSubscriberInfo subscriber, int functionHandle, MsgEventArgs m)
         {
             try
             {
                 // The gate is checked when the queued task runs, not when it was queued, so
                 // turning sending off also stops tasks already waiting.
-                if (uriInitialized)
+                if (allowDisplay)
                 {
                     subscriber.Context.GetCallbackChannel<IAssignerServiceCallback>().
                         ReturnProxyDisplayMessage(
-                        filterInitialized.ServerInstanceId,
+                        serverData.ServerInstanceId,
                         subscriber.ClientsIdeaOfServerLocation,
                         functionHandle,
                         m);
@@ -1356,10 +1355,10 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "Failed to return message to specific server.");
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "Error {0}", e);
                 // An aborted channel raises the fault path, which removes this client.
@@ -1369,20 +1368,20 @@ namespace PRIRORA.AssignerService
 
         public void BackgroundSpecificReturnProxyDisplayMessage(AssignerServiceSubscriberInfo subscriber, int functionHandle, MsgEventArgs m)
         {
-            // Fire-and-forget. Errors are handled inside SelectNode on the queue thread.
-            currentFilter.EnqueueTask(
-                () => this.SelectNode(subscriber, functionHandle, m));
+            // Fire-and-forget. Errors are handled inside SpecificReturnProxyDisplayMessage on the queue thread.
+            replyQueue.EnqueueTask(
+                () => this.SpecificReturnProxyDisplayMessage(subscriber, functionHandle, m));
         }
 
-        private void ExitMenuItem(AssignerServiceSubscriberInfo subscriber, int functionHandle, MsgEventArgs m)
+        private void SpecificReturnProxyAllDisplayMessage(AssignerServiceSubscriberInfo subscriber, int functionHandle, MsgEventArgs m)
         {
             try
             {
-                if (uriInitialized)
+                if (allowDisplay)
                 {
                     subscriber.Context.GetCallbackChannel<IAssignerServiceCallback>().
                         ReturnProxyAllDisplayMessage(
-                        filterInitialized.ServerInstanceId,
+                        serverData.ServerInstanceId,
                         subscriber.ClientsIdeaOfServerLocation,
                         functionHandle,
                         m);
@@ -1390,10 +1389,10 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "Failed to return all message to specific server.");
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "Error {0}", e);
                 subscriber.AbortChannel();
@@ -1402,11 +1401,11 @@ namespace PRIRORA.AssignerService
 
         public void BackgroundSpecificReturnProxyAllDisplayMessage(AssignerServiceSubscriberInfo subscriber, int functionHandle, MsgEventArgs m)
         {
-            currentFilter.EnqueueTask(
-                () => this.ExitMenuItem(subscriber, functionHandle, m));
+            replyQueue.EnqueueTask(
+                () => this.SpecificReturnProxyAllDisplayMessage(subscriber, functionHandle, m));
         }
 
-        private void SearchCommand(AssignerServiceSubscriberInfo subscriber)
+        private void SpecificPleaseResynchronise(AssignerServiceSubscriberInfo subscriber)
         {
             // Catch exceptions as otherwise a fault occurring in the context channel
             // will cause an exception which will cause the client to stop
@@ -1414,14 +1413,14 @@ namespace PRIRORA.AssignerService
             try
             {
                 subscriber.Context.GetCallbackChannel<IAssignerServiceCallback>().
-                    PleaseResynchronise(filterInitialized.ServerInstanceId, subscriber.ClientsIdeaOfServerLocation);
+                    PleaseResynchronise(serverData.ServerInstanceId, subscriber.ClientsIdeaOfServerLocation);
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "Failed to as server to please resynchronise.");
-                sessionID.TraceEvent(TraceEventType.Verbose,
+                trace.TraceEvent(TraceEventType.Verbose,
                                 0,
                                 "Error {0}", e);
                 subscriber.AbortChannel();
@@ -1430,15 +1429,15 @@ namespace PRIRORA.AssignerService
 
         public void BackgroundSpecificPleaseResynchronise(AssignerServiceSubscriberInfo subscriber)
         {
-            currentFilter.EnqueueTask(
-                () => this.SearchCommand(subscriber));
+            replyQueue.EnqueueTask(
+                () => this.SpecificPleaseResynchronise(subscriber));
         }
 
-        private void ResolveView()
+        private void StartClientChecker()
         {
             // A background thread, so it does not keep the process alive at exit. The loop also
             // stops on application shutdown.
-            var jobThread = new Thread(UpdateReference)
+            var jobThread = new Thread(CheckConnectedClients)
                             {
                                 Name = "Assigner Service Client Checker",
                                 Priority = ThreadPriority.BelowNormal,
@@ -1454,38 +1453,38 @@ namespace PRIRORA.AssignerService
 
         public int AssignerServiceVersion()
         {
-            return addressSet;
+            return ServiceVersion;
         }
 
         /// <summary>
         /// Create a multi-level command processor for Assigner Service
         /// </summary>
-        private void OrderProject()
+        private void RegisterCommands()
         {
             var level1000 = new CmdLevel("SERVice", "Assigenr Service diagnostics");
-            level1000.AddCmd(new Cmd("Subscribers", "List all subscribers", SplitSymbol));
-            level1000.AddCmd(new Cmd("Allow", "[t/f] Set/show sending of display info on/off", AddSelection));
-            level1000.AddCmd(new Cmd("COnnections", "List all connections", RebuildDomain));
-            level1000.AddCmd(new Cmd("SEndmessage", "<message> Send a diagnostic text message to all clients", ReduceFile));
+            level1000.AddCmd(new Cmd("Subscribers", "List all subscribers", ListSubscribers));
+            level1000.AddCmd(new Cmd("Allow", "[t/f] Set/show sending of display info on/off", AllowDisplay));
+            level1000.AddCmd(new Cmd("COnnections", "List all connections", ListConnections));
+            level1000.AddCmd(new Cmd("SEndmessage", "<message> Send a diagnostic text message to all clients", SendDiagnosticMessage));
             // The argument is in seconds, and the handler rejects values below 5.
-            level1000.AddCmd(new Cmd("Timeout", "<timeout secs> Set clients' timeout period in seconds", BatchBuildCondition, new MandatoryArgument("timeoutsec", "Client disconnect timeout in seconds")));
+            level1000.AddCmd(new Cmd("Timeout", "<timeout secs> Set clients' timeout period in seconds", SetTimeout, new MandatoryArgument("timeoutsec", "Client disconnect timeout in seconds")));
             Singleton<Interp>.Instance.FindOrAddLevel("ASSigner").AddCmd(level1000);
         }
 
         public void Show(string preamble)
         {
             Console.WriteLine("{0}Server (our) InstanceID [{1}]", preamble, ServerInstanceId);
-            Console.WriteLine("{0}Allow Display [{1}]", preamble, uriInitialized);
-            // Reads parentNames.Count without its lock, so the figure is only a snapshot.
-            Console.WriteLine("{0}Number of subscribers this server has connceted [{1}]", preamble, parentNames.Count);
+            Console.WriteLine("{0}Allow Display [{1}]", preamble, allowDisplay);
+            // Reads subscribers.Count without its lock, so the figure is only a snapshot.
+            Console.WriteLine("{0}Number of subscribers this server has connceted [{1}]", preamble, subscribers.Count);
             Console.WriteLine("{0}Server data:", preamble);
-            filterInitialized.PrintEditor(preamble + "  ");
+            serverData.Show(preamble + "  ");
         }
 
-        private void SplitSymbol()
+        private void ListSubscribers()
         {
             Console.WriteLine("Listing all subscribers:");
-            foreach (var subscriberInfo in IncreaseDomain())
+            foreach (var subscriberInfo in GetSubscribers())
             {
                 Console.WriteLine("{0}", subscriberInfo);
             }
@@ -1494,14 +1493,14 @@ namespace PRIRORA.AssignerService
         /// <summary>
         /// Lists the clients.
         /// </summary>
-        private void RebuildDomain()
+        private void ListConnections()
         {
             Console.WriteLine("Client Connections:");
-            var clients = CheckWindow();
+            var clients = GetClientList();
             int index = 0;
             foreach (var clientData in clients)
             {
-                var subInfo = UnregisterBookmark(clientData.InstanceId);
+                var subInfo = GetSubscriber(clientData.InstanceId);
                 int idleTicks;
                 if (subInfo != null)
                 {
@@ -1521,22 +1520,22 @@ namespace PRIRORA.AssignerService
         /// <summary>
         /// Sets the indicator that allows sending of messages for display to clients.
         /// </summary>
-        private void AddSelection()
+        private void AllowDisplay()
         {
             // With no argument the current value is only printed.
             if (!Singleton<Interp>.Instance.EndOfLine())
             {
-                uriInitialized = Singleton<Interp>.Instance.GetBoolean();
+                allowDisplay = Singleton<Interp>.Instance.GetBoolean();
             }
-            Console.WriteLine("Allow display is set to {0}", uriInitialized);
+            Console.WriteLine("Allow display is set to {0}", allowDisplay);
         }
 
-        private IEnumerable<ClientConnectionData> CheckWindow()
+        private IEnumerable<ClientConnectionData> GetClientList()
         {
             List<ClientConnectionData> clients;
-            lock (categoryInstance)
+            lock (connectionsLock)
             {
-                clients = (from client in dataList.Values select client).ToList();
+                clients = (from client in clientConnections.Values select client).ToList();
             }
             return clients;
         }
@@ -1544,7 +1543,7 @@ namespace PRIRORA.AssignerService
         /// <summary>
         /// Sends the diagnostic message.
         /// </summary>
-        private void ReduceFile()
+        private void SendDiagnosticMessage()
         {
             string diagText = Singleton<Interp>.Instance.RestOfLine();
             AllReturnMessage(diagText);
@@ -1556,7 +1555,7 @@ namespace PRIRORA.AssignerService
         /// <param name="cval">
         /// List of user argument values.
         /// </param>
-        private void BatchBuildCondition(UserArgumentValues cval)
+        private void SetTimeout(UserArgumentValues cval)
         {
             int timeoutSecs;
             if (cval.GetInt32ValueForArgument("timeoutsec", out timeoutSecs))
@@ -1569,7 +1568,7 @@ namespace PRIRORA.AssignerService
                     return;
                 }
                 Console.WriteLine("Setting disconnect timeout to {0} secs)", timeoutSecs);
-                generatorEnabled = timeoutSecs * 1000;
+                clientTimeoutMs = timeoutSecs * 1000;
             }
         }
 
@@ -1579,35 +1578,35 @@ namespace PRIRORA.AssignerService
         /// <param name="method">
         /// method name
         /// </param>
-        /// <param name="idleMs">
+        /// <param name="startTicks">
         /// time of starting of method
         /// </param>
         /// <param name="maxElaspsMs">
         /// how long is too long
         /// </param>
-        private void AllocateAssembly(string method, int idleMs, int maxElaspsMs = parentUrl)
+        private void CheckOperationTime(string method, int startTicks, int maxElaspsMs = FastOperationMs)
         {
             // Timing is only checked in development mode. The start value is a TickCount, and the
             // subtraction handles wrap-around.
             if (ProcessUtil.IsInDevelopmentMode)
             {
-                int totMs = Environment.TickCount - idleMs;
+                int totMs = Environment.TickCount - startTicks;
                 if (totMs > maxElaspsMs)
                 {
-                    sessionID.TraceEvent(TraceEventType.Warning,
+                    trace.TraceEvent(TraceEventType.Warning,
                                     0,
                                     "IAssigner service operation \"{0}\" took too long ({1}ms)", method, totMs);
                 }
             }
         }
 
-        private bool PrintActivator(int instanceID)
+        private bool CheckSubscriberExistsAndUpdateTicks(int instanceID)
         {
             int startTicks = Environment.TickCount;
             bool rc = false;
             try
             {
-                AssignerServiceSubscriberInfo subscriberInfo = UnregisterBookmark(instanceID);
+                AssignerServiceSubscriberInfo subscriberInfo = GetSubscriber(instanceID);
                 if (subscriberInfo != null)
                 {
                     subscriberInfo.LastUpdateTicks = Environment.TickCount;
@@ -1616,59 +1615,59 @@ namespace PRIRORA.AssignerService
             }
             catch (Exception e)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "CheckSubscriberExistsAndUpdateTicks: Exception: {0}", e);
             }
             finally
             {
-                AllocateAssembly("CheckSubscriberExistsAndUpdateTicks", startTicks);
+                CheckOperationTime("CheckSubscriberExistsAndUpdateTicks", startTicks);
             }
             return rc;
         }
 
-        private ClientConnectionData UnregisterSymbol(ClientSubscriptionRequestArgs callArgs)
+        private ClientConnectionData ConnectClient(ClientSubscriptionRequestArgs callArgs)
         {
             // A random ID. In the rare case it matches a live client, that client is disconnected
-            // first, so the dataList.Add in JoinServer does not throw.
+            // first, so the clientConnections.Add in AddConnection does not throw.
             int newClientInstanceID = NextInstanceId();
-            if (CloseIcon(newClientInstanceID) != null)
+            if (GetClientData(newClientInstanceID) != null)
             {
-                sessionID.TraceEvent(TraceEventType.Error,
+                trace.TraceEvent(TraceEventType.Error,
                                 0,
                                 "ConnectClient: There is already a client with instance ID {0} - removing...", newClientInstanceID);
-                ChangeDockingPane(newClientInstanceID, "Client is connecting with same ID!");
+                DisconnectClient(newClientInstanceID, "Client is connecting with same ID!");
             }
-            var client = QuoteBitmap(callArgs.ClientDetails, newClientInstanceID);
+            var client = AddNewClient(callArgs.ClientDetails, newClientInstanceID);
             // The client is stored, subscribed and marked connected before the connection-change
             // event is queued, so handlers see the connected status.
-            ReplacePane(client, callArgs.ServerLocationFromClient, "ConnectClient");
+            AddServiceAndAssignerSubscriber(client, callArgs.ServerLocationFromClient, "ConnectClient");
             client.ClientStatus = ClientConnectionStatus.ConnectedOk;
-            ConnectPath(client);
+            CallClientConnectionChange(client);
             return client;
         }
 
-        private void ChangeDockingPane(int clientInstanceId, string reason)
+        private void DisconnectClient(int clientInstanceId, string reason)
         {
-            ClientConnectionData clientData = CloseIcon(clientInstanceId);
+            ClientConnectionData clientData = GetClientData(clientInstanceId);
             if (clientData != null)
             {
-                sessionID.TraceEvent(TraceEventType.Information,
+                trace.TraceEvent(TraceEventType.Information,
                                 0,
                                 "DisconnectClient: Disconnect client with ID {0} because \"{1}\"", clientInstanceId, reason);
                 // The contains check and the removal happen under one lock, so another thread
                 // cannot remove this subscriber in between.
-                lock (parentNames)
+                lock (subscribers)
                 {
-                    if (parentNames.ContainsKey(clientData.InstanceId))
+                    if (subscribers.ContainsKey(clientData.InstanceId))
                     {
-                        RegisterOutline(clientData, "DisconnectClient");
+                        RemoveServiceAndAssignerSubscriberInfo(clientData, "DisconnectClient");
                     }
                 }
                 // Marked disconnecting, not removed. The checker thread closes the channel and
                 // deletes the entry on its next pass.
                 clientData.ClientStatus = ClientConnectionStatus.Disconnected;
-                ConnectPath(clientData);
+                CallClientConnectionChange(clientData);
             }
         }
         #endregion AssignerServiceCmdInterp
