@@ -27,7 +27,7 @@ namespace PRIRORA.AssignerLib
         
         public AssignerVariable(string name, AssignerFunctionLocation location)
         {
-            m_unmatchedName = name;
+            m_name = name;
             // Both the application-defined function and the name looked up by controller-defined
             // variables use the "_Function" suffix.
             string functionName = name + "_Function";
@@ -77,7 +77,7 @@ namespace PRIRORA.AssignerLib
 
         protected override void Show(string preamble)
         {
-            Console.WriteLine("{0}Name:\"{1}\"", preamble, m_unmatchedName);
+            Console.WriteLine("{0}Name:\"{1}\"", preamble, m_name);
             Console.WriteLine("{0}Value:{1}", preamble, m_value);
             Console.WriteLine("{0}Value Set:{1}", preamble, m_valueReady);
 
@@ -187,13 +187,13 @@ namespace PRIRORA.AssignerLib
             {
                 m_value = input;
             }
-            s_trace.TraceEvent(TraceEventType.Information, 0, "AssignerVariable \"{0}\" SetValue called with {1}", m_unmatchedName, input);
+            s_trace.TraceEvent(TraceEventType.Information, 0, "AssignerVariable \"{0}\" SetValue called with {1}", m_name, input);
             // Raised on the caller's thread, outside the lock, so handlers may read Value without
             // deadlock.
             if (OnValueChanged != null)
             {
                 s_trace.TraceEvent(TraceEventType.Information, 0, "    - and calling OnValueChanged...");
-                OnValueChanged(m_unmatchedName, input);
+                OnValueChanged(m_name, input);
             }
         }
         #endregion
@@ -236,7 +236,7 @@ namespace PRIRORA.AssignerLib
                 lock (m_valueSync)
                 {
                     // Every read is traced and holds the lock while the trace is written.
-                    s_trace.TraceEvent(TraceEventType.Information, 0, "AssignerVariable \"{0}\" returning {1}", m_unmatchedName, m_value);
+                    s_trace.TraceEvent(TraceEventType.Information, 0, "AssignerVariable \"{0}\" returning {1}", m_name, m_value);
                     return m_value;
                 }
             }
@@ -247,7 +247,7 @@ namespace PRIRORA.AssignerLib
 
         // value container that is manipulated via get/set
         private readonly object m_valueSync = new object();
-        private readonly string m_unmatchedName;
+        private readonly string m_name;
         private T m_value;
         private bool m_valueReady;
         #endregion

@@ -16,11 +16,11 @@ namespace PRIRORA.AssignerLib
         public AutoEventAssignerControl(string name = ForwardingProgressBarName, AssignerRegularity regularity = AssignerRegularity.PerAutomatic,
                                         int regular = 0, int index = 0) : base(
                 regularity == AssignerRegularity.PerAutomatic && string.IsNullOrEmpty(name) ? ForwardingProgressBarName : name, regularity,
-                regularity == AssignerRegularity.PerAutomatic ? Interlocked.Increment(ref categoryInstance) : regular, index) { }
+                regularity == AssignerRegularity.PerAutomatic ? Interlocked.Increment(ref automaticRegular) : regular, index) { }
 
         /// <summary>Name of Automagically created Progress Bar</summary>
         private const string ForwardingProgressBarName = "Automatic";
 
-        private static int categoryInstance = 0;
+        private static int automaticRegular = 0;
     }
 }

@@ -19,7 +19,7 @@ namespace PRIRORA.AssignerLib
         /// <summary>
         /// False until the first Prepare, so no value is forwarded before one.
         /// </summary>
-        private bool childSession;
+        private bool outputValid;
 
         /// <summary>
         /// When the output is not valid, subscribers are sent a null args value to clear the
@@ -28,14 +28,14 @@ namespace PRIRORA.AssignerLib
         public override void Prepare(PrepareEventArgs e)
         {
             base.Prepare(e);
-            childSession = e.OutputValid == OutputValidity.OutputValid;
-            if (!childSession)
+            outputValid = e.OutputValid == OutputValidity.OutputValid;
+            if (!outputValid)
                 DisplayIfValidChanged?.Invoke(this, null);
         }
         public override void Display(ValueEventArgs e)
         {
             base.Display(e);
-            if (childSession)
+            if (outputValid)
                 DisplayIfValidChanged?.Invoke(this, e);
         }
 

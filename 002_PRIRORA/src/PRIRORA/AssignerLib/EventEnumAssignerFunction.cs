@@ -8,12 +8,12 @@ namespace PRIRORA.AssignerLib
 	/// </summary>
 	public class EventEnumAssignerFunction<TEnum> : EnumAssignerFunction<TEnum> where TEnum : struct
 	{
-		private readonly Action<TEnum> nextPath;
+		private readonly Action<TEnum> action;
 
 		public EventEnumAssignerFunction (string name, AssignerRegularity regularity, int regular, int index, TEnum initialValue, Action<TEnum> action) : 
 			base(name, regularity, regular, index, initialValue)
 		{
-			nextPath = action;
+			this.action = action;
 		}
 
 		protected internal override void Input (ValueEventArgs e)
@@ -23,7 +23,7 @@ namespace PRIRORA.AssignerLib
 			{
 				// The action is not checked for null when stored, so a null action fails here on
 				// the first matching input.
-				nextPath (valueEventArgs.EnumValue);
+				action (valueEventArgs.EnumValue);
 			}
 		}
 	}

@@ -18,22 +18,22 @@ namespace PRIRORA.Diagnostics {
 
         protected ListControlsCommand() { }
 
-        protected static readonly Argument dataList =
+        protected static readonly Argument name =
                                new SwitchValueArgument('n', NameKey, "Control name enclosed in quotes.");
-        protected static readonly Argument parentNames =
+        protected static readonly Argument regularity =
                                new SwitchValueArgument('a', RegularityKey, "Control AssignerRegularity.");
-        protected static readonly Argument addressSet =
+        protected static readonly Argument regular =
                                new SwitchValueArgument('r', RegularKey, "Control regular.");
-        protected static readonly Argument pathLength =
+        protected static readonly Argument index =
                                new SwitchValueArgument('i', IndexKey, "Control index.");
 
         protected static Argument[] StandardArguments {
             get {
                 return new Argument[]{
-                    dataList,
-                    parentNames,
-                    addressSet,
-                    pathLength,
+                    name,
+                    regularity,
+                    regular,
+                    index,
                     CsvExtensions.FilePathArgument
             };
             }
