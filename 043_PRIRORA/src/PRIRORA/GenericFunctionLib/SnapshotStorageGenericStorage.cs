@@ -164,18 +164,18 @@ namespace PRIRORA.GenericFunctionLib
 		/// <summary>
 		/// True while playout of values into the function is blocked.
 		/// </summary>
-		private bool lastContainer;
+		private bool m_blockPlayout;
 
 		/// <summary>
 		/// Value to hold while storage is suspended.
 		/// </summary>
-		private ValueEventArgs childReason;
+		private ValueEventArgs m_suspendedValue;
 
 		/// <summary>
 		/// object used to lock when the storage suspend
 		/// feature is enabled.
 		/// </summary>
-		private static readonly object nextCaption = new object();
+		private static readonly object s_suspendLock = new object();
 
 		#endregion Storage Suspend
 
@@ -184,7 +184,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// <summary>
 		/// Automation entity created by the property store automator when the storage is registered for dynamic automation.
 		/// </summary>
-		private IAutomatedEntity parentFilter;
+		private IAutomatedEntity m_automatedEntity;
 
 		/// <summary>
 		/// Contains a list of instances of GF storage which should have dynamic automation turned on
@@ -199,9 +199,9 @@ namespace PRIRORA.GenericFunctionLib
 		/// SnapshotStorageGenericStorage as an IGenericStorageAutomator which is capable of creating
 		/// IAutomatedEntity instances for SnapshotStorageGenericStorage.
 		/// </summary>
-		private static IGenericStorageAutomator currentPropStore;
+		private static IGenericStorageAutomator s_genericStorageAutomator;
 
-		private static bool previousManager;
+		private static bool s_sceneRecallAlwaysAppliesDynamicAutomationWrite;
 
 		/// <summary>
 		/// A notice which is fired whenever the user does anything which could
@@ -215,7 +215,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// <summary>
 		/// Managed thread id passed to PrepareForFire.
 		/// </summary>
-		private int filterPosition;
+		private int m_prepareForFireThreadId;
 
 		#endregion State Variables
 
@@ -277,7 +277,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// <summary>
 		/// Suspend the use of storage on this leaf (storing and recalling)
 		/// </summary>
-		public bool SuspendStorage { get { return (childReason != null); } }
+		public bool SuspendStorage { get { return (m_suspendedValue != null); } }
 
 
 		/// <summary>
@@ -286,7 +286,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// to indicate that versions below 4.5 lacked this feature so backward
 		/// compatibility is handled legacy style.
 		/// </summary>
-		public static bool SceneRecallAlwaysAppliesDynamicAutomationWrite { get { return previousManager; } set { previousManager = value; } }
+		public static bool SceneRecallAlwaysAppliesDynamicAutomationWrite { get { return s_sceneRecallAlwaysAppliesDynamicAutomationWrite; } set { s_sceneRecallAlwaysAppliesDynamicAutomationWrite = value; } }
 
 		/// <summary>
 		/// Any code wishing to participate in the property store automation system should
@@ -297,8 +297,8 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// Only one automator may be registered; a second call asserts and then replaces the
 			// first.
-			PriroraAssert.Assert(currentPropStore == null, "Multiple calls to SnapshotStorageGenericStorage.RegisterGenericStorageAutomator");
-			currentPropStore = genericStorageAutomator;
+			PriroraAssert.Assert(s_genericStorageAutomator == null, "Multiple calls to SnapshotStorageGenericStorage.RegisterGenericStorageAutomator");
+			s_genericStorageAutomator = genericStorageAutomator;
 		}
 
 		/// <summary>
@@ -309,7 +309,7 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// The regularity check comes first, so a storage whose regularity is not automated
 			// never consumes its explicit setting.
-			if (currentPropStore != null && currentPropStore.RegularityShouldBeAutomatedByDefault(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity))
+			if (s_genericStorageAutomator != null && s_genericStorageAutomator.RegularityShouldBeAutomatedByDefault(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity))
 			{
 				bool automate;
 				bool explicitlySet = false;
@@ -326,10 +326,10 @@ namespace PRIRORA.GenericFunctionLib
 				}
 
 				if (!explicitlySet)
-					automate = currentPropStore.AutoSectionShouldBeAutomatedByDefault(m_autoSection);
+					automate = s_genericStorageAutomator.AutoSectionShouldBeAutomatedByDefault(m_autoSection);
 
 				if (automate)
-					parentFilter = currentPropStore.BuildAutomatedEntity(this);
+					m_automatedEntity = s_genericStorageAutomator.BuildAutomatedEntity(this);
 			}
 		}
 
@@ -391,7 +391,7 @@ namespace PRIRORA.GenericFunctionLib
 					valueOrigin = FunctionNewValueOrigin.SnapshotRecall;
 				else
 				{
-					int? threadId = currentPropStore?.PlaybackThreadId;
+					int? threadId = s_genericStorageAutomator?.PlaybackThreadId;
 					if (threadId.HasValue && (threadId == Thread.CurrentThread.ManagedThreadId))
 						valueOrigin = FunctionNewValueOrigin.DynamicAutomationPlayback;
 				}
@@ -419,10 +419,10 @@ namespace PRIRORA.GenericFunctionLib
 
 			// If we ourselves control dynamic automation then add this event into the dynamic automation record unless the change being made
 			// it itself as the result of playing back an automation event.
-			if (parentFilter != null)
-				if ((valueOrigin != FunctionNewValueOrigin.DynamicAutomationPlayback) || ((!Loading && parentFilter.InWrite())))
-					if (childReason == null)
-						parentFilter.AddEvent(ungroupedVal, false);
+			if (m_automatedEntity != null)
+				if ((valueOrigin != FunctionNewValueOrigin.DynamicAutomationPlayback) || ((!Loading && m_automatedEntity.InWrite())))
+					if (m_suspendedValue == null)
+						m_automatedEntity.AddEvent(ungroupedVal, false);
 		}
 
 		#endregion Store Event
@@ -448,20 +448,20 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// While playout is blocked the value is dropped entirely, not even held for a later
 			// unsuspend.
-			if (lastContainer)
+			if (m_blockPlayout)
 				return;
 
 			bool hasReason = false;
 
 			// The suspend check and the update of the held value happen under one lock so
 			// SetSuspendStorage cannot clear the held value between them.
-			lock (nextCaption)
+			lock (s_suspendLock)
 			{
-				if (childReason != null)
+				if (m_suspendedValue != null)
 				{
 					// Just keep track of the passed in value - we want to do this even
 					// within nested suspends.
-					childReason = ungroupedVal;
+					m_suspendedValue = ungroupedVal;
 				}
 				else
 				{
@@ -497,10 +497,10 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// Only applies when recall is configured to always write automation and this storage
 			// owns an automation entity.
-			if (parentFilter != null && SceneRecallAlwaysAppliesDynamicAutomationWrite)
+			if (m_automatedEntity != null && SceneRecallAlwaysAppliesDynamicAutomationWrite)
 			{
 				// When a recall has occurred, set the value in case it does not currently match the recalled value
-				parentFilter.AddEvent(ungroupedVal, false);
+				m_automatedEntity.AddEvent(ungroupedVal, false);
 			}
 		}
 
@@ -516,12 +516,12 @@ namespace PRIRORA.GenericFunctionLib
 				if (suspend)		// to suspend
 				{
 					// Store value to hold while storage is suspended
-					lock (nextCaption)
+					lock (s_suspendLock)
 					{
 						// The value in force at suspend time is held and returned by
 						// GetUngroupedValueToUse, so stores during the suspend see this value, not
 						// live changes.
-						childReason = GenericFunction.CurrentUngroupedValue;
+						m_suspendedValue = GenericFunction.CurrentUngroupedValue;
 					}
 				}
 				else				// to unsuspend
@@ -532,13 +532,13 @@ namespace PRIRORA.GenericFunctionLib
 					Loading = true;
 					// Put the function back for its last recorded value (a call to PlayoutValue
 					//   sets the value even though it is suspended).
-					GenericFunction.SetValue(childReason, false, FunctionNewValueOrigin.Unknown);
+					GenericFunction.SetValue(m_suspendedValue, false, FunctionNewValueOrigin.Unknown);
 					// Stop using the stored value to hold while the storage is suspended
-					lock (nextCaption)
+					lock (s_suspendLock)
 					{
 						// Cleared only after DetachVector so SuspendStorage stays true while the
 						// restore runs and StoreEvent does not add automation events for it.
-						childReason = null;
+						m_suspendedValue = null;
 					}
 					Loading = false;
 				}
@@ -553,7 +553,7 @@ namespace PRIRORA.GenericFunctionLib
 		public void SetBlockPlayout(bool blockPlayout)
 		{
 			// No lock is taken; PlayoutValue reads this flag before touching the suspend lock.
-			lastContainer = blockPlayout;
+			m_blockPlayout = blockPlayout;
 		}
 
 		/// <summary>
@@ -643,7 +643,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// </summary>
 		protected ValueEventArgs GetUngroupedValueToUse()
 		{
-			return childReason ?? GenericFunction.CurrentUngroupedValue;
+			return m_suspendedValue ?? GenericFunction.CurrentUngroupedValue;
 		}
 
 
@@ -700,7 +700,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// </summary>
 		public IAutomatedEntity GetAutomatedEntity()
 		{
-			return parentFilter;
+			return m_automatedEntity;
 		}
 
 		/// <summary>
@@ -902,7 +902,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// <summary>
 		/// A property specifying which thread we are on.
 		/// </summary>
-		private int PrepareForFireThreadId { get { return filterPosition; } set { filterPosition = value; } }
+		private int PrepareForFireThreadId { get { return m_prepareForFireThreadId; } set { m_prepareForFireThreadId = value; } }
 
 		/// <summary>
 		/// Reset order matters: the memento is cleared and m_somethingToFire set false before the
