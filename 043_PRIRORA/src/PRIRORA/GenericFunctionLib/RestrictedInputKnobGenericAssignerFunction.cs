@@ -11,7 +11,7 @@ namespace PRIRORA.GenericFunctionLib
 	/// </summary>
 	public class RestrictedInputKnobGenericAssignerFunction : KnobGenericAssignerFunction
 	{
-		private static readonly SeverityTraceSource rootPath = new SeverityTraceSource("RestrictedInputKnobGenericAssignerFunction");
+		private static readonly SeverityTraceSource trace = new SeverityTraceSource("RestrictedInputKnobGenericAssignerFunction");
 
 		private readonly RestrictedInputIntRealGenericFunction restrictedInputFunction;
 
@@ -77,7 +77,7 @@ namespace PRIRORA.GenericFunctionLib
 			if (realVal == null)
 			{
 				// A non-real result is passed through with the base's ignoreAction, not rejected.
-				rootPath.TraceEvent(TraceEventType.Error, 0, "Invalid ValueEventArgs.");
+				trace.TraceEvent(TraceEventType.Error, 0, "Invalid ValueEventArgs.");
 				return val;
 			}
 

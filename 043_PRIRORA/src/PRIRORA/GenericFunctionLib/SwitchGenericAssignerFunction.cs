@@ -89,7 +89,7 @@ namespace PRIRORA.GenericFunctionLib
 		private SwitchGenericAssignerFunction.LedValue m_offLedValue;
 		private SwitchGenericAssignerFunction.LedValue m_onDueToGroupLedValue;
 
-		private static readonly SeverityTraceSource rootPath = new SeverityTraceSource("SwitchGenericAssignerFunction");
+		private static readonly SeverityTraceSource trace = new SeverityTraceSource("SwitchGenericAssignerFunction");
 
 		/// <summary>
 		/// Constructor 
@@ -185,7 +185,7 @@ namespace PRIRORA.GenericFunctionLib
 		public override ValueEventArgs AssignerAction(ValueEventArgs currentDisplayValue, ValueEventArgs currentUngroupedValue, ValueEventArgs linkedRawInputVal,
 			out bool ignoreAction)
 		{
-			rootPath.TraceEvent(TraceEventType.Verbose, 0, "processing an input {0} current is {1}, {2}",
+			trace.TraceEvent(TraceEventType.Verbose, 0, "processing an input {0} current is {1}, {2}",
 				linkedRawInputVal, currentDisplayValue, currentUngroupedValue);
 
 			ignoreAction = false;
@@ -227,7 +227,7 @@ namespace PRIRORA.GenericFunctionLib
 			else
 			{//invalid
 				// Unknown input types are logged and ignored rather than thrown.
-				rootPath.TraceEvent(TraceEventType.Error, 0, "SwitchGenericAssignerFunction {0} passed value of type {1}", Name, linkedRawInputVal.GetType());
+				trace.TraceEvent(TraceEventType.Error, 0, "SwitchGenericAssignerFunction {0} passed value of type {1}", Name, linkedRawInputVal.GetType());
 				boolVal = false;
 				ignoreAction = true;
 			}

@@ -14,7 +14,7 @@ namespace PRIRORA.GenericFunctionLib
 	/// </summary>
 	public class TextGenericAssignerFunction : GenericAssignerFunction
 	{
-		private static readonly SeverityTraceSource rootPath = new SeverityTraceSource("TextGenericAssignerFunction");
+		private static readonly SeverityTraceSource trace = new SeverityTraceSource("TextGenericAssignerFunction");
 
 		/// <summary>
 		/// name is the name and description to use
@@ -39,7 +39,7 @@ namespace PRIRORA.GenericFunctionLib
 			//linkedRawInputVal will be txt
 			if (!(linkedRawInputVal is TextValueEventArgs))
 			{
-				rootPath.TraceEvent(TraceEventType.Error, 0, "linkedRawInputVal is not a TextValueEventArgs, it is {0}", linkedRawInputVal.GetType());
+				trace.TraceEvent(TraceEventType.Error, 0, "linkedRawInputVal is not a TextValueEventArgs, it is {0}", linkedRawInputVal.GetType());
 				throw new ArgumentOutOfRangeException("linkedRawInputVal", "not a TextValueEventArgs");
 			}
 

@@ -9,8 +9,8 @@ namespace PRIRORA.SolraLor.GenericControl
     /// </summary>
     public abstract class IntRealFunction : IntRealGenericFunction, IParameterControllerFunction<int>, IParameterControllerFunction
     {
-        private Action<int> handlerHandle;
-        private ParameterController parentUrl;
+        private Action<int> _updateHardwareHandler;
+        private ParameterController parameterController;
 
         /// <summary>
         /// Constructor. Sets up an integer travel function with specified limits and default.
@@ -22,7 +22,7 @@ namespace PRIRORA.SolraLor.GenericControl
 
         GenericFunction IParameterControllerFunction.GenericFunction { get { return this; } }
 
-        ParameterController IParameterControllerFunction.ParameterController { get { return this.parentUrl; } set { this.parentUrl = value; } }
+        ParameterController IParameterControllerFunction.ParameterController { get { return this.parameterController; } set { this.parameterController = value; } }
 
         int IParameterControllerFunction<int>.CurrentValue { get { return base.CurrentIntValue; } }
 
@@ -44,7 +44,7 @@ namespace PRIRORA.SolraLor.GenericControl
         public virtual void SetUpdateHardwareHandler(Action<int> handler)
         {
             // Passing null disconnects the hardware; UpdateHardware then does nothing.
-            this.handlerHandle = handler;
+            this._updateHardwareHandler = handler;
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace PRIRORA.SolraLor.GenericControl
         {
             // Reads the handler once so a concurrent replacement cannot change it between the null
             // check and the call.
-            var updateHardwareHandler = this.handlerHandle;
+            var updateHardwareHandler = this._updateHardwareHandler;
             if (updateHardwareHandler != null)
                 updateHardwareHandler(CurrentIntValue);
         }

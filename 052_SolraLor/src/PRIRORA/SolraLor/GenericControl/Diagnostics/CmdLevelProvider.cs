@@ -9,13 +9,13 @@ namespace PRIRORA.SolraLor.GenericControl.Diagnostics {
   [PartCreationPolicy(CreationPolicy.Shared)]
   [Export]
   public sealed class CmdLevelProvider {
-    private static readonly CmdLevel categoryHeader = new CmdLevel("GenericControl", "Commands related to SolraLor.GenericControl.");
+    private static readonly CmdLevel cmdLevel = new CmdLevel("GenericControl", "Commands related to SolraLor.GenericControl.");
 
     [ImportingConstructor]
     private CmdLevelProvider(SolraLor.Diagnostics.CmdLevelProvider c) {
-      c.CmdLevel.AddCmd(categoryHeader);
+      c.CmdLevel.AddCmd(cmdLevel);
     }
 
-    public CmdLevel CmdLevel => categoryHeader;
+    public CmdLevel CmdLevel => cmdLevel;
   }
 }
