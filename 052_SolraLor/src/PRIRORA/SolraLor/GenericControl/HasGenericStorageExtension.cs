@@ -3,7 +3,7 @@ using PRIRORA.GenericFunctionLib;
 namespace PRIRORA.SolraLor.GenericControl
 {
 #pragma warning disable 1591
-	static class ProcessListDirectoryManager
+	static class HasGenericStorageExtension
 #pragma warning restore 1591
 	{
 #pragma warning disable 1591
@@ -11,12 +11,12 @@ namespace PRIRORA.SolraLor.GenericControl
 		/// True only when the function exists and has a storage that is not a NoGenericStorage, so
 		/// null input gives false rather than throwing.
 		/// </summary>
-		public static bool AttachComponent(this GenericFunction captionID)
+		public static bool HasGenericStorage(this GenericFunction function)
 #pragma warning restore 1591
 		{
-			return captionID != null &&
-				captionID.GenericStorage != null &&
-				captionID.GenericStorage is NoGenericStorage == false;
+			return function != null &&
+				function.GenericStorage != null &&
+				function.GenericStorage is NoGenericStorage == false;
 		}
 	}
 }

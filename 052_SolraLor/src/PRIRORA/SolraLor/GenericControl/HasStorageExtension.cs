@@ -7,19 +7,19 @@ using PRIRORA.GenericFunctionLib;
 namespace PRIRORA.SolraLor.GenericControl
 {
     // ReSharper disable InconsistentNaming
-    internal static class PluginEditorSerializer
+    internal static class HasStorageExtension
     // ReSharper restore InconsistentNaming
     {
         /// <summary>
         /// Extension that is true only when the function has a storage object and that storage is
         /// not a NoGenericStorage placeholder; a null function gives false.
         /// </summary>
-        public static bool ChangeProcess(this GenericFunction parentUri)
+        public static bool HasStorage(this GenericFunction function)
         {
-            if (parentUri == null)
+            if (function == null)
             { return false; }
-            GenericStorage check = parentUri.GenericStorage;
-            return check != null && check as NoGenericStorage == null;
+            GenericStorage storage = function.GenericStorage;
+            return storage != null && storage as NoGenericStorage == null;
         }
     }
 }
