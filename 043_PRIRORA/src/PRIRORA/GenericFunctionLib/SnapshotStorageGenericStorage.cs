@@ -192,7 +192,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// to be used by functions similar to TransferMixer where the user needs to indicate correct
 		/// dynamic automation settings. (See GF_0376 / SP_4236).
 		/// </summary>
-		private static readonly Dictionary<SnapshotStorageGenericStorage, bool> rootPath = new Dictionary<SnapshotStorageGenericStorage, bool>();
+		private static readonly Dictionary<SnapshotStorageGenericStorage, bool> s_dynamicAutomationRequests = new Dictionary<SnapshotStorageGenericStorage, bool>();
 
 		/// <summary>
 		/// Code wishing to participate in the property store automation system can register with
@@ -260,8 +260,8 @@ namespace PRIRORA.GenericFunctionLib
 			// Only an explicit setting is recorded; it is consumed and removed the first time the
 			// storage registers for automation.
 			if (dynamicallyAutomateValue.HasValue && Options.Options.SupportsDynamicAutomation)
-				lock (rootPath)
-					rootPath.Add(this, dynamicallyAutomateValue.Value);
+				lock (s_dynamicAutomationRequests)
+					s_dynamicAutomationRequests.Add(this, dynamicallyAutomateValue.Value);
 		}
 
 		#endregion Constructors
@@ -314,13 +314,13 @@ namespace PRIRORA.GenericFunctionLib
 				bool automate;
 				bool explicitlySet = false;
 
-				lock (rootPath)
+				lock (s_dynamicAutomationRequests)
 				{
-					if (rootPath.TryGetValue(this, out automate))
+					if (s_dynamicAutomationRequests.TryGetValue(this, out automate))
 					{
 						// Removed once read so the static dictionary does not keep the storage
 						// alive.
-						rootPath.Remove(this);
+						s_dynamicAutomationRequests.Remove(this);
 						explicitlySet = true;
 					}
 				}
@@ -712,34 +712,34 @@ namespace PRIRORA.GenericFunctionLib
 			PlayoutValue(recalledValue, FunctionNewValueOrigin.DynamicAutomationPlayback);
 		}
 
-		void ISnapshottable.StoreInSnapshot(ISnapshot windowID, StoreMode containerHeader, ISnapshotFilter containerHandle)
+		void ISnapshottable.StoreInSnapshot(ISnapshot snapshot, StoreMode storeMode, ISnapshotFilter filter)
 		{
 			ValueEventArgs v = GetUngroupedValueToUse();
 			bool storeAllowed = m_storeAllowed;
 
 			// A supplied filter overrides the filter set earlier through SetFilter for this one
 			// store.
-			if (containerHandle != null)
-				storeAllowed = containerHandle.Store(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, ((SnapshotStorageGenericStorage)GenericFunction.GenericStorage).m_autoSection);
+			if (filter != null)
+				storeAllowed = filter.Store(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, ((SnapshotStorageGenericStorage)GenericFunction.GenericStorage).m_autoSection);
 
 			if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
-				DebugMe(String.Format("{0}: storeAllowed [{1}] ({2})", containerHeader, storeAllowed, (containerHandle == null ? "No filter supplied" : "Using supplied filter")));
+				DebugMe(String.Format("{0}: storeAllowed [{1}] ({2})", storeMode, storeAllowed, (filter == null ? "No filter supplied" : "Using supplied filter")));
 
 			if (storeAllowed == false)
 				return;
 
 			// Only values differing from InitValue get a memento; a function at its init value is
 			// represented by no memento, which Fire treats as "play InitValue".
-			if (containerHeader == StoreMode.StoreNewCurrent)								// Store changes from Init to Current value and normally from some current memento
+			if (storeMode == StoreMode.StoreNewCurrent)								// Store changes from Init to Current value and normally from some current memento
 			{																				//	to Current value
 				SnapshotGenericStorageMemento vmemento = null;
 
 				if (v.Equals(GenericFunction.InitValue) == false)
 				{
-					windowID.Add(vmemento = new SnapshotGenericStorageMemento(this, v));
+					snapshot.Add(vmemento = new SnapshotGenericStorageMemento(this, v));
 
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
-						DebugMe(String.Format("{0}: Adding: Current to store is [{1}] Init is [{2}] Memento [{3}]", containerHeader, v, GenericFunction.InitValue, vmemento.Value));
+						DebugMe(String.Format("{0}: Adding: Current to store is [{1}] Init is [{2}] Memento [{3}]", storeMode, v, GenericFunction.InitValue, vmemento.Value));
 					
 				}
 					
@@ -747,20 +747,20 @@ namespace PRIRORA.GenericFunctionLib
 				// longer points at a stale memento.
 				m_currentMemento = vmemento;	// NB : necessary to set the current memento especially on a full hub store
 			}
-			else if ((containerHeader == StoreMode.StoreNewAll) || (containerHeader == StoreMode.StoreNewAllOrDefault))	// Set everything in the snapshot from the current values of the crosspoint, and normally left out at default
+			else if ((storeMode == StoreMode.StoreNewAll) || (storeMode == StoreMode.StoreNewAllOrDefault))	// Set everything in the snapshot from the current values of the crosspoint, and normally left out at default
 			{
 				// StoreNewAll stores every function; StoreNewAllOrDefault leaves out those still
 				// at InitValue.
-				if ((v.Equals(GenericFunction.InitValue) == false) || (containerHeader == StoreMode.StoreNewAll))	// Always store if StoreNewAll used
+				if ((v.Equals(GenericFunction.InitValue) == false) || (storeMode == StoreMode.StoreNewAll))	// Always store if StoreNewAll used
 				{
 					SnapshotGenericStorageMemento vmemento;
-					windowID.Add(vmemento = new SnapshotGenericStorageMemento(this, v));
+					snapshot.Add(vmemento = new SnapshotGenericStorageMemento(this, v));
 
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
-						DebugMe(String.Format("{0}: Adding: Current to store is [{1}] Init is [{2}] Memento [{3}]", containerHeader, v, GenericFunction.InitValue, vmemento.Value));
+						DebugMe(String.Format("{0}: Adding: Current to store is [{1}] Init is [{2}] Memento [{3}]", storeMode, v, GenericFunction.InitValue, vmemento.Value));
 				}
 			}
-			else if (containerHeader == StoreMode.StoreUpdateCurrent)						// Update stored memento to current value IFF its got a current memento, else add it as a new memento. Normally called
+			else if (storeMode == StoreMode.StoreUpdateCurrent)						// Update stored memento to current value IFF its got a current memento, else add it as a new memento. Normally called
 			{																				// from a flush from the Designer or on joining a session (after a NewSnapshot)
 				// With a current memento it is updated in place; without one a memento is only
 				// added if the value has left InitValue.
@@ -785,10 +785,10 @@ namespace PRIRORA.GenericFunctionLib
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 						DebugMe(String.Format("StoreUpdate: Adding: Current to store is [{0}] Init is [{1}]", v, GenericFunction.InitValue));
 					
-					windowID.Add(m_currentMemento = new SnapshotGenericStorageMemento(this, v));
+					snapshot.Add(m_currentMemento = new SnapshotGenericStorageMemento(this, v));
 				}
 			}
-			else if (containerHeader == StoreMode.StoreChangesFromCurrent)					// Store changes from current value to current value. Used by some functions to add a memento immediately. Normally called
+			else if (storeMode == StoreMode.StoreChangesFromCurrent)					// Store changes from current value to current value. Used by some functions to add a memento immediately. Normally called
 			{																				// from a flush on the Designer hub, when adding crosspoints from a TBMv3 input etc.. Normally used 
 																							// for functions which aren't snapshottable, but do need a memento added to snapshot (so that they 
 																							// reflect back from an incoming snapshot).
@@ -798,14 +798,14 @@ namespace PRIRORA.GenericFunctionLib
 				if (memento != null)
 				{
 					if (memento.Value.Equals(v) == false)
-						windowID.Add(new SnapshotGenericStorageMemento(this, v));
+						snapshot.Add(new SnapshotGenericStorageMemento(this, v));
 				}
 				else if (v.Equals(GenericFunction.InitValue) == false)
 				{
-					windowID.Add(new SnapshotGenericStorageMemento(this, v));
+					snapshot.Add(new SnapshotGenericStorageMemento(this, v));
 				}
 			}
-			else if (containerHeader == StoreMode.StoreModifyAbs)							// Modify snapshot and current memento, used mainly by Modify Lib
+			else if (storeMode == StoreMode.StoreModifyAbs)							// Modify snapshot and current memento, used mainly by Modify Lib
 			{																				// GFs to update the memento and store value.
 				// Absolute modify writes into the edit memento, creating and adding it when
 				// absent.
@@ -821,14 +821,14 @@ namespace PRIRORA.GenericFunctionLib
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 						DebugMe(String.Format("StoreModifyAbs: Adding: Current to store is [{0}] Init is [{1}]", v, GenericFunction.InitValue));
 					
-					windowID.Add(m_editMemento = new SnapshotGenericStorageMemento(this, v));
+					snapshot.Add(m_editMemento = new SnapshotGenericStorageMemento(this, v));
 				}
 			}
-			else if (containerHeader == StoreMode.StoreModifyRel)									// Modify snapshot and current memento, used mainly by Modify Lib GFs (e.g. modify)
+			else if (storeMode == StoreMode.StoreModifyRel)									// Modify snapshot and current memento, used mainly by Modify Lib GFs (e.g. modify)
 			{																						// to create a memento, if it doesn't already have one..
-				RelativeUpdate(windowID);
+				RelativeUpdate(snapshot);
 			}
-			else if (containerHeader == StoreMode.StoreModifyCurAbs)								// Modify current memento only.
+			else if (storeMode == StoreMode.StoreModifyCurAbs)								// Modify current memento only.
 			{
 				// Same as StoreModifyAbs but targets the current memento instead of the edit
 				// memento.
@@ -844,24 +844,24 @@ namespace PRIRORA.GenericFunctionLib
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 						DebugMe(String.Format("StoreModifyCurAbs: Adding: Current to store is [{0}] Init is [{1}]", v, GenericFunction.InitValue));
 					
-					windowID.Add(m_currentMemento = new SnapshotGenericStorageMemento(this, v));
+					snapshot.Add(m_currentMemento = new SnapshotGenericStorageMemento(this, v));
 				}
 			}
 			else
 			{
-				s_trace.TraceEvent(TraceEventType.Error, 0, "Unknown store mode {0}", containerHeader);
+				s_trace.TraceEvent(TraceEventType.Error, 0, "Unknown store mode {0}", storeMode);
 			}
 		}
 
-		void ISnapshottable.PendingChanges(ref bool windowID, ISnapshotFilter containerHeader, PendingChangesMode containerHandle)
+		void ISnapshottable.PendingChanges(ref bool changes, ISnapshotFilter filter, PendingChangesMode mode)
 		{
 			bool storeAllowed = m_storeAllowed;
 			
-			if (containerHeader != null)
-				storeAllowed = containerHeader.Store(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, m_autoSection);
+			if (filter != null)
+				storeAllowed = filter.Store(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, m_autoSection);
 
 			if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
-				DebugMe(String.Format("PendingChanges changes: storeAllowed [{0}] ({1})", storeAllowed, (containerHeader == null ? "No filter supplied" : "Using supplied filter")));
+				DebugMe(String.Format("PendingChanges changes: storeAllowed [{0}] ({1})", storeAllowed, (filter == null ? "No filter supplied" : "Using supplied filter")));
 
 			if (storeAllowed == false)
 				return;
@@ -873,30 +873,30 @@ namespace PRIRORA.GenericFunctionLib
 
 			// From the current snapshot a change means the value differs from the current memento,
 			// or from InitValue when there is none, matching what StoreUpdateCurrent would write.
-			if (containerHandle == PendingChangesMode.FromCurrentSnapshot)
+			if (mode == PendingChangesMode.FromCurrentSnapshot)
 			{
 				if (memento != null)							// We are going to call store update so we might add something
 				{
 					if (memento.Value.Equals(v) == false)		// into the dump or update a current memento if present, we only
-						windowID = true;						// really care if it would change the current memento.
+						changes = true;						// really care if it would change the current memento.
 				}
 				else
 				{
-					// windowID is only ever set true here, never false, so callers can accumulate
+					// changes is only ever set true here, never false, so callers can accumulate
 					// the result across many storages.
 					if (v.Equals(GenericFunction.InitValue) == false)
-						windowID = true;
+						changes = true;
 				}
 			}
 			else
 			{
 				// In other modes only a departure from InitValue counts as a pending change.
 				if (v.Equals(GenericFunction.InitValue) == false)
-					windowID = true;
+					changes = true;
 			}
 
 			if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
-				DebugMe(String.Format("PendingChanges changes:[{0}] Cur val:[{1}] Memento:[{2}]", windowID, v, m_currentMemento));
+				DebugMe(String.Format("PendingChanges changes:[{0}] Cur val:[{1}] Memento:[{2}]", changes, v, m_currentMemento));
 		}
 
 		/// <summary>
@@ -908,7 +908,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// Reset order matters: the memento is cleared and m_somethingToFire set false before the
 		/// recall filter decides, so a filtered-out function fires nothing.
 		/// </summary>
-		void ISnapshottable.PrepareForFire(int windowID)
+		void ISnapshottable.PrepareForFire(int threadId)
 		{
 			// Reset the memento
 			m_currentMemento = null;
@@ -918,7 +918,7 @@ namespace PRIRORA.GenericFunctionLib
 			m_somethingToFire = false;
 			// Recorded so StoreEvent can recognise values arriving on the recall thread as
 			// SnapshotRecall.
-			PrepareForFireThreadId = windowID;
+			PrepareForFireThreadId = threadId;
 
 			if (m_recallAllowed)
 				m_somethingToFire = true;
@@ -987,7 +987,7 @@ namespace PRIRORA.GenericFunctionLib
 				((ISnapshottable)this).Fire();
 		}
 
-		void ISnapshottable.FireToCrossfade(ISnapshotCrossfadeCollection windowID, SnapshotFilterArgs containerHeader)
+		void ISnapshottable.FireToCrossfade(ISnapshotCrossfadeCollection crossfadeCollection, SnapshotFilterArgs filterArgs)
 		{
 			if (m_somethingToFire)
 			{
@@ -1008,7 +1008,7 @@ namespace PRIRORA.GenericFunctionLib
 					if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 						DebugMe("FireToCrossfade: Add to the crossfade collection...");
 
-					AddToCrossfadeCollection(windowID, containerHeader);
+					AddToCrossfadeCollection(crossfadeCollection, filterArgs);
 				}
 				else
 				{
@@ -1025,26 +1025,26 @@ namespace PRIRORA.GenericFunctionLib
 				PlayoutValue(m_editMemento.Value, FunctionNewValueOrigin.SnapshotRecall);
 		}
 
-		void ISnapshottable.SetFilter(ISnapshotFilter windowID, FilterSetMode containerHeader, SnapshotFilterArgs containerHandle) 
+		void ISnapshottable.SetFilter(ISnapshotFilter filter, FilterSetMode mode, SnapshotFilterArgs filterArgs) 
 		{
 			// Store and recall permissions are kept separately, so FilterSetMode.Store leaves
 			// m_recallAllowed unchanged and vice versa.
-			if (containerHeader == FilterSetMode.Store || containerHeader == FilterSetMode.Both)
+			if (mode == FilterSetMode.Store || mode == FilterSetMode.Both)
 			{
-				m_storeAllowed = windowID.Store(
-					containerHandle == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular : containerHandle.Regular, 
-					containerHandle == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity : containerHandle.Regularity, 
+				m_storeAllowed = filter.Store(
+					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular : filterArgs.Regular, 
+					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity : filterArgs.Regularity, 
 					m_autoSection);
 
 				if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 					DebugMe(String.Format("SetFilter: m_storeAllowed set to {0}", m_storeAllowed));
 			}
 
-			if (containerHeader == FilterSetMode.Recall || containerHeader == FilterSetMode.Both)
+			if (mode == FilterSetMode.Recall || mode == FilterSetMode.Both)
 			{
-				m_recallAllowed = windowID.Recall(
-					containerHandle == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular : containerHandle.Regular, 
-					containerHandle == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity : containerHandle.Regularity, 
+				m_recallAllowed = filter.Recall(
+					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular : filterArgs.Regular, 
+					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity : filterArgs.Regularity, 
 					m_autoSection);
 
 				if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
