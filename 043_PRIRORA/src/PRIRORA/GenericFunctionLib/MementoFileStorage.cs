@@ -73,7 +73,7 @@ namespace PRIRORA.GenericFunctionLib
             // iterate on the list of all MementoFileStorageGenericStorage instances
             foreach (var genericStorage in m_genericStorageList)
             {
-                var sig = ((AssignableFunction)genericStorage.GenericFunction.GenericAssignerFunction).Id.SignatureString();
+                var sig = genericStorage.GenericFunction.GenericAssignerFunction.Id.SignatureString();
                 PriroraAssert.Assert(!m_genericStorageHash.ContainsKey(sig), "Duplicate function signatures found! (" + sig + ")");
                 // add the (signature of the function, ref to the MementoFileStorageGenericStorage) 
                 // pair to the hash table
@@ -96,7 +96,7 @@ namespace PRIRORA.GenericFunctionLib
                 {
                     s_trace.TraceEvent(TraceEventType.Verbose, 0,
                         string.Format("SetUnsavedDataFlag called by function {0}",
-                        ((AssignableFunction)func.GenericAssignerFunction).Id));
+                        func.GenericAssignerFunction.Id));
                 }
 
                 // only the change to "dirty" fires the event
@@ -243,7 +243,7 @@ namespace PRIRORA.GenericFunctionLib
                 foreach (var genericStorage in m_genericStorageList)
                 {
                     // add pair (function signature, current value) to hash table
-                    data.Add(((AssignableFunction)genericStorage.GenericFunction.GenericAssignerFunction).Id.SignatureString(),
+                    data.Add(genericStorage.GenericFunction.GenericAssignerFunction.Id.SignatureString(),
                         genericStorage.GenericFunction.CurrentUngroupedValue);
                 }
 

@@ -88,7 +88,7 @@ namespace PRIRORA.GenericFunctionLib
             {
                 s_trace.TraceEvent(TraceEventType.Error, 0,
                     string.Format("ApplyLoadedMementoValue threw on {0}: {1}",
-                    ((AssignableFunction)this.GenericFunction.GenericAssignerFunction).Id,
+                    this.GenericFunction.GenericAssignerFunction.Id,
                     ex));
             }
             finally

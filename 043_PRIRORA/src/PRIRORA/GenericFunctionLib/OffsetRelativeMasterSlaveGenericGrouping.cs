@@ -34,7 +34,7 @@ namespace PRIRORA.GenericFunctionLib
       if (double.IsInfinity(realValue))
       {
         // an infinite master offset cannot be removed
-        s_trace.TraceEvent(TraceEventType.Warning, 0, "OffsetRelativeMasterSlaveGenericGrouping.RemoveRelativeGrouping trapped infinity value for {0}.", ((AssignableFunction)GenericFunction.GenericAssignerFunction).Id);
+        s_trace.TraceEvent(TraceEventType.Warning, 0, "OffsetRelativeMasterSlaveGenericGrouping.RemoveRelativeGrouping trapped infinity value for {0}.", GenericFunction.GenericAssignerFunction.Id);
         // Returns the baseline, not the slave value, so the result stays finite.
         return masterWhenGrouped;
       }

@@ -166,7 +166,7 @@ namespace PRIRORA.GenericFunctionLib
             // With no filter, the function's own regularity and regular are used. Otherwise the
             // filter's values replace them.
             if (filterArgs == null)
-                crossfadeCollection.Add(((AssignableFunction)this.GenericFunction.GenericAssignerFunction).Regularity, ((AssignableFunction)this.GenericFunction.GenericAssignerFunction).Regular, m_autoSection, this, TransitionStyle.PercentageFade);
+                crossfadeCollection.Add(this.GenericFunction.GenericAssignerFunction.Regularity, this.GenericFunction.GenericAssignerFunction.Regular, m_autoSection, this, TransitionStyle.PercentageFade);
             else
                 crossfadeCollection.Add(filterArgs.Regularity, filterArgs.Regular, m_autoSection, this, TransitionStyle.PercentageFade);
         }

@@ -309,7 +309,7 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// The regularity check comes first, so a storage whose regularity is not automated
 			// never consumes its explicit setting.
-			if (s_genericStorageAutomator != null && s_genericStorageAutomator.RegularityShouldBeAutomatedByDefault(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity))
+			if (s_genericStorageAutomator != null && s_genericStorageAutomator.RegularityShouldBeAutomatedByDefault(GenericFunction.GenericAssignerFunction.Regularity))
 			{
 				bool automate;
 				bool explicitlySet = false;
@@ -344,10 +344,10 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			StringBuilder sb = new StringBuilder();
 
-			sb.Append("\"").Append(((AssignableFunction)GenericFunction.GenericAssignerFunction).Name).Append("\" ");
-			sb.Append(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity).Append(" ");
-			sb.Append(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular).Append(" (");
-			sb.Append(((AssignableFunction)GenericFunction.GenericAssignerFunction).Index).Append(")");
+			sb.Append("\"").Append(GenericFunction.GenericAssignerFunction.Name).Append("\" ");
+			sb.Append(GenericFunction.GenericAssignerFunction.Regularity).Append(" ");
+			sb.Append(GenericFunction.GenericAssignerFunction.Regular).Append(" (");
+			sb.Append(GenericFunction.GenericAssignerFunction.Index).Append(")");
 
 			return sb.ToString();
 		}
@@ -361,10 +361,10 @@ namespace PRIRORA.GenericFunctionLib
 		{
 			// Each -1 filter matches any regular or index; the name must match exactly and
 			// case-sensitively.
-			if (((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity == s_debugRegularity)
-				if (((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular == s_regular || s_regular == -1)
-					if (((AssignableFunction)GenericFunction.GenericAssignerFunction).Index == s_index || s_index == -1)
-						if (string.Equals(((AssignableFunction)GenericFunction.GenericAssignerFunction).Name, s_debugName, StringComparison.Ordinal))
+			if (GenericFunction.GenericAssignerFunction.Regularity == s_debugRegularity)
+				if (GenericFunction.GenericAssignerFunction.Regular == s_regular || s_regular == -1)
+					if (GenericFunction.GenericAssignerFunction.Index == s_index || s_index == -1)
+						if (string.Equals(GenericFunction.GenericAssignerFunction.Name, s_debugName, StringComparison.Ordinal))
 							s_trace.TraceEvent(TraceEventType.Verbose, 0, "{0} (suspend {1}): \"{2}\"", DescribeFunction(), SuspendStorage, mess);
 		}
 		
@@ -720,7 +720,7 @@ namespace PRIRORA.GenericFunctionLib
 			// A supplied filter overrides the filter set earlier through SetFilter for this one
 			// store.
 			if (filter != null)
-				storeAllowed = filter.Store(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, ((SnapshotStorageGenericStorage)GenericFunction.GenericStorage).m_autoSection);
+				storeAllowed = filter.Store(GenericFunction.GenericAssignerFunction.Regular, GenericFunction.GenericAssignerFunction.Regularity, ((SnapshotStorageGenericStorage)GenericFunction.GenericStorage).m_autoSection);
 
 			if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 				DebugMe(String.Format("{0}: storeAllowed [{1}] ({2})", storeMode, storeAllowed, (filter == null ? "No filter supplied" : "Using supplied filter")));
@@ -858,7 +858,7 @@ namespace PRIRORA.GenericFunctionLib
 			bool storeAllowed = m_storeAllowed;
 			
 			if (filter != null)
-				storeAllowed = filter.Store(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, m_autoSection);
+				storeAllowed = filter.Store(GenericFunction.GenericAssignerFunction.Regular, GenericFunction.GenericAssignerFunction.Regularity, m_autoSection);
 
 			if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
 				DebugMe(String.Format("PendingChanges changes: storeAllowed [{0}] ({1})", storeAllowed, (filter == null ? "No filter supplied" : "Using supplied filter")));
@@ -972,7 +972,7 @@ namespace PRIRORA.GenericFunctionLib
 			// Without filter args the function's own regularity and regular are used; with them
 			// the caller's values replace both.
 			if (filterArgs == null)
-				crossfadeCollection.Add(((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity, ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular, m_autoSection, this, TransitionStyle.SwitchAt);
+				crossfadeCollection.Add(GenericFunction.GenericAssignerFunction.Regularity, GenericFunction.GenericAssignerFunction.Regular, m_autoSection, this, TransitionStyle.SwitchAt);
 			else
 				crossfadeCollection.Add(filterArgs.Regularity, filterArgs.Regular, m_autoSection, this, TransitionStyle.SwitchAt);
 		}
@@ -1032,8 +1032,8 @@ namespace PRIRORA.GenericFunctionLib
 			if (mode == FilterSetMode.Store || mode == FilterSetMode.Both)
 			{
 				m_storeAllowed = filter.Store(
-					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular : filterArgs.Regular, 
-					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity : filterArgs.Regularity, 
+					filterArgs == null ? GenericFunction.GenericAssignerFunction.Regular : filterArgs.Regular, 
+					filterArgs == null ? GenericFunction.GenericAssignerFunction.Regularity : filterArgs.Regularity, 
 					m_autoSection);
 
 				if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
@@ -1043,8 +1043,8 @@ namespace PRIRORA.GenericFunctionLib
 			if (mode == FilterSetMode.Recall || mode == FilterSetMode.Both)
 			{
 				m_recallAllowed = filter.Recall(
-					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regular : filterArgs.Regular, 
-					filterArgs == null ? ((AssignableFunction)GenericFunction.GenericAssignerFunction).Regularity : filterArgs.Regularity, 
+					filterArgs == null ? GenericFunction.GenericAssignerFunction.Regular : filterArgs.Regular, 
+					filterArgs == null ? GenericFunction.GenericAssignerFunction.Regularity : filterArgs.Regularity, 
 					m_autoSection);
 
 				if (s_trace.Switch.ShouldTrace(TraceEventType.Verbose))
@@ -1309,10 +1309,10 @@ namespace PRIRORA.GenericFunctionLib
 				// Cloned so later changes to the function's live value do not alter the stored
 				// memento.
 				m_value = (ValueEventArgs)((AssignerArgs)mementoValue).Clone();
-				m_name = ((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Name;
-				m_regular = ((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regular;
-				m_regularity = ((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regularity;
-				m_index = ((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Index;
+				m_name = m_genericStorage.GenericFunction.GenericAssignerFunction.Name;
+				m_regular = m_genericStorage.GenericFunction.GenericAssignerFunction.Regular;
+				m_regularity = m_genericStorage.GenericFunction.GenericAssignerFunction.Regularity;
+				m_index = m_genericStorage.GenericFunction.GenericAssignerFunction.Index;
 				m_autoSection = m_genericStorage.m_autoSection;
 			}
             #endregion Constructors
@@ -1497,7 +1497,7 @@ namespace PRIRORA.GenericFunctionLib
 			public void ReconnectToThis(int regular, AssignerRegularity regularity, bool warningNotExpected = true)
 			{
 				// Already linked to the requested function, so no lookup is needed.
-				if ((m_genericStorage != null) && (((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regular == regular) && (((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regularity == regularity))
+				if ((m_genericStorage != null) && (m_genericStorage.GenericFunction.GenericAssignerFunction.Regular == regular) && (m_genericStorage.GenericFunction.GenericAssignerFunction.Regularity == regularity))
 					return;
 
 				// The old link is dropped first, so a failed lookup leaves the memento
@@ -1719,8 +1719,8 @@ namespace PRIRORA.GenericFunctionLib
 
 				// Shows the connected function's regular when it differs from the stored one, as
 				// after ReconnectToThis with another regular.
-				if ((m_genericStorage != null) && (((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regular != Regular))
-					marker += "{@" + ((AssignableFunction)m_genericStorage.GenericFunction.GenericAssignerFunction).Regular + "}";
+				if ((m_genericStorage != null) && (m_genericStorage.GenericFunction.GenericAssignerFunction.Regular != Regular))
+					marker += "{@" + m_genericStorage.GenericFunction.GenericAssignerFunction.Regular + "}";
 
 				StringBuilder sb = new StringBuilder();
 
