@@ -138,7 +138,7 @@ namespace SolraLor.GenericControl
 
             // ToDictionary throws if two mapped controllers share a FunctionId. The cast throws if
             // a controller's assigner function is not an AssignableFunction.
-            return parameter.MappedObjects.OfType<ParameterController>().ToDictionary(c => ((AssignableFunction)c.GenericFunction.GenericAssignerFunction).Id);
+            return parameter.MappedObjects.OfType<ParameterController>().ToDictionary(c => c.GenericFunction.GenericAssignerFunction.Id);
         }
 
         private static Dictionary<FunctionId, ParameterController> GetControllersInScope(UserArgumentValues args)

@@ -75,7 +75,7 @@ namespace PRIRORA.SolraLor.GenericControl {
 				// Takes the assigner function name up to its first space, then keeps only the part
 				// after the last dot. For example "A.B.Gain left" gives "A.B.Gain" and then
 				// "Gain"; a name without a dot is kept whole.
-				string name = new string( ((AssignableFunction) GenericFunction.GenericAssignerFunction).Name.TakeWhile( c => c != ' ' ).ToArray() );
+				string name = new string( GenericFunction.GenericAssignerFunction.Name.TakeWhile( c => c != ' ' ).ToArray() );
 				int lastIndex = name.LastIndexOf( '.' );
 				return lastIndex != -1 ? name.Substring( lastIndex + 1 ) : name;
 			}

@@ -50,7 +50,7 @@ namespace PRIRORA.SolraLor.GenericControl.Diagnostics
         {
             // Assumes the controller's generic assigner function is always an AssignableFunction;
             // any other type throws on the cast.
-            return ((AssignableFunction)controller.GenericFunction.GenericAssignerFunction).Id;
+            return controller.GenericFunction.GenericAssignerFunction.Id;
         }
 
         public static void Print(IEnumerable<ParameterController> controllers, bool verbose)
