@@ -226,7 +226,7 @@ namespace PRIRORA.GenericFunctionLib
         }
       }
 
-      // Runs outside the lock because it calls ViewPlugin and recurses into the slaves, which take
+      // Runs outside the lock because it calls ApplyDisplayValue and recurses into the slaves, which take
       // the lock again for themselves.
       ProcessGrouping(this.GenericFunction.CurrentUngroupedValue);
       MasterAdded(newMaster, moreMasterChangesToFollow);

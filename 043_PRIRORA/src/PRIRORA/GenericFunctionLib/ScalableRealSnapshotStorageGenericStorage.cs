@@ -313,7 +313,7 @@ namespace PRIRORA.GenericFunctionLib
             if (!this.GenericFunction.CurrentUngroupedValue.Equals(loadedValue))
             {
                 Loading = true;
-                // ShowfileClearing and Loading are only true while DetachVector runs, so handlers
+                // ShowfileClearing and Loading are only true while SetValue runs, so handlers
                 // reached from it can tell a load or clear apart.
                 ShowfileClearing = clearing;
                 this.GenericFunction.SetValue(loadedValue, false, FunctionNewValueOrigin.Unknown);

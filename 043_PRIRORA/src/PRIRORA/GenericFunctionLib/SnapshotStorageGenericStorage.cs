@@ -430,12 +430,12 @@ namespace PRIRORA.GenericFunctionLib
 		#region PlayoutValue
 
 		/// <summary>
-		/// Play the value 'ungroupedVal' back into the function, setting it all the way up the master GF chain using DetachVector so
+		/// Play the value 'ungroupedVal' back into the function, setting it all the way up the master GF chain using SetValue so
 		/// all values (others which are not current) are set.
 		/// 
-		/// Its very important that we use DetachVector, as the assigner caches went we use DetachVector, and it is also important
-		/// that this all the events relating to the DetachVector can behave correctly and set their current storage value (like
-		/// we do with the first detach vector).
+		/// Its very important that we use SetValue, as the assigner caches went we use SetValue, and it is also important
+		/// that this all the events relating to the SetValue can behave correctly and set their current storage value (like
+		/// we do with the first SetValue).
 		/// 
 		/// Note that if a add reason is set in the storage (because of storage suspend)
 		/// we don't playback the value until the add reason is removed again. We still
@@ -476,7 +476,7 @@ namespace PRIRORA.GenericFunctionLib
 				// that something will happen...
 				if (!GenericFunction.CurrentUngroupedValue.Equals(ungroupedVal))
 				{
-					// Loading stays true for the duration of DetachVector so StoreEvent can tell
+					// Loading stays true for the duration of SetValue so StoreEvent can tell
 					// that the resulting events come from our own playout and not from the user.
 					Loading = true;
 					GenericFunction.SetValue(ungroupedVal, true, valueOrigin);
@@ -484,7 +484,7 @@ namespace PRIRORA.GenericFunctionLib
 				}
 				else
 				{
-					// When the function already holds the recalled value DetachVector is skipped,
+					// When the function already holds the recalled value SetValue is skipped,
 					// so the automation record is written directly instead; otherwise a recall to
 					// an unchanged value would leave no automation event.
 					if (valueOrigin == FunctionNewValueOrigin.SnapshotRecall)
@@ -526,7 +526,7 @@ namespace PRIRORA.GenericFunctionLib
 				}
 				else				// to unsuspend
 				{
-					// DetachVector here replays the last value PlayoutValue recorded during the
+					// SetValue here replays the last value PlayoutValue recorded during the
 					// suspend, so the function ends where recall left it rather than where the
 					// user moved it.
 					Loading = true;
@@ -536,7 +536,7 @@ namespace PRIRORA.GenericFunctionLib
 					// Stop using the stored value to hold while the storage is suspended
 					lock (s_suspendLock)
 					{
-						// Cleared only after DetachVector so SuspendStorage stays true while the
+						// Cleared only after SetValue so SuspendStorage stays true while the
 						// restore runs and StoreEvent does not add automation events for it.
 						m_suspendedValue = null;
 					}
