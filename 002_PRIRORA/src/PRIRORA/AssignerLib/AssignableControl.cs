@@ -52,7 +52,7 @@ namespace PRIRORA.AssignerLib
                 }
             }
         }
-        internal void SearchForm() { ProcessDisconnection(); }
+        internal void NotifyDisconnection() { ProcessDisconnection(); }
 
         //------------------------------------------------------------------------------------------------------------------------------------------
         // Member Variables and Accessors:

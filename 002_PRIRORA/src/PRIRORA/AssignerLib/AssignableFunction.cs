@@ -629,7 +629,7 @@ namespace PRIRORA.AssignerLib
                     {
                         // Called on a snapshot, so a control removing itself during the call does
                         // not disturb this loop.
-                        control.SearchForm();
+                        control.NotifyDisconnection();
                     }
                 }
                 finally

@@ -43,7 +43,7 @@ namespace PRIRORA.AssignerLib
         /// </summary>
         public event EventHandler ProcessDisconnectChanged;
         /// <summary>
-        /// Raised both when a function is detached and through SearchForm.
+        /// Raised both when a function is detached and through NotifyDisconnection.
         /// </summary>
         protected override void ProcessDisconnection()
         {
