@@ -167,7 +167,7 @@ namespace PRIRORA.AssignerLib
         /**********************************************************************************
          Allow the state of our deep force to be updated.
         */
-        internal static bool SortDeployment { set => deepReport = value; }
+        internal static bool DeepReport { set => deepReport = value; }
 
         /**********************************************************************************
          Add this function to the list of exceptions so we are not shown on the touch terminal monitor.

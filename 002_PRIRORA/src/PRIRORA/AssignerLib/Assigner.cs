@@ -960,7 +960,7 @@ namespace PRIRORA.AssignerLib
                 AssignableFunction.ExcludeLastShownFromTouchTerminalCommand();
             }
 
-            AssignableFunction.SortDeployment = true;
+            AssignableFunction.DeepReport = true;
         }
 
         /// <summary>
