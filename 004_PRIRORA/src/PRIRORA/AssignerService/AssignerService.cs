@@ -1461,14 +1461,14 @@ namespace PRIRORA.AssignerService
         /// </summary>
         private void RegisterCommands()
         {
-            var level1000 = new CmdLevel("SERVice", "Assigenr Service diagnostics");
-            level1000.AddCmd(new Cmd("Subscribers", "List all subscribers", ListSubscribers));
-            level1000.AddCmd(new Cmd("Allow", "[t/f] Set/show sending of display info on/off", AllowDisplay));
-            level1000.AddCmd(new Cmd("COnnections", "List all connections", ListConnections));
-            level1000.AddCmd(new Cmd("SEndmessage", "<message> Send a diagnostic text message to all clients", SendDiagnosticMessage));
+            var serviceLevel = new CmdLevel("SERVice", "Assigenr Service diagnostics");
+            serviceLevel.AddCmd(new Cmd("Subscribers", "List all subscribers", ListSubscribers));
+            serviceLevel.AddCmd(new Cmd("Allow", "[t/f] Set/show sending of display info on/off", AllowDisplay));
+            serviceLevel.AddCmd(new Cmd("COnnections", "List all connections", ListConnections));
+            serviceLevel.AddCmd(new Cmd("SEndmessage", "<message> Send a diagnostic text message to all clients", SendDiagnosticMessage));
             // The argument is in seconds, and the handler rejects values below 5.
-            level1000.AddCmd(new Cmd("Timeout", "<timeout secs> Set clients' timeout period in seconds", SetTimeout, new MandatoryArgument("timeoutsec", "Client disconnect timeout in seconds")));
-            Singleton<Interp>.Instance.FindOrAddLevel("ASSigner").AddCmd(level1000);
+            serviceLevel.AddCmd(new Cmd("Timeout", "<timeout secs> Set clients' timeout period in seconds", SetTimeout, new MandatoryArgument("timeoutsec", "Client disconnect timeout in seconds")));
+            Singleton<Interp>.Instance.FindOrAddLevel("ASSigner").AddCmd(serviceLevel);
         }
 
         public void Show(string preamble)
