@@ -82,7 +82,7 @@ namespace PRIRORA.AssignerLib
         /// <summary>
         /// The queue of assignment requests that have been queued for deferred assignment.
         /// </summary>
-        private List<RegistryInvoker> deferredRequestQueue = new List<RegistryInvoker>();
+        private List<DeferredRequest> deferredRequestQueue = new List<DeferredRequest>();
 
         /// <summary>
         /// Locks the deferredRequestQueue and signifies if deferral is active.
@@ -833,7 +833,7 @@ namespace PRIRORA.AssignerLib
                     return;
                 }
 
-                this.deferredRequestQueue.Add(new RegistryInvoker(controlId, controlLocation, functionId, functionLocation, control, null));
+                this.deferredRequestQueue.Add(new DeferredRequest(controlId, controlLocation, functionId, functionLocation, control, null));
             }
         }
 
@@ -857,7 +857,7 @@ namespace PRIRORA.AssignerLib
                     return;
                 }
 
-                this.deferredRequestQueue.Add(new RegistryInvoker(controlId, controlLocation, functionId, functionLocation, null, assignableFunction));
+                this.deferredRequestQueue.Add(new DeferredRequest(controlId, controlLocation, functionId, functionLocation, null, assignableFunction));
             }
         }
 
@@ -866,7 +866,7 @@ namespace PRIRORA.AssignerLib
         /// </summary>
         private void ProcessDeferredAssignments()
         {
-            List<RegistryInvoker> processQueue;
+            List<DeferredRequest> processQueue;
             lock (this.deferredRequestQueueLock)
             {
                 // Takes the whole list and nulls the field under one lock, so any deferral racing
@@ -879,7 +879,7 @@ namespace PRIRORA.AssignerLib
             }
 
             Tracer.TraceEvent(TraceEventType.Information, 0, "Making deferred assignments...");
-            foreach (RegistryInvoker request in processQueue)
+            foreach (DeferredRequest request in processQueue)
             {
                 if (Tracer.Switch.ShouldTrace(TraceEventType.Verbose))
                 {
@@ -1107,7 +1107,7 @@ namespace PRIRORA.AssignerLib
         /// <summary>
         /// Each instance indicates a deferred assignment request.
         /// </summary>
-        private class RegistryInvoker
+        private class DeferredRequest
         {
             /// <summary>
             /// Backing field for <see cref="ControlId"/>.
@@ -1140,8 +1140,8 @@ namespace PRIRORA.AssignerLib
             private readonly AssignableFunction assignableFunction;
 
             /// <summary>
-            /// Initializes a new instance of the <see cref="RegistryInvoker"/> class.
-            /// Constructor to create a RegistryInvoker object.
+            /// Initializes a new instance of the <see cref="DeferredRequest"/> class.
+            /// Constructor to create a DeferredRequest object.
             /// </summary>
             /// <param name="controlId">The ID of the Control.</param>
             /// <param name="controlLocation">Where the Control comes from.</param>
@@ -1149,7 +1149,7 @@ namespace PRIRORA.AssignerLib
             /// <param name="functionLocation">Where the Function comes from.</param>
             /// <param name="control">A reference to the Control object.</param>
             /// <param name="assignableFunction">The function object.</param>
-            public RegistryInvoker(ControlId controlId, AssignerControlLocation controlLocation, FunctionId functionId, AssignerFunctionLocation functionLocation, AssignableControl control, AssignableFunction assignableFunction)
+            public DeferredRequest(ControlId controlId, AssignerControlLocation controlLocation, FunctionId functionId, AssignerFunctionLocation functionLocation, AssignableControl control, AssignableFunction assignableFunction)
             {
                 // Exactly one of control or assignableFunction is set by the defer paths, and the
                 // other is null. The ids are always kept so that the request can be replayed by
