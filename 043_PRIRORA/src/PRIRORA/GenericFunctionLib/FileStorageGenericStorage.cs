@@ -72,11 +72,11 @@ namespace PRIRORA.GenericFunctionLib
         /// Class that translates types to and from XML. When deserializing, if it finds an unknown type, it replaces it with
         /// the dummy <see cref="UnresolvedTypeValueEventArgs"/> class
         /// </summary>
-        private class ProjectSite : DataContractResolver
+        private class UnresolvedTypeResolver : DataContractResolver
         {
             private readonly SeverityTraceSource m_trace;
 
-            public ProjectSite(SeverityTraceSource trace)
+            public UnresolvedTypeResolver(SeverityTraceSource trace)
             {
                 m_trace = trace;
             }
@@ -307,7 +307,7 @@ namespace PRIRORA.GenericFunctionLib
                             // The resolver is used only when reading, so files holding removed
                             // value types can still be loaded.
                             var settings = new DataContractSerializerSettings
-                                {DataContractResolver = new ProjectSite(m_trace)};
+                                {DataContractResolver = new UnresolvedTypeResolver(m_trace)};
                             var serializer = new DataContractSerializer(typeof(List<FuncStore>), settings);
                             entries = (List<FuncStore>) serializer.ReadObject(fs);
                         }
