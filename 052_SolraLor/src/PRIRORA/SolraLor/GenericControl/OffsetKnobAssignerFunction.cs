@@ -69,18 +69,18 @@ namespace PRIRORA.SolraLor.GenericControl
 			// a 0 to 60 range with offset 6 becomes 6 to 66.
 			base.CollatePrepareData();
 			
-			var digitalPrepare = PrepareData as RealPrepareEventArgs;
-			if (digitalPrepare == null)
+			var prepareData = PrepareData as RealPrepareEventArgs;
+			if (prepareData == null)
 			{
 				return;
 			}
 
 			lock (syncRoot)
 			{
-				digitalPrepare.ScaledMax += Offset;
-				digitalPrepare.ScaledMin += Offset;
-				digitalPrepare.TravelMax += Offset;
-				digitalPrepare.TravelMin += Offset;
+				prepareData.ScaledMax += Offset;
+				prepareData.ScaledMin += Offset;
+				prepareData.TravelMax += Offset;
+				prepareData.TravelMin += Offset;
 			}
 		}
 
