@@ -25,9 +25,9 @@ namespace PRIRORA.AssignerLib
             set
             {
                 maximumLegendLength = value;
-                var tempVar = prepEvArgs;
-                if (HandleARecipe(tempVar))
-                    ProcessARecipe(tempVar);
+                var args = prepEvArgs;
+                if (HasDisplayStrategy(args))
+                    SendLegendFromPrepare(args);
             }
         }
 
@@ -41,19 +41,19 @@ namespace PRIRORA.AssignerLib
             // With a display strategy, the legend text comes from the prepare args, not from
             // values. Otherwise the value text is shown. Before any Prepare, prepEvArgs is null
             // and this line throws.
-            if (!HandleARecipe(prepEvArgs))
+            if (!HasDisplayStrategy(prepEvArgs))
             {
                 // Empty text is sent when the output is invalid or the value is not text, so the
                 // label is cleared.
-                var dblRpt = string.Empty;
+                var text = string.Empty;
                 if (prepEvArgs.OutputValid == OutputValidity.OutputValid)
                 {
                     if (e is TextValueEventArgs tvea)
-                        dblRpt = tvea.TxtValue;
+                        text = tvea.TxtValue;
                     else
                         TraceSource.TraceEvent(TraceEventType.Error, "Display requires Text Value, received {0}", e.GetType());
                 }
-                ConstrictTooLongDecays(dblRpt);
+                RaiseLegendOrLabelChanged(text);
             }
         }
 
@@ -62,27 +62,27 @@ namespace PRIRORA.AssignerLib
         {
             base.Prepare(e);
             prepEvArgs = e;
-            if (HandleARecipe(e))
-                ProcessARecipe(e);
+            if (HasDisplayStrategy(e))
+                SendLegendFromPrepare(e);
             else if (e.OutputValid != OutputValidity.OutputValid)
-                ConstrictTooLongDecays(String.Empty);
+                RaiseLegendOrLabelChanged(String.Empty);
         }
 
         private PrepareEventArgs prepEvArgs;
         private int? maximumLegendLength;
-        private bool HandleARecipe(PrepareEventArgs evArgs) { return evArgs != null && evArgs.DisplayAs != DisplayAs.DisplayAsNothing; }
-        private void ProcessARecipe(PrepareEventArgs evArgs)
+        private bool HasDisplayStrategy(PrepareEventArgs evArgs) { return evArgs != null && evArgs.DisplayAs != DisplayAs.DisplayAsNothing; }
+        private void SendLegendFromPrepare(PrepareEventArgs evArgs)
         {
             // For example, with a limit of 10, the legend is chosen by LegendNotLongerThan(10);
             // with no limit, the longest legend is used.
             if (maximumLegendLength != null)
-                ConstrictTooLongDecays(evArgs.LegendNotLongerThan(maximumLegendLength.Value));
+                RaiseLegendOrLabelChanged(evArgs.LegendNotLongerThan(maximumLegendLength.Value));
             else
-                ConstrictTooLongDecays(evArgs.LongestLegend());
+                RaiseLegendOrLabelChanged(evArgs.LongestLegend());
         }
 
-        private void ConstrictTooLongDecays(string txt) { ConstrictTooLongDecays(new TextValueEventArgs(txt)); }
-        private void ConstrictTooLongDecays(TextValueEventArgs txt) { LegendOrLabelChanged?.Invoke(this, txt); }
+        private void RaiseLegendOrLabelChanged(string txt) { RaiseLegendOrLabelChanged(new TextValueEventArgs(txt)); }
+        private void RaiseLegendOrLabelChanged(TextValueEventArgs txt) { LegendOrLabelChanged?.Invoke(this, txt); }
 
     }
 }
