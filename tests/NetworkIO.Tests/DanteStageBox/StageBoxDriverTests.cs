@@ -68,7 +68,7 @@ namespace NetworkIO.Tests.DanteStageBox
                 new Id64(0, 0, 0, 0, 0, 0x0B, 0x17, model), "PRIRORA");
 
             var composed = NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Composed.Value;
-            var builder = composed.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var builder = composed.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
 
             var driver = builder.ExtractAssembly(properties, type => type.Name == driverName).Single();
             try

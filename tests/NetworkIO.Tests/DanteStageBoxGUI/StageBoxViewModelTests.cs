@@ -85,7 +85,7 @@ namespace NetworkIO.Tests.DanteStageBoxGUI
         {
             Assert.NotNull(new NetworkIO.Tests.DanteStageBox.StageBoxDriverTests.ComposedDrivers());
             NetworkIO.Tests.GenericControl.GenericControlTests.ComposeDriver();
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             var node = new BrowsedDeviceProperties("stagebox-vm", new DeviceId(1, 2, 3, 4, 5, 6, 22, 1),
                 new Id64(0, 0, 0, 0, 0, 0x0B, 0x17, 0x8B), "PRIRORA");
             var driver = (DanteDeviceDriver)builder.ExtractAssembly(node, type => type.Name == "TextFileQueue").Single();

@@ -54,7 +54,7 @@ namespace NetworkIO.Tests.MixedFormatStageBox
             Type[] types = GlobalDanteDeviceDriversFactory.Instance.GetGenericDeviceTypesFor(node).ToArray();
             Assert.Equal(new[] { driverType }, types);
 
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             var driver = (DanteDeviceDriver)builder.ExtractAssembly(node, type => true).Single();
             try
             {

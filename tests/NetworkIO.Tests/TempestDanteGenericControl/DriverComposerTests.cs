@@ -53,7 +53,7 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
         [Fact]
         public void ABrowsedDanteDeviceGetsAControllerItsIndexIsReportedAllocatedAndItsFunctionsShowIt()
         {
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             Assert.True(Composed.Value);
             List<int> allocated = null;
             Show("GcAllocatedIndices", new FunctionId("PerRemoteIODevice", AssignerRegularity.PerRemoteIODevice, 0, 0),

@@ -105,7 +105,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         [Fact]
         public void ABrowsedNodeOfARegisteredModelBuildsItsDriverAsDetected()
         {
-            var builder = Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var builder = Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(GlobalDanteDeviceDriversFactoryTests.Factory);
             var node = new BrowsedDeviceProperties("box-5", new DeviceId(1, 2, 3, 4, 5, 6, 7, 12), GlobalDanteDeviceDriversFactoryTests.BoxModel, "Test Maker");
 
@@ -168,7 +168,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
         [Fact]
         public void ADriverRebuiltForABrowsedDeviceGetsItsSnapshottedConfigurationBack()
         {
-            var builder = Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var builder = Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             DanteDeviceConfigurationSnapshotter.Instance.Initialise();
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(new ConfigBoxDriverFactory());
             var node = new BrowsedDeviceProperties("box-6", new DeviceId(1, 2, 3, 4, 5, 6, 7, 13), ConfigBoxModel, "Test Maker");

@@ -36,7 +36,7 @@ namespace NetworkIO.Tests.TempestDanteIODeviceViewModels
         {
             // The program's early bootstrap registers 050's device functions, classification among them.
             Assert.True(NetworkIO.Tests.UtilsLib.BootstrapCompositionTests.EarlyRun.Value);
-            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.AssistantService>();
+            var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             Assert.True(DriverComposerTests.Composed.Value);
             var handler = new TestBoxHandler();
             new RemoteDeviceClassificationMonitor();

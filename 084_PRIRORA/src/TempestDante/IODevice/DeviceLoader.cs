@@ -160,10 +160,10 @@ namespace TempestDante.IODevice {
 			new SeverityTraceSource("TempestDante.IODevice.BrowseHandling.BrowsedDeviceHandler", SourceLevels.Information);
 
 		readonly BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater;
-		readonly AssistantService deviceDriverBuilder;
+		readonly BrowsedDeviceDriverBuilder deviceDriverBuilder;
 
 		[ImportingConstructor]
-		internal BrowsedDeviceHandler(BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater, AssistantService deviceDriverBuilder) {
+		internal BrowsedDeviceHandler(BrowsedDeviceDriversUpdater browsedDeviceDriversUpdater, BrowsedDeviceDriverBuilder deviceDriverBuilder) {
 			this.browsedDeviceDriversUpdater = browsedDeviceDriversUpdater;
 			this.deviceDriverBuilder = deviceDriverBuilder;
 		}

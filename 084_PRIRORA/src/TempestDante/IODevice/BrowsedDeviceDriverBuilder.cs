@@ -18,7 +18,7 @@ namespace TempestDante.IODevice
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    internal sealed class AssistantService
+    internal sealed class BrowsedDeviceDriverBuilder
     {
         #region Trace.Source
 
@@ -41,7 +41,7 @@ namespace TempestDante.IODevice
         #region Constructor & Destructor
 
         [ImportingConstructor]
-        private AssistantService(QueueInfo integrator)
+        private BrowsedDeviceDriverBuilder(QueueInfo integrator)
         {
             this.integrator = integrator;
         }
@@ -174,7 +174,7 @@ namespace TempestDante.IODevice
         {
             #region Instance variables
 
-            public AssistantService owner;
+            public BrowsedDeviceDriverBuilder owner;
             public BrowsedDeviceProperties browsedDeviceProperties;
 
             #endregion // Instance variables
