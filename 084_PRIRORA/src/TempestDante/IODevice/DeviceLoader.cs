@@ -25,7 +25,7 @@ namespace TempestDante.IODevice {
 			new SeverityTraceSource("TempestDante.IODevice.BrowseHandling.BrowsedDeviceDriversUpdater", SourceLevels.Warning);
 
 		QueueInfo deviceDriverIntegrator;
-		DockingPaneStream deviceDriverDestroyer;
+		DeviceDriverDestroyer deviceDriverDestroyer;
 
 		[Import]
 		QueueInfo DeviceDriverIntegrator {
@@ -38,7 +38,7 @@ namespace TempestDante.IODevice {
 		}
 
 		[Import]
-		DockingPaneStream DeviceDriverDestroyer {
+		DeviceDriverDestroyer DeviceDriverDestroyer {
 			get {
 				return deviceDriverDestroyer;
 			}

@@ -14,13 +14,13 @@ namespace PRIRORA.TempestDante.IODevice.Destruction
     public sealed class Purger
     {
         [ImportingConstructor]
-        private Purger(global::TempestDante.IODevice.DockingPaneStream deviceDriverDestroyer)
+        private Purger(global::TempestDante.IODevice.DeviceDriverDestroyer deviceDriverDestroyer)
         {
             this.deviceDriverDestroyer = deviceDriverDestroyer;
             // Destroy the driver for a device when it disappears from the Dante device list.
             NetManager.Instance.Domains.DomainUnregistered += OnDomainUnregistered;
         }
-        private readonly global::TempestDante.IODevice.DockingPaneStream deviceDriverDestroyer;
+        private readonly global::TempestDante.IODevice.DeviceDriverDestroyer deviceDriverDestroyer;
 
         private static readonly SeverityTraceSource traceSource = new("TempestDante.IODevice.Destruction.Purger", System.Diagnostics.SourceLevels.Information);
 

@@ -15,12 +15,12 @@ namespace TempestDante.IODevice
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
-    internal sealed class DockingPaneStream
+    internal sealed class DeviceDriverDestroyer
     {
         private readonly EditorSet driverDestructionHelper;
 
         [ImportingConstructor]
-        private DockingPaneStream(EditorSet driverDestructionHelper)
+        private DeviceDriverDestroyer(EditorSet driverDestructionHelper)
         {
             this.driverDestructionHelper = driverDestructionHelper;
         }
