@@ -34,14 +34,14 @@ namespace TempestDante.IODevice
         #region Instance variables
 
         private const DeviceOrigin Origin = DeviceOrigin.Detected;
-        private readonly QueueInfo integrator;
+        private readonly DeviceDriverIntegrator integrator;
 
         #endregion // Instance variables
 
         #region Constructor & Destructor
 
         [ImportingConstructor]
-        private BrowsedDeviceDriverBuilder(QueueInfo integrator)
+        private BrowsedDeviceDriverBuilder(DeviceDriverIntegrator integrator)
         {
             this.integrator = integrator;
         }

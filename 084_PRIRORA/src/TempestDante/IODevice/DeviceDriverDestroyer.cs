@@ -17,10 +17,10 @@ namespace TempestDante.IODevice
     [PartCreationPolicy(CreationPolicy.Shared)]
     internal sealed class DeviceDriverDestroyer
     {
-        private readonly EditorSet driverDestructionHelper;
+        private readonly DeviceDriverDisintegrator driverDestructionHelper;
 
         [ImportingConstructor]
-        private DeviceDriverDestroyer(EditorSet driverDestructionHelper)
+        private DeviceDriverDestroyer(DeviceDriverDisintegrator driverDestructionHelper)
         {
             this.driverDestructionHelper = driverDestructionHelper;
         }

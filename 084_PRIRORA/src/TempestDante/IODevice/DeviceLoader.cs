@@ -24,11 +24,11 @@ namespace TempestDante.IODevice {
 		static readonly TraceSource traceSource =
 			new SeverityTraceSource("TempestDante.IODevice.BrowseHandling.BrowsedDeviceDriversUpdater", SourceLevels.Warning);
 
-		QueueInfo deviceDriverIntegrator;
+		DeviceDriverIntegrator deviceDriverIntegrator;
 		DeviceDriverDestroyer deviceDriverDestroyer;
 
 		[Import]
-		QueueInfo DeviceDriverIntegrator {
+		DeviceDriverIntegrator DeviceDriverIntegrator {
 			get {
 				return deviceDriverIntegrator;
 			}

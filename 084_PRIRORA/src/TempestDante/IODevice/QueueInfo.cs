@@ -18,7 +18,7 @@ namespace TempestDante.IODevice
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    internal sealed class QueueInfo
+    internal sealed class DeviceDriverIntegrator
     {
         #region Instance variables
 
@@ -35,7 +35,7 @@ namespace TempestDante.IODevice
         #region Constructor & Destructor
 
         [ImportingConstructor]
-        private QueueInfo(WindowDesigner environment)
+        private DeviceDriverIntegrator(WindowDesigner environment)
         {
             this.environment = environment;
         }

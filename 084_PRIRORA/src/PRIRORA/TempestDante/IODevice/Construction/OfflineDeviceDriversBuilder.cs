@@ -20,10 +20,10 @@ namespace PRIRORA.TempestDante.IODevice.Construction
         private const DeviceOrigin DeviceOrigin = global::PRIRORA.IODevice.DeviceOrigin.Forced;
 
         private static readonly TraceSource Log = new SeverityTraceSource("TempestDante.IODevice.Construction.OfflineDeviceDriversBuilder");
-        private readonly global::TempestDante.IODevice.QueueInfo assemblyWeaver;
+        private readonly global::TempestDante.IODevice.DeviceDriverIntegrator assemblyWeaver;
 
         [ImportingConstructor]
-        private OfflineDeviceDriversBuilder(global::TempestDante.IODevice.QueueInfo assemblyWeaver)
+        private OfflineDeviceDriversBuilder(global::TempestDante.IODevice.DeviceDriverIntegrator assemblyWeaver)
         {
             this.assemblyWeaver = assemblyWeaver;
         }

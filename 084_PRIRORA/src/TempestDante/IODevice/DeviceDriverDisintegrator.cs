@@ -17,14 +17,14 @@ namespace TempestDante.IODevice
 	/// Destroys device drivers.
 	/// </summary>
 	[PartCreationPolicy (CreationPolicy.Shared), Export, SuppressMessage ("Microsoft.Reliability", "CA2000:Dispose objects before losing scope", Justification = "Instance persists for object's lifetime.")]
-	internal sealed class EditorSet
+	internal sealed class DeviceDriverDisintegrator
 	{
 		private static readonly SeverityTraceSource traceSource = new SeverityTraceSource ("TempestDante.IODevice.Destruction.DeviceDriverDisintegrator", SourceLevels.Information);
 		private readonly WindowDesigner client;
 
 		[ImportingConstructor]
 		[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
-		private EditorSet (WindowDesigner client)
+		private DeviceDriverDisintegrator (WindowDesigner client)
 		{
 			this.client = client;
 		}
