@@ -13,7 +13,7 @@ namespace TempestDante.IODevice
     /// Keeps a TCP connection to one address and port open. It reads ASCII text asynchronously, and
     /// a background thread reconnects after the link drops.
     /// </summary>
-    internal class AssistantCollection
+    internal class SerialConnection
     {
         private const int BufferSize = 512;
         private AsyncCallback readCallback;
@@ -52,15 +52,15 @@ namespace TempestDante.IODevice
         private Thread retryThread;
         private bool isRetrying = false;
 
-        public AssistantCollection()
+        public SerialConnection()
         {
         }
 
-        public event EventHandler childSession;
+        public event EventHandler ConnectionChanged;
 
         private void OnConnectionStateChanged()
         {
-            childSession?.Invoke(this, EventArgs.Empty);
+            ConnectionChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private TcpClient Client
@@ -102,7 +102,7 @@ namespace TempestDante.IODevice
         /// <summary>
         /// True only while a client exists, reports connected and has a stream.
         /// </summary>
-        public bool FormatLine
+        public bool IsConnected
         {
             get
             {
@@ -114,7 +114,7 @@ namespace TempestDante.IODevice
         }
 
         /// <summary>
-        /// Closes the stream before the client, then clears both so FormatLine reports
+        /// Closes the stream before the client, then clears both so IsConnected reports
         /// disconnected.
         /// </summary>
         private void CloseConnection()
@@ -135,7 +135,7 @@ namespace TempestDante.IODevice
             var connected = false;
             lock (syncRoot)
             {
-                if (!FormatLine)
+                if (!IsConnected)
                 {
                     try
                     {
@@ -175,9 +175,9 @@ namespace TempestDante.IODevice
         }
 
         /// <summary>
-        /// Despite the name, this starts or redirects the retry thread toward the given endpoint.
+        /// Starts or redirects the retry thread toward the given endpoint.
         /// </summary>
-        internal void UnregisterConnection(string address, int port)
+        internal void Connect(string address, int port)
         {
             StartRetrying(address, port);
         }
@@ -186,7 +186,7 @@ namespace TempestDante.IODevice
         /// Closes the connection and, without retry, stops retrying. Only if something was open does
         /// it raise the state event and then either retry the last endpoint or stop retrying.
         /// </summary>
-        internal void FindBookmark(bool retry = false)
+        internal void Disconnect(bool retry = false)
         {
             bool wasOpen;
 
@@ -227,7 +227,7 @@ namespace TempestDante.IODevice
                 var wasConnected = false;
                 while (!LifetimeManagement.ApplicationIsShuttingDown && isRetrying)
                 {
-                    var isConnected = FormatLine;
+                    var isConnected = IsConnected;
                     if (!isConnected)
                     {
                         // The event is raised only on the first failed attempt after a connection
@@ -290,7 +290,7 @@ namespace TempestDante.IODevice
                 "Stopping SerialConnection Retries: {0}:{1}", retryAddress, retryPort);
         }
 
-        internal bool HideMethod()
+        internal bool IsRetrying()
         {
             return isRetrying && retryThread != null;
         }
@@ -298,7 +298,7 @@ namespace TempestDante.IODevice
         /// <summary>
         /// Sends text as ASCII; a write failure drops the connection and schedules a reconnect.
         /// </summary>
-        internal void FormatDirectory(string data)
+        internal void SendData(string data)
         {
             var stream = Stream;
             if (stream != null && stream.CanWrite)
@@ -314,7 +314,7 @@ namespace TempestDante.IODevice
                 {
                     TraceSource.TraceEvent(TraceEventType.Information, 0,
                         "SendData Connection Exception: {0}", ex);
-                    FindBookmark(true);
+                    Disconnect(true);
                 }
             }
         }
@@ -342,7 +342,7 @@ namespace TempestDante.IODevice
             {
                 TraceSource.TraceEvent(TraceEventType.Information, 0,
                     "ClientReading Connection Exception: {0}", e);
-                FindBookmark(true);
+                Disconnect(true);
             }
         }
 
@@ -367,7 +367,7 @@ namespace TempestDante.IODevice
                 // a reconnect is scheduled.
                 if (bytesRead == 0)
                 {
-                    FindBookmark(true);
+                    Disconnect(true);
                     return;
                 }
 
@@ -393,11 +393,11 @@ namespace TempestDante.IODevice
             {
                 TraceSource.TraceEvent(TraceEventType.Information, 0,
                     "ClientReadCallback Connection Exception: {0}", e);
-                FindBookmark(true);
+                Disconnect(true);
             }
         }
 
-        public void CloseDeployment(Action<string> handler)
+        public void SetDataHandler(Action<string> handler)
         {
             dataReceivedHandler = handler;
         }

@@ -190,8 +190,8 @@ namespace TempestDante.IODevice
             new PRIRORA.IODevice.Diagnostics.IndexedDeviceNameCommand(deviceDriver.Host, deviceDriver.IndexOnHost, cmdLevel);
             new PRIRORA.TempestDante.IODevice.Diagnostics.IndexedDeviceIoSubmitNameCommand(deviceDriver.Host, deviceDriver.IndexOnHost, cmdLevel);
 
-            // Only drivers that are also a ToolboxFactory get the SerialConnection sublevel.
-            if (deviceDriver is ToolboxFactory serialConnection)
+            // Only drivers that are also an ISerialConnectionDeviceHost get the SerialConnection sublevel.
+            if (deviceDriver is ISerialConnectionDeviceHost serialConnection)
             {
                 SerialConnectionCmdLevel connectionCommands = new SerialConnectionCmdLevel(serialConnection);
                 cmdLevel.AddCmd(connectionCommands.CmdLevel);

@@ -8,13 +8,13 @@ namespace TempestDante.IODevice
     /// </summary>
     internal abstract class SerialConnectionCmd
     {
-        protected readonly ToolboxFactory serialConnection;
+        protected readonly ISerialConnectionDeviceHost serialConnection;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SerialConnectionCmd"/> class.
         /// </summary>
         /// <param name="serialConnection">The SerialConnectionDeviceHost being programmed.</param>
-        protected SerialConnectionCmd(ToolboxFactory serialConnection)
+        protected SerialConnectionCmd(ISerialConnectionDeviceHost serialConnection)
         {
             this.serialConnection = serialConnection;
         }
@@ -33,7 +33,7 @@ namespace TempestDante.IODevice
         /// Initializes a new instance of the <see cref="SerialConnectionCmdLevel"/> class.
         /// </summary>
         /// <param name="serialConnection">The SerialConnectionDeviceHost being programmed.</param>
-        internal SerialConnectionCmdLevel(ToolboxFactory serialConnection)
+        internal SerialConnectionCmdLevel(ISerialConnectionDeviceHost serialConnection)
         {
             this.cmdLevel = new CmdLevel("SerialConnection",
                                          "Diagnostics for the SerialConnection on the device.");
@@ -68,7 +68,7 @@ namespace TempestDante.IODevice
         private static readonly SwitchValueArgument ServerAddressArgument = new SwitchValueArgument('a', "serverAddress", "Address of the Server");
         private static readonly SwitchValueArgument ServerPortArgument = new SwitchValueArgument('p', "serverPort", "Port of the Server");
 
-        public SerialConnectionConnectCmd(ToolboxFactory serialConnection, CmdLevel cmdLevel) : base(serialConnection)
+        public SerialConnectionConnectCmd(ISerialConnectionDeviceHost serialConnection, CmdLevel cmdLevel) : base(serialConnection)
         {
             cmdLevel.AddCmd(new Cmd("Connect",
                 "Attempt to make a serial connection.",
@@ -104,7 +104,7 @@ namespace TempestDante.IODevice
             if (this.serialConnection.IsConnected)
             {
                 Console.WriteLine("Disconnecting from {0}:{1}", this.serialConnection.ConnectionAddress, this.serialConnection.ConnectionPort);
-                this.serialConnection.UpdateMethod.FindBookmark(false);
+                this.serialConnection.SerialConnection.Disconnect(false);
             }
 
             Console.WriteLine("Connecting to {0}:{1}.", serverAddress, serverPortAsInt);
@@ -113,13 +113,13 @@ namespace TempestDante.IODevice
             // state already holds it when that call runs.
             this.serialConnection.ConnectionAddress = serverAddress;
             this.serialConnection.ConnectionPort = serverPortAsInt;
-            this.serialConnection.UpdateMethod.UnregisterConnection(serverAddress, serverPortAsInt);
+            this.serialConnection.SerialConnection.Connect(serverAddress, serverPortAsInt);
         }
     }
 
     internal sealed class SerialConnectionDisconnectCmd : SerialConnectionCmd
     {
-        public SerialConnectionDisconnectCmd(ToolboxFactory serialConnection, CmdLevel cmdLevel) : base(serialConnection)
+        public SerialConnectionDisconnectCmd(ISerialConnectionDeviceHost serialConnection, CmdLevel cmdLevel) : base(serialConnection)
         {
             cmdLevel.AddCmd(new Cmd("Disconnect",
                 "Attempt to destroy a serial connection.",
@@ -134,7 +134,7 @@ namespace TempestDante.IODevice
             if (this.serialConnection.IsConnected)
             {
                 Console.WriteLine("Disconnecting from {0}:{1}", this.serialConnection.ConnectionAddress, this.serialConnection.ConnectionPort);
-                this.serialConnection.UpdateMethod.FindBookmark(false);
+                this.serialConnection.SerialConnection.Disconnect(false);
             }
         }
     }
@@ -147,7 +147,7 @@ namespace TempestDante.IODevice
         public const string ParameterArgName = "parameter";
 
         private static readonly MandatoryArgument ParameterArgument = new MandatoryArgument("parameter", "Parameter to query");
-        public SerialConnectionGetCmd(ToolboxFactory serialConnection, CmdLevel cmdLevel) : base(serialConnection)
+        public SerialConnectionGetCmd(ISerialConnectionDeviceHost serialConnection, CmdLevel cmdLevel) : base(serialConnection)
         {
             cmdLevel.AddCmd(new Cmd("GetCmd",
                 "Send a Get Command to the serial connection. (Response data should be on SerialConnection Verbose trace)",
@@ -186,7 +186,7 @@ namespace TempestDante.IODevice
         private static readonly MandatoryArgument ParameterArgument = new MandatoryArgument("parameter", "Parameter to modify");
         private static readonly MandatoryArgument ValueArgument = new MandatoryArgument("value", "Value to apply");
 
-        public SerialConnectionSetCmd(ToolboxFactory serialConnection, CmdLevel cmdLevel)
+        public SerialConnectionSetCmd(ISerialConnectionDeviceHost serialConnection, CmdLevel cmdLevel)
             : base(serialConnection)
         {
             cmdLevel.AddCmd(new Cmd("SetCmd",
@@ -229,7 +229,7 @@ namespace TempestDante.IODevice
         /// </summary>
         /// <param name="serialConnection">The SerialConnectionDeviceHost being programmed.</param>
         /// <param name="cmdLevel">The level the command is added to.</param>
-        public SerialConnectionStatusCmd(ToolboxFactory serialConnection, CmdLevel cmdLevel)
+        public SerialConnectionStatusCmd(ISerialConnectionDeviceHost serialConnection, CmdLevel cmdLevel)
             : base(serialConnection)
         {
             cmdLevel.AddCmd(new Cmd("STatus",
@@ -243,9 +243,9 @@ namespace TempestDante.IODevice
         {
             Console.WriteLine("Serial Connection Allowed = {0} ", this.serialConnection.ConnectionAllowedDebugString);
             Console.WriteLine("Serial Connection Status = {0} ({1}:{2})", this.serialConnection.IsConnected ? "Connected" : "Not Connected", this.serialConnection.ConnectionAddress, this.serialConnection.ConnectionPort);
-            // UpdateMethod may be null, so it is checked before the retry state is queried. The
+            // SerialConnection may be null, so it is checked before the retry state is queried. The
             // status lines above do not depend on it.
-            if (this.serialConnection.UpdateMethod != null && this.serialConnection.UpdateMethod.HideMethod())
+            if (this.serialConnection.SerialConnection != null && this.serialConnection.SerialConnection.IsRetrying())
             {
                 Console.WriteLine("Serial Connection Retry is In Progress");
             }

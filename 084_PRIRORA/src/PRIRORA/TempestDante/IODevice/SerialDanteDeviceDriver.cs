@@ -15,10 +15,10 @@ namespace PRIRORA.TempestDante.IODevice
     /// define framing and parsing.
     /// </summary>
     public abstract class SerialDanteDeviceDriver<TDeviceParameterId> : PriroraDanteDeviceDriver<TDeviceParameterId>,
-            ToolboxFactory, IHostsSerialConnection
+            ISerialConnectionDeviceHost, IHostsSerialConnection
         where TDeviceParameterId : struct
     {
-        private readonly AssistantCollection connection = new AssistantCollection();
+        private readonly SerialConnection connection = new SerialConnection();
         private readonly Dictionary<string, DeviceParameter> registeredParameters = new Dictionary<string, DeviceParameter>();
 
         /// <summary>
@@ -26,8 +26,8 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         protected SerialDanteDeviceDriver(IHostsDevices host, ushort indexOnHost) : base(host, indexOnHost)
         {
-            connection.CloseDeployment(OnDataReceived);
-            connection.childSession += OnConnectionStateChanged;
+            connection.SetDataHandler(OnDataReceived);
+            connection.ConnectionChanged += OnConnectionStateChanged;
         }
 
         public abstract bool IsConnectionAllowed { get; }
@@ -48,17 +48,17 @@ namespace PRIRORA.TempestDante.IODevice
 
         protected abstract bool ProcessData(string dataToParse, out string[] messages);
 
-        string ToolboxFactory.ConnectionAllowedDebugString => ConnectionAllowedDebugString;
+        string ISerialConnectionDeviceHost.ConnectionAllowedDebugString => ConnectionAllowedDebugString;
 
-        AssistantCollection ToolboxFactory.UpdateMethod => connection;
+        SerialConnection ISerialConnectionDeviceHost.SerialConnection => connection;
 
-        string ToolboxFactory.ConnectionAddress
+        string ISerialConnectionDeviceHost.ConnectionAddress
         {
             get => ConnectionAddress;
             set => ConnectionAddress = value;
         }
 
-        int ToolboxFactory.ConnectionPort
+        int ISerialConnectionDeviceHost.ConnectionPort
         {
             get => ConnectionPort;
             set => ConnectionPort = value;
@@ -80,7 +80,7 @@ namespace PRIRORA.TempestDante.IODevice
                     list.AddRange(danteDeviceIo.GetDeviceParametersOfType<DeviceParameter>()
                         .Where(x => x is ISerialDeviceParameter));
 
-            var isConnected = connection.FormatLine;
+            var isConnected = connection.IsConnected;
             list.ForEach(x => x.UpdateReadOnly("IsSerialConnected", !isConnected, true));
 
             list.OfType<ISerialDeviceParameter>().ForEach(x => x.TryRefreshValueFromHost());
@@ -122,11 +122,11 @@ namespace PRIRORA.TempestDante.IODevice
             RefreshSerialParameters();
         }
 
-        bool IHostsSerialConnection.IsConnected => connection.FormatLine;
+        bool IHostsSerialConnection.IsConnected => connection.IsConnected;
 
         private void OnConnectionStateChanged(object sender, EventArgs e)
         {
-            HandleConnectionStateChanged(connection?.FormatLine ?? false);
+            HandleConnectionStateChanged(connection?.IsConnected ?? false);
         }
 
         /// <summary>
@@ -173,16 +173,16 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         private void RestartConnection()
         {
-            connection?.FindBookmark(false);
+            connection?.Disconnect(false);
             if (IsConnectionAllowed && IsOnline && !string.IsNullOrWhiteSpace(ConnectionAddress))
             {
-                connection?.UnregisterConnection(ConnectionAddress, ConnectionPort);
+                connection?.Connect(ConnectionAddress, ConnectionPort);
             }
         }
 
         protected void SendData(string dataToSend)
         {
-            connection?.FormatDirectory(dataToSend);
+            connection?.SendData(dataToSend);
         }
 
         /// <summary>
@@ -195,11 +195,11 @@ namespace PRIRORA.TempestDante.IODevice
             {
                 if (disposing == false) return;
                 registeredParameters.Clear();
-                connection.childSession -= OnConnectionStateChanged;
-                connection?.CloseDeployment(null);
+                connection.ConnectionChanged -= OnConnectionStateChanged;
+                connection?.SetDataHandler(null);
                 ConnectionAddress = null;
                 ConnectionPort = default;
-                connection?.FindBookmark();
+                connection?.Disconnect();
             }
             finally
             {

@@ -6,12 +6,12 @@ namespace TempestDante.IODevice
     /// Intended to be implemented by any <see cref="DanteDeviceDriver"/>, which will host a
     /// TftpServerSerialConnection.
     /// </summary>
-    internal interface ToolboxFactory : IHostsSerialConnection
+    internal interface ISerialConnectionDeviceHost : IHostsSerialConnection
     {
         /// <summary>
         /// Accessors for the TFTP serial connection the driver hosts.
         /// </summary>
-        AssistantCollection UpdateMethod { get; }
+        SerialConnection SerialConnection { get; }
 
         /// <summary>
         /// Address and port are settable, so the connection target can change after construction.
