@@ -14,12 +14,12 @@ namespace TempestDante.IODevice
 	/// </summary>
 	[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
 	[Export (typeof (IDeviceCommand))]
-	internal sealed class MenuItemScope : IDeviceCommand
+	internal sealed class DevicesDeviceCommand : IDeviceCommand
 	{
 		private const string nameArgument = "name";
 		private const string verboseArgument = "verbose";
 
-		public MenuItemScope () : base () { }
+		public DevicesDeviceCommand () : base () { }
 
 		public CmdBase BuildCmd ()
 		{
@@ -53,19 +53,19 @@ namespace TempestDante.IODevice
 	/// Command that purges Dante devices that aren't online.
 	/// </summary>
 	[Export (typeof (IDeviceCommand))]
-	internal sealed class AssistantHelper : IDeviceCommand
+	internal sealed class PurgeDeviceCommand : IDeviceCommand
 	{
 		[Import] private Purger purger;
 
-		public AssistantHelper () : base () { }
+		public PurgeDeviceCommand () : base () { }
 
-		public const string queryInitialized = "Purge";
-		public static readonly OptionalArgument syncObjectPosition = new OptionalArgument ("deviceName", "Optional name of a device, which may be full or partial.");
-		public const string propStoreCache = "Removes Dante devices that aren't online from the local system.";
+		public const string CommandName = "Purge";
+		public static readonly OptionalArgument DeviceNameArgument = new OptionalArgument ("deviceName", "Optional name of a device, which may be full or partial.");
+		public const string CommandDescription = "Removes Dante devices that aren't online from the local system.";
 
 		public CmdBase BuildCmd ()
 		{
-			return new Cmd (queryInitialized, propStoreCache, RunPurge, syncObjectPosition);
+			return new Cmd (CommandName, CommandDescription, RunPurge, DeviceNameArgument);
 		}
 
 		[SuppressMessage ("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes", Justification = "Console command must catch all exceptions.")]
@@ -73,7 +73,7 @@ namespace TempestDante.IODevice
 		private void RunPurge (UserArgumentValues arguments)
 		{
 			string deviceName;
-			if (arguments.GetValueForArgument (syncObjectPosition.Name, out deviceName))
+			if (arguments.GetValueForArgument (DeviceNameArgument.Name, out deviceName))
 				PurgeByName (deviceName);
 			else
 				PurgeAllNotOnline ();
