@@ -89,7 +89,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
         {
             get
             {
-               return ServerToken.RemoveMenuItem(_factories);
+               return DeviceDriverFactoryExtensions.ToSupportedClassifications(_factories);
             }
         }
 
@@ -124,7 +124,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
         {
             PriroraAssert.Assert(browsedDeviceProperties != null, "browsedDeviceProperties != null");
 
-            var factories = ServerToken.JoinPane(_factories, browsedDeviceProperties);
+            var factories = DeviceDriverFactoryExtensions.MatchingBrowsedDevice(_factories, browsedDeviceProperties);
             if (factories.Length > 0)
             {
                 foreach (var factory in factories)

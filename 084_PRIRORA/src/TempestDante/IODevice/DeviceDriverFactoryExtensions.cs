@@ -8,13 +8,13 @@ using PRIRORA.UtilsLib;
 
 namespace TempestDante.IODevice
 {
-    internal static class ServerToken
+    internal static class DeviceDriverFactoryExtensions
     {
         /// <summary>
         /// ToDictionary throws if two factories share a classification, so each classification must
         /// map to exactly one driver type.
         /// </summary>
-        public static Dictionary<Classification, Type> RemoveMenuItem(this IEnumerable<DeviceDriverFactory> deviceDriverFactories)
+        public static Dictionary<Classification, Type> ToSupportedClassifications(this IEnumerable<DeviceDriverFactory> deviceDriverFactories)
         {
             PriroraAssert.Assert(deviceDriverFactories != null, "deviceDriverFactories != null");
             return deviceDriverFactories.ToDictionary(factory => (Classification)factory.DeviceClassification, factory => factory.DeviceType);
@@ -23,7 +23,7 @@ namespace TempestDante.IODevice
         /// <summary>
         /// Factories without a classification never match a browsed device.
         /// </summary>
-        public static DeviceDriverFactory[] JoinPane(this IEnumerable<DeviceDriverFactory> deviceDriverFactories, BrowsedDeviceProperties properties)
+        public static DeviceDriverFactory[] MatchingBrowsedDevice(this IEnumerable<DeviceDriverFactory> deviceDriverFactories, BrowsedDeviceProperties properties)
         {
             PriroraAssert.Assert(deviceDriverFactories != null, "deviceDriverFactories != null");
             PriroraAssert.Assert(properties != null, "browsedDeviceProperties != null");
@@ -38,10 +38,10 @@ namespace TempestDante.IODevice
         /// Picks the first factory whose classification is generic; returns null when there is
         /// none.
         /// </summary>
-        public static Type GenerateAspect(this IEnumerable<DeviceDriverFactory> deviceDriverFactories)
+        public static Type FirstGenericDeviceType(this IEnumerable<DeviceDriverFactory> deviceDriverFactories)
         {
             PriroraAssert.Assert(deviceDriverFactories != null, "deviceDriverFactories != null");
-            // Unlike JoinPane, this does not guard against a null classification.
+            // Unlike MatchingBrowsedDevice, this does not guard against a null classification.
             var deviceDriverFactory = deviceDriverFactories.FirstOrDefault(item => item.DeviceClassification.IsGeneric);
             if (deviceDriverFactory == null)
             {
