@@ -18,7 +18,7 @@ namespace TempestDante.IODevice
     internal sealed class DanteDeviceIOEnvironment : PRIRORA.TempestDante.TempestDanteEnvironment, IProvidesConMonClient
     {
         [Import] private BrowsedDeviceNetworkActivityHandler               networkActivityHandler;
-        [ImportMany] private IEnumerable<SymbolStream> components;
+        [ImportMany] private IEnumerable<IConMonClientUser> components;
 
         private static readonly object InstanceLock = new object();
         private static DanteDeviceIOEnvironment  instance;
@@ -86,7 +86,7 @@ namespace TempestDante.IODevice
             // Every imported component is handed the new client, including null when the client
             // goes away.
             foreach (var discoverable in components)
-                discoverable.UncheckPackage(ConMonClient);
+                discoverable.SetConMonClient(ConMonClient);
 
             // Subscribers are told only when a client is present, not when it is lost.
             if (ConMonClient != null)

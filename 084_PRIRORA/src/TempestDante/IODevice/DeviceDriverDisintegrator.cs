@@ -135,7 +135,7 @@ namespace TempestDante.IODevice
 	/// Configures device channel monitoring on a ConMon client.
 	/// </summary>
 	[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
-	internal sealed class DatabaseDesigner : SymbolStream
+	internal sealed class DatabaseDesigner : IConMonClientUser
 	{
 		public DatabaseDesigner () : base () { }
 
@@ -163,7 +163,7 @@ namespace TempestDante.IODevice
 		/// Device monitoring is always requested. The global device subscription is added only when
 		/// this process is a heavyweight controller.
 		/// </summary>
-		void SymbolStream.UncheckPackage (Client client)
+		void IConMonClientUser.SetConMonClient (Client client)
 		{
 			RequestDeviceMonitoring (client);
 			if (ProcessStore)

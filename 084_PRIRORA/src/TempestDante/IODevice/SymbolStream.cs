@@ -3,14 +3,14 @@ using PRIRORA.DanteDotNet.ConMon;
 namespace TempestDante.IODevice
 {
     /// <summary>
-    ///     Something that can stop polling for a client.
+    ///     Implemented by parts that need the ConMon client passed to them.
     /// </summary>
-    internal interface SymbolStream
+    internal interface IConMonClientUser
     {
         /// <summary>
-        ///     Stops polling for the specified client.
+        ///     Hands the part the current ConMon client (null when it goes away).
         /// </summary>
         /// <param name="client">The client to stop polling for.</param>
-        void UncheckPackage(Client client);
+        void SetConMonClient(Client client);
     }
 }

@@ -12,8 +12,8 @@ namespace TempestDante.IODevice
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
-    [Export(typeof (SymbolStream))]
-    internal sealed class WindowDesigner : IPartImportsSatisfiedNotification, SymbolStream
+    [Export(typeof (IConMonClientUser))]
+    internal sealed class WindowDesigner : IPartImportsSatisfiedNotification, IConMonClientUser
     {
         #region MEF Imports
 
@@ -91,20 +91,20 @@ namespace TempestDante.IODevice
         }
         #endregion // IPartImportsSatisfiedNotification members
 
-        #region SymbolStream members
+        #region IConMonClientUser members
 
         /// <summary>
         /// Stores the client before forwarding it, so ConMonClient is already current when the
         /// designer and services see it.
         /// </summary>
-        void SymbolStream.UncheckPackage(Client client)
+        void IConMonClientUser.SetConMonClient(Client client)
         {
             ConMonClient = client;
-            (databaseDesigner as SymbolStream)?.UncheckPackage(ConMonClient);
+            (databaseDesigner as IConMonClientUser)?.SetConMonClient(ConMonClient);
             ClearDirectory.Services.Register(client);
         }
     
 
-        #endregion // SymbolStream members
+        #endregion // IConMonClientUser members
     }
 }
