@@ -82,7 +82,7 @@ namespace TempestDante.IODevice
 				// run.
 				try
 				{
-					if (!client.DisableAddin.RemoveDevice (device))
+					if (!client.MessagingGateway.RemoveDevice (device))
 						traceSource.TraceEvent (TraceEventType.Warning, 0, "DisintegrateDevice({0}): Failed to disintegrate device.", driver);
 				}
 				catch (System.Exception e)
@@ -103,9 +103,9 @@ namespace TempestDante.IODevice
 
 			private void UnsubscribeDeviceChannel ()
 			{
-				// The device channel is unsubscribed only when InsertBuilder is set on the client.
+				// The device channel is unsubscribed only when SubscribesEachDevice is set on the client.
 				// The subscription is keyed by the driver's Name.
-				if (!client.InsertBuilder)
+				if (!client.SubscribesEachDevice)
 					return;
 				traceSource.TraceEvent (TraceEventType.Information, 0, "Deconfiguring {0} subscription for {1}.", ChannelType.Metering, driver.Name);
 				client.ConMonClient.DeviceChannelSubscriber.Unsubscribe (new SubscriptionRequest (ChannelType.Metering, driver.Name));
@@ -135,9 +135,9 @@ namespace TempestDante.IODevice
 	/// Configures device channel monitoring on a ConMon client.
 	/// </summary>
 	[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
-	internal sealed class DatabaseDesigner : IConMonClientUser
+	internal sealed class DeviceMonitoringConfigurator : IConMonClientUser
 	{
-		public DatabaseDesigner () : base () { }
+		public DeviceMonitoringConfigurator () : base () { }
 
 		private static void RequestDeviceMonitoring (Client client)
 		{
@@ -154,7 +154,7 @@ namespace TempestDante.IODevice
 			client.GlobalChannelSubscriber.GlobalSubscribe (new GlobalSubscriptionRequest (ChannelType.Metering));
 		}
 
-		public bool ProcessStore
+		public bool IsHeavyweightController
 		{
 			get { return EnvironmentConfigurationSpecifier.Instance.HeavyweightController; }
 		}
@@ -166,7 +166,7 @@ namespace TempestDante.IODevice
 		void IConMonClientUser.SetConMonClient (Client client)
 		{
 			RequestDeviceMonitoring (client);
-			if (ProcessStore)
+			if (IsHeavyweightController)
 				SubscribeAllDevices (client);
 		}
 	}

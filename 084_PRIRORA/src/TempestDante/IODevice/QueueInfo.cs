@@ -103,7 +103,7 @@ namespace TempestDante.IODevice
             {
                 // Group assignment, subscription and metering run only after the driver has joined
                 // the environment.
-                if (!deviceDriver.IntegrateIntoEnvironment(environment.ClearDirectory))
+                if (!deviceDriver.IntegrateIntoEnvironment(environment.Environment))
                 {
                     traceSource.TraceEvent(TraceEventType.Error, 0,
                                                          "Device driver for {0} failed to integrate into environment.",
@@ -126,7 +126,7 @@ namespace TempestDante.IODevice
                 GroupingID grouping = GroupingIdsProvider.Instance.GetGroupingId(origin);
                 // Groups are chosen by device origin, so browsed and offline devices land in their
                 // own groups.
-                environment.ClearDirectory.Services.Get<NetManager>().Domains.AssignToGroup(
+                environment.Environment.Services.Get<NetManager>().Domains.AssignToGroup(
                     deviceDriver.NetHost.Address, grouping);
 
             }
@@ -136,8 +136,8 @@ namespace TempestDante.IODevice
             private void ConfigureSubscription()
             {
                 // ConMonClient may still be null if no client has been handed over; this relies on
-                // InsertBuilder being true only when one exists.
-                if (environment.InsertBuilder)
+                // SubscribesEachDevice being true only when one exists.
+                if (environment.SubscribesEachDevice)
                 {
                     traceSource.TraceEvent(TraceEventType.Information, 0, "Configuring {0} subscription for {1}.", new object[] { DanteFacade.ConMon.ChannelType.Metering, deviceDriver.Name });
                     environment.ConMonClient.DeviceChannelSubscriber.Subscribe(new DanteFacade.ConMon.SubscriptionRequest(DanteFacade.ConMon.ChannelType.Metering, deviceDriver.Name));

@@ -33,7 +33,7 @@ namespace TempestDante.IODevice
         private WindowDesigner()
         {
             messagingGateway = new PriroraConMonMessagingGateway();
-            databaseDesigner = new DatabaseDesigner();
+            deviceMonitoringConfigurator = new DeviceMonitoringConfigurator();
         }
 
         #endregion // Constructor & Destructor
@@ -46,13 +46,13 @@ namespace TempestDante.IODevice
         }
 
        /// <summary>
-       /// Subscriptions are configured only while the database designer is not processing its
-       /// store.
+       /// Each device is subscribed only while this process is not the heavyweight controller
+       /// (which subscribes all devices at once).
        /// </summary>
-       public bool InsertBuilder { get { return !databaseDesigner.ProcessStore; } }
+       public bool SubscribesEachDevice { get { return !deviceMonitoringConfigurator.IsHeavyweightController; } }
 
 
-        public PriroraConMonMessagingGateway DisableAddin {
+        public PriroraConMonMessagingGateway MessagingGateway {
             get {
                 var result = messagingGateway;
                 PriroraAssert.Assert(result != null);
@@ -64,7 +64,7 @@ namespace TempestDante.IODevice
         /// Asserts the imported environment is set; it is only guaranteed after MEF has satisfied
         /// imports.
         /// </summary>
-        public IEnvironment ClearDirectory
+        public IEnvironment Environment
         {
             get {
                 var result = environment;
@@ -78,16 +78,16 @@ namespace TempestDante.IODevice
 
         private Client conMonClient;
 
-        private readonly DatabaseDesigner databaseDesigner;
+        private readonly DeviceMonitoringConfigurator deviceMonitoringConfigurator;
         #endregion //Instance variables
 
         #region IPartImportsSatisfiedNotification members
 
         public void OnImportsSatisfied()
         {
-            // Runs after imports are satisfied, the earliest point at which ClearDirectory is
+            // Runs after imports are satisfied, the earliest point at which Environment is
             // available.
-            ClearDirectory.Services.Register(DisableAddin);
+            Environment.Services.Register(MessagingGateway);
         }
         #endregion // IPartImportsSatisfiedNotification members
 
@@ -100,8 +100,8 @@ namespace TempestDante.IODevice
         void IConMonClientUser.SetConMonClient(Client client)
         {
             ConMonClient = client;
-            (databaseDesigner as IConMonClientUser)?.SetConMonClient(ConMonClient);
-            ClearDirectory.Services.Register(client);
+            (deviceMonitoringConfigurator as IConMonClientUser)?.SetConMonClient(ConMonClient);
+            Environment.Services.Register(client);
         }
     
 
