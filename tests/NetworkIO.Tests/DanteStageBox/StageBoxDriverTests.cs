@@ -70,7 +70,7 @@ namespace NetworkIO.Tests.DanteStageBox
             var composed = NetworkIO.Tests.TempestDanteIODevice.DanteDeviceIOEnvironmentTests.Composed.Value;
             var builder = composed.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
 
-            var driver = builder.ExtractAssembly(properties, type => type.Name == driverName).Single();
+            var driver = builder.BuildDriverForBrowsedDevice(properties, type => type.Name == driverName).Single();
             try
             {
                 Assert.True(driver.IsIntegrated);

@@ -55,7 +55,7 @@ namespace NetworkIO.Tests.MixedFormatStageBox
             Assert.Equal(new[] { driverType }, types);
 
             var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
-            var driver = (DanteDeviceDriver)builder.ExtractAssembly(node, type => true).Single();
+            var driver = (DanteDeviceDriver)builder.BuildDriverForBrowsedDevice(node, type => true).Single();
             try
             {
                 Assert.IsType(driverType, driver);

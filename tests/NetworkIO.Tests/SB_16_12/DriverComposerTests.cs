@@ -40,7 +40,7 @@ namespace NetworkIO.Tests.SB_16_12
             var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             Assert.True(Composed.Value);
             var node = new BrowsedDeviceProperties(name, new DeviceId(1, 2, 3, 4, 5, 6, 0x69, last), new Id64(0, 0, 0, 0, 0, model, 0x17, 0x97), "PRIRORA");
-            return builder.ExtractAssembly(node, type => true).Cast<DanteDeviceDriver>().Single();
+            return builder.BuildDriverForBrowsedDevice(node, type => true).Cast<DanteDeviceDriver>().Single();
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace NetworkIO.Tests.SB_16_12_ViewModels
             var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             Assert.True(NetworkIO.Tests.SB_16_12.DriverComposerTests.Composed.Value);
             var node = new BrowsedDeviceProperties("sb1612-vm", new DeviceId(1, 2, 3, 4, 5, 6, 0x71, last), new Id64(0, 0, 0, 0, 0, model, 0x17, 0x97), "PRIRORA");
-            var driver = builder.ExtractAssembly(node, type => true).Cast<DanteDeviceDriver>().Single();
+            var driver = builder.BuildDriverForBrowsedDevice(node, type => true).Cast<DanteDeviceDriver>().Single();
             try
             {
                 return driver.Parameters.Concat(driver.SelectAllIO().SelectMany(io => io.DeviceParameters))

@@ -34,7 +34,7 @@ namespace NetworkIO.Tests.SB_32_24
             var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             Assert.True(Composed.Value);
             var node = new BrowsedDeviceProperties(name, new DeviceId(1, 2, 3, 4, 5, 6, 0x72, last), model, "PRIRORA");
-            return builder.ExtractAssembly(node, type => true).Cast<DanteDeviceDriver>().Single();
+            return builder.BuildDriverForBrowsedDevice(node, type => true).Cast<DanteDeviceDriver>().Single();
         }
 
         private static (int, int) Counts(DanteDeviceDriver driver, SubHostId subHost)

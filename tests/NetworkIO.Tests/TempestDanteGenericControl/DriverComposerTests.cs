@@ -61,7 +61,7 @@ namespace NetworkIO.Tests.TempestDanteGenericControl
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(GlobalDanteDeviceDriversFactoryTests.Factory);
             var node = new BrowsedDeviceProperties("gc-composed", new DeviceId(1, 2, 3, 4, 5, 6, 7, 31), GlobalDanteDeviceDriversFactoryTests.BoxModel, "Test Maker");
 
-            var driver = builder.ExtractAssembly(node, type => true).Single();
+            var driver = builder.BuildDriverForBrowsedDevice(node, type => true).Single();
             try
             {
                 // Every hosted device's index (devices this class's other tests browsed stay hosted until offline).

@@ -109,7 +109,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(GlobalDanteDeviceDriversFactoryTests.Factory);
             var node = new BrowsedDeviceProperties("box-5", new DeviceId(1, 2, 3, 4, 5, 6, 7, 12), GlobalDanteDeviceDriversFactoryTests.BoxModel, "Test Maker");
 
-            var driver = builder.ExtractAssembly(node, type => true).Single();
+            var driver = builder.BuildDriverForBrowsedDevice(node, type => true).Single();
             try
             {
                 Assert.True(driver.WasAutoDetected);
@@ -117,7 +117,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
                 Assert.True(driver.IsIntegrated);
                 Assert.Contains(driver, DanteDevicesHost.Instance.HostedDevices);
                 // A second browse of the same node builds nothing new.
-                Assert.Empty(builder.ExtractAssembly(node, type => true));
+                Assert.Empty(builder.BuildDriverForBrowsedDevice(node, type => true));
             }
             finally
             {
@@ -178,7 +178,7 @@ namespace NetworkIO.Tests.TempestDanteIODevice
             Assert.True(DanteDevicesHost.Instance.AttachDevice(left));
             DanteDevicesHost.Instance.HostedDevices.Remove(left, DeviceCollection.RemovalPolicy.Force);
 
-            var rebuilt = (ConfigBoxDriver)builder.ExtractAssembly(node, type => true).Single();
+            var rebuilt = (ConfigBoxDriver)builder.BuildDriverForBrowsedDevice(node, type => true).Single();
             try
             {
                 Assert.Equal(left.BuildConfigData(), rebuilt.Loaded);

@@ -44,7 +44,7 @@ namespace NetworkIO.Tests.TempestDanteIODeviceViewModels
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(GlobalDanteDeviceDriversFactoryTests.Factory);
             var node = new BrowsedDeviceProperties("vm-handled", new DeviceId(1, 2, 3, 4, 5, 6, 7, 32), GlobalDanteDeviceDriversFactoryTests.BoxModel, "Test Maker");
 
-            var driver = builder.ExtractAssembly(node, type => true).Single();
+            var driver = builder.BuildDriverForBrowsedDevice(node, type => true).Single();
             try
             {
                 Assert.Equal(before + 1, handler.Built);

@@ -54,7 +54,7 @@ namespace TempestDante.IODevice
         /// Builds one driver per factory type accepted by shouldBuildDriverType; types whose build
         /// returns null are dropped, so an empty set means none could be built, not an error.
         /// </summary>
-        public HashSet<DanteDeviceDriver> ExtractAssembly(BrowsedDeviceProperties browsedDeviceProperties,
+        public HashSet<DanteDeviceDriver> BuildDriverForBrowsedDevice(BrowsedDeviceProperties browsedDeviceProperties,
             Func<Type, bool> shouldBuildDriverType)
         {
             // The context object carries the browsed properties so the per-type build can be
@@ -135,7 +135,7 @@ namespace TempestDante.IODevice
                 // identified when it joins the environment and its group.
                 deviceDriver.ApplyPreIntegrationBrowsedProperties(browsedDeviceProperties);
 
-                if (integrator.ReplaceMemory(deviceDriver, DeviceOrigin.Detected) == false)
+                if (integrator.IntegrateDeviceDriver(deviceDriver, DeviceOrigin.Detected) == false)
                 {
                     traceSource.TraceEvent(TraceEventType.Error, 0,
                                                "BuildDriverForBrowsedDevice({0}, {1}): Failed during integration ({2}).",

@@ -27,10 +27,10 @@ namespace TempestDante.IODevice
 
         private static readonly SeverityTraceSource TraceSource = new SeverityTraceSource("TempestDante.IODevice.Destruction.DeviceDriverDestroyer");
 
-        public void ReplaceMemory(DanteDeviceDriver deviceDriver)
+        public void TearDownDeviceDriver(DanteDeviceDriver deviceDriver)
         {
             TraceSource.TraceEvent(TraceEventType.Information, 0, "TearDownDeviceDriver({0}).", deviceDriver);
-            this.driverDestructionHelper.ReplaceMemory(deviceDriver);
+            this.driverDestructionHelper.DisintegrateDevice(deviceDriver);
             RemoveFromHost(deviceDriver);
 
             deviceDriver.Dispose();

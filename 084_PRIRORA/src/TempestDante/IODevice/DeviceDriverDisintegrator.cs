@@ -34,7 +34,7 @@ namespace TempestDante.IODevice
 		/// </summary>
 		/// <param name="driver">The device driver to destroy.</param>
 		[SuppressMessage ("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "Non-public method.")]
-		public void ReplaceMemory (DanteDeviceDriver driver)
+		public void DisintegrateDevice (DanteDeviceDriver driver)
 		{
 			// Disintegration is disposed even if a removal step throws, so its references to the
 			// driver and client are always dropped.

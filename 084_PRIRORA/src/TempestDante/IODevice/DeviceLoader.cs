@@ -76,7 +76,7 @@ namespace TempestDante.IODevice {
 						// Destroy the driver; GetDeviceDrivers() should see this
 						// & resolve properly for the next pass (i.e. compatible
 						// drivers exist or we start over.)
-						DeviceDriverDestroyer.ReplaceMemory(deviceDriver);
+						DeviceDriverDestroyer.TearDownDeviceDriver(deviceDriver);
 					}
 				}
 			}
@@ -122,7 +122,7 @@ namespace TempestDante.IODevice {
 					existingDeviceDriver.UpdateBrowsedProperties(browsedDeviceProperties);
 				}
 				else {
-					DeviceDriverIntegrator.ExtractAssembly(existingDeviceDriver, browsedDeviceProperties);
+					DeviceDriverIntegrator.CreateDeviceDriverEnvironmentObjects(existingDeviceDriver, browsedDeviceProperties);
 				}
 
 				// Name logic:
@@ -260,7 +260,7 @@ namespace TempestDante.IODevice {
 
 			// The predicate keeps the builder from duplicating a driver type that already exists
 			// for this device.
-			return deviceDriverBuilder.ExtractAssembly(browsedDeviceProperties, IsTypeAfresh);
+			return deviceDriverBuilder.BuildDriverForBrowsedDevice(browsedDeviceProperties, IsTypeAfresh);
 		}
 	}
 

@@ -44,7 +44,7 @@ namespace TempestDante.IODevice
 
         #region Instance methods
 
-        public bool ReplaceMemory(DanteDeviceDriver deviceDriver, DeviceOrigin origin)
+        public bool IntegrateDeviceDriver(DanteDeviceDriver deviceDriver, DeviceOrigin origin)
         {
             PriroraAssert.Assert(deviceDriver != null, "deviceDriver != null");
             // Only traced; a null driver still reaches the transaction and fails inside Integrate.
@@ -59,7 +59,7 @@ namespace TempestDante.IODevice
         /// Applies browsed properties to an already integrated driver and retries metering, which
         /// needs the driver to have been browsed.
         /// </summary>
-        public bool ExtractAssembly(DanteDeviceDriver deviceDriver, BrowsedDeviceProperties browsedDeviceProperties)
+        public bool CreateDeviceDriverEnvironmentObjects(DanteDeviceDriver deviceDriver, BrowsedDeviceProperties browsedDeviceProperties)
         {
             PriroraAssert.Assert(deviceDriver != null, "deviceDriver != null");
             PriroraAssert.Assert(browsedDeviceProperties != null, "browsedDeviceProperties != null");

@@ -20,12 +20,12 @@ namespace PRIRORA.TempestDante.IODevice.Construction
         private const DeviceOrigin DeviceOrigin = global::PRIRORA.IODevice.DeviceOrigin.Forced;
 
         private static readonly TraceSource Log = new SeverityTraceSource("TempestDante.IODevice.Construction.OfflineDeviceDriversBuilder");
-        private readonly global::TempestDante.IODevice.DeviceDriverIntegrator assemblyWeaver;
+        private readonly global::TempestDante.IODevice.DeviceDriverIntegrator integrator;
 
         [ImportingConstructor]
-        private OfflineDeviceDriversBuilder(global::TempestDante.IODevice.DeviceDriverIntegrator assemblyWeaver)
+        private OfflineDeviceDriversBuilder(global::TempestDante.IODevice.DeviceDriverIntegrator integrator)
         {
-            this.assemblyWeaver = assemblyWeaver;
+            this.integrator = integrator;
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
             // them.
             driver.ApplyPreIntegrationSettings(deviceSettings);
 
-            if (!assemblyWeaver.ReplaceMemory(driver, global::PRIRORA.IODevice.DeviceOrigin.Forced))
+            if (!integrator.IntegrateDeviceDriver(driver, global::PRIRORA.IODevice.DeviceOrigin.Forced))
             {
                 Log.TraceEvent(TraceEventType.Error, 0, "BuildDeviceDriverFromSettings({0}): Failed during integration.", driver);
                 return null;

@@ -74,7 +74,7 @@ namespace PRIRORA.TempestDante.IODevice.Destruction
         {
             traceSource.TraceEvent(TraceEventType.Information, 0, "Removing {0}.", Describe(deviceDriver));
 
-            deviceDriverDestroyer.ReplaceMemory(deviceDriver);
+            deviceDriverDestroyer.TearDownDeviceDriver(deviceDriver);
             return true;
         }
         private void PurgeDeviceOnHost(HostID hostID)
