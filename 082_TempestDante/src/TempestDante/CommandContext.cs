@@ -174,8 +174,8 @@ namespace TempestDante
         /// <summary>
         /// Sets the DDM name
         /// </summary>
-        private static readonly ViewInfo ddmNameOrIpAddressSetting =
-            new ViewInfo(
+        private static readonly TextFunction ddmNameOrIpAddressSetting =
+            new TextFunction(
                 new FunctionId("DanteDomains.DdmNameOrIpAddress", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 string.Empty, "DdmN", "DDM Name/IP Address");
 
@@ -217,16 +217,16 @@ namespace TempestDante
         /// <summary>
         /// Sets the user name to login to the DDM
         /// </summary>
-        private static readonly ViewInfo userNameSetting =
-            new ViewInfo(
+        private static readonly TextFunction userNameSetting =
+            new TextFunction(
                 new FunctionId("DanteDomains.UserName", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 string.Empty, "UsrN", "User Name");
 
         /// <summary>
         /// Sets the password to login to the DDM
         /// </summary>
-        private static readonly MemorySettings userPasswordSetting =
-            new MemorySettings(
+        private static readonly EncryptedTextFunction userPasswordSetting =
+            new EncryptedTextFunction(
                 new FunctionId("DanteDomains.UserPassword", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 string.Empty, "UsrP", "User Password");
 
@@ -249,8 +249,8 @@ namespace TempestDante
         /// <summary>
         /// Sets the selected domain name
         /// </summary>
-        private static readonly ViewInfo selectedDomainSetting =
-            new ViewInfo(
+        private static readonly TextFunction selectedDomainSetting =
+            new TextFunction(
                 new FunctionId("DanteDomains.SelectedDomain", AssignerRegularity.PerAssigner, AssignerRegularityHelper.Min(AssignerRegularity.PerAssigner), 0),
                 AdHocDomainExtensions.PreferredAdHocName, "SelD", "Selected Domain");
 
@@ -481,15 +481,15 @@ namespace TempestDante
             ThreadManager.Add(thread);
             thread.Start();
 
-            ddmNameOrIpAddressSetting.ConnectCondition();
-            userNameSetting.ConnectCondition();
-            userPasswordSetting.ConnectCondition();
-            selectedDomainSetting.ConnectCondition();
+            ddmNameOrIpAddressSetting.ForceLoad();
+            userNameSetting.ForceLoad();
+            userPasswordSetting.ForceLoad();
+            selectedDomainSetting.ForceLoad();
 
-            ddmNameOrIpAddressSetting.currentUri += OnDdmNameOrIpAddressChanged;
-            userNameSetting.currentUri += OnUserNameChanged;
-            userPasswordSetting.currentUri += OnUserPasswordChanged;
-            selectedDomainSetting.currentUri += OnSelectedDomainChanged;
+            ddmNameOrIpAddressSetting.ValueChanged += OnDdmNameOrIpAddressChanged;
+            userNameSetting.ValueChanged += OnUserNameChanged;
+            userPasswordSetting.ValueChanged += OnUserPasswordChanged;
+            selectedDomainSetting.ValueChanged += OnSelectedDomainChanged;
 
             if (HaveAllDetails())
             {

@@ -6,13 +6,13 @@ using PRIRORA.TalbeVik.Cryptography;
 
 namespace TempestDante
 {
-	internal class MemorySettings : EncryptedTextGenericFunction
+	internal class EncryptedTextFunction : EncryptedTextGenericFunction
 	{
-		public event EventHandler<string> currentUri;
+		public event EventHandler<string> ValueChanged;
 
 		private string activeId;
 
-		public MemorySettings(FunctionId windowID, string containerHeader, params string[] containerHandle) : 
+		public EncryptedTextFunction(FunctionId windowID, string containerHeader, params string[] containerHandle) : 
 			base(new TextValueEventArgs(containerHeader), windowID.Name, ProtectionScope.PerProductPerUserPerMachine)
 		{
 			// Seeding with the initial header means the first update with that same text raises no
@@ -24,7 +24,7 @@ namespace TempestDante
 				new NoGenericGrouping(this));
 		}
 
-		public void ConnectCondition()
+		public void ForceLoad()
 		{
 			(GenericStorage as UserStorageGenericStorage)?.ForceLoad();
 		}
@@ -37,7 +37,7 @@ namespace TempestDante
 			if (text != activeId)
 			{
 				activeId = text;
-				currentUri?.Invoke(this, text);
+				ValueChanged?.Invoke(this, text);
 			}
 		}
 	}

@@ -6,16 +6,16 @@ using PRIRORA.NetworkTypes;
 namespace TempestDante
 {
     /// <summary>
-    /// Text function that remembers its last applied identifier and raises currentUri only when the
+    /// Text function that remembers its last applied identifier and raises ValueChanged only when the
     /// text value actually changes.
     /// </summary>
     [UsedImplicitly]
-    internal class ViewInfo : TextGenericFunction
+    internal class TextFunction : TextGenericFunction
     {
         private string activeId;
 
         [UsedImplicitly]
-        public ViewInfo(FunctionId functionId, string initialId, params string[] assignerNames) : base(
+        public TextFunction(FunctionId functionId, string initialId, params string[] assignerNames) : base(
             new TextValueEventArgs(initialId), false)
         {
             activeId = initialId;
@@ -27,9 +27,9 @@ namespace TempestDante
         }
 
         [UsedImplicitly]
-        public event EventHandler<string> currentUri;
+        public event EventHandler<string> ValueChanged;
 
-        public void ConnectCondition()
+        public void ForceLoad()
         {
             (GenericStorage as UserStorageGenericStorage)?.ForceLoad();
         }
@@ -47,7 +47,7 @@ namespace TempestDante
             // Stored before raising the event so a handler that triggers another update sees the
             // new value and returns early.
             activeId = newId;
-            currentUri?.Invoke(this, newId);
+            ValueChanged?.Invoke(this, newId);
         }
     }
 }
