@@ -9,19 +9,19 @@ using PRIRORA.TempestDante.IODevice.GenericControl;
 
 namespace TempestDante.IODevice.GenericControl
 {
-    internal abstract class ComponentLayout : DeviceStatusAssignerFunction
+    internal abstract class ManufacturerVersionsAssignerFunction : DeviceStatusAssignerFunction
     {
         RoutingDevice routingDevice;
 
-        protected ComponentLayout(FunctionId functionId, DisplayAs displayAs, ValueEventArgs valueEventArgs = null) : base(functionId, displayAs, valueEventArgs)
+        protected ManufacturerVersionsAssignerFunction(FunctionId functionId, DisplayAs displayAs, ValueEventArgs valueEventArgs = null) : base(functionId, displayAs, valueEventArgs)
         {
         }
 
         /// <summary>
-        /// SaveConfig yields false when there is no routing device or status, so output waits until
+        /// QueryManufacturerVersionsStatus yields false when there is no routing device or status, so output waits until
         /// a status is known.
         /// </summary>
-        protected override Boolean CanGenerateOutput => base.CanGenerateOutput && SaveConfig(status => status != null);
+        protected override Boolean CanGenerateOutput => base.CanGenerateOutput && QueryManufacturerVersionsStatus(status => status != null);
 
         protected override void HandleDeviceChanged(DanteDeviceDriver oldDeviceDriver)
         {
@@ -58,7 +58,7 @@ namespace TempestDante.IODevice.GenericControl
         /// Returns default(TResult) when there is no routing device or latest status; selector only
         /// ever receives a non-null status.
         /// </summary>
-        protected TResult SaveConfig<TResult>(System.Func<DeviceManufacturerVersionsStatus, TResult> selector)
+        protected TResult QueryManufacturerVersionsStatus<TResult>(System.Func<DeviceManufacturerVersionsStatus, TResult> selector)
         {
             if (routingDevice == null)
                 return default(TResult);

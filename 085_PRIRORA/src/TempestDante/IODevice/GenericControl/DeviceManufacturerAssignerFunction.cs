@@ -16,7 +16,7 @@ namespace TempestDante.IODevice.GenericControl {
     /// <summary>
     /// The PRIRORA device manufacturer name
     /// </summary>
-	internal sealed class DeviceManufacturerAssignerFunction : ComponentLayout {
+	internal sealed class DeviceManufacturerAssignerFunction : ManufacturerVersionsAssignerFunction {
         /// <summary>
         /// Initial value, an empty text
         /// </summary>
@@ -40,7 +40,7 @@ namespace TempestDante.IODevice.GenericControl {
         /// <summary>
         /// Gets the manufacturer name
         /// </summary>
-        private string GetManufacturerName() => SaveConfig(deviceManufacturerVersionsStatus => deviceManufacturerVersionsStatus.ManufacturerName);
+        private string GetManufacturerName() => QueryManufacturerVersionsStatus(deviceManufacturerVersionsStatus => deviceManufacturerVersionsStatus.ManufacturerName);
         /// <summary>
         /// Registered by the Composer; the "DeviceManufacturer" id must stay stable so existing
         /// assignments still resolve to this function.

@@ -16,7 +16,7 @@ namespace TempestDante.IODevice.GenericControl {
     /// <summary>
     /// The PRIRORA device model name
     /// </summary>
-	internal sealed class DeviceModelAssignerFunction : ComponentLayout {
+	internal sealed class DeviceModelAssignerFunction : ManufacturerVersionsAssignerFunction {
         /// <summary>
         /// Initial value, an empty text
         /// </summary>
@@ -39,7 +39,7 @@ namespace TempestDante.IODevice.GenericControl {
         /// <summary>
         /// Gets the model name
         /// </summary>
-        private string GetModelName() => SaveConfig(deviceManufacturerVersionsStatus => deviceManufacturerVersionsStatus.ModelName);
+        private string GetModelName() => QueryManufacturerVersionsStatus(deviceManufacturerVersionsStatus => deviceManufacturerVersionsStatus.ModelName);
         /// <summary>
         /// Registered by the Composer; the "DeviceModel" id must stay stable so existing
         /// assignments still resolve to this function.
