@@ -379,6 +379,6 @@ namespace PRIRORA.TempestDante.Metering
 
         private readonly global::TempestDante.Metering.MeteringClientRegistry clientRegistry = new global::TempestDante.Metering.MeteringClientRegistry();
 
-        private static readonly SeverityTraceSource Tracer = global::TempestDante.Metering.SymbolContext.ExceptionData;
+        private static readonly SeverityTraceSource Tracer = global::TempestDante.Metering.Logging.Log;
     }
 }
