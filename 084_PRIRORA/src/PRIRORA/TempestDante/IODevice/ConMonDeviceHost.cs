@@ -27,7 +27,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// Ambiguity is set before IsOnline, so anything reacting to the online change already sees
         /// the matching ambiguity flag.
         /// </summary>
-        internal virtual void GenerateCondition(bool isOnline, bool isOnlineAmbiguous)
+        internal virtual void GenerateConMonState(bool isOnline, bool isOnlineAmbiguous)
         {
             // The property is read once into a local, so the null check and both writes use the
             // same object.

@@ -157,14 +157,14 @@ namespace PRIRORA.TempestDante.IODevice
 			internal set
 			{
 				// An unchanged status returns early, so no repeat ConMon condition is generated.
-				// The refresh must come before GenerateCondition, because the condition is built
+				// The refresh must come before GenerateConMonState, because the condition is built
 				// from IsOnline.
 				if (_nodeNetworkStatus == value)
 					return;
 				_nodeNetworkStatus = value;
 				RefreshIsOnline();
 				if(ConMonDeviceHost != null)	// Host generates conditions based on IsOnline status
-					ConMonDeviceHost.GenerateCondition(IsOnline, IsOnlineAmbiguous);
+					ConMonDeviceHost.GenerateConMonState(IsOnline, IsOnlineAmbiguous);
 			}
 		}
 
@@ -917,7 +917,7 @@ namespace PRIRORA.TempestDante.IODevice
 			PriroraAssert.Assert(environment != null);
 
 			ConMonDeviceHost?.DeleteActivator(GetConMonMessagingGateway(environment), environment.Services.Get<Client>());
-			ConMonDeviceHost?.GenerateCondition(IsOnline, IsOnlineAmbiguous);
+			ConMonDeviceHost?.GenerateConMonState(IsOnline, IsOnlineAmbiguous);
 		}
 
 		protected override void RefreshIsOnline()

@@ -33,7 +33,7 @@ namespace PRIRORA.TempestDante.IODevice
             PriroraAssert.Assert(domainsProvider != null);
         }
 
-        internal virtual IBuildsIxsaRioParameters EnableAssistant()
+        internal virtual IBuildsIxsaRioParameters GetIxsaRioParametersBuilder()
         {
             // Null means this channel contributes no ConMon parameters; the generic subclass
             // overrides it.
@@ -91,7 +91,7 @@ namespace PRIRORA.TempestDante.IODevice
 
             // Parameters are reported ready at the end of the constructor, before any caller can
             // subscribe, so the event raised here reaches no handler.
-            ChangeView();
+            RaiseDeviceParametersReady();
         }
 
         private readonly EnumeratedParametersCollection<TParameterId> m_parametersById;
@@ -102,7 +102,7 @@ namespace PRIRORA.TempestDante.IODevice
 
         public event EventHandler DeviceParametersReadyChanged;
 
-        private void ChangeView()
+        private void RaiseDeviceParametersReady()
         {
             DeviceParametersReady = true;
 
@@ -146,7 +146,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         public virtual ushort PriroraConMonComponentsChannelNumber => Number;
 
-        internal override IBuildsIxsaRioParameters EnableAssistant()
+        internal override IBuildsIxsaRioParameters GetIxsaRioParametersBuilder()
         {
             return new IxsaRioChannelParametersBuilder<TParameterId>(ParametersById, PriroraConMonComponentsChannelNumber, OwnershipDomainId);
         }

@@ -90,7 +90,7 @@ namespace PRIRORA.TempestDante.IODevice
 
                 foreach (IBuildsIxsaRioParameters ioParametersBuilder in
                          this.m_deviceDriver.DanteDeviceIO
-                             .Select(input => input.EnableAssistant())
+                             .Select(input => input.GetIxsaRioParametersBuilder())
                              .WhereNotNull())
                 {
                     yield return ioParametersBuilder;
