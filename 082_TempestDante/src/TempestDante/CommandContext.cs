@@ -470,7 +470,7 @@ namespace TempestDante
         /// starts the state machine thread and, when all details are present,
         /// waits for the connection to the DDM.
         /// </summary>
-        public static void CopyMenu()
+        public static void Initialise()
         {
             DanteAPI.DomainHandler.StateChanged += (sender, args) => UpdateDomainHandlerState();
             UpdateDomainHandlerState();

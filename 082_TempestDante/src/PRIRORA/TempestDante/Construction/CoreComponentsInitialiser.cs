@@ -16,7 +16,7 @@ namespace PRIRORA.TempestDante.Construction
             NicsSpecificationProvider.Instance.RegisterProvider(factories.NicsSpecificationProviderFactory());
 
             new global::TempestDante.DanteSubscriptionsFunction();
-            global::TempestDante.CommandContext.CopyMenu();
+            global::TempestDante.CommandContext.Initialise();
         }
     }
 

@@ -136,7 +136,7 @@ namespace PRIRORA.TempestDante.Metering
             var rxMeterValues = message.GetRxMeterValues();
             foreach (var client in clients)
             {
-                slotUpdater.DeployDeployment(client, txMeterValues, rxMeterValues);
+                slotUpdater.UpdateMeterSlots(client, txMeterValues, rxMeterValues);
             }
         }
 
@@ -357,7 +357,7 @@ namespace PRIRORA.TempestDante.Metering
                         }
                     }
 
-                    slotUpdater.DeployDeployment(client, txMeterValues, rxMeterValues);
+                    slotUpdater.UpdateMeterSlots(client, txMeterValues, rxMeterValues);
                 }
 
                 // About 25 updates per second.

@@ -33,7 +33,7 @@ namespace PRIRORA.TempestDante.Metering
 				.Concat(channelRanges.RxChannels.SelectRange(rxMeterValues));
 		}
 
-		internal void DeployDeployment(MeteringClient meteringClient,
+		internal void UpdateMeterSlots(MeteringClient meteringClient,
 			MeterValue[] txMeterValues, MeterValue[] rxMeterValues)
 		{
 			// A zero in this list marks a channel with no meter position; those pairs are skipped
