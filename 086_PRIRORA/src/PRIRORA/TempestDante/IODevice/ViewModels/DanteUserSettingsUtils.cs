@@ -57,8 +57,8 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
                     HideDeviceInViewCfg = new Dictionary<string, bool>(),
                     MainWindowState = WindowState.Normal,
                     MainWindowSize = new Size(MainWindowMinWidth, MainWindowMinHeight),
-                    MainWindowLeft = 100.0,
-                    MainWindowTop = 100.0
+                    MainWindowLeft = MainWindowDefaultLeft,
+                    MainWindowTop = MainWindowDefaultTop
 
                 };
             }
@@ -152,8 +152,7 @@ namespace PRIRORA.TempestDante.IODevice.ViewModels
             // When no settings are passed, the in-memory settings edited by the setters are saved;
             // the filePath argument is not used.
             DanteUserSettings userSettings = newUserSettings ?? _userSettings;
-            var res = _danteFileManager.WriteToConfigFile(userSettings);
-            return res;
+            return _danteFileManager.WriteToConfigFile(userSettings);
         }
 
         /// <summary>
