@@ -20,11 +20,11 @@ namespace TempestDante.IODevice
 	internal sealed class DeviceDriverDisintegrator
 	{
 		private static readonly SeverityTraceSource traceSource = new SeverityTraceSource ("TempestDante.IODevice.Destruction.DeviceDriverDisintegrator", SourceLevels.Information);
-		private readonly WindowDesigner client;
+		private readonly ConMonClientHost client;
 
 		[ImportingConstructor]
 		[SuppressMessage ("Microsoft.Usage", "CA2214:DoNotCallOverridableMethodsInConstructors")]
-		private DeviceDriverDisintegrator (WindowDesigner client)
+		private DeviceDriverDisintegrator (ConMonClientHost client)
 		{
 			this.client = client;
 		}
@@ -45,9 +45,9 @@ namespace TempestDante.IODevice
 		private sealed class Disintegration : DisposableObject
 		{
 			private DanteDeviceDriver driver;
-			private WindowDesigner client;
+			private ConMonClientHost client;
 
-			public Disintegration (DanteDeviceDriver driver, WindowDesigner client)
+			public Disintegration (DanteDeviceDriver driver, ConMonClientHost client)
 			{
 				this.driver = driver;
 				this.client = client;

@@ -22,7 +22,7 @@ namespace TempestDante.IODevice
     {
         #region Instance variables
 
-        private readonly WindowDesigner environment;
+        private readonly ConMonClientHost environment;
 
         #endregion //Instance variables
 
@@ -35,7 +35,7 @@ namespace TempestDante.IODevice
         #region Constructor & Destructor
 
         [ImportingConstructor]
-        private DeviceDriverIntegrator(WindowDesigner environment)
+        private DeviceDriverIntegrator(ConMonClientHost environment)
         {
             this.environment = environment;
         }
@@ -81,11 +81,11 @@ namespace TempestDante.IODevice
 
             private DanteDeviceDriver deviceDriver;
             private readonly DeviceOrigin origin;
-            private WindowDesigner environment;
+            private ConMonClientHost environment;
 
             #endregion // Instance variables
 
-            public IntegrationTransaction(DanteDeviceDriver deviceDriver, DeviceOrigin origin, WindowDesigner environment)
+            public IntegrationTransaction(DanteDeviceDriver deviceDriver, DeviceOrigin origin, ConMonClientHost environment)
             {
                 PriroraAssert.Assert(deviceDriver != null, "deviceDriver != null");
                 PriroraAssert.Assert(environment != null, "environment != null");
@@ -171,11 +171,11 @@ namespace TempestDante.IODevice
             #region Instance variables
 
             private DanteDeviceDriver deviceDriver;
-            private WindowDesigner environment;
+            private ConMonClientHost environment;
        
             #endregion // Instance variables
             
-            public MeteringTransaction(DanteDeviceDriver deviceDriver, WindowDesigner environment)
+            public MeteringTransaction(DanteDeviceDriver deviceDriver, ConMonClientHost environment)
             {
                 PriroraAssert.Assert(deviceDriver != null, "deviceDriver != null");
                 PriroraAssert.Assert(environment != null, "environment != null");

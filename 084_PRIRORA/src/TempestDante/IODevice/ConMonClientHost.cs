@@ -13,7 +13,7 @@ namespace TempestDante.IODevice
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
     [Export(typeof (IConMonClientUser))]
-    internal sealed class WindowDesigner : IPartImportsSatisfiedNotification, IConMonClientUser
+    internal sealed class ConMonClientHost : IPartImportsSatisfiedNotification, IConMonClientUser
     {
         #region MEF Imports
 
@@ -30,7 +30,7 @@ namespace TempestDante.IODevice
 
         #region Constructor & Destructor
 
-        private WindowDesigner()
+        private ConMonClientHost()
         {
             messagingGateway = new PriroraConMonMessagingGateway();
             deviceMonitoringConfigurator = new DeviceMonitoringConfigurator();
