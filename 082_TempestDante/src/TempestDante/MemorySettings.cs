@@ -12,14 +12,14 @@ namespace TempestDante
 
 		private string activeId;
 
-		public EncryptedTextFunction(FunctionId windowID, string containerHeader, params string[] containerHandle) : 
-			base(new TextValueEventArgs(containerHeader), windowID.Name, ProtectionScope.PerProductPerUserPerMachine)
+		public EncryptedTextFunction(FunctionId functionId, string initialId, params string[] assignerNames) : 
+			base(new TextValueEventArgs(initialId), functionId.Name, ProtectionScope.PerProductPerUserPerMachine)
 		{
 			// Seeding with the initial header means the first update with that same text raises no
 			// event.
-			activeId = containerHeader;
+			activeId = initialId;
 			SetFunctions(
-				new EncryptedTextGenericAssignerFunction(windowID, containerHandle, this),
+				new EncryptedTextGenericAssignerFunction(functionId, assignerNames, this),
 				new UserStorageGenericStorage(this),
 				new NoGenericGrouping(this));
 		}
