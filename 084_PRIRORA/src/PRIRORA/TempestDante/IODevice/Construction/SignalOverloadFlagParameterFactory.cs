@@ -22,7 +22,7 @@ namespace PRIRORA.TempestDante.IODevice.Construction
         {
             // The reset callback receives the handler and clears the latched overload only on that
             // handler's meter slot, going through the shared slot updater instance.
-            return new ServerFactory(context, SignalOverloadListenerRegistry.Instance){
+            return new SignalOverloadListenerFlagDeviceParameter(context, SignalOverloadListenerRegistry.Instance){
                 ResetLatchedOverloadCallback = handler => SlotUpdater.Instance.ResetLatchedOverload(handler.MeterSlotNumber)
             };
         }

@@ -9,18 +9,18 @@ namespace PRIRORA.TempestDante.IODevice
     /// <summary>
     /// A signal overload flag parameter driven by the overload state of an associated meter.
     /// </summary>
-    sealed class ServerFactory : SignalOverloadFlagDeviceParameter, IHandlesSignalOverload
+    sealed class SignalOverloadListenerFlagDeviceParameter : SignalOverloadFlagDeviceParameter, IHandlesSignalOverload
     {
         private SignalOverloadListenerRegistry _signalOverloadListenerRegistry;
 
         private Func<IHandlesSignalOverload, bool> _resetLatchedOverloadCallback;
         #region Constructors
         /// <summary>
-        /// Initialize a new instance of the <see cref="ServerFactory"/> class.
+        /// Initialize a new instance of the <see cref="SignalOverloadListenerFlagDeviceParameter"/> class.
         /// </summary>
         /// <param name="parameterContext">The device parameter context.</param>
         /// <param name="signalOverloadListenerRegistry">The signal overload listener registry.</param>
-        public ServerFactory(ParameterContext parameterContext, SignalOverloadListenerRegistry signalOverloadListenerRegistry) : base(parameterContext)
+        public SignalOverloadListenerFlagDeviceParameter(ParameterContext parameterContext, SignalOverloadListenerRegistry signalOverloadListenerRegistry) : base(parameterContext)
         {
             Name = parameterContext.Name;
             _signalOverloadListenerRegistry = signalOverloadListenerRegistry;
