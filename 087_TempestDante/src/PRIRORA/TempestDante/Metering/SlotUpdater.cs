@@ -13,7 +13,7 @@ namespace PRIRORA.TempestDante.Metering
 	{
         private const short defaultDeviceID = 0;
 
-		private readonly MeteringRegistration overloadingMonitorGroupResolver = new MeteringRegistration();
+		private readonly MeteringRegistration meteringRegistration = new MeteringRegistration();
 
 		private static readonly Lazy<SlotUpdater> instance = new Lazy<SlotUpdater>(() => new SlotUpdater());
 
@@ -49,7 +49,7 @@ namespace PRIRORA.TempestDante.Metering
 			{
 				var (currentLevel, monitorNumber) = valueBeingTracked;
 
-				this.overloadingMonitorGroupResolver
+				this.meteringRegistration
 					.Values.UpdateMeter(defaultDeviceID,
 					monitorNumber, currentLevel.ValueDecibels, currentLevel.OverloadFlag);
 
@@ -85,9 +85,9 @@ namespace PRIRORA.TempestDante.Metering
 		/// <param name="slotNumber">Slot number to reset.</param>
 		public bool ResetLatchedOverload(int slotNumber)
 		{
-			// Returns whatever the resolver reports for the reset; all positions use the fixed
+			// Returns whatever the registration reports for the reset; all positions use the fixed
 			// device ID.
-			return this.overloadingMonitorGroupResolver
+			return this.meteringRegistration
 				.Values.ResetLatchedOverload(defaultDeviceID, slotNumber);
 		}
 	}
