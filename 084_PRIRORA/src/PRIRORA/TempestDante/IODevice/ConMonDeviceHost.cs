@@ -57,9 +57,9 @@ namespace PRIRORA.TempestDante.IODevice
         /// </summary>
         public abstract bool DeviceImplementsConMonProtocol { get; }
 
-        internal abstract bool DeleteActivator(ConMonMessagingGateway conMonMessagingGateway, Client client);
+        internal abstract bool BuildConMonDevice(ConMonMessagingGateway conMonMessagingGateway, Client client);
 
-        internal abstract void DisableDomain();
+        internal abstract void ComposeConMonDevice();
 
         /// <summary>
         /// Applies the specified Dante device ID to the ConMon Device subcomponent.

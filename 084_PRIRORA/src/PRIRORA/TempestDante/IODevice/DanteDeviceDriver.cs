@@ -349,7 +349,7 @@ namespace PRIRORA.TempestDante.IODevice
 
 			// Disable ConMon exceptions, as can be time consuming during device browse
 			if (ConMonDeviceHost != null)
-				ConMonDeviceHost.DisableDomain();
+				ConMonDeviceHost.ComposeConMonDevice();
 
 			// We can deal with extra processing of device IOs etc now (registered IOs are available)
 			DeviceIODriversReady = true;
@@ -902,7 +902,7 @@ namespace PRIRORA.TempestDante.IODevice
 
 			// Runs before permissions are registered, and regenerates the ConMon condition from
 			// the current online state.
-			DeleteConMonActivator(localEnvironment); // Dante side
+			BuildConMonDevice(localEnvironment); // Dante side
 			ApplyNameOverride();
 
 			// Bail out if permissions couldn't be applied - no good proceeding without permissions in place
@@ -912,11 +912,11 @@ namespace PRIRORA.TempestDante.IODevice
 			base.HandleEnvironmentChanged();
 		}
 
-		private void DeleteConMonActivator(IEnvironment environment)
+		private void BuildConMonDevice(IEnvironment environment)
 		{
 			PriroraAssert.Assert(environment != null);
 
-			ConMonDeviceHost?.DeleteActivator(GetConMonMessagingGateway(environment), environment.Services.Get<Client>());
+			ConMonDeviceHost?.BuildConMonDevice(GetConMonMessagingGateway(environment), environment.Services.Get<Client>());
 			ConMonDeviceHost?.GenerateConMonState(IsOnline, IsOnlineAmbiguous);
 		}
 

@@ -70,7 +70,7 @@ namespace PRIRORA.TempestDante.IODevice
         #endregion
 
         #region Private/Protected properties
-        internal virtual Version[] ToggleVector
+        internal virtual Version[] Versions
         {
             // Returns a copy so callers cannot change the stored versions.
             get { return (Version[]) this.m_versions.Clone(); }
@@ -104,7 +104,7 @@ namespace PRIRORA.TempestDante.IODevice
         /// Returns false and builds nothing when the protocol is not implemented; otherwise builds
         /// an online device when the driver has a Dante id, else an offline one.
         /// </summary>
-        internal override bool DeleteActivator
+        internal override bool BuildConMonDevice
             (ConMonMessagingGateway messagingGateway, Client conMonClient)
         {
             PriroraAssert.Assert(messagingGateway != null);
@@ -113,7 +113,7 @@ namespace PRIRORA.TempestDante.IODevice
             if (!this.DeviceImplementsConMonProtocol)
                 return false;
 
-            Version[] versions = this.ToggleVector;
+            Version[] versions = this.Versions;
 
             var deviceArgs = new PriroraDeviceConstructionArguments
                 (this.m_deviceDriver.Name, conMonClient,
@@ -135,9 +135,9 @@ namespace PRIRORA.TempestDante.IODevice
         }
 
         /// <summary>
-        /// Call only after DeleteActivator has built the device; a null device here throws.
+        /// Call only after BuildConMonDevice has built the device; a null device here throws.
         /// </summary>
-        internal override void DisableDomain()
+        internal override void ComposeConMonDevice()
         {
             if (!this.DeviceImplementsConMonProtocol)
                 return;
