@@ -82,10 +82,10 @@ namespace PRIRORA.TempestDante.IODevice.Construction
         /// </summary>
         [Export(typeof(IServerBootstrapComponent))]
         [PartCreationPolicy(CreationPolicy.Shared)]
-        private sealed class SelectionProvider : InitComponentImporter<DeviceComponentBuilder>, IServerBootstrapComponent
+        private sealed class Bootstrapper : InitComponentImporter<DeviceComponentBuilder>, IServerBootstrapComponent
         {
             [ImportingConstructor]
-            private SelectionProvider()
+            private Bootstrapper()
             {
                 TraceConstruction();
             }
