@@ -8,7 +8,7 @@ namespace DanteStageboxGUI
     /// <summary>
     /// Values are set explicitly, so reordering the members keeps each one's number.
     /// </summary>
-    internal enum SolutionAttribute
+    internal enum OwnershipChannelsOperation
     {
         // No actions allowed but all output Dante network channels are owned by this device
         OwnAll = 0,
