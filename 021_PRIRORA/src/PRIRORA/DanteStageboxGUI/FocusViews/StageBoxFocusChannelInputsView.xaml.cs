@@ -19,10 +19,10 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews
         private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs notifyCollectionChangedEventArgs)
         {
             // Changes made while the list is hidden are skipped, because showing it runs
-            // SelectSolution anyway.
+            // SelectChannel anyway.
             if (InputsViewListBox.IsVisible)
             {
-                SelectSolution();
+                SelectChannel();
             }
         }
 
@@ -36,7 +36,7 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews
 
         private void InputsViewListBox_OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            // The hide call differs from the one in SelectSolution only by passing true as the
+            // The hide call differs from the one in SelectChannel only by passing true as the
             // last argument.
             if (InputsViewListBox.IsVisible == false)
             {
@@ -44,10 +44,10 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews
             }
             else
             {
-                SelectSolution();
+                SelectChannel();
             }
         }
-        private void SelectSolution()
+        private void SelectChannel()
         {
             // SelectedIndex is -1 when nothing is selected, including an empty list, so an
             // existing selection is kept.

@@ -20,7 +20,7 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews
         {
             if (OutputsViewListBox.IsVisible)
             {
-                SelectSolution();
+                SelectChannel();
             }
         }
 
@@ -40,11 +40,11 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews
             }
             else
             {
-                SelectSolution();
+                SelectChannel();
             }
         }
         
-        private void SelectSolution()
+        private void SelectChannel()
         {
             // This only requests a selection; scrolling is left to the SelectionChanged handler.
             if (OutputsViewListBox.SelectedIndex == -1)
