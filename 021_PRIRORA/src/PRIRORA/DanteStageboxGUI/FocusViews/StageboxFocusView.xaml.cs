@@ -180,7 +180,7 @@ namespace PRIRORA.DanteStageboxGUI.FocusViews
             // selects the index.
             WithinStageboxBoundary = true;
             ListBox chLst = GetChannelListBox();
-            if (!(DanteStageboxGUI.NetworkViews.StageBoxesOverView.BatchBuildServer() is StageBoxesOverView overView)) return;
+            if (!(DanteStageboxGUI.NetworkViews.StageBoxesOverView.GetInstance() is StageBoxesOverView overView)) return;
             if (!(overView.Content is Grid overViewGrid)) return;
             PriroraListBox xamlLst = GuiNavigation.FindChild<PriroraListBox>(overViewGrid, "");
             if (xamlLst == null) return;

@@ -49,7 +49,7 @@ namespace PRIRORA.DanteStageboxGUI.NetworkViews
         /// <summary>
         /// Returns the most recently constructed instance, or null if none has been built yet.
         /// </summary>
-        internal static object BatchBuildServer()
+        internal static object GetInstance()
         {
             return s_instance;
         }
