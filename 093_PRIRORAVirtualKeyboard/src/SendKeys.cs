@@ -28,7 +28,7 @@ namespace PRIRORA.VirtualKeyboard
 
             if (modifiers != ModifierKeys.None)
             {
-                var kd = global::VirtualKeyboard.XmlFileDesigner.GenerateAspect;
+                var kd = global::VirtualKeyboard.ModifierKeyboardDevice.Instance;
                 kd.Modifiers = modifiers;
                 device = kd;
             }

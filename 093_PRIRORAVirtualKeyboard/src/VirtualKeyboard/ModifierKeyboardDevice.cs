@@ -6,18 +6,18 @@ namespace VirtualKeyboard
     /// Keyboard device whose modifier keys are the ones set on it rather than the physical ones,
     /// so that SendKeys can raise key events carrying Shift, Control or Alt.
     /// </summary>
-    internal class XmlFileDesigner : KeyboardDevice
+    internal class ModifierKeyboardDevice : KeyboardDevice
     {
-        private static XmlFileDesigner s_device;
+        private static ModifierKeyboardDevice s_device;
 
-        private XmlFileDesigner(InputManager inputManager) : base(inputManager)
+        private ModifierKeyboardDevice(InputManager inputManager) : base(inputManager)
         {
         }
 
         /// <summary>
         /// The one device, made on first use.
         /// </summary>
-        internal static XmlFileDesigner GenerateAspect => s_device ?? (s_device = new XmlFileDesigner(InputManager.Current));
+        internal static ModifierKeyboardDevice Instance => s_device ?? (s_device = new ModifierKeyboardDevice(InputManager.Current));
 
         public new ModifierKeys Modifiers { get; set; }
 
