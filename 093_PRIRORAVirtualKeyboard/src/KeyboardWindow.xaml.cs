@@ -383,10 +383,10 @@ namespace PRIRORA.VirtualKeyboard
         internal KeyboardButtonBase NavigateFunction()
         {
             //Checks which keyboard is open and returns the OK button of the open keyboard. 
-            if (m_alphanumericKeyboard.IsVisible) return m_alphanumericKeyboard.namePosition;
-            if (m_numericKeyboard.IsVisible) return m_numericKeyboard.namePosition;
-            if (m_specialKeyboard.IsVisible) return m_specialKeyboard.namePosition;
-            if (m_numericOnlyKeyboard.IsVisible) return m_numericOnlyKeyboard.namePosition;
+            if (m_alphanumericKeyboard.IsVisible) return m_alphanumericKeyboard.okButton;
+            if (m_numericKeyboard.IsVisible) return m_numericKeyboard.okButton;
+            if (m_specialKeyboard.IsVisible) return m_specialKeyboard.okButton;
+            if (m_numericOnlyKeyboard.IsVisible) return m_numericOnlyKeyboard.okButton;
             return null;
         }
         #endregion
@@ -846,37 +846,37 @@ namespace PRIRORA.VirtualKeyboard
             switch (keyboard)
             {
                 case "1":
-                    m_numericKeyboard.previousQuery.SendKey();
+                    m_numericKeyboard.digitButton1.SendKey();
                     break;
                 case "2":
-                    m_numericKeyboard.nodeHandle.SendKey();
+                    m_numericKeyboard.digitButton2.SendKey();
                     break;
                 case "3":
-                    m_numericKeyboard.firstName.SendKey();
+                    m_numericKeyboard.digitButton3.SendKey();
                     break;
                 case "4":
-                    m_numericKeyboard.nameSet.SendKey();
+                    m_numericKeyboard.digitButton4.SendKey();
                     break;
                 case "5":
-                    m_numericKeyboard.variableEnabled.SendKey();
+                    m_numericKeyboard.digitButton5.SendKey();
                     break;
                 case "6":
-                    m_numericKeyboard.rootData.SendKey();
+                    m_numericKeyboard.digitButton6.SendKey();
                     break;
                 case "7":
-                    m_numericKeyboard.lineToken.SendKey();
+                    m_numericKeyboard.digitButton7.SendKey();
                     break;
                 case "8":
-                    m_numericKeyboard.rootFilter.SendKey();
+                    m_numericKeyboard.digitButton8.SendKey();
                     break;
                 case "9":
-                    m_numericKeyboard.propStoreInitialized.SendKey();
+                    m_numericKeyboard.digitButton9.SendKey();
                     break;
                 case "0":
-                    m_numericKeyboard.userDataCache.SendKey();
+                    m_numericKeyboard.digitButton0.SendKey();
                     break;
                 case "#":
-                    m_specialKeyboard.valuesMap.SendKey();
+                    m_specialKeyboard.hashButton.SendKey();
                     break;
                 case "Enter":
                     KeyboardButtonBase enterButton = NavigateFunction();
@@ -1216,10 +1216,10 @@ namespace PRIRORA.VirtualKeyboard
         private void Grid_Error(object sender, ValidationErrorEventArgs e)
         {
             bool isValid = !Validation.GetHasError(m_commonKeyboard.KeyboardTextBox) || Behaviours.GetAllowOkIfInvalid(m_commonKeyboard.KeyboardTextBox);
-            m_specialKeyboard.namePosition.IsEnabled = isValid;
-            m_numericKeyboard.namePosition.IsEnabled = isValid;
-            m_alphanumericKeyboard.namePosition.IsEnabled = isValid;
-            m_numericOnlyKeyboard.namePosition.IsEnabled = isValid;
+            m_specialKeyboard.okButton.IsEnabled = isValid;
+            m_numericKeyboard.okButton.IsEnabled = isValid;
+            m_alphanumericKeyboard.okButton.IsEnabled = isValid;
+            m_numericOnlyKeyboard.okButton.IsEnabled = isValid;
         }
 
         private void DragHandle_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
