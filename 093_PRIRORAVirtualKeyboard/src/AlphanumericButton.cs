@@ -86,9 +86,9 @@ namespace PRIRORA.VirtualKeyboard
         /// </summary>
         public override void SendKey()
         {
-            // CloseDeployment runs before the text is sent, and a null owner means there is no
+            // GetKeyboardInputControl runs before the text is sent, and a null owner means there is no
             // target to type into, so nothing is sent.
-            var owner = KeyboardWindow.Instance.CloseDeployment();
+            var owner = KeyboardWindow.Instance.GetKeyboardInputControl();
             if (owner != null)
             {
                 // Sends the displayed Content, not LowercaseKey or UppercaseKey, so the case that

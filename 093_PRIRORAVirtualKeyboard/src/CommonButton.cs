@@ -61,9 +61,9 @@ namespace PRIRORA.VirtualKeyboard
         /// </summary>
         public override void SendKey()
         {
-            // CloseDeployment runs even when Key is empty, so pressing an unassigned fixed key
+            // GetKeyboardInputControl runs even when Key is empty, so pressing an unassigned fixed key
             // still has that effect.
-            var owner = KeyboardWindow.Instance.CloseDeployment();
+            var owner = KeyboardWindow.Instance.GetKeyboardInputControl();
             // Both a missing owner and an empty or null Key make the press a no-op.
             if (owner != null && !string.IsNullOrEmpty(Key))
             {

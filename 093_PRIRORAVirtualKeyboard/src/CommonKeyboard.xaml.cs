@@ -215,7 +215,7 @@ namespace PRIRORA.VirtualKeyboard
         {
             // The title handler is removed from the field as it stands now, before the close event
             // is raised. A field that was swapped in between keeps its handler.
-            PriroraTextBox titleTextBox = KeyboardWindow.Instance.ShowDeployment();
+            PriroraTextBox titleTextBox = KeyboardWindow.Instance.GetTarget();
             if (titleTextBox != null)
             {
                 titleTextBox.RemoveHandler(Context.KeyboardTitleChangedEvent, new RoutedEventHandler(UpdateKeyboardTitle));
@@ -449,7 +449,7 @@ namespace PRIRORA.VirtualKeyboard
         /// <param name="e">Event parameter and we are handling it.</param>
         private void ConfirmClose_Click(object sender, RoutedEventArgs e)
         {
-            var item = KeyboardWindow.Instance.NavigateFunction();
+            var item = KeyboardWindow.Instance.GetOkButton();
             // Does nothing when there is no enabled field to act on, for example when two buttons
             // act at the same moment. In that case the keyboard stays open.
             if (item == null || !item.IsEnabled)
@@ -457,7 +457,7 @@ namespace PRIRORA.VirtualKeyboard
                 return;
             }
 
-            KeyboardWindow.Instance.UpdateDockingPane();
+            KeyboardWindow.Instance.UpdateTarget();
             OnOkButtonClicked();
         }
 
@@ -704,7 +704,7 @@ namespace PRIRORA.VirtualKeyboard
 
         private void Navigate(bool goToPrevious)
         {
-            var focusedButton = KeyboardWindow.Instance.NavigateFunction();
+            var focusedButton = KeyboardWindow.Instance.GetOkButton();
 
             if (focusedButton == null || !focusedButton.IsEnabled)
             {
@@ -712,11 +712,11 @@ namespace PRIRORA.VirtualKeyboard
                 return;
             }
 
-            // With no valid control to navigate to, nothing happens and the docking pane is not
+            // With no valid control to navigate to, nothing happens and the target is not
             // updated.
             if (KeyboardWindow.Instance.HasValidPrevNextControl())
             {
-                KeyboardWindow.Instance.UpdateDockingPane();
+                KeyboardWindow.Instance.UpdateTarget();
                 if (goToPrevious)
                 {
                     KeyboardWindow.Instance.GoToPrevious();
@@ -733,7 +733,7 @@ namespace PRIRORA.VirtualKeyboard
 
         private void Navigate(AssignerControl executerControl)
         {
-            var focusedButton = KeyboardWindow.Instance.NavigateFunction();
+            var focusedButton = KeyboardWindow.Instance.GetOkButton();
 
             if (focusedButton == null || !focusedButton.IsEnabled)
             {
@@ -741,27 +741,27 @@ namespace PRIRORA.VirtualKeyboard
                 return;
             }
 
-            KeyboardWindow.Instance.UpdateDockingPane();
+            KeyboardWindow.Instance.UpdateTarget();
             // Sends a switch press to the assigned control instead of moving focus directly.
             // Whatever function it is wired to decides where focus goes.
             AssignerHelpers.InjectSwitchPressInputToAssignerControl(executerControl);
             NumericKeyboardDisplayUc.TransparentKeyboardTextBox.SelectAll();
         }
 
-        internal void CopyFunction(System.Globalization.CultureInfo culture)
+        internal void SetInputLanguage(System.Globalization.CultureInfo culture)
         {
             InputLanguageManager.SetInputLanguage(KeyboardTextBox, culture);
             InputLanguageManager.SetInputLanguage(PasswordBox, culture);
         }
 
-        internal void SelectActivity()
+        internal void FocusKeyboardTextBox()
         {
             KeyboardTextBox.Focus();
             KeyboardTextBox.SelectAll();
             Keyboard.Focus(KeyboardTextBox);
         }
 
-        internal void LoadReference(TextBox textBox)
+        internal void LoadTargetText(TextBox textBox)
         {
             // Reloads the text only while all of it is selected. Once the user has started
             // editing, outside changes do not overwrite the edit. This also holds when the text is
@@ -830,7 +830,7 @@ namespace PRIRORA.VirtualKeyboard
             PasteButton.IsEnabled = enable;
         }
 
-        internal void InsertStream(string title)
+        internal void SetTitle(string title)
         {
 
             // The default title is set first and is replaced only by a title that is not null,
@@ -844,8 +844,8 @@ namespace PRIRORA.VirtualKeyboard
 
         private void UpdateKeyboardTitle(object sender, RoutedEventArgs e)
         {
-            string title = Context.GetKeyboardTitle(KeyboardWindow.Instance.ShowDeployment());
-            InsertStream(title);
+            string title = Context.GetKeyboardTitle(KeyboardWindow.Instance.GetTarget());
+            SetTitle(title);
         }
 
         #endregion

@@ -201,7 +201,7 @@ namespace PRIRORA.VirtualKeyboard
         private static void CurrentLanguageChanged(object source, DependencyPropertyChangedEventArgs e)
         {
             var keyboard = source as KeyboardWindow;
-            keyboard.m_commonKeyboard.CopyFunction(keyboard.CurrentLanguage);
+            keyboard.m_commonKeyboard.SetInputLanguage(keyboard.CurrentLanguage);
         }
 
         public CultureInfo CurrentLanguage
@@ -361,12 +361,12 @@ namespace PRIRORA.VirtualKeyboard
 
         #region Internals
 
-        internal Control CloseDeployment()
+        internal Control GetKeyboardInputControl()
         {
             return (Target != null && Behaviours.GetPasswordMode(Target)) ? m_commonKeyboard.PasswordBox : (Control)m_commonKeyboard.KeyboardTextBox;
         }
 
-        internal PriroraTextBox ShowDeployment()
+        internal PriroraTextBox GetTarget()
         {
             return Target;
         }
@@ -380,7 +380,7 @@ namespace PRIRORA.VirtualKeyboard
         /// Returns the accept button of the first visible layout, in the order shown, or null when
         /// none is visible.
         /// </summary>
-        internal KeyboardButtonBase NavigateFunction()
+        internal KeyboardButtonBase GetOkButton()
         {
             //Checks which keyboard is open and returns the OK button of the open keyboard. 
             if (m_alphanumericKeyboard.IsVisible) return m_alphanumericKeyboard.okButton;
@@ -394,7 +394,7 @@ namespace PRIRORA.VirtualKeyboard
         #region Privates
         private void AcceptInput()
         {
-            UpdateDockingPane();
+            UpdateTarget();
             HideKeyboard(acceptedInput: true);
         }
 
@@ -431,7 +431,7 @@ namespace PRIRORA.VirtualKeyboard
         /// Copies the keyboard text to the target and then raises PreviewTextInput on it, as if
         /// typed. Target must be non-null.
         /// </summary>
-        internal void UpdateDockingPane()
+        internal void UpdateTarget()
         {
             PriroraTextBox keyboardTextBox = m_commonKeyboard.KeyboardTextBox;
             string valFormatted = keyboardTextBox.Text;
@@ -498,7 +498,7 @@ namespace PRIRORA.VirtualKeyboard
 
             //Attach current keyboard to given text box.
             SetTargetTextBox(textBox, defaultText);
-            m_commonKeyboard.InsertStream(title);
+            m_commonKeyboard.SetTitle(title);
 
             Point location = new Point();
             switch (positionMode)
@@ -879,7 +879,7 @@ namespace PRIRORA.VirtualKeyboard
                     m_specialKeyboard.hashButton.SendKey();
                     break;
                 case "Enter":
-                    KeyboardButtonBase enterButton = NavigateFunction();
+                    KeyboardButtonBase enterButton = GetOkButton();
                     if (enterButton != null && enterButton.IsEnabled == true)
                     {
                         enterButton.SendKey();
@@ -927,7 +927,7 @@ namespace PRIRORA.VirtualKeyboard
                 SetTargetTextBox(textBox);
         }
 
-        internal void QuotePlugin(RealValueLinkingMode realValueMode)
+        internal void SetRealValueMode(RealValueLinkingMode realValueMode)
         {
             Behaviours.SetRealValueMode(Target, realValueMode);
         }
@@ -1036,7 +1036,7 @@ namespace PRIRORA.VirtualKeyboard
                 // Finds set current input focus on keyboard window, to have its textbox
                 // migrate focus from editing textbox of browser. this implicitly
                 // activate the window. SetFocus by this call does not work
-                m_commonKeyboard.SelectActivity();
+                m_commonKeyboard.FocusKeyboardTextBox();
                 //Getting Copy Enabled Status
                 RefreshCopyEnabled();
                 //Getting Paste Enabled Status
@@ -1183,7 +1183,7 @@ namespace PRIRORA.VirtualKeyboard
 
         private void Target_TextChanged(object sender, TextChangedEventArgs e)
         {
-            m_commonKeyboard.LoadReference(Target);
+            m_commonKeyboard.LoadTargetText(Target);
         }
 
         private void Target_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -72,7 +72,7 @@ namespace PRIRORA.VirtualKeyboard
             this.absButton.Checked = true;
             this.relButton.Checked = false;
 
-            KeyboardWindow.Instance.QuotePlugin(RealValueLinkingMode.Absolute);
+            KeyboardWindow.Instance.SetRealValueMode(RealValueLinkingMode.Absolute);
         }
 
         private void RelButton_Click(object sender, RoutedEventArgs e)
@@ -80,7 +80,7 @@ namespace PRIRORA.VirtualKeyboard
             this.absButton.Checked = false;
             this.relButton.Checked = true;
 
-            KeyboardWindow.Instance.QuotePlugin(RealValueLinkingMode.Relative);
+            KeyboardWindow.Instance.SetRealValueMode(RealValueLinkingMode.Relative);
         }
 
         /// <summary>
