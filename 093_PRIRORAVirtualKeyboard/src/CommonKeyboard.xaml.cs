@@ -519,7 +519,7 @@ namespace PRIRORA.VirtualKeyboard
         /// <param name="textBox">TextBox that requested the keyboard</param>
         /// <param name="contextType">Context of the TextBox; PrevNext shows the Prev and Next buttons</param>
         /// <param name="text">Optional text to show instead of the TextBox text</param>
-        internal void AllocateTemplate(TextBox textBox, ContextType contextType, string text = null)
+        internal void SetTargetTextBox(TextBox textBox, ContextType contextType, string text = null)
         {
 
             CreateExecuterControls();
@@ -566,7 +566,7 @@ namespace PRIRORA.VirtualKeyboard
             }
         }
 
-        internal void DetachCommand(bool isPassword, string password)
+        internal void SetPasswordMode(bool isPassword, string password)
         {
             // Stored so that RefreshCopyEnabled keeps Copy disabled while in password mode.
             _isPasswordMode = isPassword;

@@ -594,10 +594,10 @@ namespace PRIRORA.VirtualKeyboard
             }
 
 
-            m_commonKeyboard.DetachCommand(Behaviours.GetPasswordMode(textBox), textBox.Text);
+            m_commonKeyboard.SetPasswordMode(Behaviours.GetPasswordMode(textBox), textBox.Text);
             //Do We Need to Paragraph Mode
             UpdateParagraphMode();
-            m_commonKeyboard.AllocateTemplate(textBox, Context.GetBehaviour(textBox), defaultText);
+            m_commonKeyboard.SetTargetTextBox(textBox, Context.GetBehaviour(textBox), defaultText);
             m_numericOnlyKeyboard.SetLinkingMode(Behaviours.GetRealValueMode(textBox)); 
         }
 
