@@ -57,8 +57,8 @@ namespace PRIRORA.GUIFramework.ModalDialog
             // then shows no buttons at all.
             if (!noLogoOrButtons)
             {
-                CloseDeployment();
-                ShowDeployment(isSmallWindow);
+                CreateBorderEffect();
+                ApplyStyles(isSmallWindow);
             }
             else
             {
@@ -162,13 +162,13 @@ namespace PRIRORA.GUIFramework.ModalDialog
         private void m_keyButton_OnClick(object sender, RoutedEventArgs e)
         {
             s_trace.TraceEvent(TraceEventType.Information,0,"KeyButton: got click or touch {0}",e);
-            EnableToolbar(sender);
+            PressKeyButton(sender);
         }
 
         /// <summary>
         /// Animates the drop-shadow of sender from the tracked m_colour and m_opacity to the new
         /// values over 500 ms. The fields are the only record of the current effect state, so they
-        /// must always match the effect. The sender's Effect must already be set (CloseDeployment
+        /// must always match the effect. The sender's Effect must already be set (CreateBorderEffect
         /// does this), or the cast and call fail.
         /// </summary>
         private void ChangeButtonColour(object sender, Color newColour, double newOpacity)
@@ -192,7 +192,7 @@ namespace PRIRORA.GUIFramework.ModalDialog
         /// three still checked) starts a 5 s timer that re-checks all three. The Ok response is
         /// sent only once all three are unchecked within that time.
         /// </summary>
-        private void EnableToolbar(object sender)
+        private void PressKeyButton(object sender)
         {
             if (m_keyButtonR.Checked && 
                 m_topButton.Checked &&
@@ -264,7 +264,7 @@ namespace PRIRORA.GUIFramework.ModalDialog
         /// Gives the background button its DropShadowEffect and sets m_colour and m_opacity to
         /// match it. ChangeButtonColour depends on both. This must run before any tap is handled.
         /// </summary>
-        private void CloseDeployment()
+        private void CreateBorderEffect()
         {
             DropShadowEffect borderEffect;
             // Start state: a white glow at opacity 0.5, the same as after a reset.
@@ -284,7 +284,7 @@ namespace PRIRORA.GUIFramework.ModalDialog
         /// Picks the small or large style set. A style that fails to apply is only traced, and the
         /// window still opens.
         /// </summary>
-        private void ShowDeployment(bool small)
+        private void ApplyStyles(bool small)
         {
             try
             {
