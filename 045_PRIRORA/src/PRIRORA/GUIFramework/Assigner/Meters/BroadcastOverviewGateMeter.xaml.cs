@@ -16,7 +16,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         public static readonly DependencyProperty SingleMeterBarsProperty =
             DependencyProperty.Register("SingleMeterBars", typeof(List<MeterFormatConverter.SingleMeterBarInfo>),
-                typeof(BroadcastOverviewGateMeter), new PropertyMetadata((se, e) => ((BroadcastOverviewGateMeter)se).FormatOutline()));
+                typeof(BroadcastOverviewGateMeter), new PropertyMetadata((se, e) => ((BroadcastOverviewGateMeter)se).UpdateMeterInfo()));
 
         public static readonly DependencyProperty MeterBackgroundBrushProperty =
             DependencyProperty.Register("MeterBackgroundBrush", typeof(Brush),
@@ -48,14 +48,14 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         public static readonly DependencyProperty InCircuitProperty =
             DependencyProperty.Register("InCircuit", typeof(bool),
-                typeof(BroadcastOverviewGateMeter), new PropertyMetadata(false, (se, e) => ((BroadcastOverviewGateMeter)se).CloneProcess()));
+                typeof(BroadcastOverviewGateMeter), new PropertyMetadata(false, (se, e) => ((BroadcastOverviewGateMeter)se).UpdateDisplay()));
 
         /// <summary>
         /// Identifies the <see cref="ZoomMode"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty ZoomModeProperty =
             DependencyProperty.Register("ZoomMode", typeof(bool),
-                typeof(BroadcastOverviewGateMeter), new PropertyMetadata(false, (se, e) => ((BroadcastOverviewGateMeter)se).DeleteIcon()));
+                typeof(BroadcastOverviewGateMeter), new PropertyMetadata(false, (se, e) => ((BroadcastOverviewGateMeter)se).UpdateSize()));
 
         /// <summary>
         /// Shared by every gate meter. It is created by the first constructor call and never
@@ -68,8 +68,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// The left margin equals the meter width in each mode: 11 beside an 11-wide light, 22
         /// beside a 22-wide one.
         /// </summary>
-        private readonly Thickness containerHeader = new Thickness(11, 0, 0, 0);
-        private readonly Thickness containerHandle = new Thickness(22, 0, 0, 0);
+        private readonly Thickness normalMargin = new Thickness(11, 0, 0, 0);
+        private readonly Thickness zoomModeMargin = new Thickness(22, 0, 0, 0);
 
         /// <summary>
         /// Zoom doubles both sides of the light, from 11 x 9 to 22 x 18.
@@ -86,7 +86,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             InitializeComponent();
 
             MeteredLevel = new MeteredCSeriesGateTrafficLightLevel();
-            this.Margin = containerHeader;
+            this.Margin = normalMargin;
             this.Height = BroadcastOverviewGateMeterHeight;
             this.Width = BroadcastOverviewGateMeterWidth;
 
@@ -111,7 +111,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// <summary>
         /// Occurs when the properties of the meter this is bound to are changed. 
         /// </summary>
-        private void FormatOutline()
+        private void UpdateMeterInfo()
         {
             // A null or empty list collapses the control, so it takes no layout space. The last
             // shown state is left as it was.
@@ -126,7 +126,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             MeteredLevel.Refresh();
             // This redraws from the fresh level straight away instead of waiting for the next
             // timer tick.
-            CloneProcess();
+            UpdateDisplay();
             Visibility = Visibility.Visible;
         }
 
@@ -176,11 +176,11 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// This is called from the ZoomMode change callback. The margin switches together with the
         /// size so the left offset keeps matching the width.
         /// </summary>
-        private void DeleteIcon()
+        private void UpdateSize()
         {
             this.Height = ZoomMode ? BroadcastOverviewGateMeterZoomModeHeight : BroadcastOverviewGateMeterHeight;
             this.Width = ZoomMode ? BroadcastOverviewGateMeterZoomModeWidth : BroadcastOverviewGateMeterWidth;
-            this.Margin = ZoomMode ? containerHandle : containerHeader;
+            this.Margin = ZoomMode ? zoomModeMargin : normalMargin;
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             base.OnRenderSizeChanged(sizeInfo);
             // The current state is applied again after a resize.
-            CloneProcess();
+            UpdateDisplay();
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         private void s_refreshTimer_Tick(object sender, EventArgs e)
         {
             MeteredLevel.Refresh();
-            CloneProcess();
+            UpdateDisplay();
         }
 
         /// <summary>
@@ -210,30 +210,30 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// positive intensity sets both the brush and the opacity. Closed is applied even when its
         /// intensity is 0, which leaves the light fully transparent.
         /// </summary>
-        private void CloneProcess()
+        private void UpdateDisplay()
         {
             if (InCircuit)
             {
-                double plannedLedIntensity = MeteredLevel.ClosedLedIntensity;
-                double partialLedIntensity = MeteredLevel.TransitionLedIntensity;
-                double activeLedIntensity = MeteredLevel.OpenLedIntensity;
+                double closedLedIntensity = MeteredLevel.ClosedLedIntensity;
+                double transitionLedIntensity = MeteredLevel.TransitionLedIntensity;
+                double openLedIntensity = MeteredLevel.OpenLedIntensity;
 
-                if (activeLedIntensity > 0)
+                if (openLedIntensity > 0)
                 {
                     MeterBackgroundBrush = OpenBrush;
-                    Opacity = activeLedIntensity;
+                    Opacity = openLedIntensity;
                     return;
                 }
 
-                if (partialLedIntensity > 0)
+                if (transitionLedIntensity > 0)
                 {
                     MeterBackgroundBrush = TransitionBrush;
-                    Opacity = partialLedIntensity;
+                    Opacity = transitionLedIntensity;
                     return;
                 }
 
                 MeterBackgroundBrush = ClosedBrush;
-                Opacity = plannedLedIntensity;
+                Opacity = closedLedIntensity;
                 return;
             }
 
@@ -249,7 +249,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             if (this.IsVisible)
             {
                 MeteredLevel.Refresh();
-                CloneProcess();
+                UpdateDisplay();
 
                 if (s_refreshTimer != null)
                 {
@@ -276,7 +276,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             if (this.IsVisible)
             {
                 MeteredLevel.Refresh();
-                CloneProcess();
+                UpdateDisplay();
 
                 if (s_refreshTimer != null)
                 {
