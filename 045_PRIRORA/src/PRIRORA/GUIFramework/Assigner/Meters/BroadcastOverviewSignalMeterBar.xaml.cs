@@ -14,7 +14,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// </summary>
         public static readonly DependencyProperty SingleMeterBarProperty =
             DependencyProperty.Register("SingleMeterBar", typeof(MeterFormatConverter.SingleMeterBarInfo),
-                typeof(BroadcastOverviewSignalMeterBar), new PropertyMetadata((se, e) => ((BroadcastOverviewSignalMeterBar)se).ResolveBuilder()));
+                typeof(BroadcastOverviewSignalMeterBar), new PropertyMetadata((se, e) => ((BroadcastOverviewSignalMeterBar)se).UpdateMeterBarInfo()));
 
         /// <summary>
         /// Identifies the <see cref="LargeScale"/> dependency property.
@@ -22,7 +22,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         public static readonly DependencyProperty LargeScaleProperty =
             DependencyProperty.Register("LargeScale", typeof(bool), typeof(BroadcastOverviewSignalMeterBar),
                 new UIPropertyMetadata(false,
-                (se, e) => ((BroadcastOverviewSignalMeterBar)se).ProcessToolbox()));
+                (se, e) => ((BroadcastOverviewSignalMeterBar)se).UpdateMeterBarType()));
 
         /// <summary>
         /// Identifies the <see cref="Overload"/> dependency property.
@@ -44,7 +44,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         public static readonly DependencyProperty LazyUpdateProperty =
             DependencyProperty.Register("LazyUpdate", typeof(bool), typeof(BroadcastOverviewSignalMeterBar),
                 new UIPropertyMetadata(false,
-                (se, e) => ((BroadcastOverviewSignalMeterBar)se).ResolveConfig()));
+                (se, e) => ((BroadcastOverviewSignalMeterBar)se).UpdateLazyUpdate()));
 
         /// <summary>
         /// Identifies the <see cref="StableSectionColor"/> dependency property.
@@ -72,19 +72,19 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
 
 
-        private readonly SignalMeterBarVisualHostInterface parentContainer;
-        private readonly SignalMeterBarBrushBuilder rootDoc;
+        private readonly SignalMeterBarVisualHostInterface visualHostInterface;
+        private readonly SignalMeterBarBrushBuilder brushBuilder;
 
         public BroadcastOverviewSignalMeterBar()
         {
             InitializeComponent();
 
             //Construct the component that owns markers for each slot in the meter bar.
-            parentContainer = new SignalMeterBarVisualHostInterface(visualWrapper, null, this);
+            visualHostInterface = new SignalMeterBarVisualHostInterface(visualWrapper, null, this);
 
-            // FreeSelection returns SingleRun in every case. The builder and the host are both
+            // GetMeterDisplayType returns SingleRun in every case. The builder and the host are both
             // given that value.
-            rootDoc = new SignalMeterBarBrushBuilder(FreeSelection());
+            brushBuilder = new SignalMeterBarBrushBuilder(GetMeterDisplayType());
         }
 
         public MeterFormatConverter.SingleMeterBarInfo SingleMeterBar
@@ -150,7 +150,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             set => SetValue(WarningSectionColorProperty, value);
         }
 
-        private MeterSlotsLib.MeterDisplayType FreeSelection()
+        private MeterSlotsLib.MeterDisplayType GetMeterDisplayType()
         {
             return MeterDisplayType.SignalOverview;
         }
@@ -160,65 +160,65 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             base.OnRenderSizeChanged(sizeInfo);
             // The host gets the grid's size before the brushes are rebuilt, so the new brush
             // matches the new dimensions.
-            parentContainer.SetMeterDimensions(parent.ActualWidth, parent.ActualHeight);
-            ListPage();
+            visualHostInterface.SetMeterDimensions(MeterGrid.ActualWidth, MeterGrid.ActualHeight);
+            UpdateSectionColors();
         }
         
-        private void ProcessToolbox() //Process the LargeScale change
+        private void UpdateMeterBarType() //Process the LargeScale change
         {
-            parentContainer.SetMeterDisplayType(FreeSelection());
+            visualHostInterface.SetMeterDisplayType(GetMeterDisplayType());
             // The display type passed here is the same SingleRun value whatever LargeScale is.
-            ListPage();
+            UpdateSectionColors();
         }
 
-        private void ResolveConfig()
+        private void UpdateLazyUpdate()
         {
-            parentContainer.SetLazyUpdate(LazyUpdate);
+            visualHostInterface.SetLazyUpdate(LazyUpdate);
         }
 
-        private void ResolveBuilder()
+        private void UpdateMeterBarInfo()
         {
             // The single bar is wrapped in a one-element array. A null SingleMeterBar is passed on
             // as an array holding one null.
             MeterFormatConverter.SingleMeterBarInfo[] meters = { SingleMeterBar };
 
-            parentContainer.SetMeterBarInfo(meters);
+            visualHostInterface.SetMeterBarInfo(meters);
         }
 
-        private void ListPage()
+        private void UpdateSectionColors()
         {
             // Dependency properties can only be read on the dispatcher thread. Calls from other
             // threads are queued with BeginInvoke and return before the colours are applied.
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke(new System.Action(ListPage));
+                Dispatcher.BeginInvoke(new System.Action(UpdateSectionColors));
                 return;
             }
 
             // The colours are passed in the order warning, caution, stable. They are updated
-            // before FormatMenu fetches the resulting brush.
-            rootDoc.UpdateBrushColors(WarningSectionColor, CautionSectionColor, StableSectionColor);
-            FormatMenu();
+            // before UpdateMeterGraphics fetches the resulting brush.
+            brushBuilder.UpdateBrushColors(WarningSectionColor, CautionSectionColor, StableSectionColor);
+            UpdateMeterGraphics();
         }
 
         /// <summary>
-        /// This is raised by the brush builder. FormatMenu moves the work onto the UI thread if the
+        /// This is raised by the brush builder. UpdateMeterGraphics moves the work onto the UI thread if the
         /// event arrives from elsewhere.
         /// </summary>
         private void OnBarBrushChanged(object sender, System.EventArgs eventArgs)
         {
-            FormatMenu();
+            UpdateMeterGraphics();
         }
 
-        private void FormatMenu()
+        private void UpdateMeterGraphics()
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke(new System.Action(FormatMenu));
+                Dispatcher.BeginInvoke(new System.Action(UpdateMeterGraphics));
                 return;
             }
 
-            parentContainer.SetMeterBarBackgroundBrush(rootDoc.GetBarBrush());
+            visualHostInterface.SetMeterBarBackgroundBrush(brushBuilder.GetBarBrush());
         }
 
         /// <summary>
@@ -237,33 +237,33 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            parentContainer.SetIsVisible(IsVisible);
+            visualHostInterface.SetIsVisible(IsVisible);
         }
 
         private void OnLoad(object sender, RoutedEventArgs e)
         {
-            // The handler is attached before the breakpoint subscription and before ListPage, so
+            // The handler is attached before the breakpoint subscription and before UpdateSectionColors, so
             // no brush change is missed. OnUnload detaches in reverse order.
-            rootDoc.BarBrushChanged += OnBarBrushChanged;
-            rootDoc.SubscribeToBreakPointUpdates();
+            brushBuilder.BarBrushChanged += OnBarBrushChanged;
+            brushBuilder.SubscribeToBreakPointUpdates();
 
             // In Loaded this is true; in Unloaded it is false.
-            parentContainer.SetIsLoaded(IsLoaded);
+            visualHostInterface.SetIsLoaded(IsLoaded);
 
-            ListPage();
+            UpdateSectionColors();
             
             // A frozen copy of the grid background is passed as the mask. Frozen brushes cannot
             // change afterwards and can be read from any thread.
-            parentContainer.SetMeterBarMaskBrush(parent.Background.GetAsFrozen() as Brush);
+            visualHostInterface.SetMeterBarMaskBrush(MeterGrid.Background.GetAsFrozen() as Brush);
         }
 
         private void OnUnload(object sender, RoutedEventArgs e)
         {
             // IsLoaded is already false here, so the host is told it is no longer loaded before
             // the subscriptions are removed.
-            parentContainer.SetIsLoaded(IsLoaded);
-            rootDoc.UnsubscribeToBreakPointUpdates();
-            rootDoc.BarBrushChanged -= OnBarBrushChanged;
+            visualHostInterface.SetIsLoaded(IsLoaded);
+            brushBuilder.UnsubscribeToBreakPointUpdates();
+            brushBuilder.BarBrushChanged -= OnBarBrushChanged;
         }
     }
 }
