@@ -26,14 +26,14 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 DependencyProperty.Register("ZoomMode",
                 typeof(bool),
                 typeof(BroadcastOverviewSignalMeter),
-                new PropertyMetadata(false, (se, e) => ((BroadcastOverviewSignalMeter)se).EnableLine()));
+                new PropertyMetadata(false, (se, e) => ((BroadcastOverviewSignalMeter)se).UpdateSize()));
 
        /// <summary>
        /// This is assigned in the static constructor on first use of the type. It belongs to the
        /// dispatcher of that thread and is shared by all signal meters.
        /// </summary>
        private static readonly DispatcherTimer s_refreshTimer;
-        private MeterViewModel rootContainer;
+        private MeterViewModel meterViewModel;
 
         /// <summary>
         /// Zoom doubles the width from 26 to 52 but raises the height from 58 to 135, not to 116.
@@ -45,8 +45,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// <summary>
         /// The right border is 1 normally and 2 in zoom mode.
         /// </summary>
-        private Thickness nameAvailable = new Thickness(0, 0, 1, 0);
-        private Thickness handlerSet = new Thickness(0, 0, 2, 0);
+        private Thickness normalBorderThickness = new Thickness(0, 0, 1, 0);
+        private Thickness zoomModeBorderThickness = new Thickness(0, 0, 2, 0);
 
         public BroadcastOverviewSignalMeter()
         {
@@ -54,7 +54,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             DataContextChanged += OnDataContextChanged;
             this.Height = m_broadcastOverviewSignalMeterHeight;
             this.Width = m_broadcastOverviewSignalMeterWidth;
-            this.BorderThickness = nameAvailable;
+            this.BorderThickness = normalBorderThickness;
         }
 
         static BroadcastOverviewSignalMeter()
@@ -72,11 +72,11 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
-            // A DataContext that is not a MeterViewModel leaves the previous rootContainer in
+            // A DataContext that is not a MeterViewModel leaves the previous meterViewModel in
             // place.
             if (DataContext is MeterViewModel meter)
             {
-                rootContainer = meter;
+                meterViewModel = meter;
             }
         }
 
@@ -110,26 +110,26 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             set => SetValue(ZoomModeProperty, value);
         }
 
-        private void EnableLine()
+        private void UpdateSize()
         {
             Height = ZoomMode ? m_broadcastOverviewSignalMeterZoomModeHeight : m_broadcastOverviewSignalMeterHeight;
             Width = ZoomMode ? m_broadcastOverviewSignalMeterZoomModeWidth : m_broadcastOverviewSignalMeterWidth;
-            BorderThickness = ZoomMode ? handlerSet : nameAvailable;
+            BorderThickness = ZoomMode ? zoomModeBorderThickness : normalBorderThickness;
         }
 
         private void s_refreshTimer_Tick(object sender, EventArgs e)
         {
             // With no view model or no bars, a tick changes nothing and OverloadActive keeps its
             // last value.
-            if (rootContainer?.SingleMeterBars == null) return;
+            if (meterViewModel?.SingleMeterBars == null) return;
 
             bool previousOverloadState = OverloadActive;
             bool currentOverloadState = false;
 
             //Only update the overload state if we're actually showing the overload indicators
-            if (rootContainer.ShowOverload)
+            if (meterViewModel.ShowOverload)
             {
-                foreach (var singleMeterInfo in rootContainer.SingleMeterBars)
+                foreach (var singleMeterInfo in meterViewModel.SingleMeterBars)
                 {
                     if (singleMeterInfo.MeterEntries == null)
                     {
