@@ -73,7 +73,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
                     // New brushes alone would not repaint, so the layout pass also serves to
                     // invalidate the visual.
-                    FormatOutline();
+                    UpdateLedRectangles();
                 }
                 else
                 {
@@ -141,7 +141,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             try
             {
                 this.segmentMargins = thickness;
-                FormatOutline();
+                UpdateLedRectangles();
             }
             catch (Exception e)
             {
@@ -173,7 +173,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 if (width >= 0 && height >= 0)
                 {
                     meterDimensions = new Size(width, height);
-                    FormatOutline();
+                    UpdateLedRectangles();
                 }
             }
             catch(Exception e)
@@ -188,19 +188,19 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         /// <summary>
         /// Set the led rectangles and margins to fit the latest designated size
         /// </summary>
-        private void FormatOutline()
+        private void UpdateLedRectangles()
         {
             // Every segment's rectangle depends on the shared size, margins and segment count, so
             // all are recomputed together.
             foreach (var led in mySegmentLeds)
             {
-                FormatChannel(led);
+                UpdateLedRectangle(led);
             }
 
             InvalidateVisual();
         }
 
-        private void FormatChannel(SegmentLed signalBar)
+        private void UpdateLedRectangle(SegmentLed signalBar)
         {
             // Until dimensions are set the rectangles stay empty; this also avoids laying out
             // against a zero height.
