@@ -142,10 +142,10 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
                 }
             }
 
-            // Zero is the "no signal" value; FormatNetwork shows an empty string for it.
+            // Zero is the "no signal" value; UpdateLevelText shows an empty string for it.
             meter.m_currentMeterReading = 0;
 
-            meter.FormatNetwork();
+            meter.UpdateLevelText();
             meter.Visibility = Visibility.Visible;
         }
 
@@ -262,14 +262,14 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
             m_currentMeterReading = new_meterValue;
 
-            FormatNetwork();
+            UpdateLevelText();
         }
 
         /// <summary>
         /// The order matters: the over-range text comes first, then an exact 0 gives a blank, and
         /// anything else shows one decimal, for example 93.46 becomes "93.5".
         /// </summary>
-        private void FormatNetwork()
+        private void UpdateLevelText()
         {
             if (m_currentMeterReading > MAX_DISPLAY_DB_VAL)
             {
@@ -297,7 +297,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             {
                 m_currentMeterReading = 0;
 
-                FormatNetwork();
+                UpdateLevelText();
 
                 if (s_refreshTimer != null)
                 {
@@ -321,7 +321,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             {
                 // Starts blank on becoming visible until the first tick brings a reading.
                 m_currentMeterReading = 0;
-                FormatNetwork();
+                UpdateLevelText();
                 if (s_refreshTimer != null)
                 {
                     s_refreshTimer.Tick -= s_refreshTimer_Tick;
