@@ -122,7 +122,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             // bar's reading.
             meterBar.m_currentMeterReading = meterBar.m_pauseAtThisReading;
 
-            meterBar.ResolveComponent();
+            meterBar.UpdateMeterLayout();
             meterBar.Visibility = Visibility.Visible;
         }
 
@@ -180,7 +180,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             meterBar.m_fsMode = meterBar.FsMode;
             meterBar.m_meterType = meterBar.m_fsMode ? MeterDisplayType.SplFs : MeterDisplayType.Spl;
             meterBar.m_pauseAtThisReading = meterBar.m_fsMode ? INIT_DISPLAY_FS_DB_VAL : INIT_DISPLAY_SPL_DB_VAL;
-            meterBar.ResolveComponent();
+            meterBar.UpdateMeterLayout();
         }
 
         public bool FsMode
@@ -195,7 +195,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             base.OnRenderSizeChanged(sizeInfo);
             m_meterHeight = MeterGrid.ActualHeight;
-            ResolveComponent();
+            UpdateMeterLayout();
         }
 
         private MeterFormatConverter.SingleMeterBarInfo MeterInfo
@@ -244,7 +244,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             // The peak marker never sits below the current level, even if the slot's peak value
             // lags behind.
             m_peakMeterReading = Math.Max(new_peakMeterReading, m_currentMeterReading);
-            ResolveComponent();
+            UpdateMeterLayout();
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             }
         }
 
-        private void ResolveComponent()
+        private void UpdateMeterLayout()
         {
             CalculateMeterDimensions();
             CalculateMarkerOffsets();
@@ -319,7 +319,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             {
                 m_currentMeterReading = m_pauseAtThisReading;
 
-                ResolveComponent();
+                UpdateMeterLayout();
 
                 if (s_refreshTimer != null)
                 {
