@@ -54,13 +54,13 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         public static readonly DependencyProperty SingleMeterBarsProperty =
             DependencyProperty.Register("SingleMeterBars", typeof(List<MeterFormatConverter.SingleMeterBarInfo>), typeof(AutoMixMeterBar), new PropertyMetadata
-                (new PropertyChangedCallback((d, e) => ((AutoMixMeterBar)d).ChangeActivity())));
+                (new PropertyChangedCallback((d, e) => ((AutoMixMeterBar)d).UpdateMeterBarInfo())));
 
         /// <summary>
         /// Null or empty bar data collapses the control and leaves the host's previous bars as they
         /// were.
         /// </summary>
-        private void ChangeActivity()
+        private void UpdateMeterBarInfo()
         {
             if (SingleMeterBars == null || SingleMeterBars.Count == 0)
             {
