@@ -95,21 +95,21 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         {
             CalculateDbLevel();
             var levelRatio = MeterTableScale.GetMeterFill(mMeterValue, mMeterDisplayType);
-            var portMeter = levelRatio * mMeterHeight;
+            var levelHeight = levelRatio * mMeterHeight;
 
             // Clamp to 0 - < 100%
-            if (portMeter > mMeterHeight - 1)
+            if (levelHeight > mMeterHeight - 1)
             {
-                portMeter = mMeterHeight - 1;
+                levelHeight = mMeterHeight - 1;
             }
 
-            if (portMeter < 0)
+            if (levelHeight < 0)
             {
-                portMeter = 0;
+                levelHeight = 0;
             }
 
             // Round to top
-            var levelPx = Math.Ceiling(portMeter);
+            var levelPx = Math.Ceiling(levelHeight);
 
             // Only changed pixel levels are pushed to the renderer.
             if (!levelPx.Equals(mCurrentActiveLevelPx))

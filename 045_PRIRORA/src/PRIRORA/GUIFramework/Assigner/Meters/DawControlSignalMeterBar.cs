@@ -84,7 +84,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             DependencyProperty.Register("Overload", typeof(bool), typeof(DawControlSignalMeterBar),
                 new PropertyMetadata(false));
 
-        private DawSignalMeterBarVisualHostInterface categoryInstance;
+        private DawSignalMeterBarVisualHostInterface barVisualHostInterface;
 
         public DawControlSignalMeterBar()
         {
@@ -138,8 +138,8 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
 
         protected DawSignalMeterBarVisualHostInterface BarVisualHostInterface
         {
-            get { return this.categoryInstance; }
-            set { this.categoryInstance = value; }
+            get { return this.barVisualHostInterface; }
+            set { this.barVisualHostInterface = value; }
         }
 
         private static void OnMeterSegmentSpacingChanged(DependencyObject d,
