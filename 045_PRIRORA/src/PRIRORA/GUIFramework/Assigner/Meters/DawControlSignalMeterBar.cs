@@ -189,7 +189,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             this.BarVisualHostInterface.SetIsLoaded(IsLoaded);
             // Rebuilding on load picks up breakpoint values that may have changed while the
             // control was unloaded.
-            this.RebuildPartition();
+            this.RebuildSegmentBrushes();
         }
 
         protected virtual void OnControlUnloaded(object sender, RoutedEventArgs e)
@@ -210,7 +210,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             // on the new size.
             this.BarVisualHostInterface.SetMeterDimensions(barRenderSize.Width, barRenderSize.Height);
             this.ApplyMeterSegmentSpacing();
-            this.RebuildPartition();
+            this.RebuildSegmentBrushes();
         }
 
         /// <summary>
@@ -222,7 +222,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             return new Size(this.ActualWidth, this.ActualHeight);
         }
 
-        private void RebuildPartition()
+        private void RebuildSegmentBrushes()
         {
             // A disabled breakpoint is skipped in the checks below, so those segments fall through
             // to the next category.

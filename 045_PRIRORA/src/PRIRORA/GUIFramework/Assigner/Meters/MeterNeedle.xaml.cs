@@ -20,7 +20,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
         public static readonly DependencyProperty SignalSourceInfoProperty = DependencyProperty.Register("SignalSourceInfo", typeof(List<SingleMeterBarInfo>), typeof(MeterNeedle), new PropertyMetadata(null, (d, e) =>
         {
             var meterNeedle = (MeterNeedle)d;
-            meterNeedle.SelectConnection();
+            meterNeedle.UpdateSignalSource();
         })
         );
 
@@ -140,7 +140,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             }
         }
 
-        private void SelectConnection()
+        private void UpdateSignalSource()
         {
             var sources = SignalSourceInfo;
 
