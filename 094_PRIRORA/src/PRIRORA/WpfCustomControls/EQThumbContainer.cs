@@ -15,9 +15,9 @@ namespace PRIRORA.WpfCustomControls
     /// </summary>
     public class EQThumbContainer : Canvas
     {
-        Pen nameToken;
-        Pen reasonCount;
-        Pen syncObjectLength;
+        Pen gridPen;
+        Pen fullOpacityPen;
+        Pen dimPen;
 
         public EQThumbContainer ()
         {
@@ -279,23 +279,22 @@ namespace PRIRORA.WpfCustomControls
         /// <summary>
         /// Builds the three pens from the grid brush. The brush is cloned because the Opacity
         /// change must not reach the caller's brush, and brushes from Brushes are frozen and cannot
-        /// be changed. nameToken and syncObjectLength both use the 0.7-opacity copy. reasonCount
+        /// be changed. gridPen and dimPen both use the 0.7-opacity copy. fullOpacityPen
         /// uses the brush as passed, at full opacity. Each pen is frozen after it is built.
         /// </summary>
-        void CleanAspect(Brush nameToken)
+        void UpdateGridPens(Brush gridColor)
         {
-            Brush brush = nameToken.Clone();
+            Brush brush = gridColor.Clone();
             brush.Opacity = 0.7;
-            this.nameToken = new Pen(brush, 1);
-            this.nameToken.Freeze();
+            this.gridPen = new Pen(brush, 1);
+            this.gridPen.Freeze();
 
-            Brush aspectColor = brush;
-            syncObjectLength = new Pen(aspectColor, 1);
-            syncObjectLength.Freeze();
+            dimPen = new Pen(brush, 1);
+            dimPen.Freeze();
 
-            reasonCount
-                = new Pen(nameToken, 1);
-            reasonCount.Freeze();
+            fullOpacityPen
+                = new Pen(gridColor, 1);
+            fullOpacityPen.Freeze();
         }
 
         /// <summary>
@@ -305,7 +304,7 @@ namespace PRIRORA.WpfCustomControls
         /// </summary>
         static void OnGridColorPropertyChanged(DependencyObject source, DependencyPropertyChangedEventArgs e)
         {
-            ((EQThumbContainer) source).CleanAspect((Brush) e.NewValue);
+            ((EQThumbContainer) source).UpdateGridPens((Brush) e.NewValue);
         }
 
         /// <summary>
@@ -477,7 +476,7 @@ namespace PRIRORA.WpfCustomControls
             // Guidelines are shifted by half the pen thickness so 1-pixel lines snap to whole
             // device pixels instead of blurring across two. With a thickness of 1 this is 0.5.
             // Before GridColor has ever been set, the pen is null and 1 is used instead.
-            double offset = (nameToken == null) ? 1 : nameToken.Thickness / 2;
+            double offset = (gridPen == null) ? 1 : gridPen.Thickness / 2;
             double pixelsPerDip = VisualTreeHelper.GetDpi(this).PixelsPerDip;
 
             // The grid takes priority. When ShowGrid is true, the raster branch is never reached,
@@ -513,7 +512,7 @@ namespace PRIRORA.WpfCustomControls
 
                 if (ShowCenterAxis)
                 {
-                    dc.DrawLine(nameToken,
+                    dc.DrawLine(gridPen,
                                 new Point(thumbCenter, ActualHeight / 2),
                                 new Point(ActualWidth - thumbCenter, ActualHeight / 2));
                 }
@@ -526,7 +525,7 @@ namespace PRIRORA.WpfCustomControls
                     double x = ((Math.Log(frequency.Value, 2) - start)
                                     * (ActualWidth - EQThumbSize))
                                 / span;
-                    dc.DrawLine(nameToken,
+                    dc.DrawLine(gridPen,
                                 new Point(x + thumbCenter, 0),
                                 new Point(x + thumbCenter, ActualHeight));
                     if (ShowScale && typeface != null)
@@ -595,11 +594,11 @@ namespace PRIRORA.WpfCustomControls
                             // top edge.
                             if (ShowVerticalGrid && scaleUnit <= VerticalScaleRange - verticalScaleInterval)
                             {
-                                dc.DrawLine(nameToken,
+                                dc.DrawLine(gridPen,
                                             new Point(offsetX, centerGap - scaleUnit * stepGap + text.Height / 2),
                                             new Point(ActualWidth - thumbCenter,
                                                       centerGap - scaleUnit * stepGap + text.Height / 2));
-                                dc.DrawLine(nameToken,
+                                dc.DrawLine(gridPen,
                                             new Point(offsetX, centerGap + scaleUnit * stepGap - text.Height / 2),
                                             new Point(ActualWidth - thumbCenter,
                                                       centerGap + scaleUnit * stepGap - text.Height / 2));
@@ -650,37 +649,37 @@ namespace PRIRORA.WpfCustomControls
 
                 for (double i = 1; i < VerticalGridLines; i++)
                 {
-                    dc.DrawLine(nameToken,
+                    dc.DrawLine(gridPen,
                                 new Point(startX, thumbCenter + i * stepGapY),
                                 new Point(ActualWidth - startX, thumbCenter + i * stepGapY));
-                    dc.DrawLine(nameToken,
+                    dc.DrawLine(gridPen,
                                 new Point(thumbCenter + i * stepGapX, startX),
                                 new Point(thumbCenter + i * stepGapX, ActualHeight - startX));
                 }
                 dc.Pop();
 
                 // Full diagonals take priority over the main diagonal. They draw the centre cross
-                // plus both diagonals with reasonCount, which is the full-opacity pen.
+                // plus both diagonals with fullOpacityPen, which is the full-opacity pen.
                 if (ShowDiagonals)
                 {
-                    dc.DrawLine(reasonCount,
+                    dc.DrawLine(fullOpacityPen,
                                 new Point(startX, ActualHeight / 2),
                                 new Point(ActualWidth - startX, ActualHeight / 2));
-                    dc.DrawLine(reasonCount,
+                    dc.DrawLine(fullOpacityPen,
                                 new Point(ActualWidth / 2, startX),
                                 new Point(ActualWidth / 2, ActualHeight - startX));
 
-                    dc.DrawLine(reasonCount,
+                    dc.DrawLine(fullOpacityPen,
                                 new Point(thumbCenter, thumbCenter),
                                 new Point(ActualWidth - thumbCenter, ActualHeight - thumbCenter));
-                    dc.DrawLine(reasonCount,
+                    dc.DrawLine(fullOpacityPen,
                                 new Point(ActualWidth - thumbCenter, thumbCenter),
                                 new Point(thumbCenter, ActualHeight - thumbCenter));
                 }
                 else if (ShowMainDiagonal)
                 {
                     // Draws only the diagonal running from the top-right to the bottom-left.
-                    dc.DrawLine(reasonCount,
+                    dc.DrawLine(fullOpacityPen,
                                 new Point(ActualWidth - thumbCenter, thumbCenter),
                                 new Point(thumbCenter, ActualHeight - thumbCenter));
                 }
