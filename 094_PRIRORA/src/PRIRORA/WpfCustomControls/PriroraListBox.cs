@@ -314,14 +314,14 @@ namespace PRIRORA.WpfCustomControls
         /// True when a different list owns the current gesture. This list then only passes the move
         /// on to base.
         /// </summary>
-        private bool DeployCommand()
+        private bool AnotherListOwnsGesture()
         {
             return s_scrollOriginSource != null && s_scrollOriginSource != this;
         }
 
         protected override void OnTouchMove(TouchEventArgs e)
         {
-            if (DeployCommand())
+            if (AnotherListOwnsGesture())
             {
                 base.OnTouchMove(e);
                 return;
@@ -519,7 +519,7 @@ namespace PRIRORA.WpfCustomControls
         /// Called when the touch gesture ends. It clears the move flags and starts momentum only
         /// when the impulse is above 1.
         /// </summary>
-        internal void ListMemory()
+        internal void EndTouchScroll()
         {
             TouchPositionMoved = AlertChildOfMove = false;
 
