@@ -84,7 +84,7 @@ namespace PRIRORA.WpfCustomControls
 		/// </remarks>
 		public void SetPresentationSource(VisualTargetPresentationSource source)
 		{
-			// Only one source is held at a time; DisposeStream clears it so another may be
+			// Only one source is held at a time; DisposePresentationSource clears it so another may be
 			// registered.
 			if (RegisteredPresentationSource == null)
 			{
@@ -144,14 +144,14 @@ namespace PRIRORA.WpfCustomControls
 			// Disposal must run on the source's own dispatcher, which owns the VisualTarget.
 			if (RegisteredPresentationSource != null)
 				RegisteredPresentationSource.Dispatcher.BeginInvoke(
-					new Action(DisposeStream));
+					new Action(DisposePresentationSource));
 		}
 
 		/// <summary>
 		/// Runs later on the source's thread, so the source is not disposed yet when Unloaded
 		/// returns.
 		/// </summary>
-		void DisposeStream()
+		void DisposePresentationSource()
 		{
 			RegisteredPresentationSource?.Dispose();
 			RegisteredPresentationSource = null;
