@@ -194,7 +194,7 @@ namespace PRIRORA.WpfCustomControls
             {
                 // Marks every scrollable descendant as scrolled, which stops BitmapButtons inside
                 // this item from firing on the touch release.
-                MakeWindowsGiveUp(this); // flag all scrollable child controls as scrolled
+                MarkScrollableChildren(this); // flag all scrollable child controls as scrolled
             }
         }
 
@@ -328,7 +328,7 @@ namespace PRIRORA.WpfCustomControls
         /// Recursively marks all scrollable child controls as having a scrolled parent.
         /// </summary>
         /// <param name="parent">parent control</param>
-        private void MakeWindowsGiveUp(DependencyObject parent)
+        private void MarkScrollableChildren(DependencyObject parent)
         {
             int childrenCount = VisualTreeHelper.GetChildrenCount(parent);
             if (childrenCount == 0)
@@ -338,14 +338,14 @@ namespace PRIRORA.WpfCustomControls
 
             for (int i = 0; i < childrenCount; i++)
             {
-                MakeTheBestOfIt(parent, i);
+                MarkScrollableChild(parent, i);
             }
         }
 
         /// <summary>
         /// Visits one child: flags it if it is scrollable, then recurses into its descendants.
         /// </summary>
-        private void MakeTheBestOfIt(DependencyObject parent, int i)
+        private void MarkScrollableChild(DependencyObject parent, int i)
         {
             DependencyObject child = VisualTreeHelper.GetChild(parent, i);
             if (child != null)
@@ -358,7 +358,7 @@ namespace PRIRORA.WpfCustomControls
 
                 if (VisualTreeHelper.GetChildrenCount(child) > 0)
                 {
-                    MakeWindowsGiveUp(child);
+                    MarkScrollableChildren(child);
                 }
             }
         }
