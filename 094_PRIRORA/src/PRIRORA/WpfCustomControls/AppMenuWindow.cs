@@ -60,7 +60,7 @@ namespace PRIRORA.WpfCustomControls
 
       public IEnumerable<AppMenuWindow> AllOtherVisibleWindows()
       {
-         return CurrentVisibleWindows().Where(QuoteActivator);
+         return CurrentVisibleWindows().Where(IsOtherWindow);
       }
 
       public void ApplicationViewSelectionStateChanged(bool selected, string appName)
@@ -172,7 +172,7 @@ namespace PRIRORA.WpfCustomControls
          }
       }
 
-      private bool QuoteActivator(AppMenuWindow nw)
+      private bool IsOtherWindow(AppMenuWindow nw)
       {
          return !nw.Equals(this);
       }
