@@ -11,11 +11,11 @@ namespace PRIRORA.WpfCustomControls
     /// </summary>
     public class RectangleVisualContainer : VisualContainer
     {
-        private readonly DrawingVisual sessionPosition = new DrawingVisual();
+        private readonly DrawingVisual rectangleVisual = new DrawingVisual();
 
         public RectangleVisualContainer()
         {
-            AddChild(sessionPosition);
+            AddChild(rectangleVisual);
         }
 
         /// <summary>
@@ -23,12 +23,12 @@ namespace PRIRORA.WpfCustomControls
         /// </summary>
         public void Draw(Rect rect, Brush fillBrush, Pen edgePen = null)
         {
-            DrawingVisualUtils.RenderRectangle(sessionPosition, fillBrush, edgePen, rect);
+            DrawingVisualUtils.RenderRectangle(rectangleVisual, fillBrush, edgePen, rect);
         }
 
         public void Clear()
         {
-            DrawingVisualUtils.RenderNothing(sessionPosition);
+            DrawingVisualUtils.RenderNothing(rectangleVisual);
         }
     }
 }
