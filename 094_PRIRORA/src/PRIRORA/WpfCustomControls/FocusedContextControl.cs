@@ -14,7 +14,7 @@ namespace PRIRORA.WpfCustomControls
   /// </summary>
   public class FocusedContextControl : ContentControl
   {
-    public static readonly DependencyProperty FocusedDataContextProperty = DependencyProperty.Register("FocusedDataContext", typeof (object), typeof (FocusedContextControl), new PropertyMetadata(null, (objToken, args) => ((FocusedContextControl) objToken).OnFocusedDataContextChanged(args)));
+    public static readonly DependencyProperty FocusedDataContextProperty = DependencyProperty.Register("FocusedDataContext", typeof (object), typeof (FocusedContextControl), new PropertyMetadata(null, (d, args) => ((FocusedContextControl) d).OnFocusedDataContextChanged(args)));
 
     public FocusedContextControl()
     {
