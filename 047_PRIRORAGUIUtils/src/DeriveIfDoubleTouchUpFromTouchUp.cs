@@ -14,7 +14,7 @@ namespace PRIRORA.GUIUtils
     /// Runs the single-touch action on every touch release and the double-touch action as well when
     /// the same device releases again within the system double-click time.
     /// </summary>
-    public class DeriveIfDoubleTouchUpFromTouchUp : ConnectionConverter
+    public class DeriveIfDoubleTouchUpFromTouchUp : ITouchUpActionProvider
     {
         public DeriveIfDoubleTouchUpFromTouchUp(SeverityTraceSource trace)
         {
