@@ -76,7 +76,7 @@ namespace PRIRORA.UIFramework.FileBrowser
             }
         }
 
-        protected static readonly ICommand s_defaultCommand = new SimpleCommand { ExecuteDelegate = o => CloneEmulator(o) };
+        protected static readonly ICommand s_defaultCommand = new SimpleCommand { ExecuteDelegate = o => DoNothing(o) };
         private ICommand m_doubleClickCommand;
         public ICommand DoubleClickCommand
         {
@@ -116,7 +116,7 @@ namespace PRIRORA.UIFramework.FileBrowser
         // 
         //  Default (no-op) double click command.
         // 
-        private static void CloneEmulator(object args)
+        private static void DoNothing(object args)
         {
         }
 
