@@ -96,7 +96,7 @@ namespace PRIRORA.UIFramework.Assigner.Versioning
                 typeof(TVersionedComponent).IsEnum,
                 "Unexpected VersionedComponent type.");
 
-            string componentAsString = (string)specifier.JoinPane[ComponentColumn];
+            string componentAsString = (string)specifier.Row[ComponentColumn];
 
             // An empty or null component cell throws rather than returning the enum's default
             // value.
@@ -123,7 +123,7 @@ namespace PRIRORA.UIFramework.Assigner.Versioning
         {
             // This is the enum type captured in AddRow, unchanged by any later edits to the
             // component cell.
-            return (Type)specifier.JoinPane[ComponentTypeColumn];
+            return (Type)specifier.Row[ComponentTypeColumn];
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace PRIRORA.UIFramework.Assigner.Versioning
         public static bool GetSpecifiers(
             VersionedComponentSpecifier specifier, out int connector, out int daisyChainIndex, out int card)
         {
-            DataRow row = specifier.JoinPane;
+            DataRow row = specifier.Row;
             connector = (int)row[ConnectorColumn];
             daisyChainIndex = (int)row[DaisyChainIndexColumn];
             card = (int)row[CardColumn];

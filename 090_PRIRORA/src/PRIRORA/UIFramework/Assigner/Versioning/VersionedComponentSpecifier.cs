@@ -9,10 +9,10 @@ namespace PRIRORA.UIFramework.Assigner.Versioning
     {
         public VersionedComponentSpecifier(DataRow row)
         {
-            JoinPane = row;
+            Row = row;
         }
 
         /// <summary>The row of the component.</summary>
-        public DataRow JoinPane { get; }
+        public DataRow Row { get; }
     }
 }
