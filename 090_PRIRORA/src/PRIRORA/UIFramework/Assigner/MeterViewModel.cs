@@ -182,7 +182,7 @@ namespace PRIRORA.UIFramework.Assigner
                 _maxDisplayBars = value;
                 // Rebuilds the bars with the new limit before announcing it. This does nothing
                 // until a prepare has been stored.
-                BuildRegistry(_prepareArgs);
+                BuildSingleMeterBars(_prepareArgs);
                 OnPropertyChanged("MaxDisplayBars");
             }
         }
@@ -198,7 +198,7 @@ namespace PRIRORA.UIFramework.Assigner
             {
                 if (value == _maxSecondaryDisplayBars) return;
                 _maxSecondaryDisplayBars = value;
-                BuildRegistry(_prepareArgs);
+                BuildSingleMeterBars(_prepareArgs);
                 OnPropertyChanged("MaxSecondaryDisplayBars");
             }
         }
@@ -241,14 +241,14 @@ namespace PRIRORA.UIFramework.Assigner
             ShowOverload = (_prepareArgs.MeterOverloadDisplayMode == MeterOverloadDisplayMode.OverloadDisplay);
 
             // Now provide the view model with parsed set of SingleMeterBars
-            BuildRegistry(_prepareArgs);
+            BuildSingleMeterBars(_prepareArgs);
         }
 
         /// <summary>
         /// Determine the SingleMeterBars from the prepare args. Being conservative here on which members we fire a change notification on. 
         /// </summary>
         /// <param name="prepareArgs"></param>
-        private void BuildRegistry(MeterPrepareEventArgs prepareArgs)
+        private void BuildSingleMeterBars(MeterPrepareEventArgs prepareArgs)
         {
             // Nothing is built until a meter prepare has been received.
             if (_prepareArgs != null)
