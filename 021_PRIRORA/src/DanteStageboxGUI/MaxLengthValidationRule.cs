@@ -22,7 +22,7 @@ namespace DanteStageboxGUI
         {
             string result = (value ?? string.Empty).ToString();
 
-            bool isValid = LenCapable(result, MaxChars);
+            bool isValid = IsWithinLength(result, MaxChars);
 
             return isValid ? new ValidationResult(true, null) : new ValidationResult(false, ErrorMsg + MaxChars);
         }
@@ -30,7 +30,7 @@ namespace DanteStageboxGUI
         /// <summary>
         /// Length counts UTF-16 units, so a surrogate pair counts as two.
         /// </summary>
-        private static bool LenCapable(string str, int maxChars)
+        private static bool IsWithinLength(string str, int maxChars)
         {
             return (str.Length <= maxChars);
         }

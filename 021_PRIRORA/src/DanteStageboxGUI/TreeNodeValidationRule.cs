@@ -11,13 +11,13 @@ namespace DanteStageboxGUI
         /// </summary>
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            str = "String must start with prefix " + Prefix + "and end with suffix " + Suffix;
+            errorMessage = "String must start with prefix " + Prefix + "and end with suffix " + Suffix;
             string result = (value ?? string.Empty).ToString();
 
-            bool isValid = PrefixCapable(result, Prefix) && SuffixCapable(result, Suffix);
+            bool isValid = HasPrefix(result, Prefix) && HasSuffix(result, Suffix);
 
             // The failure text appends Prefix once more after the built message.
-            return isValid ? new ValidationResult(true, null) : new ValidationResult(false, str+Prefix);
+            return isValid ? new ValidationResult(true, null) : new ValidationResult(false, errorMessage+Prefix);
         }
     }
 }

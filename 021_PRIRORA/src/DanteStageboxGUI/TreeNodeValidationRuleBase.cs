@@ -10,7 +10,7 @@ namespace DanteStageboxGUI
         /// <summary>
         /// Holds the error text built by the last Validate call on this instance.
         /// </summary>
-        protected string str;
+        protected string errorMessage;
 
         private string _prefix;
         private string _suffix;
@@ -41,12 +41,12 @@ namespace DanteStageboxGUI
         /// Tests the Prefix property for emptiness, not the argument; StartsWith here is
         /// culture-sensitive.
         /// </summary>
-        protected bool PrefixCapable(string result, string prefix)
+        protected bool HasPrefix(string result, string prefix)
         {
             return IsNullOrEmptyPrefix || result.StartsWith(prefix);
         }
 
-        protected bool SuffixCapable(string result, string suffix)
+        protected bool HasSuffix(string result, string suffix)
         {
             return IsNullOrEmptySuffix || result.EndsWith(suffix);
         }

@@ -14,15 +14,15 @@ namespace DanteStageboxGUI
         /// </summary>
         public override ValidationResult Validate(object value, CultureInfo cultureInfo)
         {
-            str = "String cannot start with prefix " + Prefix + "or end with suffix " + Suffix;
+            errorMessage = "String cannot start with prefix " + Prefix + "or end with suffix " + Suffix;
             string result = (value ?? string.Empty).ToString();
 
-            // The empty check comes first because PrefixCapable reports true for an empty prefix,
+            // The empty check comes first because HasPrefix reports true for an empty prefix,
             // which would otherwise reject every value.
-            bool prefixAllowed = IsNullOrEmptyPrefix || !PrefixCapable(result, Prefix);
-            bool suffixAllowed = IsNullOrEmptySuffix || !SuffixCapable(result, Suffix);
+            bool prefixAllowed = IsNullOrEmptyPrefix || !HasPrefix(result, Prefix);
+            bool suffixAllowed = IsNullOrEmptySuffix || !HasSuffix(result, Suffix);
 
-            return (prefixAllowed && suffixAllowed) ? new ValidationResult(true, null) : new ValidationResult(false, str+Prefix);
+            return (prefixAllowed && suffixAllowed) ? new ValidationResult(true, null) : new ValidationResult(false, errorMessage+Prefix);
         }
     }
 }
