@@ -210,7 +210,7 @@ namespace PRIRORA.GUIFramework.Assigner.Meters
             base.OnRenderSizeChanged(sizeInfo);
             // Height is cached because GetAbsoluteProportion and the peak hold position are
             // computed from it on every tick.
-            m_parentHeight = rootUri.ActualHeight;
+            m_parentHeight = MeterGrid.ActualHeight;
             UpdateBarPos();
         }
 
