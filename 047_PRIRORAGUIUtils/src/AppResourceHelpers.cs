@@ -27,8 +27,7 @@ namespace PRIRORA.GUIUtils
             // fallback value.
             return (resourceKey) =>
             {
-                var resource = app.TryFindResource(resourceKey) as TResource;
-                return resource;
+                return app.TryFindResource(resourceKey) as TResource;
             };
         }
         

@@ -57,13 +57,11 @@ namespace PRIRORA.GUIUtils
 			{
 				if (targetType == typeof(NT.InputValidity))
 				{
-					var validityValue = ((bool)value) ? NT.InputValidity.InputValid : NT.InputValidity.InputInvalid;
-					return validityValue;
+					return ((bool)value) ? NT.InputValidity.InputValid : NT.InputValidity.InputInvalid;
 				}
 				else if (targetType == typeof(NT.OutputValidity))
 				{
-					var validityValue = ((bool)value) ? NT.OutputValidity.OutputValid : NT.OutputValidity.OutputInvalid;
-					return validityValue;
+					return ((bool)value) ? NT.OutputValidity.OutputValid : NT.OutputValidity.OutputInvalid;
 				}
 				else
                 {

@@ -136,8 +136,7 @@ namespace PRIRORA.VirtualKeyboard
                 case Key.Back:
                     return "";
                 default:
-                    string value = new KeyConverter().ConvertToInvariantString(key);
-                    return value;
+                    return new KeyConverter().ConvertToInvariantString(key);
             }
         }
     }

@@ -133,8 +133,7 @@ namespace PRIRORA.UIFramework.FileBrowser
     protected virtual bool HasValidParentPathName()
     {
       // A missing parent directory makes every name invalid.
-      var result = null != ParentDirectory && Path.GetInvalidPathChars().All(ParentPathLacksChar);
-      return result;
+      return null != ParentDirectory && Path.GetInvalidPathChars().All(ParentPathLacksChar);
     }
     #endregion
 
