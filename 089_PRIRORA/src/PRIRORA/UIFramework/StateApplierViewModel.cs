@@ -24,7 +24,7 @@ namespace PRIRORA.UIFramework
         }
 
         /// <summary>
-        /// Queues state for ApplyStateOnDispatcherThread. The bool result is whatever CloneProcess
+        /// Queues state for ApplyStateOnDispatcherThread. The bool result is whatever ApplyState
         /// returns.
         /// </summary>
         protected bool InvalidateState<TState>(TState invalidatingState, int id, bool applyAtLowPriority = false,
