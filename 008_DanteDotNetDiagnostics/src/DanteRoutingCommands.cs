@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics
     /// Registers the routing commands.
     /// </summary>
     [Export(typeof(ICommand))]
-    internal sealed class DatabaseHelper : ICommand
+    internal sealed class DanteRoutingCommands : ICommand
     {
         private readonly CmdLevel cmdLevel;
 
@@ -16,7 +16,7 @@ namespace DanteDotNet.Diagnostics
         /// Builds a single "Routing" level holding every routing command; a new command only
         /// becomes reachable once it is added here.
         /// </summary>
-        public DatabaseHelper()
+        public DanteRoutingCommands()
         {
             cmdLevel = new CmdLevel("Routing", "Routing commands");
 

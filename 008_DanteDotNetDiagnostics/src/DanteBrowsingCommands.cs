@@ -8,11 +8,11 @@ namespace DanteDotNet.Diagnostics
     /// reference.
     /// </summary>
     [Export(typeof(PRIRORA.DanteDotNet.Diagnostics.ICommand))]
-    internal sealed class MenuQueue : PRIRORA.DanteDotNet.Diagnostics.ICommand
+    internal sealed class DanteBrowsingCommands : PRIRORA.DanteDotNet.Diagnostics.ICommand
     {
         private readonly CmdLevel browsingSubLevel;
 
-        public MenuQueue()
+        public DanteBrowsingCommands()
         {
             // All browsing commands are collected under one sub-level, built once per instance.
             browsingSubLevel = new CmdLevel("Browsing", "Browsing commands");

@@ -5,11 +5,11 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Builds the SEND command level, which groups the message-sending commands.
     /// </summary>
-    internal class MethodAttribute : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+    internal class SendCommandLevel : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
     {
         readonly CmdLevel commandLevel;
 
-        internal MethodAttribute()
+        internal SendCommandLevel()
         {
             commandLevel = new CmdLevel("SEND", "Commands that send ConMon messages.");
             commandLevel.AddCmd(new DialogTable().Cmd);

@@ -5,11 +5,11 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Builds the RXMONitoring command level for configuring how monitoring messages are received.
     /// </summary>
-    internal class StoreInvoker : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+    internal class RxMonitoringCommandLevel : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
     {
         readonly CmdLevel commandLevel;
 
-        internal StoreInvoker()
+        internal RxMonitoringCommandLevel()
         {
             // The level is created once and returned by every Cmd access.
             commandLevel = new CmdLevel("RXMONitoring", "Commands that configure the reception of monitoring messages.");

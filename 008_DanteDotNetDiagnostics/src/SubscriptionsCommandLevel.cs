@@ -6,11 +6,11 @@ namespace DanteDotNet.Diagnostics
    /// <summary>
    /// Builds the SUBscriptions command level. Commands are listed in the order they are added.
    /// </summary>
-   internal sealed class DeploymentService : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+   internal sealed class SubscriptionsCommandLevel : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
    {
       readonly CmdLevel commandLevel;
 
-      internal DeploymentService()
+      internal SubscriptionsCommandLevel()
       {
          // The level is built once in the constructor, so Cmd always returns the same instance.
          commandLevel = new CmdLevel("SUBscriptions", "Commands that configure subscriptions");

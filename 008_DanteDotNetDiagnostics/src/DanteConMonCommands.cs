@@ -11,14 +11,14 @@ namespace DanteDotNet.Diagnostics
     /// with all ConMon commands.
     /// </summary>
     [Export(typeof(ICommand))]
-    internal class BookmarkConverter : ICommand
+    internal class DanteConMonCommands : ICommand
     {
         readonly CmdLevel cmdLevel;
         /// <summary>
         /// Subcommands are created once here; the order of these calls is the order they are added
         /// to the level.
         /// </summary>
-        BookmarkConverter()
+        DanteConMonCommands()
         {
             cmdLevel = new CmdLevel("Conmon", "ConMon commands");
 
@@ -29,9 +29,9 @@ namespace DanteDotNet.Diagnostics
             cmdLevel.AddCmd(new CommandConverter().Cmd);
             cmdLevel.AddCmd(new StubToken().Cmd);
             cmdLevel.AddCmd(new FormManager().Cmd);
-            cmdLevel.AddCmd(new StoreInvoker().Cmd);
-            cmdLevel.AddCmd(new MethodAttribute().Cmd);
-            cmdLevel.AddCmd(new DeploymentService().Cmd);
+            cmdLevel.AddCmd(new RxMonitoringCommandLevel().Cmd);
+            cmdLevel.AddCmd(new SendCommandLevel().Cmd);
+            cmdLevel.AddCmd(new SubscriptionsCommandLevel().Cmd);
         }
 
         /// <summary>

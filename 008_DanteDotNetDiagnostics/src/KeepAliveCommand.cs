@@ -17,7 +17,7 @@ namespace DanteDotNet.Diagnostics
 	/// </summary>
 	[PartCreationPolicy(CreationPolicy.Shared)]
 	[Export(typeof(ICommand))]
-	internal sealed class ActivatorStack : ICommand
+	internal sealed class KeepAliveCommand : ICommand
 	{
 		#region Constants		
 		private const string commandDescription = "Interact with the keep-alive server of the primary ConMon client.";
@@ -32,7 +32,7 @@ namespace DanteDotNet.Diagnostics
 		#endregion
 
 		#region Constructor
-		private ActivatorStack()
+		private KeepAliveCommand()
 		{
 			// If no client exists yet, the keep-alive server is bound later through
 			// ClientAvailable; until then the command reports it as unavailable.
