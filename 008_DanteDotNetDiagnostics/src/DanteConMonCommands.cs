@@ -22,13 +22,13 @@ namespace DanteDotNet.Diagnostics
         {
             cmdLevel = new CmdLevel("Conmon", "ConMon commands");
 
-            cmdLevel.AddCmd(new PaneConverter().Cmd);
-            cmdLevel.AddCmd(new ResourceLoader().Cmd);
-            cmdLevel.AddCmd(new EditorContext().Cmd);
-            cmdLevel.AddCmd(new PageInvoker().Cmd);
-            cmdLevel.AddCmd(new CommandConverter().Cmd);
-            cmdLevel.AddCmd(new StubToken().Cmd);
-            cmdLevel.AddCmd(new FormManager().Cmd);
+            cmdLevel.AddCmd(new ConMonStateCommand().Cmd);
+            cmdLevel.AddCmd(new ConMonDiagSummaryThreadCommand().Cmd);
+            cmdLevel.AddCmd(new ConMonManagerCommand().Cmd);
+            cmdLevel.AddCmd(new PrintDirectionsCommand().Cmd);
+            cmdLevel.AddCmd(new PrintChannelsCommand().Cmd);
+            cmdLevel.AddCmd(new ConMonProfilerCommand().Cmd);
+            cmdLevel.AddCmd(new ConMonTraceCommand().Cmd);
             cmdLevel.AddCmd(new RxMonitoringCommandLevel().Cmd);
             cmdLevel.AddCmd(new SendCommandLevel().Cmd);
             cmdLevel.AddCmd(new SubscriptionsCommandLevel().Cmd);

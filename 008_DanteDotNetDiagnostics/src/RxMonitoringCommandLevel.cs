@@ -13,8 +13,8 @@ namespace DanteDotNet.Diagnostics
         {
             // The level is created once and returned by every Cmd access.
             commandLevel = new CmdLevel("RXMONitoring", "Commands that configure the reception of monitoring messages.");
-            commandLevel.AddCmd(new PartitionService().Cmd);
-            commandLevel.AddCmd(new TextFileConverter().Cmd);
+            commandLevel.AddCmd(new StartRxMonitoringCommand().Cmd);
+            commandLevel.AddCmd(new StopRxMonitoringCommand().Cmd);
         }
 
         public override CmdBase Cmd { get { return commandLevel; } }

@@ -12,11 +12,11 @@ namespace DanteDotNet.Diagnostics
         internal SendCommandLevel()
         {
             commandLevel = new CmdLevel("SEND", "Commands that send ConMon messages.");
-            commandLevel.AddCmd(new DialogTable().Cmd);
-            commandLevel.AddCmd(new TreeNodeResolver().Cmd);
-            commandLevel.AddCmd(new ViewStream().Cmd);
+            commandLevel.AddCmd(new ConMonSendBroadcastCommand().Cmd);
+            commandLevel.AddCmd(new ConMonSendControlCommand().Cmd);
+            commandLevel.AddCmd(new ConMonSendIdentifyCommand().Cmd);
             // Each command builds its Cmd on access, so every call creates a new Cmd instance.
-            commandLevel.AddCmd(new ViewStack().Cmd);
+            commandLevel.AddCmd(new ConMonSendStatusCommand().Cmd);
         }
 
         public override CmdBase Cmd { get { return commandLevel; } }

@@ -14,12 +14,12 @@ namespace DanteDotNet.Diagnostics
       {
          // The level is built once in the constructor, so Cmd always returns the same instance.
          commandLevel = new CmdLevel("SUBscriptions", "Commands that configure subscriptions");
-         commandLevel.AddCmd(new ReferenceSite().Cmd);
-         commandLevel.AddCmd(new Condition().Cmd);
-         commandLevel.AddCmd(new GroupList().Cmd);
-         commandLevel.AddCmd(new VectorAttribute().Cmd);
-         commandLevel.AddCmd(new SolutionContext().Cmd);
-         commandLevel.AddCmd(new ActionSet().Cmd);
+         commandLevel.AddCmd(new ConMonGlobalSubscribeCommand().Cmd);
+         commandLevel.AddCmd(new ConMonGlobalUnsubscribeCommand().Cmd);
+         commandLevel.AddCmd(new PrintDeviceSubscriptionsCommand().Cmd);
+         commandLevel.AddCmd(new PrintGlobalSubscriptionsCommand().Cmd);
+         commandLevel.AddCmd(new ConMonDeviceSubscribeCommand().Cmd);
+         commandLevel.AddCmd(new ConMonDeviceUnsubscribeCommand().Cmd);
       }
 
       public override CmdBase Cmd { get { return commandLevel; } }

@@ -8,9 +8,9 @@ namespace DanteDotNet.Diagnostics
    /// <summary>
    /// Implements the CONTrol command, which sends a unicast control message to one named device.
    /// </summary>
-   internal class TreeNodeResolver : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+   internal class ConMonSendControlCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
    {
-      public TreeNodeResolver()
+      public ConMonSendControlCommand()
         : base()
       {
       }

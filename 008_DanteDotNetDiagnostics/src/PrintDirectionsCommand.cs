@@ -14,7 +14,7 @@ namespace DanteDotNet.Diagnostics
     /// ConMon command "PDIRections" that lists the valid ChannelDirection names for use as
     /// arguments to other commands.
     /// </summary>
-    internal class PageInvoker : Command
+    internal class PrintDirectionsCommand : Command
     {
         public const string generatorID = "PDIRections";
         #region Command

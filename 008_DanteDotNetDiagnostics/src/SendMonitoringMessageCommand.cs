@@ -8,9 +8,9 @@ namespace DanteDotNet.Diagnostics
    /// Shared base for the broadcast and status send commands, which send a monitoring message on a
    /// given channel.
    /// </summary>
-   internal abstract class PathEventArgs : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+   internal abstract class SendMonitoringMessageCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
    {
-      protected PathEventArgs()
+      protected SendMonitoringMessageCommand()
         : base()
       {
       }

@@ -14,7 +14,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// ConMon command "STate" that prints a one-row table describing the ConMon client.
     /// </summary>
-    internal sealed class PaneConverter : Command
+    internal sealed class ConMonStateCommand : Command
     {
         #region Command
 

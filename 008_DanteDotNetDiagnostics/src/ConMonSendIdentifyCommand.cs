@@ -8,9 +8,9 @@ namespace DanteDotNet.Diagnostics
    /// <summary>
    /// Implements the IDentify command, which sends an identification query to one device.
    /// </summary>
-   internal class ViewStream : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+   internal class ConMonSendIdentifyCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
    {
-      public ViewStream()
+      public ConMonSendIdentifyCommand()
         : base()
       {
       }

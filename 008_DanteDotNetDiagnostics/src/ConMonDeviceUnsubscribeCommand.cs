@@ -11,9 +11,9 @@ namespace DanteDotNet.Diagnostics
     /// Implements the UNSUBscribe command. It removes one channel if a channel is given, otherwise
     /// every subscription of the device.
     /// </summary>
-    internal class ActionSet : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+    internal class ConMonDeviceUnsubscribeCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
     {
-        public ActionSet()
+        public ConMonDeviceUnsubscribeCommand()
           : base()
         {
         }

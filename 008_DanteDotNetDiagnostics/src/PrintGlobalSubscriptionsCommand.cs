@@ -7,9 +7,9 @@ namespace DanteDotNet.Diagnostics
    /// <summary>
    /// Implements the PrintGlobal command, which lists global channel subscriptions.
    /// </summary>
-   internal sealed class VectorAttribute : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+   internal sealed class PrintGlobalSubscriptionsCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
    {
-      public VectorAttribute()
+      public PrintGlobalSubscriptionsCommand()
         : base()
       {
       }

@@ -7,9 +7,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Implements the STATus command, which sends a monitoring message on the status channel.
     /// </summary>
-    internal class ViewStack : PathEventArgs
+    internal class ConMonSendStatusCommand : SendMonitoringMessageCommand
     {
-        public ViewStack()
+        public ConMonSendStatusCommand()
           : base()
         {
         }

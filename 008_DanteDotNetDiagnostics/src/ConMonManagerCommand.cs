@@ -16,7 +16,7 @@ namespace DanteDotNet.Diagnostics
     /// ConMon command "MANager" that optionally sets active interfaces, then always prints the
     /// manager status.
     /// </summary>
-    internal class EditorContext : Command
+    internal class ConMonManagerCommand : Command
     {
         private const string ManagerCommand = "MANager";
 

@@ -13,9 +13,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Console command that reports tardy ConMon client work recorded by the client's profiler.
     /// </summary>
-    sealed class StubToken : Command
+    sealed class ConMonProfilerCommand : Command
     {
-        public StubToken() { }
+        public ConMonProfilerCommand() { }
 
         public override CmdBase Cmd
         {

@@ -14,11 +14,11 @@ namespace DanteDotNet.Diagnostics
    /// Implements the PrintDevice command, which lists device ConMon subscriptions narrowed by
    /// optional name, channel and receive status filters.
    /// </summary>
-   internal sealed class GroupList : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+   internal sealed class PrintDeviceSubscriptionsCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
    {
       const string DeviceArgName = "device";
 
-      public GroupList()
+      public PrintDeviceSubscriptionsCommand()
         : base()
       {
       }

@@ -10,9 +10,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Implements the SUBscribe command, which subscribes to one channel on a named device.
     /// </summary>
-    internal class SolutionContext : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+    internal class ConMonDeviceSubscribeCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
     {
-        public SolutionContext()
+        public ConMonDeviceSubscribeCommand()
           : base()
         {
         }

@@ -9,9 +9,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Console command that asks the ConMon client to subscribe network-wide to one channel type.
     /// </summary>
-    internal class ReferenceSite : Command
+    internal class ConMonGlobalSubscribeCommand : Command
     {
-        public ReferenceSite() { }
+        public ConMonGlobalSubscribeCommand() { }
 
         public override CmdBase Cmd
         {

@@ -7,9 +7,9 @@ namespace DanteDotNet.Diagnostics
    /// <summary>
    /// Implements the BROADcast command, which sends a monitoring message on the browsing channel.
    /// </summary>
-   internal class DialogTable : PathEventArgs
+   internal class ConMonSendBroadcastCommand : SendMonitoringMessageCommand
    {
-      public DialogTable()
+      public ConMonSendBroadcastCommand()
         : base()
       {
       }

@@ -9,7 +9,7 @@ namespace DanteDotNet.Diagnostics
     // Class to handle the "STOP" command: request to stop receiving monitoring messages
     // of the given channel type and direction.
     //
-    internal class TextFileConverter : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+    internal class StopRxMonitoringCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
     {
         public override CmdBase Cmd
         {

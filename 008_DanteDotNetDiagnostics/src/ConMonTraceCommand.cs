@@ -15,9 +15,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Console command that switches per-type tracing of received ConMon messages on or off.
     /// </summary>
-    sealed class FormManager : Command
+    sealed class ConMonTraceCommand : Command
     {
-        public FormManager()
+        public ConMonTraceCommand()
         {
         }
 

@@ -14,7 +14,7 @@ namespace DanteDotNet.Diagnostics
     /// ConMon command "PCHannels" that lists the valid ChannelType names for use as arguments to
     /// other commands.
     /// </summary>
-    internal class CommandConverter : Command
+    internal class PrintChannelsCommand : Command
     {
         public const string parentColor = "PCHannels";
         #region Command

@@ -10,9 +10,9 @@ namespace DanteDotNet.Diagnostics
     /// Console command that asks the ConMon client to unsubscribe network-wide from one channel
     /// type.
     /// </summary>
-    internal class Condition : Command
+    internal class ConMonGlobalUnsubscribeCommand : Command
     {
-        public Condition() { }
+        public ConMonGlobalUnsubscribeCommand() { }
 
         public override CmdBase Cmd
         {

@@ -14,7 +14,7 @@ namespace DanteDotNet.Diagnostics
     /// ConMon command "DiagSummaryThread" that starts or stops the client's diagnostic summary
     /// thread.
     /// </summary>
-    internal sealed class ResourceLoader : Command
+    internal sealed class ConMonDiagSummaryThreadCommand : Command
     {
         #region Command
 

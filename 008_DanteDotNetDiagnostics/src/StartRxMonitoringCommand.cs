@@ -10,7 +10,7 @@ namespace DanteDotNet.Diagnostics
     // Class to handle the "START" command: request to start receiving monitoring messages
     // of the given channel type and direction.
     //
-    internal class PartitionService : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
+    internal class StartRxMonitoringCommand : PRIRORA.DanteDotNet.Diagnostics.ConMon.Command
     {
         public override CmdBase Cmd
         {
