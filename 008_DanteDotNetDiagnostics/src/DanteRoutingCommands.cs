@@ -20,22 +20,22 @@ namespace DanteDotNet.Diagnostics
         {
             cmdLevel = new CmdLevel("Routing", "Routing commands");
 
-            cmdLevel.AddCmd(new MethodOptions().Cmd);
-            cmdLevel.AddCmd(new ActivityFactory().Cmd);
-            cmdLevel.AddCmd(new DriveFactory().Cmd);
-            cmdLevel.AddCmd(new ProjectInfo().Cmd);
-            cmdLevel.AddCmd(new DatabaseLayout().Cmd);
-            cmdLevel.AddCmd(new PcitureFactory().Cmd);
-            cmdLevel.AddCmd(new SymbolStack().Cmd);
-            cmdLevel.AddCmd(new ControlQueue().Cmd);
-            cmdLevel.AddCmd(new StoreSet().Cmd);
-            cmdLevel.AddCmd(new TextFileContext().Cmd);
-            cmdLevel.AddCmd(new OutlineConverter().Cmd);
-            cmdLevel.AddCmd(new EmulatorTree().Cmd);
-            cmdLevel.AddCmd(new ProcessDictionary().Cmd);
-            cmdLevel.AddCmd(new DiskSite().Cmd);
-            cmdLevel.AddCmd(new StubTable().Cmd);
-            cmdLevel.AddCmd(new SelectionOptions().Cmd);
+            cmdLevel.AddCmd(new RoutingCloseCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingConfigSwitchVlanCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingDevicesCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingSystemResetCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingOpenLocalCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingOpenRemoteCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingPingCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingRenameCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingRequestsCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingSetSampleRateCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingSetClockingStatusPreferredMasterCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingSetClockingStatusSyncExternalCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingSubscribeCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingRangeSubscribeCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingStatsCommand().Cmd);
+            cmdLevel.AddCmd(new RoutingSetVerboseFilterCommand().Cmd);
         }
 
         /// <summary>

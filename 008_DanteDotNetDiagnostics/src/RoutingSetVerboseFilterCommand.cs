@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the SetVerboseFilter command.
     /// </summary>
-    internal sealed class SelectionOptions : Command
+    internal sealed class RoutingSetVerboseFilterCommand : Command
     {
         private static readonly Argument nameFilterArg = new OptionalArgument("name", "Partial name filter.");
 

@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the SYSTEMRESET command.
     /// </summary>
-    internal sealed class ProjectInfo : Command
+    internal sealed class RoutingSystemResetCommand : Command
     {
         /// <summary>
         /// Named after the command it serves, so output from this trace source can be filtered by

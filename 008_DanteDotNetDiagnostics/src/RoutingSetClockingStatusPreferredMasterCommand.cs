@@ -11,7 +11,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the SetClockingStatusPreferredMaster command.
     /// </summary>
-    internal sealed class OutlineConverter : Command
+    internal sealed class RoutingSetClockingStatusPreferredMasterCommand : Command
     {
         /// <summary>
         /// Named after the command it serves, so output from this trace source can be filtered by

@@ -11,7 +11,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the REQuests command.
     /// </summary>
-    internal sealed class StoreSet : Command
+    internal sealed class RoutingRequestsCommand : Command
     {
         /// <summary>
         /// When omitted, every open device is listed.

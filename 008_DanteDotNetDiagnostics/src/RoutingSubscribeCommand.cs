@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
 	/// Handles SUBscribe for a single RX channel: subscribes it to one TX channel, or clears its
 	/// subscription when no TX channel is resolved.
 	/// </summary>
-	internal sealed class ProcessDictionary : OutlineLoader
+	internal sealed class RoutingSubscribeCommand : RoutingSubscriptionCommandBase
 	{
 		// Argument definitions
 		private static readonly Argument line = new

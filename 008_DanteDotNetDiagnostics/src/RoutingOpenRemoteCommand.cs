@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the openRemoteDevice command.
     /// </summary>
-    internal sealed class PcitureFactory : Command
+    internal sealed class RoutingOpenRemoteCommand : Command
     {
         /// <inheritdoc />
         public override Cmd Cmd => new Cmd("OPENRemote", "Open a connection to a remote device", Execute, CommonDiagnostics.MandatoryDeviceNameArg);

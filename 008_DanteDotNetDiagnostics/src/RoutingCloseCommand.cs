@@ -6,7 +6,7 @@ using PRIRORA.DanteDotNet.Routing;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal sealed class MethodOptions : Command
+    internal sealed class RoutingCloseCommand : Command
     {
         public override Cmd Cmd => new Cmd("CLOSE", "Close an open connection to a device", CloseConnection, CommonDiagnostics.MandatoryDeviceNameArg);
 

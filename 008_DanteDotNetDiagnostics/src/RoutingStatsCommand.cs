@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the stats command.
     /// </summary>
-    internal sealed class StubTable : Command
+    internal sealed class RoutingStatsCommand : Command
     {
         /// <inheritdoc />
         public override Cmd Cmd => new Cmd("STats", "routing request stats", Execute, CommonDiagnostics.MandatoryDeviceNameArg);

@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the SetClockingStatusSyncExternal command.
     /// </summary>
-    internal sealed class EmulatorTree : Command
+    internal sealed class RoutingSetClockingStatusSyncExternalCommand : Command
     {
         /// <summary>
         /// Named after the command it serves, so output from this trace source can be filtered by

@@ -11,7 +11,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the SETSAMPLERATE command.
     /// </summary>
-    internal sealed class TextFileContext : Command
+    internal sealed class RoutingSetSampleRateCommand : Command
     {
         /// <summary>
         /// Named after the command it serves, so output from this trace source can be filtered by

@@ -13,7 +13,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Renames a device using the provided name.
     /// </summary>
-    internal sealed class ControlQueue : Command
+    internal sealed class RoutingRenameCommand : Command
     {
         private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("RenameDeviceCommand", SourceLevels.Information);
 

@@ -9,7 +9,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the openLocalDevice command.
     /// </summary>
-    internal sealed class DatabaseLayout : Command
+    internal sealed class RoutingOpenLocalCommand : Command
     {
         /// <inheritdoc />
         public override Cmd Cmd => new Cmd("OPENLocal", "Open a connection to the local device", Execute);

@@ -12,12 +12,12 @@ namespace DanteDotNet.Diagnostics
 	/// <summary>
 	/// Configures the switch VLAN of a given device.
 	/// </summary>
-	internal sealed class ActivityFactory : PRIRORA.DanteDotNet.Diagnostics.Routing.Command
+	internal sealed class RoutingConfigSwitchVlanCommand : PRIRORA.DanteDotNet.Diagnostics.Routing.Command
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="ActivityFactory"/> class.
+		/// Initializes a new instance of the <see cref="RoutingConfigSwitchVlanCommand"/> class.
 		/// </summary>
-		public ActivityFactory()
+		public RoutingConfigSwitchVlanCommand()
 		{}
 
 		private static readonly SeverityTraceSource syncObjectCount =

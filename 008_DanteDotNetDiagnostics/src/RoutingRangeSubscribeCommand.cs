@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics
 	/// Handles RANGESUBscribe: applies one subscription change to a contiguous range of RX channels
 	/// on one device.
 	/// </summary>
-	internal sealed class DiskSite : OutlineLoader
+	internal sealed class RoutingRangeSubscribeCommand : RoutingSubscriptionCommandBase
 	{
 		// Command-line keywords/switches
 		private const string firstVariable = "RANGESUBscribe";

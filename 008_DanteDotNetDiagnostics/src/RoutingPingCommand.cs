@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Describes the PING command.
     /// </summary>
-    internal sealed class SymbolStack : Command
+    internal sealed class RoutingPingCommand : Command
     {
         /// <inheritdoc />
         public override Cmd Cmd => new Cmd("PING", "Ping a Dante routing device", Execute, CommonDiagnostics.MandatoryDeviceNameArg);

@@ -8,9 +8,9 @@ using TxChannel = PRIRORA.DanteDotNet.Routing.TxChannel;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal abstract class OutlineLoader : PRIRORA.DanteDotNet.Diagnostics.Routing.Command
+    internal abstract class RoutingSubscriptionCommandBase : PRIRORA.DanteDotNet.Diagnostics.Routing.Command
 	{
-		protected OutlineLoader() : base() {}
+		protected RoutingSubscriptionCommandBase() : base() {}
 
 		/// <summary>
 		/// A subscription with no device and no channel; sending it clears an RX channel's

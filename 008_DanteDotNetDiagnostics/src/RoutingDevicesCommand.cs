@@ -11,9 +11,9 @@ namespace DanteDotNet.Diagnostics
     /// Command behind "Devices": lists open routing devices, each set switch printing its own table
     /// in a fixed order.
     /// </summary>
-    internal sealed class DriveFactory : Command
+    internal sealed class RoutingDevicesCommand : Command
     {
-        public DriveFactory()
+        public RoutingDevicesCommand()
         {
         }
 
