@@ -17,11 +17,11 @@ namespace DanteDotNet.Diagnostics
             // All browsing commands are collected under one sub-level, built once per instance.
             browsingSubLevel = new CmdLevel("Browsing", "Browsing commands");
 
-            browsingSubLevel.AddCmd(new TemplateHelper().Cmd);
-            browsingSubLevel.AddCmd(new FormProvider().Cmd);
-            browsingSubLevel.AddCmd(new ToolbarCollection().Cmd);
-            browsingSubLevel.AddCmd(new BitmapList().Cmd);
-            browsingSubLevel.AddCmd(new PcitureSettings().Cmd);
+            browsingSubLevel.AddCmd(new BrowsingDevicesCommand().Cmd);
+            browsingSubLevel.AddCmd(new BrowsingRediscoverCommand().Cmd);
+            browsingSubLevel.AddCmd(new BrowsingRestartCommand().Cmd);
+            browsingSubLevel.AddCmd(new BrowsingSdpsCommand().Cmd);
+            browsingSubLevel.AddCmd(new BrowsingSummaryCommand().Cmd);
         }
 
         public void AddToLevel(CmdLevel level)

@@ -12,7 +12,7 @@ namespace DanteDotNet.Diagnostics
     //
     // Class to handle the "Devices" command that lists discovered devices.
     //
-    internal class TemplateHelper : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
+    internal class BrowsingDevicesCommand : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
     {
         #region constants
 

@@ -5,14 +5,14 @@ using PRIRORA.DanteDotNet.Diagnostics.Browsing;
 
 namespace DanteDotNet.Diagnostics
 {
-    sealed internal class PcitureSettings : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
+    sealed internal class BrowsingSummaryCommand : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
     {
         /// <summary>
         /// One summary printer is kept for the life of this command and reused on each run.
         /// </summary>
         private readonly SummaryPrinter tabulators;
 
-        internal PcitureSettings()
+        internal BrowsingSummaryCommand()
         {
             tabulators = new SummaryPrinter();
         }

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal class BitmapList : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
+    internal class BrowsingSdpsCommand : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
     {
         #region constants
 

@@ -6,7 +6,7 @@ using System;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal sealed class FormProvider : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
+    internal sealed class BrowsingRediscoverCommand : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
     {
         public override Cmd Cmd
         {

@@ -6,7 +6,7 @@ using System;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal sealed class ToolbarCollection : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
+    internal sealed class BrowsingRestartCommand : PRIRORA.DanteDotNet.Diagnostics.Browsing.Command
     {
         public override Cmd Cmd
         {
