@@ -27,7 +27,7 @@ namespace DanteDotNet.Diagnostics
 
         private void PrintTardyWork(UserArgumentValues args)
         {
-             SolutionScope.ProcessContext(ConMonClient.Profiler.TardyWork);
+             TardyWorkPrinter.Print(ConMonClient.Profiler.TardyWork);
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace DanteDotNet.Diagnostics
                     ThreadManager.AddAndSetDebugName(
                         "DanteDotNet.Diagnostics.ConMon.ProfilerCommand.TraceTardyClientWork" );
 
-                    string s = SolutionScope.ReplaceMemory( tardyWork );
+                    string s = TardyWorkPrinter.Tabulate( tardyWork );
                     ((Client)ConMonClient).Trace.TraceEvent( System.Diagnostics.TraceEventType.Warning, 0 ,
                         "{0} has {1} records of tardy work:\n{2}" , ((Client)ConMonClient).Name , tardyWork.Length , s );
                 }

@@ -107,7 +107,7 @@ namespace DanteDotNet.Diagnostics
          }
             // ToArray forces every filter to run now, over the subscriptions present at this
             // moment.
-            ToolbarResolver.ReplaceMemory(subscriptions.ToArray());
+            SubscriptionsPrinter.Print(subscriptions.ToArray());
       }
 
       /// <summary>

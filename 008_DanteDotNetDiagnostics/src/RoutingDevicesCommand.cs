@@ -140,49 +140,49 @@ namespace DanteDotNet.Diagnostics
 
             if (userArguments.ArgumentIsPresent(sampleRateArgument.Name))
             {
-                SymbolDesigner.ReplaceMemory(allDevices, useVerboseOption);
+                SampleRatePrinter.Print(allDevices, useVerboseOption);
                 argumentMatched = true;
             }
 
             if (userArguments.ArgumentIsPresent(manufacturerArgument.Name))
             {
-                NodeSerializer.ExtractAssembly(allDevices, useVerboseOption);
+                ManufacturerVersionsPrinter.Print(allDevices, useVerboseOption);
                 argumentMatched = true;
             }
 
             if (userArguments.ArgumentIsPresent(vlanArgument.Name))
             {
-                DockingPaneSettings.ProcessContext(allDevices, useVerboseOption);
+                SwitchVlanConfigPrinter.Print(allDevices, useVerboseOption);
                 argumentMatched = true;
             }
 
             if (userArguments.ArgumentIsPresent(queryArgument.Name))
             {
-                PageProvider.ProcessContext(allDevices, useVerboseOption);
+                QueryStatusPrinter.Print(allDevices, useVerboseOption);
                 argumentMatched = true;
             }
 
             if (userArguments.ArgumentIsPresent(staleArgument.Name))
             {
-                QueueType.UnregisterDialog(allDevices, useVerboseOption, resetAllOption);
+                MarkStaleStatisticsPrinter.Print(allDevices, useVerboseOption, resetAllOption);
                 argumentMatched = true;
             }
 
             if (userArguments.ArgumentIsPresent(changeArgument.Name))
             {
-                CommandManager.ProcessContext(allDevices, useVerboseOption, resetAllOption);
+                ChangeFlagsPrinter.Print(allDevices, useVerboseOption, resetAllOption);
                 argumentMatched = true;
             }
 
             if (userArguments.ArgumentIsPresent(preferredMasterArgument.Name))
             {
-                ProcessSet.ProcessContext(allDevices, useVerboseOption);
+                PreferredMasterPrinter.Print(allDevices, useVerboseOption);
                 argumentMatched = true;
             }
 
             if (userArguments.ArgumentIsPresent(syncToExternalArgument.Name))
             {
-                XmlFileDictionary.ProcessContext(allDevices, useVerboseOption);
+                SyncToExternalPrinter.Print(allDevices, useVerboseOption);
                 argumentMatched = true;
             }
 
@@ -191,7 +191,7 @@ namespace DanteDotNet.Diagnostics
             {
                 // Modifier switches alone (verbose, zero) leave this false, so they still fall
                 // through to the general table.
-                OptionsService.UnregisterDialog(allDevices, useVerboseOption);
+                RoutingDevicesPrinter.Print(allDevices, useVerboseOption);
             }
         }
 

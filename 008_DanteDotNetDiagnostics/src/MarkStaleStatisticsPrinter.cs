@@ -10,7 +10,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Provides statistics of the different ways a device has been queried and updated.
     /// </summary>
-    internal static class QueueType
+    internal static class MarkStaleStatisticsPrinter
     {
         #region Private Fields
 
@@ -51,7 +51,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// Displays the statistics of the different ways a device has been queried and updated.
         /// </summary>
-        public static void UnregisterDialog(IEnumerable<RoutingDevice> devices, bool showChannels, bool resetCounts)
+        public static void Print(IEnumerable<RoutingDevice> devices, bool showChannels, bool resetCounts)
         {
             ChannelTotals totalRx = new ChannelTotals("Device Rx");
             ChannelTotals totalTx = new ChannelTotals("Device Tx");

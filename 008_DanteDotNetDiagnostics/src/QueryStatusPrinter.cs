@@ -9,7 +9,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Displays the status of the status handlers for each device.
     /// </summary>
-    internal static class PageProvider
+    internal static class QueryStatusPrinter
     {
         #region Private Fields
 
@@ -30,7 +30,7 @@ namespace DanteDotNet.Diagnostics
 
         #region Internal Methods
 
-        public static void ProcessContext(IEnumerable<RoutingDevice> devices, bool tabulateOption)
+        public static void Print(IEnumerable<RoutingDevice> devices, bool tabulateOption)
         {
             Console.WriteLine("Displaying Status Handler states for each device...");
             Console.WriteLine();

@@ -8,7 +8,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// General device table printed when no specific switch is given.
     /// </summary>
-    internal static class OptionsService
+    internal static class RoutingDevicesPrinter
     {
         /// <summary>
         /// The first column set is the summary; the second is added only in verbose mode.
@@ -191,7 +191,7 @@ namespace DanteDotNet.Diagnostics
             return connection?.RemoteEndpoint;
         }
 
-        public static void UnregisterDialog
+        public static void Print
         (
             System.Collections.Generic.IEnumerable
                 <RoutingDevice>

@@ -7,7 +7,7 @@ using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal static class ProcessSet
+    internal static class PreferredMasterPrinter
     {
         /// <summary>
         /// Preferred master is read from the same latest clocking status as the sync column
@@ -15,7 +15,7 @@ namespace DanteDotNet.Diagnostics
         /// </summary>
         private static readonly Tabulator<RoutingDevice> tabulator = new Tabulator<RoutingDevice>(new ColumnDefinition<RoutingDevice>("name", new ColumnDefinition<RoutingDevice>.SelectValue(r => r.Names)), ColumnDefinition<RoutingDevice>.Build("preferred master", (RoutingDevice r) => r.ClockingStatusHandler.LatestStatus, (ClockingStatus r) => r.PreferredMaster));
 
-        public static void ProcessContext(IEnumerable<RoutingDevice> devices, bool verbose)
+        public static void Print(IEnumerable<RoutingDevice> devices, bool verbose)
         {
             // The message text names a different variable from the checked parameter.
             PriroraAssert.Assert(devices != null, "allDevices != null");

@@ -11,9 +11,9 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Prints the ConMon client's subscriptions as a table.
     /// </summary>
-    sealed class ToolbarResolver
+    sealed class SubscriptionsPrinter
     {
-        public ToolbarResolver() { }
+        public SubscriptionsPrinter() { }
 
         static readonly Tabulator<ClientSubscription> subscriptionTable = new Tabulator<ClientSubscription>(
             new ColumnDefinition<ClientSubscription>( "device" , cell => cell.DeviceName ) ,
@@ -42,7 +42,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// An empty array prints a single notice instead of an empty table.
         /// </summary>
-        public static void ReplaceMemory( ClientSubscription[] subscriptions )
+        public static void Print( ClientSubscription[] subscriptions )
         {
             int count = subscriptions.Length;
             if (count == 0 )

@@ -6,7 +6,7 @@ using DanteFacade.ConMon;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal static class NodeSerializer
+    internal static class ManufacturerVersionsPrinter
     {
         /// <summary>
         /// The first array holds columns always shown; the second holds columns shown only when
@@ -36,6 +36,6 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// With verbose false only name, model and manufacturer appear.
         /// </summary>
-        public static void ExtractAssembly(IEnumerable<RoutingDevice> devices, bool verbose) => Console.WriteLine(tabulator.Tabulate(devices, verbose));
+        public static void Print(IEnumerable<RoutingDevice> devices, bool verbose) => Console.WriteLine(tabulator.Tabulate(devices, verbose));
     }
 }

@@ -5,7 +5,7 @@ using PRIRORA.DanteDotNet.Profiling;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal sealed class SolutionScope
+    internal sealed class TardyWorkPrinter
     {
         /// <summary>
         /// Columns show raw tick values as stored on each record, without converting them.
@@ -15,10 +15,10 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// Prints the table without verbose columns.
         /// </summary>
-        public static void ProcessContext(IEnumerable<TimedWorkRecord> records) => Console.WriteLine(tabulator.Tabulate(records, false));
+        public static void Print(IEnumerable<TimedWorkRecord> records) => Console.WriteLine(tabulator.Tabulate(records, false));
         /// <summary>
-        /// Same table as ProcessContext, returned as text instead of written to the console.
+        /// Same table as Print, returned as text instead of written to the console.
         /// </summary>
-        public static string ReplaceMemory(IEnumerable<TimedWorkRecord> records) => tabulator.Tabulate(records, false);
+        public static string Tabulate(IEnumerable<TimedWorkRecord> records) => tabulator.Tabulate(records, false);
     }
 }

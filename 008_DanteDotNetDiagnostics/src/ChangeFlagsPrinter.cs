@@ -7,11 +7,11 @@ using DanteFacade.Routing;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal static class CommandManager
+    internal static class ChangeFlagsPrinter
     {
         private static readonly Tabulator<FlagCount> tabulator = new Tabulator<FlagCount>(new ColumnDefinition<FlagCount>("flag", new ColumnDefinition<FlagCount>.SelectValue(r => r.FlagName)), new ColumnDefinition<FlagCount>("count", new ColumnDefinition<FlagCount>.SelectValue(r => r.Count)));
 
-        public static void ProcessContext(IEnumerable<RoutingDevice> devices, bool verbose, bool resetCounts)
+        public static void Print(IEnumerable<RoutingDevice> devices, bool verbose, bool resetCounts)
         {
             // Devices are printed one at a time, so each table is written before that device's
             // counts are reset.

@@ -7,14 +7,14 @@ using PRIRORA.UtilsLib;
 
 namespace DanteDotNet.Diagnostics
 {
-    internal static class XmlFileDictionary
+    internal static class SyncToExternalPrinter
     {
         /// <summary>
         /// The clock source comes from the latest clocking status held by the device.
         /// </summary>
         private static readonly Tabulator<RoutingDevice> tabulator = new Tabulator<RoutingDevice>(new ColumnDefinition<RoutingDevice>("name", new ColumnDefinition<RoutingDevice>.SelectValue(r => r.Names)), ColumnDefinition<RoutingDevice>.Build("sync to external", (RoutingDevice r) => r.ClockingStatusHandler.LatestStatus, (ClockingStatus r) => r.ClockSource));
 
-        public static void ProcessContext(IEnumerable<RoutingDevice> devices, bool verbose)
+        public static void Print(IEnumerable<RoutingDevice> devices, bool verbose)
         {
             // The message text names a different variable from the checked parameter.
             PriroraAssert.Assert(devices != null, "allDevices != null");

@@ -14,7 +14,7 @@ namespace DanteDotNet.Diagnostics
     /// Prints, for each routing device, a table of its switch VLAN configurations with flags for
     /// which one is active now and which one applies after reboot.
     /// </summary>
-    internal static class DockingPaneSettings
+    internal static class SwitchVlanConfigPrinter
     {
         /// <summary>
         /// Built once and shared by every call; each column maps a row to one cell, and port masks
@@ -40,7 +40,7 @@ namespace DanteDotNet.Diagnostics
                                 row=>row.Config.VlanPortMasks.Select(mask => mask.ToString("X")).AsString(false, false, " "))
                         });
 
-        public static void ProcessContext(IEnumerable<RoutingDevice> devices, bool verbose)
+        public static void Print(IEnumerable<RoutingDevice> devices, bool verbose)
         {
             // Each device is paired with its rows before printing, so the configurations are read
             // from the handler once per device.

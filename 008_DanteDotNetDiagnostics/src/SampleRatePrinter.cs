@@ -10,7 +10,7 @@ namespace DanteDotNet.Diagnostics
     /// <summary>
     /// Sample rate table for the samplerate switch.
     /// </summary>
-    internal static class SymbolDesigner
+    internal static class SampleRatePrinter
     {
         /// <summary>
         /// Unlike the general table, these selectors read state fields with no null check on
@@ -79,7 +79,7 @@ namespace DanteDotNet.Diagnostics
                 : (object)newRate;
         }
 
-        public static void ReplaceMemory
+        public static void Print
         (
             IEnumerable<RoutingDevice>  devices,
                 bool      verbose
@@ -89,7 +89,7 @@ namespace DanteDotNet.Diagnostics
             PriroraAssert.Assert(devices != null, "allDevices != null");
 
             Console.WriteLine(
-                SymbolDesigner.tabulator.Tabulate(devices, verbose));
+                SampleRatePrinter.tabulator.Tabulate(devices, verbose));
         }
     }
 }
