@@ -153,7 +153,7 @@ namespace DanteFacade
         NoTx = 20,
         TxFail = 21,
 
-        // The receive statuses 008's PrintDevice filters ConMon subscriptions by (GroupList); no
+        // The receive statuses 008's PrintDevice filters ConMon subscriptions by (PrintDeviceSubscriptionsCommand); no
         // native code is known for them, so they only follow the native ones.
         kRxResultFlagTxEqualsRx,
         kRxResultFlagSubscribed,
