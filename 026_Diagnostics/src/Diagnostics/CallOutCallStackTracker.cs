@@ -18,7 +18,7 @@ namespace Diagnostics
         /// Creates a new tracker for the given method.
         /// </summary>
         /// <param name="method">Method to track.</param>
-        public CallOutCallStackTracker(RegistryHelper method)
+        public CallOutCallStackTracker(DispatcherOperationFilter method)
         {
             _method = method;
         }
@@ -30,7 +30,7 @@ namespace Diagnostics
         /// <summary>
         /// Method to track.
         /// </summary>
-        private RegistryHelper Method
+        private DispatcherOperationFilter Method
         {
             get { return _method; }
         }
@@ -142,7 +142,7 @@ namespace Diagnostics
         private readonly List<StackTrace> _callOutList =
             new List<StackTrace>();
 
-        private readonly RegistryHelper _method;
+        private readonly DispatcherOperationFilter _method;
 
         #endregion
     }

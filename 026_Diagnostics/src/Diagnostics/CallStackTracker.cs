@@ -34,8 +34,8 @@ namespace Diagnostics
         /// </summary>
         public CallOutCallStackTracker GetTracker(string fullyQualifiedName)
         {
-            return Trackers.OfType<EditorLayout>().FirstOrDefault(cocst =>
-                cocst.UnregisterDialog.Contains(fullyQualifiedName));
+            return Trackers.OfType<MethodNameCallStackTracker>().FirstOrDefault(cocst =>
+                cocst.MethodName.Contains(fullyQualifiedName));
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Diagnostics
         /// failed because the method was already registered.</returns>
         public bool Register(string fullyQualifiedName)
         {
-            var method = new EditorLayout(fullyQualifiedName);
+            var method = new MethodNameCallStackTracker(fullyQualifiedName);
 
             lock (_syncObject)
             {
@@ -90,9 +90,9 @@ namespace Diagnostics
                     return false;
                 }
 
-                var toBeRemoved = _trackers.OfType<EditorLayout>()
+                var toBeRemoved = _trackers.OfType<MethodNameCallStackTracker>()
                     .Where(currTracker =>
-                        currTracker.UnregisterDialog.Contains(fullyQualifiedClassName))
+                        currTracker.MethodName.Contains(fullyQualifiedClassName))
                     .ToArray();
 
                 var newCollection = _trackers.Except(toBeRemoved).ToArray();

@@ -3,5 +3,5 @@ namespace Diagnostics
     /// <summary>
     /// Predicate over a dispatcher operation profile.
     /// </summary>
-    internal delegate bool RegistryHelper(DispatcherOperationInfo profile);
+    internal delegate bool DispatcherOperationFilter(DispatcherOperationInfo profile);
 }

@@ -1,16 +1,16 @@
 namespace Diagnostics
 {
-    internal sealed class EditorLayout : CallOutCallStackTracker, System.IEquatable<EditorLayout>
+    internal sealed class MethodNameCallStackTracker : CallOutCallStackTracker, System.IEquatable<MethodNameCallStackTracker>
     {
         private readonly string currentKeywords;
 
-        public EditorLayout(string methodName)
-            : base(new ClientHelper { currentKeywords = methodName }.ProcessContext)
+        public MethodNameCallStackTracker(string methodName)
+            : base(new MethodNameMatcher { currentKeywords = methodName }.Matches)
         {
             this.currentKeywords = methodName;
         }
 
-        public string UnregisterDialog
+        public string MethodName
         {
             get
             {
@@ -20,21 +20,21 @@ namespace Diagnostics
 
         public override int GetHashCode()
         {
-            if (this.UnregisterDialog == null)
+            if (this.MethodName == null)
             {
                 return 0;
             }
 
-            return this.UnregisterDialog.GetHashCode();
+            return this.MethodName.GetHashCode();
         }
 
         public override bool Equals(object obj)
         {
             // An object of any other type casts to null and so compares unequal.
-            return this.Equals(obj as EditorLayout);
+            return this.Equals(obj as MethodNameCallStackTracker);
         }
 
-        public bool Equals(EditorLayout other)
+        public bool Equals(MethodNameCallStackTracker other)
         {
             if (other == null)
             {
@@ -48,7 +48,7 @@ namespace Diagnostics
 
             // String == compares by value, ordinally, so two entries with null keywords are equal,
             // matching the hash of 0 they share.
-            return other.UnregisterDialog == this.UnregisterDialog;
+            return other.MethodName == this.MethodName;
         }
 
         public override string ToString()
@@ -57,11 +57,11 @@ namespace Diagnostics
             return base.ToString() + string.Format("[\"{0}\"]", this.currentKeywords);
         }
 
-        private sealed class ClientHelper
+        private sealed class MethodNameMatcher
         {
             public string currentKeywords;
 
-            internal bool ProcessContext(DispatcherOperationInfo currentKeywords)
+            internal bool Matches(DispatcherOperationInfo currentKeywords)
             {
                 return currentKeywords.Name.Contains(this.currentKeywords);
             }
