@@ -22,7 +22,7 @@ namespace Diagnostics
 
         #region Private data
 
-        private readonly ResourceResolver _autoResetter;
+        private readonly AutoResetter _autoResetter;
 
         private Cmd _cmd;
 
@@ -31,7 +31,7 @@ namespace Diagnostics
 
         #region Public constructors
 
-        public AutoResetterCommand(ResourceResolver autoResetter)
+        public AutoResetterCommand(AutoResetter autoResetter)
         {
             _autoResetter = autoResetter;
 
@@ -69,10 +69,10 @@ namespace Diagnostics
                 switch (modeArg.ToLower())
                 {
                     case "on":
-                        _autoResetter.ResolveRegistry = true;
+                        _autoResetter.Enabled = true;
                         break;
                     case "off":
-                        _autoResetter.ResolveRegistry = false;
+                        _autoResetter.Enabled = false;
                         break;
                     // An invalid mode returns before the state is printed and changes nothing.
                     default:
@@ -84,7 +84,7 @@ namespace Diagnostics
             else if (argValues.GetInt32ValueForArgument(DurationKeyword, out int seconds))
             {
                 // A negative or zero number of seconds is passed on unchecked.
-                _autoResetter.UnregisterPane =
+                _autoResetter.ResetInterval =
                     TimeSpan.FromSeconds(seconds);
             }
 
@@ -93,11 +93,11 @@ namespace Diagnostics
 
         private void DisplayState()
         {
-            Console.WriteLine($"Auto-resetting is {(_autoResetter.ResolveRegistry ? "enabled" : "disabled")}.");
-            Console.WriteLine($"Auto-reset duration is {_autoResetter.UnregisterPane}.");
-            if (_autoResetter.ResolveRegistry)
+            Console.WriteLine($"Auto-resetting is {(_autoResetter.Enabled ? "enabled" : "disabled")}.");
+            Console.WriteLine($"Auto-reset duration is {_autoResetter.ResetInterval}.");
+            if (_autoResetter.Enabled)
             {
-                Console.WriteLine($"Next auto-reset is in {_autoResetter.CloneProject}.");
+                Console.WriteLine($"Next auto-reset is in {_autoResetter.TimeUntilReset}.");
             }
         }
 

@@ -58,7 +58,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
         /// <summary>
         /// Gets the auto-resetter of this profiler.
         /// </summary>
-        internal ResourceResolver AutoResetter { get { return autoResetter; } }
+        internal AutoResetter AutoResetter { get { return autoResetter; } }
 
         /// <summary>
         /// Gets and sets the average period between periodic method call out
@@ -394,7 +394,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
         private readonly MethodCallFrequencyProfiler methodCallProfiler;
         private readonly OperationsTracker operationsTracker = new OperationsTracker();
 
-        private readonly ResourceResolver autoResetter;
+        private readonly AutoResetter autoResetter;
 
         #endregion
 
@@ -526,7 +526,7 @@ namespace PRIRORA.Diagnostics.DispatcherWork
             this.methodCallProfiler = new MethodCallFrequencyProfiler(samplingPeriodInMilliseconds);
             this.LastResetTime = DateTime.Now;
 
-            autoResetter = new ResourceResolver(this);
+            autoResetter = new AutoResetter(this);
         }
 
         #endregion

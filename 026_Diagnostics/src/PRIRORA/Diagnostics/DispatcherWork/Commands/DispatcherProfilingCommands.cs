@@ -19,14 +19,14 @@ namespace PRIRORA.Diagnostics.DispatcherWork.Commands
         {
             var dispatcherProfilingCommandGroup =
                 new CmdLevel("DISPatcher", "Dispatcher profiling commands")
-                .AddCmd(new CommandOptions(profiler).Cmd)
-                .AddCmd(new EmulatorHelper(profiler).Cmd)
-                .AddCmd(new ImageSerializer(profiler).Cmd)
-                .AddCmd(new NodeTable(profiler).Cmd)
-                .AddCmd(new MethodEventArgs(profiler).ResolveGroup)
-                .AddCmd(new GroupEventArgs(profiler).Cmd)
-                .AddCmd(new GroupSet(profiler).Cmd)
-                .AddCmd(new IconEventArgs(profiler).Cmd)
+                .AddCmd(new DispatcherStatusCommand(profiler).Cmd)
+                .AddCmd(new DispatcherStartCommand(profiler).Cmd)
+                .AddCmd(new DispatcherStopCommand(profiler).Cmd)
+                .AddCmd(new DispatcherResetCommand(profiler).Cmd)
+                .AddCmd(new DispatcherLaggyCommand(profiler).Cmd)
+                .AddCmd(new DispatcherMethodsCommand(profiler).Cmd)
+                .AddCmd(new DispatcherCallsCommand(profiler).Cmd)
+                .AddCmd(new DispatcherMonitorCommand(profiler).Cmd)
                 .AddCmd(new AutoResetterCommand(profiler.AutoResetter).Cmd)
                 ;
 

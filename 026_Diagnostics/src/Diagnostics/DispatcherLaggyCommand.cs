@@ -10,7 +10,7 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class MethodEventArgs
+    internal sealed class DispatcherLaggyCommand
     {
         #region Private data members ..........................................................................................
         private readonly OperationsTracker m_profilerData;
@@ -22,7 +22,7 @@ namespace Diagnostics
         /// Builds the LAGgy command over the profiler's operations tracker; the tracker is read
         /// once here, so later commands act on that same instance.
         /// </summary>
-        public MethodEventArgs(DispatcherProfiler profiler)
+        public DispatcherLaggyCommand(DispatcherProfiler profiler)
         {
             m_profilerData = profiler.OperationsTracker;
 
@@ -50,7 +50,7 @@ namespace Diagnostics
 
         #region Command ..........................................................................................................
 
-        public Cmd ResolveGroup =>
+        public Cmd Cmd =>
             m_Cmd;
 
 

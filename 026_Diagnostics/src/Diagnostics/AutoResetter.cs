@@ -5,27 +5,27 @@ namespace Diagnostics
     using PRIRORA.Diagnostics;
     using PRIRORA.UtilsLib;
 
-    internal sealed class ResourceResolver : IDisposable
+    internal sealed class AutoResetter : IDisposable
     {
         private IResettable resettable;
         private readonly Timer timer;
         private bool EnableReset;
         private DateTime? resetTime;
-        private TimeSpan Interval = activeUserData;
+        private TimeSpan Interval = DefaultInterval;
 
-        public ResourceResolver(IResettable resettable)
+        public AutoResetter(IResettable resettable)
         {
             this.resettable = resettable;
             this.timer = new Timer(this.Interval.TotalMilliseconds) { AutoReset = true };
         }
         private static readonly PRIRORA.Severity.SeverityTraceSource traceSource = new PRIRORA.Severity.SeverityTraceSource("AutoResetter");
-        public static readonly TimeSpan activeUserData = TimeSpan.FromSeconds(30);
+        public static readonly TimeSpan DefaultInterval = TimeSpan.FromSeconds(30);
 
         /// <summary>
         /// Gets or sets whether to reset at a specified interval of time since the last reset.
         /// </summary>
-        /// <returns>True if <see cref="ResourceResolver"/> fires <see cref="PRIRORA.Diagnostics.IResettable.Reset"/>.</returns>
-		public bool ResolveRegistry
+        /// <returns>True if <see cref="AutoResetter"/> fires <see cref="PRIRORA.Diagnostics.IResettable.Reset"/>.</returns>
+		public bool Enabled
 		{
 		    get => this.EnableReset;
 		    set
@@ -62,7 +62,7 @@ namespace Diagnostics
 	    /// Gets/sets the interval of time since last reset when the <see cref="Reset"/> method will be called.
 	    /// </summary>
 	    /// <returns>The default is 30 seconds.</returns>
-	    public TimeSpan UnregisterPane
+	    public TimeSpan ResetInterval
 	    {
 		    get => this.Interval;
 		    set
@@ -79,11 +79,11 @@ namespace Diagnostics
 	    /// <summary>
 	    /// Gets the timespan of time remaining until the next reset or <c>null</c> if not enabled.
 	    /// </summary>
-	    public TimeSpan? CloneProject
+	    public TimeSpan? TimeUntilReset
 	    {
             get
             {
-                if (!this.ResolveRegistry) return null;
+                if (!this.Enabled) return null;
                 if (this.resetTime == null) return null;
                 
                 // Remaining time counts from the start or the last reset; it can go negative if a
@@ -131,7 +131,7 @@ namespace Diagnostics
 
             // Disabling first stops the timer and detaches the handler before the target is
             // released.
-            this.ResolveRegistry = false;
+            this.Enabled = false;
 
             this.resettable = null;
         }

@@ -7,28 +7,23 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class NodeTable
+    internal sealed class DispatcherStartCommand
     {
         #region Private data members ..........................................................................................
-        private const string ModeArg = "mode";
         private readonly DispatcherProfiler m_profiler;
         private Cmd m_Cmd;
         #endregion // Private data members
 
         #region Con-/Destructors ..............................................................................................
 
-        public NodeTable(DispatcherProfiler profiler)
+        public DispatcherStartCommand(DispatcherProfiler profiler)
         {
             m_profiler = profiler;
 
             Cmd = new Cmd(
-                "Reset",
-                "Resets profiling.",
-                ProcessCmd,
-                new SwitchArgument(
-                    'm',
-                    ModeArg,
-                    "Displays the reset mode."));
+                "START",
+                "Starts profiling.",
+                ProcessCmd);
         }
         #endregion // Con-/Destructors
 
@@ -41,25 +36,22 @@ namespace Diagnostics
         }
         
 
+        /// <summary>
+        /// Starting while already running does nothing and prints nothing.
+        /// </summary>
         private void 
-        ProcessCmd(UserArgumentValues inArgs)
+        ProcessCmd()
         {
-            // The mode switch only reports whether resets are automatic or manual, and returns
-            // without resetting.
-            if (inArgs.ArgumentIsPresent(ModeArg))
+            if (m_profiler.IsRunning)
             {
-                Console.WriteLine(
-                    "Reset mode is {0}.",
-                    m_profiler.AutoResetter.ResolveRegistry ? "automatic" : "manual");
-
                 return;
             }
 
-            // Reset runs whether or not the profiler is running; the confirmation is printed
-            // unconditionally.
-            m_profiler.Reset();
-
-            Console.WriteLine("Reset Dispatcher profiling.");
+            // Start reports success as a bool, and the message follows it.
+            Console.WriteLine(
+                m_profiler.Start()
+                ? "Dispatcher profiling started."
+                : "Failed to start dispatcher profiling.");
         }
         #endregion // Command
     }

@@ -8,7 +8,7 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class GroupEventArgs
+    internal sealed class DispatcherMethodsCommand
     {
         #region Private data members ..........................................................................................
         private const string FilterArg = "filter";
@@ -18,7 +18,7 @@ namespace Diagnostics
 
         #region Con-/Destructors ..............................................................................................
 
-        public GroupEventArgs(DispatcherProfiler profiler)
+        public DispatcherMethodsCommand(DispatcherProfiler profiler)
         {
             m_profiler = profiler;
 

@@ -7,7 +7,7 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class EmulatorHelper
+    internal sealed class DispatcherStopCommand
     {
         #region Private data members ..........................................................................................
         private readonly DispatcherProfiler m_profiler;
@@ -16,13 +16,13 @@ namespace Diagnostics
 
         #region Con-/Destructors ..............................................................................................
 
-        public EmulatorHelper(DispatcherProfiler profiler)
+        public DispatcherStopCommand(DispatcherProfiler profiler)
         {
             m_profiler = profiler;
 
             Cmd = new Cmd(
-                "START",
-                "Starts profiling.",
+                "STOP",
+                "Stops profiling.",
                 ProcessCmd);
         }
         #endregion // Con-/Destructors
@@ -37,21 +37,21 @@ namespace Diagnostics
         
 
         /// <summary>
-        /// Starting while already running does nothing and prints nothing.
+        /// Stopping while not running does nothing and prints nothing.
         /// </summary>
         private void 
         ProcessCmd()
         {
-            if (m_profiler.IsRunning)
+            if (!m_profiler.IsRunning)
             {
                 return;
             }
 
-            // Start reports success as a bool, and the message follows it.
+            // Stop reports success as a bool, and the message follows it.
             Console.WriteLine(
-                m_profiler.Start()
-                ? "Dispatcher profiling started."
-                : "Failed to start dispatcher profiling.");
+                m_profiler.Stop()
+                ? "Dispatcher profiling stopped."
+                : "Failed to stop dispatcher profiling.");
         }
         #endregion // Command
     }

@@ -9,7 +9,7 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class GroupSet
+    internal sealed class DispatcherCallsCommand
     {
         #region Private data members ..........................................................................................
         private const string MethodArg = "method";
@@ -19,7 +19,7 @@ namespace Diagnostics
         #endregion // Private data members
 
         #region Con-/Destructors ..............................................................................................
-        public GroupSet(DispatcherProfiler profiler)
+        public DispatcherCallsCommand(DispatcherProfiler profiler)
         {
             m_profiler = profiler;
 

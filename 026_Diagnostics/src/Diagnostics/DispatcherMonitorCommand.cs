@@ -8,7 +8,7 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class IconEventArgs
+    internal sealed class DispatcherMonitorCommand
     {
         #region Private data members ..........................................................................................
         private const string MethodArg = "method";
@@ -21,7 +21,7 @@ namespace Diagnostics
 
         #region Con-/Destructors ...............................................................................................
         public
-        IconEventArgs(DispatcherProfiler profiler)
+        DispatcherMonitorCommand(DispatcherProfiler profiler)
         {
             m_monitorMap = profiler.OperationsTracker.CallStackTracker;
 

@@ -7,23 +7,28 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class ImageSerializer
+    internal sealed class DispatcherResetCommand
     {
         #region Private data members ..........................................................................................
+        private const string ModeArg = "mode";
         private readonly DispatcherProfiler m_profiler;
         private Cmd m_Cmd;
         #endregion // Private data members
 
         #region Con-/Destructors ..............................................................................................
 
-        public ImageSerializer(DispatcherProfiler profiler)
+        public DispatcherResetCommand(DispatcherProfiler profiler)
         {
             m_profiler = profiler;
 
             Cmd = new Cmd(
-                "STOP",
-                "Stops profiling.",
-                ProcessCmd);
+                "Reset",
+                "Resets profiling.",
+                ProcessCmd,
+                new SwitchArgument(
+                    'm',
+                    ModeArg,
+                    "Displays the reset mode."));
         }
         #endregion // Con-/Destructors
 
@@ -36,22 +41,25 @@ namespace Diagnostics
         }
         
 
-        /// <summary>
-        /// Stopping while not running does nothing and prints nothing.
-        /// </summary>
         private void 
-        ProcessCmd()
+        ProcessCmd(UserArgumentValues inArgs)
         {
-            if (!m_profiler.IsRunning)
+            // The mode switch only reports whether resets are automatic or manual, and returns
+            // without resetting.
+            if (inArgs.ArgumentIsPresent(ModeArg))
             {
+                Console.WriteLine(
+                    "Reset mode is {0}.",
+                    m_profiler.AutoResetter.Enabled ? "automatic" : "manual");
+
                 return;
             }
 
-            // Stop reports success as a bool, and the message follows it.
-            Console.WriteLine(
-                m_profiler.Stop()
-                ? "Dispatcher profiling stopped."
-                : "Failed to stop dispatcher profiling.");
+            // Reset runs whether or not the profiler is running; the confirmation is printed
+            // unconditionally.
+            m_profiler.Reset();
+
+            Console.WriteLine("Reset Dispatcher profiling.");
         }
         #endregion // Command
     }

@@ -7,11 +7,11 @@ namespace Diagnostics
     /// <summary>
     /// Helper class for diagnostic commands.
     /// </summary>
-    internal sealed class CommandOptions
+    internal sealed class DispatcherStatusCommand
     {
         private readonly DispatcherProfiler m_profiler;
 
-        public CommandOptions(DispatcherProfiler profiler)
+        public DispatcherStatusCommand(DispatcherProfiler profiler)
         {
             m_profiler = profiler;
 
