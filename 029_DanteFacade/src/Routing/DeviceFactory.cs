@@ -24,7 +24,7 @@ namespace DanteFacade.Routing
 
 		public static Version RoutingVersion;
 
-		internal static go Instances;
+		internal static DeviceFactoryRegistry Instances;
 
 		private Id m_id;
 
@@ -150,7 +150,7 @@ namespace DanteFacade.Routing
 		{
 			Version version = new Version(2, 6, 0);
 			Version version2 = (RoutingVersion = version);
-			Instances = new go();
+			Instances = new DeviceFactoryRegistry();
 		}
 	}
 }

@@ -3,10 +3,10 @@ using System;
 namespace DanteFacade.Routing
 {
     /// <summary>
-    /// The decompiler's name for the registry of <see cref="DeviceFactory"/> instances by their
+    /// The registry of <see cref="DeviceFactory"/> instances by their
     /// native devices handle (an instance of the C++/CLI registry template).
     /// </summary>
-    internal sealed class go : Registry<DeviceFactory>
+    internal sealed class DeviceFactoryRegistry : Registry<DeviceFactory>
     {
         public unsafe bool Deregister(DeviceFactory.Id key)
         {
@@ -15,10 +15,10 @@ namespace DanteFacade.Routing
     }
 
     /// <summary>
-    /// The decompiler's name for the registry of <see cref="TxLabel"/> instances by their native
+    /// The registry of <see cref="TxLabel"/> instances by their native
     /// label handle (an instance of the C++/CLI registry template).
     /// </summary>
-    internal sealed class gk : Registry<TxLabel>
+    internal sealed class TxLabelRegistry : Registry<TxLabel>
     {
         public unsafe bool Deregister(TxLabel.Id key)
         {

@@ -23,7 +23,7 @@ namespace DanteFacade.Routing
 
 		internal static Id NullId;
 
-		internal static gk Instances;
+		internal static TxLabelRegistry Instances;
 
 		private Id m_id;
 
@@ -91,7 +91,7 @@ namespace DanteFacade.Routing
 		{
 			Id id = new Id(null);
 			Id id2 = (NullId = id);
-			Instances = new gk();
+			Instances = new TxLabelRegistry();
 		}
 	}
 }
