@@ -18,7 +18,7 @@ namespace PRIRORA.DanteDotNet
         /// <summary>
         /// Identifies each registered work callback, one per kind of user of the runtime.
         /// </summary>
-        public enum ActionTree
+        public enum WorkCallbackId
         {
             BrowserTearDownTimeoutMilliseconds,
             reasonID,
@@ -27,7 +27,7 @@ namespace PRIRORA.DanteDotNet
             containerHeader,
         }
 
-        private readonly ConcurrentDictionary<ActionTree, Func<uint, bool>> workCallbacks = new ConcurrentDictionary<ActionTree, Func<uint, bool>>();
+        private readonly ConcurrentDictionary<WorkCallbackId, Func<uint, bool>> workCallbacks = new ConcurrentDictionary<WorkCallbackId, Func<uint, bool>>();
         private readonly List<Func<bool>> hasWorkCallbacks = new List<Func<bool>>();
         private readonly ConcurrentQueue<IDisposable> pendingDisposals = new ConcurrentQueue<IDisposable>();
         private Thread eventLoopThread;
@@ -63,7 +63,7 @@ namespace PRIRORA.DanteDotNet
         /// <summary>
         /// Registers the callback that does a user's queued work within the given milliseconds.
         /// </summary>
-        public void SelectAction(ActionTree id, Func<uint, bool> work)
+        public void RegisterWorkCallback(WorkCallbackId id, Func<uint, bool> work)
         {
             workCallbacks[id] = work;
         }
@@ -71,7 +71,7 @@ namespace PRIRORA.DanteDotNet
         /// <summary>
         /// Removes the work callback registered under <paramref name="id"/>.
         /// </summary>
-        public void FormatNetwork(ActionTree id)
+        public void UnregisterWorkCallback(WorkCallbackId id)
         {
             workCallbacks.TryRemove(id, out _);
         }
@@ -79,7 +79,7 @@ namespace PRIRORA.DanteDotNet
         /// <summary>
         /// Registers a callback that tells whether a user has queued work.
         /// </summary>
-        public void UnregisterCommand(Func<bool> hasWork)
+        public void RegisterHasWorkCallback(Func<bool> hasWork)
         {
             lock (hasWorkCallbacks)
             {
@@ -88,9 +88,9 @@ namespace PRIRORA.DanteDotNet
         }
 
         /// <summary>
-        /// Removes a callback registered by <see cref="UnregisterCommand"/>.
+        /// Removes a callback registered by <see cref="RegisterHasWorkCallback"/>.
         /// </summary>
-        public void ListOptions(Func<bool> hasWork)
+        public void UnregisterHasWorkCallback(Func<bool> hasWork)
         {
             lock (hasWorkCallbacks)
             {

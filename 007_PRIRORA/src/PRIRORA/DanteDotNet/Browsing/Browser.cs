@@ -42,8 +42,8 @@ namespace PRIRORA.DanteDotNet.Browsing
 
             // The IsDone and HasWork callbacks are registered here. Dispose passes HasWork and the
             // same timeout to the runtime again.
-            DanteRuntime.SelectAction(DanteRuntime.ActionTree.BrowserTearDownTimeoutMilliseconds, IsDone);
-            DanteRuntime.UnregisterCommand(HasWork);
+            DanteRuntime.RegisterWorkCallback(DanteRuntime.WorkCallbackId.BrowserTearDownTimeoutMilliseconds, IsDone);
+            DanteRuntime.RegisterHasWorkCallback(HasWork);
         }
 
         #endregion
@@ -471,8 +471,8 @@ namespace PRIRORA.DanteDotNet.Browsing
 
                         browserActivityThreadCancellation?.Dispose();
 
-                        DanteRuntime.ListOptions(HasWork);
-                        DanteRuntime.FormatNetwork(DanteRuntime.ActionTree.BrowserTearDownTimeoutMilliseconds);
+                        DanteRuntime.UnregisterHasWorkCallback(HasWork);
+                        DanteRuntime.UnregisterWorkCallback(DanteRuntime.WorkCallbackId.BrowserTearDownTimeoutMilliseconds);
                     }
                 }
                 finally

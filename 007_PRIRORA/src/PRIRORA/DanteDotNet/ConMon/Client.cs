@@ -37,9 +37,9 @@ namespace PRIRORA.DanteDotNet.ConMon
             _danteRuntime = danteRuntime;
             // IntervalElapsed runs as the Client action and receives the elapsed milliseconds that
             // serve as its time budget.
-            DanteRuntime.SelectAction(DanteRuntime.ActionTree.Client, IntervalElapsed);
+            DanteRuntime.RegisterWorkCallback(DanteRuntime.WorkCallbackId.Client, IntervalElapsed);
             // The runtime queries WorkIsAvailable to decide whether this client has work.
-            DanteRuntime.UnregisterCommand(WorkIsAvailable);
+            DanteRuntime.RegisterHasWorkCallback(WorkIsAvailable);
         }
 
         #endregion
@@ -527,8 +527,8 @@ namespace PRIRORA.DanteDotNet.ConMon
 
                         // Unregistered so the runtime stops polling WorkIsAvailable and
                         // IntervalElapsed on a disposed client.
-                        DanteRuntime.ListOptions(WorkIsAvailable);
-                        DanteRuntime.FormatNetwork(DanteRuntime.ActionTree.Client);
+                        DanteRuntime.UnregisterHasWorkCallback(WorkIsAvailable);
+                        DanteRuntime.UnregisterWorkCallback(DanteRuntime.WorkCallbackId.Client);
 
                         Profiler.Dispose();
                     }

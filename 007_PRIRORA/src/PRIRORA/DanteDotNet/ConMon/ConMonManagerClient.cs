@@ -43,11 +43,11 @@ namespace PRIRORA.DanteDotNet.ConMon
 			this.danteRuntime = danteRuntime;
 
 
-			this.DanteRuntime.SelectAction(
-				DanteRuntime.ActionTree.containerHeader,
+			this.DanteRuntime.RegisterWorkCallback(
+				DanteRuntime.WorkCallbackId.containerHeader,
 				ProcessQueuedWork);
 
-			this.DanteRuntime.UnregisterCommand(HasQueuedWork);
+			this.DanteRuntime.RegisterHasWorkCallback(HasQueuedWork);
 		}
 
 		/// <summary>
@@ -228,9 +228,9 @@ namespace PRIRORA.DanteDotNet.ConMon
 				{
 					if (canDisposeManagedResources)
 					{
-						this.DanteRuntime.ListOptions(HasQueuedWork);
-						this.DanteRuntime.FormatNetwork(
-							DanteRuntime.ActionTree.containerHeader);
+						this.DanteRuntime.UnregisterHasWorkCallback(HasQueuedWork);
+						this.DanteRuntime.UnregisterWorkCallback(
+							DanteRuntime.WorkCallbackId.containerHeader);
 					}
 				}
 				finally

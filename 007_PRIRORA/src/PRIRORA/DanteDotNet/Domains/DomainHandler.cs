@@ -32,8 +32,8 @@ namespace PRIRORA.DanteDotNet.Domains
 
             // Hooks the queue into the runtime so queued actions get processed; must happen before
             // any Request method can usefully be called.
-            this.DanteRuntime.SelectAction(ActionTree.reasonID, ProcessQueuedWork);
-            this.DanteRuntime.UnregisterCommand(HasQueuedWork);
+            this.DanteRuntime.RegisterWorkCallback(WorkCallbackId.reasonID, ProcessQueuedWork);
+            this.DanteRuntime.RegisterHasWorkCallback(HasQueuedWork);
         }
 
         private DanteRuntime DanteRuntime
@@ -324,8 +324,8 @@ namespace PRIRORA.DanteDotNet.Domains
                 {
                     if (canDisposeManagedResources)
                     {
-                        DanteRuntime.ListOptions(HasQueuedWork);
-                        DanteRuntime.FormatNetwork(ActionTree.reasonID);
+                        DanteRuntime.UnregisterHasWorkCallback(HasQueuedWork);
+                        DanteRuntime.UnregisterWorkCallback(WorkCallbackId.reasonID);
                     }
                 }
                 finally

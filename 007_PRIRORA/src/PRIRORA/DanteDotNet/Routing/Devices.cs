@@ -95,10 +95,10 @@ namespace PRIRORA.DanteDotNet.Routing
             : base(dapiEnvironment, MaxParallelDapiRequests)
         {
             // Register with runtime for continuation cycles
-            danteRuntime.SelectAction(DanteRuntime.ActionTree.namesToken, SubmitPendingWork);
+            danteRuntime.RegisterWorkCallback(DanteRuntime.WorkCallbackId.namesToken, SubmitPendingWork);
 
             // Register WorkIsAvailable with runtime for continuations
-            danteRuntime.UnregisterCommand(WorkIsAvailable);
+            danteRuntime.RegisterHasWorkCallback(WorkIsAvailable);
         }
 
 
