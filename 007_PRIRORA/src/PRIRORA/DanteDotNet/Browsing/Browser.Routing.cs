@@ -27,7 +27,7 @@ namespace PRIRORA.DanteDotNet.Browsing
                 {
                     // This is queued rather than handled directly, so that reconfirmation is
                     // decided on the activity thread.
-                    BrowserActivityQueue.Add(new ProjectEventArgs(PathSettings.ReportDevicePingFailed, device));
+                    BrowserActivityQueue.Add(new BrowserActivity(BrowserEventType.ReportDevicePingFailed, device));
                 }
             }
         }

@@ -57,9 +57,9 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// A blocking queue of browse events, produced on the callback thread and consumed in order
         /// by the activity thread.
         /// </summary>
-        private readonly BlockingCollection<ProjectEventArgs> BrowserActivityQueue =
-            new BlockingCollection<ProjectEventArgs>(
-                new ConcurrentQueue<ProjectEventArgs>());
+        private readonly BlockingCollection<BrowserActivity> BrowserActivityQueue =
+            new BlockingCollection<BrowserActivity>(
+                new ConcurrentQueue<BrowserActivity>());
 
         private CancellationTokenSource browserActivityThreadCancellation = new CancellationTokenSource();
 
@@ -71,7 +71,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// The map is keyed by NetworkNodeId. Each entry holds the pending status, the last raised
         /// status and any defer timer.
         /// </summary>
-        private readonly Dictionary<uint, AspectFactory> networkNodeStatusMap = new Dictionary<uint, AspectFactory>();
+        private readonly Dictionary<uint, NodeStatusEntry> networkNodeStatusMap = new Dictionary<uint, NodeStatusEntry>();
 
         /// <summary>
         /// Rediscover, restart and reconfirm requests waiting for IsDone to run them.
@@ -196,7 +196,7 @@ namespace PRIRORA.DanteDotNet.Browsing
             // write takes this lock.
             lock (networkNodeStatusMap)
             {
-                AspectFactory nodeStatus;
+                NodeStatusEntry nodeStatus;
                 if (networkNodeStatusMap.TryGetValue(networkNode.NetworkNodeId, out nodeStatus))
                 {
                     // The last raised status is returned, not the pending one, so callers see what
@@ -355,9 +355,9 @@ namespace PRIRORA.DanteDotNet.Browsing
             lock (networkNodeStatusMap)
             {
                 // Disable any timers.
-                foreach (KeyValuePair<uint, AspectFactory> nodeStatusEntry in networkNodeStatusMap)
+                foreach (KeyValuePair<uint, NodeStatusEntry> nodeStatusEntry in networkNodeStatusMap)
                 {
-                    AspectFactory nodeStatus = nodeStatusEntry.Value;
+                    NodeStatusEntry nodeStatus = nodeStatusEntry.Value;
 
                     if (nodeStatus.DeferTimer != null)
                     {
@@ -403,7 +403,7 @@ namespace PRIRORA.DanteDotNet.Browsing
 
             // Browse callbacks only count the event and queue it. The activity thread raises the
             // public events so that this callback thread is never blocked by subscribers.
-            BrowserActivityQueue.Add(new ProjectEventArgs(PathSettings.NetworkChanged, null));
+            BrowserActivityQueue.Add(new BrowserActivity(BrowserEventType.NetworkChanged, null));
         }
 
         /// <summary>
@@ -414,7 +414,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         {
             ++NodeAdditionCount;
 
-            BrowserActivityQueue.Add(new ProjectEventArgs(PathSettings.NodeAdded, node));
+            BrowserActivityQueue.Add(new BrowserActivity(BrowserEventType.NodeAdded, node));
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         {
             ++NodeModificationCount;
 
-            BrowserActivityQueue.Add(new ProjectEventArgs(PathSettings.NodeModified, node));
+            BrowserActivityQueue.Add(new BrowserActivity(BrowserEventType.NodeModified, node));
         }
 
         /// <summary>
@@ -436,7 +436,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         {
             ++NodeRemovalCount;
 
-            BrowserActivityQueue.Add(new ProjectEventArgs(PathSettings.NodeRemoved, node));
+            BrowserActivityQueue.Add(new BrowserActivity(BrowserEventType.NodeRemoved, node));
         }
 
         /// <summary>
@@ -620,16 +620,16 @@ namespace PRIRORA.DanteDotNet.Browsing
         ///     Raises the events for a queued browser activity.
         /// </summary>
         /// <param name="eventInfo">
-        ///     A ProjectEventArgs object containing the event to
+        ///     A BrowserActivity object containing the event to
         ///     raise.
         /// </param>
-        private void RaiseEvents(ProjectEventArgs eventInfo)
+        private void RaiseEvents(BrowserActivity eventInfo)
         {
             NetworkNode node = eventInfo.Node;
-            PathSettings eventType = eventInfo.Event;
+            BrowserEventType eventType = eventInfo.Event;
             switch (eventType)
             {
-                case PathSettings.NodeAdded:
+                case BrowserEventType.NodeAdded:
                     base.Trace.TraceEvent(TraceEventType.Information, 0, $"NodeAdded: {node}");
                     NodeAdded?.Invoke(this, new NodeEventArgs(node));
                     // Subscribers see NodeAdded before any status event. The status event for a
@@ -637,13 +637,13 @@ namespace PRIRORA.DanteDotNet.Browsing
                     RebuildNode(node, GetItemStatus(node));
                     break;
 
-                case PathSettings.NodeModified:
+                case BrowserEventType.NodeModified:
                     base.Trace.TraceEvent(TraceEventType.Information, 0, $"NodeModified: {node}");
                     NodeModified?.Invoke(this, new NodeEventArgs(node));
                     RebuildNode(node, GetItemStatus(node));
                     break;
 
-                case PathSettings.NodeRemoved:
+                case BrowserEventType.NodeRemoved:
                     base.Trace.TraceEvent(TraceEventType.Information, 0, $"NodeRemoved: {node}");
                     NodeRemoved?.Invoke(this, new NodeEventArgs(node));
                     // A removed node is treated as offline, or as Unknown when there is no network
@@ -651,12 +651,12 @@ namespace PRIRORA.DanteDotNet.Browsing
                     RebuildNode(node, GetNetworkStatusOffline());
                     break;
 
-                case PathSettings.NetworkChanged:
+                case BrowserEventType.NetworkChanged:
                     base.Trace.TraceEvent(TraceEventType.Verbose, 0, "NetworkChanged");
                     NetworkChanged?.Invoke(this, EventArgs.Empty);
                     break;
 
-                case PathSettings.ReportDevicePingFailed:
+                case BrowserEventType.ReportDevicePingFailed:
                     base.Trace.TraceEvent(TraceEventType.Information, 0, $"PingFailed: {node}");
                     // Only reconfirm if the domain is one in which we intend to recieve mdns responses.
                     if (node is Device device && DanteAPI.DomainHandler.IsInUnmanagedDomain())
@@ -687,7 +687,7 @@ namespace PRIRORA.DanteDotNet.Browsing
             bool raiseEvent = false;
             lock (networkNodeStatusMap)
             {
-                AspectFactory nodeStatus;
+                NodeStatusEntry nodeStatus;
                 // A node seen for the first time is recorded with its status already raised and no
                 // timer, so its initial status is reported at once without deferral.
                 if (!networkNodeStatusMap.TryGetValue(node.NetworkNodeId, out nodeStatus))
@@ -696,7 +696,7 @@ namespace PRIRORA.DanteDotNet.Browsing
                     Trace.TraceEvent(TraceEventType.Verbose, 0, "Initialising {0} network status with {1}", node,
                         deviceStatus);
 
-                    nodeStatus = new AspectFactory
+                    nodeStatus = new NodeStatusEntry
                     {
                         NetworkNode = node,
                         NodeNetworkStatus = deviceStatus,
@@ -901,19 +901,19 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// An immutable queue item pairing an event kind with its node. The node is null for
         /// NetworkChanged.
         /// </summary>
-        private class ProjectEventArgs
+        private class BrowserActivity
         {
-            private readonly PathSettings eventType;
+            private readonly BrowserEventType eventType;
 
             private readonly NetworkNode node;
 
-            public ProjectEventArgs(PathSettings eventType, NetworkNode node)
+            public BrowserActivity(BrowserEventType eventType, NetworkNode node)
             {
                 this.eventType = eventType;
                 this.node = node;
             }
 
-            public PathSettings Event => eventType;
+            public BrowserEventType Event => eventType;
 
             public NetworkNode Node => node;
         }
@@ -921,7 +921,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// <summary>
         ///     Contains information about the network status of a node.
         /// </summary>
-        private class AspectFactory
+        private class NodeStatusEntry
         {
             #region Properties
 
@@ -953,7 +953,7 @@ namespace PRIRORA.DanteDotNet.Browsing
         }
 
 #pragma warning disable SA1201 // Elements Should Appear In The Correct Order
-        internal enum PathSettings
+        internal enum BrowserEventType
 #pragma warning restore SA1201 // Elements Should Appear In The Correct Order
         {
             /// <summary>

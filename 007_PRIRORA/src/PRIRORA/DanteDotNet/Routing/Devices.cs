@@ -667,7 +667,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 
                 if (routingDevice != null)
                 {
-                    routingDevice.HandleBrowsingEvent(Browser.PathSettings.NodeAdded, dapiDevice);
+                    routingDevice.HandleBrowsingEvent(Browser.BrowserEventType.NodeAdded, dapiDevice);
                 }
             }
         }
@@ -688,7 +688,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 
                 if (routingDevice != null)
                 {
-                    routingDevice.HandleBrowsingEvent(Browser.PathSettings.NodeModified, dapiDevice);
+                    routingDevice.HandleBrowsingEvent(Browser.BrowserEventType.NodeModified, dapiDevice);
                 }
             }
         }
@@ -702,7 +702,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 var routingDevice = FindRoutingDevice(dapiDevice.NetworkNodeId);
                 if (routingDevice != null)
                 {
-                    routingDevice.HandleBrowsingEvent(Browser.PathSettings.NodeRemoved, dapiDevice);
+                    routingDevice.HandleBrowsingEvent(Browser.BrowserEventType.NodeRemoved, dapiDevice);
                 }
             }
         }

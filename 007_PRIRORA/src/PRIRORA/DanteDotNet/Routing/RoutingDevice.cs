@@ -457,11 +457,11 @@ namespace PRIRORA.DanteDotNet.Routing
       return true;
     }
 
-    internal void HandleBrowsingEvent(Browser.PathSettings p, DanteFacade.Browsing.Device d)
+    internal void HandleBrowsingEvent(Browser.BrowserEventType p, DanteFacade.Browsing.Device d)
     {
       switch (p)
       {
-        case Browser.PathSettings.NodeAdded:
+        case Browser.BrowserEventType.NodeAdded:
           // Browsing under another name than the provisional one means the device was renamed, so
           // it is reopened under the new name.
           if (Names.HasProvisionalName && !d.Name.Equals(Names.ProvisionalName))
@@ -472,7 +472,7 @@ namespace PRIRORA.DanteDotNet.Routing
           }
           break;
 
-        case Browser.PathSettings.NodeRemoved:
+        case Browser.BrowserEventType.NodeRemoved:
           if (Names.HasProvisionalName && !d.Name.Equals(Names.ProvisionalName))
           {
             TraceEvent(TraceEventType.Information, 0, "Routing device \"" + DebugName + "\" has changed its name to \"" + d.Name + "\"");
