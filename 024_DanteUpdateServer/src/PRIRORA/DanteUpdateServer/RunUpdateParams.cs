@@ -42,9 +42,9 @@ namespace PRIRORA.DanteUpdateServer
 		/// <summary>
 		/// Returns null when no valid device has the target name; callers must handle that.
 		/// </summary>
-		internal DanteProgrammingSpecification CreateSpecification(global::DanteUpdateServer.CommandResolver commandResolver)
+		internal DanteProgrammingSpecification CreateSpecification(global::DanteUpdateServer.SerialProgrammingSpecificationBuilder specificationBuilder)
 		{
-			PriroraAssert.Assert(commandResolver != null);
+			PriroraAssert.Assert(specificationBuilder != null);
 
 			DanteFacade.Browsing.Device targetDevice = DanteFacade.Browsing.Device.GetAllValidDevices().FirstOrDefault(IsTargetDevice);
 			if (targetDevice == null) {
@@ -52,7 +52,7 @@ namespace PRIRORA.DanteUpdateServer
 				return null;
 			}
 
-			var middlewareServer = commandResolver.SplitClient(targetDevice, UpdateFilesDirectoryPath);
+			var middlewareServer = specificationBuilder.GetProgrammingSpecification(targetDevice, UpdateFilesDirectoryPath);
 			middlewareServer.ReloadTargetOnSuccess = ReloadDeviceAfterSuccess;
 			middlewareServer.RunInteractively = RunInteractively;
 

@@ -17,7 +17,7 @@ namespace PRIRORA.DanteUpdateServer
         private static readonly TraceSource TRACE = new SeverityTraceSource("DanteUpdateServer.Updater", SourceLevels.Information);
 
         [Import]
-        private global::DanteUpdateServer.CommandResolver serialProgrammingSpecificationBuilder;
+        private global::DanteUpdateServer.SerialProgrammingSpecificationBuilder serialProgrammingSpecificationBuilder;
 
         /// <summary>Gets the current session (if any).</summary>
         public Session Session

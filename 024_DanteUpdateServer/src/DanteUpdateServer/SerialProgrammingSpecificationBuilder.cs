@@ -10,7 +10,7 @@ namespace DanteUpdateServer
 	/// Creates a Programming Specification for a device.
 	/// </summary>
 	[Export]
-	internal class CommandResolver
+	internal class SerialProgrammingSpecificationBuilder
 	{
 		[Import(RequiredCreationPolicy = CreationPolicy.Shared)]
 		private ProgramDataPathLookup programDataPathLookup;
@@ -19,7 +19,7 @@ namespace DanteUpdateServer
 		/// Builds the programming specification for a device, taking the program data directory
 		/// from the lookup when no directory is passed in.
 		/// </summary>
-		public DanteProgrammingSpecification SplitClient(Device device, string categoryMap = null)
+		public DanteProgrammingSpecification GetProgrammingSpecification(Device device, string categoryMap = null)
 		{
 			// An explicitly passed directory skips the lookup, so it is used even for devices the
 			// lookup does not support.
