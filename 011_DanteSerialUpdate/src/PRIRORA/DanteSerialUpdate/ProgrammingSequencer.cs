@@ -221,18 +221,18 @@ namespace PRIRORA.DanteSerialUpdate
 
         #endregion
 
-        private IEnumerable<MethodConverter<IndexedMemoryBlockId, bool>> ProgramBlocksAtIndex(ushort index)
+        private IEnumerable<IdResultPair<IndexedMemoryBlockId, bool>> ProgramBlocksAtIndex(ushort index)
         {
             // For index 3 this yields up to three blocks, the ones from programmableDataTypes at
             // index 3 whose file path is defined.
             return programmableDataTypes.Select(blockId => new IndexedMemoryBlockId(blockId, index)).Where(specification.ProgramDataFilePathIsDefined).Select(ProgramBlock);
         }
 
-        private MethodConverter<IndexedMemoryBlockId, bool> ProgramBlock(IndexedMemoryBlockId indexedMemoryBlockId)
+        private IdResultPair<IndexedMemoryBlockId, bool> ProgramBlock(IndexedMemoryBlockId indexedMemoryBlockId)
         {
             // ProgramTarget runs here, when the pair is built, so enumerating the sequence is what
             // performs the programming.
-            return new MethodConverter<IndexedMemoryBlockId, bool>(indexedMemoryBlockId, ProgramTarget(indexedMemoryBlockId));
+            return new IdResultPair<IndexedMemoryBlockId, bool>(indexedMemoryBlockId, ProgramTarget(indexedMemoryBlockId));
         }
     }
 }

@@ -4,9 +4,9 @@ namespace DanteSerialUpdate
   /// Immutable pair with value equality: two instances are equal only when both id and result
   /// compare equal under their default comparers.
   /// </summary>
-  internal sealed class MethodConverter<Method, Converter>
+  internal sealed class IdResultPair<TId, TResult>
   {
-    public MethodConverter(Method idValue, Converter resultValue)
+    public IdResultPair(TId idValue, TResult resultValue)
     {
       id = idValue;
       result = resultValue;
@@ -14,8 +14,8 @@ namespace DanteSerialUpdate
 
     #region Public Properties
 
-    public Method id {get;}
-    public Converter result {get;}
+    public TId id {get;}
+    public TResult result {get;}
 
     #endregion
 
@@ -24,17 +24,17 @@ namespace DanteSerialUpdate
     public override bool Equals(object value)
     {
       return 
-          value is MethodConverter<Method, Converter>
-        && System.Collections.Generic.EqualityComparer<Method>  .Default.Equals(id,     ((MethodConverter<Method, Converter>)value).id    )
-        && System.Collections.Generic.EqualityComparer<Converter>.Default.Equals(result, ((MethodConverter<Method, Converter>)value).result);
+          value is IdResultPair<TId, TResult>
+        && System.Collections.Generic.EqualityComparer<TId>  .Default.Equals(id,     ((IdResultPair<TId, TResult>)value).id    )
+        && System.Collections.Generic.EqualityComparer<TResult>.Default.Equals(result, ((IdResultPair<TId, TResult>)value).result);
     }
     public override int GetHashCode()
     {
       // Seed-and-multiply hash combining both members, so pairs that are equal under Equals always
       // produce the same hash code.
       var hashcode = 528317146;
-      hashcode = hashcode * -1521134295 + System.Collections.Generic.EqualityComparer<Method>  .Default.GetHashCode(id);
-      hashcode = hashcode * -1521134295 + System.Collections.Generic.EqualityComparer<Converter>.Default.GetHashCode(result);
+      hashcode = hashcode * -1521134295 + System.Collections.Generic.EqualityComparer<TId>  .Default.GetHashCode(id);
+      hashcode = hashcode * -1521134295 + System.Collections.Generic.EqualityComparer<TResult>.Default.GetHashCode(result);
       return hashcode;
     }
     public override string ToString()
