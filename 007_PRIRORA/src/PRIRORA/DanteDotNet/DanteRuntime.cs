@@ -101,7 +101,7 @@ namespace PRIRORA.DanteDotNet
         /// <summary>
         /// True when called on the event-loop thread, where runtime objects may be used directly.
         /// </summary>
-        public bool HideDomain()
+        public bool IsOnEventLoopThread()
         {
             return eventLoopThread != null && Thread.CurrentThread == eventLoopThread;
         }
@@ -109,7 +109,7 @@ namespace PRIRORA.DanteDotNet
         /// <summary>
         /// Queues a domain handler to be disposed on the event-loop thread.
         /// </summary>
-        public void ListTextFile(IDisposable domainHandler)
+        public void QueueDisposal(IDisposable domainHandler)
         {
             pendingDisposals.Enqueue(domainHandler);
         }

@@ -448,9 +448,9 @@ namespace PRIRORA.DanteDotNet.Browsing
         /// </param>
         protected override void Dispose(bool disposing)
         {
-            // Teardown runs only when HideDomain returns true. Otherwise the browser is passed to
-            // ListTextFile and base.Dispose is not called here.
-            if (DanteRuntime.HideDomain())
+            // Teardown runs only when IsOnEventLoopThread returns true. Otherwise the browser is passed to
+            // QueueDisposal and base.Dispose is not called here.
+            if (DanteRuntime.IsOnEventLoopThread())
             {
                 try
                 {
@@ -482,7 +482,7 @@ namespace PRIRORA.DanteDotNet.Browsing
             }
             else
             {
-                DanteRuntime.ListTextFile(this);
+                DanteRuntime.QueueDisposal(this);
             }
         }
 

@@ -512,7 +512,7 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             // Event and runtime unhooking runs only while the runtime instance exists. Without it,
             // the client is only removed from the runtime.
-            if (DanteRuntime.HideDomain())
+            if (DanteRuntime.IsOnEventLoopThread())
             {
                 try
                 {
@@ -541,7 +541,7 @@ namespace PRIRORA.DanteDotNet.ConMon
             }
             else
             {
-                DanteRuntime.ListTextFile(this);
+                DanteRuntime.QueueDisposal(this);
             }
         }
 
@@ -611,13 +611,13 @@ namespace PRIRORA.DanteDotNet.ConMon
         {
             // Base disposal runs only while the runtime instance exists. Otherwise the config is
             // unregistered from the runtime instead.
-            if (DanteAPI.DanteRuntime.HideDomain())
+            if (DanteAPI.DanteRuntime.IsOnEventLoopThread())
             {
                 base.Dispose(disposing);
             }
             else
             {
-                DanteAPI.DanteRuntime.ListTextFile(this);
+                DanteAPI.DanteRuntime.QueueDisposal(this);
             }
         }
     }

@@ -217,12 +217,12 @@ namespace PRIRORA.DanteDotNet.ConMon
 		}
 
 		/// <summary>
-		/// Cleanup and base disposal run only when HideDomain() is true. Otherwise the instance is
+		/// Cleanup and base disposal run only when IsOnEventLoopThread() is true. Otherwise the instance is
 		/// passed to SaveBuilder and base.Dispose is not called here.
 		/// </summary>
 		protected override void Dispose(bool canDisposeManagedResources)
 		{
-			if (DanteRuntime.HideDomain())
+			if (DanteRuntime.IsOnEventLoopThread())
 			{
 				try
 				{
@@ -240,7 +240,7 @@ namespace PRIRORA.DanteDotNet.ConMon
 			}
 			else
 			{
-				DanteRuntime.ListTextFile(this);
+				DanteRuntime.QueueDisposal(this);
 			}
 		}
 
@@ -254,14 +254,14 @@ namespace PRIRORA.DanteDotNet.ConMon
 		}
 
 		/// <summary>
-		/// When HideDomain() is true the function runs inline; otherwise it is queued and the
+		/// When IsOnEventLoopThread() is true the function runs inline; otherwise it is queued and the
 		/// caller blocks up to 10000 ms. On timeout the error is traced and default(T) is returned,
 		/// so a timed-out bool query reads as false. The queued work may still run later and write
 		/// to value.
 		/// </summary>
 		private T InvokeOnRuntime<T>(System.Func<T> function, string operationName)
 		{
-			if (DanteRuntime.HideDomain())
+			if (DanteRuntime.IsOnEventLoopThread())
 			{
 				return function();
 			}

@@ -189,7 +189,7 @@ namespace PRIRORA.DanteDotNet.Domains
         {
             var currentDomainInfoRequest = new GetCurrentDomainInfoRequest();
 
-            if (DanteRuntime.HideDomain())
+            if (DanteRuntime.IsOnEventLoopThread())
             {
                 base.GetCurrentDomainInfo(currentDomainInfoRequest);
             }
@@ -318,7 +318,7 @@ namespace PRIRORA.DanteDotNet.Domains
         {
             // Only this branch calls base.Dispose, and the finally makes sure it runs even if
             // unhooking from the runtime throws.
-            if (DanteRuntime.HideDomain())
+            if (DanteRuntime.IsOnEventLoopThread())
             {
                 try
                 {
@@ -335,7 +335,7 @@ namespace PRIRORA.DanteDotNet.Domains
             }
             else
             {
-                DanteRuntime.ListTextFile(this);
+                DanteRuntime.QueueDisposal(this);
             }
         }
     }

@@ -776,13 +776,13 @@ namespace PRIRORA.DanteDotNet.Routing
         /// <param name="canDisposeManagedResources">Dispose of managed resources explicitly</param>
         protected override void Dispose(bool canDisposeManagedResources)
         {
-            if (DanteAPI.DanteRuntime.HideDomain())
+            if (DanteAPI.DanteRuntime.IsOnEventLoopThread())
             {
                 base.Dispose(canDisposeManagedResources);
             }
             else
             {
-                DanteAPI.DanteRuntime.ListTextFile(this);
+                DanteAPI.DanteRuntime.QueueDisposal(this);
             }
         }
     
