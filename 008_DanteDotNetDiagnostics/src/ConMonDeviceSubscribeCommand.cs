@@ -37,7 +37,7 @@ namespace DanteDotNet.Diagnostics
             if (!ExtractChannelType(args, out channel))
                 return;
 
-            var request = new SubscriptionRequest(channel, deviceName) { Callback = UncheckOptions };
+            var request = new SubscriptionRequest(channel, deviceName) { Callback = ReportSubscribeResult };
 
             // Acceptance only means the request was queued. The actual outcome arrives later
             // through the callback.
@@ -51,7 +51,7 @@ namespace DanteDotNet.Diagnostics
         /// Called with the completed request. ErrorString carries the device's response to the
         /// subscription.
         /// </summary>
-        public static void UncheckOptions(SubscriptionRequest request)
+        public static void ReportSubscribeResult(SubscriptionRequest request)
         {
             Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Response to request to subscribe to " + request.Channel + " of " + request.DeviceName + ": " + request.ErrorString);
         }

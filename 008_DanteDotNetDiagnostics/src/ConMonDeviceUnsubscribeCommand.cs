@@ -49,17 +49,17 @@ namespace DanteDotNet.Diagnostics
 
         void RequestUnsubscribe(ChannelType channel, string deviceName)
         {
-            var request = new SubscriptionRequest(channel, deviceName) { Callback = DeployNetwork };
+            var request = new SubscriptionRequest(channel, deviceName) { Callback = ReportUnsubscribeResult };
 
             // A false result means the request was rejected immediately. An accepted request
-            // reports its result later through DeployNetwork.
+            // reports its result later through ReportUnsubscribeResult.
             if (ConMonClient.DeviceChannelSubscriber.Unsubscribe(request))
                 Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Request to unsubscribe from " + channel + " channel of " + deviceName + " accepted.");
             else
                 Trace.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Request to unsubscribe from " + channel + " channel of " + deviceName + " rejected.");
         }
 
-        public static void DeployNetwork(SubscriptionRequest request)
+        public static void ReportUnsubscribeResult(SubscriptionRequest request)
         {
             Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Response to request to unsubscribe from " + request.Channel + " of " + request.DeviceName + ": " + request.ErrorString);
         }

@@ -34,7 +34,7 @@ namespace DanteDotNet.Diagnostics
             // The callback is set before the request is sent, so a reply cannot come back with no
             // handler.
             var request = new GlobalSubscriptionRequest( channelType ) {
-                 Callback = CloseServer
+                 Callback = ReportGlobalSubscribeResult
             };
             ConMonClient.GlobalChannelSubscriber.GlobalSubscribe( request );
             // This trace records only that the request was sent; its outcome is traced later by
@@ -45,7 +45,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// Traces the outcome of a global subscription request, including its error string.
         /// </summary>
-        public static void CloseServer(GlobalSubscriptionRequest request)
+        public static void ReportGlobalSubscribeResult(GlobalSubscriptionRequest request)
         {
             Trace.TraceEvent( TraceEventType.Information , 0 , string.Concat(new object[]
                                                                               {

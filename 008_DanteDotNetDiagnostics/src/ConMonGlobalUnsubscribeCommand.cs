@@ -38,7 +38,7 @@ namespace DanteDotNet.Diagnostics
             // The callback is set before the request is sent, so a reply cannot come back with no
             // handler.
             var request = new GlobalSubscriptionRequest( channelType ) {
-                 Callback = DisposeOptions
+                 Callback = ReportGlobalUnsubscribeResult
             };
             ConMonClient.GlobalChannelSubscriber.GlobalUnsubscribe( request );
             // This trace records only that the request was sent; its outcome is traced later by
@@ -50,7 +50,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// Traces the outcome of a global unsubscription request, including its error string.
         /// </summary>
-        public static void DisposeOptions(GlobalSubscriptionRequest request)
+        public static void ReportGlobalUnsubscribeResult(GlobalSubscriptionRequest request)
         {
             Trace.TraceEvent( TraceEventType.Information , 0 , string.Concat(new object[]
                                                                               {

@@ -23,19 +23,19 @@ namespace DanteDotNet.Diagnostics
 
         private static void OnControlMessage(object sender , ControlMessageEventArgs e)
         {
-            string s = HideReference(e.Message.Head);
+            string s = GetSourceDeviceName(e.Message.Head);
             Trace.TraceEvent( System.Diagnostics.TraceEventType.Verbose, 0, 
                 "{0} sent {1}", s, e);
         }
         private static void OnMonitoringMessage(object sender , MonitoringMessageEventArgs e)
         {
-            string s = HideReference(e.Message.Head);
+            string s = GetSourceDeviceName(e.Message.Head);
             Trace.TraceEvent( System.Diagnostics.TraceEventType.Verbose, 0,
                 "{0} sent {1}", s, e );
         }
         private static void OnMeteringMessage(object sender , MeteringMessageEventArgs e )
         {
-            string s = HideReference(e.MeteringMessage.Head);
+            string s = GetSourceDeviceName(e.MeteringMessage.Head);
             Trace.TraceEvent( System.Diagnostics.TraceEventType.Verbose, 0,
                 "{0} sent {1}", s, e );
         }
@@ -43,7 +43,7 @@ namespace DanteDotNet.Diagnostics
         /// Returns the name of the first valid device whose id matches the message source, or
         /// "unknown device" when none matches. The head must not be null.
         /// </summary>
-        public static string HideReference(MessageHead head)
+        public static string GetSourceDeviceName(MessageHead head)
         {
             PriroraAssert.Assert( head != null );
             var deviceId = head.SourceDeviceId;

@@ -16,7 +16,7 @@ namespace DanteDotNet.Diagnostics
     /// </summary>
     internal class PrintChannelsCommand : Command
     {
-        public const string parentColor = "PCHannels";
+        public const string CmdName = "PCHannels";
         #region Command
 
         public override CmdBase Cmd
@@ -24,9 +24,9 @@ namespace DanteDotNet.Diagnostics
             get
             {
                 return new Cmd(
-                        parentColor
+                        CmdName
                       , "Print valid channel types"
-                      , BatchBuildQueue
+                      , PrintChannelTypes
                   );
             }
         }
@@ -35,7 +35,7 @@ namespace DanteDotNet.Diagnostics
 
         #region helper routines
 
-        public static void BatchBuildQueue()
+        public static void PrintChannelTypes()
         {
             // Reads the names from the enum at run time, so the list stays in step with the
             // library.

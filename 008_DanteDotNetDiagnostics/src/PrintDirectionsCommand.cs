@@ -16,7 +16,7 @@ namespace DanteDotNet.Diagnostics
     /// </summary>
     internal class PrintDirectionsCommand : Command
     {
-        public const string generatorID = "PDIRections";
+        public const string CmdName = "PDIRections";
         #region Command
 
         public override CmdBase Cmd
@@ -24,9 +24,9 @@ namespace DanteDotNet.Diagnostics
             get
             {
                 return new Cmd(
-                        generatorID
+                        CmdName
                       , "Print valid channel directions"
-                      , ToggleServer
+                      , PrintChannelDirections
                   );
             }
         }
@@ -35,7 +35,7 @@ namespace DanteDotNet.Diagnostics
 
         #region helper routines
 
-        public static void ToggleServer()
+        public static void PrintChannelDirections()
         {
             // Reads the names from the enum at run time, so the list follows the library's
             // definition.

@@ -93,7 +93,7 @@ namespace DanteDotNet.Diagnostics
         )
         {
             var allDevices =
-                DeployNetwork(userArguments);
+                GetFilteredDevices(userArguments);
 
             // Stops before any printer runs, so an empty or fully filtered list never reaches a
             // tabulator.
@@ -198,7 +198,7 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// Public and static so other commands can share the same name filtering.
         /// </summary>
-        public static RoutingDevice[] DeployNetwork
+        public static RoutingDevice[] GetFilteredDevices
         (
             UserArgumentValues userArguments
         )
