@@ -54,21 +54,21 @@ namespace DanteDotNet.Diagnostics
 			if (!currentKeywords.GetValueForArgument(messageID, out string queryInitialized)) { return; }
 			RoutingDevice syncObject = GetOrOpenConnectionToDevice(queryInitialized); if (syncObject == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", queryInitialized); return; }
 
-			RxChannel[] rxChannels = RemovePciture(currentKeywords , syncObject.DeviceRxChannels , rootNames , optionsInitialized );
+			RxChannel[] rxChannels = GetChannelRange(currentKeywords , syncObject.DeviceRxChannels , rootNames , optionsInitialized );
 			if (rxChannels == null) { return; }
 
 			// Without -d the RX range is only cleared. The -s and -c switches are never read in
 			// that case, so they have no effect.
-			if (!currentKeywords.GetValueForArgument(filterCache, out string currentKeywords2)) { BuildAction(rxChannels); return; }
+			if (!currentKeywords.GetValueForArgument(filterCache, out string currentKeywords2)) { UnsubscribeChannels(rxChannels); return; }
 			RoutingDevice optionMap = GetOrOpenConnectionToDevice(currentKeywords2); if (optionMap == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", currentKeywords2); return; }
 
 			// The TX range follows the same rules as the RX range: the start defaults to 0 and the
 			// count defaults to all remaining channels.
-			TxChannel[] txChannels = RemovePciture ( currentKeywords , optionMap.DeviceTxChannels , rootTimer , colorList ) ;
+			TxChannel[] txChannels = GetChannelRange ( currentKeywords , optionMap.DeviceTxChannels , rootTimer , colorList ) ;
 			if ( txChannels == null ) return ;
 
-			// Length matching and the -r repetition are decided in HideAspect.
-			HideAspect ( rxChannels , txChannels , currentKeywords.ArgumentIsPresent ( nextLine ) ) ;
+			// Length matching and the -r repetition are decided in SubscribeChannels.
+			SubscribeChannels ( rxChannels , txChannels , currentKeywords.ArgumentIsPresent ( nextLine ) ) ;
 		}
 	}
 }

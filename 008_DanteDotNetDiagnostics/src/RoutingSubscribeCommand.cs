@@ -63,7 +63,7 @@ namespace DanteDotNet.Diagnostics
 			}
 			else
 			{
-				subscription = userDataList;
+				subscription = EmptySubscription;
 			}
 
 			// For a cleared subscription the TX side prints as "NULL", e.g. "NULL -> RxDev\@Ch1".
