@@ -15,16 +15,16 @@ namespace DanteDotNet.Diagnostics
 	internal sealed class RoutingSubscribeCommand : RoutingSubscriptionCommandBase
 	{
 		// Argument definitions
-		private static readonly Argument line = new
+		private static readonly Argument rxDeviceArg = new
 			MandatoryArgument("RXDevice",
 			"Name of the receiving (subscribing) device.");
-		private static readonly Argument queryInitialized = new
+		private static readonly Argument rxChannelArg = new
 			MandatoryArgument ( "RXChannel" ,
 			                    "Index of the channel to which the subscription is made." ) ;
-		private static readonly Argument propStoreCache = new
+		private static readonly Argument txDeviceArg = new
 			OptionalArgument("TXDevice",
 			"Name of the transmitting device (omit to clear subscription).");
-		private static readonly Argument syncObjectPosition = new
+		private static readonly Argument txChannelArg = new
 			OptionalArgument ("TXChannel",
 			                  "Index of the transmitted channel (omit to clear subscription).");
 
@@ -36,27 +36,27 @@ namespace DanteDotNet.Diagnostics
 				return new Cmd("SUBscribe",
 					"Subscribes an RX channel to a TX channel; "
 					+ "omit TX device/channel to clear RX channel's subscription.",
-					SaveAddin, line, queryInitialized, propStoreCache, syncObjectPosition);
+					Execute, rxDeviceArg, rxChannelArg, txDeviceArg, txChannelArg);
 			}
 		}
 
-		private void SaveAddin ( UserArgumentValues currentKeywords )
+		private void Execute ( UserArgumentValues currentKeywords )
 		{
 			// The RX device and channel must both resolve; otherwise nothing is requested. A
-			// missing RX channel is reported inside TestDomain.
-			if ( ! TestDomain ( currentKeywords , out RoutingDevice
+			// missing RX channel is reported inside TryGetRxChannel.
+			if ( ! TryGetRxChannel ( currentKeywords , out RoutingDevice
 				                    activeUserData , out RxChannel categoryInstance ) ) return ;
 
 			// A TX channel index that is given but is no number fails the command, rather than
 			// subscribing to channel 0.
-			if ( currentKeywords.ArgumentIsPresent ( syncObjectPosition.Name ) &&
-			     ! currentKeywords.GetInt32ValueForArgument ( syncObjectPosition.Name , out _ ) )
+			if ( currentKeywords.ArgumentIsPresent ( txChannelArg.Name ) &&
+			     ! currentKeywords.GetInt32ValueForArgument ( txChannelArg.Name , out _ ) )
 			{ System.Console.WriteLine ( "Invalid TX channel index" ) ; return ; }
 
 			Subscription subscription;
 			// When the TX side does not resolve, the shared empty subscription is sent, which
 			// clears the RX channel. childView and syncObject may then be null.
-			if ( DeleteConnection ( currentKeywords , out RoutingDevice childView ,
+			if ( TryGetTxChannel ( currentKeywords , out RoutingDevice childView ,
 			                        out TxChannel syncObject ) )
 			{
 				subscription = new Subscription ( childView.Names.ActualName , syncObject.Name );
@@ -68,7 +68,7 @@ namespace DanteDotNet.Diagnostics
 
 			// For a cleared subscription the TX side prints as "NULL", e.g. "NULL -> RxDev\@Ch1".
 			string description =
-				DisposeAddin ( childView , syncObject ) + " -> " + DisposeAddin ( activeUserData , categoryInstance );
+				DescribeChannel ( childView , syncObject ) + " -> " + DescribeChannel ( activeUserData , categoryInstance );
 			// "Requested" only means the request was accepted. The callback reports the actual
 			// outcome separately, when the request completes.
 			if ( categoryInstance.RequestSetSubscription ( new SubscriptionRequest ( subscription )
@@ -81,33 +81,33 @@ namespace DanteDotNet.Diagnostics
 			else System.Console.WriteLine ( "Failed to request " + description ) ;
 		}
 
-		private bool DeleteConnection (
+		private bool TryGetTxChannel (
 			UserArgumentValues currentKeywords ,
 			out RoutingDevice activeUserData ,
 			out TxChannel categoryInstance)
 		{
-			currentKeywords.GetValueForArgument(propStoreCache.Name, out string line);
+			currentKeywords.GetValueForArgument(txDeviceArg.Name, out string line);
 			// An omitted or unreachable TX device yields null and false, which the caller treats
 			// as a clear.
 			activeUserData = GetOrOpenConnectionToDevice(line); if (activeUserData == null) { categoryInstance = null; return false; }
 
-			currentKeywords.GetInt32ValueForArgument(syncObjectPosition.Name, out int queryInitialized);
+			currentKeywords.GetInt32ValueForArgument(txChannelArg.Name, out int queryInitialized);
 			categoryInstance = activeUserData.DeviceTxChannels.GetChannelByIndex((uint)queryInitialized);
 			if ( categoryInstance == null ) { System.Console.WriteLine ( "Failed to recover TX channel of index {0} from {1}",
 				queryInitialized , activeUserData ) ; return false ; }
 			return true ;
 		}
 
-		private bool TestDomain (
+		private bool TryGetRxChannel (
 			UserArgumentValues currentKeywords ,
 			out RoutingDevice activeUserData ,
 			out RxChannel categoryInstance)
 		{
-			currentKeywords.GetValueForArgument ( line.Name , out string syncObject ) ;
+			currentKeywords.GetValueForArgument ( rxDeviceArg.Name , out string syncObject ) ;
 			activeUserData = GetOrOpenConnectionToDevice ( syncObject ) ;
 			if (activeUserData == null) { categoryInstance = null; return false; }
 
-			if ( ! currentKeywords.GetInt32ValueForArgument ( queryInitialized.Name , out int propStore ) )
+			if ( ! currentKeywords.GetInt32ValueForArgument ( rxChannelArg.Name , out int propStore ) )
 			{ System.Console.WriteLine ( "Invalid RX channel index for {0}" , activeUserData ) ; categoryInstance = null ; return false ; }
 			categoryInstance = activeUserData.DeviceRxChannels.GetChannelByIndex((uint)propStore);
 			if ( categoryInstance == null ) { System.Console.WriteLine ( "Failed to recover RX channel of index {0} from {1}",
@@ -115,7 +115,7 @@ namespace DanteDotNet.Diagnostics
 			return true ;
 		}
 
-		private static string DisposeAddin ( RoutingDevice currentKeywords , Channel activeUserData )
+		private static string DescribeChannel ( RoutingDevice currentKeywords , Channel activeUserData )
 		{
 			if (currentKeywords == null || activeUserData == null) { return "NULL"; }
 			return currentKeywords.Names.ActualName + "\\@" + activeUserData.Name;
