@@ -20,19 +20,19 @@ namespace DanteDotNet.Diagnostics
 		public RoutingConfigSwitchVlanCommand()
 		{}
 
-		private static readonly SeverityTraceSource syncObjectCount =
+		private static readonly SeverityTraceSource traceSource =
 			new SeverityTraceSource("ConfigureDeviceSwitchVlanCommand",
 				SourceLevels.Information);
 
 		// Argument definitions
-		private static readonly Argument urlList =
+		private static readonly Argument deviceNameArg =
 			new MandatoryArgument("device name",
 				"Exact name of the device whose switch VLAN config is to be changed.");
 		/// <summary>
 		/// The help text lists every SwitchVlanId name, comma-separated, so new enum members appear
 		/// in it automatically.
 		/// </summary>
-		private static readonly Argument windowMap =
+		private static readonly Argument switchVlanIdArg =
 			new MandatoryArgument("id",
 				"Switch VLAN config to switch to; options are: {0}.",
 				System.Enum.GetNames(typeof(SwitchVlanId)).AsString(false, false, ","));
@@ -44,22 +44,22 @@ namespace DanteDotNet.Diagnostics
 			{
 				return new Cmd("CONFIGSWITCHVLAN",
 					"Configure switch VLAN at a given device.",
-					SaveAddin, urlList, windowMap);
+					Execute, deviceNameArg, switchVlanIdArg);
 			}
 		}
 
-		private void SaveAddin ( UserArgumentValues currentKeywords )
+		private void Execute ( UserArgumentValues currentKeywords )
 		{
 			var device = GetExistingDeviceFromArg(currentKeywords);
 			if ( device == null )
 				return ;
 
 			// An unparsable id returns without requesting any change.
-			if (!currentKeywords.GetEnumValueForArgument<SwitchVlanId>(windowMap.Name, out SwitchVlanId vlanId ) )
+			if (!currentKeywords.GetEnumValueForArgument<SwitchVlanId>(switchVlanIdArg.Name, out SwitchVlanId vlanId ) )
 				return ;
 
 			// The attempt is traced at Information, which the source's level admits.
-			syncObjectCount.TraceEvent ( TraceEventType.Information , 0 ,
+			traceSource.TraceEvent ( TraceEventType.Information , 0 ,
 				"Attempting to change the switch VLAN config of {0} to {1} via the command line." , device , vlanId ) ;
 
 			// No callback is attached, so the outcome is never reported on the console.

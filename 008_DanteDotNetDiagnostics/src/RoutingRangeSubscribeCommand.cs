@@ -11,64 +11,64 @@ namespace DanteDotNet.Diagnostics
 	internal sealed class RoutingRangeSubscribeCommand : RoutingSubscriptionCommandBase
 	{
 		// Command-line keywords/switches
-		private const string firstVariable = "RANGESUBscribe";
-		private const string messageID = "RXDeviceName";
-		private const string rootNames = "FirstRXChannelIndex";
-		private const string optionsInitialized = "RXChannelCount";
-		private const string filterCache = "TXDeviceName";
-		private const string rootTimer = "FirstTXChannelIndex";
-		private const string colorList = "TXChannelCount";
-		private const string nextLine = "Repeat";
+		private const string CmdName = "RANGESUBscribe";
+		private const string RxDeviceNameArg = "RXDeviceName";
+		private const string FirstRxChannelIndexArg = "FirstRXChannelIndex";
+		private const string RxChannelCountArg = "RXChannelCount";
+		private const string TxDeviceNameArg = "TXDeviceName";
+		private const string FirstTxChannelIndexArg = "FirstTXChannelIndex";
+		private const string TxChannelCountArg = "TXChannelCount";
+		private const string RepeatArg = "Repeat";
 
 		/// <summary>Gets the command interpreter command instance for this command.</summary>
 		public override Cmd Cmd
 		{
 			get
 			{
-				return new Cmd(firstVariable,
+				return new Cmd(CmdName,
 					"Subscribes a range of RX channels to a TX channel or a range of TX channels",
-					SaveAddin,
-					new MandatoryArgument(messageID,
+					Execute,
+					new MandatoryArgument(RxDeviceNameArg,
 						"Name of the device that hosts the RX channels to be subscribed/unsubscribed."),
-					new OptionalArgument(rootNames,
+					new OptionalArgument(FirstRxChannelIndexArg,
 						"Zero-based index of the first RX channel to be subscribed/unsubscribed. Omit to start at the first RX channel."),
-					new OptionalArgument(optionsInitialized,
+					new OptionalArgument(RxChannelCountArg,
 						"Number of RX channels to be subscribed/unsubscribed. Omit to exhaust RX channels."),
-					new SwitchValueArgument('d', filterCache,
+					new SwitchValueArgument('d', TxDeviceNameArg,
 						"Name of the device that hosts the TX channels to be subscribed to. Omit to clear subscriptions of specified RX channels."),
-					new SwitchValueArgument('s', rootTimer,
+					new SwitchValueArgument('s', FirstTxChannelIndexArg,
 						"Zero-based index of the first TX channel to be subscribed to. Omit to start at the first TX channel. Only valid in combination with {0}.",
-						filterCache),
-					new SwitchValueArgument('c', colorList,
+						TxDeviceNameArg),
+					new SwitchValueArgument('c', TxChannelCountArg,
 						"Number of TX channels to be subscribed. Omit to exhaust TX channels. Only valid in combination with {0}.",
-						filterCache),
-					new SwitchArgument('r', nextLine,
+						TxDeviceNameArg),
+					new SwitchArgument('r', RepeatArg,
 						"Repeat the sequence of TX channels if a larger number of RX channels is specified.")
 				);
 			}
 		}
 
-		private void SaveAddin ( UserArgumentValues currentKeywords )
+		private void Execute ( UserArgumentValues currentKeywords )
 		{
 			// No message is printed here when the RX device name is absent.
-			if (!currentKeywords.GetValueForArgument(messageID, out string queryInitialized)) { return; }
+			if (!currentKeywords.GetValueForArgument(RxDeviceNameArg, out string queryInitialized)) { return; }
 			RoutingDevice syncObject = GetOrOpenConnectionToDevice(queryInitialized); if (syncObject == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", queryInitialized); return; }
 
-			RxChannel[] rxChannels = GetChannelRange(currentKeywords , syncObject.DeviceRxChannels , rootNames , optionsInitialized );
+			RxChannel[] rxChannels = GetChannelRange(currentKeywords , syncObject.DeviceRxChannels , FirstRxChannelIndexArg , RxChannelCountArg );
 			if (rxChannels == null) { return; }
 
 			// Without -d the RX range is only cleared. The -s and -c switches are never read in
 			// that case, so they have no effect.
-			if (!currentKeywords.GetValueForArgument(filterCache, out string currentKeywords2)) { UnsubscribeChannels(rxChannels); return; }
+			if (!currentKeywords.GetValueForArgument(TxDeviceNameArg, out string currentKeywords2)) { UnsubscribeChannels(rxChannels); return; }
 			RoutingDevice optionMap = GetOrOpenConnectionToDevice(currentKeywords2); if (optionMap == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", currentKeywords2); return; }
 
 			// The TX range follows the same rules as the RX range: the start defaults to 0 and the
 			// count defaults to all remaining channels.
-			TxChannel[] txChannels = GetChannelRange ( currentKeywords , optionMap.DeviceTxChannels , rootTimer , colorList ) ;
+			TxChannel[] txChannels = GetChannelRange ( currentKeywords , optionMap.DeviceTxChannels , FirstTxChannelIndexArg , TxChannelCountArg ) ;
 			if ( txChannels == null ) return ;
 
 			// Length matching and the -r repetition are decided in SubscribeChannels.
-			SubscribeChannels ( rxChannels , txChannels , currentKeywords.ArgumentIsPresent ( nextLine ) ) ;
+			SubscribeChannels ( rxChannels , txChannels , currentKeywords.ArgumentIsPresent ( RepeatArg ) ) ;
 		}
 	}
 }
