@@ -48,14 +48,14 @@ namespace DanteDotNet.Diagnostics
 			}
 		}
 
-		private void Execute ( UserArgumentValues currentKeywords )
+		private void Execute ( UserArgumentValues args )
 		{
-			var device = GetExistingDeviceFromArg(currentKeywords);
+			var device = GetExistingDeviceFromArg(args);
 			if ( device == null )
 				return ;
 
 			// An unparsable id returns without requesting any change.
-			if (!currentKeywords.GetEnumValueForArgument<SwitchVlanId>(switchVlanIdArg.Name, out SwitchVlanId vlanId ) )
+			if (!args.GetEnumValueForArgument<SwitchVlanId>(switchVlanIdArg.Name, out SwitchVlanId vlanId ) )
 				return ;
 
 			// The attempt is traced at Information, which the source's level admits.

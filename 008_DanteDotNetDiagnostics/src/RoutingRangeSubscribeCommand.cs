@@ -48,27 +48,27 @@ namespace DanteDotNet.Diagnostics
 			}
 		}
 
-		private void Execute ( UserArgumentValues currentKeywords )
+		private void Execute ( UserArgumentValues args )
 		{
 			// No message is printed here when the RX device name is absent.
-			if (!currentKeywords.GetValueForArgument(RxDeviceNameArg, out string queryInitialized)) { return; }
-			RoutingDevice syncObject = GetOrOpenConnectionToDevice(queryInitialized); if (syncObject == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", queryInitialized); return; }
+			if (!args.GetValueForArgument(RxDeviceNameArg, out string rxDeviceName)) { return; }
+			RoutingDevice rxDevice = GetOrOpenConnectionToDevice(rxDeviceName); if (rxDevice == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", rxDeviceName); return; }
 
-			RxChannel[] rxChannels = GetChannelRange(currentKeywords , syncObject.DeviceRxChannels , FirstRxChannelIndexArg , RxChannelCountArg );
+			RxChannel[] rxChannels = GetChannelRange(args , rxDevice.DeviceRxChannels , FirstRxChannelIndexArg , RxChannelCountArg );
 			if (rxChannels == null) { return; }
 
 			// Without -d the RX range is only cleared. The -s and -c switches are never read in
 			// that case, so they have no effect.
-			if (!currentKeywords.GetValueForArgument(TxDeviceNameArg, out string currentKeywords2)) { UnsubscribeChannels(rxChannels); return; }
-			RoutingDevice optionMap = GetOrOpenConnectionToDevice(currentKeywords2); if (optionMap == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", currentKeywords2); return; }
+			if (!args.GetValueForArgument(TxDeviceNameArg, out string txDeviceName)) { UnsubscribeChannels(rxChannels); return; }
+			RoutingDevice txDevice = GetOrOpenConnectionToDevice(txDeviceName); if (txDevice == null) { System.Console.WriteLine("Failed to get or open a connection to \"{0}\".", txDeviceName); return; }
 
 			// The TX range follows the same rules as the RX range: the start defaults to 0 and the
 			// count defaults to all remaining channels.
-			TxChannel[] txChannels = GetChannelRange ( currentKeywords , optionMap.DeviceTxChannels , FirstTxChannelIndexArg , TxChannelCountArg ) ;
+			TxChannel[] txChannels = GetChannelRange ( args , txDevice.DeviceTxChannels , FirstTxChannelIndexArg , TxChannelCountArg ) ;
 			if ( txChannels == null ) return ;
 
 			// Length matching and the -r repetition are decided in SubscribeChannels.
-			SubscribeChannels ( rxChannels , txChannels , currentKeywords.ArgumentIsPresent ( RepeatArg ) ) ;
+			SubscribeChannels ( rxChannels , txChannels , args.ArgumentIsPresent ( RepeatArg ) ) ;
 		}
 	}
 }

@@ -40,26 +40,26 @@ namespace DanteDotNet.Diagnostics
 			}
 		}
 
-		private void Execute ( UserArgumentValues currentKeywords )
+		private void Execute ( UserArgumentValues args )
 		{
 			// The RX device and channel must both resolve; otherwise nothing is requested. A
 			// missing RX channel is reported inside TryGetRxChannel.
-			if ( ! TryGetRxChannel ( currentKeywords , out RoutingDevice
-				                    activeUserData , out RxChannel categoryInstance ) ) return ;
+			if ( ! TryGetRxChannel ( args , out RoutingDevice
+				                    rxDevice , out RxChannel rxChannel ) ) return ;
 
 			// A TX channel index that is given but is no number fails the command, rather than
 			// subscribing to channel 0.
-			if ( currentKeywords.ArgumentIsPresent ( txChannelArg.Name ) &&
-			     ! currentKeywords.GetInt32ValueForArgument ( txChannelArg.Name , out _ ) )
+			if ( args.ArgumentIsPresent ( txChannelArg.Name ) &&
+			     ! args.GetInt32ValueForArgument ( txChannelArg.Name , out _ ) )
 			{ System.Console.WriteLine ( "Invalid TX channel index" ) ; return ; }
 
 			Subscription subscription;
 			// When the TX side does not resolve, the shared empty subscription is sent, which
-			// clears the RX channel. childView and syncObject may then be null.
-			if ( TryGetTxChannel ( currentKeywords , out RoutingDevice childView ,
-			                        out TxChannel syncObject ) )
+			// clears the RX channel. txDevice and txChannel may then be null.
+			if ( TryGetTxChannel ( args , out RoutingDevice txDevice ,
+			                        out TxChannel txChannel ) )
 			{
-				subscription = new Subscription ( childView.Names.ActualName , syncObject.Name );
+				subscription = new Subscription ( txDevice.Names.ActualName , txChannel.Name );
 			}
 			else
 			{
@@ -68,10 +68,10 @@ namespace DanteDotNet.Diagnostics
 
 			// For a cleared subscription the TX side prints as "NULL", e.g. "NULL -> RxDev\@Ch1".
 			string description =
-				DescribeChannel ( childView , syncObject ) + " -> " + DescribeChannel ( activeUserData , categoryInstance );
+				DescribeChannel ( txDevice , txChannel ) + " -> " + DescribeChannel ( rxDevice , rxChannel );
 			// "Requested" only means the request was accepted. The callback reports the actual
 			// outcome separately, when the request completes.
-			if ( categoryInstance.RequestSetSubscription ( new SubscriptionRequest ( subscription )
+			if ( rxChannel.RequestSetSubscription ( new SubscriptionRequest ( subscription )
 				                                               { Callback = request =>
 				                                               {
 					                                               if ( request.WasSuccessful ) System.Console.WriteLine ( "Configured " + description ) ;
@@ -82,43 +82,43 @@ namespace DanteDotNet.Diagnostics
 		}
 
 		private bool TryGetTxChannel (
-			UserArgumentValues currentKeywords ,
-			out RoutingDevice activeUserData ,
-			out TxChannel categoryInstance)
+			UserArgumentValues args ,
+			out RoutingDevice txDevice ,
+			out TxChannel txChannel)
 		{
-			currentKeywords.GetValueForArgument(txDeviceArg.Name, out string line);
+			args.GetValueForArgument(txDeviceArg.Name, out string txDeviceName);
 			// An omitted or unreachable TX device yields null and false, which the caller treats
 			// as a clear.
-			activeUserData = GetOrOpenConnectionToDevice(line); if (activeUserData == null) { categoryInstance = null; return false; }
+			txDevice = GetOrOpenConnectionToDevice(txDeviceName); if (txDevice == null) { txChannel = null; return false; }
 
-			currentKeywords.GetInt32ValueForArgument(txChannelArg.Name, out int queryInitialized);
-			categoryInstance = activeUserData.DeviceTxChannels.GetChannelByIndex((uint)queryInitialized);
-			if ( categoryInstance == null ) { System.Console.WriteLine ( "Failed to recover TX channel of index {0} from {1}",
-				queryInitialized , activeUserData ) ; return false ; }
+			args.GetInt32ValueForArgument(txChannelArg.Name, out int txChannelIndex);
+			txChannel = txDevice.DeviceTxChannels.GetChannelByIndex((uint)txChannelIndex);
+			if ( txChannel == null ) { System.Console.WriteLine ( "Failed to recover TX channel of index {0} from {1}",
+				txChannelIndex , txDevice ) ; return false ; }
 			return true ;
 		}
 
 		private bool TryGetRxChannel (
-			UserArgumentValues currentKeywords ,
-			out RoutingDevice activeUserData ,
-			out RxChannel categoryInstance)
+			UserArgumentValues args ,
+			out RoutingDevice rxDevice ,
+			out RxChannel rxChannel)
 		{
-			currentKeywords.GetValueForArgument ( rxDeviceArg.Name , out string syncObject ) ;
-			activeUserData = GetOrOpenConnectionToDevice ( syncObject ) ;
-			if (activeUserData == null) { categoryInstance = null; return false; }
+			args.GetValueForArgument ( rxDeviceArg.Name , out string rxDeviceName ) ;
+			rxDevice = GetOrOpenConnectionToDevice ( rxDeviceName ) ;
+			if (rxDevice == null) { rxChannel = null; return false; }
 
-			if ( ! currentKeywords.GetInt32ValueForArgument ( rxChannelArg.Name , out int propStore ) )
-			{ System.Console.WriteLine ( "Invalid RX channel index for {0}" , activeUserData ) ; categoryInstance = null ; return false ; }
-			categoryInstance = activeUserData.DeviceRxChannels.GetChannelByIndex((uint)propStore);
-			if ( categoryInstance == null ) { System.Console.WriteLine ( "Failed to recover RX channel of index {0} from {1}",
-				propStore , activeUserData ) ; return false ; }
+			if ( ! args.GetInt32ValueForArgument ( rxChannelArg.Name , out int rxChannelIndex ) )
+			{ System.Console.WriteLine ( "Invalid RX channel index for {0}" , rxDevice ) ; rxChannel = null ; return false ; }
+			rxChannel = rxDevice.DeviceRxChannels.GetChannelByIndex((uint)rxChannelIndex);
+			if ( rxChannel == null ) { System.Console.WriteLine ( "Failed to recover RX channel of index {0} from {1}",
+				rxChannelIndex , rxDevice ) ; return false ; }
 			return true ;
 		}
 
-		private static string DescribeChannel ( RoutingDevice currentKeywords , Channel activeUserData )
+		private static string DescribeChannel ( RoutingDevice device , Channel channel )
 		{
-			if (currentKeywords == null || activeUserData == null) { return "NULL"; }
-			return currentKeywords.Names.ActualName + "\\@" + activeUserData.Name;
+			if (device == null || channel == null) { return "NULL"; }
+			return device.Names.ActualName + "\\@" + channel.Name;
 		}
 	}
 }
