@@ -2,19 +2,19 @@ namespace Diagnostics
 {
     internal sealed class MethodNameCallStackTracker : CallOutCallStackTracker, System.IEquatable<MethodNameCallStackTracker>
     {
-        private readonly string currentKeywords;
+        private readonly string methodName;
 
         public MethodNameCallStackTracker(string methodName)
-            : base(new MethodNameMatcher { currentKeywords = methodName }.Matches)
+            : base(new MethodNameMatcher { methodName = methodName }.Matches)
         {
-            this.currentKeywords = methodName;
+            this.methodName = methodName;
         }
 
         public string MethodName
         {
             get
             {
-                return this.currentKeywords;
+                return this.methodName;
             }
         }
 
@@ -54,16 +54,16 @@ namespace Diagnostics
         public override string ToString()
         {
             // A null keyword prints as empty quotes.
-            return base.ToString() + string.Format("[\"{0}\"]", this.currentKeywords);
+            return base.ToString() + string.Format("[\"{0}\"]", this.methodName);
         }
 
         private sealed class MethodNameMatcher
         {
-            public string currentKeywords;
+            public string methodName;
 
-            internal bool Matches(DispatcherOperationInfo currentKeywords)
+            internal bool Matches(DispatcherOperationInfo operation)
             {
-                return currentKeywords.Name.Contains(this.currentKeywords);
+                return operation.Name.Contains(this.methodName);
             }
         }
     }
