@@ -19,18 +19,18 @@ namespace DanteUpdateServer
 		/// Builds the programming specification for a device, taking the program data directory
 		/// from the lookup when no directory is passed in.
 		/// </summary>
-		public DanteProgrammingSpecification GetProgrammingSpecification(Device device, string categoryMap = null)
+		public DanteProgrammingSpecification GetProgrammingSpecification(Device device, string programDataDirectory = null)
 		{
 			// An explicitly passed directory skips the lookup, so it is used even for devices the
 			// lookup does not support.
-			if (categoryMap == null)
+			if (programDataDirectory == null)
 			{
-				categoryMap = programDataPathLookup.GetProgramDataDirectory(device);
-				if (string.IsNullOrEmpty(categoryMap))
+				programDataDirectory = programDataPathLookup.GetProgramDataDirectory(device);
+				if (string.IsNullOrEmpty(programDataDirectory))
 					throw new ArgumentException("Unsupported device", nameof(device));
 			}
 
-			var fileSet = ProgramDataHelper.GetFilePaths(categoryMap);
+			var fileSet = ProgramDataHelper.GetFilePaths(programDataDirectory);
 			// The reported parameter name differs from this method's parameters; it names the
 			// directory that was being read.
 			if (fileSet == null)

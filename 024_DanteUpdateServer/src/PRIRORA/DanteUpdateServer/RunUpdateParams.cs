@@ -52,15 +52,15 @@ namespace PRIRORA.DanteUpdateServer
 				return null;
 			}
 
-			var middlewareServer = specificationBuilder.GetProgrammingSpecification(targetDevice, UpdateFilesDirectoryPath);
-			middlewareServer.ReloadTargetOnSuccess = ReloadDeviceAfterSuccess;
-			middlewareServer.RunInteractively = RunInteractively;
+			var specification = specificationBuilder.GetProgrammingSpecification(targetDevice, UpdateFilesDirectoryPath);
+			specification.ReloadTargetOnSuccess = ReloadDeviceAfterSuccess;
+			specification.RunInteractively = RunInteractively;
 
 			// Page size is only overridden when given, otherwise the specification keeps its own
 			// default.
-			if (BytesPerProgramDataPage.HasValue) middlewareServer.BytesPerProgramDataPage = BytesPerProgramDataPage.Value;
+			if (BytesPerProgramDataPage.HasValue) specification.BytesPerProgramDataPage = BytesPerProgramDataPage.Value;
 
-			return middlewareServer;
+			return specification;
 		}
 
 		public override string ToString()
