@@ -47,7 +47,7 @@ namespace DanteDotNet.Diagnostics
         /// Only the compact table uses these columns; verbose mode prints every field of each SDP
         /// instead.
         /// </summary>
-        private static readonly Tabulator<Sdp> activeContainer
+        private static readonly Tabulator<Sdp> tabulator
             = new Tabulator<Sdp>(
                 new[]
                 {
@@ -141,7 +141,7 @@ namespace DanteDotNet.Diagnostics
 
             // Table display.
             Console.WriteLine(
-                activeContainer.Tabulate(sdps, false));
+                tabulator.Tabulate(sdps, false));
         }
         private static void PrintSdp(
             Sdp sdp)

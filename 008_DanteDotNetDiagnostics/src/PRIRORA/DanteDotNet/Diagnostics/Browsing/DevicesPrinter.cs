@@ -10,7 +10,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Browsing
         /// The first column set is always shown; the second set is added when verbose output is
         /// requested.
         /// </summary>
-        private static readonly Tabulator<Device> activeContainer
+        private static readonly Tabulator<Device> tabulator
             = new Tabulator<Device>(
                 new[]
                 {
@@ -84,7 +84,7 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Browsing
             Console.WriteLine(
                 "Number of devices: " + number);
             Console.WriteLine(
-                activeContainer.Tabulate(
+                tabulator.Tabulate(
                     devicesArray,
                     verbose));
         }
