@@ -171,7 +171,7 @@ namespace PRIRORA.Diagnostics
             // Creates a finalizable object that re-creates itself from its finalizer, so something
             // runs after every collection that finalizes it and can report which generation was
             // collected.
-            ConfigSite.GenerateAspect();
+            CollectionWatcher.Start();
 
             // Seeds the baselines so the first trace happens only once use has moved by a full
             // delta from startup.
@@ -651,7 +651,7 @@ namespace PRIRORA.Diagnostics
                               GCSettings.LatencyMode);
         }
 
-        private class ConfigSite
+        private class CollectionWatcher
         {
             /// <summary>True once the finalizer thread has been given its debug name.</summary>
             private static bool debugNameSet;
@@ -663,7 +663,7 @@ namespace PRIRORA.Diagnostics
             /// The object allocates a replacement of itself in its finalizer, so one instance is
             /// always pending finalization and this runs after each collection that finalizes it.
             /// </summary>
-            ~ConfigSite()
+            ~CollectionWatcher()
             {
                 // Can't start a new thread while AppDomain is shutting down.
                 if(Environment.HasShutdownStarted)
@@ -682,7 +682,7 @@ namespace PRIRORA.Diagnostics
 
                 // ReSharper disable once UnusedLocal.Local
 #pragma warning disable 169,168, 219
-                var site = new ConfigSite();
+                var site = new CollectionWatcher();
 #pragma warning restore 169,168, 219
                 // Records the highest generation whose count rose since the last run; -1 means no
                 // new collections.
@@ -722,14 +722,14 @@ namespace PRIRORA.Diagnostics
             }
 
             // ReSharper disable once EmptyConstructor
-            public ConfigSite()
+            public CollectionWatcher()
             {
             }
 
-            public static void GenerateAspect()
+            public static void Start()
             {
                 // ReSharper disable once UnusedVariable
-                var site = new ConfigSite();
+                var site = new CollectionWatcher();
             }
         }
     }
