@@ -35,7 +35,7 @@ namespace DanteDotNet.Diagnostics
                 return new Cmd(
                     "Devices",
                     "Print information about devices discovered on the Dante network",
-                    TemplateProcessor,
+                    PrintDevices,
                     new OptionalArgument(
                         ACTIVE_NAME_CONTEXT,
                         "Partial or whole device name to filter by (case insensitive)."),
@@ -61,7 +61,7 @@ namespace DanteDotNet.Diagnostics
         // This will print out the properties of all devices discovered that meet
         // the filtering requirements.
         //
-        private void TemplateProcessor(UserArgumentValues arguments)
+        private void PrintDevices(UserArgumentValues arguments)
         {
             System.Collections.Generic.IEnumerable<Device> devicesEnumerable;
 

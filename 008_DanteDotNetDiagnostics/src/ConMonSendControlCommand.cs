@@ -26,8 +26,8 @@ namespace DanteDotNet.Diagnostics
             return;
 
          // The payload carries the optional user data under the vendor ID. The response is logged
-         // by ReplaceDockingPane.
-         var request = new TxMessageRequest(new TxMessage(deviceName, PriroraVendorId, new MessagePayload(ExtractOptionalData(args)), "Diagnostics.ControlCommand")) { Callback = ReplaceDockingPane };
+         // by TraceResponse.
+         var request = new TxMessageRequest(new TxMessage(deviceName, PriroraVendorId, new MessagePayload(ExtractOptionalData(args)), "Diagnostics.ControlCommand")) { Callback = TraceResponse };
          var pending = request;
          ConMonClient.RequestSendControlMessage(pending, false);
          // The print happens right after the request is queued, so it reports the request and not
@@ -35,7 +35,7 @@ namespace DanteDotNet.Diagnostics
          StandardPrintResult("Request to send control message to " + deviceName, true);
       }
 
-      public static void ReplaceDockingPane(TxMessageRequest request)
+      public static void TraceResponse(TxMessageRequest request)
       {
          Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Response to request to send control message to " + request.Message.DestinationDeviceName + ": " + request.ErrorString);
       }

@@ -31,7 +31,7 @@ namespace DanteDotNet.Diagnostics
 
          // The message is built by the identify factory rather than from user data, so this
          // command takes no data argument.
-         var request = new TxMessageRequest(new IdentifyQueryMessageFactory().BuildMessage(deviceName)) { Callback = ReplaceDockingPane };
+         var request = new TxMessageRequest(new IdentifyQueryMessageFactory().BuildMessage(deviceName)) { Callback = TraceResponse };
          var pending = request;
          // Unlike CONTrol, this call omits the second argument and leaves it to its default.
          ConMonClient.RequestSendControlMessage(pending);
@@ -41,7 +41,7 @@ namespace DanteDotNet.Diagnostics
       /// <summary>
       /// Logs the device's reply when the identify request completes.
       /// </summary>
-      public static void ReplaceDockingPane(TxMessageRequest request)
+      public static void TraceResponse(TxMessageRequest request)
       {
          Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Response to request to send identify message to " + request.Message.DestinationDeviceName + ": " + request.ErrorString);
       }
