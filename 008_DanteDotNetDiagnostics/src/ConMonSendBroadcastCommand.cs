@@ -22,7 +22,7 @@ namespace DanteDotNet.Diagnostics
       void SendBroadcast(UserArgumentValues args)
       {
          // Data is optional and is passed through to the payload unchanged.
-         DeleteConnection(ChannelType.Broadcast, ExtractOptionalData(args));
+         SendMonitoringMessage(ChannelType.Broadcast, ExtractOptionalData(args));
       }
    }
 }

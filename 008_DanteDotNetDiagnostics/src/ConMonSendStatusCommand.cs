@@ -21,7 +21,7 @@ namespace DanteDotNet.Diagnostics
 
         void SendStatus(UserArgumentValues args)
         {
-            DeleteConnection(ChannelType.Status, ExtractOptionalData(args));
+            SendMonitoringMessage(ChannelType.Status, ExtractOptionalData(args));
         }
     }
 }

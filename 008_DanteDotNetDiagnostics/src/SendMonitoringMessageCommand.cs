@@ -18,7 +18,7 @@ namespace DanteDotNet.Diagnostics
       /// <summary>
       /// The message has no destination device, so it goes out on the given monitoring channel.
       /// </summary>
-      protected void DeleteConnection(ChannelType channel, byte[] data)
+      protected void SendMonitoringMessage(ChannelType channel, byte[] data)
       {
          if (channel == ChannelType.Control)
          {
@@ -27,17 +27,17 @@ namespace DanteDotNet.Diagnostics
          }
 
          var request = new TxMessageRequest(new TxMessage(PriroraVendorId,
-                                                       new MessagePayload(data), "Diagnostics.MonitoringCommand")) { Callback = TestDomain };
+                                                       new MessagePayload(data), "Diagnostics.MonitoringCommand")) { Callback = TraceResponse };
 
          var pending = request;
 
-         // The outcome is reported asynchronously through TestDomain. The line below only confirms
+         // The outcome is reported asynchronously through TraceResponse. The line below only confirms
          // the request was issued.
          ConMonClient.RequestSendMonitoringMessage(pending, channel, false);
          StandardPrintResult("Request to send monitoring message on " + channel + " channel", true);
       }
 
-      public static void TestDomain(TxMessageRequest request)
+      public static void TraceResponse(TxMessageRequest request)
       {
          Trace.TraceEvent(System.Diagnostics.TraceEventType.Information, 0, "Response to request to send monitoring message: " + request.ErrorString);
       }
