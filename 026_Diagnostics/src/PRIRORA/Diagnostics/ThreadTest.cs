@@ -29,7 +29,7 @@ namespace PRIRORA.Diagnostics
       // Commands are registered even when startThreads is false, so the threads can still be
       // started later with the Start command.
       CmdInterp.CmdLevel level = Singleton<CmdInterp.Interp>.Instance.FindOrAddLevel("Threadtest", "The Thread Tester.");
-      level.AddCmd(new Cmd("RUntimes", "Show minimum and maximum run times", ListOptions));
+      level.AddCmd(new Cmd("RUntimes", "Show minimum and maximum run times", ShowRunTimes));
       level.AddCmd(new Cmd("REset", "Reset minimum and maximum runtimes", Reset));
       level.AddCmd(new Cmd("Chaos", "Try and cause an unhandled exception", Chaos));
       level.AddCmd(new Cmd("POol", "Show available Threadpool threads", TpStatus));
@@ -196,7 +196,7 @@ namespace PRIRORA.Diagnostics
       Console.WriteLine("Completion Port Threads .. Min:{0} Max{1} Available{2}", minCp, maxCp, availCp);
     }
 
-    private void ListOptions()
+    private void ShowRunTimes()
     {
       Console.WriteLine("{0} High resolution timers", Stopwatch.IsHighResolution ? "Using" : "Not using");
       Console.WriteLine();
