@@ -44,7 +44,7 @@ namespace PRIRORA.DanteSerialUpdate
         /// </summary>
         protected override bool HandleLastReceivedStateChanged(object state, bool isStateFromBulkStatus)
         {
-            UpdateConnection();
+            RaiseSerialDataReceived();
 
             return true;
         }
@@ -55,7 +55,7 @@ namespace PRIRORA.DanteSerialUpdate
 
         public event EventHandler SerialDataReceived;
 
-        private void UpdateConnection()
+        private void RaiseSerialDataReceived()
         {
             // Carries no payload; subscribers must read LastReceivedSerialData.
             SerialDataReceived?.Invoke(this, EventArgs.Empty);
