@@ -51,12 +51,12 @@ namespace DanteDotNet.Diagnostics
                         "DanteDotNet.Diagnostics.ConMon.ProfilerCommand.TraceTardyClientWork" );
 
                     string s = TardyWorkPrinter.Tabulate( tardyWork );
-                    ((Client)ConMonClient).Trace.TraceEvent( System.Diagnostics.TraceEventType.Warning, 0 ,
-                        "{0} has {1} records of tardy work:\n{2}" , ((Client)ConMonClient).Name , tardyWork.Length , s );
+                    ConMonClient.Trace.TraceEvent( System.Diagnostics.TraceEventType.Warning, 0 ,
+                        "{0} has {1} records of tardy work:\n{2}" , ConMonClient.Name , tardyWork.Length , s );
                 }
                 catch (Exception ex)
                 {
-                    ((Client)ConMonClient).Trace.TraceEvent( System.Diagnostics.TraceEventType.Error, 0,
+                    ConMonClient.Trace.TraceEvent( System.Diagnostics.TraceEventType.Error, 0,
                         "TraceTardyClientWork: Exception: {0}", ex );
                     // Rethrows only when the process is set to terminate on unhandled exceptions;
                     // otherwise the error trace is the only record.

@@ -22,7 +22,7 @@ namespace DanteDotNet.Diagnostics
         {
             DanteAPI.DomainHandler.RequestDisconnect(new DomainHandlerRequest
             {
-                Callback = request => Console.WriteLine("Request ({0}) {1}", (object)request, request.WasSuccessful ? (object)"succeeded" : (object)"failed")
+                Callback = request => Console.WriteLine("Request ({0}) {1}", request, request.WasSuccessful ? "succeeded" : "failed")
             });
         }
     }

@@ -30,7 +30,7 @@ namespace DanteDotNet.Diagnostics
             // "Domains: 0".
             if (domainData != null)
             {
-                Console.WriteLine("Domains: {0}", (object)domainData.Count);
+                Console.WriteLine("Domains: {0}", domainData.Count);
                 foreach (DanteDomainInfo danteDomainInfo in domainData)
                 {
                     Console.WriteLine();
@@ -41,7 +41,7 @@ namespace DanteDotNet.Diagnostics
             {
                 Console.WriteLine("No domain data returned");
                 // The handler state is shown to help explain why no data was returned.
-                Console.WriteLine("State is: {0}", (object)DanteAPI.DomainHandler.State);
+                Console.WriteLine("State is: {0}", DanteAPI.DomainHandler.State);
             }
         }
     }

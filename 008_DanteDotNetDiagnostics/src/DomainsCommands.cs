@@ -34,6 +34,6 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// The whole level is added as one nested entry, not as separate commands.
         /// </summary>
-        public void AddToLevel(CmdLevel level) => level.AddCmd((CmdBase)this.domainsLevel);
+        public void AddToLevel(CmdLevel level) => level.AddCmd(domainsLevel);
     }
 }

@@ -19,7 +19,7 @@ namespace DanteDotNet.Diagnostics
             // The port is zero-padded to at least four digits, so port 80 prints as 0080.
             DanteAPI.DomainHandler.RequestGetAddress(new GetAddressRequest()
             {
-                Callback = request => Console.WriteLine("Address is {0}:{1:D4}", (object)request.HostnameOrIpAddress, (object)request.Port)
+                Callback = request => Console.WriteLine("Address is {0}:{1:D4}", request.HostnameOrIpAddress, request.Port)
             });
         }
     }

@@ -28,7 +28,7 @@ namespace DanteDotNet.Diagnostics
             else
             {
                 Console.WriteLine("No domain info returned");
-                Console.WriteLine("State is: {0}", (object)DanteAPI.DomainHandler.State);
+                Console.WriteLine("State is: {0}", DanteAPI.DomainHandler.State);
             }
         }
     }

@@ -14,8 +14,8 @@ namespace DanteDotNet.Diagnostics
 
         public override Cmd Cmd => new Cmd("InitiateConnection", "Initiate a connection to the domain manager", new CmdArgsDelegate(this.Execute), new Argument[2]
         {
-      (Argument) new MandatoryArgument("Username", "User name to connect with"),
-      (Argument) new MandatoryArgument("Password", "Password to connect with")
+      new MandatoryArgument("Username", "User name to connect with"),
+      new MandatoryArgument("Password", "Password to connect with")
         });
 
         private void Execute(UserArgumentValues args)
@@ -32,7 +32,7 @@ namespace DanteDotNet.Diagnostics
             // completes it.
             DanteAPI.DomainHandler.RequestInitiateConnection(new InitiateConnectionRequest(userName, password)
             {
-                Callback = request => Console.WriteLine("Request ({0}) {1}", (object)request, request.WasSuccessful ? (object)"succeeded" : (object)"failed")
+                Callback = request => Console.WriteLine("Request ({0}) {1}", request, request.WasSuccessful ? "succeeded" : "failed")
             });
         }
     }

@@ -15,8 +15,8 @@ namespace DanteDotNet.Diagnostics
 
         public override Cmd Cmd => new Cmd("QueryWritePermission", "Query whether the current user has write permission for a capability on a device", new CmdArgsDelegate(this.Execute), new Argument[2]
         {
-      (Argument) new OptionalArgument("Capability", "The Dante capability"),
-      (Argument) new OptionalArgument("DeviceName", "The name of the device to query")
+      new OptionalArgument("Capability", "The Dante capability"),
+      new OptionalArgument("DeviceName", "The name of the device to query")
         });
 
         private void Execute(UserArgumentValues args)
@@ -56,11 +56,11 @@ namespace DanteDotNet.Diagnostics
             {
                 // A false HasWritePermission is reported as read only, and true as read/write.
                 string str = request.HasWritePermission ? "read/write" : "read only";
-                string device = string.IsNullOrEmpty(request.DeviceName) ? "on a device" : string.Format("on device {0}", (object)request.DeviceName);
-                Console.WriteLine("User has {0} permission for capability {1} {2}", (object)str, (object)request.Capability, (object)device);
+                string device = string.IsNullOrEmpty(request.DeviceName) ? "on a device" : string.Format("on device {0}", request.DeviceName);
+                Console.WriteLine("User has {0} permission for capability {1} {2}", str, request.Capability, device);
             }
             else
-                Console.WriteLine("Failed to query write permissions with {0}", (object)request.ResultString);
+                Console.WriteLine("Failed to query write permissions with {0}", request.ResultString);
         }
     }
 }

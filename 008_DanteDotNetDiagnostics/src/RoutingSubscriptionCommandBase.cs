@@ -113,7 +113,7 @@ namespace DanteDotNet.Diagnostics
 
 		private static void SubscribeOneToOne (RxChannel [ ] rxChannels , System.Collections.Generic.IEnumerable<TxChannel> txChannels)
 		{
-			System.Console.WriteLine("Subscribing {0} RX channels one-to-one with specified TX channels.", (object)rxChannels.Length);
+			System.Console.WriteLine("Subscribing {0} RX channels one-to-one with specified TX channels.", rxChannels.Length);
 			// Zip pairs by position and stops at the shorter sequence. GroupBy reads every pair
 			// before the first batch is built, so a paired TX channel without a host device throws
 			// from BuildSubscription before any request is sent.

@@ -76,7 +76,7 @@ namespace DanteDotNet.Diagnostics
 
             return newRate == 0
                 ? string.Empty
-                : (object)newRate;
+                : newRate;
         }
 
         public static void Print

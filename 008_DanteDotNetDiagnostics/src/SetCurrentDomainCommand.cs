@@ -15,7 +15,7 @@ namespace DanteDotNet.Diagnostics
 
         public override Cmd Cmd => new Cmd("SetCurrentDomain", "Sets the current domain", new CmdArgsDelegate(this.Execute), new Argument[1]
         {
-      (Argument) new MandatoryArgument("Name", "Name of the domain to make current")
+      new MandatoryArgument("Name", "Name of the domain to make current")
         });
 
         private void Execute(UserArgumentValues args)
@@ -29,12 +29,12 @@ namespace DanteDotNet.Diagnostics
             if (tempValue.IsAdHocDomainName())
                 DanteAPI.DomainHandler.RequestSetCurrentDomain(new SetCurrentDomainRequest(DanteDomainUuid.AdHoc)
                 {
-                    Callback = request => Console.WriteLine("Request ({0}) {1}", (object)request, request.WasSuccessful ? (object)"succeeded" : (object)"failed")
+                    Callback = request => Console.WriteLine("Request ({0}) {1}", request, request.WasSuccessful ? "succeeded" : "failed")
                 });
             else
                 DanteAPI.DomainHandler.RequestSetCurrentDomain(new SetCurrentDomainRequest(tempValue)
                 {
-                    Callback = request => Console.WriteLine("Request ({0}) {1}", (object)request, request.WasSuccessful ? (object)"succeeded" : (object)"failed")
+                    Callback = request => Console.WriteLine("Request ({0}) {1}", request, request.WasSuccessful ? "succeeded" : "failed")
                 });
         }
     }

@@ -17,8 +17,8 @@ namespace DanteDotNet.Diagnostics
         /// </summary>
         public override Cmd Cmd => new Cmd("SetManualDdm", "Manually configures a Domain Manager connection, bypassing discovery.", new CmdArgsDelegate(this.Execute), new Argument[2]
         {
-      (Argument) new MandatoryArgument("HostnameOrIpAddress", "Hostname or IP address to connect to"),
-      (Argument) new MandatoryArgument("Port", "Port to connect to")
+      new MandatoryArgument("HostnameOrIpAddress", "Hostname or IP address to connect to"),
+      new MandatoryArgument("Port", "Port to connect to")
         });
 
         private void Execute(UserArgumentValues args)
@@ -33,7 +33,7 @@ namespace DanteDotNet.Diagnostics
                 return;
             DanteAPI.DomainHandler.RequestSetManualDdm(new SetManualDdmRequest(tempValue, (ushort)tempValue1)
             {
-                Callback = request => Console.WriteLine("Request ({0}) {1}", (object)request, request.WasSuccessful ? (object)"succeeded" : (object)"failed")
+                Callback = request => Console.WriteLine("Request ({0}) {1}", request, request.WasSuccessful ? "succeeded" : "failed")
             });
         }
     }

@@ -23,7 +23,7 @@ namespace DanteDotNet.Diagnostics
             // succeeded.
             DanteAPI.DomainHandler.RequestStartDiscovery(new DomainHandlerRequest()
             {
-                Callback = request => Console.WriteLine("Request ({0}) {1}", (object)request, request.WasSuccessful ? (object)"succeeded" : (object)"failed")
+                Callback = request => Console.WriteLine("Request ({0}) {1}", request, request.WasSuccessful ? "succeeded" : "failed")
             });
         }
     }

@@ -16,6 +16,6 @@ namespace DanteDotNet.Diagnostics
         /// <summary>
         /// Reads State directly, unlike the other commands, which wait on a callback.
         /// </summary>
-        private void Execute() => Console.WriteLine("State is: {0}", (object)DanteAPI.DomainHandler.State);
+        private void Execute() => Console.WriteLine("State is: {0}", DanteAPI.DomainHandler.State);
     }
 }

@@ -20,7 +20,7 @@ namespace DanteDotNet.Diagnostics
             // stopping discovery succeeded.
             DanteAPI.DomainHandler.RequestStopDiscovery(new DomainHandlerRequest()
             {
-                Callback = request => Console.WriteLine("Request ({0}) {1}", (object)request, request.WasSuccessful ? (object)"succeeded" : (object)"failed")
+                Callback = request => Console.WriteLine("Request ({0}) {1}", request, request.WasSuccessful ? "succeeded" : "failed")
             });
         }
     }

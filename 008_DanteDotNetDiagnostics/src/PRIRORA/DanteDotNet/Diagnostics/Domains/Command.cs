@@ -19,11 +19,11 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Domains
         /// </summary>
         protected void OutputDanteDomainInfoToConsole(DanteDomainInfo danteDomainInfo)
         {
-            Console.WriteLine("UUID: {0}", (object)danteDomainInfo.Uuid);
-            Console.WriteLine("AccessControlPolicySummary: {0}", (object)danteDomainInfo.AccessControlPolicySummary);
-            Console.WriteLine("Name: {0}", (object)danteDomainInfo.GetCheckedName());
-            Console.WriteLine("ClockSubdomainName: {0}", (object)danteDomainInfo.ClockSubdomainName);
-            Console.WriteLine("Role: {0}", (object)danteDomainInfo.Role);
+            Console.WriteLine("UUID: {0}", danteDomainInfo.Uuid);
+            Console.WriteLine("AccessControlPolicySummary: {0}", danteDomainInfo.AccessControlPolicySummary);
+            Console.WriteLine("Name: {0}", danteDomainInfo.GetCheckedName());
+            Console.WriteLine("ClockSubdomainName: {0}", danteDomainInfo.ClockSubdomainName);
+            Console.WriteLine("Role: {0}", danteDomainInfo.Role);
         }
     }
 }

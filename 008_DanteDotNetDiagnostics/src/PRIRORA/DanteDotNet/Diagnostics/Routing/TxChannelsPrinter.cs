@@ -19,16 +19,16 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Routing
     private static readonly Tabulator<TxChannel> tabulator = new Tabulator<TxChannel>(
       new ColumnDefinition<TxChannel>[]
       {
-        new ColumnDefinition<TxChannel>("num", (ColumnDefinition<TxChannel>.SelectValue) (channel => (object) (channel.Index + 1))),
-        new ColumnDefinition<TxChannel>("name", (ColumnDefinition<TxChannel>.SelectValue) (channel => (object) channel.DebugName)),
-        new ColumnDefinition<TxChannel>("labels", (ColumnDefinition<TxChannel>.SelectValue) (channel => (object) ((IEnumerable<string>) channel.Labels.Values).AsString<string>(false, true, " ")))
+        new ColumnDefinition<TxChannel>("num", channel => channel.Index + 1),
+        new ColumnDefinition<TxChannel>("name", channel => channel.DebugName),
+        new ColumnDefinition<TxChannel>("labels", channel => channel.Labels.Values.AsString<string>(false, true, " "))
       },
       new ColumnDefinition<TxChannel>[]
       {
-        new ColumnDefinition<TxChannel>("disabled", (ColumnDefinition<TxChannel>.SelectValue) (channel => (object) (!channel.IsEnabled).ToCheckMarkString())),
-        new ColumnDefinition<TxChannel>("muted", (ColumnDefinition<TxChannel>.SelectValue) (channel => (object) channel.MuteStatus.ToCheckMarkString())),
-        new ColumnDefinition<TxChannel>("formats", (ColumnDefinition<TxChannel>.SelectValue) (channel => (object) channel.Formats)),
-        new ColumnDefinition<TxChannel>("raw name", (ColumnDefinition<TxChannel>.SelectValue) (channel => (object) channel.Name))
+        new ColumnDefinition<TxChannel>("disabled", channel => (!channel.IsEnabled).ToCheckMarkString()),
+        new ColumnDefinition<TxChannel>("muted", channel => channel.MuteStatus.ToCheckMarkString()),
+        new ColumnDefinition<TxChannel>("formats", channel => channel.Formats),
+        new ColumnDefinition<TxChannel>("raw name", channel => channel.Name)
       });
 
     public static void Print(IEnumerable<TxChannel> txChannels, bool verbose)
@@ -40,8 +40,8 @@ namespace PRIRORA.DanteDotNet.Diagnostics.Routing
         public static void Print(RoutingDevice device, bool verbose)
         {
             PriroraAssert.Assert(device != null);
-            Console.WriteLine("Transmit channels of \"{0}\":", (object)device.Names);
-            TxChannelsPrinter.Print((IEnumerable<TxChannel>)device.DeviceTxChannels.AllChannels, verbose);
+            Console.WriteLine("Transmit channels of \"{0}\":", device.Names);
+            TxChannelsPrinter.Print(device.DeviceTxChannels.AllChannels, verbose);
         }
 
         /// <summary>
