@@ -12,7 +12,7 @@ namespace PRIRORA.DanteDotNet {
                     // The private constructor is only reached through Instance, which already
                     // holds the lock; the check makes a second construction fail rather than
                     // replace the shared instance.
-                    throw new InvalidOperationException(string.Concat((object)GetType(), (object)" has already been initialised"));
+                    throw new InvalidOperationException(string.Concat(GetType(), " has already been initialised"));
                 }
                 instance = this;
             }

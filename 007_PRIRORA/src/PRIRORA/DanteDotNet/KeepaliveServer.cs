@@ -85,7 +85,7 @@ namespace PRIRORA.DanteDotNet {
         public DeviceNetworkStatus? GetDeviceNetworkStatus(string deviceName) {
             PriroraAssert.Assert(!string.IsNullOrEmpty(deviceName), "!string.IsNullOrEmpty(deviceName)");
             RxStatus? e = GetRxStatus(deviceName);
-            return e == null ? (DeviceNetworkStatus?)null : ToNetworkStatus(e.Value);
+            return e == null ? null : ToNetworkStatus(e.Value);
         }
         private RxStatus? GetRxStatus(string deviceName) {
             return FindSubscription(deviceName)?.RxStatus;

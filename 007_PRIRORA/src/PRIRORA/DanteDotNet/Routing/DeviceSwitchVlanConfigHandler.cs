@@ -52,7 +52,7 @@ namespace PRIRORA.DanteDotNet.Routing
                 {
                     // Returns a copy so callers cannot alter the stored array; the elements
                     // themselves are shared.
-                    return switchVlanConfigs == null ? (SwitchVlanConfig[])null : (SwitchVlanConfig[])switchVlanConfigs.Clone();
+                    return switchVlanConfigs == null ? null : (SwitchVlanConfig[])switchVlanConfigs.Clone();
                 }
 
             }
