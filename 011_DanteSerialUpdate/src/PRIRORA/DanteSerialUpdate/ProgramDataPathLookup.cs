@@ -47,7 +47,7 @@ namespace PRIRORA.DanteSerialUpdate
 			// First registered provider whose handler claims the device wins, so registration
 			// order decides ties; every provider's DeviceHandler must be a
 			// ProgrammableDeviceHandler or the cast throws.
-			var found = ProgramDataPathProvidersRegistry.Instance.All.FirstOrDefault(value => ((ProgrammableDeviceHandler) value.DeviceHandler).HandlesDevice(result.DeviceProxy));
+			var found = ProgramDataPathProvidersRegistry.Instance.All.FirstOrDefault(value => value.DeviceHandler.HandlesDevice(result.DeviceProxy));
 			return found?.DirectoryPath;
 		}
 	}
