@@ -53,7 +53,7 @@ namespace PRIRORA.DanteUpdateServer
 			DeviceId deviceId = browsingDevice.SafelyGetDeviceId();
 			// The cast to ByteArrayId is what the null check is made against; a device without a
 			// usable ID is logged and skipped instead of throwing.
-			if ((ByteArrayId) deviceId == null)
+			if (deviceId == null)
 			{
 				TRACE_SOURCE.TraceEvent(TraceEventType.Error, 0, "ConfigureDeviceForMessaging({0}) failed to obtain valid ID from device.", browsingDevice);
 				return;
@@ -118,7 +118,7 @@ namespace PRIRORA.DanteUpdateServer
 		{
 			PriroraAssert.Assert(browsingDevice != null, "browsingDevice != null");
 			DeviceId deviceId = browsingDevice.SafelyGetDeviceId();
-			if ((ByteArrayId) deviceId == null)
+			if (deviceId == null)
 			{
 				TRACE_SOURCE.TraceEvent(TraceEventType.Error, 0, "DeconfigureDeviceForMessaging({0}) failed to obtain valid ID from device.", browsingDevice);
 				return;

@@ -75,7 +75,7 @@ namespace PRIRORA.DanteUpdateServer
 		{
 			DeviceId deviceId = device.SafelyGetDeviceId();
 			// Devices whose id cannot be read are ignored for both add and remove.
-			if ((ByteArrayId)deviceId == null) return;
+			if (deviceId == null) return;
 
 			lock (devices) {
 				if (devices.ContainsKey(deviceId)) return;
@@ -89,7 +89,7 @@ namespace PRIRORA.DanteUpdateServer
 		void RemoveDevice(Device device)
 		{
 			DeviceId deviceId = device.SafelyGetDeviceId();
-			if ((ByteArrayId)deviceId == null) return;
+			if (deviceId == null) return;
 
 			lock (devices) {
 				if (!devices.ContainsKey(deviceId)) return;

@@ -26,7 +26,7 @@ namespace PRIRORA.DanteUpdateServer
 		/// manufacturer id matches the vendor id.
 		/// </summary>
 		static readonly NodeFilter defaultFilter = new NodeFilter(
-			node => node is Device device && ((ByteArrayId)Constants.PriroraVendorId).Equals((ByteArrayId)device.ManufacturerId));
+			node => node is Device device && Constants.PriroraVendorId.Equals(device.ManufacturerId));
 
 		public static NodeFilterProvidersImporter Instance => instance.Value;
 

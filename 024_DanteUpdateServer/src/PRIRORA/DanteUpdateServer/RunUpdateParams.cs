@@ -67,7 +67,7 @@ namespace PRIRORA.DanteUpdateServer
 		{
 			return string.Format("Run update \"{0}\" from {1} (page size: {2}, reload: {3}, interactive: {4})",
 				TargetDeviceName, UpdateFilesDirectoryPath,
-				(BytesPerProgramDataPage.HasValue ? (object)BytesPerProgramDataPage.Value : "unspecified"),
+				(BytesPerProgramDataPage.HasValue ? BytesPerProgramDataPage.Value : "unspecified"),
 				ReloadDeviceAfterSuccess, RunInteractively);
 		}
 
