@@ -100,7 +100,7 @@ namespace Diagnostics
             // Summed as long so that many uint buckets cannot overflow the total.
             Console.WriteLine(
                 "Total calls: {0}",
-                timestampsToCallCounts.Sum(kvp => (long)kvp.Value));
+                timestampsToCallCounts.Sum(kvp => kvp.Value));
 
             if (showVerbose)
             {

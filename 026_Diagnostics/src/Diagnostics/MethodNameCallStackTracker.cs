@@ -41,7 +41,7 @@ namespace Diagnostics
                 return false;
             }
 
-            if ((object)other == (object)this)
+            if (other == this)
             {
                 return true;
             }
