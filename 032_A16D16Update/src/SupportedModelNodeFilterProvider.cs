@@ -24,8 +24,8 @@ namespace A16_D16.Update
             // Non-device nodes give a null model ID here, so the null check below rejects them.
             Id64 modelId = (node as Device)?.ModelId;
 
-            return (ByteArrayId) modelId != null
-                && ModelIds.All.Any(id => ((ByteArrayId) id).Equals((ByteArrayId) modelId));
+            return modelId != null
+                && ModelIds.All.Any(id => id.Equals(modelId));
         }
     }
 }
