@@ -144,8 +144,7 @@ namespace D64.Update
 	internal sealed class D64ProgrammingSession : DanteProgrammingSession
 	{
 		/// <summary>
-		/// ScaleTimeout multiplies by a literal 10 rather than reading this constant, so changing
-		/// this value alone has no effect.
+		/// ScaleTimeout multiplies every overridden timeout by this factor.
 		/// </summary>
 		private const int TimeoutMultiplier = 10;
 
@@ -158,7 +157,7 @@ namespace D64.Update
 		{
 			// Multiplies ticks, so the result keeps sub-millisecond precision. A base timeout of 2
 			// s becomes 20 s. A very large base value can overflow the 64-bit tick count.
-			return new TimeSpan(timeout.Ticks * 10L);
+			return new TimeSpan(timeout.Ticks * TimeoutMultiplier);
 		}
 
 		/// <summary>

@@ -11,7 +11,7 @@ namespace A32.Update
     internal sealed class A32ProgrammingSession : DanteProgrammingSession
     {
         /// <summary>
-        /// ExtendTimeout multiplies by a literal 10, so changing this constant alone has no effect.
+        /// ExtendTimeout multiplies every overridden timeout by this factor.
         /// </summary>
         private const int TimeoutMultiplier = 10;
 
@@ -24,7 +24,7 @@ namespace A32.Update
         {
             // Scales in ticks, so 5 s gives 50 s; a ticks value above one tenth of long.MaxValue
             // overflows.
-            return new TimeSpan(timeout.Ticks * 10L);
+            return new TimeSpan(timeout.Ticks * TimeoutMultiplier);
         }
 
         public override TimeSpan StartDownloadCommandTimeout
