@@ -28,8 +28,7 @@ namespace DanteDotNet.Diagnostics
          // The payload carries the optional user data under the vendor ID. The response is logged
          // by TraceResponse.
          var request = new TxMessageRequest(new TxMessage(deviceName, PriroraVendorId, new MessagePayload(ExtractOptionalData(args)), "Diagnostics.ControlCommand")) { Callback = TraceResponse };
-         var pending = request;
-         ConMonClient.RequestSendControlMessage(pending, false);
+         ConMonClient.RequestSendControlMessage(request, false);
          // The print happens right after the request is queued, so it reports the request and not
          // the device's reply.
          StandardPrintResult("Request to send control message to " + deviceName, true);

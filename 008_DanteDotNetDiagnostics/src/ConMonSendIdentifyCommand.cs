@@ -32,9 +32,8 @@ namespace DanteDotNet.Diagnostics
          // The message is built by the identify factory rather than from user data, so this
          // command takes no data argument.
          var request = new TxMessageRequest(new IdentifyQueryMessageFactory().BuildMessage(deviceName)) { Callback = TraceResponse };
-         var pending = request;
          // Unlike CONTrol, this call omits the second argument and leaves it to its default.
-         ConMonClient.RequestSendControlMessage(pending);
+         ConMonClient.RequestSendControlMessage(request);
          StandardPrintResult("Request to send identify message to " + deviceName, true);
       }
 

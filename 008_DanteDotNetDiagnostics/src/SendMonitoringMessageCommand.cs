@@ -29,11 +29,9 @@ namespace DanteDotNet.Diagnostics
          var request = new TxMessageRequest(new TxMessage(PriroraVendorId,
                                                        new MessagePayload(data), "Diagnostics.MonitoringCommand")) { Callback = TraceResponse };
 
-         var pending = request;
-
          // The outcome is reported asynchronously through TraceResponse. The line below only confirms
          // the request was issued.
-         ConMonClient.RequestSendMonitoringMessage(pending, channel, false);
+         ConMonClient.RequestSendMonitoringMessage(request, channel, false);
          StandardPrintResult("Request to send monitoring message on " + channel + " channel", true);
       }
 
