@@ -80,8 +80,7 @@ namespace PRIRORA.Diagnostics.Timing
         return "No profiling information yet";
       }
 
-      string strReport = $"avg = {allTimes.Average():N3}, min {allTimes.Min():N3}, max {allTimes.Max():N3}, samples {allTimes.Count}.";
-      return strReport;
+      return $"avg = {allTimes.Average():N3}, min {allTimes.Min():N3}, max {allTimes.Max():N3}, samples {allTimes.Count}.";
     }
 
     /// <summary>
