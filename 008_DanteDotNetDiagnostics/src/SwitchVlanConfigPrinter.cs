@@ -44,8 +44,8 @@ namespace DanteDotNet.Diagnostics
         {
             // Each device is paired with its rows before printing, so the configurations are read
             // from the handler once per device.
-            foreach (FormInfo<RoutingDevice, VlanConfigRow[]> deviceConfigs in devices.Select(
-                         device => new FormInfo<RoutingDevice, VlanConfigRow[]>(device, VlanConfigRow.FromDevice(device))))
+            foreach (DeviceConfigsPair<RoutingDevice, VlanConfigRow[]> deviceConfigs in devices.Select(
+                         device => new DeviceConfigsPair<RoutingDevice, VlanConfigRow[]>(device, VlanConfigRow.FromDevice(device))))
             {
                 // A null array means the device reported no supported configurations; an empty
                 // array still prints a header and an empty table.
