@@ -20,11 +20,11 @@ namespace DanteDotNet.Diagnostics
         /// These names must match the argument names registered in Cmd, because the handler looks
         /// values up by these strings.
         /// </summary>
-        private const string ACTIVE_NAME_CONTEXT = "name";
-        private const string ACTIVE_DEVICE_HANDLER  = "deviceId";
-        private const string ACTIVE_SHOW_ALL_CONTENT    = "all";
-        private const string ACTIVE_NAME_VERBOSE  = "verbose";
-        private const string ACTIVE_NAME_LOST_CONTENT = "invalidated";
+        private const string NameArg = "name";
+        private const string DeviceIdArg  = "deviceId";
+        private const string AllArg    = "all";
+        private const string VerboseArg  = "verbose";
+        private const string InvalidatedArg = "invalidated";
 
         #endregion
 
@@ -37,23 +37,23 @@ namespace DanteDotNet.Diagnostics
                     "Print information about devices discovered on the Dante network",
                     PrintDevices,
                     new OptionalArgument(
-                        ACTIVE_NAME_CONTEXT,
+                        NameArg,
                         "Partial or whole device name to filter by (case insensitive)."),
                     new SwitchValueArgument(
                         'd',
-                        ACTIVE_DEVICE_HANDLER,
+                        DeviceIdArg,
                         "Partial or whole device ID to filter by (case insensitive on hex characters)."),
                     new SwitchArgument(
                         'a',
-                        ACTIVE_SHOW_ALL_CONTENT,
+                        AllArg,
                         "All devices (not just Dante-enabled)."),
                     new SwitchArgument(
                         'v',
-                        ACTIVE_NAME_VERBOSE,
+                        VerboseArg,
                         "Display verbose information about devices."),
                     new SwitchArgument(
                         'i',
-                        ACTIVE_NAME_LOST_CONTENT,
+                        InvalidatedArg,
                         "Invalidated devices, i.e. once valid but since reported missing by the browser."));
             }
         }
@@ -66,7 +66,7 @@ namespace DanteDotNet.Diagnostics
             System.Collections.Generic.IEnumerable<Device> devicesEnumerable;
 
             // Filter the selection of devices to be displayed.
-            if(arguments.ArgumentIsPresent(ACTIVE_NAME_LOST_CONTENT))
+            if(arguments.ArgumentIsPresent(InvalidatedArg))
             {
                 Console.WriteLine(
                     "Filtering by invalidation status.");
@@ -78,7 +78,7 @@ namespace DanteDotNet.Diagnostics
             }
 
             // Filters are chained lazily and nothing is evaluated until the ToArray call below.
-            if (arguments.GetValueForArgument(ACTIVE_NAME_CONTEXT, out var filterString))
+            if (arguments.GetValueForArgument(NameArg, out var filterString))
             {
                 // Both sides are lowercased, so "amp" matches a device named "Stage AMP 2".
                 filterString = filterString.ToLower();
@@ -91,7 +91,7 @@ namespace DanteDotNet.Diagnostics
                                                                             .Contains(filterString));
             }
 
-            if (arguments.GetValueForArgument(ACTIVE_DEVICE_HANDLER, out var deviceIdFilter))
+            if (arguments.GetValueForArgument(DeviceIdArg, out var deviceIdFilter))
             {
                 deviceIdFilter = deviceIdFilter.ToLower();
                 Console.WriteLine(
@@ -117,14 +117,14 @@ namespace DanteDotNet.Diagnostics
             //
             // Unless everything is requested, we only care about Dante-enabled devices.
             //
-            if (!arguments.ArgumentIsPresent(ACTIVE_SHOW_ALL_CONTENT))
+            if (!arguments.ArgumentIsPresent(AllArg))
             {
                 // This filter is applied last, so the name and ID filters above also see non-Dante
                 // devices before they are dropped here.
                 devicesEnumerable = devicesEnumerable.Where(device => device.IsDanteEnabled);
             }
 
-            var verboseRequested = arguments.ArgumentIsPresent(ACTIVE_NAME_VERBOSE);
+            var verboseRequested = arguments.ArgumentIsPresent(VerboseArg);
 
             // A natural sort puts "Amp2" before "Amp10"; the array is built once here, so the
             // printer sees a fixed snapshot.

@@ -16,9 +16,9 @@ namespace DanteDotNet.Diagnostics
         /// These names must match the arguments registered in Cmd, as the handler looks values up
         /// by string.
         /// </summary>
-        private const string ACTIVE_NAME_CONTEXT = "name";
-        private const string ACTIVE_NAME_VERBOSE  = "verbose";
-        private const string ACTIVE_NAME_LOST_CONTENT = "invalidated";
+        private const string NameArg = "name";
+        private const string VerboseArg  = "verbose";
+        private const string InvalidatedArg = "invalidated";
 
         #endregion
 
@@ -31,15 +31,15 @@ namespace DanteDotNet.Diagnostics
                     "Print information about SDPs discovered on the Dante network",
                     SDPsProcessor,
                     new OptionalArgument(
-                        ACTIVE_NAME_CONTEXT,
+                        NameArg,
                         "Partial or whole session name to filter by (case insensitive)."),
                     new SwitchArgument(
                         'v',
-                        ACTIVE_NAME_VERBOSE,
+                        VerboseArg,
                         "Display verbose information about SDPs."),
                     new SwitchArgument(
                         'i',
-                        ACTIVE_NAME_LOST_CONTENT,
+                        InvalidatedArg,
                         "Invalidated SDPs, i.e. once valid but since reported missing by the browser."));
             }
         }
@@ -80,7 +80,7 @@ namespace DanteDotNet.Diagnostics
             System.Collections.Generic.IEnumerable<Sdp> sdpsEnumerable;
             // Invalidated SDPs come from a separate source, so the switch replaces the set instead
             // of narrowing it.
-            if (arguments.ArgumentIsPresent(ACTIVE_NAME_LOST_CONTENT))
+            if (arguments.ArgumentIsPresent(InvalidatedArg))
             {
                 sdpsEnumerable = Sdp.GetAllInvalidSdpDescriptors();
             }
@@ -91,7 +91,7 @@ namespace DanteDotNet.Diagnostics
 
             // The filter is matched against the lowercased session name, so case is ignored on
             // both sides.
-            if (arguments.GetValueForArgument(ACTIVE_NAME_CONTEXT, out var filterString))
+            if (arguments.GetValueForArgument(NameArg, out var filterString))
             {
                 filterString = filterString.ToLower();
                 Console.WriteLine(
@@ -104,7 +104,7 @@ namespace DanteDotNet.Diagnostics
                                                                      .Contains(filterString));
             }
 
-            var verboseRequested = arguments.ArgumentIsPresent(ACTIVE_NAME_VERBOSE);
+            var verboseRequested = arguments.ArgumentIsPresent(VerboseArg);
 
             // Sorted naturally by session name, so "Ch2" comes before "Ch10".
             PrintSDPs(sdpsEnumerable.OrderBy(d => d.Session.Name, 
