@@ -250,7 +250,7 @@ namespace PRIRORA.CmdInterp
 
         /// <summary>
         /// Runs the lines of the file named after <paramref name="batchSwitch"/> in the program's
-        /// arguments, read as switch groups by <see cref="PageSet"/>.
+        /// arguments, read as switch groups by <see cref="SwitchLines"/>.
         /// </summary>
         private void RunBatchFile(string[] args, string batchSwitch)
         {
@@ -271,7 +271,7 @@ namespace PRIRORA.CmdInterp
                 }
             }
             string fileName;
-            if (!groups.QuoteSolution(batchSwitch.TrimStart('-')[0], out fileName))
+            if (!groups.TryGetSwitchValue(batchSwitch.TrimStart('-')[0], out fileName))
             {
                 return;
             }

@@ -16,7 +16,7 @@ namespace PRIRORA.CmdInterp
         private readonly Dictionary<string, string> positionalValues;
 
         /// <summary>
-        /// The switches given, one line per "-" group as <see cref="PageSet"/> reads them: "av" for
+        /// The switches given, one line per "-" group as <see cref="SwitchLines"/> reads them: "av" for
         /// "-av", "n value" for "-n value".
         /// </summary>
         private readonly List<string> switchLines;
@@ -98,7 +98,7 @@ namespace PRIRORA.CmdInterp
                 return true;
             }
             var arg = FindSwitch(argumentName);
-            return arg != null && switchLines.AddWindow(arg.Letter);
+            return arg != null && switchLines.HasSwitch(arg.Letter);
         }
 
         /// <summary>The text given for a positional argument or a switch with a value.</summary>
@@ -111,7 +111,7 @@ namespace PRIRORA.CmdInterp
             var arg = FindSwitch(argumentName);
             if (arg is SwitchValueArgument)
             {
-                return switchLines.QuoteSolution(arg.Letter, out value);
+                return switchLines.TryGetSwitchValue(arg.Letter, out value);
             }
             value = null;
             return false;
