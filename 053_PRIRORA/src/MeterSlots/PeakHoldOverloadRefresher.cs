@@ -6,7 +6,7 @@ namespace MeterSlots
     /// <summary>
     /// Class to encapsulate peak hold and overload functionality
     /// </summary>
-    internal class PeakHoldOverloadRefresher : BitmapSerializer
+    internal class PeakHoldOverloadRefresher : MeterSlotValues
     {
         private long m_PeakHoldTimestamp;
         private long m_OverloadTimestamp;
@@ -17,9 +17,9 @@ namespace MeterSlots
         }
 
         /// <inheritdoc />
-        protected override void UnregisterPage()
+        protected override void OnSlotValSet()
         {
-            base.UnregisterPage();
+            base.OnSlotValSet();
 
             // Fields flagged as manually updated are left untouched, so the caller's values are
             // not overwritten.
@@ -40,9 +40,9 @@ namespace MeterSlots
         /// </summary>
         private void UpdatePeakHold()
         {
-            if (SaveBuilder > PeakHoldVal || Stopwatch.GetTimestamp() - m_PeakHoldTimestamp > BitmapSerializer.ListOptions)
+            if (SlotVal > PeakHoldVal || Stopwatch.GetTimestamp() - m_PeakHoldTimestamp > MeterSlotValues.PeakHoldTicks)
             {
-                PeakHoldVal = SaveBuilder;
+                PeakHoldVal = SlotVal;
 
                 m_PeakHoldTimestamp = Stopwatch.GetTimestamp();
             }
@@ -54,13 +54,13 @@ namespace MeterSlots
         /// </summary>
         private void UpdateOverload()
         {
-            if (SaveBuilder >= 1.0)
+            if (SlotVal >= 1.0)
             {
                 Overload = true;
 
                 m_OverloadTimestamp = Stopwatch.GetTimestamp();
             }
-            else if (Overload && Stopwatch.GetTimestamp() - m_OverloadTimestamp > BitmapSerializer.SortEditor)
+            else if (Overload && Stopwatch.GetTimestamp() - m_OverloadTimestamp > MeterSlotValues.OverloadHoldTicks)
             {
                 Overload = false;
             }

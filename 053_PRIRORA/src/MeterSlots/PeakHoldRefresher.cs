@@ -6,7 +6,7 @@ namespace MeterSlots
     /// <summary>
     /// Class to encapsulate peak hold functionality
     /// </summary>
-    internal class PeakHoldRefresher : BitmapSerializer
+    internal class PeakHoldRefresher : MeterSlotValues
     {
         private long m_PeakHoldTimestamp;
 
@@ -16,9 +16,9 @@ namespace MeterSlots
         }
 
         /// <inheritdoc />
-        protected override void UnregisterPage()
+        protected override void OnSlotValSet()
         {
-            base.UnregisterPage();
+            base.OnSlotValSet();
 
             if (!ManuallyUpdatedFields.HasFlag(ManuallyUpdatedFields.PeakHoldVal))
             {
@@ -30,9 +30,9 @@ namespace MeterSlots
         {
             // The held peak takes a new value when the level goes above it or when the hold
             // interval in Stopwatch ticks has expired, and the hold timer then restarts.
-            if (SaveBuilder > PeakHoldVal || Stopwatch.GetTimestamp() - m_PeakHoldTimestamp > BitmapSerializer.ListOptions)
+            if (SlotVal > PeakHoldVal || Stopwatch.GetTimestamp() - m_PeakHoldTimestamp > MeterSlotValues.PeakHoldTicks)
             {
-                PeakHoldVal = SaveBuilder;
+                PeakHoldVal = SlotVal;
 
                 m_PeakHoldTimestamp = Stopwatch.GetTimestamp();
             }

@@ -13,7 +13,7 @@ namespace PRIRORA.MeterSlotsLib
         static readonly SeverityTraceSource Log = new SeverityTraceSource("MeterValuesCache");
 
         private readonly MeteringProfile meteringProfile;
-        private readonly global::MeterSlots.BitmapSerializer[,] meterSlots;
+        private readonly global::MeterSlots.MeterSlotValues[,] meterSlots;
         
         /// <summary>
         /// Create a meter slot cache.
@@ -29,7 +29,7 @@ namespace PRIRORA.MeterSlotsLib
 
             // First index is the meter type, second the slot; every access below checks both
             // against the profile before indexing.
-            meterSlots = new global::MeterSlots.BitmapSerializer[meteringProfile.MaxTypes,meteringProfile.MaxSlots];
+            meterSlots = new global::MeterSlots.MeterSlotValues[meteringProfile.MaxTypes,meteringProfile.MaxSlots];
             for (int m = 0; m < meteringProfile.MaxTypes; m++)
             {
                 for (int n = 0; n < meteringProfile.MaxSlots; n++)
@@ -54,7 +54,7 @@ namespace PRIRORA.MeterSlotsLib
             for (var m = 0; m < meteringProfile.MaxTypes; m++)
             {
                 for (var n = 0; n < meteringProfile.MaxSlots; n++)
-                    meterSlots[m, n].DisposeEditor();
+                    meterSlots[m, n].Clear();
             }
         }
 
@@ -69,7 +69,7 @@ namespace PRIRORA.MeterSlotsLib
             // IndexOutOfRangeException.
             if (meteringProfile.MeterSpecificationIsInRange(meterEntry))
             {
-                return meterSlots[meterEntry.MeterType, meterEntry.MeterNum].SaveBuilder;
+                return meterSlots[meterEntry.MeterType, meterEntry.MeterNum].SlotVal;
             }
 
             Log.TraceEvent(TraceEventType.Error, 0, "GetRawMeterValue({0}): meter specification is out of range.", meterEntry);
@@ -89,7 +89,7 @@ namespace PRIRORA.MeterSlotsLib
             if (meteringProfile.MeterSpecificationIsInRange(meterEntry))
             {
                 var v = meterSlots[meterEntry.MeterType, meterEntry.MeterNum];
-                return new[] { v.SaveBuilder, v.PeakHoldVal };
+                return new[] { v.SlotVal, v.PeakHoldVal };
             }
 
             Log.TraceEvent(TraceEventType.Error, 0, "GetRawAndPeakMeterValue({0}): meter specification is out of range.", meterEntry);
@@ -142,7 +142,7 @@ namespace PRIRORA.MeterSlotsLib
             if (meteringProfile.MeterSpecificationIsInRange(meterEntry))
             {
                 var v = meterSlots[meterEntry.MeterType, meterEntry.MeterNum];
-                return new MeterSlotContents(v.SaveBuilder, v.PeakHoldVal, v.Overload);
+                return new MeterSlotContents(v.SlotVal, v.PeakHoldVal, v.Overload);
             }
 
             // The message names GetRawAndPeakMeterValue, so an out-of-range log line from this
@@ -213,7 +213,7 @@ namespace PRIRORA.MeterSlotsLib
             if (meteringProfile.MeterSpecificationIsInRange(meterType, slot))
             {
                 var it = meterSlots[meterType, slot];
-                it.SaveBuilder = value;
+                it.SlotVal = value;
 
                 // A false overload clears the flag only when not latching; with latching on, an
                 // earlier true stays set until ResetLatchedOverload clears it.
@@ -252,7 +252,7 @@ namespace PRIRORA.MeterSlotsLib
             if (meteringProfile.MeterSpecificationIsInRange(meterType, slot))
             {
                 var it = meterSlots[meterType, slot];
-                it.SaveBuilder = value;
+                it.SlotVal = value;
                 it.PeakHoldVal = peak;
                 // Unlike UpdateMeter, the overload flag is written as given, so a false here
                 // clears a latched overload whatever LatchOverloads says.
@@ -281,7 +281,7 @@ namespace PRIRORA.MeterSlotsLib
             {
                 // Only the level is written: peak, overload and the manually updated bits keep
                 // their previous values.
-                meterSlots[meterType, slot].SaveBuilder = value;
+                meterSlots[meterType, slot].SlotVal = value;
             }
             else
             {

@@ -99,7 +99,7 @@ namespace PRIRORA.MeterSlotsLib
         /// Logarithmic meters get peak hold only, Linear meters also get overload timing, and any
         /// other format gets the plain base behaviour.
         /// </summary>
-        internal Func<global::MeterSlots.BitmapSerializer> DecideRefreshMethod()
+        internal Func<global::MeterSlots.MeterSlotValues> DecideRefreshMethod()
         {
             switch (SignalFormat)
             {
@@ -108,7 +108,7 @@ namespace PRIRORA.MeterSlotsLib
                 case SignalFormat.Linear:
                     return () => { return new global::MeterSlots.PeakHoldOverloadRefresher(); };
                 default:
-                    return () => { return new global::MeterSlots.BitmapSerializer(); };
+                    return () => { return new global::MeterSlots.MeterSlotValues(); };
             }
         }
 

@@ -9,7 +9,7 @@ namespace MeterSlots
     /// Subclasses (PeakHoldRefresher, PeakHoldOverloadRefresher) refresh the peak and overload
     /// each time a level is written.
     /// </summary>
-    internal class BitmapSerializer
+    internal class MeterSlotValues
     {
         private double m_Level = double.NaN;
 
@@ -21,7 +21,7 @@ namespace MeterSlots
         /// <summary>
         /// Peak hold time in Stopwatch ticks; the infinity setting holds for int.MaxValue seconds.
         /// </summary>
-        protected static double ListOptions =>
+        protected static double PeakHoldTicks =>
             Stopwatch.Frequency * (Singleton<MeterSettings>.Instance.PeakHoldDuration == MeterSettings.PeakHoldInfinity
                 ? int.MaxValue
                 : Singleton<MeterSettings>.Instance.PeakHoldDuration);
@@ -29,7 +29,7 @@ namespace MeterSlots
         /// <summary>
         /// Overload hold time in Stopwatch ticks; the infinity setting holds for int.MaxValue seconds.
         /// </summary>
-        protected static double SortEditor =>
+        protected static double OverloadHoldTicks =>
             Stopwatch.Frequency * (Singleton<MeterSettings>.Instance.OverloadHoldDuration == MeterSettings.OverLoadInfinity
                 ? int.MaxValue
                 : Singleton<MeterSettings>.Instance.OverloadHoldDuration);
@@ -37,7 +37,7 @@ namespace MeterSlots
         /// <summary>
         /// Current level. A level flagged as manually updated is kept, but the refresh still runs.
         /// </summary>
-        public double SaveBuilder
+        public double SlotVal
         {
             get { return m_Level; }
             internal set
@@ -47,7 +47,7 @@ namespace MeterSlots
                     m_Level = value;
                 }
 
-                UnregisterPage();
+                OnSlotValSet();
             }
         }
 
@@ -58,9 +58,9 @@ namespace MeterSlots
         /// <summary>
         /// Clears level, peak and overload.
         /// </summary>
-        public void DisposeEditor()
+        public void Clear()
         {
-            SaveBuilder = double.NaN;
+            SlotVal = double.NaN;
             PeakHoldVal = double.NaN;
             Overload = false;
         }
@@ -68,7 +68,7 @@ namespace MeterSlots
         /// <summary>
         /// Called after every level write.
         /// </summary>
-        protected virtual void UnregisterPage()
+        protected virtual void OnSlotValSet()
         {
         }
     }
