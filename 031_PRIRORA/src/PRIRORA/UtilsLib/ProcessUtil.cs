@@ -8,7 +8,7 @@ namespace PRIRORA.UtilsLib
 {
     /// <summary>
     /// Facts about the running process and its machine, and the development settings kept in
-    /// ConfigFiles\ProcessUtil.cfg (see Utils.LineManager). The settings file is used only once the
+    /// ConfigFiles\ProcessUtil.cfg (see Utils.GlobalSettingsFile). The settings file is used only once the
     /// product file structure is known; until then the settings keep their defaults.
     /// </summary>
     public static class ProcessUtil
@@ -145,8 +145,8 @@ namespace PRIRORA.UtilsLib
         {
             if (!SupportsGlobalSettingsFiles) return false;
             return filePath == null
-                ? Utils.LineManager.SaveGlobalSettings(GlobalSettings)
-                : Utils.LineManager.SaveGlobalSettings(GlobalSettings, filePath);
+                ? Utils.GlobalSettingsFile.SaveGlobalSettings(GlobalSettings)
+                : Utils.GlobalSettingsFile.SaveGlobalSettings(GlobalSettings, filePath);
         }
 
         private static GlobalSettings GlobalSettings
@@ -158,7 +158,7 @@ namespace PRIRORA.UtilsLib
                     if (sm_GlobalSettings == null)
                     {
                         if (!SupportsGlobalSettingsFiles) return new GlobalSettings();
-                        sm_GlobalSettings = Utils.LineManager.LoadGlobalSettings() ?? new GlobalSettings();
+                        sm_GlobalSettings = Utils.GlobalSettingsFile.LoadGlobalSettings() ?? new GlobalSettings();
                     }
                     return sm_GlobalSettings;
                 }

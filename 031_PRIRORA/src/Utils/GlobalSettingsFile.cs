@@ -8,7 +8,7 @@ namespace Utils
     /// <summary>
     /// Reads and writes GlobalSettings at one fixed path, built from SystemFilePaths.ConfigFileDir.
     /// </summary>
-    internal static class LineManager
+    internal static class GlobalSettingsFile
     {
         //----------
         // fields
@@ -18,7 +18,7 @@ namespace Utils
 
         //----------
 
-        static LineManager()
+        static GlobalSettingsFile()
         {
             // Computed once, so a later change to ConfigFileDir does not move the file.
             configFile = Path.Combine(SystemFilePaths.ConfigFileDir, ConfigFileDefaultName + ".cfg");
