@@ -33,7 +33,7 @@ namespace NetworkIOUpdater
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
-    public partial class DialogService : Application
+    public partial class App : Application
     {
         private static UpdaterAssigner s_assigner;
         #region Static Members
@@ -50,7 +50,7 @@ namespace NetworkIOUpdater
         /// See http://msdn.microsoft.com/en-us/library/k9x6w0hc.aspx
         /// for details.
         /// </summary>
-        static DialogService()
+        static App()
         {
             Trace = new SeverityTraceSource("NetworkIOUpdater.App");
             // The cryptography provider is set in the static constructor, so it is in place before

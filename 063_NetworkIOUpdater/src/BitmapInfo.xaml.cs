@@ -16,7 +16,7 @@ namespace NetworkIOUpdater
 
         protected override void OnClosed(System.EventArgs e)
         {
-            DialogService.Trace.TraceEvent(TraceEventType.Information, 0, "MainWindow closed.");
+            App.Trace.TraceEvent(TraceEventType.Information, 0, "MainWindow closed.");
             base.OnClosed(e);
             // Closing this window ends the whole application, whatever the shutdown mode, so no
             // other window keeps the process alive.

@@ -23,7 +23,7 @@ using Xunit;
 namespace NetworkIO.Tests.NetworkIOUpdater
 {
     /// <summary>
-    /// The Updater's start (063 DialogService.OnStartup) in its own domain on the stand-in Dante network.
+    /// The Updater's start (063 App.OnStartup) in its own domain on the stand-in Dante network.
     /// </summary>
     /// <remarks>
     /// The test host's name and the Updater's product family name the files the Console tests store
@@ -33,7 +33,7 @@ namespace NetworkIO.Tests.NetworkIOUpdater
     public class UpdaterStartTests
     {
         /// <summary>
-        /// DialogService's static constructor and OnStartup's non-visual calls in their order (DialogService
+        /// App's static constructor and OnStartup's non-visual calls in their order (App
         /// derives from WPF's Application, which Mono lacks); StartCommandInterpreter is private, so its
         /// lines are written out. An A16.D16 and an SB 32.24 are on the stand-in network before it.
         /// </summary>
