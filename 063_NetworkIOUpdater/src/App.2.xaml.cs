@@ -151,7 +151,7 @@ namespace NetworkIOUpdater
                 var form = new FormService();
                 form.Load();
 
-                MainWindow = new BitmapInfo { DataContext = form };
+                MainWindow = new MainWindow { DataContext = form };
                 MainWindow.Show();
 
                 PRIRORA.UtilsLib.LifetimeManagement.InformEndInit();

@@ -7,9 +7,9 @@ namespace NetworkIOUpdater
     /// <summary>
     ///     Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class BitmapInfo : Window
+    public partial class MainWindow : Window
     {
-        public BitmapInfo()
+        public MainWindow()
         {
             this.InitializeComponent();
         }
