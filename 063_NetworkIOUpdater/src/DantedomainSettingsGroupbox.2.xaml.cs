@@ -8,9 +8,9 @@ using PRIRORA.WpfCustomControls;
 
 namespace NetworkIOUpdater
 {
-    public partial class ViewDesigner
+    public partial class DanteDomainSettingsGroupBox
     {
-        public ViewDesigner()
+        public DanteDomainSettingsGroupBox()
         {
             InitializeComponent();
         }
