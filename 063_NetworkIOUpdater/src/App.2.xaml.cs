@@ -148,7 +148,7 @@ namespace NetworkIOUpdater
                 Singleton<ModalDialog>.Instance.InitStandAloneClient(new UpdaterModalDialogDisplay());
                 PRIRORA.VirtualKeyboard.KeyboardWindow.Init();
 
-                var form = new FormService();
+                var form = new UpdaterMainViewModel();
                 form.Load();
 
                 MainWindow = new MainWindow { DataContext = form };

@@ -10,9 +10,9 @@ namespace NetworkIOUpdater
 	/// Groups the Dante domain manager connection controls and binds each one to its network
 	/// function under the "DanteDomains." prefix.
 	/// </summary>
-	public class ClientInvoker : ContainerViewModel
+	public class DanteDomainsSettingsViewModel : ContainerViewModel
 	{
-		public ClientInvoker()
+		public DanteDomainsSettingsViewModel()
 		{
 			AddChildren(
 				DdmNameOrIpAddress   = new ValueDisplayStringViewModel(),

@@ -74,8 +74,8 @@ namespace NetworkIOUpdater
                 return;
             }
 
-            // Does nothing unless the DataContext is a ClientInvoker.
-            ClientInvoker viewModel = this.DataContext as ClientInvoker;
+            // Does nothing unless the DataContext is a DanteDomainsSettingsViewModel.
+            DanteDomainsSettingsViewModel viewModel = this.DataContext as DanteDomainsSettingsViewModel;
 
             if (viewModel == null)
             {

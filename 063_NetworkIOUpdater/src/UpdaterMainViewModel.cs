@@ -9,21 +9,21 @@ namespace NetworkIOUpdater
 	/// <summary>
 	/// Provides a common access point to the top level settings and versioning dialog controls.
 	/// </summary>
-	internal sealed class FormService : ContainerViewModel
+	internal sealed class UpdaterMainViewModel : ContainerViewModel
 	{
-		public FormService()
+		public UpdaterMainViewModel()
 		{
 			// Settings and Versions are assigned inside the AddChildren call, so each child is
 			// registered the moment its property is set.
 			AddChildren(
-				Settings = new MenuItemOptions(),
+				Settings = new UpdaterSettingsViewModel(),
 				Versions = new UpdateViewModel(
 					new DanteUpdater(
 						new LineContext())
 					));
 		}
 
-		public MenuItemOptions Settings { get; }
+		public UpdaterSettingsViewModel Settings { get; }
 
 		public UpdateViewModel Versions { get; }
 	}

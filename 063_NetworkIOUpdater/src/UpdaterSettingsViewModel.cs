@@ -3,25 +3,25 @@ using PRIRORA.UIFramework.Assigner;
 
 namespace NetworkIOUpdater
 {
-	public class MenuItemOptions : ContainerViewModel
+	public class UpdaterSettingsViewModel : ContainerViewModel
 	{
-		private readonly ClientInvoker currentOptions;
+		private readonly DanteDomainsSettingsViewModel danteDomains;
 
-		public MenuItemOptions()
+		public UpdaterSettingsViewModel()
 		{
 			AddChildren(
-				currentOptions = new ClientInvoker());
+				danteDomains = new DanteDomainsSettingsViewModel());
 		}
 
 		/// <summary>
-		/// Exposes the single ClientInvoker created in the constructor; it never changes
+		/// Exposes the single DanteDomainsSettingsViewModel created in the constructor; it never changes
 		/// afterwards.
 		/// </summary>
-		public ClientInvoker DanteDomainsViewModel
+		public DanteDomainsSettingsViewModel DanteDomainsViewModel
 		{
 			get
 			{
-				return currentOptions;
+				return danteDomains;
 			}
 		}
 	}
