@@ -27,8 +27,8 @@ namespace NetworkIOUpdater
         internal static void Initialise()
         {
             // The local host provider is registered first, so that later steps asking for the
-            // local host get DeviceInfo.
-            Singleton<LocalHostProviderManager>.Instance.RegisterLocalHostProvider(new DeviceInfo());
+            // local host get UpdaterLocalHostProvider.
+            Singleton<LocalHostProviderManager>.Instance.RegisterLocalHostProvider(new UpdaterLocalHostProvider());
             CoreComponentsImporter.Initialise();
             // Core components are built with NicsSpecificationProvider, which steers network
             // configuration towards link-local addressing.

@@ -11,7 +11,7 @@ namespace NetworkIOController
         /// </summary>
         internal static void Initialise()
         {
-            Singleton<LocalHostProviderManager>.Instance.RegisterLocalHostProvider(new ControlResolver());
+            Singleton<LocalHostProviderManager>.Instance.RegisterLocalHostProvider(new ControllerLocalHostProvider());
 
             CoreComponentsImporter.Initialise();
 

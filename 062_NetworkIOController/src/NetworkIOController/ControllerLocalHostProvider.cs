@@ -4,12 +4,12 @@ using PRIRORA.SolraLor.Groups;
 
 namespace NetworkIOController
 {
-    public class ControlResolver : IProvidesLocalHost
+    public class ControllerLocalHostProvider : IProvidesLocalHost
     {
         private readonly Host _host;
         private readonly GroupingID _hostGrpId;
 
-        public ControlResolver()
+        public ControllerLocalHostProvider()
         {
             _hostGrpId = new GroupingID();
             // The local host has a fixed name and a placeholder device ID, "None", so the

@@ -11,9 +11,9 @@ namespace NetworkIOUpdater
     /// <summary>
     /// Provides <see cref="Host"/> decoding for this host.
     /// </summary>
-    public class DeviceInfo : IProvidesLocalHost
+    public class UpdaterLocalHostProvider : IProvidesLocalHost
     {
-        public DeviceInfo()
+        public UpdaterLocalHostProvider()
         {
             // A fresh GroupingID is created per instance. Code that compares grouping ids
             // therefore sees this host as separate from any other group.
