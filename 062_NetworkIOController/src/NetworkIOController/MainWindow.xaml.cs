@@ -15,9 +15,9 @@ namespace NetworkIOController
     /// <summary>
     /// Interaction logic for MainWindow.xaml
     /// </summary>
-    public partial class EmulatorTable : Window
+    public partial class MainWindow : Window
     {
-        public EmulatorTable()
+        public MainWindow()
         {
             InitializeComponent();
             // Turns off touch press-and-hold so a long touch is not taken as a right-click.

@@ -31,7 +31,7 @@ namespace NetworkIO.Tests.DanteStageBoxGUI
     [Collection("Console")]
     public class StageBoxViewModelTests
     {
-        /// <summary>The four handlers, registered in one call as 062's PackageSite registers them.</summary>
+        /// <summary>The four handlers, registered in one call as 062's App registers them.</summary>
         private static readonly Lazy<ClassificationsHandler[]> Handlers = new Lazy<ClassificationsHandler[]>(() =>
         {
             var handlers = new ClassificationsHandler[]

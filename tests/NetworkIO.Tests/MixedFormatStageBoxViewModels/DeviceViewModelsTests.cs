@@ -46,7 +46,7 @@ namespace NetworkIO.Tests.MixedFormatStageBoxViewModels
             public bool CanBeWrittenTo => true;
         }
 
-        /// <summary>As 062's PackageSite registers them (the stage box handlers of 022/071/074 aside).</summary>
+        /// <summary>As 062's App registers them (the stage box handlers of 022/071/074 aside).</summary>
         private static readonly Lazy<ClassificationsHandler[]> Registered = new Lazy<ClassificationsHandler[]>(() =>
         {
             var handlers = new ClassificationsHandler[]

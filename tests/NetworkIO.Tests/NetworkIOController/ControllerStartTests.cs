@@ -18,8 +18,8 @@ namespace NetworkIO.Tests.NetworkIOController
     public class ControllerStartTests
     {
         /// <summary>
-        /// PackageSite's static constructor and OnStartup up to the classification handlers, in their
-        /// order (PackageSite derives from WPF's Application, which Mono cannot load), with an A16.D16
+        /// App's static constructor and OnStartup up to the classification handlers, in their
+        /// order (App derives from WPF's Application, which Mono cannot load), with an A16.D16
         /// an SB 32.24 and a D64 on the stand-in network before it.
         /// </summary>
         public sealed class Controller : ProgramRunner

@@ -27,7 +27,7 @@ using Xunit;
 namespace NetworkIO.Tests.SB_32_24ViewModels
 {
     /// <summary>
-    /// 074's view models as the Controller joins them: its two handlers registered as PackageSite
+    /// 074's view models as the Controller joins them: its two handlers registered as 062's App
     /// registers them, and each control named by its attribute after a parameter of 072's driver,
     /// whose value it then shows. The view models' constructors need WPF's dispatcher and do not run here.
     /// </summary>

@@ -20,7 +20,7 @@ namespace NetworkIOController
     /// <summary>
     /// Interaction logic for App.xaml
     /// </summary>
-    public partial class PackageSite : Application
+    public partial class App : Application
     {
         private static readonly SeverityTraceSource s_trace;
 
@@ -41,7 +41,7 @@ namespace NetworkIOController
         /// Program.Init and the trace source all exist before OnStartup runs. The design-time early
         /// return leaves s_trace null.
         /// </summary>
-        static PackageSite()
+        static App()
         {
             if (PRIRORA.UtilsLib.Platform.ProcessUtil.IsInDesignMode)
             {
@@ -134,11 +134,11 @@ namespace NetworkIOController
 
             // The DataContext is set before Load, so bindings see the tree as it fills.
             var deviceTreeViewModel = new ControllerMainViewModel();
-            var emulatorTable = new EmulatorTable();
-            emulatorTable.DataContext = deviceTreeViewModel;
+            var mainWindow = new MainWindow();
+            mainWindow.DataContext = deviceTreeViewModel;
             deviceTreeViewModel.Load();
 
-            Current.MainWindow = emulatorTable;
+            Current.MainWindow = mainWindow;
             Current.MainWindow.MinHeight = 768;
             Current.MainWindow.MinWidth = 1305;
 
