@@ -8,19 +8,19 @@ namespace NetworkIOController
     /// This component takes a set of Ios and their network addresses,
     /// and displays this data in a table format.
     /// </summary>
-    public partial class DiskSite : UserControl
+    public partial class DevicesView : UserControl
     {
         /// <summary>
         /// A Dependency Property for the SortDevicesCommand
         /// </summary>
         public static readonly System.Windows.DependencyProperty SortDevicesCommandProperty =
             System.Windows.DependencyProperty.Register(nameof(SortDevicesCommand), typeof(ICommand),
-                typeof(DiskSite));
+                typeof(DevicesView));
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="DiskSite"/> class.
+        /// Initializes a new instance of the <see cref="DevicesView"/> class.
         /// </summary>
-        public DiskSite() { this.InitializeComponent(); }
+        public DevicesView() { this.InitializeComponent(); }
 
         /// <summary>
         /// Gets or sets the SortDevicesCommand
