@@ -16,7 +16,7 @@ using Xunit;
 namespace NetworkIO.Tests.SB_16_12
 {
     /// <summary>
-    /// 069's DriverComposer as the Controller's LoaderTrait runs it: a browsed SB 16.12 node gets the
+    /// 069's DriverComposer as the Controller's ControllerDriverComposer runs it: a browsed SB 16.12 node gets the
     /// driver of its model, built, browsed and integrated by the environment's builder.
     /// </summary>
     [Collection("Console")]
