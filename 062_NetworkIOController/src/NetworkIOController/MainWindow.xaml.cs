@@ -34,7 +34,7 @@ namespace NetworkIOController
         //
         private Key GetEffectiveKey(KeyEventArgs e) =>
             e.Key == Key.System ? e.SystemKey : e.Key;
-        public void FormatOutline(Key key)
+        public void HandleKeyPress(Key key)
         {
             TabControl detectedTabControl = GuiNavigation.FindChild<TabControl>(this.mainView, "FocusViewTabControlName");
             StageBoxFocusView detectedvalueView = GuiNavigation.FindChild<StageBoxFocusView>(this.mainView, "DetailsView");
@@ -66,7 +66,7 @@ namespace NetworkIOController
         }
 
         private void HandleKey(Key key) =>
-            FormatOutline(key);
+            HandleKeyPress(key);
         private void MainWindow_OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
             // NumPad arrows may arrive as Key.System; using the effective key keeps them
@@ -94,7 +94,7 @@ namespace NetworkIOController
                     break;
             }
 
-            // Non-arrow keys fall to the default case in FormatOutline, so this only marks them
+            // Non-arrow keys fall to the default case in HandleKeyPress, so this only marks them
             // handled.
             HandleKey(key);
             e.Handled = true;
