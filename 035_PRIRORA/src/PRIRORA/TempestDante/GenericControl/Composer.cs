@@ -16,9 +16,9 @@ namespace PRIRORA.TempestDante.GenericControl
     {
         public Composer()
         {
-            ExtractAssembly();
+            RegisterRefreshDanteDevicesFunction();
         }
-        private void ExtractAssembly()
+        private void RegisterRefreshDanteDevicesFunction()
         {
             // The instance is discarded; keeping it alive depends on the constructor registering
             // itself elsewhere.
@@ -28,7 +28,7 @@ namespace PRIRORA.TempestDante.GenericControl
                 0,
                 0,
                 new string[] { "Rfsh", "Refresh Dante" },
-                FreeAssembly,
+                RefreshDanteDevices,
                 default,
                 default,
                 LedStatus.Flash
@@ -40,7 +40,7 @@ namespace PRIRORA.TempestDante.GenericControl
         /// <summary>
         /// Runs each time the switch is triggered, restarting device discovery.
         /// </summary>
-        private void FreeAssembly()
+        private void RefreshDanteDevices()
         {
             ServiceDiscoveryManager.Instance.BrowseInvoke();
         }

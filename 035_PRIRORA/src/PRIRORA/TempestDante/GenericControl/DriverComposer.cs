@@ -9,18 +9,18 @@ namespace PRIRORA.TempestDante.GenericControl
     {
         public static void ComposeDriver()
         {
-            RemoveMenuItem();
+            RegisterRefreshDanteDevicesFunction();
         }
 
-        private static void RemoveMenuItem()
+        private static void RegisterRefreshDanteDevicesFunction()
         {
             // Registers a control with the short label "Rfsh" and long label "Refresh Dante", its
-            // indicator light set On; pressing it calls JoinPane.
+            // indicator light set On; pressing it calls RefreshDanteDevices.
             new EventTriggerSwitchAssignerFunction("RefreshDanteDevices", AssignerRegularity.PerAssigner, 0, 0,
-                new[] { "Rfsh", "Refresh Dante" }, JoinPane, null, null, LedStatus.On, LedColourType.NotSet);
+                new[] { "Rfsh", "Refresh Dante" }, RefreshDanteDevices, null, null, LedStatus.On, LedColourType.NotSet);
         }
 
-        private static void JoinPane()
+        private static void RefreshDanteDevices()
         {
             // Pressing the control starts a fresh browse for Dante devices and channels.
             ServiceDiscoveryManager.Instance.BrowseInvoke();
