@@ -39,7 +39,7 @@ namespace PRIRORA.TalbeVik
 
             public int IndentLevel { get => indentLevel; set => indentLevel = value; }
 
-            internal void FormatOutline(int indent)
+            internal void Show(int indent)
             {
                 // Pads on the left to the longest name plus four spaces per nesting level, so
                 // names line up on the right. Example: longest name 10 at level 2 gives width 18.
@@ -103,7 +103,7 @@ namespace PRIRORA.TalbeVik
             Console.WriteLine("Init Times:");
             foreach (var time in timings)
             {
-                time.FormatOutline(max);
+                time.Show(max);
             }
         }
     }
