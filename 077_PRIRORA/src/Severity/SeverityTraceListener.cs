@@ -6,12 +6,12 @@ namespace Severity
     /// <summary>
     /// Канал трассировки, выводящий сообщения в консоль
     /// </summary>
-    class PaneService : ConsoleTraceListener
+    class SeverityTraceListener : ConsoleTraceListener
     {
         /// <summary>
         /// Конструктор канала
         /// </summary>
-        public PaneService()
+        public SeverityTraceListener()
             : base()
         {
         }

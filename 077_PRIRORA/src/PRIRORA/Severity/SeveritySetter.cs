@@ -57,14 +57,14 @@ namespace PRIRORA.Severity
             var stem = Process.GetCurrentProcess().ProcessName + (extraLogIdentifier ?? string.Empty) + "_" +
                 DateTime.Now.ToString("yyyy_MM_dd_HH_mm_ss", CultureInfo.InvariantCulture);
             m_logFileWriter = new LogFileWriter(this, dir, stem);
-            FileListener = new global::Severity.PaneService { Writer = m_logFileWriter, Name = "SeverityFile" };
+            FileListener = new global::Severity.SeverityTraceListener { Writer = m_logFileWriter, Name = "SeverityFile" };
             AddListener(FileListener);
         }
 
         /// <summary>Sends every source's events to <paramref name="consoleWriter"/> too.</summary>
         public void LateInit(TextWriter consoleWriter)
         {
-            AddListener(new global::Severity.PaneService { Writer = consoleWriter, Name = "SeverityConsole" });
+            AddListener(new global::Severity.SeverityTraceListener { Writer = consoleWriter, Name = "SeverityConsole" });
         }
 
         /// <summary>Joins a source that is not a <see cref="SeverityTraceSource"/> to the listeners.</summary>
