@@ -24,7 +24,7 @@ namespace PRIRORA.TalbeVik.Platform.Cryptography
             trace.TraceEvent(TraceEventType.Verbose, 0, "Encrypt ({0})", protectionScope);
             return protectionScope == ProtectionScope.Universal
                 ? AesCryptography.Encrypt(input, password)
-                : ToolboxFactory.AttachCondition(input, password, protectionScope);
+                : DpapiCryptography.Encrypt(input, password, protectionScope);
         }
 
         public string Decrypt(string input, string password = null, ProtectionScope protectionScope = ProtectionScope.Universal)
@@ -32,7 +32,7 @@ namespace PRIRORA.TalbeVik.Platform.Cryptography
             trace.TraceEvent(TraceEventType.Verbose, 0, "Decrypt ({0})", protectionScope);
             return protectionScope == ProtectionScope.Universal
                 ? AesCryptography.Decrypt(input, password)
-                : ToolboxFactory.GenerateDialog(input, password, protectionScope);
+                : DpapiCryptography.Decrypt(input, password, protectionScope);
         }
     }
 }

@@ -10,11 +10,11 @@ namespace TalbeVik.Platform
     /// <summary>
     /// Provides helper functionality to protect settings that contain sensitive information.
     /// </summary>
-    internal static class ToolboxFactory
+    internal static class DpapiCryptography
     {
         private static readonly byte[] salt;
 
-        static ToolboxFactory()
+        static DpapiCryptography()
         {
             // Select the salt of the product family
             if (Options.IsBroadcastFamily)
@@ -48,7 +48,7 @@ namespace TalbeVik.Platform
         /// <param name="entropyValue">A constant value used for calculating the entropy.</param>
         /// <param name="protectionScope">The scope of the symmetric encryption key.</param>
         /// <returns>Encypted string representation of input.</returns>
-        public static string AttachCondition(string plainText, string entropyValue, ProtectionScope protectionScope)
+        public static string Encrypt(string plainText, string entropyValue, ProtectionScope protectionScope)
         {
             // Encrypt string using DPAPI
             return Convert.ToBase64String(ProtectedData.Protect(Pad(Encoding.Unicode.GetBytes(plainText), 16), GetEntropy(entropyValue), ToDataProtectionScope(protectionScope)));
@@ -61,7 +61,7 @@ namespace TalbeVik.Platform
         /// <param name="entropyValue">A constant value used for calculating the entropy.</param>
         /// <param name="protectionScope">The scope of the symmetric encryption key.</param>
         /// <returns>Decypted text content of input encrypted string.</returns>
-        public static string GenerateDialog(string encryptedText, string entropyValue, ProtectionScope protectionScope)
+        public static string Decrypt(string encryptedText, string entropyValue, ProtectionScope protectionScope)
         {
             // Decrypt string using DPAPI
             var decrypted = Unpad(ProtectedData.Unprotect(Convert.FromBase64String(encryptedText), GetEntropy(entropyValue), ToDataProtectionScope(protectionScope)));
