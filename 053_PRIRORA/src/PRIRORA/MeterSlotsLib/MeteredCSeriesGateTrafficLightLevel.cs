@@ -11,11 +11,11 @@ namespace PRIRORA.MeterSlotsLib
     {
         private MeterFormatConverter.SingleMeterBarInfo m_MeterInfo;
 
-        private enum ConditionContext
+        private enum GateState
         {
             OffLocked, OffNoHost, OffLink, OnIdleMute, OnNoHost
         }
-        private ConditionContext m_ConditionContext;
+        private GateState m_GateState;
 
         private const double c_kOffLocked = 1.0;
         private const double c_kOffNoHost = 2.0;
@@ -26,7 +26,7 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public MeteredCSeriesGateTrafficLightLevel()
         {
-            m_ConditionContext = ConditionContext.OnNoHost;
+            m_GateState = GateState.OnNoHost;
         }
 
         /// <inheritdoc />
@@ -52,8 +52,8 @@ namespace PRIRORA.MeterSlotsLib
             {
                 // Closed lights for OffLocked and OffLink, transition lights for OffNoHost and
                 // OffLink, so OffLink shows both; OnNoHost lights nothing.
-                return ( m_ConditionContext == ConditionContext.OffLocked ||
-                         m_ConditionContext == ConditionContext.OffLink 
+                return ( m_GateState == GateState.OffLocked ||
+                         m_GateState == GateState.OffLink 
                        ) ? 1.0 : 0.0;
             }
         }
@@ -63,8 +63,8 @@ namespace PRIRORA.MeterSlotsLib
         {
             get
             {
-                return (m_ConditionContext == ConditionContext.OffNoHost ||
-                        m_ConditionContext == ConditionContext.OffLink
+                return (m_GateState == GateState.OffNoHost ||
+                        m_GateState == GateState.OffLink
                        ) ? 1.0 : 0.0;
             }
         }
@@ -74,7 +74,7 @@ namespace PRIRORA.MeterSlotsLib
         {
             get
             {
-                return (m_ConditionContext == ConditionContext.OnIdleMute) ? 1.0 : 0.0;
+                return (m_GateState == GateState.OnIdleMute) ? 1.0 : 0.0;
             }
         }
 
@@ -104,28 +104,28 @@ namespace PRIRORA.MeterSlotsLib
 
             if (Double.IsNaN(condition))
             {
-                m_ConditionContext = ConditionContext.OnNoHost;
+                m_GateState = GateState.OnNoHost;
             }
             else
             {
                 // Only the exact codes 1, 2, 3 and 4 map to named states; any other value,
                 // including 0, is treated as OnNoHost.
-                m_ConditionContext = condition.Equals(c_kOffLocked)
-                    ? ConditionContext.OffLocked
+                m_GateState = condition.Equals(c_kOffLocked)
+                    ? GateState.OffLocked
                     : condition.Equals(c_kOffNoHost)
-                        ? ConditionContext.OffNoHost
+                        ? GateState.OffNoHost
                         : condition.Equals(c_kOffLink)
-                            ? ConditionContext.OffLink
+                            ? GateState.OffLink
                             : condition.Equals(c_kOnIdleMute)
-                                ? ConditionContext.OnIdleMute
-                                : ConditionContext.OnNoHost;  // Default case due to legacy compatibility, may send 0 for on idle or on no host
+                                ? GateState.OnIdleMute
+                                : GateState.OnNoHost;  // Default case due to legacy compatibility, may send 0 for on idle or on no host
             }
         }
 
         /// <inheritdoc />
         public void Reset()
         {
-            m_ConditionContext = ConditionContext.OnNoHost;
+            m_GateState = GateState.OnNoHost;
         }
     }
 }
