@@ -80,7 +80,7 @@ namespace PRIRORA.D64.ViewModels
         {
             // Subscribed before the channel view models exist, so the handler must not run until
             // construction has finished.
-            SampleRate.ValueChanged += SaveAspect;
+            SampleRate.ValueChanged += OnSampleRateChanged;
             // Two supplies numbered by BuildCollection; one temperature sensor follows.
             Psus = BuildCollection<PsuViewModel>(2, number => new PsuViewModel { Number = number });
             TemperatureSensors = BuildCollection<TemperatureSensorViewModel>(1, number => new TemperatureSensorViewModel() { Number = number });
@@ -100,7 +100,7 @@ namespace PRIRORA.D64.ViewModels
         /// Recomputes which digital pairs are enabled whenever the sample rate changes. At any
         /// other rate every pair is enabled.
         /// </summary>
-        void SaveAspect(object sender, EventArgs e)
+        void OnSampleRateChanged(object sender, EventArgs e)
         {
             foreach (var channel in AesChannels.AesInputPairs)
             {
