@@ -31,7 +31,7 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public double DecibelLevel
         {
-            get { return (double) m_DecibelLevel; }
+            get { return m_DecibelLevel; }
             private set { m_DecibelLevel = value; }
         }
 

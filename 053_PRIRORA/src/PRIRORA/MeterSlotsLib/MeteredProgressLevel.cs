@@ -45,7 +45,7 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public double Progress
         {
-            get { return (double) m_Value; }
+            get { return m_Value; }
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public double SignalLevelDecibels
         {
-            get { return (double)m_SignalLevelDecibels; }
+            get { return m_SignalLevelDecibels; }
             private set { m_SignalLevelDecibels = value; }
         }
 
@@ -48,7 +48,7 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public double PeakLevelDecibels
         {
-            get { return (double) m_PeakLevelDecibels; }
+            get { return m_PeakLevelDecibels; }
             private set { m_PeakLevelDecibels = value; }
         }
 

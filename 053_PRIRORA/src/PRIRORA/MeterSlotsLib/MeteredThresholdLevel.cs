@@ -37,7 +37,7 @@ namespace PRIRORA.MeterSlotsLib
         /// </summary>
         public double ThresholdDb
         {
-            get { return (double) m_ThresholdDb; }
+            get { return m_ThresholdDb; }
             set
             {
                 // The threshold is recalculated only when the dB value actually changes.
