@@ -20,7 +20,7 @@ namespace PRIRORA.TalbeVik.Cryptography
 
                     using (var cryptoStream = new CryptoStream(outputStream, aes.CreateEncryptor(aes.Key, aes.IV), CryptoStreamMode.Write))
                     {
-                        using (var streamWriter = new StreamWriter((Stream)cryptoStream))
+                        using (var streamWriter = new StreamWriter(cryptoStream))
                         {
                             streamWriter.Write(input);
                         }
@@ -45,10 +45,9 @@ namespace PRIRORA.TalbeVik.Cryptography
 
                     using (var cryptoStream = new CryptoStream(inputStream, aes.CreateDecryptor(aes.Key, aes.IV), CryptoStreamMode.Read))
                     {
-                        using (var streamReader = new StreamReader((Stream)cryptoStream))
+                        using (var streamReader = new StreamReader(cryptoStream))
                         {
-                            string output = streamReader.ReadToEnd();
-                            return output;
+                            return streamReader.ReadToEnd();
                         }
                     }
                 }

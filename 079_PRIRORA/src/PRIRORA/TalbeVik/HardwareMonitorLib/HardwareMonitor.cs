@@ -151,7 +151,7 @@ namespace PRIRORA.TalbeVik.HardwareMonitorLib
 			}
 			foreach (ISensor item in findSensorsVisitor.Found)
 			{
-				Console.WriteLine("Hardware: {0}, Type {1}, Name {2}", (object)item.Hardware.HardwareType, (object)item.SensorType, (object)item.Name);
+				Console.WriteLine("Hardware: {0}, Type {1}, Name {2}", item.Hardware.HardwareType, item.SensorType, item.Name);
 			}
 		}
 
