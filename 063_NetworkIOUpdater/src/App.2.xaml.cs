@@ -90,7 +90,7 @@ namespace NetworkIOUpdater
                     (
                         "NetworkIOUpdater",
                         PRIRORA.UtilsLib.ProcessUtil.IsInDevelopmentMode,
-                        2450
+                        TelnetAndSeverityInit.NetworkIoUpdaterPort
                     );
 
                 isTalbeVikInitialised = true;

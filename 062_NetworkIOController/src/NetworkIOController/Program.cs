@@ -80,7 +80,7 @@ namespace NetworkIOController
             // development mode.
             if (PRIRORA.UtilsLib.ProcessUtil.IsInDevelopmentMode)
             {
-                new TelnetListener(2451);
+                new TelnetListener(PRIRORA.TalbeVik.Initialisation.TelnetAndSeverityInit.NetworkIoControllerPort);
 
                 consoleWriter.AddWriter(new TelnetWriter());
 
