@@ -139,8 +139,8 @@ namespace NetworkIOController
             deviceTreeViewModel.Load();
 
             Current.MainWindow = mainWindow;
-            Current.MainWindow.MinHeight = 768;
-            Current.MainWindow.MinWidth = 1305;
+            Current.MainWindow.MinHeight = DanteUserSettingsUtils.MainWindowMinHeight;
+            Current.MainWindow.MinWidth = DanteUserSettingsUtils.MainWindowMinWidth;
 
             // The saved size and position are applied only when the window is not maximized. A
             // maximized window keeps its default restore bounds.
