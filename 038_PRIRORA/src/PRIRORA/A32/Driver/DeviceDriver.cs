@@ -1,4 +1,4 @@
-using boxTray = PRIRORA.MixedFormatStageBox.Driver;
+using MixedFormatDriver = PRIRORA.MixedFormatStageBox.Driver;
 using DanteFacade;
 using PRIRORA;
 using PRIRORA.IODevice;
@@ -16,9 +16,9 @@ namespace PRIRORA.A32.Driver
     /// Defines a <c>class</c> representing a <see cref="DeviceDriver"/>.
 	/// </summary>
 	[DeviceClassificationAttribute("A32", false)]
-	[boxTray.DeviceSpecification(32, 32, new ushort[] { }, false, 0, 0, true, 0, 0, 1, 2, 0, ImplementsPriroraConMonProtocol = true)]
+	[MixedFormatDriver.DeviceSpecification(32, 32, new ushort[] { }, false, 0, 0, true, 0, 0, 1, 2, 0, ImplementsPriroraConMonProtocol = true)]
 	[DeviceContracts]
-	public sealed class DeviceDriver : boxTray.DeviceDriver
+	public sealed class DeviceDriver : MixedFormatDriver.DeviceDriver
 	{
         // All setup is done by the stage box base driver; this type only overrides its options.
         public DeviceDriver(IHostsDevices host, ushort indexOnHost) : base(host, indexOnHost) { }
