@@ -4,12 +4,12 @@ namespace Utils
     /// Immutable pair whose equality and hash cover both values, so it can serve as a dictionary
     /// key.
     /// </summary>
-    sealed class PcitureTable<T0, T1>
+    sealed class IdAttributePair<T0, T1>
     {
         readonly T0 idValue;
         readonly T1 attributeValue;
 
-        public PcitureTable(T0 id, T1 attribute)
+        public IdAttributePair(T0 id, T1 attribute)
         {
             this.idValue = id;
             this.attributeValue = attribute;
@@ -35,7 +35,7 @@ namespace Utils
         public override bool Equals(object obj)
         {
             // A null or differently typed argument yields false.
-            var t = obj as PcitureTable<T0, T1>;
+            var t = obj as IdAttributePair<T0, T1>;
             return 
                 t != null && 
                 System.Collections.Generic.EqualityComparer<T0>.Default.Equals(idValue, t.idValue) &&
