@@ -28,10 +28,10 @@ namespace PRIRORA.UtilsLib.Platform
          PriroraAssert.Assert(handle != null);
 
          // Attach attach event and detach events to the "UsbControllerDevice" query
-         var diskAttribute = new DiskAttribute(CreateAttachEvent(handle), CreateDetachEvent(handle));
+         var eventWatchers = new EventWatcherPair(CreateAttachEvent(handle), CreateDetachEvent(handle));
          // Dictionary.Add throws if the same handler is added twice, after both watchers have
          // already been started.
-         m_HandlerToEvents.Add(handle, diskAttribute);
+         m_HandlerToEvents.Add(handle, eventWatchers);
       }
 
       public void RemoveUSBHandler(UsbHandler handle)
@@ -40,11 +40,11 @@ namespace PRIRORA.UtilsLib.Platform
 
          if (m_HandlerToEvents.ContainsKey(handle))
          {
-            var diskAttribute = m_HandlerToEvents[handle];
+            var eventWatchers = m_HandlerToEvents[handle];
             // A null watcher, left by a failed create, is skipped so the entry is still
             // removed.
-            diskAttribute.AttEventWatcher?.Stop();
-            diskAttribute.DetEventWatcher?.Stop();
+            eventWatchers.AttEventWatcher?.Stop();
+            eventWatchers.DetEventWatcher?.Stop();
             m_HandlerToEvents.Remove(handle);
          }
       }
@@ -138,13 +138,13 @@ namespace PRIRORA.UtilsLib.Platform
       /// </summary>
       private const string WmiUsbControllerDeviceInstance = "TargetInstance ISA 'Win32_USBControllerdevice'";
 
-      private readonly Dictionary<UsbHandler, DiskAttribute> m_HandlerToEvents = new Dictionary<UsbHandler, DiskAttribute>();
+      private readonly Dictionary<UsbHandler, EventWatcherPair> m_HandlerToEvents = new Dictionary<UsbHandler, EventWatcherPair>();
 
-      private class DiskAttribute
+      private class EventWatcherPair
       {
          readonly              ManagementEventWatcher m_AttEventWatcher;
          readonly              ManagementEventWatcher m_DetEventWatcher;
-         public DiskAttribute(ManagementEventWatcher attEventWatcher, ManagementEventWatcher detEventWatcher)
+         public EventWatcherPair(ManagementEventWatcher attEventWatcher, ManagementEventWatcher detEventWatcher)
          {
             this.m_DetEventWatcher = detEventWatcher;
             this.m_AttEventWatcher = attEventWatcher;
