@@ -190,7 +190,7 @@ namespace PRIRORA.GenericFunctionLib
 		/// Contains a list of instances of GF storage which should have dynamic automation turned on
 		/// when the user requests it rather than defaulting to what the section is. This is intended
 		/// to be used by functions similar to TransferMixer where the user needs to indicate correct
-		/// dynamic automation settings. (See GF_0376 / SP_4236).
+		/// dynamic automation settings.
 		/// </summary>
 		private static readonly Dictionary<SnapshotStorageGenericStorage, bool> s_dynamicAutomationRequests = new Dictionary<SnapshotStorageGenericStorage, bool>();
 
