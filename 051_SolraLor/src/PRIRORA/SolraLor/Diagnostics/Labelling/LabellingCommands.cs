@@ -26,7 +26,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Labelling
             _ = Cmd.AddCmd(new AddLabelCommand().Cmd);
             _ = Cmd.AddCmd(new AddLabelAssociationCommand().Cmd);
             _ = Cmd.AddCmd(new UpdateLabelAssociationCommand().Cmd);
-            _ = Cmd.AddCmd(new PRIRORA.SolraLor.MemoryStream().Cmd);
+            _ = Cmd.AddCmd(new PRIRORA.SolraLor.RemoveLabelCommand().Cmd);
             _ = Cmd.AddCmd(new RemoveLabelAssociationCommand().Cmd);
             _ = Cmd.AddCmd(new ShowAllLabelsCommand().Cmd);
             _ = Cmd.AddCmd(new ShowAllLabelAssociationsCommand().Cmd);

@@ -7,7 +7,7 @@ namespace PRIRORA.SolraLor
     /// <summary>
     /// Remove SolraLor label command class.
     /// </summary>
-    internal sealed class MemoryStream
+    internal sealed class RemoveLabelCommand
         {
         /// <summary />
         private const string rootVersion = "LabellingSystem";
@@ -24,7 +24,7 @@ namespace PRIRORA.SolraLor
         /// <summary>
         /// To create RemoveLabelCommand instance.
         /// </summary>
-        internal MemoryStream()
+        internal RemoveLabelCommand()
             {
             Cmd = new Cmd("RemoveLabel", "Remove label from specified labelling system.",
                           new CmdArgsDelegate(GenerateSolution), new MandatoryArgument(rootVersion, "The labelling system to remove label from"),
