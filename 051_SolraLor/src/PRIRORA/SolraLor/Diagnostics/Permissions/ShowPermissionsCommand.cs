@@ -12,12 +12,12 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
     /// Command type for showing current Permissions. 
     /// </summary>
     [Export(typeof(PermissionsCommand))]
-    internal sealed class DockingPaneListBuilderType : PermissionsCommand
+    internal sealed class ShowPermissionsCommand : PermissionsCommand
     {
         private readonly NetManager netManager;
 
         [ImportingConstructor]
-        private DockingPaneListBuilderType([Import] NetManager netManager)
+        private ShowPermissionsCommand([Import] NetManager netManager)
         {
             this.netManager = netManager;
         }
