@@ -11,13 +11,13 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
     /// Command type for removing a Permission.
     /// </summary>
     [Export(typeof(PermissionsCommand))]
-    internal sealed class DomainDesignerBuilderType : PermissionsCommand
+    internal sealed class RemovePermissionCommand : PermissionsCommand
     {
         private readonly DomainsManager domains;
         private readonly PermissionsManager permissions;
 
         [ImportingConstructor]
-        internal DomainDesignerBuilderType([Import] DomainsManager domains,
+        internal RemovePermissionCommand([Import] DomainsManager domains,
                                      [Import] PermissionsManager permissions)
         {
             this.domains = domains;
