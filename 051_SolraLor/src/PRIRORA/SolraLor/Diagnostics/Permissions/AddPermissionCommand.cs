@@ -12,7 +12,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
     /// Command type for adding a new Permission. 
     /// </summary>
     [Export(typeof(PermissionsCommand))]
-    internal sealed class NodeTokenBuilderType : PermissionsCommand
+    internal sealed class AddPermissionCommand : PermissionsCommand
     {
         private readonly DomainsManager domains;
         private readonly PermissionsManager permissions;
@@ -23,7 +23,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Permissions
         /// attribute.
         /// </summary>
         [ImportingConstructor]
-        private NodeTokenBuilderType([Import] DomainsManager domains, [Import] PermissionsManager permissions)
+        private AddPermissionCommand([Import] DomainsManager domains, [Import] PermissionsManager permissions)
         {
             this.domains = domains;
             this.permissions = permissions;
