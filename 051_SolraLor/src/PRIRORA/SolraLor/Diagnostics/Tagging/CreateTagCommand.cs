@@ -10,14 +10,14 @@ namespace PRIRORA.SolraLor.Diagnostics.Tagging
     /// Command type for creating new tags.
     /// </summary>
     [Export(typeof(TaggingCommand))]
-    internal sealed class LineFactoryBuilderType : TaggingCommand
+    internal sealed class CreateTagCommand : TaggingCommand
     {
         private const string NameArgument = "name";
         private const string TopLevelArgument = "topLevel";
         private readonly GlobalTagsRegistry tagsRegistry;
 
         [ImportingConstructor]
-        private LineFactoryBuilderType(GlobalTagsRegistry tagsRegistry)
+        private CreateTagCommand(GlobalTagsRegistry tagsRegistry)
         {
             this.tagsRegistry = tagsRegistry;
         }
