@@ -7,13 +7,13 @@ using PRIRORA.SolraLor.Tagging;
 namespace PRIRORA.SolraLor.Diagnostics.Tagging
 {
     [Export(typeof(TaggingCommand))]
-    internal sealed class ToolbarLayoutBuilderType : TaggingCommand
+    internal sealed class DeleteTagCommand : TaggingCommand
     {
         private const string NameArgument = "name";
         private readonly GlobalTagsRegistry tagsRegistry;
 
         [ImportingConstructor]
-        private ToolbarLayoutBuilderType([Import] GlobalTagsRegistry tagsRegistry)
+        private DeleteTagCommand([Import] GlobalTagsRegistry tagsRegistry)
         {
             this.tagsRegistry = tagsRegistry;
         }
