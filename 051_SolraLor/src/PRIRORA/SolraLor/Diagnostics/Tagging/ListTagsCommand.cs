@@ -9,12 +9,12 @@ namespace PRIRORA.SolraLor.Diagnostics.Tagging
     /// Command type for listing all tags.
     /// </summary>
     [Export(typeof(TaggingCommand))]
-    internal sealed class ViewLayoutBuilderType : TaggingCommand
+    internal sealed class ListTagsCommand : TaggingCommand
     {
         private readonly GlobalTagsRegistry tagsRegistry;
 
         [ImportingConstructor]
-        private ViewLayoutBuilderType([Import] GlobalTagsRegistry tagsRegistry)
+        private ListTagsCommand([Import] GlobalTagsRegistry tagsRegistry)
         {
             this.tagsRegistry = tagsRegistry;
         }
