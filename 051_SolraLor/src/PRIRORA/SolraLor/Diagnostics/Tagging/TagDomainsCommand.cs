@@ -13,7 +13,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Tagging
 	/// instances come from composition rather than direct construction.
 	/// </summary>
 	[Export(typeof(TaggingCommand))]
-	sealed class StoreDictionaryBuilderType : TaggingCommand
+	sealed class TagDomainsCommand : TaggingCommand
 	{
 		const string tagNamesArgument = "tagNames";
 		const string domainNamesArgument = "domainNames";
@@ -22,7 +22,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Tagging
 		readonly DomainsManager domainManager;
 
 		[ImportingConstructor]
-		private StoreDictionaryBuilderType([Import]GlobalTagsRegistry tagsRegistry, [Import]DomainsManager domainsManager)
+		private TagDomainsCommand([Import]GlobalTagsRegistry tagsRegistry, [Import]DomainsManager domainsManager)
 		{
 			tagRegistry = tagsRegistry;
 			domainManager = domainsManager;
