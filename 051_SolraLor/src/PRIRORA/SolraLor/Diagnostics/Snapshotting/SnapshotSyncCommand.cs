@@ -14,7 +14,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Snapshotting
     /// from DriveTop.
     /// </summary>
     [Export(typeof(SnapshottingCommand))]
-    internal sealed class Snapshotting : SnapshottingCommand
+    internal sealed class SnapshotSyncCommand : SnapshottingCommand
     {
         const string verbosityArgumentName = "verbose";
         /// <summary>
@@ -25,9 +25,9 @@ namespace PRIRORA.SolraLor.Diagnostics.Snapshotting
         readonly FileRotator fileRotator;
 
         [ImportingConstructor]
-        Snapshotting(SolraLor.Snapshotting.FileSync.NetFileSynchronizer parent) { fileRotator = parent.FileRotator; }
+        SnapshotSyncCommand(SolraLor.Snapshotting.FileSync.NetFileSynchronizer parent) { fileRotator = parent.FileRotator; }
 
-        static Snapshotting()
+        static SnapshotSyncCommand()
         {
             tabulator = new Tabulator< FileEventRecord >(
                 new ColumnDefinition< FileEventRecord >("id", (FileEventRecord r) => r.SequenceNumber),
