@@ -15,12 +15,12 @@ namespace SolraLor
     /// classification, signal mask and redundancy.
     /// </summary>
     [Export(typeof(ConnectionsCommand))]
-    internal class Partition : ConnectionsCommand
+    internal class ConnectionCommand : ConnectionsCommand
     {
         private readonly NetManager activePath;
 
         [ImportingConstructor]
-        public Partition(NetManager activePath)
+        public ConnectionCommand(NetManager activePath)
         {
             this.activePath = activePath;
         }
