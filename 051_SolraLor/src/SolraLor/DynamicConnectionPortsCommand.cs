@@ -14,7 +14,7 @@ namespace SolraLor
     /// Print dynamic connections command.
     /// </summary>
     [Export(typeof(ConnectionsCommand))]
-    internal sealed class DiskHelperServerLayout : ConnectionsCommand
+    internal sealed class DynamicConnectionPortsCommand : ConnectionsCommand
     {
         #region Construction
 
@@ -23,7 +23,7 @@ namespace SolraLor
         /// here.
         /// </summary>
         [ImportingConstructor]
-        private DiskHelperServerLayout(PRIRORA.SolraLor.NetManager netServer, DynamicPortsRegistry portsRegistry)
+        private DynamicConnectionPortsCommand(PRIRORA.SolraLor.NetManager netServer, DynamicPortsRegistry portsRegistry)
         {
             netManager = netServer;
             dynamicPortsRegistry = portsRegistry;
