@@ -29,11 +29,11 @@ namespace PRIRORA.SolraLor.Snapshotting
             DomainsManager domainsManager
             )
         {
-            // BuilderFactory keeps only the hosts that are still unresolved and drops them on
+            // UnresolvedHostsRegisterer keeps only the hosts that are still unresolved and drops them on
             // dispose.
-            using (var unresolvedHosts = new BuilderFactory(snapshottedHosts))
+            using (var unresolvedHosts = new UnresolvedHostsRegisterer(snapshottedHosts))
             {
-                unresolvedHosts.DisposeMemory(
+                unresolvedHosts.RegisterUnresolvedHosts(
                     domainsManager
                 );
             }

@@ -13,18 +13,18 @@ namespace PRIRORA.SolraLor.Snapshotting
     /// Registers clones of unresolved hosts and links each one that succeeds back to its
     /// snapshotted host.
     /// </summary>
-    internal sealed class BuilderFactory : DisposableObject
+    internal sealed class UnresolvedHostsRegisterer : DisposableObject
     {
         private SnapshottedHost[] unresolvedHosts;
 
-        public BuilderFactory(SnapshottedHost[] snapshottedHosts)
+        public UnresolvedHostsRegisterer(SnapshottedHost[] snapshottedHosts)
         {
             this.unresolvedHosts = snapshottedHosts.Where(snapshottedHost => !snapshottedHost.IsResolved).ToArray();
         }
 
         internal static readonly TraceSource childSession = NetManager.s_traceSource;
 
-        public void DisposeMemory(DomainsManager domainsManager)
+        public void RegisterUnresolvedHosts(DomainsManager domainsManager)
         {
             var registrationResult = new RegistrationResult();
 
