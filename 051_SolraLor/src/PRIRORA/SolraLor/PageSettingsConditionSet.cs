@@ -17,7 +17,7 @@ namespace PRIRORA.SolraLor
         private readonly HostsResolver hostsResolver;
 
         private readonly SnapshottedHost[] snapshottedHosts;
-        private readonly DockingPaneTree domainRegistrations;
+        private readonly SnapshottedHostsRegisterer domainRegistrations;
 
         /// <summary>
         /// Hosts are resolved once here and shared by both the domain registrations and the
@@ -28,7 +28,7 @@ namespace PRIRORA.SolraLor
             this.snapshot = snapshot;
             this.hostsResolver = hostsResolver;
             snapshottedHosts = hostsResolver.ResolveHostsInSnapshot(snapshot);
-            domainRegistrations = new DockingPaneTree(snapshottedHosts);
+            domainRegistrations = new SnapshottedHostsRegisterer(snapshottedHosts);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace PRIRORA.SolraLor
         public void OpenIcon()
         {
             // Must register domains first so they are available when restoring tags and permissions
-            domainRegistrations.JoinPane(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
+            domainRegistrations.RegisterResolvedHosts(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
 
             // Restore connections
             RestoreConnections(CoreComponentsImporter.ConnectionsManager);
@@ -55,9 +55,9 @@ namespace PRIRORA.SolraLor
         public void GenerateToolbar()
         {
             // Updates registered hosts first, then the domains manager step runs on the result.
-            domainRegistrations.SelectSolution(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
+            domainRegistrations.CheckSubDomains(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
 
-            domainRegistrations.GenerateAspect(CoreComponentsImporter.DomainsManager);
+            domainRegistrations.RegisterUnresolvedHosts(CoreComponentsImporter.DomainsManager);
         }
 
         /// <summary>

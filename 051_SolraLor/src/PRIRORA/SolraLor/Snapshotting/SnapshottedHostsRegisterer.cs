@@ -10,22 +10,22 @@ namespace PRIRORA.SolraLor.Snapshotting
     /// Applies one array of snapshotted hosts to the domains manager and the net table, one step
     /// per method.
     /// </summary>
-    internal sealed class DockingPaneTree
+    internal sealed class SnapshottedHostsRegisterer
     {
         private readonly SnapshottedHost[] snapshottedHosts;
 
-        public DockingPaneTree(SnapshottedHost[] snapshottedHosts)
+        public SnapshottedHostsRegisterer(SnapshottedHost[] snapshottedHosts)
         {
             this.snapshottedHosts = snapshottedHosts;
         }
 
-        public void JoinPane(DomainsManager domainsManager, NetTable netTable)
+        public void RegisterResolvedHosts(DomainsManager domainsManager, NetTable netTable)
         {
             // Only resolved hosts are deployed, and the arguments passed in are not used here.
             RegisteredHostsUpdater.UpdateRegisteredHosts(this.snapshottedHosts.Where(snapshottedHost => snapshottedHost.IsResolved));
         }
 
-        public void GenerateAspect(
+        public void RegisterUnresolvedHosts(
             DomainsManager domainsManager
             )
         {
@@ -39,7 +39,7 @@ namespace PRIRORA.SolraLor.Snapshotting
             }
         }
 
-        public void SelectSolution(
+        public void CheckSubDomains(
             DomainsManager domainsManager,
             NetTable netTable)
         {
