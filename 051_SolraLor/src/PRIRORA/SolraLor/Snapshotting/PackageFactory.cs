@@ -13,7 +13,7 @@ namespace PRIRORA.SolraLor.Snapshotting
     internal static class PackageFactory
     {
         /// <returns>snapshotted host -> host</returns>
-        public static Dictionary<SnapshottedHost, Host> RemoveMenuItem(this IEnumerable<SnapshottedHost> snapshottedHosts)
+        public static Dictionary<SnapshottedHost, Host> CloneHosts(this IEnumerable<SnapshottedHost> snapshottedHosts)
         {
             // Hosts with a null Host are skipped. A duplicate snapshotted host makes ToDictionary
             // throw.
@@ -29,7 +29,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 
 
         /// <returns>a host id -> registered host id table</returns>
-        public static Logicals.HostIdRemappingLookup JoinPane(this IEnumerable<SnapshottedHost> snapshottedHosts, DomainsManager domainsManager)
+        public static Logicals.HostIdRemappingLookup CreateHostIdMapping(this IEnumerable<SnapshottedHost> snapshottedHosts, DomainsManager domainsManager)
         {
             // Only resolved hosts are included. Two of them sharing a HostID make ToDictionary
             // throw.

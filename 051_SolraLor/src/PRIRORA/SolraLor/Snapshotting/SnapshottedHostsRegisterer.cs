@@ -45,7 +45,7 @@ namespace PRIRORA.SolraLor.Snapshotting
         {
             // Both the id table and the resolver are disposed once ResolveAliases returns, even if
             // it throws.
-            using (var hostOptionsPairs = this.snapshottedHosts.JoinPane(domainsManager))
+            using (var hostOptionsPairs = this.snapshottedHosts.CreateHostIdMapping(domainsManager))
             using (var internalResolver = new ClientResolver(netTable, hostOptionsPairs))
             {
                 internalResolver.ResolveAliases();

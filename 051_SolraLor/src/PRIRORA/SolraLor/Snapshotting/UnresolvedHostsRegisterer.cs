@@ -28,7 +28,7 @@ namespace PRIRORA.SolraLor.Snapshotting
         {
             var registrationResult = new RegistrationResult();
 
-            var clonedRegisteredHosts = unresolvedHosts.RemoveMenuItem();
+            var clonedRegisteredHosts = unresolvedHosts.CloneHosts();
 
             childSession.TraceEvent(TraceEventType.Information, 0, "Snapshotting.UnresolvedHostsRegisterer.RegisterUnresolvedHosts: got {0} hosts to register.", clonedRegisteredHosts.Count);
 
