@@ -5,7 +5,7 @@ namespace SolraLor {
     using PRIRORA.SolraLor.Snapshotting;
     using PRIRORA.UtilsLib;
     internal sealed class SnapshotDataLoader {
-        private PageSettingsConditionSet? preConfigurator;
+        private SnapshotApplier? preConfigurator;
         public bool Load(Snapshot snapshot) {
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Loading snapshotted SolraLor data.");
             // Load reuses an earlier PreConfigure result if there is one. Otherwise it
@@ -13,7 +13,7 @@ namespace SolraLor {
             if (preConfigurator == null) {
                 PreConfigure(snapshot);
             }
-            preConfigurator!.OpenIcon();
+            preConfigurator!.LoadConfiguration();
             preConfigurator = null;
             return true;
         }
@@ -23,7 +23,7 @@ namespace SolraLor {
         /// </summary>
         public bool PreConfigure(Snapshot snapshot) {
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Pre-configuring from SolraLor data.");
-            preConfigurator = new PageSettingsConditionSet(snapshot, Singleton<HostsResolver>.Instance);
+            preConfigurator = new SnapshotApplier(snapshot, Singleton<HostsResolver>.Instance);
             preConfigurator.GenerateToolbar();
             return true;
         }

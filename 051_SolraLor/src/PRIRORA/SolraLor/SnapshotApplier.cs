@@ -11,7 +11,7 @@ namespace PRIRORA.SolraLor
     /// <summary>
     /// Domain registration restorer
     /// </summary>
-    internal class PageSettingsConditionSet
+    internal class SnapshotApplier
     {
         private readonly Snapshot snapshot;
         private readonly HostsResolver hostsResolver;
@@ -23,7 +23,7 @@ namespace PRIRORA.SolraLor
         /// Hosts are resolved once here and shared by both the domain registrations and the
         /// permission restore.
         /// </summary>
-        public PageSettingsConditionSet(Snapshot snapshot, HostsResolver hostsResolver)
+        public SnapshotApplier(Snapshot snapshot, HostsResolver hostsResolver)
         {
             this.snapshot = snapshot;
             this.hostsResolver = hostsResolver;
@@ -34,7 +34,7 @@ namespace PRIRORA.SolraLor
         /// <summary>
         /// Restores the snapshot data to the network
         /// </summary>
-        public void OpenIcon()
+        public void LoadConfiguration()
         {
             // Must register domains first so they are available when restoring tags and permissions
             domainRegistrations.RegisterResolvedHosts(CoreComponentsImporter.DomainsManager, CoreComponentsImporter.NetTableProvider.NetTable);
