@@ -75,12 +75,12 @@ namespace PRIRORA.SolraLor.Snapshotting
             UpdateRegisteredHostAliases();
             UpdateRegisteredHostGrouping();
 
-            using (ContextQueue subDomainsUpdater =
-                new ContextQueue(
+            using (SubHostsRegisterer subDomainsUpdater =
+                new SubHostsRegisterer(
                     snapshottedHost,
                     registeredDomainsManager))
             {
-                subDomainsUpdater.CheckSelection();
+                subDomainsUpdater.RegisterSubHosts();
             }
         }
 

@@ -12,13 +12,13 @@ namespace PRIRORA.SolraLor.Snapshotting
     /// <summary>
     /// Registers clones of a resolved host's sub-hosts that the domains manager does not yet know.
     /// </summary>
-    sealed class ContextQueue : DisposableObject
+    sealed class SubHostsRegisterer : DisposableObject
     {
         private Host registeredHost;
         private SnapshottedHost snapshottedHost;
         private DomainsManager domainsManager;
 
-        public ContextQueue(SnapshottedHost snapshottedHost, DomainsManager domainsManager)
+        public SubHostsRegisterer(SnapshottedHost snapshottedHost, DomainsManager domainsManager)
         {
             registeredHost = snapshottedHost.RegisteredHost;
 
@@ -32,7 +32,7 @@ namespace PRIRORA.SolraLor.Snapshotting
             this.domainsManager = domainsManager;
         }
 
-        public void CheckSelection()
+        public void RegisterSubHosts()
         {
             domainsManager.Register(CloneUnregisteredSubHosts());
         }
