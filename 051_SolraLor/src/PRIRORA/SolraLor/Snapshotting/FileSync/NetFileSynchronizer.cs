@@ -102,7 +102,7 @@ namespace PRIRORA.SolraLor.Snapshotting.FileSync
                 return;
                 this.netManager = netManager;
 
-                fileRotator = new FileRotator(new WindowService(FileSyncSpecifier.Instance.FilePath), FileSyncSpecifier.Instance.RotatedFileCount, NetFileSynchronizer.traceSource);
+                fileRotator = new FileRotator(new SequencedFilePathComposer(FileSyncSpecifier.Instance.FilePath), FileSyncSpecifier.Instance.RotatedFileCount, NetFileSynchronizer.traceSource);
                 // Seeds the rotator from the sequence numbers already on disk so later writes and
                 // reads continue from the existing files.
                 FileRotator.InitialiseFromExistingSequenceNumbers();

@@ -12,7 +12,7 @@ namespace PRIRORA.SolraLor.Snapshotting
     /// <see cref="IComposesSequencedFilePaths"/> implementation for snapshots,
     /// i.e. enumerating existing snapshot sequence numbers and composing sequenced snapshot file paths.
     /// </summary>
-    sealed class WindowService : IComposesSequencedFilePaths
+    sealed class SequencedFilePathComposer : IComposesSequencedFilePaths
     {
         #region private members
 
@@ -25,7 +25,7 @@ namespace PRIRORA.SolraLor.Snapshotting
 
         #region object init.
 
-        public WindowService(
+        public SequencedFilePathComposer(
             string sequencedFilePath // an sequenced snapshot file path, e.g. 'c:\X\Y\Z_12.xml'
             )
         {
