@@ -10,12 +10,12 @@ namespace PRIRORA.SolraLor.Diagnostics
     /// all three assign the host.
     /// </summary>
     [Export(typeof(Command))]
-    internal sealed class Group : Command
+    internal sealed class GroupCommand : Command
     {
         readonly NetManager all;
 
         [ImportingConstructor]
-        Group([Import] NetManager all) { this.all = all; }
+        GroupCommand([Import] NetManager all) { this.all = all; }
 
         public override CmdBase Cmd
         {
