@@ -122,12 +122,12 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
             return ((ICarriesSignals)domain).CarriedSignals;
         }
 
-        private static IEnumerable<ClientResolverBuilderType<Domain, ushort>> IndexDomains (IGrouping<Signals, Domain> group)
+        private static IEnumerable<IndexedDomain<Domain, ushort>> IndexDomains (IGrouping<Signals, Domain> group)
         {
             return group.Select(CreateIndexedDomain);
         }
 
-        private static Dictionary<ushort, Domain> ToIndexedDictionary (IEnumerable<ClientResolverBuilderType<Domain, ushort>> indexedDomains)
+        private static Dictionary<ushort, Domain> ToIndexedDictionary (IEnumerable<IndexedDomain<Domain, ushort>> indexedDomains)
         {
             // Indices are unique within a group, so ToDictionary cannot hit a duplicate key here.
             return indexedDomains.ToDictionary(GetIndex, GetDomain);
@@ -142,19 +142,19 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
         /// The Select overload passes the zero-based position. A cast above 65535 would wrap, so a
         /// group is expected to stay small.
         /// </summary>
-        private static ClientResolverBuilderType<Domain, ushort> CreateIndexedDomain (Domain domain, int index)
+        private static IndexedDomain<Domain, ushort> CreateIndexedDomain (Domain domain, int index)
         {
             return
-                new ClientResolverBuilderType
+                new IndexedDomain
                     <Domain, ushort>(domain, (ushort) index);
         }
 
-        private static ushort GetIndex (ClientResolverBuilderType<Domain, ushort> indexedDomain)
+        private static ushort GetIndex (IndexedDomain<Domain, ushort> indexedDomain)
         {
             return indexedDomain.index;
         }
 
-        private static Domain GetDomain (ClientResolverBuilderType<Domain, ushort> indexedDomain)
+        private static Domain GetDomain (IndexedDomain<Domain, ushort> indexedDomain)
         {
             return indexedDomain.domain;
         }

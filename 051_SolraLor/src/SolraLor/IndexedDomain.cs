@@ -4,7 +4,7 @@ namespace SolraLor
     /// Immutable pair that compares by value, so it can serve as a grouping, join or dictionary key
     /// over both parts together.
     /// </summary>
-    internal sealed class ClientResolverBuilderType<T0, T1>
+    internal sealed class IndexedDomain<T0, T1>
     {
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private readonly T0 _domain;
@@ -13,7 +13,7 @@ namespace SolraLor
         private readonly T1 _index;
 
         [System.Diagnostics.DebuggerHidden]
-        public ClientResolverBuilderType(T0 domain, T1 index)
+        public IndexedDomain(T0 domain, T1 index)
         {
             this._domain = domain;
             this._index = index;
@@ -48,7 +48,7 @@ namespace SolraLor
         {
             // The as cast yields null for any other type, including the same class closed over
             // different type arguments, so those never compare equal.
-            ClientResolverBuilderType<T0, T1> other = value as ClientResolverBuilderType<T0, T1>;
+            IndexedDomain<T0, T1> other = value as IndexedDomain<T0, T1>;
             // Both parts are compared with their default equality comparers, so two null parts
             // count as equal and a custom Equals on a part is honoured.
             return other != null && System.Collections.Generic.EqualityComparer<T0>.Default.Equals(_domain, other._domain) && System.Collections.Generic.EqualityComparer<T1>.Default.Equals(_index, other._index);
