@@ -119,10 +119,10 @@ namespace PRIRORA.SolraLor.Snapshotting
             return ulong.TryParse(filePath, out sequenceNumber);
         }
 
-        private TextFileTable<ulong, bool> ToSequenceEntry(string filePath)
+        private SequenceEntry<ulong, bool> ToSequenceEntry(string filePath)
         {
             var isValid = TryParseSequenceNumber(filePath, out ulong sequenceNumber);
-            return new TextFileTable<ulong, bool>(sequenceNumber, isValid);
+            return new SequenceEntry<ulong, bool>(sequenceNumber, isValid);
         }
     }
 }

@@ -4,14 +4,14 @@ namespace PRIRORA.SolraLor {
     /// <summary>
     /// Immutable pair of an item number and a constraint value, compared by value.
     /// </summary>
-    internal sealed class TextFileTable<TItemNumber, TConstraint> {
-        public TextFileTable(TItemNumber itemNumber, TConstraint constraint) {
+    internal sealed class SequenceEntry<TItemNumber, TConstraint> {
+        public SequenceEntry(TItemNumber itemNumber, TConstraint constraint) {
             this.sequenceNumber=itemNumber;
             this.isValid=constraint;
         }
         public TItemNumber sequenceNumber { get; }
         public TConstraint isValid { get; }
-        public override bool Equals(object other) => other is TextFileTable<TItemNumber, TConstraint> tuple && EqualityComparer<TItemNumber>.Default.Equals(this.sequenceNumber, tuple.sequenceNumber) && EqualityComparer<TConstraint>.Default.Equals(this.isValid, tuple.isValid);
+        public override bool Equals(object other) => other is SequenceEntry<TItemNumber, TConstraint> tuple && EqualityComparer<TItemNumber>.Default.Equals(this.sequenceNumber, tuple.sequenceNumber) && EqualityComparer<TConstraint>.Default.Equals(this.isValid, tuple.isValid);
         /// <summary>
         /// Overflow in the hash wraps. Null members hash as 0, and equality treats two nulls as
         /// equal.
