@@ -476,11 +476,8 @@ namespace PRIRORA.SolraLor.Connections
                 return null;
             }
 
-            var commsProtocol = toProtocol;
             // Built fresh as a Secondary-rank connection and never added to the net table.
-            var connection = commsProtocol.BuildConnection(connectionId, RedundancyRank.Backup);
-
-            return connection;
+            return toProtocol.BuildConnection(connectionId, RedundancyRank.Backup);
         }
 
         /// <inheritdoc/>
