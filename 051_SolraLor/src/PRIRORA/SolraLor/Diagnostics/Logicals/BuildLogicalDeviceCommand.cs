@@ -44,8 +44,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
                                   new MandatoryArgument (NameArgument,"Name of the new logical device."),
                                   new MandatoryArgument (DomainNamesArgument,"Full domain names of components to be added to the logical, in order and comma separated."),
                             };
-                var result = new Cmd(name, description, callback, arguments);
-                return result;
+                return new Cmd(name, description, callback, arguments);
             }
             
         }

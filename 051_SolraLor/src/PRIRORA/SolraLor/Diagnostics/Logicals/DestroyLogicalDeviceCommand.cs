@@ -28,8 +28,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
                             {
                                   new CmdInterp.MandatoryArgument (NameArgument,"Name of the logical device to be destroyed."),
                             };
-                var result = new CmdInterp.Cmd(name, description, callback, arguments);
-                return result;
+                return new CmdInterp.Cmd(name, description, callback, arguments);
             }
         }
 

@@ -33,8 +33,7 @@ namespace PRIRORA.SolraLor.Diagnostics.Logicals
                             {
                                   new CmdInterp.OptionalArgument (TopLevelTagsArgument,"Any metadata tags by which to filter results (comma separated)."),
                             };
-                var result = new CmdInterp.Cmd(name, description, callback, arguments);
-                return result;
+                return new CmdInterp.Cmd(name, description, callback, arguments);
             }
         }
 
