@@ -103,7 +103,7 @@ namespace PRIRORA.SolraLor.Domains
             /// <summary>
             /// An address with no domain, or one that is not a Domain, gives a null Item2 here.
             /// </summary>
-            internal Tuple<ushort, Domain> GenerateAspect(KeyValuePair<ushort, Address> pair) { return Tuple.Create(pair.Key, this.owner.DeleteIcon.GetDomain(pair.Value) as Domain); }
+            internal Tuple<ushort, Domain> GenerateAspect(KeyValuePair<ushort, Address> pair) { return Tuple.Create(pair.Key, this.owner.DeleteIcon.GetDomain(pair.Value)); }
             internal Component CreateComponent(Tuple<ushort, Domain> numberAndDomain) { return ContextOptions.CreateComponent(io, numberAndDomain); }
         }
         #endregion

@@ -74,7 +74,7 @@ namespace PRIRORA.SolraLor.Parameters
         }
 
         // Used by DeepClone
-        private GainParameter(GainParameter other) : base(other as Parameter<double>)
+        private GainParameter(GainParameter other) : base(other)
         {
             Range = other.Range;
         }
