@@ -179,7 +179,7 @@ namespace PRIRORA.SolraLor
                     case DomainField.Component: return Component;
                     // Unknown fields read as masked, so callers see them as absent rather than
                     // failing.
-                    default: return (ushort) 0xFFFF;
+                    default: return Mask;
                 }
             }
         }
@@ -187,7 +187,7 @@ namespace PRIRORA.SolraLor
 
         public static bool IsMasked( ushort field )
         {
-            return field == (ushort) 0xFFFF;
+            return field == Mask;
         }
 
         public Address( HostID host )
