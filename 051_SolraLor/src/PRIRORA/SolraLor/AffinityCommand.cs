@@ -8,7 +8,7 @@ using PRIRORA.UtilsLib;
 
 namespace PRIRORA.SolraLor
 {
-    internal sealed class PageProvider
+    internal sealed class AffinityCommand
     {
         // ReSharper disable once StyleCop.SA1310
         private const string VerboseArgName = "Verbose";
@@ -21,7 +21,7 @@ namespace PRIRORA.SolraLor
         /// </summary>
         private readonly Tabulator<KeyValuePair<Address, Address>> pairsTabulator;
 
-        internal PageProvider(NetManager netManager)
+        internal AffinityCommand(NetManager netManager)
         {
             this.netManager = netManager;
             this.pairsTabulator = new Tabulator<KeyValuePair<Address, Address>>(
