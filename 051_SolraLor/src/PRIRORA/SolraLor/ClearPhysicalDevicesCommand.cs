@@ -11,7 +11,7 @@ namespace PRIRORA.SolraLor
     /// <summary>
     /// Builds the command that deregisters remote hosts listed in the current snapshot's net table.
     /// </summary>
-    internal sealed class DeviceSet
+    internal sealed class ClearPhysicalDevicesCommand
     {
         private readonly Snapshotter _snapshotter;
         private readonly DomainsManager _domainsMap;
@@ -20,7 +20,7 @@ namespace PRIRORA.SolraLor
 
         private const string AllDevicesArg = "All devices";
 
-        public DeviceSet(Snapshotter snapshotter, DomainsManager domainsMap, IProvidesLocalHost localSite, IProvidesLogicalsHost logicalsList)
+        public ClearPhysicalDevicesCommand(Snapshotter snapshotter, DomainsManager domainsMap, IProvidesLocalHost localSite, IProvidesLogicalsHost logicalsList)
         {
             _snapshotter = snapshotter;
             _domainsMap = domainsMap;
