@@ -7,7 +7,7 @@ namespace PRIRORA.SolraLor
     /// <summary>
     /// Console command that fills a labelling system with generated labels and associations.
     /// </summary>
-    internal sealed class OptionsCollectionSymbolSite
+    internal sealed class AddTestDataCommand
     {
         const string LabellingSystem = "LabellingSystem";
         const string LabelCount = "LabelCount";
@@ -16,7 +16,7 @@ namespace PRIRORA.SolraLor
         public CmdBase Cmd { get => _cmd; private set => _cmd = value; }
         readonly LabellingManager _manager = LabellingManager.Instance;
 
-        internal OptionsCollectionSymbolSite()
+        internal AddTestDataCommand()
         {
             Cmd = new Cmd("AddTestData", "Add labelling test data to specified labelling system.", AddTestData,
                 new MandatoryArgument(LabellingSystem, "The labelling system to add label to"),
