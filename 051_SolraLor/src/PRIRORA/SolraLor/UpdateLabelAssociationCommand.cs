@@ -8,7 +8,7 @@ namespace PRIRORA.SolraLor
     /// Console command that points an existing address at a different label id within one labelling
     /// system. Every argument is checked in turn and the first failure prints a message and stops.
     /// </summary>
-    internal sealed class ResourceDictionary
+    internal sealed class UpdateLabelAssociationCommand
     {
         private CmdBase cmd;
         private readonly LabellingManager labellingManager = LabellingManager.Instance;
@@ -16,7 +16,7 @@ namespace PRIRORA.SolraLor
         private const string AddressArgName = "Address";
         private const string NewLabelIdArgName = "NewLabelId";
 
-        internal ResourceDictionary()
+        internal UpdateLabelAssociationCommand()
         {
             Cmd = new Cmd("UpdateLabelAssociation", "Update label association to specified labelling system.", UpdateLabelAssociation,
                 new MandatoryArgument(LabellingSystemArgName, "The labelling system to change label in"),
