@@ -17,15 +17,15 @@ namespace SolraLor
     [Export(typeof(ConnectionsCommand))]
     internal class ConnectionCommand : ConnectionsCommand
     {
-        private readonly NetManager activePath;
+        private readonly NetManager netManager;
 
         [ImportingConstructor]
-        public ConnectionCommand(NetManager activePath)
+        public ConnectionCommand(NetManager netManager)
         {
-            this.activePath = activePath;
+            this.netManager = netManager;
         }
 
-        public override CmdBase Cmd => new Cmd("CONNection", "Show device interconnections.", ProcessDevice,
+        public override CmdBase Cmd => new Cmd("CONNection", "Show device interconnections.", Execute,
                 new OptionalArgument("A", "From device {0}", "(numerical Host ID OR a name string)"),
                 new OptionalArgument("B", "To device {0}", "(numerical Host ID OR a name string)"),
                 new SwitchValueArgument('c', "classification", "Classification of the connection"),
@@ -36,18 +36,18 @@ namespace SolraLor
         /// The filters are chained lazily with LINQ and only run in the foreach, so errors from
         /// them still reach the catch.
         /// </summary>
-        private void ProcessDevice(UserArgumentValues activePath)
+        private void Execute(UserArgumentValues args)
         {
             try
             {
-                IEnumerable<Connection> connections = this.activePath.Table.Connections;
+                IEnumerable<Connection> connections = this.netManager.Table.Connections;
 
                 HostID restrainedHost = HostID.Default;
                 // If A is given but does not resolve, the command stops instead of listing
                 // everything.
-                if (activePath.GetValueForArgument("A", out string nodeA))
+                if (args.GetValueForArgument("A", out string nodeA))
                 {
-                    restrainedHost = this.activePath.Domains.Resolve(nodeA).HostID;
+                    restrainedHost = this.netManager.Domains.Resolve(nodeA).HostID;
                     if (restrainedHost.Equals(Address.FullyMasked.HostID))
                     {
                         Console.WriteLine("Could not resolve Host '{0}'", nodeA);
@@ -58,24 +58,24 @@ namespace SolraLor
 
                 // An empty B, or one that does not resolve, is ignored rather than reported; the
                 // listing then falls back to A's filter alone.
-                if (activePath.GetValueForArgument("B", out string nodeB) && nodeB.Length > 0)
+                if (args.GetValueForArgument("B", out string nodeB) && nodeB.Length > 0)
                 {
-                    var connectionsOnA = this.activePath.Domains.Resolve(nodeB).HostID;
+                    var hostB = this.netManager.Domains.Resolve(nodeB).HostID;
                     // If B resolves to the same host as A, no second filter is added, since A
                     // already limits the list to that host.
-                    if (!connectionsOnA.Equals(Address.FullyMasked.HostID) && !connectionsOnA.Equals(restrainedHost))
-                        connections = connections.Where(_ => _.NetID.TerminatesAtHost(connectionsOnA));
+                    if (!hostB.Equals(Address.FullyMasked.HostID) && !hostB.Equals(restrainedHost))
+                        connections = connections.Where(_ => _.NetID.TerminatesAtHost(hostB));
                 }
 
                 // Classification matches the enum's ToString exactly, so the match is
                 // case-sensitive.
-                if (activePath.GetValueForArgument("classification", out string classification))
+                if (args.GetValueForArgument("classification", out string classification))
                     connections = connections.Where(_ => _.Classification.ToString().Equals(classification));
 
-                if (activePath.GetEnumValueForArgument("signal", out Signals mask))
+                if (args.GetEnumValueForArgument("signal", out Signals mask))
                     connections = connections.Where(_ => _.CarriesSignalTypes(mask));
 
-                if (activePath.GetEnumValueForArgument("redundancy", out RedundancyRank redundancy))
+                if (args.GetEnumValueForArgument("redundancy", out RedundancyRank redundancy))
                     connections = connections.Where(_ => _.Redundancy.Equals(redundancy));
 
                 foreach (var connection in connections)
