@@ -10,16 +10,16 @@ namespace PRIRORA.SolraLor
     internal sealed class RemoveLabelCommand
         {
         /// <summary />
-        private const string rootVersion = "LabellingSystem";
+        private const string LabellingSystemArgName = "LabellingSystem";
 
         /// <summary />
-        private const string rootKeywords = "LabelId";
+        private const string LabelIdArgName = "LabelId";
 
         /// <summary />
-        private PRIRORA.CmdInterp.CmdBase optionsMap;
+        private PRIRORA.CmdInterp.CmdBase command;
 
         /// <summary />
-        private readonly LabellingManager generatorCache = LabellingManager.Instance;
+        private readonly LabellingManager labellingManager = LabellingManager.Instance;
 
         /// <summary>
         /// To create RemoveLabelCommand instance.
@@ -27,8 +27,8 @@ namespace PRIRORA.SolraLor
         internal RemoveLabelCommand()
             {
             Cmd = new Cmd("RemoveLabel", "Remove label from specified labelling system.",
-                          new CmdArgsDelegate(GenerateSolution), new MandatoryArgument(rootVersion, "The labelling system to remove label from"),
-                          new MandatoryArgument(rootKeywords, "The label id"));
+                          new CmdArgsDelegate(Run), new MandatoryArgument(LabellingSystemArgName, "The labelling system to remove label from"),
+                          new MandatoryArgument(LabelIdArgName, "The label id"));
             }
 
         /// <summary>
@@ -38,11 +38,11 @@ namespace PRIRORA.SolraLor
             {
             get
                 {
-                return optionsMap;
+                return command;
                 }
             private set
                 {
-                optionsMap = value;
+                command = value;
                 }
             }
 
@@ -50,7 +50,7 @@ namespace PRIRORA.SolraLor
         /// CmdArgsDelegate for CLI argument handler.
         /// </summary>
         /// <param name="values"  />
-        private void GenerateSolution(UserArgumentValues values)
+        private void Run(UserArgumentValues values)
             {
             // parse args
             try
@@ -58,7 +58,7 @@ namespace PRIRORA.SolraLor
                 LabellingSystemId labellingSystemId;
                 // The system is validated before the label id, so a bad system is reported even
                 // when the id is also bad.
-                if (!values.GetEnumValueForArgument(rootVersion, out labellingSystemId))
+                if (!values.GetEnumValueForArgument(LabellingSystemArgName, out labellingSystemId))
                     {
                     Console.WriteLine("LabellingSystem value was not sufficient.");
                     return;
@@ -72,7 +72,7 @@ namespace PRIRORA.SolraLor
                     }
 
                 ushort labelId;
-                if (!values.GetUshortValueForArgument(rootKeywords, out labelId))
+                if (!values.GetUshortValueForArgument(LabelIdArgName, out labelId))
                     {
                     Console.WriteLine("LabelId value was not able to convert to ushort.");
                     return;
@@ -80,7 +80,7 @@ namespace PRIRORA.SolraLor
 
                 // A failed removal only prints a warning; execution continues to the "Called"
                 // line, so both lines appear.
-                if (!generatorCache.TryDeregisterLabel(labellingSystemId, labelId))
+                if (!labellingManager.TryDeregisterLabel(labellingSystemId, labelId))
                     Console.WriteLine($"Unable to remove label {labelId}, probably does not exist.");
 
                 Console.WriteLine("Called RemoveLabelCommand with " + labellingSystemId + ", " + labelId);
