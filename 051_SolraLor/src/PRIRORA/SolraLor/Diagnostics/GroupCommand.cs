@@ -12,10 +12,10 @@ namespace PRIRORA.SolraLor.Diagnostics
     [Export(typeof(Command))]
     internal sealed class GroupCommand : Command
     {
-        readonly NetManager all;
+        readonly NetManager netManager;
 
         [ImportingConstructor]
-        GroupCommand([Import] NetManager all) { this.all = all; }
+        GroupCommand([Import] NetManager netManager) { this.netManager = netManager; }
 
         public override CmdBase Cmd
         {
@@ -24,14 +24,14 @@ namespace PRIRORA.SolraLor.Diagnostics
                 return
                     new Cmd("GROUP",
                             "Show groups and assign hosts to groups.",
-                            this.BuildFormString,
+                            this.ShowGroups,
                             new OptionalArgument("groupName", "Assign the host to the group of this name (literal string)"),
                             new OptionalArgument("groupIndex", "Give the host this index within the group (int value >= 0)"),
                             new OptionalArgument("host", "The host to assign {0}", HostFormatHelpString));
             }
         }
 
-        void BuildFormString(UserArgumentValues argumentValues)
+        void ShowGroups(UserArgumentValues argumentValues)
         {
             try
             {
@@ -49,17 +49,17 @@ namespace PRIRORA.SolraLor.Diagnostics
                         {
                             // FullyMasked is passed as the not-found value and tested right after,
                             // so an unresolved host is reported rather than assigned.
-                            var ip = all.Table.Resolve(hostFormString, Address.FullyMasked);
+                            var ip = netManager.Table.Resolve(hostFormString, Address.FullyMasked);
                             if (ip.IsFullyMasked)
                             {
                                 Console.WriteLine("Unable to resolve domain '{0}'", hostFormString);
                                 return;
                             }
 
-                            if (all.Domains.AssignToGroup(ip, new GroupingID(groupName, groupID)))
+                            if (netManager.Domains.AssignToGroup(ip, new GroupingID(groupName, groupID)))
                             {
                                 // Index 0 asks for the lowest free index: the one the host was given is printed.
-                                Console.WriteLine("Assigned host to group '{0}' index: {1}", groupName, ((IGroupable)all.Domains.GetDomain(ip)).GroupingID.Index);
+                                Console.WriteLine("Assigned host to group '{0}' index: {1}", groupName, ((IGroupable)netManager.Domains.GetDomain(ip)).GroupingID.Index);
                             }
                             else
                             {
@@ -70,7 +70,7 @@ namespace PRIRORA.SolraLor.Diagnostics
                         }
                         else
                         {
-                            var dict = all.Domains.GetGroup(groupName);
+                            var dict = netManager.Domains.GetGroup(groupName);
                             // A missing group or index throws here and is reported by the catch
                             // below.
                             var d = dict[groupID];
@@ -79,7 +79,7 @@ namespace PRIRORA.SolraLor.Diagnostics
                     }
                     else
                     {
-                        var dict = all.Domains.GetGroup(groupName);
+                        var dict = netManager.Domains.GetGroup(groupName);
                         foreach (var kv in dict)
                         {
                             Console.WriteLine("{0}: {1}", kv.Key, kv.Value.Name);
@@ -89,7 +89,7 @@ namespace PRIRORA.SolraLor.Diagnostics
                 else
                 {
                     // With no arguments only the group names are listed.
-                    foreach (string name in all.Domains.GroupNames)
+                    foreach (string name in netManager.Domains.GroupNames)
                     {
                         Console.WriteLine("{0}", name);
                     }
