@@ -38,7 +38,7 @@ namespace PRIRORA.SolraLor
             );
         }
 
-        public CmdBase DisableConnection => new Cmd("PAIRaffinity", "Get the address of the domain which is paired to that of the supplied address.", PrintAffinityPairs, new OptionalArgument(AddressFilterArgName, "Only include addresses that equal or are nested by the provided address"), new SwitchArgument('v', VerboseArgName, "Print verbose information."));
+        public CmdBase Cmd => new Cmd("PAIRaffinity", "Get the address of the domain which is paired to that of the supplied address.", PrintAffinityPairs, new OptionalArgument(AddressFilterArgName, "Only include addresses that equal or are nested by the provided address"), new SwitchArgument('v', VerboseArgName, "Print verbose information."));
 
         private void PrintAffinityPairs(UserArgumentValues args)
         {

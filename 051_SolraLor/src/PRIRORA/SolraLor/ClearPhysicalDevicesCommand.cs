@@ -28,13 +28,13 @@ namespace PRIRORA.SolraLor
             _logicalsList = logicalsList;
         }
 
-        public CmdBase ClearServer { get {
+        public CmdBase Cmd { get {
             return new Cmd("ClearPhysicalDevices", "Clears remote devices that are offline or in an unknown net state.",
-                PerformClearServer, new SwitchArgument('a', AllDevicesArg, "Clears online devices too"));
+                Execute, new SwitchArgument('a', AllDevicesArg, "Clears online devices too"));
 
         }}
 
-        private void PerformClearServer(UserArgumentValues prompts)
+        private void Execute(UserArgumentValues prompts)
         {
             var clearAll = prompts.ArgumentIsPresent(AllDevicesArg);
             // The host list is taken from one snapshot read, so hosts that appear after that read
