@@ -22,7 +22,7 @@ namespace PRIRORA.SolraLor.Snapshotting
             this.unresolvedHosts = snapshottedHosts.Where(snapshottedHost => !snapshottedHost.IsResolved).ToArray();
         }
 
-        internal static readonly TraceSource childSession = NetManager.s_traceSource;
+        internal static readonly TraceSource Tracer = NetManager.s_traceSource;
 
         public void RegisterUnresolvedHosts(DomainsManager domainsManager)
         {
@@ -30,14 +30,14 @@ namespace PRIRORA.SolraLor.Snapshotting
 
             var clonedRegisteredHosts = unresolvedHosts.CloneHosts();
 
-            childSession.TraceEvent(TraceEventType.Information, 0, "Snapshotting.UnresolvedHostsRegisterer.RegisterUnresolvedHosts: got {0} hosts to register.", clonedRegisteredHosts.Count);
+            Tracer.TraceEvent(TraceEventType.Information, 0, "Snapshotting.UnresolvedHostsRegisterer.RegisterUnresolvedHosts: got {0} hosts to register.", clonedRegisteredHosts.Count);
 
             // Register returns the domains that failed. Every other clone counts as registered.
             registrationResult.failedDomains = new HashSet<Domain>(domainsManager.Register(clonedRegisteredHosts.Values.ToArray()));
 
             if (registrationResult.failedDomains.Count > 0)
             {
-                childSession.TraceEvent(TraceEventType.Warning, 0, "Snapshotting.UnresolvedHostsRegisterer.RegisterUnresolvedHosts: faield to register {0} hosts.", registrationResult.failedDomains.Count);
+                Tracer.TraceEvent(TraceEventType.Warning, 0, "Snapshotting.UnresolvedHostsRegisterer.RegisterUnresolvedHosts: faield to register {0} hosts.", registrationResult.failedDomains.Count);
             }
 
             // Only registered clones resolve their snapshotted host. Failed ones stay unresolved.
