@@ -7,7 +7,7 @@ using PRIRORA.Severity;
 using PRIRORA.SolraLor;
 using PRIRORA.SolraLor.Domains;
 
-using Options = System.Collections.Generic.Dictionary<PRIRORA.SolraLor.Address, PRIRORA.SolraLor.Address>;
+using AddressMappings = System.Collections.Generic.Dictionary<PRIRORA.SolraLor.Address, PRIRORA.SolraLor.Address>;
 
 namespace SolraLor
 {
@@ -18,8 +18,8 @@ namespace SolraLor
     internal sealed class AddressMappingTable
     {
         #region Private Fields
-        private readonly Options mappings;
-        private readonly Options reverseMappings;
+        private readonly AddressMappings mappings;
+        private readonly AddressMappings reverseMappings;
         private readonly IContainsDomains domains;
 		internal static readonly SeverityTraceSource traceSource = Domain.TraceSource;
 		#endregion
@@ -29,22 +29,22 @@ namespace SolraLor
 		public AddressMappingTable(IContainsDomains domains)
         {
             this.domains = domains;
-            mappings = new Options();
-            reverseMappings = new Options();
+            mappings = new AddressMappings();
+            reverseMappings = new AddressMappings();
         }
 
         public AddressMappingTable(AddressMappingTable other)
         {
             this.domains = other.domains;
-            this.mappings = new Options(other.mappings);
-            this.reverseMappings = new Options(other.reverseMappings);
+            this.mappings = new AddressMappings(other.mappings);
+            this.reverseMappings = new AddressMappings(other.reverseMappings);
         }
 
         public AddressMappingTable(IContainsDomains domains, AddressMappingTable other)
         {
             this.domains = domains;
-            this.mappings = new Options(other.mappings);
-            this.reverseMappings = new Options(other.reverseMappings);
+            this.mappings = new AddressMappings(other.mappings);
+            this.reverseMappings = new AddressMappings(other.reverseMappings);
         }
 
 		#endregion
@@ -54,11 +54,11 @@ namespace SolraLor
 		/// <summary>
 		/// Obtains a dictionary with all the address pairs that have been registered. Each key represents an original address and its corresponding value is the redirected address.
 		/// </summary>
-		public Options Mappings
+		public AddressMappings Mappings
         {
             get
             {
-                return new Options(mappings);
+                return new AddressMappings(mappings);
             }
         }
 
@@ -113,7 +113,7 @@ namespace SolraLor
             return true;
         }
 
-        public List<Address> MapAll(Options pairs)
+        public List<Address> MapAll(AddressMappings pairs)
         {
             // Map runs once per pair in enumeration order and stops at nothing; the result lists
             // only keys whose Map call returned false, so an empty list means every pair was
@@ -177,7 +177,7 @@ namespace SolraLor
 		/// <summary>
 		/// Returns a copy of the forward table only; each pair appears once, keyed by its source.
 		/// </summary>
-		internal Options GetPairs()
+		internal AddressMappings GetPairs()
         {
             return mappings.ToDictionary(pair => pair.Key, pair => pair.Value);
         }
