@@ -62,7 +62,7 @@ namespace SB_16_12.Driver
         }
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
-            return new ContextInvoker();
+            return new AnalogueInputChannelsBuilder();
         }
         private DeviceIOCollection _analogueInputIo;
         private RoutingDevice _routingDevice;

@@ -56,7 +56,7 @@ namespace SB_16_12.Driver
 
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
-            return new SelectionSite();
+            return new CompensatedAnalogueInputChannelsBuilder();
         }
 
         /// <summary>

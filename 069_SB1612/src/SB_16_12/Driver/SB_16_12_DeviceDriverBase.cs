@@ -38,7 +38,7 @@ namespace SB_16_12.Driver
 
         protected override AudioDeviceIOBuilder GetAesChannelsBuilder()
         {
-            return new SelectionToken();
+            return new DigitalInputChannelsBuilder();
         }
 
         protected override DeviceIOBuilder GetDiagnosticEventsBuilder()
@@ -121,7 +121,7 @@ namespace SB_16_12.Driver
             var count = (ushort)(SB_16_12_SpecificationAttribute.GetValue<ushort>(this, spec => spec.AesInputCount) / 2);
             if (count != 0)
             {
-                using (var builder = new DeviceSite { Count = count })
+                using (var builder = new ChannelSwitchInputBuilder { Count = count })
                 {
                     var deviceIOCollection = BuildAndAttachDeviceIOCollection(SubHostId.ChannelSwitch, builder);
                     var ownershipState = GetLocalOwnershipStateParameter();
@@ -136,7 +136,7 @@ namespace SB_16_12.Driver
             var count = SB_16_12_SpecificationAttribute.GetValue<ushort>(this, spec => spec.DanteModuleCount);
             if (count != 0)
             {
-                using (var builder = new DeviceStack { Count = count })
+                using (var builder = new DanteModuleIOBuilder { Count = count })
                 {
                     var deviceIOCollection = BuildAndAttachDeviceIOCollection(SubHostId.DanteModule, builder);
                     var ownershipState = GetLocalOwnershipStateParameter();

@@ -8,16 +8,16 @@ namespace SB_16_12.Driver
     /// <summary>
     /// Builds the network modules, one for each number in the slot.
     /// </summary>
-    internal sealed class DeviceStack : SourceDeviceIOBuilder<DanteDeviceIO>
+    internal sealed class DanteModuleIOBuilder : SourceDeviceIOBuilder<DanteDeviceIO>
     {
-        public DeviceStack()
+        public DanteModuleIOBuilder()
         {
         }
 
         protected override DanteDeviceIO BuildOne(Slot slot, int number)
         {
-            // Only module number 2 gets a source selector, and so uses GroupSettings instead of
-            // ComponentTree.
+            // Only module number 2 gets a source selector, and so uses DanteModuleWithSrc instead of
+            // DanteModule.
             if (number == 2) return new DanteModuleWithSrc(slot, number);
 
             return new DanteModule(slot, number);

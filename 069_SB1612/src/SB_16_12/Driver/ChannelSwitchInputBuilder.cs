@@ -8,9 +8,9 @@ namespace SB_16_12.Driver
     /// <summary>
     /// Builds the channel switch inputs, one per number, for the given slot.
     /// </summary>
-    internal sealed class DeviceSite : SourceDeviceIOBuilder<ChannelSwitchInput>
+    internal sealed class ChannelSwitchInputBuilder : SourceDeviceIOBuilder<ChannelSwitchInput>
     {
-        public DeviceSite()
+        public ChannelSwitchInputBuilder()
         {
         }
 

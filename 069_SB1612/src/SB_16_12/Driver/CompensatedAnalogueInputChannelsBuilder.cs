@@ -5,21 +5,21 @@ using System.Collections.Generic;
 namespace SB_16_12.Driver
 {
     /// <summary>
-    /// Same as SelectionSite, except that input channels are AnalogueInputChannelDriver rather than
-    /// SymbolTable.
+    /// Builds the analogue audio channels for one slot, with input and output counts supplied by
+    /// the base builder.
     /// </summary>
-    internal sealed class ContextInvoker : AudioDeviceIOBuilder<AnalogueInputChannelDriver, AnalogueOutputChannelDriver>
+    internal sealed class CompensatedAnalogueInputChannelsBuilder : AudioDeviceIOBuilder<SymbolTable, AnalogueOutputChannelDriver>
     {
-        public ContextInvoker()
+        public CompensatedAnalogueInputChannelsBuilder()
         {
         }
 
         /// <summary>
         /// Allocates InputCount input channels for the slot; zero allocates none.
         /// </summary>
-        protected override IEnumerable<AnalogueInputChannelDriver> BuildInputChannels(Slot slot)
+        protected override IEnumerable<SymbolTable> BuildInputChannels(Slot slot)
         {
-            return AnalogueInputChannelDriver.CreateChannels(slot, InputCount);
+            return SymbolTable.PublishImage(slot, InputCount);
         }
 
         protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)

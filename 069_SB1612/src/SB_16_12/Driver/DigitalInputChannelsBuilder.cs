@@ -8,9 +8,9 @@ namespace SB_16_12.Driver
     /// Builds the digital channel pair for a slot, with DigitalInputChannelDriver inputs and OptionsStack
     /// outputs.
     /// </summary>
-    internal sealed class SelectionToken : AudioDeviceIOBuilder<DigitalInputChannelDriver, OptionsStack>
+    internal sealed class DigitalInputChannelsBuilder : AudioDeviceIOBuilder<DigitalInputChannelDriver, OptionsStack>
     {
-        public SelectionToken()
+        public DigitalInputChannelsBuilder()
         {
         }
 

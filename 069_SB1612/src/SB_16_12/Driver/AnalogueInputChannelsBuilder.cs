@@ -5,21 +5,21 @@ using System.Collections.Generic;
 namespace SB_16_12.Driver
 {
     /// <summary>
-    /// Builds the analogue audio channels for one slot, with input and output counts supplied by
-    /// the base builder.
+    /// Same as CompensatedAnalogueInputChannelsBuilder, except that input channels are AnalogueInputChannelDriver rather than
+    /// SymbolTable.
     /// </summary>
-    internal sealed class SelectionSite : AudioDeviceIOBuilder<SymbolTable, AnalogueOutputChannelDriver>
+    internal sealed class AnalogueInputChannelsBuilder : AudioDeviceIOBuilder<AnalogueInputChannelDriver, AnalogueOutputChannelDriver>
     {
-        public SelectionSite()
+        public AnalogueInputChannelsBuilder()
         {
         }
 
         /// <summary>
         /// Allocates InputCount input channels for the slot; zero allocates none.
         /// </summary>
-        protected override IEnumerable<SymbolTable> BuildInputChannels(Slot slot)
+        protected override IEnumerable<AnalogueInputChannelDriver> BuildInputChannels(Slot slot)
         {
-            return SymbolTable.PublishImage(slot, InputCount);
+            return AnalogueInputChannelDriver.CreateChannels(slot, InputCount);
         }
 
         protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)
