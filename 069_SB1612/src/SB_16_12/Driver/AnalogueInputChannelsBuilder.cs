@@ -6,7 +6,7 @@ namespace SB_16_12.Driver
 {
     /// <summary>
     /// Same as CompensatedAnalogueInputChannelsBuilder, except that input channels are AnalogueInputChannelDriver rather than
-    /// SymbolTable.
+    /// CompensatedInputChannelDriver.
     /// </summary>
     internal sealed class AnalogueInputChannelsBuilder : AudioDeviceIOBuilder<AnalogueInputChannelDriver, AnalogueOutputChannelDriver>
     {

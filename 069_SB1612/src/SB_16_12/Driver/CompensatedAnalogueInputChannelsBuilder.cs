@@ -8,7 +8,7 @@ namespace SB_16_12.Driver
     /// Builds the analogue audio channels for one slot, with input and output counts supplied by
     /// the base builder.
     /// </summary>
-    internal sealed class CompensatedAnalogueInputChannelsBuilder : AudioDeviceIOBuilder<SymbolTable, AnalogueOutputChannelDriver>
+    internal sealed class CompensatedAnalogueInputChannelsBuilder : AudioDeviceIOBuilder<CompensatedInputChannelDriver, AnalogueOutputChannelDriver>
     {
         public CompensatedAnalogueInputChannelsBuilder()
         {
@@ -17,9 +17,9 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Allocates InputCount input channels for the slot; zero allocates none.
         /// </summary>
-        protected override IEnumerable<SymbolTable> BuildInputChannels(Slot slot)
+        protected override IEnumerable<CompensatedInputChannelDriver> BuildInputChannels(Slot slot)
         {
-            return SymbolTable.PublishImage(slot, InputCount);
+            return CompensatedInputChannelDriver.CreateChannels(slot, InputCount);
         }
 
         protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot)

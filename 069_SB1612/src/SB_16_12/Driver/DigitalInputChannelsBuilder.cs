@@ -5,10 +5,10 @@ using System.Collections.Generic;
 namespace SB_16_12.Driver
 {
     /// <summary>
-    /// Builds the digital channel pair for a slot, with DigitalInputChannelDriver inputs and OptionsStack
+    /// Builds the digital channel pair for a slot, with DigitalInputChannelDriver inputs and DigitalOutputChannelDriver
     /// outputs.
     /// </summary>
-    internal sealed class DigitalInputChannelsBuilder : AudioDeviceIOBuilder<DigitalInputChannelDriver, OptionsStack>
+    internal sealed class DigitalInputChannelsBuilder : AudioDeviceIOBuilder<DigitalInputChannelDriver, DigitalOutputChannelDriver>
     {
         public DigitalInputChannelsBuilder()
         {
@@ -22,9 +22,9 @@ namespace SB_16_12.Driver
             return DigitalInputChannelDriver.CreateChannels(slot, InputCount);
         }
 
-        protected override IEnumerable<OptionsStack> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<DigitalOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
-            return OptionsStack.DetachDatabase(slot, OutputCount);
+            return DigitalOutputChannelDriver.CreateChannels(slot, OutputCount);
         }
     }
 }

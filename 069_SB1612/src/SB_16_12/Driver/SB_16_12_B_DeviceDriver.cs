@@ -88,7 +88,7 @@ namespace SB_16_12.Driver
 
             var gainSetting = ParametersById[CompensatedDeviceParameterId.DeviceIdAttribute] as IntDeviceParameter;
 
-            foreach (var input in deviceIOCollection.Inputs.Cast<SymbolTable>())
+            foreach (var input in deviceIOCollection.Inputs.Cast<CompensatedInputChannelDriver>())
             {
                 input.ExitStub(gainSetting);
             }
@@ -102,7 +102,7 @@ namespace SB_16_12.Driver
         {
             PriroraAssert.Assert(deviceIOCollection != null);
 
-            var attentionSwitches = deviceIOCollection.Inputs.Cast<SymbolTable>().
+            var attentionSwitches = deviceIOCollection.Inputs.Cast<CompensatedInputChannelDriver>().
                 SelectMany(input => input.OpenImage).ToArray();
 
             GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.OverheatFlagAttribute).RegisterSwitchParameters(attentionSwitches);

@@ -17,22 +17,18 @@ namespace SB_16_12.Driver
     /// <summary>
     /// SB_16_12 digital output channel driver.
     /// </summary>
-    internal sealed class OptionsStack :
+    internal sealed class DigitalOutputChannelDriver :
         AudioOutputChannel<DigitalOutputParameterId>
     {
-        /// <summary>
-        /// The trace source name differs from the class name, so trace listeners and configuration
-        /// must use this string rather than the class name.
-        /// </summary>
         private static readonly SeverityTraceSource trace = new SeverityTraceSource("SB_16_12.Driver.DigitalOutputChannelDriver");
 
         private readonly ushort valuesHeader;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="OptionsStack"/> class.
+        /// Initializes a new instance of the <see cref="DigitalOutputChannelDriver"/> class.
         /// </summary>
         /// <param name="keywords">Container providing net domains for this channel.</param>
-        private OptionsStack(IProvidesChannelDomains keywords)
+        private DigitalOutputChannelDriver(IProvidesChannelDomains keywords)
             : base(keywords)
         {
             // The channel number is fixed at construction from the net IO index and the first net
@@ -46,7 +42,7 @@ namespace SB_16_12.Driver
         /// <param name="slot">Slot holding the channels.</param>
         /// <param name="count">Number of channels to create.</param>
         /// <returns>The created channels.</returns>
-        public static OptionsStack[] DetachDatabase(Slot slot, ushort count)
+        public static DigitalOutputChannelDriver[] CreateChannels(Slot slot, ushort count)
         {
             PriroraAssert.Assert(slot != null, "slot != null");
             // Integer division drops an odd remainder, so an odd count builds one channel fewer
@@ -58,7 +54,7 @@ namespace SB_16_12.Driver
                     // Pair numbers start at 1, and one domains provider is shared by both channels
                     // of a pair, each taking its own domains by position in the pair.
                     var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Destination, 1u);
-                    return AesAudioHelpers.NumbersInPair.Select(numberInPair => new OptionsStack(domainsProvider.GetDomainsProvider(numberInPair)));
+                    return AesAudioHelpers.NumbersInPair.Select(numberInPair => new DigitalOutputChannelDriver(domainsProvider.GetDomainsProvider(numberInPair)));
                 })
                 .ToArray();
             // This holds only if NumbersInPair has exactly two entries, so that two channels are
@@ -111,7 +107,7 @@ namespace SB_16_12.Driver
         /// <inheritdoc />
         public override SeverityTraceSource Trace
         {
-            get { return OptionsStack.trace; }
+            get { return DigitalOutputChannelDriver.trace; }
         }
     }
 }

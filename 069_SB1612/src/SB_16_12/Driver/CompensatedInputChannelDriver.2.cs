@@ -18,7 +18,7 @@ namespace SB_16_12.Driver
     /// <summary>
     /// Driver for Sound Board Dante devices input audio channels that support gain compensation.
     /// </summary>
-    internal sealed class SymbolTable : AudioInputChannel<CompensatedAnalogueInputParameterId>, ITransmittedChannel
+    internal sealed class CompensatedInputChannelDriver : AudioInputChannel<CompensatedAnalogueInputParameterId>, ITransmittedChannel
     {
         private readonly GainAdjustmentHandler micGainAdjustmentHandler;
         private readonly GainAdjustmentHandler lineGainAdjustmentHandler;
@@ -28,7 +28,7 @@ namespace SB_16_12.Driver
         /// Uses the compensated domains builder, so this channel gets the extra reset parameter
         /// that plain inputs lack.
         /// </summary>
-        private SymbolTable([NotNull] [ItemCanBeNull] Slot slot, int channelNumber)
+        private CompensatedInputChannelDriver([NotNull] [ItemCanBeNull] Slot slot, int channelNumber)
             : base(new CompensatedAudioChannelDomainsBuilder(slot, channelNumber, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source))
         {
             micGainAdjustmentHandler =
@@ -51,11 +51,11 @@ namespace SB_16_12.Driver
 
         [NotNull]
         [ItemNotNull]
-        public static SymbolTable[] PublishImage([NotNull] [ItemCanBeNull] Slot slot, ushort count)
+        public static CompensatedInputChannelDriver[] CreateChannels([NotNull] [ItemCanBeNull] Slot slot, ushort count)
         {
             PriroraAssert.Assert(slot != null, "slot != null");
             // Channel numbers are 1-based, from 1 to count; zero yields an empty array.
-            var returnValue = Enumerable.Range(1, count).Select(channelNumber => new SymbolTable(slot, channelNumber)).ToArray();
+            var returnValue = Enumerable.Range(1, count).Select(channelNumber => new CompensatedInputChannelDriver(slot, channelNumber)).ToArray();
             PriroraAssert.Assert(returnValue.Length == count, "returnValue.Length == count");
             PriroraAssert.Assert(PriroraAssert.ForAll(returnValue, channel => channel != null), "One or more result entries are null.");
             return returnValue;
