@@ -34,7 +34,7 @@ namespace SB_16_12.Driver
 
         #region Nested Types
 
-        internal sealed class DeviceDriverProducer : DriveType<SB_16_12_B_DeviceDriver>
+        internal sealed class DeviceDriverProducer : ClassifiedDeviceDriverFactory<SB_16_12_B_DeviceDriver>
         {
             internal DeviceDriverProducer(SB_16_12_B_DeviceClassification deviceClassification) : base(deviceClassification)
             { }

@@ -43,7 +43,7 @@ namespace SB_16_12.Driver
 
         protected override DeviceIOBuilder GetDiagnosticEventsBuilder()
         {
-            return new ViewEditor();
+            return new DiagnosticEventsBuilder();
         }
 
         protected override void BuildAndRegisterMiscIO()

@@ -48,7 +48,7 @@ namespace PRIRORA.SB_16_12.Driver
                 new DanteModuleParameterFactoryLookup(),
                 new DanteModuleWithSrcParameterFactoryLookup(),
                 new DigitalInputParameterFactoryLookup(),
-                new global::SB_16_12.Driver.IconLayout(),
+                new global::SB_16_12.Driver.DigitalOutputParameterFactoryLookup(),
                 new DiagnosticEventParameterFactoryLookup());
         }
 

@@ -11,9 +11,9 @@ namespace SB_16_12.Driver
     /// Digital output map. It mirrors the analogue output map: labels, metering, overload and
     /// polarity.
     /// </summary>
-    internal sealed class IconLayout : ParameterFactoryLookup<DigitalOutputParameterId>
+    internal sealed class DigitalOutputParameterFactoryLookup : ParameterFactoryLookup<DigitalOutputParameterId>
     {
-        public IconLayout()
+        public DigitalOutputParameterFactoryLookup()
         {
         }
 

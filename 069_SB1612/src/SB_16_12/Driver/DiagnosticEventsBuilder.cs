@@ -8,9 +8,9 @@ namespace SB_16_12.Driver
     /// <summary>
     /// Builds one DiagnosticEvent for each event id in a slot.
     /// </summary>
-    internal sealed class ViewEditor : DiagnosticEventsBuilder<DiagnosticEvent>
+    internal sealed class DiagnosticEventsBuilder : DiagnosticEventsBuilder<DiagnosticEvent>
     {
-        public ViewEditor()
+        public DiagnosticEventsBuilder()
         {
         }
 

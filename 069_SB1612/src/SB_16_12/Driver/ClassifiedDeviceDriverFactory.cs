@@ -8,11 +8,11 @@ namespace SB_16_12.Driver
     /// Base driver factory reporting typeof(T) as the device type, with a classification fixed at
     /// construction.
     /// </summary>
-    internal abstract class DriveType<T> : DeviceDriverFactory
+    internal abstract class ClassifiedDeviceDriverFactory<T> : DeviceDriverFactory
     {
         private readonly DanteDeviceClassification classification;
 
-        protected DriveType(DanteDeviceClassification classification)
+        protected ClassifiedDeviceDriverFactory(DanteDeviceClassification classification)
         {
             this.classification = classification;
         }
