@@ -8,7 +8,7 @@ using PRIRORA.TempestDante.IODevice.Construction;
 
 namespace MixedFormatStageBox.Driver
 {
-    internal sealed class MemoryInfo : AudioDeviceIOBuilder<DanteDeviceIO, SymbolToken>
+    internal sealed class MemoryInfo : AudioDeviceIOBuilder<DanteDeviceIO, AnalogueOutputChannelDriver>
 	{
 
         public MemoryInfo() { }
@@ -26,20 +26,20 @@ namespace MixedFormatStageBox.Driver
                 .SelectMany(number => BuildInputChannel(slot, number))
                 .ToList();
 
-        protected override IEnumerable<SymbolToken> BuildOutputChannels(Slot slot) =>
-            SymbolToken.AllocateDirectory(slot, OutputCount);
+        protected override IEnumerable<AnalogueOutputChannelDriver> BuildOutputChannels(Slot slot) =>
+            AnalogueOutputChannelDriver.CreateChannels(slot, OutputCount);
 
         private IEnumerable<DanteDeviceIO> BuildInputChannel(Slot slot, int number) {
 
             // Inputs listed in InputsWithMic are checked first, so they override
             // LineOnlyInputsHaveGain. A null list means no input takes this branch.
             if (InputsWithMic != null && Array.Exists(InputsWithMic, input => input == number))
-                return StreamTable.AllocateDirectory(slot, 1, (ushort)number);
+                return AnalogueInputWithMicChannelDriver.CreateChannels(slot, 1, (ushort)number);
 
             if (LineOnlyInputsHaveGain)
-                return TreeNode.AllocateDirectory(slot, 1, (ushort)number);
+                return AnalogueInputWithLineGainChannelDriver.CreateChannels(slot, 1, (ushort)number);
 
-            return CommandQueue.AllocateDirectory(slot, 1, (ushort)number);
+            return AnalogueInputChannelDriver.CreateChannels(slot, 1, (ushort)number);
         }
     }
 }

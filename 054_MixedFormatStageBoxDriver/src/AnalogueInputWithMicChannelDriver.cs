@@ -20,14 +20,14 @@ namespace MixedFormatStageBox.Driver
   /// Input channel with mic gain, mic pad and mic mode handling, plus local ownership in the
   /// LinkedServices domain.
   /// </summary>
-  internal sealed class StreamTable : AudioInputChannel<AnalogueInputWithMicParameterId>, ITransmittedChannel, IOwnable
+  internal sealed class AnalogueInputWithMicChannelDriver : AudioInputChannel<AnalogueInputWithMicParameterId>, ITransmittedChannel, IOwnable
   {
     private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("MixedFormatStageBox.Driver.AnalogueInputWithMicChannelDriver");
     private readonly GainAdjustmentHandler micGainHandler;
     private readonly IDisposable micModeHandler;
     private readonly LocalOwnershipEnforcer<AnalogueInputWithMicParameterId> ownershipEnforcer;
 
-    private StreamTable(Slot slot, int channelNumber)
+    private AnalogueInputWithMicChannelDriver(Slot slot, int channelNumber)
       : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // Mic gain ranges are applied through MicGain.ConfigureMicGainRange onto the MicGain
@@ -44,9 +44,9 @@ namespace MixedFormatStageBox.Driver
       this.RefreshName();
     }
 
-    public static StreamTable[] AllocateDirectory(Slot slot, ushort count, ushort firstChannel = 1)
+    public static AnalogueInputWithMicChannelDriver[] CreateChannels(Slot slot, ushort count, ushort firstChannel = 1)
     {
-      return Enumerable.ToArray<StreamTable>(Enumerable.Select<int, StreamTable>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, StreamTable>) (channelNumber => new StreamTable(slot, channelNumber))));
+      return Enumerable.ToArray<AnalogueInputWithMicChannelDriver>(Enumerable.Select<int, AnalogueInputWithMicChannelDriver>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, AnalogueInputWithMicChannelDriver>) (channelNumber => new AnalogueInputWithMicChannelDriver(slot, channelNumber))));
     }
 
     IOwnershipContext IOwnable.OwnershipContext
@@ -93,7 +93,7 @@ namespace MixedFormatStageBox.Driver
     /// Adds a device-level int modifier to the mic-gain range; the switch slot is null here because
     /// MicPad is already set as the channel-level modifier.
     /// </summary>
-    public void SortPciture(IntDeviceParameter modifierParameter)
+    public void ConfigureDeviceGainRangeModifiers(IntDeviceParameter modifierParameter)
     {
       this.micGainHandler.ConfigureDeviceGainRangeModifiers((SwitchDeviceParameter) null, modifierParameter);
     }
@@ -102,7 +102,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return StreamTable.traceSource;
+        return AnalogueInputWithMicChannelDriver.traceSource;
       }
     }
 

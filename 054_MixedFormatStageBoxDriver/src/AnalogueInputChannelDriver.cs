@@ -20,12 +20,12 @@ namespace MixedFormatStageBox.Driver
   /// Input channel with name and label only, no gain handler; local ownership is enforced in the
   /// LinkedServices domain.
   /// </summary>
-  internal sealed class CommandQueue : AudioInputChannel<AnalogueInputParameterId>, ITransmittedChannel, IOwnable
+  internal sealed class AnalogueInputChannelDriver : AudioInputChannel<AnalogueInputParameterId>, ITransmittedChannel, IOwnable
   {
     private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("MixedFormatStageBox.Driver.AnalogueInputChannelDriver");
     private readonly LocalOwnershipEnforcer<AnalogueInputParameterId> ownershipEnforcer;
 
-    private CommandQueue(Slot slot, int channelNumber)
+    private AnalogueInputChannelDriver(Slot slot, int channelNumber)
       : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // Built after the base constructor so that the enforcer wraps this channel's already created
@@ -40,9 +40,9 @@ namespace MixedFormatStageBox.Driver
     /// Creates count channels numbered from firstChannel, e.g. firstChannel 5 and count 3 give
     /// channels 5, 6 and 7. A count of 0 returns an empty array.
     /// </summary>
-    public static CommandQueue[] AllocateDirectory(Slot slot, ushort count, ushort firstChannel = 1)
+    public static AnalogueInputChannelDriver[] CreateChannels(Slot slot, ushort count, ushort firstChannel = 1)
     {
-      return Enumerable.ToArray<CommandQueue>(Enumerable.Select<int, CommandQueue>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, CommandQueue>) (channelNumber => new CommandQueue(slot, channelNumber))));
+      return Enumerable.ToArray<AnalogueInputChannelDriver>(Enumerable.Select<int, AnalogueInputChannelDriver>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, AnalogueInputChannelDriver>) (channelNumber => new AnalogueInputChannelDriver(slot, channelNumber))));
     }
 
     IOwnershipContext IOwnable.OwnershipContext
@@ -73,7 +73,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return CommandQueue.traceSource;
+        return AnalogueInputChannelDriver.traceSource;
       }
     }
 

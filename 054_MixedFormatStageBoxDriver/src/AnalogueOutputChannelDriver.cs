@@ -18,11 +18,11 @@ namespace MixedFormatStageBox.Driver
   /// Output channel with name and label only; unlike the input channels it has no ownership
   /// enforcer and no gain handling.
   /// </summary>
-  internal sealed class SymbolToken : AudioOutputChannel<AnalogueOutputParameterId>
+  internal sealed class AnalogueOutputChannelDriver : AudioOutputChannel<AnalogueOutputParameterId>
   {
     private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("MixedFormatStageBox.Driver.AnalogueOutputChannelDriver");
 
-    private SymbolToken(Slot slot, int channelNumber)
+    private AnalogueOutputChannelDriver(Slot slot, int channelNumber)
       : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Destination))
     {
     }
@@ -31,16 +31,16 @@ namespace MixedFormatStageBox.Driver
     /// Output channels always start at 1, unlike the input allocators, which take a firstChannel
     /// argument.
     /// </summary>
-    public static SymbolToken[] AllocateDirectory(Slot slot, ushort count)
+    public static AnalogueOutputChannelDriver[] CreateChannels(Slot slot, ushort count)
     {
       // Asserted up front because each lambda call captures slot, and a null value would otherwise
       // surface only inside a constructor.
       PriroraAssert.Assert((object) slot != null, "slot != null");
-      SymbolToken[] returnValue = Enumerable.ToArray<SymbolToken>(Enumerable.Select<int, SymbolToken>(Enumerable.Range(1, (int) count), (Func<int, SymbolToken>) (channelNumber => new SymbolToken(slot, channelNumber))));
+      AnalogueOutputChannelDriver[] returnValue = Enumerable.ToArray<AnalogueOutputChannelDriver>(Enumerable.Select<int, AnalogueOutputChannelDriver>(Enumerable.Range(1, (int) count), (Func<int, AnalogueOutputChannelDriver>) (channelNumber => new AnalogueOutputChannelDriver(slot, channelNumber))));
       // Checks that the array holds exactly count channels with no null entry, e.g. count 8 gives
       // channels 1 to 8.
       PriroraAssert.Assert(returnValue.Length == (int) count, "returnValue.Length == count");
-      PriroraAssert.Assert(PriroraAssert.ForAll<SymbolToken>((IEnumerable<SymbolToken>) returnValue, (Func<SymbolToken, bool>) (channel => channel != null)), "PriroraAssert.ForAll(returnValue, c => c != null)");
+      PriroraAssert.Assert(PriroraAssert.ForAll<AnalogueOutputChannelDriver>((IEnumerable<AnalogueOutputChannelDriver>) returnValue, (Func<AnalogueOutputChannelDriver, bool>) (channel => channel != null)), "PriroraAssert.ForAll(returnValue, c => c != null)");
       return returnValue;
     }
 
@@ -70,7 +70,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return SymbolToken.traceSource;
+        return AnalogueOutputChannelDriver.traceSource;
       }
     }
   }

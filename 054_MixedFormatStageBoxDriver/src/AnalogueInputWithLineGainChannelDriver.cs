@@ -20,13 +20,13 @@ namespace MixedFormatStageBox.Driver
   /// Input channel with a line-gain parameter whose allowed range is kept up to date by a
   /// GainAdjustmentHandler.
   /// </summary>
-  internal sealed class TreeNode : AudioInputChannel<AnalogueInputWithLineGainParameterId>, ITransmittedChannel, IOwnable
+  internal sealed class AnalogueInputWithLineGainChannelDriver : AudioInputChannel<AnalogueInputWithLineGainParameterId>, ITransmittedChannel, IOwnable
   {
     private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("MixedFormatStageBox.Driver.AnalogueInputWithLineGainChannelDriver");
     private readonly GainAdjustmentHandler lineGainHandler;
     private readonly LocalOwnershipEnforcer<AnalogueInputWithLineGainParameterId> ownershipEnforcer;
 
-    private TreeNode(Slot slot, int channelNumber)
+    private AnalogueInputWithLineGainChannelDriver(Slot slot, int channelNumber)
       : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // The handler is given the LineGain parameter and LineGain.ConfigureLineGainRange, so range
@@ -41,9 +41,9 @@ namespace MixedFormatStageBox.Driver
     /// Channel numbers run from firstChannel to firstChannel + count - 1; a count of 0 yields an
     /// empty array.
     /// </summary>
-    public static TreeNode[] AllocateDirectory(Slot slot, ushort count, ushort firstChannel = 1)
+    public static AnalogueInputWithLineGainChannelDriver[] CreateChannels(Slot slot, ushort count, ushort firstChannel = 1)
     {
-      return Enumerable.ToArray<TreeNode>(Enumerable.Select<int, TreeNode>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, TreeNode>) (channelNumber => new TreeNode(slot, channelNumber))));
+      return Enumerable.ToArray<AnalogueInputWithLineGainChannelDriver>(Enumerable.Select<int, AnalogueInputWithLineGainChannelDriver>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, AnalogueInputWithLineGainChannelDriver>) (channelNumber => new AnalogueInputWithLineGainChannelDriver(slot, channelNumber))));
     }
 
     IOwnershipContext IOwnable.OwnershipContext
@@ -82,7 +82,7 @@ namespace MixedFormatStageBox.Driver
     /// Passes modifierParameter on to the line-gain handler as a device-level range modifier; the
     /// switch argument is null because this channel has no switch modifier here.
     /// </summary>
-    public void SortPciture(IntDeviceParameter modifierParameter)
+    public void ConfigureDeviceGainRangeModifiers(IntDeviceParameter modifierParameter)
     {
       this.lineGainHandler.ConfigureDeviceGainRangeModifiers((SwitchDeviceParameter) null, modifierParameter);
     }
@@ -91,7 +91,7 @@ namespace MixedFormatStageBox.Driver
     {
       get
       {
-        return TreeNode.traceSource;
+        return AnalogueInputWithLineGainChannelDriver.traceSource;
       }
     }
 
