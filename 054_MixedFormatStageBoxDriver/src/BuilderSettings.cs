@@ -54,7 +54,7 @@ namespace MixedFormatStageBox.Driver
                 case IoStyle.Source:
                     // The GPI count comes from InputCount.
                     return Enumerable.Range(1, inputConfig)
-                        .Select(number => new ComponentSet(ioFamilyProfile.Slot, number))
+                        .Select(number => new GpioInputDriver(ioFamilyProfile.Slot, number))
                         .ToArray<DeviceIO>();
 
                 case IoStyle.Destination:
@@ -63,11 +63,11 @@ namespace MixedFormatStageBox.Driver
                     // branches use OutputCount.
                     if (!OutputsHaveOwnership)
                         return Enumerable.Range(1, outputConfig)
-                            .Select(number => new PaneTree(ioFamilyProfile.Slot, number))
+                            .Select(number => new GpioOutputWithoutOwnershipDriver(ioFamilyProfile.Slot, number))
                             .ToArray<DeviceIO>();
 
                     return Enumerable.Range(1, outputConfig)
-                        .Select(number => new ProjectResolver(ioFamilyProfile.Slot, number))
+                        .Select(number => new GpioOutputDriver(ioFamilyProfile.Slot, number))
                         .ToArray<DeviceIO>();
 
                 default:

@@ -15,7 +15,7 @@ namespace MixedFormatStageBox.Driver
 	/// GPIO input line. It has no ownership enforcer, so its parameters are not held by any
 	/// ownership domain.
 	/// </summary>
-	internal sealed class ComponentSet : DanteDeviceIO<GpioInputParameterId>
+	internal sealed class GpioInputDriver : DanteDeviceIO<GpioInputParameterId>
 	{
 		private static readonly SeverityTraceSource tracer = new SeverityTraceSource("MixedFormatStageBox.Driver.GpioInputDriver");
 
@@ -27,8 +27,8 @@ namespace MixedFormatStageBox.Driver
 		#pragma warning disable 108
 		#pragma warning disable 114
 
-		public ComponentSet(Slot slot, int currentMemory)
-			: base(new GpiChannelDomainsBuilder(slot, currentMemory, IoStyle.Source))
+		public GpioInputDriver(Slot slot, int channelNumber)
+			: base(new GpiChannelDomainsBuilder(slot, channelNumber, IoStyle.Source))
 		{
 		}
 	}
@@ -36,13 +36,13 @@ namespace MixedFormatStageBox.Driver
 	/// <summary>
 	/// GPIO output line whose control is enforced in the Routing ownership domain, not Control.
 	/// </summary>
-	internal sealed class ProjectResolver : DanteDeviceIO<GpioOutputParameterId>, IOwnable
+	internal sealed class GpioOutputDriver : DanteDeviceIO<GpioOutputParameterId>, IOwnable
 	{
 		private static readonly SeverityTraceSource tracer = new SeverityTraceSource("MixedFormatStageBox.Driver.GpioOutputDriver");
 
 		// IOwnable interface...
 
-		IOwnershipContext IOwnable.OwnershipContext => handlerMap.OwnershipContext;
+		IOwnershipContext IOwnable.OwnershipContext => ownershipEnforcer.OwnershipContext;
 
 		// Other public properties...
 
@@ -58,7 +58,7 @@ namespace MixedFormatStageBox.Driver
 		/// <summary>
 		/// Used by Tempest Dante IO <see cref="DanteDeviceIO{TId}"/>s to access their parameters in support code.
 		/// </summary>
-		private readonly LocalOwnershipEnforcer<GpioOutputParameterId> handlerMap;
+		private readonly LocalOwnershipEnforcer<GpioOutputParameterId> ownershipEnforcer;
 		// ReSharper restore InconsistentNaming
 
 		protected override void Dispose(bool disposing)
@@ -70,7 +70,7 @@ namespace MixedFormatStageBox.Driver
 				if (disposing)
 				{
 					// Managed objects...
-					handlerMap.Dispose();
+					ownershipEnforcer.Dispose();
 				}
 				// Unmanaged objects...
 			}
@@ -79,12 +79,12 @@ namespace MixedFormatStageBox.Driver
 				base.Dispose(disposing);
 			}
 		}
-		public ProjectResolver(Slot slot, int currentMemory)
-			: base(new GpiChannelDomainsBuilder(slot, currentMemory, IoStyle.Destination))
+		public GpioOutputDriver(Slot slot, int channelNumber)
+			: base(new GpiChannelDomainsBuilder(slot, channelNumber, IoStyle.Destination))
 		{
 			// The enforcer is built after the base constructor has made the GPI domains it reads
 			// from.
-			handlerMap = this.BuildLocalOwnershipEnforcer();
+			ownershipEnforcer = this.BuildLocalOwnershipEnforcer();
 		}
 	}
 
@@ -92,7 +92,7 @@ namespace MixedFormatStageBox.Driver
 	/// GPIO output that uses its own parameter set without ownership. Unlike the other GPIO output
 	/// class, it builds no enforcer and has no Dispose override.
 	/// </summary>
-	internal sealed class PaneTree : DanteDeviceIO<GpioOutputWithoutOwnershipParameterId>
+	internal sealed class GpioOutputWithoutOwnershipDriver : DanteDeviceIO<GpioOutputWithoutOwnershipParameterId>
 	{
 		private static readonly SeverityTraceSource tracer = new SeverityTraceSource("MixedFormatStageBox.Driver.GpioOutputWithoutOwnershipDriver");
 
@@ -104,8 +104,8 @@ namespace MixedFormatStageBox.Driver
 		#pragma warning disable 108
 		#pragma warning disable 114
 
-		public PaneTree(Slot slot, int currentMemory)
-			: base(new GpiChannelDomainsBuilder(slot, currentMemory, IoStyle.Destination))
+		public GpioOutputWithoutOwnershipDriver(Slot slot, int channelNumber)
+			: base(new GpiChannelDomainsBuilder(slot, channelNumber, IoStyle.Destination))
 		{
 		}
 	}
