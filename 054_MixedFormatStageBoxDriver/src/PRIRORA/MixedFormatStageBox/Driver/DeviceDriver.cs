@@ -56,21 +56,21 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         {
             var inputsWithMic = DeviceSpecificationAttribute.GetValue(this, a => a.AudioInputsWithMic);
             var lineOnlyInputsHaveGain = DeviceSpecificationAttribute.GetValue(this, a => a.LineOnlyInputsHaveGain);
-            return new MemoryInfo { InputsWithMic = inputsWithMic, LineOnlyInputsHaveGain = lineOnlyInputsHaveGain };
+            return new AnalogueInputChannelsBuilder { InputsWithMic = inputsWithMic, LineOnlyInputsHaveGain = lineOnlyInputsHaveGain };
         }
 
         /// <summary>
         /// Unlike the analogue and GPI builders, the AES builder takes no counts from the
         /// specification.
         /// </summary>
-        protected override AudioDeviceIOBuilder GetAesChannelsBuilder() => new AssistantInvoker();
+        protected override AudioDeviceIOBuilder GetAesChannelsBuilder() => new DigitalInputChannelsBuilder();
 
         protected override DeviceIOBuilder GetGpiChannelsBuilder()
         {
             var inputCount = DeviceSpecificationAttribute.GetValue(this, a => a.GpiInputCount);
             var outputCount = DeviceSpecificationAttribute.GetValue(this, a => a.GpiOutputCount);
             var outputsHaveOwnership = DeviceSpecificationAttribute.GetValue(this, a => a.GposHaveOwnership);
-            return new BuilderSettings { InputCount = inputCount, OutputCount = outputCount, OutputsHaveOwnership = outputsHaveOwnership };
+            return new GpioIOBuilder { InputCount = inputCount, OutputCount = outputCount, OutputsHaveOwnership = outputsHaveOwnership };
         }
 
         private LocalOwnershipStateDeviceParameter RegisterAssistant() => GetDeviceParameter<LocalOwnershipStateDeviceParameter>(LocalOwnershipState);
@@ -111,7 +111,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             var aesInputPairCount = (ushort)(DeviceSpecificationAttribute.GetValue(this, a => a.AesInputCount) / 2);
             // With no pairs, no assistant sub-host and no ownership binding are created.
             if (aesInputPairCount == 0) return;
-            using (var driverConfiguration = new TextFileAttribute { Count = aesInputPairCount })
+            using (var driverConfiguration = new DigitalInputPairBuilder { Count = aesInputPairCount })
             {
                 var binder = new OwnershipStateBinder();
                 var assistantIO = BuildAndAttachDeviceIOCollection(ChannelSwitch, driverConfiguration);

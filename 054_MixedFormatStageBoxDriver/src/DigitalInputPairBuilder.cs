@@ -7,9 +7,9 @@ using PRIRORA.TempestDante.IODevice.Construction;
 namespace MixedFormatStageBox.Driver
 {
 
-    internal sealed class TextFileAttribute : SourceDeviceIOBuilder<DigitalInputPairDriver>
+    internal sealed class DigitalInputPairBuilder : SourceDeviceIOBuilder<DigitalInputPairDriver>
 	{
-        public TextFileAttribute() { }
+        public DigitalInputPairBuilder() { }
 
         /// <summary>
         /// Called once per channel number, giving each number its own DigitalInputPairDriver on the

@@ -8,29 +8,29 @@ using PRIRORA.NetworkTypes.RoutingAssignerArgs;
 namespace MixedFormatStageBox.Driver
 {
 
-    internal sealed class BuilderSettings : DeviceIOBuilder
+    internal sealed class GpioIOBuilder : DeviceIOBuilder
 	{
 
-        private ushort inputConfig;
-        private ushort outputConfig;
+        private ushort inputCount;
+        private ushort outputCount;
         /// <summary>
-        /// Defaults to true, so outputs are built as MemoryLayout unless this is turned off.
+        /// Defaults to true, so outputs are built as GpioOutputDriver unless this is turned off.
         /// </summary>
         private bool outputsHaveOwnership = true;
 
-        public BuilderSettings() { }
+        public GpioIOBuilder() { }
 
 
 
         public ushort InputCount
         {
-            get => inputConfig;
-            set => inputConfig = value;
+            get => inputCount;
+            set => inputCount = value;
         }
 
         public ushort OutputCount { 
-            get => outputConfig; 
-            set => outputConfig = value; 
+            get => outputCount; 
+            set => outputCount = value; 
         }
 
 
@@ -48,25 +48,25 @@ namespace MixedFormatStageBox.Driver
             switch (ioFamilyProfile.IoStyle) {
 
                 case IoStyle.None:
-                    // GpioStage is rejected, and any style not listed below throws out of range.
+                    // None is rejected, and any style not listed below throws out of range.
                     throw new ArgumentException();
 
                 case IoStyle.Source:
                     // The GPI count comes from InputCount.
-                    return Enumerable.Range(1, inputConfig)
+                    return Enumerable.Range(1, inputCount)
                         .Select(number => new GpioInputDriver(ioFamilyProfile.Slot, number))
                         .ToArray<DeviceIO>();
 
                 case IoStyle.Destination:
 
-                    // Outputs become VectorFactory only when ownership is switched off. Both
+                    // Outputs become GpioOutputWithoutOwnershipDriver only when ownership is switched off. Both
                     // branches use OutputCount.
                     if (!OutputsHaveOwnership)
-                        return Enumerable.Range(1, outputConfig)
+                        return Enumerable.Range(1, outputCount)
                             .Select(number => new GpioOutputWithoutOwnershipDriver(ioFamilyProfile.Slot, number))
                             .ToArray<DeviceIO>();
 
-                    return Enumerable.Range(1, outputConfig)
+                    return Enumerable.Range(1, outputCount)
                         .Select(number => new GpioOutputDriver(ioFamilyProfile.Slot, number))
                         .ToArray<DeviceIO>();
 

@@ -8,10 +8,10 @@ using PRIRORA.TempestDante.IODevice.Construction;
 
 namespace MixedFormatStageBox.Driver
 {
-    internal sealed class MemoryInfo : AudioDeviceIOBuilder<DanteDeviceIO, AnalogueOutputChannelDriver>
+    internal sealed class AnalogueInputChannelsBuilder : AudioDeviceIOBuilder<DanteDeviceIO, AnalogueOutputChannelDriver>
 	{
 
-        public MemoryInfo() { }
+        public AnalogueInputChannelsBuilder() { }
 
         public bool LineOnlyInputsHaveGain { get; set; }
 

@@ -8,11 +8,11 @@ namespace MixedFormatStageBox.Driver
 
     /// <summary>
     /// Inputs and outputs are each allocated in one call for the whole count, with no per-input
-    /// choice as in MemoryInfo.
+    /// choice as in AnalogueInputChannelsBuilder.
     /// </summary>
-    internal sealed class AssistantInvoker : AudioDeviceIOBuilder<DigitalInputChannelDriver, DigitalOutputChannelDriver>
+    internal sealed class DigitalInputChannelsBuilder : AudioDeviceIOBuilder<DigitalInputChannelDriver, DigitalOutputChannelDriver>
 	{
-        public AssistantInvoker() { }
+        public DigitalInputChannelsBuilder() { }
 
         protected override IEnumerable<DigitalInputChannelDriver> BuildInputChannels(Slot slot) => DigitalInputChannelDriver.CreateChannels(slot, InputCount);
 
