@@ -100,8 +100,8 @@ namespace PRIRORA.MixedFormatStageBox.Driver
                 AttachGlobalParametersToAnalogueInputs(analogueIO);
                 ConfigureGlobalAudioSignalClipHandling(analogueIO);
             }
-            IconStream.SelectSolution(this);
-            IconStream.DeployDeployment(this);
+            OwnershipDomainExtensions.AddChannelOwnershipDomain(this);
+            OwnershipDomainExtensions.AddGpoOwnershipDomain(this);
         }
 
         private void BuildAndRegisterAssistantIO()

@@ -7,13 +7,13 @@ using PRIRORA.TempestDante.IODevice.Ownership.Control;
 
 namespace MixedFormatStageBox.Driver
 {
-    internal static partial class IconStream
+    internal static partial class OwnershipDomainExtensions
     {
         /// <summary>
         /// Hands the ownership contexts of the device's I/O owned in the domain to each ownership
         /// macro parameter, so the macro owns, takes or releases those I/O.
         /// </summary>
-        private static void GenerateAspect<T>(T context, DomainId domainId, DeviceParameterId[] parameterIds)
+        private static void AddOwnershipDomain<T>(T context, DomainId domainId, DeviceParameterId[] parameterIds)
             where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
             var ownershipContexts = context.DanteDeviceIO

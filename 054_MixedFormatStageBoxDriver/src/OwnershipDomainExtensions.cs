@@ -7,7 +7,7 @@ using PRIRORA.WelveZo.Annotations;
 
 namespace MixedFormatStageBox.Driver
 {
-    internal static partial class IconStream
+    internal static partial class OwnershipDomainExtensions
     {
         /// <summary>
         /// Built once at type initialization from enum entries that carry the attribute. Entries
@@ -23,20 +23,20 @@ namespace MixedFormatStageBox.Driver
             .Select(pair => pair.Key)
         .ToArray();
 
-        public static void SelectSolution<T>(this T context)
+        public static void AddChannelOwnershipDomain<T>(this T context)
             where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO 
         {
-            // The same channel ownership parameters are registered in both the Room and the Stage
+            // The same channel ownership parameters are registered in both the AnalogueInputChannel and the DigitalInputChannel
             // domain.
-            GenerateAspect(context, DomainId.AnalogueInputChannel, _channelOwnershipParameterIds);
-            GenerateAspect(context, DomainId.DigitalInputChannel, _channelOwnershipParameterIds);
+            AddOwnershipDomain(context, DomainId.AnalogueInputChannel, _channelOwnershipParameterIds);
+            AddOwnershipDomain(context, DomainId.DigitalInputChannel, _channelOwnershipParameterIds);
         }
 
-        public static void DeployDeployment<T>(this T context)
+        public static void AddGpoOwnershipDomain<T>(this T context)
             where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO 
         {
-            // GPO ownership parameters are registered only in the Speaker domain.
-            GenerateAspect(context, DomainId.Gpo, _gpoOwnershipParameterIds);
+            // GPO ownership parameters are registered only in the Gpo domain.
+            AddOwnershipDomain(context, DomainId.Gpo, _gpoOwnershipParameterIds);
         }
     }
 }
