@@ -73,7 +73,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             return new GpioIOBuilder { InputCount = inputCount, OutputCount = outputCount, OutputsHaveOwnership = outputsHaveOwnership };
         }
 
-        private LocalOwnershipStateDeviceParameter RegisterAssistant() => GetDeviceParameter<LocalOwnershipStateDeviceParameter>(LocalOwnershipState);
+        private LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter() => GetDeviceParameter<LocalOwnershipStateDeviceParameter>(LocalOwnershipState);
 
         public override IProvidesAudioChannelDrivers GetInputAudioChannelDrivers()
         {
@@ -104,22 +104,22 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             OwnershipDomainExtensions.AddGpoOwnershipDomain(this);
         }
 
-        private void BuildAndRegisterAssistantIO()
+        private void BuildAndRegisterAesInputPairIO()
         {
             // AES inputs are grouped in pairs; an odd count drops the last input, e.g. 9 inputs
             // give 4 pairs.
             var aesInputPairCount = (ushort)(DeviceSpecificationAttribute.GetValue(this, a => a.AesInputCount) / 2);
-            // With no pairs, no assistant sub-host and no ownership binding are created.
+            // With no pairs, no channel-switch sub-host and no ownership binding are created.
             if (aesInputPairCount == 0) return;
             using (var driverConfiguration = new DigitalInputPairBuilder { Count = aesInputPairCount })
             {
                 var binder = new OwnershipStateBinder();
-                var assistantIO = BuildAndAttachDeviceIOCollection(ChannelSwitch, driverConfiguration);
+                var aesInputPairIO = BuildAndAttachDeviceIOCollection(ChannelSwitch, driverConfiguration);
                 // Every pair driver is bound to this single state parameter, so all AES input
                 // pairs share one ownership state.
-                binder.stateParameter = RegisterAssistant();
+                binder.stateParameter = GetLocalOwnershipStateParameter();
                 // ReSharper disable once PossibleNullReferenceException
-                assistantIO.Inputs.Cast<DigitalInputPairDriver>().ForEach(binder.Attach);
+                aesInputPairIO.Inputs.Cast<DigitalInputPairDriver>().ForEach(binder.Attach);
             }
         }
 
@@ -128,7 +128,7 @@ namespace PRIRORA.MixedFormatStageBox.Driver
         /// </summary>
         protected override void BuildAndRegisterMiscIO()
         {
-            BuildAndRegisterAssistantIO();
+            BuildAndRegisterAesInputPairIO();
         }
 
         /// <summary>
