@@ -7,18 +7,18 @@ namespace SB_32_24.Driver
     /// <summary>
     /// The SB_32_24 IO device builder.
     /// </summary>
-    sealed class DeviceAudioIOBuilder : AudioDeviceIOBuilder<DomainScope, ComponentEditor>
+    sealed class DeviceAudioIOBuilder : AudioDeviceIOBuilder<DigitalInputChannelDriver, DigitalOutputChannelDriver>
     {
         /// <summary>
         /// Constructs the inputs.
         /// </summary>
         /// <param name="slot">The slot being built.</param>
         /// <returns>The inputs.</returns>
-        protected override IEnumerable<DomainScope> BuildInputChannels(Slot slot)
+        protected override IEnumerable<DigitalInputChannelDriver> BuildInputChannels(Slot slot)
         {
             // Builds the unit's input channel set, one entry per input up to InputCount for this
             // slot.
-            return DomainScope.AllocateDirectory(slot, InputCount);
+            return DigitalInputChannelDriver.CreateChannels(slot, InputCount);
         }
 
         /// <summary>
@@ -26,11 +26,11 @@ namespace SB_32_24.Driver
         /// </summary>
         /// <param name="slot">The slot being built.</param>
         /// <returns>The outputs.</returns>
-        protected override IEnumerable<ComponentEditor> BuildOutputChannels(Slot slot)
+        protected override IEnumerable<DigitalOutputChannelDriver> BuildOutputChannels(Slot slot)
         {
             // Builds the unit's output channel set, one entry per output up to OutputCount for
             // this slot.
-            return ComponentEditor.AllocateDirectory(slot, OutputCount);
+            return DigitalOutputChannelDriver.CreateChannels(slot, OutputCount);
         }
     }
 }

@@ -19,7 +19,7 @@ using PRIRORA.UtilsLib;
 
 namespace SB_32_24.Driver
 {
-    internal sealed class DomainScope : AudioInputChannel<DigitalInputParameterId>, ITransmittedChannel, IOwnable
+    internal sealed class DigitalInputChannelDriver : AudioInputChannel<DigitalInputParameterId>, ITransmittedChannel, IOwnable
     {
         #region Fields
         private readonly ushort number;
@@ -29,7 +29,7 @@ namespace SB_32_24.Driver
         #region Constructors
         #region Public
 
-        private DomainScope(IProvidesChannelDomains domainsProvider)
+        private DigitalInputChannelDriver(IProvidesChannelDomains domainsProvider)
             : base(domainsProvider)
         {
             // The mono number comes from the IO index and the first component's index; this needs
@@ -67,7 +67,7 @@ namespace SB_32_24.Driver
         #endregion IOwnable members
         #region Public
 
-        public static DomainScope[] AllocateDirectory(Slot slot, ushort count)
+        public static DigitalInputChannelDriver[] CreateChannels(Slot slot, ushort count)
         {
             PriroraAssert.Assert(slot != null, "slot != null");
 
@@ -81,7 +81,7 @@ namespace SB_32_24.Driver
                     var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source, 1u);
 
                     return PRIRORA.TalbeVik.IO.AesAudioHelpers.NumbersInPair
-                        .Select(channelNumber => new DomainScope(domainsProvider.GetDomainsProvider(channelNumber)));
+                        .Select(channelNumber => new DigitalInputChannelDriver(domainsProvider.GetDomainsProvider(channelNumber)));
                 })
                 .ToArray();
 
@@ -134,7 +134,7 @@ namespace SB_32_24.Driver
         #endregion Properties
     }
 
-    internal sealed class ComponentEditor : AudioOutputChannel<DigitalOutputParameterId>
+    internal sealed class DigitalOutputChannelDriver : AudioOutputChannel<DigitalOutputParameterId>
     {
         #region Fields
         private readonly ushort number;
@@ -143,7 +143,7 @@ namespace SB_32_24.Driver
         #region Constructors
         #region Public
 
-        private ComponentEditor(IProvidesChannelDomains domainsProvider)
+        private DigitalOutputChannelDriver(IProvidesChannelDomains domainsProvider)
             : base(domainsProvider)
         {
             // Uses the first component's index, so the channel needs at least one component.
@@ -166,19 +166,19 @@ namespace SB_32_24.Driver
         #region Properties
         #region Public
 
-        public static ComponentEditor[] AllocateDirectory(Slot slot, ushort count)
+        public static DigitalOutputChannelDriver[] CreateChannels(Slot slot, ushort count)
         {
             PriroraAssert.Assert(slot != null, "slot != null");
 
             // Mirrors the input allocator with the Output style: count / 2 pairs, numbered from 1,
             // each expanded into its channel numbers.
-            ComponentEditor[] returnValue = Enumerable.Range(1, count / 2)
+            DigitalOutputChannelDriver[] returnValue = Enumerable.Range(1, count / 2)
                 .SelectMany(pairNumber =>
                 {
                     var domainsProvider = new AesAudioChannelDomainsProvider(slot, (uint)pairNumber, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Destination, 1u);
 
                     return PRIRORA.TalbeVik.IO.AesAudioHelpers.NumbersInPair
-                        .Select(channelNumber => new ComponentEditor(domainsProvider.GetDomainsProvider(channelNumber)));
+                        .Select(channelNumber => new DigitalOutputChannelDriver(domainsProvider.GetDomainsProvider(channelNumber)));
                 })
                 .ToArray();
 
