@@ -69,7 +69,7 @@ namespace SB_32_24.Driver
     /// Maps each Dante-module-with-SRC parameter to its factory. An id missing from the map gets no
     /// factory here.
     /// </summary>
-    internal class OptionsProvider : ParameterFactoryLookup<DanteModuleWithSrcParameterId>
+    internal class DanteModuleWithSrcParameterFactoryLookup : ParameterFactoryLookup<DanteModuleWithSrcParameterId>
     {       
         protected override Dictionary<DanteModuleWithSrcParameterId, System.Type> ParameterFactories => factories;
         
@@ -81,7 +81,7 @@ namespace SB_32_24.Driver
             };
     }
 
-    internal sealed class DirectoryDesigner : ParameterFactoryLookup<DiagnosticEventParameterId>
+    internal sealed class DiagnosticEventParameterFactoryLookup : ParameterFactoryLookup<DiagnosticEventParameterId>
     {
         protected override Dictionary<DiagnosticEventParameterId, System.Type> ParameterFactories => factories;
 
@@ -92,7 +92,7 @@ namespace SB_32_24.Driver
             new Dictionary<DiagnosticEventParameterId, System.Type> { { DiagnosticEventParameterId.Count, typeof(EventCountDeviceParameter.Factory) } };
     }
     
-    internal sealed class ActivityAttribute : DiagnosticEventsBuilder<DiagnosticEvent>
+    internal sealed class DiagnosticEventsBuilder : DiagnosticEventsBuilder<DiagnosticEvent>
     {
         protected override DiagnosticEvent BuildOne(EventId eventId, Slot slot) => 
             new DiagnosticEvent(eventId, slot);
@@ -103,7 +103,7 @@ namespace SB_32_24.Driver
     /// compensated value, a compensating trim and a reset, so every compensated pair must keep all
     /// three entries.
     /// </summary>
-    internal sealed class DockingPaneContext : ParameterFactoryLookup<AnalogueInputParameterId>
+    internal sealed class AnalogueInputParameterFactoryLookup : ParameterFactoryLookup<AnalogueInputParameterId>
     {
         protected override Dictionary<AnalogueInputParameterId, System.Type> ParameterFactories => factories;
 
@@ -140,7 +140,7 @@ namespace SB_32_24.Driver
     /// Analogue outputs have only naming, metering and mute. They have no gain or ownership
     /// parameters.
     /// </summary>
-    internal sealed class NetworkStream : ParameterFactoryLookup<AnalogueOutputParameterId>
+    internal sealed class AnalogueOutputParameterFactoryLookup : ParameterFactoryLookup<AnalogueOutputParameterId>
     {
         protected override Dictionary<AnalogueOutputParameterId, System.Type> ParameterFactories =>
             factories;
@@ -157,7 +157,7 @@ namespace SB_32_24.Driver
             };
     }
 
-    internal sealed class ConditionSerializer : ParameterFactoryLookup<ChannelSwitchInputParameterId>
+    internal sealed class ChannelSwitchInputParameterFactoryLookup : ParameterFactoryLookup<ChannelSwitchInputParameterId>
     {
         protected override Dictionary<ChannelSwitchInputParameterId, System.Type> ParameterFactories => factories;
 
@@ -173,7 +173,7 @@ namespace SB_32_24.Driver
     /// Unlike the plain input, the fixed gain and fixed preamp compensated values use the plain
     /// gain factory, and this map has no trim or reset entries for them.
     /// </summary>
-    internal sealed class WindowStack : ParameterFactoryLookup<CompensatedAnalogueInputParameterId>
+    internal sealed class CompensatedAnalogueInputParameterFactoryLookup : ParameterFactoryLookup<CompensatedAnalogueInputParameterId>
     {
         protected override Dictionary<CompensatedAnalogueInputParameterId, System.Type> ParameterFactories =>
             factories;
@@ -203,7 +203,7 @@ namespace SB_32_24.Driver
             };
     }
 
-    internal sealed class AssistantService : AudioDeviceIOBuilder<CompensatedInputChannelDriver, AnalogueOutputChannelDriver>
+    internal sealed class CompensatedAnalogueInputChannelsBuilder : AudioDeviceIOBuilder<CompensatedInputChannelDriver, AnalogueOutputChannelDriver>
     {
         /// <summary>
         /// One channel set is allocated per slot, sized by InputCount. Outputs below are sized by
@@ -216,7 +216,7 @@ namespace SB_32_24.Driver
             AnalogueOutputChannelDriver.Build(slot, OutputCount);
     }
 
-    internal class ControlLayout : ParameterFactoryLookup<CompensatedDeviceParameterId>
+    internal class CompensatedDeviceParameterFactoryLookup : ParameterFactoryLookup<CompensatedDeviceParameterId>
     {
         protected override Dictionary<CompensatedDeviceParameterId, System.Type> ParameterFactories => factories;
 

@@ -56,7 +56,7 @@ namespace SB_32_24.Driver
 
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
         {
-            return new AssistantService();
+            return new CompensatedAnalogueInputChannelsBuilder();
         }
 
         /// <summary>

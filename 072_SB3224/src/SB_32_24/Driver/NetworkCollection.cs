@@ -39,7 +39,7 @@ namespace SB_32_24.Driver
 
         protected override AudioDeviceIOBuilder GetAesChannelsBuilder() => new DeviceAudioIOBuilder();
 
-        protected override DeviceIOBuilder GetDiagnosticEventsBuilder() => new ActivityAttribute();
+        protected override DeviceIOBuilder GetDiagnosticEventsBuilder() => new DiagnosticEventsBuilder();
 
         private void BuildChannelSwitches()
         {

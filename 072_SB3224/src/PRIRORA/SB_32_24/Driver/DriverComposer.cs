@@ -37,15 +37,15 @@ namespace PRIRORA.SB_32_24.Driver
         private static void RegisterParameterFactoryLookups()
         {
             ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(
-                new global::SB_32_24.Driver.DockingPaneContext(),
-				new global::SB_32_24.Driver.NetworkStream(),
-				new global::SB_32_24.Driver.ConditionSerializer(),
-				new global::SB_32_24.Driver.WindowStack(),
-				new global::SB_32_24.Driver.ControlLayout(),
+                new global::SB_32_24.Driver.AnalogueInputParameterFactoryLookup(),
+				new global::SB_32_24.Driver.AnalogueOutputParameterFactoryLookup(),
+				new global::SB_32_24.Driver.ChannelSwitchInputParameterFactoryLookup(),
+				new global::SB_32_24.Driver.CompensatedAnalogueInputParameterFactoryLookup(),
+				new global::SB_32_24.Driver.CompensatedDeviceParameterFactoryLookup(),
 				new global::SB_32_24.Driver.DeviceParameterFactoryLookup(),
-				new global::SB_32_24.Driver.OptionsProvider(),
+				new global::SB_32_24.Driver.DanteModuleWithSrcParameterFactoryLookup(),
 				new global::SB_32_24.Driver.DigitalInputParameterFactoryLookup(),
-				new global::SB_32_24.Driver.DirectoryDesigner(),
+				new global::SB_32_24.Driver.DiagnosticEventParameterFactoryLookup(),
 				new global::SB_32_24.Driver.DigitalOutputParameterFactoryLookup(),
 				new global::SB_32_24.Driver.DanteModuleParameterFactoryLookup());
         }
