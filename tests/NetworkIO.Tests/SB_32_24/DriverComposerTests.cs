@@ -49,7 +49,7 @@ namespace NetworkIO.Tests.SB_32_24
             var driver = Browse("sb3224-a", 1, new SB_32_24_A_DeviceClassification().ModelIds.Single());
             try
             {
-                Assert.Equal("PageDictionary", driver.GetType().Name);
+                Assert.Equal("SB_32_24_A_DeviceDriver", driver.GetType().Name);
                 Assert.Equal((32, 16), Counts(driver, SubHostId.Audio));
                 Assert.Equal((8, 8), Counts(driver, SubHostId.Aes));
                 Assert.Equal((2, 0), Counts(driver, SubHostId.DanteModule));
@@ -93,7 +93,7 @@ namespace NetworkIO.Tests.SB_32_24
             var driver = Browse("sb3224-b", 2, new SB_32_24_B_DeviceClassification().ModelIds.Single());
             try
             {
-                Assert.Equal("MenuItemSite", driver.GetType().Name);
+                Assert.Equal("SB_32_24_B_DeviceDriver", driver.GetType().Name);
                 Assert.Equal((32, 0), Counts(driver, SubHostId.Audio));
                 Assert.Null(driver.GetDeviceIOCollection(SubHostId.Aes));
                 var parameters = ((IHostsAccessibleDeviceParameters<CompensatedDeviceParameterId>)driver).ParametersById;

@@ -54,9 +54,9 @@ namespace PRIRORA.SB_32_24.Driver
         {
             // One driver factory per model variant, each given its own device classification.
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
-                new global::SB_32_24.Driver.PageDictionary.FileEditor(
+                new global::SB_32_24.Driver.SB_32_24_A_DeviceDriver.DeviceDriverProducer(
 					new SB_32_24_A_DeviceClassification()),
-                new global::SB_32_24.Driver.MenuItemSite.AssemblyCollection(
+                new global::SB_32_24.Driver.SB_32_24_B_DeviceDriver.DeviceDriverProducer(
 					new SB_32_24_B_DeviceClassification()));
         }
     }

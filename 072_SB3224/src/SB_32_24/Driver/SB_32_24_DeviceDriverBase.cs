@@ -15,13 +15,13 @@ namespace SB_32_24.Driver
     /// Base driver for the stagebox. Owns a local ownership enforcer for the whole unit and builds
     /// Dante modules and channel switches as extra IO, binding each to one shared ownership state.
     /// </summary>
-    internal abstract class NetworkCollection<TParameterId> : PriroraDanteDeviceDriver<TParameterId>, IOwnable where TParameterId : struct
+    internal abstract class SB_32_24_DeviceDriverBase<TParameterId> : PriroraDanteDeviceDriver<TParameterId>, IOwnable where TParameterId : struct
     {
         private readonly LocalOwnershipEnforcer<TParameterId> ownershipEnforcer;
 
-        protected abstract LocalOwnershipStateDeviceParameter RegisterAssistant();
+        protected abstract LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter();
 
-        protected NetworkCollection(IHostsDevices host, ushort index) : base(host, index)
+        protected SB_32_24_DeviceDriverBase(IHostsDevices host, ushort index) : base(host, index)
         { 
             // The enforcer is built before FinishInit so it already exists when initialisation
             // runs and when the ownership context is read.
@@ -50,10 +50,10 @@ namespace SB_32_24.Driver
                 using (var builder = new ChannelSwitchInputIOBuilder { Count = count })
                 {
                     var collection = BuildAndAttachDeviceIOCollection(SubHostId.ChannelSwitch, builder);
-                    // Every channel switch shares the one ownership state from RegisterAssistant,
+                    // Every channel switch shares the one ownership state from GetLocalOwnershipStateParameter,
                     // so they take and release ownership together with it.
                     var binder = new ChannelSwitchOwnershipBinder();
-                    binder.ownershipState = RegisterAssistant();
+                    binder.ownershipState = GetLocalOwnershipStateParameter();
                     // Cast throws if any input is not a ChannelSwitchInput, so this builder must
                     // yield only that type.
                     collection.Inputs.Cast<ChannelSwitchInput>().ForEach(binder.BindChannelSwitch);
@@ -70,7 +70,7 @@ namespace SB_32_24.Driver
                 {
                     var collection = BuildAndAttachDeviceIOCollection(SubHostId.DanteModule, builder);
                     var binder = new DanteModuleOwnershipBinder();
-                    binder.ownershipState = RegisterAssistant();
+                    binder.ownershipState = GetLocalOwnershipStateParameter();
                     // Modules are split by OfType into two passes, each bound with its own
                     // parameter id type. An input of neither type stays unbound.
                     collection.Inputs.OfType<DanteModule>().ForEach(binder.BindDanteModule);
@@ -80,7 +80,7 @@ namespace SB_32_24.Driver
 
         protected override void BuildAndRegisterMiscIO()
         {
-            // Dante modules are built before channel switches. Each call to RegisterAssistant
+            // Dante modules are built before channel switches. Each call to GetLocalOwnershipStateParameter
             // happens in this order.
             BuildDanteModules();
             BuildChannelSwitches();

@@ -31,7 +31,7 @@ namespace SB_32_24.Driver
     [DeviceContracts]
 
     #endregion
-    internal sealed class PageDictionary : NetworkCollection<DeviceParameterId>
+    internal sealed class SB_32_24_A_DeviceDriver : SB_32_24_DeviceDriverBase<DeviceParameterId>
     {
         #region Static Fields
 
@@ -53,7 +53,7 @@ namespace SB_32_24.Driver
 
         #region Construction
 
-        public PageDictionary(IHostsDevices container,
+        public SB_32_24_A_DeviceDriver(IHostsDevices container,
             ushort indexOnHost)
             : base(container, indexOnHost)
         {
@@ -61,7 +61,7 @@ namespace SB_32_24.Driver
 
         #endregion
 
-        #region Overrides of NetworkCollection
+        #region Overrides of SB_32_24_DeviceDriverBase
 
         public override SeverityTraceSource Trace => TraceSource;
 
@@ -176,7 +176,7 @@ namespace SB_32_24.Driver
             RegisterChannelSwitchMonitoring();
         }
 
-        protected override LocalOwnershipStateDeviceParameter RegisterAssistant()
+        protected override LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter()
         {
             return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(
                 DeviceParameterId.OwnerState);
@@ -391,11 +391,11 @@ namespace SB_32_24.Driver
         #endregion
 
         /// <summary>
-        /// Factory that creates a PageDictionary driver for each device instance found on a host.
+        /// Factory that creates a SB_32_24_A_DeviceDriver driver for each device instance found on a host.
         /// </summary>
-        internal sealed class FileEditor : ClassifiedDeviceDriverFactory<PageDictionary>
+        internal sealed class DeviceDriverProducer : ClassifiedDeviceDriverFactory<SB_32_24_A_DeviceDriver>
         {
-            internal FileEditor(SB_32_24_A_DeviceClassification container)
+            internal DeviceDriverProducer(SB_32_24_A_DeviceClassification container)
                 : base(container)
             {
             }
@@ -403,7 +403,7 @@ namespace SB_32_24.Driver
             protected override DeviceDriverBase CreateDevice(IHostsDevices host,
                 ushort indexOnHost)
             {
-                return new PageDictionary(host, indexOnHost);
+                return new SB_32_24_A_DeviceDriver(host, indexOnHost);
             }
         }
     }

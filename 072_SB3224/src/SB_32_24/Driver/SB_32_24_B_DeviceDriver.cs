@@ -26,7 +26,7 @@ namespace SB_32_24.Driver
     [SB_32_24_Specification(32, 0, 0, 0, 0, 0, 0, 0, ImplementsPriroraConMonProtocol = true)]
     [DeviceClassification("SB 32.24 B", false)]
     [DeviceContracts]
-    internal sealed class MenuItemSite : NetworkCollection<CompensatedDeviceParameterId>
+    internal sealed class SB_32_24_B_DeviceDriver : SB_32_24_DeviceDriverBase<CompensatedDeviceParameterId>
     {
         #region Static Fields
 
@@ -40,7 +40,7 @@ namespace SB_32_24.Driver
 
         #region Construction
 
-        public MenuItemSite(IHostsDevices container,
+        public SB_32_24_B_DeviceDriver(IHostsDevices container,
             ushort indexOnHost)
             : base(container, indexOnHost)
         {
@@ -48,7 +48,7 @@ namespace SB_32_24.Driver
 
         #endregion
 
-        #region Overrides of NetworkCollection
+        #region Overrides of SB_32_24_DeviceDriverBase
 
         public override SeverityTraceSource Trace => TraceSource;
 
@@ -60,7 +60,7 @@ namespace SB_32_24.Driver
         }
 
         /// <summary>
-        /// Unlike PageDictionary, this variant only attaches gain and collects clipping flags. It
+        /// Unlike SB_32_24_A_DeviceDriver, this variant only attaches gain and collects clipping flags. It
         /// does not track TX channel counts, attention flags or channel switches.
         /// </summary>
         protected override void BuildAndRegisterIO(Host netHost)
@@ -73,7 +73,7 @@ namespace SB_32_24.Driver
             CloseDevice(container);
         }
 
-        protected override LocalOwnershipStateDeviceParameter RegisterAssistant()
+        protected override LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter()
         {
             return GetDeviceParameter<LocalOwnershipStateDeviceParameter>(
                 CompensatedDeviceParameterId.OwnershipState);
@@ -118,12 +118,12 @@ namespace SB_32_24.Driver
         #endregion
 
         /// <summary>
-        /// Factory that creates a MenuItemSite driver for devices of the compensated
+        /// Factory that creates a SB_32_24_B_DeviceDriver driver for devices of the compensated
         /// classification.
         /// </summary>
-        internal sealed class AssemblyCollection : ClassifiedDeviceDriverFactory<MenuItemSite>
+        internal sealed class DeviceDriverProducer : ClassifiedDeviceDriverFactory<SB_32_24_B_DeviceDriver>
         {
-            internal AssemblyCollection(SB_32_24_B_DeviceClassification container)
+            internal DeviceDriverProducer(SB_32_24_B_DeviceClassification container)
                 : base(container)
             {
             }
@@ -131,7 +131,7 @@ namespace SB_32_24.Driver
             protected override DeviceDriverBase CreateDevice(IHostsDevices host,
                 ushort indexOnHost)
             {
-                return new MenuItemSite(host, indexOnHost);
+                return new SB_32_24_B_DeviceDriver(host, indexOnHost);
             }
         }
     }
