@@ -116,9 +116,9 @@ namespace SB_16_12.Driver
             ConfigureInputModeMonitoring();
             ConfigureAttentionRequired(_analogueInputIo);
 
-            // Joining the domains is the last step, so both panes see fully configured parameters.
-            StreamFactory.JoinPane<SB_16_12_A_DeviceDriver>(this, DomainId.AnalogueInputChannel);
-            StreamFactory.JoinPane<SB_16_12_A_DeviceDriver>(this, DomainId.DigitalInputChannel);
+            // Joining the domains is the last step, so both domains see fully configured parameters.
+            OwnershipDomains.AddChannelOwnershipDomain<SB_16_12_A_DeviceDriver>(this, DomainId.AnalogueInputChannel);
+            OwnershipDomains.AddChannelOwnershipDomain<SB_16_12_A_DeviceDriver>(this, DomainId.DigitalInputChannel);
         }
         protected override LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter()
         {

@@ -39,7 +39,7 @@ namespace SB_32_24.Driver
         }
     }
 
-    internal static class AspectConverter 
+    internal static class OwnershipDomains 
     {
         /// <summary>
         /// Holds the DeviceParameterId entries that carry a ChannelOwnershipMacroAttribute; entries
@@ -55,7 +55,7 @@ namespace SB_32_24.Driver
         /// Registers the ownership contexts of the driver's channels owned in the given domain with
         /// each of the driver's channel ownership macros.
         /// </summary>
-        public static void JoinPane<T>(T driver, DomainId domainId)
+        public static void AddChannelOwnershipDomain<T>(T driver, DomainId domainId)
             where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
             var contexts = driver.DanteDeviceIO.Where(io => io.OwnershipDomainId == domainId)

@@ -164,8 +164,8 @@ namespace SB_32_24.Driver
 
             CloseDevice(inputs);
 
-            AspectConverter.JoinPane(this, DomainId.AnalogueInputChannel);
-            AspectConverter.JoinPane(this, DomainId.DigitalInputChannel);
+            OwnershipDomains.AddChannelOwnershipDomain(this, DomainId.AnalogueInputChannel);
+            OwnershipDomains.AddChannelOwnershipDomain(this, DomainId.DigitalInputChannel);
 
             // This sets the threshold side of the comparison. The channel-count side is filled in
             // by UpdateTxChannelCount.

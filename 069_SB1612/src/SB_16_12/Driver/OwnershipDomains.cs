@@ -9,7 +9,7 @@ using DomainId = PRIRORA.WelveZo.Ownership.DomainId;
 
 namespace SB_16_12.Driver
 {
-    internal static class StreamFactory
+    internal static class OwnershipDomains
     {
         /// <summary>
         /// Collects, once per type, the DeviceParameterId entries that carry a
@@ -31,7 +31,7 @@ namespace SB_16_12.Driver
         /// Gives each channel ownership macro of the device the ownership contexts of the device's
         /// IO that belong to the domain; IO with no ownership domain joins none.
         /// </summary>
-        public static void JoinPane<T>(T host, DomainId domainId)
+        public static void AddChannelOwnershipDomain<T>(T host, DomainId domainId)
             where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
             var ownershipContexts = host.DanteDeviceIO
