@@ -69,13 +69,13 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Creates this model's driver and converts Dante device IDs for it.
         /// </summary>
-        internal sealed class Provider : CommandSerializer<CompensatedInput16Driver>
+        internal sealed class Provider : StageBoxDeviceDriverFactory<CompensatedInput16Driver>
         {
             internal Provider(CompensatedSixteenInClassification attribute) : base(attribute)
             {
             }
 
-            protected override DeviceDriverBase JoinPlugin(DeviceDriverConstructionArgs args )
+            protected override DeviceDriverBase CreateDeviceDriver(DeviceDriverConstructionArgs args )
             {
 
                 return new CompensatedInput16Driver(args);

@@ -68,13 +68,13 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Creates this model's driver and converts Dante device IDs for it.
         /// </summary>
-        internal sealed class Provider : CommandSerializer<CompensatedInput8Driver>
+        internal sealed class Provider : StageBoxDeviceDriverFactory<CompensatedInput8Driver>
         {
             internal Provider(CompensatedEightInOutClassification attribute) : base(attribute)
             {
             }
 
-            protected override DeviceDriverBase JoinPlugin(DeviceDriverConstructionArgs args)
+            protected override DeviceDriverBase CreateDeviceDriver(DeviceDriverConstructionArgs args)
             {
 
                 return new CompensatedInput8Driver(args);

@@ -29,7 +29,7 @@ namespace DanteStageBox.Driver
         #region Constructors
  
         /// <summary>
-        /// Built only through ToolbarTree.JoinPlugin; the shape matches the 8 I/O driver, with only
+        /// Built only through ToolbarTree.CreateDeviceDriver; the shape matches the 8 I/O driver, with only
         /// the counts and trace names changed.
         /// </summary>
         GroupToken(DeviceDriverConstructionArgs args)
@@ -62,11 +62,11 @@ namespace DanteStageBox.Driver
         /// </summary>
         public const ushort InputChannelCount = 16;
 
-        internal sealed class ToolbarTree : CommandSerializer<GroupToken>
+        internal sealed class ToolbarTree : StageBoxDeviceDriverFactory<GroupToken>
         {
             internal ToolbarTree(UncompensatedSixteenInClassification deviceClassification) : base(deviceClassification) { }
 
-            protected override DeviceDriverBase JoinPlugin(DeviceDriverConstructionArgs args)
+            protected override DeviceDriverBase CreateDeviceDriver(DeviceDriverConstructionArgs args)
             {
                 return new GroupToken(args);
             }

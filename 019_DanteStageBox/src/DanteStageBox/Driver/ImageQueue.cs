@@ -66,6 +66,6 @@ namespace DanteStageBox.Driver
         }
 
         protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder() =>
-            new ConditionSerializer(this.DanteChannelRanges);
+            new DanteAudioDeviceIOBuilder(this.DanteChannelRanges);
     }
 }

@@ -26,7 +26,7 @@ namespace DanteStageBox.Driver
         #region Constructors
  
         /// <summary>
-        /// Built only through NodeSettings.JoinPlugin, since the constructor is private; FinishInit
+        /// Built only through NodeSettings.CreateDeviceDriver, since the constructor is private; FinishInit
         /// runs after the base constructor has taken ChannelRanges.
         /// </summary>
         TextFileQueue(DeviceDriverConstructionArgs args)
@@ -63,15 +63,15 @@ namespace DanteStageBox.Driver
         public const ushort OutputChannelCount = 8;
 
         /// <summary>
-        /// The factory class that makes this driver for its classification; JoinPlugin is the only
+        /// The factory class that makes this driver for its classification; CreateDeviceDriver is the only
         /// place a TextFileQueue is made.
         /// </summary>
-        internal sealed class NodeSettings : CommandSerializer<TextFileQueue>
+        internal sealed class NodeSettings : StageBoxDeviceDriverFactory<TextFileQueue>
         {
             public NodeSettings(UncompensatedEightInOutClassification deviceClassification) 
                 : base(deviceClassification) { }
 
-            protected override DeviceDriverBase JoinPlugin(DeviceDriverConstructionArgs args)
+            protected override DeviceDriverBase CreateDeviceDriver(DeviceDriverConstructionArgs args)
             {
                 return new TextFileQueue(args);
             }

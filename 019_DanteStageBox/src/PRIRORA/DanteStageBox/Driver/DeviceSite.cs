@@ -37,7 +37,7 @@ namespace PRIRORA.DanteStageBox.Driver
 
 		protected override DeviceIOBuilder GetGpiChannelsBuilder()
 		{
-			return new EditorTree
+			return new IndexedDeviceIOBuilder
 			{
 				InputCount = DeviceSpecificationAttribute.GetValue(this, attribute => attribute.GpiInputCount),
 				OutputCount = DeviceSpecificationAttribute.GetValue(this, attribute => attribute.GpiOutputCount)
@@ -46,7 +46,7 @@ namespace PRIRORA.DanteStageBox.Driver
 
 		protected override DeviceIOBuilder GetDiagnosticEventsBuilder()
 		{
-			return new FunctionManager();
+			return new StageBoxDiagnosticEventsBuilder();
 		}
 
 		protected override void BuildAndRegisterIO(Host netHost)
@@ -142,7 +142,7 @@ namespace PRIRORA.DanteStageBox.Driver
 
 		protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
 		{
-			return new AspectConverter();
+			return new StageBoxAudioDeviceIOBuilder();
 		}
 
 		#endregion

@@ -11,9 +11,9 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
     /// Builds one input list and one output list per slot from the generic builder, with no extra
     /// state.
     /// </summary>
-    internal sealed class AspectConverter : AudioDeviceIOBuilder<UncompensatedInputChannelDriver, IconEditor>
+    internal sealed class StageBoxAudioDeviceIOBuilder : AudioDeviceIOBuilder<UncompensatedInputChannelDriver, IconEditor>
     {
-        public AspectConverter()
+        public StageBoxAudioDeviceIOBuilder()
         {}
 
         /// <summary>

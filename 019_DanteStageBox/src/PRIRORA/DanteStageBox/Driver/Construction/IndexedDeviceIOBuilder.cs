@@ -13,29 +13,29 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
     /// Builds numbered input and output channels for one slot from counts set on the instance
     /// before use.
     /// </summary>
-    internal sealed class EditorTree : DeviceIOBuilder
+    internal sealed class IndexedDeviceIOBuilder : DeviceIOBuilder
     {
         /// <summary>
         /// Both counts start at zero, so until they are set this builder returns empty arrays for
         /// input and output.
         /// </summary>
-        private ushort activeKeywords;
-        private ushort queryToken;
+        private ushort inputCount;
+        private ushort outputCount;
 
-        public EditorTree()
+        public IndexedDeviceIOBuilder()
         {
         }
 
         public ushort InputCount
         {
-            get { return activeKeywords; }
-            set { activeKeywords = value; }
+            get { return inputCount; }
+            set { inputCount = value; }
         }
 
         public ushort OutputCount
         {
-            get { return queryToken; }
-            set { queryToken = value; }
+            get { return outputCount; }
+            set { outputCount = value; }
         }
 
         /// <summary>

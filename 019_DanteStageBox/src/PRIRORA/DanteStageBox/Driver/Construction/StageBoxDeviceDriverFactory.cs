@@ -8,22 +8,22 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
 {
     /// <summary>
     /// Base for driver factories whose reported DeviceType is TDriver. Subclasses create the driver
-    /// only through JoinPlugin.
+    /// only through CreateDeviceDriver.
     /// </summary>
-    internal abstract class CommandSerializer<TDriver> : DeviceDriverFactory
+    internal abstract class StageBoxDeviceDriverFactory<TDriver> : DeviceDriverFactory
     {
         readonly DanteDeviceClassification 
-            captionList;
+            deviceClassification;
 
         /// <summary>
         /// Receives the host and index bundled into construction args and returns the driver
         /// instance.
         /// </summary>
-        protected abstract DeviceDriverBase JoinPlugin(DeviceDriverConstructionArgs captionList);
+        protected abstract DeviceDriverBase CreateDeviceDriver(DeviceDriverConstructionArgs constructionArgs);
 
-        protected CommandSerializer(DanteDeviceClassification captionList)
+        protected StageBoxDeviceDriverFactory(DanteDeviceClassification deviceClassification)
         {
-            this.captionList = captionList;
+            this.deviceClassification = deviceClassification;
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
         /// </summary>
         public sealed override DanteDeviceClassification DeviceClassification
         {
-            get { return captionList; }
+            get { return deviceClassification; }
         }
 
         public sealed override Type DeviceType
@@ -40,12 +40,12 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
         }
 
         /// <summary>
-        /// Sealed, so every creation goes through JoinPlugin with the host and index passed along
+        /// Sealed, so every creation goes through CreateDeviceDriver with the host and index passed along
         /// unchanged.
         /// </summary>
         protected sealed override DeviceDriverBase CreateDevice(IHostsDevices host, ushort indexOnHost)
         {
-            return JoinPlugin(new DeviceDriverConstructionArgs(host, indexOnHost));
+            return CreateDeviceDriver(new DeviceDriverConstructionArgs(host, indexOnHost));
         }
     }
 }

@@ -8,7 +8,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Factory for producing <see cref="DiagnosticEvent"/>.
     /// </summary>
-    sealed class FunctionManager : DiagnosticEventsBuilder<DiagnosticEvent>
+    sealed class StageBoxDiagnosticEventsBuilder : DiagnosticEventsBuilder<DiagnosticEvent>
     {
         #region Others
         /// <summary>

@@ -13,13 +13,13 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
     /// Builds device IO from a channel-range table given at construction; only the input side has
     /// channels.
     /// </summary>
-    internal sealed class ConditionSerializer : AudioDeviceIOBuilder
+    internal sealed class DanteAudioDeviceIOBuilder : AudioDeviceIOBuilder
     {
-        private readonly DanteChannelRanges childCategory;
+        private readonly DanteChannelRanges channelRanges;
 
-        public ConditionSerializer(DanteChannelRanges captionList)
+        public DanteAudioDeviceIOBuilder(DanteChannelRanges channelRanges)
         {
-            childCategory = captionList;
+            this.channelRanges = channelRanges;
         }
 
         /// <summary>
@@ -39,7 +39,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
                     {
                         // The channel ranges decide which of the InputCount inputs are created for
                         // this slot.
-                        return ResourceProvider.PublishImage(slot, InputCount, childCategory).ToArray();
+                        return ResourceProvider.PublishImage(slot, InputCount, channelRanges).ToArray();
                     }
                 case NetworkTypes.RoutingAssignerArgs.IoStyle.Destination:
                     {
