@@ -34,14 +34,14 @@ namespace PRIRORA.DanteStageBox.Driver
         private static void RegisterParameterFactoryLookups()
         {
             ParameterFactoryRepository.Instance.RegisterParameterFactoryLookups(
-                new MemoryService(),
-                new StubSerializer(),
-                new OutlineSerializer(),
-                new ImageHelper(),
+                new AnalogueOutputParameterFactoryLookup(),
+                new CompensatedAudioInputParameterFactoryLookup(),
+                new CompensatedDeviceParameterFactoryLookup(),
+                new DiagnosticEventParameterFactoryLookup(),
                 new GpiInputParameterFactoryLookup(),
                 new GpiOutputParameterFactoryLookup(),
-                new ProjectCollection(),
-                new DialogFactory());
+                new AnalogueInputParameterFactoryLookup(),
+                new DeviceParameterFactoryLookup());
         }
 
         private static void RegisterDeviceDriverFactories()

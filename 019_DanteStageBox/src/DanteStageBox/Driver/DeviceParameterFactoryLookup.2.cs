@@ -11,7 +11,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Factory table for device-level parameters, including the domain ownership macros.
     /// </summary>
-    internal class DialogFactory : ParameterFactoryLookup<DeviceParameterId>
+    internal class DeviceParameterFactoryLookup : ParameterFactoryLookup<DeviceParameterId>
     {
         /// <summary>
         /// Ids 7 to 9 and 12 to 14 form two matching sets of own-unowned, own-or-take and release

@@ -11,7 +11,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Factory table for compensated device-level parameters, ids 0 to 6.
     /// </summary>
-    internal class OutlineSerializer : ParameterFactoryLookup<CompensatedDeviceParameterId>
+    internal class CompensatedDeviceParameterFactoryLookup : ParameterFactoryLookup<CompensatedDeviceParameterId>
     {
         /// <summary>
         /// Ids 2 and 3 both combine states with LogicalOrParameterFactory; ids 4 and 5 hold the

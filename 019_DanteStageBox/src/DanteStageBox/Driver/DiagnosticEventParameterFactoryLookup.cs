@@ -9,7 +9,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Maps diagnostic event parameter ids to the factory types that build them.
     /// </summary>
-    internal sealed class ImageHelper : ParameterFactoryLookup<DiagnosticEventParameterId>
+    internal sealed class DiagnosticEventParameterFactoryLookup : ParameterFactoryLookup<DiagnosticEventParameterId>
     {
         /// <summary>
         /// Only id 0 has a factory; any other diagnostic event id finds no entry here.

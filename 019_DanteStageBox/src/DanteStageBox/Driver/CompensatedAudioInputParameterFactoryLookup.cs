@@ -12,7 +12,7 @@ namespace DanteStageBox.Driver
     /// Factory table for compensated input channel parameters; ids 0 to 21 each map to one factory
     /// type.
     /// </summary>
-    internal sealed class StubSerializer : ParameterFactoryLookup<CompensatedAudioInputChannelParameterId>
+    internal sealed class CompensatedAudioInputParameterFactoryLookup : ParameterFactoryLookup<CompensatedAudioInputChannelParameterId>
     {
         /// <summary>
         /// Keys must be unique; a duplicate id throws at type initialisation and stops every use of

@@ -10,7 +10,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Factory table for analogue output parameters, ids 0 to 6.
     /// </summary>
-    internal sealed class MemoryService : ParameterFactoryLookup<AnalogueOutputParameterId>
+    internal sealed class AnalogueOutputParameterFactoryLookup : ParameterFactoryLookup<AnalogueOutputParameterId>
     {
         /// <summary>
         /// Shares the first five entries' factory types with the input tables, for labels, metering

@@ -12,7 +12,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Factory table for analogue input parameters, covering ids 0 to 26.
     /// </summary>
-    internal sealed class ProjectCollection : ParameterFactoryLookup<AnalogueInputParameterId>
+    internal sealed class AnalogueInputParameterFactoryLookup : ParameterFactoryLookup<AnalogueInputParameterId>
     {
         /// <summary>
         /// Order of entries does not matter, only unique keys; 21 is listed before 20 without
