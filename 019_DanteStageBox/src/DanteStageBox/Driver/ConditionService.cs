@@ -170,7 +170,7 @@ namespace DanteStageBox.Driver
             // run is also swept.
             var gcc = mDevices.SelectMany(d => d.DanteDeviceIO).OfType<UncompensatedInputChannelDriver>();
             foreach (var gc in gcc)
-                gc.NavigateEditor.RequestSet(newGain);
+                gc.Gain.RequestSet(newGain);
         }
         #endregion
 

@@ -47,9 +47,9 @@ namespace DanteStageBox.Driver
             // fetched only after it returns.
             base.BuildAndRegisterIO(netHost);
             DeviceIOCollection signalBank = base.GetDeviceIOCollection(SubHostId.Audio);
-            // Every signal input must be a DirectoryEditor, or Cast throws while the query is
+            // Every signal input must be a IGainAdjustmentOwner, or Cast throws while the query is
             // enumerated.
-            DeviceConverter.ConnectConfig(from input in signalBank.Inputs.Cast<DirectoryEditor>() select input, this);
+            GainConditioningExtensions.ApplyGainConditioning(from input in signalBank.Inputs.Cast<IGainAdjustmentOwner>() select input, this);
             this.SelectPath(signalBank);
         }
 
@@ -58,7 +58,7 @@ namespace DanteStageBox.Driver
             // Every input's OpenImage flags are flattened into one array, so the combined
             // parameter sees all inputs' flags together.
             BoolDeviceParameter<bool>[] switchParameters = ioCollection.Inputs
-                .Cast<ResourceProvider>()
+                .Cast<CompensatedAudioInputChannel>()
                 .SelectMany(input => input.OpenImage)
                 .ToArray<BoolDeviceParameter<bool>>();
             base.GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.AnySignalClipped)

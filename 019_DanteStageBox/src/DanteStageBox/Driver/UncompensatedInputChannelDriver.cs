@@ -22,7 +22,7 @@ namespace DanteStageBox.Driver
     /// Driver for one uncompensated analogue input channel, exposing its gain, trim, mode switches,
     /// name and label, and enforcing local ownership.
     /// </summary>
-    internal sealed class UncompensatedInputChannelDriver : FormSet<AnalogueInputParameterId>, IOwnable,DirectoryEditor
+    internal sealed class UncompensatedInputChannelDriver : FormSet<AnalogueInputParameterId>, IOwnable,IGainAdjustmentOwner
     {
 
 
@@ -40,7 +40,7 @@ namespace DanteStageBox.Driver
         {
             // Mic gain and mic trim are adjusted together by one handler, which uses
             // MicGain.ConfigureMicGainRange to set the allowed gain range.
-            gainAdjustmentHandler = new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> {NavigateEditor, MicTrimParameter},
+            gainAdjustmentHandler = new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> {Gain, MicTrimParameter},
                 (a, b, c) => MicGain.ConfigureMicGainRange(a, b, c));
             // Auto mode and clip guard act as modifiers on the channel gain range, with -20 passed
             // as the modifier value.
@@ -90,7 +90,7 @@ namespace DanteStageBox.Driver
             }
         }
 
-        public GainDeviceParameter NavigateEditor
+        public GainDeviceParameter Gain
         {
             get
             {
@@ -116,7 +116,7 @@ namespace DanteStageBox.Driver
         /// Yields the single gain adjustment handler, so the sequence always holds exactly one
         /// item.
         /// </summary>
-        IEnumerable<GainAdjustmentHandler> DirectoryEditor.ClearPciture
+        IEnumerable<GainAdjustmentHandler> IGainAdjustmentOwner.GainAdjustmentHandlers
         {
             get
             {
@@ -127,9 +127,9 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Passes the given switch to the auto pad handler as its auto pad parameter.
         /// </summary>
-        void DirectoryEditor.DetachDirectory(SwitchDeviceParameter captionList)
+        void IGainAdjustmentOwner.PopulateGainAdjustment(SwitchDeviceParameter autoPadEnable)
         {
-            autoPadReadOnlyHandler.SetAutoPadParameter(captionList);
+            autoPadReadOnlyHandler.SetAutoPadParameter(autoPadEnable);
         }
 
         private CompensatedGainDeviceParameter MicTrimParameter

@@ -57,7 +57,7 @@ namespace PRIRORA.DanteStageBox.Driver
 			signalIO = GetDeviceIOCollection(SubHostId.Audio);
 
 
-			DeviceConverter.ConnectConfig(signalIO.Inputs.Cast<DirectoryEditor>(), this);
+			GainConditioningExtensions.ApplyGainConditioning(signalIO.Inputs.Cast<IGainAdjustmentOwner>(), this);
 
 
 
@@ -77,7 +77,7 @@ namespace PRIRORA.DanteStageBox.Driver
 				signalIO.Inputs.Cast<UncompensatedInputChannelDriver>().Select(
 					input => input.GetDeviceParameter<SwitchDeviceParameter>(AnalogueInputParameterId.Attention))
 					.Concat(
-						signalIO.Outputs.Cast<IconEditor>().Select(
+						signalIO.Outputs.Cast<AnalogueOutputChannel>().Select(
 							output => output.GetDeviceParameter<SwitchDeviceParameter>(AnalogueOutputParameterId.Attention)))
 					.ToArray();
 
@@ -133,7 +133,7 @@ namespace PRIRORA.DanteStageBox.Driver
 			// exactly one.
 			var fileFlags = deviceIO.Inputs.Cast<UncompensatedInputChannelDriver>()
 				.SelectMany(channel => channel.OpenImage).Concat<BoolDeviceParameter<bool>>(
-					deviceIO.Outputs.Cast<IconEditor>().Select(channel => channel.SignalOverloadFlagParameter))
+					deviceIO.Outputs.Cast<AnalogueOutputChannel>().Select(channel => channel.SignalOverloadFlagParameter))
 				.ToArray();
 
 			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.AnySignalClipped)

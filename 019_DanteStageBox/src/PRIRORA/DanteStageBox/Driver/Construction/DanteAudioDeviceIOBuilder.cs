@@ -39,7 +39,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
                     {
                         // The channel ranges decide which of the InputCount inputs are created for
                         // this slot.
-                        return ResourceProvider.PublishImage(slot, InputCount, channelRanges).ToArray();
+                        return CompensatedAudioInputChannel.CreateChannels(slot, InputCount, channelRanges).ToArray();
                     }
                 case NetworkTypes.RoutingAssignerArgs.IoStyle.Destination:
                     {

@@ -54,7 +54,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
                         // Channels are numbered from 1. For example, InputCount 8 yields channels
                         // 1 to 8.
                         return Enumerable.Range(1, InputCount)
-                                    .Select(channel => new EditorLayout(ioFamilyProfile.Slot, channel))
+                                    .Select(channel => new GpiInputChannel(ioFamilyProfile.Slot, channel))
                                     .ToArray();
                         
                     }
@@ -62,7 +62,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
                     {
                         // Outputs are also numbered from 1 up to OutputCount.
                         return Enumerable.Range(1, OutputCount)
-                                    .Select(channel => new AddinInvoker(ioFamilyProfile.Slot, channel))
+                                    .Select(channel => new GpiOutputChannel(ioFamilyProfile.Slot, channel))
                                     .ToArray();
                     }
                 default:

@@ -11,7 +11,7 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
     /// Builds one input list and one output list per slot from the generic builder, with no extra
     /// state.
     /// </summary>
-    internal sealed class StageBoxAudioDeviceIOBuilder : AudioDeviceIOBuilder<UncompensatedInputChannelDriver, IconEditor>
+    internal sealed class StageBoxAudioDeviceIOBuilder : AudioDeviceIOBuilder<UncompensatedInputChannelDriver, AnalogueOutputChannel>
     {
         public StageBoxAudioDeviceIOBuilder()
         {}
@@ -28,9 +28,9 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
         /// <summary>
         /// OutputCount plays the same role for the output channels.
         /// </summary>
-        protected override System.Collections.Generic.IEnumerable<IconEditor> BuildOutputChannels(Slot slot)
+        protected override System.Collections.Generic.IEnumerable<AnalogueOutputChannel> BuildOutputChannels(Slot slot)
         {
-            return IconEditor.PublishImage(slot, OutputCount);
+            return AnalogueOutputChannel.CreateChannels(slot, OutputCount);
         }
     }
 }

@@ -11,11 +11,11 @@ using PRIRORA.UtilsLib;
 namespace DanteStageBox.Driver
 {
     /// <summary>
-    /// Analogue output channel driver, built only through PublishImage.
+    /// Analogue output channel driver, built only through CreateChannels.
     /// </summary>
-    internal sealed class IconEditor : AudioOutputChannel<AnalogueOutputParameterId>
+    internal sealed class AnalogueOutputChannel : AudioOutputChannel<AnalogueOutputParameterId>
     {
-        private IconEditor(Slot slot, int channelIndex)
+        private AnalogueOutputChannel(Slot slot, int channelIndex)
             : base(new AudioChannelDomainsBuilder(slot, channelIndex, 1, IoStyle.Destination))
         {
         }
@@ -29,12 +29,12 @@ namespace DanteStageBox.Driver
         /// Builds count channels numbered from 1 to count, not from 0; a count of zero returns an
         /// empty array.
         /// </summary>
-        public static IconEditor[] PublishImage(Slot slot, ushort count)
+        public static AnalogueOutputChannel[] CreateChannels(Slot slot, ushort count)
         {
             PriroraAssert.Assert(slot != null, "slot != null");
             // ToArray runs the constructors immediately, so every channel exists before the
             // asserts check the length and nulls.
-            IconEditor[] returnValue = Enumerable.Range(1, count).Select(index => new IconEditor(slot, index)).ToArray();
+            AnalogueOutputChannel[] returnValue = Enumerable.Range(1, count).Select(index => new AnalogueOutputChannel(slot, index)).ToArray();
             PriroraAssert.Assert(returnValue.Length == count, "returnValue.Length == count");
             PriroraAssert.Assert(PriroraAssert.ForAll(returnValue, c => c != null), "PriroraAssert.ForAll(returnValue, c => c != null)");
             return returnValue;

@@ -14,19 +14,19 @@ namespace DanteStageBox.Driver
 {
     /// <summary>
     /// Compensated microphone input channel; its gain handler feeds the device-wide gain
-    /// conditioning through DirectoryEditor.
+    /// conditioning through IGainAdjustmentOwner.
     /// </summary>
-    internal sealed class ResourceProvider : FormSet<CompensatedAudioInputChannelParameterId>, DirectoryEditor
+    internal sealed class CompensatedAudioInputChannel : FormSet<CompensatedAudioInputChannelParameterId>, IGainAdjustmentOwner
     {
         private readonly GainAdjustmentHandler gainAdjustmentHandler;
         private uint compensatedChannelsOffset;
 
-        private ResourceProvider(Slot slot, int channelIndex)
+        private CompensatedAudioInputChannel(Slot slot, int channelIndex)
             : base(slot, channelIndex, true)
         {
             // The output gain and compensated gain are adjusted together, with the mic gain range
             // setter as the range callback.
-            gainAdjustmentHandler = new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { NavigateEditor, CompensatedGain }, MicGain.ConfigureMicGainRange);
+            gainAdjustmentHandler = new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { Gain, CompensatedGain }, MicGain.ConfigureMicGainRange);
             // Auto pad, a value of -20 and phantom power become the channel's range modifiers.
             gainAdjustmentHandler.ConfigureChannelGainRangeModifiers(AutoPad, -20, PhantomPower);
             // Runs last, once the gain handler is configured.
@@ -39,7 +39,7 @@ namespace DanteStageBox.Driver
         /// Channels are numbered from 1 to count, and all of them share the starting offset of the
         /// transmit channel range.
         /// </summary>
-        public static ResourceProvider[] PublishImage(Slot slot, ushort count, DanteChannelRanges danteChannelRange)
+        public static CompensatedAudioInputChannel[] CreateChannels(Slot slot, ushort count, DanteChannelRanges danteChannelRange)
         {
             PriroraAssert.Assert(slot != null, "slot != null");
             PriroraAssert.Assert(danteChannelRange != null, "danteChannelRange != null");
@@ -47,13 +47,13 @@ namespace DanteStageBox.Driver
             uint offset = danteChannelRange.TxChannels.StartingOffset;
             // The initializer sets the offset after the constructor has run, so it is still zero
             // while the constructor executes.
-            ResourceProvider[] returnValue = Enumerable.Range(1, count).Select(index => new ResourceProvider(slot, index) { CompensatedChannelsOffset = offset }).ToArray();
+            CompensatedAudioInputChannel[] returnValue = Enumerable.Range(1, count).Select(index => new CompensatedAudioInputChannel(slot, index) { CompensatedChannelsOffset = offset }).ToArray();
             PriroraAssert.Assert(returnValue.Length == count, "returnValue.Length == count");
             PriroraAssert.Assert(PriroraAssert.ForAll(returnValue, c => c != null), "One or more result entries are null.");
             return returnValue;
         }
 
-        public GainDeviceParameter NavigateEditor
+        public GainDeviceParameter Gain
         {
             get
             {
@@ -76,7 +76,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Yields exactly one handler, the one built in the constructor.
         /// </summary>
-        IEnumerable<GainAdjustmentHandler> DirectoryEditor.ClearPciture
+        IEnumerable<GainAdjustmentHandler> IGainAdjustmentOwner.GainAdjustmentHandlers
         {
             get
             {
@@ -88,7 +88,7 @@ namespace DanteStageBox.Driver
         /// Left empty, so the device-wide auto pad switch changes nothing here; only the gain
         /// handlers receive it.
         /// </summary>
-        void DirectoryEditor.DetachDirectory(SwitchDeviceParameter autoPadEnable)
+        void IGainAdjustmentOwner.PopulateGainAdjustment(SwitchDeviceParameter autoPadEnable)
         {
         }
 

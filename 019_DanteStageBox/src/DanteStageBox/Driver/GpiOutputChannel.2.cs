@@ -13,11 +13,11 @@ namespace DanteStageBox.Driver
     /// GPI output channel whose parameters are guarded by a local ownership enforcer in the GPI
     /// output domain.
     /// </summary>
-    internal sealed class AddinInvoker : DanteDeviceIO<GpiOutputParameterId>, IOwnable
+    internal sealed class GpiOutputChannel : DanteDeviceIO<GpiOutputParameterId>, IOwnable
     {
         private readonly LocalOwnershipEnforcer<GpiOutputParameterId> ownershipEnforcer;
 
-        public AddinInvoker(Slot slot, int channelIndex)
+        public GpiOutputChannel(Slot slot, int channelIndex)
             : base(new GpiChannelDomainsBuilder(slot, channelIndex, IoStyle.Destination))
         {
             // Built in the constructor, so the ownership context is available for the whole

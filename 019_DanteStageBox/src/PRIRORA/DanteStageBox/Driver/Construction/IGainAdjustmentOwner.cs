@@ -10,17 +10,17 @@ namespace PRIRORA.DanteStageBox.Driver.Construction
     /// Exposes a gain parameter, its adjustment handlers, and an operation that takes a switch
     /// parameter.
     /// </summary>
-    internal interface DirectoryEditor
+    internal interface IGainAdjustmentOwner
     {
-        GainDeviceParameter NavigateEditor { get; }
+        GainDeviceParameter Gain { get; }
 
         /// <summary>
         /// The nested generic in this signature triggers a design analysis warning, which is
         /// suppressed here.
         /// </summary>
         [SuppressMessage("Microsoft.Design", "CA1006:DoNotNestGenericTypesInMemberSignatures", Justification = "Cannot see a better way of doing this.")]
-        IEnumerable<GainAdjustmentHandler> ClearPciture { get; }
+        IEnumerable<GainAdjustmentHandler> GainAdjustmentHandlers { get; }
 
-        void DetachDirectory(SwitchDeviceParameter captionList);
+        void PopulateGainAdjustment(SwitchDeviceParameter autoPadEnable);
     }
 }

@@ -11,9 +11,9 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// GPI input channel: receive style, with no ownership enforcer, unlike the GPI output.
     /// </summary>
-    internal sealed class EditorLayout : DanteDeviceIO<GpiInputParameterId>
+    internal sealed class GpiInputChannel : DanteDeviceIO<GpiInputParameterId>
     {
-        public EditorLayout(Slot slot, int channelIndex)
+        public GpiInputChannel(Slot slot, int channelIndex)
             : base(new GpiChannelDomainsBuilder(slot, channelIndex, IoStyle.Source))
         {
         }
