@@ -10,7 +10,7 @@ using PRIRORA.UtilsLib;
 namespace DanteStageBox.Driver
 {
     [Export(typeof(ICommand))]
-    sealed class GroupLayout : ICommand
+    sealed class AutoGainCommand : ICommand
     {
         #region Constants
         const string AutoGain     = "AUTOGAIN";
@@ -24,7 +24,7 @@ namespace DanteStageBox.Driver
         #endregion
 
         #region Member variables
-        ConditionService mProgramme;
+        AutomatedGainChangeProgramme mProgramme;
         #endregion
 
         #region CommandRetrievalProperties
@@ -75,7 +75,7 @@ namespace DanteStageBox.Driver
             Console.WriteLine("Using devices: {0}", devicesToAutomate.Select(d => d.Name).AsString(false, true, " "));
 
             // Create programme
-            mProgramme = new ConditionService(devicesToAutomate);
+            mProgramme = new AutomatedGainChangeProgramme(devicesToAutomate);
 
             // Get the parameters of the programme, keeping the defaults where none are given.
             int tmpVal;

@@ -8,15 +8,15 @@ using ICommand = PRIRORA.DanteStageBox.Driver.Diagnostics.ICommand;
 namespace DanteStageBox.Driver
 {
 	[Export(typeof(ICommand))]
-	internal class VectorManager : ICommand
+	internal class ShowDevicesCommand : ICommand
 	{
-		public const string namesToken = "SHOWdevices";
+		public const string CommandName = "SHOWdevices";
 
-		public const string reasonID = "Shows all stage boxes.";
+		public const string CommandHelp = "Shows all stage boxes.";
 
 		public void AddToLevel(CmdLevel level)
 		{
-			// The literals repeat namesToken and reasonID, so a change to one must be made to
+			// The literals repeat CommandName and CommandHelp, so a change to one must be made to
 			// both.
 			level.AddCmd(new Cmd("SHOWdevices", "Shows all stage boxes.", ShowDevices));
 		}

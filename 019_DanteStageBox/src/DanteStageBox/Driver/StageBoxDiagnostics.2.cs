@@ -10,11 +10,11 @@ namespace DanteStageBox.Driver
     /// Exported to MEF so it adds the stage box command level to the console.
     /// </summary>
     [Export( typeof( IDeviceCommand ) )]
-    internal sealed class EmulatorType
+    internal sealed class StageBoxDiagnostics
         : InitComponentImporter<PRIRORA.DanteStageBox.Driver.Diagnostics.ICommand>
         , IDeviceCommand
     {
-        public EmulatorType() { }
+        public StageBoxDiagnostics() { }
 
         /// <summary>
         /// Created once, so every imported command is added to this one level.

@@ -13,10 +13,10 @@ namespace DanteStageBox.Driver
     /// Sweeps the gain of every UncompensatedInputChannelDriver channel on the given devices up from LowGain to
     /// HighGain and back, one step per timer tick, until stopped or disposed.
     /// </summary>
-    sealed class ConditionService : IDisposable
+    sealed class AutomatedGainChangeProgramme : IDisposable
     {
         #region Constructors
-        public ConditionService(IEnumerable<DeviceSite> Managers)
+        public AutomatedGainChangeProgramme(IEnumerable<DeviceSite> Managers)
         {
             PriroraAssert.Assert(Managers != null);
             PriroraAssert.Assert(PriroraAssert.ForAll(Managers, device => device != null));
