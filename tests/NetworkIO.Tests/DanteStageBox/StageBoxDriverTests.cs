@@ -57,9 +57,9 @@ namespace NetworkIO.Tests.DanteStageBox
         /// of each of its two registered kinds, with its channels and the device's gain conditioning.
         /// </summary>
         [Theory]
-        [InlineData(0x8B, "TextFileQueue", 1, 8, 8, 4, 4)]
+        [InlineData(0x8B, "UncompensatedEightInOutDeviceDriver", 1, 8, 8, 4, 4)]
         [InlineData(0x8B, "CompensatedInput8Driver", 2, 8, 0, 0, 0)]
-        [InlineData(0x8C, "GroupToken", 3, 16, 0, 4, 4)]
+        [InlineData(0x8C, "UncompensatedSixteenInDeviceDriver", 3, 16, 0, 4, 4)]
         [InlineData(0x8C, "CompensatedInput16Driver", 4, 16, 0, 0, 0)]
         public void EachModelsDriverIsChosenForABrowsedNodeOfItsModelAndBuildsItsDevice(
             byte model, string driverName, byte node, int audioInputs, int audioOutputs, int gpis, int gpos)

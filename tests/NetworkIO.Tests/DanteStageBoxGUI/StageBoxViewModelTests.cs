@@ -88,7 +88,7 @@ namespace NetworkIO.Tests.DanteStageBoxGUI
             var builder = DanteDeviceIOEnvironmentTests.Composed.Value.GetExportedValue<global::TempestDante.IODevice.BrowsedDeviceDriverBuilder>();
             var node = new BrowsedDeviceProperties("stagebox-vm", new DeviceId(1, 2, 3, 4, 5, 6, 22, 1),
                 new Id64(0, 0, 0, 0, 0, 0x0B, 0x17, 0x8B), "PRIRORA");
-            var driver = (DanteDeviceDriver)builder.BuildDriverForBrowsedDevice(node, type => type.Name == "TextFileQueue").Single();
+            var driver = (DanteDeviceDriver)builder.BuildDriverForBrowsedDevice(node, type => type.Name == "UncompensatedEightInOutDeviceDriver").Single();
             var channel = driver.DanteDeviceIO.OfType<DanteDeviceIO<AnalogueOutputParameterId>>().Single(io => io.Number == 3);
             var mute = channel.GetDeviceParameter<SwitchDeviceParameter>(AnalogueOutputParameterId.Mute);
             var autoPad = ((IProvidesAnalogueGainConditioning)driver).AutoPadEnable;

@@ -49,9 +49,9 @@ namespace PRIRORA.DanteStageBox.Driver
             // One driver factory is registered for each of the four box models: eight in and out
             // or sixteen in, each with and without compensation.
             GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactories(
-                new TextFileQueue.NodeSettings(new UncompensatedEightInOutClassification()),
+                new UncompensatedEightInOutDeviceDriver.Provider(new UncompensatedEightInOutClassification()),
                 new CompensatedInput8Driver.Provider(new CompensatedEightInOutClassification()),
-                new GroupToken.ToolbarTree(new UncompensatedSixteenInClassification()),
+                new UncompensatedSixteenInDeviceDriver.Provider(new UncompensatedSixteenInClassification()),
                 new CompensatedInput16Driver.Provider(new CompensatedSixteenInClassification()));
         }
     }

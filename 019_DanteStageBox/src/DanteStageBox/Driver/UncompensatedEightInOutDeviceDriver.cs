@@ -21,15 +21,15 @@ namespace DanteStageBox.Driver
     [DeviceClassification("8 I/O Dante Stage Box", false)]
     [StageBoxSpecification(8, 8, 4, 4)]
     [StageBoxDeviceContracts]
-    sealed class TextFileQueue : DeviceSite
+    sealed class UncompensatedEightInOutDeviceDriver : DeviceSite
     {
         #region Constructors
  
         /// <summary>
-        /// Built only through NodeSettings.CreateDeviceDriver, since the constructor is private; FinishInit
+        /// Built only through Provider.CreateDeviceDriver, since the constructor is private; FinishInit
         /// runs after the base constructor has taken ChannelRanges.
         /// </summary>
-        TextFileQueue(DeviceDriverConstructionArgs args)
+        UncompensatedEightInOutDeviceDriver(DeviceDriverConstructionArgs args)
             : base(args, ChannelRanges)
         {
             PriroraAssert.Assert(args != null);
@@ -64,16 +64,16 @@ namespace DanteStageBox.Driver
 
         /// <summary>
         /// The factory class that makes this driver for its classification; CreateDeviceDriver is the only
-        /// place a TextFileQueue is made.
+        /// place a UncompensatedEightInOutDeviceDriver is made.
         /// </summary>
-        internal sealed class NodeSettings : StageBoxDeviceDriverFactory<TextFileQueue>
+        internal sealed class Provider : StageBoxDeviceDriverFactory<UncompensatedEightInOutDeviceDriver>
         {
-            public NodeSettings(UncompensatedEightInOutClassification deviceClassification) 
+            public Provider(UncompensatedEightInOutClassification deviceClassification) 
                 : base(deviceClassification) { }
 
             protected override DeviceDriverBase CreateDeviceDriver(DeviceDriverConstructionArgs args)
             {
-                return new TextFileQueue(args);
+                return new UncompensatedEightInOutDeviceDriver(args);
             }
         }
         #endregion

@@ -24,15 +24,15 @@ namespace DanteStageBox.Driver
     [DeviceClassification("16 In Dante Stage Box", false)]
     [StageBoxSpecification(16, 0, 4, 4)]
     [StageBoxDeviceContracts]
-    sealed class GroupToken : DeviceSite
+    sealed class UncompensatedSixteenInDeviceDriver : DeviceSite
     {
         #region Constructors
  
         /// <summary>
-        /// Built only through ToolbarTree.CreateDeviceDriver; the shape matches the 8 I/O driver, with only
+        /// Built only through Provider.CreateDeviceDriver; the shape matches the 8 I/O driver, with only
         /// the counts and trace names changed.
         /// </summary>
-        GroupToken(DeviceDriverConstructionArgs args)
+        UncompensatedSixteenInDeviceDriver(DeviceDriverConstructionArgs args)
             : base(args, ChannelRanges)
         {
             PriroraAssert.Assert(args != null);
@@ -62,13 +62,13 @@ namespace DanteStageBox.Driver
         /// </summary>
         public const ushort InputChannelCount = 16;
 
-        internal sealed class ToolbarTree : StageBoxDeviceDriverFactory<GroupToken>
+        internal sealed class Provider : StageBoxDeviceDriverFactory<UncompensatedSixteenInDeviceDriver>
         {
-            internal ToolbarTree(UncompensatedSixteenInClassification deviceClassification) : base(deviceClassification) { }
+            internal Provider(UncompensatedSixteenInClassification deviceClassification) : base(deviceClassification) { }
 
             protected override DeviceDriverBase CreateDeviceDriver(DeviceDriverConstructionArgs args)
             {
-                return new GroupToken(args);
+                return new UncompensatedSixteenInDeviceDriver(args);
             }
         }
         #endregion
