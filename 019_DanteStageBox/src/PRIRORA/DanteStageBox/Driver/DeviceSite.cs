@@ -64,9 +64,9 @@ namespace PRIRORA.DanteStageBox.Driver
 			RegisterSignalDetectedParameters();
 			RegisterInputModeHandlers();
 			SelectPath(signalIO);
-			ContextDictionary.QuoteSolution(this);
-			ContextDictionary.PrintEditor(this);
-			ResourceStack.JoinPlugin(this);
+			OwnershipDomainExtensions.AddChannelOwnershipDomain(this);
+			OwnershipDomainExtensions.AddGpoOwnershipDomain(this);
+			GainCompensationExtensions.RegisterGainCompensationParameters(this);
 		}
 
 		private void RegisterSignalDetectedParameters()

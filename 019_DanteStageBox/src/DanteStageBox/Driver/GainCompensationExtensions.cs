@@ -11,7 +11,7 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Extra methods for Stagebox device drivers that host analogue inputs.
     /// </summary>
-    static class ResourceStack
+    static class GainCompensationExtensions
     {
         /// <summary>
         /// Gets the AnalogueInputParameterIds that are attributed with a <see cref="GainCompensationResetterAttribute"/>.
@@ -25,7 +25,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Registers the gain compensation parameters of all analogue inputs with the analogue inputs' <see cref="MultiSwitchStateDeviceParameter"/>.
         /// </summary>
-        public static void JoinPlugin<T>(this T component)
+        public static void RegisterGainCompensationParameters<T>(this T component)
         where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
             // Only the bool parameters of the analogue inputs are registered; inputs of any other

@@ -12,18 +12,18 @@ namespace DanteStageBox.Driver
     /// <summary>
     /// Extra methods for claiming the ownership of a device's channels.
     /// </summary>
-    static partial class ContextDictionary
+    static partial class OwnershipDomainExtensions
     {
         /// <summary>
         /// Claims all the channels that are claimable
         /// </summary>
         /// <param name="devices">The device whose channels are claimed.</param>
-        public static void QuoteSolution<T>(this T devices)
+        public static void AddChannelOwnershipDomain<T>(this T devices)
         where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
-            // Channel ownership is claimed in the OnBoard domain, and GPO ownership in the
-            // Emulation domain.
-            AddWindow(devices, DomainId.AnalogueInputChannel, ChannelOwnershipMacroAttributes);
+            // Channel ownership is claimed in the AnalogueInputChannel domain, and GPO ownership in the
+            // Gpo domain.
+            AddOwnershipDomain(devices, DomainId.AnalogueInputChannel, ChannelOwnershipMacroAttributes);
         }
 
         /// <summary>
@@ -39,10 +39,10 @@ namespace DanteStageBox.Driver
         /// Claims all the GPO channels that are claimable
         /// </summary>
         /// <param name="devices">The device whose GPO channels are claimed.</param>
-        public static void PrintEditor<T>(this T devices)
+        public static void AddGpoOwnershipDomain<T>(this T devices)
         where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
-            AddWindow(devices, DomainId.Gpo, GpoOwnershipMacroAttributes);
+            AddOwnershipDomain(devices, DomainId.Gpo, GpoOwnershipMacroAttributes);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Registers the ownership contexts of the device's I/O in the domain with each macro parameter.
         /// </summary>
-        static void AddWindow<T>(T devices, DomainId domainId, DeviceParameterId[] macroParameterIds)
+        static void AddOwnershipDomain<T>(T devices, DomainId domainId, DeviceParameterId[] macroParameterIds)
         where T : IHostsAccessibleDeviceParameters<DeviceParameterId>, IHostsDanteDeviceIO
         {
             var contexts = devices.DanteDeviceIO.Where(io => io.OwnershipDomainId == domainId)
