@@ -158,7 +158,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// Clip indicator as the only latching flag; it is yielded without a null check.
         /// </summary>
-        public IEnumerable<LatchingFlagDeviceParameter> OpenImage
+        public IEnumerable<LatchingFlagDeviceParameter> SignalClipFlags
         {
             get
             {

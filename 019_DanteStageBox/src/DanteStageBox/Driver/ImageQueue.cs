@@ -50,16 +50,16 @@ namespace DanteStageBox.Driver
             // Every signal input must be a IGainAdjustmentOwner, or Cast throws while the query is
             // enumerated.
             GainConditioningExtensions.ApplyGainConditioning(from input in signalBank.Inputs.Cast<IGainAdjustmentOwner>() select input, this);
-            this.SelectPath(signalBank);
+            this.RegisterSignalClipFlags(signalBank);
         }
 
-        public void SelectPath(DeviceIOCollection ioCollection)
+        public void RegisterSignalClipFlags(DeviceIOCollection ioCollection)
         {
-            // Every input's OpenImage flags are flattened into one array, so the combined
+            // Every input's signal clip flags are flattened into one array, so the combined
             // parameter sees all inputs' flags together.
             BoolDeviceParameter<bool>[] switchParameters = ioCollection.Inputs
                 .Cast<CompensatedAudioInputChannel>()
-                .SelectMany(input => input.OpenImage)
+                .SelectMany(input => input.SignalClipFlags)
                 .ToArray<BoolDeviceParameter<bool>>();
             base.GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.AnySignalClipped)
                 .RegisterSwitchParameters(switchParameters);

@@ -7,8 +7,8 @@ using PRIRORA.TempestDante.IODevice.Ownership;
 using PRIRORA.UtilsLib;
 
 namespace DanteStageBox.Driver {
-    internal abstract class StageBoxDeviceDriver<TIdmid> : PriroraDanteDeviceDriver<TIdmid>, IOwnable
-		where TIdmid : struct
+    internal abstract class StageBoxDeviceDriver<TParameterId> : PriroraDanteDeviceDriver<TParameterId>, IOwnable
+		where TParameterId : struct
     {
         private readonly DanteChannelRanges danteChannelRanges;
         private readonly LocalOwnershipEnforcer ownershipEnforcer;

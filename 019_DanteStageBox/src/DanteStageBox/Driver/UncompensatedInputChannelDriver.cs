@@ -103,7 +103,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// The uncompensated and the compensated clip flags, which the device ORs into its overload flag.
         /// </summary>
-        public IEnumerable<LatchingFlagDeviceParameter> OpenImage
+        public IEnumerable<LatchingFlagDeviceParameter> SignalClipFlags
         {
             get
             {

@@ -63,7 +63,7 @@ namespace PRIRORA.DanteStageBox.Driver
 
 			RegisterSignalDetectedParameters();
 			RegisterInputModeHandlers();
-			SelectPath(signalIO);
+			RegisterSignalClipFlags(signalIO);
 			OwnershipDomainExtensions.AddChannelOwnershipDomain(this);
 			OwnershipDomainExtensions.AddGpoOwnershipDomain(this);
 			GainCompensationExtensions.RegisterGainCompensationParameters(this);
@@ -127,17 +127,17 @@ namespace PRIRORA.DanteStageBox.Driver
 			gainSwitches.RegisterSwitchParameters(setTuning);
 		}
 
-		public void SelectPath(DeviceIOCollection deviceIO)
+		public void RegisterSignalClipFlags(DeviceIOCollection deviceIO)
 		{
 			// Inputs may contribute several flags each through SelectMany; outputs contribute
 			// exactly one.
-			var fileFlags = deviceIO.Inputs.Cast<UncompensatedInputChannelDriver>()
-				.SelectMany(channel => channel.OpenImage).Concat<BoolDeviceParameter<bool>>(
+			var clipFlags = deviceIO.Inputs.Cast<UncompensatedInputChannelDriver>()
+				.SelectMany(channel => channel.SignalClipFlags).Concat<BoolDeviceParameter<bool>>(
 					deviceIO.Outputs.Cast<AnalogueOutputChannel>().Select(channel => channel.SignalOverloadFlagParameter))
 				.ToArray();
 
 			GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.AnySignalClipped)
-				.RegisterSwitchParameters(fileFlags);
+				.RegisterSwitchParameters(clipFlags);
 		}
 
 		protected override AudioDeviceIOBuilder GetAudioDeviceIOBuilder()
