@@ -31,7 +31,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// This is evaluated lazily on each use and reads the devices the host has at that moment.
         /// </summary>
-        IEnumerable<DeviceSite> Devices => PRIRORA.TempestDante.IODevice.DanteDevicesHost.Instance.HostedDevices.OfType<DeviceSite>();
+        IEnumerable<UncompensatedStageBoxDeviceDriver> Devices => PRIRORA.TempestDante.IODevice.DanteDevicesHost.Instance.HostedDevices.OfType<UncompensatedStageBoxDeviceDriver>();
         #endregion
 
         #region Setting up
@@ -107,7 +107,7 @@ namespace DanteStageBox.Driver
             Console.WriteLine("Programme stopped.");
         }
 
-        DeviceSite[] GetDevicesToAutomate(UserArgumentValues args)
+        UncompensatedStageBoxDeviceDriver[] GetDevicesToAutomate(UserArgumentValues args)
         {
             // Are any devices selected by user?
             string devicesArgStr;
@@ -130,7 +130,7 @@ namespace DanteStageBox.Driver
         /// <summary>
         /// The match is exact and case-sensitive, and the first device with that name is used.
         /// </summary>
-        DeviceSite GetDevice(string nameUserSpecified) { return Devices.FirstOrDefault(d => d.Name == nameUserSpecified); }
+        UncompensatedStageBoxDeviceDriver GetDevice(string nameUserSpecified) { return Devices.FirstOrDefault(d => d.Name == nameUserSpecified); }
         #endregion
     }
 }

@@ -16,7 +16,7 @@ namespace DanteStageBox.Driver
     sealed class AutomatedGainChangeProgramme : IDisposable
     {
         #region Constructors
-        public AutomatedGainChangeProgramme(IEnumerable<DeviceSite> Managers)
+        public AutomatedGainChangeProgramme(IEnumerable<UncompensatedStageBoxDeviceDriver> Managers)
         {
             PriroraAssert.Assert(Managers != null);
             PriroraAssert.Assert(PriroraAssert.ForAll(Managers, device => device != null));
@@ -197,7 +197,7 @@ namespace DanteStageBox.Driver
         #region Member variables
         readonly Timer              mTimer;
         volatile bool mDisposed;
-        readonly DeviceSite[] mDevices;
+        readonly UncompensatedStageBoxDeviceDriver[] mDevices;
         float mStep;
         float mCurrentGain;
 

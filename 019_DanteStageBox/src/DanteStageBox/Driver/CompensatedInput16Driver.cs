@@ -19,7 +19,7 @@ namespace DanteStageBox.Driver
     [StageBoxDeviceContracts]
     [StageBoxSpecification(audioInputCount: 16, audioOutputCount: 0, gpiInputCount: 0, gpiOutputCount: 0)]
     [DeviceClassification("16 In Dante Stage Box (Compensated)", false)]
-    internal sealed class CompensatedInput16Driver : ImageQueue
+    internal sealed class CompensatedInput16Driver : CompensatedStageBoxDeviceDriver
     {
         public const ushort CompInputCount = 16;
 
@@ -87,7 +87,7 @@ namespace DanteStageBox.Driver
             /// </summary>
             public override string ConvertDanteDeviceIdToDriverDeviceId(DeviceId danteDeviceId)
             {
-                return ImageQueue.AttachForm( danteDeviceId);
+                return CompensatedStageBoxDeviceDriver.BuildCompensatedDriverId( danteDeviceId);
             }
         }
     }

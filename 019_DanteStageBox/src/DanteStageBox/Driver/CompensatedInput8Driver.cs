@@ -19,7 +19,7 @@ namespace DanteStageBox.Driver
     [StageBoxDeviceContracts]
     [StageBoxSpecification(audioInputCount: 8, audioOutputCount: 0, gpiInputCount: 0, gpiOutputCount: 0)]
     [DeviceClassification("8 I/O Dante Stage Box (Compensated)", false)]
-    internal sealed class CompensatedInput8Driver :  ImageQueue
+    internal sealed class CompensatedInput8Driver :  CompensatedStageBoxDeviceDriver
     {
         public const ushort CompInputCount = 8;
 
@@ -86,7 +86,7 @@ namespace DanteStageBox.Driver
             /// </summary>
             public override string  ConvertDanteDeviceIdToDriverDeviceId(DeviceId danteDeviceId)
             {
-                return   ImageQueue.AttachForm(danteDeviceId);
+                return   CompensatedStageBoxDeviceDriver.BuildCompensatedDriverId(danteDeviceId);
             }
         }
     }

@@ -21,7 +21,7 @@ namespace DanteStageBox.Driver
     [DeviceClassification("8 I/O Dante Stage Box", false)]
     [StageBoxSpecification(8, 8, 4, 4)]
     [StageBoxDeviceContracts]
-    sealed class UncompensatedEightInOutDeviceDriver : DeviceSite
+    sealed class UncompensatedEightInOutDeviceDriver : UncompensatedStageBoxDeviceDriver
     {
         #region Constructors
  

@@ -24,7 +24,7 @@ namespace DanteStageBox.Driver
     [DeviceClassification("16 In Dante Stage Box", false)]
     [StageBoxSpecification(16, 0, 4, 4)]
     [StageBoxDeviceContracts]
-    sealed class UncompensatedSixteenInDeviceDriver : DeviceSite
+    sealed class UncompensatedSixteenInDeviceDriver : UncompensatedStageBoxDeviceDriver
     {
         #region Constructors
  

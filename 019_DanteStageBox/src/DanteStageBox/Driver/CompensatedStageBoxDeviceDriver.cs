@@ -13,26 +13,26 @@ namespace DanteStageBox.Driver
     using PRIRORA.TempestDante.IODevice.Control;
     using System.Linq;
 
-    internal abstract class ImageQueue : StageBoxDeviceDriver<CompensatedDeviceParameterId>, IProvidesAnalogueGainConditioning
+    internal abstract class CompensatedStageBoxDeviceDriver : StageBoxDeviceDriver<CompensatedDeviceParameterId>, IProvidesAnalogueGainConditioning
     {
         /// <summary>
         /// The suffix makes the driver id differ from the plain converted Dante id, e.g. "X"
         /// becomes "X.Comp".
         /// </summary>
-        internal const string parentNames = ".Comp";
+        internal const string CompensatedDriverIdSuffix = ".Comp";
 
-        protected ImageQueue(DeviceDriverConstructionArgs constructionArgs, DanteChannelRanges channelRanges) : base(constructionArgs, channelRanges)
+        protected CompensatedStageBoxDeviceDriver(DeviceDriverConstructionArgs constructionArgs, DanteChannelRanges channelRanges) : base(constructionArgs, channelRanges)
         {
         }
 
-        internal static string AttachForm(DeviceId deviceId)
+        internal static string BuildCompensatedDriverId(DeviceId deviceId)
         {
-            return DanteDeviceDriver.ConvertDanteDeviceIdToDriverId(deviceId) + parentNames;
+            return DanteDeviceDriver.ConvertDanteDeviceIdToDriverId(deviceId) + CompensatedDriverIdSuffix;
         }
 
         protected override string BuildDeviceId(DeviceId danteDeviceId)
         {
-            return AttachForm(danteDeviceId);
+            return BuildCompensatedDriverId(danteDeviceId);
         }
 
         public IntDeviceParameter OperatingLevel =>

@@ -14,11 +14,11 @@ using PRIRORA.TempestDante.IODevice.Control;
 
 namespace PRIRORA.DanteStageBox.Driver
 {
-	internal abstract class DeviceSite : StageBoxDeviceDriver<DeviceParameterId>, IProvidesAnalogueGainConditioning
+	internal abstract class UncompensatedStageBoxDeviceDriver : StageBoxDeviceDriver<DeviceParameterId>, IProvidesAnalogueGainConditioning
 	{
 		private DeviceIOCollection signalIO;
 
-		protected DeviceSite(DeviceDriverConstructionArgs constructionArgs, DanteChannelRanges channelRanges)
+		protected UncompensatedStageBoxDeviceDriver(DeviceDriverConstructionArgs constructionArgs, DanteChannelRanges channelRanges)
 			: base(constructionArgs, channelRanges)
 		{
 		}
