@@ -155,9 +155,9 @@ namespace SB_16_12.Driver
 
         /// <summary>
         /// The channel's latching clip flags (uncompensated and compensated), which the device's
-        /// attention summary collects as the compensated channel's OpenImage is collected.
+        /// attention summary collects as the compensated channel's SignalClipFlags are collected.
         /// </summary>
-        public IEnumerable<LatchingFlagDeviceParameter> OpenImage
+        public IEnumerable<LatchingFlagDeviceParameter> SignalClipFlags
         {
             get
             {

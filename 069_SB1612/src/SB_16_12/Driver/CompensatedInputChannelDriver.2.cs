@@ -158,7 +158,7 @@ namespace SB_16_12.Driver
         /// Both mic and line ranges get the same device-wide modifier; null is passed for the other
         /// modifier argument.
         /// </summary>
-        public void ExitStub([NotNull] IntDeviceParameter gainModifierParameter)
+        public void ConfigureDeviceGainRangeModifiers([NotNull] IntDeviceParameter gainModifierParameter)
         {
             PriroraAssert.Assert(gainModifierParameter != null);
             micGainAdjustmentHandler.ConfigureDeviceGainRangeModifiers(null, gainModifierParameter);
@@ -174,7 +174,7 @@ namespace SB_16_12.Driver
         /// Unlike other audio input channels, compensated input channels have
         /// an extra channel parameter.
         /// </summary>
-        public IEnumerable<LatchingFlagDeviceParameter> OpenImage
+        public IEnumerable<LatchingFlagDeviceParameter> SignalClipFlags
         {
             // Yields exactly one element, the reset flag, looked up on each enumeration.
             get

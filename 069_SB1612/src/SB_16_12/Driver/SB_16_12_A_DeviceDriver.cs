@@ -204,7 +204,7 @@ namespace SB_16_12.Driver
         public void ConfigureAttentionRequired(DeviceIOCollection deviceIOCollection)
         {
             var attentionSwitches = Enumerables.Flatten<BoolDeviceParameter<bool>>(
-                deviceIOCollection.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(input => input.OpenImage),
+                deviceIOCollection.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(input => input.SignalClipFlags),
                 deviceIOCollection.Outputs.Cast<AnalogueOutputChannelDriver>().Select(output => output.SignalOverloadFlagParameter)
             ).ToArray();
 

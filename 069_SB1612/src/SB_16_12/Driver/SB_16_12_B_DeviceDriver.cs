@@ -90,7 +90,7 @@ namespace SB_16_12.Driver
 
             foreach (var input in deviceIOCollection.Inputs.Cast<CompensatedInputChannelDriver>())
             {
-                input.ExitStub(gainSetting);
+                input.ConfigureDeviceGainRangeModifiers(gainSetting);
             }
         }
 
@@ -103,7 +103,7 @@ namespace SB_16_12.Driver
             PriroraAssert.Assert(deviceIOCollection != null);
 
             var attentionSwitches = deviceIOCollection.Inputs.Cast<CompensatedInputChannelDriver>().
-                SelectMany(input => input.OpenImage).ToArray();
+                SelectMany(input => input.SignalClipFlags).ToArray();
 
             GetDeviceParameter<LogicalOrDeviceParameter>(CompensatedDeviceParameterId.OverheatFlagAttribute).RegisterSwitchParameters(attentionSwitches);
         }

@@ -154,7 +154,7 @@ namespace SB_32_24.Driver
 
             inputs = GetDeviceIOCollection(SubHostId.Audio);
 
-            ExitDialog(inputs);
+            ConfigureGainSettings(inputs);
 
             // One list of per-input attention switches feeds both the clear-all switch and the
             // any-attention OR, so clearing and displaying cover the same inputs.
@@ -162,7 +162,7 @@ namespace SB_32_24.Driver
 
             ConfigureInputGainControl();
 
-            CloseDevice(inputs);
+            ConfigureAttentionRequired(inputs);
 
             OwnershipDomains.AddChannelOwnershipDomain(this, DomainId.AnalogueInputChannel);
             OwnershipDomains.AddChannelOwnershipDomain(this, DomainId.DigitalInputChannel);
@@ -190,7 +190,7 @@ namespace SB_32_24.Driver
         /// Attaches the shared InputGain parameter to every input. If the id resolves to something
         /// other than IntDeviceParameter, the inputs receive null.
         /// </summary>
-        public void ExitDialog(DeviceIOCollection container)
+        public void ConfigureGainSettings(DeviceIOCollection container)
         {
             PriroraAssert.Assert(container != null);
 
@@ -293,7 +293,7 @@ namespace SB_32_24.Driver
         /// Merges the input overload flags and the per-output signal overload flags into a single
         /// any-overload indicator.
         /// </summary>
-        public void CloseDevice(DeviceIOCollection container)
+        public void ConfigureAttentionRequired(DeviceIOCollection container)
         {
             var overloadFlagParameters = Enumerables.Flatten<BoolDeviceParameter<bool>>(
                 container.Inputs.Cast<AnalogueInputChannelDriver>().SelectMany(x => x.SignalOverloadFlagParameters),

@@ -69,8 +69,8 @@ namespace SB_32_24.Driver
 
             var container = GetDeviceIOCollection(SubHostId.Audio);
 
-            ExitDialog(container);
-            CloseDevice(container);
+            ConfigureGainSettings(container);
+            ConfigureAttentionRequired(container);
         }
 
         protected override LocalOwnershipStateDeviceParameter GetLocalOwnershipStateParameter()
@@ -87,7 +87,7 @@ namespace SB_32_24.Driver
         /// Same gain attachment as the primary driver, but it reads the compensated parameter id
         /// and uses the CompensatedInputChannelDriver input type.
         /// </summary>
-        public void ExitDialog(DeviceIOCollection container)
+        public void ConfigureGainSettings(DeviceIOCollection container)
         {
             PriroraAssert.Assert(container != null);
 
@@ -102,7 +102,7 @@ namespace SB_32_24.Driver
         /// Every clipping flag from every input feeds one OR parameter, so the flag is raised when
         /// any input clips. Nothing here offers a clear-all.
         /// </summary>
-        public void CloseDevice(DeviceIOCollection container)
+        public void ConfigureAttentionRequired(DeviceIOCollection container)
         {
             PriroraAssert.Assert(container != null);
 
