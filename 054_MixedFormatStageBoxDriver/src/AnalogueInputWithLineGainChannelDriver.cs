@@ -31,7 +31,7 @@ namespace MixedFormatStageBox.Driver
     {
       // The handler is given the LineGain parameter and LineGain.ConfigureLineGainRange, so range
       // changes are applied to that parameter.
-      this.lineGainHandler = new GainAdjustmentHandler((DecibelValueDeviceParameter) this.SearchGroup, new Action<DecibelRange, bool, float>(LineGain.ConfigureLineGainRange));
+      this.lineGainHandler = new GainAdjustmentHandler((DecibelValueDeviceParameter) this.GainParameter, new Action<DecibelRange, bool, float>(LineGain.ConfigureLineGainRange));
       // Built after the gain handler, so both are in place before RefreshName runs.
       this.ownershipEnforcer = OwnershipExtensions.BuildLocalOwnershipEnforcer<AnalogueInputWithLineGainParameterId>((DanteDeviceIO<AnalogueInputWithLineGainParameterId>) this);
       this.RefreshName();
@@ -70,7 +70,7 @@ namespace MixedFormatStageBox.Driver
       }
     }
 
-    internal GainDeviceParameter SearchGroup
+    internal GainDeviceParameter GainParameter
     {
       get
       {

@@ -32,7 +32,7 @@ namespace MixedFormatStageBox.Driver
     {
       // Mic gain ranges are applied through MicGain.ConfigureMicGainRange onto the MicGain
       // parameter.
-      this.micGainHandler = new GainAdjustmentHandler((DecibelValueDeviceParameter) this.SplitOptions, new Action<DecibelRange, bool, float>(MicGain.ConfigureMicGainRange));
+      this.micGainHandler = new GainAdjustmentHandler((DecibelValueDeviceParameter) this.GainParameter, new Action<DecibelRange, bool, float>(MicGain.ConfigureMicGainRange));
       // Sets MicPad as a channel-level range modifier with an offset of -30; the bool modifier
       // argument is left null.
       this.micGainHandler.ConfigureChannelGainRangeModifiers(this.MicPadParameter, -30f, (BoolDeviceParameter) null);
@@ -73,7 +73,7 @@ namespace MixedFormatStageBox.Driver
       }
     }
 
-    internal GainDeviceParameter SplitOptions
+    internal GainDeviceParameter GainParameter
     {
       get
       {

@@ -32,13 +32,13 @@ namespace SB_16_12.Driver
             : base(new CompensatedAudioChannelDomainsBuilder(slot, channelNumber, 1, PRIRORA.NetworkTypes.RoutingAssignerArgs.IoStyle.Source))
         {
             micGainAdjustmentHandler =
-                new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { NavigateEditor, CompensatedMicGainParameter },
+                new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { GainParameter, CompensatedMicGainParameter },
                     MicGain.ConfigureMicGainRange);
             // With the pad on, the mic gain range shifts by -30, as for plain analogue inputs.
             micGainAdjustmentHandler.ConfigureChannelGainRangeModifiers(PadParameter, -30, null);
 
             lineGainAdjustmentHandler =
-                new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { SaveFunction, CompensatedLineGainParameter },
+                new GainAdjustmentHandler(new List<DecibelValueDeviceParameter> { TrimGainParameter, CompensatedLineGainParameter },
                     LineGain.ConfigureLineGainRange);
 
             // Run after the gain links are built so the name reflects the finished channel.
@@ -99,7 +99,7 @@ namespace SB_16_12.Driver
             }
         }
 
-        internal GainDeviceParameter NavigateEditor
+        internal GainDeviceParameter GainParameter
         {
             get
             {
@@ -131,7 +131,7 @@ namespace SB_16_12.Driver
             }
         }
 
-        internal GainDeviceParameter SaveFunction
+        internal GainDeviceParameter TrimGainParameter
         {
             get
             {

@@ -26,10 +26,10 @@ namespace PRIRORA.MixedFormatStageBox.Driver
                 typeof(GpioOutputParameterId),
                 typeof(GpioOutputWithoutOwnershipParameterId));
 
-            RemoveMenuItem();
+            RegisterParameterFactoryLookups();
         }
 
-        private static void RemoveMenuItem()
+        private static void RegisterParameterFactoryLookups()
         {
             // One lookup per parameter factory kind; all are handed to the shared repository in a
             // single call.
