@@ -19,20 +19,20 @@ using PRIRORA.UtilsLib;
 
 namespace SB_32_24.Driver
 {
-    internal static class PaneAttribute
+    internal static class SignalOverloadExtensions
     {
         /// <summary>
-        /// Adds the overload flag of every meterable input and output in Logical2 to the OverloadOr
+        /// Adds the overload flag of every meterable input and output in the Audio sub-host to the OverloadOr
         /// parameter, so one overload anywhere raises the unit-wide flag. Inputs are added before
         /// outputs.
         /// </summary>
-        public static void RemoveMenuItem(this DanteDeviceDriver<DeviceParameterId> driver)
+        public static void RegisterSignalOverloadFlags(this DanteDeviceDriver<DeviceParameterId> driver)
         {
             // The driver must not be null. It is dereferenced straight after this assert.
             PriroraAssert.Assert(driver != null);
             var deviceIOCollection = driver.GetDeviceIOCollection(SubHostId.Audio);
             var value = driver.GetDeviceParameter<LogicalOrDeviceParameter>(DeviceParameterId.AnySignalOverload);
-            // IO in Logical2 that is not IMeterable is skipped and does not take part in the OR.
+            // IO in the Audio sub-host that is not IMeterable is skipped and does not take part in the OR.
             value.RegisterSwitchParameters(Enumerables.Flatten<DeviceIO>(deviceIOCollection.Inputs,
                 deviceIOCollection.Outputs).OfType<IMeterable>().Select(meterable => meterable.SignalOverloadFlagParameter)
                 .ToArray());
