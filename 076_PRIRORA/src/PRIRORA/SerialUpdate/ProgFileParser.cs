@@ -159,15 +159,15 @@ namespace PRIRORA.SerialUpdate
                             uint addressOfDataOnLine;
                             // The address of the first line that yields one becomes the data start
                             // address; later addresses are ignored.
-                            if (!dataStartAddressFound && global::SerialUpdate.DriveHelper.TryGetLength(line, out addressOfDataOnLine))
+                            if (!dataStartAddressFound && global::SerialUpdate.SRecordHelper.TryGetLength(line, out addressOfDataOnLine))
                             {
                                 dataStartAddress = addressOfDataOnLine;
                                 dataStartAddressFound = true;
                             }
-                            byte[] dataBytes = global::SerialUpdate.DriveHelper.GetDataBytes(line);
+                            byte[] dataBytes = global::SerialUpdate.SRecordHelper.GetDataBytes(line);
                             if (dataBytes == null)
                                 throw new ArgumentException(string.Format("Bad S-Record at line {0}", lineNumber), "filePath");
-                            if (global::SerialUpdate.DriveHelper.Is8BitFileFormat(line))
+                            if (global::SerialUpdate.SRecordHelper.Is8BitFileFormat(line))
                                 bw.Write(dataBytes);
                             ++lineNumber;
                         }
