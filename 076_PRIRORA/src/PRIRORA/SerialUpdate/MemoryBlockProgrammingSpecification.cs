@@ -50,7 +50,7 @@ namespace PRIRORA.SerialUpdate
         /// Returns null if the file can not be used.
         /// </summary>
         /// <returns></returns>
-        internal global::SerialUpdate.ProgramDataBlock ReplacePane()
+        internal global::SerialUpdate.ProgramDataBlock CreateProgramData()
         {
             string binFilePath;
             uint startAddress;

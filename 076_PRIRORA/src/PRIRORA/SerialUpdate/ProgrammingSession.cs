@@ -90,7 +90,7 @@ namespace PRIRORA.SerialUpdate
         protected ProgrammingSession(MemoryBlockProgrammingSpecification memoryBlockProgrammingSpecification)
         {
             this.memoryBlockProgrammingSpecification = memoryBlockProgrammingSpecification;
-            programData = memoryBlockProgrammingSpecification.ReplacePane();
+            programData = memoryBlockProgrammingSpecification.CreateProgramData();
             if (programData == null)
                 throw new ArgumentException("Failed to build program data specification.", "memoryBlockProgrammingSpecification");
         }
@@ -271,9 +271,9 @@ namespace PRIRORA.SerialUpdate
 
             var interPageDelayMilliseconds = programData.InterPageDelayMilliseconds;
             var percentDone = 0;
-            using (var diskHelper = new ProgramDataMessageQueue(programData))
+            using (var messageQueue = new ProgramDataMessageQueue(programData))
             {
-                foreach (TxMessage txMessage in diskHelper)
+                foreach (TxMessage txMessage in messageQueue)
                 {
                     try
                     {
