@@ -66,9 +66,9 @@ namespace PRIRORA.A16_D16.Driver
 
         // Factory registered with the global Dante driver registry; builds one DeviceDriver for
         // each device of this model the host finds.
-        internal sealed class StubManager : DriverFactory<DeviceDriver>
+        internal sealed class Factory : DriverFactory<DeviceDriver>
         {
-            internal StubManager(DeviceClassification identifier) : base(identifier) {}
+            internal Factory(DeviceClassification identifier) : base(identifier) {}
 
             protected override DeviceDriverBase CreateDevice(IHostsDevices host, ushort indexOnHost)
             {

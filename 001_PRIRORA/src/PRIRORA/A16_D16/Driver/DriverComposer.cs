@@ -10,7 +10,7 @@ namespace PRIRORA.A16_D16.Driver
         /// </summary>
         public static void ComposeDriver()
         {
-            GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(new DeviceDriver.StubManager(new DeviceClassification()));
+            GlobalDanteDeviceDriversFactory.Instance.RegisterDeviceDriverFactory(new DeviceDriver.Factory(new DeviceClassification()));
         }
     }
 }
