@@ -61,7 +61,7 @@ namespace PRIRORA.SerialUpdate
             if (string.IsNullOrEmpty(filePath))
                 return null;
 
-            var memoryBlockProgrammingSpecification = OpenPartition(memoryBlockId, serialPort, filePath);
+            var memoryBlockProgrammingSpecification = CreateMemoryBlockProgrammingSpecification(memoryBlockId, serialPort, filePath);
             // Every block built here confirms each page and has no delay between pages.
             memoryBlockProgrammingSpecification.InterPageDelayMilliseconds = 0;
             memoryBlockProgrammingSpecification.ConfirmPages = true;
@@ -73,16 +73,16 @@ namespace PRIRORA.SerialUpdate
             return memoryBlockProgrammingSpecification;
         }
 
-        private static MemoryBlockProgrammingSpecification OpenPartition(IndexedMemoryBlockId idx, SerialPort serialPort, string patchSet)
+        private static MemoryBlockProgrammingSpecification CreateMemoryBlockProgrammingSpecification(IndexedMemoryBlockId indexedMemoryBlockId, SerialPort serialPort, string filePath)
         {
-            switch (idx.MemoryBlockId)
+            switch (indexedMemoryBlockId.MemoryBlockId)
             {
                 case MemoryBlockId.Fpga:
-                    return new FpgaProgrammingSpecification(serialPort, patchSet, idx.Index);
+                    return new FpgaProgrammingSpecification(serialPort, filePath, indexedMemoryBlockId.Index);
                 case MemoryBlockId.Nios:
-                    return new NiosProgrammingSpecification(serialPort, patchSet, idx.Index);
+                    return new NiosProgrammingSpecification(serialPort, filePath, indexedMemoryBlockId.Index);
                 case MemoryBlockId.LookupTable:
-                    return new LookupTableProgrammingSpecification(serialPort, patchSet, idx.Index);
+                    return new LookupTableProgrammingSpecification(serialPort, filePath, indexedMemoryBlockId.Index);
                 default:
                     // Block types not listed here cannot be programmed.
                     throw new ArgumentOutOfRangeException("indexedMemoryBlockId");
