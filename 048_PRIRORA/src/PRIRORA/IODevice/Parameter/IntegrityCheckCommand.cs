@@ -125,7 +125,7 @@ namespace PRIRORA.IODevice.Parameter
         {
             // Each parameter's string and its integrity result are read once and reused for
             // alignment and output.
-            var deviceParameterValues = deviceParameters.Select(p => new GroupScope<string, bool>(p.ToString(), p.CheckDataIntegrity())).ToArray();
+            var deviceParameterValues = deviceParameters.Select(p => new StringAndIntegrity<string, bool>(p.ToString(), p.CheckDataIntegrity())).ToArray();
 
             if (deviceParameterValues.Length == 0)
                 return;

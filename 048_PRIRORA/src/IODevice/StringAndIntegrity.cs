@@ -8,32 +8,32 @@ namespace IODevice
 	/// <summary>
 	/// Represent a pairing of a string representation and an associated value.
 	/// </summary>
-	internal sealed class GroupScope<TString, TIntegrity>
+	internal sealed class StringAndIntegrity<TString, TIntegrity>
 	{
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private readonly TString results;
+		private readonly TString asStringValue;
 		[DebuggerBrowsable(DebuggerBrowsableState.Never)]
-		private readonly TIntegrity expectedResults;
+		private readonly TIntegrity integrityValue;
 
 		/// <summary>
 		/// Immutable pair of a text form and a value, compared by both members.
 		/// </summary>
 		[DebuggerHidden]
-		public GroupScope(TString results, TIntegrity expectedResults)
+		public StringAndIntegrity(TString asString, TIntegrity integrity)
 		{
-			this.results = results;
-			this.expectedResults = expectedResults;
+			this.asStringValue = asString;
+			this.integrityValue = integrity;
 		}
 
 		public TString asString {
 			get {
-				return results;
+				return asStringValue;
 			}
 		}
 
 		public TIntegrity integrity {
 			get {
-				return expectedResults;
+				return integrityValue;
 			}
 		}
 
@@ -41,17 +41,17 @@ namespace IODevice
 		public override string ToString()
 		{
 			// Null members print as empty text.
-			return "{ asString = " + results + ", integrity = " + expectedResults + " }";
+			return "{ asString = " + asStringValue + ", integrity = " + integrityValue + " }";
 		}
 
 		[DebuggerHidden]
 		public override bool Equals(object value)
 		{
 			// Needs the same generic arguments and both members equal by default comparers.
-			var that = value as GroupScope<TString, TIntegrity>;
+			var that = value as StringAndIntegrity<TString, TIntegrity>;
 			return that != null &&
-				EqualityComparer<TString>.Default.Equals(results, that.results) &&
-				EqualityComparer<TIntegrity>.Default.Equals(expectedResults, that.expectedResults);
+				EqualityComparer<TString>.Default.Equals(asStringValue, that.asStringValue) &&
+				EqualityComparer<TIntegrity>.Default.Equals(integrityValue, that.integrityValue);
 		}
 
 		[DebuggerHidden]
@@ -59,8 +59,8 @@ namespace IODevice
 		{
 			// Multiply-and-add hash of both members; overflow wraps under unchecked arithmetic.
 			var hashCode = 1971203086;
-			hashCode = hashCode * -1521134295 + EqualityComparer<TString>.Default.GetHashCode(results);
-			hashCode = hashCode * -1521134295 + EqualityComparer<TIntegrity>.Default.GetHashCode(expectedResults);
+			hashCode = hashCode * -1521134295 + EqualityComparer<TString>.Default.GetHashCode(asStringValue);
+			hashCode = hashCode * -1521134295 + EqualityComparer<TIntegrity>.Default.GetHashCode(integrityValue);
 			return hashCode;
 		}
 	}
