@@ -11,6 +11,6 @@ namespace PRIRORA.IODevice.ClientControl
         public static Dictionary<Classification, ClassificationsHandler> ArrangeByHandledClassification(this IEnumerable<ClassificationsHandler> handlers)
             => (from h in handlers
                 from c in h.HandledClassifications
-                select new global::IODevice.ClientControl.DatabaseSerializer<Classification, ClassificationsHandler>(c, h)).ToDictionary(a => a.classification, a => a.handler);
+                select new global::IODevice.ClientControl.ClassificationHandlerPair<Classification, ClassificationsHandler>(c, h)).ToDictionary(a => a.classification, a => a.handler);
     }
 }

@@ -6,27 +6,27 @@ namespace IODevice.ClientControl
     /// Immutable pair of a classification and its handler, compared by value so equal pairs hash
     /// alike; used only to feed ToDictionary.
     /// </summary>
-    internal sealed class DatabaseSerializer<T2, T3>
+    internal sealed class ClassificationHandlerPair<TClassification, THandler>
     {
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly T2 classificationValue;
+        private readonly TClassification classificationValue;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        private readonly T3 handlerValue;
+        private readonly THandler handlerValue;
 
         [DebuggerHidden]
-        public DatabaseSerializer(T2 classification, T3 handler)
+        public ClassificationHandlerPair(TClassification classification, THandler handler)
         {
             classificationValue = classification;
             handlerValue = handler;
         }
 
-        public T2 classification
+        public TClassification classification
         {
             get
             { return classificationValue; }
         }
 
-        public T3 handler
+        public THandler handler
         {
             get
             { return handlerValue; }
@@ -35,10 +35,10 @@ namespace IODevice.ClientControl
         [DebuggerHidden]
         public override bool Equals(object value)
         {
-            DatabaseSerializer<T2, T3> d = value as DatabaseSerializer<T2, T3>;
+            ClassificationHandlerPair<TClassification, THandler> d = value as ClassificationHandlerPair<TClassification, THandler>;
             // Both fields must match under their default comparers; any other type, or null,
             // compares unequal.
-            return d != null && System.Collections.Generic.EqualityComparer<T2>.Default.Equals(classificationValue, d.classificationValue) && System.Collections.Generic.EqualityComparer<T3>.Default.Equals(handlerValue, d.handlerValue);
+            return d != null && System.Collections.Generic.EqualityComparer<TClassification>.Default.Equals(classificationValue, d.classificationValue) && System.Collections.Generic.EqualityComparer<THandler>.Default.Equals(handlerValue, d.handlerValue);
         }
 
         [DebuggerHidden]
@@ -46,7 +46,7 @@ namespace IODevice.ClientControl
         {
             // Combines the two field hashes in fixed order, so swapping the values gives a
             // different hash.
-            return (unchecked(-1509531970 * -1521134295) + System.Collections.Generic.EqualityComparer<T2>.Default.GetHashCode(classificationValue)) * -1521134295 + System.Collections.Generic.EqualityComparer<T3>.Default.GetHashCode(handlerValue);
+            return (unchecked(-1509531970 * -1521134295) + System.Collections.Generic.EqualityComparer<TClassification>.Default.GetHashCode(classificationValue)) * -1521134295 + System.Collections.Generic.EqualityComparer<THandler>.Default.GetHashCode(handlerValue);
         }
 
         [DebuggerHidden]
