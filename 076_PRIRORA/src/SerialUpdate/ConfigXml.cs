@@ -126,7 +126,7 @@ namespace SerialUpdate
                     // Directory is prefixed by plain concatenation, so it must already end with a
                     // separator. A block element without filepath raises NullReferenceException.
                     string path = block != null ? directory + block.Attribute(filePathAttribute).Value : string.Empty;
-                    return new PartitionQueue<MemoryBlockId, string>(pair.Key, path);
+                    return new TargetAndPath<MemoryBlockId, string>(pair.Key, path);
                 })
                 .Where(entry => !string.IsNullOrEmpty(entry.path))
                 .ToDictionary(entry => new IndexedMemoryBlockId(entry.target, index), entry => entry.path);

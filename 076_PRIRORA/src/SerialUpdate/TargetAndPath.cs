@@ -5,11 +5,11 @@ using PRIRORA.SerialUpdate;
 namespace SerialUpdate
 {
     /// <summary>
-    /// PartitionQueue<T0,T1>. Strong type returned by an extension method built as part of a link statement
+    /// TargetAndPath<T0,T1>. Strong type returned by an extension method built as part of a link statement
     /// </summary>
     /// <typeparam name="T0">MemoryBlockId</typeparam>
     /// <typeparam name="T1">String</typeparam>
-    internal sealed class PartitionQueue<T0, T1>
+    internal sealed class TargetAndPath<T0, T1>
     {
         /// <summary>
         /// Both fields are hidden from the debugger, so it shows the target and path properties
@@ -22,7 +22,7 @@ namespace SerialUpdate
         private readonly T1 pathValue;
 
         [DebuggerHidden]
-        public PartitionQueue(T0 target, T1 path)
+        public TargetAndPath(T0 target, T1 path)
         {
             this.targetValue = target;
             this.pathValue = path;
@@ -37,9 +37,9 @@ namespace SerialUpdate
         {
             // Two instances are equal only when both the target and the path match under their
             // default comparers.
-            return value is PartitionQueue<T0, T1> partitionQueue &&
-                   EqualityComparer<T0>.Default.Equals(targetValue, partitionQueue.targetValue) &&
-                   EqualityComparer<T1>.Default.Equals(pathValue, partitionQueue.pathValue);
+            return value is TargetAndPath<T0, T1> targetAndPath &&
+                   EqualityComparer<T0>.Default.Equals(targetValue, targetAndPath.targetValue) &&
+                   EqualityComparer<T1>.Default.Equals(pathValue, targetAndPath.pathValue);
         }
 
         [DebuggerHidden]
