@@ -23,9 +23,8 @@ namespace PRIRORA.IODevice.Snapshotting
                 // Groups with no data are dropped, so the saved dictionary holds only groups whose
                 // HasData is true; a lookup with every group empty serializes as an empty
                 // dictionary.
-                var indexedSnapshots = m_valueByKey.Where(i => i.Value.HasData)
+                return m_valueByKey.Where(i => i.Value.HasData)
                     .ToDictionary(i => i.Key, i => i.Value);
-                return indexedSnapshots;
             }
             set
             {

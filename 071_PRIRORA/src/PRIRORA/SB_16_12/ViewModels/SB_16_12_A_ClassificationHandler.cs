@@ -87,8 +87,7 @@ namespace PRIRORA.SB_16_12.ViewModels
                 // having been created; the default constructor passes 2. If that module does not
                 // carry sample-rate conversion, the cast yields null and so does the property.
                 var module1 = DanteModules.Modules[1] as IDanteModuleWithSrcVm;
-                var retVal = module1?.SrcEnabled;
-                return retVal;
+                return module1?.SrcEnabled;
             }
         }
 
