@@ -26,7 +26,7 @@ namespace MixedFormatStageBox.Driver
     private readonly LocalOwnershipEnforcer<AnalogueInputParameterId> ownershipEnforcer;
 
     private AnalogueInputChannelDriver(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
+      : base(new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // Built after the base constructor so that the enforcer wraps this channel's already created
       // parameters.

@@ -27,11 +27,11 @@ namespace MixedFormatStageBox.Driver
     private readonly LocalOwnershipEnforcer<AnalogueInputWithLineGainParameterId> ownershipEnforcer;
 
     private AnalogueInputWithLineGainChannelDriver(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
+      : base(new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // The handler is given the LineGain parameter and LineGain.ConfigureLineGainRange, so range
       // changes are applied to that parameter.
-      this.lineGainHandler = new GainAdjustmentHandler((DecibelValueDeviceParameter) this.GainParameter, new Action<DecibelRange, bool, float>(LineGain.ConfigureLineGainRange));
+      this.lineGainHandler = new GainAdjustmentHandler(this.GainParameter, new Action<DecibelRange, bool, float>(LineGain.ConfigureLineGainRange));
       // Built after the gain handler, so both are in place before RefreshName runs.
       this.ownershipEnforcer = OwnershipExtensions.BuildLocalOwnershipEnforcer<AnalogueInputWithLineGainParameterId>((DanteDeviceIO<AnalogueInputWithLineGainParameterId>) this);
       this.RefreshName();
@@ -84,7 +84,7 @@ namespace MixedFormatStageBox.Driver
     /// </summary>
     public void ConfigureDeviceGainRangeModifiers(IntDeviceParameter modifierParameter)
     {
-      this.lineGainHandler.ConfigureDeviceGainRangeModifiers((SwitchDeviceParameter) null, modifierParameter);
+      this.lineGainHandler.ConfigureDeviceGainRangeModifiers(null, modifierParameter);
     }
 
     public override SeverityTraceSource Trace

@@ -28,14 +28,14 @@ namespace MixedFormatStageBox.Driver
     private readonly LocalOwnershipEnforcer<AnalogueInputWithMicParameterId> ownershipEnforcer;
 
     private AnalogueInputWithMicChannelDriver(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
+      : base(new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Source))
     {
       // Mic gain ranges are applied through MicGain.ConfigureMicGainRange onto the MicGain
       // parameter.
-      this.micGainHandler = new GainAdjustmentHandler((DecibelValueDeviceParameter) this.GainParameter, new Action<DecibelRange, bool, float>(MicGain.ConfigureMicGainRange));
+      this.micGainHandler = new GainAdjustmentHandler(this.GainParameter, new Action<DecibelRange, bool, float>(MicGain.ConfigureMicGainRange));
       // Sets MicPad as a channel-level range modifier with an offset of -30; the bool modifier
       // argument is left null.
-      this.micGainHandler.ConfigureChannelGainRangeModifiers(this.MicPadParameter, -30f, (BoolDeviceParameter) null);
+      this.micGainHandler.ConfigureChannelGainRangeModifiers(this.MicPadParameter, -30f, null);
       // Kept as an IDisposable so that Dispose can release it; it is created before the enforcer
       // and disposed before it.
       this.micModeHandler = (IDisposable) new MicModeAutoReadOnlyHandler<AnalogueInputWithMicParameterId>((IHostsAccessibleDeviceParameters<AnalogueInputWithMicParameterId>) this);
@@ -95,7 +95,7 @@ namespace MixedFormatStageBox.Driver
     /// </summary>
     public void ConfigureDeviceGainRangeModifiers(IntDeviceParameter modifierParameter)
     {
-      this.micGainHandler.ConfigureDeviceGainRangeModifiers((SwitchDeviceParameter) null, modifierParameter);
+      this.micGainHandler.ConfigureDeviceGainRangeModifiers(null, modifierParameter);
     }
 
     public override SeverityTraceSource Trace

@@ -23,7 +23,7 @@ namespace MixedFormatStageBox.Driver
     private static readonly SeverityTraceSource traceSource = new SeverityTraceSource("MixedFormatStageBox.Driver.AnalogueOutputChannelDriver");
 
     private AnalogueOutputChannelDriver(Slot slot, int channelNumber)
-      : base((IProvidesChannelDomains) new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Destination))
+      : base(new AudioChannelDomainsBuilder(slot, channelNumber, 1, IoStyle.Destination))
     {
     }
 
