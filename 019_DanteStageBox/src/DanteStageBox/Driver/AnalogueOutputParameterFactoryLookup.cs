@@ -18,13 +18,13 @@ namespace DanteStageBox.Driver
         /// </summary>
         private static readonly Dictionary<AnalogueOutputParameterId, Type> factories = new Dictionary<AnalogueOutputParameterId, Type>()
         {
-            {(AnalogueOutputParameterId) 0, typeof(StringParameterFactory)},
-            {(AnalogueOutputParameterId) 1, typeof(StringParameterFactory)},
-            {(AnalogueOutputParameterId) 2, typeof(ResetLabelMacroDeviceParameter.Factory)},
-            {(AnalogueOutputParameterId) 3, typeof(MeterSlotParameterFactory)},
-            {(AnalogueOutputParameterId) 4, typeof(SignalOverloadFlagParameterFactory)},
-            {(AnalogueOutputParameterId) 5, typeof(SwitchParameterFactory)},
-            {(AnalogueOutputParameterId) 6, typeof(SwitchParameterFactory)}
+            {AnalogueOutputParameterId.Name, typeof(StringParameterFactory)},
+            {AnalogueOutputParameterId.Label, typeof(StringParameterFactory)},
+            {AnalogueOutputParameterId.ResetLabel, typeof(ResetLabelMacroDeviceParameter.Factory)},
+            {AnalogueOutputParameterId.Level, typeof(MeterSlotParameterFactory)},
+            {AnalogueOutputParameterId.SignalClipFlag, typeof(SignalOverloadFlagParameterFactory)},
+            {AnalogueOutputParameterId.Attention, typeof(SwitchParameterFactory)},
+            {AnalogueOutputParameterId.Mute, typeof(SwitchParameterFactory)}
         };
 
         protected override Dictionary<AnalogueOutputParameterId, Type> ParameterFactories => factories;

@@ -19,13 +19,13 @@ namespace DanteStageBox.Driver
         /// </summary>
         private static readonly Dictionary<CompensatedDeviceParameterId, Type> factories = new Dictionary<CompensatedDeviceParameterId, Type>()
         {
-            {(CompensatedDeviceParameterId) 0, typeof(IntParameterFactory)},
-            {(CompensatedDeviceParameterId) 1, typeof(SwitchParameterFactory)},
-            {(CompensatedDeviceParameterId) 2, typeof(LogicalOrParameterFactory)},
-            {(CompensatedDeviceParameterId) 3, typeof(LogicalOrParameterFactory)},
-            {(CompensatedDeviceParameterId) 4, typeof(OwnerNameDeviceParameter.Factory)},
-            {(CompensatedDeviceParameterId) 5, typeof(LocalOwnershipStateDeviceParameter.Factory)},
-            {(CompensatedDeviceParameterId) 6, typeof(SwitchParameterFactory)}
+            {CompensatedDeviceParameterId.OperatingLevel, typeof(IntParameterFactory)},
+            {CompensatedDeviceParameterId.AutoPadEnable, typeof(SwitchParameterFactory)},
+            {CompensatedDeviceParameterId.AnySignalClipped, typeof(LogicalOrParameterFactory)},
+            {CompensatedDeviceParameterId.AnyAttentionEngaged, typeof(LogicalOrParameterFactory)},
+            {CompensatedDeviceParameterId.OwnerName, typeof(OwnerNameDeviceParameter.Factory)},
+            {CompensatedDeviceParameterId.LocalOwnership, typeof(LocalOwnershipStateDeviceParameter.Factory)},
+            {CompensatedDeviceParameterId.DeviceProtect, typeof(SwitchParameterFactory)}
         };
 
         protected override Dictionary<CompensatedDeviceParameterId, Type> ParameterFactories => factories;

@@ -21,23 +21,23 @@ namespace DanteStageBox.Driver
         /// </summary>
         private static readonly Dictionary<DeviceParameterId, Type> factories = new Dictionary<DeviceParameterId, Type>()
         {
-            {(DeviceParameterId) 0, typeof(IntParameterFactory)},
-            {(DeviceParameterId) 1, typeof(SwitchParameterFactory)},
-            {(DeviceParameterId) 2, typeof(LogicalOrParameterFactory)},
-            {(DeviceParameterId) 3, typeof(MultiSwitchStateParameterFactory)},
-            {(DeviceParameterId) 11, typeof(MultiSwitchStateParameterFactory)},
-            {(DeviceParameterId) 4, typeof(LogicalOrParameterFactory)},
-            {(DeviceParameterId) 5, typeof(OwnerNameDeviceParameter.Factory)},
-            {(DeviceParameterId) 6, typeof(LocalOwnershipStateDeviceParameter.Factory)},
-            {(DeviceParameterId) 7, typeof(OwnAllUnownedDomainsDeviceParameter.Factory)},
-            {(DeviceParameterId) 8, typeof(OwnOrTakeAllDomainsDeviceParameter.Factory)},
-            {(DeviceParameterId) 9, typeof(ReleaseAllOwnedDomainsDeviceParameter.Factory)},
-            {(DeviceParameterId) 10, typeof(MultiSwitchStateParameterFactory)},
-            {(DeviceParameterId) 12, typeof(OwnAllUnownedDomainsDeviceParameter.Factory)},
-            {(DeviceParameterId) 13, typeof(OwnOrTakeAllDomainsDeviceParameter.Factory)},
-            {(DeviceParameterId) 14, typeof(ReleaseAllOwnedDomainsDeviceParameter.Factory)},
-            {(DeviceParameterId) 15, typeof(SwitchParameterFactory)},
-            {(DeviceParameterId) 16, typeof(ResetDeviceMacroDeviceParameter.Factory)}
+            {DeviceParameterId.OperatingLevel, typeof(IntParameterFactory)},
+            {DeviceParameterId.AutoPadEnable, typeof(SwitchParameterFactory)},
+            {DeviceParameterId.AnySignalClipped, typeof(LogicalOrParameterFactory)},
+            {DeviceParameterId.AttentionClearAll, typeof(MultiSwitchStateParameterFactory)},
+            {DeviceParameterId.RecalibrateAll, typeof(MultiSwitchStateParameterFactory)},
+            {DeviceParameterId.AnyAttentionEngaged, typeof(LogicalOrParameterFactory)},
+            {DeviceParameterId.OwnerName, typeof(OwnerNameDeviceParameter.Factory)},
+            {DeviceParameterId.LocalOwnership, typeof(LocalOwnershipStateDeviceParameter.Factory)},
+            {DeviceParameterId.OwnAllUnownedChannels, typeof(OwnAllUnownedDomainsDeviceParameter.Factory)},
+            {DeviceParameterId.OwnOrTakeAllChannels, typeof(OwnOrTakeAllDomainsDeviceParameter.Factory)},
+            {DeviceParameterId.ReleaseAllOwnedChannels, typeof(ReleaseAllOwnedDomainsDeviceParameter.Factory)},
+            {DeviceParameterId.ResetAllGainCompensation, typeof(MultiSwitchStateParameterFactory)},
+            {DeviceParameterId.OwnAllUnownedGpos, typeof(OwnAllUnownedDomainsDeviceParameter.Factory)},
+            {DeviceParameterId.OwnOrTakeAllGpos, typeof(OwnOrTakeAllDomainsDeviceParameter.Factory)},
+            {DeviceParameterId.ReleaseAllOwnedGpos, typeof(ReleaseAllOwnedDomainsDeviceParameter.Factory)},
+            {DeviceParameterId.DeviceProtect, typeof(SwitchParameterFactory)},
+            {DeviceParameterId.DeviceReset, typeof(ResetDeviceMacroDeviceParameter.Factory)}
         };
 
         protected override Dictionary<DeviceParameterId, Type> ParameterFactories => factories;

@@ -16,7 +16,7 @@ namespace DanteStageBox.Driver
         /// </summary>
         private static readonly Dictionary<DiagnosticEventParameterId, Type> factories = new Dictionary<DiagnosticEventParameterId, Type>()
         {
-            {(DiagnosticEventParameterId) 0, typeof(EventCountDeviceParameter.Factory) }
+            {DiagnosticEventParameterId.Count, typeof(EventCountDeviceParameter.Factory) }
         };
 
         protected override Dictionary<DiagnosticEventParameterId, Type> ParameterFactories => factories;
