@@ -20,12 +20,12 @@ namespace PRIRORA.IODevice.Parameter
             return Enum.TryParse(paramValue, out enumValue) && RequestSet(enumValue);
         }
         
-        public override string AcceptedValues { get { return nextKeywords; } }
+        public override string AcceptedValues { get { return acceptedValues; } }
 
         /// <summary>
         /// Computed once per closed enum type and shared by all instances of that type.
         /// </summary>
-        private static readonly string nextKeywords = Enum.GetNames(typeof(TEnum)).AsString();
+        private static readonly string acceptedValues = Enum.GetNames(typeof(TEnum)).AsString();
         
         protected override bool AreConsideredEqual(TEnum first, TEnum second)
         {
