@@ -30,7 +30,7 @@ using global::SB_16_12.ViewModels;
         public int ChannelNumber { get; set; }
 
         /// <summary>
-        /// Output properties are annotated with MenuItemInfo rather than PathToken, unlike the
+        /// Output properties are annotated with AnalogueOutputControl rather than AnalogueInputControl, unlike the
         /// input channel.
         /// </summary>
         [AnalogueOutputControl("Name", AnalogueOutputParameterId.NameAttribute)]

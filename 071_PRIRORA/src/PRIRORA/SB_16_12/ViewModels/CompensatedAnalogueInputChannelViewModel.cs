@@ -59,14 +59,14 @@ namespace PRIRORA.SB_16_12.ViewModels
 
             // The handler is never removed. Because the channel owns MicLineSelect, they share the
             // same lifetime.
-            MicLineSelect.PropertyChanged += UncheckSymbol;
+            MicLineSelect.PropertyChanged += OnMicLineSelectPropertyChanged;
         }
 
         /// <summary>
         /// A mode change swaps the active gain model, so every property derived from CurrentVm has
         /// to be raised again.
         /// </summary>
-        void UncheckSymbol(object sender, PropertyChangedEventArgs e)
+        void OnMicLineSelectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName.Equals("ValueName"))
             {

@@ -63,7 +63,7 @@ namespace PRIRORA.SB_16_12.ViewModels
         }
 
         /// <summary>
-        /// Outputs bind through MemoryConverter rather than MenuItemStack as inputs do. As with
+        /// Outputs bind through DigitalOutputControl rather than DigitalInputControl as inputs do. As with
         /// inputs, Name binds to DstLabel and Label to DstName.
         /// </summary>
         [DigitalOutputControl(nameof(Name), DigitalOutputParameterId.BrandLabel)]
