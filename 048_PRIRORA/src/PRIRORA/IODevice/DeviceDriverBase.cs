@@ -1070,13 +1070,13 @@ namespace PRIRORA.IODevice
 
             // Non-DeviceSettings objects are rejected with false. Only a non-null Name is applied,
             // and true is returned even if MayRename refuses it or no net host exists.
-            DeviceSettings settings2 = settings as DeviceSettings;
-            if (settings2 == null)
+            DeviceSettings deviceSettings = settings as DeviceSettings;
+            if (deviceSettings == null)
             {
                 return false;
             }
 
-            string name = settings2.Name;
+            string name = deviceSettings.Name;
             if (name != null)
             {
                 Name = name;

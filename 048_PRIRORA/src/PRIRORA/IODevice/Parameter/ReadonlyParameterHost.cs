@@ -9,7 +9,7 @@ namespace PRIRORA.IODevice.Parameter
     /// </summary>
     public sealed class ReadonlyParameterHost : IHostsDeviceParameters
     {
-        readonly Families optionsMap;
+        readonly Families family;
         private SeverityTraceSource m_Trace;
 
         public ReadonlyParameterHost
@@ -20,7 +20,7 @@ namespace PRIRORA.IODevice.Parameter
         {
             // The trace source is taken from the card, so card must not be null.
             Trace = card.Trace;
-            optionsMap = family;
+            this.family = family;
         }
 
         public SeverityTraceSource Trace
@@ -37,7 +37,7 @@ namespace PRIRORA.IODevice.Parameter
         // From IHostsDeviceParameters
         Families IHostsDeviceParameters.Family
         {
-            get { return optionsMap; }
+            get { return family; }
         }
     }
 }
