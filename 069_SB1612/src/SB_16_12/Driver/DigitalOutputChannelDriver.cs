@@ -27,9 +27,9 @@ namespace SB_16_12.Driver
         /// <summary>
         /// Initializes a new instance of the <see cref="DigitalOutputChannelDriver"/> class.
         /// </summary>
-        /// <param name="keywords">Container providing net domains for this channel.</param>
-        private DigitalOutputChannelDriver(IProvidesChannelDomains keywords)
-            : base(keywords)
+        /// <param name="domainsProvider">Container providing net domains for this channel.</param>
+        private DigitalOutputChannelDriver(IProvidesChannelDomains domainsProvider)
+            : base(domainsProvider)
         {
             // The channel number is fixed at construction from the net IO index and the first net
             // component's index. First throws if the domains provider yields no components.

@@ -111,10 +111,10 @@ namespace PRIRORA.MixedFormatStageBox.Driver
             var aesInputPairCount = (ushort)(DeviceSpecificationAttribute.GetValue(this, a => a.AesInputCount) / 2);
             // With no pairs, no channel-switch sub-host and no ownership binding are created.
             if (aesInputPairCount == 0) return;
-            using (var driverConfiguration = new DigitalInputPairBuilder { Count = aesInputPairCount })
+            using (var builder = new DigitalInputPairBuilder { Count = aesInputPairCount })
             {
                 var binder = new OwnershipStateBinder();
-                var aesInputPairIO = BuildAndAttachDeviceIOCollection(ChannelSwitch, driverConfiguration);
+                var aesInputPairIO = BuildAndAttachDeviceIOCollection(ChannelSwitch, builder);
                 // Every pair driver is bound to this single state parameter, so all AES input
                 // pairs share one ownership state.
                 binder.stateParameter = GetLocalOwnershipStateParameter();
