@@ -44,7 +44,7 @@ namespace DanteStageBox.Driver
                 (a, b, c) => MicGain.ConfigureMicGainRange(a, b, c));
             // Auto mode and clip guard act as modifiers on the channel gain range, with -20 passed
             // as the modifier value.
-            gainAdjustmentHandler.ConfigureChannelGainRangeModifiers(AutoModeParameter, -20, ClipGuardParameter);
+            gainAdjustmentHandler.ConfigureChannelGainRangeModifiers(AutoPad, -20, PhantomPower);
             auditionAutoReadOnlyHandler = new AuditionAutoReadOnlyHandler<AnalogueInputParameterId>(this);
             micModeAutoReadOnlyHandler = new MicModeAutoReadOnlyHandler<AnalogueInputParameterId>(this);
             autoPadReadOnlyHandler = new AutoPadReadOnlyHandler<AnalogueInputParameterId>(this);
@@ -143,7 +143,7 @@ namespace DanteStageBox.Driver
             }
         }
 
-        private SwitchDeviceParameter AutoModeParameter
+        private SwitchDeviceParameter AutoPad
         {
             get
             {
@@ -154,7 +154,7 @@ namespace DanteStageBox.Driver
             }
         }
 
-        private SwitchDeviceParameter ClipGuardParameter
+        private SwitchDeviceParameter PhantomPower
         {
             get
             {
