@@ -97,7 +97,7 @@ namespace SB_32_24.Driver
         /// <summary>
         /// Gets the ADAT parameter.
         /// </summary>
-        private SwitchDeviceParameter AdatParameter
+        private SwitchDeviceParameter PhantomParameter
         {
             get
             {
@@ -123,7 +123,7 @@ namespace SB_32_24.Driver
         /// <summary>
         /// Gets the Compensated Loop Gain parameter.
         /// </summary>
-        private CompensatedGainDeviceParameter CompensatedLoopGainParameter
+        private CompensatedGainDeviceParameter CompensatedLineGainParameter
         {
             get
             {
@@ -177,12 +177,12 @@ namespace SB_32_24.Driver
                         this.TrimGainParameter
                     },
                     MicGain.ConfigureMicGainRange);
-            this.micGainHandler.ConfigureChannelGainRangeModifiers(this.AdatParameter, -30f, null);
+            this.micGainHandler.ConfigureChannelGainRangeModifiers(this.PhantomParameter, -30f, null);
             this.lineGainHandler = new GainAdjustmentHandler(
                 new List<DecibelValueDeviceParameter>(2)
                     {
                         this.LineGainParameter,
-                        this.CompensatedLoopGainParameter
+                        this.CompensatedLineGainParameter
                     },
                     LineGain.ConfigureLineGainRange);
             // Refreshes the name after both handlers are wired. Unlike the analogue input driver,
