@@ -16,11 +16,11 @@ namespace DanteStageBox.Driver
     sealed class AutomatedGainChangeProgramme : IDisposable
     {
         #region Constructors
-        public AutomatedGainChangeProgramme(IEnumerable<UncompensatedStageBoxDeviceDriver> Managers)
+        public AutomatedGainChangeProgramme(IEnumerable<UncompensatedStageBoxDeviceDriver> devices)
         {
-            PriroraAssert.Assert(Managers != null);
-            PriroraAssert.Assert(PriroraAssert.ForAll(Managers, device => device != null));
-            mDevices = Managers.ToArray();
+            PriroraAssert.Assert(devices != null);
+            PriroraAssert.Assert(PriroraAssert.ForAll(devices, device => device != null));
+            mDevices = devices.ToArray();
             // With the defaults of 10000 ms and 500 steps the interval is 20 ms, and each step is
             // (1 - 0) / 500 = 0.002.
             mTimer          = new Timer(StepInterval) { AutoReset = true };
