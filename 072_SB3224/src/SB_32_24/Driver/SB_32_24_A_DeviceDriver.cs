@@ -395,8 +395,8 @@ namespace SB_32_24.Driver
         /// </summary>
         internal sealed class DeviceDriverProducer : ClassifiedDeviceDriverFactory<SB_32_24_A_DeviceDriver>
         {
-            internal DeviceDriverProducer(SB_32_24_A_DeviceClassification container)
-                : base(container)
+            internal DeviceDriverProducer(SB_32_24_A_DeviceClassification deviceClassification)
+                : base(deviceClassification)
             {
             }
 

@@ -123,8 +123,8 @@ namespace SB_32_24.Driver
         /// </summary>
         internal sealed class DeviceDriverProducer : ClassifiedDeviceDriverFactory<SB_32_24_B_DeviceDriver>
         {
-            internal DeviceDriverProducer(SB_32_24_B_DeviceClassification container)
-                : base(container)
+            internal DeviceDriverProducer(SB_32_24_B_DeviceClassification deviceClassification)
+                : base(deviceClassification)
             {
             }
 
