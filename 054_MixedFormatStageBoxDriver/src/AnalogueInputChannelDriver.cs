@@ -42,7 +42,7 @@ namespace MixedFormatStageBox.Driver
     /// </summary>
     public static AnalogueInputChannelDriver[] CreateChannels(Slot slot, ushort count, ushort firstChannel = 1)
     {
-      return Enumerable.ToArray<AnalogueInputChannelDriver>(Enumerable.Select<int, AnalogueInputChannelDriver>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, AnalogueInputChannelDriver>) (channelNumber => new AnalogueInputChannelDriver(slot, channelNumber))));
+      return Enumerable.ToArray<AnalogueInputChannelDriver>(Enumerable.Select<int, AnalogueInputChannelDriver>(Enumerable.Range(firstChannel, count), channelNumber => new AnalogueInputChannelDriver(slot, channelNumber)));
     }
 
     IOwnershipContext IOwnable.OwnershipContext

@@ -43,7 +43,7 @@ namespace MixedFormatStageBox.Driver
     /// </summary>
     public static AnalogueInputWithLineGainChannelDriver[] CreateChannels(Slot slot, ushort count, ushort firstChannel = 1)
     {
-      return Enumerable.ToArray<AnalogueInputWithLineGainChannelDriver>(Enumerable.Select<int, AnalogueInputWithLineGainChannelDriver>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, AnalogueInputWithLineGainChannelDriver>) (channelNumber => new AnalogueInputWithLineGainChannelDriver(slot, channelNumber))));
+      return Enumerable.ToArray<AnalogueInputWithLineGainChannelDriver>(Enumerable.Select<int, AnalogueInputWithLineGainChannelDriver>(Enumerable.Range(firstChannel, count), channelNumber => new AnalogueInputWithLineGainChannelDriver(slot, channelNumber)));
     }
 
     IOwnershipContext IOwnable.OwnershipContext

@@ -46,7 +46,7 @@ namespace MixedFormatStageBox.Driver
 
     public static AnalogueInputWithMicChannelDriver[] CreateChannels(Slot slot, ushort count, ushort firstChannel = 1)
     {
-      return Enumerable.ToArray<AnalogueInputWithMicChannelDriver>(Enumerable.Select<int, AnalogueInputWithMicChannelDriver>(Enumerable.Range((int) firstChannel, (int) count), (Func<int, AnalogueInputWithMicChannelDriver>) (channelNumber => new AnalogueInputWithMicChannelDriver(slot, channelNumber))));
+      return Enumerable.ToArray<AnalogueInputWithMicChannelDriver>(Enumerable.Select<int, AnalogueInputWithMicChannelDriver>(Enumerable.Range(firstChannel, count), channelNumber => new AnalogueInputWithMicChannelDriver(slot, channelNumber)));
     }
 
     IOwnershipContext IOwnable.OwnershipContext

@@ -36,11 +36,11 @@ namespace MixedFormatStageBox.Driver
       // Asserted up front because each lambda call captures slot, and a null value would otherwise
       // surface only inside a constructor.
       PriroraAssert.Assert((object) slot != null, "slot != null");
-      AnalogueOutputChannelDriver[] returnValue = Enumerable.ToArray<AnalogueOutputChannelDriver>(Enumerable.Select<int, AnalogueOutputChannelDriver>(Enumerable.Range(1, (int) count), (Func<int, AnalogueOutputChannelDriver>) (channelNumber => new AnalogueOutputChannelDriver(slot, channelNumber))));
+      AnalogueOutputChannelDriver[] returnValue = Enumerable.ToArray<AnalogueOutputChannelDriver>(Enumerable.Select<int, AnalogueOutputChannelDriver>(Enumerable.Range(1, count), channelNumber => new AnalogueOutputChannelDriver(slot, channelNumber)));
       // Checks that the array holds exactly count channels with no null entry, e.g. count 8 gives
       // channels 1 to 8.
-      PriroraAssert.Assert(returnValue.Length == (int) count, "returnValue.Length == count");
-      PriroraAssert.Assert(PriroraAssert.ForAll<AnalogueOutputChannelDriver>((IEnumerable<AnalogueOutputChannelDriver>) returnValue, (Func<AnalogueOutputChannelDriver, bool>) (channel => channel != null)), "PriroraAssert.ForAll(returnValue, c => c != null)");
+      PriroraAssert.Assert(returnValue.Length == count, "returnValue.Length == count");
+      PriroraAssert.Assert(PriroraAssert.ForAll<AnalogueOutputChannelDriver>(returnValue, channel => channel != null), "PriroraAssert.ForAll(returnValue, c => c != null)");
       return returnValue;
     }
 
