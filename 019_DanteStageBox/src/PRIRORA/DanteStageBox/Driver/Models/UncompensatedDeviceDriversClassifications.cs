@@ -23,7 +23,7 @@ namespace PRIRORA.DanteStageBox.Driver.Models
 	}
 	/// <summary>
 	/// Concrete classification for the 16 in box; its title matches the DeviceClassification
-	/// attribute on AddinDesigner.
+	/// attribute on UncompensatedSixteenInDeviceDriver.
 	/// </summary>
 	public sealed class UncompensatedSixteenInClassification : SixteenInClassification
 	{
