@@ -459,7 +459,7 @@ namespace PRIRORA.NetworkDatabaseLib
         /// Pending information endpoints are keyed by URI, so repeated Hellos from the same
         /// endpoint collapse into one entry with a count.
         /// </summary>
-        private readonly Dictionary<Uri, PartitionInfo> _uriDiscoveryQueue = new Dictionary<Uri, PartitionInfo>();
+        private readonly Dictionary<Uri, EndpointDelayInfo> _uriDiscoveryQueue = new Dictionary<Uri, EndpointDelayInfo>();
         /// <summary>
         /// Failure counts per host, kept for the Bad console command. They are only cleared by
         /// ResetDiscovery.
@@ -1004,7 +1004,7 @@ namespace PRIRORA.NetworkDatabaseLib
                 }
                 else
                 {
-                    uriDiscoveryQueue.Add(endpoint, new PartitionInfo(endpoint, reason));
+                    uriDiscoveryQueue.Add(endpoint, new EndpointDelayInfo(endpoint, reason));
                 }
             }
         }
@@ -1050,7 +1050,7 @@ namespace PRIRORA.NetworkDatabaseLib
         /// </summary>
         private void ProcessAwaitingGetInfo()
         {
-            List<PartitionInfo> uriDiscoveryQueueCopy = null;
+            List<EndpointDelayInfo> uriDiscoveryQueueCopy = null;
             lock (_uriDiscoveryQueue)
             {
                 if (_uriDiscoveryQueue.Count > 0)
@@ -1068,7 +1068,7 @@ namespace PRIRORA.NetworkDatabaseLib
                 {
                     try
                     {
-                        PartitionInfo nextUntried;
+                        EndpointDelayInfo nextUntried;
 
                         // Start by filtering by netpipe URIs.
                         var netPipeUriDiscoveryList = uriDiscoveryQueueCopy.Where(x => x.InfoUri.Scheme == Uri.UriSchemeNetPipe).ToList();
@@ -1633,7 +1633,7 @@ namespace PRIRORA.NetworkDatabaseLib
 
         private void CmdUrisAwaitingInfo()
         {
-            List<PartitionInfo> list;
+            List<EndpointDelayInfo> list;
             lock (_uriDiscoveryQueue)
             {
                 list = _uriDiscoveryQueue.Values.ToList().OrderBy(x => x.AddTime).ToList();
@@ -1688,14 +1688,14 @@ namespace PRIRORA.NetworkDatabaseLib
         /// A pending information endpoint. AddTime orders processing, and Count records how many
         /// times it was queued.
         /// </summary>
-        private class PartitionInfo
+        private class EndpointDelayInfo
         {
             private readonly Uri _infoUri;
             private readonly int _whenAdded;
             private readonly string _reason;
             private int _count;
 
-            public PartitionInfo(Uri infoUri, string reason)
+            public EndpointDelayInfo(Uri infoUri, string reason)
             {
                 _infoUri = infoUri;
                 // TickCount add time, so the ordering can break across a wrap of TickCount.
