@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// </summary>
     internal abstract class CommandLayout : IDisposable
     {
-        private BuilderProvider wrapperCollection;
+        private BuilderProvider tracingContext;
 
         protected CommandLayout()
         {
@@ -24,12 +24,12 @@ namespace WelveZo.Device
    
         protected internal BuilderProvider TracingContext
         {
-            get { return wrapperCollection; }
-            internal set { wrapperCollection = value; }
+            get { return tracingContext; }
+            internal set { tracingContext = value; }
         }
 
 
-        protected String ProcessFunction
+        protected String DeviceName
         {
             get
             {
@@ -48,7 +48,7 @@ namespace WelveZo.Device
         /// <summary>
         /// Silently does nothing when there is no tracing context or no trace source.
         /// </summary>
-        protected void UpdateDockingPane(TraceEventType windowID, String containerHeader, params Object[] containerHandle)
+        protected void Trace(TraceEventType eventType, String format, params Object[] args)
         {
             var context = TracingContext;
             if (context == null)
@@ -60,19 +60,19 @@ namespace WelveZo.Device
             {
                 return;
             }
-            eventSource.TraceEvent(windowID, 0, ProcessFunction + " " + containerHeader, containerHandle);
+            eventSource.TraceEvent(eventType, 0, DeviceName + " " + format, args);
         }
 
         public void Dispose()
         {
-            ExitLine(true);
+            Dispose(true);
         }
 
         /// <summary>
         /// Overrides clear their own fields in try and call this in finally, so the tracing context
         /// is always released.
         /// </summary>
-        protected virtual void ExitLine(bool disposing)
+        protected virtual void Dispose(bool disposing)
         {
             if (disposing)
             {

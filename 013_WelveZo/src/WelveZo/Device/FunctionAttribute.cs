@@ -173,12 +173,12 @@ namespace WelveZo.Device
         public bool Validate(bool forceValidate = false)
         {
             // Log purely for debug.
-            this.UpdateDockingPane(TraceEventType.Verbose, string.Format("DeviceState.Validate; Forced = {0}", forceValidate));
+            this.Trace(TraceEventType.Verbose, string.Format("DeviceState.Validate; Forced = {0}", forceValidate));
 
             // Abort is terminal: no bulk status request is scheduled after it.
             if (this.IsAborted)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.Validate: status aborted");
+                this.Trace(TraceEventType.Verbose, "DeviceState.Validate: status aborted");
                 return false;
             }
 
@@ -186,7 +186,7 @@ namespace WelveZo.Device
             // pending request.
             if (validationInProgress)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.Validate: already awaiting BulkStatusResponse");
+                this.Trace(TraceEventType.Verbose, "DeviceState.Validate: already awaiting BulkStatusResponse");
                 return true;
             }
 
@@ -194,14 +194,14 @@ namespace WelveZo.Device
             // before anything is sent.
             if (!device.IsComposed)
             {
-                this.UpdateDockingPane(TraceEventType.Warning, "DeviceState.Validate: device has not been composed yet, so can not validate.");
+                this.Trace(TraceEventType.Warning, "DeviceState.Validate: device has not been composed yet, so can not validate.");
             }
 
             // Without force, a valid state starts nothing and reports that no validation is in
             // progress.
             if (!forceValidate && this.IsValid)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.Validate: state already valid.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.Validate: state already valid.");
                 return false;
             }
 
@@ -226,7 +226,7 @@ namespace WelveZo.Device
                 return false;
             }
 
-            this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.Invalidate.");
+            this.Trace(TraceEventType.Verbose, "DeviceState.Invalidate.");
 
             // The event is raised inside this setter, so handlers run before validationInProgress
             // is cleared on the next line.
@@ -284,7 +284,7 @@ namespace WelveZo.Device
         /// </summary>
         private void OnIsValidChanged()
         {
-            this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.OnIsValidChanged: {0}.", this.IsValid);
+            this.Trace(TraceEventType.Verbose, "DeviceState.OnIsValidChanged: {0}.", this.IsValid);
 
             // Copying to a local means a concurrent remove between the null check and the call
             // cannot leave a null to invoke.
@@ -315,11 +315,11 @@ namespace WelveZo.Device
         /// </summary>
         private void Abort()
         {
-            this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.Abort.");
+            this.Trace(TraceEventType.Verbose, "DeviceState.Abort.");
 
             if (this.IsAborted)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.Abort: status already aborted.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.Abort: status already aborted.");
                 return;
             }
 
@@ -347,7 +347,7 @@ namespace WelveZo.Device
 
             if (this.IsAborted)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: status aborted.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: status aborted.");
                 return false;
             }
 
@@ -358,17 +358,17 @@ namespace WelveZo.Device
             if (!hasBulkStatus)
             {
                 // Not valid and not invalid; ignore non-bulk status responses.
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: no bulk statuses.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: no bulk statuses.");
                 return false;
             }
 
-            this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: received bulk status.");
+            this.Trace(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: received bulk status.");
 
             // When IsOnline is false, the response is dropped and neither flag is
             // cleared. Validation then stays in progress and the retry timer keeps running.
             if (!TracingContext.IsOnline)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: device offline; ignoring.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.CheckForBulkStatus: device offline; ignoring.");
                 return false;
             }
 
@@ -398,10 +398,10 @@ namespace WelveZo.Device
             // A missing negotiation or contract is traced as "contract unknown" rather than
             // failing.
             var contract = (negotiation != null ? negotiation.Contract : null) ?? (object)"contract unknown";
-            this.UpdateDockingPane(
+            this.Trace(
                 TraceEventType.Verbose,
                 "Obtained initial bulk status of PRIRORA ConMon vendor parameters at Dante device \"{0}\" ({1}).",
-                this.ProcessFunction,
+                this.DeviceName,
                 contract);
         }
         
@@ -414,7 +414,7 @@ namespace WelveZo.Device
         private void ScheduleBulkStatusRequest(bool forceRequest = false)
         {
             // Log purely for debug.
-            this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.ScheduleBulkStatusRequest.");
+            this.Trace(TraceEventType.Verbose, "DeviceState.ScheduleBulkStatusRequest.");
             
             // Publish that validation is in progress.
             validationInProgress = true;
@@ -456,7 +456,7 @@ namespace WelveZo.Device
                 // reporting "already awaiting".
                 validationInProgress = false;
 
-                this.UpdateDockingPane(
+                this.Trace(
                     TraceEventType.Error,
                     "BulkStatusRequestDelayTimer_Elapsed failed with {0}",
                     exception);
@@ -482,7 +482,7 @@ namespace WelveZo.Device
             // Abort is terminal: no further bulk status request is sent after it.
             if (this.IsAborted)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: status aborted.");
                 return false;
             }
 
@@ -496,13 +496,13 @@ namespace WelveZo.Device
 
             if (!context.IsOnline)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: device is offline; aborting bulk status request.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: device is offline; aborting bulk status request.");
                 return false;
             }
 
             if (device?.IsComposed != true)
             {
-                this.UpdateDockingPane(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
+                this.Trace(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: device is not composed.");
                 return false;
             }
 
@@ -510,12 +510,12 @@ namespace WelveZo.Device
             // delay. A state that became valid meanwhile cancels an unforced request.
             if (!this.forceBulkStatusRequest && this.IsValid)
             {
-                this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: state already validated.");
+                this.Trace(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: state already validated.");
                 return false;
             }
 
-            this.UpdateDockingPane(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: sending bulk status request.");
-            // The fields are read into locals because ExitLine nulls them on dispose. A timer
+            this.Trace(TraceEventType.Verbose, "DeviceState.SendBulkStatusRequestIfRequired: sending bulk status request.");
+            // The fields are read into locals because Dispose nulls them on dispose. A timer
             // firing after disposal finds null and stops.
             var controller = devicesController;
             if (controller == null)
@@ -534,7 +534,7 @@ namespace WelveZo.Device
             var contract = negotiation.Contract;
             if (contract == null)
             {
-                this.UpdateDockingPane(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: no comms contract.");
+                this.Trace(TraceEventType.Warning, "DeviceState.SendBulkStatusRequestIfRequired: no comms contract.");
                 return false;
             }
 
@@ -544,18 +544,18 @@ namespace WelveZo.Device
                 // Only trace one message instead of 20 messages  if this is a repeated thing happening a lot.
                 if (this.IsValid)
                 {
-                    this.UpdateDockingPane(
+                    this.Trace(
                         TraceEventType.Verbose,
                         "Requesting states of PRIRORA ConMon Protocol parameters at Dante device \"{0}\" ({1}).",
-                        this.ProcessFunction,
+                        this.DeviceName,
                         contract);
                 }
                 else
                 {
-                    this.UpdateDockingPane(
+                    this.Trace(
                         TraceEventType.Verbose,
                         "Requesting initial states of PRIRORA ConMon Protocol parameters at Dante device \"{0}\" ({1}).",
-                        this.ProcessFunction,
+                        this.DeviceName,
                         contract);
                 }
             }
@@ -583,7 +583,7 @@ namespace WelveZo.Device
             }
         }
 
-        protected override void ExitLine(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             try
             {
@@ -610,7 +610,7 @@ namespace WelveZo.Device
             finally
             {
                 // The base cleanup runs even if the cleanup above throws.
-                base.ExitLine(disposing);
+                base.Dispose(disposing);
             }
         }
         #endregion

@@ -43,7 +43,7 @@ namespace WelveZo.Device
                 // same lock, so a state added concurrently lands either in this operation or in
                 // the next one.
                 op = new Arguments(Result.Set, ParameterStateExtensions.ToParameterStateCollections(compToOwnershipDomainMultiValuedMap, false));
-                UpdateDockingPane(TraceEventType.Verbose, "Pulling buffered states: {0}.", op);
+                Trace(TraceEventType.Verbose, "Pulling buffered states: {0}.", op);
                 compToOwnershipDomainMultiValuedMap.Clear();
 
             }
@@ -69,7 +69,7 @@ namespace WelveZo.Device
                    compToOwnershipDomainMultiValuedMap.Skip(listId).ToList(); ;
                 op = new Arguments(Result.Set,
                     ParameterStateExtensions.ToParameterStateCollections(partitionOfComps, false));
-                UpdateDockingPane(TraceEventType.Verbose, "Pulling buffered states: {0}.", op);
+                Trace(TraceEventType.Verbose, "Pulling buffered states: {0}.", op);
                 compToOwnershipDomainMultiValuedMap.Clear();
                 compToOwnershipDomainMultiValuedMap.AddRange(remainingComps);
 
@@ -107,14 +107,14 @@ namespace WelveZo.Device
                         {
                             if (compToOwnershipDomainMultiValuedMap[index].Key.Id.OwnershipDomainId == component.Id.OwnershipDomainId)
                             {
-                                UpdateDockingPane(TraceEventType.Verbose, "Removing previously Buffered State for {0}.", component);
+                                Trace(TraceEventType.Verbose, "Removing previously Buffered State for {0}.", component);
                                 compToOwnershipDomainMultiValuedMap.RemoveAt(index);
                             }
                         }
                     }
                     // The new pair is appended at the end, so the buffer keeps arrival order.
                     compToOwnershipDomainMultiValuedMap.Add(pair);
-                    UpdateDockingPane(TraceEventType.Verbose, "Buffered {0} for {1}.", stateObject, component);
+                    Trace(TraceEventType.Verbose, "Buffered {0} for {1}.", stateObject, component);
 
                     
                 }
@@ -146,7 +146,7 @@ namespace WelveZo.Device
             if (handler != null) handler(this, EventArgs.Empty);
         }
 
-        protected override void ExitLine(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             try
             {
@@ -158,7 +158,7 @@ namespace WelveZo.Device
             }
             finally
             {
-                base.ExitLine(disposing);
+                base.Dispose(disposing);
             }
         }
     }

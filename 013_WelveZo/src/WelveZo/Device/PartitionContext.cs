@@ -93,7 +93,7 @@ namespace WelveZo.Device
 
                 // The trace reads the property back after storing it, so it shows the new value,
                 // or "none" for null.
-                this.UpdateDockingPane(TraceEventType.Verbose, "Changed to provisional contract {0}.", this.NavigateConnection ?? (object)"none");
+                this.Trace(TraceEventType.Verbose, "Changed to provisional contract {0}.", this.NavigateConnection ?? (object)"none");
             }
         }
 
@@ -196,7 +196,7 @@ namespace WelveZo.Device
             {
                 case AgreementStatus.Agreed:
                     {
-                        this.UpdateDockingPane(TraceEventType.Verbose, "Agreed PRIRORA ConMon Protocol contract with Dante device \"{0}\" ({1}).", this.ProcessFunction, this.ReceivedContract);
+                        this.Trace(TraceEventType.Verbose, "Agreed PRIRORA ConMon Protocol contract with Dante device \"{0}\" ({1}).", this.DeviceName, this.ReceivedContract);
                         // Every status, Pending included, raises the event. Only the trace differs
                         // between them.
                         this.RaiseAgreementStatusChanged();
@@ -205,8 +205,8 @@ namespace WelveZo.Device
 
                 case AgreementStatus.Failed:
                     {
-                        this.UpdateDockingPane(
-                            TraceEventType.Warning, "Failed to agree PRIRORA ConMon Protocol contract with Dante device \"{0}\"; received {1}, support {2}, provisional contract was {3}.", this.ProcessFunction, this.ReceivedContract ?? (object)"none", this.supportedDeviceContractVersions.Count > 0 ? this.supportedDeviceContractVersions.AsString(false, false, ",") : "(none specified)", this.NavigateConnection ?? (object)"none");
+                        this.Trace(
+                            TraceEventType.Warning, "Failed to agree PRIRORA ConMon Protocol contract with Dante device \"{0}\"; received {1}, support {2}, provisional contract was {3}.", this.DeviceName, this.ReceivedContract ?? (object)"none", this.supportedDeviceContractVersions.Count > 0 ? this.supportedDeviceContractVersions.AsString(false, false, ",") : "(none specified)", this.NavigateConnection ?? (object)"none");
                         this.RaiseAgreementStatusChanged();
                         break;
                     }
@@ -297,7 +297,7 @@ namespace WelveZo.Device
             // re-evaluated.
             if (!contract.Equals(this.ReceivedContract))
             {
-                this.UpdateDockingPane(TraceEventType.Error, "Reported different contracts ({0} then {1}); cancelling existing agreement.", this.ReceivedContract, contract);
+                this.Trace(TraceEventType.Error, "Reported different contracts ({0} then {1}); cancelling existing agreement.", this.ReceivedContract, contract);
                 this.UpdateControl();
             }
 
@@ -429,7 +429,7 @@ namespace WelveZo.Device
             }
         }
 
-        protected override void ExitLine(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             try
             {
@@ -444,7 +444,7 @@ namespace WelveZo.Device
             finally
             {
                 // The base cleanup runs even if the cleanup above throws.
-                base.ExitLine(disposing);
+                base.Dispose(disposing);
             }
         }
         #endregion

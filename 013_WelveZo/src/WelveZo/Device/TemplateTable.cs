@@ -53,7 +53,7 @@ namespace WelveZo.Device
 
         private void DeployPath(IxsaRioComponent[] unsynchronisedComponents)
         {
-            UpdateDockingPane(TraceEventType.Verbose, "Synchronising {0} unsynchronised components.", unsynchronisedComponents.Length);
+            Trace(TraceEventType.Verbose, "Synchronising {0} unsynchronised components.", unsynchronisedComponents.Length);
             // Passing this as the slice id pairs with the StopBuffering call below so both refer
             // to the same buffering slice.
             txComponentStatesBuffer.StartBuffering(this);
@@ -72,7 +72,7 @@ namespace WelveZo.Device
             }
         }
 
-        protected override void ExitLine(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             try
             {
@@ -84,7 +84,7 @@ namespace WelveZo.Device
             }
             finally
             {
-                base.ExitLine(disposing);
+                base.Dispose(disposing);
             }
         }
     }

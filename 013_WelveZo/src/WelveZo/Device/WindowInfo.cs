@@ -193,7 +193,7 @@ namespace WelveZo.Device
             SplitGroup();
         }
 
-        protected override void ExitLine(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             try
             {
@@ -209,7 +209,7 @@ namespace WelveZo.Device
             }
             finally
             {
-                base.ExitLine(disposing);
+                base.Dispose(disposing);
             }
         }
 
