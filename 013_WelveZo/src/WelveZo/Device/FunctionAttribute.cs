@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// Manages the PRIRORA ConMon Protocol Parameter states of a generic wrapper device.  This includes responsibility for sending and receiving
     /// <see cref="ParameterStateCollection"/> instances, including assurance of validity.
     /// </summary>
-    internal sealed class FunctionAttribute : CommandLayout, IValidatesState
+    internal sealed class FunctionAttribute : DeviceHelper, IValidatesState
     {
         #region Constants
 

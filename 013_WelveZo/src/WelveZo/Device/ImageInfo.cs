@@ -16,7 +16,7 @@ namespace WelveZo.Device
     /// the state changes of <see cref="IxsaRioComponent"/> instances.
     /// </summary>
     
-    internal sealed class ImageInfo : CommandLayout
+    internal sealed class ImageInfo : DeviceHelper
     {
         private readonly Object bufferLock = new object();
         /// <summary>

@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// <summary>
     /// Manages support of an PRIRORA ConMon vendor contract for a given device.  Once agreed, allows retrieval of the Contract.
     /// </summary>
-    internal sealed class PartitionContext : CommandLayout, INegotiatesCommsContract, IProvidesCommsContract
+    internal sealed class PartitionContext : DeviceHelper, INegotiatesCommsContract, IProvidesCommsContract
     {
         #region Fields
 

@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// in the given {@link IIxsaRioComponents}, using the given
     /// {@link IBuffersTxComponentStates}.
     /// </summary>
-    internal sealed class TemplateTable : CommandLayout, ISynchronises
+    internal sealed class TemplateTable : DeviceHelper, ISynchronises
     {
         private ILooksUpComponents componentLookup;
         private IBuffersTxComponentStates txComponentStatesBuffer;

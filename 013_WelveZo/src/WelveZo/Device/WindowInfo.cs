@@ -13,7 +13,7 @@ using EventArgs = System.EventArgs;
 namespace WelveZo.Device
 {
     /// <summary> A utility class storing information about a {@linkplain #getDevice() device}'s <it>concrete</it> parameters (a concrete source or channel).</summary>
-    internal sealed class WindowInfo : CommandLayout, ILooksUpComponents
+    internal sealed class WindowInfo : DeviceHelper, ILooksUpComponents
     {
         private OutlineOptions optionsEnabled;
         private INegotiatesCommsContract categoryInstance;

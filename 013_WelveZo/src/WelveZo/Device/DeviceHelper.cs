@@ -12,11 +12,11 @@ namespace WelveZo.Device
     /// Defines function that the components have in common merely for the sake
     /// of code reuse.
     /// </summary>
-    internal abstract class CommandLayout : IDisposable
+    internal abstract class DeviceHelper : IDisposable
     {
         private BuilderProvider tracingContext;
 
-        protected CommandLayout()
+        protected DeviceHelper()
         {
 
         }
