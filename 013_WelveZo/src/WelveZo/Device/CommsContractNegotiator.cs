@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// <summary>
     /// Manages support of an PRIRORA ConMon vendor contract for a given device.  Once agreed, allows retrieval of the Contract.
     /// </summary>
-    internal sealed class PartitionContext : DeviceHelper, INegotiatesCommsContract, IProvidesCommsContract
+    internal sealed class CommsContractNegotiator : DeviceHelper, INegotiatesCommsContract, IProvidesCommsContract
     {
         #region Fields
 
@@ -57,12 +57,12 @@ namespace WelveZo.Device
         #region Constructors
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="PartitionContext"/> class.
+        /// Initializes a new instance of the <see cref="CommsContractNegotiator"/> class.
         /// </summary>
         /// <param name="supportedDeviceContractVersions">
         /// The supported Dante software versions specificed by the Dante device.
         /// </param>
-        public PartitionContext(HashSet<Version> supportedDeviceContractVersions)
+        public CommsContractNegotiator(HashSet<Version> supportedDeviceContractVersions)
         {
             // Make a copy locally, ready to be locked if necessary
             this.supportedDeviceContractVersions = new HashSet<Version>(supportedDeviceContractVersions);
