@@ -48,9 +48,9 @@ namespace WelveZo.Device
         private bool isValid;
 
         /// <summary>
-        /// The <see cref="WindowInfo"/> of the wrapper Dante device for which to manage state.
+        /// The <see cref="ComponentLookup"/> of the wrapper Dante device for which to manage state.
         /// </summary>
-        private WindowInfo device;
+        private ComponentLookup device;
 
         /// <summary>
         /// The <see cref="INegotiatesCommsContract"/> by which the comms contract has been negotiated.
@@ -90,12 +90,12 @@ namespace WelveZo.Device
         /// Stateful object to use for Tx of control messages.
         /// </param>
         /// <param name="device">
-        /// The <see cref="WindowInfo"/> holding the state for which to manage validity.
+        /// The <see cref="ComponentLookup"/> holding the state for which to manage validity.
         /// </param>
         /// <param name="contractNegotiation">
         /// The negotiation of the comms contract with the device.
         /// </param>
-        internal FunctionAttribute(DevicesController devicesController, WindowInfo device, INegotiatesCommsContract contractNegotiation)
+        internal FunctionAttribute(DevicesController devicesController, ComponentLookup device, INegotiatesCommsContract contractNegotiation)
         {
             // The caller's controller is used to send messages.
             PriroraAssert.Assert(devicesController != null);

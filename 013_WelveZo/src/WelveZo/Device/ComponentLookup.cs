@@ -13,7 +13,7 @@ using EventArgs = System.EventArgs;
 namespace WelveZo.Device
 {
     /// <summary> A utility class storing information about a {@linkplain #getDevice() device}'s <it>concrete</it> parameters (a concrete source or channel).</summary>
-    internal sealed class WindowInfo : DeviceHelper, ILooksUpComponents
+    internal sealed class ComponentLookup : DeviceHelper, ILooksUpComponents
     {
         private OutlineOptions optionsEnabled;
         private INegotiatesCommsContract categoryInstance;
@@ -23,7 +23,7 @@ namespace WelveZo.Device
         private readonly Dictionary<ComponentId, IxsaRioComponent> activeContainer = new Dictionary<ComponentId, IxsaRioComponent>();
         private PRIRORA.WelveZo.Version? nextVariable;
 
-        public WindowInfo(OutlineOptions windowID, INegotiatesCommsContract containerHeader)
+        public ComponentLookup(OutlineOptions windowID, INegotiatesCommsContract containerHeader)
         {
             PriroraAssert.Assert(windowID != null);
             PriroraAssert.Assert(containerHeader != null);
