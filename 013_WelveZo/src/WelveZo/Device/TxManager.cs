@@ -28,7 +28,7 @@ namespace WelveZo.Device
         static readonly BlockingCollection<TxManager> queue = new BlockingCollection<TxManager>(new ConcurrentQueue<TxManager>());
 
         /// <summary>The device this manager transmits for.</summary>
-        private readonly ImageInfo device;
+        private readonly TxStateCache device;
 
         /// <summary>Abstraction layer for communicating consistently with any device.</summary>
         private readonly PRIRORA.WelveZo.Device.ITxManagerDelegate txDelegate;
@@ -74,7 +74,7 @@ namespace WelveZo.Device
 		/// </summary>
 		/// <param name="owner">Device which owns this TxManager instance. Cannot be null.</param>
 		/// <param name="transmitDelegate">Delegate for transmit communications. Cannot be null.</param>
-        public TxManager(ImageInfo owner, PRIRORA.WelveZo.Device.ITxManagerDelegate transmitDelegate)
+        public TxManager(TxStateCache owner, PRIRORA.WelveZo.Device.ITxManagerDelegate transmitDelegate)
         {
 			// asserts that the parameters aren't null, which would likely crash in this constructor anyway:
 			PriroraAssert.Assert(owner != null);

@@ -25,7 +25,7 @@ namespace PRIRORA.WelveZo.Device
 
             this.Controller = controller;
             this.Context = args.DeviceContext;
-            this.txStateCache = new ImageInfo();
+            this.txStateCache = new TxStateCache();
             this.txManager = new TxManager(this.txStateCache, this);
             // The helpers are built inside the array initializer, which runs left to right. That
             // order matters because each helper takes earlier ones: componentLookup needs the
@@ -43,7 +43,7 @@ namespace PRIRORA.WelveZo.Device
 
         private readonly FunctionAttribute state;
 
-        private readonly ImageInfo txStateCache;
+        private readonly TxStateCache txStateCache;
 
         private readonly TxManager txManager;
 

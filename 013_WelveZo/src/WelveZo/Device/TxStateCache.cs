@@ -16,7 +16,7 @@ namespace WelveZo.Device
     /// the state changes of <see cref="IxsaRioComponent"/> instances.
     /// </summary>
     
-    internal sealed class ImageInfo : DeviceHelper
+    internal sealed class TxStateCache : DeviceHelper
     {
         private readonly Object bufferLock = new object();
         /// <summary>
@@ -134,7 +134,7 @@ namespace WelveZo.Device
 
         /// <summary>
         ///     Event fired when states have been added to the buffer of
-        ///     <see cref="ImageInfo" />.
+        ///     <see cref="TxStateCache" />.
         /// </summary>
         public event EventHandler tffBufferChanged;
 
