@@ -14,12 +14,12 @@ namespace WelveZo.Device
     /// in the given {@link IIxsaRioComponents}, using the given
     /// {@link IBuffersTxComponentStates}.
     /// </summary>
-    internal sealed class TemplateTable : DeviceHelper, ISynchronises
+    internal sealed class ComponentsSynchroniser : DeviceHelper, ISynchronises
     {
         private ILooksUpComponents componentLookup;
         private IBuffersTxComponentStates txComponentStatesBuffer;
 
-        internal TemplateTable(ILooksUpComponents componentLookup, IBuffersTxComponentStates txComponentStatesBuffer)
+        internal ComponentsSynchroniser(ILooksUpComponents componentLookup, IBuffersTxComponentStates txComponentStatesBuffer)
         {
             this.componentLookup = componentLookup;
             this.txComponentStatesBuffer = txComponentStatesBuffer;
