@@ -31,7 +31,7 @@ namespace PRIRORA.WelveZo.Device
             // order matters because each helper takes earlier ones: componentLookup needs the
             // negotiator, state needs the lookup and negotiator, and cachingValidator needs the
             // lookup and txManager. Every helper then traces through this device.
-            foreach (DeviceHelper item in new DeviceHelper[] { this.txStateCache, this.commsContractNegotiator = new CommsContractNegotiator(args.SupportedDeviceContractVersions), this.componentLookup = new ComponentLookup(this, this.commsContractNegotiator), this.state = new FunctionAttribute(this.Controller, this.componentLookup, this.commsContractNegotiator), this.cachingValidator = new ComponentsSynchroniser(this.componentLookup, this.txManager) })
+            foreach (DeviceHelper item in new DeviceHelper[] { this.txStateCache, this.commsContractNegotiator = new CommsContractNegotiator(args.SupportedDeviceContractVersions), this.componentLookup = new ComponentLookup(this, this.commsContractNegotiator), this.state = new ParameterStateManager(this.Controller, this.componentLookup, this.commsContractNegotiator), this.cachingValidator = new ComponentsSynchroniser(this.componentLookup, this.txManager) })
             {
                 item.TracingContext = this;
             }
@@ -41,7 +41,7 @@ namespace PRIRORA.WelveZo.Device
 
         private readonly ComponentLookup componentLookup;
 
-        private readonly FunctionAttribute state;
+        private readonly ParameterStateManager state;
 
         private readonly TxStateCache txStateCache;
 

@@ -53,7 +53,7 @@ namespace PRIRORA.WelveZo.Device
         /// </summary>
         /// <param name="state">The device state. This cannot be null.</param>
         /// <returns>The first device with the given state, or null if there is none.</returns>
-        private IxsaRio SelectDevice(global::WelveZo.Device.FunctionAttribute state)
+        private IxsaRio SelectDevice(global::WelveZo.Device.ParameterStateManager state)
         {
             PriroraAssert.Assert(state != null);
             // Matching is by reference, so only the exact state object raised with the event finds
@@ -99,7 +99,7 @@ namespace PRIRORA.WelveZo.Device
         /// </summary>
         private void OnIsValidChanged(object sender, EventArgs e)
         {
-            IxsaRio device = this.SelectDevice((global::WelveZo.Device.FunctionAttribute)sender);
+            IxsaRio device = this.SelectDevice((global::WelveZo.Device.ParameterStateManager)sender);
             if (device != null)
             {
                 this.OnDeviceValidationStateChanged(new IxsaRioEventArgs(device));

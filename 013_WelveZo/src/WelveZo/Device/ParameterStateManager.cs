@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// Manages the PRIRORA ConMon Protocol Parameter states of a generic wrapper device.  This includes responsibility for sending and receiving
     /// <see cref="ParameterStateCollection"/> instances, including assurance of validity.
     /// </summary>
-    internal sealed class FunctionAttribute : DeviceHelper, IValidatesState
+    internal sealed class ParameterStateManager : DeviceHelper, IValidatesState
     {
         #region Constants
 
@@ -84,7 +84,7 @@ namespace WelveZo.Device
         #region Constructors
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="FunctionAttribute"/> class.
+        /// Initializes a new instance of the <see cref="ParameterStateManager"/> class.
         /// </summary>
         /// <param name="devicesController">
         /// Stateful object to use for Tx of control messages.
@@ -95,7 +95,7 @@ namespace WelveZo.Device
         /// <param name="contractNegotiation">
         /// The negotiation of the comms contract with the device.
         /// </param>
-        internal FunctionAttribute(DevicesController devicesController, ComponentLookup device, INegotiatesCommsContract contractNegotiation)
+        internal ParameterStateManager(DevicesController devicesController, ComponentLookup device, INegotiatesCommsContract contractNegotiation)
         {
             // The caller's controller is used to send messages.
             PriroraAssert.Assert(devicesController != null);
