@@ -14,7 +14,7 @@ namespace WelveZo.Device
     /// </summary>
     internal abstract class DeviceHelper : IDisposable
     {
-        private BuilderProvider tracingContext;
+        private ITracingContext tracingContext;
 
         protected DeviceHelper()
         {
@@ -22,7 +22,7 @@ namespace WelveZo.Device
         }
 
    
-        protected internal BuilderProvider TracingContext
+        protected internal ITracingContext TracingContext
         {
             get { return tracingContext; }
             internal set { tracingContext = value; }

@@ -16,7 +16,7 @@ namespace PRIRORA.WelveZo.Device
     /// components through this class to the DevicesController. Received results flow back in
     /// through SplitGroup.
     /// </summary>
-    public sealed class IxsaRio : ConMonDevice, OutlineOptions, BuilderProvider, ITxManagerDelegate
+    public sealed class IxsaRio : ConMonDevice, OutlineOptions, ITracingContext, ITxManagerDelegate
     {
         internal IxsaRio(PriroraDeviceConstructionArguments args, DevicesController controller)
             : base(args)
@@ -410,19 +410,19 @@ namespace PRIRORA.WelveZo.Device
 
         #endregion
 
-        #region BuilderProvider Members
+        #region ITracingContext Members
 
-        TraceSource BuilderProvider.TraceSource
+        TraceSource ITracingContext.TraceSource
         {
             get { return this.TraceSource; }
         }
 
-        string BuilderProvider.Name
+        string ITracingContext.Name
         {
             get { return this.Name; }
         }
 
-        bool BuilderProvider.IsOnline
+        bool ITracingContext.IsOnline
         {
             get { return this.IsOnline; }
         }

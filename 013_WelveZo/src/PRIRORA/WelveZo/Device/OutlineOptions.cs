@@ -4,7 +4,7 @@ using System.Diagnostics;
 
 namespace PRIRORA.WelveZo.Device
 {
-    internal interface BuilderProvider
+    internal interface ITracingContext
     {
         TraceSource TraceSource { get; }
         string Name { get; }
