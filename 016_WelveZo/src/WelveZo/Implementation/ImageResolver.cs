@@ -27,7 +27,7 @@ namespace WelveZo.Implementation
         {
             // Every entry must have a distinct EncodedType, or ToDictionary throws and the
             // resolver cannot be built; a codec without a TypeAttribute throws from EncodedType.
-            TypeCodec[] typeCodecs = { new BoolCodec(), new ByteArrayCodec(), new AnalogueInputModeCodec(), new ColourTypeCodec(), new EmulatorEventArgs(), new NetworkType(), new OwnerTypeCodec(), new TreeNodeSite(), new SelectionSet() };
+            TypeCodec[] typeCodecs = { new BoolCodec(), new ByteArrayCodec(), new AnalogueInputModeCodec(), new ColourTypeCodec(), new FloatCodec(), new IntCodec(), new OwnerTypeCodec(), new UIntCodec(), new VoidCodec() };
             this.typeToCodec = typeCodecs.ToDictionary(codec => codec.EncodedType, codec => codec);
             // This must run after typeToCodec is filled, because each parameter's codec is looked
             // up by type in that table.

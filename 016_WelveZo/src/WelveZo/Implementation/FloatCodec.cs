@@ -10,7 +10,7 @@ namespace WelveZo.Implementation
 
     /// <summary>Codec class for <see cref="float"/> type.</summary>
     [TypeAttribute(typeof(float))]
-    internal sealed class EmulatorEventArgs : TypeCodec
+    internal sealed class FloatCodec : TypeCodec
     {
         /// <summary>
         /// Encodes type object into unsigned integers.

@@ -8,7 +8,7 @@ namespace WelveZo.Implementation
 
     /// <summary>Codec class for <see cref="void"/> type.</summary>
     [TypeAttribute(typeof(void))]
-    internal sealed class SelectionSet : TypeCodec
+    internal sealed class VoidCodec : TypeCodec
     {
         /// <summary>
         /// Encodes type object into unsigned integers.
