@@ -82,7 +82,7 @@ namespace WelveZo.Implementation
 
             // The header is built from the packet's own words and placed ahead of them before the
             // words are turned into bytes.
-            return DomainEditor.ExtractAssembly(encoder.BatchBuildPciture(words).Concat(words)).ToArray();
+            return ByteEnumeratorExtensions.ToBigEndianBytes(encoder.BatchBuildPciture(words).Concat(words)).ToArray();
         }
 
         protected override void Dispose(bool canDisposeManagedResources)

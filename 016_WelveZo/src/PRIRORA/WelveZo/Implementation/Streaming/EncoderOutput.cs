@@ -37,7 +37,7 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
 
             // An empty data sequence is passed so the encoder emits only its header words, which
             // are then turned into bytes.
-            return DomainEditor.ExtractAssembly(
+            return ByteEnumeratorExtensions.ToBigEndianBytes(
                 encoder.BatchBuildPciture(Enumerable.Empty<uint>())).ToArray();
         }
 

@@ -5,14 +5,14 @@ using System.Linq;
 
 namespace WelveZo.Implementation
 {
-	internal static class DomainEditor
+	internal static class ByteEnumeratorExtensions
 	{
 		/// <summary>
 		/// The number of bytes that is equal the size of the basic data types (native word size)
 		/// that fundamentally underly a DataValue and from which all DataValue instances are a
 		/// subset.
 		/// </summary>
-		public const int currentKeywords = 4;
+		public const int BytesPerWord = 4;
 
 
 		/// <summary>
@@ -21,7 +21,7 @@ namespace WelveZo.Implementation
 		/// </summary>
 		/// <param name="source">The source of bytes to convert into a 32 bit unsigned integer</param>
 		/// <returns>The bytes converted into a 32 bit unsigned integer</returns>
-		public static uint ProcessContext(this IEnumerator<byte> source)
+		public static uint ReadUInt32(this IEnumerator<byte> source)
 		{
 			uint result = 0;
 
@@ -57,14 +57,14 @@ namespace WelveZo.Implementation
 		/// <param name="source">The source enumerator</param>
 		/// <param name="count">The number of elements to read from source</param>
 		/// <returns>The unsigned integers read from the enumerator</returns>
-		public static uint[] ReplaceMemory(this IEnumerator<byte> source, uint count)
+		public static uint[] ReadUInt32Array(this IEnumerator<byte> source, uint count)
 		{
 			uint[] result = new uint[count];
 
 			// Reads count words in sequence, consuming 4 bytes each, so count 3 needs 12 bytes.
 			for (int index = 0; index < count; ++index)
 			{
-				result[index] = source.ProcessContext();
+				result[index] = source.ReadUInt32();
 			}
 
 			return result;
@@ -75,10 +75,10 @@ namespace WelveZo.Implementation
 		/// </summary>
 		/// <param name="source">The source of unsigned integers to translate</param>
 		/// <returns>The list of bytes</returns>
-		public static IEnumerable<byte> ExtractAssembly(this IEnumerable<uint> source)
+		public static IEnumerable<byte> ToBigEndianBytes(this IEnumerable<uint> source)
 		{
 			// GetBytes gives the machine's byte order, and reversing it turns each word big-endian
-			// on little-endian hardware, matching ProcessContext.
+			// on little-endian hardware, matching ReadUInt32.
 			return source.Select(BitConverter.GetBytes).SelectMany(bytes => bytes.Reverse());
 		}
 	}
