@@ -30,7 +30,7 @@ namespace WelveZo.Implementation
         #endregion
 
         #region Private fields
-        private readonly Dictionary<DeviceId, List<ProjectLoader>> pendingMultiParts = new Dictionary<DeviceId, List<ProjectLoader>>();
+        private readonly Dictionary<DeviceId, List<MultiPartMessage>> pendingMultiParts = new Dictionary<DeviceId, List<MultiPartMessage>>();
         private readonly object pendingMultiPartsLock = new object();
         #endregion
 
@@ -91,17 +91,17 @@ namespace WelveZo.Implementation
             {
                 lock (pendingMultiPartsLock)
                 {
-                    List<ProjectLoader> multiParts;
+                    List<MultiPartMessage> multiParts;
                     if (!pendingMultiParts.TryGetValue(deviceId, out multiParts))
                     {
-                        multiParts = new List<ProjectLoader>();
+                        multiParts = new List<MultiPartMessage>();
                         pendingMultiParts.Add(deviceId, multiParts);
                     }
 
-                    ProjectLoader multiPart = multiParts.FirstOrDefault(part => part.MultiPartId == header.MultiPartId);
+                    MultiPartMessage multiPart = multiParts.FirstOrDefault(part => part.MultiPartId == header.MultiPartId);
                     if (multiPart == null)
                     {
-                        multiPart = new ProjectLoader(header.MultiPartId, header.MultiPartTotal);
+                        multiPart = new MultiPartMessage(header.MultiPartId, header.MultiPartTotal);
                         multiParts.Add(multiPart);
                     }
 
@@ -110,7 +110,7 @@ namespace WelveZo.Implementation
                     if (multiPart.GenerateAspect)
                     {
                         instruction = DecodeParameters(deviceId, contract, operation, multiPart.Bodies);
-                        ListExtensions.Remove<ProjectLoader, object>(multiParts, null, (part, state) => part.MultiPartId == header.MultiPartId);
+                        ListExtensions.Remove<MultiPartMessage, object>(multiParts, null, (part, state) => part.MultiPartId == header.MultiPartId);
 
                         if (!multiParts.Any())
                         {
@@ -177,7 +177,7 @@ namespace WelveZo.Implementation
 
             while (stream.Position < stream.Length)
             {
-                DiskDesigner parameterHeader = new DiskDesigner(reader, contract.ProtocolVersion, operation, afterUpdateMarker);
+                ParameterHeader parameterHeader = new ParameterHeader(reader, contract.ProtocolVersion, operation, afterUpdateMarker);
 
                 if (parameterHeader.Size > MessagePayload.MaxStaticSizeBytes * 4u * 100u)
                 {

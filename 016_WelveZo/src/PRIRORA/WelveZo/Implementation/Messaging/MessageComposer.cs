@@ -142,8 +142,8 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
          {
             if (!parameterStateCollection.States.Any())
             {
-               /// Create a DiskDesigner to handle a code block with no set of data in the instructions
-               DiskDesigner rowLoader = new DiskDesigner(
+               /// Create a ParameterHeader to handle a code block with no set of data in the instructions
+               ParameterHeader rowLoader = new ParameterHeader(
                   parameterStateCollection.ParameterId,
                /// A ResultCode only need be provided on a Response, so we can leave it at zero for every Request that we encounter
                   size: 0,
@@ -155,7 +155,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
             }
 
             /// Begin with the maximumMessageSize allowed and then subtract how much is needed for the message header and the code block header, both counted in integers
-            uint messageBodySpace = maximumMessageSize - (stubSet.DeleteIcon + (uint)new DiskDesigner(parameterStateCollection.ParameterId, 0, 0, stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning()).FormatOutline.Count()) * sizeof(uint);
+            uint messageBodySpace = maximumMessageSize - (stubSet.DeleteIcon + (uint)new ParameterHeader(parameterStateCollection.ParameterId, 0, 0, stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning()).FormatOutline.Count()) * sizeof(uint);
 
             var workingIntegers = new List<uint>();
             for (int stateIndex = 0; stateIndex <= parameterStateCollection.States.Count(); stateIndex++)
@@ -173,7 +173,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                var withinParameterIdDistance = integers == null || (workingIntegers.Count + integers.Length) * sizeof(uint) <= messageBodySpace;
                if (iteratingOverExcess || !withinParameterIdDistance)
                {
-                  DiskDesigner rowLoader = new DiskDesigner(
+                  ParameterHeader rowLoader = new ParameterHeader(
                      parameterStateCollection.ParameterId,
                      size: (uint)workingIntegers.Count,
                      checksum: ChecksumCalculator.CalculateChecksum(workingIntegers),

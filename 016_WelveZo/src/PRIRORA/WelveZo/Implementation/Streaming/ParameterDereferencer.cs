@@ -50,7 +50,7 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
 
             if (ParameterIdHelpers.IsDereferencedByOwnershipDomain(parameterId))
             {
-                ownershipDomain = ReferenceResolver.Decode(reader);
+                ownershipDomain = DomainSerializer.Decode(reader);
             }
         }
 
@@ -78,7 +78,7 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
 
                 if (null != OwnershipDomain)
                 {
-                    foreach (uint word in ReferenceResolver.Encode(OwnershipDomain))
+                    foreach (uint word in DomainSerializer.Encode(OwnershipDomain))
                     {
                         yield return word;
                     }

@@ -6,7 +6,7 @@ namespace WelveZo.Implementation
     using PRIRORA.WelveZo.Ownership;
     using PRIRORA.UtilsLib;
 
-    internal static class ReferenceResolver
+    internal static class DomainSerializer
     {
         /// <summary>
         /// This matches the three words written by Encode and read by Decode: Id, Index and Tier,

@@ -3,14 +3,14 @@ using System.Linq;
 
 namespace WelveZo.Implementation
 {
-   internal class ProjectLoader
+   internal class MultiPartMessage
    {
       /// <summary>
       /// Constructor
       /// </summary>
       /// <param name="multiPartId">The ID of the multi-part message</param>
       /// <param name="multiPartTotal">The total number of multi-part messages</param>
-      internal ProjectLoader(uint multiPartId, uint multiPartTotal)
+      internal MultiPartMessage(uint multiPartId, uint multiPartTotal)
       {
          MultiPartId = multiPartId;
          Bodies = new IEnumerable<byte>[multiPartTotal];

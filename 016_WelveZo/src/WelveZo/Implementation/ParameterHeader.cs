@@ -10,14 +10,14 @@ using Operations = PRIRORA.WelveZo.Implementation.Operations;
 
 namespace WelveZo.Implementation
 {
-   internal class DiskDesigner
+   internal class ParameterHeader
    {
       private const uint LegacyParameterVersionMarker = 1;
 
       /// <summary>
       /// Constructor
       /// </summary>
-      internal DiskDesigner(ParameterId parameterId, ResultCode resultCode, uint size, uint checksum, bool hasLegacyParameterVersion)
+      internal ParameterHeader(ParameterId parameterId, ResultCode resultCode, uint size, uint checksum, bool hasLegacyParameterVersion)
       {
          ParameterId = parameterId;
          ResultCode = resultCode;
@@ -29,7 +29,7 @@ namespace WelveZo.Implementation
       /// <summary>
       /// Constructor
       /// </summary>
-      internal DiskDesigner(ParameterId parameterId, uint size, uint checksum, bool hasLegacyParameterVersion)
+      internal ParameterHeader(ParameterId parameterId, uint size, uint checksum, bool hasLegacyParameterVersion)
          : this(parameterId, 0, size, checksum, hasLegacyParameterVersion)
       {
       }
@@ -37,7 +37,7 @@ namespace WelveZo.Implementation
       /// <summary>
       /// Constructor
       /// </summary>
-      internal DiskDesigner(BinaryReader reader, Version protocolVersion, Operations.Operation operation, bool dropFrame)
+      internal ParameterHeader(BinaryReader reader, Version protocolVersion, Operations.Operation operation, bool dropFrame)
       {
          PriroraAssert.Assert(reader != null);
 
