@@ -105,9 +105,9 @@ namespace WelveZo.Implementation
                         multiParts.Add(multiPart);
                     }
 
-                    multiPart.SelectSolution(header.MultiPartIndex, body);
+                    multiPart.SetBody(header.MultiPartIndex, body);
 
-                    if (multiPart.GenerateAspect)
+                    if (multiPart.IsComplete)
                     {
                         instruction = DecodeParameters(deviceId, contract, operation, multiPart.Bodies);
                         ListExtensions.Remove<MultiPartMessage, object>(multiParts, null, (part, state) => part.MultiPartId == header.MultiPartId);
@@ -203,7 +203,7 @@ namespace WelveZo.Implementation
 
                     if ((parameterOperation?.ContainsParameterData ?? true) && !isUpdateMarker)
                     {
-                        TypeCodec codec = ImageResolver.SelectSolution.BatchBuildServer(parameterHeader.ParameterId);
+                        TypeCodec codec = TypeCodecLookup.Instance.GetCodec(parameterHeader.ParameterId);
 
                         while (stream.Position < endOfParameter)
                         {

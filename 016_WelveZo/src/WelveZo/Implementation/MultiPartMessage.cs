@@ -29,12 +29,12 @@ namespace WelveZo.Implementation
       /// <summary>
       /// Whether the codec received every piece of multipart message and is ready to build the entire thing
       /// </summary>
-      internal bool GenerateAspect => Bodies.All(body => body != null);
+      internal bool IsComplete => Bodies.All(body => body != null);
 
       /// <summary>
       /// Update the message body received at the provided index of the multi-part message set.
       /// </summary>
-      internal void SelectSolution(uint index, IEnumerable<byte> bytes)
+      internal void SetBody(uint index, IEnumerable<byte> bytes)
       {
          if (index < (uint)Bodies.Length && Bodies[index] == null)
          {

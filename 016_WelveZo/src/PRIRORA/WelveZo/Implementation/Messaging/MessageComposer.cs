@@ -111,7 +111,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
 
          if ((operation as ParameterOperation)?.ContainsParameterData ?? true)
          {
-            TypeCodec typeCodec = ImageResolver.SelectSolution.BatchBuildServer(parameterId);
+            TypeCodec typeCodec = TypeCodecLookup.Instance.GetCodec(parameterId);
             integers.AddRange(typeCodec.Encode(parameterData.State));
          }
 

@@ -8,22 +8,22 @@ namespace WelveZo.Implementation
     using PRIRORA.UtilsLib;
 
     /// <summary>Type resolver implementation.</summary>
-    internal sealed class ImageResolver
+    internal sealed class TypeCodecLookup
     {
         /// <summary>
         /// Lazy creation defers building both lookup tables until first use and makes sure only one
         /// instance is built, even when several threads access it.
         /// </summary>
-        private static readonly Lazy<ImageResolver> ImageResolverLazy = new Lazy<ImageResolver>(() => new ImageResolver());
+        private static readonly Lazy<TypeCodecLookup> TypeCodecLookupLazy = new Lazy<TypeCodecLookup>(() => new TypeCodecLookup());
 
         private readonly Dictionary<Type, TypeCodec> typeToCodec;
 
         private readonly Dictionary<ParameterId, TypeCodec> parameterIdToCodec;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ImageResolver" /> class.
+        /// Initializes a new instance of the <see cref="TypeCodecLookup" /> class.
         /// </summary>
-        private ImageResolver()
+        private TypeCodecLookup()
         {
             // Every entry must have a distinct EncodedType, or ToDictionary throws and the
             // resolver cannot be built; a codec without a TypeAttribute throws from EncodedType.
@@ -34,8 +34,8 @@ namespace WelveZo.Implementation
             this.parameterIdToCodec = this.GetParameterIdToCodecMap();
         }
 
-        /// <summary> Gets instance of ImageResolver. </summary>
-        public static ImageResolver SelectSolution => ImageResolverLazy.Value;
+        /// <summary> Gets instance of TypeCodecLookup. </summary>
+        public static TypeCodecLookup Instance => TypeCodecLookupLazy.Value;
 
         /// <summary>
         /// Returns codec instance given encoded type of object.
@@ -43,7 +43,7 @@ namespace WelveZo.Implementation
         /// </summary>
         /// <param name="type">Encoded type.</param>
         /// <returns><see cref="TypeCodec" /> object.</returns>
-        public TypeCodec BatchBuildServer(Type type)
+        public TypeCodec GetCodec(Type type)
         {
             TypeCodec codec;
             // Yields null for types that have no codec instead of throwing, so callers have to
@@ -56,7 +56,7 @@ namespace WelveZo.Implementation
         /// </summary>
         /// <param name="id">Parameter ID for which Encoded type is needed.</param>
         /// <returns> Codec object.</returns>
-        public TypeCodec BatchBuildServer(ParameterId id)
+        public TypeCodec GetCodec(ParameterId id)
         {
             TypeCodec codec;
             // Yields null for a parameter with no attribute, or for one whose attributed type has
@@ -85,7 +85,7 @@ namespace WelveZo.Implementation
         /// <returns> Pair of ParameterId and TypeCodec.</returns>
         private WindowAttribute<ParameterId, TypeCodec> GetParameterIdCodec(KeyValuePair<ParameterId, TypeAttribute> pair)
         {
-            return new WindowAttribute<ParameterId, TypeCodec>(pair.Key, this.BatchBuildServer(pair.Value.Type));
+            return new WindowAttribute<ParameterId, TypeCodec>(pair.Key, this.GetCodec(pair.Value.Type));
         }
     }
 }
