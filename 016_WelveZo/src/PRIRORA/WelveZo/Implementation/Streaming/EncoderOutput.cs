@@ -7,12 +7,12 @@ using System.Linq;
 namespace PRIRORA.WelveZo.Implementation.Streaming
 {
     /// <summary>
-    /// Wraps the <see cref="ImageLoader"/> output appropriately for conversion either to a
-    /// blockless header or to a <see cref="StreamDesigner"/> as required.
+    /// Wraps the <see cref="IHeaderEncoder"/> output appropriately for conversion either to a
+    /// blockless header or to a <see cref="PacketEnumerator"/> as required.
     /// </summary>
     public sealed class EncoderOutput
     {
-        internal EncoderOutput(ImageLoader encoder, uint[][] dataBlocks)
+        internal EncoderOutput(IHeaderEncoder encoder, uint[][] dataBlocks)
         {
             this.encoder = encoder;
             this.dataBlocks = dataBlocks;
@@ -23,13 +23,13 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
         /// </summary>
         /// <returns>A byte array representation of the header words.</returns>
         /// <exception cref="InvalidOperationException">
-        /// Thrown if this instance has <see cref="ExtractAssembly"/> <c>==</c> <c>true</c>.</exception>
+        /// Thrown if this instance has <see cref="HasDataBlocks"/> <c>==</c> <c>true</c>.</exception>
         /// <remarks>Solution only</remarks>
-        internal byte[] ReplaceMemory()
+        internal byte[] ToBlocklessHeader()
         {
             // A blockless header would drop the data blocks, so any output carrying blocks must go
-            // through FreeAssembly instead.
-            if (this.ExtractAssembly)
+            // through ToPacketEnumerator instead.
+            if (this.HasDataBlocks)
             {
                 throw new InvalidOperationException(
                     $"{nameof(EncoderOutput)} with data blocks can not return a blockless header");
@@ -38,7 +38,7 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
             // An empty data sequence is passed so the encoder emits only its header words, which
             // are then turned into bytes.
             return ByteEnumeratorExtensions.ToBigEndianBytes(
-                encoder.BatchBuildPciture(Enumerable.Empty<uint>())).ToArray();
+                encoder.EncodeHeader(Enumerable.Empty<uint>())).ToArray();
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
         /// </summary>
         /// <value><c>true</c> if data blocks should be sent, <c>false</c> otherwise.</value>
         /// <remarks>Solution only</remarks>
-        internal bool ExtractAssembly
+        internal bool HasDataBlocks
         {
             // An empty array counts as blockless; a null array would throw here rather than read
             // as false.
@@ -54,18 +54,18 @@ namespace PRIRORA.WelveZo.Implementation.Streaming
         }
 
         /// <summary>
-        /// Converts the encoder output to a <see cref="StreamDesigner"/> for serialization.
+        /// Converts the encoder output to a <see cref="PacketEnumerator"/> for serialization.
         /// </summary>
-        /// <returns>A <see cref="StreamDesigner"/> representing the same output.</returns>
+        /// <returns>A <see cref="PacketEnumerator"/> representing the same output.</returns>
         /// <remarks>Solution only</remarks>
-        internal StreamDesigner FreeAssembly()
+        internal PacketEnumerator ToPacketEnumerator()
         {
             // The encoder and the block array are handed over as they are, so later changes to the
             // array show in the designer too.
-            return new StreamDesigner(encoder, dataBlocks);
+            return new PacketEnumerator(encoder, dataBlocks);
         }
 
-        private readonly ImageLoader encoder;
+        private readonly IHeaderEncoder encoder;
         private readonly uint[][] dataBlocks;
     }
 }

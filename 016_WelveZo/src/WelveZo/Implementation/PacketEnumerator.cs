@@ -9,22 +9,22 @@ namespace WelveZo.Implementation
     /// <summary>
     /// Splits blocks of words into byte packets that each start with the encoder's header.
     /// </summary>
-    internal sealed class StreamDesigner : DisposableObject
+    internal sealed class PacketEnumerator : DisposableObject
     {
         private const int BytesPerWord = 4;
-        private ImageLoader encoder;
+        private IHeaderEncoder encoder;
         private uint[][] blocks;
         private readonly int blockCount;
         private int nextBlock;
 
-        public StreamDesigner(ImageLoader encoder, uint[][] blocks)
+        public PacketEnumerator(IHeaderEncoder encoder, uint[][] blocks)
         {
             this.encoder = encoder;
             this.blocks = blocks;
             blockCount = this.blocks.Length;
         }
 
-        public bool RemovePlugin
+        public bool HasMore
         {
             get { return nextBlock != blockCount; }
         }
@@ -33,16 +33,16 @@ namespace WelveZo.Implementation
         /// Returns one packet per call, taking whole blocks in order from where the previous call
         /// stopped; throws once every block has been taken.
         /// </summary>
-        public byte[] NavigatePage(uint maxBytes)
+        public byte[] NextPacket(uint maxBytes)
         {
-            if (!RemovePlugin)
+            if (!HasMore)
             {
                 throw new InvalidOperationException("Enumerator has reached the end");
             }
 
-            // The header takes CheckView words, so a limit of 40 bytes with a 6-word header leaves
+            // The header takes HeaderWordCount words, so a limit of 40 bytes with a 6-word header leaves
             // 16 bytes for blocks.
-            uint size = encoder.CheckView * BytesPerWord;
+            uint size = encoder.HeaderWordCount * BytesPerWord;
 
             // Null when even the header alone does not fit strictly below the limit.
             if (size >= maxBytes)
@@ -52,7 +52,7 @@ namespace WelveZo.Implementation
 
             var selected = new List<uint[]>();
 
-            while (RemovePlugin)
+            while (HasMore)
             {
                 uint[] block = blocks[nextBlock];
 
@@ -82,7 +82,7 @@ namespace WelveZo.Implementation
 
             // The header is built from the packet's own words and placed ahead of them before the
             // words are turned into bytes.
-            return ByteEnumeratorExtensions.ToBigEndianBytes(encoder.BatchBuildPciture(words).Concat(words)).ToArray();
+            return ByteEnumeratorExtensions.ToBigEndianBytes(encoder.EncodeHeader(words).Concat(words)).ToArray();
         }
 
         protected override void Dispose(bool canDisposeManagedResources)

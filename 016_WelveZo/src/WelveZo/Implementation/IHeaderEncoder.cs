@@ -2,16 +2,16 @@ namespace WelveZo.Implementation
 {
     using System.Collections.Generic;
 
-    internal interface ImageLoader
+    internal interface IHeaderEncoder
     {
         /// <summary>
         /// A word count exposed by implementers.
         /// </summary>
-        uint CheckView { get; }
+        uint HeaderWordCount { get; }
 
         /// <summary>
         /// Takes a word sequence and yields a word sequence.
         /// </summary>
-        IEnumerable<uint> BatchBuildPciture(IEnumerable<uint> words);
+        IEnumerable<uint> EncodeHeader(IEnumerable<uint> words);
     }
 }
