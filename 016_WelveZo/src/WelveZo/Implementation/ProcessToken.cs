@@ -19,32 +19,32 @@ namespace WelveZo.Implementation
 		/// <summary>
 		/// The protocol version of the source device
 		/// </summary>
-		public readonly PRIRORA.WelveZo.Version currentKeywords;
+		public readonly PRIRORA.WelveZo.Version SourceVersion;
 
 		/// <summary>
 		/// The protocol version of the destination device
 		/// </summary>
-		public readonly PRIRORA.WelveZo.Version activeUserData = PRIRORA.WelveZo.Version.None;
+		public readonly PRIRORA.WelveZo.Version DestinationVersion = PRIRORA.WelveZo.Version.None;
 
 		/// <summary>
 		/// The id of the multipart message or zero
 		/// </summary>
-		public readonly uint categoryInstance;
+		public readonly uint MultiPartId;
 
 		/// <summary>
 		/// The total number of parts in the multipart message or zero
 		/// </summary>
-		public readonly uint currentSyncObject;
+		public readonly uint MultiPartTotal;
 
 		/// <summary>
 		/// The zero based message part index or zero
 		/// </summary>
-		public readonly uint filterHeader;
+		public readonly uint PartIndex;
 
 		/// <summary>
 		/// The OpCode
 		/// </summary>
-		public readonly uint previousUri;
+		public readonly uint OpCode;
 
 		#endregion
 
@@ -60,7 +60,7 @@ namespace WelveZo.Implementation
 			// Only the source version is set; the destination version stays None and the multipart
 			// id, total, part index and opcode stay zero, so this token reads as a single-part
 			// message.
-			currentKeywords = sourceVersion;
+			SourceVersion = sourceVersion;
 		}
 
 		/// <summary>
@@ -73,14 +73,14 @@ namespace WelveZo.Implementation
 		/// <param name="opCode">The OpCode</param>
 		public ProcessToken(PRIRORA.WelveZo.Version sourceVersion, PRIRORA.WelveZo.Version destinationVersion, PRIRORA.WelveZo.Implementation.Messaging.MultiPartMessagingId multiPartMessagingId, uint partIndex, uint opCode)
 		{
-			currentKeywords = sourceVersion;
-			activeUserData = destinationVersion;
+			SourceVersion = sourceVersion;
+			DestinationVersion = destinationVersion;
 			// A total of zero marks the message as single part; MessagingPartProfile tests this
 			// total to choose the decode path.
-			categoryInstance = multiPartMessagingId.Id;
-			currentSyncObject = multiPartMessagingId.Total;
-			filterHeader = partIndex;
-			previousUri = opCode;
+			MultiPartId = multiPartMessagingId.Id;
+			MultiPartTotal = multiPartMessagingId.Total;
+			PartIndex = partIndex;
+			OpCode = opCode;
 		}
 
 		#endregion
@@ -95,7 +95,7 @@ namespace WelveZo.Implementation
 		{
 			// Only the source version is checked; the destination version plays no part in whether
 			// the token is accepted.
-			get { return ProtocolVersioning.VersionIsComprehensible(currentKeywords); }
+			get { return ProtocolVersioning.VersionIsComprehensible(SourceVersion); }
 		}
 
 		#endregion

@@ -24,14 +24,14 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
 		{
 			// A total of zero means single part, so a multipart message must always carry a
 			// nonzero total.
-			IsFromMultiPart = token.currentSyncObject != 0U;
+			IsFromMultiPart = token.MultiPartTotal != 0U;
 
 			// The part indices are zero based, so the last part has the index total - 1
-			IsFinalPart = (IsFromMultiPart && (token.filterHeader == (token.currentSyncObject - 1)));
+			IsFinalPart = (IsFromMultiPart && (token.PartIndex == (token.MultiPartTotal - 1)));
 
 			// The id is copied whether or not the message is multipart; for single-part tokens it
 			// is zero.
-			MultiPartId = token.categoryInstance;
+			MultiPartId = token.MultiPartId;
 		}
 	}
 }
