@@ -96,9 +96,9 @@ namespace WelveZo.Implementation
       internal bool HasLegacyParameterVersion { get; }
 
       /// <summary>
-      /// Returns the FormatOutline.
+      /// Returns the Words.
       /// </summary>
-      internal IEnumerable<uint> FormatOutline
+      internal IEnumerable<uint> Words
       {
          get
          {

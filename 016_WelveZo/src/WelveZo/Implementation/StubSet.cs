@@ -93,14 +93,14 @@ namespace WelveZo.Implementation
       /// <summary>
       /// Returns the number of 32-bit integers in the stub set.
       /// </summary>
-      internal uint DeleteIcon => HasLegacyParameterVersion ? 6u : 5u;
+      internal uint WordCount => HasLegacyParameterVersion ? 6u : 5u;
 
       /// <summary>
       /// Generates a sequence of unsigned 32-bit integers to include in
       /// the message header.
       /// </summary>
       /// <returns>Sequence of integers to include in the message.</returns>
-      internal IEnumerable<uint> CloneProcess
+      internal IEnumerable<uint> Words
       {
          get
          {

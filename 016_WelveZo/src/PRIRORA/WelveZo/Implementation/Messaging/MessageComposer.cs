@@ -150,12 +150,12 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                   checksum: 0,
                   hasLegacyParameterVersion: stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning());
 
-               builtMessagePayloads.Add(SerializeIntegers(rowLoader.FormatOutline).ToArray());
+               builtMessagePayloads.Add(SerializeIntegers(rowLoader.Words).ToArray());
                continue;
             }
 
             /// Begin with the maximumMessageSize allowed and then subtract how much is needed for the message header and the code block header, both counted in integers
-            uint messageBodySpace = maximumMessageSize - (stubSet.DeleteIcon + (uint)new ParameterHeader(parameterStateCollection.ParameterId, 0, 0, stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning()).FormatOutline.Count()) * sizeof(uint);
+            uint messageBodySpace = maximumMessageSize - (stubSet.WordCount + (uint)new ParameterHeader(parameterStateCollection.ParameterId, 0, 0, stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning()).Words.Count()) * sizeof(uint);
 
             var workingIntegers = new List<uint>();
             for (int stateIndex = 0; stateIndex <= parameterStateCollection.States.Count(); stateIndex++)
@@ -178,7 +178,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                      size: (uint)workingIntegers.Count,
                      checksum: ChecksumCalculator.CalculateChecksum(workingIntegers),
                      hasLegacyParameterVersion: stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning());
-                  builtMessagePayloads.Add(SerializeIntegers(rowLoader.FormatOutline.Concat(workingIntegers)).ToArray());
+                  builtMessagePayloads.Add(SerializeIntegers(rowLoader.Words.Concat(workingIntegers)).ToArray());
                   workingIntegers.Clear();
                }
 
@@ -204,7 +204,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                   stubSet.MultiPartIndex = (uint)index;
                }
 
-               return new MessagePayload(SerializeIntegers(stubSet.CloneProcess).Concat(binary).ToArray());
+               return new MessagePayload(SerializeIntegers(stubSet.Words).Concat(binary).ToArray());
             }).ToArray();
       }
 
