@@ -1128,7 +1128,7 @@ namespace PRIRORA.NetworkAuthentication
                     traceSource.TraceEvent(TraceEventType.Information, 0, "Found authenication service on {0}", endPointUri.AbsoluteUri);
                     // Constructing the client attempts the connection, so ConnectedOk can be
                     // checked immediately.
-                    existingClient = new DuplexManagedClient<IAuthenticationService, IAuthenticationServiceCallback>(new global::NetworkAuthentication.BookmarkInfo(), endPointUri, null);
+                    existingClient = new DuplexManagedClient<IAuthenticationService, IAuthenticationServiceCallback>(new global::NetworkAuthentication.AuthenticationServiceCallback(), endPointUri, null);
                     if (existingClient.ConnectedOk)
                     {
                         // The handler is attached only to clients that are kept, so only

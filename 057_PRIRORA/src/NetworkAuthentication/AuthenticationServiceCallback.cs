@@ -11,16 +11,16 @@ namespace NetworkAuthentication
     /// Single concurrency means callbacks on one instance run one at a time.
     /// </summary>
     [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Single)]
-    class BookmarkInfo : IAuthenticationServiceCallback
+    class AuthenticationServiceCallback : IAuthenticationServiceCallback
     {
         public const int CurrentVersion = 1;
-        public BookmarkInfo()
+        public AuthenticationServiceCallback()
         {
         }
 
         public int AuthenticationCallbackVersion()
         {
-            return BookmarkInfo.CurrentVersion;
+            return AuthenticationServiceCallback.CurrentVersion;
         }
 
         public void PleaseDisconnect(string ipAddress, string networkComponentType)
