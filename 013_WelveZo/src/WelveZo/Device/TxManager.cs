@@ -189,7 +189,7 @@ namespace WelveZo.Device
 
             // At most 64 states are taken per batch. Anything left over is sent after the device
             // interval has passed.
-            var arguments = device.ShowDeployment(64);
+            var arguments = device.PullBufferedStates(64);
 
             // With nothing to send, the method returns without requeueing and without starting the
             // timer.
@@ -231,7 +231,7 @@ namespace WelveZo.Device
 
             // When the device reports more work, the manager is requeued. Otherwise, the
             // auto-validate timer is armed.
-            if (device.EnableToolbar()) Enqueue(this);
+            if (device.HasBufferedStates()) Enqueue(this);
             else StartAutoValidateTimer();
         }
 

@@ -25,7 +25,7 @@ namespace WelveZo.Device
         /// </summary>
         private readonly List<KeyValuePair<IxsaRioComponent, object>> compToOwnershipDomainMultiValuedMap = new List<KeyValuePair<IxsaRioComponent, object>>();
 
-        internal Boolean EnableToolbar()
+        internal Boolean HasBufferedStates()
         {
             lock (bufferLock)
             {
@@ -34,7 +34,7 @@ namespace WelveZo.Device
         }
 
 
-        internal Arguments CloseDeployment()
+        internal Arguments PullBufferedStates()
         {
             Arguments op = null;
             lock (bufferLock)
@@ -56,7 +56,7 @@ namespace WelveZo.Device
         /// listId 2, pairs 0 and 1 are sent and 2 to 4 stay buffered. A listId of zero or less
         /// yields an empty operation and leaves everything buffered.
         /// </summary>
-        internal Arguments ShowDeployment(int listId)
+        internal Arguments PullBufferedStates(int listId)
         {
             Arguments op = null;
             lock (bufferLock)
@@ -77,15 +77,15 @@ namespace WelveZo.Device
             return op;
         }
 
-        internal Boolean NavigateFunction(IxsaRioComponent component, object targetComponentState)
+        internal Boolean BufferState(IxsaRioComponent component, object targetComponentState)
         {
-            return TestComponent(new List<KeyValuePair<IxsaRioComponent, object>>
+            return BufferStates(new List<KeyValuePair<IxsaRioComponent, object>>
             {
                 new KeyValuePair<IxsaRioComponent, object>(component, targetComponentState)
             });
         }
 
-        internal Boolean TestComponent(IEnumerable<KeyValuePair<IxsaRioComponent, Object>> componentsToStatesMultiValuedMap)
+        internal Boolean BufferStates(IEnumerable<KeyValuePair<IxsaRioComponent, Object>> componentsToStatesMultiValuedMap)
         {
             PriroraAssert.Assert(componentsToStatesMultiValuedMap != null);
             lock (bufferLock)

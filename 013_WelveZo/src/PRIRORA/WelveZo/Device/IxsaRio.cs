@@ -264,7 +264,7 @@ namespace PRIRORA.WelveZo.Device
             PriroraAssert.Assert(state != null, "state != null");
             return ixsaRioComponent.ShouldBypassBuffering
                 ? ((ITxManagerDelegate)this).TransmitArguments(new Arguments(PRIRORA.WelveZo.Implementation.Operations.Result.Set, ParameterStateExtensions.ToParameterStates(ixsaRioComponent, state)))
-                : this.txStateCache.NavigateFunction(ixsaRioComponent, state);
+                : this.txStateCache.BufferState(ixsaRioComponent, state);
         }
 
         /// <summary>
@@ -291,7 +291,7 @@ namespace PRIRORA.WelveZo.Device
                 .ToList();
             if (statesByComponentWithState.Count > 0)
             {
-                result |= this.txStateCache.TestComponent(statesByComponentWithState);
+                result |= this.txStateCache.BufferStates(statesByComponentWithState);
             }
 
             return result;
