@@ -69,7 +69,7 @@ namespace WelveZo.Device
 
             // The first proposal uses the lowest supported version. It falls back to the shared
             // default contract when no versions were given.
-            this.NavigateConnection = this.UncheckStub;
+            this.ProvisionalContract = this.DefaultContract;
         }
         #endregion
 
@@ -79,7 +79,7 @@ namespace WelveZo.Device
         /// Gets the proposed <see cref="CommsContract"/> for comms session with the Dante device, subject to agreement, or
         /// <c>null</c> if no contract has been proposed as yet.
         /// </summary>
-        public CommsContract NavigateConnection
+        public CommsContract ProvisionalContract
         {
             get
             {
@@ -93,7 +93,7 @@ namespace WelveZo.Device
 
                 // The trace reads the property back after storing it, so it shows the new value,
                 // or "none" for null.
-                this.Trace(TraceEventType.Verbose, "Changed to provisional contract {0}.", this.NavigateConnection ?? (object)"none");
+                this.Trace(TraceEventType.Verbose, "Changed to provisional contract {0}.", this.ProvisionalContract ?? (object)"none");
             }
         }
 
@@ -130,7 +130,7 @@ namespace WelveZo.Device
                 switch (this.AgreementStatus)
                 {
                     case AgreementStatus.Pending:
-                        return this.NavigateConnection;
+                        return this.ProvisionalContract;
                     case AgreementStatus.Agreed:
                         return this.ReceivedContract;
                     case AgreementStatus.Failed:
@@ -144,7 +144,7 @@ namespace WelveZo.Device
         /// <summary>
         /// Gets the default contract to use when the other Dante device doesn't respond in the expected manner to an PRIRORA ConMon vendor request.
         /// </summary>
-        public CommsContract UncheckStub
+        public CommsContract DefaultContract
         {
             get
             {
@@ -206,7 +206,7 @@ namespace WelveZo.Device
                 case AgreementStatus.Failed:
                     {
                         this.Trace(
-                            TraceEventType.Warning, "Failed to agree PRIRORA ConMon Protocol contract with Dante device \"{0}\"; received {1}, support {2}, provisional contract was {3}.", this.DeviceName, this.ReceivedContract ?? (object)"none", this.supportedDeviceContractVersions.Count > 0 ? this.supportedDeviceContractVersions.AsString(false, false, ",") : "(none specified)", this.NavigateConnection ?? (object)"none");
+                            TraceEventType.Warning, "Failed to agree PRIRORA ConMon Protocol contract with Dante device \"{0}\"; received {1}, support {2}, provisional contract was {3}.", this.DeviceName, this.ReceivedContract ?? (object)"none", this.supportedDeviceContractVersions.Count > 0 ? this.supportedDeviceContractVersions.AsString(false, false, ",") : "(none specified)", this.ProvisionalContract ?? (object)"none");
                         this.RaiseAgreementStatusChanged();
                         break;
                     }
@@ -252,7 +252,7 @@ namespace WelveZo.Device
         /// <returns>
         /// True if agreement status changed, else false.
         /// </returns>
-        public bool UpdateControl()
+        public bool CancelAgreement()
         {
             // Failed is final: nothing shown sets the status back once it is Failed.
             if (this.AgreementStatus == AgreementStatus.Failed)
@@ -262,9 +262,9 @@ namespace WelveZo.Device
             }
 
             // The status is set before the provisional contract is cleared. Handlers of
-            // AgreementStatusChanged therefore still see the old NavigateConnection.
+            // AgreementStatusChanged therefore still see the old ProvisionalContract.
             this.AgreementStatus = AgreementStatus.Failed;
-            this.NavigateConnection = null;
+            this.ProvisionalContract = null;
 
             return true;
         }
@@ -278,7 +278,7 @@ namespace WelveZo.Device
         /// <returns>
         /// <c>True</c> if current agreement status is <see cref="AgreementStatus.Agreed"/>, else <c>false</c>.
         /// </returns>
-        public bool DeleteActivator(CommsContract contract)
+        public bool AgreeContract(CommsContract contract)
         {
             if (this.AgreementStatus == AgreementStatus.Failed)
             {
@@ -298,7 +298,7 @@ namespace WelveZo.Device
             if (!contract.Equals(this.ReceivedContract))
             {
                 this.Trace(TraceEventType.Error, "Reported different contracts ({0} then {1}); cancelling existing agreement.", this.ReceivedContract, contract);
-                this.UpdateControl();
+                this.CancelAgreement();
             }
 
             // A repeat of an accepted contract returns true. A repeat of a rejected one already
@@ -347,7 +347,7 @@ namespace WelveZo.Device
             finally
             {
                 // The ReceivedContract is kept, so that no further responses outside of expectation can be accepted; only the provisional contract is dropped.
-                this.NavigateConnection = null;
+                this.ProvisionalContract = null;
             }
         }
 
@@ -436,7 +436,7 @@ namespace WelveZo.Device
                 if (disposing)
                 {
                     agreementStatusChanged = null;
-                    // After clearing, UncheckStub returns the default contract and IsAcceptable
+                    // After clearing, DefaultContract returns the default contract and IsAcceptable
                     // accepts only Version.None.
                     supportedDeviceContractVersions.Clear();
                 }

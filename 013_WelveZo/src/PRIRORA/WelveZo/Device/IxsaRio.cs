@@ -189,11 +189,11 @@ namespace PRIRORA.WelveZo.Device
                     return;
 
                 case PRIRORA.WelveZo.Implementation.Operations.Result.UnsupportedProtocolVersion:
-                    this.commsContractNegotiator.UpdateControl();
+                    this.commsContractNegotiator.CancelAgreement();
                     return;
 
                 default:
-                    if (!this.commsContractNegotiator.DeleteActivator(arguments.CommsContract))
+                    if (!this.commsContractNegotiator.AgreeContract(arguments.CommsContract))
                     {
                         return;
                     }
