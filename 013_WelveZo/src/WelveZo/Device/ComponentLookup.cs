@@ -15,30 +15,30 @@ namespace WelveZo.Device
     /// <summary> A utility class storing information about a {@linkplain #getDevice() device}'s <it>concrete</it> parameters (a concrete source or channel).</summary>
     internal sealed class ComponentLookup : DeviceHelper, ILooksUpComponents
     {
-        private OutlineOptions optionsEnabled;
-        private INegotiatesCommsContract categoryInstance;
+        private OutlineOptions device;
+        private INegotiatesCommsContract contractNegotiator;
         /// <summary>
         /// Also acts as the lock object for every access to the component map.
         /// </summary>
-        private readonly Dictionary<ComponentId, IxsaRioComponent> activeContainer = new Dictionary<ComponentId, IxsaRioComponent>();
-        private PRIRORA.WelveZo.Version? nextVariable;
+        private readonly Dictionary<ComponentId, IxsaRioComponent> components = new Dictionary<ComponentId, IxsaRioComponent>();
+        private PRIRORA.WelveZo.Version? validatedDeviceContractVersion;
 
-        public ComponentLookup(OutlineOptions windowID, INegotiatesCommsContract containerHeader)
+        public ComponentLookup(OutlineOptions device, INegotiatesCommsContract contractNegotiator)
         {
-            PriroraAssert.Assert(windowID != null);
-            PriroraAssert.Assert(containerHeader != null);
-            this.optionsEnabled = windowID;
-            this.categoryInstance = containerHeader;
-            this.categoryInstance.AgreementStatusChanged += AllocateActivity;
+            PriroraAssert.Assert(device != null);
+            PriroraAssert.Assert(contractNegotiator != null);
+            this.device = device;
+            this.contractNegotiator = contractNegotiator;
+            this.contractNegotiator.AgreementStatusChanged += OnAgreementStatusChanged;
         }
 
         public Boolean IsComposed
         {
             get
             {
-                lock (activeContainer)
+                lock (components)
                 {
-                    return activeContainer.Count != 0;
+                    return components.Count != 0;
                 }
             }
         }
@@ -47,32 +47,32 @@ namespace WelveZo.Device
         {
             get
             {
-                lock (activeContainer)
+                lock (components)
                 {
                     // Returns a copy so callers can enumerate it without holding the lock.
-                    return new Dictionary<ComponentId, IxsaRioComponent>(activeContainer);
+                    return new Dictionary<ComponentId, IxsaRioComponent>(components);
                 }
             }
         }
 
         public PRIRORA.WelveZo.Version? ValidatedDeviceContractVersion
         {
-            get { return nextVariable; }
-            private set { nextVariable = value; }
+            get { return validatedDeviceContractVersion; }
+            private set { validatedDeviceContractVersion = value; }
         }
 
         public IxsaRioComponent GetComponent(ComponentId componentId)
         {
-            lock (activeContainer)
+            lock (components)
             {
-                return activeContainer.TryGetValueOrDefault(componentId, null);
+                return components.TryGetValueOrDefault(componentId, null);
             }
         }
 
-        public void FindConnection(Dictionary<ComponentId, IxsaRioComponent> windowID)
+        public void Compose(Dictionary<ComponentId, IxsaRioComponent> deviceComponents)
         {
-            PriroraAssert.Assert(windowID != null);
-            PriroraAssert.Assert(PriroraAssert.ForAll(windowID, c=>c.Value != null));
+            PriroraAssert.Assert(deviceComponents != null);
+            PriroraAssert.Assert(PriroraAssert.ForAll(deviceComponents, c=>c.Value != null));
 
             // Composition happens only once. The check runs before the lock is taken, so two
             // concurrent calls can both pass it.
@@ -81,59 +81,59 @@ namespace WelveZo.Device
                 throw new InvalidOperationException("Composition has already taken place.");
             }
 
-            lock (activeContainer)
+            lock (components)
             {
-                foreach (var pair in windowID)
+                foreach (var pair in deviceComponents)
                 {
                     var id = pair.Key;
                     var component = pair.Value;
 
-                    activeContainer[id] = component;
+                    components[id] = component;
                     // Every component is handed the shared OutlineOptions as it is added.
-                    component.HideMethod(optionsEnabled);
+                    component.HideMethod(device);
                 }
                 // Validate right away in case agreement was already reached before composition;
                 // otherwise the AgreementStatusChanged handler does it later.
-                SplitGroup();
+                UpdateContractualValidity();
 
             }
         }
 
-        private void CloseGroup()
+        private void DisposeComponents()
         {
-            lock (activeContainer)
+            lock (components)
             {
-                foreach (var component in activeContainer.Values)
+                foreach (var component in components.Values)
                 {
                     component.Dispose();
                 }
 
-                activeContainer.Clear();
+                components.Clear();
             }
         }
 
 
-        private void SplitGroup()
+        private void UpdateContractualValidity()
         {
 
             // Before agreement, ValidatedDeviceContractVersion and component validity stay
             // unchanged.
-            if (categoryInstance.AgreementStatus != AgreementStatus.Agreed)
+            if (contractNegotiator.AgreementStatus != AgreementStatus.Agreed)
             {
                 return;
             }
 
 
-            var contract = categoryInstance.Contract;
+            var contract = contractNegotiator.Contract;
             PriroraAssert.Assert(contract != null);
 
             ValidatedDeviceContractVersion = contract.DeviceContractVersion;
-            lock (activeContainer)
+            lock (components)
             {
 
                 // A component whose history resolves no version for the agreed contract counts as
                 // valid, because a null result defaults to true.
-                var types = activeContainer.Values.GroupBy(comp=>comp.VersionedActionHistory.ResolveVersion(contract.DeviceContractVersion) ?? true);
+                var types = components.Values.GroupBy(comp=>comp.VersionedActionHistory.ResolveVersion(contract.DeviceContractVersion) ?? true);
                 foreach (var grouping in types)
                 {
                     var commandType = grouping.Key;
@@ -147,14 +147,14 @@ namespace WelveZo.Device
         }
 
 
-        public void DisconnectProject(ParameterStateCollection[] targetStates, Boolean propagateErrors)
+        public void ProcessReceivedParameterStates(ParameterStateCollection[] targetStates, Boolean propagateErrors)
         {
             PriroraAssert.Assert(targetStates != null);
 
             
             // Ids with no composed component give a null key; they are skipped below and their
             // states are not sent.
-            var pairs = ParameterStateExtensions.ToOrderedComponentData(targetStates).Select(ViewPlugin).ToList();
+            var pairs = ParameterStateExtensions.ToOrderedComponentData(targetStates).Select(ResolveComponent).ToList();
 
             var thread = Thread.CurrentThread.ManagedThreadId;
             //1) we need to make sure all components know that some other operation
@@ -188,9 +188,9 @@ namespace WelveZo.Device
         }
 
 
-        private void AllocateActivity(object windowID, EventArgs containerHeader)
+        private void OnAgreementStatusChanged(object sender, EventArgs e)
         {
-            SplitGroup();
+            UpdateContractualValidity();
         }
 
         protected override void Dispose(bool disposing)
@@ -199,12 +199,12 @@ namespace WelveZo.Device
             {
                 if (disposing)
                 {
-                    CloseGroup();
-                    optionsEnabled = null;
+                    DisposeComponents();
+                    device = null;
                     // Unsubscribe so the negotiator no longer holds this instance or calls into it
                     // after disposal.
-                    categoryInstance.AgreementStatusChanged -= AllocateActivity;
-                    categoryInstance = null;
+                    contractNegotiator.AgreementStatusChanged -= OnAgreementStatusChanged;
+                    contractNegotiator = null;
                 }
             }
             finally
@@ -213,7 +213,7 @@ namespace WelveZo.Device
             }
         }
 
-        private KeyValuePair<IxsaRioComponent, ParameterData> ViewPlugin(KeyValuePair<ComponentId, ParameterData> s)
+        private KeyValuePair<IxsaRioComponent, ParameterData> ResolveComponent(KeyValuePair<ComponentId, ParameterData> s)
         {
             return new KeyValuePair<IxsaRioComponent, ParameterData>(GetComponent(s.Key), s.Value);
         }

@@ -150,7 +150,7 @@ namespace PRIRORA.WelveZo.Device
         public void Compose(Dictionary<ComponentId, IxsaRioComponent> deviceComponents)
         {
             PriroraAssert.Assert(deviceComponents != null);
-            this.componentLookup.FindConnection(deviceComponents);
+            this.componentLookup.Compose(deviceComponents);
             this.ValidateStateIfOnline();
         }
 
@@ -233,7 +233,7 @@ namespace PRIRORA.WelveZo.Device
 
             try
             {
-                this.componentLookup.DisconnectProject(parameterStates, haveState);
+                this.componentLookup.ProcessReceivedParameterStates(parameterStates, haveState);
             }
             catch (Exception e)
             {
