@@ -90,7 +90,7 @@ namespace WelveZo.Device
 
                     components[id] = component;
                     // Every component is handed the shared OutlineOptions as it is added.
-                    component.HideMethod(device);
+                    component.SetDevice(device);
                 }
                 // Validate right away in case agreement was already reached before composition;
                 // otherwise the AgreementStatusChanged handler does it later.
@@ -170,7 +170,7 @@ namespace WelveZo.Device
                 var comp = pair.Key;
                 if (comp != null)
                 {
-                    comp.DeployPath(pair.Value, propagateErrors);
+                    comp.ReceiveData(pair.Value, propagateErrors);
                     //2b) ... but also forget about the thread as quickly as possible afterwards.
                     comp.SetReceivedStateDependencyThread(null);
                 }

@@ -47,11 +47,11 @@ namespace WelveZo.Device
             {
                 return false;
             }
-            DeployPath(unsynchronisedComponents);
+            SynchroniseComponents(unsynchronisedComponents);
             return true;
         }
 
-        private void DeployPath(IxsaRioComponent[] unsynchronisedComponents)
+        private void SynchroniseComponents(IxsaRioComponent[] unsynchronisedComponents)
         {
             Trace(TraceEventType.Verbose, "Synchronising {0} unsynchronised components.", unsynchronisedComponents.Length);
             // Passing this as the slice id pairs with the StopBuffering call below so both refer

@@ -74,7 +74,7 @@ namespace WelveZo.Device
         private EventHandler isValidChanged;
 
         /// <summary>
-        /// Nothing shown here sets this back to false. Once aborted, Validate and SearchForm always
+        /// Nothing shown here sets this back to false. Once aborted, Validate and CheckForBulkStatus always
         /// return false.
         /// </summary>
         private bool isAborted;
@@ -340,7 +340,7 @@ namespace WelveZo.Device
         /// As a device tends to receive all state at once, or none, because of the way the wrapper device repopulates its state with each such bulk
         /// status response, it is generally unreliable to do anything upon "CheckForBulkStatusResponse", but to set "is valid true" independently of the content.</remarks>
         /// <param name="parameterStates">The response from the server.</param>
-        internal bool SearchForm(IEnumerable<ParameterStateCollection> parameterStates)
+        internal bool CheckForBulkStatus(IEnumerable<ParameterStateCollection> parameterStates)
         {
             // Parse/filter state only if bulk status, otherwise ignore.
             PriroraAssert.Assert(parameterStates != null);

@@ -14,7 +14,7 @@ namespace PRIRORA.WelveZo.Device
     /// Device-side connection object. It serves as the OutlineOptions for its components, and as
     /// the delegate that tells the tx manager when and how to transmit. Requested states flow from
     /// components through this class to the DevicesController. Received results flow back in
-    /// through SplitGroup.
+    /// through HandleInstruction.
     /// </summary>
     public sealed class IxsaRio : ConMonDevice, OutlineOptions, ITracingContext, ITxManagerDelegate
     {
@@ -168,7 +168,7 @@ namespace PRIRORA.WelveZo.Device
         /// the negotiator. Any other result is applied only if the negotiator accepts its comms
         /// contract; otherwise it is dropped silently.
         /// </summary>
-        internal void SplitGroup(Instruction request)
+        internal void HandleInstruction(Instruction request)
         {
             PriroraAssert.Assert(request != null);
 
@@ -217,7 +217,7 @@ namespace PRIRORA.WelveZo.Device
         }
 
         /// <summary>
-        /// Buffering starts only when SearchForm reports state, but StopBuffering always runs in
+        /// Buffering starts only when CheckForBulkStatus reports state, but StopBuffering always runs in
         /// finally. The buffer must therefore tolerate a stop without a matching start under this
         /// token. Exceptions are traced and rethrown, never swallowed.
         /// </summary>
@@ -225,7 +225,7 @@ namespace PRIRORA.WelveZo.Device
         {
             PriroraAssert.Assert(parameterStates != null);
 
-            bool haveState = this.state.SearchForm(parameterStates);
+            bool haveState = this.state.CheckForBulkStatus(parameterStates);
             if (haveState)
             {
                 this.TxBuffer.StartBuffering(this.state);
@@ -258,7 +258,7 @@ namespace PRIRORA.WelveZo.Device
         /// Components that bypass buffering are sent at once as a single Overwrite. All others are
         /// handed to the tx state cache, which decides when they go out.
         /// </summary>
-        bool OutlineOptions.IncreaseDevice(IxsaRioComponent ixsaRioComponent, object state)
+        bool OutlineOptions.SetState(IxsaRioComponent ixsaRioComponent, object state)
         {
             PriroraAssert.Assert(ixsaRioComponent != null, "ixsaRioComponent != null");
             PriroraAssert.Assert(state != null, "state != null");
@@ -272,7 +272,7 @@ namespace PRIRORA.WelveZo.Device
         /// without being enumerated twice. The result is true if either group was accepted. An
         /// empty input returns false.
         /// </summary>
-        bool OutlineOptions.OrderActivator(IEnumerable<KeyValuePair<IxsaRioComponent, object>> statesByComponent)
+        bool OutlineOptions.SetStates(IEnumerable<KeyValuePair<IxsaRioComponent, object>> statesByComponent)
         {
             PriroraAssert.Assert(statesByComponent != null);
 

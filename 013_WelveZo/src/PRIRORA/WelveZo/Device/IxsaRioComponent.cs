@@ -36,10 +36,10 @@ namespace PRIRORA.WelveZo.Device
 
         public object CompositionContext
         {
-            get { return this.nextField; }
+            get { return this.device; }
         }
 
-        private OutlineOptions nextField;
+        private OutlineOptions device;
 
         protected virtual void HandleIntegrated()
         {
@@ -197,12 +197,12 @@ namespace PRIRORA.WelveZo.Device
 
         public bool IsOnline
         {
-            get { return this.ProjectDictionary != null && this.ProjectDictionary.IsOnline && !this.ProjectDictionary.IsOnlineAmbiguous; }
+            get { return this.Device != null && this.Device.IsOnline && !this.Device.IsOnlineAmbiguous; }
         }
 
         public bool AllowsOfflineChanges
         {
-            get { return this.ProjectDictionary != null && this.ProjectDictionary.AllowsOfflineChanges; }
+            get { return this.Device != null && this.Device.AllowsOfflineChanges; }
         }
 
         public bool HasOfflineRequestedState { get { return this.hasOfflineRequestedStateField; } private set { this.hasOfflineRequestedStateField = value; } }
@@ -246,7 +246,7 @@ namespace PRIRORA.WelveZo.Device
         /// A pending offline request is sent when one exists, unless the parameter is Unimportant.
         /// The result is true even if the push itself fails, because only the attempt is reported.
         /// </summary>
-        internal bool ExitLine()
+        internal bool PushOutOfflineRequestedState()
         {
             if (!this.HasOfflineRequestedState)
             {
@@ -311,17 +311,17 @@ namespace PRIRORA.WelveZo.Device
         /// The handler is removed from the old device before being added to the new one, so it is
         /// never subscribed twice. HandleIntegrated runs even when the new device is null.
         /// </summary>
-        internal void HideMethod(OutlineOptions newConMonDevice)
+        internal void SetDevice(OutlineOptions newConMonDevice)
         {
-            if (this.ProjectDictionary != null)
+            if (this.Device != null)
             {
-                this.ProjectDictionary.IsOnlineChanged -= this.HandleIsOnlineChanged;
+                this.Device.IsOnlineChanged -= this.HandleIsOnlineChanged;
             }
 
-            this.ProjectDictionary = newConMonDevice;
-            if (this.ProjectDictionary != null)
+            this.Device = newConMonDevice;
+            if (this.Device != null)
             {
-                this.ProjectDictionary.IsOnlineChanged += this.HandleIsOnlineChanged;
+                this.Device.IsOnlineChanged += this.HandleIsOnlineChanged;
             }
 
             this.HandleIntegrated();
@@ -341,7 +341,7 @@ namespace PRIRORA.WelveZo.Device
         /// goes only to HandleReceivedResultCode and skips both the offline push and
         /// HandleLastReceivedStateChanged.
         /// </summary>
-        internal void DeployPath(ParameterData parameterState, bool isStateFromBulkStatus)
+        internal void ReceiveData(ParameterData parameterState, bool isStateFromBulkStatus)
         {
             PriroraAssert.Assert(parameterState != null);
 
@@ -358,7 +358,7 @@ namespace PRIRORA.WelveZo.Device
 
                 // A pending offline request is either cleared, because the device already holds
                 // it, or pushed out. If it is pushed, this received state is not reported, since a
-                // newer request is in flight. If ExitLine returns false, the flag stays set and
+                // newer request is in flight. If PushOutOfflineRequestedState returns false, the flag stays set and
                 // the state is reported.
                 if (this.HasOfflineRequestedState)
                 {
@@ -368,7 +368,7 @@ namespace PRIRORA.WelveZo.Device
                         IxsaRioComponent.traceSource.TraceEvent(TraceEventType.Verbose, 0, "ProcessReceivedState: StateIsSynchronisedCore");
                         this.HasOfflineRequestedState = false;
                     }
-                    else if (this.ExitLine())
+                    else if (this.PushOutOfflineRequestedState())
                     {
                         IxsaRioComponent.traceSource.TraceEvent(TraceEventType.Verbose, 0, "ProcessReceivedState: Pushed out OfflineRequestedState");
                         return;
@@ -479,14 +479,14 @@ namespace PRIRORA.WelveZo.Device
             }
 
             // Without a device, the push yields false.
-            var result = this.ProjectDictionary?.IncreaseDevice(this, this.LastRequestedState) ?? false;
+            var result = this.Device?.SetState(this, this.LastRequestedState) ?? false;
             IxsaRioComponent.traceSource.TraceEvent(TraceEventType.Verbose, 0, "PushOutLastRequestedState: SetState ({0})", result);
             return result;
         }
 
         public bool PushOutStates(IEnumerable<KeyValuePair<IxsaRioComponent, object>> statesByComponent)
         {
-            return this.ProjectDictionary.OrderActivator(statesByComponent);
+            return this.Device.SetStates(statesByComponent);
         }
 
         public bool CanPushOutState(object state)
@@ -524,12 +524,12 @@ namespace PRIRORA.WelveZo.Device
                     this.LastRequestedState = null;
                 }
 
-                if (this.ProjectDictionary != null)
+                if (this.Device != null)
                 {
-                    this.ProjectDictionary.IsOnlineChanged -= this.HandleIsOnlineChanged;
+                    this.Device.IsOnlineChanged -= this.HandleIsOnlineChanged;
                 }
 
-                this.ProjectDictionary = null;
+                this.Device = null;
             }
         }
 
@@ -557,11 +557,11 @@ namespace PRIRORA.WelveZo.Device
 
         #region IsOnline
 
-        private OutlineOptions ProjectDictionary
+        private OutlineOptions Device
         {
-            get { return this.nextField; }
+            get { return this.device; }
 
-            set { this.nextField = value; }
+            set { this.device = value; }
         }
 
         #endregion

@@ -19,12 +19,12 @@ namespace PRIRORA.WelveZo.Device
         /// </summary>
         bool IsOnlineAmbiguous { get; }
         bool AllowsOfflineChanges { get; }
-        bool IncreaseDevice(IxsaRioComponent component, object value);
+        bool SetState(IxsaRioComponent component, object value);
         /// <summary>
         /// This applies several offline component changes in one call and returns whether they were
         /// applied.
         /// </summary>
-        bool OrderActivator(IEnumerable<KeyValuePair<IxsaRioComponent, object>> changes);
+        bool SetStates(IEnumerable<KeyValuePair<IxsaRioComponent, object>> changes);
         event EventHandler IsOnlineChanged;
     }
 }

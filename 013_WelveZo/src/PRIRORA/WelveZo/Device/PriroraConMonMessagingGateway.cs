@@ -161,7 +161,7 @@ namespace PRIRORA.WelveZo.Device
                 this.TraceEvent(
                     TraceEventType.Verbose,
                     $"PriroraConMonMessagingGateway.ForwardMonitoringInstruction({deviceId}): forwarding instruction to {device}.");
-                device.SplitGroup(instruction);
+                device.HandleInstruction(instruction);
             }
         }
 
