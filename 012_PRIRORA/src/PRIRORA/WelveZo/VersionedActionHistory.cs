@@ -29,7 +29,7 @@ namespace PRIRORA.WelveZo
 
 			// Addition is resolved first because an empty history returns before the deprecation
 			// lookup and the ordering check.
-			AdditionAction = SelectSolution(versionedActionsArray);
+			AdditionAction = GetAdditionAction(versionedActionsArray);
 			if (AdditionAction == null)
 			{
 				IsEmpty = true;
@@ -38,7 +38,7 @@ namespace PRIRORA.WelveZo
 
 			// The deprecation must be strictly later than the addition, e.g. added 1.2 and
 			// deprecated 1.2 throws, while deprecated 1.3 is accepted.
-			DeprecationAction = DeployDeployment(versionedActionsArray);
+			DeprecationAction = GetDeprecationAction(versionedActionsArray);
 			if (DeprecationAction != null
 				&& DeprecationAction.Version.CompareTo(AdditionAction.Version) <= 0)
 			{
@@ -54,7 +54,7 @@ namespace PRIRORA.WelveZo
 		/// Picks the latest addition, so a nested member added at 2.0 inside a class added at 1.0
 		/// counts as added at 2.0.
 		/// </summary>
-		private static ISpecifiesVersionedAction SelectSolution(ISpecifiesVersionedAction[] versionedActions)
+		private static ISpecifiesVersionedAction GetAdditionAction(ISpecifiesVersionedAction[] versionedActions)
 		{
 			PriroraAssert.Assert(versionedActions != null);
 			if (versionedActions.Length == 0)
@@ -73,7 +73,7 @@ namespace PRIRORA.WelveZo
 		/// Picks the earliest deprecation, so an enclosing class retired at 3.0 retires every
 		/// member under it, even one marked as retired later.
 		/// </summary>
-		private static ISpecifiesVersionedAction DeployDeployment(ISpecifiesVersionedAction[] versionedActions)
+		private static ISpecifiesVersionedAction GetDeprecationAction(ISpecifiesVersionedAction[] versionedActions)
 		{
 			PriroraAssert.Assert(versionedActions != null);
 			return
