@@ -91,7 +91,7 @@ namespace WelveZo.Implementation
 		/// <summary>
 		/// True if the current protocol version is comprehensible otherwise false
 		/// </summary>
-		public bool ResolveGroup
+		public bool IsComprehensible
 		{
 			// Only the source version is checked; the destination version plays no part in whether
 			// the token is accepted.
