@@ -89,7 +89,7 @@ namespace PRIRORA.WelveZo.Device
         /// </summary>
         /// <param name="device">The device.</param>
         /// <returns><c>true</c> if successful.</returns>
-        internal bool ResolveGroup(IxsaRio device)
+        internal bool Register(IxsaRio device)
         {
             using (this.registryLock.Write())
             {
@@ -132,7 +132,7 @@ namespace PRIRORA.WelveZo.Device
             }
         }
 
-        internal bool ResolveRegistry(DeviceId deviceId)
+        internal bool Unregister(DeviceId deviceId)
         {
             using (this.registryLock.Write())
             {
@@ -159,7 +159,7 @@ namespace PRIRORA.WelveZo.Device
             }
         }
 
-        internal bool UnregisterPane(IxsaRio device)
+        internal bool Unregister(IxsaRio device)
         {
             // Read before taking the lock, so the lookup uses the identity as it was when the call
             // began.
@@ -215,9 +215,9 @@ namespace PRIRORA.WelveZo.Device
             var device = (IxsaRio)sender;
 
             // Re-register the device against the correct DeviceId...
-            if (UnregisterPane(device))
+            if (Unregister(device))
             {
-                ResolveGroup(device);
+                Register(device);
             }
         }
     }

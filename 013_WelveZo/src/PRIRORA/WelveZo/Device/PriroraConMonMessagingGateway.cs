@@ -82,14 +82,14 @@ namespace PRIRORA.WelveZo.Device
         protected override void HandleDeviceBuilt(ConMonDevice conMonDevice)
         {
             PriroraAssert.Assert(conMonDevice is IxsaRio);
-            DeviceRegistry.Instance.ResolveGroup((IxsaRio)conMonDevice);
+            DeviceRegistry.Instance.Register((IxsaRio)conMonDevice);
             ((IxsaRio)conMonDevice).State.IsValidChanged += this.OnIsValidChanged;
         }
 
         protected override void HandleDeviceDestroyed(ConMonDevice conMonDevice)
         {
             PriroraAssert.Assert(conMonDevice is IxsaRio);
-            DeviceRegistry.Instance.UnregisterPane((IxsaRio)conMonDevice);
+            DeviceRegistry.Instance.Unregister((IxsaRio)conMonDevice);
             ((IxsaRio)conMonDevice).State.IsValidChanged -= this.OnIsValidChanged;
         }
 
