@@ -20,14 +20,14 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
     {
         readonly ReadOnlyObservableCollection<IChannelVm> _inputs;
         readonly ReadOnlyObservableCollection<IChannelVm> _outputs;
-        readonly LedAssignerControlViewModel _optionsEnabled;
+        readonly LedAssignerControlViewModel _anySignalClipped;
 
         /// <summary>
         /// The lamp is bound to the device's AnySignalClipped parameter rather than to any
         /// per-channel clip flag here.
         /// </summary>
         [AssignableDeviceControl("AnySignalClipped", DeviceParameterId.OwnershipManagement)]
-        public LedAssignerControlViewModel AnySignalClipped => _optionsEnabled;
+        public LedAssignerControlViewModel AnySignalClipped => _anySignalClipped;
 
         [AssignableComponent(nameof(Inputs))]
         public ReadOnlyObservableCollection<IChannelVm> Inputs => _inputs;
@@ -83,7 +83,7 @@ namespace PRIRORA.MixedFormatStageBox.ViewModels
         /// </summary>
         public AnalogueChannelsViewModel(ushort analogueInputCount = 0, ushort analogueOutputCount = 0, ushort[] analogueInputsWithMic = null, bool lineOnlyInputsHaveGain = false)
         {
-            AddChildren(_optionsEnabled = new LedAssignerControlViewModel());
+            AddChildren(_anySignalClipped = new LedAssignerControlViewModel());
 
             var micChannels = new List<AnalogueInputChannelWithMicViewModel>();
             var lineChannelsWithGain = new List<AnalogueInputChannelWithLineGainViewModel>();
