@@ -102,17 +102,17 @@ namespace PRIRORA.ModalDialogLib {
       var rd = new RequestData(DialogType.Progress, title, title);
 
       // The returned ID is needed to update and later hide this particular dialog.
-      Guid windowID = mdm.ShowDialog(rd);
+      Guid dialogId = mdm.ShowDialog(rd);
 
-      WorkerDialogManager(windowID);
+      WorkerDialogManager(dialogId);
     }
 
     /// <summary>
     /// Advances the progress of the dialog in the background and
     /// hides the dialog when the progress is complete.
     /// </summary>
-    /// <param name="windowID">The dialog ID.</param>
-    private void WorkerDialogManager(Guid windowID) {
+    /// <param name="dialogId">The dialog ID.</param>
+    private void WorkerDialogManager(Guid dialogId) {
       // Advances the bar by 0.05 every 400 ms, sending 0, 0.05, ... through about 0.95, which is
       // roughly 20 updates over 8 s. The float steps may not sum to exactly 1.
       async Task WorkerAsync() {
@@ -121,11 +121,11 @@ namespace PRIRORA.ModalDialogLib {
           float val = 0f;
 
           while (val < 1) {
-            mdm.UpdateDialog(windowID, val, "Modal Dialogue test with progress bar");
+            mdm.UpdateDialog(dialogId, val, "Modal Dialogue test with progress bar");
             val += 0.05f;
             Thread.Sleep(400);
           }
-          mdm.HideDialog(windowID);
+          mdm.HideDialog(dialogId);
         }
         catch (Exception ex) {
           // Exceptions are traced rather than rethrown, because nothing observes this task.
@@ -144,15 +144,15 @@ namespace PRIRORA.ModalDialogLib {
     /// Waits in the background for the response to the request
     /// and writes it to the console.
     /// </summary>
-    /// <param name="windowID">The request of the dialog.</param>
-    private void WaitForResponseAndShowResults(RequestData windowID) {
+    /// <param name="request">The request of the dialog.</param>
+    private void WaitForResponseAndShowResults(RequestData request) {
       async Task ResponseHandlerAsync() {
         try {
           ThreadManager.AddAndSetDebugName("WaitForResponse");
           // WaitForResponseData is called with its default of -1, so it waits with no timeout and
           // the timed-out branch is not reached through this call.
-          if (windowID.WaitForResponseData()) {
-            Console.WriteLine("Received response of {0} for {1}", windowID.Response, windowID);
+          if (request.WaitForResponseData()) {
+            Console.WriteLine("Received response of {0} for {1}", request.Response, request);
           }
           else {
             Console.WriteLine("Request timed out waiting for response");
