@@ -24,7 +24,7 @@ namespace PRIRORA.WelveZo.Device
         /// <summary>
         /// Never null once constructed; the constructor asserts this before storing it.
         /// </summary>
-        private readonly HashSet<Version> namesToken;
+        private readonly HashSet<Version> supportedVersions;
 
         public PriroraDeviceConstructionArguments(String initialDeviceName, Client conMonClient,
             HashSet<Version> supportedDeviceContractVersions,
@@ -33,7 +33,7 @@ namespace PRIRORA.WelveZo.Device
         {
             // Reject a null set here so the getter's copy constructor always has a source.
             PriroraAssert.Assert(supportedDeviceContractVersions != null);
-            namesToken = supportedDeviceContractVersions;
+            supportedVersions = supportedDeviceContractVersions;
         }
 
         
@@ -41,7 +41,7 @@ namespace PRIRORA.WelveZo.Device
         {
             // Returns a fresh copy on every read, so callers can change the result without
             // touching the stored set, and each read allocates.
-            get { return new HashSet<Version>(namesToken); }
+            get { return new HashSet<Version>(supportedVersions); }
         }
     }    
 }
