@@ -52,11 +52,11 @@ namespace WelveZo.Device
         }
 
         /// <summary>
-        /// Pulls at most listId pairs in arrival order and keeps the rest. With 5 buffered and
-        /// listId 2, pairs 0 and 1 are sent and 2 to 4 stay buffered. A listId of zero or less
+        /// Pulls at most maxCount pairs in arrival order and keeps the rest. With 5 buffered and
+        /// maxCount 2, pairs 0 and 1 are sent and 2 to 4 stay buffered. A maxCount of zero or less
         /// yields an empty operation and leaves everything buffered.
         /// </summary>
-        internal Arguments PullBufferedStates(int listId)
+        internal Arguments PullBufferedStates(int maxCount)
         {
             Arguments op = null;
             lock (bufferLock)
@@ -64,9 +64,9 @@ namespace WelveZo.Device
 
 
                 var partitionOfComps =
-                    compToOwnershipDomainMultiValuedMap.Take(listId).ToList();
+                    compToOwnershipDomainMultiValuedMap.Take(maxCount).ToList();
                 var remainingComps =
-                   compToOwnershipDomainMultiValuedMap.Skip(listId).ToList(); ;
+                   compToOwnershipDomainMultiValuedMap.Skip(maxCount).ToList(); ;
                 op = new Arguments(Result.Set,
                     ParameterStateExtensions.ToParameterStateCollections(partitionOfComps, false));
                 Trace(TraceEventType.Verbose, "Pulling buffered states: {0}.", op);
