@@ -143,14 +143,14 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
             if (!parameterStateCollection.States.Any())
             {
                /// Create a ParameterHeader to handle a code block with no set of data in the instructions
-               ParameterHeader rowLoader = new ParameterHeader(
+               ParameterHeader parameterHeader = new ParameterHeader(
                   parameterStateCollection.ParameterId,
                /// A ResultCode only need be provided on a Response, so we can leave it at zero for every Request that we encounter
                   size: 0,
                   checksum: 0,
                   hasLegacyParameterVersion: stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning());
 
-               builtMessagePayloads.Add(SerializeIntegers(rowLoader.Words).ToArray());
+               builtMessagePayloads.Add(SerializeIntegers(parameterHeader.Words).ToArray());
                continue;
             }
 
@@ -173,12 +173,12 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
                var withinParameterIdDistance = integers == null || (workingIntegers.Count + integers.Length) * sizeof(uint) <= messageBodySpace;
                if (iteratingOverExcess || !withinParameterIdDistance)
                {
-                  ParameterHeader rowLoader = new ParameterHeader(
+                  ParameterHeader parameterHeader = new ParameterHeader(
                      parameterStateCollection.ParameterId,
                      size: (uint)workingIntegers.Count,
                      checksum: ChecksumCalculator.CalculateChecksum(workingIntegers),
                      hasLegacyParameterVersion: stubSet.ProtocolVersion.VersionHasLegacyParameterVersioning());
-                  builtMessagePayloads.Add(SerializeIntegers(rowLoader.Words.Concat(workingIntegers)).ToArray());
+                  builtMessagePayloads.Add(SerializeIntegers(parameterHeader.Words.Concat(workingIntegers)).ToArray());
                   workingIntegers.Clear();
                }
 
