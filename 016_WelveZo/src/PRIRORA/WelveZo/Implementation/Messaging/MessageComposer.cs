@@ -193,7 +193,7 @@ namespace PRIRORA.WelveZo.Implementation.Messaging
          var useMultiPartOperations = operation.SupportsMultiPartMessaging && builtMessagePayloads.Count != 1;
          if (useMultiPartOperations)
          {
-            stubSet.MultiPartId = (uint)Operation.GetNewMultiPartMessageId();
+            stubSet.MultiPartId = Operation.GetNewMultiPartMessageId();
             stubSet.MultiPartTotal = (uint)builtMessagePayloads.Count;
          }
 
