@@ -25,8 +25,7 @@ namespace PRIRORA.NetworkUtils
         /// <returns> true if the string is an IP address</returns>
         public static bool ValidIpv4String(string ipAddrStr)
         {
-            var parsed = IPAddress.TryParse(ipAddrStr, out IPAddress _);
-            return parsed;
+            return IPAddress.TryParse(ipAddrStr, out IPAddress _);
         }
 
         public static string GetValidatedIpString(string ipAddrStr, out bool parseResult)

@@ -47,9 +47,7 @@ namespace WelveZo.Implementation
 			#region Assert our inputs
             PriroraAssert.Assert(message != null);
 			#endregion
-			Instruction instruction = DecodePayload(message.Payload, message.Head.SourceDeviceId, channel, direction);
-
-			return instruction;
+			return DecodePayload(message.Payload, message.Head.SourceDeviceId, channel, direction);
         }
 
         /// <summary>

@@ -145,8 +145,7 @@ namespace PRIRORA.NetworkUtils.Platform
             uint mask = Math.Min(mask1, mask2);
             uint nw = addr1 & mask;
             uint net = addr2 & mask;
-            bool b = Object.Equals(nw, net);
-            return b;
+            return Object.Equals(nw, net);
         }
 
         private Boolean ShouldCheckForClash
