@@ -27,7 +27,7 @@ namespace WelveZo.Implementation
 
 			// Bytes are big-endian: the first byte lands in the top 8 bits; bytes
 			// 0x01,0x02,0x03,0x04 give 0x01020304.
-			for (int position = 1; position <= 4; ++position)
+			for (int position = 1; position <= BytesPerWord; ++position)
 			{
 				if (!source.MoveNext())
 				{
@@ -40,7 +40,7 @@ namespace WelveZo.Implementation
 
 				if (position > 0)
 				{
-					int shift = (4 - position) * 8;
+					int shift = (BytesPerWord - position) * 8;
 
 					value <<= shift;
 				}
