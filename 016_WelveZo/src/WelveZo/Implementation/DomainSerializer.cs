@@ -27,7 +27,7 @@ namespace WelveZo.Implementation
             PriroraAssert.Assert(reader != null);
             // The words are read in the same order Encode writes them; ToArray forces all three
             // reads before Build is called.
-            uint[] domain = Enumerable.Range(0, 3).Select(_ => reader.ReadUInt32BigEndian()).ToArray();
+            uint[] domain = Enumerable.Range(0, SerializedWordCount).Select(_ => reader.ReadUInt32BigEndian()).ToArray();
             return Domain.Build((DomainId)domain[0], domain[1], domain[2]);
         }
     }
