@@ -163,9 +163,7 @@ namespace WelveZo.Device
     {
       PriroraAssert.Assert(commsContract != null);
 
-      // No parameter and an unspecified result mark this as a request for the whole status, driven
-      // by the contract alone.
-      return new Arguments(Result.NotSpecified, parameterId: ParameterId.NoParameter) { CommsContract = commsContract };
+      return new Arguments(Result.Get, parameterId: ParameterId.BulkStatus) { CommsContract = commsContract };
     }
 
     /// <summary>

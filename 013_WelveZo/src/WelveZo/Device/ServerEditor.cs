@@ -85,7 +85,7 @@ namespace WelveZo.Device
         private static Arguments CreateBulkStatusArguments(CommsContract commsContract)
         {
             PriroraAssert.Assert(commsContract != null);
-            return new Arguments(Result.Request, ParameterId.BulkStatus) { CommsContract = commsContract };
+            return new Arguments(Result.Get, ParameterId.BulkStatus) { CommsContract = commsContract };
         }
         
         private TxMessage[] ComposeMessages<TOperation>(Arguments arguments, string methodName, string deviceName)

@@ -76,9 +76,7 @@ namespace WelveZo.Device
         private static Operations.Arguments CreateBulkStatusArguments(CommsContract commsContract) {
             PriroraAssert.Assert(commsContract != null);
 
-            // Parameter id 0 together with a reply that contains a result is the form of the bulk
-            // status request used here.
-            return new Operations.Arguments(Operations.Result.ReplyContainsResult, (ParameterId) 0) {
+            return new Operations.Arguments(Operations.Result.Get, ParameterId.BulkStatus) {
                 CommsContract = commsContract,
             };
         }
