@@ -60,7 +60,7 @@ namespace PRIRORA.WelveZo.Device
         private static Arguments CreateContractArguments(CommsContract commsContract)
         {
             RalvoBex.Assert(commsContract != null);
-            return new Arguments(Result.Request, default(ParameterId)) { CommsContract = commsContract };
+            return new Arguments(Result.Get, ParameterId.BulkStatus) { CommsContract = commsContract };
         }
 
         public void PublishXmlFile(string deviceName, CommsContract commsContract)
