@@ -41,9 +41,9 @@ namespace DanteStageBox.Driver
 				profile = ioFamilyProfile,
 				owner = this,
 			};
-			// Channels are created only for the TransmitToReceive style; any other style gets an
+			// Channels are created only for the Source style; any other style gets an
 			// empty array.
-			if (command.profile.IoStyle == RoutingAssignerArgs.IoStyle.TransmitToReceive)
+			if (command.profile.IoStyle == RoutingAssignerArgs.IoStyle.Source)
 			{
 				// Channel numbers are 1-based, so Count = 4 yields channels 1 to 4, and Count = 0
 				// yields none.
