@@ -330,7 +330,7 @@ namespace DanteDotNet.Diagnostics
             Device device = UnregisterControl(index);
             if (device == null)
                 return;
-            if (messageSet.CloseConnectionToDevice(device))
+            if (!messageSet.CloseConnectionToDevice(device))
             {
                 Console.WriteLine("Failed to close connection to \"{0}\".", device);
             }
