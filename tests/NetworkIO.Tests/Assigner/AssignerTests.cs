@@ -91,6 +91,18 @@ public class AssignerTests
     }
 
     [Fact]
+    public void LegendControlShownAValueBeforeAnyPrepareClearsItsLabel()
+    {
+        var control = new LegendOrLabelEventAssignerControl("UnpreparedLegendControl", AssignerRegularity.PerAutomatic, 10, 0);
+        string label = null;
+        control.LegendOrLabelChanged += (sender, e) => label = e.TxtValue;
+
+        control.Display(new TextValueEventArgs("early"));
+
+        Assert.Equal(string.Empty, label);
+    }
+
+    [Fact]
     public void DisabledFunctionDropsControlInputUntilEnabledAgain()
     {
         var chosen = new System.Collections.Generic.List<AssignerLatencyMode>();

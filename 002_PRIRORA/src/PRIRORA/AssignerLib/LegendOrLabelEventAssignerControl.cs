@@ -40,13 +40,13 @@ namespace PRIRORA.AssignerLib
             base.Display(e);
             // With a display strategy, the legend text comes from the prepare args, not from
             // values. Otherwise the value text is shown. Before any Prepare, prepEvArgs is null
-            // and this line throws.
+            // and the output counts as not valid.
             if (!HasDisplayStrategy(prepEvArgs))
             {
                 // Empty text is sent when the output is invalid or the value is not text, so the
                 // label is cleared.
                 var text = string.Empty;
-                if (prepEvArgs.OutputValid == OutputValidity.OutputValid)
+                if (prepEvArgs?.OutputValid == OutputValidity.OutputValid)
                 {
                     if (e is TextValueEventArgs tvea)
                         text = tvea.TxtValue;
