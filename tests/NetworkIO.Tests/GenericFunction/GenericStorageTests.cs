@@ -116,5 +116,21 @@ namespace NetworkIO.Tests.GenericFunction
 
             Assert.Equal(0.3, slave.CurrentRealValue.RealValue, 9);
         }
+
+        [Fact]
+        public void AnOffsetGroupedSlaveMovedWhileItsMasterIsAtMinusInfinityKeepsTheValueItWasGiven()
+        {
+            Assert.NotNull(AssignerTests.TheAssigner);
+            var master = new Level("OffsetMasterTestLevel", f => new NoGenericStorage(f), f => new OffsetRelativeMasterSlaveGenericGrouping(f));
+            var slave = new Level("OffsetSlaveTestLevel", f => new NoGenericStorage(f), f => new OffsetRelativeMasterSlaveGenericGrouping(f));
+            master.SetGroupedMinMax(double.NegativeInfinity, 1);
+            ((MasterSlaveGenericGrouping)slave.GenericGrouping).AddMaster(master, true);
+
+            master.SetValue(new RealValueEventArgs(double.NegativeInfinity));
+            slave.SetValue(new RealValueEventArgs(0.3));
+            master.SetValue(new RealValueEventArgs(0.5));
+
+            Assert.Equal(0.3, slave.CurrentRealValue.RealValue, 9);
+        }
     }
 }

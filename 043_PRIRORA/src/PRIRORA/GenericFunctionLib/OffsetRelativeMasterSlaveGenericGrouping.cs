@@ -35,8 +35,8 @@ namespace PRIRORA.GenericFunctionLib
       {
         // an infinite master offset cannot be removed
         s_trace.TraceEvent(TraceEventType.Warning, 0, "OffsetRelativeMasterSlaveGenericGrouping.RemoveRelativeGrouping trapped infinity value for {0}.", GenericFunction.GenericAssignerFunction.Id);
-        // Returns the baseline, not the slave value, so the result stays finite.
-        return masterWhenGrouped;
+        // Returns the slave value unchanged, as the factor grouping does when it cannot remove its factor.
+        return groupedSlave;
       }
       // Inverse of ApplyRelativeGrouping: 4 - (5 - 2) = 1.
       return groupedSlave - realValue;
