@@ -364,10 +364,9 @@ namespace PRIRORA.GUIFramework.Assigner
         private void UpdateZeroMarker()
         {
             double MaxMinDifference = System.Math.Abs(MaxValue - MinValue);
-            // Scales ZeroValue by width over range without subtracting MinValue, so the marker
-            // lands at the zero point only when MinValue is 0; with range 0..20 on 200 pixels,
-            // ZeroValue 10 maps to 100.
-            double ZeroValueAdaptedForCurrentComponent = ZeroValue * this.ActualWidth / MaxMinDifference;
+            // Maps ZeroValue onto the control width as the bar maps its value; with range -10..10
+            // on 200 pixels, ZeroValue 0 maps to 100.
+            double ZeroValueAdaptedForCurrentComponent = (ZeroValue - MinValue) * this.ActualWidth / MaxMinDifference;
 
             // Shifts the marker left by its own width so its right edge, not its left, sits on the
             // computed position.
