@@ -112,12 +112,14 @@ namespace PRIRORA.AssignerLib.Adaptors
             {
                 var isInputDisableFunction = new EventAssignerControl(wrappedPrefix + ".IsInputDisabled", regularity, regular, index);
                 isInputDisableFunction.DisplayChanged += OnInputDisabledDisplayChanged;
+                Assigner.TheAssigner.AssignById(isInputDisableFunction, disableInputFunctionId, AssignerFunctionLocation.RemoteFunction);
             }
 
             if (disableOutputFunctionId != null)
             {
                 var isOutputDisableFunction = new EventAssignerControl(wrappedPrefix + ".IsOutputDisabled", regularity, regular, index);
                 isOutputDisableFunction.DisplayChanged += OnOutputDisabledDisplayChanged;
+                Assigner.TheAssigner.AssignById(isOutputDisableFunction, disableOutputFunctionId, AssignerFunctionLocation.RemoteFunction);
             }
         }
 
