@@ -24,10 +24,10 @@ namespace PRIRORA.AssignerLib.Modifiers {
             //Assign to it as a control, we cant just subscribe to function events, that would be an abuse.
             EventAssignerControl ctrl = new EventAssignerControl(colourLeadingFunctionName + ".Control", colourLeadingfunctionRegularity, colourLeadingFunctionRegular, colourLeadingFunctionIndex);
             FunctionId functionId = new FunctionId(colourLeadingFunctionName, colourLeadingfunctionRegularity, colourLeadingFunctionRegular, colourLeadingFunctionIndex);
-            Assigner.TheAssigner.AssignById(ctrl, functionId, colourLeadingFunctionLocation);
-            // The handler is attached after AssignById, so a prepare raised while the assignment
-            // is being made is not seen here.
+            // The handler is attached before AssignById, so a prepare raised while the assignment
+            // is being made is seen here.
             ctrl.PrepareChanged += OnPrepareChanged;
+            Assigner.TheAssigner.AssignById(ctrl, functionId, colourLeadingFunctionLocation);
         }
 
         private void OnPrepareChanged(object sender, PrepareEventArgs e) {
