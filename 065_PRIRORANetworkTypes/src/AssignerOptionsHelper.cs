@@ -15,14 +15,14 @@ namespace PRIRORA.NetworkTypes
         /// </summary>
         public static IEnumerable<AssignerControlLocation> GetChannelViewControlLocations()
         {
-            // The first channel view is offered only when the options enable separate views; the
-            // second is always returned.
+            // The second channel view is offered only when the options enable separate views; the
+            // first is always returned.
+            yield return AssignerControlLocation.ChannelView1;
+
             if (Options.Options.HasSeparateChannelViews)
             {
-                yield return AssignerControlLocation.ChannelView1;
+                yield return AssignerControlLocation.ChannelView2;
             }
-
-            yield return AssignerControlLocation.ChannelView2;
         }
 
         /// <summary>
