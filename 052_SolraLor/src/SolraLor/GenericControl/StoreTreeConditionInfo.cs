@@ -25,8 +25,8 @@ namespace SolraLor.GenericControl
 
         private GenericStorage CreateStorage(AutoSection storageLevel)
         {
-            // This storage level gets no storage, so HasStorage reports false for it.
-            if (storageLevel == AutoSection.SubProcessOnDisableProcess)
+            // With no auto section the value is not stored, so HasStorage reports false for it.
+            if (storageLevel == AutoSection.None)
             {
                 return new NoGenericStorage(this);
             }
