@@ -119,5 +119,18 @@ namespace NetworkIO.Tests.DanteStageBoxGUI
                 driver.Dispose();
             }
         }
+
+        /// <summary>021's outputs view calls (false, true, false) when it shows with no selection.</summary>
+        [Fact]
+        public void ShowingTheOutputsWithNothingSelectedKeepsTheCompensatedOutputSelectionUntilAReset()
+        {
+            var output = new NetworkIO.Tests.SB_32_24ViewModels.ViewModelsTests.SelectableChannel();
+            var channels = With(Make<CompensatedChannelsVm>(), "SelectedOutputChannel", output);
+
+            channels.SetSelectedChannel(false, true, false);
+            Assert.Same(output, channels.SelectedOutputChannel);
+            channels.SetSelectedChannel(false, true, true);
+            Assert.Null(channels.SelectedOutputChannel);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
 using DanteFacade;
 using NetworkIO.Tests.TempestDanteIODevice;
 using PRIRORA.IODevice;
@@ -10,6 +11,7 @@ using PRIRORA.SB_16_12.Driver;
 using PRIRORA.SB_16_12.ViewModels;
 using PRIRORA.TempestDante.IODevice;
 using PRIRORA.TempestDante.IODevice.Construction;
+using PRIRORA.TempestDante.IODevice.ViewModels;
 using PRIRORA.UIFramework.Assigner.Annotations;
 using Xunit;
 
@@ -74,6 +76,21 @@ namespace NetworkIO.Tests.SB_16_12_ViewModels
             Assert.Equal(NoParameter.OrderBy(name => name), controls.Distinct().Except(parameters).OrderBy(name => name));
             Assert.All(new[] { typeof(SB_16_12_A_ViewModel), typeof(SB_16_12_B_ViewModel) },
                 type => Assert.Equal(AssignerRegularity.PerRemoteIODevice, type.GetCustomAttribute<ScopeRegularityAttribute>().Regularity));
+        }
+
+        [Fact]
+        public void ShowingTheOutputsWithNothingSelectedKeepsTheCompensatedOutputSelectionUntilAReset()
+        {
+            // 021's outputs view calls (false, true, false) when it shows with no selection and
+            // (false, true, true) when it hides; the constructor needs WPF's dispatcher.
+            var channels = (IChannelsVm)FormatterServices.GetUninitializedObject(typeof(CompensatedChannelsViewModel));
+            var channel = new NetworkIO.Tests.SB_32_24ViewModels.ViewModelsTests.SelectableChannel();
+            channels.SelectedOutputChannel = channel;
+
+            channels.SetSelectedChannel(false, true, false);
+            Assert.Same(channel, channels.SelectedOutputChannel);
+            channels.SetSelectedChannel(false, true, true);
+            Assert.Null(channels.SelectedOutputChannel);
         }
     }
 }

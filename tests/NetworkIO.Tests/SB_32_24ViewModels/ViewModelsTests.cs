@@ -131,5 +131,30 @@ namespace NetworkIO.Tests.SB_32_24ViewModels
             ((SwitchDeviceParameter)parameter).ProcessNativeValue(true);
             Assert.Equal(LedStatus.On, enabled.LedStatus);
         }
+
+        [Fact]
+        public void ShowingTheOutputsWithNothingSelectedKeepsTheOutputSelectionUntilAReset()
+        {
+            // 021's outputs view calls (false, true, false) when it shows with no selection and
+            // (false, true, true) when it hides.
+            var channel = new SelectableChannel();
+            foreach (IChannelsVm channels in new IChannelsVm[] { Make<ChannelsViewModel>(), Make<CompensatedChannelsViewModel>() })
+            {
+                channels.SelectedOutputChannel = channel;
+                channels.SetSelectedChannel(false, true, false);
+                Assert.Same(channel, channels.SelectedOutputChannel);
+                channels.SetSelectedChannel(false, true, true);
+                Assert.Null(channels.SelectedOutputChannel);
+            }
+        }
+
+        /// <summary>A channel to select that holds no meter (which Mono cannot lay out).</summary>
+        internal sealed class SelectableChannel : IChannelVm
+        {
+            public LabelDisplayViewModel Name => null;
+            public int ChannelNumber { get; set; }
+            public ValueDisplayStringViewModel Label => null;
+            public LedSwitchAssignerControlViewModel ResetLabel => null;
+        }
     }
 }

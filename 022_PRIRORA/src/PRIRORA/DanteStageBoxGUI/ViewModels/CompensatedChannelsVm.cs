@@ -77,13 +77,12 @@ namespace PRIRORA.DanteStageBoxGUI.ViewModels
         }
 
         /// <summary>
-        /// Only the input selection honours reset; the output selection is cleared whenever
-        /// isOutput is true, and nothing here ever sets a channel.
+        /// A selection is cleared only when reset is true, and nothing here ever sets a channel.
         /// </summary>
         public void SetSelectedChannel(bool isInput, bool isOutput, bool reset)
         {
             if (isInput && reset) SelectedInputChannel = null;
-            if (isOutput) SelectedOutputChannel = null;
+            if (isOutput && reset) SelectedOutputChannel = null;
         }
     }
 }

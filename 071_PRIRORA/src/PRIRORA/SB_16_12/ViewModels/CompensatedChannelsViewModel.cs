@@ -109,8 +109,8 @@ namespace PRIRORA.SB_16_12.ViewModels
         }
 
         /// <summary>
-        /// An input selection is cleared only when reset is also true, while an output selection is
-        /// cleared whenever isOutput is true; no channel is ever set here, only cleared.
+        /// An input or output selection is cleared only when reset is also true; no channel is
+        /// ever set here, only cleared.
         /// </summary>
         public void SetSelectedChannel(bool isInput, bool isOutput, bool reset)
         {
@@ -119,7 +119,7 @@ namespace PRIRORA.SB_16_12.ViewModels
                 this.SelectedInputChannel = null;
             }
 
-            if (isOutput)
+            if (isOutput && reset)
             {
                 this.SelectedOutputChannel = null;
             }

@@ -114,16 +114,15 @@ namespace PRIRORA.SB_32_24.ViewModels
         }
 
         /// <summary>
-        /// An input selection is cleared only when reset is also true. An output selection is
-        /// cleared whenever isOutput is true, whatever reset is. Neither path ever selects a
-        /// channel.
+        /// An input or output selection is cleared only when reset is also true. Neither path
+        /// ever selects a channel.
         /// </summary>
         public void SetSelectedChannel(bool isInput, bool isOutput, bool reset)
         {
             if(isInput && reset)
                 SelectedInputChannel = null;
 
-            if (isOutput)
+            if (isOutput && reset)
                 SelectedOutputChannel = null;
         }
     }

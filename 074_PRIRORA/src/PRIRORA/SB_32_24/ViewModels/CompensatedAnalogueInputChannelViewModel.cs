@@ -372,8 +372,8 @@ namespace PRIRORA.SB_32_24.ViewModels
                 }
             }
 
-            // The output selection is cleared whenever isOutput is true, whatever reset is.
-            if (isOutput)
+            // The output selection is cleared only when both isOutput and reset are true.
+            if (isOutput && reset)
             {
                 this.SelectedOutputChannel = null;
             }
