@@ -53,11 +53,10 @@ namespace SolraLor.GenericControl
                 case "LinkTo":
                     r = new ImageEditorRegistryTree(this);
                     break;
-                // An unrecognised grouping method returns early, so PrintFunction is never called
-                // and the control stays unconfigured. This differs from
-                // ReferenceStackRegistryTree, which throws.
+                // An unrecognised grouping method fails construction, as in
+                // ReferenceStackRegistryTree, instead of leaving the control unconfigured.
                 default:
-                    return;
+                    throw new NotSupportedException("Unsupported or invalid grouping specified");
             }
             PrintFunction(i, o, r);
         }

@@ -53,7 +53,7 @@ namespace SolraLor.GenericControl
                 case "LinkTo":
                     return new ImageEditorRegistryTree(this);
                 default:
-                    // Unlike ActionManagerRegistryTree, an unknown grouping method fails
+                    // As in ActionManagerRegistryTree, an unknown grouping method fails
                     // construction here instead of leaving it half-configured.
                     throw new InvalidOperationException("Unsupported or invalid grouping method specified");
             }

@@ -31,8 +31,8 @@ namespace SolraLor.GenericControl
                 // LineToken chooses the label part; both kinds use the integer slider resource.
                 var addin = LineToken.EnablePane(this) ? (MethodStack) new ControlConverter<syncObjectCache>(nextPropStore, d, this, GenericStorageDescription.GetIntSliderResource()) : new MenuService<syncObjectCache>(nextPropStore, d, this, GenericStorageDescription.GetIntSliderResource());
                 var internalProcessing = OptionsFactoryServerLayout.EnablePane(this, activeManager);
-                // Only None, MasterSetsSlaves and LinkTo are handled. Any other grouping leaves
-                // the parts unset without an error, unlike the boolean tokens.
+                // Only None, MasterSetsSlaves and LinkTo are handled. Any other grouping fails
+                // construction, as in the boolean tokens.
                 switch (EditorProvider.EnablePane(this, nameof(ImageConverterServerLayout.None)))
                 {
                     case nameof(ImageConverterServerLayout.None):
@@ -44,6 +44,8 @@ namespace SolraLor.GenericControl
                     case nameof(ImageConverterServerLayout.LinkTo):
                         ReduceDatabase(addin, internalProcessing, new PathProvider(this));
                         break;
+                    default:
+                        throw new NotSupportedException("Unsupported or invalid grouping specified");
                 }
             }  
             #endregion
