@@ -65,7 +65,7 @@ namespace SolraLor
 			this.snapshottedHostName = snapshottedHost.Host.Name;
 			// Decided once at construction against the network table's local ID; later changes to
 			// that ID are not seen.
-			this.RegisteredHostIsLocalHost = this.registeredHost.Address.Equals(netTable.LocalId);
+			this.RegisteredHostIsLocalHost = this.registeredHost.Address.HostID.Equals(netTable.LocalId);
 		}
 
 		/// <summary>

@@ -49,7 +49,7 @@ namespace SolraLor
 			// Save parameter host
 			registeredHost = snapshottedHost.RegisteredHost;
 			snapshottedName = snapshottedHost.Host.Name;
-			RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.OpenAssistantAndDisconnectNetwork);
+			RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.OpenAssistantAndDisconnectNetwork);
 		}
 
 		#endregion

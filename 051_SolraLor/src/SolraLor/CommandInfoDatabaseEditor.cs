@@ -21,7 +21,7 @@ namespace SolraLor
             snapshotHostName = snapshottedHost.Host.Name;
             // Found once here, so the local-host check does not depend on later changes to the
             // table.
-            RegisteredHostIsLocalHost = registeredHost.Address.Equals(
+            RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(
                 netTable.LocalId);
         }
 

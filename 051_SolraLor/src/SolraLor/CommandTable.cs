@@ -31,7 +31,7 @@ namespace SolraLor
 
             // Decided once, from the address at construction time, to pick between local and
             // remote handling.
-            RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.LocalId);
+            RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.LocalId);
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace SolraLor
             snapshotHostName = snapshottedHost.Host.Name;
             // Decided once at construction by comparing the registered host's address with the
             // table's local id.
-            RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.LocalId);
+            RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.LocalId);
         }
         internal static readonly TraceSource managerCache = NetManager.handlerCount;
         private Host registeredHost;

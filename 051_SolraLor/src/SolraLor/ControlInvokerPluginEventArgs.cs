@@ -27,7 +27,7 @@ namespace SolraLor
 			snapshottedName = snapshottedHost.Host.Name;
 			// Evaluated once at construction, so a later change to LocalId does not affect this
 			// instance.
-			RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.LocalId);
+			RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.LocalId);
 		}
 
 		private bool RegisteredHostIsLocalHost

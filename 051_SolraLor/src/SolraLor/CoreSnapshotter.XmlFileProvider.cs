@@ -24,7 +24,7 @@ namespace SolraLor
 			hostName = snapshottedHost.Host.Name;
 
 			// Computed once at construction; the local host is never renamed from a snapshot.
-			RegisteredHostIsLocalHost = registeredHost.Address.Equals(localNetTable.LocalId);
+			RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(localNetTable.LocalId);
 		}
 
 		bool RegisteredHostIsLocalHost { get; set; }

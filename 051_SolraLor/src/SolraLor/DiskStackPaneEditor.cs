@@ -21,7 +21,7 @@ namespace SolraLor
 
 			// Decided once at construction, so later changes to the local ID do not affect this
 			// instance.
-			RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.LocalId);
+			RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.LocalId);
 		}
 
 		private Host registeredHost;

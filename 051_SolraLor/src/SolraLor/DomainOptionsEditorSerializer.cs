@@ -17,7 +17,7 @@ namespace SolraLor
             snapshottedHostName       = snapshottedHost.Host.Name;
             // Decided once at construction; a later change of the local ID does not affect this
             // instance.
-            RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.LocalId);
+            RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.LocalId);
         }
 
         internal static readonly System.Diagnostics.TraceSource lastDataAndcontainerDisposed =

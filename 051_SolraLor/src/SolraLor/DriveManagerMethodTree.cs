@@ -23,7 +23,7 @@ namespace SolraLor {
       valuesCacheAndpreviousLine = outputCollection.Host.Name;
       // Decided once at construction by comparing the registered host's address with the table's
       // local id.
-      RegisteredHostIsLocalHost = syncObjectInitializedAndpreviousLine.Address.Equals(childWrapper.LocalId);
+      RegisteredHostIsLocalHost = syncObjectInitializedAndpreviousLine.Address.HostID.Equals(childWrapper.LocalId);
     }
 
     private bool RegisteredHostIsLocalHost

@@ -38,7 +38,7 @@ internal sealed class HostNameUpdater : DisposableObject
         snapshottedName = snapshottedHost.Host.Name;
         // The local-host check is made once, here, comparing the registered address with the local
         // net table ID.
-        RegisteredHostIsLocalHost = registeredHost.Address.Equals(localNetTable.LocalId);
+        RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(localNetTable.LocalId);
     }
 
     private bool RegisteredHostIsLocalHost

@@ -26,7 +26,7 @@ namespace SolraLor
       this.snapshotHostName = snapshottedHost.Host.Name;
       // Decided once at construction, so later changes to the net table's local id are not seen.
       this.RegisteredHostIsLocalHost =
-        this.registeredHost.Address.Equals (
+        this.registeredHost.Address.HostID.Equals (
           netTable.LocalId);
     }
 

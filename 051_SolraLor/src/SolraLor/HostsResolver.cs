@@ -35,7 +35,7 @@ namespace SolraLor
 
             // This is decided once at construction, from the registered address compared with the
             // table's local ID.
-            this.RegisteredHostIsLocalHost = this.registeredHost.Address.Equals(netTable.LocalId);
+            this.RegisteredHostIsLocalHost = this.registeredHost.Address.HostID.Equals(netTable.LocalId);
         }
         private bool RegisteredHostIsLocalHost
         {

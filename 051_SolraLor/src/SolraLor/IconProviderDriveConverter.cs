@@ -24,7 +24,7 @@ namespace SolraLor
             m_hostName              = snapshottedHost.Host.Name;
             // The local-machine check is made once, here, from the host's address at construction
             // time.
-            IsSpecifyingLocalMachin = m_host.Address.Equals(netTable.LocalId);
+            IsSpecifyingLocalMachin = m_host.Address.HostID.Equals(netTable.LocalId);
         }
 
         #endregion

@@ -48,7 +48,7 @@ namespace SolraLor
             this.snapshotName = snapshottedHost.Host.Name;
             // Decided once at construction; if the local id changes later the flag is not
             // recomputed.
-            this.RegisteredHostIsLocalHost = this.registeredHost.Address.Equals(netTable.LocalId);
+            this.RegisteredHostIsLocalHost = this.registeredHost.Address.HostID.Equals(netTable.LocalId);
         }
 
         #endregion

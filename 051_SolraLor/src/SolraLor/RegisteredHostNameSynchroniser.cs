@@ -43,7 +43,7 @@ namespace SolraLor
 			// synchronised, local or not.
 			this.NewLocalHostName = snapshottedHost.Host.Name;
 			// Worked out once here, so later changes to the local ID are not seen by Execute.
-			this.RegisteredHostIsLocalHost = this.RegisteredHost.Address.Equals(netTable.LocalId);
+			this.RegisteredHostIsLocalHost = this.RegisteredHost.Address.HostID.Equals(netTable.LocalId);
 		}
 
 		#endregion

@@ -27,7 +27,7 @@ namespace SolraLor
             this.newName = snapshottedHost.Host.Name;
             // Decided once at construction; a later change of local ID does not affect this
             // updater.
-            RegisteredHostIsLocalHost = this.registeredHost.Address.Equals(netTable.LocalId);
+            RegisteredHostIsLocalHost = this.registeredHost.Address.HostID.Equals(netTable.LocalId);
         }
 
         #endregion

@@ -442,7 +442,7 @@ namespace SolraLor
 
             snapshottedHostName = snapshottedHost.Host.Name;
 
-            RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.PrintFunctionAndJoinDirectory);
+            RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.PrintFunctionAndJoinDirectory);
         }
 
         /// <summary>

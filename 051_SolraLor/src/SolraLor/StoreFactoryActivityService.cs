@@ -22,7 +22,7 @@ namespace SolraLor
         {
             this.registeredHost = snapshottedHost.RegisteredHost;
             this.snapshottedName = snapshottedHost.Host.Name;
-            this.RegisteredHostIsLocalHost = this.registeredHost.Address.Equals(netTable.ClearImageAndClonePane);
+            this.RegisteredHostIsLocalHost = this.registeredHost.Address.HostID.Equals(netTable.ClearImageAndClonePane);
         }
 
         private Boolean RegisteredHostIsLocalHost

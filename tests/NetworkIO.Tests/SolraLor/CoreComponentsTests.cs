@@ -66,6 +66,34 @@ namespace NetworkIO.Tests.SolraLor
         }
 
         [Fact]
+        public void SnapshotNameIsNotAppliedToTheLocalHost()
+        {
+            Start();
+            var table = CoreComponentsImporter.NetTableProvider.NetTable;
+            var localHost = (Host)CoreComponentsImporter.DomainsManager.GetDomain(new Address(table.LocalId));
+            string localName = localHost.Name;
+            var snapshottedHost = new PRIRORA.SolraLor.Snapshotting.SnapshottedHost
+            {
+                Host = new Host("OldControllerName", localHost.DeviceID, localHost.Classification)
+            };
+            snapshottedHost.SetRegisteredHost(localHost);
+
+            try
+            {
+                using (var updater = new global::SolraLor.RegisteredHostNameUpdater(snapshottedHost, table))
+                {
+                    updater.UpdateName();
+                }
+
+                Assert.Equal(localName, localHost.Name);
+            }
+            finally
+            {
+                localHost.Name = localName;
+            }
+        }
+
+        [Fact]
         public void ConnectionIsFoundOnlyBetweenRegisteredHosts()
         {
             var net = Start();

@@ -29,7 +29,7 @@ namespace PRIRORA.SolraLor
         {
             registeredHost = snapshottedHost.RegisteredHost;
             newName = snapshottedHost.Host.Name;
-            RegisteredHostIsLocalHost = registeredHost.Address.Equals(netTable.LocalId);
+            RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals(netTable.LocalId);
         }
 
         /// <summary>
