@@ -62,7 +62,7 @@ namespace SolraLor
 			snapshottedHostName       = snapshottedHost.Host.Name;
 			// Decided once at construction, so a change of the table's local id later does not
 			// affect this instance.
-			RegisteredHostIsLocalHost = registeredHost.Address.Equals( netTable.LocalId );
+			RegisteredHostIsLocalHost = registeredHost.Address.HostID.Equals( netTable.LocalId );
 		}
 
 		/// <summary>
