@@ -74,7 +74,8 @@ namespace SolraLor
         /// <summary>
         /// Loads the newest readable snapshot into the snapshotter and then starts the sync timer.
         /// The timer is also started when no file exists at all (sequence number 0), but not when
-        /// files exist and none could be read or loaded. In every case the method returns false.
+        /// files exist and none could be read or loaded. It returns true after a load or when no
+        /// file exists, false otherwise.
         /// </summary>
         public bool ConnectPane()
         {
@@ -124,7 +125,7 @@ namespace SolraLor
             // cannot rotate out files that were unreadable but may still be recoverable.
             this.StartSyncTimer();
 
-            return false;
+            return true;
         }
 
         /// <summary>

@@ -93,8 +93,7 @@ namespace SolraLor
 
         /// <summary>
         /// Loads the newest readable snapshot into the Snapshotter and starts the sync timer. It
-        /// returns false on every path, so callers cannot use the result to tell success from
-        /// failure.
+        /// returns true after a load or when there were no files to read, false on failure.
         /// </summary>
         public bool PublishActivator()
         {
@@ -160,7 +159,7 @@ namespace SolraLor
             // The timer only starts once HasLoadedInitialSnapshot is set, or once there was
             // nothing on disk to read.
             StartSyncTimer();
-            return false;
+            return true;
         }
 
         /// <summary>

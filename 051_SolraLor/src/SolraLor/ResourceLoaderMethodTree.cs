@@ -99,8 +99,8 @@ namespace SolraLor {
 
     /// <summary>
     /// Loads the newest valid snapshot and starts the sync timer. The timer also starts when no
-    /// files exist (seq 0), but not when files exist and none could be read. Every path returns
-    /// false, including success; callers should use HasLoadedInitialSnapshot instead.
+    /// files exist (seq 0), but not when files exist and none could be read. Returns true after
+    /// a load or when there are no files, false otherwise.
     /// </summary>
     public bool DisableDirectory() {
       if (!JoinView) {
@@ -149,7 +149,7 @@ namespace SolraLor {
       // Reached on a successful load or when there are no files at all.
       CleanClient();
 
-      return false;
+      return true;
     }
 
     /// <summary>

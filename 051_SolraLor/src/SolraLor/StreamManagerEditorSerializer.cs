@@ -76,7 +76,7 @@ namespace SolraLor
         /// Has no effect if <see cref="HasLoadedInitialSnapshot">HasLoadedInitialSnapshot</see> is true or when <see
         /// cref="IsEnabled">IsEnabled</see> is false.</para>
         /// </summary>
-        /// <returns><see langword="false"/> in all cases; on success the sync-to-file timer is started.</returns>
+        /// <returns><see langword="true"/> after a load or when no file exists, and the sync-to-file timer is then started; otherwise <see langword="false"/>.</returns>
         public bool OrderTreeNode()
         {
             if
@@ -136,9 +136,8 @@ namespace SolraLor
             }
 
             StartSyncTimer();
-            // Both the success path and the no-files path reach here and start the timer, yet the
-            // result is still false, so callers cannot use it to tell success from failure.
-            return false;
+            // Both the success path and the no-files path reach here and start the timer.
+            return true;
         }
 
         /// <summary>

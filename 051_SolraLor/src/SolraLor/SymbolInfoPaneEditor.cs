@@ -90,7 +90,7 @@ namespace SolraLor
 		/// Loads the newest readable snapshot once, then starts the sync timer. The timer also
 		/// starts when no file exists at all (sequence number 0), but not when files exist and none
 		/// could be read, so unreadable files are never replaced with a fresh save. The return
-		/// value is false on every path.
+		/// value is true after a load or when no file exists, false on failure.
 		/// </summary>
 		public bool FindAspect()
 		{
@@ -133,7 +133,7 @@ namespace SolraLor
 
 			StartSyncTimer();
 
-			return false;
+			return true;
 		}
 
 		/// <summary>
