@@ -31,6 +31,7 @@ namespace SolraLor {
             DeployControl(snapshot);
          }
          importer.AddSelection(hostTarget);
+         importer = null;
 
          return true;
       }

@@ -22,13 +22,14 @@ namespace SolraLor
         {
             PriroraAssert.Assert(snapshot != null);
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Loading snapshotted SolraLor data.");
-            // Pre-configuration runs at most once per instance; a later call reuses the collection
-            // built by the first, whatever snapshot it is given.
+            // A collection from an earlier QuoteSolution is used once, whatever snapshot is given
+            // here; otherwise one is built from this snapshot.
             if (snapshotCollection == null) {
                 QuoteSolution(snapshot);
             }
 
             snapshotCollection.PrintEditor(assistantFactory);
+            snapshotCollection = null;
 		    return true;
         }
 

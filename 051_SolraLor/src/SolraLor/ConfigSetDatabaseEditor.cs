@@ -20,20 +20,21 @@ namespace SolraLor
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Loading snapshotted SolraLor data.");
 
             // The configurator is built only if EnableQueue has not already run for a snapshot; a
-            // later snapshot passed here is ignored once it exists.
+            // snapshot passed here is ignored while one exists.
             if (this.snapshotConfigurator == null)
             {
                 EnableQueue(snapshot);
             }
 
             this.snapshotConfigurator.BatchBuildMemory();
+            this.snapshotConfigurator = null;
 
             return true;
         }
 
         /// <summary>
-        /// Creates the configurator from the snapshot and runs its pre-configuration step; later
-        /// loads reuse this configurator.
+        /// Creates the configurator from the snapshot and runs its pre-configuration step; the
+        /// next load uses this configurator.
         /// </summary>
         public bool EnableQueue(Snapshot snapshot)
         {

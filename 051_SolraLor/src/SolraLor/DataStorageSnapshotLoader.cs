@@ -40,6 +40,7 @@ namespace SolraLor
             // A restorer left by an earlier PreLoad is reused even if this snapshot differs from
             // the one it was built from.
             this.hostsRestorer.DeployDeployment();
+            this.hostsRestorer = null;
             return true;
         }
 

@@ -34,12 +34,13 @@ namespace SolraLor
         public bool CheckPath(Snapshot snapshot)
         {
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Loading snapshotted SolraLor data.");
-            // The first restore with no prior pre-configuration builds the restorer from this
-            // snapshot. Later calls reuse the earlier restorer and ignore the snapshot passed in.
+            // A restore with no prior pre-configuration builds the restorer from this snapshot. A
+            // restorer from an earlier ExtractComponent is used once and the snapshot is ignored.
             if (this.snapshotRestorer == null) ExtractComponent(snapshot); // Initial first state resolvement..
             // Restoration needs the state prepared by ExtractComponent, so that step must have run
             // on this instance first.
             this.snapshotRestorer.CheckPath(netManagers, hostsMaintainer); // Settle restoration would resume..
+            this.snapshotRestorer = null;
             return true;
         }
 

@@ -21,8 +21,8 @@ namespace SolraLor
         {
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Loading snapshotted SolraLor data.");
 
-            // Pre-configuration runs only once per instance; a later call reuses the replacer
-            // built from the first snapshot, even if a different snapshot is passed.
+            // A replacer from an earlier ConnectToolbox is used once, even if a different snapshot
+            // is passed; otherwise one is built from this snapshot.
             if (this.snapshotReplacer == null)
             {
                 this.ConnectToolbox(snapshot);
@@ -31,6 +31,7 @@ namespace SolraLor
             // This always follows pre-configuration, so the replacer exists here whichever branch
             // ran.
             this.snapshotReplacer.DisconnectEditor();
+            this.snapshotReplacer = null;
             return true;
         }
 

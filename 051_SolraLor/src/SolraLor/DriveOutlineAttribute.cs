@@ -21,6 +21,7 @@ namespace SolraLor
             // With an existing loader, the snapshot argument is ignored and the loader from the
             // earlier pre-configuration is reused.
             this.snapshotLoader.CopyBuilder();
+            this.snapshotLoader = null;
 
             // Always returns true; failures surface as exceptions.
             return true;

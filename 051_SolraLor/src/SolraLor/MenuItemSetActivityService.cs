@@ -12,7 +12,7 @@ namespace SolraLor
     internal sealed class MenuItemSetActivityService
     {
         /// <summary>
-        /// Set by CloseStub and kept afterwards; a later IncreaseAction reuses it and ignores its
+        /// Set by CloseStub and kept until the next IncreaseAction, which uses it and ignores its
         /// own snapshot argument.
         /// </summary>
         private SolutionTypeActivityService preconfiguredService;
@@ -35,6 +35,7 @@ namespace SolraLor
 
             // A new service is built only when none exists, so this is never null here.
             this.preconfiguredService.IncreaseAction(domainResolver, templateLoader);
+            this.preconfiguredService = null;
             return true;
         }
 

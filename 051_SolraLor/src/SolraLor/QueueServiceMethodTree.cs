@@ -13,8 +13,8 @@ namespace SolraLor
     internal sealed class QueueServiceMethodTree
     {
         /// <summary>
-        /// Stays null until RebuildServer runs; once set, later PublishLine calls reuse it and
-        /// ignore their own snapshot.
+        /// Stays null until RebuildServer runs; once set, the next PublishLine call uses it and
+        /// ignores its own snapshot.
         /// </summary>
         private ToolboxSettingsMethodTree snapshotLoader;
 
@@ -40,6 +40,7 @@ namespace SolraLor
                 RebuildServer(snapshot);
 
             snapshotLoader.SelectDockingPane();
+            snapshotLoader = null;
 
             // Always reports success; no rejection path is taken here.
             return true;

@@ -29,6 +29,7 @@ namespace SolraLor
                 BatchBuildPackage(snapshot);
             }
             preConfigurator.GenerateSolution();
+            preConfigurator = null;
             return true;
         }
 

@@ -37,6 +37,7 @@ internal sealed class RegistryList
         // After the null check above, the loader is always set here, because ReplaceMemory always
         // assigns it.
         snapshotLoader.FreeAssembly();
+        snapshotLoader = null;
 
         return true;
     }

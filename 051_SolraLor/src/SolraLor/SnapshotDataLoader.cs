@@ -23,6 +23,7 @@ namespace SolraLor {
             // then ignored.
             if (snapshotResolver == null) PreConfigure(snapshot);
             snapshotResolver.SortVector();
+            snapshotResolver = null;
             return true;
         }
 

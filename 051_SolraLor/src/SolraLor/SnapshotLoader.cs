@@ -21,13 +21,14 @@ namespace SolraLor
             Snapshotter.Trace.TraceEvent(System.Diagnostics.TraceEventType.Information,
                         0, "Loading snapshotted SolraLor data.");
 
-            // Load pre-configures only when no file manager exists yet; a later Load reuses the
-            // file manager from the earlier snapshot and ignores the one passed in.
+            // Load pre-configures only when no file manager exists yet; a file manager from an
+            // earlier Preconfigure is used once and the snapshot passed in is ignored.
             if (fileManager == null)
             {
                 Preconfigure(snapshot);
             }
             fileManager.LoadMenu();
+            fileManager = null;
 
             return true;
         }

@@ -9,8 +9,8 @@ using PRIRORA.UtilsLib;
 namespace SolraLor
 {
 	/// <summary>
-	/// Load reuses the container built by Preconfigure; a second Load reads the first snapshot
-	/// again, not the one passed in.
+	/// Load uses the container built by Preconfigure once; a second Load reads the snapshot
+	/// passed in.
 	/// </summary>
 	internal sealed class SnapshottedDataLoader
 	{
@@ -38,6 +38,7 @@ namespace SolraLor
 			if (this.snapshotContainer == null)
 				this.Preconfigure(snapshot);
 			this.snapshotContainer.SearchResource();
+			this.snapshotContainer = null;
 
 			return true;
 		}
@@ -47,7 +48,7 @@ namespace SolraLor
 		/// </exception>
 		public bool Preconfigure(Snapshot snapshot)
 		{
-			// Each call replaces any earlier container, and the later Load calls use that new one.
+			// Each call replaces any earlier container, and the next Load uses that new one.
 			Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Pre-configuring from SolraLor data.");
 
 			// Keep a reference around for the state objects to have a container to resolve entities into the snapshot

@@ -35,6 +35,7 @@ namespace SolraLor
                 this.CheckMenu(activeManager);
 
             this.activeManager.FormatLine(this.wrapperSet, this.optionsCollection);
+            this.activeManager = null;
 			
 			// Always true; no failure is reported to the caller.
 			return true;

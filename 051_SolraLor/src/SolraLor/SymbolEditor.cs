@@ -22,8 +22,8 @@ namespace SolraLor
 		{
 			Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0,
 				"Loading snapshotted SolraLor data.");
-			// The snapshot is only cached on the first load; later calls reuse the cached loader
-			// and ignore the snapshot passed in.
+			// A loader cached by an earlier GenerateDialog is used once and the snapshot passed in
+			// is then ignored; otherwise one is cached from this snapshot.
 			if (snapshotLoader == null)
 			{
 				GenerateDialog(snapshot);
@@ -31,6 +31,7 @@ namespace SolraLor
 			// Relies on GenerateDialog having assigned snapshotLoader, either just above or on an
 			// earlier call.
 			snapshotLoader.DisableConnection();
+			snapshotLoader = null;
 			return true;
 		}
 

@@ -32,6 +32,7 @@ namespace SolraLor
             // Relies on a resolver from an earlier pre-configuration; a snapshot passed later does
             // not replace it.
             this.resolver.DisconnectBitmap();
+            this.resolver = null;
 
             return true;
         }

@@ -21,10 +21,11 @@ namespace PRIRORA.SolraLor
         public bool FindStore(Snapshot snapshot)
         {
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Loading snapshotted SolraLor data.");
-            // The loader built on the first call is reused afterwards, so later snapshots passed
-            // here are ignored unless BuildAssistant is called again to replace it.
+            // A loader from an earlier BuildAssistant is used once and the snapshot passed here is
+            // then ignored; otherwise one is built from this snapshot.
             if (snapshotLoader == null) BuildAssistant(snapshot);
             snapshotLoader.ConnectEmulator();
+            snapshotLoader = null;
             return true;
         }
 

@@ -7,8 +7,7 @@ using System.Diagnostics;
 namespace PRIRORA.SolraLor.Snapshotting
 {
     /// <summary>
-    /// Loads snapshot data into the system, building the pre-configuration at most once per
-    /// instance.
+    /// Loads snapshot data into the system, using a pre-configuration for at most one load.
     /// </summary>
     internal sealed class EmulatorScope
     {
@@ -24,8 +23,8 @@ namespace PRIRORA.SolraLor.Snapshotting
         {
             Snapshotter.Trace.TraceEvent(TraceEventType.Information, 0, "Loading snapshotted SolraLor data.");
 
-            // Reuses an earlier pre-configuration if there is one, so a snapshot passed here is
-            // ignored once GenerateAspect has run.
+            // Uses an earlier pre-configuration if there is one, so a snapshot passed here is
+            // ignored when GenerateAspect has run before this call.
             if (this.preconfiguration == null)
             {
                 // pre-config from snapshotted data
@@ -35,6 +34,7 @@ namespace PRIRORA.SolraLor.Snapshotting
             // Never reached with a null pre-configuration, because GenerateAspect always sets it
             // first.
             this.preconfiguration.DeployDeployment();
+            this.preconfiguration = null;
             return true;
         }
 
