@@ -98,12 +98,9 @@ namespace PRIRORA.UIFramework.Assigner
 			this.SendAssignerCommand(fileCmdAssignerArgs);
 		}
 
-		/// <summary>
-		/// Disabling user templates sends SystemTemplatesOff.
-		/// </summary>
 		public void SetUserTemplatesMode(BrowserPaneType browserPane, bool isTemplatesMode)
 		{
-			FileCmdAssignerArgs fileCmdAssignerArgs = isTemplatesMode ? new FileCmdAssignerArgs(FileCommand.UserTemplatesOn) : new FileCmdAssignerArgs(FileCommand.SystemTemplatesOff);
+			FileCmdAssignerArgs fileCmdAssignerArgs = isTemplatesMode ? new FileCmdAssignerArgs(FileCommand.UserTemplatesOn) : new FileCmdAssignerArgs(FileCommand.UserTemplatesOff);
 			fileCmdAssignerArgs.PaneType = browserPane;
 			this.SendAssignerCommand(fileCmdAssignerArgs);
 		}
