@@ -51,6 +51,10 @@ namespace PRIRORA.UtilsLib.Platform.Composition
             {
                TraceLoadFailure(e, filePath);
             }
+            catch (FileLoadException e)
+            {
+               TraceLoadFailure(e, filePath);
+            }
             catch (TypeLoadException e)
             {
                TraceLoadFailure(e, filePath);
