@@ -70,6 +70,7 @@ namespace PRIRORA.WpfCustomControls.PriroraDragDrop {
             // An element is held at most once per group.
             if (GroupMembers.Contains(newMember))
                 return;
+            GroupMembers.Add(newMember);
             if (AssociatedGroups != null)
             {
                 // Each associated group that lacks the element gets it too, so linked groups stay
@@ -77,7 +78,6 @@ namespace PRIRORA.WpfCustomControls.PriroraDragDrop {
                 foreach (var bc in AssociatedGroups.Where(group => !group.GroupMembers.Contains(newMember)))
                     bc.AddElement(newMember);
             }
-            GroupMembers.Add(newMember);
         }
 
         /// <summary>
