@@ -641,13 +641,13 @@ namespace PRIRORA.WpfCustomControls.PriroraDragDrop
         /// do on this event is detect drag.
         /// </summary>
         private static void OnDragSourceMouseDown(object sender, MouseButtonEventArgs e) {
-            // The element captures the mouse before the group check, so it keeps receiving mouse
-            // input even when it has no group and no drag starts.
+            // The element captures the mouse only after the group check, so an element with no
+            // group, where no drag starts to release the capture, does not keep it.
             if (!(sender is FrameworkElement element)) return;
-            Mouse.Capture(element);
 
             DragDropGroup dragDropGroup = GetDragDropGroup(element);
             if (dragDropGroup == null) return;
+            Mouse.Capture(element);
             // The false flag marks this as a mouse-started drag; the manipulation path passes
             // true.
             DragOperation dragArgs = new DragOperation(element, GetElementsToDragList(element), false);
