@@ -19,16 +19,14 @@ namespace PRIRORA.AssignerLib.Helpers {
         }
 
         /// <summary>
-        /// Returns the legends formatted with the given parameters, cached by the first two parameters.
+        /// Returns the legends formatted with the given parameters, cached by all the parameters.
         /// </summary>
         /// <param name="formatParameters">Parameters for the format strings.</param>
         /// <returns>The formatted legends.</returns>
         public string[] GetLegends(params object[] formatParameters) {
-            // The key uses only the first two parameters, so calls that differ only from the third
-            // on return the first cached result; for example, (1, "a", 5) and later (1, "a", 9)
-            // both return the legends built with 5. With no parameters at all this line throws an
-            // index exception.
-            var cacheKey = new CacheKey(formatParameters[0], formatParameters.Length > 1 ? formatParameters[1] : null);
+            // The key chains every parameter, each key holding the rest of the parameters as its
+            // second part. With no parameters at all the key is null and the lookup throws.
+            var cacheKey = formatParameters.Reverse().Aggregate((CacheKey)null, (rest, parameter) => new CacheKey(parameter, rest));
 
             string[] legends;
             if (!cachedLegends.TryGetValue(cacheKey, out legends)) {
