@@ -27,5 +27,15 @@ namespace NetworkIO.Tests.DanteSerialUpdate
             Assert.NotNull(SerialUpdateManager.Instance.MessagingGateway);
             Assert.Same(PRIRORA.WelveZo.Implementation.Messaging.MessageHandler.Instance, VendorMessageHandlerCollection.Instance.GetHandler(Constants.PriroraVendorId));
         }
+
+        [Fact]
+        public void ASecondConfigureWhileTheFirstSubscriptionIsInProgressSendsNoSecondSubscription()
+        {
+            var configuration = new DeviceSubscriptionsConfiguration(DanteAPI.ConMonClient, "stagebox-2");
+
+            Assert.NotNull(configuration.ConfigureAsync(10000));
+            Assert.Null(configuration.ConfigureAsync(10000));
+            Assert.True(configuration.Abort());
+        }
     }
 }

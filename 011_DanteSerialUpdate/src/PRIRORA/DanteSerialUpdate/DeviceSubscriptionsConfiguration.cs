@@ -40,7 +40,7 @@ namespace PRIRORA.DanteSerialUpdate
 		/// </summary>
 		/// <param name="timeoutMilliseconds">Maximum time to wait for configuration to complete, less than 0 is wait forever</param>
 		/// <returns>
-		/// If already configured, return null.
+		/// If already configured or a configuration is already in progress, return null.
 		/// Returns a task which resolves to true if devices were subscribed, false if otherwise.
 		/// </returns>
 		public override Task<bool> ConfigureAsync(int timeoutMilliseconds = -1)
@@ -49,9 +49,11 @@ namespace PRIRORA.DanteSerialUpdate
 
 			lock (asyncConfigurationLock)
 			{
-				// Unlike DeconfigureAsync, this does not check for an in-progress task, so a
-				// second call before completion starts another subscription and overwrites
-				// configurationTask.
+				if (configurationTask != null)
+				{
+					return null; // already have a configuration in progress
+				}
+
 				if (IsConfigured)
 				{
 					return null;
