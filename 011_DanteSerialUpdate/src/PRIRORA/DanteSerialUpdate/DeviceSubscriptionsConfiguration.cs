@@ -157,35 +157,41 @@ namespace PRIRORA.DanteSerialUpdate
 		}
 
 		/// <summary>
-		/// Runs on completion without taking asyncConfigurationLock, so it can race with the locked
-		/// methods that read configurationTask.
+		/// Runs on completion under asyncConfigurationLock, so it clears configurationTask only
+		/// after the locked method that started the task has stored it.
 		/// </summary>
 		private void OnConfigureCompleting(object sender, EventArgs e)
 		{
 			var result = (SerialDataSubscriber) sender;
 			result.Completing -= OnConfigureCompleting;
-			// A failed subscription leaves IsConfigured false, so ConfigureAsync may be called
-			// again.
-			if (result.PendingResult)
+			lock (asyncConfigurationLock)
 			{
-				IsConfigured = true;
-			}
+				// A failed subscription leaves IsConfigured false, so ConfigureAsync may be called
+				// again.
+				if (result.PendingResult)
+				{
+					IsConfigured = true;
+				}
 
-			configurationTask = null;
-			ResetTimeoutTime();
+				configurationTask = null;
+				ResetTimeoutTime();
+			}
 		}
 
 		private void OnDeconfigureCompleting(object sender, EventArgs e)
 		{
 			var result = (SerialDataUnsubscriber) sender;
 			result.Completing -= OnDeconfigureCompleting;
-			if (result.PendingResult)
+			lock (asyncConfigurationLock)
 			{
-				IsConfigured = false;
-			}
+				if (result.PendingResult)
+				{
+					IsConfigured = false;
+				}
 
-			configurationTask = null;
-			ResetTimeoutTime();
+				configurationTask = null;
+				ResetTimeoutTime();
+			}
 		}
 
 		/// <inheritdoc />
