@@ -307,8 +307,8 @@ namespace PRIRORA.GenericFunctionLib
 		/// </summary>
 		public void RegisterForDynamicAutomationIfRequired()
 		{
-			// The regularity check comes first, so a storage whose regularity is not automated
-			// never consumes its explicit setting.
+			// A storage whose regularity is not automated, or with no automator, drops its explicit
+			// setting unused, so the static dictionary does not keep it alive either.
 			if (s_genericStorageAutomator != null && s_genericStorageAutomator.RegularityShouldBeAutomatedByDefault(GenericFunction.GenericAssignerFunction.Regularity))
 			{
 				bool automate;
@@ -331,6 +331,9 @@ namespace PRIRORA.GenericFunctionLib
 				if (automate)
 					m_automatedEntity = s_genericStorageAutomator.BuildAutomatedEntity(this);
 			}
+			else
+				lock (s_dynamicAutomationRequests)
+					s_dynamicAutomationRequests.Remove(this);
 		}
 
 		#endregion ISnapshottable additional member
