@@ -151,4 +151,17 @@ public class DiagnosticsCommandTests
             Assert.EndsWith("Name,Depth" + nl + "a,1" + nl + ",2" + nl, csv.Export());
         }
     }
+
+    [Fact]
+    public void CsvExportQuotesAValueWithACommaAndWritesDatesInTheirFormat()
+    {
+        using (var csv = new CsvExport())
+        {
+            csv.AddRow();
+            csv["Name"] = "a,\"b\"";
+            csv["When"] = new DateTime(2024, 5, 6, 7, 8, 9);
+
+            Assert.EndsWith("\"a,\"\"b\"\"\",2024-05-06 07:08:09" + Environment.NewLine, csv.Export());
+        }
+    }
 }

@@ -176,7 +176,7 @@ namespace PRIRORA.Diagnostics.Csv
         private object[] ToCsv(Dictionary<string, object> currentRow)
         {
             return this.fields
-                .Select(f => DictionaryHelperFunctions.TryGetValueOrDefault(currentRow, f, string.Empty))
+                .Select(f => DictionaryHelperFunctions.TryGetValueOrDefault(currentRow, f, string.Empty).MakeValueCsvFriendly())
                 .ToArray();
         }
 
