@@ -85,6 +85,27 @@ public class NetworkManagerTests
     }
 
     [Fact]
+    public void AnEmptyPasswordIsStillEmptyAfterARestart()
+    {
+        if (!SystemFilePaths.ProductFileStructureKnown)
+        {
+            SystemFilePaths.SetProductFileStructure("NetworkIOUpdater");
+        }
+        var database = AuthenticationDatabase.Instance;
+        string password = database.Password;
+        try
+        {
+            Type("Network AUthDatabase Password \"\"\n");
+            // A new database loads the saved password as the next start of the program does.
+            Assert.Equal(string.Empty, new AuthenticationDatabase().Password);
+        }
+        finally
+        {
+            database.Password = password;
+        }
+    }
+
+    [Fact]
     public void AuthClientPasswordCommandKeepsTheDiagPassword()
     {
         NetworkAuthenticationClient.Instance.AddTerminalCommands();

@@ -680,7 +680,7 @@ namespace PRIRORA.NetworkAuthentication
                     savedConfig = FileSerializableObject<AuthenticationConfiguration>.DeserializeViaBinaryFormatter(FilePath(), null);
                 }
 
-                if (savedConfig != null && !string.IsNullOrEmpty(savedConfig.SavedPassword))
+                if (savedConfig != null && savedConfig.SavedPassword != null)
                 {
                     m_Password = savedConfig.SavedPassword;
                 }
