@@ -124,13 +124,13 @@ namespace SB_32_24.Driver
         }
 
         /// <summary>
-        /// Unlike the analogue channels, ownership of digital inputs is held in the Clock domain.
+        /// Ownership of digital inputs is held in the digital input channel domain.
         /// </summary>
         public override DomainId? OwnershipDomainId
         {
             get
             {
-                return DomainId.Clock;
+                return DomainId.DigitalInputChannel;
             }
         }
     }
